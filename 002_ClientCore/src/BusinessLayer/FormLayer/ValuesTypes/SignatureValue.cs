@@ -1,0 +1,13 @@
+using System;
+
+namespace Client.Core.BusinessLayer.FormLayer.ValuesTypes
+{
+    /// <summary>
+    /// A string value plus an optional file reference for the signature drawing.
+    /// </summary>
+    public class SignatureValue : StringValue
+    {
+        public Guid? FileId { get; set; }
+        public string? FilePath { get; set; }
+    }
+}

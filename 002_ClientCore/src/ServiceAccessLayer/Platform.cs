@@ -1,0 +1,13 @@
+namespace Client.Core.ServiceAccessLayer
+{
+    /// <summary>
+    /// DBSyncer sits alongside the device operating systems as its own platform value.
+    /// </summary>
+    public enum Platform
+    {
+        iOS,
+        Android,
+        Windows,
+        DBSyncer
+    }
+}

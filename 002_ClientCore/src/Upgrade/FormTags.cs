@@ -1,0 +1,15 @@
+using DrabeRia.Common.Contracts.Shared.V1;
+using SQLite;
+
+namespace Client.Core.Upgrade
+{
+	/// <summary>
+	/// Row of the FormTags table, keyed by FormTagId.
+	/// </summary>
+	public class FormTags
+	{
+		[PrimaryKey]
+		public string FormTagId { get; set; }
+		public string Name { get; set; }
+	}
+}

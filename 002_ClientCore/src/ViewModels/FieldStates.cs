@@ -1,0 +1,11 @@
+namespace Client.Core.ViewModels
+{
+    public enum FieldStates
+    {
+        /// <summary>
+        /// Enabled is the first member and therefore the default state.
+        /// </summary>
+        Enabled,
+        Disabled
+    }
+}

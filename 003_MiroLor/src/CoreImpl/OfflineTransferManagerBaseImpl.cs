@@ -1,0 +1,119 @@
+using System.Threading.Tasks;
+using Client.Core.ServiceAccessLayer;
+using Android.Content;
+using MiroLor;
+using Android.OS;
+using System.Runtime.Serialization.Formatters;
+using System.Runtime.Serialization.Formatters.Binary;
+using Android.Net;
+using Android.Net.Wifi;
+using Client.Core.Helpers;
+using Client.Core.ServiceAccessLayer.OfflineTransfer;
+using Client.Core.ServiceAccessLayer.OfflineTransfer.Messages;
+using Client.Core.BusinessLayer;
+using System.IO.Compression;
+using Com.Draberia.Jmdns;
+using Client.Core.ViewModels.FormsLibrary;
+using Android.Util;
+using Android.App;
+using System;
+using PCLStorage;
+
+namespace MiroLor.CoreImpl
+{
+    /// <summary>
+    /// Announces this device and discovers peers over mDNS through the JmDNS helper. Peer changes
+    /// and removals reported by HelperListener feed AddPeer and RemovePeer.
+    /// </summary>
+    public class OfflineTransferManagerBaseImpl : OfflineTransferManagerBase
+    {
+        public const String ServiceLockName = "DrabeRiaSharing";
+
+        private WifiManager.MulticastLock multicastLock;
+        private Helper helper;
+
+        protected async override Task<OfflineTransferManagerStates> StartDiscovery(DiscoveryInfo di, int port)
+        {
+            string serviceName = di.Id.ToString();
+            var returnState = OfflineTransferManagerStates.Discovering;
+
+            WifiManager wifi = (WifiManager)GFApp.Current.ApplicationContext.GetSystemService(Context.WifiService);
+
+            // Android Wi-Fi filters multicast packets unless a multicast lock is held, and mDNS
+            // depends on them. The lock is reference counted, so each Acquire needs one Release.
+            multicastLock = wifi.CreateMulticastLock(ServiceLockName);
+            multicastLock.SetReferenceCounted(true);
+            multicastLock.Acquire();
+
+            // launch jmDNS which will run the listening/discovery system
+            helper = new Helper();
+            // Start returns null on success and otherwise an error value, which is logged.
+            var r = helper.Start("_draberia._tcp.local.", ServiceName, port, String.Format("'Id={0}", di.Id), new HelperListener() { Manager = this }, true, GFApp.Current.DeviceManager.GetIPAddress(), "DrabeRiaJmDNS");
+            if (r == null)
+            {
+                returnState = OfflineTransferManagerStates.Discovering;
+            }
+            else
+            {
+                Logger.Log(LogLevel.Info, "Failed to startDiscovery " + r);
+                returnState = OfflineTransferManagerStates.DiscoveryFailed;
+            }
+
+            return await Task.FromResult(returnState);
+        }
+
+        /// <summary>
+        /// A peer enters the list only through PeerInfoChanged. PeerInfoAdded only logs.
+        /// </summary>
+        public class HelperListener : Java.Lang.Object, IHelperListener
+        {
+            public OfflineTransferManagerBaseImpl Manager { get; set; }
+            public void PeerInfoAdded(PeerInfo p0)
+            {
+                Log.Debug("OTMBI", "PeerInfoAdded " + p0.Name + " " + p0.Host);
+            }
+            public void PeerInfoChanged(PeerInfo peerInfo)
+            {
+                Log.Debug("OTMBI", "PeerInfoChanged " + peerInfo.Name + " " + peerInfo.Host);
+                Manager.AddPeer((String)peerInfo.Host, (int)peerInfo.Port, (String)peerInfo.Description);
+            }
+            public void PeerInfoRemoved(PeerInfo peerInfo)
+            {
+                Log.Debug("OTMBI", "PeerInfoChanged " + peerInfo.Name + " " + peerInfo.Host);
+                Manager.RemovePeer((String)peerInfo.Host, (int)peerInfo.Port, (String)peerInfo.Description);
+            }
+        }
+
+        protected async override Task<OfflineTransferManagerStates> StopDiscovery()
+        {
+            var rState = OfflineTransferManagerStates.Stopped;
+
+            try
+            {
+                if (multicastLock != null)
+                {
+                    // Nulling after Release keeps a second stop from releasing again. A
+                    // reference-counted lock throws when released more often than acquired.
+                    multicastLock.Release();
+                    multicastLock = null;
+                }
+
+                if (helper != null)
+                {
+                    // As with Start, a non-null result from Stop means failure.
+                    if (helper.Stop() != null)
+                    {
+                        rState = OfflineTransferManagerStates.StopFailed;
+                    }
+                }
+            }
+            catch (System.Exception ex)
+            {
+                Logger.LogException(ex);
+                rState = OfflineTransferManagerStates.StopFailed;
+            }
+
+            return await Task.FromResult(rState);
+        }
+    }
+}

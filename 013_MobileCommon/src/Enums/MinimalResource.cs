@@ -1,0 +1,12 @@
+namespace Mobile.Common.Enums
+{
+    /// <summary>
+    /// Chooses which service DownloadMinimalResources fetches from.
+    /// </summary>
+    public enum MinimalResource
+    {
+        TemplateService,
+        AccountService,
+        DataSourceService
+    }
+}

@@ -1,0 +1,7 @@
+namespace Mobile.Common.Events
+{
+    public class TemplatesDownloadedEvent : IEvent
+    {
+        public bool RecentTemplates { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Threading.Tasks;
+using Mobile.Common.Enums;
+
+namespace Mobile.Core.Adapters;
+
+public interface IFileSystemAdapter
+{
+    /// <summary>
+    /// Files default to the Personal folder unless another is given.
+    /// </summary>
+    Task<string> GetFolderPath(FileSystemFolder folder);
+    Task<bool> FileExists(string filename, FileSystemFolder folder = FileSystemFolder.Personal);
+    Task<string> SaveFile(byte[] fileBytes, string filename, FileSystemFolder folder = FileSystemFolder.Personal);
+    Task<byte[]> GetBytes(string filename, FileSystemFolder folder = FileSystemFolder.Personal);
+    Task DeleteFile(string filespec, FileSystemFolder folder = FileSystemFolder.Personal);
+    /// <summary>
+    /// Removes every local file, not just those in one folder.
+    /// </summary>
+    Task DeleteAllLocalFiles();
+}

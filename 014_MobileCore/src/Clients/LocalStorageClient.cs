@@ -1,0 +1,36 @@
+using DrabeRia.Common.Utilities;
+using Mobile.Core.Adapters;
+
+namespace Mobile.Core.Clients;
+
+/// <summary>
+/// Platform Agnostic client for storing key/value pair in local device cache.
+/// </summary>
+public class LocalStorageClient : ILocalStorageClient
+{
+    private readonly ILocalStorageAdapter _adapter;
+
+    public LocalStorageClient(ILocalStorageAdapter adapter)
+    {
+        _adapter = adapter;
+    }
+
+    public void SetValue(string key, string value)
+    {
+        _adapter.SetValue(key, value);
+    }
+
+    public string GetValue(string key)
+    {
+        return _adapter.GetValue(key);
+    }
+
+    /// <summary>
+    /// Returns null when the key has no value instead of trying to parse it.
+    /// </summary>
+    public T GetJsonValue<T>(string key) where T : class
+    {
+        var json = GetValue(key);
+        return json?.FromJson<T>();
+    }
+}

@@ -1,0 +1,13 @@
+using Azure.Storage.Blobs;
+using DrabeRia.Azure.Blobs;
+using Mobile.Common.Models;
+
+namespace Mobile.Core.Helpers;
+
+public interface ICustomBlobClientProvider : IBlobClientProvider
+{
+    /// <summary>
+    /// Builds a blob client scoped by the given shared access signature.
+    /// </summary>
+    BlobClient GetAzureBlobClient(string blobName, SharedAccessSignature sas, BlobClientOptions options);
+}

@@ -1,0 +1,9 @@
+namespace Mobile.Core.Services;
+
+public interface IDatabaseService
+{
+    /// <summary>
+    /// Removes the locally stored data.
+    /// </summary>
+    void ClearDatabase();
+}

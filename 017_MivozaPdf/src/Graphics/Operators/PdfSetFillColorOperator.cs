@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics.Operators
+{
+	/// <summary>
+	/// Fill color given as a plain list of components.
+	/// </summary>
+	public class PdfSetFillColorOperator : PdfContentStreamOperator
+	{
+		private double[] components;
+
+		public double[] ColorComponents
+		{
+			get
+			{
+				return components;
+			}
+			set
+			{
+				if (value == null)
+				{
+					// The setter rejects null, but the constructor does not check its argument.
+					throw new ArgumentNullException("ColorComponents");
+				}
+				components = value;
+			}
+		}
+
+		public PdfSetFillColorOperator()
+			: base(PdfContentStreamOperatorType.SetFillColor)
+		{
+		}
+
+		public PdfSetFillColorOperator(double[] colorComponents)
+			: base(PdfContentStreamOperatorType.SetFillColor)
+		{
+			components = colorComponents;
+		}
+
+		/// <summary>
+		/// Every component is written as given, with no clamping or count check.
+		/// </summary>
+		internal override void ProcessPackage(Stream stream)
+		{
+			PartitionContext.BuildBuilder(stream, components);
+			base.ProcessPackage(stream);
+		}
+	}
+}

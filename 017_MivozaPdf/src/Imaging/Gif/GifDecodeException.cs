@@ -1,0 +1,9 @@
+namespace Mivoza.Pdf.Imaging.Gif;
+
+public class GifDecodeException : PdfImageDecodeException
+{
+	public GifDecodeException(string message)
+		: base(message)
+	{
+	}
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.LogicalStructure
+{
+    /// <summary>
+    /// Represents a map of unique element identifier to it's logical structure element.
+    /// </summary>
+    public class PdfIdMap
+    {
+        /// <summary>
+        /// A managed cache that sits beside the ID tree; only entries set through this instance
+        /// appear in it.
+        /// </summary>
+        private Dictionary<string, PdfStructureElement> dictionary;
+        private XmlFileResolver idTree;
+
+        /// <summary>
+        /// Initializes a new instance of the PdfIdMap class.
+        /// </summary>
+        public PdfIdMap()
+        {
+            idTree = new XmlFileResolver();
+            dictionary = new Dictionary<string, PdfStructureElement>();
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the PdfIdMap class.
+        /// </summary>
+        /// <param name="cosDictionary">A PdfCosDictionary that specifies ID map.</param>
+        internal PdfIdMap(PdfCosDictionary cosDictionary)
+        {
+            idTree = new XmlFileResolver(cosDictionary);
+            dictionary = new Dictionary<string, PdfStructureElement>();
+        }
+
+        /// <summary>
+        /// Exposes the ID tree's COS object so that it can be written into the structure tree root.
+        /// </summary>
+        internal PdfCosObject BuildBuilder
+        {
+            get
+            {
+                return idTree.UpdateRegistry;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets value of element identified by identifier.
+        /// </summary>
+        /// <param name="identifier"> A byte string representing the element identifier </param>
+        /// <returns> Gets the element identified by identifier. </returns>
+        public PdfStructureElement this[string identifier]
+        {
+            get
+            {
+                if (identifier == null)
+                {
+                    throw new ArgumentNullException("identifier cannot be null.");
+                }
+
+                PdfStructureElement structureElement = null;
+
+                // Only elements set on this instance are found here; entries that exist only in a
+                // loaded ID tree are not read back, so the getter returns null for them.
+                if (dictionary.ContainsKey(identifier))
+                {
+                    structureElement = dictionary[identifier];
+                }
+
+                return structureElement;
+            }
+
+            set
+            {
+                if (identifier == null)
+                {
+                    throw new ArgumentNullException("identifier cannot be null.");
+                }
+
+                // Assigning null removes the entry from both the cache and the tree, so the two
+                // stay in step.
+                if (value != null)
+                {
+                    dictionary[identifier] = value;
+                    idTree.BuildBuilder(identifier, value.CosDictionary);
+                }
+                else
+                {
+                    dictionary.Remove(identifier);
+                    idTree.SearchPlugin(identifier);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// A container encoded like its base but with a different tag.
+	/// </summary>
+	internal class ActionList : ConnectionContext
+	{
+		internal ActionList()
+		{
+			childUrl = AssemblyCollection.keywordsHandle;
+		}
+
+		internal override void RegisterFunction(System.IO.Stream lastNames)
+		{
+			base.RegisterFunction(lastNames);
+		}
+	}
+}

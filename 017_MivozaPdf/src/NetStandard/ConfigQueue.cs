@@ -1,0 +1,59 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	using Mivoza.Pdf.Graphics;
+
+	internal class ConfigQueue : PdfFontMetrics
+	{
+		private int[] logList;
+
+		internal ConfigQueue(
+			string fontFamily,
+			double fontAscent,
+			double fontDescent,
+			double fontLeading,
+			double fontCapHeight,
+			double fontXHeight,
+			double fontStemV,
+			double fontStemH,
+			double fontAvgWidth,
+			double fontMaxWidth,
+			double[] fontBBox) : base(
+				fontFamily,
+				fontAscent,
+				fontDescent,
+				fontLeading,
+				fontCapHeight,
+				fontXHeight,
+				fontStemV,
+				fontStemH,
+				fontAvgWidth,
+				fontMaxWidth,
+				fontBBox)
+		{
+			logList = new int[256];
+		}
+
+		internal int[] ToggleDatabase
+		{
+			get
+			{
+				return logList;
+			}
+			set
+			{
+				logList = value;
+			}
+		}
+
+		internal override int ListPackage(int unicodeValue)
+		{
+			int charWidth = 0;
+			if (unicodeValue >= 0 && unicodeValue < logList.Length)
+			{
+				charWidth = logList[unicodeValue];
+			}
+
+			return charWidth;
+		}
+	}
+}

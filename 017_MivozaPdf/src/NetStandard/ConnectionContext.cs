@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Container whose content is the encoding of its children in list order.
+	/// </summary>
+	internal class ConnectionContext : RegistryCollection
+	{
+		protected List<RegistryCollection> lineSet;
+
+		internal List<RegistryCollection> FormatAddin => lineSet;
+
+		internal ConnectionContext()
+		{
+			childUrl = AssemblyCollection.fontCache;
+			lineSet = new List<RegistryCollection>();
+		}
+
+		internal override void RegisterFunction(Stream lastNames)
+		{
+			// Adding 32 sets the constructed bit on the tag.
+			lastNames.WriteByte((byte)((int)childUrl + 32));
+			int num = GenerateActivator();
+			byte[] array = RemovePath(num);
+			lastNames.Write(array, 0, array.Length);
+			for (int i = 0; i < lineSet.Count; i++)
+			{
+				lineSet[i].RegisterFunction(lastNames);
+			}
+		}
+
+		/// <summary>
+		/// Full size is the content size plus its length prefix and one tag byte; it is recomputed
+		/// from the children on every call.
+		/// </summary>
+		internal override int EditClient()
+		{
+			int num = GenerateActivator();
+			num += RemovePath(num).Length + 1;
+			return num;
+		}
+
+		/// <summary>
+		/// Builds the cached buffer by writing into a stream sized from EditClient, so the buffer
+		/// matches the size it reports.
+		/// </summary>
+		protected override void RegisterBookmark()
+		{
+			MemoryStream memoryStream = new MemoryStream(EditClient());
+			RegisterFunction(memoryStream);
+			
+			queryToken = memoryStream.ToArray();
+		}
+
+		private int GenerateActivator()
+		{
+			int num = 0;
+			for (int i = 0; i < lineSet.Count; i++)
+			{
+				num += lineSet[i].EditClient();
+			}
+			return num;
+		}
+	}
+}

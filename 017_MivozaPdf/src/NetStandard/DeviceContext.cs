@@ -1,0 +1,44 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class DeviceContext : DomainContext
+	{
+		private uint[] firstUri;
+
+		internal DeviceContext()
+		{
+		}
+
+		/// <summary>
+		/// valuesPosition is the number of uint entries, clamped to the remaining stream length
+		/// divided by 4.
+		/// </summary>
+		internal static DeviceContext ListWindow(Stream lastVariable, uint valuesPosition)
+		{
+			var result = new DeviceContext();
+			uint count = valuesPosition;
+			long available = lastVariable.Length - lastVariable.Position;
+			if ((long)count * 4 > available)
+			{
+				result.isValid = false;
+				count = available > 0 ? (uint)(available / 4) : 0u;
+			}
+			result.firstUri = new uint[count];
+			NavigateNetwork(lastVariable, result.firstUri, ref result.isValid);
+			return result;
+		}
+
+		internal override uint UnregisterTemplate(ushort lastVariable, ushort valuesPosition)
+		{
+			// When the first argument is below the second, the int difference is negative and
+			// indexing would throw rather than return zero.
+			if (lastVariable - valuesPosition >= firstUri.Length)
+			{
+				return 0u;
+			}
+			return firstUri[lastVariable - valuesPosition];
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using Mivoza.Pdf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Six sequential codes from zero; default(DriveTree) is idLength.
+    /// </summary>
+    enum DriveTree
+    {
+        idLength = 0,
+        parentGenerator = 1,
+        previousKeywords = 2,
+        childKeywords = 3,
+        addressCollection = 4,
+        versionPosition = 5,
+    }
+}

@@ -1,0 +1,18 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Name subclass that writes its value unchanged, bypassing the conversion the base name
+	/// applies on save.
+	/// </summary>
+	internal class FunctionEventArgs : Core.Cos.PdfCosName
+	{
+		public FunctionEventArgs(string lastVariable) : base(lastVariable)
+		{
+		}
+
+		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+		{
+			PartitionContext.UpdateRegistry(saveContext.QuoteResource, this.value);
+		}
+	}
+}

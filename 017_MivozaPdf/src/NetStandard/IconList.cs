@@ -1,0 +1,55 @@
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Extension substitution: holds a 32-bit offset to a subtable of another lookup type and reads
+    /// that subtable directly.
+    /// </summary>
+    internal class IconList : BuilderInfo
+    {
+        public IconList()
+        {
+        }
+
+        internal static BuilderInfo ListWindow(Stream stream, MenuSite table, out ushort lookupType)
+        {
+            long start = stream.Position;
+
+            bool isValid = true;
+
+            ushort format = DisposeBitmap(stream, ref isValid);
+            lookupType = DisposeBitmap(stream, ref isValid);
+            // This offset is 32 bits and relative to the extension subtable start.
+            uint offset = SortToolbox(stream, ref isValid);
+            stream.Seek(start + offset, SeekOrigin.Begin);
+
+            // Types 7 and 8, and any unknown type, give null.
+            switch (lookupType)
+            {
+                case 1:
+                    return CommandTree.ListWindow(stream);
+                case 2:
+                    return XmlFileTree.ListWindow(stream);
+                case 3:
+                    return OptionsTable.ListWindow(stream);
+                case 4:
+                    return LineLoader.ListWindow(stream);
+                case 5:
+                    return GroupType.ListWindow(stream, table);
+                case 6:
+                    return AddinStream.ListWindow(stream, table);
+                case 7:
+                case 8:
+                default:
+                    break;
+            }
+            return null;
+        }
+
+        public virtual string RemoveTextFile()
+        {
+            return "Extension substitution lookup";
+        }
+    }
+}

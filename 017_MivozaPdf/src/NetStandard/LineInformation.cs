@@ -1,0 +1,371 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class LineFactory : BuilderInfo
+    {
+        public LineFactory() { }
+
+        internal static StreamTree ListWindow(Stream lastVariable, IconScope valuesPosition, out ushort variableCache) {
+            long tableStart = lastVariable.Position;
+            bool isValid = true;
+            ushort format = OtfTable.DisposeBitmap(lastVariable, ref isValid);
+            variableCache = OtfTable.DisposeBitmap(lastVariable, ref isValid);
+            uint extensionOffset = OtfTable.SortToolbox(lastVariable, ref isValid);
+            lastVariable.Seek(tableStart + extensionOffset, SeekOrigin.Begin);
+            switch(variableCache) {
+                case 1:
+                return ResourceTree.ListWindow(lastVariable);
+                case 2:
+                return ProjectDictionary.ListWindow(lastVariable);
+                case 3:
+                return StubDesigner.ListWindow(lastVariable);
+                case 4:
+                return IconSettings.ListWindow(lastVariable);
+                case 5:
+                return WindowResolver.ListWindow(lastVariable);
+                case 6:
+                return DatabaseCollection.ListWindow(lastVariable);
+                case 7:
+                return ToolbarResolver.ListWindow(lastVariable, valuesPosition);
+                case 8:
+                return DomainList.ListWindow(lastVariable, valuesPosition);
+                case 9:
+                default:
+                break;
+            }
+            return null;
+        }
+
+        public virtual string RemoveTextFile() {
+            return "Extension positioning lookup";
+        }
+    }
+    internal class StreamTree : OtfTable
+    {
+        public StreamTree() { }
+    }
+    internal class QueueResolver : DatabaseDesigner
+    {
+        private StreamTree[] keywordsInstance;
+
+        internal QueueResolver() { }
+
+        internal StreamTree[] FormatPlugin {
+            get {
+                return keywordsInstance;
+            }
+        }
+
+        internal static QueueResolver ListWindow(Stream lastVariable, int valuesPosition, IconScope variableCache) {
+            long listStart = lastVariable.Position;
+            QueueResolver lookup = new QueueResolver();
+            if(valuesPosition > 0) {
+                lookup.IsValid = listStart + valuesPosition <= lastVariable.Length;
+            }
+            DeleteNode(lookup, lastVariable);
+            lookup.keywordsInstance = new StreamTree[lookup.fontCache.Length];
+            for(int i = 0; i < lookup.fontCache.Length; i++) {
+                lastVariable.Seek(listStart + lookup.fontCache[i], SeekOrigin.Begin);
+                ushort lookupType = lookup.cancelToken;
+                switch(lookupType) {
+                    case 1:
+                    lookup.keywordsInstance[i] = ResourceTree.ListWindow(lastVariable);
+                    break;
+                    case 2:
+                    lookup.keywordsInstance[i] = ProjectDictionary.ListWindow(lastVariable);
+                    break;
+                    case 3:
+                    lookup.keywordsInstance[i] = StubDesigner.ListWindow(lastVariable);
+                    break;
+                    case 4:
+                    lookup.keywordsInstance[i] = IconSettings.ListWindow(lastVariable);
+                    break;
+                    case 5:
+                    lookup.keywordsInstance[i] = WindowResolver.ListWindow(lastVariable);
+                    break;
+                    case 6:
+                    lookup.keywordsInstance[i] = DatabaseCollection.ListWindow(lastVariable);
+                    break;
+                    case 7:
+                    lookup.keywordsInstance[i] = ToolbarResolver.ListWindow(lastVariable, variableCache);
+                    break;
+                    case 8:
+                    lookup.keywordsInstance[i] = DomainList.ListWindow(lastVariable, variableCache);
+                    break;
+                    case 9:
+                    ushort extensionType;
+                    lookup.keywordsInstance[i] = LineFactory.ListWindow(lastVariable, variableCache, out extensionType);
+                    break;
+                }
+            }
+            return lookup;
+        }
+
+        public virtual string RemoveTextFile() {
+            return "Unknown lookup type";
+        }
+    }
+    internal class StreamLoader
+    {
+        internal const ushort lastVariable = 0x1;
+        internal const ushort valuesPosition = 0x2;
+        internal const ushort variableCache = 0x3;
+        internal const ushort variableLength = 0x4;
+        internal const ushort userDataID = 0x5;
+        internal const ushort categoryDisposed = 0x6;
+        internal const ushort parentColor = 0x7;
+        internal const ushort nodePosition = 0x8;
+        internal const ushort sessionCollection = 0x9;
+        public StreamLoader() { }
+    }
+    internal class ActivityCollection : OtfTable
+    {
+        public ActivityCollection() { }
+
+        internal static RegistryDesigner[] ListWindow(Stream lastVariable) {
+            RegistryDesigner[] records = null;
+            bool isValid = true;
+            uint arrayStart = (uint)lastVariable.Position;
+            ushort recordCount = OtfTable.DisposeBitmap(lastVariable, ref isValid);
+            records = new RegistryDesigner[recordCount];
+            for(ushort i = 0; i < recordCount; i++) {
+                records[i] = RegistryDesigner.ListWindow(lastVariable, arrayStart);
+            }
+            return records;
+        }
+    }
+    internal class RegistryDesigner : OtfTable
+    {
+        private ushort reasonInstance;
+        private ActivatorScope timerDisposed;
+
+        public RegistryDesigner() { }
+
+        internal static RegistryDesigner ListWindow(Stream lastVariable, uint valuesPosition) {
+            RegistryDesigner record = new RegistryDesigner();
+            record.reasonInstance = OtfTable.DisposeBitmap(lastVariable, ref record.isValid);
+            ushort anchorOffset = OtfTable.DisposeBitmap(lastVariable, ref record.isValid);
+            if(anchorOffset != 0) {
+                long returnPosition = lastVariable.Position;
+                lastVariable.Seek(valuesPosition + anchorOffset, SeekOrigin.Begin);
+                record.timerDisposed = ActivatorScope.ListWindow(lastVariable);
+                lastVariable.Position = returnPosition;
+            }
+            return record;
+        }
+    }
+    internal class IconSettings : StreamTree
+    {
+        protected ushort filterInitialized;
+        private FunctionHelper namesAvailable;
+        private FunctionHelper previousFont;
+        private RegistryDesigner[] optionsID;
+        private ActivatorScope[][] queryMap;
+
+        public IconSettings() { }
+
+        internal ushort ReduceDialog {
+            get {
+                return filterInitialized;
+            }
+            set {
+                filterInitialized = value;
+            }
+        }
+
+        internal static IconSettings ListWindow(Stream lastVariable) {
+            long tableStart = lastVariable.Position;
+            IconSettings table = new IconSettings();
+            table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort markCoverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort baseCoverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort markClassCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort markArrayOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort baseArrayOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            if(markCoverageOffset > 0) {
+                lastVariable.Seek(tableStart + markCoverageOffset, SeekOrigin.Begin);
+                table.namesAvailable = FunctionHelper.ListWindow(lastVariable);
+            }
+            if(baseCoverageOffset > 0) {
+                lastVariable.Seek(tableStart + baseCoverageOffset, SeekOrigin.Begin);
+                table.previousFont = FunctionHelper.ListWindow(lastVariable);
+            }
+            if(markArrayOffset > 0) {
+                lastVariable.Seek(tableStart + markArrayOffset, SeekOrigin.Begin);
+                table.optionsID = ActivityCollection.ListWindow(lastVariable);
+            }
+            if(baseArrayOffset > 0) {
+                lastVariable.Seek(tableStart + baseArrayOffset, SeekOrigin.Begin);
+                ushort baseCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+                if((long)baseCount * markClassCount * 2 > lastVariable.Length - lastVariable.Position) {
+                    table.isValid = false;
+                    return table;
+                }
+                ushort[] anchorOffsets = new ushort[baseCount * markClassCount];
+                OtfTable.DisableAssistant(lastVariable, anchorOffsets, ref table.isValid);
+                table.queryMap = new ActivatorScope[baseCount][];
+                for(int i = 0; i < baseCount; i++) {
+                    table.queryMap[i] = new ActivatorScope[markClassCount];
+                    for(int k = 0; k < markClassCount; k++) {
+                        if(anchorOffsets[i * markClassCount + k] != 0) {
+                            lastVariable.Seek(tableStart + baseArrayOffset + anchorOffsets[i * markClassCount + k], SeekOrigin.Begin);
+                            table.queryMap[i][k] = ActivatorScope.ListWindow(lastVariable);
+                        }
+                    }
+                }
+            }
+            return table;
+        }
+
+        public virtual string RemoveTextFile() {
+            return "Mark-to-Base attachment lookup - format 1";
+        }
+    }
+    internal class WindowResolver : StreamTree
+    {
+        protected ushort filterInitialized;
+        private FunctionHelper namesAvailable;
+        private FunctionHelper managerList;
+        private RegistryDesigner[] optionsID;
+        private ActivatorScope[][][] optionsCount;
+
+        public WindowResolver() { }
+
+        internal ushort ReduceDialog {
+            get {
+                return filterInitialized;
+            }
+            set {
+                filterInitialized = value;
+            }
+        }
+
+        internal static WindowResolver ListWindow(Stream lastVariable) {
+            long tableStart = lastVariable.Position;
+            WindowResolver table = new WindowResolver();
+            table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort markCoverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort ligatureCoverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort markClassCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort markArrayOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort ligatureArrayOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            if(markCoverageOffset > 0) {
+                lastVariable.Seek(tableStart + markCoverageOffset, SeekOrigin.Begin);
+                table.namesAvailable = FunctionHelper.ListWindow(lastVariable);
+            }
+            if(ligatureCoverageOffset > 0) {
+                lastVariable.Seek(tableStart + ligatureCoverageOffset, SeekOrigin.Begin);
+                table.managerList = FunctionHelper.ListWindow(lastVariable);
+            }
+            if(markArrayOffset > 0) {
+                lastVariable.Seek(tableStart + markArrayOffset, SeekOrigin.Begin);
+                table.optionsID = ActivityCollection.ListWindow(lastVariable);
+            }
+            if(ligatureArrayOffset > 0) {
+                lastVariable.Seek(tableStart + ligatureArrayOffset, SeekOrigin.Begin);
+                ushort ligatureCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+                if((long)ligatureCount * 2 > lastVariable.Length - lastVariable.Position) {
+                    table.isValid = false;
+                    return table;
+                }
+                ushort[] ligatureOffsets = new ushort[ligatureCount];
+                OtfTable.DisableAssistant(lastVariable, ligatureOffsets, ref table.isValid);
+                table.optionsCount = new ActivatorScope[ligatureCount][][];
+                for(int i = 0; i < ligatureCount; i++) {
+                    lastVariable.Seek(tableStart + ligatureArrayOffset + ligatureOffsets[i], SeekOrigin.Begin);
+                    ushort componentCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+                    if((long)componentCount * markClassCount * 2 > lastVariable.Length - lastVariable.Position) {
+                        table.isValid = false;
+                        return table;
+                    }
+                    table.optionsCount[i] = new ActivatorScope[componentCount][];
+                    ushort[] anchorOffsets = new ushort[componentCount * markClassCount];
+                    OtfTable.DisableAssistant(lastVariable, anchorOffsets, ref table.isValid);
+                    for(int m = 0; m < componentCount; m++) {
+                        table.optionsCount[i][m] = new ActivatorScope[markClassCount];
+                        for(int n = 0; n < markClassCount; n++) {
+                            if(anchorOffsets[m * markClassCount + n] != 0) {
+                                lastVariable.Seek(tableStart + ligatureArrayOffset + ligatureOffsets[i] + anchorOffsets[m * markClassCount + n], SeekOrigin.Begin);
+                                table.optionsCount[i][m][n] = ActivatorScope.ListWindow(lastVariable);
+                            }
+                        }
+                    }
+                }
+            }
+            return table;
+        }
+
+        public virtual string RemoveTextFile() {
+            return "Mark-to-Ligature attachment lookup - format 1";
+        }
+    }
+    internal class DatabaseCollection : StreamTree
+    {
+        protected ushort filterInitialized;
+        private FunctionHelper generatorList;
+        private FunctionHelper cancelList;
+        private RegistryDesigner[] logID;
+        private ActivatorScope[][] previousGenerator;
+
+        public DatabaseCollection() { }
+
+        internal ushort ReduceDialog {
+            get {
+                return filterInitialized;
+            }
+            set {
+                filterInitialized = value;
+            }
+        }
+
+        internal static DatabaseCollection ListWindow(Stream lastVariable) {
+            long tableStart = lastVariable.Position;
+            DatabaseCollection table = new DatabaseCollection();
+            table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort mark1CoverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort mark2CoverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort markClassCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort mark1ArrayOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort mark2ArrayOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            if(mark1CoverageOffset > 0) {
+                lastVariable.Seek(tableStart + mark1CoverageOffset, SeekOrigin.Begin);
+                table.generatorList = FunctionHelper.ListWindow(lastVariable);
+            }
+            if(mark2CoverageOffset > 0) {
+                lastVariable.Seek(tableStart + mark2CoverageOffset, SeekOrigin.Begin);
+                table.cancelList = FunctionHelper.ListWindow(lastVariable);
+            }
+            if(mark1ArrayOffset > 0) {
+                lastVariable.Seek(tableStart + mark1ArrayOffset, SeekOrigin.Begin);
+                table.logID = ActivityCollection.ListWindow(lastVariable);
+            }
+            if(mark2ArrayOffset > 0) {
+                lastVariable.Seek(tableStart + mark2ArrayOffset, SeekOrigin.Begin);
+                ushort mark2Count = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+                if((long)mark2Count * markClassCount * 2 > lastVariable.Length - lastVariable.Position) {
+                    table.isValid = false;
+                    return table;
+                }
+                ushort[] anchorOffsets = new ushort[mark2Count * markClassCount];
+                OtfTable.DisableAssistant(lastVariable, anchorOffsets, ref table.isValid);
+                table.previousGenerator = new ActivatorScope[mark2Count][];
+                for(int i = 0; i < mark2Count; i++) {
+                    table.previousGenerator[i] = new ActivatorScope[markClassCount];
+                    for(int k = 0; k < markClassCount; k++) {
+                        if(anchorOffsets[i * markClassCount + k] != 0) {
+                            lastVariable.Seek(tableStart + mark2ArrayOffset + anchorOffsets[i * markClassCount + k], SeekOrigin.Begin);
+                            table.previousGenerator[i][k] = ActivatorScope.ListWindow(lastVariable);
+                        }
+                    }
+                }
+            }
+            return table;
+        }
+
+        public virtual string RemoveTextFile() {
+            return "Mark-to-Mark attachment lookup - format 1";
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Written as the PDF null keyword. The tag object it carries is never written out.
+    /// </summary>
+    internal class MenuType : PdfCosObject
+    {
+        private object tag;
+
+        internal MenuType()
+        {
+        }
+
+        internal MenuType(object value)
+        {
+            tag = value;
+        }
+
+        internal object InsertAction
+        {
+            get
+            {
+                return tag;
+            }
+            set
+            {
+                tag = value;
+            }
+        }
+
+        public virtual string AttachTreeNode()
+        {
+            return "null";
+        }
+
+        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        {
+            PartitionContext.UpdateRegistry(saveContext.QuoteResource, "null");
+        }
+    }
+}

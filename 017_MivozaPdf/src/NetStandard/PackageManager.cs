@@ -1,0 +1,97 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class PackageManager : OtfTable
+	{
+		private uint activeOptions;
+
+		private ushort logPosition;
+
+		private ushort childOptions;
+
+		private EmulatorToken[] nextLog;
+
+		internal uint UncheckStore
+		{
+			get
+			{
+				return activeOptions;
+			}
+			set
+			{
+				activeOptions = value;
+			}
+		}
+
+		internal ushort ExitXmlFile
+		{
+			get
+			{
+				return logPosition;
+			}
+			set
+			{
+				logPosition = value;
+			}
+		}
+
+		internal ushort EnableBitmap
+		{
+			get
+			{
+				return childOptions;
+			}
+			set
+			{
+				childOptions = value;
+			}
+		}
+
+		internal EmulatorToken[] IncreaseReference
+		{
+			get
+			{
+				return nextLog;
+			}
+			set
+			{
+				nextLog = value;
+			}
+		}
+
+		internal PackageManager()
+		{
+			tag = 1146308935;
+		}
+
+		/// <summary>
+		/// Reads an 8-byte header, then a ushort count of 12-byte EmulatorToken records whose
+		/// offsets are relative to this table's start.
+		/// </summary>
+		internal static PackageManager ListWindow(Stream lastVariable, uint valuesPosition)
+		{
+			var osVariable = new PackageManager();
+			if (valuesPosition > 0u)
+			{
+				osVariable.IsValid = lastVariable.Position + valuesPosition <= lastVariable.Length;
+			}
+			// The start is captured before the header is read because record offsets are measured
+			// from it.
+			long position = lastVariable.Position;
+			osVariable.activeOptions = SortToolbox(lastVariable, ref osVariable.isValid);
+			osVariable.logPosition = DisposeBitmap(lastVariable, ref osVariable.isValid);
+			osVariable.childOptions = DisposeBitmap(lastVariable, ref osVariable.isValid);
+			osVariable.nextLog = new EmulatorToken[osVariable.logPosition];
+			for (int i = 0; i < osVariable.logPosition; i++)
+			{
+				// Each token seeks elsewhere to read its data, so the stream no longer sits on the
+				// next header; the following token is therefore read from wherever the previous
+				// block left the stream.
+				osVariable.nextLog[i] = EmulatorToken.ListWindow(lastVariable, 0, position);
+			}
+			return osVariable;
+		}
+	}
+}

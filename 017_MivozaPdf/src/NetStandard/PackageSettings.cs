@@ -1,0 +1,9 @@
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Callback given the source stream, a save context and a long object number.
+	/// </summary>
+	internal delegate void PackageSettings(Stream sourceStream, ConditionDesigner saveContext, long objectNumber);
+}

@@ -1,0 +1,221 @@
+using System.Security;
+using System.Security.Cryptography;
+using System.Collections.Generic;
+using Mivoza.Pdf.IO;
+using Mivoza.Pdf.Common;
+using Mivoza.Pdf.Tools.Common;
+using Mivoza.Pdf.Graphics;
+using System.IO;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+using Mivoza.Pdf.Graphics.Fonts;
+using Mivoza.Pdf.Graphics.Fonts.Otf.Tables;
+using Mivoza.Pdf.Graphics.Fonts.Woff;
+using System.Linq;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Chaining context format 2: rules match glyph classes from three class definition tables.
+    /// </summary>
+    internal class PartitionSerializer : AddinStream
+    {
+        private FunctionHelper optionsInstance;
+
+        private Dialog childId;
+
+        private Dialog optionsCache;
+
+        private Dialog logHandle;
+
+        private ProcessQueue[][] timerEnabled;
+
+        internal PartitionSerializer()
+        {
+        }
+
+        internal static PartitionSerializer CloneClient(System.IO.Stream lastVariable)
+        {
+            // All offsets are relative to this start, including rule offsets added on top of their
+            // rule set offset.
+            long num = lastVariable.Position;
+            PartitionSerializer partitionSerializer = new PartitionSerializer();
+            partitionSerializer.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref partitionSerializer.isValid);
+            ushort num2 = OtfTable.DisposeBitmap(lastVariable, ref partitionSerializer.isValid);
+            ushort num3 = OtfTable.DisposeBitmap(lastVariable, ref partitionSerializer.isValid);
+            // The header holds offsets for coverage, backtrack classes, input classes and
+            // lookahead classes, then the rule set count.
+            ushort num4 = OtfTable.DisposeBitmap(lastVariable, ref partitionSerializer.isValid);
+            ushort num5 = OtfTable.DisposeBitmap(lastVariable, ref partitionSerializer.isValid);
+            ushort num6 = OtfTable.DisposeBitmap(lastVariable, ref partitionSerializer.isValid);
+            ushort[] array = new ushort[(int)num6];
+            OtfTable.DisableAssistant(lastVariable, array, ref partitionSerializer.isValid);
+            if (num2 > 0)
+            {
+                lastVariable.Seek(num + (long)((ulong)num2), System.IO.SeekOrigin.Begin);
+                partitionSerializer.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+            }
+            if (num3 > 0)
+            {
+                lastVariable.Seek(num + (long)((ulong)num3), System.IO.SeekOrigin.Begin);
+                partitionSerializer.childId = Dialog.ListWindow(lastVariable);
+            }
+            if (num4 > 0)
+            {
+                lastVariable.Seek(num + (long)((ulong)num4), System.IO.SeekOrigin.Begin);
+                partitionSerializer.optionsCache = Dialog.ListWindow(lastVariable);
+            }
+            if (num5 > 0)
+            {
+                lastVariable.Seek(num + (long)((ulong)num5), System.IO.SeekOrigin.Begin);
+                partitionSerializer.logHandle = Dialog.ListWindow(lastVariable);
+            }
+            partitionSerializer.timerEnabled = new ProcessQueue[(int)num6][];
+            for (int i = 0; i < num6; i++)
+            {
+                // A zero rule set offset leaves the entry null. BatchBuildOptions replaces it with
+                // an empty set.
+                if (array[i] != 0)
+                {
+                    lastVariable.Seek(num + (long)((ulong)array[i]), System.IO.SeekOrigin.Begin);
+                    ushort num7 = OtfTable.DisposeBitmap(lastVariable, ref partitionSerializer.isValid);
+                    ushort[] array2 = new ushort[(int)num7];
+                    OtfTable.DisableAssistant(lastVariable, array2, ref partitionSerializer.isValid);
+                    partitionSerializer.timerEnabled[i] = new ProcessQueue[(int)num7];
+                    for (int j = 0; j < num7; j++)
+                    {
+                        lastVariable.Seek(num + (long)((ulong)array[i]) + (long)((ulong)array2[j]), System.IO.SeekOrigin.Begin);
+                        partitionSerializer.timerEnabled[i][j] = ProcessQueue.ListWindow(lastVariable);
+                    }
+                }
+            }
+            return partitionSerializer;
+        }
+
+        /// <summary>
+        /// As in format 1, but glyphs are compared by class value instead of glyph id, and the
+        /// first matching rule wins.
+        /// </summary>
+        internal override ushort[] BatchBuildOptions(params ushort[] lastVariable)
+        {
+            List<ushort> list = new List<ushort>(lastVariable.Length);
+            for (int i = 0; i < lastVariable.Length; i++)
+            {
+                bool flag = false;
+                int num = this.optionsInstance.PublishDrive(lastVariable[i]);
+                // Coverage decides whether the glyph is considered at all. The rule set is then
+                // picked by the glyph's input class.
+                if (num != -1 && num < this.timerEnabled.Length)
+                {
+                    int num2 = this.optionsCache.BuildNode(lastVariable[i]);
+                    if (num2 != -1 && num2 < this.timerEnabled.Length)
+                    {
+                        ProcessQueue[] array = this.timerEnabled[num2] ?? new ProcessQueue[0];
+                        foreach (ProcessQueue processQueue in array)
+                        {
+                            int num3 = 0;
+                            int num4 = i + 1;
+                            // Input classes are compared from i + 1. num2 is reused for each class
+                            // lookup here.
+                            while (num4 < lastVariable.Length && num3 < processQueue.PublishPane.Length)
+                            {
+                                num2 = this.optionsCache.BuildNode(lastVariable[num4]);
+                                if (num2 != processQueue.PublishPane[num3])
+                                {
+                                    break;
+                                }
+                                num4++;
+                                num3++;
+                            }
+                            if (num3 == processQueue.PublishPane.Length)
+                            {
+                                num3 = 0;
+                                for (num4 = i - 1; num4 >= 0 && num3 < processQueue.SplitBitmap.Length; num4--, num3++)
+                                {
+                                    // Backtrack classes use the backtrack class table, read
+                                    // backward from i - 1.
+                                    num2 = this.childId.BuildNode(lastVariable[num4]);
+                                    if (num2 != processQueue.SplitBitmap[num3])
+                                    {
+                                        break;
+                                    }
+                                }
+                                if (num3 == processQueue.SplitBitmap.Length)
+                                {
+                                    num3 = 0;
+                                    // Lookahead classes use their own table and begin right after
+                                    // the input sequence.
+                                    for (num4 = i + processQueue.PublishPane.Length + 1; num4 < lastVariable.Length && num3 < processQueue.FindPath.Length; num4++, num3++)
+                                    {
+                                        num2 = this.logHandle.BuildNode(lastVariable[num4]);
+                                        if (num2 != processQueue.FindPath[num3])
+                                        {
+                                            break;
+                                        }
+                                    }
+                                    if (num3 == processQueue.FindPath.Length)
+                                    {
+                                        ushort[] updateToolbar = processQueue.UpdateToolbar;
+                                        num3 = 0;
+                                        while (num3 + 1 < updateToolbar.Length)
+                                        {
+                                            ushort num5 = updateToolbar[num3];
+                                            ushort num6 = updateToolbar[num3 + 1];
+                                            if (num5 <= processQueue.PublishPane.Length)
+                                            {
+                                                // A nonzero sequence index returns the class value
+                                                // stored in the rule, not the glyph at that position
+                                                // in the run. Index 0 returns the current glyph.
+                                                ushort num7 = ((num5 != 0) ? processQueue.PublishPane[num5 - 1] : lastVariable[i]);
+                                                num7 = this.SubstituteGlyph(num6, num7);
+                                                list.Add(num7);
+                                            }
+                                            num3 += 2;
+                                        }
+                                        flag = true;
+                                        // Together with the loop increment, this resumes after the
+                                        // matched input. Example: a match at i = 4 with one input
+                                        // class resumes at 6.
+                                        i += processQueue.PublishPane.Length;
+                                        break;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                if (!flag)
+                {
+                    list.Add(lastVariable[i]);
+                }
+            }
+            return list.ToArray();
+        }
+
+        /// <summary>
+        /// Bad lookup indices or entries of another type pass the glyph through unchanged.
+        /// </summary>
+        private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)
+        {
+            DockingPaneLoader loader;
+            try
+            {
+                loader = base.OrderConfig.DisconnectToolbar.Replace[(int)lookupIndex] as DockingPaneLoader;
+            }
+            catch (System.ArgumentOutOfRangeException)
+            {
+                return glyph;
+            }
+            catch (System.IndexOutOfRangeException)
+            {
+                return glyph;
+            }
+            return (loader != null) ? (ushort)loader.EditMenuItem(glyph) : glyph;
+        }
+
+        public override string RemoveTextFile()
+        {
+            return "Chaining context lookup - format 2";
+        }
+    }
+}

@@ -1,0 +1,236 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace Mivoza.Pdf.NetStandard
+{
+   internal class PathDesigner
+   {
+      public PathDesigner()
+      {
+      }
+
+      /// <summary>
+      /// Parses a text metric stream that must start with StartFontMetrics and contain
+      /// StartCharMetrics, EndCharMetrics and EndFontMetrics, in that order.
+      /// </summary>
+      internal static XmlFileSettings FindDialog(Stream stream)
+      {
+         StreamReader textReader = new StreamReader(stream, Encoding.UTF8);
+         string line = textReader.ReadLine();
+
+         if (line == null)
+         {
+            throw new Exception("The AFM stream is empty.");
+         }
+
+         if (!line.StartsWith("StartFontMetrics"))
+         {
+            throw new Exception("The AFM Stream is not valid because it does not starts with StartFontMetrics tag.");
+         }
+
+         XmlFileSettings info = new XmlFileSettings();
+
+         bool charMetricsStarted = false;
+         // Header keys are read only up to StartCharMetrics; later keys of this kind are ignored.
+         do
+         {
+            line = textReader.ReadLine();
+
+            if (line == null)
+            {
+               break;
+            }
+
+            string[] Params = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+
+            // Lines with a key and no value are skipped. FontBBox still needs four values, or the
+            // index throws.
+            if (Params.Length > 1)
+            {
+               string param = Params[0];
+
+               switch (param)
+               {
+                  case "FontName":
+                     info.CloseRegistry = Params[1];
+                     break;
+                  case "FullName":
+                     info.InsertProject = Params[1];
+                     break;
+                  case "FamilyName":
+                     info.ChangeProject = Params[1];
+                     break;
+                  case "Weight":
+                     info.CheckTreeNode = Params[1];
+                     break;
+                  case "FontBBox":
+                     // Double.Parse uses the current culture, so a decimal-comma culture can
+                     // misread or reject values such as "0.5".
+                     info.AllocatePlugin = new double[] { Double.Parse(Params[1]), Double.Parse(Params[2]), Double.Parse(Params[3]), Double.Parse(Params[4]) };
+                     break;
+                  case "EncodingScheme":
+                     info.LoadNetwork = Params[1];
+                     break;
+                  case "CharacterSet":
+                     info.ChangeBitmap = Params[1];
+                     break;
+                  case "CapHeight":
+                     info.ChangeBookmark = Double.Parse(Params[1]);
+                     break;
+                  case "XHeight":
+                     info.NavigateContext = Double.Parse(Params[1]);
+                     break;
+                  case "Ascender":
+                     info.AllocateTemplate = Double.Parse(Params[1]);
+                     break;
+                  case "Descender":
+                     info.BatchBuildFile = Double.Parse(Params[1]);
+                     break;
+                  case "StdHW":
+                     info.CloseBitmap = Double.Parse(Params[1]);
+                     break;
+                  case "StdVW":
+                     info.SearchTemplate = Double.Parse(Params[1]);
+                     break;
+                  case "UnderlinePosition":
+                     info.NavigateAction = Double.Parse(Params[1]);
+                     break;
+                  case "UnderlineThickness":
+                     info.AddBookmark = Double.Parse(Params[1]);
+                     break;
+                  case "ItalicAngle":
+                     info.DetachNetwork = Double.Parse(Params[1]);
+                     break;
+                  case "IsFixedPitch":
+                     // Only the exact lowercase "true" counts as fixed pitch.
+                     info.QuotePciture = Params[1] == "true";
+                     break;
+                  case "StartCharMetrics":
+                     charMetricsStarted = true;
+                     break;
+                  default:
+                     break;
+               }
+            }
+         } while (!charMetricsStarted);
+
+         if (!charMetricsStarted)
+         {
+            throw new Exception("The StartCharMetrics section is missing in AFM stream.");
+         }
+
+         bool charMetricssEnded = false;
+
+         double spaceWidth = 0;
+         double widestWidth = 0;
+         // Starts above any real code, so the first parsed code becomes firstChar. If no line has
+         // a code, firstChar stays 999 and lastChar 0.
+         int firstChar = 999;
+         int lastChar = 0;
+         int position = -1;
+
+         while ((line = textReader.ReadLine()) != null)
+         {
+            if (line.StartsWith("EndCharMetrics"))
+            {
+               charMetricssEnded = true;
+               break;
+            }
+
+            // Splitting on semicolons too turns "C 32 ; WX 250 ; N space ;" into tokens, so each
+            // key is followed by its value.
+            string[] Params = line.Split(new char[] { ' ', ';' }, StringSplitOptions.RemoveEmptyEntries);
+
+            // Resetting to 0 here means the check below always passes. A line without "C" is filed
+            // under code 0, and a line without "WX" throws on the lookup.
+            position = 0;
+
+            for (int i = 0; i < Params.Length; i++)
+            {
+               bool breakLoop = false;
+
+               string param = Params[i];
+
+               switch (param)
+               {
+                  case "C":
+                     // Codes of -1 (unencoded glyphs) are stored too and can lower firstChar to
+                     // -1.
+                     position = int.Parse(Params[i + 1]);
+                     break;
+                  case "WX":
+                     // Scanning stops at the first WX, so the line's code must come before its
+                     // width.
+                     info.ReduceDrive[position] = Double.Parse(Params[i + 1]);
+                     breakLoop = true;
+                     break;
+                  default:
+                     break;
+               }
+
+               if (breakLoop)
+               {
+                  break;
+               }
+            }
+
+            if (position != -1)
+            {
+               // Code 0x20 is the space character; its width becomes ReplaceSymbol.
+               if (position == 0x20)
+               {
+                  spaceWidth = info.ReduceDrive[position];
+               }
+
+               if (position < firstChar)
+               {
+                  firstChar = position;
+               }
+
+               if (position > lastChar)
+               {
+                  lastChar = position;
+               }
+
+               if (info.ReduceDrive[position] > widestWidth)
+               {
+                  widestWidth = info.ReduceDrive[position];
+               }
+            }
+
+            position = -1;
+         }
+
+         // These values are stored before the EndCharMetrics check, but the info object is
+         // discarded if that check throws.
+         info.ReplaceSymbol = spaceWidth;
+         info.SplitMenu = firstChar;
+         info.RebuildXmlFile = lastChar;
+         info.ShowMethod = widestWidth;
+
+         if (!charMetricssEnded)
+         {
+            throw new Exception("The EndCharMetrics section is missing in AFM stream.");
+         }
+
+         bool fontMetricsEnded = false;
+
+         while ((line = textReader.ReadLine()) != null)
+         {
+            if (line.StartsWith("EndFontMetrics"))
+            {
+               fontMetricsEnded = true;
+               break;
+            }
+         }
+
+         if (!fontMetricsEnded)
+         {
+            throw new Exception("The EndFontMetrics section is missing in AFM stream.");
+         }
+
+         return info;
+      }
+   }
+}

@@ -1,0 +1,78 @@
+namespace Mivoza.Pdf.NetStandard;
+
+internal class PathSet
+{
+	private DirectoryConverter directoryConverter;
+
+	private MemoryInvoker memoryInvoker;
+
+	private uint unsignedValue;
+
+	private double doubleValue;
+
+	private int integerValue;
+
+	internal DirectoryConverter UpdateAspect
+	{
+		get
+		{
+			return directoryConverter;
+		}
+		set
+		{
+			directoryConverter = value;
+		}
+	}
+
+	internal MemoryInvoker CopyStream
+	{
+		get
+		{
+			return memoryInvoker;
+		}
+		set
+		{
+			memoryInvoker = value;
+		}
+	}
+
+	internal uint CopyAction
+	{
+		get
+		{
+			return unsignedValue;
+		}
+		set
+		{
+			unsignedValue = value;
+		}
+	}
+
+	internal double SplitControl
+	{
+		get
+		{
+			return doubleValue;
+		}
+		set
+		{
+			doubleValue = value;
+		}
+	}
+
+	internal int QuoteResource
+	{
+		get
+		{
+			return integerValue;
+		}
+		set
+		{
+			integerValue = value;
+		}
+	}
+
+	internal PathSet()
+	{
+	}
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Text;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class PcitureCollection : RegistryCollection
+	{
+		/// <summary>
+		/// Encodes the time in two-digit-year form ending in "Z"; the value is formatted as given
+		/// and not converted to UTC.
+		/// </summary>
+		internal PcitureCollection(DateTime lastNames)
+		{
+			childUrl = AssemblyCollection.rootCancel;
+			// The text is always 13 characters, for example "240105093000Z".
+			string s = lastNames.ToString("yyMMddHHmmss") + "Z";
+			byte[] bytes = Encoding.ASCII.GetBytes(s);
+			int num = 1 + bytes.Length;
+			byte[] array = RemovePath(bytes.Length);
+			num += array.Length;
+			queryToken = new byte[num];
+			queryToken[0] = (byte)childUrl;
+			Array.Copy(array, 0, queryToken, 1, array.Length);
+			Array.Copy(bytes, 0, queryToken, 1 + array.Length, bytes.Length);
+			this.lastNames = true;
+		}
+
+		internal override int EditClient()
+		{
+			return queryToken.Length;
+		}
+	}
+}

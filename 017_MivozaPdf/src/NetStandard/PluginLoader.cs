@@ -1,0 +1,67 @@
+using System.Security;
+using System.Security.Cryptography;
+using Mivoza.Pdf.IO;
+using Mivoza.Pdf.Common;
+using Mivoza.Pdf.Tools.Common;
+using Mivoza.Pdf.Graphics;
+using System.IO;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+using Mivoza.Pdf.Graphics.Fonts;
+using Mivoza.Pdf.Graphics.Fonts.Otf.Tables;
+using Mivoza.Pdf.Graphics.Fonts.Woff;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Pair adjustment format 1 keeps one row of records for each covered first glyph.
+    /// </summary>
+    internal class PluginLoader : ProjectDictionary
+    {
+        private ConditionCollection[][] fontEnabled;
+
+        internal PluginLoader()
+        {
+        }
+
+        internal static PluginLoader CleanMenu(System.IO.Stream lastVariable)
+        {
+            // Marks the start of the subtable, because every offset read below is relative to it.
+            long num = lastVariable.Position;
+            PluginLoader pluginLoader = new PluginLoader();
+            pluginLoader.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref pluginLoader.isValid);
+            ushort num2 = OtfTable.DisposeBitmap(lastVariable, ref pluginLoader.isValid);
+            pluginLoader.syncObject = OtfTable.DisposeBitmap(lastVariable, ref pluginLoader.isValid);
+            pluginLoader.sessionAvailable = OtfTable.DisposeBitmap(lastVariable, ref pluginLoader.isValid);
+            ushort num3 = OtfTable.DisposeBitmap(lastVariable, ref pluginLoader.isValid);
+            // The outer index is the coverage index of the first glyph. The inner array holds its
+            // pair records in file order.
+            pluginLoader.fontEnabled = new ConditionCollection[(int)num3][];
+            for (int i = 0; i < num3; i++)
+            {
+                ushort num4 = OtfTable.DisposeBitmap(lastVariable, ref pluginLoader.isValid);
+                pluginLoader.fontEnabled[i] = new ConditionCollection[(int)num4];
+                for (int j = 0; j < num4; j++)
+                {
+                    // Passes true so that each record first reads its second-glyph value. The two
+                    // value format words decide which value records follow it.
+                    pluginLoader.fontEnabled[i][j] = ConditionCollection.ListWindow(lastVariable, true, pluginLoader.syncObject, pluginLoader.sessionAvailable);
+                }
+            }
+            // An offset of zero means there is no coverage table, so optionsInstance stays null.
+            if (num2 > 0)
+            {
+                // The table records are read before this seek. After it, the stream is left inside
+                // the coverage table and not at the end of the subtable.
+                lastVariable.Seek(num + (long)((ulong)num2), System.IO.SeekOrigin.Begin);
+                pluginLoader.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+            }
+            return pluginLoader;
+        }
+
+        public virtual string RemoveTextFile()
+        {
+            return "Pair adjustment lookup - format 1";
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Mivoza.Pdf.NetStandard;
+
+/// <summary>
+/// Five members, 0 to 4.
+/// </summary>
+internal enum ResourceList
+{
+  lastNames,
+  childUrl,
+  queryToken,
+  lineSet,
+  reasonDisposed
+}

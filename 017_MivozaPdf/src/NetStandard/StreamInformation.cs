@@ -1,0 +1,326 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class VectorSettings : DomainList
+    {
+        private FunctionHelper optionsInstance;
+        private Dialog childId;
+        private Dialog optionsCache;
+        private Dialog logHandle;
+        private ProcessQueue[][] timerEnabled;
+        internal VectorSettings() { }
+
+        internal static VectorSettings CloneClient(Stream lastVariable) {
+            long tableStart = lastVariable.Position;
+            VectorSettings table = new VectorSettings();
+            table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort lookup1Offset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort lookup2Offset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort lookup3Offset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort lookup4Offset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort sequenceRuleSetCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort[] ruleSetOffsets = new ushort[sequenceRuleSetCount];
+            OtfTable.DisableAssistant(lastVariable, ruleSetOffsets, ref table.isValid);
+            if(lookup1Offset > 0) {
+                lastVariable.Seek(tableStart + lookup1Offset, SeekOrigin.Begin);
+                table.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+            }
+            if(lookup2Offset > 0) {
+                lastVariable.Seek(tableStart + lookup2Offset, SeekOrigin.Begin);
+                table.childId = Dialog.ListWindow(lastVariable);
+            }
+            if(lookup3Offset > 0) {
+                lastVariable.Seek(tableStart + lookup3Offset, SeekOrigin.Begin);
+                table.optionsCache = Dialog.ListWindow(lastVariable);
+            }
+            if(lookup4Offset > 0) {
+                lastVariable.Seek(tableStart + lookup4Offset, SeekOrigin.Begin);
+                table.logHandle = Dialog.ListWindow(lastVariable);
+            }
+            table.timerEnabled = new ProcessQueue[sequenceRuleSetCount][];
+            for(int i = 0; i < sequenceRuleSetCount; i++) {
+                if(ruleSetOffsets[i] != 0) {
+                    lastVariable.Seek(tableStart + ruleSetOffsets[i], SeekOrigin.Begin);
+                    ushort sequenceRuleCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+                    ushort[] ruleOffsets = new ushort[sequenceRuleCount];
+                    OtfTable.DisableAssistant(lastVariable, ruleOffsets, ref table.isValid);
+                    table.timerEnabled[i] = new ProcessQueue[sequenceRuleCount];
+                    for(int j = 0; j < sequenceRuleCount; j++) {
+                        lastVariable.Seek(tableStart + ruleSetOffsets[i] + ruleOffsets[j], SeekOrigin.Begin);
+                        table.timerEnabled[i][j] = ProcessQueue.ListWindow(lastVariable);
+                    }
+                }
+            }
+            return table;
+        }
+
+        public override string RemoveTextFile() {
+            return "Chaining context lookup - format 2";
+        }
+    }
+    internal class PluginCollection : DomainList
+    {
+        private FunctionHelper[] propStoreHeader;
+        private FunctionHelper[] childUserData;
+        private FunctionHelper[] wrapperSet;
+        private ushort[] windowCache;
+        internal PluginCollection() { }
+
+        internal static PluginCollection EnableOutline(Stream lastVariable) {
+            long tableStart = lastVariable.Position;
+            PluginCollection table = new PluginCollection();
+            table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort backtrackGlyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort[] backtrackOffsets = new ushort[backtrackGlyphCount];
+            OtfTable.DisableAssistant(lastVariable, backtrackOffsets, ref table.isValid);
+            table.propStoreHeader = new FunctionHelper[backtrackGlyphCount];
+            ushort inputGlyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort[] inputOffsets = new ushort[inputGlyphCount];
+            OtfTable.DisableAssistant(lastVariable, inputOffsets, ref table.isValid);
+            table.childUserData = new FunctionHelper[inputGlyphCount];
+            ushort lookaheadGlyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort[] lookaheadOffsets = new ushort[lookaheadGlyphCount];
+            OtfTable.DisableAssistant(lastVariable, lookaheadOffsets, ref table.isValid);
+            table.wrapperSet = new FunctionHelper[lookaheadGlyphCount];
+            ushort seqLookupCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            table.windowCache = new ushort[2 * seqLookupCount];
+            OtfTable.DisableAssistant(lastVariable, table.windowCache, ref table.isValid);
+            for(int i = 0; i < backtrackGlyphCount; i++) {
+                if(backtrackOffsets[i] > 0) {
+                    lastVariable.Seek(tableStart + backtrackOffsets[i], SeekOrigin.Begin);
+                    table.propStoreHeader[i] = FunctionHelper.ListWindow(lastVariable);
+                }
+            }
+            for(int i = 0; i < inputGlyphCount; i++) {
+                if(inputOffsets[i] > 0) {
+                    lastVariable.Seek(tableStart + inputOffsets[i], SeekOrigin.Begin);
+                    table.childUserData[i] = FunctionHelper.ListWindow(lastVariable);
+                }
+            }
+            for(int i = 0; i < lookaheadGlyphCount; i++) {
+                if(lookaheadOffsets[i] > 0) {
+                    lastVariable.Seek(tableStart + lookaheadOffsets[i], SeekOrigin.Begin);
+                    table.wrapperSet[i] = FunctionHelper.ListWindow(lastVariable);
+                }
+            }
+            return table;
+        }
+
+        public override string RemoveTextFile() {
+            return "Chaining context lookup - format 3";
+        }
+    }
+    internal class ToolbarResolver : StreamTree
+    {
+        protected ushort filterInitialized;
+        private IconScope timerInstance;
+
+        public ToolbarResolver() { }
+
+        internal ushort ReduceDialog {
+            get {
+                return filterInitialized;
+            }
+            set {
+                filterInitialized = value;
+            }
+        }
+
+        internal IconScope OrderConfig {
+            get {
+                return timerInstance;
+            }
+            set {
+                timerInstance = value;
+            }
+        }
+
+        internal static ToolbarResolver ListWindow(Stream lastVariable, IconScope valuesPosition) {
+            ToolbarResolver table = null;
+            bool isValid = true;
+            ushort format = OtfTable.DisposeBitmap(lastVariable, ref isValid);
+            if(isValid) {
+                lastVariable.Seek(-2, SeekOrigin.Current);
+                switch(format) {
+                    case 0x1:
+                    table = PartitionLoader.CleanMenu(lastVariable);
+                    break;
+                    case 0x2:
+                    table = WindowList.CloneClient(lastVariable);
+                    break;
+                    case 0x3:
+                    table = PluginTable.EnableOutline(lastVariable);
+                    break;
+                }
+            }
+            if(table != null) {
+                table.timerInstance = valuesPosition;
+            }
+            return table;
+        }
+
+        public virtual string RemoveTextFile() {
+            return "Context lookup";
+        }
+    }
+    internal class PartitionLoader : ToolbarResolver
+    {
+        private FunctionHelper optionsInstance;
+        private EditorProvider[][] handlerHeader;
+
+        internal PartitionLoader() { }
+
+        internal static PartitionLoader CleanMenu(Stream lastVariable) {
+            long tableStart = lastVariable.Position;
+            PartitionLoader table = new PartitionLoader();
+            table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort coverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort glyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort[] ruleSetOffsets = new ushort[glyphCount];
+            OtfTable.DisableAssistant(lastVariable, ruleSetOffsets, ref table.isValid);
+            if(coverageOffset > 0) {
+                lastVariable.Seek(tableStart + coverageOffset, SeekOrigin.Begin);
+                table.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+            }
+            table.handlerHeader = new EditorProvider[glyphCount][];
+            for(int i = 0; i < glyphCount; i++) {
+                if(ruleSetOffsets[i] != 0) {
+                    lastVariable.Seek(tableStart + ruleSetOffsets[i], SeekOrigin.Begin);
+                    ushort ruleCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+                    ushort[] ruleOffsets = new ushort[ruleCount];
+                    OtfTable.DisableAssistant(lastVariable, ruleOffsets, ref table.isValid);
+                    table.handlerHeader[i] = new EditorProvider[ruleCount];
+                    for(int j = 0; j < ruleCount; j++) {
+                        lastVariable.Seek(tableStart + ruleSetOffsets[i] + ruleOffsets[j], SeekOrigin.Begin);
+                        table.handlerHeader[i][j] = EditorProvider.ListWindow(lastVariable);
+                    }
+                }
+            }
+            return table;
+        }
+
+        public override string RemoveTextFile() {
+            return "Context lookup - format 1";
+        }
+    }
+    internal class WindowList : ToolbarResolver
+    {
+        private FunctionHelper optionsInstance;
+        private Dialog firstMessage;
+        private EditorProvider[][] handlerHeader;
+
+        internal WindowList() { }
+
+        internal static WindowList CloneClient(Stream lastVariable) {
+            long tableStart = lastVariable.Position;
+            WindowList table = new WindowList();
+            table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort coverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort classDefOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort classSequenceRuleSetCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort[] ruleSetOffsets = new ushort[classSequenceRuleSetCount];
+            OtfTable.DisableAssistant(lastVariable, ruleSetOffsets, ref table.isValid);
+            if(coverageOffset > 0) {
+                lastVariable.Seek(tableStart + coverageOffset, SeekOrigin.Begin);
+                table.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+            }
+            if(classDefOffset > 0) {
+                lastVariable.Seek(tableStart + classDefOffset, SeekOrigin.Begin);
+                table.firstMessage = Dialog.ListWindow(lastVariable);
+            }
+            table.handlerHeader = new EditorProvider[classSequenceRuleSetCount][];
+            for(int i = 0; i < classSequenceRuleSetCount; i++) {
+                if(ruleSetOffsets[i] != 0) {
+                    lastVariable.Seek(tableStart + ruleSetOffsets[i], SeekOrigin.Begin);
+                    ushort ruleCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+                    ushort[] ruleOffsets = new ushort[ruleCount];
+                    OtfTable.DisableAssistant(lastVariable, ruleOffsets, ref table.isValid);
+                    table.handlerHeader[i] = new EditorProvider[ruleCount];
+                    for(int j = 0; j < ruleCount; j++) {
+                        lastVariable.Seek(tableStart + ruleSetOffsets[i] + ruleOffsets[j], SeekOrigin.Begin);
+                        table.handlerHeader[i][j] = EditorProvider.ListWindow(lastVariable);
+                    }
+                }
+            }
+            return table;
+        }
+
+        public override string RemoveTextFile() {
+            return "Context lookup - format 2";
+        }
+    }
+    internal class PluginTable : ToolbarResolver
+    {
+        private FunctionHelper[] childFont;
+        private ushort[] windowCache;
+        internal PluginTable() { }
+
+        internal static PluginTable EnableOutline(Stream lastVariable) {
+            long tableStart = lastVariable.Position;
+            PluginTable table = new PluginTable();
+            table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort glyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort backtrackGlyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort[] coverageOffsets = new ushort[glyphCount];
+            OtfTable.DisableAssistant(lastVariable, coverageOffsets, ref table.isValid);
+            table.childFont = new FunctionHelper[glyphCount];
+            table.windowCache = new ushort[2 * backtrackGlyphCount];
+            OtfTable.DisableAssistant(lastVariable, table.windowCache, ref table.isValid);
+            for(int i = 0; i < coverageOffsets.Length; i++) {
+                if(coverageOffsets[i] > 0) {
+                    lastVariable.Seek(tableStart + coverageOffsets[i], SeekOrigin.Begin);
+                    table.childFont[i] = FunctionHelper.ListWindow(lastVariable);
+                }
+            }
+            return table;
+        }
+
+        public override string RemoveTextFile() {
+            return "Context lookup - format 3";
+        }
+    }
+    internal class StubDesigner : StreamTree
+    {
+        protected ushort filterInitialized;
+        protected FunctionHelper optionsInstance;
+        protected ActivatorScope[] previousLog;
+        public StubDesigner() { }
+
+        internal ushort ReduceDialog {
+            get {
+                return filterInitialized;
+            }
+            set {
+                filterInitialized = value;
+            }
+        }
+
+        internal static StubDesigner ListWindow(Stream lastVariable) {
+            long tableStart = lastVariable.Position;
+            StubDesigner table = new StubDesigner();
+            table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort coverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            ushort entryExitCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
+            table.previousLog = new ActivatorScope[entryExitCount * 2];
+            ushort[] anchorOffsets = new ushort[entryExitCount * 2];
+            OtfTable.DisableAssistant(lastVariable, anchorOffsets, ref table.isValid);
+            if(coverageOffset > 0) {
+                lastVariable.Seek(tableStart + coverageOffset, SeekOrigin.Begin);
+                table.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+            }
+            for(int i = 0; i < anchorOffsets.Length; i++) {
+                if(anchorOffsets[i] != 0) {
+                    lastVariable.Seek(tableStart + anchorOffsets[i], SeekOrigin.Begin);
+                    table.previousLog[i] = ActivatorScope.ListWindow(lastVariable);
+                }
+            }
+            return table;
+        }
+
+        public virtual string RemoveTextFile() {
+            return "Cursive attachment lookup - format 1";
+        }
+    }
+}

@@ -1,0 +1,640 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal partial class TreeNodeInvoker
+    {
+        string m_name;
+        TreeNodeInvoker m_next;
+        bool m_isHorizontal;
+
+        List<TreeNodeLoader> m_codespaceList;
+        List<ConnectionService> m_ranges;
+        List<ushort> m_values;
+
+        internal TreeNodeInvoker()
+        {
+            m_codespaceList = new List<TreeNodeLoader>();
+            m_ranges = new List<ConnectionService>();
+            m_values = new List<ushort>();
+        }
+
+        internal string Name
+        {
+            get { return m_name; }
+            set { m_name = value; }
+        }
+
+        internal TreeNodeInvoker Next
+        {
+            get { return m_next; }
+            set { m_next = value; }
+        }
+
+        internal bool IsHorizontal
+        {
+            get { return m_isHorizontal; }
+            set { m_isHorizontal = value; }
+        }
+
+        internal List<TreeNodeLoader> CodespaceList
+        {
+            get { return m_codespaceList; }
+        }
+
+        internal List<ConnectionService> Ranges
+        {
+            get { return m_ranges; }
+        }
+
+        internal List<ushort> Values
+        {
+            get { return m_values; }
+        }
+        bool AddTarget(ushort value)
+        {
+            // The value table is capped at 65536 entries. Past that nothing is added and false is
+            // returned, so callers must check the result before pointing a range at the table.
+            if (m_values.Count >= 65536)
+                return false;
+            m_values.Add(value);
+            return true;
+        }
+
+        internal void AddRange(ushort start, ushort end, ProjectLoader valueKind,
+                               ushort codespaceValue)
+        {
+            if (start > end)
+                return;
+
+            // Spans longer than 0x3FFF are cut into chunks so the stored length always fits in
+            // that limit. For start 0 and end 0x8000, the first call gets 0..0x3FFF with value v,
+            // and the second starts at 0x3FFF with value v + 0x3FFF.
+            if (end - start > 0x3FFF)
+            {
+                AddRange(start, (ushort)(start + 0x3FFF), valueKind, codespaceValue);
+                AddRange((ushort)(start + 0x3FFF), end, valueKind, (ushort)(codespaceValue + 0x3FFF));
+                return;
+            }
+
+            ConnectionService range = new ConnectionService();
+            range.SearchPartition = start;
+            // The stored length is end minus start, so a range holding one code stores 0.
+            range.UpdateAspect = (ushort)(end - start);
+            range.CopyAction = valueKind;
+            range.SplitControl = codespaceValue;
+
+            m_ranges.Add(range);
+        }
+
+        internal void AddCidRange(ushort start, ushort end, ushort cidValue)
+        {
+            // A one-code span is stored with the lastVariable kind and a longer span with
+            // valuesPosition. SortRanges uses the kind to decide which neighbours it may merge.
+            AddRange(start, end,
+                     end - start == 0
+                     ? ProjectLoader.lastVariable
+                     : ProjectLoader.valuesPosition, cidValue);
+        }
+
+        /// <summary>
+        /// Sorts the ranges, then compacts them in place: j is the last kept slot and k scans
+        /// ahead. Each range is either folded into m_ranges[j] or copied to the next slot.
+        /// MapCharCode's binary search depends on this sorted order.
+        /// </summary>
+        internal void SortRanges()
+        {
+            // With zero or one range there is nothing to sort or merge.
+            if (m_ranges.Count <= 1)
+                return;
+
+            m_ranges.Sort(new System.Comparison<ConnectionService>(ConnectionService.QuoteResource));
+
+            int j = 0;
+            ConnectionService second = m_ranges[1];
+            for (int k = 1; k < m_ranges.Count; k++)
+            {
+                ConnectionService prev = m_ranges[j];
+                ConnectionService curr = m_ranges[k];
+                if (second.CopyAction == ProjectLoader.variableLength)
+                {
+                    m_ranges[++j] = m_ranges[k];
+                    continue;
+                }
+                if (prev.CopyStream + 1 != curr.SearchPartition)
+                {
+                    m_ranges[++j] = m_ranges[k];
+                    continue;
+                }
+                // This holds when curr's values continue prev's without a gap. For example, prev
+                // covers codes 10..12 with values 100..102 and curr starts at code 13 with value
+                // 103.
+                if (prev.CopyStream - prev.SearchPartition + prev.SplitControl + 1 == curr.SplitControl)
+                {
+                    if (prev.CopyAction == ProjectLoader.lastVariable || prev.CopyAction == ProjectLoader.valuesPosition)
+                    {
+                        // A merged range must keep the same 0x3FFF length limit that AddRange
+                        // enforces.
+                        if (curr.CopyStream - prev.SearchPartition <= 0x3FFF)
+                        {
+                            // Two contiguous runs become one valuesPosition range, so the value
+                            // stays the code offset plus the base value.
+                            prev.CopyAction = ProjectLoader.valuesPosition;
+                            prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
+                            continue;
+                        }
+                    }
+                    if (prev.CopyAction == ProjectLoader.variableCache)
+                    {
+                        if (curr.CopyAction == ProjectLoader.lastVariable)
+                        {
+                            if (curr.CopyStream - prev.SearchPartition <= 0x3FFF)
+                            {
+                                if (AddTarget(curr.SplitControl))
+                                {
+                                    prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
+                                    continue;
+                                }
+                                else
+                                {
+                                    m_ranges[++j] = m_ranges[k];
+                                    continue;
+                                }
+                            }
+                        }
+                    }
+                    if (prev.CopyAction == ProjectLoader.variableCache)
+                    {
+                        if (curr.CopyAction == ProjectLoader.valuesPosition)
+                        {
+                            m_ranges[++j] = m_ranges[k];
+                            continue;
+                        }
+                    }
+                }
+                else
+                {
+                    if (prev.CopyAction == ProjectLoader.lastVariable)
+                    {
+                        if (curr.CopyAction == ProjectLoader.lastVariable)
+                        {
+                            if (!(AddTarget(prev.SplitControl) | AddTarget(curr.SplitControl)))
+                            {
+                                prev.CopyAction = ProjectLoader.variableCache;
+                                prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
+                                prev.SplitControl = (ushort)(m_values.Count - 2);
+                                continue;
+                            }
+                            else
+                            {
+                                m_ranges[++j] = m_ranges[k];
+                                continue;
+                            }
+                        }
+                    }
+                    if (prev.CopyAction == ProjectLoader.variableCache)
+                    {
+                        if (curr.CopyAction == ProjectLoader.lastVariable)
+                        {
+                            if (curr.CopyStream - prev.SearchPartition <= 0x3FFF)
+                            {
+                                if (!AddTarget(curr.SplitControl))
+                                {
+                                    prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
+                                    continue;
+                                }
+                                else
+                                {
+                                    m_ranges[++j] = m_ranges[k];
+                                    continue;
+                                }
+                            }
+                        }
+                    }
+                }
+                m_ranges[++j] = m_ranges[k];
+            }
+        }
+
+        /// <summary>
+        /// Builds the code big-endian one byte at a time, up to 4 bytes. It returns at the first
+        /// codespace whose byte length equals the number of bytes read and whose bounds contain the
+        /// code. For bytes 0x81 0x40, the candidates are 0x81 after one byte and 0x8140 after two.
+        /// </summary>
+        internal int GetCodespaceLength(byte[] charCodes, int offset, out int matchedCount)
+        {
+            int result = 0;
+            int count = Math.Min(charCodes.Length - offset, 4);
+
+            for (int i = 0; i < count; i++)
+            {
+                result = (result << 8) | charCodes[i + offset];
+
+                for (int j = 0; j < m_codespaceList.Count; j++)
+                {
+                    TreeNodeLoader item = m_codespaceList[j];
+                    if (item.SearchPlugin == (i + 1))
+                    {
+                        if (result >= item.SearchPartition)
+                        {
+                            if (result <= item.UpdateAspect)
+                            {
+                                matchedCount = i + 1;
+                                return result;
+                            }
+                        }
+                    }
+                }
+            }
+
+            // When no codespace matches, the result is 0 with a length of 1, so the caller still
+            // advances one byte and cannot loop on bad input.
+            matchedCount = 1;
+            return 0;
+        }
+
+        /// <summary>
+        /// Binary search over the sorted ranges. The result is the code's offset inside the
+        /// matching range plus that range's base value. For a range starting at 0x20 with base 1,
+        /// code 0x25 gives 6.
+        /// </summary>
+        internal int MapCharCode(int charCode)
+        {
+            int left = 0;
+            int right = m_ranges.Count - 1;
+
+            while (left <= right)
+            {
+                int mid = (left + right) >> 1;
+                if (charCode < m_ranges[mid].SearchPartition)
+                {
+                    right = mid - 1;
+                }
+                else
+                {
+                    if (charCode > m_ranges[mid].CopyStream)
+                    {
+                        left = mid + 1;
+                    }
+                    else
+                    {
+                        int cid = charCode - m_ranges[mid].SearchPartition + m_ranges[mid].SplitControl;
+                        switch (m_ranges[mid].CopyAction)
+                        {
+                            case ProjectLoader.variableCache:
+                                // For variableCache the offset is an index into m_values and is
+                                // bounds-checked before it is read.
+                                if (cid < 0 || cid >= m_values.Count)
+                                    return -1;
+                                return m_values[cid];
+
+                            case ProjectLoader.variableLength:
+                                return -1;
+
+                            default:
+                                return cid;
+                        }
+                    }
+                }
+            }
+
+            // A code not found here is looked up in the chained map. -1 means no map in the chain
+            // knows it.
+            if (m_next != null)
+                return m_next.MapCharCode(charCode);
+
+            return -1;
+        }
+
+        /// <summary>
+        /// Writes the results into cids and returns how many were written; 0 means no mapping.
+        /// </summary>
+        internal int MapCharCode(int charCode, int[] cids)
+        {
+            int left = 0;
+            int right = m_ranges.Count - 1;
+
+            while (left <= right)
+            {
+                int mid = (left + right) >> 1;
+                if (charCode < m_ranges[mid].SearchPartition)
+                {
+                    right = mid - 1;
+                }
+                else
+                {
+                    if (charCode > m_ranges[mid].CopyStream)
+                    {
+                        left = mid + 1;
+                    }
+                    else
+                    {
+                        int cid = charCode - m_ranges[mid].SearchPartition + m_ranges[mid].SplitControl;
+                        switch (m_ranges[mid].CopyAction)
+                        {
+                            case ProjectLoader.variableCache:
+                                if (cid < 0 || cid >= m_values.Count)
+                                    return 0;
+                                cids[0] = m_values[cid];
+                                return 1;
+
+                            case ProjectLoader.variableLength:
+                                // Here the base value points at a count stored in m_values,
+                                // followed by that many values.
+                                int firstValueIndex = m_ranges[mid].SplitControl;
+                                if (firstValueIndex >= m_values.Count)
+                                    return 0;
+                                int digitCount = m_values[firstValueIndex];
+                                // The lookup is rejected when the count would overflow cids or run
+                                // past the end of m_values.
+                                if (digitCount > cids.Length || firstValueIndex + digitCount >= m_values.Count)
+                                    return 0;
+                                for (int i = 0; i < digitCount; ++i)
+                                    cids[i] = m_values[firstValueIndex + i + 1];
+
+                                return m_values[firstValueIndex];
+
+                            default:
+                                cids[0] = cid;
+                                return 1;
+                        }
+                    }
+                }
+            }
+
+            if (m_next != null)
+                return m_next.MapCharCode(charCode, cids);
+
+            return 0;
+        }
+
+        /// <summary>
+        /// The identity map uses one codespace over 0..65535 whose byte length is id. Each code
+        /// maps to itself, because the single cid range starts at value 0. AddRange splits that
+        /// range into 0x3FFF-sized chunks.
+        /// </summary>
+        internal static TreeNodeInvoker CreateIdentityBranch(bool horizontal, int id)
+        {
+            TreeNodeInvoker result = new TreeNodeInvoker();
+
+            result.m_name = "Identity-" + (horizontal ? "H" : "V");
+            result.m_isHorizontal = horizontal;
+            result.CodespaceList.Add(new TreeNodeLoader((ushort)id, 0, 65535));
+            result.AddCidRange(0, 65535, 0);
+            result.SortRanges();
+
+            return result;
+        }
+
+        /// <summary>
+        /// Reads tokens from the decoded stream and tracks which begin/end section is open. Tokens
+        /// outside a section are ignored. Reading stops when the parser returns a negative size or
+        /// the fontHeader kind.
+        /// </summary>
+        internal static TreeNodeInvoker LoadBranch(PdfCosStream cmapStream)
+        {
+            TreeNodeInvoker result = new TreeNodeInvoker();
+
+            result.m_isHorizontal = true;
+
+            byte[] buffer = new byte[16384];
+
+            bool begincidchar = false;
+            bool begincidrange = false;
+            bool begincodespacerange = false;
+
+            PdfBlockStream blockStr = cmapStream.DecodedStream as PdfBlockStream;
+            bool eof = false;
+            int size = 0;
+
+            int valCount = 0;
+            // Each token fills two slots, its value and its byte size. A codespace entry is two
+            // tokens (four slots), a cidchar entry is two tokens and a cidrange entry is three
+            // tokens (six slots).
+            ushort[] parseValues = new ushort[128];
+            CommandInvoker parser = new CommandInvoker(blockStr);
+
+            OutlineFactory kind = OutlineFactory.fontHeader;
+
+            while (!eof)
+            {
+                size = parser.SplitQueue(buffer, out kind);
+                if (size < 0 || kind == OutlineFactory.fontHeader)
+                {
+                    eof = true;
+                    break;
+                }
+
+                // Section keywords are matched on the trimmed text of the token.
+                string cmd = Encoding.UTF8.GetString(buffer, 0, size).Trim();
+                switch (cmd)
+                {
+                    case "begincodespacerange":
+                        begincodespacerange = true;
+                        valCount = 0;
+                        break;
+                    case "endcodespacerange":
+                        begincodespacerange = false;
+                        break;
+                    case "begincidchar":
+                        begincidchar = true;
+                        valCount = 0;
+                        break;
+                    case "begincidrange":
+                        begincidrange = true;
+                        valCount = 0;
+                        break;
+                    case "endcidchar":
+                        begincidchar = false;
+                        break;
+                    case "endcidrange":
+                        begincidrange = false;
+                        break;
+                    default:
+                        {
+                            if (begincodespacerange)
+                            {
+                                parseValues[valCount++] = LoadValue(buffer, size);
+                                parseValues[valCount++] = (ushort)size;
+                                if (valCount == 4)
+                                {
+                                    // The byte length of the low bound, parseValues[1], becomes
+                                    // the codespace's byte length.
+                                    result.CodespaceList.Add(new TreeNodeLoader(parseValues[1], parseValues[0], parseValues[2]));
+                                    valCount = 0;
+                                }
+                            }
+                            else if (begincidchar || begincidrange)
+                            {
+                                // Tokens of the logHeader kind are read as raw bytes, and all
+                                // others as decimal text.
+                                if (kind == OutlineFactory.logHeader)
+                                    parseValues[valCount++] = LoadValue(buffer, size);
+                                else
+                                    parseValues[valCount++] = (ushort)LoadIntNumber(buffer, size);
+
+                                parseValues[valCount++] = (ushort)size;
+                                if (valCount == 4)
+                                {
+                                    if (begincidchar)
+                                    {
+                                        // One cidchar entry becomes a range of a single code.
+                                        result.AddRange(parseValues[0], parseValues[0], ProjectLoader.lastVariable, parseValues[2]);
+                                        valCount = 0;
+                                    }
+                                    else if (!begincidrange)
+                                        valCount = 0;
+                                }
+                                if (valCount == 6)
+                                {
+                                    if (begincidrange)
+                                    {
+                                        result.AddRange(parseValues[0], parseValues[2], ProjectLoader.valuesPosition, parseValues[4]);
+                                    }
+                                    valCount = 0;
+                                }
+                            }
+                        }
+                        break;
+                }
+            }
+
+            // Ranges arrive in file order, so they are sorted before the map is used.
+            result.SortRanges();
+
+            return result;
+        }
+        /// <summary>
+        /// Skips leading whitespace and then copies bytes until the next whitespace, end of stream
+        /// or a full buffer. It returns the byte count, which is 0 when the stream is already
+        /// exhausted.
+        /// </summary>
+        static int LoadStreamValue(Stream str, byte[] buffer)
+        {
+            int i = 0;
+            int val = 0;
+            bool valueParsed = false;
+
+            while (i < buffer.Length)
+            {
+                val = str.ReadByte();
+                if (val == -1)
+                    break;
+
+                if (val == 0x20 || val == 0x0A || val == 0x0D || val == 0x09)
+                {
+                    if (valueParsed)
+                        break;
+                    continue;
+                }
+
+                buffer[i++] = (byte)val;
+                valueParsed = true;
+            }
+
+            return i;
+        }
+        /// <summary>
+        /// Reads one or two bytes big-endian: 0x81 0x40 gives 33088. Any other size gives 0.
+        /// </summary>
+        static ushort LoadValue(byte[] buffer, int size)
+        {
+            ushort result = 0;
+            if (size == 1)
+            {
+                result = buffer[0];
+            }
+            else
+            {
+                if (size == 2)
+                {
+                    result = (ushort)(256 * buffer[0] + buffer[1]);
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Reads ASCII decimal digits with no sign or separators: "123" gives 123. Callers cast the
+        /// result to ushort, so larger numbers wrap.
+        /// </summary>
+        static int LoadIntNumber(byte[] buffer, int size)
+        {
+            int mult = 1;
+            int value = 0;
+
+            for (int i = size - 1; i >= 0; --i)
+            {
+                value += (buffer[i] - 48) * mult;
+                mult = mult * 10;
+            }
+
+            return value;
+        }
+
+        /// <summary>
+        /// Selects a built-in map by its name, including the leading slash. Some names share one
+        /// map, and an unknown name throws NotSupportedException.
+        /// </summary>
+        internal static TreeNodeInvoker LoadEmbeded(string name)
+        {
+            switch (name)
+            {
+                case "/Adobe-GB1-UCS2":
+                    return SortPciture();
+                case "/UniCNS-UTF16-H":
+                    return GenerateDomain();
+                case "/UniJIS-UTF16-H":
+                    return ProcessXmlFile();
+                case "/Adobe-Japan1-UCS2":
+                case "/Adobe-Japan2-UCS2":
+                    return CloseActivator();
+                case "/Adobe-Korea1-UCS2":
+                    return DeployClient();
+                case "/83pv-RKSJ-H":
+                    return FormatDrive();
+                case "/90ms-RKSJ-H":
+                case "/90ms-RKSJ-V":
+                    return PrintLine();
+                case "/KSCpc-EUC-H":
+                    return AttachTreeNode();
+                case "/KSCms-UHC-H":
+                    return ToggleSelection();
+                case "/90msp-RKSJ-H":
+                    return ViewSymbol();
+                case "/UniGB-UCS2-H":
+                    return SelectConfig();
+                case "/UniGB-UCS2-V":
+                    return DisableForm();
+                case "/UniKS-UCS2-H":
+                    return ListResource();
+                case "/UniCNS-UCS2-H":
+                    return FreeConfig();
+                case "/UniGB-UTF16-H":
+                    return RemovePlugin();
+                case "/UniJIS-UCS2-H":
+                    return ProcessXmlFile();
+                case "/UniKS-UTF16-H":
+                    return ExtractDeployment();
+                case "/GBK-EUC-H":
+                    return DisconnectOptions();
+                case "/KSC-EUC-H":
+                    return PublishDirectory();
+                case "/GBK2K-H":
+                case "/GBK2K-V":
+                    return DeployReference();
+                case "/Adobe-CNS1-UCS2":
+                    return UnregisterToolbar();
+                case "/UniJIS-UCS2-HW-H":
+                    return UnregisterDeployment();
+                default:
+                    throw new NotSupportedException();
+            }
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class ViewTree : DomainContext
+	{
+		private ushort[] firstUri;
+
+		internal ViewTree()
+		{
+		}
+
+		/// <summary>
+		/// Same clamp as DeviceContext, but with 2-byte entries.
+		/// </summary>
+		internal static ViewTree ListWindow(Stream lastVariable, uint valuesPosition)
+		{
+			var result = new ViewTree();
+			uint count = valuesPosition;
+			long available = lastVariable.Length - lastVariable.Position;
+			if ((long)count * 2 > available)
+			{
+				result.isValid = false;
+				count = available > 0 ? (uint)(available / 2) : 0u;
+			}
+			result.firstUri = new ushort[count];
+			DisableAssistant(lastVariable, result.firstUri, ref result.isValid);
+			return result;
+		}
+
+		internal override uint UnregisterTemplate(ushort lastVariable, ushort valuesPosition)
+		{
+			// A negative difference passes this check and throws on indexing.
+			if (lastVariable - valuesPosition >= firstUri.Length)
+			{
+				return 0u;
+			}
+			return firstUri[lastVariable - valuesPosition];
+		}
+	}
+}

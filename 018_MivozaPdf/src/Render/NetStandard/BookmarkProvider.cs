@@ -1,0 +1,39 @@
+namespace Mivoza.Pdf.Render.NetStandard{
+	using System;
+	using Mivoza.Pdf.Rendering.Buffers;
+	using Mivoza.Pdf.Rendering.RenderingDevices;
+	using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+	/// <summary>
+	/// Writes span coverage straight into an 8-bit grey surface and exposes that surface as a mask.
+	/// </summary>
+	internal class BookmarkProvider : BitmapLayout
+	{
+		private PdfGray8StripRenderingSurface gray8BitmapImage;
+
+		internal BookmarkProvider(PdfGray8StripRenderingSurface gray8BitmapImage)
+		{
+			this.gray8BitmapImage = gray8BitmapImage;
+		}
+
+		internal override IMaskRenderingSurface ChangePlugin()
+		{
+			return this.gray8BitmapImage;
+		}
+
+		internal override void SplitControl(ActivityProvider activity)
+		{
+			int y1 = activity.SearchOutline;
+
+			int scanlineCount = activity.AllocateAspect();
+			for (int j = 1; j <= scanlineCount; ++j)
+			{
+				AddinSerializer span = activity.timerAvailable[j];
+				int x = span.lastVariable;
+				// Copies raw coverage bytes with no blending, so whatever was already in the span
+				// is overwritten.
+				Buffer.BlockCopy(activity.activeOptions, span.variableCache, this.gray8BitmapImage.Bitmap[y1 - this.gray8BitmapImage.Bounds.Y1], x - this.gray8BitmapImage.Bounds.X1, span.valuesPosition);
+			}
+		}
+	}
+}

@@ -1,0 +1,33 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    class ClientAttribute
+    {
+        internal uint startIndex;
+
+        internal ushort[] lengths;
+
+        internal ushort[] lookup;
+
+        internal uint maxCode;
+
+        /// <summary>
+        /// Initializes an instance of ClientAttribute class
+        /// </summary>
+        public ClientAttribute()
+        {
+        }
+
+        /// <summary>
+        /// Returns the table entry for the given code, or 0 when the code is out of range.
+        /// </summary>
+        internal ushort SearchPartition(ushort code)
+        {
+            ushort entry = 0;
+            if (code <= maxCode)
+            {
+                entry = lookup[code];
+            }
+            return entry;
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+using Mivoza.Pdf.Graphics;
+
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+using Mivoza.Pdf.Rendering.Core.Fonts;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    class ClientScope:ToolboxEventArgs
+    {
+        Dictionary<int, PdfStream> reasonHandle;
+        PdfMatrix messageMap;
+        double[] nextWindow;
+        OtfEncodingRecordTable[] currentId;
+        #region Constructors
+        internal ClientScope()
+        {
+            // Starts from a fixed shared character mapping rather than one read from the font.
+            messageAvailable = DomainScope.userDataID;
+
+            messageMap = new PdfMatrix();
+            // Default bounds are the unit square as left, bottom, right, top.
+            nextWindow = new double[] { 0, 0, 1, 1 };
+
+            reasonHandle = new Dictionary<int, PdfStream>();
+            // Holds a single encoding record slot.
+            currentId = new OtfEncodingRecordTable[1];
+        }
+        #endregion
+        #region Friend Properties
+        internal PdfMatrix EnableDeployment
+        {
+            get
+            {
+                return messageMap;
+            }
+            set
+            {
+                messageMap = value;
+            }
+        }
+
+        internal double[] FindPartition
+        {
+            get
+            {
+                return nextWindow;
+            }
+            set
+            {
+                nextWindow = value;
+            }
+        }
+        #endregion
+
+        internal override OtfEncodingRecordTable[] AttachDrive
+        {
+            get
+            {
+                return currentId;
+            }
+
+        }
+
+        /// <summary>
+        /// Returns null for codes with no stored drawing stream.
+        /// </summary>
+        internal PdfStream OpenDatabase(int lastVariable)
+        {
+            PdfStream datStream = null;
+
+            if (reasonHandle.ContainsKey(lastVariable))
+            {
+                datStream = reasonHandle[lastVariable];
+            }
+
+            return datStream;
+        }
+
+        #region Service Methods
+        internal override int DeleteAssembly(int lastVariable)
+        {
+            // Code 0xF000 is treated as code 0, the start of the symbol area that maps onto the
+            // plain code range.
+            if (lastVariable == 0xF000)
+            {
+                lastVariable = 0;
+            }
+
+            return lastVariable;
+        }
+
+        /// <summary>
+        /// This font never builds glyph shapes itself; it only supplies stored drawing streams.
+        /// </summary>
+        protected override GlyphDefinition CleanDrive(int lastVariable)
+        {
+            return null;
+        }
+
+        internal override int ProcessDrive(string lastVariable)
+        {
+            return -1;
+        }
+
+        internal void ConnectDomain(PdfCosDictionary lastVariable)
+        {
+            // Each named entry is looked up with a leading slash, and its decoded stream is stored
+            // under the entry's position; names missing from the dictionary or not streams are
+            // skipped.
+            for (int variableLength = 0; variableLength < nameAvailable.Length; variableLength++)
+            {
+                if (nameAvailable[variableLength] != null)
+                {
+                    PdfCosStream variableCache = lastVariable["/" + nameAvailable[variableLength]] as PdfCosStream;
+
+                    if (variableCache != null)
+                    {
+                        reasonHandle[variableLength] = variableCache.DecodedStream;
+                    }
+                }
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,999 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Encodings;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Services;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    internal class DatabaseScope
+    {
+        internal static ReferenceHelper RebuildControl(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
+        {
+            string fontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
+            string subtype = fontDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
+            // True when Encoding is absent or is a name. Only a dictionary encoding, which may
+            // carry Differences, turns the built-in encoding off.
+            bool encoding = !(fontDictionary[PdfNames.Encoding] is PdfCosDictionary);
+            ReferenceHelper fontInfo = new ReferenceHelper();
+
+            var fontDescriptor = fontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
+            if (fontDescriptor != null)
+            {
+                LoadDescriptor(fontInfo, fontDescriptor, fontName, subtype, false, substitution);
+            }
+            else
+            {
+                // ZapfDingbats without a descriptor always uses its built-in encoding, whatever
+                // the Encoding entry is.
+                if (fontName == "/ZapfDingbats")
+                    encoding = true;
+
+                LoadStandardFont(fontInfo, fontName, false, encoding);
+            }
+
+            // Without a usable program nothing can be drawn, so the caller gets null, and encoding
+            // and widths are never loaded.
+            if (fontInfo.SortPciture.SplitControl == null)
+            {
+                return null;
+            }
+
+            LoadEncoding(fontInfo, fontDictionary);
+            LoadWidths(fontInfo, fontDictionary);
+
+            return fontInfo;
+        }
+
+        internal static ReferenceHelper UpdateRegistry(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
+        {
+            var descendantFonts = fontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
+            if (descendantFonts == null || descendantFonts.Length == 0)
+                return null;
+
+            // Only the first descendant is used. An empty array or a non-dictionary first entry
+            // yields null.
+            var descendantFont = descendantFonts[0] as PdfCosDictionary;
+            if (descendantFont == null)
+                return null;
+
+            string subtype = descendantFont.GetKeyValueAsString(PdfNames.Subtype, "");
+
+            if (subtype != "/CIDFontType0" && subtype != "/CIDFontType2")
+                return null;
+
+            PdfCosObject encoding = fontDictionary[PdfNames.Encoding];
+            PdfCosStream toUnicode = fontDictionary[PdfNames.ToUnicode] as PdfCosStream;
+
+            string fontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
+            string descendantFontName = descendantFont.GetKeyValueAsString(PdfNames.BaseFont, "");
+            // The descendant's BaseFont is overwritten in the document dictionary, so later reads
+            // of the descendant see the top-level name.
+            if (fontName != descendantFontName)
+            {
+                descendantFont[PdfNames.BaseFont] = new PdfCosName(fontName);
+            }
+
+            return LoadCidFont(descendantFont, encoding, toUnicode, substitution);
+        }
+
+        private static void LoadDescriptor(ReferenceHelper fontInfo, PdfCosDictionary descriptor, string baseFont, string subtype, bool isCidFont, PdfFontSubstitution substitution)
+        {
+            string fontName = baseFont;
+            if (fontName == "")
+            {
+                fontName = descriptor.GetKeyValueAsString(PdfNames.FontName, "");
+            }
+
+            fontInfo.CopyCondition = (int)descriptor.GetKeyValueAsNumber(PdfNames.Flags, 0);
+            fontInfo.TestStream = descriptor.GetKeyValueAsNumber(PdfNames.ItalicAngle, 0);
+            fontInfo.DeployMenuItem = descriptor.GetKeyValueAsNumber(PdfNames.Ascent, 0);
+            fontInfo.SplitSelection = descriptor.GetKeyValueAsNumber(PdfNames.Descent, 0);
+
+            fontInfo.SelectAssembly = descriptor.GetKeyValueAsNumber(PdfNames.CapHeight, 0);
+            fontInfo.UnregisterPartition = descriptor.GetKeyValueAsNumber(PdfNames.XHeight, 0);
+            fontInfo.UnregisterToolbar = descriptor.GetKeyValueAsNumber(PdfNames.MissingWidth, 0);
+
+            PdfCosStream fontFile = descriptor[PdfNames.FontFile] as PdfCosStream;
+            PdfCosStream fontFile2 = descriptor[PdfNames.FontFile2] as PdfCosStream;
+            PdfCosStream fontFile3 = descriptor[PdfNames.FontFile3] as PdfCosStream;
+
+            // The embedded program is taken from FontFile first, then FontFile2, then FontFile3,
+            // so only the first of these present is ever loaded.
+            PdfCosStream fontFileStream = fontFile != null ? fontFile : fontFile2 != null ? fontFile2 : fontFile3;
+            fontInfo.CloseActivator = fontFileStream != null;
+
+            // Substitution lookups run in a fixed order: forced default, forced per-font, embedded
+            // program, per-font mapping, plain default. A forced substitution therefore wins over
+            // an embedded program, while the plain mappings apply only when nothing is embedded.
+            if (substitution != null && substitution.Mappings.ContainsKey("/Default;forcesubstitution"))
+            {
+                // BuildBuilder caches loaded programs by mapping key. The first font to use a key
+                // loads into its own fontInfo and stores that fontInfo. Later fonts with the same
+                // key share only its SortPciture and skip the reload.
+                if (!substitution.BuildBuilder.ContainsKey("/Default;forcesubstitution"))
+                {
+
+                    bool embedded = LoadFontProgram(fontInfo, fontName, subtype, substitution.Mappings["/Default;forcesubstitution"], false, isCidFont);
+                    substitution.BuildBuilder["/Default;forcesubstitution"] = fontInfo;
+                }
+
+                // Substituted programs are never marked as embedded, even when they were just
+                // loaded. Encoding selection in LoadEncoding depends on this flag.
+                fontInfo.SortPciture = substitution.BuildBuilder["/Default;forcesubstitution"].SortPciture;
+                fontInfo.CloseActivator = false;
+            }
+            else if (substitution != null && substitution.Mappings.ContainsKey(baseFont + ";forcesubstitution"))
+            {
+                if (!substitution.BuildBuilder.ContainsKey(baseFont + ";forcesubstitution"))
+                {
+                    bool embedded = LoadFontProgram(fontInfo, fontName, subtype, substitution.Mappings[baseFont + ";forcesubstitution"], false, isCidFont);
+                    substitution.BuildBuilder[baseFont + ";forcesubstitution"] = fontInfo;
+                }
+
+                fontInfo.SortPciture = substitution.BuildBuilder[baseFont + ";forcesubstitution"].SortPciture;
+                fontInfo.CloseActivator = false;
+            }
+            else if (fontFileStream != null)
+                {
+                    bool embedded = LoadFontProgram(fontInfo, fontName, subtype, fontFileStream, isCidFont);
+                }
+            else if (substitution != null && substitution.Mappings.ContainsKey(baseFont))
+            {
+                if (!substitution.BuildBuilder.ContainsKey(baseFont))
+                {
+                    bool embedded = LoadFontProgram(fontInfo, fontName, subtype, substitution.Mappings[baseFont], false, isCidFont);
+                    substitution.BuildBuilder[baseFont] = fontInfo;
+                }
+
+                fontInfo.SortPciture = substitution.BuildBuilder[baseFont].SortPciture;
+                fontInfo.CloseActivator = false;
+            }
+            else if (substitution != null && substitution.Mappings.ContainsKey("/Default"))
+            {
+                if (!substitution.BuildBuilder.ContainsKey("/Default"))
+                {
+                    bool embedded = LoadFontProgram(fontInfo, fontName, subtype, substitution.Mappings["/Default"], false, isCidFont);
+                    substitution.BuildBuilder["/Default"] = fontInfo;
+                }
+
+                fontInfo.SortPciture = substitution.BuildBuilder["/Default"].SortPciture;
+                fontInfo.CloseActivator = false;
+            }
+            else if (!isCidFont && PageContext.EditView(fontName) && subtype != "/TrueType")
+            {
+                LoadStandardFont(fontInfo, baseFont, true, false);
+            }
+            else
+            {
+                LoadSystemFont(fontInfo, baseFont, subtype, true, isCidFont);
+            }
+
+            // A font that still has no program falls back to /CourierNew only when it is a simple
+            // font. A CID font stays empty here, and LoadCidFont then returns null.
+            if (fontInfo.SortPciture == null || fontInfo.SortPciture.SplitControl == null)
+            {
+                if (!isCidFont)
+                {
+                    LoadStandardFont(fontInfo, "/CourierNew", false, false);
+                }
+            }
+        }
+
+        private static void LoadStandardFont(ReferenceHelper fontInfo, string fontName, bool substituted, bool useBuiltInEncoding)
+        {
+            fontInfo.CloseActivator = false;
+            fontInfo.SortPciture = TemplateDictionary.AllocateAspect(null, "", fontName, 0, true, false, useBuiltInEncoding);
+            if (fontInfo.SortPciture.SplitControl != null)
+                fontInfo.CopyCondition = fontInfo.SortPciture.SplitControl.AddToolbox;
+        }
+
+        private static void LoadSystemFont(ReferenceHelper fontInfo, string fontName, string subtype, bool substituted, bool isCidFont)
+        {
+            fontInfo.CloseActivator = false;
+            fontInfo.SortPciture = TemplateDictionary.AllocateAspect(null, subtype, fontName, 0, true, isCidFont, false);
+        }
+
+        private static bool LoadFontProgram(ReferenceHelper fontInfo, string fontName, string subtype, PdfCosStream fontFile, bool isCidFont)
+        {
+            subtype = fontFile.GetKeyValueAsString(PdfNames.Subtype, subtype);
+            Stream font = fontFile.DecodedStream;
+            return LoadFontProgram(fontInfo, fontName, subtype, font, true, isCidFont);
+        }
+
+        private static bool LoadFontProgram(ReferenceHelper fontInfo, string fontName, string subtype, Stream fontData, bool embedded, bool isCidFont)
+        {
+            // The position is restored after the program is read. A stream taken from the
+            // substitution mappings is reused for every font mapped to it and must start at the
+            // same place each time.
+            long position = fontData.Position;
+            fontInfo.CloseActivator = embedded;
+
+            fontInfo.SortPciture = TemplateDictionary.AllocateAspect(fontData, subtype, fontName, 0, true, isCidFont, false);
+            fontData.Position = position;
+            return fontInfo.SortPciture != null;
+        }
+
+        private static void LoadEncoding(ReferenceHelper fontInfo, PdfCosDictionary fontDictionary)
+        {
+            ToolboxEventArgs font = fontInfo.SortPciture.SplitControl;
+            int i = 0;
+            // Flags value 4 is the Symbolic bit of the font descriptor. It changes which cmap
+            // subtable is preferred and whether StandardEncoding is assumed.
+            bool symbolic = (fontInfo.CopyCondition & 4) == 4;
+            OtfEncodingRecordTable cmap = null;
+            // The first subtable is the default, so a font whose subtables match none of the rules
+            // below still gets a cmap.
+            if (font.AttachDrive != null)
+            {
+                if (font.AttachDrive.Length > 0)
+                    cmap = font.AttachDrive[0];
+            }
+
+            DomainScope fontCMapType = font.FindOutline;
+            if (font.AttachDrive != null)
+            {
+                // Every subtable is visited and each match overwrites the earlier one, so the last
+                // matching subtable wins, not the first.
+                for (i = 0; i < font.AttachDrive.Length; i++)
+                {
+                    OtfEncodingRecordTable table = font.AttachDrive[i];
+                    if (fontCMapType == DomainScope.valuesPosition)
+                    {
+                        if (table.PlatformID == 7)
+                        {
+                            cmap = table;
+                        }
+                        else if (table.PlatformID == 3)
+                        {
+                            if (table.EncodingID == 1)
+                            {
+                                cmap = table;
+                            }
+                        }
+                    }
+                    else if (fontCMapType == DomainScope.buildBuilder)
+                    {
+                        if (table.PlatformID == 1)
+                        {
+                            if (table.EncodingID == 0)
+                            {
+                                cmap = table;
+                                // The continue skips the symbolic check for this table only. A
+                                // later symbolic (3,0) table can still replace a (1,0) or (3,1)
+                                // choice.
+                                continue;
+                            }
+                        }
+                        if (table.PlatformID == 3)
+                        {
+                            if (table.EncodingID == 1)
+                            {
+                                cmap = table;
+                                continue;
+                            }
+                        }
+                        if (symbolic)
+                        {
+                            if (table.PlatformID == 3)
+                            {
+                                if (table.EncodingID == 0)
+                                {
+                                    cmap = table;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            if (cmap != null)
+            {
+                font.ReplaceDisk = cmap;
+            }
+
+            int diffValue = 0;
+
+            ushort[] glyphs = new ushort[256];
+
+            string[] povEncoding = new string[256];
+
+            PdfCosObject encodingObject = fontDictionary[PdfNames.Encoding];
+
+            PdfCosName encodingName = encodingObject as PdfCosName;
+
+            if (encodingName != null)
+            {
+                // A named encoding replaces the whole 256-entry table. Codes the encoding leaves
+                // undefined stay null.
+                povEncoding = EditorInfo.CopyAction(encodingName.Value);
+            }
+            else
+            {
+                PdfCosDictionary encodingDict = encodingObject as PdfCosDictionary;
+
+                if (encodingDict != null)
+                {
+                    PdfCosName baseEncoding = encodingDict[PdfNames.BaseEncoding] as PdfCosName;
+                    if (baseEncoding != null)
+                    {
+                        povEncoding = EditorInfo.CopyAction(baseEncoding.Value);
+                    }
+                    else
+                    {
+                        // With no BaseEncoding, StandardEncoding is assumed only for a font that
+                        // is not embedded and not symbolic. Otherwise the table starts all null
+                        // and only Differences fill it.
+                        if (!fontInfo.CloseActivator && !symbolic)
+                            povEncoding = EditorInfo.CopyAction("/StandardEncoding");
+                    }
+
+                    PdfCosArray differences = encodingDict[PdfNames.Differences] as PdfCosArray;
+
+                    if (differences != null)
+                    {
+                        // A number in Differences sets the next code, and each following name
+                        // takes that code and then advances it. For example, [32 /space /exclam]
+                        // gives code 32 = space and 33 = exclam.
+                        for (i = 0; i < differences.Length; i++)
+                        {
+                            PdfCosNumber n = differences[i] as PdfCosNumber;
+                            if (n != null)
+                            {
+                                diffValue = (int)n.Value;
+                            }
+
+                            PdfCosName s = differences[i] as PdfCosName;
+                            // Names that fall outside 0..255 are dropped. Numbers that appear
+                            // before any name reset the position without writing anything.
+                            if (s != null && diffValue >= 0 && diffValue < povEncoding.Length)
+                            {
+                                // A bare "/" is skipped without advancing the code. Other names
+                                // are stored without their leading slash.
+                                if (s.Value.Length > 1)
+                                {
+                                    povEncoding[diffValue++] = s.Value.Substring(1);
+                                }
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    // An embedded font of this outline kind keeps its own built-in encoding when
+                    // the dictionary gives none.
+                    if (fontInfo.CloseActivator && fontInfo.SortPciture.SplitControl.FindOutline == DomainScope.valuesPosition)
+                    {
+                        povEncoding = (fontInfo.SortPciture.SplitControl as AssemblyResolver).ShowEditor;
+                    }
+                    else if (!fontInfo.CloseActivator && !symbolic)
+                    {
+                        povEncoding = EditorInfo.CopyAction("/StandardEncoding");
+                    }
+                    else if (fontInfo.SortPciture.SplitControl.JoinServer == "Symbol")
+                    {
+                        povEncoding = EditorInfo.CopyAction("/Symbol");
+                    }
+                    else if (fontInfo.SortPciture.SplitControl.JoinServer == "ZapfDingbats")
+                    {
+                        povEncoding = EditorInfo.CopyAction("/ZapfDingbats");
+                    }
+                }
+            }
+
+            // The table is attached before the code-to-glyph pass below, which reads it through
+            // the font object.
+            font.ShowEditor = povEncoding;
+
+            // Every code first gets the glyph its raw code maps to. The name-based passes below
+            // overwrite only codes that have a name.
+            for (i = 0; i < 256; i++)
+            {
+                glyphs[i] = (ushort)font.NavigateNode(i);
+            }
+
+            string subtype = fontDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
+
+            // The outline kind is chosen again from the PDF subtype, so the cmap choice above used
+            // the program's own kind, while glyph lookup uses this one. An unlisted subtype keeps
+            // the program's kind.
+            switch (subtype)
+            {
+                case "/Type1":
+                    {
+                        fontCMapType = DomainScope.valuesPosition;
+                        if (font is StreamEventArgs)
+                        {
+                            fontCMapType = ((StreamEventArgs)font).ChangeMenu;
+                        }
+                        if (font is ImageInfo)
+                        {
+                            fontCMapType = DomainScope.lastVariable;
+                        }
+                    }
+                    break;
+
+                case "/MMType1":
+                    {
+                        fontCMapType = DomainScope.valuesPosition;
+                        if (font is StreamEventArgs)
+                        {
+                            fontCMapType = ((StreamEventArgs)font).ChangeMenu;
+                        }
+                        if (font is ImageInfo)
+                        {
+                            fontCMapType = DomainScope.lastVariable;
+                        }
+                    }
+                    break;
+
+                case "/TrueType":
+                    {
+                        if (font is PageContext || font is MenuScope)
+                            fontCMapType = DomainScope.valuesPosition;
+                        else if (font is StreamEventArgs)
+                            fontCMapType = ((StreamEventArgs)font).ChangeMenu;
+                        else
+                            fontCMapType = DomainScope.lastVariable;
+                    }
+                    break;
+
+                case "/CIDFontType0":
+                    fontCMapType = DomainScope.valuesPosition;
+                    break;
+
+                case "/CIDFontType2":
+                    fontCMapType = DomainScope.lastVariable;
+                    break;
+            }
+
+            // Glyphs are looked up by glyph name for codes that have a name.
+            if (fontCMapType == DomainScope.valuesPosition)
+            {
+                for (i = 0; i < 256; i++)
+                {
+                    if (povEncoding[i] != null)
+                    {
+                        glyphs[i] = (ushort)font.ProcessDrive(povEncoding[i]);
+                    }
+                }
+            }
+            else if (fontCMapType == DomainScope.buildBuilder)
+            {
+                // With a (3,x) subtable, each name is turned into a Unicode value through the
+                // glyph list, and the cmap is then looked up with that value.
+                if (!symbolic && font.ReplaceDisk != null && font.ReplaceDisk.PlatformID == 3)
+                {
+                    for (i = 0; i < 256; i++)
+                    {
+                        if (povEncoding[i] != null)
+                        {
+                            int code = PdfAdobeGlyphList.LookupGlyphCode(povEncoding[i]);
+
+                            // A name absent from the glyph list maps to glyph 0 rather than
+                            // keeping its raw-code glyph.
+                            if (code == 0)
+                            {
+                                glyphs[i] = 0;
+                            }
+                            else
+                            {
+                                glyphs[i] = (ushort)font.NavigateNode(code);
+                            }
+                        }
+                    }
+                }
+                else if (!symbolic && font.ReplaceDisk != null && font.ReplaceDisk.PlatformID == 1)
+                {
+                    for (i = 0; i < 256; i++)
+                    {
+                        if (povEncoding[i] != null)
+                        {
+                            // With a (1,x) subtable, a name's position in variableCache is used as
+                            // the code. IndexOf gives -1 for an unknown name, and both -1 and
+                            // index 0 fall back to lookup by name.
+                            diffValue = Array.IndexOf(EditorInfo.variableCache, povEncoding[i]);
+                            if (diffValue <= 0)
+                            {
+                                glyphs[i] = (ushort)font.ProcessDrive(povEncoding[i]);
+                            }
+                            else
+                            {
+                                glyphs[i] = (ushort)font.NavigateNode(diffValue);
+                            }
+                        }
+                    }
+                }
+                else if (font.ReplaceDisk == null || font.ReplaceDisk.Encoding != PdfFontEncoding.Custom)
+                {
+                    // Only non-custom encodings, or fonts with no chosen subtable, reach this
+                    // pass. Symbolic fonts with a custom subtable keep the raw-code glyphs.
+                    for (i = 0; i < 256; i++)
+                    {
+                        if (povEncoding[i] != null)
+                        {
+                            glyphs[i] = (ushort)font.ProcessDrive(povEncoding[i]);
+                            // Lookup by name comes first. If it finds nothing, the raw code is
+                            // tried so the character is not lost.
+                            if (glyphs[i] == 0)
+                            {
+                                glyphs[i] = (ushort)font.NavigateNode(i);
+                            }
+                        }
+                    }
+                }
+            }
+
+            // Codes that resolved to a glyph but have no name take one from the font's own table,
+            // or else from userDataID. This keeps names available for every drawable code.
+            for (i = 0; i < 256; i++)
+            {
+                if (glyphs[i] != 0 && povEncoding[i] == null)
+                {
+                    if (font.ShowEditor != null && font.ShowEditor[i] != null)
+                    {
+                        povEncoding[i] = font.ShowEditor[i];
+                    }
+                    else
+                    {
+                       povEncoding[i] = EditorInfo.userDataID[i];
+                    }
+                }
+            }
+
+            font.ShowEditor = povEncoding;
+            fontInfo.FreeConfig = glyphs;
+
+            // Simple fonts always use a one-byte horizontal code mapping.
+            fontInfo.FormatDrive = FormManager.CopyCondition(true, 1);
+
+            if (encodingName != null)
+            {
+                // The encoding name is recorded only when Encoding was a name. Dictionary
+                // encodings leave CopyStream unset.
+                fontInfo.FormatDrive.CopyStream = encodingName.Value;
+            }
+        }
+
+        private static void LoadWidths(ReferenceHelper fontInfo, PdfCosDictionary fontDictionary)
+        {
+            LoadWidths(fontInfo, fontDictionary, 1);
+        }
+
+        private static void LoadWidths(ReferenceHelper fontInfo, PdfCosDictionary fontDictionary, double scale)
+        {
+            // MissingWidth is stored as the default width in the existing range triple. The branch
+            // without Widths replaces that triple entirely.
+            fontInfo.SelectConfig[2] = (ushort)fontInfo.UnregisterToolbar;
+
+            var widths = fontDictionary[PdfNames.Widths] as PdfCosArray;
+
+            int leftVal;
+            int rightVal;
+
+            if (widths != null)
+            {
+                leftVal = (int)fontDictionary.GetKeyValueAsNumber(PdfNames.FirstChar, 0);
+                rightVal = (int)fontDictionary.GetKeyValueAsNumber(PdfNames.LastChar, 0);
+
+                // A bad FirstChar/LastChar range collapses to the single code 0, so at most one
+                // width is read.
+                if (leftVal < 0 || rightVal > 255 || leftVal > rightVal)
+                {
+                    leftVal = rightVal = 0;
+                }
+
+                int i = 0, tmp = 0;
+
+                // Widths are stored as triples [firstCode, lastCode, width], one per code. For
+                // example, FirstChar 32 and LastChar 34 give 9 ints: 32,32,w0, 33,33,w1, 34,34,w2.
+                fontInfo.DisableForm = new int[(rightVal - leftVal + 1) * 3];
+
+                int count = rightVal - leftVal + 1;
+
+                // A Widths array shorter than the range fills only its own length. The remaining
+                // triples keep zeros.
+                if (count > widths.Length)
+                {
+                    count = widths.Length;
+                }
+
+                for (i = 0; i < count; i++)
+                {
+                    // The scale is 1 for ordinary fonts. Type 3 fonts pass M11 × 1000, which
+                    // converts glyph-space widths to thousandths of text space.
+                    tmp = (int)(widths.GetElementAsNumber(i) * scale);
+                    fontInfo.DisableForm[3 * i] = i + leftVal;
+                    fontInfo.DisableForm[3 * i + 1] = i + leftVal;
+                    fontInfo.DisableForm[3 * i + 2] = tmp;
+                }
+            }
+            else
+            {
+                // Without Widths, every code defaults to 1000, and the widths come from
+                // PageContext by base font name. Helvetica is used when BaseFont is missing.
+                fontInfo.SelectConfig = new int[] { 0, 0xffff, 1000 };
+                string fontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
+                if (fontName == "")
+                    fontName = "/Helvetica";
+                fontInfo.DisableForm = PageContext.QuoteDrive(fontName, fontInfo.SortPciture.SplitControl.ShowEditor);
+            }
+        }
+
+        private static ReferenceHelper LoadCidFont(PdfCosDictionary cidFont, PdfCosObject encoding, PdfCosStream toUnicode, PdfFontSubstitution substitution)
+        {
+            ReferenceHelper fontInfo = new ReferenceHelper();
+
+            PdfCosDictionary fontDescriptor = cidFont[PdfNames.FontDescriptor] as PdfCosDictionary;
+
+            if (fontDescriptor == null)
+                return null;
+
+            string registryOrdering = "";
+
+            PdfCosDictionary cidSystemInfo = cidFont[PdfNames.CIDSystemInfo] as PdfCosDictionary;
+            if (cidSystemInfo != null)
+            {
+                string registry = cidSystemInfo.GetKeyValueAsString(PdfNames.Registry, "");
+                string ordering = cidSystemInfo.GetKeyValueAsString(PdfNames.Ordering, "");
+
+                registryOrdering = registry + "-" + ordering;
+            }
+
+            PdfCosName encodingName = encoding as PdfCosName;
+            if (encodingName != null)
+            {
+                if (encodingName.Value == "/Identity-H")
+                {
+                    fontInfo.FormatDrive = FormManager.CopyCondition(true, 2);
+                }
+                else if (encodingName.Value == "/Identity-V")
+                {
+                    fontInfo.FormatDrive = FormManager.CopyCondition(false, 2);
+                }
+                else
+                {
+                    fontInfo.FormatDrive = FormManager.UnregisterPartition(encodingName.Value);
+                }
+            }
+            else if (encoding is PdfCosStream)
+            {
+                // For an embedded CMap stream, two well-known names are mapped directly. GB-EUC-H
+                // is served by the GBK-EUC-H table, and DLIdent-H is treated as two-byte
+                // horizontal identity.
+                PdfCosName encodingName2 = ((PdfCosDictionary)((PdfCosStream)encoding))[PdfNames.CMapName] as PdfCosName;
+                if (encodingName2 != null)
+                {
+                    if (encodingName2.Value == "/GB-EUC-H")
+                    {
+                        fontInfo.FormatDrive = FormManager.UnregisterPartition("/GBK-EUC-H");
+                    }
+                    else if (encodingName2.Value == "/DLIdent-H")
+                    {
+                        fontInfo.FormatDrive = FormManager.CopyCondition(true, 2);
+                    }
+                }
+
+                // Any other CMap stream, or one with no CMapName, is parsed from its own contents.
+                if (fontInfo.FormatDrive == null)
+                {
+                    fontInfo.FormatDrive = FormManager.TestStream((PdfCosStream)encoding);
+                }
+            }
+
+            string subtype = cidFont.GetKeyValueAsString(PdfNames.Subtype, "");
+
+            LoadDescriptor(fontInfo, fontDescriptor, cidFont.GetKeyValueAsString(PdfNames.BaseFont, ""), subtype, true, substitution);
+            ToolboxEventArgs font = fontInfo.SortPciture.SplitControl;
+            if (font == null)
+                return null;
+
+            DomainScope fontCMapType = font.FindOutline;
+
+            PdfCosStream cidToGidMap = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
+            if (cidToGidMap != null)
+            {
+                PdfStream ids = cidToGidMap.DecodedStream;
+                // CIDToGIDMap holds one big-endian 16-bit glyph id per CID. Bytes 01 02 give 258,
+                // and an odd trailing byte is ignored.
+                fontInfo.FreeConfig = new ushort[ids.Length / 2];
+                for (int i = 0; i < fontInfo.FreeConfig.Length; i++)
+                {
+                    fontInfo.FreeConfig[i] = (ushort)((ids.ReadByte() << 8) + ids.ReadByte());
+                }
+            }
+            else
+            {
+                // A non-embedded CID font gets a Unicode CMap chosen by its Registry-Ordering
+                // pair. Orderings not listed here get none.
+                if (!fontInfo.CloseActivator)
+                {
+                    font.OrderEmulator();
+                    switch (registryOrdering)
+                    {
+                        case "Adobe-CNS1": fontInfo.ViewSymbol = FormManager.UnregisterPartition("/Adobe-CNS1-UCS2");
+                            break;
+                        case "Adobe-GB1": fontInfo.ViewSymbol = FormManager.UnregisterPartition("/Adobe-GB1-UCS2");
+                            break;
+                        case "Adobe-Japan1": fontInfo.ViewSymbol = FormManager.UnregisterPartition("/Adobe-Japan1-UCS2");
+                            break;
+                        case "Adobe-Japan2": fontInfo.ViewSymbol = FormManager.UnregisterPartition("/Adobe-Japan2-UCS2");
+                            break;
+                        case "Adobe-Korea1": fontInfo.ViewSymbol = FormManager.UnregisterPartition("/Adobe-Korea1-UCS2");
+                            break;
+                    }
+                }
+            }
+
+            // FormatDrive must be set by this point. It comes from the Encoding entry, so a CID
+            // font with no usable Encoding reaches here with it null.
+            fontInfo.DeployClient = fontInfo.FormatDrive.SplitControl;
+
+            // For these outline kinds the map is read a second time through PdfNumberReader,
+            // replacing the array filled above.
+            if (fontCMapType == DomainScope.buildBuilder || fontCMapType == DomainScope.variableCache)
+            {
+                var cidToGidMap2 = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
+
+                if (cidToGidMap2 != null)
+                {
+                    byte[] buffer = new byte[64];
+                    PdfStream ids = cidToGidMap2.DecodedStream;
+
+                    fontInfo.FreeConfig = new ushort[ids.Length / 2];
+
+                    for (int i = 0; i < fontInfo.FreeConfig.Length; i++)
+                    {
+                        fontInfo.FreeConfig[i] = PdfNumberReader.ReadUShort(ids, buffer);
+                    }
+                }
+            }
+
+            // DW defaults to 1000 and is cast to ushort. The triple [0, 0xffff, DW] gives every
+            // CID that default width.
+            ushort defaultWidth = (ushort)cidFont.GetKeyValueAsNumber(PdfNames.DW, 1000);
+
+            fontInfo.SelectConfig = new int[] { 0, 0xffff, defaultWidth };
+
+            var widths = cidFont[PdfNames.W] as PdfCosArray;
+            if (widths != null)
+            {
+                int startIndex;
+                int codeRange;
+                int diffCode;
+                int stream;
+                int expand;
+                int expand2;
+
+                PdfCosArray horzExpandScaleArr = null;
+
+                List<int> list = new List<int>();
+
+                int insertIndex = 0;
+
+                stream = widths.Length;
+
+                for (int i = 0; i < stream;)
+                {
+                    // A trailing start code with nothing after it ends parsing. Incomplete ranges
+                    // further on also stop parsing instead of throwing.
+                    if (i + 1 >= stream)
+                        break;
+
+                    startIndex = (ushort)widths.GetElementAsNumber(i);
+
+                    horzExpandScaleArr = widths[i + 1] as PdfCosArray;
+
+                    insertIndex = list.Count;
+                    // The insertion point is found by walking triples back from the end, so the
+                    // list stays ordered by start code even when W lists ranges out of order.
+                    for (expand = list.Count - 3; expand >= 0; expand -= 3)
+                    {
+                        if (startIndex >= list[expand])
+                            break;
+                        insertIndex = expand;
+                    }
+
+                    if (horzExpandScaleArr != null)
+                    {
+                        // The array form gives each CID its own triple. For example, [10 [500
+                        // 600]] becomes 10,10,500, 11,11,600.
+                        for (expand = horzExpandScaleArr.Length, expand2 = 0; expand2 < expand; expand2++)
+                        {
+                            diffCode = (int)horzExpandScaleArr.GetElementAsNumber(expand2);
+
+                            list.Insert(insertIndex++, (ushort)(startIndex + expand2));
+                            list.Insert(insertIndex++, (ushort)(startIndex + expand2));
+                            list.Insert(insertIndex++, diffCode);
+                        }
+
+                        i += 2;
+                    }
+                    else
+                    {
+                        if (i + 2 >= stream)
+                            break;
+
+                        codeRange = (int)widths.GetElementAsNumber(i + 1);
+                        diffCode = (int)widths.GetElementAsNumber(i + 2);
+
+                        // The range form [first last width] is stored as a single triple.
+                        list.Insert(insertIndex++, startIndex);
+                        list.Insert(insertIndex++, codeRange);
+                        list.Insert(insertIndex++, diffCode);
+
+                        i += 3;
+                    }
+                }
+
+                if (list.Count > 0)
+                {
+                    // When the lowest start code is not 0, a zero triple is placed in front, so
+                    // lookups always find a first entry at CID 0.
+                    if (list[0] != 0)
+                    {
+                        list.InsertRange(0, new int[] { 0, 0, 0 });
+                    }
+                }
+
+                fontInfo.DisableForm = list.ToArray();
+            }
+
+            PdfCosArray w2 = cidFont[PdfNames.W2] as PdfCosArray;
+            if (w2 != null)
+            {
+                int startIndex;
+                int vertTransX;
+                int vertTransY;
+                int posVectorX;
+                int posVectorY;
+                int stream;
+                int expand;
+                int scaleFactor;
+                int expand2;
+
+                PdfCosArray vertMetrics = null;
+
+                List<int> list = new List<int>();
+
+                int insertIndex = 0;
+
+                stream = w2.Length;
+
+                for (int i = 0; i < stream;)
+                {
+                    if (i + 1 >= stream)
+                        break;
+
+                    startIndex = (ushort)w2.GetElementAsNumber(i);
+
+                    vertMetrics = w2[i + 1] as PdfCosArray;
+
+                    insertIndex = list.Count;
+                    // W2 entries are stored as quintuples [first, last, w1y, vx, vy] and kept in
+                    // start-code order, the same way W triples are.
+                    for (scaleFactor = list.Count - 5; scaleFactor >= 0; scaleFactor -= 5)
+                    {
+                        if (startIndex >= list[scaleFactor])
+                            break;
+                        insertIndex = scaleFactor;
+                    }
+
+
+                    if (vertMetrics != null)
+                    {
+                        // The array form reads groups of three values per CID. Leftover values
+                        // that do not fill a group are ignored.
+                        for (expand = vertMetrics.Length / 3, expand2 = 0; expand2 < expand; expand2++)
+                        {
+                            vertTransX = (int)vertMetrics.GetElementAsNumber(3 * expand2);
+                            vertTransY = (int)vertMetrics.GetElementAsNumber(3 * expand2 + 1);
+                            posVectorX = (int)vertMetrics.GetElementAsNumber(3 * expand2 + 2);
+
+                            list.Insert(insertIndex++, (ushort)(startIndex + expand2));
+                            list.Insert(insertIndex++, (ushort)(startIndex + expand2));
+                            list.Insert(insertIndex++, vertTransX);
+                            list.Insert(insertIndex++, vertTransY);
+                            list.Insert(insertIndex++, posVectorX);
+                        }
+
+                        i += 2;
+                    }
+                    else
+                    {
+                        if (i + 4 >= stream)
+                            break;
+
+                        // The range form is [first last w1y vx vy], so five elements are consumed.
+                        posVectorY = (int)w2.GetElementAsNumber(i + 1);
+                        vertTransX = (int)w2.GetElementAsNumber(i + 2);
+                        vertTransY = (int)w2.GetElementAsNumber(i + 3);
+                        posVectorX = (int)w2.GetElementAsNumber(i + 4);
+
+                        list.Insert(insertIndex++, startIndex);
+                        list.Insert(insertIndex++, posVectorY);
+                        list.Insert(insertIndex++, vertTransX);
+                        list.Insert(insertIndex++, vertTransY);
+                        list.Insert(insertIndex++, posVectorX);
+
+                        i += 5;
+                    }
+                }
+                if (list.Count > 0)
+                {
+                    if (list[0] != 0)
+                    {
+                        // As with W, a zero quintuple is placed in front when the first start code
+                        // is not 0.
+                        list.InsertRange(0, new int[] { 0, 0, 0, 0, 0 });
+                    }
+                }
+
+                fontInfo.DisconnectOptions = list.ToArray();
+            }
+
+            return fontInfo;
+        }
+
+        /// <summary>
+        /// Type 3 fonts have no font program. Glyphs come from CharProcs, and metrics come from
+        /// FontMatrix and FontBBox.
+        /// </summary>
+        internal static ReferenceHelper QuoteResource(PdfCosDictionary fontDictionary)
+        {
+            string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
+
+            ReferenceHelper fontInfo = new ReferenceHelper();
+            fontInfo.SortPciture = TemplateDictionary.AllocateAspect(null, "/Type3", "", 0, false, false, false);
+
+            ClientScope type3Font = fontInfo.SortPciture.SplitControl as ClientScope;
+
+            PdfCosArray fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;
+            if (fontMatrix != null)
+            {
+                // The matrix is applied only when it has exactly six numbers. Otherwise the font
+                // keeps the matrix it was created with.
+                if (fontMatrix.Length == 6)
+                {
+
+                    double[] vals = ProcessStack.UpdateRegistry(fontMatrix);
+
+                    type3Font.EnableDeployment = new PdfMatrix(vals[0], vals[1], vals[2], vals[3], vals[4], vals[5]);
+                }
+            }
+
+            PdfCosArray fontBBox = fontDictionary[PdfNames.FontBBox] as PdfCosArray;
+            if (fontBBox != null)
+            {
+                if (fontBBox.Length == 4)
+                {
+                    type3Font.FindPartition = ProcessStack.UpdateRegistry(fontBBox);
+                }
+            }
+
+            // The bounding box is moved from glyph space into text space through the font matrix.
+            // With a 0.001 matrix, a box of 0 0 1000 1000 becomes 0 0 1 1.
+            type3Font.FindPartition = type3Font.EnableDeployment.TransformRectangle(type3Font.FindPartition[0], type3Font.FindPartition[1], type3Font.FindPartition[2], type3Font.FindPartition[3]);
+
+            LoadEncoding(fontInfo, fontDictionary);
+            // Encoding is loaded before widths. Widths are scaled by M11 × 1000, so a width of
+            // 1000 with M11 = 0.001 stays 1000.
+            LoadWidths(fontInfo, fontDictionary, type3Font.EnableDeployment.M11 * 1000);
+
+            PdfCosDictionary procs = fontDictionary[PdfNames.CharProcs] as PdfCosDictionary;
+
+            if (procs != null)
+            {
+                // Without CharProcs the font has no glyph procedures, and its codes draw nothing.
+                type3Font.ConnectDomain(procs);
+            }
+
+            return fontInfo;
+        }
+    }
+}

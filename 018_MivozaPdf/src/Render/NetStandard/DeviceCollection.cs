@@ -1,0 +1,91 @@
+namespace Mivoza.Pdf.Render.NetStandard{
+	using Mivoza.Pdf.Rendering.Buffers;
+	using Mivoza.Pdf.Rendering.RenderingDevices;
+	using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+	/// <summary>
+	/// Writes spans into a byte strip surface with four bytes per pixel, one byte array per row.
+	/// </summary>
+	internal class DeviceCollection : BitmapLayout
+	{
+		private const int MaxLineLength = 65536;
+
+		private byte[] collectionNode;
+		private PdfStripRenderingSurface<byte> provider;
+
+		internal DeviceCollection(PdfStripRenderingSurface<byte> provider)
+		{
+			this.provider = provider;
+			// Scratch line for QuoteResource, four bytes per pixel, so a span must not exceed
+			// 65536 pixels.
+			this.collectionNode = new byte[4 * MaxLineLength];
+		}
+
+		internal override void SplitControl(ActivityProvider activity)
+		{
+			int y1 = activity.SearchOutline;
+
+			int scanlineCount = activity.AllocateAspect();
+			// Spans are read from index 1 up to and including the count that AllocateAspect
+			// returns.
+			for (int j = 1; j <= scanlineCount; ++j)
+			{
+				AddinSerializer span = activity.timerAvailable[j];
+				int x = span.lastVariable;
+				// Destination offset is in bytes: a span starting 10 pixels right of Bounds.X1
+				// begins at byte 40.
+				this.parentColor.RebuildControl(this.provider.Bitmap[y1 - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
+			}
+		}
+
+		internal override void QuoteResource(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
+		{
+			for (int i = 0; i < pixelCount; ++i)
+			{
+				// Repacks packed ARGB ints in byte order R, G, B, A, with alpha written to the
+				// fourth byte.
+				this.collectionNode[4 * i + 3] = (byte)((buffer[aX + i] >> 24) & 0xFF);
+				this.collectionNode[4 * i + 0] = (byte)((buffer[aX + i] >> 16) & 0xFF);
+				this.collectionNode[4 * i + 1] = (byte)((buffer[aX + i] >> 8) & 0xFF);
+				this.collectionNode[4 * i + 2] = (byte)((buffer[aX + i] >> 0) & 0xFF);
+			}
+
+			this.parentColor.RebuildControl(this.provider.Bitmap[y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, this.collectionNode, aX * 4, pixelCoverage, pixelCoverageOffset);
+		}
+
+		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
+		{
+			byte[][] baseBitmap = (surface as PdfStripRenderingSurface<byte>).Bitmap;
+			int maskDev = sourceX;
+			int mEachPix = 0;
+			byte[][] maskCoverage;
+
+			// With no mask, a single row of 255s is shared by every row (mEachPix is 0) and starts
+			// at offset 0, so nothing is attenuated.
+			if (mask == null)
+			{
+				maskDev = 0;
+				mEachPix = 0;
+				maskCoverage = new byte[1][];
+				maskCoverage[0] = new byte[surface.parentColor];
+
+				for (int i = 0; i < surface.parentColor; ++i)
+				{
+					maskCoverage[0][i] = 255;
+				}
+			}
+			else
+			{
+				mEachPix = 1;
+				// A mask must be a PdfGray8StripRenderingSurface; any other type makes the cast
+				// null and indexing throws.
+				maskCoverage = (mask as PdfGray8StripRenderingSurface).Bitmap;
+			}
+
+			for (int k = 0; k < rowCount; ++k)
+			{
+				this.parentColor.RebuildControl(this.provider.Bitmap[k + y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, baseBitmap[k + sourceY - surface.Bounds.Y1], sourceX * 4, maskCoverage[k * mEachPix], maskDev);
+			}
+		}
+	}
+}

@@ -1,0 +1,1266 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Imaging;
+using Mivoza.Pdf.Core.Exceptions;
+using Mivoza.Pdf.Graphics.Text;
+using Mivoza.Pdf.Forms;
+using Mivoza.Pdf.Annotations;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Draws one page. It builds a page-to-device matrix, then parses the page content, annotations
+	/// and form fields, and sends each drawing event to a ComponentProvider with the current matrix
+	/// combined with that page matrix. JoinSymbol may be called from elsewhere to cancel a render
+	/// in progress.
+	/// </summary>
+	internal class DriveSettings
+	{
+		private bool lastVariable;
+		private PdfPage valuesPosition;
+		private int variableCache;
+		private List<PdfRenderingError> variableLength;
+		private PdfRenderingErrorHandling userDataID;
+		private PdfMatrix categoryDisposed;
+		private ComponentProvider parentColor;
+		private List<QueueLayout> nodePosition;
+		private PdfImageDecoderContext sessionCollection;
+		private PdfFontSubstitution activeOptions;
+		private Dictionary<long, object> timerAvailable;
+		private bool activeTimer;
+
+		/// <summary>
+		/// The constructor argument names do not match the fields they fill: the page goes into
+		/// valuesPosition, the page index into variableCache, and the shared error list into
+		/// variableLength.
+		/// </summary>
+		internal DriveSettings ( PdfPage lastVariable, int valuesPosition, List<PdfRenderingError> variableCache )
+		{
+			this.valuesPosition = lastVariable;
+			nodePosition = new List<QueueLayout>();
+
+			activeTimer = false;
+			this.lastVariable = false;
+
+			this.variableCache = valuesPosition;
+			variableLength = variableCache;
+		}
+
+		/// <summary>
+		/// Renders a PDF Page to a PdfRenderingSurface
+		/// </summary>
+		/// <param name="variableLength">Renderer settings</param>
+		internal PdfRenderNode ChangePlugin ( PdfTileRenderer lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
+		{
+			// CropBox takes precedence. MediaBox is used only when no crop box is present.
+			PdfStandardRectangle bbox = this.valuesPosition.CropBox;
+
+			if (bbox == null)
+			{
+				bbox = this.valuesPosition.MediaBox;
+			}
+
+			// Passing the box through BoundingBox gives corners in a normalized order, so later
+			// translations use the true lower-left and upper-right corners.
+			BoundingBox boundingBox = new BoundingBox(bbox.LLX, bbox.LLY, bbox.URX, bbox.URY);
+			bbox = new PdfStandardRectangle(boundingBox.X1, boundingBox.Y1, boundingBox.X2, boundingBox.Y2);
+
+			categoryDisposed = new PdfMatrix();
+
+			// The scale is fixed at 1, so one PDF unit maps to one output unit here; any zoom
+			// comes from the tile renderer's matrix below.
+			double width = 1;
+			double height = 1;
+
+			// place 0,0 PDF coordinates in left bottom corner and flip Y axis
+			categoryDisposed.Translate(-bbox.LLX, -bbox.URY);
+			categoryDisposed.Multiply(PdfMatrix.ScaledMatrix(width, -height), true);
+
+			categoryDisposed.Multiply(PdfMatrix.RotatedMatrix(this.valuesPosition.Rotation), true);
+
+			// With these engine flags the surface origin is reset to (0,0), and a tile renderer,
+			// if present, replaces the page matrix with its own.
+			if (userDataID.ContainsKey("Quadrifoglio") || userDataID.ContainsKey("Experimental"))
+			{
+				this.lastVariable = true;
+
+				if (variableLength.RenderingSurface != null)
+				{
+					variableLength.RenderingSurface.BaseSurface.Bounds = new BoundingBox(0, 0,
+																																							variableLength.RenderingSurface.BaseSurface.Bounds.Width,
+																																							variableLength.RenderingSurface.BaseSurface.Bounds.Height);
+				}
+
+				if (lastVariable != null)
+				{
+					categoryDisposed = lastVariable.GraphicRenderer.GetRenderingMatrix(bbox.LLX, bbox.LLY, bbox.URX, bbox.URY, this.valuesPosition.Rotation);
+				}
+			}
+
+			PdfRenderNode valuesPositionResult = null;
+
+			if (!activeTimer)
+			{
+				valuesPositionResult = SortConnection(lastVariable, valuesPosition, variableCache, variableLength, userDataID);
+			}
+
+			return valuesPositionResult;
+		}
+
+		/// <summary>
+		/// Requests cancellation. Content loops check this flag between steps, and every parser
+		/// still running is told to stop.
+		/// </summary>
+		internal void JoinSymbol ()
+		{
+			activeTimer = true;
+
+			for (int index = 0; index < nodePosition.Count; index++)
+			{
+				nodePosition[index].Stop();
+			}
+		}
+
+		/// <summary>
+		/// A tile renderer selects the FormOptions output path and also turns on buffered image
+		/// decoding for the image context built later.
+		/// </summary>
+		private PdfRenderNode SortConnection ( PdfTileRenderer lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
+		{
+			if (lastVariable != null)
+			{
+				userDataID["UseBuffer"] = "true";
+				parentColor = new FormOptions(lastVariable, variableLength);
+			}
+			else 
+			{
+				parentColor = new ComponentProvider();
+			}
+
+			return SortConnection(parentColor, valuesPosition, variableCache, variableLength, userDataID);
+		}
+
+		/// <summary>
+		/// Returns the output provider's FormatDrive result. That result is also returned on
+		/// cancellation, so a caller may receive a partly drawn page.
+		/// </summary>
+		private PdfRenderNode SortConnection ( ComponentProvider lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
+		{
+			activeOptions = variableLength.FontSubstitution;
+			timerAvailable = variableLength.AllocateAspect;
+
+			this.lastVariable = userDataID.ContainsKey("Quadrifoglio");
+			this.userDataID = variableLength.ErrorHandling;
+
+			PdfStandardRectangle bbox = this.valuesPosition.CropBox;
+
+			if (bbox == null)
+			{
+				bbox = this.valuesPosition.MediaBox;
+			}
+
+			sessionCollection = new PdfImageDecoderContext();
+
+			sessionCollection.UseBuffer = userDataID.ContainsKey("UseBuffer");
+			sessionCollection.DecodeForRendering = userDataID.ContainsKey("FastJpegHandling");
+			sessionCollection.DecodeForNextGenEngine = userDataID.ContainsKey("Quadrifoglio");
+			sessionCollection.DecodeForNextGenNativeEngine = userDataID.ContainsKey("NativeQuadrifoglio");
+			sessionCollection.DecodeToBgra = userDataID.ContainsKey("DecodeToBgra");
+			sessionCollection.AlignStrideTo4Bytes = userDataID.ContainsKey("AlignStrideTo4Bytes");
+			sessionCollection.Force32BitImages = userDataID.ContainsKey("Force32BitImages");
+
+			PdfStream contentStream = null;
+			// Contents may be an array of streams or a single stream. Array entries that are not
+			// streams are skipped.
+			PdfCosArray contentArray = this.valuesPosition.CosDictionary[PdfNames.Contents] as PdfCosArray;
+
+			if (contentArray != null)
+			{
+				contentStream = new PdfBlockStream();
+
+				for (int i = 0; i < contentArray.Length; i++)
+				{
+					if (activeTimer)
+					{
+						return lastVariable.FormatDrive;
+					}
+
+					PdfCosStream stream = contentArray[i] as PdfCosStream;
+
+					if (stream != null)
+					{
+						stream.DecodedStream.WriteTo(contentStream);
+						// A space separates consecutive content streams so that a token ending one
+						// stream cannot merge with a token starting the next.
+						contentStream.WriteByte(( byte ) ' ');
+					}
+				}
+			}
+			else
+			{
+				PdfCosStream stream = this.valuesPosition.CosDictionary[PdfNames.Contents] as PdfCosStream;
+
+				if (stream != null)
+				{
+					contentStream = stream.DecodedStream;
+				}
+			}
+
+			if (activeTimer)
+			{
+				return lastVariable.FormatDrive;
+			}
+
+			try
+			{
+				if (contentStream != null)
+				{
+					// The stream is rewound because a single Contents stream is read straight from
+					// the document and may have been read before.
+					contentStream.Position = 0;
+
+					QueueLayout pagesourceManager = new QueueLayout(timerAvailable, this.variableCache, this.variableLength);
+
+					pagesourceManager.currentOptions = activeOptions;
+					pagesourceManager.IncreasePane = sessionCollection;
+
+					pagesourceManager.Context = this.valuesPosition;
+
+					pagesourceManager.PublishActivity = this.userDataID;
+
+					nodePosition.Add(pagesourceManager);
+
+					// Handlers are attached before parsing and detached right after, so a parser
+					// never calls back into this instance after its content is done.
+					SearchOutline(pagesourceManager);
+
+					pagesourceManager.ParseContent(contentStream, true, true);
+
+					AllocateAspect(pagesourceManager);
+
+					// Removing the parser makes a later JoinSymbol call stop only parsers that are
+					// still running.
+					bool del = nodePosition.Remove(pagesourceManager);
+				}
+
+				bool renderText = variableLength.RenderText;
+				bool renderImages = variableLength.RenderImages;
+				bool renderGraphics = variableLength.RenderGraphics;
+
+				// Text, image and graphics output is forced on while annotations and form fields
+				// are drawn, so these switches only filter page content; the caller's values are
+				// put back afterwards.
+				variableLength.RenderText = true;
+				variableLength.RenderImages = true;
+				variableLength.RenderGraphics = true;
+
+				for (int i = 0; i < this.valuesPosition.Annotations.Count; i++)
+				{
+					if (activeTimer)
+					{
+						return lastVariable.FormatDrive;
+					}
+
+					if (this.valuesPosition.Annotations[i].Type == PdfAnnotationType.FormField)
+					{
+						// Form field widgets with print-only visibility are never drawn on screen;
+						// other annotations are skipped when marked hidden or invisible.
+						if (((this.valuesPosition.Annotations[i] as PdfFieldWidget).Visibility != PdfFieldWidgetVisibility.OnlyPrint) && variableLength.RenderFormFields)
+						{
+							DisconnectServer(this.valuesPosition.Annotations[i]);
+						}
+					}
+					else if (variableLength.RenderAnnotations && !this.valuesPosition.Annotations[i].Hidden && !this.valuesPosition.Annotations[i].Invisible)
+					{
+						DisconnectServer(this.valuesPosition.Annotations[i]);
+					}
+				}
+
+				// These restores sit inside the try, so if drawing an annotation throws, the
+				// forced-on values stay in the settings object.
+				variableLength.RenderText = renderText;
+				variableLength.RenderImages = renderImages;
+				variableLength.RenderGraphics = renderGraphics;
+			}
+			catch (PdfInvalidPageContentException)
+			{
+				if ((variableLength.ErrorHandling == PdfRenderingErrorHandling.Default) || (variableLength.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors))
+				{
+					throw;
+				}
+			}
+			catch (PdfInvalidDataException)
+			{
+				if (variableLength.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+				{
+					throw;
+				}
+			}
+			catch (Exception exception)
+			{
+				if (variableLength.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+				{
+					throw;
+				}
+
+				PdfRenderingError error = new PdfRenderingError(this.variableCache, PdfRenderingErrorType.GenericError, exception.Message);
+
+				this.variableLength.Add(error);
+			}
+
+			return lastVariable.FormatDrive;
+		}
+
+		/// <summary>
+		/// Draws one annotation from its normal appearance stream, scaled and shifted so that the
+		/// appearance bounding box fills the annotation rectangle.
+		/// </summary>
+		private void DisconnectServer ( PdfAnnotation lastVariable )
+		{
+			PdfCosStream appStream = null;
+
+			PdfCheckWidget checkWidget = lastVariable as PdfCheckWidget;
+
+			if (checkWidget != null)
+			{
+				// Check boxes choose their appearance from the checked state and never get a
+				// generated appearance.
+				PdfAnnotationAppearance appearance = checkWidget.Checked ? checkWidget.CheckedStateNormalAppearance : checkWidget.UncheckedStateNormalAppearance;
+
+				if (appearance != null)
+				{
+					appStream = appearance.CosDictionary as PdfCosStream;
+				}
+			}
+			else if (lastVariable.NormalAppearance != null)
+			{
+				appStream = lastVariable.NormalAppearance.CosDictionary as PdfCosStream;
+			}
+
+			// An appearance is generated only for non-check annotations that have a rectangle with
+			// positive width and height.
+			if ((appStream == null) && (checkWidget == null) && (lastVariable.VisualRectangle != null))
+			{
+				// create annotation apprearance if it is missed or invalid
+				PdfVisualRectangle visualRectangle = lastVariable.VisualRectangle;
+
+				if ((visualRectangle.Width > 0) && (visualRectangle.Height > 0))
+				{
+					lastVariable.CreateAppearance(true);
+
+					if (lastVariable.NormalAppearance != null)
+					{
+						appStream = lastVariable.NormalAppearance.CosDictionary as PdfCosStream;
+					}
+				}
+			}
+
+			if (appStream != null)
+			{
+				PdfCosArray rect = lastVariable.CosDictionary[PdfNames.Rect] as PdfCosArray;
+
+				if (rect != null)
+				{
+					double llx = rect.GetElementAsNumber(0);
+					double lly = rect.GetElementAsNumber(1);
+					double urx = rect.GetElementAsNumber(2);
+					double ury = rect.GetElementAsNumber(3);
+
+					// Rect corners may come in any order, so each axis is reordered to run from
+					// low to high.
+					if (urx < llx)
+					{
+						double temp = urx;
+
+						urx = llx;
+						llx = temp;
+					}
+
+					if (ury < lly)
+					{
+						double temp = ury;
+
+						ury = lly;
+						lly = temp;
+					}
+
+					double width = urx - llx;
+					double height = ury - lly;
+
+					PdfCosArray appBBox = appStream[PdfNames.BBox] as PdfCosArray;
+
+					// Zero-size or oversized rectangles, 65535 units or more on a side, are
+					// skipped.
+					if ((appBBox != null) && (width != 0) && (height != 0) && (width < 65535) && (height < 65535))
+					{
+						double[] bbox = new double[4];
+
+						bbox[0] = appBBox.GetElementAsNumber(0);
+						bbox[1] = appBBox.GetElementAsNumber(1);
+						bbox[2] = appBBox.GetElementAsNumber(2);
+						bbox[3] = appBBox.GetElementAsNumber(3);
+
+						if (bbox[2] < bbox[0])
+						{
+							double temp = bbox[2];
+
+							bbox[2] = bbox[0];
+							bbox[0] = temp;
+						}
+
+						if (bbox[3] < bbox[1])
+						{
+							double temp = bbox[3];
+
+							bbox[3] = bbox[1];
+							bbox[1] = temp;
+						}
+
+						PdfCosArray usedMatrix = appStream[PdfNames.Matrix] as PdfCosArray;
+						PdfMatrix matrix = (usedMatrix != null) ? StubSettings.BuildBuilder(usedMatrix) : new PdfMatrix();
+
+						// modify transformed bbox to be same as annotation rectangle
+						StubSettings.SearchPlugin(matrix, bbox);
+
+						// WARNING! These scale factors don't have to be equal!
+						double scaleX = bbox[2] == bbox[0] ? 0 : width / (bbox[2] - bbox[0]);
+						double scaleY = bbox[3] == bbox[1] ? 0 : height / (bbox[3] - bbox[1]);
+
+						double x = llx - bbox[0] * scaleX;
+						double y = lly - bbox[1] * scaleY;
+
+						PdfRenderingGraphicsState gs = new PdfRenderingGraphicsState();
+						gs.CTM = new PdfMatrix(scaleX, 0, 0, scaleY, x, y);
+
+						PrintLine(appStream, gs, false);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// The same sixteen handlers must be detached in AllocateAspect. Both methods must be kept
+		/// in step, or parsers keep calling into this instance.
+		/// </summary>
+		private void SearchOutline ( QueueLayout lastVariable )
+		{
+			lastVariable.propStoreInstance += new ConnectionStream(ShowServer);
+			lastVariable.lineCache += new GroupFactory(CopyCondition);
+			lastVariable.dataDisposed += new FormEditor(TestStream);
+			lastVariable.generatorInstance += new DatabaseFactory(DeployMenuItem);
+			lastVariable.idHandle += new SymbolEventArgs(SplitSelection);
+			lastVariable.previousFilter += new ContextSerializer(SelectAssembly);
+			lastVariable.lastContainer += new GroupToken(UnregisterPartition);
+			lastVariable.rootFilter += new ActionToken(UnregisterToolbar);
+			lastVariable.urlMap += new PluginStream(SortPciture);
+			lastVariable.firstUri += new WindowSerializer(ViewSymbol);
+			lastVariable.dataHandle += new ConditionTable(CloseActivator);
+			lastVariable.managerID += new ConditionTable(DeployClient);
+			lastVariable.activeManager += new ConditionTable(FormatDrive);
+			lastVariable.lastManager += new ServerResolver(PrintLine);
+			lastVariable.rootLock += new PageTable(DisableForm);
+			lastVariable.parentTimer += new IconSet(RemovePlugin);
+		}
+
+		private void AllocateAspect ( QueueLayout lastVariable )
+		{
+			lastVariable.propStoreInstance -= new ConnectionStream(ShowServer);
+			lastVariable.lineCache -= new GroupFactory(CopyCondition);
+			lastVariable.dataDisposed -= new FormEditor(TestStream);
+			lastVariable.generatorInstance -= new DatabaseFactory(DeployMenuItem);
+			lastVariable.idHandle -= new SymbolEventArgs(SplitSelection);
+			lastVariable.previousFilter -= new ContextSerializer(SelectAssembly);
+			lastVariable.lastContainer -= new GroupToken(UnregisterPartition);
+			lastVariable.rootFilter -= new ActionToken(UnregisterToolbar);
+			lastVariable.urlMap -= new PluginStream(SortPciture);
+			lastVariable.firstUri -= new WindowSerializer(ViewSymbol);
+			lastVariable.dataHandle -= new ConditionTable(CloseActivator);
+			lastVariable.managerID -= new ConditionTable(DeployClient);
+			lastVariable.activeManager -= new ConditionTable(FormatDrive);
+			lastVariable.lastManager -= new ServerResolver(PrintLine);
+			lastVariable.rootLock -= new PageTable(DisableForm);
+			lastVariable.parentTimer -= new IconSet(RemovePlugin);
+		}
+
+		private void ShowServer ( PdfRenderingGraphicsState lastVariable )
+		{
+			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
+
+			matrix.Multiply(categoryDisposed, true);
+
+			parentColor.UpdateAspect(lastVariable, matrix);
+		}
+
+		private void CopyCondition ( PdfRenderingGraphicsState lastVariable )
+		{
+			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
+
+			matrix.Multiply(categoryDisposed, true);
+
+			parentColor.CopyStream(lastVariable, matrix);
+		}
+
+		private void TestStream ( PdfRenderingGraphicsState lastVariable )
+		{
+			parentColor.CopyAction(lastVariable);
+		}
+
+		private void DeployMenuItem ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, bool variableCache )
+		{
+			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
+
+			matrix.Multiply(categoryDisposed, true);
+
+			if (valuesPosition.StrokeColorSpace != null)
+			{
+				// Pattern strokes with a shading are drawn as: save state, set the path as clip,
+				// paint the shading, then restore. ClipDepth is lowered by one to undo the level
+				// the clip added.
+				if ((valuesPosition.StrokeColorSpace.Type == PdfColorSpaceType.Pattern) && (valuesPosition.StrokePattern != null))
+				{
+					if (valuesPosition.StrokePattern.Shading != null)
+					{
+						parentColor.UpdateAspect(valuesPosition, matrix);
+						parentColor.PublishServer(lastVariable, valuesPosition, matrix);
+						parentColor.JoinSymbol(valuesPosition.StrokePattern.Shading, valuesPosition, categoryDisposed, false, true);
+
+						parentColor.ChangePlugin();
+
+						valuesPosition.ClipDepth -= 1;
+
+						parentColor.CopyStream(valuesPosition, matrix);
+
+						return;
+					}
+
+					parentColor.UpdateAspect(valuesPosition, matrix);
+					parentColor.PublishServer(lastVariable, valuesPosition, matrix);
+					parentColor.TestStream(lastVariable, valuesPosition, categoryDisposed, true);
+
+					parentColor.ChangePlugin();
+
+					valuesPosition.ClipDepth -= 1;
+
+					parentColor.CopyStream(valuesPosition, matrix);
+
+					return;
+				}
+
+				parentColor.SplitControl(lastVariable, valuesPosition, matrix, variableCache);
+			}
+		}
+
+		private void SplitSelection ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, PdfFillMode variableCache, bool variableLength )
+		{
+			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
+
+			matrix.Multiply(categoryDisposed, true);
+
+			if (valuesPosition.FillColorSpace != null)
+			{
+				if ((valuesPosition.FillColorSpace.Type == PdfColorSpaceType.Pattern) && (valuesPosition.FillPattern != null))
+				{
+					if (valuesPosition.FillPattern.Shading != null)
+					{
+						parentColor.UpdateAspect(valuesPosition, matrix);
+						parentColor.SplitQueue(lastVariable, valuesPosition, matrix, variableCache, variableLength);
+						parentColor.JoinSymbol(valuesPosition.FillPattern.Shading, valuesPosition, categoryDisposed, variableLength, false);
+
+						parentColor.ChangePlugin();
+
+						valuesPosition.ClipDepth -= 1;
+
+						parentColor.CopyStream(valuesPosition, matrix);
+
+						return;
+					}
+
+					parentColor.UpdateAspect(valuesPosition, matrix);
+					parentColor.SplitQueue(lastVariable, valuesPosition, matrix, variableCache, variableLength);
+					parentColor.TestStream(lastVariable, valuesPosition, categoryDisposed, variableLength);
+
+					parentColor.ChangePlugin();
+
+					valuesPosition.ClipDepth -= 1;
+
+					parentColor.CopyStream(valuesPosition, matrix);
+
+					return;
+				}
+
+				parentColor.QuoteResource(lastVariable, valuesPosition, matrix, variableCache, variableLength);
+			}
+		}
+
+		/// <summary>
+		/// For fill and stroke combined, the fill is drawn first so that the stroke lies on top of
+		/// it.
+		/// </summary>
+		private void SelectAssembly ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, PdfFillMode variableCache, bool variableLength )
+		{
+			SplitSelection(lastVariable, valuesPosition, variableCache, variableLength);
+			DeployMenuItem(lastVariable, valuesPosition, variableLength);
+		}
+
+		private void UnregisterPartition ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, PdfFillMode variableCache, bool variableLength )
+		{
+			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
+
+			matrix.Multiply(categoryDisposed, true);
+
+			lastVariable.JoinSymbol();
+
+			parentColor.SplitQueue(lastVariable, valuesPosition, matrix, variableCache, variableLength);
+		}
+
+		private void UnregisterToolbar ()
+		{
+			parentColor.ChangePlugin();
+		}
+
+		private void SortPciture ( GraphicShading lastVariable, PdfRenderingGraphicsState valuesPosition )
+		{
+			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
+
+			matrix.Multiply(categoryDisposed, true);
+
+			parentColor.JoinSymbol(lastVariable, valuesPosition, matrix, true, false);
+		}
+
+		/// <summary>
+		/// The image handlers change the CTM in place for the provider call and then write the six
+		/// saved values back, so the graphics state is unchanged for later operators.
+		/// </summary>
+		private void CloseActivator ( GraphicImage lastVariable, PdfRenderingGraphicsState valuesPosition )
+		{
+			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
+
+			double a = valuesPosition.CTM.M11;
+			double b = valuesPosition.CTM.M12;
+			double c = valuesPosition.CTM.M21;
+			double d = valuesPosition.CTM.M22;
+			double e = valuesPosition.CTM.TX;
+			double f = valuesPosition.CTM.TY;
+
+			// The unmodified CTM copy in matrix is what gets passed, while the state passed
+			// alongside it holds the device CTM.
+			valuesPosition.CTM.Multiply(categoryDisposed, true);
+			parentColor.SortConnection(lastVariable, valuesPosition, matrix);
+
+			valuesPosition.CTM.M11 = a;
+			valuesPosition.CTM.M12 = b;
+			valuesPosition.CTM.M21 = c;
+			valuesPosition.CTM.M22 = d;
+			valuesPosition.CTM.TX = e;
+			valuesPosition.CTM.TY = f;
+		}
+
+		private void DeployClient ( GraphicImage lastVariable, PdfRenderingGraphicsState valuesPosition )
+		{
+			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
+
+			double a = valuesPosition.CTM.M11;
+			double b = valuesPosition.CTM.M12;
+			double c = valuesPosition.CTM.M21;
+			double d = valuesPosition.CTM.M22;
+			double e = valuesPosition.CTM.TX;
+			double f = valuesPosition.CTM.TY;
+
+			valuesPosition.CTM.Multiply(categoryDisposed, true);
+			parentColor.SearchOutline(lastVariable, valuesPosition, matrix);
+
+			valuesPosition.CTM.M11 = a;
+			valuesPosition.CTM.M12 = b;
+			valuesPosition.CTM.M21 = c;
+			valuesPosition.CTM.M22 = d;
+			valuesPosition.CTM.TX = e;
+			valuesPosition.CTM.TY = f;
+		}
+
+		private void FormatDrive ( GraphicImage lastVariable, PdfRenderingGraphicsState valuesPosition )
+		{
+			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
+
+			double a = valuesPosition.CTM.M11;
+			double b = valuesPosition.CTM.M12;
+			double c = valuesPosition.CTM.M21;
+			double d = valuesPosition.CTM.M22;
+			double e = valuesPosition.CTM.TX;
+			double f = valuesPosition.CTM.TY;
+
+			valuesPosition.CTM.Multiply(categoryDisposed, true);
+			parentColor.AllocateAspect(lastVariable, valuesPosition, matrix);
+
+			valuesPosition.CTM.M11 = a;
+			valuesPosition.CTM.M12 = b;
+			valuesPosition.CTM.M21 = c;
+			valuesPosition.CTM.M22 = d;
+			valuesPosition.CTM.TX = e;
+			valuesPosition.CTM.TY = f;
+		}
+
+		/// <summary>
+		/// Draws a form XObject, which here may be an annotation appearance, a soft mask or a Type
+		/// 3 glyph, through a child parser that shares this instance's handlers.
+		/// </summary>
+		private void PrintLine ( PdfCosStream lastVariable, PdfRenderingGraphicsState valuesPosition, bool variableCache )
+		{
+			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
+
+			PdfFormXObject xObject = new PdfFormXObject(lastVariable);
+			PdfMatrix xMatrix = xObject.Matrix;
+
+			if (xMatrix != null)
+			{
+				matrix.Multiply(xMatrix, false);
+			}
+
+			PdfRenderingGraphicsState gs = new PdfRenderingGraphicsState(valuesPosition);
+
+			gs.SortPath = true;
+			gs.CTM = matrix;
+			gs.HideActivator = "FormXObjectGS";
+
+			PdfCosArray bboxArray = lastVariable[PdfNames.BBox] as PdfCosArray;
+
+			if (bboxArray != null)
+			{
+				double[] bbox = ProcessStack.UpdateRegistry(bboxArray);
+
+				// A box of 32768, 32768, -32768, -32768 is inverted on both axes and is treated as
+				// having nothing to draw.
+				if ((bbox[0] == 32768) && (bbox[1] == 32768) && (bbox[2] == -32768) && (bbox[3] == -32768))
+				{
+					return;
+				}
+
+				if (bbox.Length >= 4)
+				{
+					GraphicPath clip = FreeConfig(bbox);
+
+					// A non-Normal blend mode or a soft mask opens a separate layer around the
+					// form, and that layer is closed by ViewAssistant after the content.
+					if (!(valuesPosition.BlendMode == PdfBlendMode.Normal) || (valuesPosition.SaveOptions != null))
+					{
+						if (!this.lastVariable)
+						{
+							StubSettings.SearchPlugin(matrix, bbox);
+						}
+
+						UnregisterDeployment(bbox, gs);
+					}
+
+					PdfTransparencyGroup transparencyGroup = xObject.TransparencyGroup as PdfTransparencyGroup;
+
+					if (transparencyGroup != null)
+					{
+						if (valuesPosition.BlendMode == PdfBlendMode.Normal && !this.lastVariable)
+						{
+							StubSettings.SearchPlugin(matrix, bbox);
+						}
+						DeployReference(bbox, gs, transparencyGroup);
+					}
+
+					ShowServer(gs);
+
+					matrix = gs.CTM;
+
+					// The form's bounding box becomes a clip under its own saved state, which
+					// UnregisterToolbar restores after parsing.
+					UnregisterPartition(clip, gs, PdfFillMode.Clip, false);
+
+					QueueLayout form = new QueueLayout(gs, timerAvailable, this.variableCache, variableLength);
+
+					form.PublishActivity = userDataID;
+					form.currentOptions = activeOptions;
+
+					form.Context = new PdfFormXObject(lastVariable);
+					form.IncreasePane = sessionCollection;
+
+					nodePosition.Add(form);
+
+					SearchOutline(form);
+
+					try
+					{
+						form.ParseContent(lastVariable.DecodedStream, true, false);
+					}
+					catch (PdfInvalidPageContentException)
+					{
+						if ((userDataID == PdfRenderingErrorHandling.Default) || (userDataID == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors))
+						{
+							throw;
+						}
+					}
+
+					form.HandleEndParsing();
+
+					AllocateAspect(form);
+
+					bool del = nodePosition.Remove(form);
+
+					UnregisterToolbar();
+
+					CopyCondition(gs);
+
+					if (transparencyGroup != null)
+					{
+						ProcessXmlFile(valuesPosition, transparencyGroup);
+					}
+
+					if (!(valuesPosition.BlendMode == PdfBlendMode.Normal) || (valuesPosition.SaveOptions != null))
+					{
+						ViewAssistant(valuesPosition);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Applies the soft mask, if any, by drawing the mask group into the mask target and then
+		/// switching back. The mask group is removed for the duration of the call so that drawing
+		/// the mask does not start a second transparency group.
+		/// </summary>
+		private void ViewSymbol ( PdfRenderingGraphicsState lastVariable )
+		{
+			if (lastVariable.SaveOptions != null)
+			{
+				double[] bbox = ProcessStack.UpdateRegistry(lastVariable.SaveOptions.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
+				PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
+
+				PdfMatrix savedCTM = lastVariable.CTM;
+
+				if (lastVariable.SaveOptions.Mask.Matrix != null)
+				{
+					matrix.Multiply(lastVariable.SaveOptions.Mask.Matrix, false);
+				}
+
+				if (!this.lastVariable)
+				{
+					StubSettings.SearchPlugin(matrix, bbox);
+					StubSettings.SearchPlugin(categoryDisposed, bbox);
+				}
+				else
+				{
+					lastVariable.CTM = matrix;
+				}
+
+				parentColor.DeployMenuItem(bbox, lastVariable);
+				// The saved CTM is put back right after the mask target is set up, because the
+				// flagged engine path replaced it.
+				lastVariable.CTM = savedCTM;
+
+				PdfRenderingGraphicsState gs = new PdfRenderingGraphicsState(lastVariable);
+
+				gs.SaveOptions = null;
+				gs.BlendMode = PdfBlendMode.Normal;
+				gs.FillAlpha = 1;
+				gs.StrokeAlpha = 1;
+
+				PdfGroupXObject group = lastVariable.SaveOptions.Mask.TransparencyGroup;
+				lastVariable.SaveOptions.Mask.TransparencyGroup = null;
+
+				PrintLine(lastVariable.SaveOptions.Mask.CosDictionary as PdfCosStream, gs, false);
+				lastVariable.SaveOptions.Mask.TransparencyGroup = group;
+
+				parentColor.SplitSelection(lastVariable);
+			}
+
+			parentColor.SelectAssembly(lastVariable);
+		}
+
+		/// <summary>
+		/// Builds a closed rectangle path from a bounding box: a move to the lower-left corner,
+		/// lines to the other three corners, then a close. Commands 1, 2 and 6 are used as written.
+		/// </summary>
+		private GraphicPath FreeConfig ( double[] lastVariable )
+		{
+			GraphicPathItem item = new GraphicPathItem();
+			item.ItemCommand = 1;
+			item.Points = new double[] { lastVariable[0], lastVariable[1] };
+
+			GraphicPath path = new GraphicPath(item);
+
+			item = new GraphicPathItem();
+			item.ItemCommand = 2;
+			item.Points = new[] { lastVariable[2], lastVariable[1] };
+			path.SplitQueue(item);
+
+			item = new GraphicPathItem();
+			item.ItemCommand = 2;
+			item.Points = new[] { lastVariable[2], lastVariable[3] };
+			path.SplitQueue(item);
+
+			item = new GraphicPathItem();
+			item.ItemCommand = 2;
+			item.Points = new[] { lastVariable[0], lastVariable[3] };
+			path.SplitQueue(item);
+
+			item = new GraphicPathItem();
+			item.ItemCommand = 6;
+			item.Points = new double[0];
+			path.SplitQueue(item);
+
+			return path;
+		}
+
+		private void GenerateDomain ( GraphicPattern lastVariable, PdfRenderingGraphicsState valuesPosition )
+		{
+			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
+
+			matrix.Multiply(categoryDisposed, true);
+			parentColor.ShowServer(lastVariable, valuesPosition, matrix);
+		}
+
+		private void SelectConfig ( GraphicPattern lastVariable )
+		{
+			parentColor.CopyCondition(lastVariable);
+		}
+
+		/// <summary>
+		/// Only tiling patterns are handled here; other pattern types leave the state unchanged.
+		/// </summary>
+		private void DisableForm ( PdfCosDictionary lastVariable, PdfRenderingGraphicsState valuesPosition, bool variableCache )
+		{
+			if (( int ) lastVariable.GetKeyValueAsNumber(PdfNames.PatternType, 1) == 1) // tiling
+			{
+				PdfTilingPattern tiling = null;
+
+				int paintType = ( int ) lastVariable.GetKeyValueAsNumber(PdfNames.PaintType, 1);
+
+				// Any paint type other than 1 is treated as uncolored.
+				if (paintType == 1)
+				{
+					tiling = new PdfColoredTilingPattern(1, 1);
+				}
+				else
+				{
+					tiling = new PdfUncoloredTilingPattern(1, 1);
+				}
+
+				tiling.PatternContainer = new PdfFormXObject(lastVariable as PdfCosStream);
+
+				GraphicPattern pattern = new GraphicPattern();
+
+				// A missing XStep or YStep is read as 0.
+				pattern.XStep = lastVariable.GetKeyValueAsNumber(PdfNames.XStep, 0);
+				pattern.YStep = lastVariable.GetKeyValueAsNumber(PdfNames.YStep, 0);
+
+				double[] values = new double[] { 1, 0, 0, 1, 0, 0 };
+				PdfCosArray matrix = lastVariable[PdfNames.Matrix] as PdfCosArray;
+
+				if (matrix != null)
+				{
+					values = ProcessStack.UpdateRegistry(matrix);
+				}
+
+				pattern.Matrix = new PdfMatrix(values[0], values[1], values[2], values[3], values[4], values[5]);
+
+				PdfRenderingGraphicsState gs = new PdfRenderingGraphicsState();
+				gs.CTM = new PdfMatrix(pattern.Matrix);
+
+				PdfCosArray bbox = lastVariable[PdfNames.BBox] as PdfCosArray;
+
+				if (bbox != null)
+				{
+					double[] rectangle = ProcessStack.UpdateRegistry(bbox);
+
+					if (rectangle.Length >= 4)
+					{
+						pattern.Bbox = rectangle;
+						GenerateDomain(pattern, gs);
+
+						QueueLayout tpl = new QueueLayout(gs, timerAvailable, this.variableCache, variableLength);
+
+						tpl.Context = tiling.PatternContainer;
+						tpl.IncreasePane = sessionCollection;
+
+						SearchOutline(tpl);
+
+						tpl.ParseContent((lastVariable as PdfCosStream).DecodedStream, true, true);
+
+						AllocateAspect(tpl);
+
+						SelectConfig(pattern);
+					}
+				}
+
+				PdfPatternColorSpace patternColorSpace = null;
+				double[] color = null;
+
+				if (variableCache)
+				{
+					color = valuesPosition.StrokeColor;
+					valuesPosition.StrokePattern = pattern;
+					patternColorSpace = valuesPosition.StrokeColorSpace as PdfPatternColorSpace;
+				}
+				else
+				{
+					color = valuesPosition.FillColor;
+					valuesPosition.FillPattern = pattern;
+					patternColorSpace = valuesPosition.FillColorSpace as PdfPatternColorSpace;
+				}
+
+				// Uncolored patterns take their single paint color from the current color, turned
+				// into opaque ARGB when the base color space is a device space.
+				if (paintType == 2)
+				{
+					PdfColorSpace cs = null;
+
+					// patternColorSpace is dereferenced without a check, so a paint type 2 pattern
+					// used without a pattern color space here will throw.
+					if (patternColorSpace.CosObject is PdfCosArray csarr)
+					{
+						if (csarr.Length > 1)
+						{
+							if (csarr[1] is PdfCosName name)
+							{
+								switch (name.Value)
+								{
+									case "/DeviceRGB":
+									cs = new PdfRgbColorSpace();
+									break;
+
+									case "/DeviceCMYK":
+									cs = new PdfCmykColorSpace();
+									break;
+
+									case "/DeviceGray":
+									cs = new PdfGrayColorSpace();
+									break;
+								}
+
+								if (cs != null)
+								{
+									byte[] rgb = new byte[3];
+									cs.ConvertToRgb(color, 0, rgb, 0);
+									// Example: RGB 255,128,0 gives 0xFFFF8000.
+									pattern.ArgbFill = unchecked(( int ) 0xff000000) + (rgb[0] << 16) + (rgb[1] << 8) + rgb[2];
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+
+		private void RemovePlugin ( PdfRenderingGraphicsState lastVariable )
+		{
+			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
+
+			matrix.Multiply(categoryDisposed, true);
+
+			// Type 3 style glyphs are drawn as form content; every other glyph outline is gathered
+			// into a single path placed at each glyph's position.
+			if (lastVariable.SplitStore.SortPciture.SplitControl.FindOutline == DomainScope.userDataID)
+			{
+				DisconnectOptions(lastVariable);
+			}
+			else
+			{
+				PdfMatrix pdfGlyphMatrix = null;
+
+				GraphicPath pdfGlyphPath = new GraphicPath();
+
+				for (int index = 0; index < lastVariable.SaveEditor.Count; index++)
+				{
+					pdfGlyphMatrix = new PdfMatrix(lastVariable.InsertAction);
+
+					pdfGlyphMatrix.TX = lastVariable.SaveEditor[index].X;
+					pdfGlyphMatrix.TY = lastVariable.SaveEditor[index].Y;
+
+					if (lastVariable.SaveEditor[index].VectorGlyph != null)
+					{
+						for (int i = 0; i < lastVariable.SaveEditor[index].VectorGlyph.UpdateRegistry.Count; i++)
+						{
+							GraphicPath path = new GraphicPath(lastVariable.SaveEditor[index].VectorGlyph.UpdateRegistry[i]);
+
+							path.SelectAssembly(pdfGlyphMatrix);
+							path.ChangePlugin(pdfGlyphMatrix.TX, pdfGlyphMatrix.TY);
+							path.JoinSymbol();
+							pdfGlyphPath.QuoteResource(path);
+						}
+					}
+				}
+
+				pdfGlyphPath.PublishServer();
+
+				// Any text mode except plain clip first applies the clip path left over from
+				// earlier clip-mode text, then clears it.
+				if (lastVariable.TextRenderingMode != PdfTextRenderingMode.Clip)
+				{
+					if (lastVariable.ReplaceContext != null)
+					{
+						UnregisterPartition(lastVariable.ReplaceContext, lastVariable, PdfFillMode.Clip, false);
+						lastVariable.ReplaceContext = null;
+					}
+				}
+
+				switch (lastVariable.TextRenderingMode) // How text is to be rendered
+				{
+					case PdfTextRenderingMode.Fill:
+					SplitSelection(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					break;
+
+					case PdfTextRenderingMode.Stroke:
+					DeployMenuItem(pdfGlyphPath, lastVariable, true);
+					break;
+
+					case PdfTextRenderingMode.FillStroke:
+					SplitSelection(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					DeployMenuItem(pdfGlyphPath, lastVariable, true);
+					break;
+
+					case PdfTextRenderingMode.FillClip:
+					SplitSelection(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					UnregisterPartition(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					break;
+
+					case PdfTextRenderingMode.StrokeClip:
+					DeployMenuItem(pdfGlyphPath, lastVariable, true);
+					UnregisterPartition(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					break;
+
+					case PdfTextRenderingMode.FillStrokeClip:
+					SplitSelection(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					DeployMenuItem(pdfGlyphPath, lastVariable, true);
+					UnregisterPartition(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					break;
+
+					// Plain clip mode only collects the glyph outlines; the clip is applied when
+					// text is next drawn in a different mode.
+					case PdfTextRenderingMode.Clip:
+					if (lastVariable.ReplaceContext != null)
+					{
+						lastVariable.ReplaceContext.QuoteResource(pdfGlyphPath);
+					}
+					else
+					{
+						lastVariable.ReplaceContext = pdfGlyphPath;
+					}
+					break;
+				}
+			}
+		}
+
+		private void DisconnectOptions ( PdfRenderingGraphicsState lastVariable )
+		{
+			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
+
+			PdfMatrix tempMatrix = null;
+			ClientScope clientScope = lastVariable.SplitStore.SortPciture.SplitControl as ClientScope;
+			// A glyph without its own resources takes the page resources.
+			if (lastVariable.FontDictionary[PdfNames.Resources] == null)
+			{
+				lastVariable.FontDictionary[PdfNames.Resources] = valuesPosition.CosDictionary[PdfNames.Resources];
+			}
+			// The state is copied so that setting the stroke color to the fill color does not
+			// affect the caller's state.
+			lastVariable = new PdfRenderingGraphicsState(lastVariable);
+			lastVariable.StrokeColor = lastVariable.FillColor;
+			lastVariable.StrokeColorSpace = lastVariable.FillColorSpace;
+
+			double[] glyphRectangle = new double[3];
+
+			for (int index = 0; index < lastVariable.SaveEditor.Count; index++)
+			{
+				tempMatrix = new PdfMatrix(lastVariable.InsertAction);
+
+				tempMatrix.TX = lastVariable.SaveEditor[index].X;
+				tempMatrix.TY = lastVariable.SaveEditor[index].Y;
+
+				lastVariable.CTM = new PdfMatrix(matrix);
+				lastVariable.CTM.Multiply(tempMatrix);
+
+				PdfMatrix fontMatrix = clientScope.EnableDeployment;
+
+				PdfStream glyphStream = clientScope.OpenDatabase(lastVariable.SaveEditor[index].GlyphIndex);
+
+				if (glyphStream != null)
+				{
+					lastVariable.SplitStore.DeployReference(lastVariable.SaveEditor[index].GlyphIndex, glyphRectangle);
+
+					// A glyph extent of 0 is replaced with 10, so the box becomes -100 to 100
+					// instead of collapsing to a point.
+					if (glyphRectangle[2] == 0)
+					{
+						glyphRectangle[2] = 10;
+					}
+
+					glyphStream.Position = 0;
+
+					byte[] data = new byte[glyphStream.Length];
+					int count = glyphStream.Read(data, 0, data.Length);
+
+					PdfCosStream contentStream = new PdfCosStream();
+					contentStream.Stream = data;
+
+					PdfCosArray rectArray = new PdfCosArray();
+
+					// The form box is ten times the glyph extent in each direction. Example: an
+					// extent of 50 gives -500 to 500.
+					rectArray.Add(new PdfCosNumber(-glyphRectangle[2] * 10));
+					rectArray.Add(new PdfCosNumber(-glyphRectangle[2] * 10));
+					rectArray.Add(new PdfCosNumber(glyphRectangle[2] * 10));
+					rectArray.Add(new PdfCosNumber(glyphRectangle[2] * 10));
+					contentStream[PdfNames.BBox] = rectArray;
+
+					PdfCosArray matrixArray = new PdfCosArray();
+					matrixArray.Add(new PdfCosNumber(fontMatrix.M11));
+					matrixArray.Add(new PdfCosNumber(fontMatrix.M12));
+					matrixArray.Add(new PdfCosNumber(fontMatrix.M21));
+					matrixArray.Add(new PdfCosNumber(fontMatrix.M22));
+					matrixArray.Add(new PdfCosNumber(fontMatrix.TX));
+					matrixArray.Add(new PdfCosNumber(fontMatrix.TY));
+					contentStream[PdfNames.Matrix] = matrixArray;
+
+					contentStream[PdfNames.Resources] = lastVariable.FontDictionary[PdfNames.Resources];
+
+					// render xobjectform as glyph, use recursion after all (hopefully no stack overflow)
+					PrintLine(contentStream, lastVariable, true);
+				}
+			}
+		}
+
+		private void DeployReference ( double[] lastVariable, PdfRenderingGraphicsState valuesPosition, PdfTransparencyGroup variableCache )
+		{
+			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
+
+			matrix.Multiply(categoryDisposed, true);
+
+			// The box is copied before being transformed, because the caller keeps using the
+			// untransformed array as the form clip.
+			double[] pdfBbox = new double[lastVariable.Length];
+			Array.Copy(lastVariable, pdfBbox, lastVariable.Length);
+
+			StubSettings.SearchPlugin(categoryDisposed, pdfBbox);
+
+			parentColor.SortPciture(lastVariable, pdfBbox, valuesPosition, matrix, variableCache);
+		}
+
+		private void ProcessXmlFile ( PdfRenderingGraphicsState lastVariable, PdfTransparencyGroup valuesPosition )
+		{
+			parentColor.CloseActivator(lastVariable, valuesPosition);
+		}
+
+		private void UnregisterDeployment ( double[] lastVariable, PdfRenderingGraphicsState valuesPosition )
+		{
+			double[] pdfBboxCopy = new double[lastVariable.Length];
+			Array.Copy(lastVariable, pdfBboxCopy, lastVariable.Length);
+
+			StubSettings.SearchPlugin(categoryDisposed, pdfBboxCopy);
+
+			parentColor.UnregisterPartition(pdfBboxCopy, valuesPosition);
+		}
+
+		private void ViewAssistant ( PdfRenderingGraphicsState lastVariable )
+		{
+			parentColor.UnregisterToolbar(lastVariable);
+		}
+	}
+}

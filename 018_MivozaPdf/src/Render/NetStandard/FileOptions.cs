@@ -1,0 +1,976 @@
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+using System;
+using System.Collections.Generic;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// Canvas that draws onto one pixel surface, keeping a stack of drawing states. The bottom
+    /// state always stays on the stack, so Peek never fails.
+    /// </summary>
+    internal class FileOptions
+    {
+        /// <summary>
+        /// Each entry holds a blend mode, a clip region with optional soft mask, and an optional
+        /// name used by SplitSelection.
+        /// </summary>
+        private Stack<SolutionHelper> stateStack;
+
+        private ActivityProvider renderParams;
+        private ConfigHelper maskParams;
+        private WindowOptions scanBuffer;
+
+        private PdfMatrix patternMatrix;
+
+        /// <summary>
+        /// Indexed by the integer value of PdfBlendMode. Slots 12 to 15 reuse PageTree, the same
+        /// type as slot 0, so those mode values draw with the slot 0 renderer.
+        /// </summary>
+        private XmlFileAttribute[] blendRenderers;
+
+        private object userData;
+        internal object SplitQueue
+        {
+            get { return userData; }
+            set { userData = value; }
+        }
+
+        /// <summary>
+        /// Transform applied to geometry. SortConnection always rebuilds it as baseMatrix times the
+        /// given matrix.
+        /// </summary>
+        private PdfMatrix currentMatrix;
+        private PdfMatrix baseMatrix;
+        internal PdfMatrix PublishServer { get { return baseMatrix; } }
+
+        private PdfRenderingSurface surface;
+        internal PdfRenderingSurface ChangePlugin { get { return surface; } }
+
+        /// <summary>
+        /// The root state's clip starts as the full surface bounds, and has no soft mask yet.
+        /// </summary>
+        internal FileOptions(PdfRenderingSurface targetSurface)
+        {
+            surface = targetSurface;
+
+            currentMatrix = new PdfMatrix();
+            baseMatrix = new PdfMatrix();
+            patternMatrix = new PdfMatrix();
+
+            renderParams = new ActivityProvider();
+            scanBuffer = new WindowOptions();
+            maskParams = new ConfigHelper();
+
+            stateStack = new Stack<SolutionHelper>();
+            // Both clip rectangles start equal to the surface bounds. lastVariable is the one
+            // every draw call reads as its limits.
+            DeviceSet clipState = new DeviceSet();
+            clipState.variableLength = new BoundingBox(targetSurface.Bounds);
+            clipState.lastVariable = new BoundingBox(targetSurface.Bounds);
+            SolutionHelper rootState = new SolutionHelper();
+            rootState.valuesPosition = clipState;
+            stateStack.Push(rootState);
+
+            blendRenderers = new XmlFileAttribute[16];
+            blendRenderers[0] = new PageTree();
+            blendRenderers[1] = new QueueSerializer();
+            blendRenderers[2] = new PaneSet();
+            blendRenderers[3] = new ClientEditor();
+            blendRenderers[4] = new FunctionFactory();
+            blendRenderers[5] = new ImageLayout();
+            blendRenderers[6] = new ConditionSerializer();
+            blendRenderers[7] = new PaneSettings();
+            blendRenderers[8] = new ResourceFactory();
+            blendRenderers[9] = new FormSettings();
+            blendRenderers[10] = new AssistantStack();
+            blendRenderers[11] = new FileTree();
+            blendRenderers[12] = new PageTree();
+            blendRenderers[13] = new PageTree();
+            blendRenderers[14] = new PageTree();
+            blendRenderers[15] = new PageTree();
+        }
+
+        /// <summary>
+        /// Returns the soft mask of the top state, or null when none is set.
+        /// </summary>
+        internal IMaskRenderingSurface JoinSymbol()
+        {
+            return stateStack.Peek().valuesPosition.valuesPosition;
+        }
+
+        /// <summary>
+        /// Start from a copy of baseMatrix so the caller's matrix is never changed. Repeated calls
+        /// replace currentMatrix rather than accumulate onto it.
+        /// </summary>
+        internal void SortConnection(PdfMatrix matrix)
+        {
+            currentMatrix = new PdfMatrix(baseMatrix);
+            currentMatrix.Multiply(matrix);
+        }
+
+        internal void DisconnectServer(PdfMatrix matrix)
+        {
+            baseMatrix = new PdfMatrix(matrix);    
+        }
+
+        internal void SearchOutline(PdfMatrix matrix)
+        {
+            patternMatrix = new PdfMatrix(matrix);
+        }
+
+        /// <summary>
+        /// Reports the top state's clip rectangle through the ref parameters.
+        /// </summary>
+        internal void AllocateAspect(ref int x, ref int y, ref int width, ref int height)
+        {
+            SolutionHelper currentFOPS = stateStack.Peek();
+            x = currentFOPS.valuesPosition.lastVariable.X1;
+            y = currentFOPS.valuesPosition.lastVariable.Y1;
+            width = currentFOPS.valuesPosition.lastVariable.Width;
+            height = currentFOPS.valuesPosition.lastVariable.Height;
+        }
+
+        internal void ShowServer(byte channel0, byte channel1, byte channel2, byte channel3)
+        {
+            surface.Clear(channel0, channel1, channel2, channel3);
+        }
+
+        /// <summary>
+        /// Pushes a copy of the top state tagged with name. The clip region is copied, so later
+        /// clipping does not change the state below.
+        /// </summary>
+        internal void CopyCondition(string name)
+        {
+            SolutionHelper state = new SolutionHelper(stateStack.Peek());
+            state.lastVariable = name;
+            stateStack.Push(state);
+        }
+
+        internal void TestStream(PdfBlendMode blendMode)
+        {
+            stateStack.Peek().variableCache = blendMode;    
+        }
+
+        internal PdfBlendMode DeployMenuItem()
+        {
+            return stateStack.Peek().variableCache;    
+        }
+
+        /// <summary>
+        /// Pops the state saved under name together with every state above it. A null name pops
+        /// only the top state. The root state is never popped. If name is not found, popping stops
+        /// once only the root is left.
+        /// </summary>
+        internal void SplitSelection(String name)
+        {
+            if(stateStack.Count > 1)
+            {
+                SolutionHelper currentFOPS;
+
+                if(name != null)
+                {
+                    currentFOPS = stateStack.Pop();
+                    for (; currentFOPS.lastVariable != name;)
+                    {
+                        if(stateStack.Count <= 1)
+                        {
+                            break;
+                        }
+
+                        currentFOPS = stateStack.Pop();
+                    }
+                }
+                else
+                {
+                    stateStack.Pop();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Strokes a path with the top state's clip, blend mode and soft mask. color is in R, G, B,
+        /// A order.
+        /// </summary>
+        internal void SelectAssembly(GraphicPath path, StrokeContext stroke, Boolean renderFlag, Byte[] color)
+        {
+            // Resets the shared scan buffer before each rasterisation, because the same buffer is
+            // reused by every draw call.
+            scanBuffer.SearchPlugin();
+
+            // The path is flattened untransformed and currentMatrix is applied during stroking, so
+            // the flattening tolerance follows the matrix expansion.
+            Double expansion = currentMatrix.Expansion;
+            if (expansion < 1) // cannot go less than 1 as this would create blurry lines
+            {
+                expansion = 1;
+            }
+
+            NetworkHelper clippingPath = new NetworkHelper(expansion);
+            clippingPath.DeployMenuItem(path.Start, new PdfMatrix(), false);
+
+            SolutionHelper currentFOPS = stateStack.Peek();
+            TreeNodeStream rasterizer = new TreeNodeStream(scanBuffer);
+            rasterizer.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);          
+            rasterizer.DisableForm(clippingPath, stroke, currentMatrix, 1.0f, false, renderFlag);
+
+            // Packs R, G, B, A into ARGB. For example (255, 0, 0, 128) gives 0x80FF0000. An alpha
+            // of 128 or more sets the sign bit, which is harmless here because only the bits
+            // matter.
+            int argb = (color[3] << 24) + (color[0] << 16) + (color[1] << 8) + color[2];
+
+            BitmapLayout spanRenderer = surface.DisableForm(argb);
+            spanRenderer.parentColor = blendRenderers[(int)currentFOPS.variableCache];
+
+            // When the state has a soft mask, maskParams is reused and aligned to the clip
+            // rectangle's origin and size. Otherwise the mask field is cleared so a mask from a
+            // previous call is not applied.
+            if (currentFOPS.valuesPosition.valuesPosition != null)
+            {
+                maskParams.CopyAction(currentFOPS.valuesPosition.valuesPosition, currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.Width, currentFOPS.valuesPosition.lastVariable.Height);
+                renderParams.sessionCollection = maskParams;
+            }
+            else
+            {
+                renderParams.sessionCollection = null;
+            }
+
+            AssemblyDesigner renderer = new AssemblyDesigner();
+            renderer.UpdateRegistry(rasterizer, renderParams, spanRenderer, false);
+        }
+
+        /// <summary>
+        /// Fills a path. Unlike stroking, the path is flattened already transformed by
+        /// currentMatrix.
+        /// </summary>
+        internal void UnregisterPartition(GraphicPath path, PdfFillMode fillMode, Boolean renderFlag, Byte[] color)
+        {
+            scanBuffer.SearchPlugin();
+
+            NetworkHelper clippingPath = new NetworkHelper(1);
+            clippingPath.DeployMenuItem(path.Start, currentMatrix, true);
+
+            SolutionHelper currentFOPS = stateStack.Peek();
+            TreeNodeStream rasterizer = new TreeNodeStream(scanBuffer);
+            rasterizer.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);
+            rasterizer.CloseActivator(clippingPath, 0);
+            rasterizer.SearchOutline(fillMode);
+
+            Int32 argb = (color[3] << 24) + (color[0] << 16) + (color[1] << 8) + color[2];
+            BitmapLayout spanRenderer = surface.DisableForm(argb);
+            // Set only for this render and reset afterwards, so the shared renderParams does not
+            // carry it into later calls.
+            renderParams.nodePosition = renderFlag;
+            spanRenderer.parentColor = blendRenderers[(int)currentFOPS.variableCache];
+
+            if (currentFOPS.valuesPosition.valuesPosition != null)
+            {
+                maskParams.CopyAction(currentFOPS.valuesPosition.valuesPosition, currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.Width, currentFOPS.valuesPosition.lastVariable.Height);
+                renderParams.sessionCollection = maskParams;
+            }
+            else
+            {
+                renderParams.sessionCollection = null;
+            }
+
+            AssemblyDesigner renderer = new AssemblyDesigner();
+            renderer.UpdateRegistry(rasterizer, renderParams, spanRenderer, false);
+            renderParams.nodePosition = false;
+        }
+
+        /// <summary>
+        /// Intersects the top state's clip with a path, filled or stroked. The result is rasterised
+        /// into a new mask surface covering only the covered bounds.
+        /// </summary>
+        internal void UnregisterToolbar(GraphicPath path, StrokeContext stroke, PdfFillMode fillMode, Boolean clipFlag)
+        {
+            scanBuffer.SearchPlugin();
+
+            NetworkHelper clippingPath = new NetworkHelper(1);
+            if (stroke != null)
+            {
+                clippingPath.DeployMenuItem(path.Start, new PdfMatrix(), false);
+            }
+            else
+            {
+                clippingPath.DeployMenuItem(path.Start, currentMatrix, true);
+            }
+
+            SolutionHelper currentFOPS = stateStack.Peek();
+            TreeNodeStream rasterizer = new TreeNodeStream(scanBuffer);
+            // When the state's flag is set and clipFlag is true, rasterisation uses an effectively
+            // unbounded window, and the result is not cut to the current clip rectangle.
+            if (currentFOPS.valuesPosition.categoryDisposed && clipFlag)
+            {
+                rasterizer.ShowServer(-999999.0f, -999999.0f, 999999.0f, 999999.0f);
+            }
+            else
+            {
+                rasterizer.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);
+            }
+
+            IMaskRenderingSurface maskSurface;
+
+            if (stroke != null)
+            {
+                // The stroke width is scaled by M11. When M11 is close to zero, as with a
+                // 90-degree rotation, M12 is used instead.
+                Double lineScale = currentMatrix.M11;
+                if (lineScale < 0.0001)
+                {
+                    lineScale = currentMatrix.M12;
+                }
+
+                rasterizer.DisableForm(clippingPath, stroke, currentMatrix, lineScale, false, false);
+            }
+            else
+            {
+                rasterizer.CloseActivator(clippingPath, 0);
+                rasterizer.SearchOutline(fillMode);
+            }
+
+            maskSurface = null;
+            // Bounds come from the rasterizer's coverage extents, with max + 1 making them
+            // exclusive. If nothing was covered, an empty box is used.
+            BoundingBox bounds = rasterizer.filterInitialized.JoinSymbol ? new BoundingBox(rasterizer.filterInitialized.userDataID, rasterizer.filterInitialized.categoryDisposed, rasterizer.filterInitialized.parentColor + 1, rasterizer.filterInitialized.nodePosition + 1) : new BoundingBox();
+
+            if (!(currentFOPS.valuesPosition.categoryDisposed && clipFlag))
+            {
+                if (bounds.X2 > currentFOPS.valuesPosition.lastVariable.X2)
+                {
+                    bounds.X2 = currentFOPS.valuesPosition.lastVariable.X2;
+                }
+
+                if (bounds.Y2 > currentFOPS.valuesPosition.lastVariable.Y2)
+                {
+                    bounds.Y2 = currentFOPS.valuesPosition.lastVariable.Y2;
+                }
+            }
+
+            // An empty or inverted box leaves maskSurface null. That null is still passed to
+            // CopyStream below.
+            if (bounds.X2 > bounds.X1 && bounds.Y2 > bounds.Y1)
+            {
+                maskSurface = surface.CloseActivator(bounds.X1, bounds.Y1, bounds.Width, bounds.Height);
+                BitmapLayout spanRenderer = (maskSurface.GetMaskRenderer() as BitmapLayout);
+
+                // This case is rendered without the old mask because CopyStream below is given the
+                // old mask to combine with.
+                if(currentFOPS.valuesPosition.valuesPosition != null && currentFOPS.valuesPosition.categoryDisposed && clipFlag)
+                {
+                    renderParams.sessionCollection = null;
+                }
+                else
+                {
+                    if (currentFOPS.valuesPosition.valuesPosition != null)
+                    {
+                        maskParams.CopyAction(currentFOPS.valuesPosition.valuesPosition, currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.Width, currentFOPS.valuesPosition.lastVariable.Height);
+                        renderParams.sessionCollection = maskParams;
+                    }
+                    else
+                    {
+                        renderParams.sessionCollection = null;
+                    }
+                }
+
+                AssemblyDesigner renderer = new AssemblyDesigner();
+                renderer.UpdateRegistry(rasterizer, renderParams, spanRenderer, false);
+            }
+
+            currentFOPS.valuesPosition.CopyStream(maskSurface, bounds, clipFlag);
+        }
+
+        /// <summary>
+        /// Sets the clip to a device rectangle intersected with the current clip. When the state
+        /// keeps a source mask, the mask is cut out of that source for the new bounds.
+        /// </summary>
+        internal void SortPciture(int x, int y, int width, int height)
+        {
+            SolutionHelper currentFOPS = stateStack.Peek();
+
+            BoundingBox clipBounds = new BoundingBox(x, y, x + width, y + height);
+            clipBounds = BoundingBox.Intersect(clipBounds, currentFOPS.valuesPosition.lastVariable);
+
+            IMaskRenderingSurface mask = null;
+            if(currentFOPS.valuesPosition.variableCache != null)
+            {
+                mask = currentFOPS.valuesPosition.variableCache.Extract(clipBounds);
+            }
+
+            currentFOPS.valuesPosition.CopyStream(mask, clipBounds, false);
+        }
+
+        /// <summary>
+        /// Hands a soft mask to the top state's clip region.
+        /// </summary>
+        internal void CloseActivator(IMaskRenderingSurface mask)
+        {
+            SolutionHelper currentFOPS = stateStack.Peek();
+            currentFOPS.valuesPosition.CopyAction(mask);    
+        }
+
+        /// <summary>
+        /// Draws an image into the unit square mapped by currentMatrix. The image matrix maps
+        /// device pixels back to image pixels. For example, with a 200x100 image, scaling by 1/200
+        /// and 1/100 maps the image onto the unit square before inverting.
+        /// </summary>
+        internal void DeployClient(DeploymentType image, DeploymentType mask, Boolean renderFlag)
+        {
+            PdfMatrix imageMatrix = new PdfMatrix(currentMatrix);
+            imageMatrix.Multiply(PdfMatrix.ScaledMatrix(1.0 / image.RemovePlugin.Width, 1.0 / image.RemovePlugin.Height));
+            imageMatrix.Invert();
+            image.DisableForm = new PaneInvoker(imageMatrix);
+
+            if (mask != null)
+            {
+                PdfMatrix maskMatrix = new PdfMatrix(currentMatrix);
+                maskMatrix.Multiply(PdfMatrix.ScaledMatrix(1.0 / mask.RemovePlugin.Width, 1.0 / mask.RemovePlugin.Height));
+                maskMatrix.Invert();
+
+                mask.DisableForm = new PaneInvoker(maskMatrix);
+
+                mask.SelectConfig();
+            }
+
+            scanBuffer.SearchPlugin();
+
+            // create transformed clipping path
+
+            var unitSquare = new GraphicPath();
+            // The unit square outline, transformed by currentMatrix, is the area the image covers
+            // on the page.
+            unitSquare.SearchOutline(0, 0);
+            unitSquare.ShowServer(1, 0);
+            unitSquare.ShowServer(1, 1);
+            unitSquare.ShowServer(0, 1);
+            unitSquare.JoinSymbol();
+
+            NetworkHelper clippingPath = new NetworkHelper(1.0f);
+            clippingPath.DeployMenuItem(unitSquare.Start, currentMatrix, false);
+
+            SolutionHelper currentFOPS = stateStack.Peek();
+
+            TreeNodeStream lrs = new TreeNodeStream(scanBuffer);
+            lrs.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);
+            lrs.CloseActivator(clippingPath, 0);
+
+            AssemblyDesigner lr;
+
+            // Colour 0 is only a placeholder, because pixel values come from the image source
+            // passed to BuildBuilder.
+            BitmapLayout pi = surface.DisableForm(0);
+            pi.parentColor = blendRenderers[(int)currentFOPS.variableCache];
+
+            if (currentFOPS.valuesPosition.valuesPosition != null)
+            {
+                maskParams.CopyAction(currentFOPS.valuesPosition.valuesPosition, currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.Width, currentFOPS.valuesPosition.lastVariable.Height);
+                renderParams.sessionCollection = maskParams;
+            }
+            else
+            {
+                renderParams.sessionCollection = null;
+            }
+
+            lr = new AssemblyDesigner();
+            renderParams.nodePosition = renderFlag;
+            lr.BuildBuilder(lrs, renderParams, pi, image);
+            renderParams.nodePosition = false;
+        }
+
+        /// <summary>
+        /// Measures the rendered size in device pixels from the transformed unit square's edges,
+        /// rounded to the nearest pixel. For example, a scale of (150, 80) gives width 150 and
+        /// height 80.
+        /// </summary>
+        private void FormatDrive(out int width, out int height)
+        {
+            PdfPoint vpoh1 = currentMatrix.TransformPoint(0, 0);
+            PdfPoint vpoh2 = currentMatrix.TransformPoint(1, 0);
+            PdfPoint vpov2 = currentMatrix.TransformPoint(1, 1);
+            width = (Int32)(Math.Sqrt((vpoh2.X - vpoh1.X) * (vpoh2.X - vpoh1.X) + (vpoh2.Y - vpoh1.Y) * (vpoh2.Y - vpoh1.Y)) + 0.5);
+            // Height is measured along the edge from (1,0) to (1,1), so a skewed matrix still
+            // gives the true side length.
+            height = (Int32)(Math.Sqrt((vpov2.X - vpoh2.X) * (vpov2.X - vpoh2.X) + (vpov2.Y - vpoh2.Y) * (vpov2.Y - vpoh2.Y)) + 0.5);
+        }
+
+        internal void PrintLine(PdfVisualImage image, Double opacity, Boolean renderFlag)
+        {
+            Int32 pixelWidth;
+            Int32 pixelHeight;
+
+            FormatDrive(out pixelWidth, out pixelHeight);
+
+            DeploymentType source;
+
+            
+            // The first source type is used when the image is downscaled, not enlarged, or when
+            // Interpolate is set. The second is used only when the image is enlarged without
+            // interpolation.
+            if (pixelWidth <= image.Width && pixelHeight <= image.Height || image.Interpolate)
+            {
+                // Opacity from 0 to 1 becomes a byte, rounded. For example, 0.5 gives 128.
+                source = new PartitionEventArgs(image, null, (Byte)(opacity * 255 + 0.5));
+            }
+            else
+            {
+                source = new PaneManager(image, null, (Byte)(opacity * 255 + 0.5));
+            }
+
+            DeployClient(source, null, renderFlag);
+        }
+
+        internal void ViewSymbol(PdfVisualImage image, Double opacity, Boolean renderFlag)
+        {
+            Int32 pixelWidth;
+            Int32 pixelHeight;
+
+            FormatDrive(out pixelWidth, out pixelHeight);
+
+            DeploymentType source;
+            DeploymentType maskSource = null;
+
+            // Only 1-bit and 8-bit masks are handled. Any other depth leaves maskSource null, so
+            // the image draws unmasked.
+            if (image.Mask != null)
+            {
+                switch (image.Mask.BitsPerComponent)
+                {
+                    case 1:
+                        {
+                            // Decode table for the 1-bit mask.
+                            Byte[] decode = new Byte[]{0, 0, 0, 255, 255, 255, 255, 255};
+
+                            if (pixelWidth <= image.Mask.Width && pixelHeight <= image.Mask.Height || image.Mask.Interpolate)
+                            {
+                                ImageEditor editor = new ImageEditor();
+                                editor.SortConnection(new ActionLoader(), true);
+                                maskSource = new ConditionLayout(image.Mask, null, editor, decode, (Byte)(opacity * 255 + 0.5));
+                            }
+                            else
+                            {
+                                maskSource = new OptionsLayout(image.Mask, null, decode, (Byte)(opacity * 255 + 0.5));
+                            }
+                        }
+                        break;
+
+                    case 8:
+                        {
+                            if (pixelWidth <= image.Mask.Width && pixelHeight <= image.Mask.Height || image.Mask.Interpolate)
+                            {
+                                ImageEditor editor = new ImageEditor();
+                                editor.SortConnection(new ActionLoader(), true);
+                                maskSource = new OptionsCollection(image.Mask, null, editor, (Byte)(opacity * 255 + 0.5));
+                            }
+                            else
+                            {
+                                maskSource = new MenuItemOptions(image.Mask, null, (Byte)(opacity * 255 + 0.5));
+                            }
+                        }
+                        break;
+                }
+            }
+
+            // The mask is passed both inside the image source and to DeployClient, so it gets its
+            // own inverse matrix there.
+            source = new ActivityEventArgs(image, null, (Byte)(opacity * 255 + 0.5), maskSource);
+
+            DeployClient(source, maskSource, renderFlag);
+        }
+
+        internal void FreeConfig(PdfVisualImage image, Double opacity, Boolean renderFlag)
+        {
+            Int32 pixelWidth;
+            Int32 pixelHeight;
+
+            FormatDrive(out pixelWidth, out pixelHeight);
+
+            DeploymentType source;
+
+            if (pixelWidth <= image.Width && pixelHeight <= image.Height || image.Interpolate)
+            {
+                ImageEditor editor = new ImageEditor();
+                editor.SortConnection(new ActionLoader(), true);
+                source = new OptionsCollection(image, null, editor, (Byte)(opacity * 255 + 0.5));
+            }
+            else
+            {
+                source = new MenuItemOptions(image, null, (Byte)(opacity * 255 + 0.5));
+            }
+
+            DeployClient(source, null, renderFlag);
+        }
+
+        internal void GenerateDomain(PdfVisualImage image, Byte[] decode, double opacity, bool renderFlag)
+        {
+            Int32 pixelWidth;
+            Int32 pixelHeight;
+
+            FormatDrive(out pixelWidth, out pixelHeight);
+
+            DeploymentType source;
+
+            if (pixelWidth <= image.Width && pixelHeight <= image.Height || image.Interpolate)
+            {
+                ImageEditor editor = new ImageEditor();
+                editor.SortConnection(new ActionLoader(), true);
+                source = new ConditionLayout(image, null, editor, decode, (Byte)(opacity * 255 + 0.5));
+            }
+            else
+            {
+                source = new OptionsLayout(image, null, decode, (Byte)(opacity * 255 + 0.5));
+            }
+
+            DeployClient(source, null, renderFlag);
+        }
+
+        internal void SelectConfig(PdfVisualImage image, Byte[] decode, Double opacity, Boolean renderFlag)
+        {
+            Int32 pixelWidth;
+            Int32 pixelHeight;
+
+            FormatDrive(out pixelWidth, out pixelHeight);
+
+            DeploymentType source;
+
+            if (pixelWidth <= image.Width && pixelHeight <= image.Height || image.Interpolate)
+            {
+                ImageEditor editor = new ImageEditor();
+                editor.SortConnection(new ActionLoader(), true);
+                source = new DomainSerializer(image, null, editor, decode, (Byte)(opacity * 255 + 0.5));
+            }
+            else
+            {
+                source = new OptionsLayout(image, null, decode, (Byte)(opacity * 255 + 0.5));
+            }
+
+            DeployClient(source, null, renderFlag);
+        }
+
+        /// <summary>
+        /// Copies the whole source surface. Its origin is taken from Bounds, and its size from the
+        /// surface's own two size fields.
+        /// </summary>
+        internal void DisableForm(PdfRenderingSurface source, int destX, int destY)
+        {
+            DisableForm(source, source.Bounds.X1, source.Bounds.Y1, source.parentColor, source.nodePosition, destX, destY, null, 0);
+        }
+
+        /// <summary>
+        /// Blends a source rectangle onto this surface at (destX, destY), using the top state's
+        /// blend mode and an optional mask.
+        /// </summary>
+        internal void DisableForm(PdfRenderingSurface source, int srcX, int srcY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskMode)
+        {
+            BitmapLayout spanRenderer = surface.DisableForm(0);
+
+            SolutionHelper currentFOPS = stateStack.Peek();
+
+            spanRenderer.parentColor = blendRenderers[(int)currentFOPS.variableCache];
+            spanRenderer.SplitQueue(source, srcX, srcY, width, height, destX, destY, mask, maskMode);
+        }
+
+        /// <summary>
+        /// Tiles a pattern over the current clip rectangle. The tiles are first drawn into a
+        /// scratch surface the size of the clip, then that surface is blended onto this one through
+        /// the clip's soft mask.
+        /// </summary>
+        internal void RemovePlugin(GraphicPattern pattern, Double opacity)
+        {
+            SolutionHelper currentFOPS = stateStack.Peek();
+            // An empty clip draws nothing. This check also keeps the scratch surface from having
+            // zero size.
+            if (currentFOPS.valuesPosition.lastVariable.Width == 0 || currentFOPS.valuesPosition.lastVariable.Height == 0)
+            {
+                return;
+            }
+
+            BoundingBox vcbs1 = currentFOPS.valuesPosition.lastVariable;
+            PdfRenderingSurface vr1 = pattern.Tile;
+
+            PdfMatrix vpom1 = new PdfMatrix(patternMatrix);
+            vpom1.Multiply(pattern.Matrix);
+            bool vDirectCopy = false;
+            // When a tile exactly fills one step cell and the matrix is only scaled or rotated by
+            // 90 degrees, tiles can be copied pixel-aligned by integer offsets.
+            if (pattern.Bbox[0] == 0 && pattern.Bbox[1] == 0 && pattern.Bbox[2] == pattern.XStep && pattern.Bbox[3] == pattern.YStep && (vpom1.IsScaled() || vpom1.Is90Rotated()))
+            {
+                vDirectCopy = true;
+            }
+
+            Double[] vtrr1 = vpom1.TransformRectangle(pattern.Bbox[0], pattern.Bbox[1], pattern.Bbox[2], pattern.Bbox[3]);
+            Double vw1 = vtrr1[2] - vtrr1[0];
+            Double vh1 = vtrr1[3] - vtrr1[1];
+            // Tile size in device pixels, truncated and at least 1, so the divisions below never
+            // divide by zero.
+            Int32 vw2 = (Int32)vw1;
+            Int32 vh2 = (Int32)vh1;
+            if (vw2 == 0)
+            {
+                vw2 = 1;
+            }
+
+            if (vh2 == 0)
+            {
+                vh2 = 1;
+            }
+
+            PdfMatrix vpom2 = new PdfMatrix(vpom1);
+            vpom2.Invert();
+            // The clip rectangle is mapped into pattern space to find the range of tile indices
+            // that can touch it. The range is widened by the bbox so partly visible tiles are
+            // included.
+            Double[] vtrr2 = vpom2.TransformRectangle(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);
+            Int32 vi1 = (Int32)Math.Floor((vtrr2[0] - pattern.Bbox[2]) / pattern.XStep);
+            Int32 vi2 = (Int32)Math.Ceiling((vtrr2[2] - pattern.Bbox[0]) / pattern.XStep);
+            Int32 vj1 = (Int32)Math.Floor((vtrr2[1] - pattern.Bbox[3]) / pattern.YStep);
+            Int32 vj2 = (Int32)Math.Ceiling((vtrr2[3] - pattern.Bbox[1]) / pattern.YStep);
+
+            if (vDirectCopy)
+            {
+                Int32 vox = (Int32)(vpom1.TX + 0.5);
+                Int32 voy = (Int32)(vpom1.TY + 0.5);
+
+                // Integer division truncates toward zero, so 1 is subtracted for positions left of
+                // or above the origin, giving floor behaviour. For example, (-5)/4 gives -1,
+                // corrected to -2.
+                Int32 vk1 = (vcbs1.X1 - vox) / vw2;
+                if (vcbs1.X1 < vox)
+                {
+                    vk1--;
+                }
+
+                if (vk1 < vi1)
+                {
+                    vi1 = vk1;
+                }
+
+                Int32 vk2 = (vcbs1.X2 - vox) / vw2;
+                if (vcbs1.X2 <= vox)
+                {
+                    vk2--;
+                }
+
+                if (vk2 > vi2)
+                {
+                    vi2 = vk2;
+                }
+
+                Int32 vk3 = (vcbs1.Y1 - voy) / vh2;
+                if (vcbs1.Y1 < voy)
+                {
+                    vk3--;
+                }
+
+                if (vk3 < vj1)
+                {
+                    vj1 = vk3;
+                }
+
+                Int32 vk4 = (vcbs1.Y2 - voy) / vh2;
+                if (vcbs1.Y2 <= voy)
+                {
+                    vk4--;
+                }
+
+                if (vk4 > vj2)
+                {
+                    vj2 = vk4;
+                }
+            }
+
+            // Offset of the tile's transformed bbox corner from the pattern origin. It is added to
+            // each tile position in the general path.
+            Double vox1 = vtrr1[0] - vpom1.TX;
+            Double voy1 = vtrr1[1] - vpom1.TY;
+
+            PdfRenderingSurface vimi1 = surface.CreateCompatibleSurface(0, 0, vcbs1.Width, vcbs1.Height);
+            // A separate canvas on the scratch surface. Its state stack is fresh, so tiles are
+            // copied with Normal blending and no clip mask.
+            FileOptions view = new FileOptions(vimi1);
+
+            // A nonzero ArgbFill recolours the tile's opaque pixels, as for an uncoloured pattern.
+            // This changes pattern.Tile itself.
+            if (pattern.ArgbFill != 0)
+            {
+                vr1.SetColorForOpaquePixels(pattern.ArgbFill);
+            }
+
+            // When the first tile would start inside the clip, one more tile is added before it,
+            // so no gap is left at the left or top edge.
+            Int32 vxpy1 = (Int32)(vpom1.TX + vi1 * vw1 - vcbs1.X1 + 0.5);
+            if (vxpy1 > 0)
+            {
+                vi1--;
+            }
+
+            Int32 vypx1 = (Int32)(vpom1.TY + vj1 * vh1 - vcbs1.Y1 + 0.5);
+            if (vypx1 > 0)
+            {
+                vj1--;
+            }
+
+            if (vDirectCopy)
+            {
+                for (Int32 vi = vi1; vi <= vi2; vi++)
+                {
+                    vxpy1 = (Int32)(vpom1.TX + vi * vw1 - vcbs1.X1 + 0.5);
+                    if(vxpy1 + pattern.Tile.Bounds.Width < 0)
+                    {
+                        continue;
+                    }
+
+                    if(vxpy1 >= vcbs1.Width)
+                    {
+                        continue;
+                    }
+
+                    Int32 vxpx1;
+                    Int32 vxpx2;
+                    Int32 vpwd1;
+                    // A tile starting left of the scratch surface is cut. The source x skips the
+                    // hidden part, and the width shrinks by the same amount.
+                    if (vxpy1 < 0)
+                    {
+                        vxpx2 = -vxpy1;
+                        vxpx1 = 0;
+                        vpwd1 = pattern.Tile.Bounds.Width + vxpy1;
+                    }
+                    else
+                    {
+                        vxpx2 = 0;
+                        vxpx1 = vxpy1;
+                        vpwd1 = pattern.Tile.Bounds.Width;
+                    }
+
+                    if (vxpx1 + vpwd1 > vcbs1.Width)
+                    {
+                        vpwd1 = vcbs1.Width - vxpx1;
+                    }
+
+                    for (Int32 vj = vj1; vj <= vj2; vj++)
+                    {
+                        vypx1 = (Int32)(vpom1.TY + vj * vh1 - vcbs1.Y1 + 0.5);
+                        if(vypx1 + pattern.Tile.Bounds.Height < 0)
+                        {
+                            continue;
+                        }
+
+                        if(vypx1 >= vcbs1.Height)
+                        {
+                            continue;
+                        }
+
+                        Int32 vypy1;
+                        Int32 vypy2;
+                        Int32 vphg1;
+                        if (vypx1 < 0)
+                        {
+                            vypy1 = -vypx1;
+                            vypy2 = 0;
+                            vphg1 = pattern.Tile.Bounds.Height - vypy1;
+                        }
+                        else
+                        {
+                            vypy1 = 0;
+                            vypy2 = vypx1;
+                            vphg1 = pattern.Tile.Bounds.Height;
+                        }
+
+                        if (vypy2 + vphg1 > vcbs1.Height)
+                        {
+                            vphg1 = vcbs1.Height - vypy2;
+                        }
+
+                        view.DisableForm(vr1, vxpx2, vypy1, vpwd1, vphg1, vxpx1, vypy2, null, 0);
+                    }
+                }
+            }
+            else
+            {
+                // In the general path, each tile's origin is transformed individually and rounded
+                // to the nearest pixel. The tile is copied without resampling.
+                for (Int32 vi = vi1; vi <= vi2; vi++)
+                {
+                    for (Int32 vj = vj1; vj <= vj2; vj++)
+                    {
+                        Double vdx = vi * pattern.XStep;
+                        Double vdy = vj * pattern.YStep;
+                        vpom1.TransformPoint(ref vdx, ref vdy);
+
+                        vxpy1 = (Int32)(vdx + vox1 + 0.5) - vcbs1.X1;
+                        if(vxpy1 + pattern.Tile.parentColor < 0)
+                        {
+                            continue;
+                        }
+                        if(vxpy1 >= vcbs1.Width)
+                        {
+                            continue;
+                        }
+
+                        vypx1 = (Int32)(vdy + voy1 + 0.5) - vcbs1.Y1;
+                        if(vypx1 + pattern.Tile.nodePosition < 0 || vypx1 >= vcbs1.Height)
+                        {
+                            continue;
+                        }
+
+                        Int32 vxpx1;
+                        Int32 vxpx2;
+                        Int32 vpwd1;
+                        if (vxpy1 < 0)
+                        {
+                            vxpx2 = -vxpy1;
+                            vxpx1 = 0;
+                            vpwd1 = pattern.Tile.parentColor + vxpy1;
+                        }
+                        else
+                        {
+                            vxpx2 = 0;
+                            vxpx1 = vxpy1;
+                            vpwd1 = pattern.Tile.parentColor;
+                        }
+
+                        if (vxpx1 + vpwd1 > vcbs1.Width)
+                        {
+                            vpwd1 = vcbs1.Width - vxpx1;
+                        }
+
+                        Int32 vypy1;
+                        Int32 vypy2;
+                        Int32 vphg1;
+                        if (vypx1 < 0)
+                        {
+                            vypy1 = -vypx1;
+                            vypy2 = 0;
+                            vphg1 = pattern.Tile.nodePosition - vypy1;
+                        }
+                        else
+                        {
+                            vypy1 = 0;
+                            vypy2 = vypx1;
+                            vphg1 = pattern.Tile.nodePosition;
+                        }
+
+                        if (vypy2 + vphg1 > vcbs1.Height)
+                        {
+                            vphg1 = vcbs1.Height - vypy2;
+                        }
+
+                        view.DisableForm(vr1, vxpx2, vypy1, vpwd1, vphg1, vxpx1, vypy2, null, 0);
+                    }
+                }
+            }
+
+            // Opacity is applied by adjusting the state's soft mask. This alters that mask for
+            // later draws too. Without a mask, opacity has no effect here.
+            IMaskRenderingSurface vmmi1 = currentFOPS.valuesPosition.valuesPosition;
+            if (vmmi1 != null)
+            {
+                vmmi1.Adjust((Byte)(255.0f * opacity + 0.5));
+            }
+
+            DisableForm(vimi1, 0, 0, vimi1.parentColor, vimi1.nodePosition, vcbs1.X1, vcbs1.Y1, vmmi1, 0);
+        }
+    }
+}

@@ -1,0 +1,649 @@
+using System;
+using System.Collections.Generic;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    internal partial class FormManager
+    {
+        string cmapName;
+        FormManager baseCMap;
+        bool horizontal;
+        List<ToolboxSite> codespaceRanges;
+        List<XmlFileOptions> mappingRanges;
+        List<ushort> mappedValues;
+
+        internal FormManager()
+        {
+            codespaceRanges = new List<ToolboxSite>();
+            mappingRanges = new List<XmlFileOptions>();
+            mappedValues = new List<ushort>();
+        }
+
+
+        internal string CopyStream
+        {
+            get { return this.cmapName; }
+            set { this.cmapName = value; }
+        }
+
+        internal FormManager CopyAction
+        {
+            get { return this.baseCMap; }
+            set { this.baseCMap = value; }
+        }
+
+        internal bool SplitControl
+        {
+            get { return this.horizontal; }
+            set { this.horizontal = value; }
+        }
+
+        internal List<ToolboxSite> QuoteResource
+        {
+            get { return this.codespaceRanges; }
+        }
+
+        internal List<XmlFileOptions> SplitQueue
+        {
+            get { return this.mappingRanges; }
+        }
+
+        internal List<ushort> PublishServer
+        {
+            get { return this.mappedValues; }
+        }
+
+        bool AddConfig(ushort par_ArrayElement)
+        {
+            if (mappedValues.Count >= 65536)
+            {
+                return false;
+            }
+
+            mappedValues.Add(par_ArrayElement);
+            return true;
+        }
+
+        internal void JoinSymbol(ushort par_SymbolRefTo, ushort par_SymbolRefToMax, ConfigSerializer par_ConfigSerializer, ushort par_MinValuesChanged)
+        {
+            if (par_SymbolRefTo > par_SymbolRefToMax)
+            {
+                return;
+            }
+
+            if (par_SymbolRefToMax - par_SymbolRefTo > 16383)
+            {
+                JoinSymbol(par_SymbolRefTo, (ushort)(par_SymbolRefTo + 16383), par_ConfigSerializer, par_MinValuesChanged);
+                JoinSymbol((ushort)(par_SymbolRefTo + 16383), par_SymbolRefToMax, par_ConfigSerializer, (ushort)(par_MinValuesChanged + 16383));
+            }
+            else
+            {
+                XmlFileOptions cmap_section = new XmlFileOptions();
+                cmap_section.SearchPartition = par_SymbolRefTo;
+                cmap_section.UpdateAspect = (ushort)(par_SymbolRefToMax - par_SymbolRefTo);
+                cmap_section.CopyAction = par_ConfigSerializer;
+                cmap_section.SplitControl = par_MinValuesChanged;
+
+                mappingRanges.Add(cmap_section);
+            }
+        }
+
+
+        internal void SortConnection(ushort par_SymbolRefTo, ushort par_SymbolRefToMax, ushort par_MinValuesChanged)
+        {
+            ConfigSerializer rangeType = ConfigSerializer.lastVariable;
+            if (par_SymbolRefToMax - par_SymbolRefTo != 0)
+            {
+                rangeType = ConfigSerializer.valuesPosition;
+            }
+
+            JoinSymbol(par_SymbolRefTo, par_SymbolRefToMax, rangeType, par_MinValuesChanged);
+        }
+
+        internal void DisconnectServer()
+        {
+            if (mappingRanges.Count <= 1)
+            {
+                return;
+            }
+
+            mappingRanges.Sort(XmlFileOptions.QuoteResource);
+
+            int i = 0;
+
+            int j = 1;
+            XmlFileOptions compareRange = mappingRanges[j];
+            for (; j < mappingRanges.Count; j++)
+            {
+                if (compareRange.CopyAction == ConfigSerializer.variableLength)
+                {
+                    mappingRanges[++i] = mappingRanges[j];
+                }
+                else if (mappingRanges[i].CopyStream + 1 == mappingRanges[j].SearchPartition)
+                {
+                    if (mappingRanges[i].CopyStream - mappingRanges[i].SearchPartition + mappingRanges[i].SplitControl + 1 == mappingRanges[j].SplitControl)
+                    {
+                        if (mappingRanges[i].CopyAction == ConfigSerializer.lastVariable || mappingRanges[i].CopyAction == ConfigSerializer.valuesPosition)
+                        {
+                            if (mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition <= 16383)
+                            {
+                                mappingRanges[i].CopyAction = ConfigSerializer.valuesPosition;
+                                mappingRanges[i].UpdateAspect = (ushort)(mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition);
+                                continue;
+                            }
+                        }
+
+                        if (mappingRanges[i].CopyAction == ConfigSerializer.variableCache)
+                        {
+                            if (mappingRanges[j].CopyAction == ConfigSerializer.lastVariable)
+                            {
+                                if (mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition <= 16383)
+                                {
+                                    if (AddConfig(mappingRanges[j].SplitControl))
+                                    {
+                                        mappingRanges[i].UpdateAspect = (ushort)(mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition);
+                                    }
+                                    else
+                                    {
+                                        mappingRanges[++i] = mappingRanges[j];
+                                    }
+
+                                    continue;
+                                }
+                            }
+                        }
+
+                        if (mappingRanges[i].CopyAction == ConfigSerializer.variableCache)
+                        {
+                            if (mappingRanges[j].CopyAction == ConfigSerializer.valuesPosition)
+                            {
+                                mappingRanges[++i] = mappingRanges[j];
+                                continue;
+                            }
+                        }
+
+                        mappingRanges[++i] = mappingRanges[j];
+                        continue;
+                    }
+
+
+                    if (mappingRanges[i].CopyAction == ConfigSerializer.lastVariable)
+                    {
+                        if (mappingRanges[j].CopyAction == ConfigSerializer.lastVariable)
+                        {
+                            bool failedMarker = false;
+                            failedMarker |= AddConfig(mappingRanges[i].SplitControl);
+                            failedMarker |= AddConfig(mappingRanges[j].SplitControl);
+
+                            if (failedMarker == false)
+                            {
+                                mappingRanges[i].CopyAction = ConfigSerializer.variableCache;
+                                mappingRanges[i].UpdateAspect = (ushort)(mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition);
+                                mappingRanges[i].SplitControl = (ushort)(mappedValues.Count - 2);
+                            }
+                            else
+                            {
+                                mappingRanges[++i] = mappingRanges[j];
+                            }
+                            continue;
+                        }
+                    }
+
+                    if (mappingRanges[i].CopyAction == ConfigSerializer.variableCache)
+                    {
+                        if (mappingRanges[j].CopyAction == ConfigSerializer.lastVariable)
+                        {
+                            if (mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition <= 16383)
+                            {
+                                if (AddConfig(mappingRanges[j].SplitControl))
+                                {
+                                    mappingRanges[++i] = mappingRanges[j];
+                                }
+                                else
+                                {
+                                    mappingRanges[i].UpdateAspect = (ushort)(mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition);
+                                }
+                                continue;
+                            }
+                        }
+                    }
+
+                    mappingRanges[++i] = mappingRanges[j];
+                }
+                else
+                {
+                    ++i;
+                    mappingRanges[i] = mappingRanges[j];
+                }
+            }
+        }
+
+        internal int SearchOutline(byte[] array, int index, out int bytes)
+        {
+            int code = 0;
+            for (int i = 0; i < Math.Min(array.Length - index, 4); i++)
+            {
+                code = code << 8 | array[i + index];
+
+                for (int j = codespaceRanges.Count - 1; j >= 0; j--)
+                {
+                    if (codespaceRanges[j].SearchPlugin == i + 1)
+                    {
+                        if (code >= codespaceRanges[j].SearchPartition)
+                        {
+                            if (code <= codespaceRanges[j].UpdateAspect)
+                            {
+                                bytes = i + 1;
+                                return code;
+                            }
+                        }
+                    }
+                }
+            }
+
+            bytes = 1;
+            return 0;
+        }
+
+        internal int AllocateAspect(int c)
+        {
+            int min = 0;
+            int max = mappingRanges.Count - 1;
+            int mid = 0;
+
+            while (min <= max)
+            {
+                mid = (min + max) / 2;
+
+                if (c < mappingRanges[mid].SearchPartition)
+                {
+                    max = mid - 1;
+                }
+                else if (c > mappingRanges[mid].CopyStream)
+                {
+                    min = mid + 1;
+                }
+                else
+                {
+                    int result = c - mappingRanges[mid].SearchPartition + mappingRanges[mid].SplitControl;
+
+                    if (mappingRanges[mid].CopyAction == ConfigSerializer.variableCache)
+                    {
+                        return mappedValues[result];
+                    }
+                    else if (mappingRanges[mid].CopyAction == ConfigSerializer.variableLength)
+                    {
+                        return -1;
+                    }
+                    else
+                    {
+                        return result;
+                    }
+                }
+            }
+
+            if (baseCMap != null)
+            {
+                return baseCMap.AllocateAspect(c);
+            }
+
+            return -1;
+        }
+
+        internal int ShowServer(int c, int[] values)
+        {
+            int mid = 0;
+            int offset = 0;
+            int min = 0;
+            int max = mappingRanges.Count - 1;
+
+            while (min <= max)
+            {
+                mid = (min + max) / 2;
+
+                if (c < mappingRanges[mid].SearchPartition)
+                {
+                    max = mid - 1;
+                }
+                else if (c > mappingRanges[mid].CopyStream)
+                {
+                    min = mid + 1;
+                }
+                else
+                {
+                    offset = c - mappingRanges[mid].SearchPartition + mappingRanges[mid].SplitControl;
+
+                    if (mappingRanges[mid].CopyAction == ConfigSerializer.variableCache)
+                    {
+                        values[0] = mappedValues[offset];
+                        return 1;
+                    }
+                    else if (mappingRanges[mid].CopyAction == ConfigSerializer.variableLength)
+                    {
+                        ushort start = (ushort)mappingRanges[mid].SplitControl;
+
+                        for (int i = 0; i < mappedValues[start]; i++)
+                        {
+                            values[i] = mappedValues[start + i + 1];
+                        }
+
+                        return mappedValues[start];
+                    }
+                    else
+                    {
+                        values[0] = offset;
+                        return 1;
+                    }
+                }
+            }
+
+            if (baseCMap != null)
+            {
+                return baseCMap.ShowServer(c, values);
+            }
+
+            return 0;
+        }
+
+
+        internal static FormManager CopyCondition(bool par_Horizontal, int par_Ordering)
+        {
+            FormManager ret = new FormManager();
+            ret.CopyStream = "Identity-" + (par_Horizontal == false ? "V" : "H");
+            ret.SplitControl = par_Horizontal;
+
+            ret.QuoteResource.Add(new ToolboxSite((ushort)par_Ordering, 0, 0xFFFF));
+            ret.SortConnection(0, 65535, 0);
+            ret.DisconnectServer();
+
+            return ret;
+        }
+
+        internal static FormManager TestStream(Core.Cos.PdfCosStream par_CMapStream)
+        {
+            FormManager ret = new FormManager();
+            ret.SplitControl = true;
+
+            byte[] token = new byte[16384];
+
+            bool isCIDChar = false;
+            bool isCIDRange = false;
+            bool isCodespace = false;
+            Core.PdfBlockStream stream = par_CMapStream.DecodedStream as Core.PdfBlockStream;
+
+            bool eof = false;
+            int dataRead = 0;
+            DiskEditor tt = DiskEditor.fontHeader;
+
+            int index = 0;
+            ushort[] values = new ushort[128];
+
+            TextFileList cmapReader = new TextFileList(stream);
+
+            while (eof == false)
+            {
+                dataRead = cmapReader.SplitQueue(token, out tt);
+
+                if (dataRead < 0 || tt == DiskEditor.fontHeader)
+                {
+                    eof = true;
+                    break;
+                }
+
+                string tok = System.Text.Encoding.UTF8.GetString(token, 0, dataRead).Trim();
+
+                if (tok == "begincodespacerange")
+                {
+                    isCodespace = true;
+                    index = 0;
+                    continue;
+                }
+
+                if (tok == "endcodespacerange")
+                {
+                    isCodespace = false;
+                    continue;
+                }
+
+                if (tok == "begincidchar")
+                {
+                    isCIDChar = true;
+                    index = 0;
+                    continue;
+                }
+                else if (tok == "begincidrange")
+                {
+                    isCIDRange = true;
+                    index = 0;
+                    continue;
+                }
+
+                if (tok == "endcidchar")
+                {
+                    isCIDChar = false;
+                    continue;
+                }
+                else if (tok == "endcidrange")
+                {
+                    isCIDRange = false;
+                    continue;
+                }
+
+                if (isCodespace == true)
+                {
+                    values[index++] = ReadCode(token, dataRead);
+                    values[index++] = (ushort)dataRead;
+
+                    if (index == 4)
+                    {
+                        ret.QuoteResource.Add(new ToolboxSite(values[1], values[0], values[2]));
+                        index = 0;
+                    }
+                }
+                else if (isCIDChar == true || isCIDRange == true)
+                {
+                    if (tt == DiskEditor.logHeader)
+                    {
+                        values[index++] = ReadCode(token, dataRead);
+                    }
+                    else
+                    {
+                        values[index++] = (ushort)ParseDecimal(token, dataRead);
+                    }
+
+                    values[index++] = (ushort)dataRead;
+
+                    if (index == 4)
+                    {
+                        if (isCIDChar == true)
+                        {
+                            ret.JoinSymbol(values[0], values[0], ConfigSerializer.lastVariable, values[2]);
+                            index = 0;
+                        }
+                        else if (isCIDRange == false)
+                        {
+                            index = 0;
+                        }
+                    }
+
+                    if (index == 6)
+                    {
+                        if (isCIDRange == true)
+                        {
+                            ret.JoinSymbol(values[0], values[2], ConfigSerializer.valuesPosition, values[4]);
+                        }
+                        index = 0;
+                    }
+                    continue;
+                }
+            }
+
+            ret.DisconnectServer();
+            return ret;
+        }
+
+        private static int ReadToken(System.IO.Stream par_InputStream, byte[] par_Array)
+        {
+            int dataRead = 0;
+            int c = 0;
+            bool valid = false;
+            while (dataRead < par_Array.Length)
+            {
+                c = par_InputStream.ReadByte();
+
+                if (c == -1)
+                {
+                    break;
+                }
+
+                if (c == 32 || c == '\n' || c == '\r' || c == '\t')
+                {
+                    if (valid == true)
+                    {
+                        break;
+                    }
+                    continue;
+                }
+
+                par_Array[dataRead++] = (byte)c;
+                valid = true;
+            }
+            return dataRead;
+        }
+
+        private static ushort ReadCode(byte[] array, int length)
+        {
+            ushort result = 0;
+            if (length == 1)
+            {
+                result = array[0];
+            }
+            else if (length == 2)
+            {
+                //high byte first
+                result = (ushort)(256 * array[0] + array[1]);
+            }
+            return result;
+        }
+
+        private static int ParseDecimal(byte[] par_ArrayOfCharacters, int par_CountOfCharacters)
+        {
+            int result = 0, place_savor = 1;
+
+            for (int i = par_CountOfCharacters - 1; i >= 0; i--)
+            {
+                result += (par_ArrayOfCharacters[i] - '0') * place_savor;
+                place_savor *= 10;
+            }
+
+            return result;
+        }
+
+        internal static FormManager UnregisterPartition(string par_CMapName)
+        {
+            FormManager result = null;
+
+            if (par_CMapName != null)
+            {
+                switch (par_CMapName)
+                {
+                    case "/Adobe-GB1-UCS2":
+                        result = SortPciture();
+                        break;
+
+                    case "/UniCNS-UTF16-H":
+                        result = GenerateDomain();
+                        break;
+
+                    case "/UniJIS-UTF16-H":
+                        result = ProcessXmlFile();
+                        break;
+
+                    case "/Adobe-Japan1-UCS2":
+                    case "/Adobe-Japan2-UCS2":
+                        result = CloseActivator();
+                        break;
+
+                    case "/Adobe-Korea1-UCS2":
+                        result = DeployClient();
+                        break;
+
+                    case "/83pv-RKSJ-H":
+                        result = FormatDrive();
+                        break;
+
+                    case "/90ms-RKSJ-H":
+                    case "/90ms-RKSJ-V":
+                        result = PrintLine();
+                        break;
+
+                    case "/KSCpc-EUC-H":
+                        result = AttachTreeNode();
+                        break;
+
+                    case "/KSCms-UHC-H":
+                        result = ToggleSelection();
+                        break;
+
+                    case "/90msp-RKSJ-H":
+                        result = ViewSymbol();
+                        break;
+
+                    case "/UniGB-UCS2-H":
+                        result = SelectConfig();
+                        break;
+
+                    case "/UniGB-UCS2-V":
+                        result = DisableForm();
+                        break;
+
+                    case "/UniKS-UCS2-H":
+                        result = ListResource();
+                        break;
+
+                    case "/UniCNS-UCS2-H":
+                        result = FreeConfig();
+                        break;
+
+                    case "/UniGB-UTF16-H":
+                        result = RemovePlugin();
+                        break;
+
+                    case "/UniJIS-UCS2-H":
+                        result = ProcessXmlFile();
+                        break;
+
+                    case "/UniKS-UTF16-H":
+                        result = ExtractDeployment();
+                        break;
+
+                    case "/GBK-EUC-H":
+                        result = DisconnectOptions();
+                        break;
+
+                    case "/KSC-EUC-H":
+                        result = PublishDirectory();
+                        break;
+
+                    case "/GBK2K-H":
+                    case "/GBK2K-V":
+                        result = DeployReference();
+                        break;
+
+                    case "/Adobe-CNS1-UCS2":
+                        result = UnregisterToolbar();
+                        break;
+
+                    case "/UniJIS-UCS2-HW-H":
+                        result = UnregisterDeployment();
+                        break;
+
+                    default:
+                        throw new NotSupportedException();
+                }
+            }
+
+            return result;
+        }
+    }
+}

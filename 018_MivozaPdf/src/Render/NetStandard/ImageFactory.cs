@@ -1,0 +1,1169 @@
+using System;
+using System.Collections.Generic;
+
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    class ImageFactory
+    {
+        #region Fields
+        Dictionary<int, int> val_check;
+        int valuesPosition;
+        byte[] variableCache;
+        AssemblyResolver variableLength;
+        double[] userDataID;
+        bool categoryDisposed;
+        PdfPoint[] parentColor;
+        int nodePosition;
+        #endregion
+
+        #region Constructors
+        internal ImageFactory(AssemblyResolver lastVariable)
+        {
+            variableLength = lastVariable;
+
+            variableCache = new byte[32];
+            userDataID = new double[64];
+            parentColor = new PdfPoint[7];
+
+            val_check = new Dictionary<int, int>();
+        }
+        #endregion
+
+        #region Default Methods
+        internal GlyphDefinition SplitControl(int lastVariable)
+        {
+            // An empty definition is returned for codes of 256 or more and for codes with no
+            // stored outline.
+            GlyphDefinition glyphDefinition = new GlyphDefinition();
+
+            if (lastVariable >= 256)
+            {
+                return glyphDefinition;
+            }
+
+            byte[] restlet = variableLength.InsertDatabase(lastVariable);
+
+            if (restlet != null)
+            {
+                // Per-glyph state is reset here because the same factory builds many glyphs and
+                // subroutine, accent and flex tracking must not leak between them.
+                val_check.Clear();
+
+                valuesPosition = 0;
+                categoryDisposed = false;
+                nodePosition = 0;
+
+                // The path starts with a move to the origin so that relative drawing commands have
+                // a current point.
+                GraphicPathItem graphicPathItem = new GraphicPathItem();
+                graphicPathItem.ItemCommand = GraphicPathItem.GraphicPathCommands.MoveTo;
+                graphicPathItem.Points = new double[2];
+
+                GraphicPath graphicPath = new GraphicPath(graphicPathItem);
+
+                ConditionSet arg_Stack = new ConditionSet();
+                ConditionSet var_Stack = new ConditionSet();
+
+                QuoteResource(restlet, 0, arg_Stack, var_Stack, graphicPath, val_check);
+
+                // Outline coordinates are scaled down by ExitPciture, e.g. with a value of 1000 a
+                // point at 500 units becomes 0.5.
+                PdfMatrix translateMatrix = new PdfMatrix(1d/variableLength.ExitPciture, 0, 0, 1d/ variableLength.ExitPciture, 0, 0);
+                graphicPath.SelectAssembly(translateMatrix);
+                glyphDefinition.UpdateRegistry.Add(graphicPath);
+            }
+
+            return glyphDefinition;
+        }
+        #endregion
+
+        #region Private Methods
+        /// <summary>
+        /// Interprets one outline program, pushing decoded numbers onto the operand stack and
+        /// dispatching operators that add segments to the path; called recursively for subroutines
+        /// and accent composition with the same stacks and path.
+        /// </summary>
+        private void QuoteResource(byte[] lastVariable, int valuesPosition, ConditionSet variableCache, ConditionSet variableLength, GraphicPath userDataID, Dictionary<int, int> categoryDisposed)
+        {
+            bool seen_w = true;
+            int v = 0;
+            double aN = 0;
+
+            for (int index = 0; index < lastVariable.Length; index++)
+            {
+                v = lastVariable[index];
+
+                // need to decode the value first
+
+                if ((v >= 32) && (v <= 246))
+                {
+                    // Single-byte operand: bytes 32..246 map to -107..107, e.g. byte 139 pushes 0
+                    // and byte 32 pushes -107.
+                    aN = (v - 139);
+                    variableCache.UpdateAspect(aN);
+                }
+                else if ((v >= 247) && (v <= 250))
+                {
+                    // A truncated two-byte operand clears the operand stack and abandons this
+                    // whole stream, so nothing after it is drawn.
+                    if (index + 1 < lastVariable.Length)
+                    {
+                        int w = lastVariable[index + 1];
+
+                        // Two-byte positive operand in the range 108..1131, e.g. bytes 247,0 give
+                        // 108 and 250,255 give 3*256+255+108 = 1131.
+                        aN = (v - 247) * 256 + w + 108;
+                        variableCache.UpdateAspect(aN);
+
+                        index++;
+
+                        continue;
+                    }
+                    else
+                    {
+                        variableCache.QuoteResource();
+                        return;
+                    }
+                }
+                else if ((v >= 251) && (v <= 254))
+                {
+                    if (index + 1 < lastVariable.Length)
+                    {
+                        int w = lastVariable[index + 1];
+
+                        // Two-byte negative operand in the range -108..-1131, e.g. bytes 251,0
+                        // give -108 and 254,255 give -1131.
+                        aN = -(v - 251) * 256 - w - 108;
+                        variableCache.UpdateAspect(aN);
+
+                        index++;
+
+                        continue;
+                    }
+                    else
+                    {
+                        variableCache.QuoteResource();
+                        return;
+                    }
+                }
+
+                // Bytes 0..31 and 255 are operators or long operands; operand bytes never reach
+                // this switch because every operand branch above continues or returns.
+                switch (v)
+                {
+                    case 1:  // hstem
+                        SplitQueue(variableCache);
+                        break;
+
+                    case 3:  // vstem
+                        ChangePlugin(variableCache);
+                        break;
+
+                    case 4:  // vmoveto
+                        DeployMenuItem(variableCache, userDataID, ref seen_w);
+                        break;
+
+                    case 5:  // rlineto
+                        SplitSelection(variableCache, userDataID);
+                        break;
+
+                    case 6:  // hlineto  
+                        SelectAssembly(variableCache, userDataID);
+                        break;
+
+                    case 7:  // vlineto  
+                        UnregisterPartition(variableCache, userDataID);
+                        break;
+
+                    case 8:  // rrcurveto 
+                        UnregisterToolbar(variableCache, userDataID);
+                        break;
+
+                    case 9:  // closepath 
+                        RemovePlugin(variableCache, userDataID);
+                        break;
+
+                    case 10:  // callsubr 
+                        ViewAssistant(valuesPosition, variableCache, variableLength, userDataID, categoryDisposed);
+                        break;
+
+                    case 11:  // return 
+                        UnregisterDeployment();
+                        break;
+
+                    case 12:
+                        // Escape operators take their code from the next byte, which is skipped
+                        // afterwards whether or not the code is handled here.
+                        if (index + 1 < lastVariable.Length)
+                        {
+                            switch (lastVariable[index + 1])
+                            {
+                                case 1:  // vstem3 
+                                    JoinSymbol(variableCache);
+                                    break;
+
+                                case 2:  // hstem3 
+                                    PublishServer(variableCache);
+                                    break;
+
+                                case 6:  // seac  
+                                    DeployReference(variableCache, variableLength, userDataID, categoryDisposed);
+                                    break;
+
+                                case 7:  // sbw 
+                                    ShowServer(variableCache, userDataID);
+                                    break;
+
+                                case 12:  // div 
+                                    ReplaceContext(variableCache);
+                                    break;
+
+                                case 16:  // callothersubr 
+                                    AttachTreeNode(variableCache, variableLength, userDataID);
+                                    break;
+
+                                case 17:  // pop 
+                                    PublishDirectory(variableCache, variableLength);
+                                    break;
+
+                                case 33:  // setcurrentpoint 
+                                    SearchOutline(variableCache, userDataID);
+                                    break;
+                            }
+
+                            // Unknown escape codes still consume their second byte, keeping the
+                            // stream aligned.
+                            index++;
+                        }
+                        else
+                        {
+                            variableCache.QuoteResource();
+                            return;
+                        }
+
+                        break;
+
+                    case 13:  // hsbw 
+                        AllocateAspect(variableCache, userDataID);
+                        break;
+
+                    case 14:  // endchar 
+                        DisconnectOptions(variableCache, userDataID);
+                        break;
+
+                    case 18:  // hstemhm 
+                        SplitQueue(variableCache);
+                        break;
+
+                    case 21:  // rmoveto 
+                        CopyCondition(variableCache, userDataID, ref seen_w);
+                        break;
+
+                    case 22:  // hmoveto 
+                        TestStream(variableCache, userDataID, ref seen_w);
+                        break;
+
+                    case 28:
+                        if (index + 2 < lastVariable.Length)
+                        {
+                            // The cast to short sign-extends the 16-bit big-endian value, so bytes
+                            // 0xFF,0xFE push -2 rather than 65534.
+                            aN = (short)((lastVariable[index + 1] << 8) + lastVariable[index + 2]);
+                            variableCache.UpdateAspect(aN);
+
+                            index += 2;
+                            continue;
+                        }
+
+                        variableCache.QuoteResource();
+                        break;
+
+                    case 30:  // vhcurveto 
+                        PrintLine(variableCache, userDataID);
+                        break;
+
+                    case 31:  // hvcurveto 
+                        ViewSymbol(variableCache, userDataID);
+                        break;
+
+                    case 255:
+                        // A 32-bit big-endian operand needs four following bytes; a shorter tail
+                        // clears the stack, but the loop still runs over the remaining bytes.
+                        if (index + 4 < lastVariable.Length)
+                        {
+                            // The four bytes are combined in int arithmetic, so a leading byte of
+                            // 0x80 or above gives a negative value.
+                            aN = (lastVariable[index + 1] << 24) + (lastVariable[index + 2] << 16) + (lastVariable[index + 3] << 8) + lastVariable[index + 4];
+                        }
+                        else
+                        {
+                            variableCache.QuoteResource();
+                            continue;
+                        }
+
+                        variableCache.UpdateAspect(aN);
+
+                        index += 4;
+                        continue;
+
+                    default:
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Stem hints only affect hinting, so their operands are consumed and dropped and the stack
+        /// cleared.
+        /// </summary>
+        private void SplitQueue(ConditionSet lastVariable)
+        {
+            double l_1 = lastVariable.CopyAction();
+            double l_3 = lastVariable.CopyAction();
+            lastVariable.QuoteResource();
+        }
+
+        private void PublishServer(ConditionSet lastVariable)
+        {
+            double l_1 = lastVariable.CopyAction();
+            double l_2 = lastVariable.CopyAction();
+            double l_3 = lastVariable.CopyAction();
+            double l_4 = lastVariable.CopyAction();
+            double l_5 = lastVariable.CopyAction();
+            double l_6 = lastVariable.CopyAction();
+            lastVariable.QuoteResource();
+        }
+
+        private void ChangePlugin(ConditionSet lastVariable)
+        {
+            double l_1 = lastVariable.CopyAction();
+            double l_2 = lastVariable.CopyAction();
+            lastVariable.QuoteResource();
+        }
+
+        private void JoinSymbol(ConditionSet lastVariable)
+        {
+            double dx1 = lastVariable.CopyAction();
+            double dx2 = lastVariable.CopyAction();
+            double dy2 = lastVariable.CopyAction();
+            double dx3 = lastVariable.CopyAction();
+            double dy3 = lastVariable.CopyAction();
+            double d4 = lastVariable.CopyAction();
+            lastVariable.QuoteResource();
+        }
+
+        /// <summary>
+        /// Returns how many hint-mask bytes follow: one per 8 hints, e.g. 9 hints give (9-1)/8+1 =
+        /// 2.
+        /// </summary>
+        private int SortConnection(ConditionSet lastVariable, ref int valuesPosition, ref bool variableCache)
+        {
+            int lastVariableCount = 0;
+
+            if (lastVariable.SearchPartition > 0)
+            {
+                ChangePlugin(lastVariable);
+            }
+
+            if (valuesPosition > 0)
+            {
+                lastVariableCount = (valuesPosition - 1) / 8 + 1;
+            }
+
+            lastVariable.QuoteResource();
+
+            return lastVariableCount;
+        }
+
+        private int DisconnectServer(ConditionSet lastVariable, ref int valuesPosition, ref bool variableCache)
+        {
+            int lastVariableCount = 0;
+
+            if (lastVariable.SearchPartition > 0)
+            {
+                ChangePlugin(lastVariable);
+            }
+
+            if (valuesPosition > 0)
+            {
+                lastVariableCount = (valuesPosition - 1) / 8 + 1;
+            }
+
+            lastVariable.QuoteResource();
+
+            return lastVariableCount;
+        }
+
+        private void SearchOutline(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            double x = lastVariable.CopyAction();
+            double y = lastVariable.CopyAction();
+
+            lastVariable.QuoteResource();
+        }
+
+        /// <summary>
+        /// Only the side bearing x is applied, as a starting move; the width operand is read and
+        /// discarded.
+        /// </summary>
+        private void AllocateAspect(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            double variableLength = lastVariable.CopyAction();
+            double v1 = lastVariable.CopyAction();
+            valuesPosition.DisconnectServer(v1, 0);
+            lastVariable.QuoteResource();
+        }
+
+        /// <summary>
+        /// Operands are taken from the top, so the fourth popped value is the first pushed, the
+        /// horizontal side bearing.
+        /// </summary>
+        private void ShowServer(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            double l_1 = lastVariable.CopyAction();
+            double l_2 = lastVariable.CopyAction();
+            double l_3 = lastVariable.CopyAction();
+            double l_4 = lastVariable.CopyAction();
+            valuesPosition.DisconnectServer(l_4, l_3);
+            lastVariable.QuoteResource();
+        }
+
+        private void CopyCondition(ConditionSet lastVariable, GraphicPath valuesPosition, ref bool variableCache)
+        {
+            // Values are popped in reverse, so dy comes off the stack before dx.
+            double dy1 = lastVariable.CopyAction();
+            double dx1 = lastVariable.CopyAction();
+
+            // Inside a flex sequence moves are recorded as flex points instead of drawn; only
+            // seven slots exist, so any further points are drawn as ordinary moves.
+            if (categoryDisposed && nodePosition >= 0 && nodePosition < 7)
+            {
+                parentColor[nodePosition] = new PdfPoint();
+                parentColor[nodePosition].X = dx1;
+                parentColor[nodePosition].Y = dy1;
+            }
+            else
+            {
+                valuesPosition.AllocateAspect(dx1, dy1);
+            }
+
+            lastVariable.QuoteResource();
+        }
+
+        private void TestStream(ConditionSet lastVariable, GraphicPath valuesPosition, ref bool variableCache)
+        {
+            double dx = lastVariable.CopyAction();
+
+            if (categoryDisposed && nodePosition >= 0 && nodePosition < 7)
+            {
+                parentColor[nodePosition] = new PdfPoint();
+                parentColor[nodePosition].X = (float)dx;
+                parentColor[nodePosition].Y = 0;
+            }
+            else
+            {
+                valuesPosition.AllocateAspect(dx, 0);
+            }
+
+            lastVariable.QuoteResource();
+        }
+
+        private void DeployMenuItem(ConditionSet lastVariable, GraphicPath valuesPosition, ref bool variableCache)
+        {
+            double dy = lastVariable.CopyAction();
+
+            if (categoryDisposed && nodePosition >= 0 && nodePosition < 7)
+            {
+                parentColor[nodePosition] = new PdfPoint();
+                parentColor[nodePosition].X = 0;
+                parentColor[nodePosition].Y = dy;
+            }
+            else
+            {
+                valuesPosition.AllocateAspect(0, dy);
+            }
+
+            lastVariable.QuoteResource();
+        }
+
+        private void SplitSelection(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            double dy = lastVariable.CopyAction();
+            double dx = lastVariable.CopyAction();
+
+            valuesPosition.CopyCondition(dx, dy);
+
+            lastVariable.QuoteResource();
+        }
+
+        private void SelectAssembly(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            double dx = lastVariable.CopyAction();
+
+            valuesPosition.CopyCondition(dx, 0);
+
+            lastVariable.QuoteResource();
+        }
+
+        private void UnregisterPartition(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            // Unlike the other line operators this one leaves the stack as is.
+            double dy = lastVariable.CopyAction();
+
+            valuesPosition.CopyCondition(0, dy);
+        }
+
+        private void UnregisterToolbar(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            // The six curve operands come off in reverse push order, so the last pushed delta is
+            // popped first.
+            double dy3 = lastVariable.CopyAction();
+            double dx3 = lastVariable.CopyAction();
+            double dy2 = lastVariable.CopyAction();
+            double dx2 = lastVariable.CopyAction();
+            double dy1 = lastVariable.CopyAction();
+            double dx1 = lastVariable.CopyAction();
+
+            valuesPosition.DeployMenuItem(dx1, dy1, dx2, dy2, dx3, dy3);
+
+            lastVariable.QuoteResource();
+        }
+
+        private void SortPciture(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            // Each pass consumes six values from the bottom, while the guard demands at least
+            // eight so that the final two remain for the closing line.
+            while (lastVariable.SearchPartition >= 8)
+            {
+                double dx1 = lastVariable.SplitControl();
+                double dx2 = lastVariable.SplitControl();
+                double dy2 = lastVariable.SplitControl();
+                double dx3 = lastVariable.SplitControl();
+                double dy3 = lastVariable.SplitControl();
+                double dy4 = lastVariable.SplitControl();
+                valuesPosition.DeployMenuItem(dx1, dx2, dy2, dx3, dy3, dy4);
+            }
+
+            double dx = lastVariable.SplitControl();
+            double dy = lastVariable.SplitControl();
+
+            valuesPosition.CopyCondition(dx, dy);
+
+            lastVariable.QuoteResource();
+        }
+
+        private void CloseActivator(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            while (lastVariable.SearchPartition >= 8)
+            {
+                double dx1 = lastVariable.SplitControl();
+                double dy1 = lastVariable.SplitControl();
+
+                valuesPosition.CopyCondition(dx1, dy1);
+            }
+
+            double dx1_2 = lastVariable.SplitControl();
+            double dy1_2 = lastVariable.SplitControl();
+            double dx2 = lastVariable.SplitControl();
+            double dy2 = lastVariable.SplitControl();
+            double dx3 = lastVariable.SplitControl();
+            double dy3 = lastVariable.SplitControl();
+
+            valuesPosition.DeployMenuItem(dx1_2, dy1_2, dx2, dy2, dx3, dy3);
+
+            lastVariable.QuoteResource();
+        }
+
+        private void DeployClient(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            double v1 = 0;
+
+            // An odd count means one leading extra value, applied only to the first curve and then
+            // reset.
+            if (lastVariable.SearchPartition % 2 == 1)
+            {
+                v1 = lastVariable.SplitControl();
+            }
+
+            while (lastVariable.SearchPartition >= 4)
+            {
+                double dy1 = lastVariable.SplitControl();
+                double dx2 = lastVariable.SplitControl();
+                double dy2 = lastVariable.SplitControl();
+                double dy3 = lastVariable.SplitControl();
+
+                valuesPosition.DeployMenuItem(v1, dy1, dx2, dy2, 0, dy3);
+
+                v1 = 0;
+            }
+            lastVariable.QuoteResource();
+        }
+
+        private void FormatDrive(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            double dy1 = 0;
+
+            if (lastVariable.SearchPartition % 2 == 1)
+            {
+                dy1 = lastVariable.SplitControl();
+            }
+
+            while (lastVariable.SearchPartition >= 4)
+            {
+                double dx1 = lastVariable.SplitControl();
+                double dx2 = lastVariable.SplitControl();
+                double dy2 = lastVariable.SplitControl();
+                double dx3 = lastVariable.SplitControl();
+
+                valuesPosition.DeployMenuItem(dx1, dy1, dx2, dy2, dx3, 0);
+
+                dy1 = 0;
+            }
+            lastVariable.QuoteResource();
+        }
+
+        private void PrintLine(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            double dx3 = lastVariable.CopyAction();
+            double dy2 = lastVariable.CopyAction();
+            double dx2 = lastVariable.CopyAction();
+            double dy1 = lastVariable.CopyAction();
+
+            valuesPosition.DeployMenuItem(0, dy1, dx2, dy2, dx3, 0);
+
+            lastVariable.QuoteResource();
+        }
+
+        private void ViewSymbol(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            double dy3 = lastVariable.CopyAction();
+            double dy2 = lastVariable.CopyAction();
+            double dx2 = lastVariable.CopyAction();
+            double dx1 = lastVariable.CopyAction();
+
+            valuesPosition.DeployMenuItem(dx1, 0, dx2, dy2, 0, dy3);
+
+            lastVariable.QuoteResource();
+        }
+
+        private void FreeConfig(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            double dx1 = lastVariable.SplitControl();
+            double dy1 = lastVariable.SplitControl();
+            double dx2 = lastVariable.SplitControl();
+            double dy2 = lastVariable.SplitControl();
+            double dx3 = lastVariable.SplitControl();
+            double dy3 = lastVariable.SplitControl();
+
+            valuesPosition.DeployMenuItem(dx1, dy1, dx2, dy2, dx3, dy3);
+
+            dx1 = lastVariable.SplitControl();
+            dy1 = lastVariable.SplitControl();
+            dx2 = lastVariable.SplitControl();
+            dy2 = lastVariable.SplitControl();
+            dx3 = lastVariable.SplitControl();
+            dy3 = lastVariable.SplitControl();
+
+            valuesPosition.DeployMenuItem(dx1, dy1, dx2, dy2, dx3, dy3);
+
+            lastVariable.QuoteResource();
+        }
+
+        private void GenerateDomain(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+
+            double dx1 = lastVariable.SplitControl();
+            double dx2 = lastVariable.SplitControl();
+            double dx3 = lastVariable.SplitControl();
+            double dx4 = lastVariable.SplitControl();
+            double dx5 = lastVariable.SplitControl();
+            double dx6 = lastVariable.SplitControl();
+            double dy6 = lastVariable.SplitControl();
+
+            valuesPosition.DeployMenuItem(dx1, 0, dx2, dx3, dx4, 0);
+            valuesPosition.DeployMenuItem(dx5, 0, dx6, 0, dy6, 0);
+
+            lastVariable.QuoteResource();
+        }
+
+        private void SelectConfig(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            double dx1 = lastVariable.SplitControl();
+            double dy1 = lastVariable.SplitControl();
+            double dx2 = lastVariable.SplitControl();
+            double dy2 = lastVariable.SplitControl();
+            double dx3 = lastVariable.SplitControl();
+            double dy3 = lastVariable.SplitControl();
+            double dx4 = lastVariable.SplitControl();
+            double dy4 = lastVariable.SplitControl();
+            double dx5 = lastVariable.SplitControl();
+            double dy5 = lastVariable.SplitControl();
+            // The last curve ends along the axis with the larger total travel of the first five
+            // deltas, e.g. totals dx 40 and dy 10 put the final value on x.
+            double v1 = dx1 + dx2 + dx3 + dx4 + dx5;
+            double v2 = dy1 + dy2 + dy3 + dy4 + dy5;
+            double dF = lastVariable.SplitControl();
+            double finalDx = 0;
+            double finalDy = 0;
+            if (Math.Abs(v1) > Math.Abs(v2))
+            {
+                finalDx = dF;
+            }
+            else
+            {
+                finalDy = dF;
+            }
+
+            valuesPosition.DeployMenuItem(dx1, dy1, dx2, dy2, dx3, dy3);
+            valuesPosition.DeployMenuItem(dx4, dy4, dx5, dy5, finalDx, finalDy);
+
+            lastVariable.QuoteResource();
+        }
+
+        private void DisableForm(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            double dx1 = lastVariable.SplitControl();
+            double dy1 = lastVariable.SplitControl();
+            double dx2 = lastVariable.SplitControl();
+            double dy2 = lastVariable.SplitControl();
+            double dx3 = lastVariable.SplitControl();
+            double dx4 = lastVariable.SplitControl();
+            double dx5 = lastVariable.SplitControl();
+            double dy5 = lastVariable.SplitControl();
+            double dx6 = lastVariable.SplitControl();
+
+            valuesPosition.DeployMenuItem(dx1, dy1, dx2, dy2, dx3, 0);
+            valuesPosition.DeployMenuItem(dx4, 0, dx5, dy5, dx6, 0);
+
+            lastVariable.QuoteResource();
+        }
+
+        private void RemovePlugin(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            valuesPosition.JoinSymbol();
+        }
+
+        private void DisconnectOptions(ConditionSet lastVariable, GraphicPath valuesPosition)
+        {
+            valuesPosition.JoinSymbol();
+        }
+
+        private void DeployReference(ConditionSet lastVariable, ConditionSet valuesPosition, GraphicPath variableCache, Dictionary<int, int> variableLength)
+        {
+            // Composition depth is capped at eight to stop accents that refer to themselves from
+            // recursing without end.
+            this.valuesPosition++;
+
+            if (this.valuesPosition >= 8)
+            {
+                return;
+            }
+
+            byte[] achReferenceGlyph;
+            byte[] achBaseGlyph;
+            double adx;
+            double ady;
+
+            ProcessXmlFile(lastVariable, out achReferenceGlyph, out achBaseGlyph, out adx, out ady);
+
+            if (achReferenceGlyph != null)
+            {
+                if (achBaseGlyph != null)
+                {
+                    // The base glyph is drawn first, then the path is shifted by the accent offset
+                    // before drawing the accent.
+                    QuoteResource(achBaseGlyph, 0, lastVariable, valuesPosition,
+                      variableCache, variableLength);
+
+                    variableCache.SearchOutline(adx, ady);
+
+                    QuoteResource(achReferenceGlyph, 0,
+            lastVariable, valuesPosition, variableCache, variableLength);
+                }
+            }
+
+            // The depth is restored on every path except the early return, which never incremented
+            // past the limit usefully.
+            this.valuesPosition--;
+        }
+
+        private void ProcessXmlFile(ConditionSet lastVariable, out byte[] valuesPosition, out byte[] variableCache, out double variableLength, out double userDataID)
+        {
+            int index = 0;
+            int base_index = 0;
+
+            valuesPosition = variableCache = null;
+            variableLength = userDataID = 0;
+
+            if (lastVariable.SearchPartition >= 4)
+            {
+                // Extra leading operands are dropped so that the last four remain in the order
+                // offset x, offset y, base code, accent code.
+                while (lastVariable.SearchPartition >= 5)
+                {
+                    double v = lastVariable.SplitControl();
+                }
+
+                variableLength = lastVariable.SplitControl();
+                userDataID = lastVariable.SplitControl();
+                base_index = (int)lastVariable.SplitControl();
+                index = (int)lastVariable.SplitControl();
+
+                variableCache = this.variableLength.UncheckReference(base_index);
+                valuesPosition = this.variableLength.UncheckReference(index);
+            }
+        }
+
+        private void UnregisterDeployment()
+        {
+
+        }
+
+        private void ViewAssistant(
+            int lastVariable,
+            ConditionSet valuesPosition,
+            ConditionSet variableCache,
+            GraphicPath variableLength,
+            Dictionary<int, int> userDataID)
+        {
+            int subr_index = (int)valuesPosition.CopyAction();
+
+            // A subroutine already on the call chain is skipped to prevent endless recursion; the
+            // entry is removed after the call, so the same subroutine may still be called again
+            // later in sequence.
+            if (userDataID.ContainsKey(subr_index))
+            {
+                return;
+            }
+
+            userDataID[subr_index] = subr_index;
+
+            byte[] stream = this.variableLength.IncreaseCommand(subr_index);
+
+            if (stream != null)
+            {
+                QuoteResource(stream, lastVariable, valuesPosition, variableCache, variableLength,
+                       userDataID);
+            }
+
+            bool b= userDataID.Remove(subr_index);
+        }
+
+        private void AttachTreeNode(
+            ConditionSet lastVariable, ConditionSet valuesPosition, GraphicPath variableCache)
+        {
+            // The first popped value selects the helper routine and the second is its argument
+            // count.
+            int v3 = (int)lastVariable.CopyAction();
+            int v2 = (int)lastVariable.CopyAction();
+
+            switch (v3)
+            {
+                default:
+                    break;
+
+                case 0:
+                    {
+                        int count_v0 = (int)lastVariable.CopyAction();
+                        int count_v1 = (int)lastVariable.CopyAction();
+
+                        double fa = lastVariable.CopyAction();
+
+                        // Routine 0 ends a flex: with all seven points collected, the reference
+                        // point plus the first offset gives the first control point, and points
+                        // 2..6 complete two curves.
+                        if (nodePosition == 7)
+                        {
+                            double f1 = parentColor[0].X;
+                            double f2 = parentColor[0].Y;
+                            double f3 = f1 + parentColor[1].X;
+                            double f4 = f2 + parentColor[1].Y;
+                            double f5 = parentColor[2].X;
+                            double f6 = parentColor[2].Y;
+                            double f7 = parentColor[3].X;
+                            double f8 = parentColor[3].Y;
+                            variableCache.DeployMenuItem(f3, f4, f5, f6, f7, f8);
+                            f3 = parentColor[4].X;
+                            f4 = parentColor[4].Y;
+                            f5 = parentColor[5].X;
+                            f6 = parentColor[5].Y;
+                            f7 = parentColor[6].X;
+                            f8 = parentColor[6].Y;
+                            variableCache.DeployMenuItem(f3, f4, f5, f6, f7, f8);
+                        }
+
+                        categoryDisposed = false;
+                        nodePosition = 0;
+                        // The two end coordinates are pushed back so the following pop operators
+                        // can retrieve them.
+                        valuesPosition.UpdateAspect(count_v0);
+                        valuesPosition.UpdateAspect(count_v1);
+                    }
+                    break;
+
+                case 1:
+                    // Routine 1 starts flex collection; routine 2 advances to the next point slot.
+                    categoryDisposed = true;
+                    nodePosition = 0;
+                    break;
+
+                case 2:
+                    nodePosition++;
+                    break;
+
+                case 3:
+                    valuesPosition.UpdateAspect(3);
+                    break;
+            }
+        }
+
+        private void PublishDirectory(
+            ConditionSet lastVariable, ConditionSet valuesPosition)
+        {
+            // Pop takes values returned by helper routines from the second stack, or pushes 0 when
+            // it is empty.
+            if (valuesPosition.SearchPartition > 0)
+            {
+                double val = valuesPosition.CopyAction();
+
+                lastVariable.UpdateAspect(val);
+            }
+            else
+            {
+                lastVariable.UpdateAspect(0);
+            }
+        }
+
+        private void ToggleSelection(ConditionSet lastVariable)
+        {
+            double v1 = lastVariable.CopyAction();
+            double v2 = lastVariable.CopyAction();
+
+            // Logical AND pushes 1 only when both values are non-zero.
+            if (v2 == 0 || v1 == 0)
+            {
+                lastVariable.UpdateAspect(0);
+            }
+            else
+            {
+                lastVariable.UpdateAspect(1);
+            }
+        }
+
+        private void ExtractDeployment(ConditionSet lastVariable)
+        {
+            double v1 = lastVariable.CopyAction();
+            double v2 = lastVariable.CopyAction();
+
+            if (v2 != 0 || v1 != 0)
+            {
+                lastVariable.UpdateAspect(1);
+            }
+            else
+            {
+                lastVariable.UpdateAspect(0);
+            }
+        }
+
+        private void ListResource(ConditionSet lastVariable)
+        {
+            double v1 = lastVariable.CopyAction();
+
+            if (v1 != 0)
+            {
+                lastVariable.UpdateAspect(0);
+            }
+            else
+            {
+                lastVariable.UpdateAspect(1);
+            }
+        }
+
+        private void AttachPath(ConditionSet lastVariable)
+        {
+            double v1 = lastVariable.CopyAction();
+            double v2 = lastVariable.CopyAction();
+
+            if (v2 == v1)
+            {
+                lastVariable.UpdateAspect(1);
+            }
+            else
+            {
+                lastVariable.UpdateAspect(0);
+            }
+        }
+
+        private void HideActivator(ConditionSet lastVariable)
+        {
+            double v1 = lastVariable.CopyAction();
+            double v2 = lastVariable.CopyAction();
+            double v3 = lastVariable.CopyAction();
+            double v4 = lastVariable.CopyAction();
+
+            // Chooses the fourth-popped value when the second-popped does not exceed the first,
+            // otherwise the third.
+            if (v2 <= v1)
+            {
+                lastVariable.UpdateAspect(v4);
+            }
+            else
+            {
+                lastVariable.UpdateAspect(v3);
+            }
+        }
+
+        private void SaveOptions(ConditionSet lastVariable)
+        {
+            int index = (int)lastVariable.CopyAction();
+            double val = lastVariable.CopyAction();
+
+            // Storage indices outside the 64-slot array are ignored silently.
+            if (index >= 0 && index < userDataID.Length)
+            {
+                userDataID[index] = val;
+            }
+        }
+
+        private void SortPath(ConditionSet lastVariable)
+        {
+            int index = (int)lastVariable.CopyAction();
+
+            if (index >= 0 && index < userDataID.Length)
+            {
+                lastVariable.UpdateAspect(userDataID[index]);
+            }
+        }
+
+        private void SortActivator(ConditionSet lastVariable)
+        {
+            double val = lastVariable.CopyAction();
+
+            lastVariable.UpdateAspect(Math.Abs(val));
+        }
+
+        private void SplitStore(ConditionSet lastVariable)
+        {
+            double v2 = lastVariable.CopyAction();
+            double v1 = lastVariable.CopyAction();
+
+            lastVariable.UpdateAspect(v1 + v2);
+        }
+
+        private void SaveEditor(ConditionSet lastVariable)
+        {
+            double v2 = lastVariable.CopyAction();
+            double v1 = lastVariable.CopyAction();
+
+            lastVariable.UpdateAspect(v1 - v2);
+        }
+
+        private void ReplaceContext(ConditionSet lastVariable)
+        {
+            double v2 = lastVariable.CopyAction();
+            double v1 = lastVariable.CopyAction();
+
+            // Division by zero pushes 0 instead of failing.
+            if (v2 == 0)
+            {
+                lastVariable.UpdateAspect(0);
+            }
+            else
+            {
+                lastVariable.UpdateAspect(v1 / (double)v2);
+            }
+        }
+
+        private void InsertAction(ConditionSet lastVariable)
+        {
+            double v1 = lastVariable.CopyAction();
+
+            lastVariable.UpdateAspect(-v1);
+        }
+
+        private void DeleteDisk(ConditionSet lastVariable)
+        {
+            var random = new Random();
+            float val = (float)random.NextDouble();
+
+            // Zero is replaced by 1 so the pushed random value is always greater than 0.
+            if (val == 0)
+            {
+                val = 1;
+            }
+
+            lastVariable.UpdateAspect(val);
+        }
+
+        private void NavigateCondition(ConditionSet lastVariable)
+        {
+            double v1 = lastVariable.CopyAction();
+            double v2 = lastVariable.CopyAction();
+
+            lastVariable.UpdateAspect(v2 * v1);
+        }
+
+        private void UncheckProcess(ConditionSet lastVariable)
+        {
+            double v1 = lastVariable.CopyAction();
+
+            // Negative input is clamped to 0 so the square root is always defined.
+            if (v1 < 0)
+            {
+                v1 = 0;
+            }
+
+            lastVariable.UpdateAspect((float)Math.Sqrt(v1));
+        }
+
+        private void QuoteEmulator(ConditionSet lastVariable)
+        {
+            lastVariable.CopyAction();
+        }
+
+        private void DisablePackage(ConditionSet lastVariable)
+        {
+            double v1 = lastVariable.CopyAction();
+            double v2 = lastVariable.CopyAction();
+
+            lastVariable.UpdateAspect(v1);
+            lastVariable.UpdateAspect(v2);
+        }
+
+        private void ListCommand(ConditionSet lastVariable)
+        {
+            int index = (int)lastVariable.CopyAction();
+
+            // An out-of-range index falls back to 0, which copies the top element.
+            if (index < 0 || index >= lastVariable.SearchPartition)
+            {
+                index = 0;
+            }
+
+            lastVariable.UpdateAspect(lastVariable[lastVariable.SearchPartition - index - 1]);
+        }
+
+        private void SelectResource(ConditionSet lastVariable)
+        {
+            int index1 = (int)lastVariable.CopyAction();
+            int index2 = (int)lastVariable.CopyAction();
+
+            // Rolling is done only for a positive count; other counts leave the popped values
+            // consumed and the stack unchanged.
+            if (index2 > 0)
+            {
+                lastVariable.PublishServer(index2, index1);
+            }
+        }
+
+        private void DeployNode(ConditionSet lastVariable)
+        {
+            lastVariable.UpdateAspect(lastVariable.CopyStream());
+        }
+        #endregion
+    }
+}

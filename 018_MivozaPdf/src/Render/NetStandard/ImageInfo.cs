@@ -1,0 +1,151 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+using Mivoza.Pdf.Rendering.Core;
+
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    class ImageInfo : ToolboxEventArgs
+    {
+        private OtfFont idCollection;
+
+        internal ImageInfo()
+        {
+            messageAvailable = DomainScope.lastVariable;
+        }
+
+        internal OtfFont CleanImage
+        {
+            get { return idCollection; }
+        }
+
+        internal override OtfEncodingRecordTable[] AttachDrive
+        {
+            get
+            {
+                // Without a cmap table there are no encoding records, and null is returned.
+                if (idCollection.CmapTable == null) return null;
+                return idCollection.CmapTable.EncodingRecords;
+            }
+        }
+
+        /// <summary>
+        /// Accepts only the six listed font-file signature values, including 0x00020000 on the last
+        /// line. Any other leading value returns false.
+        /// </summary>
+        internal static bool ClearTreeNode(System.IO.Stream lastVariable)
+        {
+            long fontTag = Services.PdfNumberReader.ReadUInt(lastVariable, new byte[8]);
+            if (fontTag == 65536 || fontTag == 0x74727565 || fontTag == 0x4F54544F || fontTag == 0x74746366 || fontTag == 0x74797031) return true;
+            return (fontTag == 131072);
+        }
+
+        internal byte[] TestActivity(Stream lastVariable, int valuesPosition)
+        {
+            int[] tableTags = new int[] { 0x636D6170, 0x68656164, 0x68686561, 0x68746D78, 0x6D617870, 0x4F532F32, 0x6C6F6361, 0x706F7374, 0x68746D78, 0x676C7966, 0x43464620 };
+            OtfStreamParser parser = new OtfStreamParser(lastVariable, valuesPosition, tableTags);
+            idCollection = parser.LoadFont();
+            // A CFF table short-circuits: its raw bytes are returned, and none of the metric
+            // fields below are set.
+            OtfCffTable cffTable = idCollection.GetFontTable(0x43464620) as OtfCffTable;
+            if (cffTable != null)
+            {
+                return cffTable.TableData;
+            }
+            // Metric setup runs only for fonts without a CFF table.
+            UnregisterFunction();
+            return null;
+        }
+
+        private void UnregisterFunction()
+        {
+            AllocateDatabase = idCollection.MaxpTable.NumGlyphs;
+            OtfHeadTable head = idCollection.HeadTable;
+            managerSet = new BoundingBox((int)head.XMin, (int)head.YMin, (int)head.XMax, (int)head.YMax);
+            childColor = head.UnitsPerEm;
+            OtfHheaTable hhea = idCollection.HheaTable;
+            currentSyncObject = hhea.Ascender;
+            wrapperInstance = hhea.Descender;
+            // Line height comes from hhea: ascender 800, descender -200 and line gap 100 give
+            // 1100.
+            ShowView = (short)(currentSyncObject - wrapperInstance + hhea.LineGap);
+            OtfOS2Table os2 = idCollection.Os2Table;
+            // OS/2 values are used only when hhea gives both ascender and descender as zero and an
+            // OS/2 table exists.
+            if (currentSyncObject == 0)
+            {
+                if (wrapperInstance == 0 && os2 != null)
+                {
+                    // Typo metrics are used unless both are zero; then the win metrics apply with
+                    // the descent negated. For example, UsWinAscent 900 and UsWinDescent 300 give
+                    // 900, -300 and a height of 1200.
+                    if (os2.STypoAscender != 0 || os2.STypoDescender != 0)
+                    {
+                        currentSyncObject = os2.STypoAscender;
+                        wrapperInstance = os2.STypoDescender;
+                        previousUserData = (short)(currentSyncObject - wrapperInstance + os2.STypoLineGap);
+                    }
+                    else
+                    {
+                        currentSyncObject = (short)os2.UsWinAscent;
+                        wrapperInstance = (short)(-os2.UsWinDescent);
+                        previousUserData = (short)(currentSyncObject - wrapperInstance);
+                    }
+                }
+            }
+            generatorCount = (short)hhea.AdvanceWidthMax;
+            // previousUserData is set only in the fallback branch above, so otherwise timerCount
+            // takes whatever value it already held.
+            timerCount = previousUserData;
+            OtfPostTable post = idCollection.PostTable;
+            if (post != null)
+            {
+                // Moves the underline position down by half its thickness: position -100 with
+                // thickness 50 gives -125.
+                currentName = (short)(post.UnderlinePosition - (post.UnderlineThickness / 2));
+                lockToken = post.UnderlineThickness;
+            }
+            OrderEmulator();
+        }
+
+        protected override Rendering.Core.Fonts.GlyphDefinition CleanDrive(int lastVariable)
+        {
+            StreamCollection builder = new StreamCollection(this);
+            // Glyph 0 is requested as -1 unless the 4 flag of CopyCondition is set or
+            // CloseActivator is true. Every other index passes through unchanged.
+            if (!((SelectCommand.CopyCondition & 4) == 4) && lastVariable == 0)
+            {
+                if (!SelectCommand.CloseActivator)
+                {
+                    lastVariable = -1;
+                }
+            }
+            return builder.BuildBuilder(lastVariable);
+        }
+
+        /// <summary>
+        /// Resolves a glyph name to an index: first by its position in the post table's name list,
+        /// then through the glyph list's character code and NavigateNode. A result of 0 means no
+        /// match or no post table.
+        /// </summary>
+        internal override int ProcessDrive(string lastVariable)
+        {
+            int glyphIndex = 0;
+            if (idCollection.PostTable != null)
+            {
+                glyphIndex = System.Array.IndexOf(idCollection.PostTable.GlyphNames, lastVariable);
+                if (glyphIndex == -1)
+                {
+                    glyphIndex = 0;
+                    int charCode = Mivoza.Pdf.Core.Encodings.PdfAdobeGlyphList.LookupGlyphCode(lastVariable);
+                    if (charCode != 0)
+                    {
+                        // The ushort cast wraps negative values, so a result of -1 becomes 65535.
+                        glyphIndex = (ushort)NavigateNode(charCode);
+                    }
+                }
+            }
+            return glyphIndex;
+        }
+    }
+}

@@ -1,0 +1,1185 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Mivoza.Pdf.Core.Encodings;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Fonts;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+using Mivoza.Pdf.Services;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    internal class MenuScope : ToolboxEventArgs
+    {
+        private byte[] lastVariable;
+        private List<byte[]> valuesPosition;
+        private List<byte[]> variableCache;
+        private List<byte[]> variableLength;
+        private List<byte[]> userDataID;
+        private List<byte[]> categoryDisposed;
+        private List<byte[]> parentColor;
+        private List<List<byte[]>> nodePosition;
+        private List<byte[]> sessionCollection;
+        private int[] activeOptions;
+        private RegistryInfo timerAvailable;
+        private List<RegistryInfo> activeTimer;
+        private DeviceStream uriMap;
+        private List<DeviceStream> firstCategory;
+        private ClientAttribute fontHeader;
+        private ServerScope filterInitialized;
+        private OtfEncodingRecordTable[] currentId;
+
+        internal MenuScope()
+        {
+            this.lastVariable = new byte[1024];
+            this.messageAvailable = DomainScope.variableCache;
+            this.timerAvailable = new RegistryInfo();
+            this.uriMap = new DeviceStream();
+            this.activeTimer = new List<RegistryInfo>();
+            this.firstCategory = new List<DeviceStream>();
+            this.nodePosition = new List<List<byte[]>>();
+        }
+
+        internal RegistryInfo EnableActivator { get { return this.timerAvailable; } set { this.timerAvailable = value; } }
+
+        internal List<RegistryInfo> DisconnectReference { get { return this.activeTimer; } }
+
+        internal ClientAttribute SplitAspect { get { return this.fontHeader; } set { this.fontHeader = value; } }
+
+        internal ServerScope SortDrive { get { return this.filterInitialized; } set { this.filterInitialized = value; } }
+
+        internal Int32 FreeSelection { get { return this.variableLength.Count; } }
+
+        internal override OtfEncodingRecordTable[] AttachDrive { get { return this.currentId; } }
+
+        internal void TestActivity(Stream lastVariable, Boolean valuesPosition)
+        {
+            Int32 timerCount = lastVariable.ReadByte();
+            lastVariable.ReadByte();
+            Int32 privilegePrice = lastVariable.ReadByte();
+            Int32 activePage = lastVariable.ReadByte();
+
+            if ((privilegePrice - 4) > 0)
+            {
+                lastVariable.Seek(privilegePrice - 4, SeekOrigin.Current);
+            }
+
+            this.valuesPosition = this.HideComponent(lastVariable);
+            variableCache = this.HideComponent(lastVariable);
+            variableLength = this.HideComponent(lastVariable);
+            userDataID = this.HideComponent(lastVariable);
+
+            this.IncreaseServer(timerAvailable, variableCache[0], false);
+
+            if (timerAvailable.activeVariable == UInt16.MaxValue && timerAvailable.nextFilter != 0 && timerAvailable.logHeader != 0)
+            {
+                Int64 currentNode = lastVariable.Seek(timerAvailable.nextFilter, SeekOrigin.Begin);
+
+                Byte[] blockCollection = new Byte[LimitToStream(lastVariable, timerAvailable.logHeader)];
+                Int32 blobDescriptor = lastVariable.Read(blockCollection, 0, blockCollection.Length);
+
+                this.IncreaseServer(uriMap, blockCollection, true);
+            }
+
+            Int64 activeCommand = lastVariable.Seek(timerAvailable.activeColor, SeekOrigin.Begin);
+
+            categoryDisposed = this.HideComponent(lastVariable);
+
+            if (timerAvailable.activeVariable != UInt16.MaxValue)
+            {
+                Int64 parentConnection = lastVariable.Seek(timerAvailable.generatorCount, SeekOrigin.Begin);
+
+                parentColor = this.HideComponent(lastVariable);
+
+                for (int i = 0; i < parentColor.Count; i++)
+                {
+                    RegistryInfo cbData = new RegistryInfo();
+
+                    this.IncreaseServer(cbData, parentColor[i], false);
+                    activeTimer.Add(cbData);
+
+                    if (cbData.nextFilter != 0 && cbData.logHeader != 0)
+                    {
+                        Int64 currentProxy = lastVariable.Seek(cbData.nextFilter, SeekOrigin.Begin);
+
+                        Byte[] cbResponseText = new Byte[LimitToStream(lastVariable, cbData.logHeader)];
+                        lastVariable.Read(cbResponseText, 0, cbResponseText.Length);
+
+                        DeviceStream sdcSet = new DeviceStream();
+                        this.IncreaseServer(sdcSet, cbResponseText, true);
+
+                        if (sdcSet.rootQuery > 0)
+                        {
+                            Int64 countReference = lastVariable.Seek(cbData.nextFilter + sdcSet.rootQuery, SeekOrigin.Begin);
+                            List<Byte[]> childReference = this.HideComponent(lastVariable);
+                            nodePosition.Add(childReference);
+                        }
+                    }
+                }
+
+                Int64 currentColor = lastVariable.Seek(timerAvailable.timerCount, SeekOrigin.Begin);
+                this.LoadView(lastVariable);
+
+            }
+
+            if (timerAvailable.nextFilter != 0 && timerAvailable.logHeader != 0)
+            {
+                Int64 activeTags = lastVariable.Seek(timerAvailable.nextFilter, SeekOrigin.Begin);
+
+                Byte[] sequenceAvailable = new Byte[LimitToStream(lastVariable, timerAvailable.logHeader)];
+                Int32 variableCollection = lastVariable.Read(sequenceAvailable, 0, sequenceAvailable.Length);
+
+                DeviceStream cdcLevel = new DeviceStream();
+                this.IncreaseServer(cdcLevel, sequenceAvailable, true);
+
+                if (cdcLevel.rootQuery > 0)
+                {
+                    Int64 activeHandle = lastVariable.Seek(timerAvailable.nextFilter + cdcLevel.rootQuery, SeekOrigin.Begin);
+                    sessionCollection = this.HideComponent(lastVariable);
+                }
+            }
+
+            AllocateDatabase = this.categoryDisposed.Count;
+
+            if (AllocateDatabase > 0)
+            {
+                if (timerAvailable.previousMessage > 2)
+                {
+                    Int64 lastFont = lastVariable.Seek(timerAvailable.previousMessage, SeekOrigin.Begin);
+                }
+
+                Boolean vectorCommand = !(timerAvailable.activeVariable == UInt16.MaxValue) & valuesPosition;
+                this.ReduceDrive(lastVariable, (Int32)timerAvailable.previousMessage, vectorCommand);
+
+                if (timerAvailable.activeVariable == UInt16.MaxValue)
+                {
+                    if (timerAvailable.rootData > 1)
+                    {
+                        Int64 capturedThumbnail = lastVariable.Seek(timerAvailable.rootData, SeekOrigin.Begin);
+                    }
+
+                    this.ClosePlugin(lastVariable, (Int32)timerAvailable.rootData);
+                }
+            }
+
+            if (timerAvailable.uriMap == null)
+            {
+                timerAvailable.fontHeader = (UInt32)(valuesPosition ? 1000 : childColor);
+
+                timerAvailable.uriMap = new PdfMatrix(1.0 / timerAvailable.fontHeader, 0.0, 0.0, 1.0 / timerAvailable.fontHeader, 0.0, 0.0);
+            }
+            else
+            {
+                timerAvailable.fontHeader = (UInt32)((1.0 / timerAvailable.uriMap.M11) + 0.5);
+            }
+
+            if (timerAvailable.activeVariable != UInt16.MaxValue)
+            {
+                AllocateDatabase = (Int32)(this.fontHeader.variableLength + 1);
+            }
+            else
+            {
+                AllocateDatabase = categoryDisposed.Count;
+            }
+
+            managerSet = new BoundingBox();
+            childColor = (UInt16)timerAvailable.fontHeader;
+            currentSyncObject = (Int16)managerSet.Y2;
+            wrapperInstance = (Int16)managerSet.Y1;
+            previousUserData = (Int16)(childColor * 12 / 10);
+
+            if (previousUserData < (currentSyncObject - wrapperInstance))
+            {
+                previousUserData = (Int16)(currentSyncObject - wrapperInstance);
+            }
+
+            currentName = (Int16)timerAvailable.sessionCollection;
+            lockToken = (Int16)timerAvailable.activeOptions;
+            if (valuesPosition && timerAvailable.activeVariable != UInt16.MaxValue)
+            {
+                return;
+            }
+
+            currentId = new OtfEncodingRecordTable[2];
+
+            OtfEncodingRecordTable encRecord = new OtfEncodingRecordTable();
+            encRecord.PlatformID = 3;
+            encRecord.EncodingID = 1;
+            encRecord.Encoding = PdfFontEncoding.Windows;
+
+            currentId[0] = encRecord;
+
+            if (wrapperInitialized == null)
+            {
+                wrapperInitialized = encRecord;
+            }
+
+            if (filterInitialized.variableCache > 0)
+            {
+                encRecord = new OtfEncodingRecordTable();
+                encRecord.PlatformID = 7;
+
+                if (filterInitialized.valuesPosition == 0)
+                {
+                    encRecord.EncodingID = 0;
+                    encRecord.Encoding = PdfFontEncoding.AdobeStandard;
+                }
+                else if (filterInitialized.valuesPosition == 1)
+                {
+                    encRecord.EncodingID = 1;
+                    encRecord.Encoding = PdfFontEncoding.AdobeExpert;
+                }
+                else
+                {
+                    encRecord.EncodingID = 2;
+                    encRecord.Encoding = PdfFontEncoding.AdobeCustom;
+                }
+
+                currentId[1] = encRecord;
+            }
+
+            this.OrderEmulator();
+        }
+
+        private List<Byte[]> HideComponent(Stream lastVariable)
+        {
+            List<Byte[]> collection = new List<Byte[]>();
+            Int32 componentHandle = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+
+            if (componentHandle > 0)
+            {
+                Int32 propertiesProxy = PdfNumberReader.ReadByte(lastVariable);
+
+                UInt32[] offsetPosition = new UInt32[componentHandle + 1];
+
+                for (int i = 0; i < componentHandle + 1; i++)
+                {
+                    switch (propertiesProxy)
+                    {
+                        case 1:
+                            offsetPosition[i] = (UInt32)PdfNumberReader.ReadByte(lastVariable);
+                            break;
+
+                        case 2:
+                            offsetPosition[i] = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                            break;
+
+                        case 3:
+                            offsetPosition[i] = PdfNumberReader.ReadUInt24(lastVariable, this.lastVariable);
+                            break;
+
+                        case 4:
+                            offsetPosition[i] = PdfNumberReader.ReadUInt(lastVariable, this.lastVariable);
+                            break;
+                    }
+                }
+
+                for (int i = 0; i < componentHandle; i++)
+                {
+                    UInt32 entryLength = offsetPosition[i + 1] >= offsetPosition[i] ? offsetPosition[i + 1] - offsetPosition[i] : 0;
+                    Byte[] maskType = new Byte[LimitToStream(lastVariable, entryLength)];
+                    Int32 maskDescriptor = lastVariable.Read(maskType, 0, maskType.Length);
+                    collection.Add(maskType);
+                }
+            }
+
+            return collection;
+        }
+
+        private static Int32 LimitToStream(Stream stream, UInt32 length)
+        {
+            Int64 remaining = stream.Length - stream.Position;
+
+            if (remaining < 0)
+            {
+                remaining = 0;
+            }
+
+            return (Int32)Math.Min((Int64)length, Math.Min(remaining, (Int64)Int32.MaxValue));
+        }
+
+        private void IncreaseServer(Object lastVariable, Byte[] valuesPosition, Boolean variableCache)
+        {
+            Stack<Double> thumbnailAspect = new Stack<Double>();
+            Int32 tableEmulator = 0;
+            Int32 generatorReference = 0;
+            Int32 activePane = 0;
+            Int32 activeBookmark = 0;
+            Int32 deleteAnnotation = 0;
+            Double sessionHandle = 0;
+
+            for (int i = 0; i < valuesPosition.Length; i++)
+            {
+                tableEmulator = valuesPosition[i];
+
+                if ((i + 1) < valuesPosition.Length)
+                {
+                    generatorReference = valuesPosition[i + 1];
+                }
+
+                if ((i + 2) < valuesPosition.Length)
+                {
+                    activePane = valuesPosition[i + 2];
+                }
+
+                if ((i + 3) < valuesPosition.Length)
+                {
+                    activeBookmark = valuesPosition[i + 3];
+                }
+
+                if ((i + 4) < valuesPosition.Length)
+                {
+                    deleteAnnotation = valuesPosition[i + 4];
+                }
+
+
+                if (tableEmulator >= 0 && tableEmulator <= 21)
+                {
+                    if (variableCache)
+                    {
+                        this.PublishActivity(lastVariable as DeviceStream, thumbnailAspect, tableEmulator, generatorReference);
+                    }
+                    else
+                    {
+                        this.IncreasePane(lastVariable as RegistryInfo, thumbnailAspect, tableEmulator, generatorReference);
+                    }
+
+                    if (tableEmulator == 12)
+                    {
+                        i++;
+                    }
+                }
+                else if (tableEmulator >= 32 && tableEmulator <= 246)
+                {
+                    sessionHandle = tableEmulator - 139;
+                    thumbnailAspect.Push(sessionHandle);
+                }
+                else if (tableEmulator >= 247 && tableEmulator <= 250)
+                {
+                    sessionHandle = (tableEmulator - 247) * 256 + generatorReference + 108;
+                    thumbnailAspect.Push(sessionHandle);
+                    i++;
+                }
+                else if (tableEmulator >= 251 && tableEmulator <= 254)
+                {
+                    sessionHandle = -(tableEmulator - 251) * 256 - generatorReference - 108;
+                    thumbnailAspect.Push(sessionHandle);
+                    i++;
+                }
+                else if (tableEmulator == 28)
+                {
+                    sessionHandle = (generatorReference << 8) + activePane;
+                    thumbnailAspect.Push(sessionHandle);
+                    i += 2;
+                }
+                else if (tableEmulator == 29)
+                {
+                    sessionHandle = (generatorReference << 24) + (activePane << 16) + (activeBookmark << 8) + deleteAnnotation;
+                    thumbnailAspect.Push(sessionHandle);
+                    i += 4;
+                }
+                else if (tableEmulator == 30)
+                {
+                    Boolean bitmapAssociation = false;
+                    String categoryCollection = "";
+                    Int32 j;
+
+                    for (j = i + 1; j < valuesPosition.Length; j++)
+                    {
+                        for (int k = 0; k < 2; k++)
+                        {
+                            Int32 textStatus = (k == 0) ? (valuesPosition[j] >> 4) & 0xF : valuesPosition[j] & 0xF;
+
+                            if (textStatus >= 0 && textStatus <= 9)
+                            {
+                                categoryCollection += textStatus.ToString();
+                            }
+                            else if (textStatus == 10)
+                            {
+                                categoryCollection += ".";
+                            }
+                            else if (textStatus == 11)
+                            {
+                                categoryCollection += "E+";
+                            }
+                            else if (textStatus == 12)
+                            {
+                                categoryCollection += "E-";
+                            }
+                            else if (textStatus == 14)
+                            {
+                                categoryCollection += "-";
+                            }
+                            else if (textStatus == 15)
+                            {
+                                bitmapAssociation = true;
+                                break;
+                            }
+                        }
+
+                        if (bitmapAssociation)
+                        {
+                            break;
+                        }
+                    }
+
+                    sessionHandle = 0;
+
+                    Boolean thisDrive = Double.TryParse(categoryCollection, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out sessionHandle);
+                    thumbnailAspect.Push(sessionHandle);
+                    i = j;
+                }
+            }
+        }
+
+        private void IncreasePane(RegistryInfo lastVariable, Stack<Double> valuesPosition, Int32 variableCache, Int32 variableLength)
+        {
+            switch (variableCache)
+            {
+                case 0:
+                    lastVariable.lastVariable = (UInt32)this.AttachPartition(valuesPosition);
+                    break;
+
+                case 1:
+                    lastVariable.valuesPosition = (UInt32)this.AttachPartition(valuesPosition);
+                    break;
+
+                case 2:
+                    lastVariable.variableLength = (UInt32)AttachPartition(valuesPosition);
+                    break;
+
+                case 3:
+                    lastVariable.userDataID = (UInt32)AttachPartition(valuesPosition);
+                    break;
+
+                case 4:
+                    lastVariable.categoryDisposed = (UInt32)AttachPartition(valuesPosition);
+                    break;
+
+                case 5:
+                    lastVariable.rootQuery = this.CloneBitmap(valuesPosition);
+                    break;
+
+                case 12:
+                    switch (variableLength)
+                    {
+                        case 0:
+                            lastVariable.variableCache = (UInt32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 1:
+                            lastVariable.parentColor = (this.AttachPartition(valuesPosition) == 0) ? false : true;
+                            break;
+
+                        case 2:
+                            lastVariable.nodePosition = this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 3:
+                            lastVariable.sessionCollection = this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 4:
+                            lastVariable.activeOptions = this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 5:
+                            lastVariable.timerAvailable = (Int32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 6:
+                            lastVariable.activeTimer = (Int32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 7:
+                            Double[] uriMapData = this.CloneBitmap(valuesPosition);
+                            lastVariable.uriMap = new PdfMatrix(uriMapData[0], uriMapData[1], uriMapData[2], uriMapData[3], uriMapData[4], uriMapData[5]);
+                            lastVariable.firstCategory = true;
+                            break;
+
+                        case 8:
+                            lastVariable.messageAvailable = this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 20:
+                            lastVariable.containerHeader = (Int32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 21:
+                            lastVariable.optionsHeader = (UInt32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 22:
+                            valuesPosition.Clear();
+                            break;
+
+                        case 23:
+                            valuesPosition.Clear();
+                            break;
+
+
+                        case 30:
+                            lastVariable.nameAvailable = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.wrapperInitialized = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.activeVariable = (UInt32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 31:
+                            lastVariable.managerSet = (Int32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 32:
+                            lastVariable.childColor = (Int32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 33:
+                            lastVariable.currentSyncObject = (Int32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 34:
+                            lastVariable.wrapperInstance = (UInt32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 35:
+                            valuesPosition.Clear();
+                            break;
+
+                        case 36:
+                            lastVariable.generatorCount = (UInt32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 37:
+                            lastVariable.timerCount = (UInt32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 38:
+                            lastVariable.currentName = (UInt32)this.AttachPartition(valuesPosition);
+                            break;
+                    }
+
+                    break;
+
+                case 13:
+                    lastVariable.currentId = (UInt32)this.AttachPartition(valuesPosition);
+                    break;
+
+                case 14:
+                    valuesPosition.Clear();
+                    break;
+
+                case 15:
+                    lastVariable.previousMessage = (UInt32)this.AttachPartition(valuesPosition);
+                    break;
+
+                case 16:
+                    lastVariable.rootData = (UInt32)this.AttachPartition(valuesPosition);
+                    break;
+
+                case 17:
+                    lastVariable.activeColor = (UInt32)this.AttachPartition(valuesPosition);
+                    break;
+
+                case 18:
+                    lastVariable.nextFilter = (UInt32)AttachPartition(valuesPosition);
+                    lastVariable.logHeader = (UInt32)AttachPartition(valuesPosition);
+                    break;
+            }
+        }
+
+        private void PublishActivity(DeviceStream lastVariable, Stack<Double> valuesPosition, Int32 variableCache, Int32 variableLength)
+        {
+            switch (variableCache)
+            {
+                case 6:
+                    lastVariable.lastVariable = this.CloneBitmap(valuesPosition);
+                    break;
+
+                case 7:
+                    lastVariable.valuesPosition = this.CloneBitmap(valuesPosition);
+                    break;
+
+                case 8:
+                    lastVariable.variableCache = this.CloneBitmap(valuesPosition);
+                    break;
+
+                case 9:
+                    lastVariable.variableLength = this.CloneBitmap(valuesPosition);
+                    break;
+
+                case 10:
+                    lastVariable.nodePosition = (Int32)this.AttachPartition(valuesPosition);
+                    break;
+
+                case 11:
+                    lastVariable.sessionCollection = (Int32)this.AttachPartition(valuesPosition);
+                    break;
+
+                case 12:
+                    switch (variableLength)
+                    {
+                        case 9:
+                            lastVariable.userDataID = this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 10:
+                            lastVariable.categoryDisposed = (Int32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 11:
+                            lastVariable.parentColor = (Int32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 12:
+                            lastVariable.activeOptions = this.CloneBitmap(valuesPosition);
+                            break;
+
+                        case 13:
+                            lastVariable.timerAvailable = this.CloneBitmap(valuesPosition);
+                            break;
+
+                        case 14:
+                            lastVariable.activeTimer = this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 17:
+                            lastVariable.fontHeader = (Int32)this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 18:
+                            lastVariable.filterInitialized = this.AttachPartition(valuesPosition);
+                            break;
+
+                        case 19:
+                            lastVariable.currentId = (Int32)this.AttachPartition(valuesPosition);
+                            break;
+                    }
+
+                    break;
+
+                case 19:
+                    lastVariable.rootQuery = (UInt32)this.AttachPartition(valuesPosition);
+                    break;
+
+                case 20:
+                    lastVariable.messageAvailable = (Int32)this.AttachPartition(valuesPosition);
+                    break;
+
+                case 21:
+                    lastVariable.previousMessage = (Int32)this.AttachPartition(valuesPosition);
+                    break;
+            }
+        }
+
+        private Double AttachPartition(Stack<Double> lastVariable)
+        {
+            return lastVariable.Pop();
+        }
+
+        private Double[] CloneBitmap(Stack<Double> lastVariable)
+        {
+            Double[] bitmap = new Double[lastVariable.Count];
+
+            for (int i = lastVariable.Count - 1; i >= 0; i--)
+            {
+                bitmap[i] = lastVariable.Pop();
+            }
+
+            return bitmap;
+        }
+
+        private void LoadView(Stream lastVariable)
+        {
+            this.activeOptions = new Int32[this.categoryDisposed.Count];
+            Int32 bitmapPosition = PdfNumberReader.ReadByte(lastVariable);
+
+            if (bitmapPosition == 0)
+            {
+                for (int i = 0; i < this.activeOptions.Length; i++)
+                {
+                    this.activeOptions[i] = PdfNumberReader.ReadByte(lastVariable);
+                }
+            }
+            else if (bitmapPosition == 3)
+            {
+                Int32 snapshotCommand = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                Int32 generatorPosition = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+
+                for (int i = 0; i < snapshotCommand; i++)
+                {
+                    Int32 activeTags = PdfNumberReader.ReadByte(lastVariable);
+                    Int32 imagePosition = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+
+                    for (int j = generatorPosition; j < imagePosition && j < this.activeOptions.Length; j++)
+                    {
+                        this.activeOptions[j] = activeTags;
+                    }
+
+                    generatorPosition = imagePosition;
+                }
+            }
+        }
+
+        private void ReduceDrive(Stream lastVariable, Int32 valuesPosition, Boolean variableCache)
+        {
+            Int32 textConfig = 0;
+            this.fontHeader = new ClientAttribute();
+
+            if (valuesPosition > 2)
+            {
+                this.fontHeader.lastVariable = (UInt32)PdfNumberReader.ReadByte(lastVariable);
+                this.fontHeader.valuesPosition = new UInt16[AllocateDatabase];
+                this.fontHeader.valuesPosition[0] = 0;
+
+                if (this.fontHeader.lastVariable == 0)
+                {
+                    textConfig = 1;
+
+                    while (textConfig < AllocateDatabase)
+                    {
+                        this.fontHeader.valuesPosition[textConfig] = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                        textConfig++;
+                    }
+                }
+                else if (this.fontHeader.lastVariable == 1 || this.fontHeader.lastVariable == 2)
+                {
+                    textConfig = 1;
+
+                    while (textConfig < AllocateDatabase)
+                    {
+                        UInt16 activeNode = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                        Int32 textMode;
+
+                        if (this.fontHeader.lastVariable == 2)
+                        {
+                            textMode = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                        }
+                        else
+                        {
+                            textMode = PdfNumberReader.ReadByte(lastVariable);
+                        }
+
+                        if (activeNode > (0xFFFF - textMode))
+                        {
+                            textMode = 0xFFFF - activeNode;
+                        }
+
+                        Int32 lastGlyph = 0;
+
+                        while (textConfig < AllocateDatabase && lastGlyph <= textMode)
+                        {
+                            this.fontHeader.valuesPosition[textConfig] = activeNode;
+
+                            lastGlyph++;
+                            textConfig++;
+                            activeNode++;
+                        }
+                    }
+                }
+            }
+            else
+            {
+                this.fontHeader = new ClientAttribute();
+                this.fontHeader.lastVariable = (UInt32)valuesPosition;
+                this.fontHeader.valuesPosition = new UInt16[AllocateDatabase];
+
+                if (valuesPosition == 0)
+                {
+                    Array.Copy(RegistryLoader.lastVariable, 0, this.fontHeader.valuesPosition, 0, Math.Min(AllocateDatabase, RegistryLoader.lastVariable.Length));
+                }
+                else if (valuesPosition == 1)
+                {
+                    Array.Copy(RegistryLoader.valuesPosition, 0, this.fontHeader.valuesPosition, 0, Math.Min(AllocateDatabase, RegistryLoader.valuesPosition.Length));
+                }
+                else if (valuesPosition == 2)
+                {
+                    Array.Copy(RegistryLoader.variableCache, 0, this.fontHeader.valuesPosition, 0, Math.Min(AllocateDatabase, RegistryLoader.variableCache.Length));
+                }
+            }
+
+            if (variableCache)
+            {
+                this.HideDevice(this.fontHeader);
+            }
+        }
+
+        private void HideDevice(ClientAttribute lastVariable)
+        {
+            UInt16 messageComponent = 0;
+
+            for (int i = 0; i < AllocateDatabase; i++)
+            {
+                if (lastVariable.valuesPosition[i] > messageComponent)
+                {
+                    messageComponent = lastVariable.valuesPosition[i];
+                }
+            }
+
+            lastVariable.variableCache = new UInt16[messageComponent + 1];
+
+            for (int i = AllocateDatabase - 1; i >= 0; i--)
+            {
+                lastVariable.variableCache[lastVariable.valuesPosition[i]] = (UInt16)i;
+            }
+
+            lastVariable.variableLength = messageComponent;
+        }
+
+        private void ClosePlugin(Stream lastVariable, Int32 valuesPosition)
+        {
+            Int32 status = 0;
+            this.filterInitialized = new ServerScope();
+            this.filterInitialized.valuesPosition = valuesPosition;
+
+            if (valuesPosition > 1)
+            {
+                Int32 textConfig = 0;
+                this.filterInitialized.lastVariable = (Int16)PdfNumberReader.ReadByte(lastVariable);
+
+                Int32 activeNode = PdfNumberReader.ReadByte(lastVariable);
+                this.filterInitialized.variableCache = activeNode + 1;
+
+                this.filterInitialized.userDataID = new UInt16[256];
+                this.filterInitialized.variableLength = new UInt16[256];
+
+                Int32 charGroup = this.filterInitialized.lastVariable & 0x7F;
+
+                if (charGroup == 0)
+                {
+                    status = 1;
+
+                    for (; status <= activeNode; status++)
+                    {
+                        textConfig = PdfNumberReader.ReadByte(lastVariable);
+
+                        if (status < AllocateDatabase)
+                        {
+                            this.filterInitialized.userDataID[textConfig] = (UInt16)status;
+                            this.filterInitialized.variableLength[textConfig] = this.fontHeader.valuesPosition[status];
+                        }
+                    }
+                }
+                else if (charGroup == 1)
+                {
+                    Int32 lastGlyph = 1;
+                    Int32 textMode = 1;
+                    Int32 maskCollection = 0;
+
+                    this.filterInitialized.variableCache = 0;
+
+                    status = 0;
+
+                    while (status < activeNode)
+                    {
+                        textConfig = PdfNumberReader.ReadByte(lastVariable);
+                        lastGlyph = PdfNumberReader.ReadByte(lastVariable);
+
+                        lastGlyph++;
+
+                        if (lastGlyph > this.filterInitialized.variableCache)
+                        {
+                            this.filterInitialized.variableCache = lastGlyph;
+                        }
+
+                        maskCollection = textMode;
+
+                        while (maskCollection < lastGlyph + textMode)
+                        {
+                            if (maskCollection < AllocateDatabase && textConfig < 256)
+                            {
+                                this.filterInitialized.userDataID[textConfig] = (UInt16)maskCollection;
+                                this.filterInitialized.variableLength[textConfig] = this.fontHeader.valuesPosition[maskCollection];
+                            }
+
+                            maskCollection++;
+                            textConfig++;
+                        }
+
+                        status++;
+                        textMode += lastGlyph;
+                    }
+
+                    if (this.filterInitialized.variableCache > 256)
+                    {
+                        this.filterInitialized.variableCache = 256;
+                    }
+                }
+
+                if ((this.filterInitialized.lastVariable & 0x80) != 0)
+                {
+                    activeNode = PdfNumberReader.ReadByte(lastVariable);
+
+                    for (status = 0; status < activeNode; status++)
+                    {
+                        textConfig = PdfNumberReader.ReadByte(lastVariable);
+                        UInt16 activeBitmap = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+
+                        this.filterInitialized.variableLength[textConfig] = activeBitmap;
+
+                        for (int i = 0; i < AllocateDatabase; i++)
+                        {
+                            if (this.fontHeader.valuesPosition[i] == activeBitmap)
+                            {
+                                this.filterInitialized.userDataID[textConfig] = (UInt16)i;
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+            else
+            {
+                this.filterInitialized.variableLength = new UInt16[256];
+                this.filterInitialized.userDataID = new UInt16[256];
+
+                if (valuesPosition == 0)
+                {
+                    Array.Copy(RegistryLoader.variableLength, 0, this.filterInitialized.variableLength, 0, 256);
+                }
+                else if (valuesPosition == 1)
+                {
+                    Array.Copy(RegistryLoader.userDataID, 0, this.filterInitialized.variableLength, 0, 256);
+                }
+
+                this.filterInitialized.variableCache = 0;
+
+                this.HideDevice(this.fontHeader);
+
+
+                for (status = 0; status < 256; status++)
+                {
+                    UInt16 activeBitmap = this.filterInitialized.variableLength[status];
+                    UInt16 lastGlyph = 0;
+
+                    if (activeBitmap != 0)
+                    {
+                        lastGlyph = this.fontHeader.SearchPartition(activeBitmap);
+                    }
+
+                    if (lastGlyph != 0)
+                    {
+                        this.filterInitialized.userDataID[status] = lastGlyph;
+                        this.filterInitialized.variableCache = status + 1;
+                    }
+                    else
+                    {
+                        this.filterInitialized.userDataID[status] = 0;
+                        this.filterInitialized.variableLength[status] = 0;
+                    }
+                }
+            }
+        }
+
+        protected override GlyphDefinition CleanDrive(Int32 lastVariable)
+        {
+            BitmapSet bitmap = new BitmapSet(this);
+            return bitmap.SearchPlugin(lastVariable);
+        }
+
+        internal Int32 PrintTemplate(Int32 lastVariable)
+        {
+            Int32 activeOption = -1;
+
+            if (this.activeOptions != null)
+            {
+                if (lastVariable < this.activeOptions.Length)
+                {
+                    activeOption = this.activeOptions[lastVariable];
+                }
+            }
+
+            return activeOption;
+        }
+
+        internal Byte[] InsertDatabase(Int32 lastVariable)
+        {
+            Byte[] maskCollection = null;
+
+            if (lastVariable >= 0)
+            {
+                if (lastVariable < this.categoryDisposed.Count)
+                {
+                    maskCollection = this.categoryDisposed[lastVariable];
+                }
+            }
+
+            return maskCollection;
+        }
+
+        internal Byte[] OpenTreeNode(Int32 lastVariable, Boolean valuesPosition)
+        {
+            Byte[] maskCollection = null;
+
+            if (this.userDataID != null)
+            {
+                if (valuesPosition)
+                {
+                    if (this.userDataID.Count < 1240)
+                    {
+                        lastVariable = lastVariable + 107;
+                    }
+                    else if (this.userDataID.Count < 33900)
+                    {
+                        lastVariable = lastVariable + 1131;
+                    }
+                    else
+                    {
+                        lastVariable = lastVariable + 32768;
+                    }
+                }
+
+                if (lastVariable >= 0)
+                {
+                    if (lastVariable < this.userDataID.Count)
+                    {
+                        maskCollection = this.userDataID[lastVariable];
+                    }
+                }
+            }
+
+            return maskCollection;
+        }
+
+        public Byte[] UnregisterCommand(Int32 lastVariable, Int32 valuesPosition, Boolean variableCache)
+        {
+            Byte[] maskCollection = null;
+
+            if (lastVariable >= 0)
+            {
+                if (lastVariable >= this.nodePosition.Count)
+                {
+                    lastVariable = 0;
+                }
+
+                List<Byte[]> maskProxy = this.nodePosition[lastVariable];
+
+                if (maskProxy != null)
+                {
+                    if (variableCache)
+                    {
+                        if (maskProxy.Count < 1240)
+                        {
+                            valuesPosition = valuesPosition + 107;
+                        }
+                        else if (maskProxy.Count < 33900)
+                        {
+                            valuesPosition = valuesPosition + 1131;
+                        }
+                        else
+                        {
+                            valuesPosition = valuesPosition + 32768;
+                        }
+                    }
+
+                    if (valuesPosition >= 0)
+                    {
+                        if (valuesPosition < maskProxy.Count)
+                        {
+                            maskCollection = maskProxy[valuesPosition];
+                        }
+                    }
+                }
+            }
+            else if (this.sessionCollection != null)
+            {
+                if (variableCache)
+                {
+                    if (this.sessionCollection.Count < 1240)
+                    {
+                        valuesPosition = valuesPosition + 107;
+                    }
+                    else if (this.sessionCollection.Count < 33900)
+                    {
+                        valuesPosition = valuesPosition + 1131;
+                    }
+                    else
+                    {
+                        valuesPosition = valuesPosition + 32768;
+                    }
+                }
+
+                if (valuesPosition >= 0)
+                {
+                    if (valuesPosition < this.sessionCollection.Count)
+                    {
+                        maskCollection = this.sessionCollection[valuesPosition];
+                    }
+                }
+            }
+
+            return maskCollection;
+        }
+
+        internal String ChangeBookmark(UInt16 lastVariable)
+        {
+            String xonBuffer = null;
+
+            UInt16 outputAspect = this.fontHeader.valuesPosition[lastVariable];
+
+            if (outputAspect > 390)
+            {
+                outputAspect -= 391;
+
+                if (outputAspect < this.variableLength.Count)
+                {
+                    xonBuffer = Encoding.UTF8.GetString(this.variableLength[outputAspect], 0, this.variableLength[outputAspect].Length);
+                }
+            }
+            else
+            {
+                xonBuffer = RegistryLoader.categoryDisposed[outputAspect];
+            }
+
+            return xonBuffer;
+        }
+
+        internal override Int32 DeleteAssembly(Int32 lastVariable)
+        {
+            Int32 status = 0;
+
+            if (lastVariable < 256)
+            {
+                status = this.filterInitialized.userDataID[lastVariable];
+            }
+
+            return status;
+        }
+
+        internal override Int32 ProcessDrive(String lastVariable)
+        {
+            for (int i = 0; i < AllocateDatabase; i++)
+            {
+                if (this.ChangeBookmark((UInt16)i) == lastVariable)
+                {
+                    return i;
+                }
+            }
+
+            return 0;
+        }
+
+        internal Int32 DisconnectStream(Int32 lastVariable)
+        {
+            if (this.fontHeader.valuesPosition != null && lastVariable >= 0)
+            {
+                if (lastVariable <= 255)
+                {
+                    Int32 unicode = RegistryLoader.variableLength[lastVariable];
+
+                    for (int i = 0; i < AllocateDatabase; i++)
+                    {
+                        if (this.fontHeader.valuesPosition[i] == unicode)
+                        {
+                            return i;
+                        }
+                    }
+                }
+            }
+
+            return -1;
+        }
+    }
+}

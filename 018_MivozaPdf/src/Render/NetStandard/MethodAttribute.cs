@@ -1,0 +1,43 @@
+using Mivoza.Pdf;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Rendering.Core;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Holds a pair of doubles. BuildBuilder reads and writes the first value and SearchPlugin the
+	/// second.
+	/// </summary>
+	internal class MethodAttribute
+	{
+		private double first;
+
+		private double second;
+
+		/// <summary>
+		/// Both values stay zero until they are set.
+		/// </summary>
+		internal MethodAttribute()
+		{
+
+		}
+
+		internal MethodAttribute(double first, double second)
+		{
+			this.first = first;
+			this.second = second;
+		}
+
+		internal double BuildBuilder
+		{
+			get { return first; }
+			set { first = value; }
+		}
+
+		internal double SearchPlugin
+		{
+			get { return second; }
+			set { second = value; }
+		}
+	}
+}

@@ -1,0 +1,86 @@
+namespace Mivoza.Pdf.Render.NetStandard{
+	using Mivoza.Pdf.Rendering.Buffers;
+	using Mivoza.Pdf.Rendering.RenderingDevices;
+	using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+	/// <summary>
+	/// Writes into a single flat byte array, not one array per row, at four bytes per pixel.
+	/// </summary>
+	internal class OptionsManager : BitmapLayout
+	{
+		private const int MaxLineLength = 32768;
+
+		private PdfByteRenderingSurface renderImage;
+		private byte[] color;
+
+		internal OptionsManager(PdfByteRenderingSurface renderImage)
+		{
+			this.renderImage = renderImage;
+			// Scratch line of four bytes per pixel with a 32768-pixel cap, half that of the strip
+			// variants.
+			this.color = new byte[4 * MaxLineLength];
+		}
+
+		internal override void SplitControl(ActivityProvider activity)
+		{
+			int y1 = activity.SearchOutline;
+
+			int scanlineCount = activity.AllocateAspect();
+			for (int j = 1; j <= scanlineCount; ++j)
+			{
+				AddinSerializer span = activity.timerAvailable[j];
+				int x = span.lastVariable;
+				// The flat offset is (row * width + column) * 4. For example, row 2 and column 3
+				// at width 100 give byte 812.
+				this.parentColor.RebuildControl(this.renderImage.Bitmap, ((y1 - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
+			}
+		}
+
+		internal override void QuoteResource(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
+		{
+			for (int i = 0; i < pixelCount; ++i)
+			{
+				this.color[4 * i + 3] = (byte)((buffer[aX + i] >> 24) & 0xFF);
+				this.color[4 * i + 0] = (byte)((buffer[aX + i] >> 16) & 0xFF);
+				this.color[4 * i + 1] = (byte)((buffer[aX + i] >> 8) & 0xFF);
+				this.color[4 * i + 2] = (byte)((buffer[aX + i] >> 0) & 0xFF);
+			}
+
+			this.parentColor.RebuildControl(this.renderImage.Bitmap, ((y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, pixelCount, this.color, aX * 4, pixelCoverage, pixelCoverageOffset);
+		}
+
+		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
+		{
+			byte[] baseBitmap = (surface as PdfByteRenderingSurface).Bitmap;
+			int mWidth;
+			int maskDev = sourceX;
+			byte[] maskCoverage;
+
+			if (mask == null)
+			{
+				maskDev = 0;
+				mWidth = 0;
+				// With no mask, mWidth is 0, so every row reads the same row of 255s from offset
+				// 0.
+				maskCoverage = new byte[surface.parentColor];
+
+				for (int i = 0; i < surface.parentColor; ++i)
+				{
+					maskCoverage[i] = 255;
+				}
+			}
+			else
+			{
+				// A flat mask advances by one surface width per row, so row k starts at k * width
+				// + sourceX.
+				mWidth = surface.parentColor;
+				maskCoverage = (mask as PdfGray8RenderingSurface).Bitmap;
+			}
+
+			for (int k = 0; k < rowCount; ++k)
+			{
+				this.parentColor.RebuildControl(this.renderImage.Bitmap, ((k + y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, pixelCount, baseBitmap, ((k + sourceY - surface.Bounds.Y1) * surface.parentColor + sourceX) * 4, maskCoverage, k * mWidth + maskDev);
+			}
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// One drawing state: blend mode, clip region with soft mask, and an optional name for popping
+    /// back to it.
+    /// </summary>
+    internal class SolutionHelper
+    {
+        internal PdfBlendMode variableCache;
+        internal DeviceSet valuesPosition;
+        internal string lastVariable;
+
+        internal SolutionHelper()
+        {
+            variableCache = PdfBlendMode.Normal;
+        }
+
+        /// <summary>
+        /// Copies the clip region and blend mode, but not the name, which CopyCondition sets.
+        /// </summary>
+        internal SolutionHelper(SolutionHelper lastVariable)
+        {
+            valuesPosition = new DeviceSet(lastVariable.valuesPosition);
+            variableCache = lastVariable.variableCache;
+        }
+    }
+}

@@ -1,0 +1,67 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    class StreamEventArgs : ToolboxEventArgs
+    {
+        private PageContext lastNames;
+
+        public StreamEventArgs() { }
+
+        internal override Mivoza.Pdf.Graphics.Fonts.Otf.OtfEncodingRecordTable[] AttachDrive
+        {
+            get { return lastNames.AttachDrive; }
+        }
+
+        internal override string[] ShowEditor
+        {
+            get { return lastNames.ShowEditor; }
+            set { lastNames.ShowEditor = value; }
+        }
+
+        /// <summary>
+        /// Loads metrics into a fresh PageContext and replaces any earlier one. The forwarding
+        /// members dereference it, so this must run before them.
+        /// </summary>
+        internal void TestActivity(string lastVariable)
+        {
+            lastNames = new PageContext();
+            // This is an exact, case-sensitive match, and only this one name is redirected to
+            // "/Courier".
+            if (lastVariable == "/Lucida Console")
+            {
+                lastNames.TestActivity("/Courier");
+            }
+            else
+            {
+                lastNames.TestActivity(lastVariable);
+            }
+            // Resets the name table to 256 empty slots after loading, whatever the load put there.
+            lastNames.ShowEditor = new string[256];
+            childColor = lastNames.ExitPciture;
+            managerSet = lastNames.ProcessView;
+        }
+
+        internal DomainScope ChangeMenu
+        {
+            get { return DomainScope.valuesPosition; }
+        }
+
+        internal override int ProcessDrive(string lastVariable)
+        {
+            return lastNames.ProcessDrive(lastVariable);
+        }
+
+        internal override int DeleteAssembly(int lastVariable)
+        {
+            return lastNames.DeleteAssembly(lastVariable);
+        }
+
+        /// <summary>
+        /// Builds a new invoker on every call, so nothing is cached between glyphs.
+        /// </summary>
+        protected override Rendering.Core.Fonts.GlyphDefinition CleanDrive(int lastVariable)
+        {
+            AssemblyInvoker invoker = new AssemblyInvoker(lastNames);
+            return invoker.UpdateRegistry(lastVariable);
+        }
+    }
+}
