@@ -90,14 +90,14 @@ namespace DrabeRia.Calculator
             var rangeList = new RangeList();
             foreach (var d in ranges)
             {
-                // Field dependencies read stored data, while None dependencies read environment
-                // values as text. Anything missing adds null, so the output stays index-aligned
-                // with ranges: three ranges always give three items.
+                // Field dependencies read stored data, while EnvironmentVariable dependencies read
+                // environment values as text. Anything missing adds null, so the output stays
+                // index-aligned with ranges: three ranges always give three items.
                 if (d.Type == DependencyType.Field && data.ContainsKey(d.Name))
                 {
                     rangeList.Add(data[d.Name]);
                 }
-                else if (d.Type == DependencyType.None && IsEnvironmentRange(d.Name) && GetEnvironmentVariable(d.Name) != null)
+                else if (d.Type == DependencyType.EnvironmentVariable && IsEnvironmentRange(d.Name) && GetEnvironmentVariable(d.Name) != null)
                 {
                     rangeList.Add(new CalculationValue(GetEnvironmentVariable(d.Name).ToString()));
                 }

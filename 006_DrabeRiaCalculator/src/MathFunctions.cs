@@ -196,7 +196,7 @@ namespace DrabeRia.Calculator
         /// tested before one-character ones, so "&gt;=" is never read as "&gt;". Numeric equality
         /// is tried before plain text equality.
         /// </summary>
-        private static bool SumIfCriterionMatch(string value, string criterion)
+        internal static bool SumIfCriterionMatch(string value, string criterion)
         {
             var       strValue = value ?? string.Empty;
             bool match;

@@ -238,7 +238,7 @@ namespace DrabeRia.Calculator
                         {
                             newNumTxt += txtAfterDec.Substring(k + 1);
                         }
-                        else if (formatAfterDec[i] == '0')
+                        else if (formatAfterDec[i] == '0' && txtAfterDec.Length <= k)
                         {
                             newNumTxt += "0";
                         }

@@ -160,7 +160,7 @@ namespace DrabeRia.Calculator
                 // Find Exact Match or exact match or next smallest item (-1) or next largest item (1)
                 else if (matchMode == 1 || matchMode == -1)
                 {
-                    var array = lookupArray.Value.ToArray();
+                    object[] array = lookupArray.Value.ToArray();
                     itemIndex = FindIndexUsingSearchMode(array, item => 
                         item != null && item.ToString().ToLower() == lookupValue.ToString().ToLower(),
                         searchMode);

@@ -61,6 +61,7 @@ namespace DrabeRia.Calculator
                 {"stdev.p", MathFunctions.StDevP},
                 {"stdev.s", MathFunctions.StDevS},
                 {"countif", StatisticalFunctions.CountIf},
+                {"fact", MathFunctions.Fact},
 
                 // String
                 {"concatenate", StringFunctions.Concatenate},
