@@ -21,14 +21,14 @@ namespace DrabeRia.Calculator
             // The definition is parsed again on every call.
             var         lambdaReference = new LambdaReference
                                           {
-                                              ArgumentNames = this.namedFunction.ArgumentNames?.ToList() ?? new List<string>(),
+                                              ArgumentNames = this.namedFunction.ArgumentNames.ToList(),
                                               FormulaNode   = Executor.GetTokenTreeForFormula(this.namedFunction.Definition)
                                           };
             
             List<ICalculationValue> arguments = new List<ICalculationValue>();
             // Arguments are read by position, one for each declared name. Extra call arguments are
             // never read.
-            for (int i = 0; i < lambdaReference.ArgumentNames.Count; i++)
+            for (int i = 0; i < namedFunction.ArgumentNames.Length; i++)
                 arguments.Add(await functionArguments.GetArgument(i, false));
             
             ICalculationValue funcResult     = await lambdaReference.Execute(context, arguments.ToArray());

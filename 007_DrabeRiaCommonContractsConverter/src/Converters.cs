@@ -6,14 +6,14 @@ using DrabeRia.Common.Contracts.Shared.Types;
 
 namespace DrabeRia.Common.Contracts.Converters.Template
 {
-    public class Converters
+    public static class Converters
     {
         /// <summary>
         /// Converts a TemplateDef to Dto
         /// </summary>
         /// <typeparam name="TemplateDto"></typeparam>
         /// <returns></returns>
-        public static TemplateDto ConvertToTemplateDto(TemplateDef templateDef)
+        public static TemplateDto ConvertToTemplateDto(this TemplateDef templateDef)
         {
             return ConvertToDto<TemplateDto>(templateDef);
         }
@@ -23,7 +23,7 @@ namespace DrabeRia.Common.Contracts.Converters.Template
         /// </summary>
         /// <typeparam name="FormDto"></typeparam>
         /// <returns></returns>
-        public static FormDto ConvertToFormDto(FormDef formDef)
+        public static FormDto ConvertToFormDto(this FormDef formDef)
         {
             var formDto = ConvertToDto<FormDto>(formDef);
 
@@ -43,7 +43,7 @@ namespace DrabeRia.Common.Contracts.Converters.Template
         /// <typeparam name="ItemCollectionDto"></typeparam>
         /// <returns></returns>
         public static IEnumerable<ItemCollectionDto> ConvertToItemCollectionDtos(
-            IEnumerable<ItemCollectionDef> itemCollectionDefs)
+            this IEnumerable<ItemCollectionDef> itemCollectionDefs)
         {
             return ConvertToDto<IEnumerable<ItemCollectionDto>>(itemCollectionDefs);
         }
@@ -53,7 +53,7 @@ namespace DrabeRia.Common.Contracts.Converters.Template
         /// </summary>
         /// <typeparam name="TemplateDef"></typeparam>
         /// <returns></returns>
-        public static TemplateDef ConvertToTemplateDef(TemplateDto templateDto)
+        public static TemplateDef ConvertToTemplateDef(this TemplateDto templateDto)
         {
             return ConvertToDef<TemplateDef>(templateDto);
         }
@@ -63,7 +63,7 @@ namespace DrabeRia.Common.Contracts.Converters.Template
         /// </summary>
         /// <typeparam name="FormDef"></typeparam>
         /// <returns></returns>
-        public static FormDef ConvertToFormDef(FormDto formDto)
+        public static FormDef ConvertToFormDef(this FormDto formDto)
         {
             var formDef = ConvertToDef<FormDef>(formDto);
 
@@ -81,7 +81,7 @@ namespace DrabeRia.Common.Contracts.Converters.Template
         /// <typeparam name="ItemCollectionDef"></typeparam>
         /// <returns></returns>
         public static IEnumerable<ItemCollectionDef> ConvertToItemCollectionDefs(
-            IEnumerable<ItemCollectionDto> itemCollectionDtos)
+            this IEnumerable<ItemCollectionDto> itemCollectionDtos)
         {
             return ConvertToDef<IEnumerable<ItemCollectionDef>>(itemCollectionDtos);
         }

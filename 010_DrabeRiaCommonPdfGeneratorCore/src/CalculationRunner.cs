@@ -46,10 +46,10 @@ namespace DrabeRia.Common.PdfGenerator.Core
             {
                 foreach (var templateFunc in this.template.NamedFunctions)
                 {
-                    context.Dialect.AddNamedFunc(new NamedFunction()
+                    context.Dialect.AddNamedFunc(new DrabeRia.Calculator.NamedFunction()
                     {
                         Name = templateFunc.Name,
-                        ArgumentNames = templateFunc.Arguments != null ? templateFunc.Arguments.Select(x => x.Name).ToArray() : null,
+                        ArgumentNames = templateFunc.Arguments != null ? templateFunc.Arguments.Select(x => x.Name).ToArray() : new string[0],
                         Definition = templateFunc.Definition
                     });
                 }

@@ -183,7 +183,7 @@ namespace DrabeRia.Common.PdfGenerator.Core
                         bool hasContent = !String.IsNullOrEmpty(textValue);
                         
                         // Attachment collections always show their count, even without a value
-                        if (allFields[fieldPosition.FieldId].Type == Contracts.Template.Enums.FieldType.AttachmentCollection)
+                        if (allFields[fieldPosition.FieldId].Type == Contracts.Template.Enums.FieldType.FileAttachment)
                         {
                             hasContent = true;
                         }
@@ -226,7 +226,7 @@ namespace DrabeRia.Common.PdfGenerator.Core
 
                             switch (allFields[fieldPosition.FieldId].Type)
                             {
-                                case Contracts.Template.Enums.FieldType.NumericTextbox:
+                                case Contracts.Template.Enums.FieldType.Number:
                                 case Contracts.Template.Enums.FieldType.Date:
                                 case Contracts.Template.Enums.FieldType.Time:
                                 case Contracts.Template.Enums.FieldType.DateTime:
@@ -239,7 +239,7 @@ namespace DrabeRia.Common.PdfGenerator.Core
                                     }
                                     break;
                                 case Contracts.Template.Enums.FieldType.TextBox:
-                                case Contracts.Template.Enums.FieldType.Dropdown:
+                                case Contracts.Template.Enums.FieldType.DropDown:
                                     if (!string.IsNullOrWhiteSpace(displayText))
                                     {
                                         if (fieldPosition.WrapText ?? false)
@@ -258,8 +258,8 @@ namespace DrabeRia.Common.PdfGenerator.Core
                                         pdfPage.DrawTextArea(convertedRect, color, alignment, displayText, fontSizeNew, fontName, false, lineHeightNew, drawDebugElements);
                                     }
                                     break;
-                                case Contracts.Template.Enums.FieldType.Checkbox:
-                                case Contracts.Template.Enums.FieldType.CheckboxGroup:
+                                case Contracts.Template.Enums.FieldType.CheckBox:
+                                case Contracts.Template.Enums.FieldType.CheckBoxGroup:
                                     // The value lookup uses the indexer and is not guarded, but
                                     // hasContent already guarantees the value exists.
                                     if (CheckboxHelper.IsChecked(allValues[fieldPosition.FieldId], allFields[fieldPosition.FieldId], fieldPosition.ItemId))
@@ -299,8 +299,8 @@ namespace DrabeRia.Common.PdfGenerator.Core
                                     }
                                     break;
                                 case Contracts.Template.Enums.FieldType.Signature:
-                                case Contracts.Template.Enums.FieldType.Initials:
-                                case Contracts.Template.Enums.FieldType.SignatureFullName:
+                                case Contracts.Template.Enums.FieldType.eSignatureInitials:
+                                case Contracts.Template.Enums.FieldType.eSignature:
                                     // A value starting with "{" is treated as signature JSON with
                                     // a stored image. Any other value is read as stroke segments.
                                     if (!string.IsNullOrEmpty(textValue) && textValue.IndexOf("{") == 0)
@@ -357,7 +357,7 @@ namespace DrabeRia.Common.PdfGenerator.Core
                                         }
                                     }
                                     break;
-                                case Contracts.Template.Enums.FieldType.ImageSelector:
+                                case Contracts.Template.Enums.FieldType.Image:
                                     if (!string.IsNullOrEmpty(textValue))
                                     {
                                         if (textValue.StartsWith("data:"))
@@ -375,7 +375,7 @@ namespace DrabeRia.Common.PdfGenerator.Core
                                         await DrawImage(fileManager, imageValue.FileId, imageValue.AttachmentId, pdfPage, convertedRect, alignment, logger, FileExtension.Jpeg, scale);
                                     }
                                     break;
-                                case Contracts.Template.Enums.FieldType.GPSLocation:
+                                case Contracts.Template.Enums.FieldType.GPS:
                                     // Only DisplayType 0 draws a map image. Null and every other
                                     // value draw the display text, even when it is empty.
                                     switch (fieldPosition.DisplayType)
@@ -410,7 +410,7 @@ namespace DrabeRia.Common.PdfGenerator.Core
                                         await DrawImage(fileManager, sketchPaths.DrawFileId, sketchPaths.DrawAttachmentId, pdfPage, convertedRect, alignment, logger, FileExtension.Png);
                                     }
                                     break;
-                                case Contracts.Template.Enums.FieldType.AttachmentCollection:
+                                case Contracts.Template.Enums.FieldType.FileAttachment:
                                     var attachments = FileAttachmentHelper.GetFileAttachmentValue(textValue);
                                     int count = attachments.Count;
                                     // Gives "1 Attachment" for one and the plural for everything
@@ -421,7 +421,7 @@ namespace DrabeRia.Common.PdfGenerator.Core
                                         pdfPage.DrawTextBox(convertedRect, color, alignment, displayAttachmentText, fontSizeNew, fontName, false, drawDebugElements);
                                     }
                                     break;
-                                case Contracts.Template.Enums.FieldType.AudioRecording:
+                                case Contracts.Template.Enums.FieldType.Audio:
                                     var audio = FileAttachmentHelper.GetAudioValue(textValue);
                                     if (audio == null) continue;
                                     var displayCaptionText = FileAttachmentHelper.FormatAudioLength(audio.Length) + " - " + audio.Name;

@@ -99,8 +99,7 @@ namespace DrabeRia.Calculator.Tests
         {
             var context = new CalculatorContext();
             context.Dialect.AddNamedFunc(new NamedFunction { Name = "Twice", ArgumentNames = new[] { "n" }, Definition = "=[n]*2" });
-            // 010 registers a function without arguments with ArgumentNames null.
-            context.Dialect.AddNamedFunc(new NamedFunction { Name = "Answer", ArgumentNames = null, Definition = "=40+2" });
+            context.Dialect.AddNamedFunc(new NamedFunction { Name = "Answer", ArgumentNames = new string[0], Definition = "=40+2" });
 
             Assert.Equal("42", await engine.ExecuteFormula(context, "=twice(21)"));
             Assert.Equal("42", await engine.ExecuteFormula(context, "=ANSWER()"));

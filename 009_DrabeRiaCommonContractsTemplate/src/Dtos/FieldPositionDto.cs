@@ -1,4 +1,3 @@
-using DrabeRia.Common.Contracts.Enums;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using DrabeRia.Common.Contracts.Enums;
 
 namespace DrabeRia.Common.Contracts.Template.Dtos
 {

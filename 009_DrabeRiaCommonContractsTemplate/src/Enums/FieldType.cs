@@ -26,6 +26,12 @@ namespace DrabeRia.Common.Contracts.Template.Enums
         Barcode,
         eSignature,
         eSignatureInitials,
-        Audio
+        Audio,
+        Rating,
+        YesNo,
+        RadioGroup,
+        DateMonthOnly,
+        TableImage,
+        Spacer
     }
 }

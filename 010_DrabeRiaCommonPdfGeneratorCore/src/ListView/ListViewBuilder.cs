@@ -62,7 +62,7 @@ namespace DrabeRia.Common.PdfGenerator.Core.ListView
                         elements.Add(new TextElement(displayText));
                     }
                     break;
-                case FieldType.Boolean:
+                case FieldType.CheckBox:
                     var boolValue = false;
                     // An unparsable or empty value leaves boolValue false, so the box is drawn
                     // unchecked.
@@ -103,8 +103,8 @@ namespace DrabeRia.Common.PdfGenerator.Core.ListView
                         elements.Add(new SignatureElement(segments.ToList(), backgroundCropDimensions));
                     }
                     break;
-                case FieldType.SignatureInitial:
-                case FieldType.IntegratedSignature:
+                case FieldType.eSignatureInitials:
+                case FieldType.eSignature:
                     var signatureValue1 = SignatureHelper.GetSignatureValue(value);
                     if (signatureValue1?.FileId != null)
                     {
@@ -135,7 +135,7 @@ namespace DrabeRia.Common.PdfGenerator.Core.ListView
                         );
                     }
                     break;
-                case FieldType.AudioNote:
+                case FieldType.Audio:
                     var audio = FileAttachmentHelper.GetAudioValue(value);
                     if (audio != null)
                     {

@@ -14,10 +14,10 @@ namespace DrabeRia.Common.PdfGenerator.Core.Utilities
 
             // A Checkbox value counts as checked only when it parses as "true" in any letter case;
             // anything unparsable falls through and ends up false.
-            if (v.Value != null && field.Type == FieldType.Checkbox && bool.TryParse(v.Value, out isCheckboxBoolChecked))
+            if (v.Value != null && field.Type == FieldType.CheckBox && bool.TryParse(v.Value, out isCheckboxBoolChecked))
                 return isCheckboxBoolChecked;
 
-            if (v.Value != null && field.Type == FieldType.CheckboxList)
+            if (v.Value != null && field.Type == FieldType.CheckBoxGroup)
             {
                 // A CheckboxList value is a ';'-separated list of item values, and both sides are
                 // trimmed, so "a; b" matches item value " b".

@@ -251,22 +251,22 @@ namespace DrabeRia.Common.PdfGenerator.Core.Utilities
                 textBoxTextWidth = fp.W - (fp.Padding.Value * 2);                   //affect regular text, which does not use display type to render differently
                 // Horizontal padding applies to every type. Vertical padding applies only to these
                 // types. GPS gets it only for a display type other than 1.
-                if (field.Type == FieldType.Text ||
-                    field.Type == FieldType.MultiLineText ||
+                if (field.Type == FieldType.TextBox ||
+                    field.Type == FieldType.TextArea ||
                     field.Type == FieldType.Image ||
-                    (field.Type == FieldType.GpsLocation && fp.DisplayType.HasValue && fp.DisplayType != 1) ||
-                    field.Type == FieldType.SignatureImage ||
+                    (field.Type == FieldType.GPS && fp.DisplayType.HasValue && fp.DisplayType != 1) ||
+                    field.Type == FieldType.Signature ||
                     field.Type == FieldType.TableImage ||
                     field.Type == FieldType.Spacer ||
-                    field.Type == FieldType.DateTimeText ||
-                    field.Type == FieldType.DateText )
+                    field.Type == FieldType.DateTime ||
+                    field.Type == FieldType.Date )
                 {
                     vpadding = fp.Padding.Value;
                     textBoxHeight = fp.H - (fp.Padding.Value * 2);                  //affect regular text, which does not use display type to render differently
                 }
             }
 
-            if (field.Type == FieldType.Image || field.Type == FieldType.SignatureImage)
+            if (field.Type == FieldType.Image || field.Type == FieldType.Signature)
             {
                 if (fp.MaxSize != null)
                 {

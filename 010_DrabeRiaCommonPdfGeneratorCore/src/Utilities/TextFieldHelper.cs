@@ -23,7 +23,7 @@ namespace DrabeRia.Common.PdfGenerator.Core.Utilities
                 switch (fieldType)
                 {
                     //lookup the display value based on the value
-                    case FieldType.List:
+                    case FieldType.DropDown:
 
                         ItemDto item;
 
@@ -39,7 +39,7 @@ namespace DrabeRia.Common.PdfGenerator.Core.Utilities
                         }
 
                         return item?.DisplayName ?? value;
-                    case FieldType.GpsLocation:
+                    case FieldType.GPS:
 
                         // The value must be GPS JSON. Malformed input makes the deserializer
                         // throw, and JSON null makes gpsValue null.

@@ -22,7 +22,7 @@ namespace DrabeRia.Common.PdfGenerator.Core.ListView.FieldTypes
         private readonly int maxImageWidth = 400;
         private readonly int maxImageHeight = 200;
 
-        public ImageElement(IFileStreamGetter fileStreamGetter, string fileId, FileExtension fileExtension, bool drawBorder)
+        public ImageElement(IFileStreamGetter fileStreamGetter, string fileId, FileExtension fileExtension, bool drawBorder = false)
         {
             this.fileStreamGetter = fileStreamGetter;
             // A non-empty id that is not a GUID makes Guid.Parse throw here.
