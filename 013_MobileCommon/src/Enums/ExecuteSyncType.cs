@@ -20,6 +20,9 @@ namespace Mobile.Common.Enums
         Save,
 
         [Description("File")]
-        File
+        File,
+
+        [Description("Logs")]
+        Logs
     }
 }

@@ -26,6 +26,9 @@ namespace Mobile.Common.Enums
         AttachFilesToForms,
 
         [Description("FRM_labNewDataSourceDbs")]
-        NewDataSourceDbs
+        NewDataSourceDbs,
+
+        [Description("Merge Forms Into PDF")]
+        MergeFormsIntoPdf
     }
 }

@@ -18,5 +18,8 @@ namespace Mobile.Common.Enums
 
         [Description("Temp")]
         Temp,
+
+        [Description("Logs")]
+        Logs,
     }
 }

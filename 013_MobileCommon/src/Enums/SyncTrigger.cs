@@ -24,5 +24,20 @@ namespace Mobile.Common.Enums
 
         [Description("SaveForm")]
         SaveForm,
+
+        [Description("Timer")]
+        Timer,
+
+        [Description("Background")]
+        Background,
+
+        [Description("Periodically")]
+        Periodically,
+
+        [Description("ResumedFromBackground")]
+        ResumedFromBackground,
+
+        [Description("NetworkRestored")]
+        NetworkRestored,
     }
 }
