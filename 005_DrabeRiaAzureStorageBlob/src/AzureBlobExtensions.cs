@@ -615,10 +615,9 @@ namespace DrabeRia.Azure.Storage.Blob
         {
             var client = containerClient.GetAppendBlobClient(blobPath);
             // Unlike the unleased path, a missing blob is never created here, because the lease
-            // implies the blob already exists. Note that the exception receives the account name
-            // where other paths pass the container name.
+            // implies the blob already exists.
             if (!await client.ExistsAsync())
-                throw new BlobNotFoundException(containerClient.AccountName, blobPath);
+                throw new BlobNotFoundException(containerClient.Name, blobPath);
 
             var conditions = new AppendBlobRequestConditions
             {
