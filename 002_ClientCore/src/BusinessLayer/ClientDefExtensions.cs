@@ -7,7 +7,7 @@ namespace Client.Core.BusinessLayer;
 public static class ClientDefExtensions
 {
     /// <summary>
-    /// Maps the subscription name to a license. Unlisted names, including null, give Unknown.
+    /// Maps the subscription name to a license. Unlisted names, including null, give Basic.
     /// </summary>
     public static LicenseLevel GetLicense(this ClientDef cd)
     {
@@ -18,11 +18,11 @@ public static class ClientDefExtensions
             
             case "gf-basic":
                 // Basic counts as Trial only while the trial end is in the future, compared
-                // against local time. Otherwise it is Unknown, not Basic.
-                return cd.TrialEndDate > DateTime.Now ? LicenseLevel.Trial : LicenseLevel.Unknown;
+                // against local time. Otherwise it is Basic.
+                return cd.TrialEndDate > DateTime.Now ? LicenseLevel.Trial : LicenseLevel.Basic;
             
             default:
-                return LicenseLevel.Unknown;
+                return LicenseLevel.Basic;
         }
     }
 }

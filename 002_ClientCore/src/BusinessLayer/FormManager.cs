@@ -6,28 +6,21 @@ using System.Linq;
 using System.Threading.Tasks;
 using Client.Core.BusinessLayer.Calculation;
 using Client.Core.BusinessLayer.FormLayer;
-using Client.Core.BusinessLayer.FormLayer.Editor;
 using Client.Core.BusinessLayer.FormLayer.ViewModels;
 using Client.Core.BusinessLayer.Helpers;
 using Client.Core.DataAccessLayer;
 using Client.Core.DataLayer;
 using Client.Core.Helpers;
-using Client.Core.Interfaces;
 using Client.Core.ServiceAccessLayer;
-using Client.Core.ServiceAccessLayer.DeviceServices;
-using Client.Core.ServiceAccessLayer.People;
 using Client.Core.ServiceAccessLayer.Sync;
-using Client.Core.ServiceAccessLayer.Users;
 using Client.Core.ServiceAccessLayer.WebServices;
 using Client.Core.ViewModels;
 using DrabeRia.Calculator;
 using DrabeRia.Common.Contracts.Converters.Template;
-using DrabeRia.Common.Contracts.Data.Interfaces;
 using DrabeRia.Common.Contracts.Shared.Types;
 using DrabeRia.Common.Contracts.Template.Dtos;
 using DrabeRia.Common.PdfGenerator.Core;
 using DrabeRia.Common.PdfGenerator.Core.Interfaces;
-using DrabeRia.Common.PdfGenerator.Mivoza;
 using DrabeRia.Common.Utilities;
 using Mobile.Common;
 using Mobile.Common.Dbos;
@@ -35,6 +28,7 @@ using Mobile.Common.Enums;
 using Mobile.Common.Events;
 using Mobile.Common.Services;
 using Newtonsoft.Json;
+using CalculationRunner = Client.Core.BusinessLayer.Calculation.CalculationRunner;
 
 namespace Client.Core.BusinessLayer
 {
@@ -591,7 +585,7 @@ namespace Client.Core.BusinessLayer
                         CompletedDate = null,
                         LastUpdatedDate = Dates.Format(DateTimeOffset.UtcNow),
                         Deleted = null,
-                        Operation = Operations.UPDATE
+                        Operation = Operations.Update
                     };
                     if (string.IsNullOrWhiteSpace(df.TemplateVersionId) || df.TemplateVersionId == Guid.Empty.ToString())
                     {
@@ -648,7 +642,7 @@ namespace Client.Core.BusinessLayer
                         }
                     }
 
-                    values.Add(new ValueDef() { FieldId = value.FieldId, Operation = Operations.ADD, RevisionId = Guid.NewGuid(), Latitude = value.Latitude, Longitude = value.Longitude, DateTimeValue = value.DateTimeValue, TimeValue = value.TimeValue, Value = value.Value, Rows = rows });
+                    values.Add(new ValueDef() { FieldId = value.FieldId, Operation = Operations.Add, RevisionId = Guid.NewGuid(), Latitude = value.Latitude, Longitude = value.Longitude, DateTimeValue = value.DateTimeValue, TimeValue = value.TimeValue, Value = value.Value, Rows = rows });
                 }
 
                 Guid formId = Guid.NewGuid();
@@ -660,7 +654,7 @@ namespace Client.Core.BusinessLayer
                     LastUpdatedDate = Dates.Format(DateTimeOffset.UtcNow),
                     CompletedDate = null,
                     EmployeeId = Services.Get<CredentialStore>().CurrentUser.Id,
-                    Operation = Operations.ADD,
+                    Operation = Operations.Add,
                     Values = values,
                     TemplateId = form.TemplateId,
                     TemplateVersionId = form.TemplateVersionId,
@@ -744,7 +738,7 @@ namespace Client.Core.BusinessLayer
                 IList<Form> localForms = database.SearchForms(searchText, 5, FormListManager.SortByOptions.LastUpdatedDate);
                 List<FormSearchResult> retval = localForms.Select(x => new FormSearchResult(x, true)).ToList();
 
-                if (Services.Get<ConnectionManagerBase>().HasConnection() && Services.Get<CredentialStore>().Client.GetLicense() != LicenseLevel.None)
+                if (Services.Get<ConnectionManagerBase>().HasConnection() && Services.Get<CredentialStore>().Client.GetLicense() != LicenseLevel.Basic)
                 {
                     ReturnValue<WSResult, List<Form>> result = await Services.Get<WebService>().SearchForms(searchText, 25);
                     if (result.ReturnStatus == WSResult.Success)
@@ -769,7 +763,7 @@ namespace Client.Core.BusinessLayer
 
         private void FocusNextFieldByKey(int? currentKey, IEnumerable<FieldPositionViewModel> fields, Func<FieldPositionViewModel, int?> getKey)
         {
-            var FieldsWithKeys = fields.Where(x => x.Field.Type == FieldType.TEXT || x.Field.Type == FieldType.VALUE || x.Field.Type == FieldType.MULTIPLE)
+            var FieldsWithKeys = fields.Where(x => x.Field.Type == FieldType.TextBox || x.Field.Type == FieldType.Number || x.Field.Type == FieldType.DropDown)
                 .Select(x => Tuple.Create(x, getKey(x)))
                 .Where(x => x.Item2.HasValue)
                 .OrderBy(x => x.Item2);
@@ -921,7 +915,7 @@ namespace Client.Core.BusinessLayer
                     CompletedDate = formModel.CompletedDate,
                     LastUpdatedDate = Dates.Format(DateTimeOffset.UtcNow),
                     Deleted = formModel.Deleted,
-                    Operation = Operations.UPDATE
+                    Operation = Operations.Update
                 };
                 database.InsertOrUpdateForm(form);
             }
@@ -937,7 +931,7 @@ namespace Client.Core.BusinessLayer
                 {
                     Logger.LogException(new WrapperException("FormManager.InnerSave before merge - (debug) template version ID missing on form dto", $"Form = {formDto.Id}"));
                 }
-                var savedForm = formService.MergeForm(formDto, MergeType.Form);
+                var savedForm = formService.MergeForm(formDto, MergeType.FormEditor);
                 if (savedForm != null && savedForm.TemplateVersionId == Guid.Empty)
                 {
                     Logger.LogException(new WrapperException("FormManager.InnerSave after merge - (debug) template version ID missing on form", $"Form = {savedForm.Id}"));
@@ -955,7 +949,7 @@ namespace Client.Core.BusinessLayer
                 legacyForm.CreatedDate = formModel.CreatedDate;
                 legacyForm.CompletedDate = formModel.CompletedDate;
                 legacyForm.LastUpdatedDate = Dates.Format(DateTimeOffset.UtcNow);
-                legacyForm.Operation = Operations.UPDATE;
+                legacyForm.Operation = Operations.Update;
                 legacyForm.EmployeeId = currentUserId.ToString();
                 legacyForm.LastUpdatedBy = currentUserId.ToString();
                 legacyForm.RevisionId = Guid.NewGuid().ToString();
@@ -1031,7 +1025,7 @@ namespace Client.Core.BusinessLayer
 
             // Only the platform newline sequence is replaced, so a name can still contain a lone
             // line-feed or carriage-return character.
-            newFormName = newFormName.Replace(Environment.NewLine, " ");
+            newFormName = newFormName.Replace(System.Environment.NewLine, " ");
 
             return newFormName;
         }
@@ -1113,7 +1107,7 @@ namespace Client.Core.BusinessLayer
             {
                 if (t.Name == tagName)
                 {
-                    t.Operation = Operations.DELETE;
+                    t.Operation = Operations.Delete;
                     t.RevisionId = Guid.NewGuid();
                     if (form.TemplateVersionId == null || form.TemplateVersionId == Guid.Empty)
                     {
@@ -1126,7 +1120,7 @@ namespace Client.Core.BusinessLayer
                         CompletedDate = form.CompletedDate,
                         LastUpdatedDate = Dates.Format(DateTimeOffset.UtcNow),
                         Deleted = form.Deleted,
-                        Operation = Operations.UPDATE
+                        Operation = Operations.Update
                     };
 
                     database.InsertOrUpdateForm(df);
@@ -1141,7 +1135,7 @@ namespace Client.Core.BusinessLayer
             {
                 if (t.Name == tagName)
                 {
-                    t.Operation = Operations.DELETE;
+                    t.Operation = Operations.Delete;
                     t.RevisionId = Guid.NewGuid();
 
                     Save(form);
@@ -1158,9 +1152,9 @@ namespace Client.Core.BusinessLayer
             {
                 // A tag marked for deletion but not yet synced is revived in place with a fresh
                 // revision instead of adding a second entry with the same name.
-                if (tagAlreadyExists.Operation.HasValue && tagAlreadyExists.Operation == Operations.DELETE)
+                if (tagAlreadyExists.Operation.HasValue && tagAlreadyExists.Operation == Operations.Delete)
                 {
-                    tagAlreadyExists.Operation = Operations.NONE;
+                    tagAlreadyExists.Operation = Operations.None;
                     tagAlreadyExists.RevisionId = Guid.NewGuid();
                 }
                 else
@@ -1172,12 +1166,12 @@ namespace Client.Core.BusinessLayer
             {
                 // A tag that already exists in the local store can be attached without the create
                 // permission; only brand-new tag names need it.
-                if (!Services.Get<PermissionManager>().HasPermission(Permissions.ADD_NEW_FORM_TAG) && !Services.Get<Database>().TagExists(tagName))
+                if (!Services.Get<PermissionManager>().HasPermission(Permissions.TagCreate) && !Services.Get<Database>().TagExists(tagName))
                 {
                     return new ReturnValue<Result, string>(Result.FailureWithValue, JargonManager.TAGS_NOCREATEPERMISSION);
                 }
 
-                form.Tags.Add(new TagDef() { Name = tagName, Operation = Operations.ADD, RevisionId = Guid.NewGuid()});
+                form.Tags.Add(new TagDef() { Name = tagName, Operation = Operations.Add, RevisionId = Guid.NewGuid()});
             }
 
             Save(form);
@@ -1249,7 +1243,7 @@ namespace Client.Core.BusinessLayer
         {
             try
             {
-                var targetFile = await Services.Get<FileManager>().GetTargetFileStream(form.Name);
+                var targetFile = await Services.Get<FileManager>().GetTargetFileStream(form.Name, ".pdf");
                 if (targetFile != null)
                 {
                     using (targetFile.Item2)
@@ -1322,7 +1316,7 @@ namespace Client.Core.BusinessLayer
                 // Signature and initials values are left out of copies, so a copy is never
                 // pre-signed.
                 return template.Fields.Any((templateField) => (templateField.Id == formValue.FieldId)
-                                                    && (templateField.Type == FieldType.SIGNATURE || templateField.Type == FieldType.INITIALS));
+                                                    && (templateField.Type == FieldType.Signature || templateField.Type == FieldType.eSignatureInitials));
             });
 
             formValues = formValues.Except(formValuesToRemove);
@@ -1338,7 +1332,7 @@ namespace Client.Core.BusinessLayer
             {
                 // With the new sync, a general upload is triggered rather than one for this form,
                 // so the form ID is not used on that path.
-                Services.Get<IEventBroker>().Emit(new ExecuteSyncEvent { SyncType = ExecuteSyncType.Upload, TriggeredBy = SyncTrigger.FormEditor });
+                Services.Get<IEventBroker>().Emit(new ExecuteSyncEvent { SyncType = ExecuteSyncType.Save, TriggeredBy = SyncTrigger.SaveForm });
             }
             else
             {

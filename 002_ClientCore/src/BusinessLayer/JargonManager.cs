@@ -1613,6 +1613,11 @@ namespace Client.Core.BusinessLayer
             get { return Instance.GetValue("FORM.SHARE.PDF.INVALIDPAGES.ERRORMSG"); }
         }
 
+        public static string FORM_ACTION
+        {
+            get { return Instance.GetValue("FORM.ACTION"); }
+        }
+
         public static string FORM_ACTION_QUEUED
         {
             // The key is written with underscores. It must match the resource name attribute
@@ -2387,6 +2392,126 @@ namespace Client.Core.BusinessLayer
             {
                 return Instance.GetValue("PDF.OPENPDF");
             }
+        }
+
+        public static string TRANSFER_STATE_NONE
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.NONE"); }
+        }
+
+        public static string TRANSFER_STATE_CANCELLED
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.CANCELLED"); }
+        }
+
+        public static string TRANSFER_STATE_ENABLESUCCESS
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.ENABLESUCCESS"); }
+        }
+
+        public static string TRANSFER_STATE_ENABLEFAIL
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.ENABLEFAIL"); }
+        }
+
+        public static string TRANSFER_STATE_DISABLESUCCESS
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.DISABLESUCCESS"); }
+        }
+
+        public static string TRANSFER_STATE_DISABLEFAIL
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.DISABLEFAIL"); }
+        }
+
+        public static string TRANSFER_STATE_CONNECTBEGIN
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.CONNECTBEGIN"); }
+        }
+
+        public static string TRANSFER_STATE_CONNECTSUCCESS
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.CONNECTSUCCESS"); }
+        }
+
+        public static string TRANSFER_STATE_CONNECTFAIL
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.CONNECTFAIL"); }
+        }
+
+        public static string TRANSFER_STATE_CONFIRMWAIT
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.CONFIRMWAIT"); }
+        }
+
+        public static string TRANSFER_STATE_CONFIRMREFUSED
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.CONFIRMREFUSED"); }
+        }
+
+        public static string TRANSFER_STATE_CONFIRMTEMPLATEDOESNTEXIST
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.CONFIRMTEMPLATEDOESNTEXIST"); }
+        }
+
+        public static string TRANSFER_STATE_CONFIRMFAILED
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.CONFIRMFAILED"); }
+        }
+
+        public static string TRANSFER_STATE_CONFIRMTIMEOUT
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.CONFIRMTIMEOUT"); }
+        }
+
+        public static string TRANSFER_STATE_CONFIRMOK
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.CONFIRMOK"); }
+        }
+
+        public static string TRANSFER_STATE_TRANSFERBEGIN
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.TRANSFERBEGIN"); }
+        }
+
+        public static string TRANSFER_STATE_TRANSFERFAILED
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.TRANSFERFAILED"); }
+        }
+
+        public static string TRANSFER_STATE_TRANSFERTIMEOUT
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.TRANSFERTIMEOUT"); }
+        }
+
+        public static string TRANSFER_STATE_TRANSFERSUCCESS
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.TRANSFERSUCCESS"); }
+        }
+
+        public static string TRANSFER_STATE_WHOAREYOUBEGIN
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.WHOAREYOUBEGIN"); }
+        }
+
+        public static string TRANSFER_STATE_WHOAREYOUEMPLOYEEFOUND
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.WHOAREYOUEMPLOYEEFOUND"); }
+        }
+
+        public static string TRANSFER_STATE_WHOAREYOUEMPLOYEENOTFOUND
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.WHOAREYOUEMPLOYEENOTFOUND"); }
+        }
+
+        public static string TRANSFER_STATE_WHOAREYOUFAILURE
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.WHOAREYOUFAILURE"); }
+        }
+
+        public static string TRANSFER_STATE_WHOAREYOUSUCCESS
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.WHOAREYOUSUCCESS"); }
         }
 
         public static string TRANSFER_CONFIRM

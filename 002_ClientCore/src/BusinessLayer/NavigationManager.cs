@@ -1,7 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using System.Threading;
+using System.Threading.Tasks;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
-using Client.Core.ServiceAccessLayer.Logger;
 using Client.Core.ServiceAccessLayer.Sync;
 using Client.Core.ViewModels;
 using Mobile.Common;
@@ -598,7 +601,7 @@ namespace Client.Core.BusinessLayer
 
                 // Log metadata is set before navigation and sync, so their log lines carry the
                 // user and client ids.
-                LogManager.SetMetaInfo(credentialStore.CurrentUser.Id.ToString(), credentialStore.CurrentUser.Username, credentialStore.Client.Id.ToString(), Services.Get<DeviceManager>().GetAppVersion());
+                Logger.LogManager?.SetMetaInfo(credentialStore.CurrentUser.Id.ToString(), credentialStore.CurrentUser.Username, credentialStore.Client.Id.ToString(), Services.Get<DeviceManager>().GetAppVersion());
                 OpenTourOrLandingPage();
                 await Services.Get<SyncManager>().StartSyncAfterLoginAndPostDeviceInfo();
             }

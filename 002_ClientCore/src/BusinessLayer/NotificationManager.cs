@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using DrabeRia.Common.Contracts.Shared.Types;
 using Newtonsoft.Json;
 using Client.Core.ServiceAccessLayer;
-using Client.Core.ServiceAccessLayer.Logger;
 using Client.Core.ServiceAccessLayer.Sync;
 
 namespace Client.Core.BusinessLayer

@@ -114,7 +114,7 @@ namespace Client.Core.BusinessLayer
         {
             switch (feature)
             {
-                case AppFeatures.ExtractBarcodeData:
+                case AppFeatures.DynamsoftBarcode:
                     var device = Services.Get<DeviceManager>();
                     var isIosOrAndroid = device.Platform == Platform.iOS || device.Platform == Platform.Android;
 
@@ -142,7 +142,7 @@ namespace Client.Core.BusinessLayer
         {
             // Only the post-sync stage carries the final changed objects; earlier stages are
             // ignored.
-            if (args.UpdateStage != SyncUpdateStage.PostSync)
+            if (args.UpdateStage != SyncStatusUpdateArgs.UpdateStageEnum.EndRetrieveNewData)
             {
                 return;
             }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Client.Core.ServiceAccessLayer;
-using CoolKid;
 using Microsoft.AspNetCore.StaticFiles;
 using SQLite;
 

@@ -3,7 +3,6 @@ using DrabeRia.Common.Contracts.Shared.Types;
 using System.Linq;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
-using CoolKid;
 using Newtonsoft.Json;
 using SQLite;
 
@@ -106,7 +105,7 @@ namespace Client.Core.DataAccessLayer
             LastUpdatedBy = source.LastUpdatedBy?.ToString();
             // Stores only the names of tags not marked deleted, as a JSON array; a null Tags list
             // throws.
-            Tags = JsonConvert.SerializeObject(source.Tags.Where(x => !x.Operation.HasValue || x.Operation.Value != Operations.Deleted).Select(x => x.Name));
+            Tags = JsonConvert.SerializeObject(source.Tags.Where(x => !x.Operation.HasValue || x.Operation.Value != Operations.Delete).Select(x => x.Name));
             // The completed date is reparsed and reformatted so stored dates share one format.
             if (!string.IsNullOrEmpty(source.CompletedDate))
                 CompletedDate = Dates.Format(Dates.Parse(source.CompletedDate));

@@ -1,5 +1,4 @@
 using DrabeRia.Common.Contracts.Shared.Types;
-using Mobile.Common.Utilities;
 using Newtonsoft.Json;
 using SQLite;
 

@@ -1,12 +1,10 @@
 using Client.Core.BusinessLayer;
-using Client.Core.BusinessLayer.Converters;
 using Client.Core.DataAccessLayer;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ServiceAccessLayer.Files.FileManagementModels;
 using Mobile.Common.Enums;
 using Mobile.Common.Services;
-using Mobile.Common.Utilities;
 using Newtonsoft.Json;
 using SQLite;
 using System;
@@ -906,7 +904,7 @@ namespace Client.Core.DataLayer
         //
         #region "File Methods"
 
-        public File SaveFile(string fileLocation, string formId, string templateId, Dictionary<string, string> metadata = null, string originalFileId = null, string fieldName = "", string fileId = null, bool isFileAttachment = false)
+        public File SaveFile(string fileLocation, string formId, string templateId = null, Dictionary<string, string> metadata = null, string originalFileId = null, string fieldName = "", string fileId = null, bool isFileAttachment = false)
         {
             var type = 0; //0=embedded image, 1=retained image, 2=file, 3=map image
             var attachmentId = Guid.NewGuid().ToString();
@@ -949,12 +947,12 @@ namespace Client.Core.DataLayer
                 {
                     localAttachment.SerializedModel = serializeAttachment.SerializedModel;
                     db.InsertOrReplace(localAttachment, typeof(FileManagementFile));
-                    return modelFromGateway.FormIds == null || modelFromGateway.FormIds?.Count == 0? DatabaseOperation.Delete: DatabaseOperation.Edit;
+                    return modelFromGateway.FormIds == null || modelFromGateway.FormIds?.Count == 0? DatabaseOperation.Delete: DatabaseOperation.Update;
                 }
                 else
                 {
                     Logger.Log(LogLevel.Debug, "Merge Conflict while getting file attachments: fileId: " + serializeAttachment.Id);
-                    return DatabaseOperation.Nothing;
+                    return DatabaseOperation.None;
                 }
             }
         }

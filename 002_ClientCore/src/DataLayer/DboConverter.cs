@@ -2,7 +2,6 @@ using System;
 using System.Net.Mail;
 using Client.Core.DataAccessLayer;
 using Client.Core.ServiceAccessLayer;
-using Client.Core.ServiceAccessLayer.WebServices.UserAdministration;
 using DrabeRia.Common.Contracts.Shared.Types;
 using Mobile.Common.Dbos;
 using Newtonsoft.Json;

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using Colors;
-using Core.Shared.Tools;
-using Ink;
-using InkCapture;
+using static Client.Core.Helpers.Colors;
 
 namespace Client.Core.Helpers;
 

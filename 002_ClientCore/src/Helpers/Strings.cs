@@ -18,6 +18,14 @@ namespace Client.Core.Helpers
             return s;
         }
 
+        /// <summary>
+        /// The Guid the text holds, or null when it holds none.
+        /// </summary>
+        public static Guid? GetGuidOrNull(this string s)
+        {
+            return Guid.TryParse(s, out var guid) ? guid : (Guid?)null;
+        }
+
         public static string JoinWithLengthLimit(this string[] source, string separator, int lengthLimit,
             out int additionalStringsCount, int maxStringsToInclude = int.MaxValue, bool trimLastElementToFit = false,
             string ellipsis = "")

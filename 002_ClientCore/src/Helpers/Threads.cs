@@ -226,7 +226,7 @@ namespace Client.Core.Helpers
         /// Returns false on timeout and cancels the token, but the work keeps running unless it
         /// observes the token. A supplied source is cancelled too.
         /// </summary>
-        public static bool WaitOnWorkerThread(Func<CancellationToken, Task> asyncTask, int timeout, CancellationTokenSource cancelTokenSource = null)
+        public static bool WaitOnWorkerThread(Func<CancellationToken, Task> asyncTask, int timeout = Timeout.Infinite, CancellationTokenSource cancelTokenSource = null)
         {
             if (asyncTask == null) return true;
 

@@ -46,7 +46,7 @@ namespace Client.Core.ServiceAccessLayer
 		/// Any visible alert is hidden first, so only one alert shows at a time; all fields are
 		/// replaced, with omitted options reset to their defaults.
 		/// </summary>
-		public void Show (string title, string message, string primaryButtonText, Action primaryAction, string secondaryButtonText = null, Action secondaryAction = null, Action longPressAction = null, bool hideOnButtonClick = true, bool useScrollingForContent = false)
+		public void Show (string title, string message, string primaryButtonText, Action primaryAction = null, string secondaryButtonText = null, Action secondaryAction = null, Action longPressAction = null, bool hideOnButtonClick = true, bool useScrollingForContent = false)
 		{
 			if (IsShowing) Hide ();
 
@@ -99,7 +99,7 @@ namespace Client.Core.ServiceAccessLayer
 			ShowError (title, endUserErrorMessage, JargonManager.ExceptionToString (e), primaryButtonAction);
 		}
 
-		public void ShowError (string title, string endUserErrorMessage, string hiddenErrorDetails, Action primaryButtonAction = null)
+		public void ShowError (string title, string endUserErrorMessage, string hiddenErrorDetails = null, Action primaryButtonAction = null)
 		{
 			Logger.Log(LogLevel.Error, endUserErrorMessage + " - " + hiddenErrorDetails);
 				

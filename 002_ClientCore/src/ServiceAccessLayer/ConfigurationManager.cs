@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Client.Core.BusinessLayer;
-using Client.Core.Web;
 using Client.Core.ServiceAccessLayer.WebServices;
 
 namespace Client.Core.ServiceAccessLayer

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Client.Core.Authentication;
+using Client.Core.BusinessLayer;
 using Client.Core.DataLayer;
 using Client.Core.Helpers;
 using DrabeRia.Common.Contracts.Shared.Types;

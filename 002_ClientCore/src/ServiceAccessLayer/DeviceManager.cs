@@ -147,7 +147,7 @@ namespace Client.Core.ServiceAccessLayer
             {
                 return int.MaxValue;
             }
-            if (GetDeviceType() != DeviceType.Small)
+            if (GetDeviceType() != DeviceType.Phone)
             {
                 return 1600;
             }

@@ -947,7 +947,7 @@ namespace Client.Core.ServiceAccessLayer
                     EncapsulatedSingleton<Alert>.SingletonInstance.Show(JargonManager.FILE_ATTACHMENTS_FILETOOLARGE_TITLE,
                         warningMessage,
                         JargonManager.BUTTON_OK);
-                    TrackEvent(UserTrackingEvent.FileUploadFailed, new Dictionary<string, object>
+                    TrackEvent(UserTrackingEvent.MaxFileSizeExceeded, new Dictionary<string, object>
                     {
                         {"view",  Services.Get<FormManager>().CurrentForm.CurrentView == FormManager.FormViewType.ListView ? "List View" : "Form View" },
                         {"templateId", fieldValue.ParentForm.TemplateId },
@@ -969,7 +969,7 @@ namespace Client.Core.ServiceAccessLayer
                     EncapsulatedSingleton<Alert>.SingletonInstance.Show(JargonManager.FILE_ATTACHMENTS_INVALIDFILETYPE_TITLE,
                         JargonManager.FILE_ATTACHMENTS_INVALIDFILETYPE_MSG,
                         JargonManager.BUTTON_OK);
-                    TrackEvent(UserTrackingEvent.FileUploadInvalidType, new Dictionary<string, object>
+                    TrackEvent(UserTrackingEvent.FileTypeNotAllowed, new Dictionary<string, object>
                     {
                         {"view",  Services.Get<FormManager>().CurrentForm.CurrentView == FormManager.FormViewType.ListView ? "List View" : "Form View" },
                         {"templateId", fieldValue.ParentForm.TemplateId },
@@ -992,7 +992,7 @@ namespace Client.Core.ServiceAccessLayer
                     EncapsulatedSingleton<Alert>.SingletonInstance.Show(JargonManager.FILE_ATTACHMENTS_FILECOUNTEXCEEDED_TITLE,
                         message,
                         JargonManager.BUTTON_OK);
-                    TrackEvent(UserTrackingEvent.FileUploadCountExceeded, new Dictionary<string, object>
+                    TrackEvent(UserTrackingEvent.MaxFileCountExceeded, new Dictionary<string, object>
                     {
                         {"view",  Services.Get<FormManager>().CurrentForm.CurrentView == FormManager.FormViewType.ListView ? "List View" : "Form View" },
                         {"templateId", fieldValue.ParentForm.TemplateId },

@@ -1,5 +1,4 @@
 using System.Text;
-using Mobile.Common.Connection;
 
 namespace Client.Core.ServiceAccessLayer
 {

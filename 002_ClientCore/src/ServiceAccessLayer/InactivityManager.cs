@@ -285,12 +285,11 @@ namespace Client.Core.ServiceAccessLayer
                 Alert.SingletonInstance.Show(
                     title: JargonManager.INACTIVITY_WARNING_TITLE,
                     message: string.Format(JargonManager.INACTIVITY_WARNING_MESSAGE, WarningIntervalInSec),
-                    primaryButton: JargonManager.INACTIVITY_WARNING_PRIMARYBTNTEXT,
+                    primaryButtonText: JargonManager.INACTIVITY_WARNING_PRIMARYBTNTEXT,
                     primaryAction: () => RegisterUserActivity(true),
-                    secondaryButton: null,
+                    secondaryButtonText: null,
                     secondaryAction: null,
-                    bypassBreadcrumbDiffCheck: true,
-                    preventAutoHide: false);
+                    hideOnButtonClick: true);
             }
             catch (Exception e)
             {

@@ -89,7 +89,7 @@ namespace Client.Core.ServiceAccessLayer
 				// The original requested size is passed here, not the clamped size.
 				var waImageRet = await WebService.GetImageWithDateStamp(url, requestw, requesth, (addDateStamp ? DateTime.Now.ToString() : null), fontName, color, fontSize);
 
-				if (waImageRet.ReturnStatus == WSResult.Ok)
+				if (waImageRet.ReturnStatus == WSResult.Success)
 				{
 					var path = await Services.Get<FileManager>()
 											.SaveLocalFile(waImageRet.ExtraInformation, "gps_" + Guid.NewGuid() + ".jpg", GfDirectory.Files);

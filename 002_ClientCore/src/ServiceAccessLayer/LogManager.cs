@@ -6,8 +6,6 @@ using DrabeRia.Common.Utilities;
 using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
 using System.Text;
-using DrabeRia.Common.Utilities.Extensions;
-using Logger = Client.Core.Helpers.Logger;
 
 namespace Client.Core.ServiceAccessLayer
 {

@@ -1,6 +1,4 @@
-using Analytics;
 using Mobile.Common;
-using Mobile.Common.Connection;
 using System;
 
 namespace Client.Core.ServiceAccessLayer

@@ -1,4 +1,3 @@
-using DrabeRia.Common.Contracts.Shared.V1;
 using SQLite;
 
 namespace Client.Core.Upgrade

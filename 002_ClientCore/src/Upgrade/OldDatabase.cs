@@ -5,10 +5,7 @@ using Client.Core.DataLayer;
 using System.Linq;
 using System.Collections.Generic;
 using DrabeRia.Common.Contracts.Shared.Types;
-using Client.Core.Models;
-using Client.Core.Utilities;
 using Newtonsoft.Json;
-using Client.Core.Web;
 using Client.Core.ServiceAccessLayer;
 using System.Text.RegularExpressions;
 

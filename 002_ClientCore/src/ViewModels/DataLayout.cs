@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using DrabeRia.Calculator.Interfaces;
 using DrabeRia.Common.Contracts.Shared.Types;
 
 namespace Client.Core.ViewModels

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using DrabeRia.Calculator;
 using DrabeRia.Common.Contracts.Shared.Types;
 using Client.Core.BusinessLayer;
 using Client.Core.BusinessLayer.Calculation;
@@ -116,7 +117,7 @@ namespace Client.Core.ViewModels
                     return base.Align;
                 }
 
-                if (this.Field.Type == FieldType.polygon || this.Field.Type == FieldType.checkbox)
+                if (this.Field.Type == FieldType.CheckBox)
                 {
                     return "center";
                 }
@@ -190,8 +191,8 @@ namespace Client.Core.ViewModels
                 // For certain types of field:
                 // Since multiple choice and image field types have their own special way of handling vertical padding (where the options can float within the padded area),
                 // we won't prevent the y and height from being padded.
-                if (this.Field.Type == FieldType.polygon || this.Field.Type == FieldType.checkbox || (this.Field.Type == FieldType.image && this.DisplayType.HasValue && this.DisplayType.Value != 1) ||
-                    (this.Field.Type == FieldType.date || this.Field.Type == FieldType.checkboxgroup || this.Field.Type == FieldType.radio || this.Field.Type == FieldType.signature))
+                if (this.Field.Type == FieldType.CheckBox || (this.Field.Type == FieldType.Image && this.DisplayType.HasValue && this.DisplayType.Value != 1) ||
+                    (this.Field.Type == FieldType.Date || this.Field.Type == FieldType.CheckBoxGroup || this.Field.Type == FieldType.Signature))
                 {
                     y = this.Padding.Value;
                     h = this.H - (this.Padding.Value * 2);
@@ -201,7 +202,7 @@ namespace Client.Core.ViewModels
             // Polygons and checkboxes are drawn as a box. It is capped by the table MaxSize,
             // squared unless DisplayType is 4 or 5, centred vertically, then placed by Align. For
             // example, W 100, H 40, no padding, centred gives 40×40 at x 30, y 0.
-            if (this.Field.Type == FieldType.polygon || this.Field.Type == FieldType.checkbox)
+            if (this.Field.Type == FieldType.CheckBox)
             {
                 if (this is TableFieldPositionViewModel)
                 {
@@ -373,7 +374,7 @@ namespace Client.Core.ViewModels
         {
             if (FieldValue != null)
             {
-                if (FieldValue.Field.Type == FieldType.checkbox)
+                if (FieldValue.Field.Type == FieldType.CheckBox)
                 {
                     await FieldValue.SetChecked(check);
                 }

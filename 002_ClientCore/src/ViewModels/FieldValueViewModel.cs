@@ -268,7 +268,7 @@ namespace Client.Core.ViewModels
             }
             else if ( oldValue != value?.ToString() )
             {
-                this.Operation = Operations.ValueEdit;
+                this.Operation = Operations.Update;
             }
 
             if (Field != null)
@@ -820,7 +820,7 @@ namespace Client.Core.ViewModels
         // CHECKBOXES //
         #region checkbox functions (including click logic)
 
-        internal bool IsChecked(Guid? itemId)
+        internal bool IsChecked(Guid? itemId = null)
         {
             if (this.Value != null)
             {
@@ -876,7 +876,7 @@ namespace Client.Core.ViewModels
                 // An item id that is not in Field.Items is logged and ignored.
                 if (itemDef == null)
                 {
-                    Logger.Log(LogLevel.Warn, $"Tried to set a group cb with no item id {this.FieldId}");
+                    Logger.Log(LogLevel.Warning, $"Tried to set a group cb with no item id {this.FieldId}");
                     return;
                 }
 

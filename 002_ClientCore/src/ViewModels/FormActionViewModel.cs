@@ -6,8 +6,6 @@ using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ServiceAccessLayer.WebServices;
 using DrabeRia.Common.Contracts.Shared.Types;
-using DrabeRia.Common.CustomActions;
-using DrabeRia.Utilities;
 
 namespace Client.Core.ViewModels;
 
@@ -331,9 +329,8 @@ public class FormActionViewModel
                         var th = theForm.TransferHistory;
                         formManager.TakeOwnershipOfForm(await GetFormViewModel(false), th);
                         break;
-                    case WSResult.Error:
                     // Any other WSResult value is ignored without feedback.
-                    case WSResult.Failure:
+                    case WSResult.Error:
                         EncapsulatedSingleton<Alert>.SingletonInstance.Show("", wsResult.ErrorMessage,
                             JargonManager.BUTTON_OK, () => { }, null, null, null, true);
                         break;

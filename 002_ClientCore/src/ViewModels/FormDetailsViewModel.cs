@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DrabeRia.Calculator.NetStandard;
 
 using Client.Core.BusinessLayer;
 using Client.Core.DataLayer;
@@ -37,9 +36,9 @@ namespace Client.Core.ViewModels
 
             // Each tag and rename right needs both the permission and ownership, so a non-owner
             // gets false even with the permission.
-            AllowFormTags = Services.Get<PermissionManager> ().HasPermission (Permissions.CATEGORIZE_FORM) && CurrentUserIsOwner;
-            CanCreateTags = Services.Get<PermissionManager> ().HasPermission (Permissions.CATEGORIZE_CREATE) && CurrentUserIsOwner;
-            CanRenameForm = Services.Get<PermissionManager> ().HasPermission (Permissions.RENAME_ON_DEVICE) && CurrentUserIsOwner;
+            AllowFormTags = Services.Get<PermissionManager> ().HasPermission (Permissions.FormTags) && CurrentUserIsOwner;
+            CanCreateTags = Services.Get<PermissionManager> ().HasPermission (Permissions.TagCreate) && CurrentUserIsOwner;
+            CanRenameForm = Services.Get<PermissionManager> ().HasPermission (Permissions.FormRename) && CurrentUserIsOwner;
 
             Form = form;
 
@@ -56,7 +55,7 @@ namespace Client.Core.ViewModels
 
             // Keeps tags with no pending operation or any operation other than DELETE, so tags
             // marked for deletion no longer show.
-            Tags = form.Tags.Where(x => x.Operation == null || (x.Operation.HasValue && x.Operation != DrabeRia.Common.Contracts.Shared.Types.Operations.DELETE)).Select(x => x.Name).ToList();
+            Tags = form.Tags.Where(x => x.Operation == null || (x.Operation.HasValue && x.Operation != DrabeRia.Common.Contracts.Shared.Types.Operations.Delete)).Select(x => x.Name).ToList();
         }
     }
 }

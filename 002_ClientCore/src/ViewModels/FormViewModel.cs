@@ -56,7 +56,7 @@ public class FormViewModel : FormDef, INotifyPropertyChanged
             .Where(x => x is not RowValue)
             .Select(x => x.Load())
             .Where(x => x.Operation != null && x.Operation != 0 || !string.IsNullOrWhiteSpace(x.Value) || x.Rows != null && x.Rows.Count > 0)
-            .ToList();
+            .ToList<ValueDef>();
     }
 
     private bool _lockedMode;

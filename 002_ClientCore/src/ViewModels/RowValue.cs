@@ -40,12 +40,12 @@ namespace Client.Core.ViewModels
                 if (current != value)
                 {
                     if (current == null)
-                        Parent.Operation = DrabeRia.Common.Contracts.Shared.Types.Operations.Created;
+                        Parent.Operation = DrabeRia.Common.Contracts.Shared.Types.Operations.Add;
                     else
-                        Parent.Operation = DrabeRia.Common.Contracts.Shared.Types.Operations.Updated;
+                        Parent.Operation = DrabeRia.Common.Contracts.Shared.Types.Operations.Update;
                     Parent.RevisionId = System.Guid.NewGuid();
                 }
-                RaisePropertyChange();
+                RaisePropertyChange("Value");
             }
         }
 
@@ -171,7 +171,7 @@ namespace Client.Core.ViewModels
                     return FieldStates.Disabled;
 
                 // The cell is editable only when the form's employee is the signed-in user.
-                if (ParentForm.EmployeeId != Helpers.Services.Get<ServiceAccessLayer.CredentialStore>().CurrentUser.Id)
+                if (ParentForm.EmployeeId != Client.Core.Helpers.Services.Get<ServiceAccessLayer.CredentialStore>().CurrentUser.Id)
                     return FieldStates.Disabled;
 
                 return FieldStates.Enabled;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Client.Core.ViewModels;
 using DrabeRia.Common.Contracts.Shared.Types;
 using Client.Core.ViewModels.Helpers;
+using Field = DrabeRia.Calculator.Field;
 
 namespace Client.Core.BusinessLayer.Calculation
 {
@@ -12,7 +13,7 @@ namespace Client.Core.BusinessLayer.Calculation
     /// </summary>
     public static class CalculableExtensions
     {
-        public static ICalculable GetCalculable(IMobileCalculable mobileCalculable, string parentTableName = null)
+        public static ICalculable GetCalculable(this IMobileCalculable mobileCalculable, string parentTableName = null)
         {
             // Thrown before any field is built, so a null input never yields a field with no name.
             if (mobileCalculable == null)
@@ -31,7 +32,7 @@ namespace Client.Core.BusinessLayer.Calculation
                 field.AllowOverride = fieldValue.Field.AllowOverride;
                 // Boolean fields fall back to "false" on a formula error; every other type falls
                 // back to an empty string.
-                field.DefaultValueOnError = fieldValue.Field.Type == FieldType.Boolean ? "false" : string.Empty;
+                field.DefaultValueOnError = fieldValue.Field.Type == FieldType.CheckBox ? "false" : string.Empty;
                 // The original view model travels in the properties so results can be mapped back
                 // to the field that asked for them.
                 field.Properties = new Dictionary<string, object>() { { "FIELD_TYPE", fieldValue.Field.Type }, { "ORIGINAL_TARGET_CALCULABLE_FIELD", mobileCalculable }, { "DATE_TIME_FORMAT", fieldValue.Field.DateTimeFormat.FixFormat() } };

@@ -37,7 +37,7 @@ namespace Client.Core.BusinessLayer.Calculation
                         DateTimeValue = dateTimeValue;
                     }
                 }
-                else if (fieldValue.Field.Type == FieldType.DateTimeFormatted && DateTimeOffset.TryParse(fieldValue.DateTimeValue, out var dateTimeFormatedValue))
+                else if (fieldValue.Field.Type == FieldType.DateTime && DateTimeOffset.TryParse(fieldValue.DateTimeValue, out var dateTimeFormatedValue))
                 {
                     DateTimeValue = dateTimeFormatedValue;
                 }

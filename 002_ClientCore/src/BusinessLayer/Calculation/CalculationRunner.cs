@@ -7,9 +7,6 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 
 using DrabeRia.Calculator;
-using DrabeRia.Calculator.NodaTime;
-using DrabeRia.Common.Utilities.Serialization;
-using DrabeRia.Features.Calculator;
 using DrabeRia.Common.Contracts.Shared.Types;
 using Mobile.Common.Enums;
 
@@ -92,7 +89,7 @@ namespace Client.Core.BusinessLayer.Calculation
             return formulas;
         }
 
-        public MobileCalculatorContext CreateContext(IDialect dialect, IMobileCalculable target, CalculationFieldValue newValue, int column, int row)
+        public MobileCalculatorContext CreateContext(IDialect dialect, IMobileCalculable target = null, CalculationFieldValue newValue = null, int column = -1, int row = -1)
         {
             MobileCalculatorContext context = new MobileCalculatorContext(dialect)
             {
@@ -164,7 +161,7 @@ namespace Client.Core.BusinessLayer.Calculation
                     // The new value must be put into the context before the formula list runs, so
                     // that dependents see it rather than the old value.
                     this.CalculatorContext.SetData(fieldKey, newValue?.ToCalculationValue());
-                    calculationResult = await this.calculator.RunFormulaList(this.CalculatorContext, fieldKey, isRootFieldValue: false, updateDataCallback: null);
+                    calculationResult = await this.calculator.RunFormulaList(this.CalculatorContext, fieldKey, runOnLoadCalcsOnly: false, onFormulaResult: null);
 
                     // Clear out any attached signatures
                     calculationResult.Calculations.AddRange(this.ClearSignatures(fieldKey));
@@ -176,7 +173,7 @@ namespace Client.Core.BusinessLayer.Calculation
                     {
                         this.SetDropDownDefaultValues(this.Form.ValuesMap, this.CalculatorContext);
                     }
-                    calculationResult = await this.calculator.RunFormulaList(this.CalculatorContext, rootKey: null, runOnLoadCalcsOnly, updateDataCallback: null);
+                    calculationResult = await this.calculator.RunFormulaList(this.CalculatorContext, formulaDataRootKey: null, runOnLoadCalcsOnly, onFormulaResult: null);
                 }
             }
             else
@@ -186,7 +183,7 @@ namespace Client.Core.BusinessLayer.Calculation
                 calculationResult = new CalculationResult(
                     new List<DrabeRia.Calculator.Calculation>
                     {
-                        new DrabeRia.Calculator.Calculation(calculable, newValue?.Value, newValue?.ToCalculationValue())
+                        new DrabeRia.Calculator.Calculation(calculable, newValue?.Value, newValue?.ToCalculationValue(), target.PropertyName)
                     }, null
                 );
 
@@ -208,7 +205,7 @@ namespace Client.Core.BusinessLayer.Calculation
 
         private bool ClientLicenseIsBasic()
         {
-			return this.Client != null && this.Client.GetLicense() == LicenseLevel.BASIC;
+			return this.Client != null && this.Client.GetLicense() == LicenseLevel.Basic;
         }
 
         private void UpdateValues(IMobileCalculable mainTarget, CalculationFieldValue newValue, List<DrabeRia.Calculator.Calculation> calculations)
@@ -257,11 +254,11 @@ namespace Client.Core.BusinessLayer.Calculation
                     // Tags that this auto-tag previously produced under a different name lose it.
                     // A tag that other auto-tags still reference gets UPDATE, and a tag that only
                     // this auto-tag referenced gets DELETE.
-                    foreach (TagDef tag in this.Form.Tags.Where(x => x.Name != tagName && x.Operation != Operations.DELETE && x.AutoTagIds.Contains(autoTagId)))
+                    foreach (TagDef tag in this.Form.Tags.Where(x => x.Name != tagName && x.Operation != Operations.Delete && x.AutoTagIds.Contains(autoTagId)))
                     {
                         // This check runs before the id is removed, and the id is never removed
                         // from AutoTagIds, so the list is only scanned for other ids.
-                        tag.Operation = tag.AutoTagIds.Any(x => x != autoTagId) ? Operations.UPDATE : Operations.DELETE;
+                        tag.Operation = tag.AutoTagIds.Any(x => x != autoTagId) ? Operations.Update : Operations.Delete;
                         tag.RevisionId = Guid.NewGuid();
                         invokeEvent = true;
                     }
@@ -276,7 +273,7 @@ namespace Client.Core.BusinessLayer.Calculation
                             // Empty Guids are dropped only when the list changes, so a tag that
                             // already holds this id keeps any empty entries.
                             createdTag.AutoTagIds = createdTag.AutoTagIds.Where(x => x != Guid.Empty).ToList();
-                            createdTag.Operation = Operations.UPDATE;
+                            createdTag.Operation = Operations.Update;
                             createdTag.RevisionId = Guid.NewGuid();
                             invokeEvent = true;
                         }
@@ -286,7 +283,7 @@ namespace Client.Core.BusinessLayer.Calculation
                         this.Form.Tags.Add(new TagDef()
                         {
                             Name = calculation.Result,
-                            Operation = Operations.UPDATE,
+                            Operation = Operations.Update,
                             RevisionId = Guid.NewGuid(),
                             AutoTagIds = new List<Guid>{ autoTagId }
                         });
@@ -336,7 +333,7 @@ namespace Client.Core.BusinessLayer.Calculation
         {
             if (vm?.Field != null)
             {
-                if (vm.Field.Type == FieldType.GPS || vm.Field.Type == FieldType.LonLatToWebMercator)
+                if (vm.Field.Type == FieldType.GPS)
                 {
                     // The demo template never records GPS.
                     bool isDemoForm = vm.ParentForm.TemplateId.ToString() == Services.Get<Client.Core.BusinessLayer.Onboarding.OnboardingManager>().GetDemoTemplateId();
@@ -345,7 +342,7 @@ namespace Client.Core.BusinessLayer.Calculation
                     {
                         Threads.InvokeToWorkerThread(async () =>
                         {
-                            var location = await lm.GetCurrentLocation(useDeferredLocation: false);
+                            var location = await lm.GetCurrentLocation(false);
                             if (location != null)
                             {
                                 vm.Latitude = location.Latitude;
@@ -361,7 +358,7 @@ namespace Client.Core.BusinessLayer.Calculation
         {
             foreach (FieldValueViewModel value in valueMap.Values)
             {
-                if (value.Field?.Items != null && value.Field.Type == FieldType.DROPDOWN)
+                if (value.Field?.Items != null && value.Field.Type == FieldType.DropDown)
                 {
                     foreach (ItemDef item in value.Field.Items)
                     {
@@ -414,7 +411,7 @@ namespace Client.Core.BusinessLayer.Calculation
         private void LoadTables(CalculatorContext context)
         {
             // Template must be non-null here, otherwise Fields throws.
-            foreach (FieldDef tableField in Template.Fields.Where(x => x.Type == FieldType.TABLE))
+            foreach (FieldDef tableField in Template.Fields.Where(x => x.Type == FieldType.Table))
             {
                 context.AddTable(tableField.ToTable());
             }
@@ -451,7 +448,7 @@ namespace Client.Core.BusinessLayer.Calculation
 
             foreach (FieldDef field in this.Template.Fields)
             {
-                if (field.Type == FieldType.TABLE)
+                if (field.Type == FieldType.Table)
                 {
                     results.AddRange(GetTableFieldValueFormulas(field));
                 }
@@ -485,7 +482,7 @@ namespace Client.Core.BusinessLayer.Calculation
         {
             var results = new List<FormulaData>();
 
-            foreach (TableField tableField in field.GetTableFields())
+            foreach (TableField tableField in ((ViewModels.Field)field).GetTableFields())
             {
                 try
                 {

@@ -14,7 +14,7 @@ namespace Client.Core.BusinessLayer.Calculation
         /// <summary>
         /// Yields one entry per formula, with id "{containerId}_{propertyName}".
         /// </summary>
-        public static List<FormulaData> CreateFromIFormula(IFormula container)
+        public static List<FormulaData> CreateFromIFormula(this IFormula container)
         {
             var listOfReturns = new List<FormulaData>();
             foreach (var entry in container.Formulas)
@@ -45,7 +45,7 @@ namespace Client.Core.BusinessLayer.Calculation
         /// Id and target field name both use the auto tag id, so results can be matched back to the
         /// tag.
         /// </summary>
-        public static FormulaData CreateFromAutoTag(AutoTag autoTag) =>
+        public static FormulaData CreateFromAutoTag(this AutoTag autoTag) =>
             new FormulaData
             {
                 Id = autoTag.Id.ToString(),
@@ -62,7 +62,7 @@ namespace Client.Core.BusinessLayer.Calculation
         /// The field's default value is its formula. Table fields resolve their target inside the
         /// parent table by name.
         /// </summary>
-        public static FormulaData CreateFromFieldValue(DrabeRia.Common.Contracts.Shared.Types.FieldDef field, Client.Core.ViewModels.FieldValueViewModel target)
+        public static FormulaData CreateFromFieldValue(this DrabeRia.Common.Contracts.Shared.Types.FieldDef field, Client.Core.ViewModels.FieldValueViewModel target)
         {
             string parent = null;
 

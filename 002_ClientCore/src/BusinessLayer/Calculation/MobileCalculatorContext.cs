@@ -4,7 +4,6 @@ using Client.Core.BusinessLayer.DataSources;
 using DrabeRia.Calculator;
 using DrabeRia.Common.Contracts.Shared.Types;
 using System.Collections.Generic;
-using Client.Core.BusinessLayer.Calculation.Resolvers;
 using Client.Core.Helpers;
 using Client.Core.ViewModels;
 using Client.Core.ViewModels.Helpers;

@@ -1,7 +1,4 @@
-using Client.Core.BusinessLayer.Domain.Resolvers;
-using Client.Core.Calculation.Resolvers;
 using Client.Core.DataAccessLayer;
-using Client.Core.DataAccessLayer.Access;
 using Client.Core.ServiceAccessLayer.WebServices;
 using Client.Core.ViewModels.Helpers;
 using DrabeRia.Calculator;

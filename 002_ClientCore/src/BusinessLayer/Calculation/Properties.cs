@@ -1,3 +1,4 @@
+using System;
 namespace Client.Core.BusinessLayer.Calculation;
 
 /// <summary>

@@ -45,7 +45,7 @@ namespace Client.Core.BusinessLayer.Helpers
                     return false;
             }
 
-            return Services.Get<PermissionManager>().HasPermission(Permissions.form_complete) && 
+            return Services.Get<PermissionManager>().HasPermission(Permissions.FormComplete) && 
                    form.CompletedDate == null;
         }
 
@@ -61,18 +61,18 @@ namespace Client.Core.BusinessLayer.Helpers
                     return false;
             }
 
-            return Services.Get<PermissionManager>().HasPermission(Permissions.form_reopen) && 
+            return Services.Get<PermissionManager>().HasPermission(Permissions.FormEdit) && 
                    form.CompletedDate != null;
         }
 
         /// <summary>
         /// Toggles are applied in a fixed order; the order of calls is the display order, so
-        /// reordering calls reorders the menu. Android, MAUI and Platform.None share one set, other
+        /// reordering calls reorders the menu. Android and MAUI share one set, other
         /// platforms another.
         /// </summary>
         public void UpdateAvailableActions(ObservableRangeCollection<ViewModels.FormActionViewModel> availableFormActions, ViewModels.FormViewModel form)
         {
-            if (this.deviceManager.Platform == Platform.None || this.deviceManager.Platform == Platform.Android || this.deviceManager.IsMAUI)
+            if (this.deviceManager.Platform == Platform.Android || this.deviceManager.IsMAUI)
             {
                 // The lock keeps index consistent through the whole sequence of inserts; two
                 // interleaved updates would corrupt positions.
@@ -88,7 +88,7 @@ namespace Client.Core.BusinessLayer.Helpers
                         {
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Details, true, availableFormActions, form: form);
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Transfer, false, availableFormActions, form: form);
-                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.form_email), availableFormActions, form: form);
+                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.FormEmail), availableFormActions, form: form);
                             // Take-ownership is offered only for group forms in one of the user's
                             // groups that have no employee yet; see FormIsAvailable.
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.TakeOwnership, FormIsAvailable(form), availableFormActions, form: form);
@@ -112,14 +112,14 @@ namespace Client.Core.BusinessLayer.Helpers
                     }
 
                     this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Details, true, availableFormActions, form: form);
-                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Transfer, this.permissionManager.HasPermission(Permissions.form_transfer) && form.CompletedDate == null, availableFormActions, form: form);
-                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.form_email), availableFormActions, form: form);
+                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Transfer, this.permissionManager.HasPermission(Permissions.FormTransfer) && form.CompletedDate == null, availableFormActions, form: form);
+                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.FormEmail), availableFormActions, form: form);
                     this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.TakeOwnership, FormIsAvailable(form), availableFormActions, form: form);
 
                     // looks like maui android doesn't need to handle this
-                    if (this.deviceManager.Platform == Platform.None && !this.deviceManager.IsMAUI)
+                    if (this.deviceManager.Platform == Platform.Android && !this.deviceManager.IsMAUI)
                     {
-                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.LockedMode, this.permissionManager.CanUse(Feature.app_branded_download) && form.CompletedDate == null, availableFormActions, form: form);
+                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.LockedMode, this.permissionManager.CanUse(Feature.LockedMode) && form.CompletedDate == null, availableFormActions, form: form);
                     }
 
                     // do the actions with the template
@@ -134,7 +134,7 @@ namespace Client.Core.BusinessLayer.Helpers
                     }
 
 
-                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Delete, this.permissionManager.HasPermission(Permissions.form_delete), availableFormActions, form: form);
+                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Delete, this.permissionManager.HasPermission(Permissions.FormDelete), availableFormActions, form: form);
                 }
             }
             else
@@ -152,7 +152,7 @@ namespace Client.Core.BusinessLayer.Helpers
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Reopen, false, availableFormActions, form: form);
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Rename, false, availableFormActions, form: form);
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Copy, false, availableFormActions, form: form);
-                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.form_email), availableFormActions, form: form);
+                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.FormEmail), availableFormActions, form: form);
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Tags, false, availableFormActions, form: form);
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Transfer, false, availableFormActions, form: form);
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Delete, false, availableFormActions, form: form);
@@ -173,14 +173,14 @@ namespace Client.Core.BusinessLayer.Helpers
 
                     // Complete and Reopen are mutually exclusive through CompletedDate, so exactly
                     // one can show when both permissions are held.
-                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Complete, this.permissionManager.HasPermission(Permissions.form_complete) && form.CompletedDate == null, availableFormActions, form: form);
-                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Reopen, this.permissionManager.HasPermission(Permissions.form_reopen) && form.CompletedDate != null, availableFormActions, form: form);
-                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Rename, this.permissionManager.HasPermission(Permissions.form_rename), availableFormActions, form: form);
-                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Copy, this.permissionManager.HasPermission(Permissions.form_copy), availableFormActions, form: form);
-                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.form_email), availableFormActions, form: form);
-                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Tags, this.permissionManager.HasPermission(Permissions.form_tag), availableFormActions, form: form);
-                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Transfer, this.permissionManager.HasPermission(Permissions.form_transfer) && form.CompletedDate == null, availableFormActions, form: form);
-                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Delete, this.permissionManager.HasPermission(Permissions.form_delete), availableFormActions, form: form);
+                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Complete, this.permissionManager.HasPermission(Permissions.FormComplete) && form.CompletedDate == null, availableFormActions, form: form);
+                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Reopen, this.permissionManager.HasPermission(Permissions.FormEdit) && form.CompletedDate != null, availableFormActions, form: form);
+                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Rename, this.permissionManager.HasPermission(Permissions.FormRename), availableFormActions, form: form);
+                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Copy, this.permissionManager.HasPermission(Permissions.FormCopy), availableFormActions, form: form);
+                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.FormEmail), availableFormActions, form: form);
+                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Tags, this.permissionManager.HasPermission(Permissions.FormTags), availableFormActions, form: form);
+                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Transfer, this.permissionManager.HasPermission(Permissions.FormTransfer) && form.CompletedDate == null, availableFormActions, form: form);
+                    this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Delete, this.permissionManager.HasPermission(Permissions.FormDelete), availableFormActions, form: form);
                     this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.TakeOwnership, FormIsAvailable(form),availableFormActions, form: form);
 
                     // do the actions with the template
@@ -201,7 +201,7 @@ namespace Client.Core.BusinessLayer.Helpers
         /// </summary>
         public void UpdateAvailableActions(ObservableRangeCollection<ViewModels.FormActionViewModel> availableFormActions, ViewModels.FormListViewModel form)
         {
-            if (this.deviceManager.Platform == Platform.None || this.deviceManager.Platform == Platform.Android || this.deviceManager.IsMAUI)
+            if (this.deviceManager.Platform == Platform.Android || this.deviceManager.IsMAUI)
             {
                 lock (this.indexLock)
                 {
@@ -212,7 +212,7 @@ namespace Client.Core.BusinessLayer.Helpers
                         this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Open, true, availableFormActions, formId: form.Id);
                         this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Details, true, availableFormActions, formId: form.Id);
                         this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Transfer, false, availableFormActions, formId: form.Id);
-                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.form_email), availableFormActions, formId: form.Id);
+                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.FormEmail), availableFormActions, formId: form.Id);
                         this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Copy, false, availableFormActions, formId: form.Id);
                         this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Delete, false, availableFormActions, formId: form.Id);
                     }
@@ -226,7 +226,7 @@ namespace Client.Core.BusinessLayer.Helpers
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Open, true, availableFormActions, formId: form.Id);
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Details, true, availableFormActions, formId: form.Id);
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Transfer, false, availableFormActions, formId: form.Id);
-                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.form_email), availableFormActions, formId: form.Id);
+                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.FormEmail), availableFormActions, formId: form.Id);
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Copy, false, availableFormActions, formId: form.Id);
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Delete, false, availableFormActions, formId: form.Id);
 
@@ -235,10 +235,10 @@ namespace Client.Core.BusinessLayer.Helpers
                         {
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Open, true, availableFormActions, formId: form.Id);
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Details, true, availableFormActions, formId: form.Id);
-                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Transfer, this.permissionManager.HasPermission(Permissions.form_transfer) && form.CompletedDate == null, availableFormActions, formId: form.Id);
-                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.form_email), availableFormActions, formId: form.Id);
-                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Copy, this.permissionManager.HasPermission(Permissions.form_copy), availableFormActions, formId: form.Id);
-                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Delete, this.permissionManager.HasPermission(Permissions.form_delete), availableFormActions, formId: form.Id);
+                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Transfer, this.permissionManager.HasPermission(Permissions.FormTransfer) && form.CompletedDate == null, availableFormActions, formId: form.Id);
+                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.FormEmail), availableFormActions, formId: form.Id);
+                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Copy, this.permissionManager.HasPermission(Permissions.FormCopy), availableFormActions, formId: form.Id);
+                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Delete, this.permissionManager.HasPermission(Permissions.FormDelete), availableFormActions, formId: form.Id);
                         }
                     }
                 }
@@ -261,22 +261,22 @@ namespace Client.Core.BusinessLayer.Helpers
                         this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Rename, false, availableFormActions, formId: form.Id);
                         this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Copy, false, availableFormActions, formId: form.Id);
                         this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Email, false, availableFormActions, formId: form.Id);
-                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.form_email), availableFormActions, formId: form.Id);
+                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.FormEmail), availableFormActions, formId: form.Id);
                         this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Tags, false, availableFormActions, formId: form.Id);
                         this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Transfer, false, availableFormActions, formId: form.Id);
                         this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Delete, false, availableFormActions, formId: form.Id);
                     }
                     else
                     {
-                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Complete, this.permissionManager.HasPermission(Permissions.form_complete) && form.CompletedDate == null, availableFormActions, formId: form.Id);
+                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Complete, this.permissionManager.HasPermission(Permissions.FormComplete) && form.CompletedDate == null, availableFormActions, formId: form.Id);
                         this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Open, true, availableFormActions, formId: form.Id);
-                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Reopen, this.permissionManager.HasPermission(Permissions.form_reopen) && form.CompletedDate != null, availableFormActions, formId: form.Id);
-                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Rename, this.permissionManager.HasPermission(Permissions.form_rename), availableFormActions, formId: form.Id);
-                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Copy, this.permissionManager.HasPermission(Permissions.form_copy), availableFormActions, formId: form.Id);
-                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.form_email), availableFormActions, formId: form.Id);
-                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Tags, this.permissionManager.HasPermission(Permissions.form_tag), availableFormActions, formId: form.Id);
-                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Transfer, this.permissionManager.HasPermission(Permissions.form_transfer) && form.CompletedDate == null, availableFormActions, formId: form.Id);
-                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Delete, this.permissionManager.HasPermission(Permissions.form_delete), availableFormActions, formId: form.Id);
+                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Reopen, this.permissionManager.HasPermission(Permissions.FormEdit) && form.CompletedDate != null, availableFormActions, formId: form.Id);
+                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Rename, this.permissionManager.HasPermission(Permissions.FormRename), availableFormActions, formId: form.Id);
+                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Copy, this.permissionManager.HasPermission(Permissions.FormCopy), availableFormActions, formId: form.Id);
+                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.SendTo, this.permissionManager.HasPermission(Permissions.FormEmail), availableFormActions, formId: form.Id);
+                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Tags, this.permissionManager.HasPermission(Permissions.FormTags), availableFormActions, formId: form.Id);
+                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Transfer, this.permissionManager.HasPermission(Permissions.FormTransfer) && form.CompletedDate == null, availableFormActions, formId: form.Id);
+                        this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.Delete, this.permissionManager.HasPermission(Permissions.FormDelete), availableFormActions, formId: form.Id);
                     }
                 }
             }

@@ -57,7 +57,7 @@ namespace Client.Core.BusinessLayer.Helpers
                                     FormId = fpvm.FormId,
                                     TableField = field,
                                     ScaleRatio = fpvm.ScaleRatio,
-                                    X = fpvm.X + (float)((columnPositionDef != null) ? columnPositionDef.X : columns[i].X),
+                                    X = fpvm.X + ((columnPositionDef != null) ? columnPositionDef.X : columns[i].X),
                                     Y = fpvm.Y + num3,
                                     W = ((columnWidths[i] != null) ? columnWidths[i].Value : 0),
                                     H = num5 - 1,

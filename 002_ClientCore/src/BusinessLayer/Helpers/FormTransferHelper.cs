@@ -38,7 +38,7 @@ namespace Client.Core.BusinessLayer.Helpers
                 form.GroupId = destId;
             }
             form.LastUpdatedDate = Dates.Format(DateTimeOffset.UtcNow);
-            form.Operation = Operations.TRANSFER;
+            form.Operation = Operations.Update;
             return form;
         }
 

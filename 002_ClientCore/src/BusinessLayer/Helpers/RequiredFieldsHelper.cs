@@ -102,7 +102,7 @@ namespace Client.Core.BusinessLayer.Helpers
         /// </summary>
         public static bool CheckRequiredField(FieldValueViewModel fieldValue)
         {
-            if (fieldValue.Field.Type == FieldType.Checkbox)
+            if (fieldValue.Field.Type == FieldType.CheckBox)
             {
                 if (string.IsNullOrWhiteSpace(fieldValue.Value) || fieldValue.Value.ToLower() == "false")
                 {

@@ -4,8 +4,6 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
     using DataLayer;
     using DrabeRia.Common.Contracts.Shared.Types;
     using Helpers;
-    using Mobile.Common.Log;
-    using Mobile.Common.Threads;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Serialization;
     using Sockets.Plugin;
@@ -560,7 +558,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
                 CompletedDate = null,
                 LastUpdatedDate = Dates.Format(DateTimeOffset.UtcNow),
                 Deleted = null,
-                Operation = Operations.Create,
+                Operation = Operations.Add,
             };
         }
 
@@ -761,7 +759,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
             {
                 if (!string.IsNullOrWhiteSpace(fieldValue.Value))
                 {
-                    if (fieldValue.Field.Type == FieldType.Picture)
+                    if (fieldValue.Field.Type == FieldType.Image)
                     {
                         var file = Services.Get<Database>().GetFileByAttachmentId(fieldValue.Value);
                         if (file != null)

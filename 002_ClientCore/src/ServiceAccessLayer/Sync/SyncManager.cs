@@ -9,6 +9,7 @@ using DrabeRia.Common.Utilities;
 using Microsoft.Extensions.Options;
 using Mobile.Common;
 using Mobile.Common.Sync;
+using ISyncService = Mobile.Common.ISyncService;
 using StandardStorage;
 using SyncObjectDef = DrabeRia.Common.Contracts.Shared.Types.SyncObjectDef;
 using System;
@@ -234,8 +235,8 @@ namespace Client.Core.ServiceAccessLayer.Sync
                     Services.Get<IEventBroker>().Emit(new ExecuteSyncEvent()
                                                       {
                                                           SyncType =
-                                                              ExecuteSyncType.Background,
-                                                          TriggeredBy = SyncTrigger.Cron
+                                                              ExecuteSyncType.Incremental,
+                                                          TriggeredBy = SyncTrigger.Timer
                                                       });
                 });
                 return;
@@ -545,20 +546,20 @@ namespace Client.Core.ServiceAccessLayer.Sync
             }
 
             // Any result other than Success, NoConnection or NoWifi is shown as an error.
-            SyncStatusStates status = SyncStatusStates.IN_SYNC;
+            SyncStatusStates status = SyncStatusStates.SyncInProgress;
             switch (syncResult)
             {
                 case WSResult.Success:
-                    status = SyncStatusStates.FINISHED;
+                    status = SyncStatusStates.SyncSuccess;
                     break;
                 case WSResult.NoConnection:
-                    status = SyncStatusStates.NO_CONNECTION;
+                    status = SyncStatusStates.SyncOffline;
                     break;
                 case WSResult.NoWifi:
-                    status = SyncStatusStates.NO_WIFI;
+                    status = SyncStatusStates.SyncWiFiOnly;
                     break;
                 default:
-                    status = SyncStatusStates.ERROR;
+                    status = SyncStatusStates.SyncFail;
                     break;
             }
             // The end event is fired before the in-progress flag is cleared, so
@@ -577,7 +578,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
             {
                 Services.Get<IEventBroker>().Emit(new ExecuteSyncEvent()
                                                   {
-                                                      SyncType = ExecuteSyncType.Saves
+                                                      SyncType = ExecuteSyncType.Save
                                                   });
                 return;
             }

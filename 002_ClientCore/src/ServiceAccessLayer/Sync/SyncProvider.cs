@@ -17,6 +17,7 @@ using Mobile.Common.Enums;
 using Mobile.Common.Events;
 using Mobile.Common.Services;
 using Mobile.Common.Sync;
+using ISyncService = Mobile.Common.ISyncService;
 
 namespace Client.Core.ServiceAccessLayer.Sync
 {
@@ -331,7 +332,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
             foreach (var dataSource in dataSourcesToDownload)
             {
                 bool success = await DownloadDataSourceAsync(dataSource);
-                returnValue.Add(new OperationResult<DataSource>(success ? OperationResultStatus.Success : OperationResultStatus.Error, dataSource));
+                returnValue.Add(new OperationResult<DataSource>(success ? OperationResultStatus.Success : OperationResultStatus.Failure, dataSource));
             }
             return returnValue;
         }
@@ -579,7 +580,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
                         }
                         catch (Exception e)
                         {
-                            returnResults.Add(new OperationResult<Form>(OperationResultStatus.Error,
+                            returnResults.Add(new OperationResult<Form>(OperationResultStatus.Failure,
                                 new Form() {Id = downloadedResult.Entity.Id.ToString()}));
                             Logger.Log(LogLevel.Info, "Unable to insert form into db: " + JargonManager.ExceptionToString(e));
                         }
@@ -686,7 +687,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
                     }
                     catch (Exception e)
                     {
-                        returnResults.Add(new OperationResult<Template>(OperationResultStatus.Error, new Template() { Id = downloadedResult.Id.ToString() }));
+                        returnResults.Add(new OperationResult<Template>(OperationResultStatus.Failure, new Template() { Id = downloadedResult.Id.ToString() }));
                         Logger.Log(LogLevel.Info, "Unable to insert template into db: " + JargonManager.ExceptionToString(e));
                     }
                 }
@@ -742,7 +743,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
                 }
                 else
                 {
-                    returnResults.Add(new OperationResult<Template>(OperationResultStatus.Error, template));
+                    returnResults.Add(new OperationResult<Template>(OperationResultStatus.Failure, template));
                 }
             }
             return returnResults;
@@ -777,7 +778,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
             catch (Exception e)
             {
                 Logger.LogException("error in DownloadThumbnail", e);
-                return new OperationResult<Template>(OperationResultStatus.Error, template);
+                return new OperationResult<Template>(OperationResultStatus.Failure, template);
             }
             
         }
@@ -861,15 +862,15 @@ namespace Client.Core.ServiceAccessLayer.Sync
         {
             PermissionManager permission = Services.Get<PermissionManager>();
 
-            if (permission.CanUse(Feature.FormFilesAndImages))
+            if (permission.CanUse(Feature.FileManagement))
             {
-                if (permission.CanUse(Feature.AttachmentSync))
+                if (permission.CanUse(Feature.AttachFilesToForms))
                 {
                     List<FileManagementFile> filesToSave = Services.Get<Database>().GetUnsyncedAttachments();
                     await Services.Get<FileManagementService>().SyncAttachmentsToGateway(filesToSave);
                 }
 
-                if (permission.CanUse(Feature.WetSignatures))
+                if (permission.CanUse(Feature.RetainImageAsAttachment))
                 {
                     List<FileManagementFile> filesToSave = Services.Get<Database>().GetUnsyncedRetainedImages();
                     await Services.Get<FileManagementService>().SyncAttachmentsToGateway(filesToSave);
@@ -977,7 +978,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
                 if (savedForms.Count > 0)
                 {
                     Services.Get<SyncManager>().FireSyncStatusUpdateEvent(SyncStatusUpdateArgs.UpdateStageEnum.EndSaveForms, null, savedForms, null);
-                    Services.Get<IEventBroker>().Emit<ExecuteSyncEvent>(new ExecuteSyncEvent() { SyncType = ExecuteSyncType.SaveFiles });
+                    Services.Get<IEventBroker>().Emit<ExecuteSyncEvent>(new ExecuteSyncEvent() { SyncType = ExecuteSyncType.File });
                 }
                 
 
@@ -1051,13 +1052,13 @@ namespace Client.Core.ServiceAccessLayer.Sync
             // files are collected.
             var files = db.GetEmbeddedImageFilesWaitingForUpload(formId);
 
-            if (Services.Get<PermissionManager>().CanUse(Feature.FormFilesAndImages))
+            if (Services.Get<PermissionManager>().CanUse(Feature.FileManagement))
             {
                 await Services.Get<FileManagementService>().UploadEmbeddedImageFiles(files);
             }
             else
             {
-                // Without the FormFilesAndImages feature, each file is uploaded directly to cloud
+                // Without the FileManagement feature, each file is uploaded directly to cloud
                 // storage. The first failed upload stops the whole save.
                 foreach (var file in files)
                 {
@@ -1629,9 +1630,9 @@ namespace Client.Core.ServiceAccessLayer.Sync
             {
                 foreach (var formId in formIds)
                 {
-                    List<FileManagementModels.FileModel> files = Services.Get<FileManagementService>().GetFileAttachmentsFromDB(formId);
+                    List<Files.FileManagementModels.FileModel> files = Services.Get<FileManagementService>().GetFileAttachmentsFromDB(formId);
                     
-                    foreach (var file in files ?? new List<FileManagementModels.FileModel>())
+                    foreach (var file in files ?? new List<Files.FileManagementModels.FileModel>())
                     {
                         await Services.Get<FileManagementService>().DeleteFileFromDevice(file.Id.ToString());
                     }

@@ -11,7 +11,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
 
         public DateTime LastSyncDate { get; set; }
 
-        public SyncStatusStates Status { get; set; } = SyncStatusStates.NoNeed;
+        public SyncStatusStates Status { get; set; } = SyncStatusStates.SyncSuccess;
         
     }
     public class SyncStatus
@@ -53,7 +53,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
                 msg = prefix + "...";
             }
 
-            UpdateSyncDetails(SyncStatusStates.Synchronizing, msg);
+            UpdateSyncDetails(SyncStatusStates.SyncInProgress, msg);
         }
 
         private string getLastSyncTimeDetails(DateTime lastSynced)
@@ -85,7 +85,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
         
         public void UpdateSyncStatusStart()
         {
-            UpdateSyncDetails(SyncStatusStates.Synchronizing, JargonManager.SYNC_SYNCHRONIZING);
+            UpdateSyncDetails(SyncStatusStates.SyncInProgress, JargonManager.SYNC_SYNCHRONIZING);
         }
 
         /// <summary>
@@ -109,30 +109,30 @@ namespace Client.Core.ServiceAccessLayer.Sync
         {
             switch (state)
             {
-                case SyncStatusStates.Synchronizing:
+                case SyncStatusStates.SyncInProgress:
                     Detail.MsgTitle = JargonManager.SYNC_INPROGRESS;
                     Detail.MsgDetails = msgDetails;
-                    Detail.Status = SyncStatusStates.Synchronizing;
+                    Detail.Status = SyncStatusStates.SyncInProgress;
                     break;
-                case SyncStatusStates.Failed:
+                case SyncStatusStates.SyncFail:
                     Detail.MsgTitle = JargonManager.SYNC_FAILED;
                     Detail.MsgDetails = msgDetails;
-                    Detail.Status = SyncStatusStates.Failed;
+                    Detail.Status = SyncStatusStates.SyncFail;
                     break;
-                case SyncStatusStates.Offline:
+                case SyncStatusStates.SyncOffline:
                     Detail.MsgTitle = JargonManager.SYNC_OFFLINE;
                     Detail.MsgDetails = msgDetails;
-                    Detail.Status = SyncStatusStates.Offline;
+                    Detail.Status = SyncStatusStates.SyncOffline;
                     break;
-                case SyncStatusStates.NoNeed:
+                case SyncStatusStates.SyncSuccess:
                     Detail.MsgTitle = JargonManager.SETTINGS_ALLFILESSYNCED;
                     Detail.MsgDetails = msgDetails;
-                    Detail.Status = SyncStatusStates.NoNeed;
+                    Detail.Status = SyncStatusStates.SyncSuccess;
                     break;
-                case SyncStatusStates.WiFiOnly:
+                case SyncStatusStates.SyncWiFiOnly:
                     Detail.MsgTitle = JargonManager.SYNC_WIFIONLY;
                     Detail.MsgDetails = msgDetails;
-                    Detail.Status = SyncStatusStates.WiFiOnly;
+                    Detail.Status = SyncStatusStates.SyncWiFiOnly;
                     break;
             }
 

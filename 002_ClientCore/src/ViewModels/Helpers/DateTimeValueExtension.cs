@@ -3,7 +3,6 @@ using System.Globalization;
 using Client.Core.BusinessLayer;
 using Client.Core.BusinessLayer.Calculation;
 using Client.Core.ServiceAccessLayer;
-using Client.Core.ViewModels.UI.Pages;
 using DrabeRia.Common.Contracts.Shared.Types;
 
 namespace Client.Core.ViewModels.Helpers
@@ -34,12 +33,12 @@ namespace Client.Core.ViewModels.Helpers
             var newDto = new DateTimeOffset(dto.Year, dto.Month, dto.Day, dto.Hour, dto.Minute, 0, 0, dto.Offset);
             var cfv = new CalculationFieldValue { Value = GetDateString(vm, newDto) };
 
-            if (vm.Field.Type == FieldType.DATE)
+            if (vm.Field.Type == FieldType.Date)
             {
                 // Set the time to midnight. We can get a little wonky when mixing shortdate and time
                 cfv.DateTimeValue = newDto.Date;
             }
-            else if (vm.Field.Type == FieldType.DATETIME)
+            else if (vm.Field.Type == FieldType.DateTime)
             {
                 cfv.DateTimeValue = newDto;
             }
@@ -67,17 +66,17 @@ namespace Client.Core.ViewModels.Helpers
         {
             switch (vm.Field.Type)
             {
-                case FieldType.DATETIME:
+                case FieldType.DateTime:
                     return dto.ToString("F", vm.Field.GetDateFormatter());
-                case FieldType.DATE:
+                case FieldType.Date:
                     return dto.ToString("d", vm.Field.GetDateFormatter());
-                case FieldType.TIME:
+                case FieldType.Time:
                     return dto.ToString("t", vm.Field.GetDateFormatter());
                 default:
                     throw new Exception("Invalid field type for SetDateValue " + vm.Field.Type.ToString());
             }
         }
-        public static System.Globalization.DateTimeFormatInfo GetDateFormatter(this DrabeRia.Common.Contracts.Shared.Types.Field f)
+        public static System.Globalization.DateTimeFormatInfo GetDateFormatter(this DrabeRia.Common.Contracts.Shared.Types.FieldDef f)
         {
             // If the format is broken set it back to the default for the current locale
             if (!string.IsNullOrWhiteSpace(f.DateTimeFormat))
@@ -88,15 +87,15 @@ namespace Client.Core.ViewModels.Helpers
 
                 switch (f.Type)
                 {
-                    case FieldType.DATE:
+                    case FieldType.Date:
                         // Only the pattern for this field's type is replaced; the others keep the
                         // culture's values.
                         dtfi.ShortDatePattern = FixFormat(f.DateTimeFormat);
                         break;
-                    case FieldType.TIME:
+                    case FieldType.Time:
                         dtfi.ShortTimePattern = FixFormat(f.DateTimeFormat);
                         break; ;
-                    case FieldType.DATETIME:
+                    case FieldType.DateTime:
                         dtfi.FullDateTimePattern = FixFormat(f.DateTimeFormat);
                         break; ;
                 }
@@ -165,7 +164,7 @@ namespace Client.Core.ViewModels.Helpers
         /// Converts stored pattern letters to .NET ones; for example "m/d/Y" becomes
         /// "m'/'d'/'yyyy". Null passes through, and GetDateFormatter relies on that.
         /// </summary>
-        public static string FixFormat(string format)
+        public static string FixFormat(this string format)
         {
             if (format != null)
             {

@@ -5,7 +5,6 @@ using Client.Core.BusinessLayer;
 using Client.Core.BusinessLayer.Calculation;
 using Client.Core.ServiceAccessLayer;
 using DrabeRia.Calculator;
-using SkiaSharp;
 using DrabeRia.Common.Contracts.Shared;
 using DrabeRia.Common.Contracts.Shared.Types;
 

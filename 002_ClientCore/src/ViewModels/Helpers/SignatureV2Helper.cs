@@ -30,10 +30,10 @@ namespace Client.Core.ViewModels.Helpers
         /// field types use the size of their background crop.
         /// </summary>
         public int Width => fieldValue.Field.Type is FieldType.Signature ? 800 :
-                                fieldValue.Field.Type is FieldType.Initials ? 300 :
+                                fieldValue.Field.Type is FieldType.eSignatureInitials ? 300 :
                                 (int)fieldValue.Field.BackgroundCropDimensions.W;
         public int Height => fieldValue.Field.Type is FieldType.Signature ? 220 :
-                                fieldValue.Field.Type is FieldType.Initials ? 250 :
+                                fieldValue.Field.Type is FieldType.eSignatureInitials ? 250 :
                                 (int)fieldValue.Field.BackgroundCropDimensions.H;
         public float AspectRatio => (float)Width / (float)Height;
         private Action<string, List<string>> ExecuteJavascript;
@@ -67,7 +67,7 @@ namespace Client.Core.ViewModels.Helpers
         {
             ExecuteJavascript = executeJavascript;
             this.fieldValue = fieldValue;
-            if (fieldValue.Field.Type == FieldType.SignatureEsignV2)
+            if (fieldValue.Field.Type == FieldType.eSignature)
             {
                 // Only a value that begins with "{" is treated as stored signature JSON; any other
                 // value starts the pad empty.
@@ -113,7 +113,7 @@ namespace Client.Core.ViewModels.Helpers
                     InitialValue = new SignatureJson { Text = Text };
                 }
             }
-            else if (fieldValue.Field.Type is FieldType.Initials)
+            else if (fieldValue.Field.Type is FieldType.eSignatureInitials)
             {
                 var user = Services.Get<IUserSettingsService>().GetUserSettings();
                 if (user?.SavedSignatures?.Initials != null)
@@ -165,7 +165,7 @@ namespace Client.Core.ViewModels.Helpers
             string base64Clipping = null;
             string color;
             bool showLine;
-            if (fieldValue.Field.Type == FieldType.Signature || fieldValue.Field.Type == FieldType.Initials)
+            if (fieldValue.Field.Type == FieldType.Signature || fieldValue.Field.Type == FieldType.eSignatureInitials)
             {
                 color = "#000000";
                 showLine = true;
@@ -326,7 +326,7 @@ namespace Client.Core.ViewModels.Helpers
                         SignedBy = Services.Get<CredentialStore>().CurrentUser.Id 
                     });
 
-                if (fieldValue.Field.Type is FieldType.Signature or FieldType.Initials)
+                if (fieldValue.Field.Type is FieldType.Signature or FieldType.eSignatureInitials)
                 {
                     TrackEvent(UserTrackingEvent.ESignFieldFilled, new Dictionary<string, object>
                     {
@@ -365,13 +365,13 @@ namespace Client.Core.ViewModels.Helpers
                     };
                     if (fieldValue.Field.Type is FieldType.Signature)
                         Services.Get<IUserSettingsService>().SaveNewSignature(savedSignature);
-                    else if (fieldValue.Field.Type is FieldType.Initials)
+                    else if (fieldValue.Field.Type is FieldType.eSignatureInitials)
                         Services.Get<IUserSettingsService>().SaveNewInitials(savedSignature);
 
                     // to avoid duplication, the legacy E-Sign signature/initial field doesn't have tracking here
-                    if (fieldValue.Field.Type is FieldType.Signature or FieldType.Initials)
+                    if (fieldValue.Field.Type is FieldType.Signature or FieldType.eSignatureInitials)
                     {
-                        var trackingEvent = fieldValue.Field.Type is FieldType.Signature ? UserTrackingEvent.SignatureSaved : UserTrackingEvent.InitialsSaved;
+                        var trackingEvent = fieldValue.Field.Type is FieldType.Signature ? UserTrackingEvent.ESignSignatureSaved : UserTrackingEvent.ESignInitialsSaved;
                         TrackEvent(trackingEvent, new Dictionary<string, object>
                         {
                             { "saveLocation", "Form Editor" },

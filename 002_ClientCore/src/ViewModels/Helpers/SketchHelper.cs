@@ -210,7 +210,7 @@ namespace Client.Core.ViewModels.Helpers
 						else
 						{
 							var metaData = new Dictionary<string, string> { { "ContentType", "png" } };
-							drawAttachment = Services.Get<Database>().SaveFile(filename, formId: formId, mimetype: metaData);
+							drawAttachment = Services.Get<Database>().SaveFile(filename, formId: formId, metadata: metaData);
 						}
 					}
 

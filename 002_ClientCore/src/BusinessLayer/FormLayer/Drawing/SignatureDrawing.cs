@@ -4,7 +4,7 @@ using System.Linq;
 using Client.Core.BusinessLayer.FormLayer.ValuesTypes;
 using Client.Core.BusinessLayer.FormLayer.ViewModels;
 using Client.Core.Helpers;
-using Client.Core.Helpers.Colors;
+using static Client.Core.Helpers.Colors;
 using Client.Core.ServiceAccessLayer;
 
 namespace Client.Core.BusinessLayer.FormLayer.Drawing

@@ -47,7 +47,7 @@ namespace Client.Core.BusinessLayer.FormLayer.ValuesTypes
                             ? imageValue.AttachmentId.Value.ToString() : null,
                         FileId = imageValue?.FileId
                     };
-                case DrabeRia.Common.Contracts.Shared.Types.FieldType.Sketchpad:
+                case DrabeRia.Common.Contracts.Shared.Types.FieldType.Sketch:
                     // The file paths are awaited before the JSON value is read. Either result may
                     // be null, and each path is then left null on its own.
                     var sketchPathValue = await fieldValueViewModel.GetSketchFilePaths();
@@ -73,7 +73,7 @@ namespace Client.Core.BusinessLayer.FormLayer.ValuesTypes
                         FilePath = signatureFilePath
                     };
                 case DrabeRia.Common.Contracts.Shared.Types.FieldType.eSignature:
-                case DrabeRia.Common.Contracts.Shared.Types.FieldType.eInitial:
+                case DrabeRia.Common.Contracts.Shared.Types.FieldType.eSignatureInitials:
                     // eSignature and eInitial share one value class. A file path is looked up only
                     // when the JSON parses to a non-null object.
                     var esignValue = fieldValueViewModel.GetESignJson();
@@ -87,13 +87,13 @@ namespace Client.Core.BusinessLayer.FormLayer.ValuesTypes
                                 .GetFilePathForLocalOrRemoteFile(esignValue.FileId, "", "")
                             : null
                     };
-                case DrabeRia.Common.Contracts.Shared.Types.FieldType.Checkbox:
+                case DrabeRia.Common.Contracts.Shared.Types.FieldType.CheckBox:
                     var isChecked = fieldValueViewModel.IsChecked();
                     return new CheckboxValue
                     {
                         IsChecked = isChecked
                     };
-                case DrabeRia.Common.Contracts.Shared.Types.FieldType.CheckboxGroup:
+                case DrabeRia.Common.Contracts.Shared.Types.FieldType.CheckBoxGroup:
                     System.Collections.Generic.Dictionary<Guid, bool?> checkBoxValues =
                         new System.Collections.Generic.Dictionary<Guid, bool?>();
                     // A group with no Items yields an empty dictionary rather than null. SetValue
@@ -113,7 +113,7 @@ namespace Client.Core.BusinessLayer.FormLayer.ValuesTypes
                         DisplayText = fieldValueViewModel.DisplayText,
                         IsCheckedDictionary = checkBoxValues
                     };
-                case DrabeRia.Common.Contracts.Shared.Types.FieldType.Counter:
+                case DrabeRia.Common.Contracts.Shared.Types.FieldType.AutoNumber:
                     // While an auto-number is pending, only placeholder text is set, and the
                     // stored Value is not shown.
                     if (fieldValueViewModel.IsPendingAutoNumber)
@@ -136,7 +136,7 @@ namespace Client.Core.BusinessLayer.FormLayer.ValuesTypes
                         DisplayText = fieldValueViewModel.GetDateDisplayText(),
                         DateTimeValue = fieldValueViewModel.GetDateValue(),
                     };
-                case DrabeRia.Common.Contracts.Shared.Types.FieldType.File:
+                case DrabeRia.Common.Contracts.Shared.Types.FieldType.FileAttachment:
                     return new FileAttachmentValue()
                     {
                         FileAttachments = fieldValueViewModel.GetFileAttachmentValue()
@@ -180,15 +180,15 @@ namespace Client.Core.BusinessLayer.FormLayer.ValuesTypes
                     var im = value as ImageValue;
                     await fieldValueViewModel.SendToCalc( new CalculationFieldValue(im?.AttachmentId));
                     break;
-                case DrabeRia.Common.Contracts.Shared.Types.FieldType.Sketchpad:
+                case DrabeRia.Common.Contracts.Shared.Types.FieldType.Sketch:
                     var sk = value as SketchValue;
                     await fieldValueViewModel.SendToCalc(new CalculationFieldValue(JsonConvert.SerializeObject(sk)));
                     break;
-                case DrabeRia.Common.Contracts.Shared.Types.FieldType.Checkbox:
+                case DrabeRia.Common.Contracts.Shared.Types.FieldType.CheckBox:
                     var ch = value as CheckboxValue;
                     await fieldValueViewModel.SetChecked(ch?.IsChecked);
                     break;
-                case DrabeRia.Common.Contracts.Shared.Types.FieldType.CheckboxGroup:
+                case DrabeRia.Common.Contracts.Shared.Types.FieldType.CheckBoxGroup:
                     var chb = value as CheckboxGroupValue;
                     if (chb?.IsCheckedDictionary == null)
                     {
@@ -201,7 +201,7 @@ namespace Client.Core.BusinessLayer.FormLayer.ValuesTypes
                     }
 
                     break;
-                case DrabeRia.Common.Contracts.Shared.Types.FieldType.Counter:
+                case DrabeRia.Common.Contracts.Shared.Types.FieldType.AutoNumber:
                     // The counter ignores the given value entirely and always asks for a new
                     // auto-number.
                     await fieldValueViewModel.GenerateAutoNumber();
@@ -226,7 +226,7 @@ namespace Client.Core.BusinessLayer.FormLayer.ValuesTypes
                         await fieldValueViewModel.SendToCalc(new CalculationFieldValue(String.Empty));
                     }
                     break;
-                case DrabeRia.Common.Contracts.Shared.Types.FieldType.File:
+                case DrabeRia.Common.Contracts.Shared.Types.FieldType.FileAttachment:
                     var fa = value as FileAttachmentValue;
                     // Null attachments are sent as an empty string, not as the JSON text "null".
                     await fieldValueViewModel.SendToCalc(new CalculationFieldValue(fa?.FileAttachments != null ? JsonConvert.SerializeObject(fa.FileAttachments) : string.Empty));

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Client.Core.Helpers;
 using Client.Core.ViewModels;
-using Client.Core.ServiceAccessLayer.Services;
 using Client.Core.ServiceAccessLayer;
 
 namespace Client.Core.BusinessLayer.FormLayer.ViewModels

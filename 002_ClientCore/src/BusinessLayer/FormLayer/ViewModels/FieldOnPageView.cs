@@ -3,9 +3,8 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using Client.Core.BusinessLayer.FormLayer.ValuesTypes;
 using Client.Core.Helpers;
-using Client.Core.Helpers.Colors;
+using static Client.Core.Helpers.Colors;
 using Client.Core.ViewModels;
-using Client.Core.ServiceAccessLayer.Services;
 using Client.Core.ServiceAccessLayer;
 using static Client.Core.Helpers.Services;
 using DrabeRia.Common.Contracts.Shared.Types;
@@ -160,7 +159,7 @@ namespace Client.Core.BusinessLayer.FormLayer.ViewModels
 
         void UpdateForegroundColor()
         {
-            if (FieldValueViewModel.FieldState == FieldStates.Active)
+            if (FieldValueViewModel.FieldState == FieldStates.Enabled)
             {
                 ForegroundColor = Colors.HexToRGBA(FieldPositionViewModel.Color);
             }
@@ -175,7 +174,7 @@ namespace Client.Core.BusinessLayer.FormLayer.ViewModels
         {
             Rgba newBackgroundColor = null;
 
-            if (FieldValueViewModel.FieldState == FieldStates.Active)
+            if (FieldValueViewModel.FieldState == FieldStates.Enabled)
             {
                 // The required highlight colour wins over the field's own background only while
                 // the field is Active, missing a required value, and the template defines a

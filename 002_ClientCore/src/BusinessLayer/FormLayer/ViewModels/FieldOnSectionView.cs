@@ -5,8 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Client.Core.ViewModels;
 using Client.Core.Helpers;
-using Client.Core.Helpers.Colors;
-using Client.Core.ServiceAccessLayer.Services;
+using static Client.Core.Helpers.Colors;
 using DrabeRia.Common.Contracts.Shared.Types;
 using static Client.Core.Helpers.Services;
 
@@ -84,7 +83,7 @@ namespace Client.Core.BusinessLayer.FormLayer.ViewModels
             {
                 OnIsVisibleChanged?.Invoke();
             }
-            else if (e.PropertyName == nameof(DataLayoutPosition.Required))
+            else if (e.PropertyName == nameof(Client.Core.ViewModels.Field.Required))
             {
                 // A change to Required only affects visibility while the required filter is on.
                 if (OnlyShowRequiredFields)

@@ -1,12 +1,11 @@
 using DrabeRia.Common.Contracts.Shared.Types;
 using Client.Core.BusinessLayer.FormLayer.ValuesTypes;
-using Client.Core.Helpers.Colors;
+using static Client.Core.Helpers.Colors;
 using Client.Core.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
-using Client.Core.ServiceAccessLayer.Services;
 using Client.Core.ServiceAccessLayer;
 
 namespace Client.Core.BusinessLayer.FormLayer.ViewModels
@@ -91,7 +90,7 @@ namespace Client.Core.BusinessLayer.FormLayer.ViewModels
 
         private void Field_PropertyChanged( object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(FieldViewModel.Required))
+            if (e.PropertyName == nameof(Client.Core.ViewModels.Field.Required))
             {
                 this.OnIsRequiredChanged?.Invoke();
             }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DrabeRia.Common.Contracts.Onboarding.Response;
 using Client.Core.Helpers;
 
 namespace Client.Core.BusinessLayer.Onboarding.ViewModels

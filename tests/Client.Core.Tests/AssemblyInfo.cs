@@ -1,0 +1,2 @@
+// Client.Core keeps its services in the static Services locator, so tests that wire it must not run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
