@@ -71,7 +71,7 @@ namespace Mivoza.Pdf
 					pdfFile.SortConnection[PdfNames.DSS] = null;
 					return;
 				}
-				pdfFile.SortConnection[PdfNames.DSS] = documentSecurityStore.SearchPartition;
+				pdfFile.SortConnection[PdfNames.DSS] = documentSecurityStore.CosDocumentSecurityStore;
 			}
 		}
 

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf
 			DialogInvoker dialogInvoker = new DialogInvoker();
 			dialogInvoker.SearchPlugin = activityContext;
 			this._fileSpec = new FunctionLayout();
-			this._fileSpec.UpdateAspect = dialogInvoker;
+			this._fileSpec.EmbeddedFile = dialogInvoker;
 			this.RelationshipToOwner = PdfFileAttachmentRelationship.Unspecified;
 			this._name = new Core.Cos.PdfCosString();
 			DateTime now = DateTime.Now;
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf
 			get
 			{
 				PdfFileAttachmentRelationship result = PdfFileAttachmentRelationship.Unspecified;
-				string a = this._fileSpec.BuildBuilder.SelectSolution("/AFRelationship", "/Unspecified");
+				string a = this._fileSpec.CosObject.SelectSolution("/AFRelationship", "/Unspecified");
 				if (a == "/Source")
 				{
 					result = PdfFileAttachmentRelationship.Source;
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf
 			{
 				// The enum member name becomes the PDF name, so a member must be spelled exactly
 				// like the PDF value.
-				this._fileSpec.BuildBuilder["/AFRelationship"] = new Core.Cos.PdfCosName("/" + value.ToString());
+				this._fileSpec.CosObject["/AFRelationship"] = new Core.Cos.PdfCosName("/" + value.ToString());
 			}
 		}
 
@@ -102,9 +102,9 @@ namespace Mivoza.Pdf
 			get
 			{
 				byte[] a = null;
-				if (this._fileSpec != null && this._fileSpec.UpdateAspect != null && this._fileSpec.UpdateAspect.SearchPlugin != null)
+				if (this._fileSpec != null && this._fileSpec.EmbeddedFile != null && this._fileSpec.EmbeddedFile.SearchPlugin != null)
 				{
-					a = this._fileSpec.UpdateAspect.SearchPlugin.BuildBuilder;
+					a = this._fileSpec.EmbeddedFile.SearchPlugin.FileData;
 				}
 				return a;
 			}
@@ -120,17 +120,17 @@ namespace Mivoza.Pdf
 				{
 					this._fileSpec = new FunctionLayout();
 				}
-				if (this._fileSpec.UpdateAspect == null)
+				if (this._fileSpec.EmbeddedFile == null)
 				{
-					this._fileSpec.UpdateAspect = new DialogInvoker();
+					this._fileSpec.EmbeddedFile = new DialogInvoker();
 				}
-				if (this._fileSpec.UpdateAspect.SearchPlugin == null)
+				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
 				{
-					this._fileSpec.UpdateAspect.SearchPlugin = new ActivityContext();
+					this._fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
 				}
-				this._fileSpec.UpdateAspect.SearchPlugin.BuildBuilder = value;
-				this._fileSpec.UpdateAspect.SearchPlugin.SearchPartition = DateTime.Now;
-				this._fileSpec.UpdateAspect.SearchPlugin.UpdateAspect = DateTime.Now;
+				this._fileSpec.EmbeddedFile.SearchPlugin.FileData = value;
+				this._fileSpec.EmbeddedFile.SearchPlugin.CreationDate = DateTime.Now;
+				this._fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = DateTime.Now;
 			}
 		}
 
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				return this._fileSpec.SearchPlugin;
+				return this._fileSpec.FileName;
 			}
 			set
 			{
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf
 				// name-tree key held in _name.
 				if (value != this.FileName)
 				{
-					this._fileSpec.SearchPlugin = value;
+					this._fileSpec.FileName = value;
 					this._name.Value = value;
 				}
 			}
@@ -157,9 +157,9 @@ namespace Mivoza.Pdf
 			get
 			{
 				string result = null;
-				if (this._fileSpec != null && this._fileSpec.UpdateAspect != null && this._fileSpec.UpdateAspect.SearchPlugin != null)
+				if (this._fileSpec != null && this._fileSpec.EmbeddedFile != null && this._fileSpec.EmbeddedFile.SearchPlugin != null)
 				{
-					result = this._fileSpec.UpdateAspect.SearchPlugin.SearchPlugin;
+					result = this._fileSpec.EmbeddedFile.SearchPlugin.MimeType;
 				}
 				return result;
 			}
@@ -169,16 +169,16 @@ namespace Mivoza.Pdf
 				{
 					this._fileSpec = new FunctionLayout();
 				}
-				if (this._fileSpec.UpdateAspect == null)
+				if (this._fileSpec.EmbeddedFile == null)
 				{
-					this._fileSpec.UpdateAspect = new DialogInvoker();
+					this._fileSpec.EmbeddedFile = new DialogInvoker();
 				}
-				if (this._fileSpec.UpdateAspect.SearchPlugin == null)
+				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
 				{
-					this._fileSpec.UpdateAspect.SearchPlugin = new ActivityContext();
+					this._fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
 				}
-				this._fileSpec.UpdateAspect.SearchPlugin.SearchPlugin = value;
-				this._fileSpec.UpdateAspect.SearchPlugin.UpdateAspect = DateTime.Now;
+				this._fileSpec.EmbeddedFile.SearchPlugin.MimeType = value;
+				this._fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = DateTime.Now;
 			}
 		}
 
@@ -186,11 +186,11 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				return this._fileSpec.SearchPartition;
+				return this._fileSpec.Description;
 			}
 			set
 			{
-				this._fileSpec.SearchPartition = value;
+				this._fileSpec.Description = value;
 				this.ModifyDate = DateTime.Now;
 			}
 		}
@@ -200,9 +200,9 @@ namespace Mivoza.Pdf
 			get
 			{
 				DateTime result = DateTime.MinValue;
-				if (this._fileSpec != null && this._fileSpec.UpdateAspect != null && this._fileSpec.UpdateAspect.SearchPlugin != null)
+				if (this._fileSpec != null && this._fileSpec.EmbeddedFile != null && this._fileSpec.EmbeddedFile.SearchPlugin != null)
 				{
-					result = this._fileSpec.UpdateAspect.SearchPlugin.SearchPartition;
+					result = this._fileSpec.EmbeddedFile.SearchPlugin.CreationDate;
 				}
 				return result;
 			}
@@ -212,15 +212,15 @@ namespace Mivoza.Pdf
 				{
 					this._fileSpec = new FunctionLayout();
 				}
-				if (this._fileSpec.UpdateAspect == null)
+				if (this._fileSpec.EmbeddedFile == null)
 				{
-					this._fileSpec.UpdateAspect = new DialogInvoker();
+					this._fileSpec.EmbeddedFile = new DialogInvoker();
 				}
-				if (this._fileSpec.UpdateAspect.SearchPlugin == null)
+				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
 				{
-					this._fileSpec.UpdateAspect.SearchPlugin = new ActivityContext();
+					this._fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
 				}
-				this._fileSpec.UpdateAspect.SearchPlugin.SearchPartition = value;
+				this._fileSpec.EmbeddedFile.SearchPlugin.CreationDate = value;
 			}
 		}
 
@@ -229,9 +229,9 @@ namespace Mivoza.Pdf
 			get
 			{
 				DateTime result = DateTime.MinValue;
-				if (this._fileSpec != null && this._fileSpec.UpdateAspect != null && this._fileSpec.UpdateAspect.SearchPlugin != null)
+				if (this._fileSpec != null && this._fileSpec.EmbeddedFile != null && this._fileSpec.EmbeddedFile.SearchPlugin != null)
 				{
-					result = this._fileSpec.UpdateAspect.SearchPlugin.UpdateAspect;
+					result = this._fileSpec.EmbeddedFile.SearchPlugin.ModificationDate;
 				}
 				return result;
 			}
@@ -241,15 +241,15 @@ namespace Mivoza.Pdf
 				{
 					this._fileSpec = new FunctionLayout();
 				}
-				if (this._fileSpec.UpdateAspect == null)
+				if (this._fileSpec.EmbeddedFile == null)
 				{
-					this._fileSpec.UpdateAspect = new DialogInvoker();
+					this._fileSpec.EmbeddedFile = new DialogInvoker();
 				}
-				if (this._fileSpec.UpdateAspect.SearchPlugin == null)
+				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
 				{
-					this._fileSpec.UpdateAspect.SearchPlugin = new ActivityContext();
+					this._fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
 				}
-				this._fileSpec.UpdateAspect.SearchPlugin.UpdateAspect = value;
+				this._fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = value;
 			}
 		}
 

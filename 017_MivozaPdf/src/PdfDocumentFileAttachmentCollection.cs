@@ -115,10 +115,10 @@ namespace Mivoza.Pdf
 					newItem.SearchPlugin.Value = DateTime.Now.Ticks.ToString() + base.Count.ToString();
 				}
 				this._names.Insert(index * 2, newItem.SearchPlugin);
-				this._names.Insert(index * 2 + 1, newItem.BuildBuilder.BuildBuilder);
-				if (this._associatedFiles != null && this._associatedFiles.IndexOf(newItem.BuildBuilder.BuildBuilder) == -1)
+				this._names.Insert(index * 2 + 1, newItem.BuildBuilder.CosObject);
+				if (this._associatedFiles != null && this._associatedFiles.IndexOf(newItem.BuildBuilder.CosObject) == -1)
 				{
-					this._associatedFiles.Add(newItem.BuildBuilder.BuildBuilder);
+					this._associatedFiles.Add(newItem.BuildBuilder.CosObject);
 				}
 			}
 		}
@@ -127,10 +127,10 @@ namespace Mivoza.Pdf
 		{
 			base.SetItem(index, newItem);
 			this._names[index * 2] = newItem.SearchPlugin;
-			this._names[index * 2 + 1] = newItem.BuildBuilder.BuildBuilder;
-			if (this._associatedFiles != null && this._associatedFiles.IndexOf(newItem.BuildBuilder.BuildBuilder) == -1)
+			this._names[index * 2 + 1] = newItem.BuildBuilder.CosObject;
+			if (this._associatedFiles != null && this._associatedFiles.IndexOf(newItem.BuildBuilder.CosObject) == -1)
 			{
-				this._associatedFiles.Add(newItem.BuildBuilder.BuildBuilder);
+				this._associatedFiles.Add(newItem.BuildBuilder.CosObject);
 			}
 		}
 
@@ -142,9 +142,9 @@ namespace Mivoza.Pdf
 			// removed.
 			this._names.RemoveAt(index * 2 + 1);
 			this._names.RemoveAt(index * 2);
-			if (this._associatedFiles != null && this._associatedFiles.IndexOf(pdfDocumentFileAttachment.BuildBuilder.BuildBuilder) != -1)
+			if (this._associatedFiles != null && this._associatedFiles.IndexOf(pdfDocumentFileAttachment.BuildBuilder.CosObject) != -1)
 			{
-				this._associatedFiles.Remove(pdfDocumentFileAttachment.BuildBuilder.BuildBuilder);
+				this._associatedFiles.Remove(pdfDocumentFileAttachment.BuildBuilder.CosObject);
 			}
 		}
 

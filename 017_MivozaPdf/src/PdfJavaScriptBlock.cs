@@ -2,7 +2,6 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Filters;
 using Mivoza.Pdf.NetStandard;
-using Mivoza.Pdf.NetStandard.FunctionQueue;
 
 namespace Mivoza.Pdf
 {

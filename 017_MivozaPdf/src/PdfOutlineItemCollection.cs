@@ -80,14 +80,14 @@ public class PdfOutlineItemCollection : Collection<PdfOutlineItem>
             cosDictionary = document.ExtractDeployment.SortConnection[PdfNames.Outlines] as PdfCosDictionary;
             if (cosDictionary != null)
             {
-                newItem.UpdateAspect[PdfNames.Parent] = cosDictionary;
+                newItem.CosDictionary[PdfNames.Parent] = cosDictionary;
             }
         }
         LinkItem(index, newItem);
         PdfCosDictionary pdfCosDictionary = null;
         if (parentItem != null)
         {
-            pdfCosDictionary = parentItem.UpdateAspect;
+            pdfCosDictionary = parentItem.CosDictionary;
         }
         else
         {
@@ -120,8 +120,8 @@ public class PdfOutlineItemCollection : Collection<PdfOutlineItem>
         // The replaced item is unlinked and detached before its slot is reused. /Count stays as it
         // is because the number of children does not change.
         PdfOutlineItem pdfOutlineItem = base[index];
-        pdfOutlineItem.UpdateAspect[PdfNames.Prev] = null;
-        pdfOutlineItem.UpdateAspect[PdfNames.Next] = null;
+        pdfOutlineItem.CosDictionary[PdfNames.Prev] = null;
+        pdfOutlineItem.CosDictionary[PdfNames.Next] = null;
         pdfOutlineItem.Parent = null;
         base.SetItem(index, newItem);
         newItem.Parent = parentItem;
@@ -134,12 +134,12 @@ public class PdfOutlineItemCollection : Collection<PdfOutlineItem>
         // After base.RemoveItem, Count already holds the new size. The checks below rely on that:
         // index == Count means the removed item was the last one.
         base.RemoveItem(index);
-        PdfCosDictionary pdfCosDictionary = pdfOutlineItem.UpdateAspect[PdfNames.Prev] as PdfCosDictionary;
+        PdfCosDictionary pdfCosDictionary = pdfOutlineItem.CosDictionary[PdfNames.Prev] as PdfCosDictionary;
         if (pdfCosDictionary != null)
         {
             pdfCosDictionary[PdfNames.Next] = null;
         }
-        PdfCosDictionary pdfCosDictionary2 = pdfOutlineItem.UpdateAspect[PdfNames.Next] as PdfCosDictionary;
+        PdfCosDictionary pdfCosDictionary2 = pdfOutlineItem.CosDictionary[PdfNames.Next] as PdfCosDictionary;
         if (pdfCosDictionary2 != null)
         {
             pdfCosDictionary2[PdfNames.Prev] = null;
@@ -148,15 +148,15 @@ public class PdfOutlineItemCollection : Collection<PdfOutlineItem>
         // end, the surviving neighbour is left with no link on that side.
         if (pdfCosDictionary != null && pdfCosDictionary2 != null)
         {
-            pdfCosDictionary[PdfNames.Next] = pdfOutlineItem.UpdateAspect[PdfNames.Next];
-            pdfCosDictionary2[PdfNames.Prev] = pdfOutlineItem.UpdateAspect[PdfNames.Prev];
+            pdfCosDictionary[PdfNames.Next] = pdfOutlineItem.CosDictionary[PdfNames.Next];
+            pdfCosDictionary2[PdfNames.Prev] = pdfOutlineItem.CosDictionary[PdfNames.Prev];
         }
-        pdfOutlineItem.UpdateAspect[PdfNames.Prev] = null;
-        pdfOutlineItem.UpdateAspect[PdfNames.Next] = null;
+        pdfOutlineItem.CosDictionary[PdfNames.Prev] = null;
+        pdfOutlineItem.CosDictionary[PdfNames.Next] = null;
         PdfCosDictionary pdfCosDictionary3 = null;
         if (parentItem != null)
         {
-            pdfCosDictionary3 = parentItem.UpdateAspect;
+            pdfCosDictionary3 = parentItem.CosDictionary;
         }
         else
         {
@@ -169,7 +169,7 @@ public class PdfOutlineItemCollection : Collection<PdfOutlineItem>
             pdfCosDictionary3[PdfNames.First] = null;
             if (Count > 0)
             {
-                pdfCosDictionary3[PdfNames.First] = this[0].UpdateAspect;
+                pdfCosDictionary3[PdfNames.First] = this[0].CosDictionary;
             }
         }
         if (index == Count)
@@ -177,7 +177,7 @@ public class PdfOutlineItemCollection : Collection<PdfOutlineItem>
             pdfCosDictionary3[PdfNames.Last] = null;
             if (Count > 0)
             {
-                pdfCosDictionary3[PdfNames.Last] = this[Count - 1].UpdateAspect;
+                pdfCosDictionary3[PdfNames.Last] = this[Count - 1].CosDictionary;
             }
         }
         // /Count moves one step toward zero with its sign kept. For example, 4 becomes 3, -3
@@ -204,7 +204,7 @@ public class PdfOutlineItemCollection : Collection<PdfOutlineItem>
         PdfCosDictionary pdfCosDictionary = null;
         if (parentItem != null)
         {
-            pdfCosDictionary = parentItem.UpdateAspect;
+            pdfCosDictionary = parentItem.CosDictionary;
         }
         else
         {
@@ -232,47 +232,47 @@ public class PdfOutlineItemCollection : Collection<PdfOutlineItem>
     {
         if (index == 0)
         {
-            item.UpdateAspect[PdfNames.Prev] = null;
+            item.CosDictionary[PdfNames.Prev] = null;
             if (Count > 1)
             {
-                item.UpdateAspect[PdfNames.Next] = this[1].UpdateAspect;
-                this[1].UpdateAspect[PdfNames.Prev] = item.UpdateAspect;
-                this[1].UpdateAspect.HideActivator = false;
+                item.CosDictionary[PdfNames.Next] = this[1].CosDictionary;
+                this[1].CosDictionary[PdfNames.Prev] = item.CosDictionary;
+                this[1].CosDictionary.HideActivator = false;
             }
             else
             {
-                item.UpdateAspect[PdfNames.Next] = null;
+                item.CosDictionary[PdfNames.Next] = null;
             }
             PdfCosDictionary pdfCosDictionary = null;
-            pdfCosDictionary = ((parentItem == null) ? (document.ExtractDeployment.SortConnection[PdfNames.Outlines] as PdfCosDictionary) : parentItem.UpdateAspect);
-            pdfCosDictionary[PdfNames.First] = item.UpdateAspect;
+            pdfCosDictionary = ((parentItem == null) ? (document.ExtractDeployment.SortConnection[PdfNames.Outlines] as PdfCosDictionary) : parentItem.CosDictionary);
+            pdfCosDictionary[PdfNames.First] = item.CosDictionary;
         }
         if (index == Count - 1)
         {
-            item.UpdateAspect[PdfNames.Next] = null;
+            item.CosDictionary[PdfNames.Next] = null;
             if (Count > 1)
             {
-                item.UpdateAspect[PdfNames.Prev] = this[index - 1].UpdateAspect;
-                this[index - 1].UpdateAspect[PdfNames.Next] = item.UpdateAspect;
-                this[index - 1].UpdateAspect.HideActivator = false;
+                item.CosDictionary[PdfNames.Prev] = this[index - 1].CosDictionary;
+                this[index - 1].CosDictionary[PdfNames.Next] = item.CosDictionary;
+                this[index - 1].CosDictionary.HideActivator = false;
             }
             else
             {
-                item.UpdateAspect[PdfNames.Prev] = null;
+                item.CosDictionary[PdfNames.Prev] = null;
             }
             PdfCosDictionary pdfCosDictionary2 = null;
-            pdfCosDictionary2 = ((parentItem == null) ? (document.ExtractDeployment.SortConnection[PdfNames.Outlines] as PdfCosDictionary) : parentItem.UpdateAspect);
-            pdfCosDictionary2[PdfNames.Last] = item.UpdateAspect;
+            pdfCosDictionary2 = ((parentItem == null) ? (document.ExtractDeployment.SortConnection[PdfNames.Outlines] as PdfCosDictionary) : parentItem.CosDictionary);
+            pdfCosDictionary2[PdfNames.Last] = item.CosDictionary;
         }
         // A middle item is linked both ways to the items on each side of it.
         if (index > 0 && index < Count - 1)
         {
-            item.UpdateAspect[PdfNames.Prev] = this[index - 1].UpdateAspect;
-            this[index - 1].UpdateAspect[PdfNames.Next] = item.UpdateAspect;
-            this[index - 1].UpdateAspect.HideActivator = false;
-            item.UpdateAspect[PdfNames.Next] = this[index + 1].UpdateAspect;
-            this[index + 1].UpdateAspect[PdfNames.Prev] = item.UpdateAspect;
-            this[index + 1].UpdateAspect.HideActivator = false;
+            item.CosDictionary[PdfNames.Prev] = this[index - 1].CosDictionary;
+            this[index - 1].CosDictionary[PdfNames.Next] = item.CosDictionary;
+            this[index - 1].CosDictionary.HideActivator = false;
+            item.CosDictionary[PdfNames.Next] = this[index + 1].CosDictionary;
+            this[index + 1].CosDictionary[PdfNames.Prev] = item.CosDictionary;
+            this[index + 1].CosDictionary.HideActivator = false;
         }
     }
 }

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf
 
             MediaBox = new PdfStandardRectangle(0, 0, 612, 792);
 
-            overlayGraphics.SearchOutline(cropBox != null ? cropBox : mediaBox);
+            overlayGraphics.RemovePlugin(cropBox != null ? cropBox : mediaBox);
             graphics = overlayGraphics;
             annotations = new PdfAnnotationCollection(this);
 
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf
             {
                 if (src.MediaBox != null)
                 {
-                    contentStreamContainer[PdfNames.MediaBox] = src.MediaBox.UpdateRegistry;
+                    contentStreamContainer[PdfNames.MediaBox] = src.MediaBox.Array;
                 }
             }
 
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf
             {
                 if (src.CropBox != null)
                 {
-                    contentStreamContainer[PdfNames.CropBox] = src.CropBox.UpdateRegistry;
+                    contentStreamContainer[PdfNames.CropBox] = src.CropBox.Array;
                 }
             }
 
@@ -499,13 +499,13 @@ namespace Mivoza.Pdf
             if ((graphicsMode & 2) == 2)
             {
                 contents.Insert(0, underlayGraphics.SearchPlugin);
-                underlayGraphics.SearchOutline(cropBox != null ? cropBox : mediaBox);
+                underlayGraphics.RemovePlugin(cropBox != null ? cropBox : mediaBox);
             }
 
             if ((graphicsMode & 1) == 1)
             {
                 contents.Add(overlayGraphics.SearchPlugin);
-                overlayGraphics.SearchOutline(cropBox != null ? cropBox : mediaBox);
+                overlayGraphics.RemovePlugin(cropBox != null ? cropBox : mediaBox);
             }
         }
 
@@ -964,7 +964,7 @@ namespace Mivoza.Pdf
                 if (mediaBox != value)
                 {
                     mediaBox = value;
-                    ContentStreamContainer[PdfNames.MediaBox] = mediaBox.UpdateRegistry;
+                    ContentStreamContainer[PdfNames.MediaBox] = mediaBox.Array;
                 }
                 // The graphics outline follows the MediaBox only while there is no CropBox,
                 // because a CropBox, when present, defines the visible area.
@@ -972,11 +972,11 @@ namespace Mivoza.Pdf
                 {
                     if (underlayGraphics != null)
                     {
-                        underlayGraphics.SearchOutline(mediaBox);
+                        underlayGraphics.RemovePlugin(mediaBox);
                     }
                     if (overlayGraphics != null)
                     {
-                        overlayGraphics.SearchOutline(mediaBox);
+                        overlayGraphics.RemovePlugin(mediaBox);
                     }
                 }
             }
@@ -1003,16 +1003,16 @@ namespace Mivoza.Pdf
                 else if (cropBox != value)
                 {
                     cropBox = value;
-                    ContentStreamContainer[PdfNames.CropBox] = cropBox.UpdateRegistry;
+                    ContentStreamContainer[PdfNames.CropBox] = cropBox.Array;
                 }
 
                 if (underlayGraphics != null)
                 {
-                    underlayGraphics.SearchOutline(cropBox != null ? cropBox : mediaBox);
+                    underlayGraphics.RemovePlugin(cropBox != null ? cropBox : mediaBox);
                 }
                 if (overlayGraphics != null)
                 {
-                    overlayGraphics.SearchOutline(cropBox != null ? cropBox : mediaBox);
+                    overlayGraphics.RemovePlugin(cropBox != null ? cropBox : mediaBox);
                 }
             }
         }
@@ -1038,7 +1038,7 @@ namespace Mivoza.Pdf
                     if (artBox != value)
                     {
                         artBox = value;
-                        ContentStreamContainer[PdfNames.ArtBox] = artBox.UpdateRegistry;
+                        ContentStreamContainer[PdfNames.ArtBox] = artBox.Array;
                     }
                 }
             }
@@ -1065,7 +1065,7 @@ namespace Mivoza.Pdf
                     if (trimBox != value)
                     {
                         trimBox = value;
-                        ContentStreamContainer[PdfNames.TrimBox] = trimBox.UpdateRegistry;
+                        ContentStreamContainer[PdfNames.TrimBox] = trimBox.Array;
                     }
                 }
 
@@ -1093,7 +1093,7 @@ namespace Mivoza.Pdf
                     if (bleedBox != value)
                     {
                         bleedBox = value;
-                        ContentStreamContainer[PdfNames.BleedBox] = bleedBox.UpdateRegistry;
+                        ContentStreamContainer[PdfNames.BleedBox] = bleedBox.Array;
                     }
                 }
             }
@@ -1236,11 +1236,11 @@ namespace Mivoza.Pdf
                             ContentStreamContainer[PdfNames.Rotate] = new PdfCosNumber(value);
                             if (underlayGraphics != null)
                             {
-                                underlayGraphics.SearchOutline(cropBox != null ? cropBox : mediaBox);
+                                underlayGraphics.RemovePlugin(cropBox != null ? cropBox : mediaBox);
                             }
                             if (overlayGraphics != null)
                             {
-                                overlayGraphics.SearchOutline(cropBox != null ? cropBox : mediaBox);
+                                overlayGraphics.RemovePlugin(cropBox != null ? cropBox : mediaBox);
                             }
                         }
                         break;
@@ -1458,7 +1458,7 @@ namespace Mivoza.Pdf
 
             if (document.SaveOptions.CopyAction != null)
             {
-                document.SaveOptions.CopyAction.CopyAction(document, false);
+                document.SaveOptions.CopyAction.PrepareDocument(document, false);
             }
             // Collects the page dictionary and every object reachable from it. Each object is
             // given a number first and written in a second pass, so that objects referring to each

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf
 			for (var i = 0; i < requiredNodes; i++)
 			{
 				var page = new PdfPage(document.ExtractDeployment.AllocateAspect.SplitStore[i],
-					splitPage ? PdfPageFlags.AnalyzeTokens | PdfPageFlags.ApplyToolbarValues : PdfPageFlags.None,
+					(int)(splitPage ? PdfPageFlags.AnalyzeTokens | PdfPageFlags.ApplyToolbarValues : PdfPageFlags.None),
 					allowRealContentFlow, valuesMapping);
 				page.Document = document;
 				page.ContentStreamContainer.HideActivator = false;

@@ -701,7 +701,7 @@ namespace Mivoza.Pdf.Annotations
           value.URY = vtemp;
         }
 
-        this.rootQuery[PdfNames.Rect] = value.UpdateRegistry;
+        this.rootQuery[PdfNames.Rect] = value.Array;
       }
     }
 

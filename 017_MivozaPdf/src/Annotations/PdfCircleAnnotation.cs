@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Annotations
 
             cosStream.InternalStream = new PdfBlockStream();
 
-            PartitionContext.UpdateRegistry(cosStream.InternalStream, opacityOperator);
+            StoreCollection.ConnectPage(cosStream.InternalStream, opacityOperator);
 
             // The index picks the paint operator: 0 none, 1 fill only, 2 stroke only, 3 fill and
             // stroke. Stroke adds 2 and fill adds 1.
@@ -215,21 +215,21 @@ namespace Mivoza.Pdf.Annotations
             if (strokeColor != null && b > 0)
             {
                 int strokingColorIndex = strokeColor.AllocateAspect(this.doubleBuffer, 0);
-                PartitionContext.RebuildControl(cosStream.InternalStream, this.doubleBuffer, 0, strokingColorIndex, true);
+                StoreCollection.FindDialog(cosStream.InternalStream, this.doubleBuffer, 0, strokingColorIndex, true);
                 strokeOperatorIndex = 2;
             }
 
             if (this.InteriorColor != null)
             {
                 int nonStrokingColorIndex = this.InteriorColor.AllocateAspect(this.doubleBuffer, 0);
-                PartitionContext.RebuildControl(cosStream.InternalStream, this.doubleBuffer, 0, nonStrokingColorIndex, false);
+                StoreCollection.FindDialog(cosStream.InternalStream, this.doubleBuffer, 0, nonStrokingColorIndex, false);
                 strokeOperatorIndex++;
             }
 
             if (b > 0)
             {
-                PartitionContext.BuildBuilder(cosStream.InternalStream, new double[] { b });
-                PartitionContext.UpdateRegistry(cosStream.InternalStream, "w\n");
+                StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { b });
+                StoreCollection.ConnectPage(cosStream.InternalStream, "w\n");
             }
 
             if (borderStyle == PdfAnnotationBorderStyle.Dashed)
@@ -239,9 +239,9 @@ namespace Mivoza.Pdf.Annotations
                     // Dashed with no pattern falls back to 3 on, 3 off.
                     borderDashPattern = new double[] { 3, 3};
                 }
-                PartitionContext.UpdateRegistry(cosStream.InternalStream, "[");
-                PartitionContext.BuildBuilder(cosStream.InternalStream, borderDashPattern);
-                PartitionContext.UpdateRegistry(cosStream.InternalStream, "] d\n");
+                StoreCollection.ConnectPage(cosStream.InternalStream, "[");
+                StoreCollection.RebuildPath(cosStream.InternalStream, borderDashPattern);
+                StoreCollection.ConnectPage(cosStream.InternalStream, "] d\n");
             }
 
             // Four cubic curves with control points at this fraction of each radius approximate a
@@ -255,18 +255,18 @@ namespace Mivoza.Pdf.Annotations
             double w = (annotationWidth - b) / 2d - 1;
             double h = (annotationHeight - b) / 2d - 1;
 
-            PartitionContext.BuildBuilder(cosStream.InternalStream, new double[] { x + w, y });
-            PartitionContext.UpdateRegistry(cosStream.InternalStream, "m\n");
-            PartitionContext.BuildBuilder(cosStream.InternalStream, new double[] { x + w, y + h * c, x + w * c, y + h, x, y + h });
-            PartitionContext.UpdateRegistry(cosStream.InternalStream, "c\n");
-            PartitionContext.BuildBuilder(cosStream.InternalStream, new double[] { x - w * c, y + h, x - w, y + h * c, x - w, y });
-            PartitionContext.UpdateRegistry(cosStream.InternalStream, "c\n");
-            PartitionContext.BuildBuilder(cosStream.InternalStream, new double[] { x - w, y - h * c, x - w * c, y - h, x, y - h });
-            PartitionContext.UpdateRegistry(cosStream.InternalStream, "c\n");
-            PartitionContext.BuildBuilder(cosStream.InternalStream, new double[] { x + w * c, y - h, x + w, y - h * c, x + w, y });
-            PartitionContext.UpdateRegistry(cosStream.InternalStream, "c\n");
+            StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { x + w, y });
+            StoreCollection.ConnectPage(cosStream.InternalStream, "m\n");
+            StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { x + w, y + h * c, x + w * c, y + h, x, y + h });
+            StoreCollection.ConnectPage(cosStream.InternalStream, "c\n");
+            StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { x - w * c, y + h, x - w, y + h * c, x - w, y });
+            StoreCollection.ConnectPage(cosStream.InternalStream, "c\n");
+            StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { x - w, y - h * c, x - w * c, y - h, x, y - h });
+            StoreCollection.ConnectPage(cosStream.InternalStream, "c\n");
+            StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { x + w * c, y - h, x + w, y - h * c, x + w, y });
+            StoreCollection.ConnectPage(cosStream.InternalStream, "c\n");
 
-            PartitionContext.UpdateRegistry(cosStream.InternalStream, strokeInteriorOperator[strokeOperatorIndex] + "\n");
+            StoreCollection.ConnectPage(cosStream.InternalStream, strokeInteriorOperator[strokeOperatorIndex] + "\n");
 
             // Compression runs only after all operators are written; the /Filter entry must match
             // the encoded data.

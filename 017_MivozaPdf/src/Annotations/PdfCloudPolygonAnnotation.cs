@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
 
             cosStream.InternalStream = new PdfBlockStream();
 
-            PartitionContext.UpdateRegistry(cosStream.InternalStream, opacityOperator);
+            StoreCollection.ConnectPage(cosStream.InternalStream, opacityOperator);
 
             PdfStandardRectangle annotationRectangle = this.HideServer;
 
@@ -126,10 +126,10 @@ namespace Mivoza.Pdf.Annotations
                 double scaleX = (double)annotationRectangle.Width / annotationWidth;
                 double scaleY = (double)annotationRectangle.Height / annotationHeight;
                 //work around to swap annotation width and height. Draw cloud functionality does not support rotate.
-                PartitionContext.BuildBuilder(cosStream.InternalStream, new double[] { scaleY, 0, 0, scaleX});
+                StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { scaleY, 0, 0, scaleX});
                 // This cm is written before any drawing, so it scales every cloud coordinate
                 // emitted afterwards.
-                PartitionContext.UpdateRegistry(cosStream.InternalStream, "0 0 cm\n");
+                StoreCollection.ConnectPage(cosStream.InternalStream, "0 0 cm\n");
             }
 
             double[] bBox = new double[] { 0, 0, annotationWidth, annotationHeight };

@@ -111,7 +111,7 @@ public class PdfCloudSquareAnnotation : PdfSquareAnnotation
 		ap.InternalStream = new PdfBlockStream();
 		// The resource-definition text is written first so the gs operator comes before any
 		// drawing.
-		PartitionContext.UpdateRegistry(ap.InternalStream, resDef);
+		StoreCollection.ConnectPage(ap.InternalStream, resDef);
 		PdfFormXObject formXObject = new PdfFormXObject(ap);
 		//content
 		double borderWidth = 0;

@@ -17,12 +17,12 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfInkAnnotation()
         {
-            _dictionary[PdfNames.Subtype] = PdfNames.Ink;
+            DisposeToolbar[PdfNames.Subtype] = PdfNames.Ink;
 
-            _dictionary[PdfNames.InkList] = new PdfCosArray();
-            _dictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            DisposeToolbar[PdfNames.InkList] = new PdfCosArray();
+            DisposeToolbar[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 
-            _dictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            DisposeToolbar[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
 
             annotationType = PdfAnnotationType.Ink;
         }
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfPoint[][] path = null;
-                PdfCosArray pathList = _dictionary[PdfNames.InkList] as PdfCosArray;
+                PdfCosArray pathList = DisposeToolbar[PdfNames.InkList] as PdfCosArray;
                 if (pathList != null)
                 {
                     if (pathList.Length > 0)
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // Clearing the ink list leaves Rect unchanged and skips rebuilding the
                     // appearance.
-                    _dictionary[PdfNames.InkList] = null;
+                    DisposeToolbar[PdfNames.InkList] = null;
                     return;
                 }
 
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The new list replaces the old one before the loop, so a stroke that is null or
                 // empty is dropped rather than kept as an empty array.
-                _dictionary[PdfNames.InkList] = pathList;
+                DisposeToolbar[PdfNames.InkList] = pathList;
 
                 for (int i = 0; i < value.Length; i++)
                 {
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Annotations
                     // The stored rectangle pads the stroke extents by 25 units on every side, so
                     // wide lines and round caps at the outermost points are not clipped. For
                     // example, points spanning x 100..200 and y 50..80 give Rect [75 25 225 105].
-                    _dictionary[PdfNames.Rect] = new PdfCosArray(new double[] { xmin - 25, ymin - 25, xmax + 25, ymax + 25 });
+                    DisposeToolbar[PdfNames.Rect] = new PdfCosArray(new double[] { xmin - 25, ymin - 25, xmax + 25, ymax + 25 });
                 }
 
                 DeployNode();
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor color = null;
 
-                PdfCosArray colors = _dictionary[PdfNames.C] as PdfCosArray;
+                PdfCosArray colors = DisposeToolbar[PdfNames.C] as PdfCosArray;
                 if (colors != null)
                 {
                     double[] components = colors.ReplaceContext();
@@ -219,13 +219,13 @@ namespace Mivoza.Pdf.Annotations
 
                     double[] components = value.ShowServer;
 
-                    _dictionary[PdfNames.C] = new PdfCosArray(components);
+                    DisposeToolbar[PdfNames.C] = new PdfCosArray(components);
                 }
                 else
                 {
                     // A null color removes the entry, and the appearance is then drawn with no
                     // strokes.
-                    _dictionary[PdfNames.C] = null;
+                    DisposeToolbar[PdfNames.C] = null;
                 }
                 DeployNode();
             }
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 double width = 1;
 
-                PdfCosDictionary borderDictionary = _dictionary[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary borderDictionary = DisposeToolbar[PdfNames.BS] as PdfCosDictionary;
                 if (borderDictionary != null)
                 {
                     // Both a missing border style and a missing width default to 1.
@@ -262,11 +262,11 @@ namespace Mivoza.Pdf.Annotations
                 // when nothing changed.
                 if (value != InkWidth)
                 {
-                    PdfCosDictionary borderStyleDictionary = _dictionary[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary borderStyleDictionary = DisposeToolbar[PdfNames.BS] as PdfCosDictionary;
                     if (borderStyleDictionary == null)
                     {
                         borderStyleDictionary = new PdfCosDictionary();
-                        _dictionary[PdfNames.BS] = borderStyleDictionary;
+                        DisposeToolbar[PdfNames.BS] = borderStyleDictionary;
 
                         // A new border style is given a style entry before the width is written.
                         borderStyleDictionary[PdfNames.S] = PdfNames.S;
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Annotations
             double ymax = -999999;
             bool pointsFound = false;
 
-            PdfCosArray paths = _dictionary[PdfNames.InkList] as PdfCosArray;
+            PdfCosArray paths = DisposeToolbar[PdfNames.InkList] as PdfCosArray;
             if (paths != null)
             {
                 if (paths.Length > 0)
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Annotations
             // Nothing changes when there are no points, so the default 0 0 1 1 rectangle stays.
             if (pointsFound && (!visuaRectangle.IsPointInRectangle(xmin, ymin) || !visuaRectangle.IsPointInRectangle(xmax, ymax)))
             {
-                _dictionary[PdfNames.Rect] = new PdfCosArray(new double[] { xmin - 25, ymin - 25, xmax + 25, ymax + 25 });
+                DisposeToolbar[PdfNames.Rect] = new PdfCosArray(new double[] { xmin - 25, ymin - 25, xmax + 25, ymax + 25 });
             }
         }
 
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.Annotations
                 // Round joins and caps keep freehand lines smooth at the corners and ends.
                 xFormDictionary.InternalStream.UpdateRegistry("1 j 1 J\n");
 
-                PdfCosArray paths = _dictionary[PdfNames.InkList] as PdfCosArray;
+                PdfCosArray paths = DisposeToolbar[PdfNames.InkList] as PdfCosArray;
                 if (paths != null)
                 {
                     for (int i = 0; i < paths.Length; i++)
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Annotations
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = xFormDictionary;
             // The appearance is replaced on every rebuild; only the normal appearance is produced.
-            _dictionary[PdfNames.AP] = appearanceDictionary;
+            DisposeToolbar[PdfNames.AP] = appearanceDictionary;
             appearance = new PdfAnnotationAppearance(xFormDictionary);
         }
     }

@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Annotations
             normalAppearanceStream.InternalStream = new PdfBlockStream();
 
             //set opacity command in stream.
-            PartitionContext.UpdateRegistry(normalAppearanceStream.InternalStream, opacityCommand);
+            StoreCollection.ConnectPage(normalAppearanceStream.InternalStream, opacityCommand);
 
             //--- Set bounding box and matrix ---
 
@@ -657,9 +657,9 @@ namespace Mivoza.Pdf.Annotations
                 double D = hiddenRectangle.Height / height;
 
                 //apply scale.
-                PartitionContext.BuildBuilder(normalAppearanceStream.InternalStream, new double[] { D, 0, 0, A });
+                StoreCollection.RebuildPath(normalAppearanceStream.InternalStream, new double[] { D, 0, 0, A });
 
-                PartitionContext.UpdateRegistry(normalAppearanceStream.InternalStream, "0 0 cm\n");
+                StoreCollection.ConnectPage(normalAppearanceStream.InternalStream, "0 0 cm\n");
             }
 
             //set BBox.
@@ -687,7 +687,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The final true argument selects the stroking colour, and the call for the
                 // interior colour below passes false for non-stroking.
-                PartitionContext.RebuildControl(normalAppearanceStream.InternalStream, doubleBuffer, 0, strokingColorSpaceResourceID, true);
+                StoreCollection.FindDialog(normalAppearanceStream.InternalStream, doubleBuffer, 0, strokingColorSpaceResourceID, true);
 
                 paintOperatorIndex = 2;
             }
@@ -696,7 +696,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 int nonStrokingColorSpaceResourceID = InteriorColor.AllocateAspect(doubleBuffer, 0);
 
-                PartitionContext.RebuildControl(normalAppearanceStream.InternalStream, doubleBuffer, 0, nonStrokingColorSpaceResourceID, false);
+                StoreCollection.FindDialog(normalAppearanceStream.InternalStream, doubleBuffer, 0, nonStrokingColorSpaceResourceID, false);
 
                 paintOperatorIndex += 1;
             }
@@ -704,9 +704,9 @@ namespace Mivoza.Pdf.Annotations
             // The width operator is written only for positive widths.
             if (lineWidth > 0)
             {
-                PartitionContext.BuildBuilder(normalAppearanceStream.InternalStream, new double[] { lineWidth });
+                StoreCollection.RebuildPath(normalAppearanceStream.InternalStream, new double[] { lineWidth });
 
-                PartitionContext.UpdateRegistry(normalAppearanceStream.InternalStream, "w\n");
+                StoreCollection.ConnectPage(normalAppearanceStream.InternalStream, "w\n");
             }
 
             PdfCosArray linePoints = DisposeToolbar[PdfNames.L] as PdfCosArray;
@@ -729,15 +729,15 @@ namespace Mivoza.Pdf.Annotations
 
                     PdfPoint lineEnd = BuildEndSymbol(normalAppearanceStream.InternalStream, startPoint, endPoint);
 
-                    PartitionContext.BuildBuilder(normalAppearanceStream.InternalStream, new double[] { lineStart.X, lineStart.Y });
+                    StoreCollection.RebuildPath(normalAppearanceStream.InternalStream, new double[] { lineStart.X, lineStart.Y });
 
-                    PartitionContext.UpdateRegistry(normalAppearanceStream.InternalStream, "m\n");
+                    StoreCollection.ConnectPage(normalAppearanceStream.InternalStream, "m\n");
 
-                    PartitionContext.BuildBuilder(normalAppearanceStream.InternalStream, new double[] { lineEnd.X, lineEnd.Y });
+                    StoreCollection.RebuildPath(normalAppearanceStream.InternalStream, new double[] { lineEnd.X, lineEnd.Y });
 
                     // A single painting operator after the line applies to the symbol subpaths as
                     // well, so circles and arrows use the same stroke and fill as the line.
-                    PartitionContext.UpdateRegistry(normalAppearanceStream.InternalStream, "l " + paintOperators[paintOperatorIndex] + "\n");
+                    StoreCollection.ConnectPage(normalAppearanceStream.InternalStream, "l " + paintOperators[paintOperatorIndex] + "\n");
                 }
             }
 
@@ -863,19 +863,19 @@ namespace Mivoza.Pdf.Annotations
             double x3 = x1 + (arrowSize / 2) * Math.Sin(angle);
             double y3 = y1 + (arrowSize / 2) * Math.Cos(angle);
 
-            PartitionContext.BuildBuilder(blockStream, new double[] { x2, y2 });
-            PartitionContext.UpdateRegistry(blockStream, "m ");
+            StoreCollection.RebuildPath(blockStream, new double[] { x2, y2 });
+            StoreCollection.ConnectPage(blockStream, "m ");
 
-            PartitionContext.BuildBuilder(blockStream, new double[] { startPoint.X, startPoint.Y });
-            PartitionContext.UpdateRegistry(blockStream, "l ");
+            StoreCollection.RebuildPath(blockStream, new double[] { startPoint.X, startPoint.Y });
+            StoreCollection.ConnectPage(blockStream, "l ");
 
-            PartitionContext.BuildBuilder(blockStream, new double[] { x3, y3 });
-            PartitionContext.UpdateRegistry(blockStream, "l ");
+            StoreCollection.RebuildPath(blockStream, new double[] { x3, y3 });
+            StoreCollection.ConnectPage(blockStream, "l ");
 
             // Only a closed arrow gets h, which closes the triangle so that a fill covers it.
             if (!isOpenArrow)
             {
-                PartitionContext.UpdateRegistry(blockStream, "h ");
+                StoreCollection.ConnectPage(blockStream, "h ");
             }
 
             // A closed arrow returns its base point, so the line stops at the triangle. An open
@@ -910,24 +910,24 @@ namespace Mivoza.Pdf.Annotations
 
             // The circle starts at its rightmost point and is drawn as four quarter curves,
             // counterclockwise, ending where it started.
-            PartitionContext.BuildBuilder(stream, new double[] { center.X + radius, center.Y });
-            PartitionContext.UpdateRegistry(stream, "m\n");
+            StoreCollection.RebuildPath(stream, new double[] { center.X + radius, center.Y });
+            StoreCollection.ConnectPage(stream, "m\n");
 
-            PartitionContext.BuildBuilder(stream, new double[]
+            StoreCollection.RebuildPath(stream, new double[]
             { center.X + radius, center.Y + radius * bezierFactor, center.X + radius * bezierFactor, center.Y + radius, center.X, center.Y + radius });
-            PartitionContext.UpdateRegistry(stream, "c\n");
+            StoreCollection.ConnectPage(stream, "c\n");
 
-            PartitionContext.BuildBuilder(stream, new double[]
+            StoreCollection.RebuildPath(stream, new double[]
             { center.X - radius * bezierFactor, center.Y + radius, center.X - radius, center.Y + radius * bezierFactor, center.X - radius, center.Y });
-            PartitionContext.UpdateRegistry(stream, "c\n");
+            StoreCollection.ConnectPage(stream, "c\n");
 
-            PartitionContext.BuildBuilder(stream, new double[]
+            StoreCollection.RebuildPath(stream, new double[]
             { center.X - radius, center.Y - radius * bezierFactor, center.X - radius * bezierFactor, center.Y - radius, center.X, center.Y - radius });
-            PartitionContext.UpdateRegistry(stream, "c\n");
+            StoreCollection.ConnectPage(stream, "c\n");
 
-            PartitionContext.BuildBuilder(stream, new double[]
+            StoreCollection.RebuildPath(stream, new double[]
             { center.X + radius * bezierFactor, center.Y - radius, center.X + radius, center.Y - radius * bezierFactor, center.X + radius, center.Y });
-            PartitionContext.UpdateRegistry(stream, "c\n");
+            StoreCollection.ConnectPage(stream, "c\n");
 
             return new PdfPoint(x1, y1);
         }

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         protected PdfMarkupAnnotation()
         {
-            m_cosAnnotation[PdfNames.CreationDate] = new Cos.PdfCosString(PdfDocumentAuxilary.DateTimeToDateString(DateTime.Now));
+            DisposeToolbar[PdfNames.CreationDate] = new Cos.PdfCosString(PdfDocumentAuxilary.DateTimeToDateString(DateTime.Now));
             Subject = this.GetType().Name;
         }
 
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Stored values outside 0 to 1 are clamped on read, and a missing CA means fully
                 // opaque.
-                double value = m_cosAnnotation.GetNumberValue("/CA", 1.0);
+                double value = DisposeToolbar.DeployNode("/CA", 1.0);
 
                 if (value > 1.0)
                 {
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
                         value = 0.0;
                     }
 
-                    m_cosAnnotation[PdfNames.CA] = new Cos.PdfCosNumber(value);
+                    DisposeToolbar[PdfNames.CA] = new Cos.PdfCosNumber(value);
                     UpdateAppearances();
                 }
             }
@@ -79,12 +79,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return m_cosAnnotation.GetStringValue("/T", "");
+                return DisposeToolbar.SelectSolution("/T", "");
             }
             set
             {
                 if (value != Author)
-                    m_cosAnnotation[PdfNames.T] = new Cos.PdfCosString(value);
+                    DisposeToolbar[PdfNames.T] = new Cos.PdfCosString(value);
             }
         }
 
@@ -95,12 +95,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return m_cosAnnotation.GetStringValue("/Subj", "");
+                return DisposeToolbar.SelectSolution("/Subj", "");
             }
             set
             {
                 if (value != Subject)
-                    m_cosAnnotation[PdfNames.Subj] = new Cos.PdfCosString(value);
+                    DisposeToolbar[PdfNames.Subj] = new Cos.PdfCosString(value);
             }
         }
 
@@ -123,26 +123,26 @@ namespace Mivoza.Pdf.Annotations
                     if (m_pdfAnnotation == null)
                     {
                         // Clearing the parent removes both IRT and the reply type.
-                        m_cosAnnotation[PdfNames.IRT] = null;
-                        m_cosAnnotation[PdfNames.RT] = null;
+                        DisposeToolbar[PdfNames.IRT] = null;
+                        DisposeToolbar[PdfNames.RT] = null;
                         return;
                     }
 
-                    m_cosAnnotation[PdfNames.IRT] = m_pdfAnnotation.m_cosAnnotation;
+                    DisposeToolbar[PdfNames.IRT] = m_pdfAnnotation.m_cosAnnotation;
 
                     // Replies are hidden, and an existing reply type is preserved, defaulting to
                     // R.
                     this.Hidden = true;
 
-                    if (m_cosAnnotation[PdfNames.RT] == null)
+                    if (DisposeToolbar[PdfNames.RT] == null)
                     {
                         this.m_cosAnnotation[PdfNames.RT] = PdfNames.R;
                     }
 
                     // A reply without its own rectangle shares the parent's rectangle object.
-                    if (m_cosAnnotation[PdfNames.Rect] == null)
+                    if (DisposeToolbar[PdfNames.Rect] == null)
                     {
-                        m_cosAnnotation[PdfNames.Rect] = m_pdfAnnotation.m_cosAnnotation[PdfNames.Rect];
+                        DisposeToolbar[PdfNames.Rect] = m_pdfAnnotation.m_cosAnnotation[PdfNames.Rect];
                     }
                 }
             }

@@ -15,9 +15,9 @@ namespace Mivoza.Pdf.Annotations
         {
             // A new polygon starts with a placeholder rectangle and red color, and builds its
             // appearance immediately.
-            m_cosAnnotation[PdfNames.Subtype] = PdfNames.Polygon;
-            m_cosAnnotation[PdfNames.Rect] = new Cos.PdfCosArray(new double[] { 0, 0, 1, 1 });
-            m_cosAnnotation[PdfNames.C] = new Cos.PdfCosArray(new double[] { 1, 0, 0 });
+            DisposeToolbar[PdfNames.Subtype] = PdfNames.Polygon;
+            DisposeToolbar[PdfNames.Rect] = new Cos.PdfCosArray(new double[] { 0, 0, 1, 1 });
+            DisposeToolbar[PdfNames.C] = new Cos.PdfCosArray(new double[] { 1, 0, 0 });
 
             m_type = Mivoza.Pdf.Annotations.PdfAnnotationType.Polygon;
             UpdateAppearances();

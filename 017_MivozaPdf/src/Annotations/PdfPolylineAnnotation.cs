@@ -21,9 +21,9 @@ namespace Mivoza.Pdf.Annotations
         {
             // Defaults are a 1x1 rectangle and red stroke colour; Points later replaces /Rect with
             // the bounding box of the vertices.
-            internal_dictionary[PdfNames.Subtype] = PdfNames.PolyLine;
-            internal_dictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            internal_dictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            DisposeToolbar[PdfNames.Subtype] = PdfNames.PolyLine;
+            DisposeToolbar[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            DisposeToolbar[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             annotationType = PdfAnnotationType.Polyline;
             DeployNode();
         }
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfPoint[] points = null;
                 // /Vertices is a flat array x0 y0 x1 y1 ...; an odd trailing number is ignored
                 // because the length is halved with integer division.
-                PdfCosArray vertices = internal_dictionary[PdfNames.Vertices] as PdfCosArray;
+                PdfCosArray vertices = DisposeToolbar[PdfNames.Vertices] as PdfCosArray;
                 if (vertices != null)
                 {
                     if (vertices.Length > 0)
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (value == null)
                 {
-                    internal_dictionary[PdfNames.Vertices] = null;
+                    DisposeToolbar[PdfNames.Vertices] = null;
                 }
                 else
                 {
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Annotations
                     bool found = false;
 
                     PdfCosArray vertices = new PdfCosArray();
-                    internal_dictionary[PdfNames.Vertices] = vertices;
+                    DisposeToolbar[PdfNames.Vertices] = vertices;
 
                     for (int i = 0; i < value.Length; i++)
                     {
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // The box is padded by 25 on each side so the border and line ends are not
                         // clipped; points (10,20) and (110,70) give [-15, -5, 135, 95].
-                        internal_dictionary[PdfNames.Rect] = new PdfCosArray(new double[] { llx - 25, lly - 25, urx + 25, ury + 25 });
+                        DisposeToolbar[PdfNames.Rect] = new PdfCosArray(new double[] { llx - 25, lly - 25, urx + 25, ury + 25 });
                     }
                     DeployNode();
                 }
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                PdfCosArray c = internal_dictionary[PdfNames.IC] as PdfCosArray;
+                PdfCosArray c = DisposeToolbar[PdfNames.IC] as PdfCosArray;
                 if (c != null)
                 {
                     double[] arr = c.ReplaceContext();
@@ -201,11 +201,11 @@ namespace Mivoza.Pdf.Annotations
                             throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                         }
                         double[] v = value.ShowServer;
-                        internal_dictionary[PdfNames.IC] = new PdfCosArray(v);
+                        DisposeToolbar[PdfNames.IC] = new PdfCosArray(v);
                     }
                     else
                     {
-                        internal_dictionary[PdfNames.IC] = null;
+                        DisposeToolbar[PdfNames.IC] = null;
                     }
                     DeployNode();
                 }
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // The border dictionary is stored in /BS and the border is linked back to this
                     // annotation.
-                    internal_dictionary[PdfNames.BS] = border.SearchPlugin;
+                    DisposeToolbar[PdfNames.BS] = border.SearchPlugin;
                     border.SearchPartition = this;
                     DeployNode();
                 }
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // Clearing the border removes /BS but does not rebuild the appearance, so the
                     // old stroke stays until another change.
-                    internal_dictionary.HideServer("/BS");
+                    DisposeToolbar.HideServer("/BS");
                 }
             }
         }
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Annotations
             ap[PdfNames.Resources] = res;
 
             ap.InternalStream = new PdfBlockStream();
-            PartitionContext.UpdateRegistry(ap.InternalStream, opacityPreludeOperator);
+            StoreCollection.ConnectPage(ap.InternalStream, opacityPreludeOperator);
 
             PdfStandardRectangle rect = HideServer;
             double w = rect.Width;
@@ -291,8 +291,8 @@ namespace Mivoza.Pdf.Annotations
                 h = rect.Width;
                 double scaleX = rect.Width / w;
                 double scaleY = rect.Height / h;
-                PartitionContext.BuildBuilder(ap.InternalStream, new double[] { scaleY, 0, 0, scaleX });
-                PartitionContext.UpdateRegistry(ap.InternalStream, "0 0 cm\n");
+                StoreCollection.RebuildPath(ap.InternalStream, new double[] { scaleY, 0, 0, scaleX });
+                StoreCollection.ConnectPage(ap.InternalStream, "0 0 cm\n");
             }
 
             double[] bboxKey = new double[] { 0, 0, w, h };
@@ -321,21 +321,21 @@ namespace Mivoza.Pdf.Annotations
             {
                 int index = strokecolor.AllocateAspect(doubleBuffer, 0);
 
-                PartitionContext.RebuildControl(ap.InternalStream, doubleBuffer, 0, index, true);
+                StoreCollection.FindDialog(ap.InternalStream, doubleBuffer, 0, index, true);
                 operatorIndex |= 2;
             }
             if (InteriorColor != null)
             {
                 int index = InteriorColor.AllocateAspect(doubleBuffer, 0);
 
-                PartitionContext.RebuildControl(ap.InternalStream, doubleBuffer, 0, index, false);
+                StoreCollection.FindDialog(ap.InternalStream, doubleBuffer, 0, index, false);
                 operatorIndex |= 1;
             }
 
             if (borderWidth > 0)
             {
-                PartitionContext.BuildBuilder(ap.InternalStream, new double[] { borderWidth });
-                PartitionContext.UpdateRegistry(ap.InternalStream, "w\n");
+                StoreCollection.RebuildPath(ap.InternalStream, new double[] { borderWidth });
+                StoreCollection.ConnectPage(ap.InternalStream, "w\n");
             }
 
             if (borderStyle == PdfAnnotationBorderStyle.Dashed)
@@ -345,12 +345,12 @@ namespace Mivoza.Pdf.Annotations
                 {
                     dashPattern = new double[] { 3, 3 };
                 }
-                PartitionContext.UpdateRegistry(ap.InternalStream, "[");
-                PartitionContext.BuildBuilder(ap.InternalStream, dashPattern);
-                PartitionContext.UpdateRegistry(ap.InternalStream, "] d\n");
+                StoreCollection.ConnectPage(ap.InternalStream, "[");
+                StoreCollection.RebuildPath(ap.InternalStream, dashPattern);
+                StoreCollection.ConnectPage(ap.InternalStream, "] d\n");
             }
 
-            PdfCosArray vertices = internal_dictionary[PdfNames.Vertices] as PdfCosArray;
+            PdfCosArray vertices = DisposeToolbar[PdfNames.Vertices] as PdfCosArray;
             if (vertices != null)
             {
                 if (vertices.Length > 0)
@@ -362,15 +362,15 @@ namespace Mivoza.Pdf.Annotations
                         // starts at 0,0.
                         double x = pointArray[0] - rect.LLX;
                         double y = pointArray[1] - rect.LLY;
-                        PartitionContext.BuildBuilder(ap.InternalStream, new double[] { x, y });
-                        PartitionContext.UpdateRegistry(ap.InternalStream, "m\n");
+                        StoreCollection.RebuildPath(ap.InternalStream, new double[] { x, y });
+                        StoreCollection.ConnectPage(ap.InternalStream, "m\n");
                     }
                     for (int j = 2; j < pointArray.Length; j = j + 2)
                     {
                         double x = pointArray[j] - rect.LLX;
                         double y = pointArray[j + 1] - rect.LLY;
-                        PartitionContext.BuildBuilder(ap.InternalStream, new double[] { x, y });
-                        PartitionContext.UpdateRegistry(ap.InternalStream, "l\n");
+                        StoreCollection.RebuildPath(ap.InternalStream, new double[] { x, y });
+                        StoreCollection.ConnectPage(ap.InternalStream, "l\n");
                     }
                     // At least two points are needed before painting; a single point produces a
                     // moveto with no paint operator.
@@ -379,9 +379,9 @@ namespace Mivoza.Pdf.Annotations
                         // Only polygons close the path with h; polylines stay open.
                         if (annotationType == PdfAnnotationType.Polygon)
                         {
-                            PartitionContext.UpdateRegistry(ap.InternalStream, "h ");
+                            StoreCollection.ConnectPage(ap.InternalStream, "h ");
                         }
-                        PartitionContext.UpdateRegistry(ap.InternalStream, operators[operatorIndex] + "\n");
+                        StoreCollection.ConnectPage(ap.InternalStream, operators[operatorIndex] + "\n");
                     }
                 }
             }
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Annotations
 
             PdfCosDictionary n = new PdfCosDictionary();
             n[PdfNames.N] = ap;
-            internal_dictionary[PdfNames.AP] = n;
+            DisposeToolbar[PdfNames.AP] = n;
 
             appearance = new PdfAnnotationAppearance(ap);
         }

@@ -16,9 +16,9 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfPopupAnnotation()
         {
-            internal_dictionary[PdfNames.Subtype] = PdfNames.Popup;
+            DisposeToolbar[PdfNames.Subtype] = PdfNames.Popup;
             // Default 20x20 rectangle at the page origin.
-            internal_dictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
+            DisposeToolbar[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
             annotationType = PdfAnnotationType.Popup;
         }
 
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         internal void DeleteAssembly()
         {
-            internal_dictionary[PdfNames.Parent] = null;
+            DisposeToolbar[PdfNames.Parent] = null;
             _parent = null;
         }
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         internal void ProcessDrive(PdfAnnotation parent)
         {
-            internal_dictionary[PdfNames.Parent] = parent.internal_dictionary;
+            DisposeToolbar[PdfNames.Parent] = parent.internal_dictionary;
             _parent = parent;
         }
     }

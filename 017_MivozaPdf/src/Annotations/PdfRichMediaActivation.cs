@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations
       {
         PdfRichMediaActivationCondition condition = PdfRichMediaActivationCondition.ExplicitActivation;
         // A missing condition reads as explicit activation, and so does any unrecognised value.
-        var conditionNameValue = _cosDictionary.GetNameValue("/Condition", "/XA");
+        var conditionNameValue = _cosDictionary.SelectSolution("/Condition", "/XA");
         switch (conditionNameValue)
         {
           case "/XA":

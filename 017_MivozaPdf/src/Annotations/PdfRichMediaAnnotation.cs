@@ -18,17 +18,17 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>Initializes a new instance of the PdfRichMediaAnnotation class.</summary>
 		public PdfRichMediaAnnotation()
 		{
-			cosDictionary[PdfNames.Subtype] = PdfNames.RichMedia;
+			DisposeToolbar[PdfNames.Subtype] = PdfNames.RichMedia;
 
 			annotationType = PdfAnnotationType.RichMedia;
 
 			richMediaContent = new PdfRichMediaContent();
 			// Both the content and settings dictionaries are attached at once, so the getters and
 			// setters find them present on a new annotation.
-			cosDictionary[PdfNames.RichMediaContent] = richMediaContent.CosDictionary;
+			DisposeToolbar[PdfNames.RichMediaContent] = richMediaContent.CosDictionary;
 
 			richMediaSettings = new PdfRichMediaSettings();
-			cosDictionary[PdfNames.RichMediaSettings] = richMediaSettings.CosDictionary;
+			DisposeToolbar[PdfNames.RichMediaSettings] = richMediaSettings.CosDictionary;
 		}
 
 		/// <summary>Initializes a new instance of the PdfRichMediaAnnotation class from existing PDF page annotation.</summary>
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			annotationType = PdfAnnotationType.RichMedia;
 
-			PdfCosDictionary richMediaSettingsDictionary = this.cosDictionary[PdfNames.RichMediaSettings] as PdfCosDictionary;
+			PdfCosDictionary richMediaSettingsDictionary = this.DisposeToolbar[PdfNames.RichMediaSettings] as PdfCosDictionary;
 
 			if (richMediaSettingsDictionary != null)
 			{
@@ -47,10 +47,10 @@ namespace Mivoza.Pdf.Annotations
 			else
 			{
 				richMediaSettings = new PdfRichMediaSettings();
-				cosDictionary[PdfNames.RichMediaSettings] = richMediaSettings.CosDictionary;
+				DisposeToolbar[PdfNames.RichMediaSettings] = richMediaSettings.CosDictionary;
 			}
 
-			PdfCosDictionary richMediaContentDictionary = this.cosDictionary[PdfNames.RichMediaContent] as PdfCosDictionary;
+			PdfCosDictionary richMediaContentDictionary = this.DisposeToolbar[PdfNames.RichMediaContent] as PdfCosDictionary;
 
 			if (richMediaContentDictionary != null)
 			{
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Annotations
 				richMediaContent = new PdfRichMediaContent(richMediaContentDictionary);
 			}
 
-			PdfCosDictionary appearanceDictionary = this.cosDictionary[PdfNames.MK] as PdfCosDictionary;
+			PdfCosDictionary appearanceDictionary = this.DisposeToolbar[PdfNames.MK] as PdfCosDictionary;
 
 			if (appearanceDictionary != null)
 			{
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
 			internal set
 			{
 				richMediaSettings = value;
-				this.cosDictionary[PdfNames.RichMediaSettings] = (richMediaSettings == null) ? null : richMediaSettings.CosDictionary;
+				this.DisposeToolbar[PdfNames.RichMediaSettings] = (richMediaSettings == null) ? null : richMediaSettings.CosDictionary;
 			}
 		}
 
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Annotations
 				if (richMediaContent == null)
 				{
 					richMediaContent = new PdfRichMediaContent();
-					cosDictionary[PdfNames.RichMediaContent] = richMediaContent.CosDictionary;
+					DisposeToolbar[PdfNames.RichMediaContent] = richMediaContent.CosDictionary;
 				}
 
 				PdfRichMediaAsset asset = new PdfRichMediaAsset("FlashData", value);
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Annotations
 				if (richMediaSettings == null)
 				{
 					richMediaSettings = new PdfRichMediaSettings();
-					cosDictionary[PdfNames.RichMediaSettings] = richMediaSettings.CosDictionary;
+					DisposeToolbar[PdfNames.RichMediaSettings] = richMediaSettings.CosDictionary;
 				}
 
 				// This assumes MediaActivation is not null, although the getter checks it.
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Annotations
 				if (richMediaSettings == null)
 				{
 					richMediaSettings = new PdfRichMediaSettings();
-					cosDictionary[PdfNames.RichMediaSettings] = richMediaSettings.CosDictionary;
+					DisposeToolbar[PdfNames.RichMediaSettings] = richMediaSettings.CosDictionary;
 				}
 
 				richMediaSettings.MediaDeactivation.DeactivationCondition = value;
@@ -278,26 +278,26 @@ namespace Mivoza.Pdf.Annotations
 
 					if (placeholder != null)
 					{
-						PdfCosDictionary appearanceDictionary = this.cosDictionary[PdfNames.MK] as PdfCosDictionary;
+						PdfCosDictionary appearanceDictionary = this.DisposeToolbar[PdfNames.MK] as PdfCosDictionary;
 
 						if (appearanceDictionary == null)
 						{
 							appearanceDictionary = new PdfCosDictionary();
-							cosDictionary[PdfNames.MK] = appearanceDictionary;
+							DisposeToolbar[PdfNames.MK] = appearanceDictionary;
 						}
 
 						appearanceDictionary[PdfNames.I] = placeholder.ContentStreamContainer;
 					}
 					else
 					{
-						PdfCosDictionary appearanceDictionary = this.cosDictionary[PdfNames.MK] as PdfCosDictionary;
+						PdfCosDictionary appearanceDictionary = this.DisposeToolbar[PdfNames.MK] as PdfCosDictionary;
 
 						if (appearanceDictionary != null)
 						{
 							appearanceDictionary[PdfNames.I] = null;
 							if (appearanceDictionary.Count == 0)
 							{
-								cosDictionary[PdfNames.MK] = null;
+								DisposeToolbar[PdfNames.MK] = null;
 							}
 						}
 					}
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 		}
 
-		internal override void UpdateAppearance()
+		internal override void DeployNode()
 		{
 			if (isStandardAppearance)
 			{
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Annotations
 			else
 			{
 				// update matrix
-				PdfCosArray matrix = ConstructMatrix();
+				PdfCosArray matrix = AllocateDialog();
 				// For a loaded appearance, only the Matrix is recomputed, so that its content
 				// stream is kept unchanged.
 				appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;

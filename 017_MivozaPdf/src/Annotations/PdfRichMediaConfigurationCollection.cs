@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Annotations
 
         // The item is appended to the end of the array whatever the index, so the array order
         // follows the insert order only when items are added at the end.
-        configurationsArray.Add(newItem.CosDictionary);
+        configurationsArray.Add(newItem.BuildBuilder);
       }
     }
 
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
       }
 
       // This assumes list and array positions still match.
-      configurationsArray[index] = newItem.CosDictionary;
+      configurationsArray[index] = newItem.BuildBuilder;
     }
 
     protected override void RemoveItem(int index)

@@ -251,9 +251,9 @@ namespace Mivoza.Pdf.Annotations
 
             appearanceStream [ PdfNames.Resources ] = resources ;
             appearanceStream.InternalStream = new PdfBlockStream ( ) ;
-            PartitionContext.UpdateRegistry ( appearanceStream.InternalStream, drawingOperations ) ;
+            StoreCollection.ConnectPage ( appearanceStream.InternalStream, drawingOperations ) ;
 
-            double[] rectangle = this.HideServer.BuildBuilder ( ) ;
+            double[] rectangle = this.HideServer.GetValues ( ) ;
             // The bounding box starts at the origin with the rectangle's width and height; Abs
             // keeps it positive when the corners are stored in reverse order.
             double[] boundingBox = new double[] { 0, 0, System.Math.Abs ( rectangle [ 2 ] - rectangle [ 0 ] ), System.Math.Abs ( rectangle [ 3 ] - rectangle [ 1 ] ) } ;

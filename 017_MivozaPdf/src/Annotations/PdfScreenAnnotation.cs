@@ -36,8 +36,8 @@ namespace Mivoza.Pdf.Annotations
             this.m_motionButton.SplitControl = new PaneToken();
             this.m_motionButton.SplitControl.SearchPartition = new ActionInvoker();
             this.m_motionButton.SplitControl.SearchPartition.UpdateAspect = new FunctionLayout();
-            this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.UpdateAspect = new DialogInvoker();
-            this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.UpdateAspect.SearchPlugin = new ActivityContext();
+            this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile = new DialogInvoker();
+            this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.SearchPlugin = new ActivityContext();
 
             // The action dictionary is attached at once, so later edits made through the chain
             // land in /A.
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Annotations
                 byte[] retvalue = null;
                 // Assumes a loaded action has the full nested chain; only m_motionButton itself is
                 // checked for null.
-                if (this.m_motionButton != null) retvalue = this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.UpdateAspect.SearchPlugin.BuildBuilder;
+                if (this.m_motionButton != null) retvalue = this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.SearchPlugin.FileData;
 
                 return retvalue;
             }
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Annotations
                 if (value == null) throw new System.ArgumentNullException("MoviePayload", "MoviePayload cannot be null.");
 
                 if (this.m_motionButton != null)
-                    this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.UpdateAspect.SearchPlugin.BuildBuilder = value;
+                    this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.SearchPlugin.FileData = value;
             }
         }
 
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 string retvalue = "";
-                if (this.m_motionButton != null) retvalue = this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.SearchPlugin;
+                if (this.m_motionButton != null) retvalue = this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.FileName;
 
                 return retvalue;
             }
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Annotations
                     // Only the file name part is stored, so a path such as "media/clip.mp4" is
                     // recorded as "clip.mp4" in all three places.
                     string fileName = System.IO.Path.GetFileName (value) ;
-                    this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.SearchPlugin = fileName;
+                    this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.FileName = fileName;
                     this.m_motionButton.SplitControl.SearchPlugin = fileName;
                     this.m_motionButton.SplitControl.SearchPartition.SearchPlugin = fileName;
                 }
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 string retvalue = null;
-                if (this.m_motionButton != null) retvalue = this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.UpdateAspect.SearchPlugin.SearchPlugin;
+                if (this.m_motionButton != null) retvalue = this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.SearchPlugin.MimeType;
 
                 return retvalue;
             }
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
                     // The MIME type is written at two levels of the chain so they stay in
                     // agreement.
                     this.m_motionButton.SplitControl.SearchPartition.SearchPartition = value;
-                    this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.UpdateAspect.SearchPlugin.SearchPlugin = value;
+                    this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.SearchPlugin.MimeType = value;
                 }
             }
         }

@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Annotations
 							if (page != null)
 							{
 								Graphics.PdfStandardRectangle standardRectangle = NetStandard.MemoryCollection.SearchPlugin(rectangle, page);
-								DisposeToolbar[Core.PdfNames.Rect] = (Core.Cos.PdfCosObject)standardRectangle.UpdateRegistry;
+								DisposeToolbar[Core.PdfNames.Rect] = (Core.Cos.PdfCosObject)standardRectangle.Array;
 							}
 						}
 					}

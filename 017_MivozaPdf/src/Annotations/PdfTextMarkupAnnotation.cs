@@ -17,9 +17,9 @@ namespace Mivoza.Pdf.Annotations
     {
       // New annotations start as a yellow highlight on a 1x1 rectangle, and their appearance is
       // built right away.
-      _cosDictionary[PdfNames.Subtype] = PdfNames.Highlight;
-      _cosDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0d, 0.0d, 1.0d, 1.0d });
-      _cosDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1.0d, 1.0d, 0.0d });
+      DisposeToolbar[PdfNames.Subtype] = PdfNames.Highlight;
+      DisposeToolbar[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0d, 0.0d, 1.0d, 1.0d });
+      DisposeToolbar[PdfNames.C] = new PdfCosArray(new double[] { 1.0d, 1.0d, 0.0d });
 
       _annotationType = PdfAnnotationType.TextMarkup;
 
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Annotations
       {
         // An unknown or missing subtype reads as Highlight.
         var annotationType = PdfTextMarkupAnnotationType.Highlight;
-        var value = _cosDictionary.GetNameValue("/Subtype", "");
+        var value = DisposeToolbar.SelectSolution("/Subtype", "");
 
         if (value == "/" + PdfTextMarkupAnnotationType.Highlight)
           annotationType = PdfTextMarkupAnnotationType.Highlight;
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations
         if (value != this.TextMarkupType)
         {
 
-          _cosDictionary[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
+          DisposeToolbar[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
 
           DeployNode();
         }
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Annotations
         // Writes one quad covering the whole rectangle in the order upper-left, upper-right,
         // lower-left, lower-right. DeployNode relies on this order. For example, the rectangle
         // (10,20,110,40) gives 10,40,110,40,10,20,110,20.
-        _cosDictionary[PdfNames.QuadPoints] = new PdfCosArray(new double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
+        DisposeToolbar[PdfNames.QuadPoints] = new PdfCosArray(new double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
         DeployNode();
       }
     }
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Annotations
       {
         PdfPoint[] quadPoints = null;
 
-        var qp = _cosDictionary[PdfNames.QuadPoints] as PdfCosArray;
+        var qp = DisposeToolbar[PdfNames.QuadPoints] as PdfCosArray;
 
         if (qp != null)
         {
@@ -150,9 +150,9 @@ namespace Mivoza.Pdf.Annotations
           qp.Add(new PdfCosNumber(p.Y));
         }
 
-        _cosDictionary[PdfNames.QuadPoints] = qp;
+        DisposeToolbar[PdfNames.QuadPoints] = qp;
         // Rect is recomputed as the bounding box of all the points, in standard coordinates.
-        _cosDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minX, minY, maxX, maxY });
+        DisposeToolbar[PdfNames.Rect] = new PdfCosArray(new double[] { minX, minY, maxX, maxY });
 
         this.DeployNode();
       }
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         PdfColor textMarkupColor = null;
-        var colorArray = _cosDictionary[PdfNames.C] as PdfCosArray;
+        var colorArray = DisposeToolbar[PdfNames.C] as PdfCosArray;
 
         if (colorArray != null)
         {
@@ -197,10 +197,10 @@ namespace Mivoza.Pdf.Annotations
             throw new ArgumentOutOfRangeException("TextMarkupColor", "TextMarkupColor must be Gray, RGB or CMYK.");
 
           var color = value.ShowServer;
-          _cosDictionary[PdfNames.C] = new PdfCosArray(color);
+          DisposeToolbar[PdfNames.C] = new PdfCosArray(color);
         }
         else
-          _cosDictionary[PdfNames.C] = null;
+          DisposeToolbar[PdfNames.C] = null;
 
         this.DeployNode();
       }
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Annotations
       appearanceStream.InternalStream.UpdateRegistry(onValue);
 
       var color = this.TextMarkupColor;
-      var qp = _cosDictionary[PdfNames.QuadPoints] as PdfCosArray;
+      var qp = DisposeToolbar[PdfNames.QuadPoints] as PdfCosArray;
 
       double[] coordinates = null;
       var quadCount = 0;
@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.Annotations
       var apx = new PdfCosDictionary();
       apx[PdfNames.N] = appearanceStream;
 
-      _cosDictionary[PdfNames.AP] = apx;
+      DisposeToolbar[PdfNames.AP] = apx;
 
       // Any earlier normal appearance is replaced.
       _appearance = new PdfAnnotationAppearance(appearanceStream);

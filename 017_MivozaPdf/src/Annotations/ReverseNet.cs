@@ -166,8 +166,8 @@ namespace Mivoza.Pdf.Annotations {
             // The nested objects are built up front so that AssetData and MimeType can be set
             // without null checks.
             this._settings = new Mivoza.Pdf.NetStandard.FunctionLayout();
-            this._settings.UpdateAspect = new Mivoza.Pdf.NetStandard.DialogInvoker();
-            this._settings.UpdateAspect.SearchPlugin = new Mivoza.Pdf.NetStandard.ActivityContext();
+            this._settings.EmbeddedFile = new Mivoza.Pdf.NetStandard.DialogInvoker();
+            this._settings.EmbeddedFile.SearchPlugin = new Mivoza.Pdf.NetStandard.ActivityContext();
         }
         
         public PdfRichMediaAsset(string assetName, byte[] assetData) : 
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Annotations {
         {
             get
             {
-                return this._settings.SearchPlugin;
+                return this._settings.FileName;
             }
             set
             {
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Annotations {
                 {
                     throw new System.ArgumentNullException("AssetName cannot be empty.");
                 }
-                this._settings.SearchPlugin = value;
+                this._settings.FileName = value;
             }
         }
         
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Annotations {
         {
             get
             {
-                return this._settings.UpdateAspect.SearchPlugin.BuildBuilder;
+                return this._settings.EmbeddedFile.SearchPlugin.FileData;
             }
             set
             {
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Annotations {
                 {
                     throw new System.ArgumentNullException();
                 }
-                this._settings.UpdateAspect.SearchPlugin.BuildBuilder = value;
+                this._settings.EmbeddedFile.SearchPlugin.FileData = value;
             }
         }
         
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Annotations {
         {
             get
             {
-                return this._settings.UpdateAspect.SearchPlugin.SearchPlugin;
+                return this._settings.EmbeddedFile.SearchPlugin.MimeType;
             }
             set
             {
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Annotations {
                 {
                     throw new System.ArgumentNullException("MimeType", "MimeType cannot be null or empty.");
                 }
-                this._settings.UpdateAspect.SearchPlugin.SearchPlugin = value;
+                this._settings.EmbeddedFile.SearchPlugin.MimeType = value;
             }
         }
     }
@@ -307,14 +307,14 @@ namespace Mivoza.Pdf.Annotations {
             PdfCosArray assetsNames = this._registry[PdfNames.Names] as PdfCosArray;
             // An asset whose dictionary is already somewhere in Names is silently skipped, so the
             // same asset dictionary is never listed twice.
-            if ((assetsNames.IndexOf(newItem.UpdateRegistry.BuildBuilder) == -1))
+            if ((assetsNames.IndexOf(newItem.UpdateRegistry.CosObject) == -1))
             {
                 // The collection index maps to array slots 2 * index and 2 * index + 1. Inserting
                 // at index 1 puts the name at slot 2 and the dictionary at slot 3, which shifts
                 // the later pairs by two.
                 assetsNames.Insert((2 * index), new PdfCosString(newItem.AssetName));
                 assetsNames.Insert(((2 * index) 
-                                + 1), newItem.UpdateRegistry.BuildBuilder);
+                                + 1), newItem.UpdateRegistry.CosObject);
                 base.InsertItem(index, newItem);
             }
         }
@@ -324,11 +324,11 @@ namespace Mivoza.Pdf.Annotations {
             PdfCosArray assetsNames = this._registry[PdfNames.Names] as PdfCosArray;
             // When the new asset's dictionary is already anywhere in Names, even in the same slot,
             // nothing is replaced, neither in the array nor in the collection.
-            if ((assetsNames.IndexOf(newItem.UpdateRegistry.BuildBuilder) == -1))
+            if ((assetsNames.IndexOf(newItem.UpdateRegistry.CosObject) == -1))
             {
                 assetsNames[(2 * index)] = new PdfCosString(newItem.AssetName);
                 assetsNames[((2 * index) 
-                            + 1)] = newItem.UpdateRegistry.BuildBuilder;
+                            + 1)] = newItem.UpdateRegistry.CosObject;
                 base.SetItem(index, newItem);
             }
         }
@@ -567,7 +567,7 @@ namespace Mivoza.Pdf.Annotations {
             PdfCosDictionary asset = this._registry[PdfNames.Asset] as PdfCosDictionary;
             for (int index = 0; (index < assets.Count); index = (index + 1))
             {
-                if ((assets[index].UpdateRegistry.BuildBuilder == asset))
+                if ((assets[index].UpdateRegistry.CosObject == asset))
                 {
                     this._asset = assets[index];
                 }
@@ -683,7 +683,7 @@ namespace Mivoza.Pdf.Annotations {
                 {
                     // The asset's dictionary is stored, not its name. The name lives only in the
                     // asset collection's Names array.
-                    this._registry[PdfNames.Asset] = this._asset.UpdateRegistry.BuildBuilder;
+                    this._registry[PdfNames.Asset] = this._asset.UpdateRegistry.CosObject;
                 }
                 else
                 {

@@ -8,7 +8,6 @@ using Mivoza.Pdf.Content.Fields;
 using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Forms.Fields;
 using Mivoza.Pdf.Forms.Layout;
-using Mivoza.Pdf.Forms.Graphics;
 using Mivoza.Pdf.Security;
 using Mivoza.Pdf.Printing;
 using Mivoza.Pdf.Graphics.Text;

@@ -130,13 +130,13 @@ namespace Mivoza.Pdf.Core
 				{
 					var startStream = new PdfCosStream();
 					startStream.InternalStream = new PdfBlockStream();
-					PartitionContext.UpdateRegistry(startStream.InternalStream, "q\r\n");
+					StoreCollection.ConnectPage(startStream.InternalStream, "q\r\n");
 
 					contents.Insert(0, startStream);
 
 					var endStream = new PdfCosStream();
 					endStream.InternalStream = new PdfBlockStream();
-					PartitionContext.UpdateRegistry(endStream.InternalStream, " Q\r\n");
+					StoreCollection.ConnectPage(endStream.InternalStream, " Q\r\n");
 
 					contents.Add(endStream);
 

@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.DigitalSignatures
                 {
                     // This must run between the two range copies, so the Contents text lands at
                     // the position it held in the source file.
-                    PartitionContext.UpdateRegistry(output, rawSignatureData);
+                    StoreCollection.ConnectPage(output, rawSignatureData);
                 }
                 CopyRange(signedFile, array[2], array[3], output, buffer);
             }
@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.DigitalSignatures
                 {
                     return null;
                 }
-                for (int i = 0; i < asn1ContextSpecificSequence2.Count; i++)
+                for (int i = 0; i < asn1ContextSpecificSequence2.SplitControl; i++)
                 {
                     Asn1Object asn1Object4 = asn1ContextSpecificSequence2[i];
                     Asn1Sequence asn1Sequence3 = asn1Object4 as Asn1Sequence;

@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.FlowDocument
 					{
 						Mivoza.Pdf.Graphics.PdfStandardRectangle boundingBox = page.ConvertVisualRectangleToStandardRectangle(new Mivoza.Pdf.Graphics.PdfVisualRectangle(x1, y1, m_globalSize.Width, m_globalSize.Height));
 						PdfStructureElementAttribute elementAttribute = new PdfStructureElementAttribute();
-						elementAttribute.CosDictionary[PdfNames.BBox] = boundingBox.UpdateRegistry;
+						elementAttribute.CosDictionary[PdfNames.BBox] = boundingBox.Array;
 						if (payload.Attributes == null)
 						{
 							payload.Attributes = new PdfStructureElementAttributeCollection();

@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.FlowDocument
 					{
 						Mivoza.Pdf.Graphics.PdfStandardRectangle boundingBox = page.ConvertVisualRectangleToStandardRectangle(new Mivoza.Pdf.Graphics.PdfVisualRectangle(x1, y1, m_imageSize.Width, m_imageSize.Height));
 						PdfStructureElementAttribute elementAttribute = new PdfStructureElementAttribute();
-						elementAttribute.CosDictionary[PdfNames.BBox] = boundingBox.UpdateRegistry;
+						elementAttribute.CosDictionary[PdfNames.BBox] = boundingBox.Array;
 						if (payload.Attributes == null)
 						{
 							payload.Attributes = new PdfStructureElementAttributeCollection();

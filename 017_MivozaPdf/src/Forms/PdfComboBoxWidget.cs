@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Forms
         internal override void DeployNode()
 		{
             // Nothing is drawn when the rectangle reports SearchPlugin.
-            if (this.HideServer.SearchPlugin)
+            if (this.HideServer.IsEmpty)
 				return;
 
             PdfStandardRectangle rect = this.HideServer;
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Forms
 
 			resources[PdfNames.ProcSet] = procSet;
 
-            PartitionContext.UpdateRegistry(this.appearance.Graphics.SearchPlugin.InternalStream, "/Tx BMC\nBT\n");
+            StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "/Tx BMC\nBT\n");
 
 			double revertedDepth = fontOut.TestStream;
 
@@ -190,8 +190,8 @@ namespace Mivoza.Pdf.Forms
 				fontOut.Size = 0d;
 			}
 
-            PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, fs);
-            PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, "\n");
+            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, fs);
+            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "\n");
 
 			// This centres the text vertically; for example a height of 20 and a depth of 8 gives
 			// an offset of 6, and a negative offset is clamped to 1.
@@ -203,15 +203,15 @@ namespace Mivoza.Pdf.Forms
 			// The horizontal start is twice the left inset, and never less than 2.
 			double xOffset = Math.Max(adjusts[0] * 2, 2);
 
-            PartitionContext.BuildBuilder(appearance.Graphics.SearchPlugin.InternalStream, xOffset, offset);
-            PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
+            StoreCollection.RebuildPath(appearance.Graphics.SearchPlugin.InternalStream, xOffset, offset);
+            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
 			// The text is encoded with the chosen font, so the bytes are only valid with the font
 			// registered under Resources above.
 			byte[] data = fontOut.SelectAssembly(text, false);
             appearance.Graphics.SearchPlugin.InternalStream.Write(data, 0, data.Length);
-            PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
+            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
 
-            PartitionContext.UpdateRegistry(this.appearance.Graphics.SearchPlugin.InternalStream, "ET\nEMC\n");
+            StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "ET\nEMC\n");
 
 			this.appearance.Graphics.CompressAndClose();
 		}

@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.Forms
 				this.valuesPosition = DomainOptions.CopyStream(this.dictionary);
 
 				if (this.Form != null)
-					this.Form.SplitQueue(this, value);
+					this.Form.AddField(this, value);
 
 				this.name = value;
 			}

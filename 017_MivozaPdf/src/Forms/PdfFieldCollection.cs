@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
 				throw new InvalidOperationException("This method can be called only for document Fields.");
 
 			field.Form = form;
-			form.SplitQueue(field, field.Name);
+			form.AddField(field, field.Name);
 			if (this[field.Name] == null)
 				base.InsertItem(Count, field);
 		}

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Forms
 		internal override void DeployNode()
 		{
 			// Nothing is drawn for an empty widget rectangle.
-			if (this.HideServer.SearchPlugin)
+			if (this.HideServer.IsEmpty)
 			{
 				return;
 			}
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 
-			PartitionContext.UpdateRegistry(this.appearance.Graphics.SearchPlugin.InternalStream, "/Tx BMC\n");
+			StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "/Tx BMC\n");
 
 			int[] selectedIndexes = RemoveDisk.SelectedIndexes;
 
@@ -194,13 +194,13 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 
-			PartitionContext.UpdateRegistry(this.appearance.Graphics.SearchPlugin.InternalStream, "BT\n");
+			StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "BT\n");
 
 			string hiddenStream = InsertDrive(this.Font, this.TextColor);
 
-			PartitionContext.UpdateRegistry(this.appearance.Graphics.SearchPlugin.InternalStream, hiddenStream);
+			StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, hiddenStream);
 
-			PartitionContext.UpdateRegistry(this.appearance.Graphics.SearchPlugin.InternalStream, "\n");
+			StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "\n");
 
 			double sl = top;
 			double startX = Math.Max(margins[0] * 2, 2);
@@ -209,21 +209,21 @@ namespace Mivoza.Pdf.Forms
 			// leading relative to the previous line.
 			for (int i = startPosition; i <= endPosition; i++)
 			{
-				PartitionContext.BuildBuilder(this.appearance.Graphics.SearchPlugin.InternalStream, new double[] { startX, sl });
+				StoreCollection.RebuildPath(this.appearance.Graphics.SearchPlugin.InternalStream, new double[] { startX, sl });
 
-				PartitionContext.UpdateRegistry(this.appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
+				StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
 
 				byte[] buf = this.Font.SelectAssembly(RemoveDisk.Items[i].Name, false);
 
 				this.appearance.Graphics.SearchPlugin.InternalStream.Write(buf, 0, buf.Length);
 
-				PartitionContext.UpdateRegistry(this.appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
+				StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
 
 				startX = 0;
 				sl = (this.Font.Size * BR_LEADING) * -1;
 			}
 
-			PartitionContext.UpdateRegistry(this.appearance.Graphics.SearchPlugin.InternalStream, "ET\nEMC\n");
+			StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "ET\nEMC\n");
 
 			this.appearance.Graphics.CompressAndClose();
 		}

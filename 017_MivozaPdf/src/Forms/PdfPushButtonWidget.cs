@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Forms
 
 		internal override void DeployNode()
 		{
-			if (HideServer.SearchPlugin)
+			if (HideServer.IsEmpty)
 			{
 				return;
 			}
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Forms
 
 			resourcesDic[PdfNames.ProcSet] = pa;
 
-			PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, "BT\n");
+			StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "BT\n");
 
 			string pdfColor = InsertDrive(text, TextColor);
 
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.Forms
 				pdfColor = InsertDrive(text, TextColor);
 			}
 
-			PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, pdfColor + "\n");
+			StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, pdfColor + "\n");
 
 			// Vertical centring; if the text is taller than the box the offset is clamped to 1
 			// instead of going negative.
@@ -616,15 +616,15 @@ namespace Mivoza.Pdf.Forms
 			// IconOnly suppresses the caption; IconOverlay draws it over the centred icon.
 			if (this.IconLayout != PdfPushButtonIconLayout.IconOnly)
 			{
-				PartitionContext.BuildBuilder(appearance.Graphics.SearchPlugin.InternalStream, new double[2] { deltax, deltay });
-				PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
+				StoreCollection.RebuildPath(appearance.Graphics.SearchPlugin.InternalStream, new double[2] { deltax, deltay });
+				StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
 
 				// The caption is written as encoded bytes straight into the stream, between the Td
 				// and Tj operators.
 				byte[] textBytes = text.SelectAssembly(caption, false);
 				appearance.Graphics.SearchPlugin.InternalStream.Write(textBytes, 0, textBytes.Length);
-				PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
-				PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, "ET\n");
+				StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
+				StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "ET\n");
 			}
 
 			// Closing compresses the stream, so no more content may be written to this appearance

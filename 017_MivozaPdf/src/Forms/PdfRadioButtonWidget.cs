@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Forms
 		{
 		}
 
-		internal override void DrawBackground(PdfAnnotationAppearance appearance)
+		internal override void SelectSolution(PdfAnnotationAppearance appearance)
 		{
 			// With no background color nothing is filled, so the frame shows only the border, if
 			// any.
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override double[] DrawBorder(PdfAnnotationAppearance appearance, bool checkedState)
+		internal override double[] ExitClient(PdfAnnotationAppearance appearance, bool checkedState)
 		{
 			PdfColor borderColor = BorderColor;
 			double borderWidth = BorderWidth;

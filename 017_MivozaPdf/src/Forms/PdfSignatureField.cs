@@ -25,27 +25,27 @@ namespace Mivoza.Pdf.Forms
 			: base(name)
 		{
 			// The field is registered with the form before its dictionary is filled in.
-			this.AddFieldToFormFields(name);
+			this.DeployMenuItem(name);
 
 			base.Type = PdfFieldType.Signature;
-			this.Dictionary[PdfNames.FT] = PdfNames.Sig;
-			this.Dictionary[PdfNames.T] = new PdfCosString(name);
+			this.DisconnectServer[PdfNames.FT] = PdfNames.Sig;
+			this.DisconnectServer[PdfNames.T] = new PdfCosString(name);
 
 			// The field dictionary also serves as its widget annotation, so annotation keys sit
 			// alongside the field keys.
-			this.Dictionary[PdfNames.Type] = PdfNames.Annot;
-			this.Dictionary[PdfNames.Subtype] = PdfNames.Widget;
-			this.Dictionary[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
-			this.Dictionary[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
+			this.DisconnectServer[PdfNames.Type] = PdfNames.Annot;
+			this.DisconnectServer[PdfNames.Subtype] = PdfNames.Widget;
+			this.DisconnectServer[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
+			this.DisconnectServer[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
 
 			PdfCosDictionary bsDictionary = new PdfCosDictionary();
 			bsDictionary[PdfNames.S] = PdfNames.S;
 			bsDictionary[PdfNames.W] = new PdfCosNumber(1);
 
-			this.Dictionary[PdfNames.BS] = bsDictionary;
+			this.DisconnectServer[PdfNames.BS] = bsDictionary;
 
 			// This snapshot is taken after all default keys are set, so it includes them.
-			this.displayText = this.Dictionary.Clone();
+			this.displayText = this.DisconnectServer.Clone();
 
 			this.InternalCalculateSize();
 		}
@@ -54,11 +54,11 @@ namespace Mivoza.Pdf.Forms
 			: base(name)
 		{
 			base.Type = PdfFieldType.Signature;
-			this.Dictionary = dictionary;
+			this.DisconnectServer = dictionary;
 
 			// A loaded field keeps any existing lock dictionary by wrapping the same dictionary
 			// instead of copying it.
-			PdfCosDictionary lockDictionary = this.Dictionary[PdfNames.Lock] as PdfCosDictionary;
+			PdfCosDictionary lockDictionary = this.DisconnectServer[PdfNames.Lock] as PdfCosDictionary;
 			if (lockDictionary != null)
 			{
 				this.lockFieldAction = new PdfSignatureLockFieldAction(lockDictionary);
@@ -66,10 +66,10 @@ namespace Mivoza.Pdf.Forms
 
 			if (preserveDisplayInformation)
 			{
-				this.displayText = this.Dictionary.Clone();
+				this.displayText = this.DisconnectServer.Clone();
 			}
 
-			PdfCosDictionary valueDictionary = this.Dictionary[PdfNames.V] as PdfCosDictionary;
+			PdfCosDictionary valueDictionary = this.DisconnectServer[PdfNames.V] as PdfCosDictionary;
 			if (valueDictionary != null)
 			{
 				// Only these three sub-filters are wrapped as computed signatures; any other value
@@ -101,11 +101,11 @@ namespace Mivoza.Pdf.Forms
 				// stores its own dictionary as V.
 				if (signature == null)
 				{
-					base.Dictionary[PdfNames.V] = null;
+					base.DisconnectServer[PdfNames.V] = null;
 				}
 				else
 				{
-					base.Dictionary[PdfNames.V] = signature.Dictionary;
+					base.DisconnectServer[PdfNames.V] = signature.SignatureDictionary;
 				}
 
 				this.CreateAppearance();
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Forms
 				}
 				else
 				{
-					base.Dictionary[PdfNames.Lock] = lockFieldAction.Dictionary;
+					base.DisconnectServer[PdfNames.Lock] = lockFieldAction.Dictionary;
 				}
 			}
 		}

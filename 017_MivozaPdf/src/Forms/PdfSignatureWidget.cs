@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void InternalCreateAppearance()
+		internal override void DeployNode()
 		{
 			// Without a signature no appearance is built, and any earlier appearance is left
 			// unchanged.
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Forms
 				return;
 			}
 
-			PdfStandardRectangle rect = this.VisibleRectangle;
+			PdfStandardRectangle rect = this.HideServer;
 
 			int rotation = this.Rotation;
 			double widgetWidth = rect.Width;
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Forms
 				return;
 			}
 
-			PdfCosArray matrix = this.CreateMatrix();
+			PdfCosArray matrix = this.AllocateDialog();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
 
@@ -78,16 +78,16 @@ namespace Mivoza.Pdf.Forms
 			string signReason = string.IsNullOrEmpty(SignatureField.Signature.Reason) ? "" : "Reason: " + SignatureField.Signature.Reason;
 			string signLocation = string.IsNullOrEmpty(SignatureField.Signature.Location) ? "" : "Location: " + SignatureField.Signature.Location;
 			string traced = "";
-			PdfCosString signTime = SignatureField.Signature.Dictionary[PdfNames.M] as PdfCosString;
+			PdfCosString signTime = SignatureField.Signature.SignatureDictionary[PdfNames.M] as PdfCosString;
 			if (signTime != null)
 			{
 				traced = string.Format(CultureInfo.InvariantCulture, "{0}", PdfDateTimeParser.Format(signTime.Value));
 			}
 
-			double t1Width = font.MeasureString(reason);
-			double t2Width = font.MeasureString(signReason);
-			double t3Width = font.MeasureString(signLocation);
-			double t4Width = font.MeasureString(traced);
+			double t1Width = font.DeployClient(reason);
+			double t2Width = font.DeployClient(signReason);
+			double t3Width = font.DeployClient(signLocation);
+			double t4Width = font.DeployClient(traced);
 
 			// The block is as wide as the longest line plus one unit of padding on each side.
 			double width = 2 + System.Math.Max(System.Math.Max(System.Math.Max(t1Width, t2Width), t3Width), t4Width);

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal override void DeployNode()
         {
-            if (HideServer.SearchPlugin)
+            if (HideServer.IsEmpty)
             {
                 return;
             }
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Forms
             // The marked block and text object opened here are closed by "ET\nEMC\n" at the end,
             // and both must stay balanced. "0 Tr" selects fill rendering and "0 Tc" clears
             // character spacing.
-            PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, "/Tx BMC\nBT\n0 Tr\n0 Tc\n");
+            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "/Tx BMC\nBT\n0 Tr\n0 Tc\n");
 
             string operatorFont = InsertDrive(mDPIFont, TextColor);
 
@@ -286,8 +286,8 @@ namespace Mivoza.Pdf.Forms
                 operatorFont = InsertDrive(mDPIFont, TextColor);
             }
 
-            PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, operatorFont);
-            PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, "\n");
+            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, operatorFont);
+            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "\n");
 
             bool xfaForm = (Field.Form != null && Field.Form.CosDictionary[PdfNames.XFA] != null);
 
@@ -389,8 +389,8 @@ namespace Mivoza.Pdf.Forms
                             mDPIFont.Size = mDPIFont.Size * height / fitHeight;
 
                             operatorFont = InsertDrive(mDPIFont, TextColor);
-                            PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, operatorFont);
-                            PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, "\n");
+                            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, operatorFont);
+                            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "\n");
 
                             if (Field.Form == null || Field.Form.FormFillOptions.PaddingForMultilineTextBoxFields && !autoFont)
                             {
@@ -423,15 +423,15 @@ namespace Mivoza.Pdf.Forms
                             break;
                     }
 
-                    PartitionContext.BuildBuilder(appearance.Graphics.SearchPlugin.InternalStream, new[] { xPadding - prevX, transformY });
-                    PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
+                    StoreCollection.RebuildPath(appearance.Graphics.SearchPlugin.InternalStream, new[] { xPadding - prevX, transformY });
+                    StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
 
                     // Trailing CR and LF are trimmed so they are not encoded into the shown
                     // string.
                     byte[] textBytes = mDPIFont.SelectAssembly(lines[lineIndex].TrimEnd('\r', '\n'), false);
                     appearance.Graphics.SearchPlugin.InternalStream.Write(textBytes, 0, textBytes.Length);
 
-                    PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
+                    StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
 
                     prevX = xPadding;
                     // After the first line, y becomes a relative step down of one line, for
@@ -468,13 +468,13 @@ namespace Mivoza.Pdf.Forms
 
                     double deltaX = transformX - prevPositionX;
 
-                    PartitionContext.BuildBuilder(appearance.Graphics.SearchPlugin.InternalStream, new[] { deltaX, transformY });
-                    PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
+                    StoreCollection.RebuildPath(appearance.Graphics.SearchPlugin.InternalStream, new[] { deltaX, transformY });
+                    StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
 
                     byte[] textBytes = mDPIFont.SelectAssembly(newValue.Substring(charIndex, 1), false);
                     appearance.Graphics.SearchPlugin.InternalStream.Write(textBytes, 0, textBytes.Length);
 
-                    PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
+                    StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
 
                     prevPositionX = transformX;
                     // The y offset applies only to the first Td, and later characters stay on the
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            PartitionContext.UpdateRegistry(appearance.Graphics.SearchPlugin.InternalStream, "ET\nEMC\n");
+            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "ET\nEMC\n");
 
             appearance.Graphics.CompressAndClose();
         }

@@ -42,9 +42,9 @@ public class PdfStencilMask : PdfImageMask
 		}
 
 		sourceImage.ColorSpace = new PdfGrayColorSpace();
-		sourceImage.PublishServer[PdfNames.ImageMask] = new PdfCosBoolean(true);
+		sourceImage.CosBase[PdfNames.ImageMask] = new PdfCosBoolean(true);
 
-		this.maskObject = sourceImage.PublishServer;
+		this.maskObject = sourceImage.CosBase;
 	}
 
 	internal override PdfCosObject BuildBuilder()
@@ -154,6 +154,6 @@ public class PdfSoftMask : PdfStencilMask
 
 		sourceImage.ColorSpace = new PdfGrayColorSpace();
 
-		this.maskObject = sourceImage.PublishServer;
+		this.maskObject = sourceImage.CosBase;
 	}
 }

@@ -159,7 +159,7 @@ public class PdfType3Font : PdfFont
             {
                 throw new ArgumentNullException("FontBBox");
             }
-            this.SelectConfig[PdfNames.FontBBox] = value.UpdateRegistry;
+            this.SelectConfig[PdfNames.FontBBox] = value.Array;
         }
     }
 
@@ -279,7 +279,7 @@ public class PdfType3Font : PdfFont
 
     public void CreateGlyphFromUnicodeCodePoint(byte characterCode, int codePoint, bool coloredGlyph)
     {
-        int glyphIndex = this.trueTypeFont.ProcessXmlFile.ViewSymbol(codePoint, this.trueTypeFont.fontHeader);
+        int glyphIndex = this.trueTypeFont.ProcessXmlFile.GetGlyphIndex(codePoint, this.trueTypeFont.fontHeader);
         if (glyphIndex != -1)
         {
             double advanceWidth = (double)this.trueTypeFont.ListResource(glyphIndex);
@@ -300,11 +300,11 @@ public class PdfType3Font : PdfFont
 
             if (coloredGlyph)
             {
-                if (this.trueTypeFont.ProcessXmlFile.TestStream.ContainsKey(ColrTableTag) && this.trueTypeFont.ProcessXmlFile.TestStream.ContainsKey(CpalTableTag))
+                if (this.trueTypeFont.ProcessXmlFile.TableTags.ContainsKey(ColrTableTag) && this.trueTypeFont.ProcessXmlFile.TableTags.ContainsKey(CpalTableTag))
                 {
                     // color font (requires COLR and CPAL in font).
-                    var palette = this.trueTypeFont.ProcessXmlFile.TestStream[CpalTableTag] as SelectionScope;
-                    var colorLayers = this.trueTypeFont.ProcessXmlFile.TestStream[ColrTableTag] as StoreQueue;
+                    var palette = this.trueTypeFont.ProcessXmlFile.TableTags[CpalTableTag] as SelectionScope;
+                    var colorLayers = this.trueTypeFont.ProcessXmlFile.TableTags[ColrTableTag] as StoreQueue;
                     SymbolHelper layers;
                     if (colorLayers.LoadDomain.TryGetValue((ushort)glyphIndex, out layers))
                     {
@@ -314,7 +314,7 @@ public class PdfType3Font : PdfFont
                         {
                             MenuItemInvoker layer = colorLayers.UnregisterCondition[layerIndex + layers.FreeDatabase];
 
-                            var glyphPath = this.trueTypeFont.ProcessXmlFile.RemovePlugin(layer.FindAssistant);
+                            var glyphPath = this.trueTypeFont.ProcessXmlFile.GetGlyphGeometry(layer.FindAssistant);
                             if (glyphPath != null)
                             {
                                 uint layerColor = layer.RebuildToolbox < palette.RegisterCondition.Length ? (uint)palette.RegisterCondition[layer.RebuildToolbox] : 255;
@@ -336,10 +336,10 @@ public class PdfType3Font : PdfFont
                         }
                     }
                 }
-                else if (this.trueTypeFont.ProcessXmlFile.TestStream.ContainsKey(CblcTableTag) && this.trueTypeFont.ProcessXmlFile.TestStream.ContainsKey(CbdtTableTag))
+                else if (this.trueTypeFont.ProcessXmlFile.TableTags.ContainsKey(CblcTableTag) && this.trueTypeFont.ProcessXmlFile.TableTags.ContainsKey(CbdtTableTag))
                 {
-                    var bitmapLocations = this.trueTypeFont.ProcessXmlFile.TestStream[CblcTableTag] as RegistryProvider;
-                    var bitmapData = this.trueTypeFont.ProcessXmlFile.TestStream[CbdtTableTag] as AspectTree;
+                    var bitmapLocations = this.trueTypeFont.ProcessXmlFile.TableTags[CblcTableTag] as RegistryProvider;
+                    var bitmapData = this.trueTypeFont.ProcessXmlFile.TableTags[CbdtTableTag] as AspectTree;
                     uint key;
                     ushort subKey;
                     bitmapLocations.SearchComponent((ushort)glyphIndex, out key, out subKey);
@@ -393,16 +393,16 @@ public class PdfType3Font : PdfFont
                         done = true;
                     }
                 }
-                else if (this.trueTypeFont.ProcessXmlFile.TestStream.ContainsKey(SvgTableTag))
+                else if (this.trueTypeFont.ProcessXmlFile.TableTags.ContainsKey(SvgTableTag))
                 {
                     // svg
-                    var svg = this.trueTypeFont.ProcessXmlFile.TestStream[SvgTableTag] as AssistantDesigner;
+                    var svg = this.trueTypeFont.ProcessXmlFile.TableTags[SvgTableTag] as AssistantDesigner;
                     var data = svg.SearchStream((ushort)glyphIndex);
                     if (data != null)
                     {
                         t3Glyph.Graphics.ScaleTransform(1, -1); // fit, flip from screen to pdf typing
                         var drawing = new Mivoza.Pdf.Graphics.Svg.PdfSvgDrawing(new MemoryStream(data));
-                        drawing.DisableProject(glyphIndex);
+                        drawing.RenderSvgDrawing(glyphIndex);
                         drawing.Graphics.SearchPlugin.InternalStream.Position = 0;
                         drawing.Graphics.SearchPlugin.InternalStream.WriteTo(t3Glyph.Graphics.SearchPlugin.InternalStream);
                         done = true;
@@ -414,7 +414,7 @@ public class PdfType3Font : PdfFont
             if (!done)
             {
                 // glyf
-                var glyphPath = this.trueTypeFont.ProcessXmlFile.RemovePlugin(glyphIndex);
+                var glyphPath = this.trueTypeFont.ProcessXmlFile.GetGlyphGeometry(glyphIndex);
                 if (glyphPath != null)
                 {
                     t3Glyph.Graphics.ScaleTransform(1, -1); // fit, flip from screen to pdf coordinate system
@@ -472,15 +472,15 @@ public class PdfType3Glyph : PdfContentStreamContainer
 
         if (coloredGlyph)
         {
-            PartitionContext.BuildBuilder(this.graphics.SearchPlugin.InternalStream, new double[]
+            StoreCollection.RebuildPath(this.graphics.SearchPlugin.InternalStream, new double[]
             {
                 size.Width
             });
-            PartitionContext.UpdateRegistry(this.graphics.SearchPlugin.InternalStream, " 0 d0\n");
+            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, " 0 d0\n");
         }
         else
         {
-            PartitionContext.BuildBuilder(this.graphics.SearchPlugin.InternalStream, new double[]
+            StoreCollection.RebuildPath(this.graphics.SearchPlugin.InternalStream, new double[]
             {
                 size.Width,
                 0.0,
@@ -489,7 +489,7 @@ public class PdfType3Glyph : PdfContentStreamContainer
                 bbox.URX,
                 bbox.URY
             });
-            PartitionContext.UpdateRegistry(this.graphics.SearchPlugin.InternalStream, " d1\n");
+            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, " d1\n");
         }
 
         TreeNodeService.SortConnection(this.graphics.SearchPlugin.InternalStream, 0.0, 0.0, size.Width, size.Height, 0);

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
         public bool DefaultForPrinting
         {
             // A missing entry reads as false.
-            get { return _cosDictionary.GetBoolean("/DefaultForPrinting", false); }
+            get { return _cosDictionary.ExitClient("/DefaultForPrinting", false); }
             set { _cosDictionary[PdfNames.DefaultForPrinting] = new PdfCosBoolean(value); }
         }
 

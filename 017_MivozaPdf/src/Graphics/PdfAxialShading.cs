@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
 				_function = value;
 				// The function's CopyStream is stored in the dictionary, so later changes to the
 				// function object show up in this shading.
-				CopyStream[PdfNames.Function] = _function.CopyStream;
+				CopyStream[PdfNames.Function] = _function.CosDictionary;
 			}
 		}
 

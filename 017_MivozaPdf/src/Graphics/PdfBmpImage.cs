@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Width
         {
-            get { return CosBase.GetInteger("/Width", 0); }
+            get { return CosBase.InsertDrive("/Width", 0); }
             set
             {
                 // Width and height must be positive. Zero or negative values throw, and the stream
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Height
         {
-            get { return CosBase.GetInteger("/Height", 0); }
+            get { return CosBase.InsertDrive("/Height", 0); }
             set
             {
                 if (value <= 0)

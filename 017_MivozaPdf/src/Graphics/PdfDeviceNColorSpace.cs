@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
         {
             PdfCosArray names = this.CosArray[1] as PdfCosArray;
             m_colorantNames = new PdfDeviceNColorantNameCollection(names);
-            PdfCosObject alt = this.CosArray.GetElement(2);
+            PdfCosObject alt = this.CosArray.SortPath(2);
             m_alternateColorSpace = PdfColorSpace.CreateFromCosColorSpace(alt);
             PdfCosDictionary tintTransform = this.CosArray[3] as PdfCosDictionary;
             if (tintTransform != null)
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
             m_tintTransform.Domain = new double[] { 0, 1 };
             m_tintTransform.Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 };
             (m_tintTransform as PdfPostScriptFunction).PostScript = new byte[] { (byte)'{', (byte)'d', (byte)'u', (byte)'p', (byte)' ', (byte)'d', (byte)'u', (byte)'p', (byte)' ', (byte)'d', (byte)'u', (byte)'p', (byte)'}' };
-            this.CosArray.Add(m_tintTransform.CosObject);
+            this.CosArray.Add(m_tintTransform.CosDictionary);
             type = PdfColorSpaceType.DeviceN;
             this.strokeOperator = "SCN";
             this.fillOperator = "scn";
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 m_tintTransform = value;
-                this.CosArray[3] = m_tintTransform.CosObject;
+                this.CosArray[3] = m_tintTransform.CosDictionary;
             }
         }
 
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics
                 m_attributes = value;
                 if (m_attributes != null)
                 {
-                    this.CosArray[4] = m_attributes.CosObject;
+                    this.CosArray[4] = m_attributes.UpdateRegistry;
                 }
             }
         }
@@ -222,13 +222,13 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override void DefineColorComponents(double[] color, int colorOffset, double[] componentValues, int componentOffset)
+        internal override void SortConnection(double[] color, int colorOffset, double[] componentValues, int componentOffset)
         {
             double[] mappedColor = m_tintTransform.Calculate(color);
-            m_alternateColorSpace.DefineColorComponents(mappedColor, 0, componentValues, componentOffset);
+            m_alternateColorSpace.SortConnection(mappedColor, 0, componentValues, componentOffset);
         }
 
-        internal override PdfColor CreateColor(double[] componentValues)
+        internal override PdfColor DisconnectServer(double[] componentValues)
         {
             PdfDeviceNColor clr = new PdfDeviceNColor(this);
             clr.ColorComponents = new double[this.ColorComponentCount];

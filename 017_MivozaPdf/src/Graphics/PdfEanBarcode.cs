@@ -255,17 +255,17 @@ namespace Mivoza.Pdf.Graphics
 				string firstDigit = this.GetFirstDigit();
 				if (firstDigit.Length > 0)
 				{
-					width = width + font.GetTextWidth(firstDigit);
+					width = width + font.DeployClient(firstDigit);
 				}
 				
 				if (separateCheckDigit)
 				{
 					char[] cs = GetCheckSumSymbols();
-					width = width + font.GetTextWidth(new string(cs));
+					width = width + font.DeployClient(new string(cs));
 				}
 				else if (firstDigit.Length > 0)
 				{
-					width = width + font.GetTextWidth(firstDigit);
+					width = width + font.DeployClient(firstDigit);
 				}
 			}
 
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.Graphics
 
 			string bText = GetBarcodeText();
 
-			textWidth = font.GetTextWidth(bText);
+			textWidth = font.DeployClient(bText);
 			textHeight = font.Size;
 
 			// Non-embedded text goes through the base renderer; only the supplement is added here.
@@ -533,13 +533,13 @@ namespace Mivoza.Pdf.Graphics
 
 			height = height - (quietZoneBottom + quietZoneTop) * x;
 
-			double sw = font.GetTextWidth(GetFirstDigit());
+			double sw = font.DeployClient(GetFirstDigit());
 
 			double chkSW = 0;
 			if (separateCheckDigit)
 			{
 				char[] cs = GetCheckSumSymbols();
-				chkSW = font.GetTextWidth(new string(cs));
+				chkSW = font.DeployClient(new string(cs));
 			}
 
 			double lc2 = sw + quietZoneLeft * x;
@@ -571,7 +571,7 @@ namespace Mivoza.Pdf.Graphics
 					oy = ds + textHeight / 2.0;
 				}
 
-				double dw = this.RenderSymbol(barcodeSymbols[i], lc2, lc + oy, y - ds, x);
+				double dw = this.ReplaceContext(barcodeSymbols[i], lc2, lc + oy, y - ds, x);
 
 				lc2 = lc2 + dw;
 			}
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.Graphics
 
 				string d1 = bText.Substring(0 + di, groupDisplayCount);
 
-				textWidth = font.GetTextWidth(d1);
+				textWidth = font.DeployClient(d1);
 				
 				context.DrawString(d1, font, left + quietZoneLeft * x + sw + wGap, lc, dm, height, textWidth, valign, textColor, null);
 
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.Graphics
 					d2 = d2.Substring(0, d2.Length - 1);
 				}
 
-				textWidth = font.GetTextWidth(d2);
+				textWidth = font.DeployClient(d2);
 
 				// The extra 3 modules plus x skip the 5-module centre guard between the groups.
 				context.DrawString(d2, font, left + quietZoneLeft * x + sw + wGap + dm + wGap + x, lc, dm, height, textWidth, valign, textColor, null);
@@ -650,7 +650,7 @@ namespace Mivoza.Pdf.Graphics
 		/// barWidthCorrection shifts the inner edges of the listed digits, narrowing or widening
 		/// alternate elements; with the default of 0 the adjustment has no effect.
 		/// </summary>
-		internal override double RenderSymbol(char symbol, double symbolX, double symbolY, double barHeight, double moduleWidth)
+		internal override double ReplaceContext(char symbol, double symbolX, double symbolY, double barHeight, double moduleWidth)
 		{
 			int inc = 1;
 			double offset = 0;
@@ -749,14 +749,14 @@ namespace Mivoza.Pdf.Graphics
 
 					for (int i = 0; i < supplementBarcode.Length; i++)
 					{
-						vh = RenderSymbol(supplementBarcode[i], sW, offset, y, x);
+						vh = ReplaceContext(supplementBarcode[i], sW, offset, y, x);
 						sW = sW + vh;
 					}
 
 				if (this.supplementTextPosition != PdfBarcodeTextPosition.None)
 				{
 					PdfStringVerticalAlign valign = (this.supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded || this.supplementTextPosition == PdfBarcodeTextPosition.Top ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
-					double supplementTextWidth = font.GetTextWidth(this.supplement);
+					double supplementTextWidth = font.DeployClient(this.supplement);
 
 						context.DrawString(
 							this.supplement, font, 

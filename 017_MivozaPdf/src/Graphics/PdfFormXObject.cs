@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics
         /// Only a /Properties entry whose key matches optionId and whose /Type is /OCG is returned,
         /// and it is switched on by default; otherwise the result is null.
         /// </summary>
-        internal override PdfOptionalContentGroup GetOptionalContentGroup(string optionId)
+        internal override PdfOptionalContentGroup ViewAssistant(string optionId)
         {
             PdfOptionalContentGroup pdfOptionalContentGroup = null;
 
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (this.pointDataDictionary != null)
                 {
-                    this.contentStreamContainer[PdfNames.PtData] = this.pointDataDictionary.CosDictionary;
+                    this.contentStreamContainer[PdfNames.PtData] = this.pointDataDictionary.UpdateRegistry;
                 }
                 else
                 {

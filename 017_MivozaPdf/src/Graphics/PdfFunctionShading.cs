@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
 
 				_function = value;
 				// The function's CopyStream is shared with this dictionary rather than copied.
-				CopyStream[PdfNames.Function] = _function.CopyStream;
+				CopyStream[PdfNames.Function] = _function.CosDictionary;
 			}
 		}
 

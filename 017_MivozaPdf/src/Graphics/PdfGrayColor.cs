@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
 			return new PdfGrayColor(m_g);
 		}
 
-		internal override int DefineColorComponents(double[] color, int colorOffset)
+		internal override int AllocateAspect(double[] color, int colorOffset)
 		{
 			color[colorOffset] = m_g;
 			return 1;

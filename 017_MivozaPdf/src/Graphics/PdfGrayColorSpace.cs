@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Gets the name of the color space.
 		/// </summary>
-		internal override string ColorSpaceName
+		internal override string SearchOutline
 		{
 			get
 			{
@@ -91,12 +91,12 @@ namespace Mivoza.Pdf.Graphics
 			rgb[rgbOffset] = rgb[rgbOffset + 1] = rgb[rgbOffset + 2] = (byte)(color[colorOffset] * 255 + 0.5);
 		}
 
-		internal override void DefineColorComponents(double[] color, int colorOffset, double[] componentValues, int componentOffset)
+		internal override void SortConnection(double[] color, int colorOffset, double[] componentValues, int componentOffset)
 		{
 			componentValues[componentOffset] = color[colorOffset];
 		}
 
-		internal override PdfColor CreateColor(double[] componentValues)
+		internal override PdfColor DisconnectServer(double[] componentValues)
 		{
 			if (componentValues == null || componentValues.Length == 0)
 			{

@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
 			return dest.GetHashCode();
 		}
 
-		internal override int DefineColorComponents(double[] color, int colorOffset)
+		internal override int AllocateAspect(double[] color, int colorOffset)
 		{
 			int colorComponentCount = m_colorComponents.Length;
 			Array.Copy(m_colorComponents, 0, color, colorOffset, colorComponentCount);

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (m_alternateColorSpace == null)
 			{
-				switch (stream.GetIntValue("/N", 0))
+				switch (stream.InsertDrive("/N", 0))
 				{
 					case 1:
 						m_alternateColorSpace = new PdfGrayColorSpace();
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				PdfCosStream stream = CosArray[1] as PdfCosStream;
-				return stream.GetIntValue("/N", 0);
+				return stream.InsertDrive("/N", 0);
 			}
 			set
 			{
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray range = stream[PdfNames.Range] as PdfCosArray;
 				if (range != null)
 				{
-					result = range.ToArray();
+					result = range.ReplaceContext();
 				}
 
 				return result;
@@ -202,12 +202,12 @@ namespace Mivoza.Pdf.Graphics
 			m_alternateColorSpace.ConvertToRgb(color, colorOffset, rgb, rgbOffset);
 		}
 
-		internal override void DefineColorComponents(double[] color, int colorOffset, double[] componentValues, int componentOffset)
+		internal override void SortConnection(double[] color, int colorOffset, double[] componentValues, int componentOffset)
 		{
-			m_alternateColorSpace.DefineColorComponents(color, colorOffset, componentValues, componentOffset);
+			m_alternateColorSpace.SortConnection(color, colorOffset, componentValues, componentOffset);
 		}
 
-		internal override PdfColor CreateColor(double[] componentValues)
+		internal override PdfColor DisconnectServer(double[] componentValues)
 		{
 			PdfIccColor clr = new PdfIccColor(this);
 			clr.ColorComponents = new double[this.ColorComponents];

@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public virtual int Width
         {
-            get { return _cosStream.GetInteger("/Width", 0); }
+            get { return _cosStream.InsertDrive("/Width", 0); }
             // The base setter ignores the value. Format subclasses override it to write the Width
             // entry.
             set { }
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public virtual int Height
         {
-            get { return _cosStream.GetInteger("/Height", 0); }
+            get { return _cosStream.InsertDrive("/Height", 0); }
             set { }
         }
 
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public bool Interpolate
         {
-            get { return _cosStream.GetBoolean("/Interpolate", false); }
+            get { return _cosStream.ExitClient("/Interpolate", false); }
             set { _cosStream[PdfNames.Interpolate] = new PdfCosBoolean(value); }
         }
 
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics
                 if (colorSpace != null)
                 {
                     // A null color space removes the entry instead of writing an empty one.
-                    CosBase[PdfNames.ColorSpace] = colorSpace.BaseSapce;
+                    CosBase[PdfNames.ColorSpace] = colorSpace.CosObject;
                 }
                 else
                 {
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics
         /// <exception cref="ArgumentOutOfRangeException">The value is not one of: 1, 2, 4, 8 or 16.</exception>
         public int BitsPerComponent
         {
-            get { return CosBase.GetInteger("/BitsPerComponent", 0); }
+            get { return CosBase.InsertDrive("/BitsPerComponent", 0); }
             set
             {
                 switch (value)
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // If the mask has no COS object, no entry is written, but the Mask property
                     // still returns the mask.
-                    PdfCosObject maskStream = _imageMask.CosBase();
+                    PdfCosObject maskStream = _imageMask.BuildBuilder();
 
                     if (maskStream != null)
                     {
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Graphics
                 _pointData = value;
                 if (_pointData != null)
                 {
-                    _cosStream[PdfNames.PtData] = _pointData.CosArray;
+                    _cosStream[PdfNames.PtData] = _pointData.UpdateRegistry;
                 }
                 else
                 {
@@ -349,11 +349,11 @@ namespace Mivoza.Pdf.Graphics
             {
                 image = new PdfJpeg2000Image(stream);
             }
-            else if (PdfPngImage.IsPngImage(stream))
+            else if (PdfPngImage.TestStream(stream))
             {
                 image = new PdfPngImage(stream);
             }
-            else if (PdfTiffImage.IsTiffImage(stream))
+            else if (PdfTiffImage.TestStream(stream))
             {
                 image = new PdfTiffImage(stream);
             }

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics
 			return m_colorIndex.GetHashCode();
 		}
 
-		internal override int DefineColorComponents(double[] color, int colorOffset)
+		internal override int AllocateAspect(double[] color, int colorOffset)
 		{
 			color[colorOffset] = m_colorIndex;
 			return 1;

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfIndexedColorSpace(PdfCosArray cosArray)
 			: base(cosArray)
 		{
-			PdfCosObject baseColorSpace = this.CosArray.GetElement(1);
+			PdfCosObject baseColorSpace = this.CosArray.SortPath(1);
 			m_baseColorSpace = PdfColorSpace.CreateFromCosColorSpace(baseColorSpace);
 			PdfIccColorSpace iccBasedCs = m_baseColorSpace as PdfIccColorSpace;
 			if (iccBasedCs != null)
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.CosArray.GetIntValue(2) + 1;
+				return this.CosArray.SortActivator(2) + 1;
 			}
 			set
 			{
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				else
 				{
-					str = this.CosArray.GetElement(3) as PdfCosString;
+					str = this.CosArray.SortPath(3) as PdfCosString;
 					if (str != null)
 					{
 						result = str.BinaryValue;
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.Graphics
 								colordn[j] = colorsdn[i * colorComponentCountdn + j] / 255.0;
 							}
 
-							m_baseColorSpace.DefineColorComponents(colordn, 0, m_colorComponentTable, i * colorComponentCountAlternatedDeviceN);
+							m_baseColorSpace.SortConnection(colordn, 0, m_colorComponentTable, i * colorComponentCountAlternatedDeviceN);
 						}
 					    break;
 					default:
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Graphics
 								colorcmyk[j] = colorscmyk[i * colorComponentCountcmyk + j] / 255.0;
 							}
 
-							m_baseColorSpace.DefineColorComponents(colorcmyk, 0, m_colorComponentTable, i * colorComponentCountcmyk);
+							m_baseColorSpace.SortConnection(colorcmyk, 0, m_colorComponentTable, i * colorComponentCountcmyk);
 						}
 						break;
 				}
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Graphics
 			rgb[rgbOffset + 2] = m_rgbColorTable[idx + 2];
 		}
 
-		internal override void DefineColorComponents(double[] color, int colorOffset, double[] componentValues, int componentOffset)
+		internal override void SortConnection(double[] color, int colorOffset, double[] componentValues, int componentOffset)
 		{
 			int colorIndex = (int)color[colorOffset];
 			int colorComponentCount = m_baseColorSpace.ColorComponentCount;
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override PdfColor CreateColor(double[] componentValues)
+		internal override PdfColor DisconnectServer(double[] componentValues)
 		{
 			PdfIndexedColor clr = new PdfIndexedColor(this);
 			clr.ColorIndex = (int)componentValues[0];

@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Width
         {
-            get { return this.CosBase.GetInteger("/Width", 0); }
+            get { return this.CosBase.InsertDrive("/Width", 0); }
             set
             {
                 if (value <= 0)
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Height
         {
-            get { return this.CosBase.GetInteger("/Height", 0); }
+            get { return this.CosBase.InsertDrive("/Height", 0); }
             set
             {
                 if (value <= 0)

@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Width
         {
-            get { return CosBase.GetInteger("/Width", 0); }
+            get { return CosBase.InsertDrive("/Width", 0); }
             set
             {
                 if (value <= 0)
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Height
         {
-            get { return CosBase.GetInteger("/Height", 0); }
+            get { return CosBase.InsertDrive("/Height", 0); }
             set
             {
                 if (value <= 0)

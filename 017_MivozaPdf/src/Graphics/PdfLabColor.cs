@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics
 			return (m_l * 100 + m_a * 10 + m_b).GetHashCode();
 		}
 
-		internal override int DefineColorComponents(double[] color, int colorOffset)
+		internal override int AllocateAspect(double[] color, int colorOffset)
 		{
 			color[colorOffset] = m_l;
 			color[colorOffset + 1] = m_a;

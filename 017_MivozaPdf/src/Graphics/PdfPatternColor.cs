@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
         /// A pattern colour adds no numeric components to the values array, so it reports 0 written
         /// and leaves position unchanged.
         /// </summary>
-        internal override int CopyComponents(double[] values, int position)
+        internal override int AllocateAspect(double[] values, int position)
         {
             return 0;
         }

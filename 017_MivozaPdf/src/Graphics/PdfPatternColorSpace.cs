@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
         /// The values are ignored because a pattern colour has no numeric components. Every colour
         /// created here shares this colour space, so such colours compare equal to each other.
         /// </summary>
-        internal override PdfColor CreateColor(double[] values)
+        internal override PdfColor DisconnectServer(double[] values)
         {
             return new PdfPatternColor(this);
         }

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (barcodeTextPosition != PdfBarcodeTextPosition.None)
 			{
-				textWidth = font.GetTextWidth(bText);
+				textWidth = font.DeployClient(bText);
 				textHeight = font.Size;
 				// The extra 1 is a fixed gap between the bars and the text.
 				htMin = htMin - textHeight - 1;
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics
 
 			for (int i = 0; i < barcodeSymbols.Length; i++)
 			{
-				double dw = RenderSymbol(barcodeSymbols[i], lc2, lc, htMin, xDimension);
+				double dw = ReplaceContext(barcodeSymbols[i], lc2, lc, htMin, xDimension);
 
 				lc2 = lc2 + dw + intercharacterGapSize * xDimension;
 			}
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Each pattern value picks a bar shape: 2 full height, 1 lower half, 3 upper 62.5%, 0
 		/// middle quarter, 6 lower 62.5%. Other values leave an empty slot.
 		/// </summary>
-		internal override double RenderSymbol(char symbol, double symbolX, double symbolY, double barHeight, double moduleWidth)
+		internal override double ReplaceContext(char symbol, double symbolX, double symbolY, double barHeight, double moduleWidth)
 		{
 			Mivoza.Pdf.NetStandard.PostalBarcodeBlock cblock = (Mivoza.Pdf.NetStandard.PostalBarcodeBlock)symbolBlocks[symbol];
 			double startPos = symbolX;

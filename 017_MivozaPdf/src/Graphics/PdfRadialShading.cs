@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				_function = value;
-				CopyStream[PdfNames.Function] = _function.CopyStream;
+				CopyStream[PdfNames.Function] = _function.CosDictionary;
 			}
 		}
 

@@ -46,13 +46,13 @@ namespace Mivoza.Pdf.Graphics
             CosArray.Add(PdfNames.Separation);
             CosArray.Add(PdfNames.All);
             alternateColorSpace = new PdfCmykColorSpace();
-            CosArray.Add(alternateColorSpace.CosValue);
+            CosArray.Add(alternateColorSpace.CosObject);
 
             // The default function copies the tint t four times, giving the CMYK alternate (t, t,
             // t, t) over the domain [0, 1].
             tintTransform = new PdfPostScriptFunction { Domain = new double[] { 0, 1 }, Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 } };
             (tintTransform as PdfPostScriptFunction).PostScript = "{dup dup dup}";
-            CosArray.Add(tintTransform.CosObject);
+            CosArray.Add(tintTransform.CosDictionary);
 
             type = PdfColorSpaceType.Separation;
 
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Graphics
 
                 tintTransform = value;
                 // The array entry is replaced too, so the written object matches the property.
-                CosArray[3] = tintTransform.CosObject;
+                CosArray[3] = tintTransform.CosDictionary;
             }
         }
 
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new System.ArgumentNullException("AlternateColorSpace", "AlternateColorSpace cannot be null");
 
                 alternateColorSpace = value;
-                CosArray[2] = this.alternateColorSpace.CosValue;
+                CosArray[2] = this.alternateColorSpace.CosObject;
             }
         }
 

@@ -7,12 +7,12 @@ namespace Mivoza.Pdf.Graphics
 {
     /// <summary>
     /// Wraps one of the fourteen built-in PDF fonts. Faces whose enum value is 100 or more go
-    /// through an embedded ContextQueue instead, and every measuring and encoding member defers to
+    /// through an embedded PdfNetStandardFont (CJK font) instead, and every measuring and encoding member defers to
     /// it when it is set.
     /// </summary>
     public class PdfStandardFont : PdfFont
     {
-        private ContextQueue embeddedFont;
+        private PdfNetStandardFont embeddedFont;
         private PdfStandardFontFace fontFace;
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics
             Underline = false;
             Strikethrough = false;
             // Size and fontFace must be set before this call because CreateFontDictionary reads
-            // both. For an embedded face, Size is passed into the ContextQueue.
+            // both. For an embedded face, Size is passed into the PdfNetStandardFont.
             SelectConfig = CreateFontDictionary();
         }
 
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Graphics
             }
             else
             {
-                return embeddedFont.PrintLine(charCode);
+                return embeddedFont.GetCharWidth(charCode);
             }
         }
 
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Graphics
             PdfCosDictionaryContainer dictionary = null;
             int index = (int)fontFace;
             // Enum values below 100 are the built-in faces and get a plain Type1 dictionary.
-            // Values of 100 or more are handed to ContextQueue, which supplies its own dictionary.
+            // Values of 100 or more are handed to PdfNetStandardFont, which supplies its own dictionary.
             if (index < 100)
             {
                 dictionary = new PdfCosDictionaryContainer();
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Graphics
             }
             else
             {
-                embeddedFont = new ContextQueue(fontFace, Size);
+                embeddedFont = new PdfNetStandardFont(fontFace, Size);
                 // If the embedded font's dictionary is not a PdfCosDictionaryContainer, the cast
                 // yields null, and this method returns null.
                 dictionary = embeddedFont.SelectConfig as PdfCosDictionaryContainer;

@@ -130,9 +130,9 @@ namespace Mivoza.Pdf.Graphics
 
                     // The activeFrame field is already updated before this check, so if it throws,
                     // ActiveFrame reports a frame whose dictionary was never built.
-                    if (tiffHeader.TagsMap.ContainsKey(TiffTags.Compression))
+                    if (tiffHeader.TagsMap.ContainsKey(TiffTag.Compression))
                     {
-                        var compressionMode = (TiffCompression)(int)tiffHeader.TagsMap[TiffTags.Compression].Value;
+                        var compressionMode = (TiffCompression)(int)tiffHeader.TagsMap[TiffTag.Compression].Value;
 
                         if (compressionMode == TiffCompression.JPEG
                             || compressionMode == TiffCompression.JPEG2

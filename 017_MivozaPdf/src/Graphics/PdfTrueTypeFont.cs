@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Graphics
 					// comes from BaseFont.
 					OtfStreamParser otfStreamParser = new OtfStreamParser(fontFile2Stream.DecodedStream, 0, null);
 					ProcessXmlFile = otfStreamParser.LoadFont();
-					fontName = ProcessXmlFile.UnregisterToolbar;
+					fontName = ProcessXmlFile.DisplayName;
 				}
 				else
 				{
@@ -374,8 +374,8 @@ namespace Mivoza.Pdf.Graphics
 			this._embed = true;
 			enableTextCopy = true;
 			encoding = FunctionQueue.DeployMenuItem;
-			fontName = ProcessXmlFile.UnregisterToolbar;
-			SelectConfig = ProcessXmlFile.ViewAssistant(embed, vertical);
+			fontName = ProcessXmlFile.DisplayName;
+			SelectConfig = ProcessXmlFile.GetFontResources(embed, vertical);
 			LoadFontMetrics();
 		}
 
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Graphics
 				// recorded in the same data.
 				subsetFont = new PdfTrueTypeFont(this.SelectConfig, false);
 				subsetFont.ProcessXmlFile = _otfFont;
-				subsetFont.SelectConfig = _otfFont.ViewAssistant(true, true);
+				subsetFont.SelectConfig = _otfFont.GetFontResources(true, true);
 				subsetFont.Size = Size;
 				subsetFont.LoadFontMetrics();
 			}
@@ -493,18 +493,18 @@ namespace Mivoza.Pdf.Graphics
 					{
 						// Width is summed per glyph plus the pair kerning between neighbours, all
 						// in glyph units before scaling.
-						int glyph = _otfFont.PrintLine(text[0], fontHeader);
-						width = _otfFont.DeployClient(glyph);
+						int glyph = _otfFont.GetGlyphIndex(text[0], fontHeader);
+						width = _otfFont.GetHorizontalAdvance(glyph);
 
 						for (int i = 1; i < text.Length; i++)
 						{
 							int prevGlyph = glyph;
-							int gpgn = _otfFont.PrintLine(text[i], fontHeader);
+							int gpgn = _otfFont.GetGlyphIndex(text[i], fontHeader);
 
-							int gnWidth = _otfFont.DeployClient(gpgn);
+							int gnWidth = _otfFont.GetHorizontalAdvance(gpgn);
 							width += gnWidth;
 
-							short adj = _otfFont.CloseActivator(prevGlyph, gpgn);
+							short adj = _otfFont.GetKerning(prevGlyph, gpgn);
 							width += adj;
 
 							glyph = gpgn;
@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.Graphics
 
 					for (int i = 0; i < text.Length; i++)
 					{
-						int gid = _otfFont.PrintLine(text[i], fontHeader);
+						int gid = _otfFont.GetGlyphIndex(text[i], fontHeader);
 
 						if (gid >= 0)
 						{
@@ -587,8 +587,8 @@ namespace Mivoza.Pdf.Graphics
 
 				if (_otfFont != null)
 				{
-					int[] codePoints = _otfFont.SelectConfig(text);
-					int[] shaped = _otfFont.FreeConfig(codePoints, fontHeader);
+					int[] codePoints = _otfFont.GetSymbolCodes(text);
+					int[] shaped = _otfFont.ConvertToGlyphIndex(codePoints, fontHeader);
 
 					if (letterSpacing && shaped.Length > 1)
 					{
@@ -601,7 +601,7 @@ namespace Mivoza.Pdf.Graphics
 						{
 							int second = shaped[i];
 
-							short value = _otfFont.CloseActivator(first, second);
+							short value = _otfFont.GetKerning(first, second);
 							if (value != 0)
 							{
 								// Kerning is negated because a positive TJ number moves the next
@@ -677,14 +677,14 @@ namespace Mivoza.Pdf.Graphics
 
 				if (wordSpacingNotEmpty && text.Length > 1)
 				{
-					int firstGlyph = _otfFont.PrintLine(text[0], fontHeader);
+					int firstGlyph = _otfFont.GetGlyphIndex(text[0], fontHeader);
 					stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (firstGlyph >> 8) & 0xFF, (firstGlyph) & 0xFF);
 					for (int i = 1; i < text.Length; ++i)
 					{
-						int secondGlyph = _otfFont.PrintLine(text[i], fontHeader);
+						int secondGlyph = _otfFont.GetGlyphIndex(text[i], fontHeader);
 
 						//process kerning;
-						short value = _otfFont.CloseActivator(firstGlyph, secondGlyph);
+						short value = _otfFont.GetKerning(firstGlyph, secondGlyph);
 						if (value != 0)
 						{
 							stringBuilder.AppendFormat(CultureInfo.InvariantCulture, ">{0:0.####}<", -value);
@@ -707,7 +707,7 @@ namespace Mivoza.Pdf.Graphics
 						{
 							stringBuilder.Append(wsa);
 						}
-						int secondGlyph = _otfFont.PrintLine(text[i], fontHeader);
+						int secondGlyph = _otfFont.GetGlyphIndex(text[i], fontHeader);
 						if (secondGlyph == -1)
 						{
 							// Unmapped characters become glyph 0 so the hex string keeps four
@@ -731,7 +731,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		internal void ExtractDeployment(int[] glyphs)
 		{
-			_otfFont.GenerateDomain(glyphs);
+			_otfFont.SetUsedWideCharsFonts(glyphs);
 			if (!SplitSelection)
 			{
 				PdfCosArray widths = ((SelectConfig[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.W] as PdfCosArray;
@@ -783,7 +783,7 @@ namespace Mivoza.Pdf.Graphics
 						{
 							// Glyphs not yet covered are appended as single-width entries, so
 							// repeated calls never add a glyph twice.
-							double charWidth = _otfFont.DeployClient(charCode);
+							double charWidth = _otfFont.GetHorizontalAdvance(charCode);
 							PdfCosArray charsWidthsInfo = new PdfCosArray(new double[] { charWidth });
 							widths.Add(new PdfCosNumber(charCode));
 							widths.Add(charsWidthsInfo);
@@ -797,8 +797,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (_otfFont != null)
 			{
-				var codepoints = _otfFont.SelectConfig(text);
-				var shaped = _otfFont.FreeConfig(codepoints, fontHeader);
+				var codepoints = _otfFont.GetSymbolCodes(text);
+				var shaped = _otfFont.ConvertToGlyphIndex(codepoints, fontHeader);
 
 				ExtractDeployment(shaped);
 
@@ -806,7 +806,7 @@ namespace Mivoza.Pdf.Graphics
 				// the text extractable.
 				if (enableTextCopy)
 				{
-					_otfFont.GenerateDomain(text, fontHeader);
+					_otfFont.SetUsedWideCharsFonts(text, fontHeader);
 				}
 			}
 		}
@@ -817,7 +817,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (_otfFont != null)
 			{
-				width = (ushort)_otfFont.DeployClient(glyph);
+				width = (ushort)_otfFont.GetHorizontalAdvance(glyph);
 			}
 
 			return width;
@@ -841,7 +841,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (_otfFont != null)
 			{
-				charWidth = _otfFont.FormatDrive(glyph);
+				charWidth = _otfFont.GetHorizontalAdvance(glyph);
 			}
 
 			return charWidth;
@@ -880,8 +880,8 @@ namespace Mivoza.Pdf.Graphics
 
 			if (_otfFont != null)
 			{
-				int gid = _otfFont.PrintLine(charCode, fontHeader);
-				charWidth = _otfFont.DeployClient(gid);
+				int gid = _otfFont.GetGlyphIndex(charCode, fontHeader);
+				charWidth = _otfFont.GetHorizontalAdvance(gid);
 			}
 			else
 			{
@@ -916,10 +916,10 @@ namespace Mivoza.Pdf.Graphics
 		{
 			PdfPath drawPath = null;
 
-			int gid = _otfFont.ViewSymbol(codePoint, fontHeader);
+			int gid = _otfFont.GetGlyphIndex(codePoint, fontHeader);
 			if (gid != -1)
 			{
-				drawPath = _otfFont.RemovePlugin(gid);
+				drawPath = _otfFont.GetGlyphGeometry(gid);
 			}
 
 			return drawPath;

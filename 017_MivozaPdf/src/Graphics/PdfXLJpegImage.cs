@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         private void OnWriteData(Stream output, DirectoryDictionary entry, long length)
         {
-            entry.Writer.Write(output, entry.Data, (int)length, 0);
+            entry.QuoteResource.Write(output, entry.Data, (int)length, 0);
         }
 
         #endregion
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Width
         {
-            get { return CosBase.GetInteger("/Width", 0); }
+            get { return CosBase.InsertDrive("/Width", 0); }
             set
             {
                 if (value <= 0)
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Height
         {
-            get { return CosBase.GetInteger("/Height", 0); }
+            get { return CosBase.InsertDrive("/Height", 0); }
             set
             {
                 if (value <= 0)

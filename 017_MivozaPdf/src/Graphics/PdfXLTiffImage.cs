@@ -183,9 +183,9 @@ namespace Mivoza.Pdf.Graphics
 
             // JPEG and PackBits frames are refused before any image dictionary is built, so a
             // failed call leaves the previous dictionary in place.
-            if (tiffHeader.TagsMap.ContainsKey(TiffTags.Compression))
+            if (tiffHeader.TagsMap.ContainsKey(TiffTag.Compression))
             {
-                var compressionMode = (TiffCompression)(int)tiffHeader.TagsMap[TiffTags.Compression].Value;
+                var compressionMode = (TiffCompression)(int)tiffHeader.TagsMap[TiffTag.Compression].Value;
 
                 if (compressionMode == TiffCompression.JPEG
                     || compressionMode == TiffCompression.JPEG2

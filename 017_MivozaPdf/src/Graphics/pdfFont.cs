@@ -668,7 +668,7 @@ namespace Mivoza.Pdf.Graphics
                     if (Array.IndexOf(AddinDesigner.lastVariable, baseFont) > 0)
                     {
                         // now CJK fonts
-                        solution = new ContextQueue(fontDictionary);
+                        solution = new PdfNetStandardFont(fontDictionary);
                     }
                     else
                     {

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.LogicalStructure
             if (pageDictionary != null)
             {
                 // We need to find page in this document.
-                var pageIndex = document.Pages.BuildBuilder(pageDictionary);
+                var pageIndex = document.Pages.IndexOf(pageDictionary);
 
                 // A page dictionary that is not part of this document leaves Page null, although
                 // Pg stays in the dictionary.

@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.LogicalStructure
             set
             {
                 // Assigning null clears BBox.
-                CosDictionary[PdfNames.BBox] = (value != null) ? value.UpdateRegistry : null;
+                CosDictionary[PdfNames.BBox] = (value != null) ? value.Array : null;
             }
         }
     }

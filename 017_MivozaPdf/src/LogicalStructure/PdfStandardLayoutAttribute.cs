@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					// as if the key were absent.
 					if (background.Length == 3)
 					{
-						var componets = background.ToDoubleArray();
+						var componets = background.ReplaceContext();
 						// Components are in the 0 to 1 range and are rounded to the nearest byte,
 						// e.g. 0.5 gives 255 * 0.5 + 0.5 = 128.
 						result = new PdfRgbColor((byte)(255 * componets[0] + 0.5), (byte)(255 * componets[1] + 0.5), (byte)(255 * componets[2] + 0.5));
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				{
 					if (border.Length == 3)
 					{
-						var componets = border.ToDoubleArray();
+						var componets = border.ReplaceContext();
 						result = new PdfRgbColor((byte)(255 * componets[0] + 0.5), (byte)(255 * componets[1] + 0.5), (byte)(255 * componets[2] + 0.5));
 					}
 				}
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				{
 					if (valueReceived.Length == 3)
 					{
-						var componets = valueReceived.ToDoubleArray();
+						var componets = valueReceived.ReplaceContext();
 						result = new PdfRgbColor((byte)(255 * componets[0] + 0.5), (byte)(255 * componets[1] + 0.5), (byte)(255 * componets[2] + 0.5));
 					}
 				}
@@ -460,8 +460,8 @@ namespace Mivoza.Pdf.LogicalStructure
 					// is returned.
 					if (bBox.Length == 4)
 					{
-						bBox.ToDoubleArray();
-						result = new PdfStandardRectangle(bBox.ToDoubleArray());
+						bBox.ReplaceContext();
+						result = new PdfStandardRectangle(bBox.ReplaceContext());
 					}
 				}
 
@@ -764,7 +764,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				{
 					if (valueReceived.Length == 3)
 					{
-						var componets = valueReceived.ToDoubleArray();
+						var componets = valueReceived.ReplaceContext();
 						result = new PdfRgbColor((byte)(255 * componets[0] + 0.5), (byte)(255 * componets[1] + 0.5), (byte)(255 * componets[2] + 0.5));
 					}
 				}
@@ -978,7 +978,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
 					if (valueMultiple != null)
 					{
-						result = valueMultiple.ToDoubleArray();
+						result = valueMultiple.ReplaceContext();
 					}
 				}
 

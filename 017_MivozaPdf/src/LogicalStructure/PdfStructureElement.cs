@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.LogicalStructure
             var pageDictionary = structureElementDictionary[PdfNames.Pg] as PdfCosDictionary;
             // A page index of -1 leaves the page null, as when the Pg entry is absent or not in
             // the page list.
-            var pageIndex = document.Pages.BuildBuilder(pageDictionary);
+            var pageIndex = document.Pages.IndexOf(pageDictionary);
 
             if (pageIndex != -1)
             {
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 {
                     // For a collection, the collection records this element, and each element it
                     // holds now is reparented; other content kinds are left as they are.
-                    childrenCollection.CopyCondition = this;
+                    childrenCollection.ParentStructureElement = this;
 
                     for (var i = 0; i < childrenCollection.Count; i++)
                     {

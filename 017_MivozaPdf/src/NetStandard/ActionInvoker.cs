@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
                 this.dataFile = value;
                 if (this.dataFile != null)
                 {
-                    this.dictionary[PdfNames.D] = this.dataFile.BuildBuilder;
+                    this.dictionary[PdfNames.D] = this.dataFile.CosObject;
                 }
                 else
                 {

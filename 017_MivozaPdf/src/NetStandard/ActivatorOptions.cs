@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 			DirectoryDictionary dictionary = saveContextObj as DirectoryDictionary;
 			this.saveContextID = dictionary.SplitControl;
 			dictionary.PublishServer[this.ExtractDeployment] = dictionary.QuoteResource.Position;
-			PartitionContext.SearchPlugin(dictionary.QuoteResource, new long[] { this.ExtractDeployment });
+			StoreCollection.DisconnectBuilder(dictionary.QuoteResource, new long[] { this.ExtractDeployment });
 			dictionary.QuoteResource.Write(containerHeader, 0, optionsHeader);
 			this.NavigateCondition(dictionary, this.ExtractDeployment);
 			dictionary.QuoteResource.Write(nameAvailable, 0, managerSet);

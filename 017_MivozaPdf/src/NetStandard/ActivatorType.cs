@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     //end of array
                     case ConfigManager.firstId:
-                        result.CloneTreeNode = false;
+                        result.HideActivator = false;
                         return result;
 
                     //integer
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.NetStandard
                         Array.Copy(buffer, tempbuffer, tokenLength);
                         // Decryption is keyed by the values passed in; top-level array reads from
                         // ReadPdfObject pass 0 and 0.
-                        tempbuffer = this.pdfSecurityHandler.PrintBitmap(tempbuffer, (int)dataPosition, posLength);
+                        tempbuffer = this.pdfSecurityHandler.SortPciture(tempbuffer, (int)dataPosition, posLength);
                         // A failed decryption yields an empty string instead of failing the array.
                         if (tempbuffer == null)
                             tempbuffer = new byte[0];
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     //null
                     case ConfigManager.fontCache:
-                        result.Add(PdfCosNull.RemoveResource);
+                        result.Add(PdfCosNull.FormatNode);
                         break;
 
                     default:
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.NetStandard
                         case ConfigManager.rootNode:
                             byte[] tempbuffer = new byte[eType];
                             Array.Copy(buffer, tempbuffer, eType);
-                            tempbuffer = this.pdfSecurityHandler.PrintBitmap(tempbuffer, (int)dataPosition, posLength);
+                            tempbuffer = this.pdfSecurityHandler.SortPciture(tempbuffer, (int)dataPosition, posLength);
                             if (tempbuffer != null)
                             {
                                 newObject = new PdfCosString(OutlineSerializer.OpenDockingPane(tempbuffer, 0, tempbuffer.Length));
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.NetStandard
                             break;
 
                         case ConfigManager.fontCache:
-                            newObject = PdfCosNull.RemoveResource;
+                            newObject = PdfCosNull.FormatNode;
                             break;
 
                         case ConfigManager.lastNames:
@@ -480,14 +480,14 @@ namespace Mivoza.Pdf.NetStandard
                 case ConfigManager.rootNode:
                     byte[] tempbuffer = new byte[eType];
                     Array.Copy(buffer, tempbuffer, eType);
-                    tempbuffer = this.pdfSecurityHandler.PrintBitmap(tempbuffer, (int)objectNumber, generation);
+                    tempbuffer = this.pdfSecurityHandler.SortPciture(tempbuffer, (int)objectNumber, generation);
                     if (tempbuffer != null)
                     {
                         result = new PdfCosString(OutlineSerializer.OpenDockingPane(tempbuffer, 0, tempbuffer.Length));
                         (result as PdfCosString).BinaryValue = tempbuffer;
                     }
                     else
-                        result = PdfCosNull.RemoveResource;
+                        result = PdfCosNull.FormatNode;
                     break;
 
                 case ConfigManager.lineSet:
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
 
                 case ConfigManager.fontCache:
-                    result = PdfCosNull.RemoveResource;
+                    result = PdfCosNull.FormatNode;
                     break;
 
                 case ConfigManager.lastNames:
@@ -536,7 +536,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 //empty object
                 case ConfigManager.lockID:
-                    result = PdfCosNull.RemoveResource;
+                    result = PdfCosNull.FormatNode;
                     tokenRead = true;
                     break;
 
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.NetStandard
                 dataOffset = this.stream.Position;
                 // A missing /Length yields -1 and no data is read, but the object is still built
                 // as a stream container because the offset was recorded.
-                int streamLength = (result as PdfCosDictionary).DeleteTemplate("/Length", -1);
+                int streamLength = (result as PdfCosDictionary).InsertDrive("/Length", -1);
                 if (streamLength >= 0)
                     streamData = this.ReadStreamData(streamLength, (int)objectNumber, generation, this.pdfSecurityHandler, buffer);
             }
@@ -584,13 +584,13 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionaryContainer container = null;
                 if (dataOffset > 0)
                 {
-                    container = (result as PdfCosDictionary).ShowView();
+                    container = (result as PdfCosDictionary).FreeResource();
                     (container as PdfCosStream).InternalStream = streamData;
                     (container as PdfCosStream).DisableOutline = dataOffset;
                 }
                 else
                 {
-                    container = (result as PdfCosDictionary).DetachMethod();
+                    container = (result as PdfCosDictionary).SaveComponent();
                 }
 
                 container.FreeMenuItem = objectNumber;
@@ -626,7 +626,7 @@ namespace Mivoza.Pdf.NetStandard
             resultingStream.Position = 0;
 
             // The cast yields null if the handler returns a stream of another type.
-            resultingStream = securityHandler.PrintBitmap(resultingStream, objectNumber, generation) as PdfBlockStream;
+            resultingStream = securityHandler.SortPciture(resultingStream, objectNumber, generation) as PdfBlockStream;
 
             return resultingStream;
         }

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
             get
             {
                 PdfPortfolioDisplayMode position = PdfPortfolioDisplayMode.Details;
-                string mode = collection.AttachPciture("/View", "/D");
+                string mode = collection.SelectSolution("/View", "/D");
                 switch (mode)
                 {
                     case "/D":
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     sortInformation = value;
                     if (sortInformation != null)
-                        collection[PdfNames.Sort] = sortInformation.ChangeTemplate;
+                        collection[PdfNames.Sort] = sortInformation.UpdateRegistry;
                     else
                         collection[PdfNames.Sort] = (PdfCosObject)null;
                 }
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     attributeDefinitions = value;
                     if (attributeDefinitions != null)
-                        collection[PdfNames.Schema] = attributeDefinitions.ViewLine;
+                        collection[PdfNames.Schema] = attributeDefinitions.BuildBuilder;
                     else
                         collection[PdfNames.Schema] = (PdfCosObject)null;
                 }
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     rootFolder = value;
                     if (rootFolder != null)
-                        collection[PdfNames.Folders] = rootFolder.UnregisterResource;
+                        collection[PdfNames.Folders] = rootFolder.UpdateAspect;
                     else
                         collection[PdfNames.Folders] = (PdfCosObject)null;
                 }

@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.NetStandard
                             FunctionTable subsetter = subsetInfo.RegisterConnection as FunctionTable;
 
                             // A ToUnicode map is written only for Identity-H encoded fonts.
-                            if (font.SaveRegistry("/Encoding", "") == "/Identity-H")
+                            if (font.SelectSolution("/Encoding", "") == "/Identity-H")
                             {
                                 font["/ToUnicode"] = subsetter.ConnectBuilder();
                             }
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.NetStandard
                             bool keepBaseFontName = subsetter.ShowGroup;
                             PdfBlockStream cidSet = subsetter.ToggleAction;
 
-                            string baseFontName = font.SaveRegistry("/BaseFont", ""); // [FontName]
+                            string baseFontName = font.SelectSolution("/BaseFont", ""); // [FontName]
 
                             // When the subsetter says to keep the name, the tagged /BaseFont stays
                             // unchanged, and the descriptor's FontName below gets the same value.
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (xObject != null)
                     {
-                        if (xObject.SaveRegistry("/Subtype", "") == "/Form")
+                        if (xObject.SelectSolution("/Subtype", "") == "/Form")
                         {
                             PdfCosDictionary xObjectResources = xObject[PdfNames.Resources] as PdfCosDictionary;
 
@@ -290,8 +290,8 @@ namespace Mivoza.Pdf.NetStandard
 
             // The in-progress marker is removed only after all fonts and nested forms are done, so
             // it never stays in the written output.
-            resources.ReplaceResource("/SubsetInProgress");
-            resources.CloneTreeNode = false;
+            resources.HideServer("/SubsetInProgress");
+            resources.HideActivator = false;
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
         private string nodeToken;
         private int addressSet;
         private bool addressDisposed;
-        private ConditionDesigner containerList;
+        private DirectoryDictionary containerList;
         private PdfBlockStream nodeList;
         private PdfCosDictionary pathDisposed;
         private PdfCosDictionary colorSet;
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
             nodeList = new PdfBlockStream();
             // Objects saved through containerList are written into nodeList, the stream the
             // extracted commands go to.
-            containerList = new ConditionDesigner(0, nodeList, new StoreStream(), false);
+            containerList = new DirectoryDictionary(0, nodeList, new DomainResolver(), false);
 
             addressSet = 0;
             addressDisposed = false;
@@ -273,10 +273,10 @@ namespace Mivoza.Pdf.NetStandard
                 // for EI.
                 long imageDataLength = 0;
 
-                int width = imageDict.ClearPlugin(PdfNames.W, 0);
-                int height = imageDict.ClearPlugin(PdfNames.H, 0);
-                int bits = imageDict.ClearPlugin("/BPC", 0);
-                string colorSpace = imageDict.DisableToolbar("/CS", "/Mask");
+                int width = imageDict.InsertDrive(PdfNames.W, 0);
+                int height = imageDict.InsertDrive(PdfNames.H, 0);
+                int bits = imageDict.InsertDrive("/BPC", 0);
+                string colorSpace = imageDict.SelectSolution("/CS", "/Mask");
 
                 // The length is computed only for uncompressed layouts whose size follows from the
                 // dictionary. For example, /RGB with 8 bits and 100x50 pixels gives 15000 bytes. A
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (dictPropertyList != null)
                     {
-                        string propName = dictPropertyList.DisableToolbar("/Name", "");
+                        string propName = dictPropertyList.SelectSolution("/Name", "");
                         // This is a match on the layer whose /Name equals BuildStore. When a match
                         // is first entered (depth 0), the graphics and text state in effect is
                         // written out first, so the copied commands draw as they would in the full
@@ -606,7 +606,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                string opName = PdfContentStreamOperator.DeployBookmark(op);
+                string opName = PdfContentStreamOperator.UncheckCommand(op);
                 StoreCollection.ConnectPage(nodeList, opName + "\n");
             }
         }

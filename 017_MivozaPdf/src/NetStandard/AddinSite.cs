@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
         public AddinSite() : base()
         {
             // Written as "n g R"; it refers to a numbered object but holds no content.
-            this.idHeader = PdfCosObjectType.IndirectReference;
+            this.wrapperInstance = PdfCosObjectType.IndirectReference;
         }
 
         public AddinSite(int objectNumber, int generationNumber) : this()
@@ -55,10 +55,10 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // Serializes object as PDF object.
-        internal override void Save(NetworkManager saveContext, long objectNumber)
+        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
-            ContextSerializer.QuoteActivity(saveContext.QuoteActivity, this.objectNumber, this.generationNumber);
-            ContextSerializer.UnregisterStream(saveContext.QuoteActivity, "R");
+            StoreCollection.DisconnectBuilder(saveContext.QuoteResource, this.objectNumber, this.generationNumber);
+            StoreCollection.ConnectPage(saveContext.QuoteResource, "R");
         }
         /// <summary>
         /// Two references match only when both object and generation numbers are equal; any other

@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (playParameters[PdfNames.BE] is PdfCosDictionary bestEffort)
                         {
-                            result = bestEffort.ProcessVector("/C", false);
+                            result = bestEffort.ExitClient("/C", false);
                         }
                     }
 
@@ -156,14 +156,14 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (bestEffort[PdfNames.D] is PdfCosDictionary durationDictionary)
                             {
-                                string durationType = durationDictionary.AttachPciture("/S", "");
+                                string durationType = durationDictionary.SelectSolution("/S", "");
                                 // An /S other than /T or /F, or a /T without a timespan
                                 // dictionary, reads as -1.
                                 if (durationType == "/T")
                                 {
                                     if (durationDictionary[PdfNames.T] is PdfCosDictionary timespan)
                                     {
-                                        result = timespan.ChangeServer("/V", -1.0);
+                                        result = timespan.DeployNode("/V", -1.0);
                                     }
                                 }
                                 else if (durationType == "/F")
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.NetStandard
                         else if (value == -1.0)
                         {
                             durationDictionary = null;
-                            bestEffort.ChangeOptions("/D");
+                            bestEffort.HideServer("/D");
                         }
 
                         if (durationDictionary != null)

@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
 
                             image.IsImageMask = xObject.GetKeyValueAsBool(PdfNames.ImageMask);
-                            image.RemoveActivator = xObject;
+                            image.CosStream = xObject;
                         }
 
                         image.ImageID = xObjectName.Value;

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
             // This starts as a StoreStream handler. Callers replace it through DisconnectBuilder
             // before reading encrypted objects, because every string and stream body goes through
             // DetachNetwork.
-            securityHandler = new StoreStream();
+            securityHandler = new DomainResolver();
         }
 
         internal PdfStream ProcessView { get { return this.inputStream; } }
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.NetStandard
                     // flushed above, so nothing is lost.
                     case NetworkConverter.nodeList:
                         {
-                            arr.AttachPane = false;
+                            arr.HideActivator = false;
                             return arr;
                         }
                     case NetworkConverter.categoryInstance:
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.NetStandard
                         // The string bytes are copied first because buffer is reused by the next
                         // lexer call. If decryption yields null, the string becomes empty instead
                         // of failing the array.
-                        buf = this.securityHandler.DetachNetwork(buf, (int)objectNumber, generationNumber);
+                        buf = this.securityHandler.SortPciture(buf, (int)objectNumber, generationNumber);
                         if (buf == null)
                             buf = new byte[0];
 
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.NetStandard
                         continue;
 
                     case NetworkConverter.outputDisposed:
-                        arr.Add(PdfCosNull.IncreaseBookmark);
+                        arr.Add(PdfCosNull.FormatNode);
                         continue;
 
                     default:
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.NetStandard
                             byte[] buf = new byte[size];
                             System.Array.Copy(buffer, buf, size);
 
-                            buf = this.securityHandler.DetachNetwork(buf, (int)objectNumber, generationNumber);
+                            buf = this.securityHandler.SortPciture(buf, (int)objectNumber, generationNumber);
                             if (buf != null)
                             {
                                 // Decrypted bytes are kept in BinaryValue as well as the converted
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.NetStandard
                         // SET NULL OBJECT:
 
                         case NetworkConverter.outputDisposed:
-                            val = PdfCosNull.IncreaseBookmark;
+                            val = PdfCosNull.FormatNode;
                             break;
                         // REFERENCE:
 
@@ -518,14 +518,14 @@ namespace Mivoza.Pdf.NetStandard
                     byte[] buf = new byte[size];
                     System.Array.Copy(buffer, buf, size);
 
-                    buf = securityHandler.DetachNetwork(buf, (int)number, generation);
+                    buf = securityHandler.SortPciture(buf, (int)number, generation);
                     if (buf != null)
                     {
                         obj = new PdfCosString(TreeNodeSettings.ConnectPage(buf, 0, buf.Length));
                         (obj as PdfCosString).BinaryValue = buf;
                     }
                     else
-                        obj = PdfCosNull.IncreaseBookmark;
+                        obj = PdfCosNull.FormatNode;
 
                     break;
                 // SET BOOLEAN TRUE:
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 // SET NULL OBJECT:
                 case NetworkConverter.outputDisposed:
-                    obj = PdfCosNull.IncreaseBookmark;
+                    obj = PdfCosNull.FormatNode;
                     break;
                 // REFERENCE:
                 case NetworkConverter.categoryInstance:
@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // EMPTY OBJECT:
                 case NetworkConverter.optionsLength:
-                    obj = PdfCosNull.IncreaseBookmark;
+                    obj = PdfCosNull.FormatNode;
                     expect_token = true;
                     break;
 
@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.NetStandard
                 // -1 is the fallback when /Length is absent, and then no data is read. The offset
                 // is still positive, so a stream object is still built, with InternalStream left
                 // null.
-                int length = (obj as PdfCosDictionary).ClearPlugin("/Length", -1);
+                int length = (obj as PdfCosDictionary).InsertDrive("/Length", -1);
 
                 if (length >= 0)
                 {
@@ -636,13 +636,13 @@ namespace Mivoza.Pdf.NetStandard
                 // that has a data stream.
                 if (offset > 0)
                 {
-                    strm = (obj as PdfCosDictionary).ProcessDevice();
+                    strm = (obj as PdfCosDictionary).FreeResource();
                     (strm as PdfCosStream).InternalStream = stream;
                     (strm as PdfCosStream).ListBuilder = offset;
                 }
                 else
                 {
-                    strm = (obj as PdfCosDictionary).CheckBitmap();
+                    strm = (obj as PdfCosDictionary).SaveComponent();
                 }
                 // The object and generation numbers come from the header, so a later write can
                 // refer back to the same object.
@@ -681,7 +681,7 @@ namespace Mivoza.Pdf.NetStandard
             // start first.
             str.Position = 0;
             // The "as" cast gives null if the handler returns any other Stream type.
-            str = handler.DetachNetwork((Stream)str, objectNumber, generationNumber) as PdfBlockStream;
+            str = handler.SortPciture((Stream)str, objectNumber, generationNumber) as PdfBlockStream;
 
             return str;
         }

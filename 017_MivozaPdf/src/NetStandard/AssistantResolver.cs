@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				PdfPortfolioDisplayMode result = PdfPortfolioDisplayMode.Details;
 				// A missing or unknown View reads as Details.
-				switch (collection.DisableToolbar("/View", "/D"))
+				switch (collection.SelectSolution("/View", "/D"))
 				{
 				case "/D":
 					result = PdfPortfolioDisplayMode.Details;
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
 					sortInformation = value;
 					if (sortInformation != null)
 					{
-						collection[PdfNames.Sort] = sortInformation.ConnectPage;
+						collection[PdfNames.Sort] = sortInformation.UpdateRegistry;
 					}
 					else
 					{
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.NetStandard
 					schema = value;
 					if (schema != null)
 					{
-						collection[PdfNames.Schema] = schema.CloseAspect;
+						collection[PdfNames.Schema] = schema.BuildBuilder;
 					}
 					else
 					{
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.NetStandard
 					rootFolder = value;
 					if (rootFolder != null)
 					{
-						collection[PdfNames.Folders] = rootFolder.DisconnectBuilder;
+						collection[PdfNames.Folders] = rootFolder.UpdateAspect;
 					}
 					else
 					{

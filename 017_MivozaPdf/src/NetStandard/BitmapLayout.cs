@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
         /// With no current stream, firstStream becomes current. Otherwise it is queued and read
         /// once the current stream returns -1.
         /// </summary>
-        internal override void ClearDialog(Stream firstStream)
+        internal override void TakeHint(Stream firstStream)
         {
             if (this.stream == null)
             {

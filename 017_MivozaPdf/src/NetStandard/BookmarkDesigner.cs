@@ -26,12 +26,12 @@ namespace Mivoza.Pdf.NetStandard
 			// With a null dictionary the flag stays false and the height stays zero.
 			if (this.lastNames != null)
 			{
-				string cosName = this.lastNames.SaveRegistry("/ColorSpace", "");
+				string cosName = this.lastNames.SelectSolution("/ColorSpace", "");
 
 				childUrl = RegisterFunction(this.lastNames);
 
 				// The height is -1 when the dictionary has no Height entry.
-				queryToken = this.lastNames.DeleteTemplate(PdfNames.Height, -1);
+				queryToken = this.lastNames.InsertDrive(PdfNames.Height, -1);
 			}
 		}
 
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.NetStandard
 
 								if (iccStream != null)
 								{
-									rtn = iccStream.DeleteTemplate(PdfNames.N, 0) == 4;
+									rtn = iccStream.InsertDrive(PdfNames.N, 0) == 4;
 								}
 							}
 						}

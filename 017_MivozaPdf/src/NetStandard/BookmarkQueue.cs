@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Methods...
 
-		internal override int RemoveTextFile(int character)
+		internal override int ShowServer(int character)
 		{
 			int width = 0;
 			// Codes outside the array return 0 instead of throwing.

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override int ListPackage(int unicodeValue)
+		internal override int ShowServer(int unicodeValue)
 		{
 			double charWidth = 0d;
 			if (!logList.TryGetValue(unicodeValue, out charWidth))

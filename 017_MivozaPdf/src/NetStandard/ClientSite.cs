@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     var s6 = myStream.Seek(startPosition1 + lookupList.LookupOffsets[i], SeekOrigin.Begin);
 
-                    lookupList.Lookups[i] = DockingPaneLoader.Parse(myStream, 0, aCoverageCache);
+                    lookupList.Lookups[i] = DockingPaneLoader.ListWindow(myStream, 0, aCoverageCache);
                 }
             }
             else if (aSubstFormat1Cache != null)
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     var s7 = myStream.Seek(startPosition1 + lookupList.LookupOffsets[i], SeekOrigin.Begin);
 
-                    lookupList.Lookups[i] = QueueResolver.Parse(myStream, 0, aSubstFormat1Cache);
+                    lookupList.Lookups[i] = QueueResolver.ListWindow(myStream, 0, aSubstFormat1Cache);
                 }
             }
 

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// Indirect object wrapper: holds one contained object and writes it as "N 0 obj ... endobj".
 	/// Number assignment and saving each run at most once per save pass.
 	/// </summary>
-	internal class ClientToken : PdfCosObject, MenuItemService
+	internal class ClientToken : PdfCosObject, ProjectHelper
 	{
 		private PdfCosObject containedObject;
 
@@ -23,12 +23,17 @@ namespace Mivoza.Pdf.NetStandard
 		protected int optionsLength;
 
 		/// <summary>
+		/// Save pass id seen by ProcessObject, so the first call in a pass returns true.
+		/// </summary>
+		protected int processedUri;
+
+		/// <summary>
 		/// Creates new instance of PdfCosIndirectObject class.
 		/// </summary>
 		/// <param name="containedObject">The object that is contained by indirect object.</param>
 		internal ClientToken(PdfCosObject containedObject)
 		{
-			this.lineToken = PdfCosObjectType.CosContainer;
+			this.wrapperInstance = PdfCosObjectType.CosContainer;
 
 			this.containedObject = containedObject;
 		}
@@ -101,11 +106,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// returns objectNumber unchanged, so an object reached twice gets one number, e.g. called
 		/// with 7 twice gives 8 then 8.
 		/// </summary>
-		internal long CloseBitmap(ConditionDesigner saveContext, long objectNumber)
+		internal long CloseBitmap(DirectoryDictionary saveContext, long objectNumber)
 		{
-			if (saveContext.NavigateStub != this.previousUri)
+			if (saveContext.SplitControl != this.previousUri)
 			{
-				this.previousUri = saveContext.NavigateStub;
+				this.previousUri = saveContext.SplitControl;
 
 				this.indirectNumber = objectNumber;
 
@@ -124,47 +129,67 @@ namespace Mivoza.Pdf.NetStandard
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			// If saveContext is not a ConditionDesigner, null is passed on.
-			return CloseBitmap(saveContext as ConditionDesigner, objectNumber);
+			// If saveContext is not a DirectoryDictionary, null is passed on.
+			return CloseBitmap(saveContext as DirectoryDictionary, objectNumber);
 		}
 
 
 		/// <summary>
-		/// <see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(ConditionDesigner, long)"/> documentation.
+		/// <see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.
 		/// </summary>
-		/// <param name="saveContext"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(ConditionDesigner, long)"/> documentation.</param>
-		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(ConditionDesigner, long)"/> documentation.</param>
-		internal override void Save(ConditionDesigner saveContext, long objectNumber)
+		/// <param name="saveContext"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.</param>
+		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.</param>
+		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
 		{
 			// Writes the object only once per save pass, even when several references reach it.
-			if (saveContext.NavigateStub != this.optionsLength)
+			if (saveContext.SplitControl != this.optionsLength)
 			{
-				this.optionsLength = saveContext.NavigateStub;
+				this.optionsLength = saveContext.SplitControl;
 
 				// Records the file offset of the header for the cross-reference table; it must be
 				// taken before any byte of the object is written.
-				saveContext.LoadResource[this.indirectNumber] = saveContext.DeployProject.Position;
+				saveContext.PublishServer[this.indirectNumber] = saveContext.QuoteResource.Position;
 
 				//write indirect object header.
-				StoreCollection.DisconnectBuilder(saveContext.DeployProject, this.indirectNumber);
+				StoreCollection.DisconnectBuilder(saveContext.QuoteResource, this.indirectNumber);
 				// The generation is always written as 0.
-				StoreCollection.ConnectPage(saveContext.DeployProject, "0 obj\n");
+				StoreCollection.ConnectPage(saveContext.QuoteResource, "0 obj\n");
 				//write contained object.
 				this.DisconnectCondition.Save(saveContext, this.indirectNumber);
 				//write indirect object footer.
-				StoreCollection.ConnectPage(saveContext.DeployProject, "\nendobj\n");
+				StoreCollection.ConnectPage(saveContext.QuoteResource, "\nendobj\n");
 			}
 		}
 
 		/// <summary>
 		/// <see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Write(object, long)"/> documentation.
 		/// </summary>
-		/// <param name="saveContext"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(ConditionDesigner, long)"/> documentation.</param>
-		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(ConditionDesigner, long)"/> documentation.</param>
+		/// <param name="saveContext"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.</param>
+		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.</param>
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-			Save(saveContext as ConditionDesigner, objectNumber);
+			Save(saveContext as DirectoryDictionary, objectNumber);
+		}
+
+		public bool ProcessObject(object saveContext)
+		{
+			DirectoryDictionary context = saveContext as DirectoryDictionary;
+			bool firstInPass = this.processedUri != context.SplitControl;
+			this.processedUri = context.SplitControl;
+			return firstInPass;
+		}
+
+		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
+		{
+			this.previousUri = (saveContext as DirectoryDictionary).SplitControl;
+			this.indirectNumber = objectNumber;
+			return objectNumber + 1;
+		}
+
+		public void WriteNoCheck(object saveContext, long objectNumber)
+		{
+			Save(saveContext as DirectoryDictionary, objectNumber);
 		}
 	}
 }

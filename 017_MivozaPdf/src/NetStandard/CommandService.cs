@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Codes absent from the table use the default width, which stays 0 until set; the
 		/// fractional part is truncated.
 		/// </summary>
-		internal override int RemoveTextFile(int character)
+		internal override int ShowServer(int character)
 		{
 			// Get the width from current font widths.
 			double w = 0.0;

@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.NetStandard
             return subTable;
         }
 
-        internal override int GetSubstitution(int gid)
+        internal override int EditMenuItem(int gid)
         {
             int substitute = gid;
 
@@ -137,11 +137,11 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Overwrites the passed array in place and returns that same array.
         /// </summary>
-        internal override ushort[] BatchGetSubstitution(params ushort[] gid)
+        internal override ushort[] BatchBuildOptions(params ushort[] gid)
         {
             for (var i = 0; i < gid.Length; i++)
             {
-                gid[i] = (ushort)GetSubstitution(gid[i]);
+                gid[i] = (ushort)EditMenuItem(gid[i]);
             }
 
             return gid;

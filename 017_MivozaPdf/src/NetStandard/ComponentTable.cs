@@ -73,10 +73,10 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // An absent Subtype yields an empty string, and the leading slash of a name is
                 // stripped before conversion.
-                string stringValue = lastNames.SaveRegistry("/Subtype", "");
+                string stringValue = lastNames.SelectSolution("/Subtype", "");
                 if (stringValue.Length > 0)
                 {
-                    stringValue = AddinCollection.RegisterFunction(stringValue.Substring(1));
+                    stringValue = AddinCollection.DecodeNameToText(stringValue.Substring(1));
                 }
 
                 return stringValue;
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
 
             set
             {
-                string newValue = AddinCollection.EditClient(value);
+                string newValue = AddinCollection.EncodeTextToName(value);
                 // The name is built from the raw value, not from the converted result on the line
                 // above.
                 lastNames[PdfNames.Subtype] = new PdfCosName("/" + value);
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
                 var paramsDictionary = lastNames[PdfNames.Params] as PdfCosDictionary;
                 if (paramsDictionary != null)
                 {
-                    string value = paramsDictionary.SaveRegistry("/CreationDate", "");
+                    string value = paramsDictionary.SelectSolution("/CreationDate", "");
                     if (value != "")
                     {
                         dateTimeValue = OutlineSerializer.RegisterBookmark(value);
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.NetStandard
                 var paramsDictionary = lastNames[PdfNames.Params] as PdfCosDictionary;
                 if (paramsDictionary != null)
                 {
-                    string value = paramsDictionary.SaveRegistry("/ModDate", "");
+                    string value = paramsDictionary.SelectSolution("/ModDate", "");
                     if (value != "")
                     {
                         dateTimeValue = OutlineSerializer.RegisterBookmark(value);

@@ -818,7 +818,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        private void AllocateTemplate(System.IO.Stream stream, ConditionDesigner builder,
+        private void AllocateTemplate(System.IO.Stream stream, DirectoryDictionary builder,
             long groupBreakIndex)
         {
             QuotePciture();
@@ -837,7 +837,7 @@ namespace Mivoza.Pdf.NetStandard
             switch (_compress)
             {
                 case ControlService.categoryInstance:
-                    builder.LoadMemory.QuotePciture((int)groupBreakIndex, 0);
+                    builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 
                     for (int a = 0; a < _rstripOffset.Length; ++a)
                     {
@@ -859,13 +859,13 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 b2mConvertBuffer.Position = 0;
                                 btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
-                                builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
+                                builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                             }
                             else
                             {
                                 b2mConvertBuffer.Position = 0;
                                 btomConvertBuffer.IncreaseAssembly(rawRowData, 0, rawRowLength);
-                                builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
+                                builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                             }
 
                             rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
@@ -876,8 +876,8 @@ namespace Mivoza.Pdf.NetStandard
                     btomConvertBuffer.RemoveTextFile();
                     btomConvertBuffer.CleanEmulator();
 
-                    builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
-                    builder.LoadMemory.AllocatePlugin(builder.DeployProject);
+                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                    builder.SplitQueue.FormatDrive(builder.QuoteResource);
                     break;
                 case ControlService.optionsLength:
                 case ControlService.outputDisposed:
@@ -887,7 +887,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfMemoryStream decompressWriteStream = new PdfMemoryStream(8388608); //Reserve 8 MB for decompression buffer
                         DatabaseHelper decompressStream = new DatabaseHelper(decompressWriteStream, PathProvider.fontEnabled, BuilderSettings.outputDisposed);
 
-                        builder.LoadMemory.QuotePciture((int)groupBreakIndex, 0);
+                        builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 
                         for (int a = 0; a < _rstripOffset.Length; ++a)
                         {
@@ -918,14 +918,14 @@ namespace Mivoza.Pdf.NetStandard
                                     b2mConvertBuffer.Position = 0;
 
                                     btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
-                                    builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
+                                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                                 }
                                 else
                                 {
                                     b2mConvertBuffer.Position = 0;
 
                                     btomConvertBuffer.IncreaseAssembly(compressedRowData, 0, (int)compressedRowLength);
-                                    builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
+                                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                                 }
 
                                 rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
@@ -957,14 +957,14 @@ namespace Mivoza.Pdf.NetStandard
                                     b2mConvertBuffer.Position = 0;
 
                                     btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
-                                    builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
+                                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                                 }
                                 else
                                 {
                                     b2mConvertBuffer.Position = 0;
 
                                     int writeStreamResult = btomConvertBuffer.IncreaseAssembly(compressedRowData, 0, (int)compressedRowLength);
-                                    builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
+                                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                                 }
                             }
                         }
@@ -974,8 +974,8 @@ namespace Mivoza.Pdf.NetStandard
                         btomConvertBuffer.RemoveTextFile();
                         btomConvertBuffer.CleanEmulator();
 
-                        builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
-                        builder.LoadMemory.AllocatePlugin(builder.DeployProject);
+                        builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                        builder.SplitQueue.FormatDrive(builder.QuoteResource);
                         break;
                     }
                 case ControlService.parentUrl:
@@ -1005,7 +1005,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (_sampleMins != null)
                             unpredictorComponents += 1;
 
-                        builder.LoadMemory.QuotePciture((int)groupBreakIndex, 0);
+                        builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 
                         for (int a = 0; a < _rstripOffset.Length; ++a)
                         {
@@ -1068,13 +1068,13 @@ namespace Mivoza.Pdf.NetStandard
                                     b2mConvertBuffer.Position = 0;
 
                                     int writeSteamResult = btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
-                                    builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
+                                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                                 }
                                 else
                                 {
                                     b2mConvertBuffer.Position = 0;
                                     int writeSteamResult = btomConvertBuffer.IncreaseAssembly(unpredictedRowData, 0, (int)unpredictedRowLength);
-                                    builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
+                                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                                 }
 
                                 rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
@@ -1086,8 +1086,8 @@ namespace Mivoza.Pdf.NetStandard
                         btomConvertBuffer.RemoveTextFile();
                         btomConvertBuffer.CleanEmulator();
 
-                        builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
-                        builder.LoadMemory.AllocatePlugin(builder.DeployProject);
+                        builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                        builder.SplitQueue.FormatDrive(builder.QuoteResource);
                         break;
                     }
                 case ControlService.fontEnabled:
@@ -1136,8 +1136,8 @@ namespace Mivoza.Pdf.NetStandard
                         CcittEncoder ccittEncoder = new CcittEncoder(HideDialog, SortFunction, outputStream);
 
                         outputStream = (PdfBlockStream)ccittEncoder.Encode();
-                        outputStream = (PdfBlockStream)builder.LoadMemory.CheckTreeNode(outputStream, (int)groupBreakIndex, 0);
-                        outputStream.WriteTo(builder.DeployProject);
+                        outputStream = (PdfBlockStream)builder.SplitQueue.CheckTreeNode(outputStream, (int)groupBreakIndex, 0);
+                        outputStream.WriteTo(builder.QuoteResource);
                         break;
                     }
                 case ControlService.pathPosition:
@@ -1151,7 +1151,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private void BatchBuildFile(System.IO.Stream stream, ConditionDesigner builder,
+        private void BatchBuildFile(System.IO.Stream stream, DirectoryDictionary builder,
             long groupBreakIndex)
         {
             if (_rstripOffset == null)
@@ -1171,7 +1171,7 @@ namespace Mivoza.Pdf.NetStandard
             switch (_compress)
             {
                 case ControlService.categoryInstance:
-                    builder.LoadMemory.QuotePciture((int)groupBreakIndex, 0);
+                    builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 
                     for (int a = 0; a < _rstripOffset.Length; ++a)
                     {
@@ -1188,7 +1188,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             b2mConvertBuffer.Position = 0;
                             btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
-                            builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
+                            builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
 
                             rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
                         }
@@ -1198,8 +1198,8 @@ namespace Mivoza.Pdf.NetStandard
                     btomConvertBuffer.RemoveTextFile();
                     btomConvertBuffer.CleanEmulator();
 
-                    builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
-                    builder.LoadMemory.AllocatePlugin(builder.DeployProject);
+                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                    builder.SplitQueue.FormatDrive(builder.QuoteResource);
                     break;
                 case ControlService.optionsLength:
                 case ControlService.outputDisposed:
@@ -1209,7 +1209,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfMemoryStream decompressWriteStream = new PdfMemoryStream(8388608); //Reserve 8 MB for decompression buffer
                         DatabaseHelper decompressStream = new DatabaseHelper(decompressWriteStream, PathProvider.fontEnabled, BuilderSettings.outputDisposed);
 
-                        builder.LoadMemory.QuotePciture((int)groupBreakIndex, 0);
+                        builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 
                         for (int a = 0; a < _rstripOffset.Length; ++a)
                         {
@@ -1236,7 +1236,7 @@ namespace Mivoza.Pdf.NetStandard
                                 b2mConvertBuffer.Position = 0;
 
                                 btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
-                                builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
+                                builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
 
                                 rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
                             }
@@ -1263,7 +1263,7 @@ namespace Mivoza.Pdf.NetStandard
                                 b2mConvertBuffer.Position = 0;
 
                                 btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
-                                builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
+                                builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                             }
                         }
 
@@ -1272,8 +1272,8 @@ namespace Mivoza.Pdf.NetStandard
                         btomConvertBuffer.RemoveTextFile();
                         btomConvertBuffer.CleanEmulator();
 
-                        builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
-                        builder.LoadMemory.AllocatePlugin(builder.DeployProject);
+                        builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                        builder.SplitQueue.FormatDrive(builder.QuoteResource);
                         break;
                     }
                 case ControlService.parentUrl:
@@ -1294,7 +1294,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         var sMaxValue = HideDialog;
 
-                        builder.LoadMemory.QuotePciture((int)groupBreakIndex, 0);
+                        builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 
                         for (int a = 0; a < _rstripOffset.Length; ++a)
                         {
@@ -1352,7 +1352,7 @@ namespace Mivoza.Pdf.NetStandard
                                 b2mConvertBuffer.Position = 0;
 
                                 btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
-                                builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
+                                builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
 
                                 rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
                             }
@@ -1363,8 +1363,8 @@ namespace Mivoza.Pdf.NetStandard
                         btomConvertBuffer.RemoveTextFile();
                         btomConvertBuffer.CleanEmulator();
 
-                        builder.LoadMemory.ChangeBitmap(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.DeployProject);
-                        builder.LoadMemory.AllocatePlugin(builder.DeployProject);
+                        builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                        builder.SplitQueue.FormatDrive(builder.QuoteResource);
                         break;
                     }
                 case ControlService.pathPosition:

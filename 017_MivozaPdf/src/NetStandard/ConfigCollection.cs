@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
             set { character = value; }
         }
 
-        internal override PdfFormattedTextBlock AllocateAspect(int startIndex, int length)
+        internal override PdfFormattedTextBlock CreateSubBlock(int startIndex, int length)
         {
             // The copy keeps the character and only Text is replaced; Substring throws
             // ArgumentOutOfRangeException if startIndex plus length passes its end.

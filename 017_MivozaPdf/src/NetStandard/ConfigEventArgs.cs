@@ -63,13 +63,13 @@ namespace Mivoza.Pdf.NetStandard
 		internal PdfScreenAnnotation DeployProject
 		{
 		    // A null annotation throws here because BuildStore is read without a check.
-		    set { CosAction[PdfNames.AN] = value.BuildStore; }
+		    set { CosAction[PdfNames.AN] = value.DisposeToolbar; }
 		}
 
 		internal int LoadMemory
 	    {
             // An absent /OP reads as 0, the same value the parameterless constructor writes.
-            get { return CosAction.ClearPlugin("/OP",0); }
+            get { return CosAction.InsertDrive("/OP",0); }
 		    set { CosAction[PdfNames.OP] = new PdfCosNumber(value); }
 		} 
 		#endregion Properties block

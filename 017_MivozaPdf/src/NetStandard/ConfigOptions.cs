@@ -253,13 +253,13 @@ namespace Mivoza.Pdf.NetStandard
                 if (key < curFirstIndex)
                 {
                     (limit[0] as PdfCosNumber).Value = key;
-                    limit.AttachPane = true;
+                    limit.HideActivator = true;
                 }
 
                 if (key > curLastIndex)
                 {
                     (limit[1] as PdfCosNumber).Value = key;
-                    limit.AttachPane = true;
+                    limit.HideActivator = true;
                 }
             }
         }

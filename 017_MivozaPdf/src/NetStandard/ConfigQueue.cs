@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override int ListPackage(int unicodeValue)
+		internal override int ShowServer(int unicodeValue)
 		{
 			int charWidth = 0;
 			if (unicodeValue >= 0 && unicodeValue < logList.Length)

@@ -302,10 +302,10 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         PdfCosName key = objectOperands[0] as PdfCosName;
                         PdfContentStreamContainer pdfContentStreamContainer = base.context as PdfContentStreamContainer;
-                        PdfCosStream xObjectResource = pdfContentStreamContainer.GetXObjectResource(key);
+                        PdfCosStream xObjectResource = pdfContentStreamContainer.GetXObjectResource(key) as PdfCosStream;
                         if (xObjectResource != null)
                         {
-                            if (xObjectResource.DisableToolbar("/Subtype", null) == "/Image")
+                            if (xObjectResource.SelectSolution("/Subtype", null) == "/Image")
                             {
                                 pdfContentStreamOperator = new PdfDisplayImageXObjectOperator(objectOperands[0] as PdfCosName, xObjectResource);
                             }
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosDictionary fontResource = (base.context as PdfContentStreamContainer).GetFontResource(pdfCosName);
                             if (fontResource != null)
                             {
-                                resource = PdfFont.AllocateTemplate(fontResource);
+                                resource = PdfFont.DisconnectOptions(fontResource);
                             }
                         }
                         PdfSetTextFontAndSizeOperator pdfSetTextFontAndSizeOperator = new PdfSetTextFontAndSizeOperator(pdfCosName, doubleOperands[1], resource);
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return;
             }
-            this.transform.ShowBuilder(pdfContentStreamOperator);
+            this.transform.DeployMenuItem(pdfContentStreamOperator);
         }
     }
 }

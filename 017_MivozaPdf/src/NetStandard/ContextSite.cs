@@ -54,13 +54,13 @@ internal class ContextSite : PdfAction
   internal PdfScreenAnnotation RemovePath
   {
     // Write-only; a null annotation throws on the member access before anything is written.
-    set => CosAction[PdfNames.AN] = value.ClearQueue;
+    set => CosAction[PdfNames.AN] = value.DisposeToolbar;
   }
 
   internal int FormatAddin
   {
     // Reads OP with 0 as the fallback when the entry is absent.
-    get => CosAction.DeleteTemplate("/OP", 0);
+    get => CosAction.InsertDrive("/OP", 0);
     set => CosAction[PdfNames.OP] = new PdfCosNumber(value);
   }
 }

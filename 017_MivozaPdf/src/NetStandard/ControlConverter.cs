@@ -34,8 +34,8 @@ namespace Mivoza.Pdf.NetStandard
         internal static PdfCosDictionary LoadMenu(PdfCosDictionary dictionary)
         {
 
-            String subtype = dictionary.AttachPciture("/Subtype", "");
-            String fieldType = dictionary.AttachPciture("/FT", "");
+            String subtype = dictionary.SelectSolution("/Subtype", "");
+            String fieldType = dictionary.SelectSolution("/FT", "");
             PdfCosDictionaryContainer widget = null;
 
             PdfCosArray kids = dictionary[PdfNames.Kids] as PdfCosArray;
@@ -111,14 +111,14 @@ namespace Mivoza.Pdf.NetStandard
 
             PdfCosDictionary parent = dictionary[PdfNames.Parent] as PdfCosDictionary;
 
-            String appearance = dictionary.AttachPciture("/DA", "");
+            String appearance = dictionary.SelectSolution("/DA", "");
 
             List<PdfCosDictionary> visited = new List<PdfCosDictionary>();
             MarkVisited(visited, dictionary);
 
             while (appearance == "" && parent != null && MarkVisited(visited, parent))
             {
-                appearance = parent.AttachPciture("/DA", "");
+                appearance = parent.SelectSolution("/DA", "");
                 parent = parent[PdfNames.Parent] as PdfCosDictionary;
             }
 
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosDictionary resourceFonts = defaultResources[PdfNames.Font] as PdfCosDictionary;
                             if (resourceFonts != null)
                             {
-                                font = resourceFonts.EnablePane(names[index], null);
+                                font = resourceFonts.SelectResource(names[index], null);
                             }
                         }
 
@@ -238,8 +238,8 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosDictionaryContainer field = new PdfCosDictionaryContainer(dictionary);
             field[PdfNames.Parent] = null;
 
-            String fullName = dictionary.AttachPciture("/T", "");
-            String fieldType = dictionary.AttachPciture("/FT", "");
+            String fullName = dictionary.SelectSolution("/T", "");
+            String fieldType = dictionary.SelectSolution("/FT", "");
 
             PdfCosDictionary parent = dictionary[PdfNames.Parent] as PdfCosDictionary;
 
@@ -253,10 +253,10 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (fieldType == "")
                 {
-                    fieldType = parent.AttachPciture("/FT", "");
+                    fieldType = parent.SelectSolution("/FT", "");
                 }
 
-                String partialName = parent.AttachPciture("/T", "");
+                String partialName = parent.SelectSolution("/T", "");
 
                 // An ancestor without /T ends the walk, so neither its name nor its attributes are
                 // folded into this field.
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (fieldType == "")
                 {
-                    fieldType = parent.AttachPciture("/FT", "");
+                    fieldType = parent.SelectSolution("/FT", "");
                 }
 
                 fullName = fullName != "" ? partialName + "." + fullName : partialName;
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (field[key] == null)
                         {
-                            field[key] = parent[key].ResolveDirectory();
+                            field[key] = parent[key].ViewAssistant();
                         }
                         else if (key == "/AA" || parent[PdfNames.AA] != null)
                         {
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             foreach (String actionKey in parentActions.Keys)
                             {
-                                actions[actionKey] = parentActions[actionKey].ResolveDirectory();
+                                actions[actionKey] = parentActions[actionKey].ViewAssistant();
                             }
 
                             if (actions.Count > 0)
@@ -377,8 +377,8 @@ namespace Mivoza.Pdf.NetStandard
                         //special case. dictionary is a widget dictionary impersonating a field dictionary.
                         //has a kid with subtype widget and no FT attribute. This hierarchy is treated as a widget dictionary.
 
-                        String kidSubtype = firstKid.AttachPciture("/Subtype", "");
-                        String kidName = firstKid.AttachPciture("/T", "");
+                        String kidSubtype = firstKid.SelectSolution("/Subtype", "");
+                        String kidName = firstKid.SelectSolution("/T", "");
 
                         // A kid that is a widget with no name marks this entry as a single field
                         // whose widgets sit in /Kids, so it becomes a leaf field instead of being
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static PdfCosDictionary ReplaceBookmark(PdfCosDictionary dictionary)
         {
-            String[] names = dictionary.AttachPciture("/T", "").Split('.');
+            String[] names = dictionary.SelectSolution("/T", "").Split('.');
             PdfCosDictionary current = dictionary;
 
             dictionary[PdfNames.T] = new PdfCosString(names[names.Length - 1]);
@@ -451,12 +451,12 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static PdfField QuoteActivity(PdfCosDictionary dictionary, bool flag)
         {
-            String fieldTypeName = dictionary.AttachPciture("/FT", "");
+            String fieldTypeName = dictionary.SelectSolution("/FT", "");
             // A missing /Ff counts as 0, which makes a /Btn a check box and a /Ch a list box.
             int flags = dictionary.Allocate("/Ff", 0);
             PdfFieldType fieldType = DetachBitmap(fieldTypeName, flags);
 
-            String name = dictionary.AttachPciture("/T", "");
+            String name = dictionary.SelectSolution("/T", "");
 
             PdfField field = null;
 
@@ -575,13 +575,13 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 if (fontCache.ContainsKey("Font:HanyangSystemsGothicMedium"))
                                 {
-                                    result = fontCache["Font:HanyangSystemsGothicMedium"] as DiskProvider;
+                                    result = fontCache["Font:HanyangSystemsGothicMedium"] as PdfNetStandardFont;
                                 }
                                 else
                                 {
                                     // The new font takes the current font's size when it is first
                                     // created; later calls reuse that cached instance.
-                                    result = new DiskProvider(FunctionInvoker.colorCount, font.Size);
+                                    result = new PdfNetStandardFont(FunctionInvoker.colorCount, font.Size);
                                     fontCache["Font:HanyangSystemsGothicMedium"] = result;
                                 }
                             }
@@ -666,7 +666,7 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                     else
                                     {
-                                        result = trueTypeFont.EnableGroup();
+                                        result = trueTypeFont.ToggleSelection();
                                         fontCache[key] = result;
                                     }
                                 }
@@ -680,11 +680,11 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 if (fontCache.ContainsKey("Font:SinoTypeSongLight"))
                                 {
-                                    result = fontCache["Font:SinoTypeSongLight"] as DiskProvider;
+                                    result = fontCache["Font:SinoTypeSongLight"] as PdfNetStandardFont;
                                 }
                                 else
                                 {
-                                    result = new DiskProvider(FunctionInvoker.valuesInstance, font.Size);
+                                    result = new PdfNetStandardFont(FunctionInvoker.valuesInstance, font.Size);
                                     fontCache["Font:SinoTypeSongLight"] = result;
                                 }
                             }
@@ -701,11 +701,11 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 if (fontCache.ContainsKey("Font:KozMinProVIRegular"))
                                 {
-                                    result = fontCache["Font:KozMinProVIRegular"] as DiskProvider;
+                                    result = fontCache["Font:KozMinProVIRegular"] as PdfNetStandardFont;
                                 }
                                 else
                                 {
-                                    result = new DiskProvider(FunctionInvoker.timerLength, font.Size);
+                                    result = new PdfNetStandardFont(FunctionInvoker.timerLength, font.Size);
                                     fontCache["Font:KozMinProVIRegular"] = result;
                                 }
                             }

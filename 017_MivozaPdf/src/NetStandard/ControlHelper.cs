@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
             this.decodeParams = decodeParams;
             if ((this.decodeParams != null))
             {
-                string cs = decodeParams.AttachPciture("/ColorSpace", "");
+                string cs = decodeParams.SelectSolution("/ColorSpace", "");
                 this.invertCmyk = this.AddStore(this.decodeParams);
             }
         }

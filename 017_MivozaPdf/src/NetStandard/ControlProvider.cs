@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal override void CloseSolution()
+        internal override void SplitControl()
         {
             // A fresh output stream and operator list are prepared before Setup so each run starts
             // empty.

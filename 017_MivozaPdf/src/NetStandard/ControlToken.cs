@@ -37,10 +37,10 @@ namespace Mivoza.Pdf.NetStandard
             return "null";
         }
 
-        internal override void Save(NetworkManager saveContext, long objectNumber)
+        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
             // The tag is never written; only the keyword null is.
-            ContextSerializer.UnregisterStream(saveContext.QuoteActivity, "null");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, "null");
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 				// The F entry always follows the assigned object, and null removes it.
 				if (this._embeddedFile != null)
 				{
-					this._dictionary[PdfNames.F] = this._embeddedFile.UpdateRegistry;
+					this._dictionary[PdfNames.F] = this._embeddedFile.CosStream;
 					return;
 				}
 				this._dictionary[PdfNames.F] = null;

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <devdoc>
 		///    <para>Gets the width of the specified character.</para>
 		/// </devdoc>
-		internal override double QuoteDialog(char character)
+		public override double GetCharWidth(char character)
 		{
 			// Get the character width.
 			double width = ChangeBitmap(character);
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			var descendantFont = (LoadNetwork[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary;
 			var fontDescriptor = descendantFont[PdfNames.FontDescriptor] as PdfCosDictionary;
-			var fontName = RegistryInfo.DisconnectBuilder(fontDescriptor.DisableToolbar("/FontName", "/").Substring(1));
+			var fontName = RegistryInfo.DisconnectBuilder(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
 
 			var bbox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 			if (bbox == null)
@@ -208,15 +208,15 @@ namespace Mivoza.Pdf.NetStandard
 				bbox = new PdfCosArray(new double[] { 0.0, 0.0, 1000.0, 1000.0 });
 			}
 
-			var ascent = fontDescriptor.Search("/Ascent", 0);
-			var descent = fontDescriptor.Search("/Descent", 0);
-			var leading = fontDescriptor.Search("/Leading", 0);
-			var capHeight = fontDescriptor.Search("/CapHeight", 0);
-			var xHeight = fontDescriptor.Search("/XHeight", 0);
-			var stemv = fontDescriptor.Search("/StemV", 0);
-			var stemh = fontDescriptor.Search("/StemH", 0);
-			var avgWidth = fontDescriptor.Search("/AvgWidth", 0);
-			var maxWidth = fontDescriptor.Search("/MaxWidth", 0);
+			var ascent = fontDescriptor.DeployNode("/Ascent", 0);
+			var descent = fontDescriptor.DeployNode("/Descent", 0);
+			var leading = fontDescriptor.DeployNode("/Leading", 0);
+			var capHeight = fontDescriptor.DeployNode("/CapHeight", 0);
+			var xHeight = fontDescriptor.DeployNode("/XHeight", 0);
+			var stemv = fontDescriptor.DeployNode("/StemV", 0);
+			var stemh = fontDescriptor.DeployNode("/StemH", 0);
+			var avgWidth = fontDescriptor.DeployNode("/AvgWidth", 0);
+			var maxWidth = fontDescriptor.DeployNode("/MaxWidth", 0);
 			fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemv, stemh, avgWidth, maxWidth, bbox.DeleteGroup());
 		}
 
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region IFont implementation...
 
-		internal override double RebuildDrive
+		internal override double TestStream
 		{
 			get
 			{
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override double HideDialog
+		internal override double DeployMenuItem
 		{
 			get
 			{
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override bool SortFunction
+		internal override bool SplitSelection
 		{
 			get
 			{
@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.NetStandard
 			return fitted;
 		}
 
-		internal override byte[] ShowBuilder(string text, bool translate)
+		internal override byte[] SelectAssembly(string text, bool translate)
 		{
 			// Create the string.
 			var builder = new StringBuilder("<");
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.NetStandard
 			return AssemblyOptions.IncreaseAssembly.NavigateStub(builder.ToString());
 		}
 
-		internal override byte[] CloseRegistry(string text, double width, bool countsWords)
+		internal override byte[] UnregisterPartition(string text, double width, bool countsWords)
 		{
 			// Get words count.
 			var wordsCount = 0;
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (wordsCount > 0)
 			{
 				// Get the distance.
-				var distance = (1000.0 * (width - DetachNetwork(text))) / wordsCount / Size;
+				var distance = (1000.0 * (width - DeployClient(text))) / wordsCount / Size;
 				// The adjustment closes the hex string, adds a negative kerning number (negative
 				// widens the gap), and reopens the string before each space.
 				formatString = string.Format(System.Globalization.CultureInfo.InvariantCulture, ">-{0:0.######}<", distance);

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
                 lookup.IsValid = start + length <= stream.Length;
             }
 
-            DeleteNode(lookup, stream);
+            ReadHeader(lookup, stream);
 
             lookup.subtables = new BuilderInfo[lookup.fontCache.Length];
 
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
                     case 8:
                         continue;
                     case 1:
-                        lookup.subtables[index] = CommandTree.ListWindow(stream);
+                        lookup.subtables[index] = CommandTree.Parse(stream);
                         continue;
                     case 2:
                         lookup.subtables[index] = XmlFileTree.ListWindow(stream);

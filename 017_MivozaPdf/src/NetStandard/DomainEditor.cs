@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.NetStandard
 					case DeploymentContext.reasonCache:
 						return null;
 					case DeploymentContext.syncObjectToken:
-						array.SortImage = false;
+						array.HideActivator = false;
 						return array;
 
 					case DeploymentContext.idLength:
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard
 					case DeploymentContext.idHeader:
 						byte[] ffg = new byte[til];
 						Array.Copy(stringBuffer, ffg, til);
-						ffg = _securityHandler.DetachOutline(ffg, (int)index, size);
+						ffg = _securityHandler.SortPciture(ffg, (int)index, size);
 						// A null decrypt result becomes an empty string, so the element is kept
 						// and positions after it do not shift.
 						if (ffg == null) ffg = new byte[0];
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 
 					case DeploymentContext.timerLength:
-						array.Add(PdfCosNull.ChangeFile);
+						array.Add(PdfCosNull.FormatNode);
 						break;
 
 					default:
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.NetStandard
 						case DeploymentContext.idHeader:
 							byte[] ffg = new byte[til];
 							Array.Copy(stringBuffer, ffg, til);
-							ffg = _securityHandler.DetachOutline(ffg, (int)index, size);
+							ffg = _securityHandler.SortPciture(ffg, (int)index, size);
 							if (ffg != null)
 							{
 								value = new PdfCosString(PluginQueue.ChangeTemplate(ffg, 0, ffg.Length));
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.NetStandard
 							break;
 
 						case DeploymentContext.timerLength:
-							value = PdfCosNull.ChangeFile;
+							value = PdfCosNull.FormatNode;
 							break;
 
 						case DeploymentContext.idLength:
@@ -473,7 +473,7 @@ namespace Mivoza.Pdf.NetStandard
 				case DeploymentContext.idHeader:
 					byte[] ffg = new byte[til];
 					Array.Copy(stringBuffer, ffg, til);
-					ffg = _securityHandler.DetachOutline(ffg, (int)re, gen);
+					ffg = _securityHandler.SortPciture(ffg, (int)re, gen);
 					if (ffg != null)
 					{
 						value = new PdfCosString(PluginQueue.ChangeTemplate(ffg, 0, ffg.Length));
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						// When decryption yields null, the string becomes the null object, unlike
 						// the empty string used inside arrays and dictionaries.
-						value = PdfCosNull.ChangeFile;
+						value = PdfCosNull.FormatNode;
 					}
 					break;
 
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.NetStandard
 					break;
 
 				case DeploymentContext.timerLength:
-					value = PdfCosNull.ChangeFile;
+					value = PdfCosNull.FormatNode;
 					break;
 
 				case DeploymentContext.idLength:
@@ -533,7 +533,7 @@ namespace Mivoza.Pdf.NetStandard
 					break;
 
 				case DeploymentContext.handlerLength:
-					value = PdfCosNull.ChangeFile;
+					value = PdfCosNull.FormatNode;
 					isDictionaryEnded = true;
 					break;
 
@@ -593,13 +593,13 @@ namespace Mivoza.Pdf.NetStandard
 				// generation.
 				if (ad > 0)
 				{
-					dic = ((PdfCosDictionary)value).InsertTemplate();
+					dic = ((PdfCosDictionary)value).FreeResource();
 					((PdfCosStream)dic).InternalStream = streamData;
 					((PdfCosStream)dic).UnregisterTreeNode = ad;
 				}
 				else
 				{
-					dic = ((PdfCosDictionary)value).SelectContext();
+					dic = ((PdfCosDictionary)value).SaveComponent();
 				}
 
 				dic.CloseToolbox = re;
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.NetStandard
 			data.Position = 0;
 			// The data is rewound before decryption so the handler reads it from the start. The
 			// result is null if the handler returns anything but a PdfBlockStream.
-			data = securityHandler.DetachOutline(data, objectNumber, generation) as PdfBlockStream;
+			data = securityHandler.SortPciture(data, objectNumber, generation) as PdfBlockStream;
 
 			return data;
 		}

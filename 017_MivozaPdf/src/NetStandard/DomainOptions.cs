@@ -544,11 +544,11 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         if (smoothing.ContainsKey("Font:SinoTypeSongLight"))
                         {
-                            ifont = smoothing["Font:SinoTypeSongLight"] as ContextQueue;
+                            ifont = smoothing["Font:SinoTypeSongLight"] as PdfNetStandardFont;
                         }
                         else
                         {
-                            ifont = new ContextQueue(PluginContext.nameAvailable, iFont.Size);
+                            ifont = new PdfNetStandardFont((FunctionInvoker)PluginContext.nameAvailable, iFont.Size);
                             smoothing["Font:SinoTypeSongLight"] = ifont;
                         }
                         break;
@@ -563,11 +563,11 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         if (smoothing.ContainsKey("Font:KozMinProVIRegular"))
                         {
-                            ifont = smoothing["Font:KozMinProVIRegular"] as ContextQueue;
+                            ifont = smoothing["Font:KozMinProVIRegular"] as PdfNetStandardFont;
                         }
                         else
                         {
-                            ifont = new ContextQueue(PluginContext.sessionCollection, iFont.Size);
+                            ifont = new PdfNetStandardFont((FunctionInvoker)PluginContext.sessionCollection, iFont.Size);
                             smoothing["Font:KozMinProVIRegular"] = ifont;
                         }
                         break;
@@ -582,11 +582,11 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         if (smoothing.ContainsKey("Font:HanyangSystemsGothicMedium"))
                         {
-                            ifont = smoothing["Font:HanyangSystemsGothicMedium"] as ContextQueue;
+                            ifont = smoothing["Font:HanyangSystemsGothicMedium"] as PdfNetStandardFont;
                         }
                         else
                         {
-                            ifont = new ContextQueue(PluginContext.uriMap, iFont.Size);
+                            ifont = new PdfNetStandardFont((FunctionInvoker)PluginContext.uriMap, iFont.Size);
                             smoothing["Font:HanyangSystemsGothicMedium"] = ifont;
                         }
                         break;
@@ -807,13 +807,13 @@ namespace Mivoza.Pdf.NetStandard
                 long cLenprev = pageContent.Seek(0, SeekOrigin.End);
                 // The q ... Q pair isolates the cm transform so it does not leak into content
                 // appended after this widget.
-                PartitionContext.UpdateRegistry(pageContent, "q ");
+                StoreCollection.ConnectPage(pageContent, "q ");
                 //WidgetField have translate /Rect lower-left X and Y
                 //This matrix is preconcatenated with the matrix that maps the form’s
                 //bounding box into user space. Translating the origin this way ensures that the form’s contents will be
                 //placed within the annotation rectangle, which is used by some applications when importing forms.
-                PartitionContext.BuildBuilder(pageContent, new double[] { hscale, 0, 0, vscale, hOffset, vOffset });
-                PartitionContext.UpdateRegistry(pageContent, " cm ");
+                StoreCollection.RebuildPath(pageContent, new double[] { hscale, 0, 0, vscale, hOffset, vOffset });
+                StoreCollection.ConnectPage(pageContent, " cm ");
 
                 //fix common mistakes - name collisions
                 int nCount = 1;
@@ -823,7 +823,7 @@ namespace Mivoza.Pdf.NetStandard
                     nCount++;
                     widgetName = "/An" + nCount.ToString();
                 }
-                PartitionContext.UpdateRegistry(pageContent, widgetName + " Do Q\n");
+                StoreCollection.ConnectPage(pageContent, widgetName + " Do Q\n");
                 // The name is registered after the Do operator is written. Both use the same
                 // widgetName, so the content and the resource stay consistent.
                 xobjsDict[widgetName] = copStream;

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		public DriveStack()
 		{
-			this.lineToken = PdfCosObjectType.IndirectReference;
+			this.wrapperInstance = PdfCosObjectType.IndirectReference;
 		}
 
 		/// <summary>
@@ -76,16 +76,16 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// <see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(ConditionDesigner, long)"/> documentation.
+		/// <see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.
 		/// </summary>
-		/// <param name="saveContext"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(ConditionDesigner, long)"/> documentation.</param>
-		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(ConditionDesigner, long)"/> documentation.</param>
-		internal override void Save(ConditionDesigner saveContext, long objectNumber)
+		/// <param name="saveContext"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.</param>
+		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.</param>
+		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
 		{
-			StoreCollection.DisconnectBuilder(saveContext.DeployProject, this.objectNumber, this.generationNumber);
+			StoreCollection.DisconnectBuilder(saveContext.QuoteResource, this.objectNumber, this.generationNumber);
 
 			// Only "R" is written here; DisconnectBuilder is expected to write "N G " before it.
-			StoreCollection.ConnectPage(saveContext.DeployProject, "R");
+			StoreCollection.ConnectPage(saveContext.QuoteResource, "R");
 		}
 
 

@@ -14,13 +14,13 @@ namespace Mivoza.Pdf.NetStandard
 
 		
 		// Constructors
-		internal EditorType(Mivoza.Pdf.Content.PdfContentStreamContainer lastVariable, Mivoza.Pdf.Graphics.PdfGraphicsState valuesPosition):base(lastVariable, valuesPosition)
+		internal EditorType(Mivoza.Pdf.PdfContentStreamContainer lastVariable, Mivoza.Pdf.Graphics.PdfGraphicsState valuesPosition):base(lastVariable, valuesPosition)
 		{
 			fontHeader = new List<PdfVisualImage>();
 			formsInProgress = new HashSet<PdfCosStream>();
 		}
 
-		internal EditorType(Mivoza.Pdf.Content.PdfContentStreamContainer lastVariable):base(lastVariable)
+		internal EditorType(Mivoza.Pdf.PdfContentStreamContainer lastVariable):base(lastVariable)
 		{
 			fontHeader = new List<PdfVisualImage>();
 			formsInProgress = new HashSet<PdfCosStream>();

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
             
             this.categoryInstance.LoadMemory = false;
             
-            this.categoryInstance.LoadResource = ((categoryInstance != null) ? categoryInstance.ClearPlugin("/EarlyChange", 1) : 1);
+            this.categoryInstance.LoadResource = ((categoryInstance != null) ? categoryInstance.InsertDrive("/EarlyChange", 1) : 1);
             
             for (int i = 0; i < 256; i++)
             {
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
         
         internal void IncreaseAssembly(Stream categoryInstance, Stream fontEnabled)
         {
-            this.fontEnabled.ProcessView(categoryInstance);
+            this.fontEnabled.TakeHint(categoryInstance);
             while (!this.categoryInstance.LoadMemory)
             {
                 this.parentUrl = this.fontEnabled.ReadBits(this.rootId);

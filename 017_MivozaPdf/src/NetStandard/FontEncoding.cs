@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal EditorDesigner()
 		{
 			// The map is loaded once, when the first instance is created.
-			this.cMap = TreeNodeInvoker.UnregisterPartition("/Adobe-Japan1-UCS2");
+			this.cMap = TreeNodeInvoker.LoadEmbeded("/Adobe-Japan1-UCS2");
 		}
 
 		#endregion Constructors
@@ -150,9 +150,9 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				int length;
 				// Each step advances by the byte length the map reports for the code it matched.
-				var code = this.cMap.SearchOutline(bytes, i, out length);
+				var code = this.cMap.GetCodespaceLength(bytes, i, out length);
 
-				var customGlyph = this.cMap.AllocateAspect(code);
+				var customGlyph = this.cMap.MapCharCode(code);
 
 				// -1 from the map means the code has no Unicode text, so the glyph keeps its code
 				// with empty text.

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
 		{
-			PartitionContext.UpdateRegistry(saveContext.QuoteResource, this.value);
+			StoreCollection.ConnectPage(saveContext.QuoteResource, this.value);
 		}
 	}
 }

@@ -384,8 +384,8 @@ namespace Mivoza.Pdf.NetStandard
 				PdfExponentialFunction cloudFunction = new PdfExponentialFunction();
 				cloudFunction.Exponent = 1.0;
 				cloudFunction.Domain = new double[] {0.0, 1.0};
-				cloudFunction.C0 = list2[0].CleanPlugin;
-				cloudFunction.C1 = list2[1].CleanPlugin;
+				cloudFunction.C0 = list2[0].ShowServer;
+				cloudFunction.C1 = list2[1].ShowServer;
 				result = cloudFunction;
 				return result;
 			}
@@ -399,8 +399,8 @@ namespace Mivoza.Pdf.NetStandard
 					PdfExponentialFunction item = new PdfExponentialFunction();
 					item.Exponent = 1.0;
 					item.Domain = new double[] {0.0, 1.0};
-					item.C0 = list2[i].CleanPlugin;
-					item.C1 = list2[i + 1].CleanPlugin;
+					item.C0 = list2[i].ShowServer;
+					item.C1 = list2[i + 1].ShowServer;
 					pdfStitchingFunction.Functions.Add(item);
 					// Each piece is encoded over its own [0,1] domain.
 					list3.Add(0.0);

@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             // Runs even when the FDF catalog is missing, so a file without one fails here with a
             // null reference.
-            this.queryToken = catalog.SaveRegistry("/F", "");
+            this.queryToken = catalog.SelectSolution("/F", "");
 
             // Only a reader opened through a name owns the stream; with an empty name the caller
             // keeps it open.
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionary field = lastNames[itemIndex] as PdfCosDictionary;
                 // A field without /T contributes an empty segment, so a nameless child under "a"
                 // becomes "a.".
-                String newFieldName = field.SaveRegistry("/T", "");
+                String newFieldName = field.SelectSolution("/T", "");
 
                 if (childUrl != "")
                 {
@@ -156,12 +156,12 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     // Each flag defaults to long.MaxValue when its key is missing, matching the
                     // field defaults.
-                    fdfField.ListPackage = (long)field.ReplaceAddin("/Ff", (Int64)Int64.MaxValue);
-                    fdfField.CloseStream = (long)field.ReplaceAddin("/SetFf", (Int64)Int64.MaxValue);
-                    fdfField.ToggleDatabase = (long)field.ReplaceAddin("/ClrFf", (Int64)Int64.MaxValue);
-                    fdfField.ClearTreeNode = (long)field.ReplaceAddin("/F", (Int64)Int64.MaxValue);
-                    fdfField.ExitComponent = (long)field.ReplaceAddin("/SetF", (Int64)Int64.MaxValue);
-                    fdfField.CleanPlugin = (long)field.ReplaceAddin("/ClrF", (Int64)Int64.MaxValue);
+                    fdfField.ListPackage = (long)field.DeployNode("/Ff", (Int64)Int64.MaxValue);
+                    fdfField.CloseStream = (long)field.DeployNode("/SetFf", (Int64)Int64.MaxValue);
+                    fdfField.ToggleDatabase = (long)field.DeployNode("/ClrFf", (Int64)Int64.MaxValue);
+                    fdfField.ClearTreeNode = (long)field.DeployNode("/F", (Int64)Int64.MaxValue);
+                    fdfField.ExitComponent = (long)field.DeployNode("/SetF", (Int64)Int64.MaxValue);
+                    fdfField.CleanPlugin = (long)field.DeployNode("/ClrF", (Int64)Int64.MaxValue);
                     queryToken.Add(fdfField);
                 }
             }

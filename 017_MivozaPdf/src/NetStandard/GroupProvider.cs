@@ -12,25 +12,25 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal GroupProvider(PdfCosDictionary fontDictionary)
 		{
-			this.ToggleAction = fontDictionary;
+			this.SelectConfig = fontDictionary;
 			urlAvailable = new Dictionary<int, int>();
 			logList = 1000;
 			UpdateControl();
 		}
 
-		internal override double CleanPlugin
+		internal override double TestStream
 		{
 			get
 			{
 				double height = 750d;
 				PdfCosDictionary fontDescriptor = null;
 
-				PdfCosArray descendantFonts = this.ToggleAction[PdfNames.DescendantFonts] as PdfCosArray;
+				PdfCosArray descendantFonts = this.SelectConfig[PdfNames.DescendantFonts] as PdfCosArray;
 				fontDescriptor = ((descendantFonts[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary);
-				height = fontDescriptor.ReplaceAddin("/CapHeight", -1d);
+				height = fontDescriptor.DeployNode("/CapHeight", -1d);
 				if (height < 0d)
 				{
-					height = fontDescriptor.ReplaceAddin("/Ascent", -1d);
+					height = fontDescriptor.DeployNode("/Ascent", -1d);
 					if (height < 0d)
 					{
 						height = 750d;
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override double CleanStub
+		internal override double DeployMenuItem
 		{
 			get
 			{
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override bool NavigatePackage
+		internal override bool SplitSelection
 		{
 			get
 			{
@@ -62,13 +62,13 @@ namespace Mivoza.Pdf.NetStandard
 
 			PdfCosDictionary fontDescriptor = null;
 
-			PdfCosArray descendantFonts = this.ToggleAction[PdfNames.DescendantFonts] as PdfCosArray;
+			PdfCosArray descendantFonts = this.SelectConfig[PdfNames.DescendantFonts] as PdfCosArray;
 			if (descendantFonts != null)
 			{
 				PdfCosDictionary cidFont = descendantFonts[0] as PdfCosDictionary;
 				if (cidFont != null)
 				{
-					logList = cidFont.DeleteTemplate(PdfNames.DW, 1000);
+					logList = cidFont.InsertDrive(PdfNames.DW, 1000);
 					PdfCosArray ws = cidFont[PdfNames.W] as PdfCosArray;
 					if (ws != null)
 					{
@@ -109,34 +109,34 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (fontDescriptor != null)
 			{
-				string fontFamily = AddinCollection.RegisterFunction(fontDescriptor.SaveRegistry("/FontName", "/").Substring(1));
+				string fontFamily = AddinCollection.DecodeNameToText(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
 				PdfCosArray fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (fontBBox == null)
 				{
 					fontBBox = new PdfCosArray(new double[] { 0d, 0d, 0d, 0d });
 				}
 
-				double fontAscent = fontDescriptor.ReplaceAddin("/Ascent", 0d);
-				double fontDescent = fontDescriptor.ReplaceAddin("/Descent", 0d);
-				double fontLeading = fontDescriptor.ReplaceAddin("/Leading", 0d);
-				double fontCapHeight = fontDescriptor.ReplaceAddin("/CapHeight", 0d);
-				double fontXHeight = fontDescriptor.ReplaceAddin("/XHeight", 0d);
-				double fontStemV = fontDescriptor.ReplaceAddin("/StemV", 0d);
-				double fontStemH = fontDescriptor.ReplaceAddin("/StemH", 0d);
-				double fontAvgWidth = fontDescriptor.ReplaceAddin("/AvgWidth", 0d);
-				double fontMaxWidth = fontDescriptor.ReplaceAddin("/MaxWidth", 0d);
+				double fontAscent = fontDescriptor.DeployNode("/Ascent", 0d);
+				double fontDescent = fontDescriptor.DeployNode("/Descent", 0d);
+				double fontLeading = fontDescriptor.DeployNode("/Leading", 0d);
+				double fontCapHeight = fontDescriptor.DeployNode("/CapHeight", 0d);
+				double fontXHeight = fontDescriptor.DeployNode("/XHeight", 0d);
+				double fontStemV = fontDescriptor.DeployNode("/StemV", 0d);
+				double fontStemH = fontDescriptor.DeployNode("/StemH", 0d);
+				double fontAvgWidth = fontDescriptor.DeployNode("/AvgWidth", 0d);
+				double fontMaxWidth = fontDescriptor.DeployNode("/MaxWidth", 0d);
 
-				fontMetrics = new PdfFontMetrics(fontFamily, fontAscent, fontDescent, fontLeading, fontCapHeight, fontXHeight, fontStemV, fontStemH, fontAvgWidth, fontMaxWidth, fontBBox.NavigateMenu());
+				fontMetrics = new PdfFontMetrics(fontFamily, fontAscent, fontDescent, fontLeading, fontCapHeight, fontXHeight, fontStemV, fontStemH, fontAvgWidth, fontMaxWidth, fontBBox.ReplaceContext());
 			}
 		}
 
-		internal override byte[] ClonePackage(string text)
+		public override byte[] EncodeString(string text)
 		{
 			text = "(" + this.AddPlugin(text) + ")";
 			return ConnectionStack.FormatAddin.ProcessControl(text);
 		}
 
-		internal override double ExitComponent(char charCode)
+		public override double GetCharWidth(char charCode)
 		{
 			int charWidth = this.logList;
 			if (!urlAvailable.TryGetValue(charCode, out charWidth))

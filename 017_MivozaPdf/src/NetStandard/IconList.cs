@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
             switch (lookupType)
             {
                 case 1:
-                    return CommandTree.ListWindow(stream);
+                    return CommandTree.Parse(stream);
                 case 2:
                     return XmlFileTree.ListWindow(stream);
                 case 3:

@@ -65,8 +65,8 @@ namespace Mivoza.Pdf.NetStandard
 					}
 
 					// Security Handler
-					queryToken = Core.Security.PdfStandardSecurityHandler.RebuildStream(encrypt, documentID, masterPassword);
-					childUrl.RegisterFunction = queryToken;
+					queryToken = Core.Security.PdfStandardSecurityHandler.SaveOptions(encrypt, documentID, masterPassword);
+					childUrl.SecurityHandler = queryToken;
 				}
 			}
 		}
@@ -97,16 +97,16 @@ namespace Mivoza.Pdf.NetStandard
 					byte[] trueDocID;
 
 					// Security Handler
-					queryToken = Core.Security.PdfStandardSecurityHandler.InsertReference(encrypt, documentID, menuKey, out encrypted, out version, out permissions, out hashAlgorithm, out trueDocID);
+					queryToken = Core.Security.PdfStandardSecurityHandler.SortPath(encrypt, documentID, menuKey, out encrypted, out version, out permissions, out hashAlgorithm, out trueDocID);
 
 					switch (validationStatus)
 					{
 						case 1:
-							success = (queryToken as Core.Security.PdfStandardSecurityHandler).SplitDatabase(encrypted, version);
+							success = (queryToken as Core.Security.PdfStandardSecurityHandler).AttachPath(encrypted, version);
 							break;
 
 						case 2:
-							success = (queryToken as Core.Security.PdfStandardSecurityHandler).DeployPartition(encrypted, version);
+							success = (queryToken as Core.Security.PdfStandardSecurityHandler).HideActivator(encrypted, version);
 							break;
 					}
 				}
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			parentVariable = pagesDict.DeleteTemplate("/Count", 0);
+			parentVariable = pagesDict.InsertDrive("/Count", 0);
 			return pagesDict;
 		}
 
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.NetStandard
 				return;
 			}
 
-			kidDictionary["/Visited"] = Core.Cos.PdfCosNull.RemoveResource;
+			kidDictionary["/Visited"] = Core.Cos.PdfCosNull.FormatNode;
 
 			// Kids : "/Kids [(5 0 R) (4 0 R)]"
 			// Kids may be null, example : "/Type /Pages /Count 5 /Kids null"
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			// Count : "/Count 5"
-			int count = kidDictionary.DeleteTemplate("/Count", 0);
+			int count = kidDictionary.InsertDrive("/Count", 0);
 
 			if (kidsArray is Core.Cos.PdfCosArray)
 			{
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 					}
 
-					kidsArray.CloneTreeNode = false;
+					kidsArray.HideActivator = false;
 				}
 				else
 				{
@@ -404,8 +404,8 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			kidDictionary.ReplaceResource("/Visited");
-			kidDictionary.CloneTreeNode = false;
+			kidDictionary.HideServer("/Visited");
+			kidDictionary.HideActivator = false;
 		}
 
 
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.NetStandard
 				return;
 			}
 
-			kidDictionary["/Visited"] = Core.Cos.PdfCosNull.RemoveResource;
+			kidDictionary["/Visited"] = Core.Cos.PdfCosNull.FormatNode;
 
 			// Kids : "/Kids [(5 0 R) (4 0 R)]"
 			// Kids may be null, example : "/Type /Pages /Count 5 /Kids null"
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.NetStandard
 						Core.Cos.PdfCosDictionary parentKid = kidDictionary;
 						while (currentKid != null)
 						{
-							int count = currentKid.DeleteTemplate(Core.PdfNames.Count, 0);
+							int count = currentKid.InsertDrive(Core.PdfNames.Count, 0);
 							if (count != 0)
 							{
 								count--;
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 				}
 
-				kidsArray.CloneTreeNode = false;
+				kidsArray.HideActivator = false;
 			}
 			else
 			{
@@ -498,8 +498,8 @@ namespace Mivoza.Pdf.NetStandard
 				captionCount.Add((kidDictionary as Core.Cos.PdfCosDictionaryContainer).OriginalObjectNumber);
 			}
 
-			kidDictionary.ReplaceResource("/Visited");
-			kidDictionary.CloneTreeNode = false;
+			kidDictionary.HideServer("/Visited");
+			kidDictionary.HideActivator = false;
 		}
 
 
@@ -520,7 +520,7 @@ namespace Mivoza.Pdf.NetStandard
 				return;
 			}
 
-			kidDictionary["/Visited"] = Core.Cos.PdfCosNull.RemoveResource;
+			kidDictionary["/Visited"] = Core.Cos.PdfCosNull.FormatNode;
 
 			// Kids : "/Kids [(5 0 R) (4 0 R)]"
 			// Kids may be null, example : "/Type /Pages /Count 5 /Kids null"
@@ -555,15 +555,15 @@ namespace Mivoza.Pdf.NetStandard
 					}
 				}
 
-				kidsArray.CloneTreeNode = false;
+				kidsArray.HideActivator = false;
 			}
 			else
 			{
 				captionCount.Add((kidDictionary as Core.Cos.PdfCosDictionaryContainer).OriginalObjectNumber);
 			}
 
-			kidDictionary.ReplaceResource("/Visited");
-			kidDictionary.CloneTreeNode = false;
+			kidDictionary.HideServer("/Visited");
+			kidDictionary.HideActivator = false;
 		}
 
 
@@ -578,7 +578,7 @@ namespace Mivoza.Pdf.NetStandard
 					continue;
 				}
 
-				if (logList[i].ProcessControl != null)
+				if (logList[i].SourceFile != null)
 				{
 					continue;
 				}
@@ -588,9 +588,9 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					case 'n':               // normal
 						lastNames.Seek(logList[i].EditClient, System.IO.SeekOrigin.Begin);
-						logList[i].ProcessControl = childUrl.RemovePath(currentOutput);
+						logList[i].SourceFile = childUrl.ReadIndirectObject(currentOutput);
 
-						Core.Cos.PdfCosStream stream = logList[i].ProcessControl as Core.Cos.PdfCosStream;
+						Core.Cos.PdfCosStream stream = logList[i].SourceFile as Core.Cos.PdfCosStream;
 						if (stream == null)
 						{
 							break;
@@ -617,13 +617,13 @@ namespace Mivoza.Pdf.NetStandard
 						if (length == null)
 						{
 							// Length is unavailable, estimate it from image size
-							int width = stream.DeleteTemplate(Core.PdfNames.Width, 0);
-							int height = stream.DeleteTemplate(Core.PdfNames.Height, 0);
+							int width = stream.InsertDrive(Core.PdfNames.Width, 0);
+							int height = stream.InsertDrive(Core.PdfNames.Height, 0);
 							length = new Core.Cos.PdfCosNumber(width * height * 3);
 						}
 
 						lastNames.Seek(stream.DisableOutline, System.IO.SeekOrigin.Begin);
-						stream.InternalStream = childUrl.FormatAddin((int)length.Value, (int)stream.FreeMenuItem, (int)stream.RebuildStream, queryToken, currentOutput);
+						stream.InternalStream = childUrl.ReadStreamData((int)length.Value, (int)stream.FreeMenuItem, (int)stream.RebuildStream, queryToken, currentOutput);
 						break;
 
 					case 'o':               // compressed in object stream
@@ -633,7 +633,7 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 
 					case 'f':               // free
-						logList[i].ProcessControl = Core.Cos.PdfCosNull.RemoveResource;
+						logList[i].SourceFile = Core.Cos.PdfCosNull.FormatNode;
 						break;
 				}
 			}
@@ -900,7 +900,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 
 					// Clear object cache
-					this.logList[objNum].ProcessControl = null;
+					this.logList[objNum].SourceFile = null;
 
 					Core.Cos.PdfCosArray parentContentsContainer = new Core.Cos.PdfCosArray();
 					parentContentsContainer.Add(indirectRef);
@@ -959,7 +959,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 
 					// Clear modified flag (e.g for implicit references)
-					resourcesDictionary.CloneTreeNode = false;
+					resourcesDictionary.HideActivator = false;
 				}
 				else
 				{
@@ -973,7 +973,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			// Clear modified flag (e.g for memory refereces)
-			result.CloneTreeNode = false;
+			result.HideActivator = false;
 			return result;
 		}
 
@@ -1067,7 +1067,7 @@ namespace Mivoza.Pdf.NetStandard
 							break;
 						}
 
-						Core.Cos.PdfCosDictionary parent = reference.ProcessControl as Core.Cos.PdfCosDictionary;
+						Core.Cos.PdfCosDictionary parent = reference.SourceFile as Core.Cos.PdfCosDictionary;
 						if (parent == null)
 						{
 							break;
@@ -1099,12 +1099,12 @@ namespace Mivoza.Pdf.NetStandard
 									break;
 								}
 
-								if (parentDictionaryRef.ProcessControl == null)
+								if (parentDictionaryRef.SourceFile == null)
 								{
-									parentDictionaryRef.ProcessControl = ReplaceActivator(parentReference, queryToken) as Core.Cos.PdfCosArray;
+									parentDictionaryRef.SourceFile = ReplaceActivator(parentReference, queryToken) as Core.Cos.PdfCosArray;
 								}
 
-								parentAttribute = parentDictionaryRef.ProcessControl as Core.Cos.PdfCosArray;
+								parentAttribute = parentDictionaryRef.SourceFile as Core.Cos.PdfCosArray;
 							}
 						}
 
@@ -1147,7 +1147,7 @@ namespace Mivoza.Pdf.NetStandard
 							break;
 						}
 
-						Core.Cos.PdfCosDictionary parent = reference.ProcessControl as Core.Cos.PdfCosDictionary;
+						Core.Cos.PdfCosDictionary parent = reference.SourceFile as Core.Cos.PdfCosDictionary;
 						if (parent == null)
 						{
 							break;
@@ -1179,12 +1179,12 @@ namespace Mivoza.Pdf.NetStandard
 									break;
 								}
 
-								if (parentDictionaryRef.ProcessControl == null)
+								if (parentDictionaryRef.SourceFile == null)
 								{
-									parentDictionaryRef.ProcessControl = ReplaceActivator(parentReference, queryToken) as Core.Cos.PdfCosArray;
+									parentDictionaryRef.SourceFile = ReplaceActivator(parentReference, queryToken) as Core.Cos.PdfCosArray;
 								}
 
-								parentRotate = parentDictionaryRef.ProcessControl as Core.Cos.PdfCosNumber;
+								parentRotate = parentDictionaryRef.SourceFile as Core.Cos.PdfCosNumber;
 							}
 						}
 
@@ -1227,7 +1227,7 @@ namespace Mivoza.Pdf.NetStandard
 							break;
 						}
 
-						Core.Cos.PdfCosDictionary parent = reference.ProcessControl as Core.Cos.PdfCosDictionary;
+						Core.Cos.PdfCosDictionary parent = reference.SourceFile as Core.Cos.PdfCosDictionary;
 						if (parent == null)
 						{
 							break;
@@ -1425,7 +1425,7 @@ namespace Mivoza.Pdf.NetStandard
 			int bytesRead = lastNames.Read(currentOutput, 0, 1024); // or Header length
 
 			byte[] pdfHeader = new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2D };
-			int pdfStart = AddinCollection.CheckDialog(currentOutput, 0, pdfHeader);
+			int pdfStart = AddinCollection.BoyarMoore(currentOutput, 0, pdfHeader);
 			if (pdfStart >= 0)
 			{
 				lineSet = BitmapEditor.FormatAddin.IncreaseTreeNode(currentOutput, pdfStart + 5, 3);
@@ -1449,12 +1449,12 @@ namespace Mivoza.Pdf.NetStandard
 
 				for (int i = bytesRead - startxrefKey.Length; i >= 0; i--)
 				{
-					if (AddinCollection.OpenDockingPane(endBuffer, i, startxrefKey, 0, startxrefKey.Length))
+					if (AddinCollection.CompareBytes(endBuffer, i, startxrefKey, 0, startxrefKey.Length))
 					{
 						i += 9; // Skip startxref	
 
 						// Check for EOLs
-						while (i < bytesRead && AddinCollection.HideDisk(endBuffer[i])) i++;
+						while (i < bytesRead && AddinCollection.IsWhiteSpaceCharacter(endBuffer[i])) i++;
 
 						int startIndex = i;
 
@@ -1515,7 +1515,7 @@ namespace Mivoza.Pdf.NetStandard
 			bool result = false;
 			lastNames.Seek(requestedPosition, System.IO.SeekOrigin.Begin);
 			int c = lastNames.ReadByte();
-			while (AddinCollection.HideDisk(c))
+			while (AddinCollection.IsWhiteSpaceCharacter(c))
 			{
 				c = lastNames.ReadByte();
 			}
@@ -1542,8 +1542,8 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			byte[] iconKey = new byte[] { 0x78, 0x72, 0x65, 0x66 }; //xref
 
-			int iconLength = lastNames.CleanPlugin(cachedBuffer); // reset buffer
-			if (AddinCollection.CheckDialog(cachedBuffer, 0, iconKey) == -1)
+			int iconLength = lastNames.ReadLine(cachedBuffer); // reset buffer
+			if (AddinCollection.BoyarMoore(cachedBuffer, 0, iconKey) == -1)
 			{
 				return false;
 			}
@@ -1553,7 +1553,7 @@ namespace Mivoza.Pdf.NetStandard
 			// Register entries
 			while (true)
 			{
-				childUrl.EditClient.EditClient();
+				childUrl.Parser.EditClient();
 				value = lastNames.Peek();
 				if (value < '0' || value > '9')
 				{
@@ -1561,7 +1561,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 
 				// Start xref
-				iconLength = childUrl.EditClient.RemovePath(cachedBuffer, out tag);
+				iconLength = childUrl.Parser.RemovePath(cachedBuffer, out tag);
 				if (tag != ConfigManager.lastNames)
 				{
 					return false;
@@ -1570,7 +1570,7 @@ namespace Mivoza.Pdf.NetStandard
 				int startXref = (int)OutlineSerializer.ClearDialog(cachedBuffer, 0, iconLength);
 
 				// Count
-				iconLength = childUrl.EditClient.RemovePath(cachedBuffer, out tag);
+				iconLength = childUrl.Parser.RemovePath(cachedBuffer, out tag);
 				if (tag != ConfigManager.lastNames)
 				{
 					return false;
@@ -1591,7 +1591,7 @@ namespace Mivoza.Pdf.NetStandard
 				for (int i = startXref; i < startXref + count; i++)
 				{
 					// Offset
-					iconLength = childUrl.EditClient.RemovePath(cachedBuffer, out tag);
+					iconLength = childUrl.Parser.RemovePath(cachedBuffer, out tag);
 					if (tag != ConfigManager.lastNames)
 					{
 						return false;
@@ -1600,7 +1600,7 @@ namespace Mivoza.Pdf.NetStandard
 					long registryUrl = (long)OutlineSerializer.ClearDialog(cachedBuffer, 0, iconLength);
 
 					// Generation
-					iconLength = childUrl.EditClient.RemovePath(cachedBuffer, out tag);
+					iconLength = childUrl.Parser.RemovePath(cachedBuffer, out tag);
 					if (tag != ConfigManager.lastNames)
 					{
 						return false;
@@ -1609,7 +1609,7 @@ namespace Mivoza.Pdf.NetStandard
 					int coloringPortMouseDown = (int)OutlineSerializer.ClearDialog(cachedBuffer, 0, iconLength);
 
 					// n/f
-					iconLength = childUrl.EditClient.RemovePath(cachedBuffer, out tag);
+					iconLength = childUrl.Parser.RemovePath(cachedBuffer, out tag);
 
 					char installationStatus = (char)cachedBuffer[0];
 
@@ -1628,27 +1628,27 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			// Trailer keyword
-			iconLength = childUrl.EditClient.RemovePath(cachedBuffer, out tag);
+			iconLength = childUrl.Parser.RemovePath(cachedBuffer, out tag);
 			if (tag != ConfigManager.variableInitialized)
 			{
 				return false;
 			}
 
 			// Start trailer section
-			iconLength = childUrl.EditClient.RemovePath(cachedBuffer, out tag);
+			iconLength = childUrl.Parser.RemovePath(cachedBuffer, out tag);
 			if (tag != ConfigManager.node)
 			{
 				return false;
 			}
 
 			// Trailer section start - read it
-			Core.Cos.PdfCosDictionary trailerDictionary = childUrl.ProcessControl(cachedBuffer, 0, 0);
+			Core.Cos.PdfCosDictionary trailerDictionary = childUrl.ReadDictionaryObject(cachedBuffer, 0, 0);
 			if (trailerDictionary == null)
 			{
 				return false;
 			}
 
-			Core.Cos.PdfCosStream trailer = trailerDictionary.ShowView();
+			Core.Cos.PdfCosStream trailer = trailerDictionary.FreeResource();
 			pathEnabled.Add(trailer);
 			return true;
 		}
@@ -1662,7 +1662,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Xref stream present
 			// Stream must be dictionary
-			Core.Cos.PdfCosStream stream = childUrl.RemovePath(cachedBuffer) as Core.Cos.PdfCosStream;
+			Core.Cos.PdfCosStream stream = childUrl.ReadIndirectObject(cachedBuffer) as Core.Cos.PdfCosStream;
 			if (stream != null)
 			{
 				variableInitialized = true;
@@ -1670,7 +1670,7 @@ namespace Mivoza.Pdf.NetStandard
 				// Add as trailer
 				pathEnabled.Add(stream);
 
-				int size = stream.DeleteTemplate("/Size", 0);
+				int size = stream.InsertDrive("/Size", 0);
 				if (size < 0)
 				{
 					return false;
@@ -1688,9 +1688,9 @@ namespace Mivoza.Pdf.NetStandard
 				Core.Cos.PdfCosArray wArray = stream["/W"] as Core.Cos.PdfCosArray;
 				if (wArray != null)
 				{
-					int w1 = wArray.DisposeStub(0);
-					int w2 = wArray.DisposeStub(1);
-					int w3 = wArray.DisposeStub(2);
+					int w1 = wArray.SortActivator(0);
+					int w2 = wArray.SortActivator(1);
+					int w3 = wArray.SortActivator(2);
 
 					Core.PdfBlockStream decodedStream = stream.DecodedStream as Core.PdfBlockStream;
 
@@ -1704,8 +1704,8 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						for (int i = 0; i < index.Length; i += 2)
 						{
-							int iFirst = index.DisposeStub(i);
-							int iSize = index.DisposeStub(i + 1);
+							int iFirst = index.SortActivator(i);
+							int iSize = index.SortActivator(i + 1);
 							if (iFirst < 0 || iSize < 0 || (long)iFirst + iSize > int.MaxValue)
 							{
 								return false;
@@ -1810,14 +1810,14 @@ namespace Mivoza.Pdf.NetStandard
 				LineProvider registry = logList[objectNumber];
 				if (registry != null)
 				{
-					result = registry.ProcessControl;
+					result = registry.SourceFile;
 					if (result == null)
 					{
 						switch (registry.RegisterBookmark)
 						{
 							case 'n':       // normal
 								lastNames.Seek(registry.EditClient, System.IO.SeekOrigin.Begin);
-								result = childUrl.RemovePath(currentOutput);
+								result = childUrl.ReadIndirectObject(currentOutput);
 
 								if (result is Core.Cos.PdfCosStream)
 								{
@@ -1835,7 +1835,7 @@ namespace Mivoza.Pdf.NetStandard
 												{
 													// Must not store position, as it may be overwritten later
 													lastNames.Seek(stream.DisableOutline, System.IO.SeekOrigin.Begin);
-													stream.InternalStream = childUrl.FormatAddin((int)length.Value, (int)stream.FreeMenuItem, (int)stream.RebuildStream, security, currentOutput);
+													stream.InternalStream = childUrl.ReadStreamData((int)length.Value, (int)stream.FreeMenuItem, (int)stream.RebuildStream, security, currentOutput);
 												}
 											}
 										}
@@ -1849,24 +1849,24 @@ namespace Mivoza.Pdf.NetStandard
 								ListToolbox(stmObj, (int)objectNumber);
 
 								// Verify results
-								result = logList[objectNumber].ProcessControl;
+								result = logList[objectNumber].SourceFile;
 								Core.Cos.PdfCosDictionary resultDictionary = result as Core.Cos.PdfCosDictionary;
 								if (resultDictionary != null)
 								{
 									Core.Cos.PdfCosDictionaryContainer aux = new Core.Cos.PdfCosDictionaryContainer(resultDictionary);
 									aux.FreeMenuItem = objectNumber;
 									aux.OriginalObjectNumber = objectNumber;
-									logList[objectNumber].ProcessControl = aux;
+									logList[objectNumber].SourceFile = aux;
 									result = aux;
 								}
 								break;
 
 							case 'f':       // free
-								result = Core.Cos.PdfCosNull.RemoveResource;
+								result = Core.Cos.PdfCosNull.FormatNode;
 								break;
 						}
 
-						registry.ProcessControl = result;
+						registry.SourceFile = result;
 					}
 				}
 			}
@@ -1877,8 +1877,8 @@ namespace Mivoza.Pdf.NetStandard
 
 		private void ListToolbox(Core.Cos.PdfCosStream objectStreamContainer, int requestedObject)
 		{
-			int n = objectStreamContainer.DeleteTemplate("/N", 0);
-			int firstOffset = objectStreamContainer.DeleteTemplate("/First", 0);
+			int n = objectStreamContainer.InsertDrive("/N", 0);
+			int firstOffset = objectStreamContainer.InsertDrive("/First", 0);
 
 			int[] objectOffsets = new int[n];
 			int[] objectNumbers = new int[n];
@@ -1888,13 +1888,13 @@ namespace Mivoza.Pdf.NetStandard
 			ConfigManager f = ConfigManager.fontCache;
 			for (int i = 0; i < n; i++)
 			{
-				int readBytes = decodedParser.EditClient.RemovePath(currentOutput, out f);
+				int readBytes = decodedParser.Parser.RemovePath(currentOutput, out f);
 				if (f == ConfigManager.lastNames)
 				{
 					objectNumbers[i] = (int)OutlineSerializer.ClearDialog(currentOutput, 0, readBytes);
 				}
 
-				readBytes = decodedParser.EditClient.RemovePath(currentOutput, out f);
+				readBytes = decodedParser.Parser.RemovePath(currentOutput, out f);
 				if (f == ConfigManager.lastNames)
 				{
 					objectOffsets[i] = (int)OutlineSerializer.ClearDialog(currentOutput, 0, readBytes);
@@ -1910,14 +1910,14 @@ namespace Mivoza.Pdf.NetStandard
 				}
 
 				decodedStream.Seek(firstOffset + objectOffsets[i], System.IO.SeekOrigin.Begin);
-				Core.Cos.PdfCosObject obj = decodedParser.CloseSolution(currentOutput, objectNumbers[i]);
+				Core.Cos.PdfCosObject obj = decodedParser.ReadPdfObject(currentOutput, objectNumbers[i]);
 
 				// Assign to object reference
 				if (logList[objectNumbers[i]].RegisterBookmark == 'o')
 				{
 					if (logList[objectNumbers[i]].EditClient == objectStreamContainer.FreeMenuItem)
 					{
-						logList[objectNumbers[i]].ProcessControl = obj;
+						logList[objectNumbers[i]].SourceFile = obj;
 					}
 				}
 			}
@@ -1938,19 +1938,19 @@ namespace Mivoza.Pdf.NetStandard
 					continue;
 				}
 
-				if (logList[i].ProcessControl == null)
+				if (logList[i].SourceFile == null)
 				{
 					continue;
 				}
 
-				Core.Cos.PdfCosObjectType t = logList[i].ProcessControl.Type;
+				Core.Cos.PdfCosObjectType t = logList[i].SourceFile.Type;
 				if (t == Core.Cos.PdfCosObjectType.Cos || t == Core.Cos.PdfCosObjectType.Dictionary)
 				{
-					DeleteTemplate(logList[i].ProcessControl as Core.Cos.PdfCosDictionary);
+					DeleteTemplate(logList[i].SourceFile as Core.Cos.PdfCosDictionary);
 				}
 				else if (t == Core.Cos.PdfCosObjectType.Array)
 				{
-					SaveRegistry(logList[i].ProcessControl as Core.Cos.PdfCosArray);
+					SaveRegistry(logList[i].SourceFile as Core.Cos.PdfCosArray);
 				}
 			}
 		}
@@ -1966,7 +1966,7 @@ namespace Mivoza.Pdf.NetStandard
 						Core.Cos.PdfCosObject obj = ReplaceActivator(container[key] as GroupScope, queryToken);
 						if (obj == null)
 						{
-							obj = Core.Cos.PdfCosNull.RemoveResource;
+							obj = Core.Cos.PdfCosNull.FormatNode;
 						}
 
 						container[key] = obj;
@@ -1995,7 +1995,7 @@ namespace Mivoza.Pdf.NetStandard
 						Core.Cos.PdfCosObject obj = ReplaceActivator(array[i] as GroupScope, queryToken);
 						if (obj == null)
 						{
-							obj = Core.Cos.PdfCosNull.RemoveResource;
+							obj = Core.Cos.PdfCosNull.FormatNode;
 						}
 
 						array[i] = obj;
@@ -2043,7 +2043,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private Core.Cos.PdfCosDictionary ReplaceResource(Core.Cos.PdfCosDictionary dict, int targetPageIndex, ref int currentPageIndex)
 		{
-			if (dict.SaveRegistry("/Type", string.Empty) == "/Page" || dict[Core.PdfNames.Kids] == null)
+			if (dict.SelectSolution("/Type", string.Empty) == "/Page" || dict[Core.PdfNames.Kids] == null)
 			{
 				if (targetPageIndex == currentPageIndex)
 				{
@@ -2051,7 +2051,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			int count = dict.DeleteTemplate("/Count", 1);
+			int count = dict.InsertDrive("/Count", 1);
 
 			if (targetPageIndex >= currentPageIndex && targetPageIndex < currentPageIndex + count)
 			{
@@ -2123,7 +2123,7 @@ namespace Mivoza.Pdf.NetStandard
 							if (item.Type == Core.Cos.PdfCosObjectType.Cos && readLinearizedXref)
 							{
 								(item as Core.Cos.PdfCosDictionaryContainer).FreeMenuItem = 0;
-								(item as Core.Cos.PdfCosDictionaryContainer).CloneTreeNode = true;
+								(item as Core.Cos.PdfCosDictionaryContainer).HideActivator = true;
 							}
 
 							Core.Cos.PdfCosDictionary dict = item as Core.Cos.PdfCosDictionary;
@@ -2145,7 +2145,7 @@ namespace Mivoza.Pdf.NetStandard
 										{
 											item = item as Core.Cos.PdfCosDictionaryContainer;
 											itemType = Core.Cos.PdfCosObjectType.Dictionary;
-											string type = (item as Core.Cos.PdfCosDictionary).SaveRegistry("/Type", string.Empty);
+											string type = (item as Core.Cos.PdfCosDictionary).SelectSolution("/Type", string.Empty);
 											if (type == "/Page" || type == "/Pages")
 											{
 												itemType = Core.Cos.PdfCosObjectType.IndirectReference;
@@ -2162,7 +2162,7 @@ namespace Mivoza.Pdf.NetStandard
 							}
 
 							// Reset memory flag for implicit writing of modified containers
-							dict.CloneTreeNode = false;
+							dict.HideActivator = false;
 							break;
 						}
 
@@ -2182,7 +2182,7 @@ namespace Mivoza.Pdf.NetStandard
 									{
 										if (item.Type == Core.Cos.PdfCosObjectType.Cos)
 										{
-											if ((item as Core.Cos.PdfCosDictionary).SaveRegistry("/Type", string.Empty) != "/Page")
+											if ((item as Core.Cos.PdfCosDictionary).SelectSolution("/Type", string.Empty) != "/Page")
 											{
 												arr[i] = item;
 												itemType = Core.Cos.PdfCosObjectType.Dictionary;
@@ -2203,7 +2203,7 @@ namespace Mivoza.Pdf.NetStandard
 							}
 
 							// Reset memory flag for implicit writing of modified containers
-							arr.CloneTreeNode = false;
+							arr.HideActivator = false;
 							break;
 						}
 				}
@@ -2227,7 +2227,7 @@ namespace Mivoza.Pdf.NetStandard
 			// Check file header ... PDFxx version again
 			lastNames.Position = offset; // restore state
 			byte[] pdfHeader = new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2D };
-			int pdfStart = AddinCollection.CheckDialog(currentOutput, 0, pdfHeader);
+			int pdfStart = AddinCollection.BoyarMoore(currentOutput, 0, pdfHeader);
 
 			if (pdfStart >= 0)
 			{
@@ -2254,7 +2254,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				offset = lastNames.Position;
 
-				num = childUrl.EditClient.RemovePath(currentOutput, out tag);
+				num = childUrl.Parser.RemovePath(currentOutput, out tag);
 				if (tag == ConfigManager.lastNames)
 				{
 					// Save previous numbers and offsets
@@ -2326,7 +2326,7 @@ namespace Mivoza.Pdf.NetStandard
 				if (tag == ConfigManager.node)
 				{
 					// read this and get position
-					Core.Cos.PdfCosDictionary dict = childUrl.ProcessControl(currentOutput, 0, 0);
+					Core.Cos.PdfCosDictionary dict = childUrl.ReadDictionaryObject(currentOutput, 0, 0);
 
 					if (dict[Core.PdfNames.Encrypt] != null)
 					{
@@ -2403,17 +2403,17 @@ namespace Mivoza.Pdf.NetStandard
 			Core.Cos.PdfCosDictionary dict = null;
 
 			// Read object header
-			int readBytes = childUrl.EditClient.RemovePath(currentOutput, out tag);
+			int readBytes = childUrl.Parser.RemovePath(currentOutput, out tag);
 			if (tag == ConfigManager.node)
 			{
 				// Read object in workspace
-				dict = childUrl.ProcessControl(currentOutput, 0, 0);
+				dict = childUrl.ReadDictionaryObject(currentOutput, 0, 0);
 				if (dict == null)
 				{
 					throw new Core.Exceptions.PdfInvalidDataException("Cannot parse dictionary.");
 				}
 
-				if (dict.SaveRegistry("/Type", string.Empty) == "/XRef")
+				if (dict.SelectSolution("/Type", string.Empty) == "/XRef")
 				{
 					// Document should not contain more than 1 Encrypt/ID/Info/Root trailers
 					if (dict[Core.PdfNames.Encrypt] != null)
@@ -2428,7 +2428,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 
 				// Stream length is stored as /Length entry inside dictionary per definition
-				streamLength = dict.DeleteTemplate("/Length", 0);
+				streamLength = dict.InsertDrive("/Length", 0);
 
 				// Length stored as reference cannot be resolved yet
 				if (streamLength == 0 && dict[Core.PdfNames.Length] is GroupScope)
@@ -2439,7 +2439,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			while (tag != ConfigManager.keywordsHandle && tag != ConfigManager.lockID && tag != ConfigManager.currentOutput && tag != ConfigManager.parentVariable)
 			{
-				childUrl.EditClient.RemovePath(currentOutput, out tag);
+				childUrl.Parser.RemovePath(currentOutput, out tag);
 			}
 
 			if (tag == ConfigManager.keywordsHandle)
@@ -2466,7 +2466,7 @@ namespace Mivoza.Pdf.NetStandard
 					lastNames.Position = streamContentStart + streamLength;
 
 					// Read next token and check for 'endstream' keyword beginning
-					childUrl.EditClient.RemovePath(currentOutput, out tag);
+					childUrl.Parser.RemovePath(currentOutput, out tag);
 					if (tag != ConfigManager.urlAvailable)
 					{
 						// Track bad length
@@ -2482,7 +2482,7 @@ namespace Mivoza.Pdf.NetStandard
 						lastNames.Read(currentOutput, 0, limit);
 
 						// Find streamEndKeyword or indirectEndKeyword
-						while (!AddinCollection.OpenDockingPane(currentOutput, 0, streamEndKeyword, 0, limit) && !AddinCollection.OpenDockingPane(currentOutput, 0, indirectEndKeyword, 0, limit))
+						while (!AddinCollection.CompareBytes(currentOutput, 0, streamEndKeyword, 0, limit) && !AddinCollection.CompareBytes(currentOutput, 0, indirectEndKeyword, 0, limit))
 						{
 							int next = lastNames.ReadByte();
 							if (next == -1)
@@ -2518,7 +2518,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (rootReference != null)
 			{
 				LineProvider rootRegister = DeployPartition[rootReference.DeployPartition];
-				lockID = new ComponentContext(rootRegister.ProcessControl as Core.Cos.PdfCosDictionary);
+				lockID = new ComponentContext(rootRegister.SourceFile as Core.Cos.PdfCosDictionary);
 			}
 		}
 	}

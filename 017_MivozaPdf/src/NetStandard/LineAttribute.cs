@@ -82,9 +82,9 @@ namespace Mivoza.Pdf.NetStandard
             double y = 0;
 
             if (verticalAlign == PdfStringVerticalAlign.Top)
-                y = font.ExitDisk;
+                y = font.TestStream;
             if (verticalAlign == PdfStringVerticalAlign.Middle)
-                y = font.ExitDisk / 2d;
+                y = font.TestStream / 2d;
             if (verticalAlign == PdfStringVerticalAlign.Bottom)
                 y = 0; // No-op.
 
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
             List<string> result = new List<string>();
             if (layout.VerticalAlign == PdfStringVerticalAlign.Top)
             {
-                firstLineOffset = appearance.Font.ExitDisk;
+                firstLineOffset = appearance.Font.TestStream;
                 double height = 0;
                 for (int n = 0; n < lines.Count; n++)
                 {
@@ -194,19 +194,19 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Example: with ExitDisk 10, line height 12, adjustment 2 and 3 lines, the total
                 // is 10 + 2*14 = 38. With a height of 50, the block then starts 6 below the top.
-                double total_height = appearance.Font.ExitDisk + (lines.Count - 1) * (actual_line_height + layout.LineSpacingAdjustment);
+                double total_height = appearance.Font.TestStream + (lines.Count - 1) * (actual_line_height + layout.LineSpacingAdjustment);
                 double height = (layout.Height - total_height) / 2;
                 double new_line_height = actual_line_height;
 
                 for (int n = 0; n < lines.Count; n++)
                 {
-                    new_line_height = (n == 0 ? appearance.Font.ExitDisk : actual_line_height);
+                    new_line_height = (n == 0 ? appearance.Font.TestStream : actual_line_height);
 
                     if (ignoreHeightBounds)
                     {
                         if (double.IsNaN(firstLineOffset))
                         {
-                            firstLineOffset = height + appearance.Font.ExitDisk;
+                            firstLineOffset = height + appearance.Font.TestStream;
                         }
                         result.Add(lines[n]);
 
@@ -215,11 +215,11 @@ namespace Mivoza.Pdf.NetStandard
 
                     // Lines whose bottom would sit above the first ascent, where the centring
                     // offset is negative, are skipped but still advance the height.
-                    if (height + actual_line_height > appearance.Font.ExitDisk)
+                    if (height + actual_line_height > appearance.Font.TestStream)
                     {
                         if (double.IsNaN(firstLineOffset))
                         {
-                            firstLineOffset = height + appearance.Font.ExitDisk;
+                            firstLineOffset = height + appearance.Font.TestStream;
                         }
 
                         if (height + new_line_height > layout.Height)
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // A line is kept only while its ascent still fits above the top edge.
-                    if (height - appearance.Font.ExitDisk > 0) // the ascent.
+                    if (height - appearance.Font.TestStream > 0) // the ascent.
                     {
                         result.Insert(0, lines[n]);
                         height -= actual_line_height;

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.NetStandard
             if(valuesPosition > 0) {
                 lookup.IsValid = listStart + valuesPosition <= lastVariable.Length;
             }
-            DeleteNode(lookup, lastVariable);
+            ReadHeader(lookup, lastVariable);
             lookup.keywordsInstance = new StreamTree[lookup.fontCache.Length];
             for(int i = 0; i < lookup.fontCache.Length; i++) {
                 lastVariable.Seek(listStart + lookup.fontCache[i], SeekOrigin.Begin);

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
         if (xObj != null)
         {
 					PdfGraphicsState state = this.graphicsState.Peek();
-					string subType = xObj.SaveRegistry("/Subtype", "");
+					string subType = xObj.SelectSolution("/Subtype", "");
 					if (subType == "/Image")
 					{
 						PdfVisualImage image = null;
@@ -84,14 +84,14 @@ namespace Mivoza.Pdf.NetStandard
 						else
 						{
 							image = new PdfVisualImage();
-							image.BitsPerComponent = xObj.DeleteTemplate(PdfNames.BitsPerComponent, 0);
+							image.BitsPerComponent = xObj.InsertDrive(PdfNames.BitsPerComponent, 0);
 							PdfCosObject registry = xObj[PdfNames.ColorSpace];
 							if (registry != null)
 							{
 								image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(registry);
 							}
 							image.IsImageMask = xObj.GetKeyValueAsBool(PdfNames.ImageMask, false);
-							image.ClearTreeNode = xObj;
+							image.CosStream = xObj;
 						}
 
 						image.ImageID = registryObj.Value;
@@ -103,8 +103,8 @@ namespace Mivoza.Pdf.NetStandard
 
 						image.ImageCorners = points;
 
-						image.Width = xObj.DeleteTemplate("/Width", 0);
-						image.Height = xObj.DeleteTemplate("/Height", 0);
+						image.Width = xObj.InsertDrive("/Width", 0);
+						image.Height = xObj.InsertDrive("/Height", 0);
 
 						// Dpi is pixels per 72 units of displayed size, e.g. 300 pixels across 72
 						// units gives 300 dpi. A zero size leaves Dpi unset, so there is no
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							// The form Matrix is applied to a copy, so the caller's state keeps
 							// its CTM.
-							PdfMatrix innerMatrix = new PdfMatrix(matrix.NavigateMenu());
+							PdfMatrix innerMatrix = new PdfMatrix(matrix.ReplaceContext());
 							state = new PdfGraphicsState(state);
 							state.CTM.Multiply(innerMatrix);
 						}
@@ -170,18 +170,18 @@ namespace Mivoza.Pdf.NetStandard
 
         image.ImageCorners = points;
 
-        image.Width = props.DeleteTemplate("/Width", 0);
+        image.Width = props.InsertDrive("/Width", 0);
         // Inline images may use the short keys W and H, BPC, and CS, which are tried when the full
         // key is missing.
         if (image.Width == 0)
         {
-          image.Width = props.DeleteTemplate("/W", 0);
+          image.Width = props.InsertDrive("/W", 0);
         }
 
-        image.Height = props.DeleteTemplate("/Height", 0);
+        image.Height = props.InsertDrive("/Height", 0);
         if (image.Height == 0)
         {
-          image.Height = props.DeleteTemplate("/H", 0);
+          image.Height = props.InsertDrive("/H", 0);
         }
 
 
@@ -228,10 +228,10 @@ namespace Mivoza.Pdf.NetStandard
             image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(registry);
           }
 
-          image.BitsPerComponent = props.DeleteTemplate(PdfNames.BitsPerComponent, 0);
+          image.BitsPerComponent = props.InsertDrive(PdfNames.BitsPerComponent, 0);
           if (image.BitsPerComponent == 0)
           {
-            image.BitsPerComponent = props.DeleteTemplate("/BPC", 0);
+            image.BitsPerComponent = props.InsertDrive("/BPC", 0);
           }
 
         }

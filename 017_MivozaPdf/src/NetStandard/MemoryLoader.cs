@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     }
 
-                    if (!AddinCollection.HideDisk(ch))
+                    if (!AddinCollection.IsWhiteSpaceCharacter(ch))
                     {
                         break;
                     }
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    if (!AddinCollection.HideDisk(temp))
+                    if (!AddinCollection.IsWhiteSpaceCharacter(temp))
                     {
                         break;
                     }
@@ -523,10 +523,10 @@ namespace Mivoza.Pdf.NetStandard
         //==========================================================================================================
         internal static void IncreaseTreeNode(System.IO.Stream data, PdfCosDictionary parms, PdfBlockStream output)
         {
-            int predictor = parms.DeleteTemplate("/Predictor", 0);
-            int bitsPerComponent = parms.DeleteTemplate("/BitsPerComponent", 8);
-            int colors = parms.DeleteTemplate("/Colors", 1);
-            int columns = parms.DeleteTemplate("/Columns", 1);
+            int predictor = parms.InsertDrive("/Predictor", 0);
+            int bitsPerComponent = parms.InsertDrive("/BitsPerComponent", 8);
+            int colors = parms.InsertDrive("/Colors", 1);
+            int columns = parms.InsertDrive("/Columns", 1);
             bool layoutValid = bitsPerComponent > 0 && colors > 0 && columns > 0;
             long rowBytes = layoutValid ? (((long)bitsPerComponent * colors * columns) + 7) / 8 : 0;
 

@@ -156,14 +156,14 @@ namespace Mivoza.Pdf.NetStandard
                             DriveSerializer fontSubset = fontData.AllocateNode as DriveSerializer;
                             // Only Identity-H fonts get a generated ToUnicode map, since their
                             // codes are glyph ids rather than characters.
-                            if (font.DisableToolbar("/Encoding", "") == "/Identity-H")
+                            if (font.SelectSolution("/Encoding", "") == "/Identity-H")
                             {
                                 font["/ToUnicode"] = fontSubset.CloseBitmap();
                             }
                             PdfBlockStream fontStream = fontSubset.BatchBuildFile();
                             bool keepFontName = fontSubset.DetachNetwork;
                             PdfBlockStream cidSetStream = fontSubset.ChangeBookmark;
-                            string fontName = font.DisableToolbar("/BaseFont", "");
+                            string fontName = font.SelectSolution("/BaseFont", "");
                             if (!keepFontName)
                             {
                                 // A subset tag is six letters plus '+' after the leading slash, so
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionary xObject = xObjects[xObjectName] as PdfCosDictionary;
                     if (xObject != null)
                     {
-                        if (xObject.DisableToolbar("/Subtype", "") == "/Form")
+                        if (xObject.SelectSolution("/Subtype", "") == "/Form")
                         {
                             PdfCosDictionary formResources = xObject[PdfNames.Resources] as PdfCosDictionary;
                             if (formResources != null)
@@ -238,8 +238,8 @@ namespace Mivoza.Pdf.NetStandard
             }
             // The marker is removed only after all nested forms are done, so it never stays in the
             // saved file.
-            resources.SplitPane("/SubsetInProgress");
-            resources.AttachPane = false;
+            resources.HideServer("/SubsetInProgress");
+            resources.HideActivator = false;
         }
 
         internal static PdfCosDictionary DisconnectBuilder(PdfCosDictionary firstResources, PdfCosDictionary secondResources)

@@ -187,11 +187,11 @@ namespace Mivoza.Pdf.NetStandard
 		internal void AllocateConnection(List<StoreScope> lastVariable, QueueProvider valuesPosition)
 		{
 			int i = 0;
-			while (i < this.containerToken.RemoveForm.Count)
+			while (i < this.containerToken.Features.Count)
 			{
-				if (this.containerToken.RemoveForm[i].CloseActivity == valuesPosition)
+				if (this.containerToken.Features[i].Tag == valuesPosition)
 				{
-					lastVariable.Add(this.containerToken.RemoveForm[i]);
+					lastVariable.Add(this.containerToken.Features[i]);
 				}
 				i++;
 			}
@@ -205,14 +205,14 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			HashSet<int> hashSet = new HashSet<int>();
 			int i = 0;
-			while (i < this.containerToken.RemoveForm.Count)
+			while (i < this.containerToken.Features.Count)
 			{
-				if (this.containerToken.RemoveForm[i].CloseActivity == valuesPosition)
+				if (this.containerToken.Features[i].Tag == valuesPosition)
 				{
 					int j = 0;
-					while (j < this.containerToken.RemoveForm[i].RegisterConnection.RegisterIcon.Length)
+					while (j < this.containerToken.Features[i].RegisterConnection.RegisterIcon.Length)
 					{
-						bool flag = hashSet.Add((int)this.containerToken.RemoveForm[i].RegisterConnection.RegisterIcon[j]);
+						bool flag = hashSet.Add((int)this.containerToken.Features[i].RegisterConnection.RegisterIcon[j]);
 						j++;
 					}
 				}

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard {
 				}
 				if (properties != null)
 				{
-					int mcid = properties.ClearPlugin(Mivoza.Pdf.Core.PdfNames.MCID, -1);
+					int mcid = properties.InsertDrive(Mivoza.Pdf.Core.PdfNames.MCID, -1);
 					// The first MCID wins: an id met while another is already active does not
 					// replace it, but still adds to the depth.
 					if (mcid != -1 && markedContentId == -1)
@@ -303,11 +303,11 @@ namespace Mivoza.Pdf.NetStandard {
 						var vimage = new Mivoza.Pdf.Content.PdfImageVisualObject(image, contentContainer);
 						vimage.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(graphicsState.CTM);
 						vimage.GraphicsState = new Mivoza.Pdf.Content.PdfVisualObjectGraphicsState();
-						vimage.GraphicsState.ClippingPath = graphicsState.ReplaceSymbol;
+						vimage.GraphicsState.ClippingPath = graphicsState.ToggleSelection;
 						vimage.GraphicsState.FillAlpha = graphicsState.FillAlpha;
 						vimage.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
 						vimage.GraphicsState.RebuildPath = graphicsState.ShowMethod;
-						vimage.AddBookmark = markedContentId;
+						vimage.MarkedContentIdentifier = markedContentId;
 						visualObjects.Add(vimage);
 						return;
 					}
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.NetStandard {
 							vform.GraphicsState = new Mivoza.Pdf.Content.PdfVisualObjectGraphicsState();
 							vform.GraphicsState.FillAlpha = graphicsState.FillAlpha;
 							vform.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
-							vform.GraphicsState.ClippingPath = graphicsState.ReplaceSymbol;
+							vform.GraphicsState.ClippingPath = graphicsState.ToggleSelection;
 							vform.GraphicsState.RebuildPath = graphicsState.ShowMethod;
 							vform.FormXObjectCorners = corners;
 							vform.Width = urx - llx;
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.NetStandard {
 							var group = xobject[Mivoza.Pdf.Core.PdfNames.Group] as Mivoza.Pdf.Core.Cos.PdfCosDictionary;
 							if (group != null)
 							{
-								vform.TransparencyGroup = Mivoza.Pdf.Graphics.PdfGroupXObject.CloseAspect(group);
+								vform.TransparencyGroup = Mivoza.Pdf.Graphics.PdfGroupXObject.Create(group);
 							}
 							vform.AddBookmark = markedContentId;
 							this.visualObjects.Add(vform);
@@ -470,11 +470,11 @@ namespace Mivoza.Pdf.NetStandard {
 				var vimage = new Mivoza.Pdf.Content.PdfImageVisualObject(image, contentContainer);
 				vimage.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(graphicsState.CTM);
 				vimage.GraphicsState = new Mivoza.Pdf.Content.PdfVisualObjectGraphicsState();
-				vimage.GraphicsState.ClippingPath = graphicsState.ReplaceSymbol;
+				vimage.GraphicsState.ClippingPath = graphicsState.ToggleSelection;
 				vimage.GraphicsState.FillAlpha = graphicsState.FillAlpha;
 				vimage.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
 				vimage.GraphicsState.RebuildPath = graphicsState.ShowMethod;
-				vimage.AddBookmark = markedContentId;
+				vimage.MarkedContentIdentifier = markedContentId;
 				visualObjects.Add(vimage);
 				return;
 			}
@@ -569,17 +569,17 @@ namespace Mivoza.Pdf.NetStandard {
 					var cosShading = FindShadingInResources(ctx.RemoveTextFile, name) as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer;
 					if (cosShading != null)
 					{
-						var shading = Mivoza.Pdf.Graphics.PdfShading.CopyBuilder(cosShading);
+						var shading = Mivoza.Pdf.Graphics.PdfShading.CopyAction(cosShading);
 						var vshading = new Mivoza.Pdf.Content.PdfShadingVisualObject(contentContainer);
 						vshading.Shading = shading;
 						vshading.ShadingID = name.Value;
 						vshading.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(graphicsState.CTM);
 						vshading.GraphicsState = new Mivoza.Pdf.Content.PdfVisualObjectGraphicsState();
-						vshading.GraphicsState.ClippingPath = graphicsState.ReplaceSymbol;
+						vshading.GraphicsState.ClippingPath = graphicsState.ToggleSelection;
 						vshading.GraphicsState.FillAlpha = graphicsState.FillAlpha;
 						vshading.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
 						vshading.GraphicsState.RebuildPath = graphicsState.ShowMethod;
-						vshading.AddBookmark = markedContentId;
+						vshading.MarkedContentIdentifier = markedContentId;
 						visualObjects.Add(vshading);
 						return;
 					}
@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.NetStandard {
 					text.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(graphicsState.CTM);
 					text.TextMatrix = new Mivoza.Pdf.Graphics.PdfMatrix(graphicsState.Tm);
 					text.GraphicsState = new Mivoza.Pdf.Content.PdfVisualObjectGraphicsState();
-					text.GraphicsState.ClippingPath = graphicsState.ReplaceSymbol;
+					text.GraphicsState.ClippingPath = graphicsState.ToggleSelection;
 					text.GraphicsState.FillAlpha = graphicsState.FillAlpha;
 					text.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
 					text.GraphicsState.RebuildPath = graphicsState.ShowMethod;
@@ -672,8 +672,8 @@ namespace Mivoza.Pdf.NetStandard {
 					text.HorizontalScaling = graphicsState.HorizontalScaling;
 					text.TextLeading = graphicsState.TextLeading;
 					text.TextRise = graphicsState.TextRise;
-					text.NavigateAction = graphicsState.FontDictionary;
-					text.AllocatePlugin = graphicsState.FontDictionaryID;
+					text.PrintLine = graphicsState.FontDictionary;
+					text.FormatDrive = graphicsState.FontDictionaryID;
 					text.AddBookmark = markedContentId;
 					visualObjects.Add(text);
 				}
@@ -690,11 +690,11 @@ namespace Mivoza.Pdf.NetStandard {
 		{
 			if (state.StrokeColorSpace.Type == Mivoza.Pdf.Graphics.PdfColorSpaceType.Pattern)
 			{
-				vpath.Pen = new Mivoza.Pdf.Graphics.PdfPatternPen(state.StrokeColorSpace.CleanEmulator(state.StrokeColor) as Mivoza.Pdf.Graphics.PdfPatternColor, state.LineWidth);
+				vpath.Pen = new Mivoza.Pdf.Graphics.PdfPatternPen(state.StrokeColorSpace.DisconnectServer(state.StrokeColor) as Mivoza.Pdf.Graphics.PdfPatternColor, state.LineWidth);
 			}
 			else
 			{
-				vpath.Pen = new Mivoza.Pdf.Graphics.PdfPen(state.StrokeColorSpace.CleanEmulator(state.StrokeColor), state.LineWidth);
+				vpath.Pen = new Mivoza.Pdf.Graphics.PdfPen(state.StrokeColorSpace.DisconnectServer(state.StrokeColor), state.LineWidth);
 			}
 
 			vpath.Pen.LineCap = state.LineCap;
@@ -734,11 +734,11 @@ namespace Mivoza.Pdf.NetStandard {
 			ApplyPen(state, vpath);
 			vpath.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(state.CTM);
 			vpath.GraphicsState = new Mivoza.Pdf.Content.PdfVisualObjectGraphicsState();
-			vpath.GraphicsState.ClippingPath = state.ReplaceSymbol;
+			vpath.GraphicsState.ClippingPath = state.ToggleSelection;
 			vpath.GraphicsState.FillAlpha = state.FillAlpha;
 			vpath.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			vpath.GraphicsState.RebuildPath = state.ShowMethod;
-			vpath.AddBookmark = markedContentId;
+			vpath.MarkedContentIdentifier = markedContentId;
 			visualObjects.Add(vpath);
 			pathItems = new System.Collections.Generic.List<Mivoza.Pdf.Content.PdfPathItem>();
 		}
@@ -752,19 +752,19 @@ namespace Mivoza.Pdf.NetStandard {
 			vpath.FillMode = op == Mivoza.Pdf.Graphics.Operators.PdfContentStreamOperatorType.FillOddEven ? Mivoza.Pdf.Graphics.PdfFillMode.EvenOdd : Mivoza.Pdf.Graphics.PdfFillMode.Winding;
 			if (state.FillColorSpace.Type == Mivoza.Pdf.Graphics.PdfColorSpaceType.Pattern)
 			{
-				vpath.Brush = new Mivoza.Pdf.Graphics.PdfPatternBrush(state.FillColorSpace.CleanEmulator(state.FillColor) as Mivoza.Pdf.Graphics.PdfPatternColor);
+				vpath.Brush = new Mivoza.Pdf.Graphics.PdfPatternBrush(state.FillColorSpace.DisconnectServer(state.FillColor) as Mivoza.Pdf.Graphics.PdfPatternColor);
 			}
 			else
 			{
-				vpath.Brush = new Mivoza.Pdf.Graphics.PdfBrush(state.FillColorSpace.CleanEmulator(state.FillColor));
+				vpath.Brush = new Mivoza.Pdf.Graphics.PdfBrush(state.FillColorSpace.DisconnectServer(state.FillColor));
 			}
 			vpath.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(state.CTM);
 			vpath.GraphicsState = new Mivoza.Pdf.Content.PdfVisualObjectGraphicsState();
-			vpath.GraphicsState.ClippingPath = state.ReplaceSymbol;
+			vpath.GraphicsState.ClippingPath = state.ToggleSelection;
 			vpath.GraphicsState.FillAlpha = state.FillAlpha;
 			vpath.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			vpath.GraphicsState.RebuildPath = state.ShowMethod;
-			vpath.AddBookmark = markedContentId;
+			vpath.MarkedContentIdentifier = markedContentId;
 			visualObjects.Add(vpath);
 			pathItems = new System.Collections.Generic.List<Mivoza.Pdf.Content.PdfPathItem>();
 		}
@@ -778,19 +778,19 @@ namespace Mivoza.Pdf.NetStandard {
 			ApplyPen(state, vpath);
 			if (state.FillColorSpace.Type == Mivoza.Pdf.Graphics.PdfColorSpaceType.Pattern)
 			{
-				vpath.Brush = new Mivoza.Pdf.Graphics.PdfPatternBrush(state.FillColorSpace.CleanEmulator(state.FillColor) as Mivoza.Pdf.Graphics.PdfPatternColor);
+				vpath.Brush = new Mivoza.Pdf.Graphics.PdfPatternBrush(state.FillColorSpace.DisconnectServer(state.FillColor) as Mivoza.Pdf.Graphics.PdfPatternColor);
 			}
 			else
 			{
-				vpath.Brush = new Mivoza.Pdf.Graphics.PdfBrush(state.FillColorSpace.CleanEmulator(state.FillColor));
+				vpath.Brush = new Mivoza.Pdf.Graphics.PdfBrush(state.FillColorSpace.DisconnectServer(state.FillColor));
 			}
 			vpath.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(state.CTM);
 			vpath.GraphicsState = new Mivoza.Pdf.Content.PdfVisualObjectGraphicsState();
-			vpath.GraphicsState.ClippingPath = state.ReplaceSymbol;
+			vpath.GraphicsState.ClippingPath = state.ToggleSelection;
 			vpath.GraphicsState.FillAlpha = state.FillAlpha;
 			vpath.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			vpath.GraphicsState.RebuildPath = state.ShowMethod;
-			vpath.AddBookmark = markedContentId;
+			vpath.MarkedContentIdentifier = markedContentId;
 			visualObjects.Add(vpath);
 			pathItems = new System.Collections.Generic.List<Mivoza.Pdf.Content.PdfPathItem>();
 		}
@@ -804,16 +804,16 @@ namespace Mivoza.Pdf.NetStandard {
 			vpath.IsClippingPath = true;
 			vpath.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(state.CTM);
 			vpath.GraphicsState = new Mivoza.Pdf.Content.PdfVisualObjectGraphicsState();
-			vpath.GraphicsState.ClippingPath = state.ReplaceSymbol;
+			vpath.GraphicsState.ClippingPath = state.ToggleSelection;
 			vpath.GraphicsState.FillAlpha = state.FillAlpha;
 			vpath.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			vpath.GraphicsState.RebuildPath = state.ShowMethod;
-			vpath.AddBookmark = markedContentId;
+			vpath.MarkedContentIdentifier = markedContentId;
 			visualObjects.Add(vpath);
 			// Objects emitted afterwards under this state reference this path as their clip.
 			// Restoring the graphics state brings back the previous clip together with the rest of
 			// the state.
-			state.ReplaceSymbol = vpath;
+			state.ToggleSelection = vpath;
 		}
 
 		/// <summary>
@@ -849,11 +849,11 @@ namespace Mivoza.Pdf.NetStandard {
 			lastVPath.PathItems = new Mivoza.Pdf.Content.PdfPathItemCollection(elements);
 			lastVPath.CTM = new Mivoza.Pdf.Graphics.PdfMatrix(state.CTM);
 			lastVPath.GraphicsState = new Mivoza.Pdf.Content.PdfVisualObjectGraphicsState();
-			lastVPath.GraphicsState.ClippingPath = state.ReplaceSymbol;
+			lastVPath.GraphicsState.ClippingPath = state.ToggleSelection;
 			lastVPath.GraphicsState.FillAlpha = state.FillAlpha;
 			lastVPath.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			lastVPath.GraphicsState.RebuildPath = state.ShowMethod;
-			lastVPath.AddBookmark = markedContentId;
+			lastVPath.MarkedContentIdentifier = markedContentId;
 			visualObjects.Add(lastVPath);
 			pathItems = new System.Collections.Generic.List<Mivoza.Pdf.Content.PdfPathItem>();
 		}

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
-            PartitionContext.UpdateRegistry(saveContext.QuoteResource, "null");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, "null");
         }
     }
 }

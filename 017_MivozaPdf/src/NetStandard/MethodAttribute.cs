@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.NetStandard
 				PdfCosStream pdfCosStream = base.FindXObjectInResources(pdfCosDictionary, key);
 				if (pdfCosStream != null)
 				{
-					if (pdfCosStream.DisableToolbar("/Subtype", "") == "/Form")
+					if (pdfCosStream.SelectSolution("/Subtype", "") == "/Form")
 					{
 						if (this.formsInProgress == null)
 						{
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					if (!connectionTree.PrintProject.ContainsKey(category.FontDictionary))
 					{
-						PdfFontMetrics value = PdfFontMetrics.CleanEmulator(category.FontDictionary, connectionTree.CleanEmulator[category.FontDictionary].ConnectPage);
+						PdfFontMetrics value = PdfFontMetrics.TestStream(category.FontDictionary, connectionTree.CleanEmulator[category.FontDictionary].ConnectPage);
 						if (value != null)
 						{
 							connectionTree.PrintProject[category.FontDictionary] = value;
@@ -254,8 +254,8 @@ namespace Mivoza.Pdf.NetStandard
 					PdfTextFragment fragment = new PdfTextFragment();
 					fragment.FontSize = category.FontSize;
 					fragment.TransformedFontSize = category.FontSize * scalePoint.Y;
-					fragment.PostScriptFontName = category.RebuildXmlFile();
-					fragment.DeployProject = category.FontDictionary;
+					fragment.PostScriptFontName = category.AttachPath();
+					fragment.DisconnectServer = category.FontDictionary;
 					fragment.Glyphs = new PdfTextGlyphCollection(glyphs);
 					this.containerEnabled.Add(fragment);
 					this.DisposeTemplate(fragment, category);
@@ -294,8 +294,8 @@ namespace Mivoza.Pdf.NetStandard
 			PdfTextFragment fragment = new PdfTextFragment();
 			fragment.FontSize = state.FontSize;
 			fragment.TransformedFontSize = state.FontSize * pdfPoint.Y;
-			fragment.PostScriptFontName = state.RebuildXmlFile();
-			fragment.DeployProject = state.FontDictionary;
+			fragment.PostScriptFontName = state.AttachPath();
+			fragment.DisconnectServer = state.FontDictionary;
 			fragment.Glyphs = new PdfTextGlyphCollection(line);
 			this.containerEnabled.Add(fragment);
 			this.DisposeTemplate(fragment, state);
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.NetStandard
 			for (int i = 0; i < pdfTextGlyphCollection.Count; i++)
 			{
 				glyphCorners = pdfTextGlyphCollection[i].GlyphCorners;
-				glyphWidth = metrics.RemoveTextFile(pdfTextGlyphCollection[i].RebuildPath);
+				glyphWidth = metrics.ShowServer(pdfTextGlyphCollection[i].RebuildPath);
 				if (pdfTextGlyphCollection[i].RebuildPath == 32)
 				{
 					if (pdfTextGlyphCollection[i].Text == " ")
@@ -371,9 +371,9 @@ namespace Mivoza.Pdf.NetStandard
 			state.Tlm.Translate(advance * scale, 0.0);
 			if (options != null)
 			{
-				if (options.ProcessView != null)
+				if (options.SearchPlugin != null)
 				{
-					offsets = this.FilterGlyphsByArea(pdfTextGlyphCollection, options.ProcessView, options.IncludePartialMatches, offsets);
+					offsets = this.FilterGlyphsByArea(pdfTextGlyphCollection, options.SearchPlugin, options.IncludePartialMatches, offsets);
 				}
 			}
 			StringBuilder stringBuilder = new StringBuilder();
@@ -444,7 +444,7 @@ namespace Mivoza.Pdf.NetStandard
 				pdfTextGlyph.GlyphCorners[3].X = glyphs[index - 1].GlyphCorners[2].X;
 				pdfTextGlyph.GlyphCorners[3].Y = glyphs[index - 1].GlyphCorners[2].Y;
 			}
-			glyphs.FindDialog(index, pdfTextGlyph);
+			glyphs.RebuildControl(index, pdfTextGlyph);
 		}
 
 		/// <summary>
@@ -480,7 +480,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else
 				{
-					glyphs.ConnectPage(i);
+					glyphs.UpdateRegistry(i);
 				}
 			}
 			offsets = list.ToArray();

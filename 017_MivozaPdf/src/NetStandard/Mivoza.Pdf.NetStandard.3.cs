@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (text != null)
             {
-                if (PdfEncoding.ExitDisk(text))
+                if (PdfEncoding.PrintLine(text))
                 {
                     // Two bytes per UTF-16 code unit plus two for the byte-order mark. For
                     // example, "ab" gives 6 bytes: FE FF 00 61 00 62.

@@ -73,8 +73,8 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static PdfCosDictionary FindDialog(PdfCosDictionary fieldDictionary)
         {
-            string subtype = fieldDictionary.DisableToolbar("/Subtype", "");
-            string fieldType = fieldDictionary.DisableToolbar("/FT", "");
+            string subtype = fieldDictionary.SelectSolution("/Subtype", "");
+            string fieldType = fieldDictionary.SelectSolution("/FT", "");
             PdfCosDictionaryContainer buf = null;
             PdfCosArray ael = fieldDictionary[PdfNames.Kids] as PdfCosArray;
             // Only a bare widget (no /Kids, /Subtype /Widget, no /FT) is kept as-is; anything else
@@ -137,13 +137,13 @@ namespace Mivoza.Pdf.NetStandard
         {
             PdfCosDictionary parentDict = fieldDictionary[PdfNames.Parent] as PdfCosDictionary;
 
-            string defaultAppearance = fieldDictionary.DisableToolbar("/DA", "");
+            string defaultAppearance = fieldDictionary.SelectSolution("/DA", "");
 
             // /DA is inheritable, so the nearest ancestor with a non-empty value wins; an empty
             // string is returned when no ancestor has one.
             while (defaultAppearance == "" && parentDict != null)
             {
-                defaultAppearance = parentDict.DisableToolbar("/DA", "");
+                defaultAppearance = parentDict.SelectSolution("/DA", "");
                 parentDict = parentDict[PdfNames.Parent] as PdfCosDictionary;
             }
 
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.NetStandard
                             var fontDic = resources[PdfNames.Font] as PdfCosDictionary;
 
                             if (fontDic != null)
-                                defaultAppearanceFontDic = fontDic.DeployDockingPane(matches[i], null);
+                                defaultAppearanceFontDic = fontDic.SelectResource(matches[i], null);
                         }
                         if (defaultAppearanceFontDic != null) break;
                         currentDict = currentDict[PdfNames.Parent] as PdfCosDictionary;
@@ -245,24 +245,24 @@ namespace Mivoza.Pdf.NetStandard
             // The copy is detached from the tree so later lookups on it do not walk the parents
             // again.
             cosDictMerged[PdfNames.Parent] = null;
-            string fullQualifiedName = fieldDictionary.DisableToolbar("/T", "");
+            string fullQualifiedName = fieldDictionary.SelectSolution("/T", "");
 
-            string fType = fieldDictionary.DisableToolbar("/FT", "");
+            string fType = fieldDictionary.SelectSolution("/FT", "");
 
             PdfCosDictionary parent = fieldDictionary[PdfNames.Parent] as PdfCosDictionary;
             while (parent != null)
             {
                 // /FT is taken from the nearest ancestor that has one.
                 if (fType == "")
-                    fType = parent.DisableToolbar("/FT", "");
-                string name = parent.DisableToolbar("/T", "");
+                    fType = parent.SelectSolution("/FT", "");
+                string name = parent.SelectSolution("/T", "");
                 // An ancestor without /T ends the climb, so neither its attributes nor those of
                 // its ancestors are merged.
                 if (name == "")
                     break;
 
                 if (fType == "")
-                    fType = parent.DisableToolbar("/FT", "");
+                    fType = parent.SelectSolution("/FT", "");
 
                 // Names are prepended while climbing, e.g. field "city" under "address" under
                 // "form" gives "form.address.city".
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.NetStandard
                     // keys are copied from this ancestor.
                     if (cosDictMerged[key] == null)
                     {
-                        cosDictMerged[key] = parent[key].AllocateTemplate();
+                        cosDictMerged[key] = parent[key].ViewAssistant();
                     }
                     else
                     {
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             foreach (string child in prAA.Keys)
                             {
-                                aa[child] = prAA[child].AllocateTemplate();
+                                aa[child] = prAA[child].ViewAssistant();
                             }
 
                             if (aa.Count > 0)
@@ -340,8 +340,8 @@ namespace Mivoza.Pdf.NetStandard
                         // node are of the same kind.
                         PdfCosDictionary kidsCosDict = kids[0] as PdfCosDictionary;
 
-                        string Subtype = kidsCosDict.DisableToolbar("/Subtype", "");
-                        string T = kidsCosDict.DisableToolbar("/T", "");
+                        string Subtype = kidsCosDict.SelectSolution("/Subtype", "");
+                        string T = kidsCosDict.SelectSolution("/T", "");
                         if (Subtype == "/Widget" && T.Length == 0)
                             isParent = false;
                     }
@@ -366,7 +366,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static PdfCosDictionary CopyBuilder(PdfCosDictionary fieldDictionary)
         {
-            var matches = fieldDictionary.DisableToolbar("/T", "").Split('.');
+            var matches = fieldDictionary.SelectSolution("/T", "").Split('.');
             PdfCosDictionary currentDict = fieldDictionary;
             // With no dot the name is left whole and the field itself is returned as the root.
             fieldDictionary[PdfNames.T] = new PdfCosString(matches[matches.Length - 1]);
@@ -393,12 +393,12 @@ namespace Mivoza.Pdf.NetStandard
         internal static PdfField CloneServer(PdfCosDictionary fieldDictionary, bool isNewField)
         {
 
-            string fType = fieldDictionary.DisableToolbar("/FT", "");
+            string fType = fieldDictionary.SelectSolution("/FT", "");
             // /Ff defaults to 0, which makes a /Btn a check box and a /Ch a list box.
-            int ff = fieldDictionary.ClearPlugin("/Ff", 0);
+            int ff = fieldDictionary.InsertDrive("/Ff", 0);
 
             PdfFieldType type = NavigateStub(fType, ff);
-            string fullQualifiedName = fieldDictionary.DisableToolbar("/T", "");
+            string fullQualifiedName = fieldDictionary.SelectSolution("/T", "");
             PdfField field = null;
             switch (type)
             {
@@ -552,7 +552,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 else
                                 {
-                                    result = trueTypeFont.ListTemplate();
+                                    result = trueTypeFont.ToggleSelection();
                                     fontCache["Font:" + trueTypeFont.ChangeBookmark] = result;
                                 }
                             }

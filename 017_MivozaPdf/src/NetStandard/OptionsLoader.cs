@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
 				PdfCosStream xObject = FindXObjectInResources(resources, xObjectName);
 				if (xObject != null)
 				{
-					string subtype = xObject.DisableToolbar("/Subtype", "");
+					string subtype = xObject.SelectSolution("/Subtype", "");
 					if (subtype == "/Image")
 					{
 						RedactImage(graphicsState.Peek(), context as AspectInfo, xObject);
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfCosArray parts = RedactTextString(state, textContext, text, 0.0);
 			if (parts != null)
 			{
-				ConditionDesigner stream = new ConditionDesigner(0, outputStream, new StoreStream(), false);
+				DirectoryDictionary stream = new DirectoryDictionary(0, outputStream, new DomainResolver(), false);
 				parts.Save(stream, 0L);
 				StoreCollection.ConnectPage(outputStream, "TJ\n");
 				return;
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 				}
 			}
-			ConditionDesigner stream = new ConditionDesigner(0, outputStream, new StoreStream(), false);
+			DirectoryDictionary stream = new DirectoryDictionary(0, outputStream, new DomainResolver(), false);
 			result.Save(stream, 0L);
 			StoreCollection.ConnectPage(outputStream, "TJ\n");
 		}
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						if (fragment.Glyphs[index].RebuildPath == 0 && fragment.Glyphs[index].Text == " ")
 						{
-							fragment.Glyphs.ConnectPage(index);
+							fragment.Glyphs.UpdateRegistry(index);
 						}
 					}
 					// Flat list of (start, count) pairs of covered glyph indexes. Next to each
@@ -396,11 +396,11 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (minX == 0 && maxX == image.Width - 1 && minY == 0 && maxY == image.Height - 1)
 					{
-						image.HideDialog();
+						image.CopyCondition();
 					}
 					else
 					{
-						image.SortFunction(minX, minY, maxX, maxY);
+						image.TestStream(minX, minY, maxX, maxY);
 					}
 				}
 				else
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.NetStandard
 						if (spans[l] != null)
 						{
 							// Each filled row is cleared between the two crossings stored for it.
-							image.ShowBuilder(spans[l][0], spans[l][1], l + minY);
+							image.DeployMenuItem(spans[l][0], spans[l][1], l + minY);
 						}
 					}
 				}
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.NetStandard
 			// Flate, and the old DecodeParms are dropped because they no longer match the data.
 			if (image.BitsPerComponent * image.ColorSpace.ColorComponentCount == 1)
 			{
-				string filter = imageStream.DisableToolbar("/Filter", "");
+				string filter = imageStream.SelectSolution("/Filter", "");
 				if (filter.IndexOf("CCITT") != -1 || filter.IndexOf("CCF") != -1)
 				{
 					CcittEncoder encoder = new CcittEncoder(image.Width, image.Height, image.ImageStream);

@@ -41,27 +41,27 @@ namespace Mivoza.Pdf.NetStandard
             return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", DisableStream, RegisterToolbar, base.ToString());
         }
 
-        internal override void Save(NetworkManager saveContext, long objectNumber)
+        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
             // Skips writing when ListWindow is set unless SortImage forces it.
-            if (this.SortImage || !saveContext.ListWindow)
+            if (this.SortImage || !saveContext.JoinSymbol)
             {
                 // Writes at most once per save pass.
-                if (saveContext.ReplaceBookmark != saveContextID)
+                if (saveContext.SplitControl != saveContextID)
                 {
-                    saveContextID = saveContext.ReplaceBookmark;
-                    saveContext.OpenTreeNode[this.DisableStream] = saveContext.QuoteActivity.Position;
-                    ContextSerializer.QuoteActivity(saveContext.QuoteActivity, this.DisableStream);
-                    ContextSerializer.UnregisterStream(saveContext.QuoteActivity, "0 obj\n");
+                    saveContextID = saveContext.SplitControl;
+                    saveContext.PublishServer[this.DisableStream] = saveContext.QuoteResource.Position;
+                    StoreCollection.DisconnectBuilder(saveContext.QuoteResource, this.DisableStream);
+                    StoreCollection.ConnectPage(saveContext.QuoteResource, "0 obj\n");
 
                     // Because streams have direct length (no indirect), will call virtual methods directly.
                     this.SplitDirectory(saveContext, this.DisableStream);
 
-                    ContextSerializer.UnregisterStream(saveContext.QuoteActivity, "\nstream\n");
+                    StoreCollection.ConnectPage(saveContext.QuoteResource, "\nstream\n");
                     // Length counts only the body bytes, between the newline after "stream" and
                     // the newline before "endstream"; for example positions 1000 and 1250 give
                     // 250.
-                    long beforeStreamContent = saveContext.QuoteActivity.Position;
+                    long beforeStreamContent = saveContext.QuoteResource.Position;
 
                     // Save stream body
                     if (valuesDisposed != null)
@@ -70,9 +70,9 @@ namespace Mivoza.Pdf.NetStandard
                         valuesDisposed(handlerLength, saveContext, this.DisableStream);
                     }
 
-                    long afterStreamContent = saveContext.QuoteActivity.Position;
-                    ContextSerializer.UnregisterStream(saveContext.QuoteActivity, "\nendstream");
-                    ContextSerializer.UnregisterStream(saveContext.QuoteActivity, "\nendobj\n");
+                    long afterStreamContent = saveContext.QuoteResource.Position;
+                    StoreCollection.ConnectPage(saveContext.QuoteResource, "\nendstream");
+                    StoreCollection.ConnectPage(saveContext.QuoteResource, "\nendobj\n");
 
                     // Update length in direct object ProjectSettings (otherwise length will be absent).
                     ((this[PdfNames.Length] as ProjectSettings).ExitAssistant as PdfCosNumber).Value = (afterStreamContent - beforeStreamContent);

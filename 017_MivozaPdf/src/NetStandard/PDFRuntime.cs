@@ -20,8 +20,8 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static PdfCosDictionary CheckDialog(PdfCosDictionary field)
         {
-            string subtype = field.SaveRegistry("/Subtype", "");
-            string fieldType = field.SaveRegistry("/FT", "");
+            string subtype = field.SelectSolution("/Subtype", "");
+            string fieldType = field.SelectSolution("/FT", "");
             PdfCosDictionaryContainer widget = null;
             PdfCosArray kids = field[PdfNames.Kids] as PdfCosArray;
             if (kids == null && subtype == "/Widget" && fieldType == "")
@@ -72,10 +72,10 @@ namespace Mivoza.Pdf.NetStandard
         internal static string HideDisk(PdfCosDictionary field)
         {
             PdfCosDictionary parent = field[PdfNames.Parent] as PdfCosDictionary;
-            string defaultAppearance = field.SaveRegistry("/DA", "");
+            string defaultAppearance = field.SelectSolution("/DA", "");
             while (defaultAppearance == "" && parent != null)
             {
-                defaultAppearance = parent.SaveRegistry("/DA", "");
+                defaultAppearance = parent.SelectSolution("/DA", "");
                 parent = parent[PdfNames.Parent] as PdfCosDictionary;
             }
             return defaultAppearance;
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosDictionary resourceFonts = defaultResources[PdfNames.Font] as PdfCosDictionary;
                             if (resourceFonts != null)
                             {
-                                font = resourceFonts.ListToolbox(fontNames[index], null);
+                                font = resourceFonts.SelectResource(fontNames[index], null);
                             }
                         }
                         if (font != null)
@@ -176,23 +176,23 @@ namespace Mivoza.Pdf.NetStandard
             // The copy must not point back into the tree, so /Parent is cleared. /Kids is never
             // copied from ancestors either.
             result[PdfNames.Parent] = null;
-            string fullName = field.SaveRegistry("/T", "");
-            string fieldType = field.SaveRegistry("/FT", "");
+            string fullName = field.SelectSolution("/T", "");
+            string fieldType = field.SelectSolution("/FT", "");
             PdfCosDictionary parent = field[PdfNames.Parent] as PdfCosDictionary;
             while (parent != null)
             {
                 if (fieldType == "")
                 {
-                    fieldType = parent.SaveRegistry("/FT", "");
+                    fieldType = parent.SelectSolution("/FT", "");
                 }
-                string parentName = parent.SaveRegistry("/T", "");
+                string parentName = parent.SelectSolution("/T", "");
                 if (parentName == "")
                 {
                     break;
                 }
                 if (fieldType == "")
                 {
-                    fieldType = parent.SaveRegistry("/FT", "");
+                    fieldType = parent.SelectSolution("/FT", "");
                 }
                 // For example, a field "c" under "b" under "a" becomes "a.b.c". An empty own /T
                 // yields just the parent's name.
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             // Values are copied, not shared, so editing the flattened field leaves
                             // the ancestors unchanged.
-                            result[key] = parent[key].QuoteFunction();
+                            result[key] = parent[key].ViewAssistant();
                             continue;
                         }
                         if (key != "/AA" && parent[PdfNames.AA] == null)
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosDictionary parentActions = parent[PdfNames.AA] as PdfCosDictionary;
                         foreach (string actionKey in parentActions.Keys)
                         {
-                            actions[actionKey] = parentActions[actionKey].QuoteFunction();
+                            actions[actionKey] = parentActions[actionKey].ViewAssistant();
                         }
                         if (actions.Count > 0)
                         {
@@ -257,8 +257,8 @@ namespace Mivoza.Pdf.NetStandard
                     if (processVector)
                     {
                         PdfCosDictionary firstKid = kids[0] as PdfCosDictionary;
-                        string kidSubtype = firstKid.SaveRegistry("/Subtype", "");
-                        string kidName = firstKid.SaveRegistry("/T", "");
+                        string kidSubtype = firstKid.SelectSolution("/Subtype", "");
+                        string kidName = firstKid.SelectSolution("/T", "");
                         if (kidSubtype == "/Widget" && kidName.Length == 0)
                         {
                             processVector = false;
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static PdfCosDictionary RegisterBookmark(PdfCosDictionary field)
         {
-            string[] nameParts = field.SaveRegistry("/T", "").Split('.');
+            string[] nameParts = field.SelectSolution("/T", "").Split('.');
             PdfCosDictionary current = field;
             field[PdfNames.T] = new PdfCosString(nameParts[nameParts.Length - 1]);
             for (int i = nameParts.Length - 2; i >= 0; i--)
@@ -302,10 +302,10 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static PdfField ProcessControl(PdfCosDictionary field, bool volPath)
         {
-            string fieldTypeName = field.SaveRegistry("/FT", "");
-            int flags = field.DeleteTemplate("/Ff", 0);
+            string fieldTypeName = field.SelectSolution("/FT", "");
+            int flags = field.InsertDrive("/Ff", 0);
             PdfFieldType fieldType = IncreaseTreeNode(fieldTypeName, flags);
-            string name = field.SaveRegistry("/T", "");
+            string name = field.SelectSolution("/T", "");
             PdfField result = null;
             switch (fieldType)
             {
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.NetStandard
                                 result = keyName["Font:" + trueTypeFont.EditForm] as PdfTrueTypeFont;
                                 break;
                             }
-                            result = trueTypeFont.SaveServer();
+                            result = trueTypeFont.ToggleSelection();
                             keyName["Font:" + trueTypeFont.EditForm] = result;
                             break;
                         }

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// Entries are copied with AllocateTemplate rather than shared with the source
 				// dictionary.
-				this[key] = dictionary[key].AllocateTemplate();
+				this[key] = dictionary[key].ViewAssistant();
 			}
 
 			//initialize the contents key to a fixed length to be overwritten next time before saving.
@@ -111,11 +111,11 @@ namespace Mivoza.Pdf.NetStandard
 
 
 		/// <summary>
-		/// <see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(ConditionDesigner, long)"/> documentation.
+		/// <see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.
 		/// </summary>
-		/// <param name="saveContext"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(ConditionDesigner, long)"/> documentation.</param>
-		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(ConditionDesigner, long)"/> documentation.</param>
-		internal override void Save(ConditionDesigner saveContext, long objectNumber)
+		/// <param name="saveContext"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.</param>
+		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.</param>
+		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
 		{
 			// Contents is zero-filled at the size from LoadNetwork; the signature is patched into
 			// this span later at contentsStart..contentsEnd.
@@ -124,13 +124,13 @@ namespace Mivoza.Pdf.NetStandard
 			this[PdfNames.Contents] = new PdfCosRawString(contentsText);
 
 			// File offset for the cross-reference table, taken before the header.
-			saveContext.LoadResource[this.HidePackage] = saveContext.DeployProject.Position;
+			saveContext.PublishServer[this.HidePackage] = saveContext.QuoteResource.Position;
 
-			StoreCollection.DisconnectBuilder(saveContext.DeployProject, this.HidePackage);
+			StoreCollection.DisconnectBuilder(saveContext.QuoteResource, this.HidePackage);
 
-			StoreCollection.ConnectPage(saveContext.DeployProject, "0 obj\n");
+			StoreCollection.ConnectPage(saveContext.QuoteResource, "0 obj\n");
 
-			StoreCollection.ConnectPage(saveContext.DeployProject, "<<\n");
+			StoreCollection.ConnectPage(saveContext.QuoteResource, "<<\n");
 
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> item in PrintFile)
 			{
@@ -140,26 +140,26 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					// Nested containers are written as references "N 0 R", not inline, so they
 					// must already have numbers.
-					StoreCollection.ConnectPage(saveContext.DeployProject, item.Key.Value + " ");
+					StoreCollection.ConnectPage(saveContext.QuoteResource, item.Key.Value + " ");
 
-					StoreCollection.DisconnectBuilder(saveContext.DeployProject, dictionary.HidePackage);
+					StoreCollection.DisconnectBuilder(saveContext.QuoteResource, dictionary.HidePackage);
 
-					StoreCollection.ConnectPage(saveContext.DeployProject, "0 R\n");
+					StoreCollection.ConnectPage(saveContext.QuoteResource, "0 R\n");
 				}
 				else
 				{
-					StoreCollection.ConnectPage(saveContext.DeployProject, item.Key.Value + " ");
+					StoreCollection.ConnectPage(saveContext.QuoteResource, item.Key.Value + " ");
 
 					if (item.Key.Equals(PdfNames.ByteRange))
 					{
 						// Offset right after the key and space, where the ByteRange placeholder
 						// starts.
-						this.byteRangeStart = saveContext.DeployProject.Position;
+						this.byteRangeStart = saveContext.QuoteResource.Position;
 					}
 
 					if (item.Key.Equals(PdfNames.Contents))
 					{
-						this.contentsStart = saveContext.DeployProject.Position;
+						this.contentsStart = saveContext.QuoteResource.Position;
 					}
 
 					item.Value.Save(saveContext, objectNumber);
@@ -168,14 +168,14 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						// Together with contentsStart this bounds the bytes left out of the signed
 						// range.
-						this.contentsEnd = saveContext.DeployProject.Position;
+						this.contentsEnd = saveContext.QuoteResource.Position;
 					}
 				}
 			}
 
-			StoreCollection.ConnectPage(saveContext.DeployProject, ">>");
+			StoreCollection.ConnectPage(saveContext.QuoteResource, ">>");
 
-			StoreCollection.ConnectPage(saveContext.DeployProject, "\nendobj\r\n");
+			StoreCollection.ConnectPage(saveContext.QuoteResource, "\nendobj\r\n");
 		}
 	}
 }

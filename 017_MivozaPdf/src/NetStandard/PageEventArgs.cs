@@ -783,13 +783,13 @@ namespace Mivoza.Pdf.NetStandard
 
                                 chunkMemoryStream.Position = 0L;
                                 packBitsEncoder.SaveAction(outBuffer, 0, cnt);
-                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
+                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
                             }
                             else
                             {
                                 chunkMemoryStream.Position = 0L;
                                 packBitsEncoder.SaveAction(fragmentBuffer, 0, sourceDataLength);
-                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
+                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
                             }
 
                             sourceDataLength = tiffFrameStream.Read(fragmentBuffer, 0, fragmentBuffer.Length);
@@ -799,8 +799,8 @@ namespace Mivoza.Pdf.NetStandard
                     chunkMemoryStream.Position = 0L;
                     packBitsEncoder.ListPackage();
                     packBitsEncoder.CloseStream();
-                    frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
-                    frameProvider.FormatAddin.UpdateControl(frameProvider.RemovePath);
+                    frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
+                    frameProvider.FormatAddin.UpdateControl(frameProvider.DocumentStream);
                     break;
 
                 case ToolbarToken.lockID:
@@ -846,13 +846,13 @@ namespace Mivoza.Pdf.NetStandard
 
                                 chunkMemoryStream.Position = 0L;
                                 packBitsEncoder.SaveAction(outBuffer, 0, cnt);
-                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
+                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
                             }
                             else
                             {
                                 chunkMemoryStream.Position = 0L;
                                 packBitsEncoder.SaveAction(memoryBuffer, 0, (int)bufferLength);
-                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
+                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
                             }
 
                             sourceDataLength = udo.Read(fragmentBuffer, 0, fragmentBuffer.Length);
@@ -885,13 +885,13 @@ namespace Mivoza.Pdf.NetStandard
 
                                 chunkMemoryStream.Position = 0L;
                                 packBitsEncoder.SaveAction(outBuffer, 0, cnt);
-                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
+                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
                             }
                             else
                             {
                                 chunkMemoryStream.Position = 0L;
                                 packBitsEncoder.SaveAction(memoryBuffer, 0, (int)bufferLength);
-                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
+                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
                             }
                         }
                     }
@@ -899,8 +899,8 @@ namespace Mivoza.Pdf.NetStandard
                     chunkMemoryStream.Position = 0L;
                     packBitsEncoder.ListPackage();
                     packBitsEncoder.CloseStream();
-                    frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
-                    frameProvider.FormatAddin.UpdateControl(frameProvider.RemovePath);
+                    frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
+                    frameProvider.FormatAddin.UpdateControl(frameProvider.DocumentStream);
                     break;
 
                 case ToolbarToken.reasonDisposed:
@@ -998,13 +998,13 @@ namespace Mivoza.Pdf.NetStandard
 
                                 chunkMemoryStream.Position = 0L;
                                 packBitsEncoder.SaveAction(outBuffer, 0, cnt);
-                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
+                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
                             }
                             else
                             {
                                 chunkMemoryStream.Position = 0L;
                                 packBitsEncoder.SaveAction(memoryBuffer, 0, (int)bufferLength);
-                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
+                                frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
                             }
                             sourceDataLength = pdfStream.Read(fragmentBuffer, 0, fragmentBuffer.Length);
                         }
@@ -1013,8 +1013,8 @@ namespace Mivoza.Pdf.NetStandard
                     chunkMemoryStream.Position = 0L;
                     packBitsEncoder.ListPackage();
                     packBitsEncoder.CloseStream();
-                    frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
-                    frameProvider.FormatAddin.UpdateControl(frameProvider.RemovePath);
+                    frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
+                    frameProvider.FormatAddin.UpdateControl(frameProvider.DocumentStream);
                     break;
             }
         }
@@ -1064,7 +1064,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             chunkMemoryStream.Position = 0L;
                             packBitsEncoder.SaveAction(outBuffer, 0, outBufferLength);
-                            frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
+                            frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
 
                             sourceDataLength = tiffFrameStream.Read(fragmentBuffer, 0, fragmentBuffer.Length);
                         }
@@ -1073,8 +1073,8 @@ namespace Mivoza.Pdf.NetStandard
                     chunkMemoryStream.Position = 0L;
                     packBitsEncoder.ListPackage();
                     packBitsEncoder.CloseStream();
-                    frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
-                    frameProvider.FormatAddin.UpdateControl(frameProvider.RemovePath);
+                    frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
+                    frameProvider.FormatAddin.UpdateControl(frameProvider.DocumentStream);
                     break;
 
                 case ToolbarToken.lockID:
@@ -1109,7 +1109,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             chunkMemoryStream.Position = 0L;
                             packBitsEncoder.SaveAction(outBuffer, 0, outBufferLength);
-                            frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
+                            frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
 
                             sourceDataLength = udo.Read(fragmentBuffer, 0, fragmentBuffer.Length);
                         }
@@ -1132,15 +1132,15 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             chunkMemoryStream.Position = 0L;
                             packBitsEncoder.SaveAction(outBuffer, 0, outBufferLength);
-                            frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
+                            frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
                         }
                     }
 
                     chunkMemoryStream.Position = 0L;
                     packBitsEncoder.ListPackage();
                     packBitsEncoder.CloseStream();
-                    frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
-                    frameProvider.FormatAddin.UpdateControl(frameProvider.RemovePath);
+                    frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
+                    frameProvider.FormatAddin.UpdateControl(frameProvider.DocumentStream);
                     break;
 
                 case ToolbarToken.reasonDisposed:
@@ -1214,7 +1214,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             chunkMemoryStream.Position = 0L;
                             packBitsEncoder.SaveAction(outBuffer, 0, outBufferLength);
-                            frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
+                            frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
 
                             sourceDataLength = pdfStream.Read(fragmentBuffer, 0, fragmentBuffer.Length);
                         }
@@ -1223,8 +1223,8 @@ namespace Mivoza.Pdf.NetStandard
                     chunkMemoryStream.Position = 0L;
                     packBitsEncoder.ListPackage();
                     packBitsEncoder.CloseStream();
-                    frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.RemovePath);
-                    frameProvider.FormatAddin.UpdateControl(frameProvider.RemovePath);
+                    frameProvider.FormatAddin.CloseWindow(chunkBuffer, 0, (int)chunkMemoryStream.Position, frameProvider.DocumentStream);
+                    frameProvider.FormatAddin.UpdateControl(frameProvider.DocumentStream);
                     break;
             }
         }

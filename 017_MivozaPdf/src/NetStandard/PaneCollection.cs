@@ -180,9 +180,9 @@ namespace Mivoza.Pdf.NetStandard
                     var properties = objectOperands[1] as PdfCosDictionary;
                     // Only property lists whose Subtype is /BatesN with non-empty Contents are
                     // collected.
-                    if (properties != null && properties.DisableToolbar("/Subtype", string.Empty) == "/BatesN")
+                    if (properties != null && properties.SelectSolution("/Subtype", string.Empty) == "/BatesN")
                     {
-                        var batesText = properties.DisableToolbar("/Contents", string.Empty);
+                        var batesText = properties.SelectSolution("/Contents", string.Empty);
                         if (batesText != string.Empty)
                         {
                             this.batesTexts.Add(batesText);
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.NetStandard
                     var properties = objectOperands[1] as PdfCosDictionary;
                     if (properties != null)
                     {
-                        if (properties.DisableToolbar("/Subtype", string.Empty) == "/BatesN")
+                        if (properties.SelectSolution("/Subtype", string.Empty) == "/BatesN")
                         {
                             this.markedContentDepth++;
                             this.batesStartIndex = this.operatorStartIndex;

@@ -236,13 +236,13 @@ namespace Mivoza.Pdf.NetStandard
         {
           (limits[0] as PdfCosNumber).Value = key;
           // The flag is set whenever a limit changes.
-          limits.CloneTreeNode = true;
+          limits.HideActivator = true;
         }
 
         if (key > end)
         {
           (limits[1] as PdfCosNumber).Value = key;
-          limits.CloneTreeNode = true;
+          limits.HideActivator = true;
         }
       }
     }

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Gets all indirect objects that are contained by dictionary.
 		/// </summary>
 		/// <returns>All indirect objects that are contained by dictionary.</returns>
-		internal Dictionary<MenuItemService, bool> AttachImage()
+		internal Dictionary<ProjectHelper, bool> AttachImage()
 		{
 			Stack<PdfCosObject> objects = new Stack<PdfCosObject>();
 
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Used as a set; values are always true. Indirect objects and containers are recorded,
 			// plain dictionaries and arrays are not.
-			Dictionary<MenuItemService, bool> containedIndirectObjects = new Dictionary<MenuItemService, bool>();
+			Dictionary<ProjectHelper, bool> containedIndirectObjects = new Dictionary<ProjectHelper, bool>();
 
 			while (objects.Count > 0)
 			{
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Like AttachImage but starting at a page, stopping at /Page and /Pages containers so
 		/// parent and sibling pages are not collected.
 		/// </summary>
-		internal Dictionary<MenuItemService, bool> UnregisterDrive(PdfCosDictionary page)
+		internal Dictionary<ProjectHelper, bool> UnregisterDrive(PdfCosDictionary page)
         {
             Stack<PdfCosObject> objects = new Stack<PdfCosObject>();
 
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.NetStandard
             // to /Page again at the end.
             page[PdfNames.Type] = null;
 
-            Dictionary<MenuItemService, bool> containedIndirectObjects = new Dictionary<MenuItemService, bool>();
+            Dictionary<ProjectHelper, bool> containedIndirectObjects = new Dictionary<ProjectHelper, bool>();
 
             while (objects.Count > 0)
             {
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         PdfCosDictionaryContainer contDictionary = obj as PdfCosDictionaryContainer;
 
-                        string type = contDictionary.DisableToolbar("/Type", "");
+                        string type = contDictionary.SelectSolution("/Type", "");
 
                         // Page tree nodes are neither recorded nor expanded; continue moves to the
                         // next stack item.

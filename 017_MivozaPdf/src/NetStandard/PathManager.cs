@@ -89,12 +89,12 @@ namespace Mivoza.Pdf.NetStandard
 						RedactImage(graphicsState.Peek(), context as ProjectService, xobject);
 						// The XObject stream is modified in place, so the original Do invocation
 						// stays valid and is written back unchanged.
-						PartitionContext.UpdateRegistry(outputStream, xobjectName.Value + " Do\n");
+						StoreCollection.ConnectPage(outputStream, xobjectName.Value + " Do\n");
 					}
 					else if (subtype == "/Form")
 					{
 						RedactForm(graphicsState.Peek(), context as ProjectService, xobject);
-						PartitionContext.UpdateRegistry(outputStream, xobjectName.Value + " Do\n");
+						StoreCollection.ConnectPage(outputStream, xobjectName.Value + " Do\n");
 					}
 				}
 			}
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				DirectoryDictionary writer = new DirectoryDictionary(0, outputStream, new DomainResolver(), false);
 				array.Save(writer, 0L);
-				PartitionContext.UpdateRegistry(outputStream, "TJ\n");
+				StoreCollection.ConnectPage(outputStream, "TJ\n");
 			}
 			else
 			{
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private void WriteTextArray(PdfGraphicsState state, SymbolTable symbols, PdfCosArray textArray)
 		{
-			PartitionContext.UpdateRegistry(outputStream, "\n");
+			StoreCollection.ConnectPage(outputStream, "\n");
 			PdfCosArray array = new PdfCosArray();
 			double offset = 0.0;
 			int i;
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			DirectoryDictionary writer = new DirectoryDictionary(0, outputStream, new DomainResolver(), false);
 			array.Save(writer, 0L);
-			PartitionContext.UpdateRegistry(outputStream, "TJ\n");
+			StoreCollection.ConnectPage(outputStream, "TJ\n");
 		}
 
 		/// <summary>
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if ((service.PublishServer[i] & PdfContentRedactType.Image) != 0)
 				{
-					PdfPoint[] clipped = service.SplitQueue[i].SearchPartition(corners);
+					PdfPoint[] clipped = service.SplitQueue[i].CloneArrayArray(corners);
 					if ((clipped != null) && (clipped.Length != 0))
 					{
 						// The clipped polygon is mapped back into unit image space before it is

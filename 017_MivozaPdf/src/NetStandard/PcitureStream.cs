@@ -184,9 +184,9 @@ namespace Mivoza.Pdf.NetStandard {
 				// even outside the layer.
 				PdfCosDictionary imageDictionary = nameAvailable.CopyAction(workBuffer, 0L, 0); /// inline dictionary
 				if (markedContentDepth > 0) {
-					PartitionContext.UpdateRegistry(outputStream, "\nBI\n");
+					StoreCollection.ConnectPage(outputStream, "\nBI\n");
 					imageDictionary.UncheckProcess(outputWriter, 0L);
-					PartitionContext.UpdateRegistry(outputStream, "\nID");
+					StoreCollection.ConnectPage(outputStream, "\nID");
 				}
 				int currentByte = nameAvailable.SearchPlugin.ReadByte();
 				if (markedContentDepth > 0) {
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.NetStandard {
 					if (propertyList.SelectSolution("/Name", "") == optionalContentName) {
 						isInside = true;
 						if (markedContentDepth == 0) {
-							PartitionContext.UpdateRegistry(outputStream, "\n");
+							StoreCollection.ConnectPage(outputStream, "\n");
 							// Rebuilds the enclosing save levels so the extracted part can run on
 							// its own. The stack is emptied into a bottom-first list, each level
 							// below the top is written followed by q, then the list is pushed back
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.NetStandard {
 							}
 							for (int i = 0; i < (stateCount - 1); i++) {
 								WriteGraphicsState(outputStream, states[i]);
-								PartitionContext.UpdateRegistry(outputStream, "q\n");
+								StoreCollection.ConnectPage(outputStream, "q\n");
 								
 							}
 							for (int i = 0; i < states.Count; i++) {
@@ -350,16 +350,16 @@ namespace Mivoza.Pdf.NetStandard {
 							// render mode and text matrix lets the text operators that follow stay
 							// valid.
 							if (insideTextObject) {
-								PartitionContext.UpdateRegistry(outputStream, "BT\n");
+								StoreCollection.ConnectPage(outputStream, "BT\n");
 								if (!string.IsNullOrEmpty(currentState.FontDictionaryID)) {
-									PartitionContext.UpdateRegistry(outputStream, currentState.FontDictionaryID + " ");
-									PartitionContext.BuildBuilder((Stream)outputStream, new double[] { currentState.FontSize });
-									PartitionContext.UpdateRegistry(outputStream, "Tf\n");
+									StoreCollection.ConnectPage(outputStream, currentState.FontDictionaryID + " ");
+									StoreCollection.RebuildPath((Stream)outputStream, new double[] { currentState.FontSize });
+									StoreCollection.ConnectPage(outputStream, "Tf\n");
 								}
-								PartitionContext.SearchPlugin(outputStream, new long[] { (long)currentState.TextRenderingMode });
-								PartitionContext.UpdateRegistry(outputStream, "Tr\n");
-								PartitionContext.BuildBuilder((Stream)outputStream, new double[] { currentState.Tm.M11, currentState.Tm.M12, currentState.Tm.M21, currentState.Tm.M22, currentState.Tm.TX, currentState.Tm.TY });
-								PartitionContext.UpdateRegistry(outputStream, "Tm\n");
+								StoreCollection.DisconnectBuilder(outputStream, new long[] { (long)currentState.TextRenderingMode });
+								StoreCollection.ConnectPage(outputStream, "Tr\n");
+								StoreCollection.RebuildPath((Stream)outputStream, new double[] { currentState.Tm.M11, currentState.Tm.M12, currentState.Tm.M21, currentState.Tm.M22, currentState.Tm.TX, currentState.Tm.TY });
+								StoreCollection.ConnectPage(outputStream, "Tm\n");
 							}
 						}
 					}
@@ -385,13 +385,13 @@ namespace Mivoza.Pdf.NetStandard {
 					// Closes the BT opened by the prefix when the layer ends while a text object
 					// is still open.
 					if (insideTextObject) {
-						PartitionContext.UpdateRegistry(outputStream, "ET\n");
+						StoreCollection.ConnectPage(outputStream, "ET\n");
 					}
-					PartitionContext.UpdateRegistry(outputStream, "\nEMC\n");
+					StoreCollection.ConnectPage(outputStream, "\nEMC\n");
 					// One Q per level below the top balances the q written when the layer opened.
 					// This holds only if the stack is back at the depth it had at that point.
 					for (int i = 0; i < graphicsState.Count - 1; i++) {
-						PartitionContext.UpdateRegistry(outputStream, "Q\n");
+						StoreCollection.ConnectPage(outputStream, "Q\n");
 					}
 				}
 				if (markedContentDepth > 0) {
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.NetStandard {
 				// operator puts names first, as in "/F1 12 Tf".
 				if (op == PdfContentStreamOperatorType.SetStrokeColorN || op == PdfContentStreamOperatorType.SetFillColorN) {
 					if (doubleOperands[0] > 0) {
-						PartitionContext.BuildBuilder((Stream)outputStream, doubleOperands, 1, (int)doubleOperands[0]); /// color components
+						StoreCollection.RebuildPath((Stream)outputStream, doubleOperands, 1, (int)doubleOperands[0]); /// color components
 					}
 					for (int i = 0; i < objectOperands.Count; i++) {
 						objectOperands[i].Save(outputWriter, 0L);
@@ -418,11 +418,11 @@ namespace Mivoza.Pdf.NetStandard {
 						outputStream.WriteByte(0x20); /// space character
 					}
 					if (doubleOperands[0] > 0) {
-						PartitionContext.BuildBuilder((Stream)outputStream, doubleOperands, 1, (int)doubleOperands[0]); /// operands
+						StoreCollection.RebuildPath((Stream)outputStream, doubleOperands, 1, (int)doubleOperands[0]); /// operands
 					}
 				}
 				string operatorText = PdfContentStreamOperator.UncheckCommand(op); /// operator
-				PartitionContext.UpdateRegistry(outputStream, operatorText + "\n");
+				StoreCollection.ConnectPage(outputStream, operatorText + "\n");
 			}
 		}
 		/// <summary>
@@ -452,17 +452,17 @@ namespace Mivoza.Pdf.NetStandard {
 			TreeNodeService.CopyCondition(stream, state.DashPattern, state.DashPhase);
 			// Text state is only valid inside a text object, so it is written in its own BT/ET
 			// pair.
-			PartitionContext.UpdateRegistry(stream, "BT\n");
+			StoreCollection.ConnectPage(stream, "BT\n");
 			if (!string.IsNullOrEmpty(state.FontDictionaryID)) {
-				PartitionContext.UpdateRegistry(stream, state.FontDictionaryID + " ");
-				PartitionContext.BuildBuilder(stream, new double[] { state.FontSize });
-				PartitionContext.UpdateRegistry(stream, "Tf\n");
+				StoreCollection.ConnectPage(stream, state.FontDictionaryID + " ");
+				StoreCollection.RebuildPath(stream, new double[] { state.FontSize });
+				StoreCollection.ConnectPage(stream, "Tf\n");
 			}
-			PartitionContext.SearchPlugin(stream, new long[] { (long)state.TextRenderingMode });
-			PartitionContext.UpdateRegistry(stream, "Tr\n");
-			PartitionContext.BuildBuilder(stream, new double[] { state.Tm.M11, state.Tm.M12, state.Tm.M21, state.Tm.M22, state.Tm.TX, state.Tm.TY });
-			PartitionContext.UpdateRegistry(stream, "Tm\n");
-			PartitionContext.UpdateRegistry(stream, "ET\n");
+			StoreCollection.DisconnectBuilder(stream, new long[] { (long)state.TextRenderingMode });
+			StoreCollection.ConnectPage(stream, "Tr\n");
+			StoreCollection.RebuildPath(stream, new double[] { state.Tm.M11, state.Tm.M12, state.Tm.M21, state.Tm.M22, state.Tm.TX, state.Tm.TY });
+			StoreCollection.ConnectPage(stream, "Tm\n");
+			StoreCollection.ConnectPage(stream, "ET\n");
 		}
 	}
 }

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override int FormatMenuItem(int code)
+		internal override int ShowServer(int code)
 		{
 			double width = 0.0;
 			if (!this.widths.TryGetValue(code, out width))

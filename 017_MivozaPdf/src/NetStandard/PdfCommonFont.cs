@@ -13,23 +13,23 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal PdfCommonFont(PdfCosDictionary fontDictionary)
 		{
-			base.ReduceSymbol = fontDictionary;
+			base.SelectConfig = fontDictionary;
 			this.fontWidths = new Dictionary<int, int>();
 			this.fontDefaultWidth = 1000;
 			LoadFontData();
 		}
 
-		internal override double ExitDisk
+		internal override double TestStream
 		{
 			get
 			{
 				double capHeight = 750.0;
 				PdfCosDictionary pdfCosDictionary = null;
-				pdfCosDictionary = ((base.ReduceSymbol[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary;
-				capHeight = pdfCosDictionary.ChangeServer("/CapHeight", -1.0);
+				pdfCosDictionary = ((base.SelectConfig[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary;
+				capHeight = pdfCosDictionary.DeployNode("/CapHeight", -1.0);
 				if (capHeight < 0.0)
 				{
-					capHeight = pdfCosDictionary.ChangeServer("/Ascent", -1.0);
+					capHeight = pdfCosDictionary.DeployNode("/Ascent", -1.0);
 					if (capHeight < 0.0)
 					{
 						capHeight = 750.0;
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override double ClearImage
+		internal override double DeployMenuItem
 		{
 			get
 			{
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override bool SortNetwork
+		internal override bool SplitSelection
 		{
 			get
 			{
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
 		private void LoadFontData()
 		{
 			PdfCosDictionary pdfCosDictionary = null;
-			PdfCosArray pdfCosArray = base.ReduceSymbol[PdfNames.DescendantFonts] as PdfCosArray;
+			PdfCosArray pdfCosArray = base.SelectConfig[PdfNames.DescendantFonts] as PdfCosArray;
 			if (pdfCosArray != null)
 			{
 				PdfCosDictionary pdfCosDictionary2 = pdfCosArray[0] as PdfCosDictionary;
@@ -106,32 +106,32 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			if (pdfCosDictionary != null)
 			{
-				string fontName = ResourceStream.UnregisterResource(pdfCosDictionary.AttachPciture("/FontName", "/").Substring(1));
+				string fontName = ResourceStream.UnregisterResource(pdfCosDictionary.SelectSolution("/FontName", "/").Substring(1));
 				PdfCosArray pdfCosArray3 = pdfCosDictionary[PdfNames.FontBBox] as PdfCosArray;
 				if (pdfCosArray3 == null)
 				{
 					pdfCosArray3 = new PdfCosArray(new double[4]);
 				}
-				double ascent = pdfCosDictionary.ChangeServer("/Ascent", 0.0);
-				double descent = pdfCosDictionary.ChangeServer("/Descent", 0.0);
-				double leading = pdfCosDictionary.ChangeServer("/Leading", 0.0);
-				double capHeight = pdfCosDictionary.ChangeServer("/CapHeight", 0.0);
-				double xHeight = pdfCosDictionary.ChangeServer("/XHeight", 0.0);
-				double stemV = pdfCosDictionary.ChangeServer("/StemV", 0.0);
-				double stemH = pdfCosDictionary.ChangeServer("/StemH", 0.0);
-				double avgWidth = pdfCosDictionary.ChangeServer("/AvgWidth", 0.0);
-				double maxWidth = pdfCosDictionary.ChangeServer("/MaxWidth", 0.0);
+				double ascent = pdfCosDictionary.DeployNode("/Ascent", 0.0);
+				double descent = pdfCosDictionary.DeployNode("/Descent", 0.0);
+				double leading = pdfCosDictionary.DeployNode("/Leading", 0.0);
+				double capHeight = pdfCosDictionary.DeployNode("/CapHeight", 0.0);
+				double xHeight = pdfCosDictionary.DeployNode("/XHeight", 0.0);
+				double stemV = pdfCosDictionary.DeployNode("/StemV", 0.0);
+				double stemH = pdfCosDictionary.DeployNode("/StemH", 0.0);
+				double avgWidth = pdfCosDictionary.DeployNode("/AvgWidth", 0.0);
+				double maxWidth = pdfCosDictionary.DeployNode("/MaxWidth", 0.0);
 				base.fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, pdfCosArray3.EditNode());
 			}
 		}
 
-		internal override byte[] ClearDatabase(string text)
+		public override byte[] EncodeString(string text)
 		{
 			string s = "(" + DisposeWindow(text) + ")";
 			return PartitionOptions.ListWindow.QuoteActivity(s);
 		}
 
-		internal override double SearchServer(char ch)
+		public override double GetCharWidth(char ch)
 		{
 			int width = this.fontDefaultWidth;
 			if (!this.fontWidths.TryGetValue((int)ch, out width))

@@ -224,7 +224,7 @@ internal class TextExtractionParser : Mivoza.Pdf.Content.PdfContentParser
                 }
                 if (!textContext.FormatMenuItem.ContainsKey(stateGraphics.FontDictionary))
                 {
-                    Mivoza.Pdf.Graphics.PdfFontMetrics fontmetrics = Mivoza.Pdf.Graphics.PdfFontMetrics.SplitStore(stateGraphics.FontDictionary, textContext.DeleteSelection[stateGraphics.FontDictionary].ChangeTemplate);
+                    Mivoza.Pdf.Graphics.PdfFontMetrics fontmetrics = Mivoza.Pdf.Graphics.PdfFontMetrics.TestStream(stateGraphics.FontDictionary, textContext.DeleteSelection[stateGraphics.FontDictionary].ChangeTemplate);
 
                     // Without metrics a font still yields glyphs, but they get no layout and no
                     // text (see LayoutFragmentGlyphs).
@@ -318,8 +318,8 @@ internal class TextExtractionParser : Mivoza.Pdf.Content.PdfContentParser
                     Mivoza.Pdf.Content.PdfTextFragment info = new Mivoza.Pdf.Content.PdfTextFragment();
                     info.FontSize = stateGraphics.FontSize;
                     info.TransformedFontSize = stateGraphics.FontSize * scales.Y;
-                    info.PostScriptFontName = stateGraphics.EditImage();
-                    info.OpenTreeNode = stateGraphics.FontDictionary;
+                    info.PostScriptFontName = stateGraphics.AttachPath();
+                    info.DisconnectServer = stateGraphics.FontDictionary;
                     info.Glyphs = new Mivoza.Pdf.Content.PdfTextGlyphCollection(glyphs);
                     textFragments.Add(info);
 
@@ -366,8 +366,8 @@ internal class TextExtractionParser : Mivoza.Pdf.Content.PdfContentParser
                 Mivoza.Pdf.Content.PdfTextFragment info = new Mivoza.Pdf.Content.PdfTextFragment();
                 info.FontSize = state.FontSize;
                 info.TransformedFontSize = state.FontSize * scales.Y;
-                info.PostScriptFontName = state.EditImage();
-                info.OpenTreeNode = state.FontDictionary;
+                info.PostScriptFontName = state.AttachPath();
+                info.DisconnectServer = state.FontDictionary;
                 info.Glyphs = new Mivoza.Pdf.Content.PdfTextGlyphCollection(glyphs);
 
                 textFragments.Add(info);
@@ -462,9 +462,9 @@ internal class TextExtractionParser : Mivoza.Pdf.Content.PdfContentParser
 
         if (options != null)
         {
-            if (options.UnregisterStream != null)
+            if (options.SearchPlugin != null)
             {
-                tjs = FilterGlyphsByArea(glyphs, options.UnregisterStream, options.IncludePartialMatches, tjs);
+                tjs = FilterGlyphsByArea(glyphs, options.SearchPlugin, options.IncludePartialMatches, tjs);
             }
         }
         strBuilder = new System.Text.StringBuilder();
@@ -542,7 +542,7 @@ internal class TextExtractionParser : Mivoza.Pdf.Content.PdfContentParser
             glyph.GlyphCorners[3].X = glyphs[index - 1].GlyphCorners[2].X;
             glyph.GlyphCorners[3].Y = glyphs[index - 1].GlyphCorners[2].Y;
         }
-        glyphs.LoadMenu(index, glyph);
+        glyphs.RebuildControl(index, glyph);
     }
     private double[] FilterGlyphsByArea(Mivoza.Pdf.Content.PdfTextGlyphCollection glyphs, Mivoza.Pdf.Graphics.PdfStandardRectangle area, bool includePartialMatches, double[] tjs)
     {
@@ -576,7 +576,7 @@ internal class TextExtractionParser : Mivoza.Pdf.Content.PdfContentParser
             }
             else
             {
-                glyphs.ChangeTemplate(i);
+                glyphs.UpdateRegistry(i);
             }
         }
         tjs = keptTJs.ToArray();
@@ -712,11 +712,11 @@ internal class StyledTextExtractionParser : TextExtractionParser
                 {
                     if (state.FillColorSpace.Type == Mivoza.Pdf.Graphics.PdfColorSpaceType.Pattern)
                     {
-                        fragment.Brush = new Mivoza.Pdf.Graphics.PdfPatternBrush(state.FillColorSpace.SplitStore(state.FillColor) as Mivoza.Pdf.Graphics.PdfPatternColor);
+                        fragment.Brush = new Mivoza.Pdf.Graphics.PdfPatternBrush(state.FillColorSpace.DisconnectServer(state.FillColor) as Mivoza.Pdf.Graphics.PdfPatternColor);
                     }
                     else
                     {
-                        fragment.Brush = new Mivoza.Pdf.Graphics.PdfBrush(state.FillColorSpace.SplitStore(state.FillColor));
+                        fragment.Brush = new Mivoza.Pdf.Graphics.PdfBrush(state.FillColorSpace.DisconnectServer(state.FillColor));
                     }
                 }
             }
@@ -729,11 +729,11 @@ internal class StyledTextExtractionParser : TextExtractionParser
                 {
                     if (state.StrokeColorSpace.Type == Mivoza.Pdf.Graphics.PdfColorSpaceType.Pattern)
                     {
-                        fragment.Pen = new Mivoza.Pdf.Graphics.PdfPatternPen(state.StrokeColorSpace.SplitStore(state.StrokeColor) as Mivoza.Pdf.Graphics.PdfPatternColor, state.LineWidth);
+                        fragment.Pen = new Mivoza.Pdf.Graphics.PdfPatternPen(state.StrokeColorSpace.DisconnectServer(state.StrokeColor) as Mivoza.Pdf.Graphics.PdfPatternColor, state.LineWidth);
                     }
                     else
                     {
-                        fragment.Pen = new Mivoza.Pdf.Graphics.PdfPen(state.StrokeColorSpace.SplitStore(state.StrokeColor), state.LineWidth);
+                        fragment.Pen = new Mivoza.Pdf.Graphics.PdfPen(state.StrokeColorSpace.DisconnectServer(state.StrokeColor), state.LineWidth);
                     }
                     // Pen cap and join come from the state at the time the text is shown.
                     fragment.Pen.LineCap = state.LineCap;

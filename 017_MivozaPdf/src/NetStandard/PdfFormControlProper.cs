@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionary font = pageFont[fname] as PdfCosDictionary;
                     if (font != null)
                     {
-                        OtfFontOld ff = font[PdfDocumentResources.OtfFontPropertyCosName] as OtfFontOld;
+                        MenuType ff = font[PdfDocumentResources.OtfFontPropertyCosName] as MenuType;
                         if (ff != null)
                         {
                             PdfCosNumber num = font[PdfDocumentResources.FlagsPropertyCosName] as PdfCosNumber;
@@ -165,10 +165,10 @@ namespace Mivoza.Pdf.NetStandard
                                     continue;
                             }
 
-                            OtfFont otf = ff.Font as OtfFont;
+                            OtfFont otf = ff.InsertAction as OtfFont;
                             if (font.SelectSolution("/Encoding", "") == "/Identity-H")
-                                font["/ToUnicode"] = otf.CreateToUnicodeStream();
-                            if (otf.IsSubsetted)
+                                font["/ToUnicode"] = otf.GetBaseFontNameStream();
+                            if (otf.IsSubset)
                             {
                                 PdfBlockStream subsetprefixStream = new PdfBlockStream();
                                 PdfBlockStream fontStream = otf.ExportTrueType(subsetprefixStream);

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override int FormatMenuItem(int code)
+		internal override int ShowServer(int code)
 		{
 			int result = 0;
 			if (code >= 0)

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 			int num = (int)fontFace;
 			this.fontFaceKind = (FunctionInvoker)(num - 100);
 			base.Size = fontSize;
-			base.ReduceSymbol = GetFontDictionary();
+			base.SelectConfig = GetFontDictionary();
 			LoadFontData();
 		}
 
@@ -22,13 +22,13 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			this.fontFaceKind = fontFaceKind;
 			base.Size = fontSize;
-			base.ReduceSymbol = GetFontDictionary();
+			base.SelectConfig = GetFontDictionary();
 			LoadFontData();
 		}
 
 		internal PdfNetStandardFont(PdfCosDictionary fontDictionary)
 		{
-			base.ReduceSymbol = fontDictionary;
+			base.SelectConfig = fontDictionary;
 			LoadFontData();
 		}
 
@@ -43,12 +43,12 @@ namespace Mivoza.Pdf.NetStandard
 				if (value != this.fontFaceKind)
 				{
 					this.fontFaceKind = value;
-					base.ReduceSymbol = GetFontDictionary();
+					base.SelectConfig = GetFontDictionary();
 				}
 			}
 		}
 
-		internal override double SearchServer(char ch)
+		public override double GetCharWidth(char ch)
 		{
 			return GetCharWidthTable(ch);
 		}
@@ -111,8 +111,8 @@ namespace Mivoza.Pdf.NetStandard
 
 		private void LoadFontData()
 		{
-			PdfCosDictionary fontDescriptor = ((base.ReduceSymbol[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary;
-			string fontName = ResourceStream.UnregisterResource(fontDescriptor.AttachPciture("/FontName", "/").Substring(1));
+			PdfCosDictionary fontDescriptor = ((base.SelectConfig[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary;
+			string fontName = ResourceStream.UnregisterResource(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
 			PdfCosArray pdfCosArray = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 			double ascent;
 			double descent;
@@ -156,19 +156,19 @@ namespace Mivoza.Pdf.NetStandard
 					1000.0
 				});
 			}
-			ascent = fontDescriptor.ChangeServer("/Ascent", 0.0);
-			descent = fontDescriptor.ChangeServer("/Descent", 0.0);
-			leading = fontDescriptor.ChangeServer("/Leading", 0.0);
-			capHeight = fontDescriptor.ChangeServer("/CapHeight", 0.0);
-			xHeight = fontDescriptor.ChangeServer("/XHeight", 0.0);
-			stemV = fontDescriptor.ChangeServer("/StemV", 0.0);
-			stemH = fontDescriptor.ChangeServer("/StemH", 0.0);
-			avgWidth = fontDescriptor.ChangeServer("/AvgWidth", 0.0);
-			maxWidth = fontDescriptor.ChangeServer("/MaxWidth", 0.0);
+			ascent = fontDescriptor.DeployNode("/Ascent", 0.0);
+			descent = fontDescriptor.DeployNode("/Descent", 0.0);
+			leading = fontDescriptor.DeployNode("/Leading", 0.0);
+			capHeight = fontDescriptor.DeployNode("/CapHeight", 0.0);
+			xHeight = fontDescriptor.DeployNode("/XHeight", 0.0);
+			stemV = fontDescriptor.DeployNode("/StemV", 0.0);
+			stemH = fontDescriptor.DeployNode("/StemH", 0.0);
+			avgWidth = fontDescriptor.DeployNode("/AvgWidth", 0.0);
+			maxWidth = fontDescriptor.DeployNode("/MaxWidth", 0.0);
 			base.fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, pdfCosArray.EditNode());
 		}
 
-		internal override double ExitDisk
+		internal override double TestStream
 		{
 			get
 			{
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override double ClearImage
+		internal override double DeployMenuItem
 		{
 			get
 			{
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override bool SortNetwork
+		internal override bool SplitSelection
 		{
 			get
 			{
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		internal override byte[] ClearDatabase(string text)
+		public override byte[] EncodeString(string text)
 		{
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder("<");
 			for (int i = 0; i < text.Length; i++)
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.NetStandard
 			string text = "";
 			if (num > 0)
 			{
-				double d = 1000.0 * (wordSpacing - this.SaveStore(strData)) / (double)num / base.Size;
+				double d = 1000.0 * (wordSpacing - this.DeployClient(strData)) / (double)num / base.Size;
 				text = string.Format(System.Globalization.CultureInfo.InvariantCulture, ">-{0:0.######}<", d);
 			}
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder("<");

@@ -402,8 +402,8 @@ namespace Mivoza.Pdf.NetStandard
                 PdfExponentialFunction exponential = new PdfExponentialFunction();
                 exponential.Exponent = 1;
                 exponential.Domain = new double[2] { 0, 1 };
-                exponential.C0 = colors[0].RebuildDrive;
-                exponential.C1 = colors[1].RebuildDrive;
+                exponential.C0 = colors[0].ShowServer;
+                exponential.C1 = colors[1].ShowServer;
 
                 function = exponential;
             }
@@ -421,8 +421,8 @@ namespace Mivoza.Pdf.NetStandard
                     PdfExponentialFunction exponential = new PdfExponentialFunction();
                     exponential.Exponent = 1;
                     exponential.Domain = new double[2] { 0, 1 };
-                    exponential.C0 = colors[i].RebuildDrive;
-                    exponential.C1 = colors[i + 1].RebuildDrive;
+                    exponential.C0 = colors[i].ShowServer;
+                    exponential.C1 = colors[i + 1].ShowServer;
                     stitch.Functions.Add(exponential);
 
                     // Each segment maps its own sub-interval back to 0..1, which is the domain of

@@ -97,10 +97,10 @@ namespace Mivoza.Pdf.NetStandard
             double dx = 0;
             double dy = 0;
             if (alignVert == PdfStringVerticalAlign.Top)
-                dy = font.Ascent;
+                dy = font.TestStream;
 
             if (alignVert == PdfStringVerticalAlign.Middle)
-                dy = font.Ascent / 2.0;
+                dy = font.TestStream / 2.0;
 
             if (alignVert == PdfStringVerticalAlign.Bottom)
                 dy = 0;
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.NetStandard
             List<string> res = new List<string>();
             if (layout.VerticalAlign == PdfStringVerticalAlign.Top)
             {
-                ty = options.Font.Ascent;
+                ty = options.Font.TestStream;
                 double currentLineHeight = 0;
                 for (int i = 0; i < _lines.Count; i++)
                 {
@@ -206,25 +206,25 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // For example, ascent 8, line height 10, adjustment 2 and 3 lines give 8+2*12=32.
                 // A height of 40 then gives delta 4.
-                double textHeight = options.Font.Ascent + (_lines.Count - 1) * (currentHeight + layout.LineSpacingAdjustment);
+                double textHeight = options.Font.TestStream + (_lines.Count - 1) * (currentHeight + layout.LineSpacingAdjustment);
                 double delta = (layout.Height - textHeight) / 2.0;
                 double y = currentHeight;
                 for (int i = 0; i < _lines.Count; i++)
                 {
-                    y = i == 0 ? options.Font.Ascent : currentHeight;
+                    y = i == 0 ? options.Font.TestStream : currentHeight;
                     if (heightIsNotSet)
                     {
                         if (double.IsNaN(ty))
-                            ty = delta + options.Font.Ascent;
+                            ty = delta + options.Font.TestStream;
 
                         res.Add(_lines[i]);
                     }
                     else
                     {
-                        if (delta + currentHeight > options.Font.Ascent)
+                        if (delta + currentHeight > options.Font.TestStream)
                         {
                             if (double.IsNaN(ty))
-                                ty = delta + options.Font.Ascent;
+                                ty = delta + options.Font.TestStream;
 
                             if (delta + y > layout.Height)
                                 break;
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        if (deltaY - options.Font.Ascent > 0)
+                        if (deltaY - options.Font.TestStream > 0)
                         {
                             res.Insert(0, _lines[i]);
                             deltaY -= currentHeight;

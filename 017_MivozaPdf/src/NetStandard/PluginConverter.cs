@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.NetStandard
         internal void EditClient()
         { 
             int childPages;
-            while (AddinCollection.HideDisk(childPages = lastNames.ReadByte()))
+            while (AddinCollection.IsWhiteSpaceCharacter(childPages = lastNames.ReadByte()))
                 ;
             if (childPages != -1)
                 lastNames.Seek(-1, System.IO.SeekOrigin.Current);

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (this.imageDictionary != null)
 			{
 				isCmyk = IsCmykColorSpace(this.imageDictionary);
-				height = this.imageDictionary.ClearPlugin(PdfNames.Height, -1);
+				height = this.imageDictionary.InsertDrive(PdfNames.Height, -1);
 			}
 		}
 
@@ -521,10 +521,10 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static void NavigateStub(Stream input, PdfCosDictionary decodeParms, PdfBlockStream output)
 		{
-			int predictor = decodeParms.ClearPlugin("/Predictor", 0);
-			int bitsPerComponent = decodeParms.ClearPlugin("/BitsPerComponent", 8);
-			int colors = decodeParms.ClearPlugin("/Colors", 1);
-			int columns = decodeParms.ClearPlugin("/Columns", 1);
+			int predictor = decodeParms.InsertDrive("/Predictor", 0);
+			int bitsPerComponent = decodeParms.InsertDrive("/BitsPerComponent", 8);
+			int colors = decodeParms.InsertDrive("/Colors", 1);
+			int columns = decodeParms.InsertDrive("/Columns", 1);
 			if (bitsPerComponent < 1 || colors < 1 || columns < 1)
 			{
 				throw new InvalidDataException("Invalid predictor parameters.");

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             var matrix = new PdfMatrix(categoryInstance);
 
-            return matrix.NavigateStub();
+            return matrix.CorrectRotationAngle();
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static bool RebuildPath(PdfStandardRectangle categoryInstance, PdfPoint[] fontEnabled)
         {
-            var result = categoryInstance.RebuildPath(fontEnabled);
+            var result = categoryInstance.CloneArrayArray(fontEnabled);
             return result.Length > 0;
         }
 
@@ -1218,7 +1218,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             var nameReference = RegistryInfo.RebuildPath(fontEnabled, fontEnabled.StartsWith("/"));
             StoreCollection.ConnectPage(categoryInstance, nameReference + " ");
-            var writer = new ConditionDesigner(0, categoryInstance, new StoreStream(), false);
+            var writer = new DirectoryDictionary(0, categoryInstance, new DomainResolver(), false);
             userDataCollection.Save(writer, 0);
             StoreCollection.ConnectPage(categoryInstance, " BDC\n");
         }

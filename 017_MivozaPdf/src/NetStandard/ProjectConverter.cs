@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region IFont implementation...
 
-		internal override double RebuildDrive
+		internal override double TestStream
 		{
 			get
 			{
@@ -43,13 +43,13 @@ namespace Mivoza.Pdf.NetStandard
 					[PdfNames.FontDescriptor] as PdfCosDictionary;
 
 				// Get the cap height of all characters.
-				height = fontDescriptor.Search("/CapHeight", -1);
+				height = fontDescriptor.DeployNode("/CapHeight", -1);
 
 				// If the capheight is failed to load.
 				if (height < 0)
 				{
 					// Get the CapHeight as Ascent.
-					height = fontDescriptor.Search("/Ascent", -1);
+					height = fontDescriptor.DeployNode("/Ascent", -1);
 
 					// If failed is failed to load
 					if (height < 0)
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override double HideDialog
+		internal override double DeployMenuItem
 		{
 			get
 			{
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override bool SortFunction
+		internal override bool SplitSelection
 		{
 			get
 			{
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
 				if (descendantFont != null)
 				{
 					// Get the default width.
-					defaultWidth = descendantFont.ClearPlugin(PdfNames.DW, 1000);
+					defaultWidth = descendantFont.InsertDrive(PdfNames.DW, 1000);
 
 					// Get the widths.
 					var widths = descendantFont[PdfNames.W] as PdfCosArray;
@@ -145,32 +145,32 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (fontDescriptor != null)
 			{
-				var fontName = RegistryInfo.DisconnectBuilder(fontDescriptor.DisableToolbar("/FontName", "/").Substring(1));
+				var fontName = RegistryInfo.DisconnectBuilder(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
 
 				var bbox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bbox == null)
 					bbox = new PdfCosArray(new double[4]);
 
-				var ascent = fontDescriptor.Search("/Ascent", 0);
-				var descent = fontDescriptor.Search("/Descent", 0);
-				var leading = fontDescriptor.Search("/Leading", 0);
-				var capHeight = fontDescriptor.Search("/CapHeight", 0);
-				var xHeight = fontDescriptor.Search("/XHeight", 0);
-				var stemv = fontDescriptor.Search("/StemV", 0);
-				var stemh = fontDescriptor.Search("/StemH", 0);
-				var avgWidth = fontDescriptor.Search("/AvgWidth", 0);
-				var maxWidth = fontDescriptor.Search("/MaxWidth", 0);
+				var ascent = fontDescriptor.DeployNode("/Ascent", 0);
+				var descent = fontDescriptor.DeployNode("/Descent", 0);
+				var leading = fontDescriptor.DeployNode("/Leading", 0);
+				var capHeight = fontDescriptor.DeployNode("/CapHeight", 0);
+				var xHeight = fontDescriptor.DeployNode("/XHeight", 0);
+				var stemv = fontDescriptor.DeployNode("/StemV", 0);
+				var stemh = fontDescriptor.DeployNode("/StemH", 0);
+				var avgWidth = fontDescriptor.DeployNode("/AvgWidth", 0);
+				var maxWidth = fontDescriptor.DeployNode("/MaxWidth", 0);
 				fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemv, stemh, avgWidth, maxWidth, bbox.DeleteGroup());
 			}
 		}
 
-		internal override byte[] ShowBuilder(string text, bool translate)
+		internal override byte[] SelectAssembly(string text, bool translate)
 		{
 			text = "(" + ChangeProject(text) + ")";
 			return ActionSerializer.IncreaseAssembly.NavigateStub(text);
 		}
 
-		internal override double QuoteDialog(char data)
+		public override double GetCharWidth(char data)
 		{
 			var width = defaultWidth;
 			// TryGetValue overwrites width with 0 on a miss, so the default is assigned again.

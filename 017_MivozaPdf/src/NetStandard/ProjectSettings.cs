@@ -73,16 +73,16 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal long DisconnectSymbol(NetworkManager context, long nextNumber)
+        internal long DisconnectSymbol(DirectoryDictionary context, long nextNumber)
         {
             // Returns the next free object number: for example nextNumber 7 assigns 7 and returns
             // 8, or returns 7 untouched if already numbered in this pass.
-            if (context.ReplaceBookmark != versionPosition)
+            if (context.SplitControl != versionPosition)
             {
                 // A new save pass is recognised by a changed ReplaceBookmark, so within one pass
                 // the number is assigned only once even if the object is reached again; the
                 // caller's counter then stays unchanged.
-                versionPosition = context.ReplaceBookmark;
+                versionPosition = context.SplitControl;
                 this.assignedNumber = nextNumber;
                 nextNumber = nextNumber + 1;
             }
@@ -93,35 +93,35 @@ namespace Mivoza.Pdf.NetStandard
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long AssignObjectNumber(Object saveContext, long objectNumber)
         {
-            // A context that is not a NetworkManager becomes null here and fails on the first
+            // A context that is not a DirectoryDictionary becomes null here and fails on the first
             // member access.
-            return this.DisconnectSymbol(saveContext as NetworkManager, objectNumber);
+            return this.DisconnectSymbol(saveContext as DirectoryDictionary, objectNumber);
         }
 
-        internal override void Save(NetworkManager saveContext, long objectNumber)
+        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
             // Uses its own marker, separate from versionPosition, so numbering and writing each
             // run once per pass independently.
-            if (saveContext.ReplaceBookmark != windowHandle)
+            if (saveContext.SplitControl != windowHandle)
             {
-                windowHandle = saveContext.ReplaceBookmark;
+                windowHandle = saveContext.SplitControl;
                 // Records the byte offset where this object starts, keyed by its number, before
                 // anything is written.
-                saveContext.OpenTreeNode[this.assignedNumber] = saveContext.QuoteActivity.Position;
-                ContextSerializer.QuoteActivity(saveContext.QuoteActivity, this.assignedNumber);
-                ContextSerializer.UnregisterStream(saveContext.QuoteActivity, "0 obj\n");
+                saveContext.PublishServer[this.assignedNumber] = saveContext.QuoteResource.Position;
+                StoreCollection.DisconnectBuilder(saveContext.QuoteResource, this.assignedNumber);
+                StoreCollection.ConnectPage(saveContext.QuoteResource, "0 obj\n");
                 // The wrapped object is written between the header and endobj, so it must not
                 // write its own obj header.
                 this.ExitAssistant.Save(saveContext, assignedNumber);
-                ContextSerializer.UnregisterStream(saveContext.QuoteActivity, "\nendobj\n");
+                StoreCollection.ConnectPage(saveContext.QuoteResource, "\nendobj\n");
             }
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void Write(Object saveContext, long objectNumber)
         {
-            // A context that is not a NetworkManager becomes null here and fails in Save.
-            this.Save(saveContext as NetworkManager, objectNumber);
+            // A context that is not a DirectoryDictionary becomes null here and fails in Save.
+            this.Save(saveContext as DirectoryDictionary, objectNumber);
         }
     }
 }

@@ -72,11 +72,11 @@ namespace Mivoza.Pdf.NetStandard
             // text.
             if (verticalAlign == PdfStringVerticalAlign.Top)
             {
-                offsetY = font.RebuildDrive;
+                offsetY = font.TestStream;
             }
             if (verticalAlign == PdfStringVerticalAlign.Middle)
             {
-                offsetY = font.RebuildDrive / 2.0;
+                offsetY = font.TestStream / 2.0;
             }
             if (verticalAlign == PdfStringVerticalAlign.Bottom)
             {
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.NetStandard
             List<string> list = new List<string>();
             if (layout.VerticalAlign == PdfStringVerticalAlign.Top)
             {
-                firstLineOffset = appearance.Font.RebuildDrive;
+                firstLineOffset = appearance.Font.TestStream;
                 double usedHeight = 0.0;
                 for (int i = 0; i < lines.Count; i++)
                 {
@@ -185,14 +185,14 @@ namespace Mivoza.Pdf.NetStandard
                 // Text height is the first line's ascent-based height plus spacing for each
                 // further line, e.g. 3 lines, height 10, line 12, adjustment 2 give 10 + 2 * 14 =
                 // 38.
-                double textHeight = appearance.Font.RebuildDrive + (double)(lines.Count - 1) * (lineHeight + layout.LineSpacingAdjustment);
+                double textHeight = appearance.Font.TestStream + (double)(lines.Count - 1) * (lineHeight + layout.LineSpacingAdjustment);
                 double position = (layout.Height - textHeight) / 2.0;
                 double step = lineHeight;
                 for (int j = 0; j < lines.Count; j++)
                 {
                     if (j == 0)
                     {
-                        step = appearance.Font.RebuildDrive;
+                        step = appearance.Font.TestStream;
                     }
                     else
                     {
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (double.IsNaN(firstLineOffset))
                         {
-                            firstLineOffset = position + appearance.Font.RebuildDrive;
+                            firstLineOffset = position + appearance.Font.TestStream;
                         }
                         list.Add(lines[j]);
                     }
@@ -210,11 +210,11 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         // Lines that would start above the box are skipped but still advance the
                         // position.
-                        if (position + lineHeight > appearance.Font.RebuildDrive)
+                        if (position + lineHeight > appearance.Font.TestStream)
                         {
                             if (double.IsNaN(firstLineOffset))
                             {
-                                firstLineOffset = position + appearance.Font.RebuildDrive;
+                                firstLineOffset = position + appearance.Font.TestStream;
                             }
                             if (position + step > layout.Height)
                             {
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         // When a line no longer fits above the bottom, the offset is taken from
                         // the last placed line and the rest are dropped.
-                        if (position - appearance.Font.RebuildDrive > 0.0)
+                        if (position - appearance.Font.TestStream > 0.0)
                         {
                             list.Insert(0, lines[k]);
                             position -= lineHeight;

@@ -67,7 +67,7 @@ internal class RenditionAction : Mivoza.Pdf.Actions.PdfAction
         set
         {
             // The value must not be null, since its stub is read with no check.
-            CosAction[PdfNames.AN] = value.NavigateStub;
+            CosAction[PdfNames.AN] = value.DisposeToolbar;
         }
     }
 

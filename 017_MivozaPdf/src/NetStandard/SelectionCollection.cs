@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.NetStandard
 							PdfCosDictionary groupDictionary = xObjectStream[PdfNames.Group] as PdfCosDictionary;
 							if (groupDictionary != null)
 							{
-								formObject.TransparencyGroup = PdfGroupXObject.BuildBuilder(groupDictionary);
+								formObject.TransparencyGroup = PdfGroupXObject.Create(groupDictionary);
 							}
 							formObject.MarkedContentIdentifier = previousUserData;
 							formObject.OptionalContentGroup = ProcessDrive;

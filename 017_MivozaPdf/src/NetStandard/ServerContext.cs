@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				this.userDataID = saveContext.SplitControl;
 				saveContext.PublishServer[this.valuesPosition] = saveContext.QuoteResource.Position;
-				PartitionContext.SearchPlugin(saveContext.QuoteResource, new long[] { this.valuesPosition });
+				StoreCollection.DisconnectBuilder(saveContext.QuoteResource, new long[] { this.valuesPosition });
 				saveContext.QuoteResource.Write(containerHeader, 0, optionsHeader);
 				// The wrapped object is written inside the object's header and trailer using this
 				// object's number.

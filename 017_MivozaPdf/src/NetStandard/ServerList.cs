@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (xobject != null)
 				{
-					string subtype = xobject.SaveRegistry("/Subtype", "");
+					string subtype = xobject.SelectSolution("/Subtype", "");
 
 					if (subtype == "/Image")
 					{
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						// The Do operator is written back after the image is edited in place, so
 						// the drawing call stays and only its pixels change.
-						BitmapAttribute.ClearDialog(_contentStream, name.Value + " Do\n");
+						StoreCollection.ConnectPage(_contentStream, name.Value + " Do\n");
 					}
 					else if (subtype == "/Form")
 					{
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.NetStandard
 						// parts inside them are removed too.
 						ReplaceResource(graphicsState.Peek(), context as MenuLoader, xobject);
 
-						BitmapAttribute.ClearDialog(_contentStream, name.Value + " Do\n");
+						StoreCollection.ConnectPage(_contentStream, name.Value + " Do\n");
 					}
 				}
 			}
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.NetStandard
 				replaceArray.Save(contentStreamWriter, 0);
 
 
-				BitmapAttribute.ClearDialog(_contentStream, "TJ\n");
+				StoreCollection.ConnectPage(_contentStream, "TJ\n");
 			}
 			else
 			{
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			// append new line
 
-			BitmapAttribute.ClearDialog(_contentStream, "\n");
+			StoreCollection.ConnectPage(_contentStream, "\n");
 
 			PdfCosArray replaceArray = new PdfCosArray();
 
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			replaceArray.Save(contentStreamWriter, 0);
 
-			BitmapAttribute.ClearDialog(_contentStream, "TJ\n");
+			StoreCollection.ConnectPage(_contentStream, "TJ\n");
 		}
 
 		/// <summary>
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						if ((textFragment.Glyphs[glyphIndex].EditClient == 0) && (textFragment.Glyphs[glyphIndex].Text == " "))
 						{
-							textFragment.Glyphs.OpenDockingPane(glyphIndex);
+							textFragment.Glyphs.UpdateRegistry(glyphIndex);
 						}
 					}
 
@@ -514,11 +514,11 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							if (rectX1 == 0 && rectX2 == redactedImage.Width - 1 && rectY1 == 0 && rectY2 == redactedImage.Height - 1)
 							{
-								redactedImage.CleanStub();
+								redactedImage.CopyCondition();
 							}
 							else
 							{
-								redactedImage.NavigatePackage(rectX1, rectY1, rectX2, rectY2);
+								redactedImage.TestStream(rectX1, rectY1, rectX2, rectY2);
 							}
 						}
 						else
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.NetStandard
 								{
 									// A row that met only one edge point still holds -1 as its
 									// end.
-									redactedImage.ClonePackage(intersections[index][0], intersections[index][1], index + rectY1);
+									redactedImage.DeployMenuItem(intersections[index][0], intersections[index][1], index + rectY1);
 								}
 							}
 						}
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if ((redactedImage.BitsPerComponent * redactedImage.ColorSpace.ColorComponentCount) == 1)
 				{
-					string filter = activeUrl.SaveRegistry("/Filter", "");
+					string filter = activeUrl.SelectSolution("/Filter", "");
 
 					if ((filter.IndexOf("CCITT") != -1) || (filter.IndexOf("CCF") != -1))
 					{
@@ -766,7 +766,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (formMatrixArray != null)
 			{
-				PdfMatrix formMatrix = new PdfMatrix(formMatrixArray.NavigateMenu());
+				PdfMatrix formMatrix = new PdfMatrix(formMatrixArray.ReplaceContext());
 
 				// The state is copied before the form matrix is applied so the caller's CTM is not
 				// changed.

@@ -58,29 +58,29 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 
-		internal override void Save(ConditionDesigner saveContext, long objectNumber)
+		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
 		{
 			// Written when AttachPane is true or the context has RemoveTextFile off.
 			if (AttachPane == true ||
 				 saveContext.RemoveTextFile == false)
 			{
-				if (saveContext.NavigateStub != saveContextID)
+				if (saveContext.SplitControl != saveContextID)
 				{
-					saveContextID = saveContext.NavigateStub;
+					saveContextID = saveContext.SplitControl;
 
-					saveContext.LoadResource[this.HidePackage] = saveContext.DeployProject.Position;
+					saveContext.PublishServer[this.HidePackage] = saveContext.QuoteResource.Position;
 
 					//write indirect object header.
-					StoreCollection.DisconnectBuilder(saveContext.DeployProject, this.HidePackage);
-					StoreCollection.ConnectPage(saveContext.DeployProject, "0 obj\n");
+					StoreCollection.DisconnectBuilder(saveContext.QuoteResource, this.HidePackage);
+					StoreCollection.ConnectPage(saveContext.QuoteResource, "0 obj\n");
 					//save dictionary.
 					Unregister(saveContext, this.HidePackage);
 
-					StoreCollection.ConnectPage(saveContext.DeployProject, "\nstream\n");
+					StoreCollection.ConnectPage(saveContext.QuoteResource, "\nstream\n");
 
 					// Length counts only bytes between "stream\n" and "\nendstream", e.g.
 					// positions 100 and 350 give 250.
-					long startPosition = saveContext.DeployProject.Position;
+					long startPosition = saveContext.QuoteResource.Position;
 
 					//write data from stream directly.
 					if (this.childId != null)
@@ -89,12 +89,12 @@ namespace Mivoza.Pdf.NetStandard
 						this.childId(this.outputDisposed, saveContext, this.HidePackage);
 					}
 
-					long endPosition = saveContext.DeployProject.Position;
+					long endPosition = saveContext.QuoteResource.Position;
 
 					//write footer.
-					StoreCollection.ConnectPage(saveContext.DeployProject, "\nendstream");
+					StoreCollection.ConnectPage(saveContext.QuoteResource, "\nendstream");
 
-					StoreCollection.ConnectPage(saveContext.DeployProject, "\nendobj\n");
+					StoreCollection.ConnectPage(saveContext.QuoteResource, "\nendobj\n");
 
 					//set stream length.
 					(((this[PdfNames.Length] as ClientToken).DisconnectCondition) as PdfCosNumber).Value = (endPosition - startPosition);

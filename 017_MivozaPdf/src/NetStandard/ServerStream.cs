@@ -90,10 +90,10 @@ namespace Mivoza.Pdf.NetStandard
             // table.
             saveContext.PublishServer[ExtractDeployment] = saveContext.QuoteResource.Position;
 
-            PartitionContext.SearchPlugin(saveContext.QuoteResource, new long[] { ExtractDeployment });
+            StoreCollection.DisconnectBuilder(saveContext.QuoteResource, new long[] { ExtractDeployment });
 
-            PartitionContext.UpdateRegistry(saveContext.QuoteResource, "0 obj\n");
-            PartitionContext.UpdateRegistry(saveContext.QuoteResource, "<<\n");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, "0 obj\n");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, "<<\n");
 
             // Container values are written as indirect references "N 0 R"; all other values are
             // written inline.
@@ -102,13 +102,13 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionaryContainer pdfCosObjectContainer = kvp.Value as PdfCosDictionaryContainer;
                 if (pdfCosObjectContainer != null)
                 {
-                    PartitionContext.UpdateRegistry(saveContext.QuoteResource, kvp.Key.Value + " ");
-                    PartitionContext.SearchPlugin(saveContext.QuoteResource, new long[] { pdfCosObjectContainer.ExtractDeployment });
-                    PartitionContext.UpdateRegistry(saveContext.QuoteResource, "0 R\n");
+                    StoreCollection.ConnectPage(saveContext.QuoteResource, kvp.Key.Value + " ");
+                    StoreCollection.DisconnectBuilder(saveContext.QuoteResource, new long[] { pdfCosObjectContainer.ExtractDeployment });
+                    StoreCollection.ConnectPage(saveContext.QuoteResource, "0 R\n");
                 }
                 else
                 {
-                    PartitionContext.UpdateRegistry(saveContext.QuoteResource, kvp.Key.Value + " ");
+                    StoreCollection.ConnectPage(saveContext.QuoteResource, kvp.Key.Value + " ");
 
                     // Offsets are captured right after the key and its space, so they point at the
                     // first byte of the value.
@@ -125,8 +125,8 @@ namespace Mivoza.Pdf.NetStandard
                         this.rootData = saveContext.QuoteResource.Position;
                 }
             }
-            PartitionContext.UpdateRegistry(saveContext.QuoteResource, ">>");
-            PartitionContext.UpdateRegistry(saveContext.QuoteResource, "\nendobj\r\n");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, ">>");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, "\nendobj\r\n");
         }
 
         long previousMessage;

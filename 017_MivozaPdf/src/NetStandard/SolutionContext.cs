@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             DiskTable subset_font = font_subset.RebuildNetwork as DiskTable;
 
-                            string encoding = font_resource.AttachPciture("/Encoding", "");
+                            string encoding = font_resource.SelectSolution("/Encoding", "");
                             // Identity-H maps codes to glyph ids rather than characters, so text
                             // extraction needs a ToUnicode map.
                             if (encoding == "/Identity-H")
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfBlockStream subset_data = subset_font.ResolveDirectory();
                             bool has_unicode = subset_font.SaveStore;
                             PdfBlockStream full_font_data = subset_font.ReduceSymbol;
-                            string font_base = font_resource.AttachPciture("/BaseFont", "");
+                            string font_base = font_resource.SelectSolution("/BaseFont", "");
 
                             // Substring(8) assumes the name begins with a slash followed by a
                             // six-letter tag and a plus sign, as in "/ABCDEF+Arial" becoming
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionary xobject_resource = xobject_resource_container[name] as PdfCosDictionary;
                     if (xobject_resource != null)
                     {
-                        if (xobject_resource.AttachPciture("/Subtype", "") == "/Form")
+                        if (xobject_resource.SelectSolution("/Subtype", "") == "/Form")
                         {
                             PdfCosDictionary resources = xobject_resource[PdfNames.Resources] as PdfCosDictionary;
                             if (resources != null)
@@ -273,8 +273,8 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // The guard is removed afterwards so a later call can process the dictionary again.
-            resourceDictionary.ChangeOptions("/SubsetInProgress");
-            resourceDictionary.SortImage = false;
+            resourceDictionary.HideServer("/SubsetInProgress");
+            resourceDictionary.HideActivator = false;
         }
 
         /// <summary>

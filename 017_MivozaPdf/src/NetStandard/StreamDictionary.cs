@@ -118,11 +118,11 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 						{
-							fragment.Brush = new PdfPatternBrush(state.FillColorSpace.CleanEmulator(state.FillColor) as PdfPatternColor);
+							fragment.Brush = new PdfPatternBrush(state.FillColorSpace.DisconnectServer(state.FillColor) as PdfPatternColor);
 						}
 						else
 						{
-							fragment.Brush = new PdfBrush(state.FillColorSpace.CleanEmulator(state.FillColor));
+							fragment.Brush = new PdfBrush(state.FillColorSpace.DisconnectServer(state.FillColor));
 						}
 					}
 				}
@@ -137,11 +137,11 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						if (state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
 						{
-							fragment.Pen = new PdfPatternPen(state.StrokeColorSpace.CleanEmulator(state.StrokeColor) as PdfPatternColor, state.LineWidth);
+							fragment.Pen = new PdfPatternPen(state.StrokeColorSpace.DisconnectServer(state.StrokeColor) as PdfPatternColor, state.LineWidth);
 						}
 						else
 						{
-							fragment.Pen = new PdfPen(state.StrokeColorSpace.CleanEmulator(state.StrokeColor), state.LineWidth);
+							fragment.Pen = new PdfPen(state.StrokeColorSpace.DisconnectServer(state.StrokeColor), state.LineWidth);
 						}
 						fragment.Pen.LineCap = state.LineCap;
 						fragment.Pen.LineJoin = state.LineJoin;

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (categoryInstance != null)
             {
-                if (Mivoza.Pdf.Core.Encodings.PdfEncoding.SortFunction(categoryInstance))
+                if (Mivoza.Pdf.Core.Encodings.PdfEncoding.PrintLine(categoryInstance))
                 {
                     buffer = new byte[categoryInstance.Length * 2 + 2];
 

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return _cosDictionary.SaveRegistry("/N", "");
+				return _cosDictionary.SelectSolution("/N", "");
 			}
 
 			set
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.NetStandard
 
 					if (btnClickedState != null)
 					{
-						replayRequested = btnClickedState.UnregisterProject("/C", false);
+						replayRequested = btnClickedState.ExitClient("/C", false);
 					}
 				}
 
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						if (activeResources != null)
 						{
-							string presentationMode = activeResources.SaveRegistry("/S", "");
+							string presentationMode = activeResources.SelectSolution("/S", "");
 
 							if (presentationMode == "/T")
 							{
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.NetStandard
 
 								if (presentationWindow != null)
 								{
-									presentationDuration = presentationWindow.ReplaceAddin("/V", -1.0);
+									presentationDuration = presentationWindow.DeployNode("/V", -1.0);
 								}
 							}
 							else if (presentationMode == "/F")
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						windowDictionary = null;
 
-						settingsDictionary.ReplaceResource("/D");
+						settingsDictionary.HideServer("/D");
 					}
 
 					if (windowDictionary != null)

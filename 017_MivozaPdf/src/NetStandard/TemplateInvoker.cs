@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosStream pdfCosStream = FindXObjectInResources(base.context as PdfCosDictionary, key);
                 if (pdfCosStream != null)
                 {
-                    if (pdfCosStream.DisableToolbar("/Subtype", string.Empty) == "/Form" && !this.IsFormInProgress(pdfCosStream))
+                    if (pdfCosStream.SelectSolution("/Subtype", string.Empty) == "/Form" && !this.IsFormInProgress(pdfCosStream))
                     {
                         TemplateInvoker templateInvoker = new TemplateInvoker();
                         templateInvoker.formsInProgress = this.formsInProgress;

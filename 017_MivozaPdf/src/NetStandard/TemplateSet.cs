@@ -48,10 +48,10 @@ namespace Mivoza.Pdf.NetStandard
             get
             {
                 // UF is preferred over F; an empty string is returned only when both are absent.
-                string value = lastNames.SaveRegistry("/UF", null);
+                string value = lastNames.SelectSolution("/UF", null);
                 if (value == null)
                 {
-                    value = lastNames.SaveRegistry("/F", "");
+                    value = lastNames.SelectSolution("/F", "");
                 }
 
                 return value;
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return lastNames.SaveRegistry("/Desc", "");
+                return lastNames.SelectSolution("/Desc", "");
             }
 
             set

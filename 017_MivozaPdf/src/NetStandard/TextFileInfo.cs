@@ -205,12 +205,12 @@ namespace Mivoza.Pdf.NetStandard
 				if (string.CompareOrdinal(fontEnabled, minString) < 0)
 				{
 					(limitsArray[0] as PdfCosString).Value = fontEnabled;
-					limitsArray.AttachPane = true;
+					limitsArray.HideActivator = true;
 				}
 				if (string.CompareOrdinal(fontEnabled, maxString) > 0)
 				{
 					(limitsArray[1] as PdfCosString).Value = fontEnabled;
-					limitsArray.AttachPane = true;
+					limitsArray.HideActivator = true;
 				}
 			}
 		}

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
         PdfCosStream xObj = this.FindXObjectInResources(this.context as PdfCosDictionary, registryObj);
         if (xObj != null)
         {
-          string subType = xObj.SaveRegistry("/Subtype", "");
+          string subType = xObj.SelectSolution("/Subtype", "");
           if (subType == "/Form" && !this.formChain.Contains(xObj))
           {
             ToolbarProvider parser = new ToolbarProvider();
@@ -131,9 +131,9 @@ namespace Mivoza.Pdf.NetStandard
             offset = this.timerMap.ClearDialog.ReadByte();
             if (offset == 'I')
             {
-              if (AddinCollection.HideDisk(this.timerMap.ClearDialog.Peek()) == true)
+              if (AddinCollection.IsWhiteSpaceCharacter(this.timerMap.ClearDialog.Peek()) == true)
               {
-                if (AddinCollection.HideDisk(back) == true || back == '>' || back == '~')
+                if (AddinCollection.IsWhiteSpaceCharacter(back) == true || back == '>' || back == '~')
                 {
                   break;
                 }
@@ -152,10 +152,10 @@ namespace Mivoza.Pdf.NetStandard
           PdfCosDictionary propsObj = objectOperands[1] as PdfCosDictionary;
           if (propsObj != null)
           {
-            string type = propsObj.SaveRegistry("/Subtype", "");
+            string type = propsObj.SelectSolution("/Subtype", "");
             if (type == "/BatesN")
             {
-              string name = propsObj.SaveRegistry("/Contents", "");
+              string name = propsObj.SelectSolution("/Contents", "");
               if (name != "")
                 this.batesTexts.Add(name);
             }
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosDictionary propsObj = objectOperands[1] as PdfCosDictionary;
             if (propsObj != null)
             {
-              string type = propsObj.SaveRegistry("/Subtype", "");
+              string type = propsObj.SelectSolution("/Subtype", "");
               if (type == "/BatesN")
               {
                 this.markedContentDepth++;

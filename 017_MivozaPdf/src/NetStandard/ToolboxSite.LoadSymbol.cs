@@ -116,14 +116,14 @@ namespace Mivoza.Pdf.NetStandard
 				Mivoza.Pdf.Core.Cos.PdfCosStream xref = _xrefs[ _xrefs.Count - 1 ];	// last opened Xref.
 
 				// try to read from new Xref Stream, PDF 1.5
-				long xrefStmValue = ( long )xref.ChangeServer( "/XRefStm", -1d );
+				long xrefStmValue = ( long )xref.DeployNode( "/XRefStm", -1d );
 				if( xrefStmValue > 0 )
 				{
 					if( !RegisterDomain( buffer, ( long )xrefStmValue ) )
 						return false;
 				}
 
-				long prev = ( long )xref.ChangeServer( "/Prev", -1d );
+				long prev = ( long )xref.DeployNode( "/Prev", -1d );
 				if( prev > 0 )
 				{
 					if( !RegisterDomain( buffer, ( long )prev ) )
@@ -249,11 +249,11 @@ namespace Mivoza.Pdf.NetStandard
 			if( token != DeploymentContext.childWrapper ) // open trailer dictionary
 				return false;
 
-			Mivoza.Pdf.Core.Cos.PdfCosDictionary cosObj = _parser.QuoteActivity( buffer, 0, 0 );
+			Mivoza.Pdf.Core.Cos.PdfCosDictionary cosObj = _parser.ReadPdfStream( buffer, 0, 0 );
 			if( cosObj == null )
 				return false;
 
-			Mivoza.Pdf.Core.Cos.PdfCosStream xref = cosObj.InsertTemplate();
+			Mivoza.Pdf.Core.Cos.PdfCosStream xref = cosObj.FreeResource();
 			_xrefs.Add( xref );
 
 			return true;
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal bool CleanResource( byte[] buffer )
 		{
 			bool loaded = false;
-			Mivoza.Pdf.Core.Cos.PdfCosStream xrefStream = _parser.OpenEmulator( buffer ) as Mivoza.Pdf.Core.Cos.PdfCosStream;
+			Mivoza.Pdf.Core.Cos.PdfCosStream xrefStream = _parser.ReadPdfObject( buffer ) as Mivoza.Pdf.Core.Cos.PdfCosStream;
 			if( xrefStream != null )
 			{
 				isXrefStreamCreated = true;
@@ -281,9 +281,9 @@ namespace Mivoza.Pdf.NetStandard
 
 				if( w != null )
 				{
-					int w0 = w.UpdateCondition( 0 );
-					int w1 = w.UpdateCondition( 1 );
-					int w2 = w.UpdateCondition( 2 );
+					int w0 = w.SortActivator( 0 );
+					int w1 = w.SortActivator( 1 );
+					int w2 = w.SortActivator( 2 );
 
 					Mivoza.Pdf.Core.PdfBlockStream ms = xrefStream.DecodedStream as Mivoza.Pdf.Core.PdfBlockStream;
 
@@ -297,8 +297,8 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						for( int k = 0; k < indexArr.Length; k += 2 )
 						{
-							int start = indexArr.UpdateCondition( k );
-							int count = indexArr.UpdateCondition( k + 1 );
+							int start = indexArr.SortActivator( k );
+							int count = indexArr.SortActivator( k + 1 );
 							if( start < 0 || count < 0 )
 								return false;
 
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.NetStandard
 								case 'n': //normal objects
 									long pos = _reader.Seek( xobj.AddStore, System.IO.SeekOrigin.Begin );
 
-									cosObj = _parser.OpenEmulator( _buffer );
+									cosObj = _parser.ReadPdfObject( _buffer );
 
 									Mivoza.Pdf.Core.Cos.PdfCosStream objStream = cosObj as Mivoza.Pdf.Core.Cos.PdfCosStream;
 									if( objStream != null &&
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.NetStandard
 											if( length != null )
 											{
 												long off = _reader.Seek( objStream.UnregisterTreeNode, System.IO.SeekOrigin.Begin );
-												objStream.InternalStream = _parser.ListWindow( ( int )length.Value, ( int )objStream.CloseToolbox, ( int )objStream.RegisterToolbar, context, _buffer );
+												objStream.InternalStream = _parser.ReadStreamData( ( int )length.Value, ( int )objStream.CloseToolbox, ( int )objStream.RegisterToolbar, context, _buffer );
 											}
 										}
 									}
@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.NetStandard
 									break;
 
 								case 'f': // Free objects
-									cosObj = Mivoza.Pdf.Core.Cos.PdfCosNull.ChangeFile;
+									cosObj = Mivoza.Pdf.Core.Cos.PdfCosNull.FormatNode;
 									break;
 							}
 							xobj.QuoteActivity = cosObj;
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 
 				strContent.Seek( first + offsets[ i ], System.IO.SeekOrigin.Begin );
-				Mivoza.Pdf.Core.Cos.PdfCosObject obj = tempParser.OpenTreeNode( _buffer, objectNumbers[ i ] );
+				Mivoza.Pdf.Core.Cos.PdfCosObject obj = tempParser.ReadDirectObject( _buffer, objectNumbers[ i ] );
 				if( _objects[ objectNumbers[ i ] ].ReplaceBookmark == 'o' )
 				{
 					if( _objects[ objectNumbers[ i ] ].AddStore == objStream.CloseToolbox )
@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.NetStandard
 						Mivoza.Pdf.Core.Cos.PdfCosObject cosReferencedOrNUllObj = this.RebuildNetwork( cosDict[ key ] as AddinSite, _securityHandler );
 						if( cosReferencedOrNUllObj == null )
 						{
-							cosReferencedOrNUllObj = Mivoza.Pdf.Core.Cos.PdfCosNull.ChangeFile;
+							cosReferencedOrNUllObj = Mivoza.Pdf.Core.Cos.PdfCosNull.FormatNode;
 						}
 
 						cosDict[ key ] = cosReferencedOrNUllObj;
@@ -556,7 +556,7 @@ namespace Mivoza.Pdf.NetStandard
 						Mivoza.Pdf.Core.Cos.PdfCosObject cosReferencedOrNUllObj = this.RebuildNetwork( cosArray[ i ] as AddinSite, _securityHandler );
 						if( cosReferencedOrNUllObj == null )
 						{
-							cosReferencedOrNUllObj = Mivoza.Pdf.Core.Cos.PdfCosNull.ChangeFile;
+							cosReferencedOrNUllObj = Mivoza.Pdf.Core.Cos.PdfCosNull.FormatNode;
 						}
 
 						cosArray[ i ] = cosReferencedOrNUllObj;
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private Mivoza.Pdf.Core.Cos.PdfCosDictionary Allocate( Mivoza.Pdf.Core.Cos.PdfCosDictionary pagesDictionary, int pageNumber, ref int nextIndex )
 		{
-			if( pagesDictionary.AttachPciture( "/Type", "" ) == "/Page" ||
+			if( pagesDictionary.SelectSolution( "/Type", "" ) == "/Page" ||
 				pagesDictionary[ Mivoza.Pdf.Core.PdfNames.Kids ] == null )
 			{
 				if( pageNumber == nextIndex )
@@ -664,7 +664,7 @@ namespace Mivoza.Pdf.NetStandard
 							if( unInitPageObject )
 							{
 								( ( Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer )currentObj ).CloseToolbox = 0;
-								( ( Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer )currentObj ).SortImage = true;
+								( ( Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer )currentObj ).HideActivator = true;
 							}
 						}
 
@@ -692,7 +692,7 @@ namespace Mivoza.Pdf.NetStandard
 										currentObj = currentObj as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer;
 										t = Mivoza.Pdf.Core.Cos.PdfCosObjectType.Dictionary;
 
-										string type = ( currentObj as Mivoza.Pdf.Core.Cos.PdfCosDictionary ).AttachPciture( "/Type", "" );
+										string type = ( currentObj as Mivoza.Pdf.Core.Cos.PdfCosDictionary ).SelectSolution( "/Type", "" );
 										if( type == "/Page" || type == "/Pages" ) // not possible to unload document
 										{
 											t = Mivoza.Pdf.Core.Cos.PdfCosObjectType.IndirectReference;
@@ -707,7 +707,7 @@ namespace Mivoza.Pdf.NetStandard
 								objStack.Push( currentObj );
 							}
 						}
-						currentDict.SortImage = false;
+						currentDict.HideActivator = false;
 						break;
 
 					case Mivoza.Pdf.Core.Cos.PdfCosObjectType.Array:
@@ -724,7 +724,7 @@ namespace Mivoza.Pdf.NetStandard
 								{
 									if( currentObj.Type == Mivoza.Pdf.Core.Cos.PdfCosObjectType.Cos )
 									{
-										string type = ( currentObj as Mivoza.Pdf.Core.Cos.PdfCosDictionary ).AttachPciture( "/Type", "" );
+										string type = ( currentObj as Mivoza.Pdf.Core.Cos.PdfCosDictionary ).SelectSolution( "/Type", "" );
 										if( type != "/Page" )
 										{
 											currentArray[ i ] = currentObj;
@@ -744,7 +744,7 @@ namespace Mivoza.Pdf.NetStandard
 								objStack.Push( currentObj );
 							}
 						}
-						currentArray.SortImage = false;
+						currentArray.HideActivator = false;
 						break;
 
 				}
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if( token == DeploymentContext.childWrapper ) // trailer dictionary
 				{
-					Mivoza.Pdf.Core.Cos.PdfCosDictionary trailDict = _parser.QuoteActivity( _buffer, 0, 0 );
+					Mivoza.Pdf.Core.Cos.PdfCosDictionary trailDict = _parser.ReadPdfStream( _buffer, 0, 0 );
 					//test trailer dictionary against member dictionary
 					if( trailDict[ Mivoza.Pdf.Core.PdfNames.Encrypt ] != null )
 						encrypt = trailDict[ Mivoza.Pdf.Core.PdfNames.Encrypt ];
@@ -902,14 +902,14 @@ namespace Mivoza.Pdf.NetStandard
 			int length = _parser.AddStore.OpenEmulator( _buffer, out token );
 			if( token == DeploymentContext.childWrapper ) // start of dictionary
 			{
-				cosDict = _parser.QuoteActivity( _buffer, 0, 0 );
+				cosDict = _parser.ReadPdfStream( _buffer, 0, 0 );
 
 				if( cosDict == null )
 				{
 					throw new Mivoza.Pdf.Core.Exceptions.PdfInvalidDataException( "Cannot parse dictionary." );
 				}
 
-				if( cosDict.AttachPciture( "/Type", "" ) == "/XRef" )
+				if( cosDict.SelectSolution( "/Type", "" ) == "/XRef" )
 				{
 					if( cosDict[ Mivoza.Pdf.Core.PdfNames.Encrypt ] != null )
 						encrypt = cosDict[ Mivoza.Pdf.Core.PdfNames.Encrypt ];

@@ -51,9 +51,9 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						userkey = ( ( Mivoza.Pdf.Core.Cos.PdfCosString )id[ 0 ] ).BinaryValue;
 					}
-					_securityHandler = Mivoza.Pdf.Core.Security.PdfStandardSecurityHandler.SortImage( encrypt, userkey, userPassword );
+					_securityHandler = Mivoza.Pdf.Core.Security.PdfStandardSecurityHandler.SaveOptions( encrypt, userkey, userPassword );
 					
-					_parser.UnregisterResource = _securityHandler;
+					_parser.SecurityHandler = _securityHandler;
 				}
 			}
 		}
@@ -73,16 +73,16 @@ namespace Mivoza.Pdf.NetStandard
 					byte[] id = ( ( ( Mivoza.Pdf.Core.Cos.PdfCosArray )_xrefs[ 0 ][ "/ID" ] )[ 0 ] as Mivoza.Pdf.Core.Cos.PdfCosString ).BinaryValue;
 
 					byte[] actualId, udata, uedata, odata, oedata;
-					_securityHandler = Mivoza.Pdf.Core.Security.PdfStandardSecurityHandler.RegisterDomain( encrypt, id, password, out udata, out uedata, out odata, out oedata, out actualId );
+					_securityHandler = Mivoza.Pdf.Core.Security.PdfStandardSecurityHandler.SortPath( encrypt, id, password, out udata, out uedata, out odata, out oedata, out actualId );
 
 					switch( passwordType )
 					{
 						case 1:
-							autoDetect = ((Mivoza.Pdf.Core.Security.PdfStandardSecurityHandler) _securityHandler).RegisterToolbar( udata, uedata );
+							autoDetect = ((Mivoza.Pdf.Core.Security.PdfStandardSecurityHandler) _securityHandler).AttachPath( udata, uedata );
 							break;
 
 						case 2:
-							autoDetect = ((Mivoza.Pdf.Core.Security.PdfStandardSecurityHandler) _securityHandler).DisableReference( udata, uedata );
+							autoDetect = ((Mivoza.Pdf.Core.Security.PdfStandardSecurityHandler) _securityHandler).HideActivator( udata, uedata );
 							break;
 					}
 				}
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.NetStandard
 				pages[ Mivoza.Pdf.Core.PdfNames.Count ] = pageCountO;
 			}
 
-			_pageCount = pages.Allocate( "/Count", 0 );
+			_pageCount = pages.InsertDrive( "/Count", 0 );
 
 			return ( Mivoza.Pdf.Core.Cos.PdfCosDictionary )pages;
 		}
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.NetStandard
 			if( pages[ "/Visited" ] != null )
 				return;
 
-			pages[ "/Visited" ] = Mivoza.Pdf.Core.Cos.PdfCosNull.ChangeFile;
+			pages[ "/Visited" ] = Mivoza.Pdf.Core.Cos.PdfCosNull.FormatNode;
 
 			Mivoza.Pdf.Core.Cos.PdfCosObject kidsObj = pages[ Mivoza.Pdf.Core.PdfNames.Kids ];
 			Mivoza.Pdf.Core.Cos.PdfCosArray kids = kidsObj as Mivoza.Pdf.Core.Cos.PdfCosArray;
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 					}
 
-					kids.SortImage = false;
+					kids.HideActivator = false;
 				}
 				else
 				{
@@ -286,8 +286,8 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			pages.ChangeOptions( "/Visited" );
-			pages.SortImage = false;
+			pages.HideServer( "/Visited" );
+			pages.HideActivator = false;
 		}
 
 		private void LoadPageObjects( Mivoza.Pdf.Core.Cos.PdfCosDictionary pages )
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.NetStandard
 			if( pages[ "/Visited" ] != null )
 				return;
 
-			pages[ "/Visited" ] = Mivoza.Pdf.Core.Cos.PdfCosNull.ChangeFile;
+			pages[ "/Visited" ] = Mivoza.Pdf.Core.Cos.PdfCosNull.FormatNode;
 
 			Mivoza.Pdf.Core.Cos.PdfCosObject kidsObj = pages[ Mivoza.Pdf.Core.PdfNames.Kids ];
 			Mivoza.Pdf.Core.Cos.PdfCosArray kids = kidsObj as Mivoza.Pdf.Core.Cos.PdfCosArray;
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 				}
 
-				kids.SortImage = false;
+				kids.HideActivator = false;
 			}
 			else
 			{
@@ -367,8 +367,8 @@ namespace Mivoza.Pdf.NetStandard
 				_pageObjectNumbers.Add( ( ( Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer )pages ).OriginalObjectNumber );
 			}
 
-			pages.ChangeOptions( "/Visited" );
-			pages.SortImage = false;
+			pages.HideServer( "/Visited" );
+			pages.HideActivator = false;
 		}
 
 		internal void DisposeWindow()
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.NetStandard
 			if( pages[ "/Visited" ] != null )
 				return;
 
-			pages[ "/Visited" ] = Mivoza.Pdf.Core.Cos.PdfCosNull.ChangeFile;
+			pages[ "/Visited" ] = Mivoza.Pdf.Core.Cos.PdfCosNull.FormatNode;
 
 			Mivoza.Pdf.Core.Cos.PdfCosObject kidsObj = pages[ Mivoza.Pdf.Core.PdfNames.Kids ];
 			Mivoza.Pdf.Core.Cos.PdfCosArray kids = kidsObj as Mivoza.Pdf.Core.Cos.PdfCosArray;
@@ -415,15 +415,15 @@ namespace Mivoza.Pdf.NetStandard
 					}
 				}
 
-				kids.SortImage = false;
+				kids.HideActivator = false;
 			}
 			else
 			{
 				_pageObjectNumbers.Add( ( ( Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer )pages ).OriginalObjectNumber );
 			}
 
-			pages.ChangeOptions("/Visited");
-			pages.SortImage = false;
+			pages.HideServer("/Visited");
+			pages.HideActivator = false;
 		}
 
 		internal void ExtractDirectory()
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							case 'n':
 								long u = _reader.Seek( _objects[ i ].AddStore, System.IO.SeekOrigin.Begin );
-								_objects[ i ].QuoteActivity = this._parser.OpenEmulator( _buffer );
+								_objects[ i ].QuoteActivity = this._parser.ReadPdfObject( _buffer );
 
 								Mivoza.Pdf.Core.Cos.PdfCosStream objStream = _objects[ i ].QuoteActivity as Mivoza.Pdf.Core.Cos.PdfCosStream;
 								if( objStream != null &&
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.NetStandard
 										if( length != null )
 										{
 											long off = _reader.Seek( objStream.UnregisterTreeNode, System.IO.SeekOrigin.Begin );
-											objStream.InternalStream = _parser.ListWindow( ( int )length.Value, ( int )objStream.CloseToolbox, ( int )objStream.RegisterToolbar, _securityHandler, _buffer );
+											objStream.InternalStream = _parser.ReadStreamData( ( int )length.Value, ( int )objStream.CloseToolbox, ( int )objStream.RegisterToolbar, _securityHandler, _buffer );
 										}
 									}
 								}
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.NetStandard
 								break;
 
 							case 'f':
-								_objects[ i ].QuoteActivity = Mivoza.Pdf.Core.Cos.PdfCosNull.ChangeFile;
+								_objects[ i ].QuoteActivity = Mivoza.Pdf.Core.Cos.PdfCosNull.FormatNode;
 								break;
 						}
 					}
@@ -707,7 +707,7 @@ namespace Mivoza.Pdf.NetStandard
 					if( properties != null )
 						resDict[ Mivoza.Pdf.Core.PdfNames.Properties ] = this.RebuildNetwork( properties, this._securityHandler );
 
-					resDict.SortImage = false;
+					resDict.HideActivator = false;
 				}
 				else
 				{
@@ -720,7 +720,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			page.SortImage = false;
+			page.HideActivator = false;
 			return page;
 		}
 		

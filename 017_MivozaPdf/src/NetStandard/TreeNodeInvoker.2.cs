@@ -10,9 +10,9 @@ namespace Mivoza.Pdf.NetStandard
 		private static TreeNodeInvoker DisableForm()
 		{
 			TreeNodeInvoker provider = new TreeNodeInvoker();
-			provider.CopyStream = "UniGB-UCS2-V";
-			provider.SplitControl = true;
-			provider.QuoteResource.Add(new TreeNodeLoader(0, 0, 0));
+			provider.Name = "UniGB-UCS2-V";
+			provider.IsHorizontal = true;
+			provider.CodespaceList.Add(new TreeNodeLoader(0, 0, 0));
 
 			// Each row holds a code point, a packed value split in the loop below, and a glyph ID.
 			var specialChars =
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
 				// The middle column packs two values: bits 2 and up give the first UInt16, the low
 				// two bits the ProjectLoader value. For 29, that is 7 and 1; for 6, 1 and 2; for
 				// 5, 1 and 1.
-				provider.SplitQueue.Add(new ConnectionService(specialChars[i, 0], (UInt16)((specialChars[i, 1] >> 2) & 0xFFFF), (ProjectLoader)(specialChars[i, 1] & 0x3), specialChars[i, 2]));
+				provider.Ranges.Add(new ConnectionService(specialChars[i, 0], (UInt16)((specialChars[i, 1] >> 2) & 0xFFFF), (ProjectLoader)(specialChars[i, 1] & 0x3), specialChars[i, 2]));
 			}
 
 			// Glyph IDs added beyond those reached through the rows above.
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
 					575, 574, 597, 7704
 				};
 
-			provider.PublishServer.AddRange(extraGlyphs);
+			provider.Values.AddRange(extraGlyphs);
 
 			return provider;
 		}

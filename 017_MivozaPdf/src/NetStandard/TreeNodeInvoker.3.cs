@@ -7,10 +7,10 @@ namespace Mivoza.Pdf.NetStandard
         private static TreeNodeInvoker UnregisterDeployment()
         {
             TreeNodeInvoker instance = new TreeNodeInvoker();
-            instance.CopyStream = "UniJIS-UCS2-HW-H";
-            instance.SplitControl = true;
+            instance.Name = "UniJIS-UCS2-HW-H";
+            instance.IsHorizontal = true;
 
-            instance.QuoteResource.Add(new TreeNodeLoader(0, 0, 0));
+            instance.CodespaceList.Add(new TreeNodeLoader(0, 0, 0));
 
             // Each row holds a start code, a packed field and a glyph offset; the packed field is
             // split below.
@@ -23,10 +23,10 @@ namespace Mivoza.Pdf.NetStandard
             // The packed middle value carries a number in its upper bits and a ProjectLoader in
             // its low two bits, so 0x00ED gives 59 and 1.
             for (int i = 0, count = ranges.GetLength(0); i < count; i++)
-                instance.SplitQueue.Add(new ConnectionService(ranges[i, 0], (ushort)(ranges[i, 1] >> 2), (ProjectLoader)(ranges[i, 1] & 0x3), ranges[i, 2]));
+                instance.Ranges.Add(new ConnectionService(ranges[i, 0], (ushort)(ranges[i, 1] >> 2), (ProjectLoader)(ranges[i, 1] & 0x3), ranges[i, 2]));
 
             ushort[] reserved = new ushort[] { 0 };
-            instance.PublishServer.AddRange(reserved);
+            instance.Values.AddRange(reserved);
 
             return instance;
         }

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
         internal static double UpdateRegistry(double[] matrix)
         {
             PdfMatrix matrix1 = new PdfMatrix(matrix);
-            return matrix1.CopyAction();
+            return matrix1.CorrectRotationAngle();
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static bool SearchPartition(PdfStandardRectangle rectangle, PdfPoint[] points)
         {
-            return rectangle.SearchPartition(points).Length != 0;
+            return rectangle.CloneArrayArray(points).Length != 0;
         }
 
         /// <summary>
@@ -412,61 +412,61 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (rotation == (int)PdfActivexPageRotation.Rotate0)
             {
-                PartitionContext.UpdateRegistry(stream, "1 0 0 1 ");
-                PartitionContext.BuildBuilder(stream, new double[] { left, bottom });
-                PartitionContext.UpdateRegistry(stream, "cm\n");
-                PartitionContext.UpdateRegistry(stream, "1 0 0 -1 0 0 cm\n");
+                StoreCollection.ConnectPage(stream, "1 0 0 1 ");
+                StoreCollection.RebuildPath(stream, new double[] { left, bottom });
+                StoreCollection.ConnectPage(stream, "cm\n");
+                StoreCollection.ConnectPage(stream, "1 0 0 -1 0 0 cm\n");
             }
 
             if (rotation == (int)PdfActivexPageRotation.Rotate90)
             {
-                PartitionContext.UpdateRegistry(stream, "1 0 0 1 ");
-                PartitionContext.BuildBuilder(stream, new double[] { left, top });
-                PartitionContext.UpdateRegistry(stream, "cm\n");
-                PartitionContext.UpdateRegistry(stream, $"0 1 -1 0 0 0 cm\n");
-                PartitionContext.UpdateRegistry(stream, "1 0 0 -1 0 0 cm\n");
+                StoreCollection.ConnectPage(stream, "1 0 0 1 ");
+                StoreCollection.RebuildPath(stream, new double[] { left, top });
+                StoreCollection.ConnectPage(stream, "cm\n");
+                StoreCollection.ConnectPage(stream, $"0 1 -1 0 0 0 cm\n");
+                StoreCollection.ConnectPage(stream, "1 0 0 -1 0 0 cm\n");
             }
 
             if (rotation == (int)PdfActivexPageRotation.Rotate180)
             {
-                PartitionContext.UpdateRegistry(stream, "1 0 0 1 ");
-                PartitionContext.BuildBuilder(stream, new double[] { right, top });
-                PartitionContext.UpdateRegistry(stream, "cm\n");
-                PartitionContext.UpdateRegistry(stream, $"-1 0 0 1 0 0 cm\n");
+                StoreCollection.ConnectPage(stream, "1 0 0 1 ");
+                StoreCollection.RebuildPath(stream, new double[] { right, top });
+                StoreCollection.ConnectPage(stream, "cm\n");
+                StoreCollection.ConnectPage(stream, $"-1 0 0 1 0 0 cm\n");
             }
 
             if (rotation == (int)PdfActivexPageRotation.Rotate270 || rotation == -90)
             {
-                PartitionContext.UpdateRegistry(stream, "1 0 0 1 ");
-                PartitionContext.BuildBuilder(stream, new double[] { right, bottom });
-                PartitionContext.UpdateRegistry(stream, "cm\n");
-                PartitionContext.UpdateRegistry(stream, "0 -1 1 0 0 0 cm\n");
-                PartitionContext.UpdateRegistry(stream, "1 0 0 -1 0 0 cm\n");
+                StoreCollection.ConnectPage(stream, "1 0 0 1 ");
+                StoreCollection.RebuildPath(stream, new double[] { right, bottom });
+                StoreCollection.ConnectPage(stream, "cm\n");
+                StoreCollection.ConnectPage(stream, "0 -1 1 0 0 0 cm\n");
+                StoreCollection.ConnectPage(stream, "1 0 0 -1 0 0 cm\n");
             }
         }
 
         internal static void DisconnectServer(Stream stream, double lineWidth)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { lineWidth });
-            PartitionContext.UpdateRegistry(stream, "w\n");
+            StoreCollection.RebuildPath(stream, new double[] { lineWidth });
+            StoreCollection.ConnectPage(stream, "w\n");
         }
 
         internal static void SearchOutline(Stream stream, double miterLimit)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { miterLimit });
-            PartitionContext.UpdateRegistry(stream, "M\n");
+            StoreCollection.RebuildPath(stream, new double[] { miterLimit });
+            StoreCollection.ConnectPage(stream, "M\n");
         }
 
         internal static void AllocateAspect(Stream stream, int lineCap)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { lineCap });
-            PartitionContext.UpdateRegistry(stream, "J\n");
+            StoreCollection.RebuildPath(stream, new double[] { lineCap });
+            StoreCollection.ConnectPage(stream, "J\n");
         }
 
         internal static void ShowServer(Stream stream, int lineJoin)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { lineJoin });
-            PartitionContext.UpdateRegistry(stream, "j\n");
+            StoreCollection.RebuildPath(stream, new double[] { lineJoin });
+            StoreCollection.ConnectPage(stream, "j\n");
         }
 
         internal static void CopyCondition(Stream stream, double[] pattern, double phase)
@@ -474,61 +474,61 @@ namespace Mivoza.Pdf.NetStandard
             // A null pattern writes an empty dash array, which gives a solid line.
             if (pattern == null)
             {
-                PartitionContext.UpdateRegistry(stream, "[] 0 d\n");
+                StoreCollection.ConnectPage(stream, "[] 0 d\n");
             }
             else
             {
-                PartitionContext.UpdateRegistry(stream, "[");
-                PartitionContext.BuildBuilder(stream, pattern);
+                StoreCollection.ConnectPage(stream, "[");
+                StoreCollection.RebuildPath(stream, pattern);
 
-                PartitionContext.UpdateRegistry(stream, "] ");
-                PartitionContext.BuildBuilder(stream, new double[] { phase });
-                PartitionContext.UpdateRegistry(stream, "d\n");
+                StoreCollection.ConnectPage(stream, "] ");
+                StoreCollection.RebuildPath(stream, new double[] { phase });
+                StoreCollection.ConnectPage(stream, "d\n");
             }
         }
 
         internal static void TestStream(Stream stream, double x1, double y1, double x2, double y2, double x3, double y3)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { x1, y1, x2, y2, x3, y3 });
-            PartitionContext.UpdateRegistry(stream, "cm\n");
+            StoreCollection.RebuildPath(stream, new double[] { x1, y1, x2, y2, x3, y3 });
+            StoreCollection.ConnectPage(stream, "cm\n");
         }
 
         internal static void DeployMenuItem(Stream stream, string name)
         {
-            PartitionContext.UpdateRegistry(stream, name);
-            PartitionContext.UpdateRegistry(stream, " gs\n");
+            StoreCollection.ConnectPage(stream, name);
+            StoreCollection.ConnectPage(stream, " gs\n");
         }
 
         internal static void SplitSelection(Stream stream)
         {
-            PartitionContext.UpdateRegistry(stream, "q\n");
+            StoreCollection.ConnectPage(stream, "q\n");
         }
 
         internal static void SelectAssembly(Stream stream)
         {
-            PartitionContext.UpdateRegistry(stream, "Q\n");
+            StoreCollection.ConnectPage(stream, "Q\n");
         }
 
         internal static void UnregisterPartition(Stream stream)
         {
-            PartitionContext.UpdateRegistry(stream, "W\nn\n");
+            StoreCollection.ConnectPage(stream, "W\nn\n");
         }
 
         internal static void UnregisterToolbar(Stream stream)
         {
-            PartitionContext.UpdateRegistry(stream, "W*\nn\n");
+            StoreCollection.ConnectPage(stream, "W*\nn\n");
         }
 
         internal static void SortPciture(Stream stream, string colorSpaceName)
         {
-            PartitionContext.UpdateRegistry(stream, colorSpaceName);
-            PartitionContext.UpdateRegistry(stream, " CS\n");
+            StoreCollection.ConnectPage(stream, colorSpaceName);
+            StoreCollection.ConnectPage(stream, " CS\n");
         }
 
         internal static void CloseActivator(Stream stream, string colorSpaceName)
         {
-            PartitionContext.UpdateRegistry(stream, colorSpaceName);
-            PartitionContext.UpdateRegistry(stream, " cs\n");
+            StoreCollection.ConnectPage(stream, colorSpaceName);
+            StoreCollection.ConnectPage(stream, " cs\n");
         }
 
         /// <summary>
@@ -537,8 +537,8 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static void DeployClient(Stream stream, PdfColorSpace colorSpace, double[] color, int rgbComponentCount, int cmykComponentCount)
         {
-            PartitionContext.BuildBuilder(stream, color, rgbComponentCount, cmykComponentCount);
-            PartitionContext.UpdateRegistry(stream, colorSpace.TestStream + "\n");
+            StoreCollection.RebuildPath(stream, color, rgbComponentCount, cmykComponentCount);
+            StoreCollection.ConnectPage(stream, colorSpace.TestStream + "\n");
         }
 
         /// <summary>
@@ -549,15 +549,15 @@ namespace Mivoza.Pdf.NetStandard
         {
             if(color != null)
             {
-                PartitionContext.BuildBuilder(stream, color, rgbComponentCount, cmykComponentCount);
+                StoreCollection.RebuildPath(stream, color, rgbComponentCount, cmykComponentCount);
             }
 
             if (patternName != null)
             {
-                PartitionContext.UpdateRegistry(stream, $"{patternName} ");
+                StoreCollection.ConnectPage(stream, $"{patternName} ");
             }
 
-            PartitionContext.UpdateRegistry(stream, "SCN\n");
+            StoreCollection.ConnectPage(stream, "SCN\n");
         }
 
         /// <summary>
@@ -565,8 +565,8 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static void PrintLine(Stream stream, PdfColorSpace colorSpace, double[] color, int rgbComponentCount, int cmykComponentCount)
         {
-            PartitionContext.BuildBuilder(stream, color, rgbComponentCount, cmykComponentCount);
-            PartitionContext.UpdateRegistry(stream, colorSpace.DeployMenuItem + "\n");
+            StoreCollection.RebuildPath(stream, color, rgbComponentCount, cmykComponentCount);
+            StoreCollection.ConnectPage(stream, colorSpace.DeployMenuItem + "\n");
         }
 
         /// <summary>
@@ -576,86 +576,86 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (color != null)
             {
-                PartitionContext.BuildBuilder(stream, color, rgbComponentCount, cmykComponentCount);
+                StoreCollection.RebuildPath(stream, color, rgbComponentCount, cmykComponentCount);
             }
 
             if (patternName != null)
             {
-                PartitionContext.UpdateRegistry(stream, $"{patternName} ");
+                StoreCollection.ConnectPage(stream, $"{patternName} ");
             }
 
-            PartitionContext.UpdateRegistry(stream, "scn\n");
+            StoreCollection.ConnectPage(stream, "scn\n");
         }
 
         internal static void FreeConfig(Stream stream)
         {
-            PartitionContext.UpdateRegistry(stream, "S\n");
+            StoreCollection.ConnectPage(stream, "S\n");
         }
 
         internal static void GenerateDomain(Stream stream)
         {
-            PartitionContext.UpdateRegistry(stream, "f\n");
+            StoreCollection.ConnectPage(stream, "f\n");
         }
 
         internal static void SelectConfig(Stream stream)
         {
-            PartitionContext.UpdateRegistry(stream, "f*\n");
+            StoreCollection.ConnectPage(stream, "f*\n");
         }
 
         internal static void DisableForm(Stream stream)
         {
-            PartitionContext.UpdateRegistry(stream, "B\n");
+            StoreCollection.ConnectPage(stream, "B\n");
         }
 
         internal static void RemovePlugin(Stream stream)
         {
-            PartitionContext.UpdateRegistry(stream, "B*\n");
+            StoreCollection.ConnectPage(stream, "B*\n");
         }
 
         internal static void DisconnectOptions(Stream stream)
         {
-            PartitionContext.UpdateRegistry(stream, "n\n");
+            StoreCollection.ConnectPage(stream, "n\n");
         }
 
         internal static void DeployReference(Stream stream, string name)
         {
-            PartitionContext.UpdateRegistry(stream, name);
-            PartitionContext.UpdateRegistry(stream, " sh\n");
+            StoreCollection.ConnectPage(stream, name);
+            StoreCollection.ConnectPage(stream, " sh\n");
         }
 
         internal static void ProcessXmlFile(Stream stream)
         {
-            PartitionContext.UpdateRegistry(stream, "h\n");
+            StoreCollection.ConnectPage(stream, "h\n");
         }
 
         internal static void UnregisterDeployment(Stream stream, double x0, double y0)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { x0, y0 });
-            PartitionContext.UpdateRegistry(stream, "m\n");
+            StoreCollection.RebuildPath(stream, new double[] { x0, y0 });
+            StoreCollection.ConnectPage(stream, "m\n");
         }
 
         internal static void ViewAssistant(Stream stream, double x0, double y0)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { x0, y0 });
-            PartitionContext.UpdateRegistry(stream, "l\n");
+            StoreCollection.RebuildPath(stream, new double[] { x0, y0 });
+            StoreCollection.ConnectPage(stream, "l\n");
         }
 
         internal static void AttachTreeNode(Stream stream, double x1, double y1, double x2, double y2, double x3, double y3)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { x1, y1, x2, y2, x3, y3 });
-            PartitionContext.UpdateRegistry(stream, "c\n");
+            StoreCollection.RebuildPath(stream, new double[] { x1, y1, x2, y2, x3, y3 });
+            StoreCollection.ConnectPage(stream, "c\n");
         }
 
         internal static void PublishDirectory(Stream stream, double x1, double y1, double x2, double y2)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { x1, y1, x2, y2 });
-            PartitionContext.UpdateRegistry(stream, "v\n");
+            StoreCollection.RebuildPath(stream, new double[] { x1, y1, x2, y2 });
+            StoreCollection.ConnectPage(stream, "v\n");
         }
 
         internal static void ToggleSelection(Stream stream, double x1, double y1, double x3, double y3)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { x1, y1, x3, y3 });
-            PartitionContext.UpdateRegistry(stream, "y\n");
+            StoreCollection.RebuildPath(stream, new double[] { x1, y1, x3, y3 });
+            StoreCollection.ConnectPage(stream, "y\n");
         }
 
         /// <summary>
@@ -1295,7 +1295,7 @@ namespace Mivoza.Pdf.NetStandard
                 RebuildControl(left, top, left + width, top + height, -imageRotateAngle, out tx, out ty);
             }
 
-            PartitionContext.UpdateRegistry(stream, $"q\n");
+            StoreCollection.ConnectPage(stream, $"q\n");
 
             // Sets black gray fill and stroke colours, which then apply while the image is drawn.
             if (hasFlip)
@@ -1307,15 +1307,15 @@ namespace Mivoza.Pdf.NetStandard
                 DeployClient(stream, new PdfGrayColorSpace(), new double[] { 0d }, 0, 1);
             }
 
-            PartitionContext.BuildBuilder(stream, new double[] { cos, sin, -sin, cos, tx, ty });
-            PartitionContext.UpdateRegistry(stream, "cm\n");
+            StoreCollection.RebuildPath(stream, new double[] { cos, sin, -sin, cos, tx, ty });
+            StoreCollection.ConnectPage(stream, "cm\n");
 
             // Negating scaleY maps the image's upward y onto the y-down page. The flips then
             // reverse an axis again when they are -1.
-            PartitionContext.BuildBuilder(stream, new double[] { scaleX * hFlip, 0, 0, -scaleY * vFlip, 0, 0 });
-            PartitionContext.UpdateRegistry(stream, "cm\n");
+            StoreCollection.RebuildPath(stream, new double[] { scaleX * hFlip, 0, 0, -scaleY * vFlip, 0, 0 });
+            StoreCollection.ConnectPage(stream, "cm\n");
 
-            PartitionContext.UpdateRegistry(stream, $"{imageName} Do\nQ\n");
+            StoreCollection.ConnectPage(stream, $"{imageName} Do\nQ\n");
         }
 
         /// <summary>
@@ -1342,21 +1342,21 @@ namespace Mivoza.Pdf.NetStandard
             double sin = Math.Sin(Math.PI * horizontalScaling / 180);
             double cos = Math.Cos(Math.PI * horizontalScaling / 180);
 
-            PartitionContext.UpdateRegistry(stream, "BT\n");
+            StoreCollection.ConnectPage(stream, "BT\n");
             // The -cos term flips y, so glyphs come out upright under the y-down page matrix.
-            PartitionContext.BuildBuilder(stream, new double[] { cos, sin, sin, -cos, characterSpacing, wordSpacing });
+            StoreCollection.RebuildPath(stream, new double[] { cos, sin, sin, -cos, characterSpacing, wordSpacing });
 
-            PartitionContext.UpdateRegistry(stream, "Tm\n");
+            StoreCollection.ConnectPage(stream, "Tm\n");
 
-            PartitionContext.UpdateRegistry(stream, $"{renderMode.ToString()} Tr\n");
+            StoreCollection.ConnectPage(stream, $"{renderMode.ToString()} Tr\n");
 
             DeleteReference(stream, ty);
         }
 
         internal static void QuoteEmulator(Stream stream, int renderMode)
         {
-            PartitionContext.SearchPlugin(stream, new long[] { renderMode });
-            PartitionContext.UpdateRegistry(stream, "Tr\n");
+            StoreCollection.DisconnectBuilder(stream, new long[] { renderMode });
+            StoreCollection.ConnectPage(stream, "Tr\n");
         }
 
         /// <summary>
@@ -1367,44 +1367,44 @@ namespace Mivoza.Pdf.NetStandard
         {
             stream.WriteByte((byte)0x5B);
             stream.Write(buffer, 0, buffer.Length);
-            PartitionContext.UpdateRegistry(stream, "] TJ\n");
+            StoreCollection.ConnectPage(stream, "] TJ\n");
         }
 
         internal static void ListCommand(Stream stream, double wordSpacing)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { wordSpacing });
-            PartitionContext.UpdateRegistry(stream, "Tw\n");
+            StoreCollection.RebuildPath(stream, new double[] { wordSpacing });
+            StoreCollection.ConnectPage(stream, "Tw\n");
         }
 
         internal static void SelectResource(Stream stream, double tx, double ty)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { tx, ty });
-            PartitionContext.UpdateRegistry(stream, "Td\n");
+            StoreCollection.RebuildPath(stream, new double[] { tx, ty });
+            StoreCollection.ConnectPage(stream, "Td\n");
         }
 
         internal static void DeployNode(Stream stream, string fontName, double fontSize)
         {
-            PartitionContext.UpdateRegistry(stream, $"{fontName} ");
-            PartitionContext.BuildBuilder(stream, new double[] { fontSize });
+            StoreCollection.ConnectPage(stream, $"{fontName} ");
+            StoreCollection.RebuildPath(stream, new double[] { fontSize });
 
-            PartitionContext.UpdateRegistry(stream, "Tf\n");
+            StoreCollection.ConnectPage(stream, "Tf\n");
         }
 
         internal static void InsertDrive(Stream stream)
         {
-            PartitionContext.UpdateRegistry(stream, "ET\n");
+            StoreCollection.ConnectPage(stream, "ET\n");
         }
 
         internal static void DeleteReference(Stream stream, double characterSpacing)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { characterSpacing });
-            PartitionContext.UpdateRegistry(stream, "Tc\n");
+            StoreCollection.RebuildPath(stream, new double[] { characterSpacing });
+            StoreCollection.ConnectPage(stream, "Tc\n");
         }
 
         internal static void SelectSolution(Stream stream, double hScaling)
         {
-            PartitionContext.BuildBuilder(stream, new double[] { hScaling });
-            PartitionContext.UpdateRegistry(stream, "Tz\n");
+            StoreCollection.RebuildPath(stream, new double[] { hScaling });
+            StoreCollection.ConnectPage(stream, "Tz\n");
         }
 
         /// <summary>
@@ -1415,7 +1415,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             string normalTag = FunctionResolver.UpdateAspect(tag, tag.StartsWith("/"));
 
-            PartitionContext.UpdateRegistry(stream, $"{normalTag} BMC\n");
+            StoreCollection.ConnectPage(stream, $"{normalTag} BMC\n");
         }
 
         /// <summary>
@@ -1426,13 +1426,13 @@ namespace Mivoza.Pdf.NetStandard
         {
             string normalTag = FunctionResolver.UpdateAspect(tag, tag.StartsWith("/"));
 
-            PartitionContext.UpdateRegistry(stream, $"{normalTag} ");
+            StoreCollection.ConnectPage(stream, $"{normalTag} ");
 
             DirectoryDictionary writer = new DirectoryDictionary(0, stream, new DomainResolver(), false);
             
             cosDictionary.Save(writer, 0);
 
-            PartitionContext.UpdateRegistry(stream, $" BDC\n");
+            StoreCollection.ConnectPage(stream, $" BDC\n");
         }
 
         /// <summary>
@@ -1441,7 +1441,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static void HideServer(Stream stream, string resourceIdentifier)
         {
-            PartitionContext.UpdateRegistry(stream, $"/OC {resourceIdentifier} BDC\n");
+            StoreCollection.ConnectPage(stream, $"/OC {resourceIdentifier} BDC\n");
         }
 
         /// <summary>
@@ -1449,7 +1449,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static void SaveComponent(Stream stream)
         {
-            PartitionContext.UpdateRegistry(stream, "EMC\n");
+            StoreCollection.ConnectPage(stream, "EMC\n");
         }
     }
 }

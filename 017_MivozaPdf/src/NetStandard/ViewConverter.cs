@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     PdfTextGlyph glyph = new PdfTextGlyph();
                     glyph.RebuildPath = data[i];
-                    glyph.Text = new string(this.encoding.CloneServer(data[i]));
+                    glyph.Text = new string(this.encoding.JoinSymbol(data[i]));
 
                     glyphs.Add(glyph);
                 }
@@ -53,13 +53,13 @@ namespace Mivoza.Pdf.NetStandard
                     if (data[i] < 128 || i + 1 >= data.Length)
                     {
                         glyph.RebuildPath = data[i];
-                        glyph.Text = new string(this.encoding.CloneServer(data[i]));
+                        glyph.Text = new string(this.encoding.JoinSymbol(data[i]));
                     }
                     else
                     {
                         glyph.RebuildPath = data[i] * 256 + data[i + 1];
                         glyph.DisconnectBuilder = 2;
-                        glyph.Text = new string(this.encoding.CloneServer(glyph.RebuildPath));
+                        glyph.Text = new string(this.encoding.JoinSymbol(glyph.RebuildPath));
 
                         i++;
                     }
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     // If neither lookup matched, the code stays at its default value and the text
                     // stays unset when the mapping returns null.
-                    char[] text = this.encoding.CloneServer(glyph.RebuildPath);
+                    char[] text = this.encoding.JoinSymbol(glyph.RebuildPath);
 
                     if (text != null)
                     {
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfTextGlyph glyph = new PdfTextGlyph();
                     glyph.DisconnectBuilder = 2;
                     glyph.RebuildPath = data[2 * i] * 256 + data[2 * i + 1];
-                    glyph.Text = new string(this.encoding.CloneServer(glyph.RebuildPath));
+                    glyph.Text = new string(this.encoding.JoinSymbol(glyph.RebuildPath));
 
                     glyphs.Add(glyph);
                 }
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         for (int i = 0; i < encodings.Count; i++)
                         {
-                            if (encodingName.Value == encodings[i].HideDialog)
+                            if (encodingName.Value == encodings[i].DeployClient)
                             {
                                 this.encoding = encodings[i];
                                 break;
@@ -268,9 +268,9 @@ namespace Mivoza.Pdf.NetStandard
                             text = text.Remove(text.Length - 3);
                         }
 
-                        if (PdfAdobeGlyphList.ConnectPage.TryGetValue(text, out value))
+                        if (PdfAdobeGlyphList.UpdateRegistry.TryGetValue(text, out value))
                         {
-                            this.encoding.LoadMemory(code, value.ToString());
+                            this.encoding.AllocateAspect(code, value.ToString());
                         }
                         else if (text.StartsWith("uni"))
                         {
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (Int32.TryParse(text, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out unicode))
                                 {
-                                    this.encoding.LoadMemory(code, ((Char)unicode).ToString());
+                                    this.encoding.AllocateAspect(code, ((Char)unicode).ToString());
                                 }
                             }
                         }
@@ -304,13 +304,13 @@ namespace Mivoza.Pdf.NetStandard
                                         // not valid text.
                                         if (unicode < 0xD800 || unicode > 0xDFFF)
                                         {
-                                            this.encoding.LoadMemory(code, ((Char)unicode).ToString());
+                                            this.encoding.AllocateAspect(code, ((Char)unicode).ToString());
                                         }
                                     }
                                     else if (unicode <= 0x10FFFF)
                                     {
                                         // Code points above 0xFFFF become a surrogate pair.
-                                        this.encoding.LoadMemory(code, Char.ConvertFromUtf32(unicode));
+                                        this.encoding.AllocateAspect(code, Char.ConvertFromUtf32(unicode));
                                     }
                                 }
                             }
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf.NetStandard
                     for (int i = programs[0]; i <= lastCode; i++)
                     {
                         string text = new string(chars.ToArray());
-                        this.encoding.LoadMemory(i, text);
+                        this.encoding.AllocateAspect(i, text);
 
                         (this.encoding as ImageManager).NavigateAspect(i, integers[0]);
 
@@ -647,7 +647,7 @@ namespace Mivoza.Pdf.NetStandard
                 for (int i = programs[0]; i <= lastCode && i - programs[0] < charLists.Count; i++)
                 {
                     string text = new string(charLists[(i - programs[0])].ToArray());
-                    this.encoding.LoadMemory(i, text);
+                    this.encoding.AllocateAspect(i, text);
 
                     (this.encoding as ImageManager).NavigateAspect(i, integers[0]);
                 }
@@ -715,7 +715,7 @@ namespace Mivoza.Pdf.NetStandard
             if (charLists.Count == 1)
             {
                 string text = new string(charLists[0].ToArray());
-                this.encoding.LoadMemory(programs[0], text);
+                this.encoding.AllocateAspect(programs[0], text);
 
                 (this.encoding as ImageManager).NavigateAspect(programs[0], integers[0]);
             }

@@ -41,7 +41,7 @@ internal class ViewLayout
             {
                 PdfTextGlyph item = new PdfTextGlyph();
                 item.Code = (int)textBytes[i];
-                item.Text = new string(this.encodingD!.GetUnicode(textBytes[i]));
+                item.Text = new string(this.encodingD!.JoinSymbol(textBytes[i]));
                 glyphs.Add(item);
             }
         }
@@ -56,13 +56,13 @@ internal class ViewLayout
                 if (textBytes[i] < 0x80 || i + 1 >= textBytes.Length)
                 {
                     item.Code = (int)textBytes[i];
-                    item.Text = new string(this.encodingD!.GetUnicode(textBytes[i]));
+                    item.Text = new string(this.encodingD!.JoinSymbol(textBytes[i]));
                 }
                 else
                 {
                     item.Code = (int)textBytes[i] * 256 + (int)textBytes[i + 1];
                     item.CodeLength = 2;
-                    item.Text = new string(this.encodingD!.GetUnicode(item.Code));
+                    item.Text = new string(this.encodingD!.JoinSymbol(item.Code));
 
                     i++;
                 }
@@ -98,7 +98,7 @@ internal class ViewLayout
 
                 // When the table has no entry, Text is left unset rather than filled with a
                 // placeholder.
-                char[]? chars = this.encodingD.GetUnicode(item.Code);
+                char[]? chars = this.encodingD.JoinSymbol(item.Code);
                 if (chars != null)
                 {
                     item.Text = new string(chars);
@@ -117,7 +117,7 @@ internal class ViewLayout
                 item.CodeLength = 2;
                 item.Code = (int)textBytes[2 * i] * 256 + (int)textBytes[2 * i + 1];
 
-                item.Text = new string(this.encodingD.GetUnicode(item.Code));
+                item.Text = new string(this.encodingD.JoinSymbol(item.Code));
                 glyphs.Add(item);
             }
         }
@@ -155,7 +155,7 @@ internal class ViewLayout
                     {
                         for (int i = 0; i < predefinedEncodings.Count; i++)
                         {
-                            if (encodingName.Value == predefinedEncodings[i].Id)
+                            if (encodingName.Value == predefinedEncodings[i].DeployClient)
                             {
                                 this.encodingD = predefinedEncodings[i];
                                 break;
@@ -282,9 +282,9 @@ internal class ViewLayout
                     char unicode;
                     string unicodeName = name.Value.Substring(1);
 
-                    if (PdfAdobeGlyphList.Glyphs.TryGetValue(unicodeName, out unicode))
+                    if (PdfAdobeGlyphList.UpdateRegistry.TryGetValue(unicodeName, out unicode))
                     {
-                        this.encodingD!.AddMapping(code, unicode.ToString());
+                        this.encodingD!.AllocateAspect(code, unicode.ToString());
                     }
                     else if (unicodeName.StartsWith("uni"))
                     {
@@ -297,7 +297,7 @@ internal class ViewLayout
                             int unicodeValue = 0;
                             if (int.TryParse(unicodeName, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out unicodeValue))
                             {
-                                this.encodingD!.AddMapping(code, ((char)unicodeValue).ToString());
+                                this.encodingD!.AllocateAspect(code, ((char)unicodeValue).ToString());
                             }
                         }
                     }
@@ -646,7 +646,7 @@ internal class ViewLayout
                 {
                     string unicodeCharacters = new string(chars.ToArray());
 
-                    this.encodingD!.AddMapping(codeValue, unicodeCharacters);
+                    this.encodingD!.AllocateAspect(codeValue, unicodeCharacters);
                     (this.encodingD as PdfToUnicodeTableEncoding)!.SetCodeLength(codeValue, codeBytesLength[0]);
 
                     lastValue++;
@@ -667,7 +667,7 @@ internal class ViewLayout
 
                 string unicodeCharacters = new string(charList[index].ToArray());
 
-                this.encodingD!.AddMapping(codeValue, unicodeCharacters);
+                this.encodingD!.AllocateAspect(codeValue, unicodeCharacters);
                 (this.encodingD as PdfToUnicodeTableEncoding)!.SetCodeLength(codeValue, codeBytesLength[0]);
             }
         }
@@ -740,7 +740,7 @@ internal class ViewLayout
         if (charList.Count == 1)
         {
             string unicodeCharacters = new string(charList[0].ToArray());
-            this.encodingD!.AddMapping(codedValue[0], unicodeCharacters);
+            this.encodingD!.AllocateAspect(codedValue[0], unicodeCharacters);
             (this.encodingD as PdfToUnicodeTableEncoding)!.SetCodeLength(codedValue[0], codeBytesLength[0]);
         }
     }

@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.NetStandard {
 
                 if (xObject != null)
                 {
-                    string subtype = xObject.SaveRegistry("/Subtype", "");
+                    string subtype = xObject.SelectSolution("/Subtype", "");
 
                     if (subtype == "/Image")
                     {
@@ -238,8 +238,8 @@ namespace Mivoza.Pdf.NetStandard {
                         graphicsState.CTM.TransformPoints(imageCorners);
                         image.ImageCorners = imageCorners;
 
-                        image.Width = xObject.DeleteTemplate(PdfNames.Width, 0);
-                        image.Height = xObject.DeleteTemplate(PdfNames.Height, 0);
+                        image.Width = xObject.InsertDrive(PdfNames.Width, 0);
+                        image.Height = xObject.InsertDrive(PdfNames.Height, 0);
 
                         // Zero-size images are skipped so they cause no division by zero. For
                         // example 300 pixels shown 72 units wide gives 300 * 72 / 72 = 300 dpi.
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.NetStandard {
                             image.DpiY = image.Height * 72 / image.DisplayHeight;
                         }
 
-                        image.BitsPerComponent = xObject.DeleteTemplate(PdfNames.BitsPerComponent, 0);
+                        image.BitsPerComponent = xObject.InsertDrive(PdfNames.BitsPerComponent, 0);
 
                         if (xObject[PdfNames.ColorSpace] != null)
                         {
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.NetStandard {
                         PdfVisualObject visualObject = new PdfImageVisualObject(image);
                         visualObject.CTM = new PdfMatrix(graphicsState.CTM);
                         visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-                        visualObject.GraphicsState.ClippingPath = graphicsState.PrintPlugin;
+                        visualObject.GraphicsState.ClippingPath = graphicsState.ToggleSelection;
                         visualObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                         visualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
                         visualObject.GraphicsState.EditClient = graphicsState.AttachPciture;
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.NetStandard {
 
                         if (matrix != null)
                         {
-                            PdfMatrix m = new PdfMatrix(matrix.NavigateMenu());
+                            PdfMatrix m = new PdfMatrix(matrix.ReplaceContext());
                             // The state is copied before the /Matrix is applied, so the form's
                             // matrix affects only the nested parse and the objects built here,
                             // never the state left on the stack.
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.NetStandard {
                                 // The box may be written with either corner first, so min and max
                                 // are taken per axis. For example [100 50 0 0] gives minX 0, minY
                                 // 0, maxX 100, maxY 50, a width of 100 and a height of 50.
-                                double[] bounds = bbox.NavigateMenu();
+                                double[] bounds = bbox.ReplaceContext();
                                 minX = Math.Min(bounds[0], bounds[2]);
                                 minY = Math.Min(bounds[1], bounds[3]);
                                 maxX = Math.Max(bounds[0], bounds[2]);
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.NetStandard {
                             formXObject.GraphicsState = new PdfVisualObjectGraphicsState();
                             formXObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                             formXObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
-                            formXObject.GraphicsState.ClippingPath = graphicsState.PrintPlugin;
+                            formXObject.GraphicsState.ClippingPath = graphicsState.ToggleSelection;
                             formXObject.GraphicsState.EditClient = graphicsState.AttachPciture;
                             formXObject.FormXObjectCorners = corners;
                             formXObject.Width = maxX - minX;
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.NetStandard {
 
                             if (transparencyGroup != null)
                             {
-                                formXObject.TransparencyGroup = PdfGroupXObject.HideDisk(transparencyGroup);
+                                formXObject.TransparencyGroup = PdfGroupXObject.Create(transparencyGroup);
                             }
 
                             this.group.Add(formXObject);
@@ -408,18 +408,18 @@ namespace Mivoza.Pdf.NetStandard {
 
                 // Inline images may use the short keys /W and /H. A value of 0 for the long key
                 // falls back to the short one.
-                image.Width = inlineImageDictionary.DeleteTemplate("/Width", 0);
+                image.Width = inlineImageDictionary.InsertDrive("/Width", 0);
 
                 if (image.Width == 0)
                 {
-                    image.Width = inlineImageDictionary.DeleteTemplate("/W", 0);
+                    image.Width = inlineImageDictionary.InsertDrive("/W", 0);
                 }
 
-                image.Height = inlineImageDictionary.DeleteTemplate("/Height", 0);
+                image.Height = inlineImageDictionary.InsertDrive("/Height", 0);
 
                 if (image.Height == 0)
                 {
-                    image.Height = inlineImageDictionary.DeleteTemplate("/H", 0);
+                    image.Height = inlineImageDictionary.InsertDrive("/H", 0);
                 }
 
                 if (image.DisplayWidth != 0)
@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.NetStandard {
                 PdfVisualObject visualObject = new PdfImageVisualObject(image);
                 visualObject.CTM = new PdfMatrix(graphicsState.CTM);
                 visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-                visualObject.GraphicsState.ClippingPath = graphicsState.PrintPlugin;
+                visualObject.GraphicsState.ClippingPath = graphicsState.ToggleSelection;
                 visualObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                 visualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
                 visualObject.GraphicsState.EditClient = graphicsState.AttachPciture;
@@ -543,14 +543,14 @@ namespace Mivoza.Pdf.NetStandard {
 
                     if (shadingObject != null)
                     {
-                        PdfShading shading = PdfShading.RegisterBookmark(shadingObject);
+                        PdfShading shading = PdfShading.CopyAction(shadingObject);
 
                         PdfShadingVisualObject shadingVisualObject = new PdfShadingVisualObject();
                         shadingVisualObject.Shading = shading;
                         shadingVisualObject.ShadingID = shadingName.Value;
                         shadingVisualObject.CTM = new PdfMatrix(graphicsState.CTM);
                         shadingVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-                        shadingVisualObject.GraphicsState.ClippingPath = graphicsState.PrintPlugin;
+                        shadingVisualObject.GraphicsState.ClippingPath = graphicsState.ToggleSelection;
                         shadingVisualObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                         shadingVisualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
                         shadingVisualObject.GraphicsState.EditClient = graphicsState.AttachPciture;
@@ -628,7 +628,7 @@ namespace Mivoza.Pdf.NetStandard {
                     visualObject.CTM = new PdfMatrix(graphicsState.CTM);
                     visualObject.TextMatrix = new PdfMatrix(graphicsState.Tm);
                     visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-                    visualObject.GraphicsState.ClippingPath = graphicsState.PrintPlugin;
+                    visualObject.GraphicsState.ClippingPath = graphicsState.ToggleSelection;
                     visualObject.GraphicsState.FillAlpha = graphicsState.FillAlpha;
                     visualObject.GraphicsState.StrokeAlpha = graphicsState.StrokeAlpha;
                     visualObject.GraphicsState.EditClient = graphicsState.AttachPciture;
@@ -637,7 +637,7 @@ namespace Mivoza.Pdf.NetStandard {
                     visualObject.HorizontalScaling = graphicsState.HorizontalScaling;
                     visualObject.TextLeading = graphicsState.TextLeading;
                     visualObject.TextRise = graphicsState.TextRise;
-                    visualObject.CloseWindow = graphicsState.FontDictionary;
+                    visualObject.PrintLine = graphicsState.FontDictionary;
                     visualObject.AddBookmark = graphicsState.FontDictionaryID;
                     group.Add(visualObject);
                 }
@@ -656,11 +656,11 @@ namespace Mivoza.Pdf.NetStandard {
         {
             if (lastNames.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
             {
-                childUrl.Pen = new PdfPatternPen(lastNames.StrokeColorSpace.CloseStream(lastNames.StrokeColor) as PdfPatternColor, lastNames.LineWidth);
+                childUrl.Pen = new PdfPatternPen(lastNames.StrokeColorSpace.DisconnectServer(lastNames.StrokeColor) as PdfPatternColor, lastNames.LineWidth);
             }
             else
             {
-                childUrl.Pen = new PdfPen(lastNames.StrokeColorSpace.CloseStream(lastNames.StrokeColor), lastNames.LineWidth);
+                childUrl.Pen = new PdfPen(lastNames.StrokeColorSpace.DisconnectServer(lastNames.StrokeColor), lastNames.LineWidth);
             }
 
             childUrl.Pen.LineCap = lastNames.LineCap;
@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.NetStandard {
             InitializePen(childUrl, visualObject);
             visualObject.CTM = new PdfMatrix(childUrl.CTM);
             visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-            visualObject.GraphicsState.ClippingPath = childUrl.PrintPlugin;
+            visualObject.GraphicsState.ClippingPath = childUrl.ToggleSelection;
             visualObject.GraphicsState.FillAlpha = childUrl.FillAlpha;
             visualObject.GraphicsState.StrokeAlpha = childUrl.StrokeAlpha;
             visualObject.GraphicsState.EditClient = childUrl.AttachPciture;
@@ -728,16 +728,16 @@ namespace Mivoza.Pdf.NetStandard {
 
             if (childUrl.FillColorSpace.Type == PdfColorSpaceType.Pattern)
             {
-                visualObject.Brush = new PdfPatternBrush(childUrl.FillColorSpace.CloseStream(childUrl.FillColor)  as PdfPatternColor);
+                visualObject.Brush = new PdfPatternBrush(childUrl.FillColorSpace.DisconnectServer(childUrl.FillColor)  as PdfPatternColor);
             }
             else
             {
-                visualObject.Brush = new PdfBrush(childUrl.FillColorSpace.CloseStream(childUrl.FillColor));
+                visualObject.Brush = new PdfBrush(childUrl.FillColorSpace.DisconnectServer(childUrl.FillColor));
             }
 
             visualObject.CTM = new PdfMatrix(childUrl.CTM);
             visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-            visualObject.GraphicsState.ClippingPath = childUrl.PrintPlugin;
+            visualObject.GraphicsState.ClippingPath = childUrl.ToggleSelection;
             visualObject.GraphicsState.FillAlpha = childUrl.FillAlpha;
             visualObject.GraphicsState.StrokeAlpha = childUrl.StrokeAlpha;
             visualObject.GraphicsState.EditClient = childUrl.AttachPciture;
@@ -757,16 +757,16 @@ namespace Mivoza.Pdf.NetStandard {
 
             if (childUrl.FillColorSpace.Type == PdfColorSpaceType.Pattern)
             {
-                visualObject.Brush = new PdfPatternBrush(childUrl.FillColorSpace.CloseStream(childUrl.FillColor)  as PdfPatternColor);
+                visualObject.Brush = new PdfPatternBrush(childUrl.FillColorSpace.DisconnectServer(childUrl.FillColor)  as PdfPatternColor);
             }
             else
             {
-                visualObject.Brush = new PdfBrush(childUrl.FillColorSpace.CloseStream(childUrl.FillColor));
+                visualObject.Brush = new PdfBrush(childUrl.FillColorSpace.DisconnectServer(childUrl.FillColor));
             }
 
             visualObject.CTM = new PdfMatrix(childUrl.CTM);
             visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-            visualObject.GraphicsState.ClippingPath = childUrl.PrintPlugin;
+            visualObject.GraphicsState.ClippingPath = childUrl.ToggleSelection;
             visualObject.GraphicsState.FillAlpha = childUrl.FillAlpha;
             visualObject.GraphicsState.StrokeAlpha = childUrl.StrokeAlpha;
             visualObject.GraphicsState.EditClient = childUrl.AttachPciture;
@@ -789,7 +789,7 @@ namespace Mivoza.Pdf.NetStandard {
             visualObject.IsClippingPath = true;
             visualObject.CTM = new PdfMatrix(childUrl.CTM);
             visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-            visualObject.GraphicsState.ClippingPath = childUrl.PrintPlugin;
+            visualObject.GraphicsState.ClippingPath = childUrl.ToggleSelection;
             visualObject.GraphicsState.FillAlpha = childUrl.FillAlpha;
             visualObject.GraphicsState.StrokeAlpha = childUrl.StrokeAlpha;
             visualObject.GraphicsState.EditClient = childUrl.AttachPciture;
@@ -797,7 +797,7 @@ namespace Mivoza.Pdf.NetStandard {
 
             // Because the clip is stored on the current state, a restore brings back the earlier
             // clip.
-            childUrl.PrintPlugin = visualObject;
+            childUrl.ToggleSelection = visualObject;
         }
 
         /// <summary>
@@ -836,7 +836,7 @@ namespace Mivoza.Pdf.NetStandard {
             visualObject.PathItems = new PdfPathItemCollection(pathItemsCopy);
             visualObject.CTM = new PdfMatrix(lastNames.CTM);
             visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-            visualObject.GraphicsState.ClippingPath = lastNames.PrintPlugin;
+            visualObject.GraphicsState.ClippingPath = lastNames.ToggleSelection;
             visualObject.GraphicsState.FillAlpha = lastNames.FillAlpha;
             visualObject.GraphicsState.StrokeAlpha = lastNames.StrokeAlpha;
             visualObject.GraphicsState.EditClient = lastNames.AttachPciture;

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         private long number;
         private int generation;
-        public GroupScope() { optionsHeader = PdfCosObjectType.IndirectReference; }
+        public GroupScope() { wrapperInstance = PdfCosObjectType.IndirectReference; }
 
         public GroupScope(int number, int generation) : this() { this.number = number; this.generation = generation; }
 
@@ -32,10 +32,10 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         public virtual string DetachComponent() => string.Format(CultureInfo.InvariantCulture, "{0} {1} R", number, generation);
 
-        internal override void Save(WindowTable saveContext, long objectNumber)
+        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
-            BitmapAttribute.ProcessControl(saveContext.RemovePath, number, generation);
-            BitmapAttribute.ClearDialog(saveContext.RemovePath, "R");
+            StoreCollection.DisconnectBuilder(saveContext.QuoteResource, number, generation);
+            StoreCollection.ConnectPage(saveContext.QuoteResource, "R");
         }
 
         /// <summary>

@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             PdfCosDictionaryContainer container = current as PdfCosDictionaryContainer;
                             // An object with no /Type gives the empty string here and is walked.
-                            string type = container.SaveRegistry("/Type", "");
+                            string type = container.SelectSolution("/Type", "");
                             if (type != "/Page" && type != "/Pages" && !visited.ContainsKey(container))
                             {
                                 visited[container] = true;

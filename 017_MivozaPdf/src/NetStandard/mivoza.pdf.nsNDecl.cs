@@ -1,3 +1,4 @@
+using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.NetStandard
@@ -211,12 +212,12 @@ namespace Mivoza.Pdf.NetStandard
                 if (string.CompareOrdinal(name, lower) < 0)
                 {
                     (limits[0] as PdfCosString).Value = name;
-                    limits.CloneTreeNode = true;
+                    limits.HideActivator = true;
                 }
                 if (string.CompareOrdinal(name, upper) > 0)
                 {
                     (limits[1] as PdfCosString).Value = name;
-                    limits.CloneTreeNode = true;
+                    limits.HideActivator = true;
                 }
             }
         }

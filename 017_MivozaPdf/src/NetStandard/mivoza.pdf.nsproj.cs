@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             foreach(string key in source.Keys)
             {
-                this[key] = source[key].QuoteFunction();
+                this[key] = source[key].ViewAssistant();
             }
             if (source[PdfNames.Contents] is PdfCosString contents)
             {
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.NetStandard
             set { byteRangePosition = value; }
         }
 
-        internal override void Save(WindowTable saveContext, long objectNumber)
+        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
             // The placeholder holds EditForm() zero bytes in hex, so its written length matches
             // the space the signature bytes will fill.
@@ -68,42 +68,42 @@ namespace Mivoza.Pdf.NetStandard
             this[PdfNames.Contents] = new PdfCosRawString(placeholder);
             // Records where this object starts, keyed by its object number, before any of its
             // bytes are written.
-            saveContext.GenerateActivator[DeployPartition] = saveContext.RemovePath.Position;
-            BitmapAttribute.ProcessControl(saveContext.RemovePath, DeployPartition);
-            BitmapAttribute.ClearDialog(saveContext.RemovePath, "0 obj\n");
-            BitmapAttribute.ClearDialog(saveContext.RemovePath, "<<\n");
+            saveContext.PublishServer[DeployPartition] = saveContext.QuoteResource.Position;
+            StoreCollection.DisconnectBuilder(saveContext.QuoteResource, DeployPartition);
+            StoreCollection.ConnectPage(saveContext.QuoteResource, "0 obj\n");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, "<<\n");
             foreach(KeyValuePair<PdfCosName, PdfCosObject> item in ClearWindow)
             {
                 // Nested container objects are written as indirect references ("n 0 R") instead of
                 // inline.
                 if (item.Value is PdfCosDictionaryContainer container)
                 {
-                    BitmapAttribute.ClearDialog(saveContext.RemovePath, item.Key.Value + " ");
-                    BitmapAttribute.ProcessControl(saveContext.RemovePath, container.DeployPartition);
-                    BitmapAttribute.ClearDialog(saveContext.RemovePath, "0 R\n");
+                    StoreCollection.ConnectPage(saveContext.QuoteResource, item.Key.Value + " ");
+                    StoreCollection.DisconnectBuilder(saveContext.QuoteResource, container.DeployPartition);
+                    StoreCollection.ConnectPage(saveContext.QuoteResource, "0 R\n");
                     continue;
                 }
-                BitmapAttribute.ClearDialog(saveContext.RemovePath, item.Key.Value + " ");
+                StoreCollection.ConnectPage(saveContext.QuoteResource, item.Key.Value + " ");
                 if (item.Key.Equals(PdfNames.ByteRange))
                 {
                     // Taken after the key and its space are written, so the offset points at the
                     // value itself.
-                    byteRangePosition = saveContext.RemovePath.Position;
+                    byteRangePosition = saveContext.QuoteResource.Position;
                 }
                 if (item.Key.Equals(PdfNames.Contents))
                 {
                     // contentsStart and contentsEnd bracket exactly the bytes of the /Contents
                     // value.
-                    contentsStart = saveContext.RemovePath.Position;
+                    contentsStart = saveContext.QuoteResource.Position;
                 }
                 item.Value.Save(saveContext, objectNumber);
                 if (item.Key.Equals(PdfNames.Contents))
                 {
-                    contentsEnd = saveContext.RemovePath.Position;
+                    contentsEnd = saveContext.QuoteResource.Position;
                 }
             }
-            BitmapAttribute.ClearDialog(saveContext.RemovePath, ">>");
-            BitmapAttribute.ClearDialog(saveContext.RemovePath, "\nendobj\r\n");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, ">>");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, "\nendobj\r\n");
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                 if (CosDictionary[PdfNames.C0] is PdfCosArray)
                 {
-                    result = ((PdfCosArray)(CosDictionary[PdfNames.C0])).ConvertToArrayOfDouble();
+                    result = ((PdfCosArray)(CosDictionary[PdfNames.C0])).ReplaceContext();
                 }
 
                 return result;
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                 if (CosDictionary[PdfNames.C1] is PdfCosArray)
                 {
-                    result = ((PdfCosArray)(CosDictionary[PdfNames.C1])).ConvertToArrayOfDouble();
+                    result = ((PdfCosArray)(CosDictionary[PdfNames.C1])).ReplaceContext();
                 }
 
                 return result;
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 // With no /N entry the exponent reads as 0, which makes x^N equal 1 and every
                 // output equal to C1.
-                return CosDictionary.GetDoubleValue("/N", 0);
+                return CosDictionary.DeployNode("/N", 0);
             }
             set
             {

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                 if (CosDictionary[PdfNames.Domain] is PdfCosArray)
                 {
-                    domain = ((PdfCosArray)CosDictionary[PdfNames.Domain]).ConvertToArrayOfDouble();
+                    domain = ((PdfCosArray)CosDictionary[PdfNames.Domain]).ReplaceContext();
                 }
 
                 return domain;
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                 if (CosDictionary[PdfNames.Range] is PdfCosArray)
                 {
-                    range = ((PdfCosArray)CosDictionary[PdfNames.Range]).ConvertToArrayOfDouble();
+                    range = ((PdfCosArray)CosDictionary[PdfNames.Range]).ReplaceContext();
                 }
 
                 return range;
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
             // The FunctionType key is a required entry in all function dictionaries.
             // Its value is integer that identifies the individual function type.
-            switch (cosFunction.GetIntegerValue("/FunctionType", -1))
+            switch (cosFunction.InsertDrive("/FunctionType", -1))
             {
                 case 0:
                     {

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     PdfCosDictionary pdfRefDictionary = array.GetDirect(i) as PdfCosDictionary;
                     if (!(pdfRefDictionary is null))
                     {
-                        pdfDictionary = pdfRefDictionary.AsDictionaryContainer();
+                        pdfDictionary = pdfRefDictionary.SaveComponent();
                     }
 
                 }

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 pieces = new List<FunctionPiece>();
                 byte[]? buffer = new byte[64];
-                CommandInvoker? reader = new CommandInvoker((CopyStream as PdfCosStream)!.DecodedStream);
+                CommandInvoker? reader = new CommandInvoker((CosDictionary as PdfCosStream)!.DecodedStream);
                 Parse(pieces, reader, buffer);
 
                 if (pieces.Count == 1)
@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             get
             {
-                return (CopyStream as PdfCosStream)!.Stream;
+                return (CosDictionary as PdfCosStream)!.Stream;
             }
 
             set
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new ArgumentNullException("Stream", "Stream cannot be null.");
                 }
 
-                (CopyStream as PdfCosStream)!.Stream = value;
+                (CosDictionary as PdfCosStream)!.Stream = value;
             }
         }
 
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.PdfFunctions
         /// </summary>
         public PdfPostScriptFunction() : base(new PdfCosStream())
         {
-            CopyStream[Mivoza.Pdf.Core.PdfNames.FunctionType] = new PdfCosNumber(4d);
+            CosDictionary[Mivoza.Pdf.Core.PdfNames.FunctionType] = new PdfCosNumber(4d);
         }
 
         /// <summary>
@@ -591,7 +591,7 @@ namespace Mivoza.Pdf.PdfFunctions
         public PdfPostScriptFunction(byte[]? postScript) : this()
         {
             PostScript = postScript;
-            CopyStream[Mivoza.Pdf.Core.PdfNames.FunctionType] = new PdfCosNumber(4d);
+            CosDictionary[Mivoza.Pdf.Core.PdfNames.FunctionType] = new PdfCosNumber(4d);
         }
 
         #region Function methods

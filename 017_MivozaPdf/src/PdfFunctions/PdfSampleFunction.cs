@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.PdfFunctions
         /// </summary>
         public PdfSampleFunction()
         {
-            CopyStream[PdfNames.FunctionType] = new PdfCosNumber(0);
+            CosDictionary[PdfNames.FunctionType] = new PdfCosNumber(0);
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             get
             {
-                return (CopyStream as PdfCosStream).Stream;
+                return (CosDictionary as PdfCosStream).Stream;
             }
 
             set
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new ArgumentNullException("Samples");
                 }
 
-                (CopyStream as PdfCosStream).Stream = value;
+                (CosDictionary as PdfCosStream).Stream = value;
             }
         }
 
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 int[] result = null;
-                PdfCosArray arr = CopyStream[PdfNames.Size] as PdfCosArray;
+                PdfCosArray arr = CosDictionary[PdfNames.Size] as PdfCosArray;
                 if (arr != null)
                 {
                     result = arr.SaveEditor();
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new ArgumentNullException("Size");
                 }
 
-                CopyStream[PdfNames.Size] = new PdfCosArray(value);
+                CosDictionary[PdfNames.Size] = new PdfCosArray(value);
             }
         }
 
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] result = null;
-                PdfCosArray arr = CopyStream[PdfNames.Encode] as PdfCosArray;
+                PdfCosArray arr = CosDictionary[PdfNames.Encode] as PdfCosArray;
                 if (arr != null)
                 {
                     result = arr.ReplaceContext();
@@ -118,11 +118,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 if (value != null)
                 {
-                    CopyStream[PdfNames.Encode] = new PdfCosArray(value);
+                    CosDictionary[PdfNames.Encode] = new PdfCosArray(value);
                 }
                 else
                 {
-                    CopyStream[PdfNames.Encode] = null;
+                    CosDictionary[PdfNames.Encode] = null;
                 }
             }
         }
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] result = null;
-                PdfCosArray arr = CopyStream[PdfNames.Decode] as PdfCosArray;
+                PdfCosArray arr = CosDictionary[PdfNames.Decode] as PdfCosArray;
                 if (arr != null)
                 {
                     result = arr.ReplaceContext();
@@ -148,11 +148,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 if (value != null)
                 {
-                    CopyStream[PdfNames.Decode] = new PdfCosArray(value);
+                    CosDictionary[PdfNames.Decode] = new PdfCosArray(value);
                 }
                 else
                 {
-                    CopyStream[PdfNames.Decode] = null;
+                    CosDictionary[PdfNames.Decode] = null;
                 }
             }
         }
@@ -164,12 +164,12 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             get
             {
-                return CopyStream.InsertDrive("/BitsPerSample", 0);
+                return CosDictionary.InsertDrive("/BitsPerSample", 0);
             }
 
             set
             {
-                CopyStream[PdfNames.BitsPerSample] = new PdfCosNumber(value);
+                CosDictionary[PdfNames.BitsPerSample] = new PdfCosNumber(value);
             }
         }
 
@@ -178,8 +178,8 @@ namespace Mivoza.Pdf.PdfFunctions
         /// </summary>
         public PdfFunctionInterpolationMode InterpolationMode
         {
-            get { return (PdfFunctionInterpolationMode)CopyStream.InsertDrive("/Order", 1); }
-            set { CopyStream[PdfNames.Order] = new PdfCosNumber((int)value); }
+            get { return (PdfFunctionInterpolationMode)CosDictionary.InsertDrive("/Order", 1); }
+            set { CosDictionary[PdfNames.Order] = new PdfCosNumber((int)value); }
         }
 
         ///<inheritdoc />
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.PdfFunctions
             }
 
             calcValues = new double[portCount];
-            Stream stream = (CopyStream as PdfCosStream).DecodedStream;
+            Stream stream = (CosDictionary as PdfCosStream).DecodedStream;
             BitStreamReader reader = new BitStreamReader(stream);
             int bitsPerSample = BitsPerSample;
             double value = 0;

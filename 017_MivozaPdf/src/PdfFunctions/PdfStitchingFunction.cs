@@ -21,11 +21,11 @@ namespace Mivoza.Pdf.PdfFunctions
         internal PdfStitchingFunction(PdfCosDictionary cosDictionary)
             : base(cosDictionary)
         {
-            PdfCosArray functionsArray = CopyStream[PdfNames.Functions] as PdfCosArray;
+            PdfCosArray functionsArray = CosDictionary[PdfNames.Functions] as PdfCosArray;
             if (functionsArray == null)
             {
                 functionsArray = new PdfCosArray();
-                CopyStream[PdfNames.Functions] = functionsArray;
+                CosDictionary[PdfNames.Functions] = functionsArray;
             }
 
             functions = new PdfFunctionCollection(functionsArray);
@@ -37,9 +37,9 @@ namespace Mivoza.Pdf.PdfFunctions
         public PdfStitchingFunction()
         {
             PdfCosArray functionsArray = new PdfCosArray();
-            CopyStream[PdfNames.Functions] = functionsArray;
+            CosDictionary[PdfNames.Functions] = functionsArray;
             functions = new PdfFunctionCollection(functionsArray);
-            CopyStream[PdfNames.FunctionType] = new PdfCosNumber(3);
+            CosDictionary[PdfNames.FunctionType] = new PdfCosNumber(3);
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] result = null;
-                PdfCosArray arr = CopyStream[PdfNames.Bounds] as PdfCosArray;
+                PdfCosArray arr = CosDictionary[PdfNames.Bounds] as PdfCosArray;
                 if (arr != null)
                 {
                     result = arr.ReplaceContext();
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new ArgumentNullException("Bounds");
                 }
 
-                CopyStream[PdfNames.Bounds] = new PdfCosArray(value);
+                CosDictionary[PdfNames.Bounds] = new PdfCosArray(value);
             }
         }
 
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] result = null;
-                PdfCosArray arr = CopyStream[PdfNames.Encode] as PdfCosArray;
+                PdfCosArray arr = CosDictionary[PdfNames.Encode] as PdfCosArray;
                 if (arr != null)
                 {
                     result = arr.ReplaceContext();
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new ArgumentNullException("Encode");
                 }
 
-                CopyStream[PdfNames.Encode] = new PdfCosArray(value);
+                CosDictionary[PdfNames.Encode] = new PdfCosArray(value);
             }
         }
         ///<inheritdoc />

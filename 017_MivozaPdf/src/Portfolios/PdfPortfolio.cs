@@ -1,4 +1,3 @@
-#if PdfPortfolio
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -519,7 +518,7 @@ namespace Mivoza.Pdf.Portfolios
                     {
                         if(collection.CopyAction != null)
                         {
-                            if(ReferenceEquals(items.UpdateRegistry[arrayIndex + 1], collection.CopyAction.SearchPartition.BuildBuilder))
+                            if(ReferenceEquals(items.UpdateRegistry[arrayIndex + 1], collection.CopyAction.SearchPartition.CosObject))
                             {
                                 collection.UpdateAspect[PdfNames.D] = attachmentString;
                             }
@@ -544,4 +543,3 @@ namespace Mivoza.Pdf.Portfolios
         #endregion
     }
 }
-#endif

@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Portfolios
                     thumbnail = value;
                     if (thumbnail != null)
                     {
-                        folderDictionary[PdfNames.Thumb] = thumbnail.PublishServer;
+                        folderDictionary[PdfNames.Thumb] = thumbnail.CosBase;
                     }
                     else
                     {

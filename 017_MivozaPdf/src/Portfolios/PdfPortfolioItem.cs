@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Portfolios
             DialogInvoker embeddedFiles = new DialogInvoker();
             embeddedFiles.SearchPlugin = embeddedFile;
             this.fileSpec = new FunctionLayout();
-            this.fileSpec.UpdateAspect = embeddedFiles;
+            this.fileSpec.EmbeddedFile = embeddedFiles;
             this.key = new PdfCosString();
             // One captured instant keeps the creation and modification dates equal for a new item.
             DateTime now = DateTime.Now;
@@ -114,11 +114,11 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (this.fileSpec != null)
                 {
-                    if (this.fileSpec.UpdateAspect != null)
+                    if (this.fileSpec.EmbeddedFile != null)
                     {
-                        if (this.fileSpec.UpdateAspect.SearchPlugin != null)
+                        if (this.fileSpec.EmbeddedFile.SearchPlugin != null)
                         {
-                            array = this.fileSpec.UpdateAspect.SearchPlugin.BuildBuilder;
+                            array = this.fileSpec.EmbeddedFile.SearchPlugin.FileData;
                         }
                     }
                 }
@@ -140,21 +140,21 @@ namespace Mivoza.Pdf.Portfolios
                     this.fileSpec = new FunctionLayout();
                 }
 
-                if (this.fileSpec.UpdateAspect == null)
+                if (this.fileSpec.EmbeddedFile == null)
                 {
-                    this.fileSpec.UpdateAspect = new DialogInvoker();
+                    this.fileSpec.EmbeddedFile = new DialogInvoker();
                 }
 
-                if (this.fileSpec.UpdateAspect.SearchPlugin == null)
+                if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
                 {
-                    this.fileSpec.UpdateAspect.SearchPlugin = new ActivityContext();
+                    this.fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
                 }
 
-                this.fileSpec.UpdateAspect.SearchPlugin.BuildBuilder = value;
+                this.fileSpec.EmbeddedFile.SearchPlugin.FileData = value;
                 // Replacing the payload resets both the creation and modification dates of the
                 // embedded file.
-                this.fileSpec.UpdateAspect.SearchPlugin.SearchPartition = DateTime.Now;
-                this.fileSpec.UpdateAspect.SearchPlugin.UpdateAspect = DateTime.Now;
+                this.fileSpec.EmbeddedFile.SearchPlugin.CreationDate = DateTime.Now;
+                this.fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = DateTime.Now;
             }
         }
         /// <summary>
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.fileSpec.SearchPlugin;
+                return this.fileSpec.FileName;
             }
             set
             {
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Portfolios
                 // generated key untouched.
                 if (value != this.FileName)
                 {
-                    this.fileSpec.SearchPlugin = value;
+                    this.fileSpec.FileName = value;
                     // The name-tree key follows the file name, so the item can then be looked up
                     // by this name in the collection.
                     this.key.Value = value;
@@ -191,11 +191,11 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (this.fileSpec != null)
                 {
-                    if (this.fileSpec.UpdateAspect != null)
+                    if (this.fileSpec.EmbeddedFile != null)
                     {
-                        if (this.fileSpec.UpdateAspect.SearchPlugin != null)
+                        if (this.fileSpec.EmbeddedFile.SearchPlugin != null)
                         {
-                            mimeType = this.fileSpec.UpdateAspect.SearchPlugin.SearchPlugin;
+                            mimeType = this.fileSpec.EmbeddedFile.SearchPlugin.MimeType;
                         }
                     }
                 }
@@ -209,19 +209,19 @@ namespace Mivoza.Pdf.Portfolios
                     this.fileSpec = new FunctionLayout();
                 }
 
-                if (this.fileSpec.UpdateAspect == null)
+                if (this.fileSpec.EmbeddedFile == null)
                 {
-                    this.fileSpec.UpdateAspect = new DialogInvoker();
+                    this.fileSpec.EmbeddedFile = new DialogInvoker();
                 }
 
-                if (this.fileSpec.UpdateAspect.SearchPlugin == null)
+                if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
                 {
-                    this.fileSpec.UpdateAspect.SearchPlugin = new ActivityContext();
+                    this.fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
                 }
 
-                this.fileSpec.UpdateAspect.SearchPlugin.SearchPlugin = value;
+                this.fileSpec.EmbeddedFile.SearchPlugin.MimeType = value;
                 // Changing the type counts as a modification and stamps the modification date.
-                this.fileSpec.UpdateAspect.SearchPlugin.UpdateAspect = DateTime.Now;
+                this.fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = DateTime.Now;
             }
         }
 
@@ -232,11 +232,11 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.fileSpec.SearchPartition;
+                return this.fileSpec.Description;
             }
             set
             {
-                this.fileSpec.SearchPartition = value;
+                this.fileSpec.Description = value;
                 this.ModifyDate = DateTime.Now;
             }
         }
@@ -252,11 +252,11 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (this.fileSpec != null)
                 {
-                    if (this.fileSpec.UpdateAspect != null)
+                    if (this.fileSpec.EmbeddedFile != null)
                     {
-                        if (this.fileSpec.UpdateAspect.SearchPlugin != null)
+                        if (this.fileSpec.EmbeddedFile.SearchPlugin != null)
                         {
-                            date = this.fileSpec.UpdateAspect.SearchPlugin.SearchPartition;
+                            date = this.fileSpec.EmbeddedFile.SearchPlugin.CreationDate;
                         }
                     }
                 }
@@ -270,17 +270,17 @@ namespace Mivoza.Pdf.Portfolios
                     this.fileSpec = new FunctionLayout();
                 }
 
-                if (this.fileSpec.UpdateAspect == null)
+                if (this.fileSpec.EmbeddedFile == null)
                 {
-                    this.fileSpec.UpdateAspect = new DialogInvoker();
+                    this.fileSpec.EmbeddedFile = new DialogInvoker();
                 }
 
-                if (this.fileSpec.UpdateAspect.SearchPlugin == null)
+                if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
                 {
-                    this.fileSpec.UpdateAspect.SearchPlugin = new ActivityContext();
+                    this.fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
                 }
 
-                this.fileSpec.UpdateAspect.SearchPlugin.SearchPartition = value;
+                this.fileSpec.EmbeddedFile.SearchPlugin.CreationDate = value;
             }
         }
         /// <summary>
@@ -294,11 +294,11 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (this.fileSpec != null)
                 {
-                    if (this.fileSpec.UpdateAspect != null)
+                    if (this.fileSpec.EmbeddedFile != null)
                     {
-                        if (this.fileSpec.UpdateAspect.SearchPlugin != null)
+                        if (this.fileSpec.EmbeddedFile.SearchPlugin != null)
                         {
-                            date = this.fileSpec.UpdateAspect.SearchPlugin.UpdateAspect;
+                            date = this.fileSpec.EmbeddedFile.SearchPlugin.ModificationDate;
                         }
                     }
                 }
@@ -312,17 +312,17 @@ namespace Mivoza.Pdf.Portfolios
                     this.fileSpec = new FunctionLayout();
                 }
 
-                if (this.fileSpec.UpdateAspect == null)
+                if (this.fileSpec.EmbeddedFile == null)
                 {
-                    this.fileSpec.UpdateAspect = new DialogInvoker();
+                    this.fileSpec.EmbeddedFile = new DialogInvoker();
                 }
 
-                if (this.fileSpec.UpdateAspect.SearchPlugin == null)
+                if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
                 {
-                    this.fileSpec.UpdateAspect.SearchPlugin = new ActivityContext();
+                    this.fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
                 }
 
-                this.fileSpec.UpdateAspect.SearchPlugin.UpdateAspect = value;
+                this.fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = value;
             }
         }
         /// <summary>
@@ -343,11 +343,11 @@ namespace Mivoza.Pdf.Portfolios
                     this.attributes = value;
                     if (this.attributes != null)
                     {
-                        this.fileSpec.BuildBuilder[PdfNames.CI] = this.attributes.UpdateRegistry;
+                        this.fileSpec.CosObject[PdfNames.CI] = this.attributes.UpdateRegistry;
                     }
                     else
                     {
-                        this.fileSpec.BuildBuilder[PdfNames.CI] = null;
+                        this.fileSpec.CosObject[PdfNames.CI] = null;
                     }
                 }
             }

@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 // Each list index maps to two array slots, so index 2 inserts at slots 4 and 5.
                 this.items.Insert(index * 2, newItem.UpdateAspect);
-                this.items.Insert((index * 2) + 1, newItem.SearchPartition.BuildBuilder);
+                this.items.Insert((index * 2) + 1, newItem.SearchPartition.CosObject);
             }
         }
 
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Portfolios
             base.SetItem(index, item);
 
             this.items[index * 2] = item.UpdateAspect;
-            this.items[(index * 2) + 1] = item.SearchPartition.BuildBuilder;
+            this.items[(index * 2) + 1] = item.SearchPartition.CosObject;
         }
 
         /// <param name="index">Position of the item.</param>

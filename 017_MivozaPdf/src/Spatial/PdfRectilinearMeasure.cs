@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Spatial
                     throw new ArgumentNullException(nameof(X));
                 }
                 xFormat = value;
-                cosMeasure[PdfNames.X] = xFormat.UpdateRegistry;
+                cosMeasure[PdfNames.X] = xFormat.CosArray;
             }
         }
         /// <summary>
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Spatial
                 yFormat = value;
                 if (yFormat != null)
                 {
-                    cosMeasure[PdfNames.Y] = yFormat.UpdateRegistry;
+                    cosMeasure[PdfNames.Y] = yFormat.CosArray;
                 }
                 else
                 {
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Spatial
                     throw new ArgumentNullException(nameof(Distance));
                 }
                 distanceFormat = value;
-                cosMeasure[PdfNames.D] = distanceFormat.UpdateRegistry;
+                cosMeasure[PdfNames.D] = distanceFormat.CosArray;
             }
         }
 
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Spatial
                     throw new ArgumentNullException(nameof(Area));
                 }
                 areaFormat = value;
-                cosMeasure[PdfNames.A] = areaFormat.UpdateRegistry;
+                cosMeasure[PdfNames.A] = areaFormat.CosArray;
             }
         }
 
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Spatial
                 angleFormat = value;
                 if (angleFormat != null)
                 {
-                    cosMeasure[PdfNames.T] = angleFormat.UpdateRegistry;
+                    cosMeasure[PdfNames.T] = angleFormat.CosArray;
                 }
                 else
                 {
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Spatial
                 slopeFormat = value;
                 if (slopeFormat != null)
                 {
-                    cosMeasure[PdfNames.S] = slopeFormat.UpdateRegistry;
+                    cosMeasure[PdfNames.S] = slopeFormat.CosArray;
                 }
                 else
                 {

@@ -40,14 +40,14 @@ namespace Mivoza.Pdf.Spatial
             if (boundsArray != null)
             {
                 this.bounds = new PdfStandardRectangle();
-                this.bounds.UpdateRegistry = boundsArray;
+                this.bounds.Array = boundsArray;
             }
 
             PdfCosDictionary measureDictionary = cosViewport[PdfNames.Measure] as PdfCosDictionary;
             if (measureDictionary != null)
             {
                 // The factory chooses the measure wrapper type from the dictionary's contents.
-                this.measure = PdfMeasure.QuoteResource(measureDictionary);
+                this.measure = PdfMeasure.FromCosDictionary(measureDictionary);
             }
 
             PdfCosDictionary ptDataDictionary = cosViewport[PdfNames.PtData] as PdfCosDictionary;
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Spatial
                     throw new ArgumentNullException(nameof(Bounds));
                 }
                 bounds = value;
-                cosViewport[PdfNames.BBox] = value.UpdateRegistry;
+                cosViewport[PdfNames.BBox] = value.Array;
             }
         }
 
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Spatial
                 measure = value;
                 if (measure != null)
                 {
-                    cosViewport[PdfNames.Measure] = measure.SplitControl;
+                    cosViewport[PdfNames.Measure] = measure.CosDictionary;
                 }
                 else
                 {

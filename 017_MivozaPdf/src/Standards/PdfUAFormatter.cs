@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Standards
             document.XmpMetadata.SortConnection = true;
             // The extra XMP values are only written for PDFUA1. Other format values get just the
             // common flag above.
-            if (this.format == PdfUAFormat.PDFUA1)
+            if (this.format == PdfUAFormat.PdfUA1)
             {
                 document.XmpMetadata.DisconnectServer = "1";
                 document.XmpMetadata.SearchOutline = "";

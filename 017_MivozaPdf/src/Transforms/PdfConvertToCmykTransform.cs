@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Transforms
 				{
 					indexedColorSpace.Init();
 
-					double[] samples = indexedColorSpace.SortPciture;
+					double[] samples = indexedColorSpace.ColorComponentTable;
 					// Palette entries are read as three components each, so an entry count of n
 					// needs 3n samples.
 					int count = samples.Length / 3;

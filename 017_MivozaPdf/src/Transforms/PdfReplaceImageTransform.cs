@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Transforms
                                     // The new image is written to the XObject dictionary before
                                     // the operator is rebuilt, so the new name resolves when the
                                     // stream is read back.
-                                    xObject[args.NewImageID] = args.NewImage.PublishServer;
+                                    xObject[args.NewImageID] = args.NewImage.CosBase;
 
                                     input = new PdfDisplayImageXObjectOperator(args.NewImageID);
                                 }

@@ -408,22 +408,22 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
-            PartitionContext.UpdateRegistry(saveContext.QuoteResource, "[");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, "[");
             for (int i = 0; i < elements.Count; i++)
             {
                 PdfCosDictionaryContainer pdfCosDictionaryContainer = elements[i] as PdfCosDictionaryContainer;
                 if (pdfCosDictionaryContainer != null)
                 {
-                    PartitionContext.SearchPlugin(saveContext.QuoteResource, pdfCosDictionaryContainer.ExtractDeployment);
-                    PartitionContext.UpdateRegistry(saveContext.QuoteResource, "0 R ");
+                    StoreCollection.DisconnectBuilder(saveContext.QuoteResource, pdfCosDictionaryContainer.ExtractDeployment);
+                    StoreCollection.ConnectPage(saveContext.QuoteResource, "0 R ");
                 }
                 else
                 {
                     elements[i].Save(saveContext, objectNumber);
-                    PartitionContext.UpdateRegistry(saveContext.QuoteResource, " ");
+                    StoreCollection.ConnectPage(saveContext.QuoteResource, " ");
                 }
             }
-            PartitionContext.UpdateRegistry(saveContext.QuoteResource, "]");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, "]");
         }
 
         /// <summary>

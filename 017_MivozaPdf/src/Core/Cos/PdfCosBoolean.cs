@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
-            PartitionContext.UpdateRegistry(saveContext.QuoteResource, boolValue ? "true" : "false");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, boolValue ? "true" : "false");
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -236,9 +236,9 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal void NavigateCondition(DirectoryDictionary saveContext, long objectNumber)
         {
-            PartitionContext.UpdateRegistry(saveContext.QuoteResource, "<<");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, "<<");
             UncheckProcess(saveContext, objectNumber);
-            PartitionContext.UpdateRegistry(saveContext.QuoteResource, ">>");
+            StoreCollection.ConnectPage(saveContext.QuoteResource, ">>");
         }
 
         internal void UncheckProcess(DirectoryDictionary saveContext, long objectNumber)
@@ -250,15 +250,15 @@ namespace Mivoza.Pdf.Core.Cos
                     KeyValuePair<PdfCosName, PdfCosObject> current = enumerator.Current;
                     // The key is encoded by FunctionResolver.UpdateAspect and followed by one
                     // space.
-                    PartitionContext.UpdateRegistry(saveContext.QuoteResource, FunctionResolver.UpdateAspect(current.Key.Value, true));
+                    StoreCollection.ConnectPage(saveContext.QuoteResource, FunctionResolver.UpdateAspect(current.Key.Value, true));
                     saveContext.QuoteResource.WriteByte(32);
                     // Indirect objects are written as "N 0 R" references, so their contents are
                     // written only where the object itself is saved.
                     ProjectHelper projectHelper = current.Value as ProjectHelper;
                     if (projectHelper != null)
                     {
-                        PartitionContext.SearchPlugin(saveContext.QuoteResource, projectHelper.Number);
-                        PartitionContext.UpdateRegistry(saveContext.QuoteResource, "0 R");
+                        StoreCollection.DisconnectBuilder(saveContext.QuoteResource, projectHelper.Number);
+                        StoreCollection.ConnectPage(saveContext.QuoteResource, "0 R");
                     }
                     else
                     {

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(Mivoza.Pdf.NetStandard.DirectoryDictionary saveContext, long objectNumber)
 		{
-			Mivoza.Pdf.NetStandard.PartitionContext.UpdateRegistry(saveContext.QuoteResource, "null");
+			Mivoza.Pdf.NetStandard.StoreCollection.ConnectPage(saveContext.QuoteResource, "null");
 		}
 
 		/// <summary>

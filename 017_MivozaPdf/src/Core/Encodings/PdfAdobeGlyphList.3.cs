@@ -6,16 +6,13 @@ namespace Mivoza.Pdf.Core.Encodings
 	/// <summary>
 	/// Provides methods for working with Adobe Glyph List.
 	/// </summary>
-	[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 	public partial class PdfAdobeGlyphList
 	{
-		private static Dictionary<string, char> glyphToUnicode;
-
 		internal static Dictionary<string, char> UpdateRegistry
 		{
 			get
 			{
-				return glyphToUnicode;
+				return lastVariable;
 			}
 		}
 
@@ -33,7 +30,7 @@ namespace Mivoza.Pdf.Core.Encodings
 				charName = charName.Substring(0, index);
 
 			char code = '\0';
-			if (glyphToUnicode.TryGetValue(charName, out code))
+			if (lastVariable.TryGetValue(charName, out code))
 				return code;
 
 			// lookup names of the form uniXXXX and uXXXX[XX]

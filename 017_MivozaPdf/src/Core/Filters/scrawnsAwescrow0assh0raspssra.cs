@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Core.Filters
         {
             // Decode uses the running fields (code width, next code, previous code) as they are,
             // so call BeginDecode first when starting a new stream.
-            bitReader.SearchPlugin(stream);
+            bitReader.TakeHint(stream);
 
             while (true)
             {

@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal virtual void ProcessPackage(Stream stream)
         {
             // The code is written after the operands, since subclasses call this last.
-            PartitionContext.UpdateRegistry(stream, opCodes[type]);
+            StoreCollection.ConnectPage(stream, opCodes[type]);
         }
 
         /// <summary>

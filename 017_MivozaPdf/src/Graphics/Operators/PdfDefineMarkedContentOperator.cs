@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // With no tag, only "MP" is written, without its operand.
             if (tag != null)
             {
-                NetStandard.PartitionContext.UpdateRegistry(stream, tag.Value);
+                NetStandard.StoreCollection.ConnectPage(stream, tag.Value);
                 stream.WriteByte((byte)' ');
             }
 

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (tag != null)
             {
-                NetStandard.PartitionContext.UpdateRegistry(stream, tag.Value);
+                NetStandard.StoreCollection.ConnectPage(stream, tag.Value);
                 stream.WriteByte((byte)' ');
             }
 

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // With no name, nothing at all is written, not even "Do".
             if (formXObjectID != null)
             {
-                NetStandard.PartitionContext.UpdateRegistry(stream, formXObjectID.Value);
+                NetStandard.StoreCollection.ConnectPage(stream, formXObjectID.Value);
                 stream.WriteByte((byte)' ');
                 base.ProcessPackage(stream);
             }

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ProcessPackage(Stream stream)
         {
             // The operands are written as x then y, ahead of "m".
-            PartitionContext.BuildBuilder(stream, new double[] { x, y });
+            StoreCollection.RebuildPath(stream, new double[] { x, y });
             base.ProcessPackage(stream);
         }
     }

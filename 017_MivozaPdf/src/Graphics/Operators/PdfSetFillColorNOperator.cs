@@ -57,11 +57,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			if (components != null)
 			{
-				PartitionContext.BuildBuilder(stream, components);
+				StoreCollection.RebuildPath(stream, components);
 			}
 			if (patternName != null)
 			{
-				PartitionContext.UpdateRegistry(stream, patternName.Value);
+				StoreCollection.ConnectPage(stream, patternName.Value);
 				// Byte 32 is a space, which separates the name from the operator that follows.
 				stream.WriteByte(32);
 			}

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		internal override void ProcessPackage(Stream stream)
 		{
-			PartitionContext.BuildBuilder(stream, components);
+			StoreCollection.RebuildPath(stream, components);
 			base.ProcessPackage(stream);
 		}
 	}

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
 		internal override void ProcessPackage(Stream stream)
 		{
-			PartitionContext.BuildBuilder(stream, new double[1] { tolerance });
+			StoreCollection.RebuildPath(stream, new double[1] { tolerance });
 			base.ProcessPackage(stream);
 		}
 	}

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
 		internal override void ProcessPackage(Stream stream)
 		{
-			PartitionContext.BuildBuilder(stream, new double[1] { gray });
+			StoreCollection.RebuildPath(stream, new double[1] { gray });
 			base.ProcessPackage(stream);
 		}
 	}

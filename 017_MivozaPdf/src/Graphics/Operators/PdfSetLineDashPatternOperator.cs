@@ -57,11 +57,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 			stream.WriteByte(91);
 			if (dashes != null)
 			{
-				PartitionContext.BuildBuilder(stream, dashes);
+				StoreCollection.RebuildPath(stream, dashes);
 			}
 			stream.WriteByte(93);
 			stream.WriteByte(32);
-			PartitionContext.BuildBuilder(stream, new double[1] { phase });
+			StoreCollection.RebuildPath(stream, new double[1] { phase });
 			base.ProcessPackage(stream);
 		}
 	}

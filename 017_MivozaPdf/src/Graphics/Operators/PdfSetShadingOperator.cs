@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			if (shadingName != null)
 			{
-				PartitionContext.UpdateRegistry(stream, shadingName.Value);
+				StoreCollection.ConnectPage(stream, shadingName.Value);
 				stream.WriteByte(32);
 				base.ProcessPackage(stream);
 			}

@@ -93,9 +93,9 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				return;
 			}
-			PartitionContext.UpdateRegistry(stream, fontName.Value);
+			StoreCollection.ConnectPage(stream, fontName.Value);
 			stream.WriteByte(32);
-			PartitionContext.BuildBuilder(stream, new double[1] { size });
+			StoreCollection.RebuildPath(stream, new double[1] { size });
 			base.ProcessPackage(stream);
 			// The resource entry is added only after the operator text has been written, and only
 			// when a context exists.

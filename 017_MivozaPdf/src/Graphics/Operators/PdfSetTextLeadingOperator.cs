@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void ProcessPackage(Stream stream)
 		{
 			// Negative leading is written unchanged.
-			PartitionContext.BuildBuilder(stream, new double[1] { leading });
+			StoreCollection.RebuildPath(stream, new double[1] { leading });
 			base.ProcessPackage(stream);
 		}
 	}

@@ -5,7 +5,6 @@ using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.NetStandard;
-using Mivoza.Pdf.NetStandard.FunctionQueue;
 
 namespace Mivoza.Pdf.Imaging.Png;
 

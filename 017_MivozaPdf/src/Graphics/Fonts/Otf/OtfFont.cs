@@ -154,9 +154,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			get {
 
 				// имя шрифта из таблицы name
-				FormScope weightClass = GetFontTable(NameTableTag) as FormScope;
+				OtfNameTable weightClass = GetFontTable(NameTableTag) as OtfNameTable;
 				if ( weightClass != null)
-				return weightClass.TestActivator;
+				return weightClass.LatinFontFamily;
 
 				else return "Unknown";
 			}
@@ -947,9 +947,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			// Получение имени базового шрифта
 			string fontName = "Unknown";
 			// название шрифта берётся из таблицы name
-			FormScope subBatch = GetFontTable(NameTableTag) as FormScope;
+			OtfNameTable subBatch = GetFontTable(NameTableTag) as OtfNameTable;
 			if ( subBatch != null)
-				fontName = subBatch.AllocateNetwork;
+				fontName = subBatch.LatinFontFamily;
 
 			PdfCosDictionaryContainer fontResources;
 

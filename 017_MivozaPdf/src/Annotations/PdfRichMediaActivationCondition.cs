@@ -1,0 +1,12 @@
+namespace Mivoza.Pdf.Annotations
+{
+    /// <summary>
+    /// When rich media is activated.
+    /// </summary>
+    public enum PdfRichMediaActivationCondition
+    {
+        ExplicitActivation = 0,
+        PageOpen = 1,
+        PageVisible = 2
+    }
+}

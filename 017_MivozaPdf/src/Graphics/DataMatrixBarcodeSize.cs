@@ -1,0 +1,10 @@
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// DataMatrix symbol sizes.
+    /// </summary>
+    public enum DataMatrixBarcodeSize
+    {
+        Auto = 0
+    }
+}

@@ -1,0 +1,10 @@
+namespace Mivoza.Pdf.Graphics.FormattedContent
+{
+    /// <summary>
+    /// Paragraph line spacing.
+    /// </summary>
+    public enum PdfFormattedParagraphLineSpacing
+    {
+        Single = 0
+    }
+}

@@ -1,0 +1,10 @@
+namespace Mivoza.Pdf.LogicalStructure
+{
+    /// <summary>
+    /// Artifact types.
+    /// </summary>
+    public enum PdfStandardArtifactType
+    {
+        Layout = 0
+    }
+}

@@ -1,0 +1,10 @@
+namespace Mivoza.Pdf.LogicalStructure
+{
+    /// <summary>
+    /// Standard layout attribute BorderStyle.
+    /// </summary>
+    public enum PdfStandardLayoutBorderStyle
+    {
+        None = 0
+    }
+}

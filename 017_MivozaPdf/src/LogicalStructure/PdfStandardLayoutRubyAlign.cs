@@ -1,0 +1,10 @@
+namespace Mivoza.Pdf.LogicalStructure
+{
+    /// <summary>
+    /// Standard layout attribute RubyAlign.
+    /// </summary>
+    public enum PdfStandardLayoutRubyAlign
+    {
+        Distribute = 0
+    }
+}

@@ -1,0 +1,10 @@
+namespace Mivoza.Pdf.LogicalStructure
+{
+    /// <summary>
+    /// Standard layout attribute TextAlign.
+    /// </summary>
+    public enum PdfStandardLayoutTextAlign
+    {
+        Start = 0
+    }
+}

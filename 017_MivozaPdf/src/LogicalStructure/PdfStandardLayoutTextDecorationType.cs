@@ -1,0 +1,10 @@
+namespace Mivoza.Pdf.LogicalStructure
+{
+    /// <summary>
+    /// Standard layout attribute TextDecorationType.
+    /// </summary>
+    public enum PdfStandardLayoutTextDecorationType
+    {
+        None = 0
+    }
+}

@@ -1,0 +1,10 @@
+namespace Mivoza.Pdf.LogicalStructure
+{
+    /// <summary>
+    /// Table attribute Scope.
+    /// </summary>
+    public enum PdfStandardTableScope
+    {
+        Both = 0
+    }
+}
