@@ -60,7 +60,7 @@ namespace Mivoza.Pdf
 
 		/// <summary>
 		/// Gives the document its ID and reads the parts of the catalog that are objects of their
-		/// own: the pages are read at once, the other parts when they are first asked for.
+		/// own; the form and the outline are read when they are first asked for.
 		/// </summary>
 		protected override void InitDocument(PdfFile file)
 		{

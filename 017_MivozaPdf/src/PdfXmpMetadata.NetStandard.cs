@@ -286,6 +286,8 @@ namespace Mivoza.Pdf
 				// after every node has been built, so anything that throws earlier leaves the
 				// stream's old bytes in place.
 				this.cosStream.InternalStream.SetLength(0L);
+				// The packet is written as plain UTF-8, so a filter of the loaded stream no longer applies.
+				this.cosStream[Mivoza.Pdf.Core.PdfNames.Filter] = null;
 
 				// The packet header is written straight into the emptied stream before the XML
 				// writer is created, so it sits ahead of the root element. The matching trailer is

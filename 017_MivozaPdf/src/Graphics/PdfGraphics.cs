@@ -395,24 +395,41 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void DrawImage(PdfImage image, double x, double y, double width, double height, double angle)
 		{
-			if (image == null)
-			{
-				throw new ArgumentNullException("image");
-			}
-			string name = graphicsContainer.ListResource(image.CosDictionary);
-			TreeNodeService.DeleteDisk(Output, name, x, y, width, height, angle, width, height, 1, 1, false);
+			DrawImage(image, x, y, width, height, angle, 1, 1, false);
 		}
 
 		public void DrawImage(PdfImage image, double x, double y, double width, double height, double angle, PdfFlipDirection flipDirection)
+		{
+			int hFlip = flipDirection == PdfFlipDirection.HorizontalFlip ? -1 : 1;
+			int vFlip = flipDirection == PdfFlipDirection.VerticalFlip ? -1 : 1;
+			DrawImage(image, x, y, width, height, angle, vFlip, hFlip, true);
+		}
+
+		/// <summary>
+		/// An image whose orientation is not TopLeft is drawn through a form that turns it
+		/// upright, so the box receives the image as it is meant to be seen.
+		/// </summary>
+		private void DrawImage(PdfImage image, double x, double y, double width, double height, double angle, int vFlip, int hFlip, bool hasFlip)
 		{
 			if (image == null)
 			{
 				throw new ArgumentNullException("image");
 			}
-			string name = graphicsContainer.ListResource(image.CosDictionary);
-			int hFlip = flipDirection == PdfFlipDirection.HorizontalFlip ? -1 : 1;
-			int vFlip = flipDirection == PdfFlipDirection.VerticalFlip ? -1 : 1;
-			TreeNodeService.DeleteDisk(Output, name, x, y, width, height, angle, width, height, vFlip, hFlip, true);
+			string name;
+			double scaleX = width;
+			double scaleY = height;
+			if (image.Orientation != PdfImageOrientation.TopLeft)
+			{
+				PdfFormXObject upright = new PdfFormXObject(image);
+				name = graphicsContainer.ListResource(upright.CosDictionary);
+				scaleX = upright.Width != 0 ? width / upright.Width : 1;
+				scaleY = upright.Height != 0 ? height / upright.Height : 1;
+			}
+			else
+			{
+				name = graphicsContainer.ListResource(image.CosDictionary);
+			}
+			TreeNodeService.DeleteDisk(Output, name, x, y, width, height, angle, scaleX, scaleY, vFlip, hFlip, hasFlip);
 		}
 
 		/// <summary>

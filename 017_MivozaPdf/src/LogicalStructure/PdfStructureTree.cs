@@ -364,12 +364,12 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         private void HandlePage(PdfCosDictionary pageDic, ref int counter)
         {
-            PdfCosArray pageStructParents = pageDic[DatabaseHelper.MSG_STRUCT_PARENTS_KEY] as PdfCosArray;
+            PdfCosArray pageStructParents = pageDic[DatabaseHelper.lastVariable] as PdfCosArray;
             if (pageStructParents != null)
             {
                 // The temporary key is cleared at once, so handling the same dictionary again does
                 // not merge its pairs a second time.
-                pageDic[DatabaseHelper.MSG_STRUCT_PARENTS_KEY] = null;
+                pageDic[DatabaseHelper.lastVariable] = null;
 
                 int structParents = -1;
                 if (pageDic["StructParents"] == null)

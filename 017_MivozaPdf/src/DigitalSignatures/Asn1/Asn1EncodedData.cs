@@ -7,8 +7,9 @@ namespace Mivoza.Pdf.DigitalSignatures.Asn1 {
     public class Asn1EncodedData : Asn1Object {
 
         internal Asn1EncodedData(byte[] encodedData) {
-            // Only the low five bits of the first byte are kept as the tag.
-            tag = (Asn1Tag)(encodedData[0] & 0x1F);
+            // The whole identifier octet is the tag, so a context-specific [6] (0x86) stays
+            // apart from an OBJECT IDENTIFIER (0x06).
+            tag = (Asn1Tag)encodedData[0];
             // A private copy is kept, so later changes to the caller's array do not reach it.
             derEncoded = new byte[encodedData.Length];
             Array.Copy(encodedData, 0, derEncoded, 0, encodedData.Length);
