@@ -1,4 +1,5 @@
 using Client.Core.ServiceAccessLayer;
+using Microsoft.Maui.Controls;
 
 namespace Mobile.UI;
 

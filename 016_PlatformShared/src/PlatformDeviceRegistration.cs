@@ -1,5 +1,4 @@
 using Client.Core.BusinessLayer;
-using Client.Core.Exceptions;
 using Client.Core.Helpers;
 using DrabeRia.Common.Contracts.Shared.Types;
 

@@ -1,21 +1,17 @@
 using System;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ServiceAccessLayer.Files.FileManagementModels;
-using Client.Core.Exceptions;
 using Client.Core.Helpers;
 using Client.Core.ViewModels;
-using Client.Core.Models;
 using Client.Core.BusinessLayer;
-using Client.Core.Interfaces;
 using Xamarin.Essentials;
-using Client.Core.Interfaces.Services;
 using System.IO;
 
 namespace PlatformShared
 {
     public abstract class PlatformFileManager : FileManager
     {
-        public override FileFromPicker GetFileFromPlatformFilePicker(FilePickerType filePickerType)
+        public override async System.Threading.Tasks.Task<FileFromPicker> GetFileFromPlatformFilePicker(FilePickerType filePickerType)
         {
             FileFromPicker fileFromPicker = null;
             // Blocks the calling thread until the picker on the interface thread finishes, with an
@@ -26,7 +22,7 @@ namespace PlatformShared
                 {
                    var result = filePickerType switch
                     {
-                        FilePickerType.FromLibrary => await FilePicker.PickAsync(),
+                        FilePickerType.File => await FilePicker.PickAsync(),
                         _ => await MediaPicker.PickPhotoAsync()
                     };
 

@@ -146,7 +146,7 @@ namespace Client.Core.Tests.WebServiceJobs
             // The first refresh spent the stored refresh token, so the server now rejects it.
             await app.CredentialStore.SetCredentials(Credential.CreateCredential(stored.Username, expired));
             Assert.Equal(WSResult.Unauthorized, (await Services.Get<WebService>().GetTags()).ReturnStatus);
-            await ClientApp.WaitUntil(() => Services.Get<SyncManager>().IsAllSyncingStopped);
+            await ClientApp.WaitUntil(() => Services.Get<SyncManager>().IsBackgroundSyncStopped);
         }
     }
 
@@ -300,13 +300,15 @@ namespace Client.Core.Tests.WebServiceJobs
             TestBrowser.Username = username;
             TestBrowser.Password = password;
             TestBrowser.Done = new TaskCompletionSource<bool>();
-            Services.Get<LoginManager>().LoginFromButton(false);
-            await TestBrowser.Done.Task.WaitAsync(TimeSpan.FromSeconds(30));
-            if (waitForLogin)
+            if (!waitForLogin)
             {
-                await WaitUntil(() => CredentialStore.IsLoggedIn && !LoginManager.IsLoginSyncing && Services.Get<SyncManager>().IsSyncUpdateComplete);
-                await WaitForSync(() => { });
+                Services.Get<LoginManager>().LoginFromButton(false);
+                await TestBrowser.Done.Task.WaitAsync(TimeSpan.FromSeconds(30));
+                return;
             }
+            // A login sync that succeeds starts a full sync; its end is the end of the sign-in.
+            await WaitForSync(() => Services.Get<LoginManager>().LoginFromButton(false));
+            Assert.True(CredentialStore.IsLoggedIn);
         }
 
         /// <summary>

@@ -73,6 +73,14 @@ namespace Client.Core.Helpers
             ClearThenAddRange(items);
         }
 
+        /// <summary>
+        /// Sorts the items in place without raising change events; the caller refreshes its view.
+        /// </summary>
+        public void Sort(IComparer<T> comparer)
+        {
+            ((List<T>)Items).Sort(comparer);
+        }
+
         private void RaiseReset()
         {
             OnPropertyChanged(new PropertyChangedEventArgs(nameof(Count)));

@@ -431,10 +431,6 @@ namespace Client.Core.ServiceAccessLayer
         public void HandleRemoteLogout()
         {
             Logger.Log(LogLevel.Info, "Remote logout");
-            if (Services.TryGet(out SyncManager syncManager))
-            {
-                syncManager.StopBackgroundSync();
-            }
             FullScreenAlert.ShowReloginAlert(FullScreenAlertType.RemoteLogout);
         }
 

@@ -8,6 +8,7 @@ namespace Client.Core.ServiceAccessLayer
         iOS,
         Android,
         Windows,
-        DBSyncer
+        DBSyncer,
+        Unknown
     }
 }

@@ -21,10 +21,10 @@ public class AccountAdapter : IAccountAdapter
         _sessionManager = sessionManager;
     }
 
-    private CredentialStore _credentialStore => Helpers.Services.Get<CredentialStore>();
-    private DeviceManager _deviceManager => Helpers.Services.Get<DeviceManager>();
-    private FileManager _fileManager => Helpers.Services.Get<FileManager>();
-    private Client.Core.DataLayer.Database _db => Helpers.Services.Get<Client.Core.DataLayer.Database>();
+    private CredentialStore _credentialStore => Client.Core.Helpers.Services.Get<CredentialStore>();
+    private DeviceManager _deviceManager => Client.Core.Helpers.Services.Get<DeviceManager>();
+    private FileManager _fileManager => Client.Core.Helpers.Services.Get<FileManager>();
+    private Client.Core.DataLayer.Database _db => Client.Core.Helpers.Services.Get<Client.Core.DataLayer.Database>();
 
     public async Task<ClientDef> ToLegacyClient(ClientDto client)
     {

@@ -13,8 +13,8 @@ namespace Mobile.Core.Adapters;
 /// </summary>
 public class AuthAdapter : IAuthAdapter
 {
-    private CredentialStore _credentialStore => Helpers.Services.Get<CredentialStore>();
-    private LoginManager _loginManager => Helpers.Services.Get<LoginManager>();
+    private CredentialStore _credentialStore => Client.Core.Helpers.Services.Get<CredentialStore>();
+    private LoginManager _loginManager => Client.Core.Helpers.Services.Get<LoginManager>();
 
     public async Task<bool> IsLoggedIn()
     {

@@ -8,7 +8,7 @@ namespace Mobile.Core.Adapters;
 /// </summary>
 public class ConnectionAdapter : IConnectionAdapter
 {
-    private ConnectionManagerBase _connectionManager => Helpers.Services.Get<ConnectionManagerBase>();
+    private ConnectionManagerBase _connectionManager => Client.Core.Helpers.Services.Get<ConnectionManagerBase>();
 
     public bool IsConnected() => _connectionManager.HasConnection();
 

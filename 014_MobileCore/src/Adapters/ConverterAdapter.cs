@@ -83,7 +83,7 @@ namespace Mobile.Core.Adapters
         }
 
         public static string ToValue( TemplateDto dto ) => dto.ToJsonNoNulls();
-        public static TemplateDto ToTemplateDto( TemplateVersionDbo version )
+        public static TemplateDto ToTemplateDto( this TemplateVersionDbo version )
         {
             if( version.Value is null )
             {
@@ -103,7 +103,7 @@ namespace Mobile.Core.Adapters
         /// <summary>
         /// A minimal template is flagged for a later full download.
         /// </summary>
-        public static void FillLegacyPropertiesForMinimal( TemplateDbo dbo )
+        public static void FillLegacyPropertiesForMinimal( this TemplateDbo dbo )
         {
             dbo.UpdateRequired = true;
         }
@@ -111,7 +111,7 @@ namespace Mobile.Core.Adapters
         /// <summary>
         /// A full template needs no further download, so the flag is cleared.
         /// </summary>
-        public static void FillLegacyPropertiesForFull( TemplateDbo dbo )
+        public static void FillLegacyPropertiesForFull( this TemplateDbo dbo )
         {
             dbo.UpdateRequired = false;
         }
@@ -170,7 +170,7 @@ namespace Mobile.Core.Adapters
         /// <summary>
         /// For example, a file id becomes "&lt;fileId&gt;-thumb.png".
         /// </summary>
-        public static string ToThumnailFilename( Guid fileId ) => $"{fileId}-thumb.png";
+        public static string ToThumnailFilename( this Guid fileId ) => $"{fileId}-thumb.png";
 
         public static ClientDef ToLegacyClient( Guid clientId, ClientDto client )
         {
@@ -266,18 +266,18 @@ namespace Mobile.Core.Adapters
         public static IList<object> ToLegacyDbos( IEnumerable<object> items ) => items.Select( x => ConverterAdapter.ToLegacyDbo( x ) ).ToList();
 
         /// <summary>
-        /// Unlike FileSystemAdapter.GetFolderPath, Logs is mapped here. Any other value throws.
+        /// Logs and Unknown have no legacy directory and throw.
         /// </summary>
         public static GfDirectory ToLegacyFileFolder( FileSystemFolder folder )
         {
             switch( folder )
             {
-                case FileSystemFolder.Documents:
-                    return GfDirectory.Forms;
-                case FileSystemFolder.Cache:
-                    return GfDirectory.CachedFiles;
-                case FileSystemFolder.Logs:
-                    return GfDirectory.LogFiles;
+                case FileSystemFolder.Files:
+                    return GfDirectory.Files;
+                case FileSystemFolder.Database:
+                    return GfDirectory.Database;
+                case FileSystemFolder.Temp:
+                    return GfDirectory.Temp;
                 default:
                     throw new ArgumentException( "Invalid file system folder: Unknown" );
             }

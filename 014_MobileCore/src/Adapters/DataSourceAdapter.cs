@@ -1,4 +1,3 @@
-using Mobile.Common.Interfaces;
 using Client.Core.BusinessLayer.DataSources;
 using Client.Core.Helpers;
 using System.Collections.Generic;
@@ -10,7 +9,7 @@ namespace Mobile.Core.Adapters
         /// <summary>
         /// Resolved on every access rather than held.
         /// </summary>
-        DataSourceManager _dataSourceManager => Services.Get<DataSourceManager>();
+        DataSourceManager _dataSourceManager => Client.Core.Helpers.Services.Get<DataSourceManager>();
         public void RemoveFromUiCache( string dataSourceName ) => _dataSourceManager.RemoveFromCache( dataSourceName );
         /// <summary>
         /// Each name is removed separately through the single-name overload.

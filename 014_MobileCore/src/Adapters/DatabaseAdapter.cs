@@ -1,4 +1,3 @@
-using Mobile.Common.Interfaces;
 using Client.Core.DataLayer;
 using Client.Core.Helpers;
 using System;
@@ -15,7 +14,7 @@ namespace Mobile.Core.Adapters
         /// Resolved on every access, so each call uses whatever instance is registered at that
         /// moment.
         /// </summary>
-        Database _db => Services.Get<Database>();
+        Database _db => Client.Core.Helpers.Services.Get<Database>();
         public IEnumerable<T> Query<T>( string sql ) where T : class, new() => _db.Query<T>( sql );
         public IEnumerable<T> Query<T>( string sql, params object[] parameters ) where T : class, new() => _db.Query<T>( sql, parameters );
         public int BulkInsert<T>( IEnumerable<T> data ) => _db.BulkInsert<T>( data );

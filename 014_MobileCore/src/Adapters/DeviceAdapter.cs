@@ -1,4 +1,3 @@
-using Mobile.Common.Interfaces;
 using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
@@ -8,8 +7,8 @@ namespace Mobile.Core.Adapters
 {
     public class DeviceAdapter : IDeviceAdapter
     {
-        DeviceManager _deviceManager => Services.Get<DeviceManager>();
-        DeviceRegistrationManager _deviceRegistrationManager => Services.Get<DeviceRegistrationManager>();
+        DeviceManager _deviceManager => Client.Core.Helpers.Services.Get<DeviceManager>();
+        DeviceRegistrationManager _deviceRegistrationManager => Client.Core.Helpers.Services.Get<DeviceRegistrationManager>();
 
         public Platform Platform => _deviceManager.Platform;
         public bool IsMAUI => _deviceManager.IsMAUI;

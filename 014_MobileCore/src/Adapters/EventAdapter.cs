@@ -1,6 +1,5 @@
 using Mobile.Common.Dbos;
 using Mobile.Common.Events;
-using Mobile.Common.Interfaces;
 using Mobile.Core.Data.Repositories;
 using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
@@ -19,10 +18,10 @@ namespace Mobile.Core.Adapters
     public class EventAdapter : IEventAdapter
     {
         private readonly ITemplateRepository _templateRepository;
-        SyncManager _syncManager => Services.Get<SyncManager>();
-        LoginManager _loginManager => Services.Get<LoginManager>();
-        FormListManager _formListManager => Services.Get<FormListManager>();
-        NavigationManager _navigationManager => Services.Get<NavigationManager>();
+        SyncManager _syncManager => Client.Core.Helpers.Services.Get<SyncManager>();
+        LoginManager _loginManager => Client.Core.Helpers.Services.Get<LoginManager>();
+        FormListManager _formListManager => Client.Core.Helpers.Services.Get<FormListManager>();
+        NavigationManager _navigationManager => Client.Core.Helpers.Services.Get<NavigationManager>();
 
         public EventAdapter( ITemplateRepository templateRepository )
         {
@@ -43,7 +42,7 @@ namespace Mobile.Core.Adapters
             }
             else if( args is SyncEndedEvent SyncEndedEvent )
             {
-                _syncManager.SyncStatus.UpdateSyncStatusEnd( SyncEndedEvent.State, SyncEndedEvent.LastSync );
+                _syncManager.SyncStatus.UpdateSyncStatusEnd( (SyncStatusStates)SyncEndedEvent.State, SyncEndedEvent.LastSync );
             }
             else if( args is FeaturesChangedEvent )
             {
@@ -77,7 +76,7 @@ namespace Mobile.Core.Adapters
             {
                 // A null-conditional invoke, so nothing happens when no legacy handler is
                 // attached.
-                _syncManager.OnSyncStatusUpdateEvent?.Invoke( this.MakeLegacyStatusUpdateArgs( SyncStatusUpdateArgs.UpdateStageEnum.DataSourcesDownloaded ) );
+                _syncManager.OnSyncStatusUpdateEvent?.Invoke( this.MakeLegacyStatusUpdateArgs( SyncStatusUpdateArgs.UpdateStageEnum.EndDownloadDatasources ) );
             }
             else if( args is SyncStatusTextUpdatedEvent syncStatusTextUpdatedEvent )
             {
@@ -87,7 +86,7 @@ namespace Mobile.Core.Adapters
 
         private void HandleFeaturesChanged()
         {
-            var syncArgs = this.MakeLegacyStatusUpdateArgs( SyncStatusUpdateArgs.UpdateStageEnum.Templates );
+            var syncArgs = this.MakeLegacyStatusUpdateArgs( SyncStatusUpdateArgs.UpdateStageEnum.EndRetrieveNewData );
             // Features have no legacy stage of their own. They go out under the Templates stage as
             // a Setting with no key or value, the same marker added after login.
             syncArgs.CreatedObjects = new object[] { ConverterAdapter.ToLegacyDbo( new SettingDbo() ) };
@@ -97,7 +96,7 @@ namespace Mobile.Core.Adapters
 
         private void HandleTemplatesChanged( TemplatesChangedEvent args )
         {
-            var syncArgs = this.MakeLegacyStatusUpdateArgs( SyncStatusUpdateArgs.UpdateStageEnum.Templates );
+            var syncArgs = this.MakeLegacyStatusUpdateArgs( SyncStatusUpdateArgs.UpdateStageEnum.EndRetrieveNewData );
             syncArgs.CreatedObjects = ConverterAdapter.ToLegacyDbos( args.Adds );
             syncArgs.UpdatedObjects = ConverterAdapter.ToLegacyDbos( args.Updates );
             // Deletes carry only ids, so the legacy templates built from them have no name or
@@ -116,7 +115,7 @@ namespace Mobile.Core.Adapters
             // features marker.
             var dbos = _templateRepository.GetAll().ToList<object>();
             dbos.Add( new SettingDbo() ); // Also get client features.
-            var syncArgs = this.MakeLegacyStatusUpdateArgs( SyncStatusUpdateArgs.UpdateStageEnum.Templates );
+            var syncArgs = this.MakeLegacyStatusUpdateArgs( SyncStatusUpdateArgs.UpdateStageEnum.EndRetrieveNewData );
             syncArgs.CreatedObjects = ConverterAdapter.ToLegacyDbos(dbos).ToList();
 
             // The delegate runs its handlers synchronously, so they have the templates before the
@@ -129,7 +128,7 @@ namespace Mobile.Core.Adapters
         private void HandleFormsDownloaded( FormsDownloadedEvent args )
         {
             // RecentForms picks between the two legacy form stages.
-            var syncArgs = this.MakeLegacyStatusUpdateArgs( args.RecentForms ? SyncStatusUpdateArgs.UpdateStageEnum.RecentForms : SyncStatusUpdateArgs.UpdateStageEnum.Forms );
+            var syncArgs = this.MakeLegacyStatusUpdateArgs( args.RecentForms ? SyncStatusUpdateArgs.UpdateStageEnum.EndDownloadRecentForms : SyncStatusUpdateArgs.UpdateStageEnum.EndDownloadForms );
             syncArgs.UpdatedIds = args.UpdatedIds?.ToList();
 
             _syncManager.OnSyncStatusUpdateEvent?.Invoke( syncArgs );
@@ -139,7 +138,7 @@ namespace Mobile.Core.Adapters
         private void HandleTemplatesDownloaded( TemplatesDownloadedEvent args )
         {
             // RecentTemplates picks between the two legacy template stages.
-            var syncArgs = this.MakeLegacyStatusUpdateArgs( args.RecentTemplates ? SyncStatusUpdateArgs.UpdateStageEnum.RecentTemplates : SyncStatusUpdateArgs.UpdateStageEnum.TemplatesForms );
+            var syncArgs = this.MakeLegacyStatusUpdateArgs( args.RecentTemplates ? SyncStatusUpdateArgs.UpdateStageEnum.EndDownloadRecentTemplates : SyncStatusUpdateArgs.UpdateStageEnum.EndDownloadTemplates );
 
             _syncManager.OnSyncStatusUpdateEvent?.Invoke( syncArgs );
             _formListManager.RefreshFormList();
@@ -148,7 +147,7 @@ namespace Mobile.Core.Adapters
         private void HandleTemplateThumbnailUpdated( TemplateThumbnailDownloadedEvent args )
         {
             var template = _templateRepository.Get( args.TemplateId );
-            var syncArgs = this.MakeLegacyStatusUpdateArgs( SyncStatusUpdateArgs.UpdateStageEnum.TemplateThumbnail );
+            var syncArgs = this.MakeLegacyStatusUpdateArgs( SyncStatusUpdateArgs.UpdateStageEnum.EndDownloadThumbnails );
             syncArgs.UpdatedObjects = ConverterAdapter.ToLegacyDbos( new[] { template } ).ToList();
 
             _syncManager.OnSyncStatusUpdateEvent?.Invoke( syncArgs );

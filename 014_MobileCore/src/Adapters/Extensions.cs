@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Client.Core.ServiceAccessLayer;
-using DrabeRia.Common.Utilities.Extensions;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;

@@ -1,5 +1,4 @@
 using DrabeRia.Common.Contracts.Shared.Types;
-using Mobile.Common.Interfaces;
 using Mobile.Core.Data.Repositories;
 using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
@@ -9,7 +8,7 @@ namespace Mobile.Core.Adapters
 {
     public class FormManagerAdapter : IFormManagerAdapter
     {
-        FormManager _formManager => Services.Get<FormManager>();
+        FormManager _formManager => Client.Core.Helpers.Services.Get<FormManager>();
 
         /// <summary>
         /// Runs func under the legacy save lock for this form id and returns its result.

@@ -73,7 +73,7 @@ public class LegacyLogger : ILogger
                 return LegacyLogLevel.Warning;
             case LogLevel.Information:
             case LogLevel.None:
-                return LegacyLogLevel.Information;
+                return LegacyLogLevel.Info;
             default:
                 // Reached only for values outside the defined LogLevel enum.
                 throw new ArgumentException(nameof(logLevel));

@@ -1,6 +1,7 @@
 using Client.Core.ServiceAccessLayer;
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
+using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 
 namespace Mobile.Core.Adapters
 {

@@ -11,7 +11,7 @@ public class LocalStorageAdapter : ILocalStorageAdapter
     /// <summary>
     /// Resolved on every use rather than cached, so it always reflects the current registration.
     /// </summary>
-    private CredentialStore _credentialStore => Services.Get<CredentialStore>();
+    private CredentialStore _credentialStore => Client.Core.Helpers.Services.Get<CredentialStore>();
     
     public void SetValue(string key, string value)
     {

@@ -9,7 +9,7 @@ namespace Mobile.Core.Adapters;
 /// </summary>
 public class PermissionAdapter : IPermissionAdapter
 {
-    private PermissionManager _permissionManager => Services.Get<PermissionManager>();
+    private PermissionManager _permissionManager => Client.Core.Helpers.Services.Get<PermissionManager>();
 
     public bool FeatureEnabled(Feature feature)
     {

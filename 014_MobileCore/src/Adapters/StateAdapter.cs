@@ -9,7 +9,7 @@ public class StateAdapter : IStateAdapter
     /// <summary>
     /// Resolved on each access so the current FormManager is always used.
     /// </summary>
-    private FormManager _formManager => Services.Get<FormManager>();
+    private FormManager _formManager => Client.Core.Helpers.Services.Get<FormManager>();
     
     public Guid? FormIdBeingEdited
     {

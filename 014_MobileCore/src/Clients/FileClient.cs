@@ -1,4 +1,4 @@
-using DrabeRia.Azure.Blobs;
+using DrabeRia.Azure.Storage.Blob;
 using DrabeRia.Common.Utilities;
 using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.Extensions.Logging;
@@ -180,7 +180,7 @@ public class FileClient : IFileClient
 
         try
         {
-            await blobClient.WriteBytes(content, meta, blobHeaders, hmac: true, cancellationToken: cancellationToken);
+            await blobClient.WriteBytes(content, meta, blobHeaders, cancellationToken: cancellationToken);
             return blobUri;
         }
         catch (Exception e)

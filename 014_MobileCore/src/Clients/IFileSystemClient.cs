@@ -8,19 +8,19 @@ namespace Mobile.Core.Clients;
 public interface IFileSystemClient
 {
     /// <summary>
-    /// Files default to the Personal folder when none is given.
+    /// Files default to the Files folder when none is given.
     /// </summary>
     Task<string> GetFolderPath(FileSystemFolder folder);
     Task<string> GetFilePath(FileSystemFolder folder, string filename);
     Task<IEnumerable<string>> GetAllFilenames(FileSystemFolder folder);
-    Task<bool> FileExists(string filename, FileSystemFolder folder = FileSystemFolder.Personal);
-    Task<string> SaveFile(byte[] fileBytes, string filename, FileSystemFolder folder = FileSystemFolder.Personal);
-    Task<byte[]> GetBytes(string filename, FileSystemFolder folder = FileSystemFolder.Personal);
+    Task<bool> FileExists(string filename, FileSystemFolder folder = FileSystemFolder.Files);
+    Task<string> SaveFile(byte[] fileBytes, string filename, FileSystemFolder folder = FileSystemFolder.Files);
+    Task<byte[]> GetBytes(string filename, FileSystemFolder folder = FileSystemFolder.Files);
     /// <summary>
     /// Returns whether a file was deleted, unlike the adapter version, which returns nothing.
     /// </summary>
-    Task<bool> DeleteFile(string filespec, FileSystemFolder folder = FileSystemFolder.Personal);
-    Task DeleteFiles(IEnumerable<string> filespecs, FileSystemFolder folder = FileSystemFolder.Personal);
+    Task<bool> DeleteFile(string filespec, FileSystemFolder folder = FileSystemFolder.Files);
+    Task DeleteFiles(IEnumerable<string> filespecs, FileSystemFolder folder = FileSystemFolder.Files);
     Task DeleteAllLocalFiles();
     /// <summary>
     /// Synchronous, and takes a full file spec instead of a folder and name.

@@ -26,6 +26,14 @@ public class LocalStorageClient : ILocalStorageClient
     }
 
     /// <summary>
+    /// A null value is stored as no value.
+    /// </summary>
+    public void SetJsonValue<T>(string key, T value) where T : class
+    {
+        SetValue(key, value?.ToJson());
+    }
+
+    /// <summary>
     /// Returns null when the key has no value instead of trying to parse it.
     /// </summary>
     public T GetJsonValue<T>(string key) where T : class

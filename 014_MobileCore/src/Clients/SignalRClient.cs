@@ -12,7 +12,6 @@ using Mobile.Common.Models;
 using Mobile.Core.Data.Dtos;
 using Mobile.Core.Services;
 using Client.Core.Extensions;
-using Mobile.Core.Repositories;
 
 namespace Mobile.Core.Clients;
 

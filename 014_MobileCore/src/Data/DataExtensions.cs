@@ -1,11 +1,11 @@
 using DrabeRia.Common.Contracts.Shared.Types;
 using DrabeRia.Common.Contracts.Template.Dtos;
 using DrabeRia.Common.Contracts.Template.Enums;
-using DrabeRia.Common.Contracts.Template.DrabeRiaObject.File;
 using DrabeRia.Common.Utilities;
 using Mobile.Common;
 using Mobile.Common.Dbos;
 using Mobile.Core.Data.Dtos;
+using Client.Core.ServiceAccessLayer.Files.FileManagementModels;
 using System.Net.Mime;
 using FileMetadataDto = Mobile.Core.Data.Dtos.FileMetadataDto;
 using FileUploadDto = Mobile.Core.Data.Dtos.FileUploadDto;
@@ -292,7 +292,7 @@ public static class DataExtensions
         new FileUploadDto
         {
             Id = file.Id,
-            Type = FileType.File,
+            Type = FileType.Embedded,
             Name = !string.IsNullOrWhiteSpace(file.FieldName) ? file.FieldName : file.Id.ToString(),
             Extension = Path.GetExtension(file.Location).Replace(".", ""),
             FormId = file.FormId,
@@ -320,7 +320,7 @@ public static class DataExtensions
         new FileUploadDto
         {
             Id = file.Id,
-            Type = FileType.FileManagementFile,
+            Type = FileType.Original,
             Name = file.Name,
             Extension = file.Extension,
             FormId = formId,
@@ -334,7 +334,7 @@ public static class DataExtensions
     /// </summary>
     public static CrudOperation ToCrudOperation(this Operations? operation) => operation switch
     {
-        Operations.Create => CrudOperation.Create,
+        Operations.Add => CrudOperation.Add,
         Operations.Delete => CrudOperation.Delete,
         Operations.Update => CrudOperation.Update,
         _ => CrudOperation.None
@@ -345,7 +345,7 @@ public static class DataExtensions
     /// </summary>
     public static Operations ToOperation(this CrudOperation? operation) => operation switch
     {
-        CrudOperation.Create => Operations.Create,
+        CrudOperation.Add => Operations.Add,
         CrudOperation.Delete => Operations.Delete,
         CrudOperation.Update => Operations.Update,
         _ => Operations.None

@@ -31,7 +31,7 @@ namespace Mobile.Core.Data
         /// <summary>
         /// Must run before any file path is built, since every path is combined with this folder.
         /// </summary>
-        public async Task Initialize() => _dbFolderPath = await _fileSystemClient.GetFolderPath(FileSystemFolder.Databases);
+        public async Task Initialize() => _dbFolderPath = await _fileSystemClient.GetFolderPath(FileSystemFolder.Database);
 
         public async Task WithLockAsync(Guid id, Func<Task> func, CancellationToken cancellationToken = default)
         {
@@ -115,15 +115,15 @@ namespace Mobile.Core.Data
             // it is open.
             await WithLockAsync(dataSourceId, async () =>
             {
-                await _fileSystemClient.DeleteFile(fileSpec, FileSystemFolder.Databases);
+                await _fileSystemClient.DeleteFile(fileSpec, FileSystemFolder.Database);
                 // Also removes the SQLite rollback journal left next to the file.
-                await _fileSystemClient.DeleteFile(fileSpec + "-journal", FileSystemFolder.Databases);
+                await _fileSystemClient.DeleteFile(fileSpec + "-journal", FileSystemFolder.Database);
             });
         }
 
         public async Task DeleteAllDataSources()
         {
-            var filenames = await _fileSystemClient.GetAllFilenames(FileSystemFolder.Databases);
+            var filenames = await _fileSystemClient.GetAllFilenames(FileSystemFolder.Database);
             foreach(var filename in filenames)
             {
                 var shortName = Path.GetFileNameWithoutExtension(filename);
@@ -139,7 +139,7 @@ namespace Mobile.Core.Data
         public async Task<IEnumerable<Guid>> GetAllDatasourceIds()
         {
             var result = new List<Guid>();
-            var filenames = await _fileSystemClient.GetAllFilenames(FileSystemFolder.Databases);
+            var filenames = await _fileSystemClient.GetAllFilenames(FileSystemFolder.Database);
             foreach (var filename in filenames)
             {
                 var shortName = Path.GetFileNameWithoutExtension(filename);

@@ -178,7 +178,7 @@ public static class TaskRunner
         }
         catch (Exception x)
         {
-            LogWrappedError(logger, $"Error downloading batch for '{name}'", $"Inputs = {inputs.ToJson()}", x);
+            logger.LogWrappedError($"Error downloading batch for '{name}'", $"Inputs = {inputs.ToJson()}", x);
             // Null marks a failed batch; callers filter it out before merging results.
             return null!;
         }
@@ -197,7 +197,7 @@ public static class TaskRunner
         }
         catch (Exception x)
         {
-            LogWrappedError(logger, $"Error downloading batch for '{name}'", $"Inputs = {inputs.ToJson()}", x);
+            logger.LogWrappedError($"Error downloading batch for '{name}'", $"Inputs = {inputs.ToJson()}", x);
         }
     }
 
@@ -213,7 +213,7 @@ public static class TaskRunner
         }
         catch (Exception x)
         {
-            LogWrappedError(logger, $"Error downloading for '{name}'", $"Input = {input}", x);
+            logger.LogWrappedError($"Error downloading for '{name}'", $"Input = {input}", x);
             return null!;
         }
     }
@@ -230,7 +230,7 @@ public static class TaskRunner
         }
         catch (Exception x)
         {
-            LogWrappedError(logger, $"Error downloading for '{name}'", $"Input = {input}", x);
+            logger.LogWrappedError($"Error downloading for '{name}'", $"Input = {input}", x);
         }
     }
 

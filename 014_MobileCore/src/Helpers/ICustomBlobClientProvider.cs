@@ -1,5 +1,5 @@
 using Azure.Storage.Blobs;
-using DrabeRia.Azure.Blobs;
+using DrabeRia.Azure.Storage.Blob;
 using Mobile.Common.Models;
 
 namespace Mobile.Core.Helpers;

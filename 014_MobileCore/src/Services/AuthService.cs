@@ -72,7 +72,7 @@ namespace Mobile.Core.Services
         public async Task RequestRelogin()
         {
             await _authAdapter.ClearCredentials();
-            FullScreenAlert.ShowReloginAlert(FullScreenAlertType.Warning);
+            FullScreenAlert.ShowReloginAlert(FullScreenAlertType.UnsavedDataWarning);
         }
     }
 }

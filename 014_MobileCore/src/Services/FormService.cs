@@ -7,7 +7,6 @@ using DrabeRia.Common.Utilities;
 using Microsoft.Extensions.Logging;
 using Mobile.Common;
 using Mobile.Common.Dbos;
-using Mobile.Common.Entities.Paged;
 using Mobile.Common.Enums;
 using Mobile.Common.Events;
 using Mobile.Common.Services;
@@ -112,7 +111,7 @@ public class FormService(
 		var fileNames = fileIds.Select(x => x.ToString()).ToList();
 		// Uploads may be stored under the id with or without hyphens, so both names are deleted.
 		fileNames.AddRange(fileIds.Select(x => x.ToString().Replace("-", string.Empty)));
-		await fileSystemClient.DeleteFiles(fileNames, FileSystemFolder.Uploads);
+		await fileSystemClient.DeleteFiles(fileNames, FileSystemFolder.Files);
 	}
 	
 	public IEnumerable<Guid> GetFormIdsToDownload(int? maxItems = null)
@@ -350,12 +349,12 @@ public class FormService(
             foreach (var value in formDto.Values)
             {
                 var existingValue = existingFormDto.Values.FirstOrDefault(x => x.FieldId == value.FieldId);
-                // When merging before an upload, a local value is kept unless the server value
+                // When merging a form editor save, the stored value is kept unless the incoming value
                 // itself is marked Create or Update.
-                if (mergeType == MergeType.DownloadedFromServerToUpload)
+                if (mergeType == MergeType.FormEditor)
                 {
                     if (existingValue != null &&
-                        value.Operation != CrudOperation.Create && value.Operation != CrudOperation.Update)
+                        value.Operation != CrudOperation.Add && value.Operation != CrudOperation.Update)
                     {
                         values.Add(existingValue.Clone());
                         continue;
@@ -367,7 +366,7 @@ public class FormService(
 
                 // Server value wins unless the local value carries a pending Create or Update, so
                 // unsent local edits survive a download.
-                if (existingValue is not { Operation: CrudOperation.Create or CrudOperation.Update })
+                if (existingValue is not { Operation: CrudOperation.Add or CrudOperation.Update })
                 {
                     values.Add(value.Clone());
                     continue;
@@ -441,7 +440,7 @@ public class FormService(
 		{
 			// InitialDownload keeps pending local edits. The saved form is then marked as needing
 			// its files and no longer needing a download.
-			var form = MergeForm(dto, MergeType.InitialDownload);
+			var form = MergeForm(dto, MergeType.SyncDownload);
 			form.AllFilesExist = false;
 			form.DownloadRequired = false;
 			formRepository.Upsert(form);
@@ -513,7 +512,7 @@ public class FormService(
 			// never points at files the server lacks.
 			if (!await UploadFormFiles(form.Id, cancellationToken))
 			{
-				eventBroker.Emit(new ExecuteSyncEvent { SyncType = ExecuteSyncType.Files });
+				eventBroker.Emit(new ExecuteSyncEvent { SyncType = ExecuteSyncType.File });
 				return false;
 			}
 			
@@ -545,7 +544,7 @@ public class FormService(
 			{
 				eventBroker.Emit(new ExecuteSyncEvent
 				{
-					SyncType = ExecuteSyncType.Forms,
+					SyncType = ExecuteSyncType.Incremental,
 					RunAsap = true,
 				});				
 			}
@@ -588,8 +587,8 @@ public class FormService(
 					originalFileName = string.IsNullOrEmpty(originalFileName) ? null : originalFileName;
 				}
 				
-				var bytes = await fileSystemClient.GetBytes(filename, FileSystemFolder.Uploads);
-				var url = await fileClient.UploadFileToBlob(file, filename, bytes, cancellationToken, isOriginal: false, originalFileName);
+				var bytes = await fileSystemClient.GetBytes(filename, FileSystemFolder.Files);
+				var url = await fileClient.UploadFileToBlob(file, filename, bytes, cancellationToken, isFileAttachment: false, originalFileName);
 				cancellationToken.ThrowIfStopping();
 
 				if (url != null)
@@ -616,7 +615,7 @@ public class FormService(
 	
 	private async Task UploadOriginalImageFiles(Guid formId, CancellationToken cancellationToken)
 	{
-		if (!permissionUtility.FeatureEnabled(Feature.ImageMarkUp))
+		if (!permissionUtility.FeatureEnabled(Feature.RetainImageAsAttachment))
 		{
 			return;
 		}

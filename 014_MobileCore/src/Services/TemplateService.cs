@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DrabeRia.Common.Contracts.Converters.Template;
-using DrabeRia.Common.Contracts.Shared.Dtos;
-using DrabeRia.Common.Contracts.Shared.Exts;
 using DrabeRia.Common.Contracts.Template.Dtos;
 using DrabeRia.Common.Utilities;
 using Microsoft.Extensions.Logging;
@@ -167,7 +165,7 @@ namespace Mobile.Core.Services
                 return new List<TemplateVersionId>();
             }
 
-            var versionIds = (formIds == null ? _templateVersionRepository.GetTemplateVersionsToDownload() : _templateVersionRepository.GetFormTemplateVersionsToDownload(formIds)).ToList();
+            var versionIds = (formIds == null ? _templateVersionRepository.GetTemplateVersionsToDownload(ApplicationSyncLevel.Download) : _templateVersionRepository.GetFormTemplateVersionsToDownload(formIds, ApplicationSyncLevel.Download)).ToList();
 
             // Version rows that forms need but that are not yet in the list are added, matched on
             // both template id and version id, so none appear twice.

@@ -161,7 +161,7 @@ namespace Mobile.Core.Services
                 try
                 {
                     await _apimClient.Put("AccountService", "profile/signature",
-                        new UploadSignatureDto { Type = SignatureType.User, Signature = settings.SavedSignatures.Signature }, cancellationToken);
+                        new UploadSignatureDto { Type = SignatureType.Signature, Signature = settings.SavedSignatures.Signature }, cancellationToken);
                 
                     settings.SignatureUpdatedDate = null;
                     changed = true;

@@ -105,7 +105,7 @@ namespace Mobile.Core.Sync
 					ex);
 
 				// Only this path signals an error end of sync to listeners.
-				_eventBroker.Emit(new SyncEndedEvent(Common.Enums.SyncStatusStates.Error));
+				_eventBroker.Emit(new SyncEndedEvent(Common.Enums.SyncStatusStates.SyncFail));
 			}
             finally
             {

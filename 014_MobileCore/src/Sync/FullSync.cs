@@ -131,8 +131,8 @@ namespace Mobile.Core.Sync
 
 					_eventBroker.Emit<ExecuteSyncEvent>(new ExecuteSyncEvent
 					                                    {
-						                                    SyncType = ExecuteSyncType.NewDataSources,
-						                                    TriggeredBy = SyncTrigger.AfterNewSync,
+						                                    SyncType = ExecuteSyncType.Incremental,
+						                                    TriggeredBy = SyncTrigger.FullSync,
 						                                    ForceRunIfNotOnWifi = true
 					                                    });
 				}
@@ -151,12 +151,12 @@ namespace Mobile.Core.Sync
 			}
 			catch (SyncUnlikelyToBeCompletedException e)
 			{
-				Common.Utilities.LogUtil.LogException("Full sync unlikely to be completed", e);
+				_logger.LogWrappedError("Full sync unlikely to be completed", e);
 			}
 			catch (Exception e)
 			{
 				_logger.LogError(e, "Full sync unhandled exception");
-				_eventBroker.Emit(new SyncEndedEvent(SyncStatusStates.CompletedWithError));
+				_eventBroker.Emit(new SyncEndedEvent(SyncStatusStates.SyncFail));
 			}
 			finally
 			{
@@ -206,7 +206,7 @@ namespace Mobile.Core.Sync
 		{
 			try
 			{
-				await _syncService.DownloadMinimalResources(MinimalResource.Fields, runWhileLoggedIn, cancellationToken);
+				await _syncService.DownloadMinimalResources(MinimalResource.TemplateService, runWhileLoggedIn, cancellationToken);
 
 				await _syncService.DownloadRecentResources(cancellationToken);
 
@@ -226,8 +226,8 @@ namespace Mobile.Core.Sync
 
 			await Task.WhenAll(new List<Task>
 			                   {
-				                   _syncService.DownloadMinimalResources(MinimalResource.Signature, runWhileLoggedIn, cancellationToken),
-				                   _syncService.DownloadMinimalResources(MinimalResource.SignatureImage, runWhileLoggedIn, cancellationToken)
+				                   _syncService.DownloadMinimalResources(MinimalResource.AccountService, runWhileLoggedIn, cancellationToken),
+				                   _syncService.DownloadMinimalResources(MinimalResource.DataSourceService, runWhileLoggedIn, cancellationToken)
 			                   });
 
 			if (runWhileLoggedIn)
@@ -260,7 +260,7 @@ namespace Mobile.Core.Sync
 			var useNewSync = data.Client.Features.FirstOrDefault(x => x.Key?.ToLower() == "newsync");
 			if (!string.IsNullOrWhiteSpace(useNewSync.Key))
 			{
-				data.Client.Features.Remove(useNewSync);
+				data.Client.Features.Remove(useNewSync.Key);
 			}
 
 			if (runWhileLoggedIn)
@@ -270,7 +270,7 @@ namespace Mobile.Core.Sync
 				var useNewCommunicationServices = data.Client.Features.FirstOrDefault(x => x.Key?.ToLower() == "newdatasourcesync");
 				if (!string.IsNullOrWhiteSpace(useNewCommunicationServices.Key))
 				{
-					data.Client.Features.Remove(useNewCommunicationServices);
+					data.Client.Features.Remove(useNewCommunicationServices.Key);
 				}
 			}
 

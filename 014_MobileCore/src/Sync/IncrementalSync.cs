@@ -162,7 +162,7 @@ public class IncrementalSync : IIncrementalSync
             {
                 _eventBroker.Emit(new ExecuteSyncEvent
                 {
-                    SyncType = ExecuteSyncType.StartAtBeginning
+                    SyncType = ExecuteSyncType.Full
                 });
                 return result;
             }
@@ -190,21 +190,21 @@ public class IncrementalSync : IIncrementalSync
         {
             _eventBroker.Emit(new ExecuteSyncEvent
             {
-                SyncType = ExecuteSyncType.StartAtBeginning
+                SyncType = ExecuteSyncType.Full
             });
         }
         catch (FullSyncRequiredException)
         {
             _eventBroker.Emit(new ExecuteSyncEvent
             {
-                SyncType = ExecuteSyncType.StartAtBeginning,
-                TriggeredBy = SyncTrigger.FullSyncRequired
+                SyncType = ExecuteSyncType.Full,
+                TriggeredBy = SyncTrigger.IncrementalSync
             });
         }
         catch (Exception e)
         {
             _logger.LogError(e, "Incremental sync (process resource changes) unhandled exception");
-            _eventBroker.Emit(new SyncEndedEvent(SyncStatusStates.Fail));
+            _eventBroker.Emit(new SyncEndedEvent(SyncStatusStates.SyncFail));
             result.UnhandledException = true;
         }
         finally
@@ -241,7 +241,7 @@ public class IncrementalSync : IIncrementalSync
                 await _syncService.DownloadAllResources(cancellationToken);
             } while (_newChanges);
          
-            _eventBroker.Emit(new SyncEndedEvent(SyncStatusStates.Success));
+            _eventBroker.Emit(new SyncEndedEvent(SyncStatusStates.SyncSuccess));
             result.Success = true;
         }
         catch (StoppingException)
@@ -255,7 +255,7 @@ public class IncrementalSync : IIncrementalSync
         catch (Exception e)
         {
             _logger.LogError(e, "Incremental sync (download resources) - unhandled exception");
-            _eventBroker.Emit(new SyncEndedEvent(SyncStatusStates.Fail));
+            _eventBroker.Emit(new SyncEndedEvent(SyncStatusStates.SyncFail));
             result.UnhandledException = true;
         }
         finally

@@ -115,7 +115,7 @@ namespace Mobile.Core.Sync
 
                 var afterSyncId = await _syncService.UploadAllResources(cancellationToken);
 
-                _eventBroker.Emit<SyncEndedEvent>(new SyncEndedEvent(SyncStatusStates.Good));
+                _eventBroker.Emit<SyncEndedEvent>(new SyncEndedEvent(SyncStatusStates.SyncSuccess));
                 // The flag is cleared before the follow-up events are emitted, so a sync they
                 // trigger is not rejected as already running.
                 _isRunning = false;
@@ -126,8 +126,8 @@ namespace Mobile.Core.Sync
                 {
                     _eventBroker.Emit<ExecuteSyncEvent>(new ExecuteSyncEvent
                     {
-                        SyncType = ExecuteSyncType.Async,
-                        TriggeredBy = args?.TriggeredBy ?? SyncTrigger.User
+                        SyncType = ExecuteSyncType.Incremental,
+                        TriggeredBy = args?.TriggeredBy ?? SyncTrigger.Manual
                     });
                 }
 
@@ -136,7 +136,7 @@ namespace Mobile.Core.Sync
                 {
                     _eventBroker.Emit<ExecuteSyncEvent>(new ExecuteSyncEvent
                     {
-                        SyncType = ExecuteSyncType.NewRows
+                        SyncType = ExecuteSyncType.Incremental
                     });
                 }
 
@@ -153,7 +153,7 @@ namespace Mobile.Core.Sync
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Save sync unhandled exception");
-                _eventBroker.Emit<SyncEndedEvent>(new SyncEndedEvent(SyncStatusStates.Error));
+                _eventBroker.Emit<SyncEndedEvent>(new SyncEndedEvent(SyncStatusStates.SyncFail));
                 result.UnhandledException = true;
             }
             finally

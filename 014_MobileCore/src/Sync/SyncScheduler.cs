@@ -6,8 +6,6 @@ using Mobile.Common.Events;
 using Mobile.Common.Sync;
 using Mobile.Core.Clients;
 using Mobile.Core.Services;
-using Mobile.Core.Sync.Types;
-using Mobile.Core.Sync.Types.Upload;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -288,7 +286,7 @@ public class SyncScheduler : ISyncScheduler
 
             // With SignalR connected, pushed events skip the incremental download here; only user,
             // timer or unknown triggers, or a connection that is not up, run it.
-            if (args?.TriggeredBy == SyncTrigger.User || args?.TriggeredBy == SyncTrigger.Timer || args?.TriggeredBy == SyncTrigger.Unknown || _signalRClient.State != HubConnectionState.Connected)
+            if (args?.TriggeredBy == SyncTrigger.Manual || args?.TriggeredBy == SyncTrigger.Timer || args?.TriggeredBy == SyncTrigger.Unknown || _signalRClient.State != HubConnectionState.Connected)
             {
                 result = await _incrementalSync.Run(args?.ResourceChanges, _stoppingCancellationTokenSource.Token);
                 // A plain failure without an exception or network error leaves the timer stopped,
@@ -437,12 +435,12 @@ public class SyncScheduler : ISyncScheduler
         {
             if (!_connectionClient.IsConnected())
             {
-                _eventBroker.Emit(new SyncEndedEvent(SyncStatusStates.NetworkDown));
+                _eventBroker.Emit(new SyncEndedEvent(SyncStatusStates.SyncOffline));
                 result = false;
             }
             else if (!forceRunIfNotOnWifi && !_connectionClient.IsWifiConnected() && _syncService.IsAutoSyncOnWifiOnly())
             {
-                _eventBroker.Emit(new SyncEndedEvent(SyncStatusStates.NotOnWifi));
+                _eventBroker.Emit(new SyncEndedEvent(SyncStatusStates.SyncWiFiOnly));
                 result = false;
             }
         }

@@ -7,7 +7,6 @@ using Client.Core.ServiceAccessLayer;
 using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
 
-using DrabeRia.Common.Contracts.Shared.Extensions;
 using Microsoft.Maui.Media;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Storage;
@@ -31,7 +30,7 @@ public static class ImagePickerHelper
 					#pragma warning disable CA1861
 					
                 //3. Try to get the GPS info from the image.
-                if (Services.Get<FileManager>().GetFileExtension(photoFile.FullPath) == FileExtension.Jpg)
+                if (Services.Get<FileManager>().GetFileExtension(photoFile.FullPath) == FileExtension.Jpeg)
                 {
                     try
                     {

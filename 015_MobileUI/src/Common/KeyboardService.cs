@@ -8,6 +8,8 @@ using Microsoft.Maui.Graphics;
 
 using Client.Core.ServiceAccessLayer;
 using Client.Core.BusinessLayer.FormLayer.ViewModels;
+using Platform = Client.Core.ServiceAccessLayer.Platform;
+using DeviceType = Client.Core.ServiceAccessLayer.DeviceType;
 
 namespace Mobile.UI.Common
 {
@@ -50,9 +52,9 @@ namespace Mobile.UI.Common
             DeviceManager deviceManager = Services.Get<DeviceManager>();
             // Numeric fields on iOS phones get "text"; every other platform and device gets
             // "numeric" for numeric fields.
-            if(keyboardType == KeyboardType.numeric && deviceManager.Platform == Platform.ios && deviceManager.GetDeviceType() == DeviceType.Phone)
+            if(keyboardType == KeyboardType.Numeric && deviceManager.Platform == Platform.iOS && deviceManager.GetDeviceType() == DeviceType.Phone)
                 return "text";
-            else if(keyboardType == KeyboardType.numeric)
+            else if(keyboardType == KeyboardType.Numeric)
                 return "numeric";
             else
                 return "text";

@@ -2,6 +2,7 @@ using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
 using Microsoft.Maui.Controls;
 using Mobile.UI.Pages;
+using Client.Core;
 
 namespace Mobile.UI.Common
 {

@@ -1,4 +1,3 @@
-using Client.Core.Services;
 using Mobile.UI.Pages;
 using System;
 using Microsoft.Maui.ApplicationModel;

@@ -19,7 +19,7 @@ public class AlertDialog : ComponentBase
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
       __builder.OpenComponent<MudBlazor.MudDialog>(0);
-      __builder.AddComponentParameter(1, "DisableSidePadding", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+      __builder.AddComponentParameter(1, "Gutters", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(false));
       __builder.AddComponentParameter(2, "Class", (object)"alert-dialog");
       __builder.AddAttribute(3, "DialogContent", (Microsoft.AspNetCore.Components.RenderFragment) ((__builder2) => {
         __builder2.OpenComponent<MudBlazor.MudContainer>(4);

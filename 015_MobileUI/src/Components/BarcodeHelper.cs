@@ -9,7 +9,6 @@ using Microsoft.JSInterop;
 using Mobile.Common;
 using Mobile.Common.Enums;
 using Mobile.Common.Helpers;
-using Mobile.Common.Singletons;
 using Mobile.Core.Models;
 using Mobile.UI.Pages.Barcode;
 
@@ -26,7 +25,7 @@ internal class BarcodeHelper
     {
         var permissionManager = Services.Get<PermissionManager>();
 
-        if (permissionManager.AppFeatureCanIUse(AppFeatures.Capture_BarcodeScanner))
+        if (permissionManager.AppFeatureCanIUse(AppFeatures.DynamsoftBarcode))
         {
             try
             {

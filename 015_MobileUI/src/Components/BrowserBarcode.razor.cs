@@ -12,6 +12,7 @@ using Microsoft.JSInterop;
 using Mobile.UI.Common;
 using Mobile.UI.Components;
 using System.Collections.Generic;
+using Microsoft.Maui.Controls;
 
 namespace Mobile.UI.Components
 {
@@ -259,14 +260,14 @@ namespace Mobile.UI.Components
         /// </summary>
         FieldView GetNextBarcodeField(FieldView fieldView)
         {
-            var nextValue = fieldView.GetNextFieldView();
-            if (nextValue?.FieldType == FieldType.BARCODE)
+            var nextValue = fieldView.GetNextFieldView(NextFieldType.Tab);
+            if (nextValue?.FieldType == FieldType.Barcode)
             {
                 return nextValue;
             }
 
-            nextValue = fieldView.GetNextFieldView(NextFieldType.UnCompletedField);
-            if (nextValue?.FieldType == FieldType.BARCODE)
+            nextValue = fieldView.GetNextFieldView(NextFieldType.Return);
+            if (nextValue?.FieldType == FieldType.Barcode)
             {
                 return nextValue;
             }

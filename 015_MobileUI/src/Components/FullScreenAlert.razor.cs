@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Mobile.UI.Common;
 using Mobile.UI.Shared;
 using static Client.Core.BusinessLayer.JargonManager;
+using Environment = System.Environment;
 
 namespace Mobile.UI.Components;
 

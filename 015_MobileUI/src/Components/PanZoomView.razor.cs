@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
 using Mobile.UI.Common;
 using static Client.Core.Helpers.Services;
+using Microsoft.Maui.Controls;
 
 namespace Mobile.UI.Components;
 

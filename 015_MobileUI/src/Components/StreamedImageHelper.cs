@@ -47,7 +47,7 @@ internal class StreamedImageHelper
                 // The count is raised inside the lock before the worker starts, so concurrent
                 // callers cannot exceed the limit.
                 _processCount++;
-                _ = Threads.InvokeToWorkerThread(ProcessNextItem);
+                Threads.InvokeToWorkerThread(ProcessNextItem);
             }
         }
     }
@@ -71,7 +71,7 @@ internal class StreamedImageHelper
             {
                 try
                 {
-                    var imagePath = await fileManager.GetFullFilePath(imageLocation, GfDirectory.InternalData);
+                    var imagePath = await fileManager.GetFullFilePath(imageLocation, GfDirectory.Files);
 
                     var imageFile = File.OpenRead(imagePath);
                     var dotnetImageStream = new DotNetStreamReference(imageFile);
@@ -107,7 +107,7 @@ internal class StreamedImageHelper
     public static async Task<string> LoadImageIntoMemory(string imageLocation, IJSRuntime jsRuntime)
     {
         var fileManager = Services.Get<FileManager>();
-        var imagePath = await fileManager.GetFullFilePath(imageLocation, GfDirectory.InternalData);
+        var imagePath = await fileManager.GetFullFilePath(imageLocation, GfDirectory.Files);
         var dotnetImageStream = new DotNetStreamReference(File.OpenRead(imagePath));
 
         return await jsRuntime.InvokeAsync<string>("loadImageIntoMemory", dotnetImageStream);

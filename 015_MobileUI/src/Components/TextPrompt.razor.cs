@@ -83,9 +83,9 @@ namespace Mobile.UI.Components
             // The keys must match the parameter property names exactly, or the value is not bound.
             parameters["Text"] = text;
             parameters["DoneCallback"] = doneCallback;
-            // DisableBackdropClick keeps a tap outside from closing the dialog, so the callback
+            // BackdropClick off keeps a tap outside from closing the dialog, so the callback
             // always fires through one of the two buttons.
-            dialogService.Show<TextPrompt>(title, parameters, new DialogOptions() { DisableBackdropClick = true });
+            dialogService.Show<TextPrompt>(title, parameters, new DialogOptions() { BackdropClick = false });
         }
     }
 }

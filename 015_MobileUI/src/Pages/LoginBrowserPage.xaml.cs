@@ -1,5 +1,6 @@
 using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
+using Microsoft.Maui.Controls;
 
 namespace Mobile.UI.Pages;
 

@@ -1,4 +1,5 @@
 using Client.Core.BusinessLayer;
+using Microsoft.Maui.Controls;
 
 namespace Mobile.UI.Pages;
 

@@ -29,7 +29,7 @@ public class MainLayout : LayoutComponentBase, IDisposable
     MudTheme DrabeRiaTheme = new MudTheme
     {
         // https://mudblazor.com/customization/palette
-        Palette = new Palette
+        PaletteLight = new PaletteLight
         {
             Primary = new MudColor("#0b99c2"),
             Secondary = new MudColor("#d9edf3"),
@@ -37,7 +37,7 @@ public class MainLayout : LayoutComponentBase, IDisposable
             AppbarBackground = new MudColor("#0b99c2")
         },
 
-        PaletteDark = new Palette
+        PaletteDark = new PaletteDark
         {
             Primary = MudBlazor.Colors.Blue.Lighten1,
             AppbarBackground = new MudColor("#087a9b")
@@ -67,7 +67,9 @@ public class MainLayout : LayoutComponentBase, IDisposable
         __builder.AddAttribute(4, "Theme", DrabeRiaTheme);
         __builder.AddAttribute(5, "IsDarkMode", appTheme == AppTheme.Dark);
         __builder.CloseComponent();
-        __builder.AddMarkupContent(6, "\r\n    ");
+        // MudBlazor 7 renders popovers (pickers, autocomplete, menus) only through this provider.
+        __builder.OpenComponent<MudPopoverProvider>(6);
+        __builder.CloseComponent();
         // The dialog, snackbar and modal hosts must be rendered once in the layout for services
         // that show them to have a place to render.
         __builder.OpenComponent<MudDialogProvider>(7);

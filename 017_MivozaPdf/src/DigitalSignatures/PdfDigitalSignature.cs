@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
                 if (ocspUrlExtension != null)
                 {
-                    List<Asn1Object> asn1Objects = PaneList.BuildBuilder(ocspUrlExtension);
+                    List<Asn1Object> asn1Objects = ResourceEventArgs.CloseAspect(ocspUrlExtension);
 
                     if (asn1Objects.Count > 0)
                     {
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
                     if (crdl != null)
                     {
-                        List<Asn1Object> asn1Objects = PaneList.BuildBuilder(crdl);
+                        List<Asn1Object> asn1Objects = ResourceEventArgs.CloseAspect(crdl);
 
                         if (asn1Objects.Count > 0)
                         {

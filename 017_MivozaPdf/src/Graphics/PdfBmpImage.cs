@@ -7,7 +7,7 @@ using Mivoza.Pdf.NetStandard;
 namespace Mivoza.Pdf.Graphics
 {
     /// <summary>
-    /// A PDF image loaded from a BMP file through BmpDecoder.
+    /// A PDF image loaded from a BMP file through DatabaseSerializer.
     /// </summary>
     public class PdfBmpImage : PdfImage
     {
@@ -32,12 +32,12 @@ namespace Mivoza.Pdf.Graphics
 
         internal void ReadImage(Stream stream)
         {
-            BmpDecoder decoder = new BmpDecoder();
-            decoder.Decode(stream);
+            DatabaseSerializer decoder = new DatabaseSerializer();
+            decoder.CopyStream(stream);
 
             // The decoder's stream replaces the whole CosBase, so entries set earlier on this
             // image do not carry over.
-            CosBase = decoder.CreateImageStream();
+            CosBase = decoder.CopyAction();
             // The field is set directly so the ColorSpace entry the decoder wrote is not
             // rewritten.
             colorSpace = PdfColorSpace.CreateFromCosColorSpace(CosBase[PdfNames.ColorSpace]);

@@ -67,15 +67,15 @@ namespace Mivoza.Pdf.Graphics
 				// The start value counts once with weight 1; data symbol i then has weight i + 1.
 				// Example: start 104 and data values 33, 34 give 104 + 33*1 + 34*2 = 205, and 205
 				// % 103 = 102.
-				int checkSum = this.symbolPatterns[this.startSymbol].Order;
+				int checkSum = this.managerCount[this.startSymbol].UpdateAspect;
 
 				for (int i = 0; i < dataToEncode.Length; i++)
 				{
 					// Characters with no pattern are skipped without an error, so they add nothing
 					// to the sum.
-					if (this.symbolPatterns.ContainsKey(dataToEncode[i]))
+					if (this.managerCount.ContainsKey(dataToEncode[i]))
 					{
-						checkSum += this.symbolPatterns[dataToEncode[i]].Order * (i + 1);
+						checkSum += this.managerCount[dataToEncode[i]].UpdateAspect * (i + 1);
 					}
 				}
 
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			int value = 0;
 
-			BarcodeSymbolPattern pattern = null;
+			ClientResolver pattern = null;
 
 			PdfCode128ABarcode codeA = new PdfCode128ABarcode();
 			PdfCode128BBarcode codeB = new PdfCode128BBarcode();
@@ -118,19 +118,19 @@ namespace Mivoza.Pdf.Graphics
 
 			// The table is rebuilt on each call with only the symbols this data uses, so keys from
 			// earlier data cannot remain and cause a clash.
-			this.symbolPatterns.Clear();
+			this.managerCount.Clear();
 
 			if (string.IsNullOrEmpty(originalData))
 			{
 				this.startSymbol = codeA.startSymbol;
-				this.symbolPatterns[codeA.startSymbol] = codeA.symbolPatterns[codeA.startSymbol];
+				this.managerCount[codeA.startSymbol] = codeA.managerCount[codeA.startSymbol];
 
 				this.stopSymbol = codeA.stopSymbol;
-				this.symbolPatterns[codeA.stopSymbol] = codeA.symbolPatterns[codeA.stopSymbol];
+				this.managerCount[codeA.stopSymbol] = codeA.managerCount[codeA.stopSymbol];
 
 				// With empty data only the start, stop and value 0 patterns exist, so the checksum
 				// is 103 % 103 = 0 and resolves to the '\x00' pattern.
-				this.symbolPatterns['\x00'] = codeA.symbolPatterns['\x00'];
+				this.managerCount['\x00'] = codeA.managerCount['\x00'];
 
 				return "";
 			}
@@ -141,14 +141,14 @@ namespace Mivoza.Pdf.Graphics
 					value = 103;
 
 					this.startSymbol = codeA.startSymbol;
-					this.symbolPatterns[codeA.startSymbol] = codeA.symbolPatterns[codeA.startSymbol];
+					this.managerCount[codeA.startSymbol] = codeA.managerCount[codeA.startSymbol];
 
 					this.stopSymbol = codeA.stopSymbol;
-					this.symbolPatterns[codeA.stopSymbol] = codeA.symbolPatterns[codeA.stopSymbol];
+					this.managerCount[codeA.stopSymbol] = codeA.managerCount[codeA.stopSymbol];
 
-					this.symbolPatterns[originalData[0]] = codeA.symbolPatterns[originalData[0]];
-					pattern = codeA.symbolPatterns[originalData[0]];
-					value = (value + pattern.Order) % 103;
+					this.managerCount[originalData[0]] = codeA.managerCount[originalData[0]];
+					pattern = codeA.managerCount[originalData[0]];
+					value = (value + pattern.UpdateAspect) % 103;
 					char checkSymbol = codeA.GetSymbolByValue(value);
 
 					// The check symbol gets a key free in the table; the offset it stores lets
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Graphics
 					char newCheckSymbol = this.CorrectChecksum((char)value);
 					// Example: value 5 with key 5 taken gives key 261 and offset 256.
 					this.checksumOffcetValue = newCheckSymbol - value;
-					this.symbolPatterns[newCheckSymbol] = codeA.symbolPatterns[checkSymbol];
+					this.managerCount[newCheckSymbol] = codeA.managerCount[checkSymbol];
 
 					return originalData;
 				}
@@ -165,19 +165,19 @@ namespace Mivoza.Pdf.Graphics
 					value = 104;
 
 					this.startSymbol = codeB.startSymbol;
-					this.symbolPatterns[codeB.startSymbol] = codeB.symbolPatterns[codeB.startSymbol];
+					this.managerCount[codeB.startSymbol] = codeB.managerCount[codeB.startSymbol];
 
 					this.stopSymbol = codeB.stopSymbol;
-					this.symbolPatterns[codeB.stopSymbol] = codeB.symbolPatterns[codeB.stopSymbol];
+					this.managerCount[codeB.stopSymbol] = codeB.managerCount[codeB.stopSymbol];
 
-					this.symbolPatterns[originalData[0]] = codeB.symbolPatterns[originalData[0]];
-					pattern = codeB.symbolPatterns[originalData[0]];
-					value = (value + pattern.Order) % 103;
+					this.managerCount[originalData[0]] = codeB.managerCount[originalData[0]];
+					pattern = codeB.managerCount[originalData[0]];
+					value = (value + pattern.UpdateAspect) % 103;
 					char checkSymbol = codeB.GetSymbolByValue(value);
 
 					char newCheckSymbol = this.CorrectChecksum((char)value);
 					this.checksumOffcetValue = newCheckSymbol - value;
-					this.symbolPatterns[newCheckSymbol] = codeB.symbolPatterns[checkSymbol];
+					this.managerCount[newCheckSymbol] = codeB.managerCount[checkSymbol];
 
 					return originalData;
 				}
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Graphics
 							value = 105;
 
 							this.startSymbol = codeC.startSymbol;
-							this.symbolPatterns[codeC.startSymbol] = codeC.symbolPatterns[codeC.startSymbol];
+							this.managerCount[codeC.startSymbol] = codeC.managerCount[codeC.startSymbol];
 
 							// Two digits become one set C value; "42" gives the character with
 							// code 42.
@@ -210,16 +210,16 @@ namespace Mivoza.Pdf.Graphics
 							// the key is moved up in steps of 256 until it is free.
 							char code128Symbol = this.CorrectChecksum(value128);
 
-							this.symbolPatterns[code128Symbol] = codeC.symbolPatterns[value128];
+							this.managerCount[code128Symbol] = codeC.managerCount[value128];
 							dataToEncodeBuilder.Append(code128Symbol);
 
 							length = length + 2;
 
-							pattern = codeC.symbolPatterns[value128];
+							pattern = codeC.managerCount[value128];
 
 							// The multiplier counts every appended symbol, mode changes included,
 							// so weights match the order of symbols in the output.
-							value = value + pattern.Order * multiplier;
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 						}
 						else if (codeB.allowedSymbols.IndexOf(originalData[0]) != -1 &&
@@ -230,24 +230,24 @@ namespace Mivoza.Pdf.Graphics
 							value = 104;
 
 							this.startSymbol = codeB.startSymbol;
-							this.symbolPatterns[codeB.startSymbol] = codeB.symbolPatterns[codeB.startSymbol];
+							this.managerCount[codeB.startSymbol] = codeB.managerCount[codeB.startSymbol];
 
 							char code128Symbol = this.CorrectChecksum(originalData[0]);
-							this.symbolPatterns[code128Symbol] = codeB.symbolPatterns[originalData[0]];
+							this.managerCount[code128Symbol] = codeB.managerCount[originalData[0]];
 							dataToEncodeBuilder.Append(code128Symbol);
 
 							code128Symbol = this.CorrectChecksum(originalData[1]);
-							this.symbolPatterns[code128Symbol] = codeB.symbolPatterns[originalData[1]];
+							this.managerCount[code128Symbol] = codeB.managerCount[originalData[1]];
 							dataToEncodeBuilder.Append(code128Symbol);
 
 							length = length + 2;
 
-							pattern = codeB.symbolPatterns[originalData[0]];
-							value = value + pattern.Order * multiplier;
+							pattern = codeB.managerCount[originalData[0]];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 
-							pattern = codeB.symbolPatterns[originalData[1]];
-							value = value + pattern.Order * multiplier;
+							pattern = codeB.managerCount[originalData[1]];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 						}
 						else if (codeA.allowedSymbols.IndexOf(originalData[0]) != -1 &&
@@ -258,24 +258,24 @@ namespace Mivoza.Pdf.Graphics
 							value = 103;
 
 							this.startSymbol = codeA.startSymbol;
-							this.symbolPatterns[codeA.startSymbol] = codeA.symbolPatterns[codeA.startSymbol];
+							this.managerCount[codeA.startSymbol] = codeA.managerCount[codeA.startSymbol];
 
 							char code128Symbol = this.CorrectChecksum(originalData[0]);
-							this.symbolPatterns[code128Symbol] = codeA.symbolPatterns[originalData[0]];
+							this.managerCount[code128Symbol] = codeA.managerCount[originalData[0]];
 							dataToEncodeBuilder.Append(code128Symbol);
 
 							code128Symbol = this.CorrectChecksum(originalData[1]);
-							this.symbolPatterns[code128Symbol] = codeA.symbolPatterns[originalData[1]];
+							this.managerCount[code128Symbol] = codeA.managerCount[originalData[1]];
 							dataToEncodeBuilder.Append(code128Symbol);
 
 							length = length + 2;
 
-							pattern = codeA.symbolPatterns[originalData[0]];
-							value = value + pattern.Order * multiplier;
+							pattern = codeA.managerCount[originalData[0]];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 
-							pattern = codeA.symbolPatterns[originalData[1]];
-							value = value + pattern.Order * multiplier;
+							pattern = codeA.managerCount[originalData[1]];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 						}
 						else if (codeB.allowedSymbols.IndexOf(originalData[0]) != -1)
@@ -285,17 +285,17 @@ namespace Mivoza.Pdf.Graphics
 							value = 104;
 
 							this.startSymbol = codeB.startSymbol;
-							this.symbolPatterns[codeB.startSymbol] = codeB.symbolPatterns[codeB.startSymbol];
+							this.managerCount[codeB.startSymbol] = codeB.managerCount[codeB.startSymbol];
 
 							char code128Symbol = this.CorrectChecksum(originalData[0]);
-							this.symbolPatterns[code128Symbol] = codeB.symbolPatterns[originalData[0]];
+							this.managerCount[code128Symbol] = codeB.managerCount[originalData[0]];
 
 							dataToEncodeBuilder.Append(code128Symbol);
 							length = length + 1;
 
-							pattern = codeB.symbolPatterns[originalData[0]];
+							pattern = codeB.managerCount[originalData[0]];
 
-							value = value + pattern.Order * multiplier;
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 						}
 						else
@@ -305,16 +305,16 @@ namespace Mivoza.Pdf.Graphics
 							value = 103;
 
 							this.startSymbol = codeA.startSymbol;
-							this.symbolPatterns[codeA.startSymbol] = codeA.symbolPatterns[codeA.startSymbol];
+							this.managerCount[codeA.startSymbol] = codeA.managerCount[codeA.startSymbol];
 
 							char code128Symbol = this.CorrectChecksum(originalData[0]);
-							this.symbolPatterns[code128Symbol] = codeA.symbolPatterns[originalData[0]];
+							this.managerCount[code128Symbol] = codeA.managerCount[originalData[0]];
 							dataToEncodeBuilder.Append(code128Symbol);
 							length = length + 1;
 
-							pattern = codeA.symbolPatterns[originalData[0]];
+							pattern = codeA.managerCount[originalData[0]];
 
-							value = value + pattern.Order * multiplier;
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 						}
 
@@ -339,9 +339,9 @@ namespace Mivoza.Pdf.Graphics
 							currentCodeSet = "C";
 							dataToEncodeBuilder.Append(PdfCode128ABarcode.codeSetCMode);
 
-							this.symbolPatterns[PdfCode128ABarcode.codeSetCMode] = codeA.symbolPatterns[PdfCode128ABarcode.codeSetCMode];
-							pattern = codeA.symbolPatterns[PdfCode128ABarcode.codeSetCMode];
-							value = value + pattern.Order * multiplier;
+							this.managerCount[PdfCode128ABarcode.codeSetCMode] = codeA.managerCount[PdfCode128ABarcode.codeSetCMode];
+							pattern = codeA.managerCount[PdfCode128ABarcode.codeSetCMode];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 						}
 						else if (codeA.allowedSymbols.IndexOf(originalData[length]) != -1)
@@ -350,9 +350,9 @@ namespace Mivoza.Pdf.Graphics
 
 							dataToEncodeBuilder.Append(code128Symbol);
 
-							this.symbolPatterns[code128Symbol] = codeA.symbolPatterns[originalData[length]];
-							pattern = codeA.symbolPatterns[originalData[length]];
-							value = value + pattern.Order * multiplier;
+							this.managerCount[code128Symbol] = codeA.managerCount[originalData[length]];
+							pattern = codeA.managerCount[originalData[length]];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++; ;
 							length++;
 						}
@@ -367,9 +367,9 @@ namespace Mivoza.Pdf.Graphics
 								{
 									currentCodeSet = "B";
 									dataToEncodeBuilder.Append(PdfCode128ABarcode.codeSetBMode);
-									this.symbolPatterns[PdfCode128ABarcode.codeSetBMode] = codeA.symbolPatterns[PdfCode128ABarcode.codeSetBMode];
-									pattern = codeA.symbolPatterns[PdfCode128ABarcode.codeSetBMode];
-									value = value + pattern.Order * multiplier;
+									this.managerCount[PdfCode128ABarcode.codeSetBMode] = codeA.managerCount[PdfCode128ABarcode.codeSetBMode];
+									pattern = codeA.managerCount[PdfCode128ABarcode.codeSetBMode];
+									value = value + pattern.UpdateAspect * multiplier;
 									multiplier++;
 									continue;
 								}
@@ -378,15 +378,15 @@ namespace Mivoza.Pdf.Graphics
 							// The shift symbol covers one character of the other set; the current
 							// set stays the same for the next character.
 							dataToEncodeBuilder.Append(PdfCode128ABarcode.codeSetSwitchMode);
-							this.symbolPatterns[PdfCode128ABarcode.codeSetSwitchMode] = codeA.symbolPatterns[PdfCode128ABarcode.codeSetSwitchMode];
+							this.managerCount[PdfCode128ABarcode.codeSetSwitchMode] = codeA.managerCount[PdfCode128ABarcode.codeSetSwitchMode];
 							char code128Symbol = this.CorrectChecksum(originalData[length]);
 							dataToEncodeBuilder.Append(code128Symbol);
-							this.symbolPatterns[code128Symbol] = codeB.symbolPatterns[originalData[length]];
-							pattern = codeA.symbolPatterns[PdfCode128ABarcode.codeSetSwitchMode];
-							value = value + pattern.Order * multiplier;
+							this.managerCount[code128Symbol] = codeB.managerCount[originalData[length]];
+							pattern = codeA.managerCount[PdfCode128ABarcode.codeSetSwitchMode];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
-							pattern = codeB.symbolPatterns[originalData[length]];
-							value = value + pattern.Order * multiplier;
+							pattern = codeB.managerCount[originalData[length]];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 							length++;
 						}
@@ -407,18 +407,18 @@ namespace Mivoza.Pdf.Graphics
 						{
 							currentCodeSet = "C";
 							dataToEncodeBuilder.Append(PdfCode128ABarcode.codeSetCMode);
-							this.symbolPatterns[PdfCode128ABarcode.codeSetCMode] = codeB.symbolPatterns[PdfCode128ABarcode.codeSetCMode];
-							pattern = codeB.symbolPatterns[PdfCode128ABarcode.codeSetCMode];
-							value = value + pattern.Order * multiplier;
+							this.managerCount[PdfCode128ABarcode.codeSetCMode] = codeB.managerCount[PdfCode128ABarcode.codeSetCMode];
+							pattern = codeB.managerCount[PdfCode128ABarcode.codeSetCMode];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 						}
 						else if (codeB.allowedSymbols.IndexOf(originalData[length]) != -1)
 						{
 							char code128Symbol = this.CorrectChecksum(originalData[length]);
 							dataToEncodeBuilder.Append(code128Symbol);
-							this.symbolPatterns[code128Symbol] = codeB.symbolPatterns[originalData[length]];
-							pattern = codeB.symbolPatterns[originalData[length]];
-							value = value + pattern.Order * multiplier;
+							this.managerCount[code128Symbol] = codeB.managerCount[originalData[length]];
+							pattern = codeB.managerCount[originalData[length]];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++; ;
 							length++;
 						}
@@ -433,24 +433,24 @@ namespace Mivoza.Pdf.Graphics
 									// This key is not a named constant in either class; it is read
 									// from the pattern table of the set being left.
 									dataToEncodeBuilder.Append('ú');
-									this.symbolPatterns['ú'] = codeB.symbolPatterns['ú'];
-									pattern = codeB.symbolPatterns['ú'];
-									value = value + pattern.Order * multiplier;
+									this.managerCount['ú'] = codeB.managerCount['ú'];
+									pattern = codeB.managerCount['ú'];
+									value = value + pattern.UpdateAspect * multiplier;
 									multiplier++;
 									continue;
 								}
 							}
 
 							dataToEncodeBuilder.Append(PdfCode128ABarcode.codeSetSwitchMode);
-							this.symbolPatterns[PdfCode128ABarcode.codeSetSwitchMode] = codeB.symbolPatterns[PdfCode128ABarcode.codeSetSwitchMode];
+							this.managerCount[PdfCode128ABarcode.codeSetSwitchMode] = codeB.managerCount[PdfCode128ABarcode.codeSetSwitchMode];
 							char code128Symbol = this.CorrectChecksum(originalData[length]);
 							dataToEncodeBuilder.Append(code128Symbol);
-							this.symbolPatterns[code128Symbol] = codeA.symbolPatterns[originalData[length]];
-							pattern = codeB.symbolPatterns[PdfCode128ABarcode.codeSetSwitchMode];
-							value = value + pattern.Order * multiplier;
+							this.managerCount[code128Symbol] = codeA.managerCount[originalData[length]];
+							pattern = codeB.managerCount[PdfCode128ABarcode.codeSetSwitchMode];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
-							pattern = codeA.symbolPatterns[originalData[length]];
-							value = value + pattern.Order * multiplier;
+							pattern = codeA.managerCount[originalData[length]];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 							length++;
 						}
@@ -467,11 +467,11 @@ namespace Mivoza.Pdf.Graphics
 						{
 							char value128 = (char)((originalData[length] - '0') * 10 + (originalData[length + 1] - '0'));
 							char code128Symbol = this.CorrectChecksum(value128);
-							this.symbolPatterns[code128Symbol] = codeC.symbolPatterns[value128];
+							this.managerCount[code128Symbol] = codeC.managerCount[value128];
 							dataToEncodeBuilder.Append(code128Symbol);
 							length = length + 2;
-							pattern = codeC.symbolPatterns[value128];
-							value = value + pattern.Order * multiplier;
+							pattern = codeC.managerCount[value128];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 							continue;
 						}
@@ -483,9 +483,9 @@ namespace Mivoza.Pdf.Graphics
 							{
 								currentCodeSet = "B";
 								dataToEncodeBuilder.Append(PdfCode128ABarcode.codeSetBMode);
-								this.symbolPatterns[PdfCode128ABarcode.codeSetBMode] = codeC.symbolPatterns[PdfCode128ABarcode.codeSetBMode];
-								pattern = codeC.symbolPatterns[PdfCode128ABarcode.codeSetBMode];
-								value = value + pattern.Order * multiplier;
+								this.managerCount[PdfCode128ABarcode.codeSetBMode] = codeC.managerCount[PdfCode128ABarcode.codeSetBMode];
+								pattern = codeC.managerCount[PdfCode128ABarcode.codeSetBMode];
+								value = value + pattern.UpdateAspect * multiplier;
 								multiplier++;
 								continue;
 							}
@@ -495,9 +495,9 @@ namespace Mivoza.Pdf.Graphics
 							{
 								currentCodeSet = "A";
 								dataToEncodeBuilder.Append('ú');
-								this.symbolPatterns['ú'] = codeC.symbolPatterns['ú'];
-								pattern = codeC.symbolPatterns['ú'];
-								value = value + pattern.Order * multiplier;
+								this.managerCount['ú'] = codeC.managerCount['ú'];
+								pattern = codeC.managerCount['ú'];
+								value = value + pattern.UpdateAspect * multiplier;
 								multiplier++;
 								continue;
 							}
@@ -507,18 +507,18 @@ namespace Mivoza.Pdf.Graphics
 						{
 							currentCodeSet = "B";
 							dataToEncodeBuilder.Append(PdfCode128ABarcode.codeSetBMode);
-							this.symbolPatterns[PdfCode128ABarcode.codeSetBMode] = codeC.symbolPatterns[PdfCode128ABarcode.codeSetBMode];
-							pattern = codeC.symbolPatterns[PdfCode128ABarcode.codeSetBMode];
-							value = value + pattern.Order * multiplier;
+							this.managerCount[PdfCode128ABarcode.codeSetBMode] = codeC.managerCount[PdfCode128ABarcode.codeSetBMode];
+							pattern = codeC.managerCount[PdfCode128ABarcode.codeSetBMode];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 						}
 						else
 						{
 							currentCodeSet = "A";
 							dataToEncodeBuilder.Append('ú');
-							this.symbolPatterns['ú'] = codeC.symbolPatterns['ú'];
-							pattern = codeC.symbolPatterns['ú'];
-							value = value + pattern.Order * multiplier;
+							this.managerCount['ú'] = codeC.managerCount['ú'];
+							pattern = codeC.managerCount['ú'];
+							value = value + pattern.UpdateAspect * multiplier;
 							multiplier++;
 						}
 					}
@@ -531,12 +531,12 @@ namespace Mivoza.Pdf.Graphics
 				char checkSymbol = codeA.GetSymbolByValue(value);
 				char newCheckSymbol = this.CorrectChecksum((char)value);
 				this.checksumOffcetValue = newCheckSymbol - value;
-				this.symbolPatterns[newCheckSymbol] = codeA.symbolPatterns[checkSymbol];
+				this.managerCount[newCheckSymbol] = codeA.managerCount[checkSymbol];
 
 				// The stop symbol is set last, after the data, so its key never clashes with a
 				// moved data key.
 				this.stopSymbol = codeA.stopSymbol;
-				this.symbolPatterns[codeA.stopSymbol] = codeA.symbolPatterns[codeA.stopSymbol];
+				this.managerCount[codeA.stopSymbol] = codeA.managerCount[codeA.stopSymbol];
 
 				return dataToEncodeBuilder.ToString();
 			}
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Each step adds 256, which keeps the low byte equal to the value, so the offset is
 			// always a multiple of 256.
-			while (this.symbolPatterns.ContainsKey(lastVariable))
+			while (this.managerCount.ContainsKey(lastVariable))
 			{
 				lastVariable = (char)(lastVariable + 256);
 			}

@@ -3,6 +3,7 @@ using System.IO;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Imaging.Png;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Graphics
 {
@@ -40,12 +41,12 @@ namespace Mivoza.Pdf.Graphics
 
         void Initialize(Stream imageStream)
         {
-            var decoder = new PngDecoder();
-            decoder.LoadFromStream(imageStream);
+            var decoder = new LineStream();
+            decoder.CopyAction(imageStream);
 
             // The color space is built from the dictionary the decoder produced, so this
             // assignment must come first.
-            this.cosImageStream = decoder.CreateImageStreamDictionary();
+            this.cosImageStream = decoder.SplitControl();
 
             this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(this.cosImageStream[PdfNames.ColorSpace]);
         }
@@ -101,7 +102,7 @@ namespace Mivoza.Pdf.Graphics
             var currentPosition = imageStream.Position;
 
             // If the probe throws, the position is not restored.
-            bool result = PngDecoder.TestStream(imageStream);
+            bool result = LineStream.SplitQueue(imageStream);
 
             imageStream.Position = currentPosition;
 

@@ -92,43 +92,43 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		internal override double ReplaceContext(char symbol, double symbolX, double symbolY, double barHeight, double moduleWidth)
 		{
-			Mivoza.Pdf.NetStandard.PostalBarcodeBlock cblock = (Mivoza.Pdf.NetStandard.PostalBarcodeBlock)symbolBlocks[symbol];
+			Mivoza.Pdf.NetStandard.EmulatorScope cblock = (Mivoza.Pdf.NetStandard.EmulatorScope)managerCount[symbol];
 			double startPos = symbolX;
 			symbolX = left + symbolX;
 
 			if (cblock != null)
 			{
-				for (int i = 0; i < cblock.Pattern.Length; i++)
+				for (int i = 0; i < cblock.CopyStream.Length; i++)
 				{
-					if (cblock.Pattern[i] == 1)
+					if (cblock.CopyStream[i] == 1)
 					{
 						this.context.FillRectangle(symbolX + barWidthReduction / 2.0,
 								symbolY + barHeight / 2.0,
 								moduleWidth - barWidthReduction, barHeight / 2.0, barColor);
 					}
 
-					if (cblock.Pattern[i] == 2)
+					if (cblock.CopyStream[i] == 2)
 					{
 						this.context.FillRectangle(symbolX + barWidthReduction / 2.0,
 								symbolY,
 								moduleWidth - barWidthReduction, barHeight, barColor);
 					}
 
-					if (cblock.Pattern[i] == 3)
+					if (cblock.CopyStream[i] == 3)
 					{
 						this.context.FillRectangle(symbolX + barWidthReduction / 2.0,
 								symbolY,
 								moduleWidth - barWidthReduction, .625 * barHeight, barColor);
 					}
 
-					if (cblock.Pattern[i] == 0)
+					if (cblock.CopyStream[i] == 0)
 					{
 						this.context.FillRectangle(symbolX + barWidthReduction / 2.0,
 								symbolY + .375 * barHeight,
 								moduleWidth - barWidthReduction, .25 * barHeight, barColor);
 					}
 
-					if (cblock.Pattern[i] == 6)
+					if (cblock.CopyStream[i] == 6)
 					{
 						this.context.FillRectangle(symbolX + barWidthReduction / 2.0,
 								symbolY + .375 * barHeight,
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics
 					// except the last.
 					symbolX = symbolX + moduleWidth;
 
-					if (i != cblock.Pattern.Length - 1)
+					if (i != cblock.CopyStream.Length - 1)
 					{
 						symbolX = symbolX + moduleWidth;
 					}

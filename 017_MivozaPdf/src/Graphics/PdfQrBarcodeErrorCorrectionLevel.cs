@@ -5,6 +5,9 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public enum PdfQrBarcodeErrorCorrectionLevel
     {
-        L = 0
+        L = 0,
+        M = 1,
+        Q = 2,
+        H = 3
     }
 }

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         private PdfPageTransform transform;
 
-        private ViewConverter textConverter;
+        private MenuContext textConverter;
 
         internal ConnectionSite(PdfPageTransform transform)
         {
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.NetStandard
                         pdfSetTextFontAndSizeOperator.Context = (base.context as PdfContentStreamContainer);
                         if (resource != null)
                         {
-                            this.textConverter = new ViewConverter(resource.LoadNetwork, null);
+                            this.textConverter = new MenuContext(resource.LoadNetwork, null);
                         }
                         else
                         {

@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 // When no font data is found for the family, the standard font
                                 // stays in use and nothing is cached.
-                                var stream = DriveSerializer.Unregister(tFontFamily, 0);
+                                var stream = Mivoza.Pdf.Graphics.Fonts.Otf.OtfParser.CopyStream(tFontFamily, 0);
                                 if (stream != null)
                                 {
                                     result = new PdfTrueTypeFont(stream, 10, true, true);

@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.NetStandard
                                     result = keyName["Font:" + familyName] as PdfTrueTypeFont;
                                     break;
                                 }
-                                Stream fontStream = FunctionTable.UnregisterProject(familyName, 0);
+                                Stream fontStream = Mivoza.Pdf.Graphics.Fonts.Otf.OtfParser.CopyStream(familyName, 0);
                                 if (fontStream == null)
                                 {
                                     break;

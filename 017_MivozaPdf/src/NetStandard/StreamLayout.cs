@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal sealed class StreamLayout : System.Collections.Generic.List<GroupSite>
     {
-        internal StreamLayout(ContextDictionary space)
+        internal StreamLayout(Mivoza.Pdf.DigitalSignatures.Asn1.Asn1Object space)
         {
         }
     }

@@ -1,3 +1,5 @@
+using Mivoza.Pdf.DigitalSignatures.Asn1;
+
 namespace Mivoza.Pdf.NetStandard
 {
     internal class ResourceEventArgs
@@ -102,9 +104,9 @@ namespace Mivoza.Pdf.NetStandard
         }
 
 
-        internal static System.Collections.Generic.List<ContextDictionary> CloseAspect(byte[] categoryInstance)
+        internal static System.Collections.Generic.List<Asn1Object> CloseAspect(byte[] categoryInstance)
         {
-            System.Collections.Generic.List<ContextDictionary> list = new System.Collections.Generic.List<ContextDictionary>();
+            System.Collections.Generic.List<Asn1Object> list = new System.Collections.Generic.List<Asn1Object>();
 
             CloseAspect(categoryInstance, 0, categoryInstance.Length, list);
 
@@ -116,7 +118,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Same walk as FindDialog, limited to the window from offset for length bytes (clamped to
         /// the buffer end), but builds typed nodes instead of raw slices and always recurses fully.
         /// </summary>
-        internal static void CloseAspect(byte[] categoryInstance, int fontEnabled, int userDataCollection, System.Collections.Generic.List<ContextDictionary> rootId)
+        internal static void CloseAspect(byte[] categoryInstance, int fontEnabled, int userDataCollection, System.Collections.Generic.List<Asn1Object> rootId)
         {
             int i1 = fontEnabled;
             int i2 = fontEnabled;
@@ -175,16 +177,16 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case RegistryTable.outputDisposed:
                         {
-                            AssemblyTree array = new AssemblyTree();
+                            Asn1Sequence array = new Asn1Sequence();
                             rootId.Add(array);
-                            if (bVal0) CloseAspect(categoryInstance, iTemp, tagLen, array.LoadResource);
+                            if (bVal0) CloseAspect(categoryInstance, iTemp, tagLen, array.PublishServer);
                         }
                         break;
                     case RegistryTable.syncObjectToken:
                         {
-                            ControlInfo dictionary = new ControlInfo();
+                            Asn1Set dictionary = new Asn1Set();
                             rootId.Add(dictionary);
-                            if (bVal0) CloseAspect(categoryInstance, iTemp, tagLen, dictionary.LoadResource);
+                            if (bVal0) CloseAspect(categoryInstance, iTemp, tagLen, dictionary.PublishServer);
                         }
                         break;
                     default:
@@ -194,9 +196,9 @@ namespace Mivoza.Pdf.NetStandard
                         // child nodes.
                         if (bVal0 && ((tagId & (RegistryTable)0x80) == (RegistryTable)0x80))
                         {
-                            MenuItemScope ctag = new MenuItemScope((int)tagId & (int)0x0F);
+                            Asn1ContextSpecificSequence ctag = new Asn1ContextSpecificSequence((int)tagId & (int)0x0F);
                             rootId.Add(ctag);
-                            CloseAspect(categoryInstance, iTemp, tagLen, ctag.LoadResource);
+                            CloseAspect(categoryInstance, iTemp, tagLen, ctag.PublishServer);
                         }
                         else
                         {
@@ -205,7 +207,7 @@ namespace Mivoza.Pdf.NetStandard
                             byte[] buffer2 = new byte[i1 - i2];
                             System.Array.Copy(categoryInstance, i2, buffer2, 0, i1 - i2);
 
-                            SolutionType cTag = new SolutionType(buffer2);
+                            Asn1EncodedData cTag = new Asn1EncodedData(buffer2);
                             rootId.Add(cTag);
                         }
 

@@ -6,6 +6,10 @@ namespace Mivoza.Pdf.NetStandard
 	internal enum TreeNodeSerializer
 	{
 		lastVariable,
-		valuesPosition
+		valuesPosition,
+		/// <summary>
+		/// ProcessOptions reads the decompress mode under this name as well.
+		/// </summary>
+		recourseSort = valuesPosition
 	}
 }

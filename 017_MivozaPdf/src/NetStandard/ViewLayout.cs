@@ -35,7 +35,7 @@ internal class ViewLayout
     {
         List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
 
-        if (this.encodingD is PdfSimpleFontEncoding)
+        if (this.encodingD is PackageConverter)
         {
             for (int i = 0; i < textBytes.Length; i++)
             {
@@ -45,7 +45,7 @@ internal class ViewLayout
                 glyphs.Add(item);
             }
         }
-        else if (this.encodingD is PdfPredefinedSimpleEncoding)
+        else if (this.encodingD is PluginAttribute)
         {
             for (int i = 0; i < textBytes.Length; i++)
             {
@@ -70,16 +70,16 @@ internal class ViewLayout
                 glyphs.Add(item);
             }
         }
-        else if (this.encodingD is PdfToUnicodeTableEncoding)
+        else if (this.encodingD is TemplateSerializer)
         {
-            PdfToUnicodeTableEncoding toUnicodeEncoding = (this.encodingD as PdfToUnicodeTableEncoding)!;
+            TemplateSerializer toUnicodeEncoding = (this.encodingD as TemplateSerializer)!;
 
             for (int i = 0; i < textBytes.Length; i++)
             {
                 PdfTextGlyph item = new PdfTextGlyph();
                 // The single-byte code is set first. The two-byte check below can override it when
                 // the table knows the pair, and in that case the second byte is consumed.
-                if (toUnicodeEncoding.IsOneByteCode(textBytes[i]))
+                if (toUnicodeEncoding.SelectAssembly(textBytes[i]))
                 {
                     item.Code = (int)textBytes[i];
                 }
@@ -87,7 +87,7 @@ internal class ViewLayout
                 if (i + 1 < textBytes.Length)
                 {
                     int code2Bytes = (int)textBytes[i] * 256 + (int)textBytes[i + 1];
-                    if (toUnicodeEncoding.IsTwoByteCode(code2Bytes))
+                    if (toUnicodeEncoding.UnregisterPartition(code2Bytes))
                     {
                         i++;
 
@@ -107,7 +107,7 @@ internal class ViewLayout
                 glyphs.Add(item);
             }
         }
-        else if (this.encodingD is PdfPredefinedCMapEncoding || this.encodingD is PdfIdentityHEncoding)
+        else if (this.encodingD is LineType || this.encodingD is MethodList)
         {
             // Codes are read as big-endian byte pairs. An odd trailing byte is dropped, so 5 bytes
             // give 2 glyphs.
@@ -196,7 +196,7 @@ internal class ViewLayout
             // A ToUnicode stream replaces whatever encoding was chosen above, including any
             // Differences already applied. The embedded table always takes priority over names and
             // difference arrays.
-            this.encodingD = new PdfToUnicodeTableEncoding();
+            this.encodingD = new TemplateSerializer(null);
             ParsingCMap(toUnicode);
         }
 
@@ -209,33 +209,33 @@ internal class ViewLayout
         {
             if (isCompositeEncoding)
             {
-                this.encodingD = new PdfWinAnsiSimpleEncoding();
+                this.encodingD = new SolutionDictionary();
             }
             else
             {
-                this.encodingD = PdfWinAnsiSimpleEncoding.Instance;
+                this.encodingD = FunctionQueue.DeployMenuItem;
             }
         }
         else if (encodingName.Value == "/PdfDocEncoding")
         {
             if (isCompositeEncoding)
             {
-                this.encodingD = new PdfDocSimpleEncoding();
+                this.encodingD = new TreeNodeDictionary();
             }
             else
             {
-                this.encodingD = PdfDocSimpleEncoding.Instance;
+                this.encodingD = TreeNodeDictionary.DeployMenuItem;
             }
         }
         else if (encodingName.Value == "/MacRomanEncoding")
         {
             if (isCompositeEncoding)
             {
-                this.encodingD = new PdfMacRomanSimpleEncoding();
+                this.encodingD = new PluginDesigner();
             }
             else
             {
-                this.encodingD = PdfMacRomanSimpleEncoding.Instance;
+                this.encodingD = PluginDesigner.DeployMenuItem;
             }
         }
         else if (encodingName.Value == "/UniGB-UCS2-H" ||
@@ -259,7 +259,7 @@ internal class ViewLayout
         {
             // All of these CMap names, in both horizontal and vertical forms, share the one
             // identity instance, which decodes fixed two-byte codes.
-            this.encodingD = PdfIdentityHEncoding.Instance;
+            this.encodingD = MethodList.CopyCondition;
         }
     }
 
@@ -510,7 +510,7 @@ internal class ViewLayout
                     break;
                 case PdfTokenType.Keyword:
                     // Keywords are compared as text, with the bytes read through WinAnsi.
-                    string token = PdfWinAnsiSimpleEncoding.Instance.GetString(buffer, 0, bytes);
+                    string token = FunctionQueue.DeployMenuItem.DisconnectServer(buffer, 0, bytes);
                     if (token == "beginbfchar")
                     {
                         bfchar = true;
@@ -647,7 +647,7 @@ internal class ViewLayout
                     string unicodeCharacters = new string(chars.ToArray());
 
                     this.encodingD!.AllocateAspect(codeValue, unicodeCharacters);
-                    (this.encodingD as PdfToUnicodeTableEncoding)!.SetCodeLength(codeValue, codeBytesLength[0]);
+                    (this.encodingD as TemplateSerializer)!.UnregisterToolbar(codeValue, codeBytesLength[0]);
 
                     lastValue++;
 
@@ -668,7 +668,7 @@ internal class ViewLayout
                 string unicodeCharacters = new string(charList[index].ToArray());
 
                 this.encodingD!.AllocateAspect(codeValue, unicodeCharacters);
-                (this.encodingD as PdfToUnicodeTableEncoding)!.SetCodeLength(codeValue, codeBytesLength[0]);
+                (this.encodingD as TemplateSerializer)!.UnregisterToolbar(codeValue, codeBytesLength[0]);
             }
         }
     }
@@ -741,7 +741,7 @@ internal class ViewLayout
         {
             string unicodeCharacters = new string(charList[0].ToArray());
             this.encodingD!.AllocateAspect(codedValue[0], unicodeCharacters);
-            (this.encodingD as PdfToUnicodeTableEncoding)!.SetCodeLength(codedValue[0], codeBytesLength[0]);
+            (this.encodingD as TemplateSerializer)!.UnregisterToolbar(codedValue[0], codeBytesLength[0]);
         }
     }
 

@@ -352,6 +352,8 @@ namespace Client.Core.ServiceAccessLayer.Sync
             if (loginResultObj.UseNewSync)
             {
                 Services.Get<ISyncService>().SetUseNewSync();
+                // The new engine's calls need the token, so the credentials are stored before it starts.
+                await Services.Get<CredentialStore>().SetCredentials(credentials);
             }
             // The new scheduler is started on every login, but its result is returned only when
             // the server chose the new sync engine.

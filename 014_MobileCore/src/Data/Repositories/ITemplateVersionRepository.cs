@@ -12,7 +12,7 @@ public interface ITemplateVersionRepository : IRepository
     /// </summary>
     bool Save(TemplateVersionDbo version);
     /// <summary>
-    /// Returns the ids of the versions written.
+    /// Returns the template ids of the versions written.
     /// </summary>
     IEnumerable<Guid> SaveMinimal(IEnumerable<TemplateVersionDbo> versions);
     void Delete(IEnumerable<TemplateVersionId> templateIds);

@@ -67,18 +67,18 @@ namespace Mobile.UI.Common.Managers
             get
             {
                 if (DeviceInfo.Platform == DevicePlatform.Android)
-                    return Platform.android;
+                    return Platform.Android;
                 if (DeviceInfo.Platform == DevicePlatform.iOS)
-                    return Platform.ios;
+                    return Platform.iOS;
                 else
-                    return Platform.unknown;
+                    return Platform.Unknown;
             }
         }
 
         protected override Task<string> generateDeviceToken()
         {
             // Not important in a MAUI client
-            return string.Empty.ToTask();
+            return Task.FromResult(string.Empty);
         }
 
         public override bool IsMAUI => true;
@@ -90,7 +90,7 @@ namespace Mobile.UI.Common.Managers
         public override Task<bool> ClearCookies()
         {
             // We don't store cookies in the current client
-            return false.ToTask();
+            return Task.FromResult(false);
         }
         public override string GetIPAddress()
         {

@@ -10,15 +10,13 @@ using System.Threading.Tasks;
 using Client.Core.ServiceAccessLayer.Files.FileManagementModels;
 using System.IO;
 using Microsoft.Maui.ApplicationModel;
-using Mobile.UI.Common.PlatformSettings;
 using Client.Core.Helpers;
 using Client.Core.BusinessLayer;
-using EntryHelper = Client.Core.BusinessLayer.EntryHelper;
-using InputFile = Client.Core.ServiceAccessLayer.InputFile;
 using Microsoft.Maui.Storage;
 using Mobile.Common.Helpers;
 using MauiFileResult = Microsoft.Maui.Storage.FileResult;
 using Microsoft.Maui.Media;
+using Environment = System.Environment;
 
 namespace Mobile.UI.Common.Managers
 {
@@ -39,7 +37,7 @@ namespace Mobile.UI.Common.Managers
                 try
                 {
                     string sourcePath = await GetDirectoryPath(dir);
-                    string zipLocation = await GetDirectoryPath(GfDirectory.Cache);
+                    string zipLocation = await GetDirectoryPath(GfDirectory.Temp);
                     // The archive is always written into the cache directory, with zipPath taken
                     // as a name relative to it. CreateFromDirectory throws if that file already
                     // exists, so a repeated call with the same name returns false.
@@ -91,7 +89,7 @@ namespace Mobile.UI.Common.Managers
                 {
                     //User canceled
                 }
-            });
+            }, int.MaxValue);
             return fileFromPicker;
         }
 
@@ -102,12 +100,12 @@ namespace Mobile.UI.Common.Managers
         /// a PNG under saveName. The rectangle must lie inside the decoded bitmap, or CreateBitmap
         /// throws.
         /// </summary>
-        public override async Task<string> GetImageClipping(string imageLocation, int x, int y, int w, int h, string saveName, GfDirectory dir = GfDirectory.ImagePath)
+        public override async Task<string> GetImageClipping(string imageLocation, int x, int y, int w, int h, string saveName, GfDirectory dir = GfDirectory.Files)
         {
             BitmapFactory.Options opt = new();
-            // The source is always resolved in ImagePath, and the result is always saved there
+            // The source is always resolved in the Files directory, and the result is always saved there
             // too. The dir argument has no effect on either.
-            var image = BitmapFactory.DecodeFile(await GetFullFilePath(imageLocation, GfDirectory.ImagePath), opt);
+            var image = BitmapFactory.DecodeFile(await GetFullFilePath(imageLocation, GfDirectory.Files), opt);
             Bitmap clipping = Bitmap.CreateBitmap(image, x, y, w, h);
             byte[] bitmapData;
             using (var stream = new MemoryStream())
@@ -117,7 +115,7 @@ namespace Mobile.UI.Common.Managers
                 bitmapData = stream.ToArray();
             }
 
-            var result = await SaveLocalFile(bitmapData, saveName, GfDirectory.ImagePath);
+            var result = await SaveLocalFile(bitmapData, saveName, GfDirectory.Files);
             // The native pixel memory is released only after the save completes. The recycle is
             // skipped for a bitmap that was already recycled.
             if (!image.IsRecycled)
@@ -157,7 +155,7 @@ namespace Mobile.UI.Common.Managers
         public override async Task<string> SaveImageFromPicker(string fileId, FileFromPicker image)
         {
             var fileName = fileId + image.Extension;
-            var destFile = await GetLocalFile(fileName, GfDirectory.ImagePath);
+            var destFile = await GetLocalFile(fileName, GfDirectory.Files);
             // A picked file with a path on disk is copied directly. Otherwise its in-memory bytes
             // are written out. Either way, an existing file with the same name is overwritten.
             if (image.Path != null)
@@ -175,7 +173,7 @@ namespace Mobile.UI.Common.Managers
             // GetLocalFile returns app-specific directory (not accessible to other apps for disposition)
             // Only OpenWith by the gf webview works with this directory
             // In order to send file to Mail/Box/OneDrive, needs to go to public directory
-            System.IO.File.WriteAllBytes((await GetLocalFile(fileName, GfDirectory.ImagePath)).Path, file.Data);
+            System.IO.File.WriteAllBytes((await GetLocalFile(fileName, GfDirectory.Files)).Path, file.Data);
 #pragma warning restore CA1422 // Validate platform compatibility
             return fileName;
         }
@@ -226,7 +224,7 @@ namespace Mobile.UI.Common.Managers
                 }
 
                 //Copy the metadata from the original image to the new file
-                if (GetFileExtension(path) == FileExtension.Jpg)
+                if (GetFileExtension(path) == FileExtension.Jpeg)
                 {
                     List<string> tagsToSave = new () { "GPSLatitude", "GPSLatitudeRef", "GPSLongitude", "GPSLongitudeRef", "DateTimeOriginal" };
                     var sourceMetaData = new ExifInterface(path);
@@ -419,11 +417,11 @@ namespace Mobile.UI.Common.Managers
         /// Opens, or creates, the file in the public downloads folder, so other apps can reach it.
         /// The caller owns the returned stream and must dispose of it.
         /// </summary>
-        public override async Task<Tuple<string, Stream>> GetTargetFileStream(string fileName, string fileExtension)
+        public override async Task<Tuple<string, System.IO.Stream>> GetTargetFileStream(string fileName, string fileExtension)
         {
             string targetPath = await GetFullFilePublicPath(fileName + fileExtension);
             var stream = await LocalStorage.CheckExistsAsync(targetPath) != ExistenceCheckResult.NotFound ? await LocalStorage.GetFileAsync(targetPath) : await LocalStorage.CreateFileAsync(targetPath, CreationCollisionOption.ReplaceExisting);
-            return new Tuple<string,Stream>(targetPath, await stream.OpenAsync(StandardStorage.FileAccess.ReadWrite));
+            return new Tuple<string,System.IO.Stream>(targetPath, await stream.OpenAsync(StandardStorage.FileAccess.ReadWrite));
 
         }
 
@@ -450,7 +448,7 @@ namespace Mobile.UI.Common.Managers
         /// PNGs are kept lossless. Everything else is re-encoded as JPEG at the configured quality.
         /// The stream is rewound so callers can read it from the start.
         /// </summary>
-        public override async Task<Stream> GetBitmapStream(string path, FileExtension fileExtension)
+        public override async Task<System.IO.Stream> GetBitmapStream(string path, FileExtension fileExtension)
         {
             //For now, compress the image on android to save image space and upload time
             using (var stream = BitmapFactory.DecodeFile(path))

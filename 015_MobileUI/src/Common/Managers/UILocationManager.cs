@@ -1,6 +1,5 @@
 using Client.Core.ServiceAccessLayer;
 using Microsoft.Maui.Devices.Sensors;
-using Mobile.UI.Common.PlatformSettings;
 using Client.Core.Helpers;
 using Client.Core.BusinessLayer;
 using MauiGeoLocation = Microsoft.Maui.Devices.Sensors.Location;

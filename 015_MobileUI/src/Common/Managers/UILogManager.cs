@@ -6,14 +6,10 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Mobile.UI.Common.PlatformSettings;
 using System.Collections.Generic;
 using System;
-using Client.Core.ServiceAccessLayer.API;
-using Client.Core.ServiceAccessLayer.API.Body;
 using Microsoft.Maui.Networking;
 using Mobile.UI.Platforms.Android.Common;
-using static Mobile.UI.Common.PlatformSettings.Network;
 
 namespace Mobile.UI.Common.Managers
 {

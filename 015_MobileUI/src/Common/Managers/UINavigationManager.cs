@@ -48,16 +48,16 @@ namespace Mobile.UI.Common.Managers
                         // navigation does not return to the page being left.
                         UriHelper.NavigateTo("login", false, true);
                         break;
-                    case Page.LoginWithSync:
+                    case Page.Syncing:
                         UriHelper.NavigateTo("loginsync", false, true);
                         break;
                     case Page.Tour:
                         UriHelper.NavigateTo("tour", false, true);
                         break;
-                    case Page.NewSignup:
+                    case Page.TourNewSignup:
                         UriHelper.NavigateTo("newsignup", false, true);
                         break;
-                    case Page.GettingStarted:
+                    case Page.TourGettingStarted:
                         UriHelper.NavigateTo("gettingstarted", false, true);
                         break;
                     case Page.TourComplete:
@@ -73,10 +73,10 @@ namespace Mobile.UI.Common.Managers
                         UriHelper.NavigateTo("recents", false, true);
                         break;
 
-                    case Page.Templates:
+                    case Page.TemplateList:
                         UriHelper.NavigateTo("templates", false, true);
                         break;
-                    case Page.TemplatesInFolder:
+                    case Page.TemplateListInFolder:
                         UriHelper.NavigateTo("templatesinfolder", false, true);
                         break;
 
@@ -101,7 +101,7 @@ namespace Mobile.UI.Common.Managers
                     case Page.FormTransfer:
                         UriHelper.NavigateTo($"formtransfer", false, true);
                         break;
-                    case Page.FormShare:
+                    case Page.Share:
                         UriHelper.NavigateTo($"formshare", false, true);
                         break;
                 }

@@ -1,5 +1,5 @@
 using Client.Core.Helpers;
-using Client.Core.Helpers.Colors;
+using static Client.Core.Helpers.Colors;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Mobile.UI.Common;
@@ -117,12 +117,12 @@ namespace Mobile.UI.Components.SVG
         protected override void OnParametersSet()
         {
             // The style is built once per parameter set and shared by every line and ellipse.
-            style = $"stroke-opacity:{ForegroundColor.GetOpacity().ToInvariantCultureString()};stroke-width:{lineWidth};";
+            style = $"stroke-opacity:{GetOpacity(ForegroundColor).ToInvariantCultureString()};stroke-width:{lineWidth};";
 
             if (DisplayType == Filled)
-                style += $"stroke:none;fill:#{ForegroundColor.RGBATo6DigitHex()};fill-opacity:{ForegroundColor.GetOpacity().ToInvariantCultureString()};";
+                style += $"stroke:none;fill:#{RGBATo6DigitHex(ForegroundColor)};fill-opacity:{GetOpacity(ForegroundColor).ToInvariantCultureString()};";
             else
-                style += "stroke:#" + ForegroundColor.RGBATo6DigitHex() + ";fill:transparent;";
+                style += "stroke:#" + RGBATo6DigitHex(ForegroundColor) + ";fill:transparent;";
 
             adjustedWidth = this.Width;
             adjustedHeight = this.Height;

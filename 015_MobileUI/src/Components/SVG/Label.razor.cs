@@ -1,5 +1,5 @@
 using Client.Core.Helpers;
-using Client.Core.Helpers.Colors;
+using static Client.Core.Helpers.Colors;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Mobile.UI.Common;
@@ -62,8 +62,8 @@ namespace Mobile.UI.Components.SVG
 
         protected override void OnParametersSet()
         {
-            foregroundColor = $"#{ForegroundColor.RGBATo6DigitHex()}";
-            foregroundColorOpacity = ForegroundColor.GetOpacity();
+            foregroundColor = $"#{RGBATo6DigitHex(ForegroundColor)}";
+            foregroundColorOpacity = (float)GetOpacity(ForegroundColor);
 
             // Padding is used here without a null check, unlike in Image.
             double adjustedW = Width - Padding.Left - Padding.Right;

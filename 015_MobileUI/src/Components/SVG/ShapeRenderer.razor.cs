@@ -1,4 +1,4 @@
-using Client.Core.Helpers.Colors;
+using static Client.Core.Helpers.Colors;
 using Client.Core.Helpers;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -34,8 +34,8 @@ namespace Mobile.UI.Components.SVG
                         builder.AddAttribute(3, "y1", points[i - 1].Y.ToInvariantCultureString());
                         builder.AddAttribute(4, "x2", points[i].X.ToInvariantCultureString());
                         builder.AddAttribute(5, "y2", points[i].Y.ToInvariantCultureString());
-                        builder.AddAttribute(6, "stroke", "#" + polyline.Stroke.RGBATo6DigitHex());
-                        builder.AddAttribute(7, "stroke-opacity", polyline.Stroke.GetOpacity().ToInvariantCultureString());
+                        builder.AddAttribute(6, "stroke", "#" + RGBATo6DigitHex(polyline.Stroke));
+                        builder.AddAttribute(7, "stroke-opacity", GetOpacity(polyline.Stroke).ToInvariantCultureString());
                         builder.AddAttribute(8, "stroke-width", polyline.StrokeThickness.ToInvariantCultureString());
                         builder.CloseElement();
                     }

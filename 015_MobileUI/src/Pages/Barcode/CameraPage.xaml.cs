@@ -8,6 +8,9 @@ using DrabeRia.Common.Contracts.Shared.Types;
 using Mobile.UI.Common;
 using SkiaSharp.Views.Maui;
 using Newtonsoft.Json;
+using Environment = System.Environment;
+using Microsoft.Maui.Graphics;
+using Microsoft.Maui.Controls;
 
 namespace Mobile.UI.Pages.Barcode;
 
@@ -158,12 +161,12 @@ public partial class CameraPage : ContentPage
     FieldView? GetNextBarcodeField(FieldView fieldView)
     {
         // next field in form
-        var nextField = fieldView.GetNextFieldView(NextFieldType.ByCurrent);
+        var nextField = fieldView.GetNextFieldView(NextFieldType.Tab);
         if (nextField is not null && nextField.FieldType is FieldType.Barcode) {
             return nextField;
         }
         // next field to focus
-        nextField = fieldView.GetNextFieldView(NextFieldType.ByFocus);
+        nextField = fieldView.GetNextFieldView(NextFieldType.Return);
         if (nextField is not null && nextField.FieldType is FieldType.Barcode) {
             return nextField;
         }

@@ -16,6 +16,7 @@ using Microsoft.Maui.Devices;
 using System.Collections.Concurrent;
 using Client.Core.BusinessLayer.FormLayer.ViewModels;
 using Mobile.Common.Enums;
+using Permissions = Microsoft.Maui.ApplicationModel.Permissions;
 
 
 namespace Mobile.UI.Pages.Barcode;

@@ -14,6 +14,7 @@ using Client.Core.ViewModels;
 using Mobile.Common.Enums;
 using Mobile.Common.Helpers;
 using NavigationManager = Client.Core.BusinessLayer.NavigationManager;
+using Permissions = Mobile.Common.Enums.Permissions;
 
 namespace Mobile.UI.Pages.FormDetails
 {
@@ -21,7 +22,7 @@ namespace Mobile.UI.Pages.FormDetails
 	{
 		#region Variables
 
-        List<Grouping<string, FormLayer.FormHistoryItem>> formHistory = new();
+        List<Grouping<string, Client.Core.BusinessLayer.FormLayer.FormHistoryItem>> formHistory = new();
 		FormViewModel form;
 		bool formNameEditable = false;
 		bool canSetFormTags = false;
@@ -34,16 +35,16 @@ namespace Mobile.UI.Pages.FormDetails
 		#region Overrides
 		protected override void OnInitialized()
 		{
-			var pageParams = navigationManager.GetPageParameters(NavigationManager.Page.FormDetail) as FormDetailParams;
+			var pageParams = navigationManager.GetPageParameters(NavigationManager.Page.FormDetails) as FormDetailParams;
 			form = pageParams.Form;
 
 			// Permissions
 			var assignedToMe = form.EmployeeId != null ? credentialStore.CurrentUser.Id == form.EmployeeId : false;
-			formNameEditable = permissionManager.HasPermission(Permissions.EditOwnFormName) && assignedToMe;
-			canSetFormTags = permissionManager.HasPermission(Permissions.SetFormTags) && assignedToMe;
+			formNameEditable = permissionManager.HasPermission(Permissions.FormRename) && assignedToMe;
+			canSetFormTags = permissionManager.HasPermission(Permissions.FormTags) && assignedToMe;
 			// Unlike the other two, creating tags doesn't depend on assignment; it only decides
 			// whether the autocomplete accepts free text as a value.
-			canCreateTags = permissionManager.HasPermission(Permissions.CreateTags);
+			canCreateTags = permissionManager.HasPermission(Permissions.TagCreate);
 			formName = form.Name;
 
 			// Created
@@ -81,7 +82,7 @@ namespace Mobile.UI.Pages.FormDetails
 		#endregion
 
         #region Tags
-		async Task<IEnumerable<string>> SearchTags(string value)
+		async Task<IEnumerable<string>> SearchTags(string value, CancellationToken token)
 			=> await Task.Run(() => formManager.GetTags(value ?? "", 50));
 
 		string addTagInputValue;
@@ -103,7 +104,7 @@ namespace Mobile.UI.Pages.FormDetails
 			Threads.InvokeToWorkerThread(async () =>
 			{
 				var result = await formManager.AddTag(form, tagName);
-				if (result.ReturnStatus == Result.OK)
+				if (result.ReturnStatus == Result.Success)
 				{
 					Threads.InvokeToUIThread(StateHasChanged);
 				}
@@ -115,7 +116,7 @@ namespace Mobile.UI.Pages.FormDetails
 			});
 		}
 
-		void RemoveTag(MudChip chip)
+		void RemoveTag(MudChip<string> chip)
 		{
 			// Each chip's Tag holds the TagDef it was rendered from, so the cast matches the
 			// markup.

@@ -17,7 +17,7 @@ public partial class MissingRequiredFieldsButton : IAsyncDisposable
     private IJSRuntime JSRuntime { get; set; } = default!;
 
     [Parameter] public bool HasClickedComplete { get; set; }
-    [Parameter] public FormView Form { get; set; } = default!;
+    [Parameter] public Client.Core.BusinessLayer.FormLayer.ViewModels.FormView Form { get; set; } = default!;
     [Parameter] public Action SwitchToFormView { get; set; } = default!;
     [Parameter] public Action SwitchToListView { get; set; } = default!;
 

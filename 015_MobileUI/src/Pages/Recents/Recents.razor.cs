@@ -14,6 +14,7 @@ using NavigationManager = Client.Core.BusinessLayer.NavigationManager;
 namespace Mobile.UI.Pages.Recents
 {
     [Route("/recents")]
+    [Route("/forms")]
     public class RecentsList : ComponentBase, IDisposable
     {    
         #region [ Injected Properties] 
@@ -333,8 +334,8 @@ namespace Mobile.UI.Pages.Recents
         }
         private void BuildTemplateClicked()
         {
-            userTrackingManager.TrackEvent(UserTrackingEvent.Recents_TemplatesEmptystateButtonPressed, null);
-            navigationManager.GoToPage(NavigationManager.Page.TemplatesAll);
+            userTrackingManager.TrackEvent(UserTrackingEvent.MobileTourEmptyStateClicked, null);
+            navigationManager.GoToPage(NavigationManager.Page.TemplateList);
         }
 
         #endregion

@@ -137,8 +137,8 @@ public class Search : ComponentBase, IDisposable
             builder.OpenComponent<MudSwitch<bool>>(52);
             builder.AddComponentParameter(53, "Label", JargonManager.SEARCH_INCLUDEREMOTE);
             builder.AddComponentParameter(54, "Color", MudBlazor.Color.Primary);
-            builder.AddComponentParameter(55, "Checked", IncludeRemote);
-            builder.AddComponentParameter(56, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => IncludeRemote = value));
+            builder.AddComponentParameter(55, "Value", IncludeRemote);
+            builder.AddComponentParameter(56, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => IncludeRemote = value));
             builder.CloseComponent();
             builder.CloseElement();
         }

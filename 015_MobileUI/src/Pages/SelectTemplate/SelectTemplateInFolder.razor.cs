@@ -14,6 +14,7 @@ using NavigationManager = Client.Core.BusinessLayer.NavigationManager;
 namespace Mobile.UI.Pages.SelectTemplate
 {
 	[Route( "/templatesinfolder" )]
+	[Route( "/templates" )]
 	public class SelectTemplateInFolder : ComponentBase , IDisposable
 	{
 		/// <summary>
@@ -150,7 +151,7 @@ namespace Mobile.UI.Pages.SelectTemplate
 
 		protected override void OnInitialized()
 		{
-			SelectTemplateInFolderParams parameters = navigationManager.GetPageParameters( NavigationManager.Page.TemplatesInFolder ) as SelectTemplateInFolderParams;
+			SelectTemplateInFolderParams parameters = navigationManager.GetPageParameters( NavigationManager.Page.TemplateListInFolder ) as SelectTemplateInFolderParams;
 
 			selectedFolder = parameters.Folder;
 			folderItems = parameters.Folder?.Items;

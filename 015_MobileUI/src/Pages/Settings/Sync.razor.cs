@@ -143,21 +143,22 @@ namespace Mobile.UI.Pages.Settings {
         /// </summary>
         private void SyncClicked() {
             Threads.InvokeToWorkerThread(() => {
-                syncManager.StartBackgroundSync(SyncManager.SyncType.Retry, true);
+                syncManager.StartBackgroundSync(SyncManager.SyncType.Manual, true);
             });
         }
 
         /// <summary>
-        /// Failed is red, Warning is orange, InProgress is yellow, and any other state, including
+        /// SyncFail is red, SyncOffline and SyncWiFiOnly are orange, SyncInProgress is yellow, and any other state, including
         /// ones added later, shows the primary teal.
         /// </summary>
         private string SyncStatusColor() {
             switch (SyncStatus.Detail.Status) {
-                case Common.Enums.SyncStatusStates.Failed:
+                case SyncStatusStates.SyncFail:
                     return "#d24d57";  // errorStatusColor
-                case Common.Enums.SyncStatusStates.Warning:
+                case SyncStatusStates.SyncOffline:
+                case SyncStatusStates.SyncWiFiOnly:
                     return "#ff7a47";  // warningStatusColor
-                case Common.Enums.SyncStatusStates.InProgress:
+                case SyncStatusStates.SyncInProgress:
                     return "#f7da61";  // secondStatusColor
                 default:
                     return "#29d6c7";  // priStatusColor

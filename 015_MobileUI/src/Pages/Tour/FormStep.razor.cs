@@ -43,10 +43,10 @@ public class FormStep : ComponentBase
         builder.OpenComponent<MudCheckBox<bool>>(13);
         builder.AddComponentParameter(14, "Class", "formstep-checkbox");
         builder.AddComponentParameter(15, "Color", MudBlazor.Color.Secondary);
-        builder.AddComponentParameter(16, "Checked", _isChecked);
+        builder.AddComponentParameter(16, "Value", _isChecked);
         // The callback is created with this component as receiver, so each change re-renders it
         // and swaps the button below.
-        builder.AddComponentParameter(17, "CheckedChanged", EventCallback.Factory.Create<bool>(this, CheckBoxCheckedChanged));
+        builder.AddComponentParameter(17, "ValueChanged", EventCallback.Factory.Create<bool>(this, CheckBoxCheckedChanged));
         builder.AddComponentParameter(18, "Disabled", false);
         builder.AddComponentParameter(19, "Size", MudBlazor.Size.Small);
         builder.AddComponentParameter(20, "Dense", true);
@@ -95,9 +95,9 @@ public class FormStep : ComponentBase
         // The tour is marked complete before navigating away, and the skip is recorded first.
         Threads.InvokeToWorkerThread(() =>
         {
-            userTrackingManager.TrackEvent(UserTrackingEvent.TourMobileSkipped);
+            userTrackingManager.TrackEvent(UserTrackingEvent.MobileTourFormSkipped);
             credentialStore.TourComplete = true;
-            navigationManager.GoToPage(NavigationManager.Page.MeasurementGroupForm);
+            navigationManager.GoToPage(NavigationManager.Page.FormList);
         });
     }
 

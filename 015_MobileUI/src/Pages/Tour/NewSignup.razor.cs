@@ -87,11 +87,11 @@ public class NewSignup : ComponentBase
         builder.OpenComponent<MudCheckBox<bool>>(28);
         builder.AddComponentParameter(29, "Class", "newsignup-checkbox");
         builder.AddComponentParameter(30, "Color", Color.Secondary);
-        // The checked state is passed in one way and updated through CheckedChanged. Because the
+        // The checked state is passed in one way and updated through ValueChanged. Because the
         // callback is created with this component as receiver, the page re-renders after the
         // handler runs, which is what makes the buttons appear.
-        builder.AddComponentParameter(31, "Checked", _isChecked);
-        builder.AddComponentParameter(32, "CheckedChanged", EventCallback.Factory.Create<bool>(this, CheckBoxCheckedChanged));
+        builder.AddComponentParameter(31, "Value", _isChecked);
+        builder.AddComponentParameter(32, "ValueChanged", EventCallback.Factory.Create<bool>(this, CheckBoxCheckedChanged));
         builder.AddComponentParameter(33, "Disabled", false);
         builder.AddComponentParameter(34, "Dense", true);
         builder.AddComponentParameter(35, "Label", JargonManagerContent.TOUR_NEWSIGNUP_CHECKBOXLABEL);

@@ -106,7 +106,7 @@ public class TourStep : ComponentBase
         // move to the form list. This order means the next screen already sees the tour as done.
         Threads.InvokeToWorkerThread(() =>
         {
-            userTrackingManager.TrackEvent(UserTrackingEvent.DemoFormExited);
+            userTrackingManager.TrackEvent(UserTrackingEvent.MobileTourFormSkipped);
 
             // Persist flags
             credentialStore.TourComplete = true;

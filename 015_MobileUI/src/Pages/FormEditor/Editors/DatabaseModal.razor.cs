@@ -11,7 +11,6 @@ using Microsoft.AspNetCore.Components.Web.Virtualization;
 using MudBlazor;
 using Client.Core.BusinessLayer;
 using Client.Core.BusinessLayer.Calculation;
-using Client.Core.BusinessLayer.Controls;
 using Mobile.UI.Common;
 using Mobile.UI.Components;
 using Mobile.UI.Components.Modal;

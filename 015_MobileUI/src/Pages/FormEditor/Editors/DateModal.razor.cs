@@ -7,7 +7,6 @@ namespace Mobile.UI.Pages.FormEditor.Editors;
 
 using Client.Core.BusinessLayer.FormLayer.ValuesTypes;
 using Client.Core.Helpers;
-using Client.Core.ViewModels.FormEditing.EditControls;
 using Mobile.UI.Common;
 using Mobile.UI.Components.Modal;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -10,6 +10,7 @@ using DrabeRia.Common.Contracts.Shared.Types;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Mobile.UI.Common;
+using Microsoft.Maui.Controls;
 
 namespace Mobile.UI.Pages.FormEditor.Editors
 {
@@ -65,11 +66,11 @@ namespace Mobile.UI.Pages.FormEditor.Editors
             // signing methods leave the index at 0.
             switch (signatureHelper.SigningMethod)
             {
-                case SigningMethod.None:
+                case SigningMethod.Draw:
                     selectedTabIndex = 1;
                     break;
 
-                case SigningMethod.Text:
+                case SigningMethod.Type:
                     selectedTabIndex = 0;
                     break;
             }
@@ -88,7 +89,7 @@ namespace Mobile.UI.Pages.FormEditor.Editors
             var pageSize = WindowHelper.SafeAreaPageSize;
             // Horizontal room is the page width minus 32, capped at 300 for initials and 800 for
             // signatures. On a 1000-wide page a signature gets 800 and initials get 300.
-            var maxWidth = Math.Min((float)pageSize.Width - 32, FieldView.FieldType == FieldType.Initials ? 300 : 800);
+            var maxWidth = Math.Min((float)pageSize.Width - 32, FieldView.FieldType == FieldType.eSignatureInitials ? 300 : 800);
             // 117 and 120 are taken off the page height before the aspect ratio is applied.
             var maxHeight = (float)pageSize.Height - 117 - 120;
             var pt = Drawing.CalculateMaxSizeWithAspectRatio(maxWidth, maxHeight, signatureHelper.AspectRatio);
@@ -106,15 +107,15 @@ namespace Mobile.UI.Pages.FormEditor.Editors
         private void OnSelectedTab(int selectedTab)
         {
             selectedTabIndex = selectedTab;
-            // Draw maps to SigningMethod.None, the same value that selects the Draw tab on open.
+            // Draw maps to SigningMethod.Draw, the same value that selects the Draw tab on open.
             switch (selectedTab)
             {
                 case 0:
-                    signatureHelper.SetSigningMethod(SigningMethod.Text);
+                    signatureHelper.SetSigningMethod(SigningMethod.Type);
                     break;
                 
                 case 1:
-                    signatureHelper.SetSigningMethod(SigningMethod.None);
+                    signatureHelper.SetSigningMethod(SigningMethod.Draw);
                     break;
             }
             

@@ -33,7 +33,7 @@ public class LocationMapModal : ComponentBase, IDisposable
     private Location location;
     private Client.Core.DataAccessLayer.File file;
     private int? zoom = null;
-    private GPSMapType mapType = GPSMapType.None;
+    private GPSMapType mapType = GPSMapType.none;
     private string error;
 
     [Inject]
@@ -174,21 +174,21 @@ public class LocationMapModal : ComponentBase, IDisposable
                 typeGroup.OpenComponent<MudButton>(64);
                 typeGroup.AddComponentParameter(65, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, RoadMapTypeClicked));
                 typeGroup.AddComponentParameter(66, "Color", Color.Primary);
-                typeGroup.AddComponentParameter(67, "Variant", mapType == GPSMapType.Road ? Variant.Filled : Variant.Outlined);
+                typeGroup.AddComponentParameter(67, "Variant", mapType == GPSMapType.roadmap ? Variant.Filled : Variant.Outlined);
                 typeGroup.AddAttribute(68, "ChildContent", (RenderFragment)(road => road.AddContent(69, JargonManager.GPS_MAP)));
                 typeGroup.CloseComponent();
                 typeGroup.AddMarkupContent(70, " ");
                 typeGroup.OpenComponent<MudButton>(71);
                 typeGroup.AddComponentParameter(72, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, HybridMapTypeClicked));
                 typeGroup.AddComponentParameter(73, "Color", Color.Primary);
-                typeGroup.AddComponentParameter(74, "Variant", mapType == GPSMapType.Hybrid ? Variant.Filled : Variant.Outlined);
+                typeGroup.AddComponentParameter(74, "Variant", mapType == GPSMapType.hybrid ? Variant.Filled : Variant.Outlined);
                 typeGroup.AddAttribute(75, "ChildContent", (RenderFragment)(hybrid => hybrid.AddContent(76, JargonManager.GPS_SAT)));
                 typeGroup.CloseComponent();
                 typeGroup.AddMarkupContent(77, " ");
                 typeGroup.OpenComponent<MudButton>(78);
                 typeGroup.AddComponentParameter(79, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, TerrainMapTypeClicked));
                 typeGroup.AddComponentParameter(80, "Color", Color.Primary);
-                typeGroup.AddComponentParameter(81, "Variant", mapType == GPSMapType.Terrain ? Variant.Filled : Variant.Outlined);
+                typeGroup.AddComponentParameter(81, "Variant", mapType == GPSMapType.terrain ? Variant.Filled : Variant.Outlined);
                 typeGroup.AddAttribute(82, "ChildContent", (RenderFragment)(terrain => terrain.AddContent(83, JargonManager.GPS_TER)));
                 typeGroup.CloseComponent();
             }));
@@ -324,9 +324,9 @@ public class LocationMapModal : ComponentBase, IDisposable
     /// </summary>
     private async Task GetAndSetGPSCoordinates(bool forceNew = false)
     {
-        if (mapType == GPSMapType.None)
+        if (mapType == GPSMapType.none)
         {
-            mapType = GPSMapType.Road;
+            mapType = GPSMapType.roadmap;
         }
 
         error = null;
@@ -389,19 +389,19 @@ public class LocationMapModal : ComponentBase, IDisposable
 
     private async Task RoadMapTypeClicked()
     {
-        mapType = GPSMapType.Road;
+        mapType = GPSMapType.roadmap;
         await GetAndSetGPSCoordinates();
     }
 
     private async Task HybridMapTypeClicked()
     {
-        mapType = GPSMapType.Hybrid;
+        mapType = GPSMapType.hybrid;
         await GetAndSetGPSCoordinates();
     }
 
     private async Task TerrainMapTypeClicked()
     {
-        mapType = GPSMapType.Terrain;
+        mapType = GPSMapType.terrain;
         await GetAndSetGPSCoordinates();
     }
 

@@ -77,7 +77,7 @@ public class SignatureModal : ComponentBase, IDisposable
         builder.AddAttribute(15, "class", "signature-area");
         builder.AddAttribute(16, CssScope);
         // The text input appears only in typed mode. The iframe below is rendered in both modes.
-        if (signatureHelper.SigningMethod == SigningMethod.TextFont)
+        if (signatureHelper.SigningMethod == SigningMethod.Type)
         {
             builder.OpenElement(17, "div");
             builder.AddAttribute(18, "class", "text-wrapper");
@@ -108,7 +108,7 @@ public class SignatureModal : ComponentBase, IDisposable
         builder.AddAttribute(36, "class", "button-wrapper");
         builder.AddAttribute(37, CssScope);
         // In typed mode the button opens font selection. In drawn mode it clears the drawing.
-        if (signatureHelper.SigningMethod == SigningMethod.TextFont)
+        if (signatureHelper.SigningMethod == SigningMethod.Type)
         {
             builder.OpenElement(38, "button");
             builder.AddAttribute(39, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, SelectFontClicked));
@@ -159,8 +159,8 @@ public class SignatureModal : ComponentBase, IDisposable
             tabs = [ JargonManager.SIGNATURE_TYPE, JargonManager.SIGNATURE_DRAW ];
             switch (signatureHelper.SigningMethod)
             {
-                case SigningMethod.TextFont: selectedTabIndex = 0; break;
-                case SigningMethod.Drawn: selectedTabIndex = 1; break;
+                case SigningMethod.Type: selectedTabIndex = 0; break;
+                case SigningMethod.Draw: selectedTabIndex = 1; break;
             }
         }
         // Subscribe before sizing so that no iframe message is missed. Both subscriptions are
@@ -204,8 +204,8 @@ public class SignatureModal : ComponentBase, IDisposable
         selectedTabIndex = selectedTab;
         switch (selectedTab)
         {
-            case 0: signatureHelper.SetSigningMethod(SigningMethod.TextFont); break;
-            case 1: signatureHelper.SetSigningMethod(SigningMethod.Drawn); break;
+            case 0: signatureHelper.SetSigningMethod(SigningMethod.Type); break;
+            case 1: signatureHelper.SetSigningMethod(SigningMethod.Draw); break;
         }
         StateHasChanged();
     }

@@ -104,7 +104,7 @@ public class FormView : ComponentBase, IAsyncDisposable {
     				__builder.OpenComponent<MudBlazor.MudButtonGroup>(16);
     				__builder.AddComponentParameter(17, "Color", (object)(MudBlazor.Color.Secondary));
     				__builder.AddComponentParameter(18, "Variant", (object)(MudBlazor.Variant.Filled));
-    				__builder.AddComponentParameter(19, "VerticalAlign", (object)(true));
+    				__builder.AddComponentParameter(19, "Vertical", (object)(true));
     				__builder.AddAttribute(20, "ChildContent", (RenderFragment)((__builder2) => {
           __builder2.OpenComponent<MudBlazor.MudButton>(21);
           __builder2.AddComponentParameter(22, "OnClick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, ZoomIn));

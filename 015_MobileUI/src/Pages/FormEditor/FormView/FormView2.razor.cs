@@ -4,7 +4,6 @@ using Client.Core.BusinessLayer.Calculation;
 using Client.Core.BusinessLayer.FormLayer.Drawing;
 using Client.Core.BusinessLayer.FormLayer.ValuesTypes;
 using Client.Core.BusinessLayer.FormLayer.ViewModels;
-using Client.Core.BusinessLayer.FormLayer.ViewModels.IndividualFields;
 using Client.Core.DataAccessLayer;
 using Client.Core.Helpers;
 using DrabeRia.Common.Contracts.Shared.Types;
@@ -21,6 +20,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using PointF = DrabeRia.Common.PdfGenerator.Core.Models.PointF;
+using RectF = DrabeRia.Common.PdfGenerator.Core.Models.RectF;
 
 namespace Mobile.UI.Pages.FormEditor.FormView
 {

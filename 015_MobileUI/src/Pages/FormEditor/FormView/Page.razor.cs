@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
 using Mobile.UI.Common;
 using Mobile.UI.Pages.FormEditor.FormView.Fields;
+using Platform = Client.Core.ServiceAccessLayer.Platform;
 
 namespace Mobile.UI.Pages.FormEditor.FormView
 {
@@ -97,7 +98,6 @@ namespace Mobile.UI.Pages.FormEditor.FormView
             switch (field.FieldType)
             {
                 case FieldType.CheckBox:
-                case FieldType.RadioButton:
                     AddField<CheckBoxField>(builder, 10, field);
                     break;
                 case FieldType.AutoNumber:
@@ -127,14 +127,14 @@ namespace Mobile.UI.Pages.FormEditor.FormView
                 case FieldType.Signature:
                     AddField<SignatureField>(builder, 28, field);
                     break;
-                case FieldType.ESignature:
-                case FieldType.ESignatureInitials:
+                case FieldType.eSignature:
+                case FieldType.eSignatureInitials:
                     AddField<ESignField>(builder, 30, field);
                     break;
                 case FieldType.Sketch:
                     AddField<SketchField>(builder, 32, field);
                     break;
-                case FieldType.Location:
+                case FieldType.GPS:
                     // A DisplayType of 0 selects the map view. Any other value falls back to the
                     // text view.
                     if (field.DisplayType == 0)
@@ -176,7 +176,7 @@ namespace Mobile.UI.Pages.FormEditor.FormView
                 case FieldType.DropDown:
                     AddField<DropDownField>(builder, 54, field);
                     break;
-                case FieldType.Text:
+                case FieldType.TextBox:
                 case FieldType.Number:
                     // On iOS, Text and Number fields use a contenteditable element. All other
                     // platforms use a plain input.
@@ -188,8 +188,6 @@ namespace Mobile.UI.Pages.FormEditor.FormView
                     {
                         AddField<InputField>(builder, 58, field);
                     }
-                    break;
-                case FieldType.Label:
                     break;
             }
         }
@@ -233,7 +231,7 @@ namespace Mobile.UI.Pages.FormEditor.FormView
 
             switch (fieldView.FieldType)
             {
-                case FieldType.Text:
+                case FieldType.TextBox:
                 case FieldType.TextArea:
                 case FieldType.Number:
                     return false;

@@ -135,7 +135,7 @@ namespace Mobile.UI.Pages.FormEditor.ListView
             builder.OpenComponent<MudTabs>(0);
             builder.AddComponentParameter(1, "Elevation", 4);
             builder.AddComponentParameter(2, "Style", "z-index:1;");
-            builder.AddComponentParameter(3, "DisableSliderAnimation", true);
+            builder.AddComponentParameter(3, "SliderAnimation", false);
             builder.AddComponentParameter(4, "ActivePanelIndex", ActivePanelIndex);
             builder.AddComponentParameter(5, "ActivePanelIndexChanged", EventCallback.Factory.Create<int>(this, (int value) => { ActivePanelIndex = value; }));
             builder.AddAttribute(6, "ChildContent", (RenderFragment)(childContent =>

@@ -26,9 +26,9 @@ public partial class PositionView : ComponentBase, IDisposable
 	{
 		FieldType.CheckBoxGroup, FieldType.Database,
 		FieldType.Date, FieldType.DateTime,
-		FieldType.DropDown, FieldType.Location,
+		FieldType.DropDown, FieldType.GPS,
 		FieldType.Image, FieldType.Signature,
-		FieldType.CorrectiveAction, FieldType.VerificationAction,
+		FieldType.eSignature, FieldType.eSignatureInitials,
 		FieldType.Time
 	};
 	public static List<FieldType> FieldTypesAllowedToExpand = new()

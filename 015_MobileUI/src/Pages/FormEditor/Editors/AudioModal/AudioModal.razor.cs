@@ -20,6 +20,7 @@ using StandardStorage;
 using System.ComponentModel;
 using System.Globalization;
 using ModalComponent = Mobile.UI.Components.Modal.Modal;
+using File = System.IO.File;
 
 namespace Mobile.UI.Pages.FormEditor.Editors.AudioModal
 {
@@ -164,7 +165,7 @@ namespace Mobile.UI.Pages.FormEditor.Editors.AudioModal
             builder.AddAttribute(2, "ChildContent", (RenderFragment)(headerBuilder =>
             {
                 // Clear is offered only when the field can be edited and a clip exists.
-                if (FieldView.FieldValueViewModel.FieldState == FieldStates.Editable && AudioValueHasName)
+                if (FieldView.FieldValueViewModel.FieldState == FieldStates.Enabled && AudioValueHasName)
                 {
                     RenderMudButton(headerBuilder, 0, ClearRecording, MudBlazor.Color.Primary, Variant.Text, JargonManager.AUDIO_FIELD_CLEAR_RECORDING);
                 }
@@ -400,7 +401,7 @@ namespace Mobile.UI.Pages.FormEditor.Editors.AudioModal
 
         protected override async Task OnInitializedAsync()
         {
-            fileDirectory = await fileManager.GetDirectoryPath(GfDirectory.Private);
+            fileDirectory = await fileManager.GetDirectoryPath(GfDirectory.Files);
             FieldView.FieldValueViewModel.PropertyChanged += FieldValueViewModel_PropertyChanged;
             UpdateValue();
 
@@ -410,7 +411,7 @@ namespace Mobile.UI.Pages.FormEditor.Editors.AudioModal
 
             userTrackingManager.TrackEvent(UserTrackingEvent.AudioFieldOpened, new Dictionary<string, object>
             {
-                { "view", formManager.CurrentForm?.CurrentView == FormManager.FormViewType.List ? "List View" : "Form View"},
+                { "view", formManager.CurrentForm?.CurrentView == FormManager.FormViewType.ListView ? "List View" : "Form View"},
                 { "templateId", FieldView?.FieldValueViewModel?.ParentForm?.TemplateId },
                 { "templateName", FieldView?.FieldValueViewModel?.ParentForm?.Template?.Name },
                 { "formId", FieldView?.FieldValueViewModel?.ParentForm?.Id },
@@ -539,9 +540,9 @@ namespace Mobile.UI.Pages.FormEditor.Editors.AudioModal
             // recorder wrote. As long as this id differs from the field's stored FileId,
             // IsNewRecording stays true.
             audioValue = new AudioValue() { Name = recordingName, Length = recordingLength, FileId = fileId };
-            userTrackingManager.TrackEvent(UserTrackingEvent.AudioFieldRecordingStopped, new Dictionary<string, object>
+            userTrackingManager.TrackEvent(UserTrackingEvent.AudioFieldCaptured, new Dictionary<string, object>
             {
-                { "view", formManager.CurrentForm?.CurrentView == FormManager.FormViewType.List ? "List View" : "Form View"},
+                { "view", formManager.CurrentForm?.CurrentView == FormManager.FormViewType.ListView ? "List View" : "Form View"},
                 { "templateId", FieldView?.FieldValueViewModel?.ParentForm?.TemplateId },
                 { "templateName", FieldView?.FieldValueViewModel?.ParentForm?.Template?.Name },
                 { "formId", FieldView?.FieldValueViewModel?.ParentForm?.Id },
@@ -743,7 +744,7 @@ namespace Mobile.UI.Pages.FormEditor.Editors.AudioModal
             {
                 var bytes = await Task.Run(() => File.ReadAllBytes(filePath));
                 var publicFilePathName = await fileManager.SaveLocalFile(bytes, fileName);
-                IFile file = await fileManager.GetLocalFile(publicFilePathName, GfDirectory.Private);
+                IFile file = await fileManager.GetLocalFile(publicFilePathName, GfDirectory.Files);
 
                 OpenFileRequest openFileRequest = new OpenFileRequest()
                 {

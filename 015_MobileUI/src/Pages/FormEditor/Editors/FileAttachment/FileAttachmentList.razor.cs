@@ -25,7 +25,7 @@ public class FileAttachmentList : ComponentBase
     [Inject] FormManager formManager { get; set; }
     [Inject] UserTrackingManager userTrackingManager { get; set; }
     [Parameter] public FieldView FieldView { set; get; }
-    [Parameter] public List<Client.Core.ViewModels.ControlFieldValues.FileAttachment> FileAttachments { set; get; }
+    [Parameter] public List<DrabeRia.Common.PdfGenerator.Core.Utilities.FileAttachment> FileAttachments { set; get; }
 
     bool downloadingFile = false;
 
@@ -102,7 +102,7 @@ public class FileAttachmentList : ComponentBase
                 builder.CloseComponent();
 
                 // Download is always offered; remove is shown only while the field is editable.
-                if (FieldView.FieldValueViewModel.FieldState == FieldStates.Editable)
+                if (FieldView.FieldValueViewModel.FieldState == FieldStates.Enabled)
                 {
                     builder.OpenComponent<MudIconButton>(34);
                     builder.AddComponentParameter(35, nameof(MudIconButton.Icon), DeleteIcon);
@@ -135,7 +135,7 @@ public class FileAttachmentList : ComponentBase
         builder.CloseElement();
     }
 
-    void Delete_Clicked(Client.Core.ViewModels.ControlFieldValues.FileAttachment fileAttachment)
+    void Delete_Clicked(DrabeRia.Common.PdfGenerator.Core.Utilities.FileAttachment fileAttachment)
     {
         Threads.InvokeToWorkerThread(async () =>
         {
@@ -154,11 +154,11 @@ public class FileAttachmentList : ComponentBase
                         { "fileType", fileAttachment.Type },
                         { "fileSize", fileAttachment.Size }
                     };
-            userTrackingManager.TrackEvent(UserTrackingEvent.RemoveFile, properties);
+            userTrackingManager.TrackEvent(UserTrackingEvent.AttachmentRemoved, properties);
         });
     }
 
-    void Download_Clicked(Client.Core.ViewModels.ControlFieldValues.FileAttachment fileAttachment)
+    void Download_Clicked(DrabeRia.Common.PdfGenerator.Core.Utilities.FileAttachment fileAttachment)
     {
         // The click callback re-renders this component when the handler returns, which shows the
         // overlay before the background work finishes.
@@ -170,7 +170,7 @@ public class FileAttachmentList : ComponentBase
                 // An extensionless name passes an empty extension. The returned id, not the
                 // attachment's FileId, locates the local copy.
                 var fileId = await fileManager.GetOrDownloadFileLocation(fileAttachment.FileId, Path.GetExtension(fileAttachment.Name));                   // download or get from cache, returns fileId
-                var localFileFullPath = await fileManager.GetFullFilePath(fileId, GfDirectory.TemporaryAttachments); // get actual path of the file to open
+                var localFileFullPath = await fileManager.GetFullFilePath(fileId, GfDirectory.Files); // get actual path of the file to open
 
                 // The launcher runs on the UI thread. The overlay is cleared only after the open
                 // completes. This call is not awaited, so the tracking below can run before the
@@ -198,7 +198,7 @@ public class FileAttachmentList : ComponentBase
                             { "fileType", fileAttachment.Type },
                             { "fileSize", fileAttachment.Size }
                         };
-                userTrackingManager.TrackEvent(UserTrackingEvent.DownloadFile, properties);
+                userTrackingManager.TrackEvent(UserTrackingEvent.AttachmentAccessed, properties);
             }
             catch (Exception ex)
             {

@@ -22,7 +22,7 @@ namespace Mobile.UI.Pages.FormEditor.Editors.FileAttachment
         [Parameter] public ModalInstance Instance { get; set; }
         [Parameter] public FieldView FieldView { get; set; }
         [Parameter] public Action OnClose { get; set; }
-        private List<Client.Core.ViewModels.ControlFieldValues.FileAttachment> fileAttachments = null;
+        private List<DrabeRia.Common.PdfGenerator.Core.Utilities.FileAttachment> fileAttachments = null;
 
         [Inject] FileManager fileManager { get; set; }
         [Inject] FormManager formManager { get; set; }
@@ -69,7 +69,7 @@ namespace Mobile.UI.Pages.FormEditor.Editors.FileAttachment
             // The Add button shows only when the field is editable, the list has loaded and there
             // is room for another file. For example, with a limit of 10 and 10 files attached, the
             // button is hidden. A null list also hides it.
-            bool canAdd = FieldView.FieldValueViewModel.FieldState == FieldStates.Editable
+            bool canAdd = FieldView.FieldValueViewModel.FieldState == FieldStates.Enabled
                 && fileAttachments != null
                 && fileAttachments.Count < maxFileCount;
             if (!canAdd)
@@ -148,10 +148,10 @@ namespace Mobile.UI.Pages.FormEditor.Editors.FileAttachment
 
             // The event is tracked after the dialog is shown. Any missing form, template or field
             // detail is sent as null rather than throwing.
-            Services.Get<UserTrackingManager>().TrackEvent(UserTrackingEvent.OpenControllerView,
+            Services.Get<UserTrackingManager>().TrackEvent(UserTrackingEvent.FileAttachmentFieldOpened,
                 new Dictionary<string, object>
                 {
-                    { "View", Services.Get<FormManager>()?.CurrentForm?.CurrentView == FormManager.FormViewType.List ? "List View" : "Form View" },
+                    { "View", Services.Get<FormManager>()?.CurrentForm?.CurrentView == FormManager.FormViewType.ListView ? "List View" : "Form View" },
                     { "templateId", fieldView.FieldValueViewModel?.ParentForm?.TemplateId },
                     { "templateName", fieldView.FieldValueViewModel?.ParentForm?.Template?.Name },
                     { "formId", fieldView.FieldValueViewModel?.ParentForm?.Id },

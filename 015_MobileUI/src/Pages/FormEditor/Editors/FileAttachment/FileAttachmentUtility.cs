@@ -22,7 +22,7 @@ namespace Mobile.UI.Pages.FormEditor.Editors.FileAttachment
                     JargonManager.FILE_ATTACHMENTS_PHOTO_LIBRARY, JargonManager.FILE_ATTACHMENTS_FILES);
 
                 if (decision == JargonManager.FILE_ATTACHMENTS_PHOTO_LIBRARY)
-                    filePickerType = FilePickerType.Gallery;
+                    filePickerType = FilePickerType.Image;
                 else if (decision == JargonManager.FILE_ATTACHMENTS_FILES)
                     filePickerType = FilePickerType.File;
                 else

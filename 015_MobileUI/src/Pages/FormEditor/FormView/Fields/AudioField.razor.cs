@@ -2,7 +2,6 @@ using System;
 using Client.Core.BusinessLayer.FormLayer.ValuesTypes;
 using Client.Core.BusinessLayer.FormLayer.ViewModels;
 using Client.Core.Helpers;
-using Client.Core.Helpers.TypeExtensions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

@@ -91,12 +91,12 @@ public class ContentEditableField : ComponentBase, IDisposable
         if (firstRender)
         {
             // This is null when there is no next field.
-            var nextTabIndex = FieldView.GetNextField()?.TabIndex;
+            var nextTabIndex = FieldView.GetNextField(NextFieldType.Tab)?.TabIndex;
                 
             // The span must be configured and exist before ApplyValue writes its text.
             await JS.InvokeVoidAsync("configureContentEditable", 
                 spanElement, 
-                FieldView.FieldType == FieldType.TimeField, 
+                FieldView.FieldType == FieldType.Time, 
                 nextTabIndex,
                 FieldView.CharacterLimit);
             

@@ -1,4 +1,3 @@
-using Client.Core.BusinessLayer.FileManager;
 using Client.Core.BusinessLayer.FormLayer.ValuesTypes;
 using Client.Core.BusinessLayer.FormLayer.ViewModels;
 using Client.Core.Helpers;
@@ -7,7 +6,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Mobile.UI.Common;
 using Mobile.UI.Pages.FormEditor.Editors;
-using Mobile.UI.Services.UserPreferences;
 using System;
 using SvgImage = Mobile.UI.Components.SVG.Image;
 

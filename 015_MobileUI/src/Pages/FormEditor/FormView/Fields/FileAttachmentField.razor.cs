@@ -1,18 +1,13 @@
-using Client.Core.Business.Files;
 using Client.Core.BusinessLayer.FormLayer.ValuesTypes;
 using Client.Core.BusinessLayer.FormLayer.ViewModels;
-using Client.Core.BusinessLayer.Permissions;
 using Client.Core.Helpers;
-using Client.Core.Services.UserContext;
 using Client.Core.ViewModels;
-using DrabeRia.Common.Services.Licensing.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Mobile.UI.Common;
 using Mobile.UI.Pages.FormEditor.Editors;
 using Mobile.UI.Pages.FormEditor.Editors.FileAttachment;
-using Mobile.UI.Services.UserPreferences;
 using SvgLabel = Mobile.UI.Components.SVG.Label;
 
 

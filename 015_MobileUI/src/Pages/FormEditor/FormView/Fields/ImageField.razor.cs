@@ -139,7 +139,7 @@ namespace Mobile.UI.Pages.FormEditor.FormView.Fields
 
         private void FromCamera()
         {
-            Threads.InvokeToWorkerThread(async () => await FieldView.FieldValueViewModel.SendToCalc());
+            Threads.InvokeToWorkerThread(async () => await FieldView.FieldValueViewModel.SendToCalc(null));
         }
 
         /// <summary>

@@ -95,7 +95,7 @@ namespace Mobile.UI.Pages.FormEditor.FormView.Fields
         {
             if (firstRender)
             {
-                var nextTabIndex = FieldView.GetNextField(NextFieldType.KeyAlignmentOrNext)?.TabIndex;
+                var nextTabIndex = FieldView.GetNextField(NextFieldType.Return)?.TabIndex;
                 await JS.InvokeVoidAsync("configureFormViewInput", inputElement, nextTabIndex);
             }
         }

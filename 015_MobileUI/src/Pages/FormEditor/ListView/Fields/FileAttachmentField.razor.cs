@@ -12,6 +12,7 @@ using MudBlazor;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using FileAttachment = DrabeRia.Common.PdfGenerator.Core.Utilities.FileAttachment;
 
 namespace Mobile.UI.Pages.FormEditor.ListView.Fields
 {
@@ -36,7 +37,7 @@ namespace Mobile.UI.Pages.FormEditor.ListView.Fields
 
             // The add button shows only for an editable field whose list is loaded and below the
             // limit: with a limit of 10, the tenth file hides it, and a null list hides it too.
-            if (FieldView.FieldValueViewModel.FieldState == FieldStates.Editable
+            if (FieldView.FieldValueViewModel.FieldState == FieldStates.Enabled
                 && fileAttachments != null
                 && fileAttachments.Count < maxFileCount)
             {

@@ -1,14 +1,11 @@
 using Client.Core.BusinessLayer;
 using Client.Core.BusinessLayer.FormLayer.ViewModels;
-using Client.Core.BusinessLayer.Localisation;
 using Client.Core.Helpers;
 using DrabeRia.Common.Contracts.Shared.Types;
-using DrabeRia.Common.Shared.Models.FormLayer.Data;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Mobile.Common;
-using Mobile.UI.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,10 +1,8 @@
 using Client.Core.BusinessLayer;
 using Client.Core.BusinessLayer.FormLayer.ValuesTypes;
 using Client.Core.BusinessLayer.FormLayer.ViewModels;
-using Client.Core.BusinessLayer.Localisation;
 using Client.Core.Helpers;
 using DrabeRia.Common.Contracts.Shared.Types;
-using DrabeRia.Common.Shared.Models.FormLayer.Data;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

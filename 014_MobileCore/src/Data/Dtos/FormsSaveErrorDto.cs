@@ -1,0 +1,7 @@
+namespace Mobile.Core.Data.Dtos
+{
+    public class FormsSaveErrorDto
+    {
+        public ErrorDto Error { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Mobile.Core.Data.Dtos
+{
+    /// <summary>
+    /// Marks the payload types a resource change can be read as.
+    /// </summary>
+    public interface IResourceChangeDetail
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Time zone helper of the date writers. StoreService holds the same helper under another
+	/// name; this member hands on to it.
+	/// </summary>
+	internal static class AddinQueue
+	{
+		/// <summary>
+		/// The local time zone's offset from UTC at date.
+		/// </summary>
+		internal static TimeSpan RebuildControl(DateTime date)
+		{
+			return StoreService.LoadMenu(date);
+		}
+	}
+}

@@ -1,0 +1,63 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// GPOS chaining context positioning subtable (lookup type 8); VectorSettings reads format 2
+	/// and PluginCollection format 3.
+	/// </summary>
+	internal class DomainList : StreamTree
+	{
+		protected ushort filterInitialized;
+		private IconScope timerInstance;
+
+		public DomainList() { }
+
+		internal ushort ReduceDialog {
+			get {
+				return filterInitialized;
+			}
+			set {
+				filterInitialized = value;
+			}
+		}
+
+		internal IconScope OrderConfig {
+			get {
+				return timerInstance;
+			}
+			set {
+				timerInstance = value;
+			}
+		}
+
+		/// <summary>
+		/// Reads the subtable at the stream's current position; null for a format without a reader.
+		/// </summary>
+		internal static DomainList ListWindow(Stream lastVariable, IconScope valuesPosition) {
+			DomainList table = null;
+			bool isValid = true;
+			ushort format = OtfTable.DisposeBitmap(lastVariable, ref isValid);
+			if(isValid) {
+				lastVariable.Seek(-2, SeekOrigin.Current);
+				switch(format) {
+					case 0x2:
+					table = VectorSettings.CloneClient(lastVariable);
+					break;
+					case 0x3:
+					table = PluginCollection.EnableOutline(lastVariable);
+					break;
+				}
+			}
+			if(table != null) {
+				table.timerInstance = valuesPosition;
+			}
+			return table;
+		}
+
+		public virtual string RemoveTextFile() {
+			return "Chaining context lookup";
+		}
+	}
+}

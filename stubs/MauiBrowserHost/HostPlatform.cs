@@ -1,0 +1,319 @@
+using System.Net.NetworkInformation;
+using System.Reflection;
+using System.Text.Json;
+using Microsoft.AspNetCore.Components.Server.Circuits;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.Devices;
+using Microsoft.Maui.Devices.Sensors;
+using Microsoft.Maui.Dispatching;
+using Microsoft.Maui.Networking;
+using Microsoft.Maui.Storage;
+
+namespace MauiBrowserHost;
+
+/// <summary>
+/// What the Android platform supplies to MAUI and its Essentials, which throw on plain net10.0:
+/// the main thread and its dispatcher, preferences, network state, device details and the
+/// device's location. Essentials take a platform's implementations through their internal
+/// SetDefault/SetCurrent/SetCustomImplementation hooks, so these are installed the same way.
+/// The main thread is the renderer of the browser's circuit: work queued for it before a browser
+/// connects runs once one does.
+/// </summary>
+internal static class HostPlatform
+{
+    private static readonly object gate = new();
+    private static readonly List<Action> queued = new();
+    private static SynchronizationContext mainThread;
+
+    public static bool IsMainThread => mainThread != null && SynchronizationContext.Current == mainThread;
+
+    public static void BeginInvokeOnMainThread(Action action)
+    {
+        lock (gate)
+        {
+            if (mainThread == null)
+            {
+                queued.Add(action);
+                return;
+            }
+        }
+        mainThread.Post(_ => action(), null);
+    }
+
+    private static void SetMainThread(SynchronizationContext context)
+    {
+        Action[] waiting;
+        lock (gate)
+        {
+            mainThread = context;
+            waiting = queued.ToArray();
+            queued.Clear();
+        }
+        foreach (var action in waiting)
+        {
+            context.Post(_ => action(), null);
+        }
+    }
+
+    public static void Install(IConfiguration settings)
+    {
+        var dataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Mobile.UI");
+        Directory.CreateDirectory(dataDirectory);
+
+        DispatcherProvider.SetCurrent(new HostDispatcherProvider());
+        CallHook(typeof(MainThread), "SetCustomImplementation", (Func<bool>)(() => IsMainThread), (Action<Action>)BeginInvokeOnMainThread);
+        CallHook(typeof(Preferences), "SetDefault", new HostPreferences(Path.Combine(dataDirectory, "preferences.json")));
+        CallHook(typeof(Connectivity), "SetCurrent", new HostConnectivity());
+        CallHook(typeof(Geolocation), "SetDefault", new HostGeolocation(settings.GetValue<double?>("Latitude"), settings.GetValue<double?>("Longitude")));
+        CallHook(typeof(DeviceInfo), "SetCurrent", new HostDeviceInfo());
+    }
+
+    private static void CallHook(Type type, string name, params object[] arguments)
+    {
+        var hook = type.GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
+                   ?? throw new MissingMethodException(type.FullName, name);
+        hook.Invoke(null, arguments);
+    }
+
+    /// <summary>
+    /// A browser's circuit opens inside its renderer's synchronization context, which from then on
+    /// is the main thread.
+    /// </summary>
+    public sealed class MainThreadCircuitHandler : CircuitHandler
+    {
+        public override Task OnCircuitOpenedAsync(Circuit circuit, CancellationToken cancellationToken)
+        {
+            SetMainThread(SynchronizationContext.Current);
+            return Task.CompletedTask;
+        }
+    }
+
+    private sealed class HostDispatcherProvider : IDispatcherProvider
+    {
+        private readonly HostDispatcher dispatcher = new();
+
+        public IDispatcher GetForCurrentThread() => dispatcher;
+    }
+
+    private sealed class HostDispatcher : IDispatcher
+    {
+        public bool IsDispatchRequired => !IsMainThread;
+
+        public bool Dispatch(Action action)
+        {
+            BeginInvokeOnMainThread(action);
+            return true;
+        }
+
+        public bool DispatchDelayed(TimeSpan delay, Action action)
+        {
+            Task.Delay(delay).ContinueWith(_ => BeginInvokeOnMainThread(action));
+            return true;
+        }
+
+        public IDispatcherTimer CreateTimer() => new HostDispatcherTimer();
+    }
+
+    private sealed class HostDispatcherTimer : IDispatcherTimer
+    {
+        private Timer timer;
+
+        public TimeSpan Interval { get; set; }
+
+        public bool IsRepeating { get; set; } = true;
+
+        public bool IsRunning => timer != null;
+
+        public event EventHandler Tick;
+
+        public void Start()
+        {
+            Stop();
+            timer = new Timer(_ => BeginInvokeOnMainThread(OnTick), null, Interval, IsRepeating ? Interval : Timeout.InfiniteTimeSpan);
+        }
+
+        public void Stop()
+        {
+            timer?.Dispose();
+            timer = null;
+        }
+
+        private void OnTick()
+        {
+            if (!IsRepeating)
+            {
+                Stop();
+            }
+            Tick?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>
+    /// Preferences kept in a JSON file, one set of keys per shared name, as the platform keeps them
+    /// in the app's storage.
+    /// </summary>
+    private sealed class HostPreferences : IPreferences
+    {
+        private readonly string file;
+        private readonly Dictionary<string, Dictionary<string, string>> sets;
+
+        public HostPreferences(string file)
+        {
+            this.file = file;
+            sets = File.Exists(file)
+                ? JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(file))
+                : new Dictionary<string, Dictionary<string, string>>();
+        }
+
+        private Dictionary<string, string> Set(string sharedName)
+        {
+            var name = sharedName ?? "";
+            if (!sets.TryGetValue(name, out var set))
+            {
+                set = sets[name] = new Dictionary<string, string>();
+            }
+            return set;
+        }
+
+        private void Save() => File.WriteAllText(file, JsonSerializer.Serialize(sets));
+
+        public bool ContainsKey(string key, string sharedName = null)
+        {
+            lock (sets)
+            {
+                return Set(sharedName).ContainsKey(key);
+            }
+        }
+
+        public void Remove(string key, string sharedName = null)
+        {
+            lock (sets)
+            {
+                Set(sharedName).Remove(key);
+                Save();
+            }
+        }
+
+        public void Clear(string sharedName = null)
+        {
+            lock (sets)
+            {
+                Set(sharedName).Clear();
+                Save();
+            }
+        }
+
+        public void Set<T>(string key, T value, string sharedName = null)
+        {
+            lock (sets)
+            {
+                if (value == null)
+                {
+                    Set(sharedName).Remove(key);
+                }
+                else
+                {
+                    Set(sharedName)[key] = JsonSerializer.Serialize(value);
+                }
+                Save();
+            }
+        }
+
+        public T Get<T>(string key, T defaultValue, string sharedName = null)
+        {
+            lock (sets)
+            {
+                return Set(sharedName).TryGetValue(key, out var json) ? JsonSerializer.Deserialize<T>(json) : defaultValue;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The network state of this machine's interfaces. The loopback interface counts: the app's
+    /// server stand-in is reached through it.
+    /// </summary>
+    private sealed class HostConnectivity : IConnectivity
+    {
+        private static IEnumerable<NetworkInterface> Up() =>
+            NetworkInterface.GetAllNetworkInterfaces().Where(x => x.OperationalStatus == OperationalStatus.Up);
+
+        public IEnumerable<ConnectionProfile> ConnectionProfiles =>
+            Up().Where(x => x.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+                .Select(x => x.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 ? ConnectionProfile.WiFi : ConnectionProfile.Ethernet)
+                .Distinct()
+                .ToList();
+
+        public NetworkAccess NetworkAccess => Up().Any() ? NetworkAccess.Internet : NetworkAccess.None;
+
+        public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged
+        {
+            add { }
+            remove { }
+        }
+    }
+
+    /// <summary>
+    /// The device's position, from the settings Latitude and Longitude; without them the device
+    /// has no fix.
+    /// </summary>
+    private sealed class HostGeolocation : IGeolocation
+    {
+        private readonly Location location;
+
+        public HostGeolocation(double? latitude, double? longitude)
+        {
+            location = latitude.HasValue && longitude.HasValue
+                ? new Location(latitude.Value, longitude.Value) { Accuracy = 10, Timestamp = DateTimeOffset.UtcNow }
+                : null;
+        }
+
+        public bool IsListeningForeground => false;
+
+        public bool IsEnabled => location != null;
+
+        public Task<Location> GetLastKnownLocationAsync() => Task.FromResult(location);
+
+        public Task<Location> GetLocationAsync(GeolocationRequest request, CancellationToken cancelToken) => Task.FromResult(location);
+
+        public Task<bool> StartListeningForegroundAsync(GeolocationListeningRequest request) => Task.FromResult(false);
+
+        public void StopListeningForeground()
+        {
+        }
+
+        public event EventHandler<GeolocationLocationChangedEventArgs> LocationChanged
+        {
+            add { }
+            remove { }
+        }
+
+        public event EventHandler<GeolocationListeningFailedEventArgs> ListeningFailed
+        {
+            add { }
+            remove { }
+        }
+    }
+
+    /// <summary>
+    /// The device: an Android phone, named after this machine.
+    /// </summary>
+    private sealed class HostDeviceInfo : IDeviceInfo
+    {
+        public string Model => "MauiBrowserHost";
+
+        public string Manufacturer => "MauiBrowserHost";
+
+        public string Name => Environment.MachineName;
+
+        public string VersionString => Environment.OSVersion.Version.ToString();
+
+        public Version Version => Environment.OSVersion.Version;
+
+        public DevicePlatform Platform => DevicePlatform.Android;
+
+        public DeviceIdiom Idiom => DeviceIdiom.Phone;
+
+        public Microsoft.Maui.Devices.DeviceType DeviceType => Microsoft.Maui.Devices.DeviceType.Virtual;
+    }
+}

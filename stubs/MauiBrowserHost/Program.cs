@@ -1,0 +1,86 @@
+// Stand-in for the MAUI host of Mobile.UI (015), which can't be had here: on Android the platform
+// (MauiApplication, MainActivity) calls MauiProgram.CreateMauiApp, creates the App and its window
+// with MainPage, and MainPage's BlazorWebView shows its root component, with the services that
+// CreateMauiApp registered, in a web view. This program does that part and no more, in a browser:
+// it supplies what the platform would (HostPlatform.cs), calls CreateMauiApp, creates App and
+// MainPage, and serves the BlazorWebView's host page and root component as a Blazor Server app on
+// 127.0.0.1, with Mobile.UI's wwwroot.
+//
+// Settings (command line, e.g. --urls http://127.0.0.1:5090 --MauiBrowserHost:Width 412, or
+// environment MauiBrowserHost__...):
+//   urls                                default http://127.0.0.1:5090; loopback addresses only
+//   MauiBrowserHost:ProjectDirectory    where MainPage's HostPage path starts; default Mobile.UI's
+//                                       project folder in this source tree
+//   MauiBrowserHost:Width, :Height      the window size MainPage is laid out at; default 412 x 915
+//   MauiBrowserHost:Latitude, :Longitude  the device's location; default none
+// The device's data (database, files, preferences) lives under $HOME, as the app's does on the
+// device.
+using System.Net;
+using System.Reflection;
+using MauiBrowserHost;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Server.Circuits;
+using Microsoft.AspNetCore.Components.WebView.Maui;
+using Microsoft.Extensions.FileProviders;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
+using Microsoft.Maui.Hosting;
+using Mobile.UI;
+using MudBlazor.Services;
+
+var builder = WebApplication.CreateBuilder(args);
+var settings = builder.Configuration.GetSection("MauiBrowserHost");
+
+var urls = builder.Configuration["urls"] ?? "http://127.0.0.1:5090";
+foreach (var url in urls.Split(';'))
+{
+    if (!IPAddress.TryParse(new Uri(url).Host, out var address) || !IPAddress.IsLoopback(address))
+    {
+        throw new ArgumentException($"The MAUI host stand-in listens on 127.0.0.1 only, not on {url}");
+    }
+}
+builder.WebHost.UseUrls(urls);
+// MudBlazor's files and the Blazor script are served from their packages, as in a build.
+builder.WebHost.UseStaticWebAssets();
+
+// The platform is in place before the app starts, as on the device.
+HostPlatform.Install(settings);
+
+MauiApp mauiApp = MauiProgram.CreateMauiApp();
+
+// As the platform does at launch: the application from the container, its window, and the main
+// page laid out at the window's size.
+var application = (Application)mauiApp.Services.GetRequiredService<IApplication>();
+var window = (Window)((IApplication)application).CreateWindow(new ActivationState(new MauiContext(mauiApp.Services)));
+var mainPage = (ContentPage)window.Page;
+mainPage.Arrange(new Rect(0, 0, settings.GetValue("Width", 412d), settings.GetValue("Height", 915d)));
+
+// MainPage's BlazorWebView names the host page and the root component to show.
+var blazorWebView = (BlazorWebView)mainPage.Content;
+var rootComponent = blazorWebView.RootComponents.Single();
+var projectDirectory = settings["ProjectDirectory"]
+    ?? typeof(HostPage).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(x => x.Key == "MobileUIProjectDirectory").Value;
+var hostPageFile = Path.GetFullPath(Path.Combine(projectDirectory, blazorWebView.HostPage));
+HostPage.Configure(File.ReadAllText(hostPageFile), rootComponent.Selector, rootComponent.ComponentType);
+
+builder.Services.AddRazorComponents().AddInteractiveServerComponents();
+builder.Services.AddSingleton<CircuitHandler, HostPlatform.MainThreadCircuitHandler>();
+// MudBlazor's services belong to each web view's scope, which here is the browser's circuit.
+builder.Services.AddMudServices();
+HostServices.AddFromMauiApp(builder.Services, mauiApp.Services, rootComponent.ComponentType.Assembly);
+
+var app = builder.Build();
+
+// The host page's folder is served at the root, as the web view serves it; before routing, so the
+// host page's catch-all route does not take its files.
+app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.GetDirectoryName(hostPageFile)) });
+app.UseRouting();
+app.UseAntiforgery();
+app.MapStaticAssets();
+app.MapRazorComponents<HostPage>().AddInteractiveServerRenderMode();
+
+// Closing the window is the platform's last call to the app: App stops its ServiceManager there.
+app.Lifetime.ApplicationStopping.Register(() => ((IWindow)window).Destroying());
+
+app.Run();
