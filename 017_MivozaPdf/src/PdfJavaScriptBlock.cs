@@ -92,7 +92,7 @@ namespace Mivoza.Pdf
                     throw new System.ArgumentNullException("Script", "script cannot be null.");
                 }
 
-                var data = DeployMenuItem.SortConnection(value);
+                var data = FunctionQueue.DeployMenuItem.SortConnection(value);
                 var scriptStream = new PdfBlockStream();
                 scriptStream.Write(data, 0, data.Length);
                 data = null;

@@ -25,6 +25,8 @@ namespace Mivoza.Pdf.Annotations
         Square = 17,
         TextMarkup = 18,
         Widget = 19,
-        _3D = 20
+        _3D = 20,
+        Text = 21,
+        FileAttachment = 22
     }
 }

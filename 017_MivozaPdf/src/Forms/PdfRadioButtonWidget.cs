@@ -17,12 +17,12 @@ namespace Mivoza.Pdf.Forms
 		{
 			// The widget dictionary starts in the Off state, with a 1x1 rectangle and print flag,
 			// until the caller sizes and positions it.
-			dictionary[PdfNames.Type] = PdfNames.Annot;
-			dictionary[PdfNames.Subtype] = PdfNames.Widget;
-			dictionary[PdfNames.H] = PdfNames.I;
-			dictionary[PdfNames.AS] = PdfNames.Off;
-			dictionary[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
-			dictionary[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
+			DisposeToolbar[PdfNames.Type] = PdfNames.Annot;
+			DisposeToolbar[PdfNames.Subtype] = PdfNames.Widget;
+			DisposeToolbar[PdfNames.H] = PdfNames.I;
+			DisposeToolbar[PdfNames.AS] = PdfNames.Off;
+			DisposeToolbar[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
+			DisposeToolbar[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
 
 			PdfCosDictionary stateDictionary = new PdfCosDictionary();
 			// Only a Yes entry is created under the normal appearance states; callers that use
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Forms
 			stateDictionary[PdfNames.Yes] = PdfCosNull.FormatNode;
 			PdfCosDictionary apDictionary = new PdfCosDictionary();
 			apDictionary[PdfNames.N] = stateDictionary;
-			dictionary[PdfNames.AP] = apDictionary;
+			DisposeToolbar[PdfNames.AP] = apDictionary;
 
 			// The font size of 1 is a placeholder; the check glyph comes from ZapfDingbats.
 			Font = new PdfStandardFont(PdfStandardFontFace.ZapfDingbats, 1);

@@ -99,11 +99,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return ((FieldFlags & MultilineFlag) == MultilineFlag);
+				return ((ShowServer & MultilineFlag) == MultilineFlag);
 			}
 			set
 			{
-				int flags = FieldFlags;
+				int flags = ShowServer;
 
 				if (value)
 				{
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Forms
 					flags = flags & (~MultilineFlag);
 				}
 
-				FieldFlags = flags;
+				ShowServer = flags;
 				// Multiline, Password and Comb exclude each other; turning one on clears the other
 				// two. The setters call each other only when a value is true, and they set the
 				// others to false, so the recursion stops.
@@ -135,11 +135,11 @@ namespace Mivoza.Pdf.Forms
 			{
 				// The stored bit is the negative, DoNotScroll, so true means the bit is clear; new
 				// fields start scrollable.
-				return !((FieldFlags & DoNotScrollFlag) == DoNotScrollFlag);
+				return !((ShowServer & DoNotScrollFlag) == DoNotScrollFlag);
 			}
 			set
 			{
-				int flags = FieldFlags;
+				int flags = ShowServer;
 
 				if (value)
 				{
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Forms
 					flags = flags | DoNotScrollFlag;
 				}
 
-				FieldFlags = flags;
+				ShowServer = flags;
 			}
 		}
 
@@ -161,11 +161,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return !((FieldFlags & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
+				return !((ShowServer & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
 			}
 			set
 			{
-				int flags = FieldFlags;
+				int flags = ShowServer;
 
 				if (value)
 				{
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Forms
 					flags = flags | DoNotSpellCheckFlag;
 				}
 
-				FieldFlags = flags;
+				ShowServer = flags;
 			}
 		}
 
@@ -187,11 +187,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return ((FieldFlags & PasswordFlag) == PasswordFlag);
+				return ((ShowServer & PasswordFlag) == PasswordFlag);
 			}
 			set
 			{
-				int flags = FieldFlags;
+				int flags = ShowServer;
 
 				if (value)
 				{
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Forms
 					flags = flags & (~PasswordFlag);
 				}
 
-				FieldFlags = flags;
+				ShowServer = flags;
 
 				if (this.Password)
 				{
@@ -221,11 +221,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return ((FieldFlags & CombFlag) == CombFlag);
+				return ((ShowServer & CombFlag) == CombFlag);
 			}
 			set
 			{
-				int flags = FieldFlags;
+				int flags = ShowServer;
 
 				if (value)
 				{
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Forms
 					flags = flags & (~CombFlag);
 				}
 
-				FieldFlags = flags;
+				ShowServer = flags;
 
 				if (value)
 				{
@@ -254,11 +254,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return ((FieldFlags & FileSelectFlag) == FileSelectFlag);
+				return ((ShowServer & FileSelectFlag) == FileSelectFlag);
 			}
 			set
 			{
-				int flags = FieldFlags;
+				int flags = ShowServer;
 
 				if (value)
 				{
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Forms
 					flags = flags & (~FileSelectFlag);
 				}
 
-				FieldFlags = flags;
+				ShowServer = flags;
 
 				// Turning on file selection also turns off spell checking, password and multiline,
 				// and turns scrolling on.
@@ -288,11 +288,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return ((FieldFlags & RichTextFlag) == RichTextFlag);
+				return ((ShowServer & RichTextFlag) == RichTextFlag);
 			}
 			set
 			{
-				int flags = FieldFlags;
+				int flags = ShowServer;
 
 				if (value)
 				{
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Forms
 					flags = flags & (~RichTextFlag);
 				}
 
-				FieldFlags = flags;
+				ShowServer = flags;
 			}
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Filters;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.NetStandard;
 
@@ -54,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
 
             this.CosBase.InternalStream.Position = 0;
 
-            Jpeg2000JP2Parser jp2 = new Jpeg2000JP2Parser();
+            SelectionSettings jp2 = new SelectionSettings();
 
             // If header parsing fails, these defaults stay: width 0, height 0 and three
             // components, which gives DeviceRGB.
@@ -63,7 +64,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Any parser failure is ignored, so non-JP2 data still loads, possibly with zero
                 // dimensions.
-                jp2.GetImageInfo(this.CosBase.InternalStream, out width, out height, out colorSpaces);
+                jp2.RebuildControl(this.CosBase.InternalStream, out width, out height, out colorSpaces);
             }
             catch
             {

@@ -46,9 +46,9 @@ namespace Mivoza.Pdf.Graphics
 
             // The color space is built from the dictionary the decoder produced, so this
             // assignment must come first.
-            this.cosImageStream = decoder.SplitControl();
+            this.CosBase = decoder.SplitControl();
 
-            this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(this.cosImageStream[PdfNames.ColorSpace]);
+            this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(this.CosBase[PdfNames.ColorSpace]);
         }
 
         #endregion
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Width
         {
-            get { return this.cosImageStream.GetKeyValueAsInteger("/Width", 0); }
+            get { return this.CosBase.InsertDrive("/Width", 0); }
             set
             {
                 if (value <= 0)
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentOutOfRangeException("Width", @"Width cannot be less than or equal to zero.");
                 }
 
-                this.cosImageStream[PdfNames.Width] = new PdfCosNumber(value);
+                this.CosBase[PdfNames.Width] = new PdfCosNumber(value);
             }
         }
 
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Height
         {
-            get { return this.cosImageStream.GetKeyValueAsInteger("/Height", 0); }
+            get { return this.CosBase.InsertDrive("/Height", 0); }
             set
             {
                 if (value <= 0)
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentOutOfRangeException("Height", @"Height cannot be less than or equal to zero.");
                 }
 
-                this.cosImageStream[PdfNames.Height] = new PdfCosNumber(value);
+                this.CosBase[PdfNames.Height] = new PdfCosNumber(value);
             }
         }
 

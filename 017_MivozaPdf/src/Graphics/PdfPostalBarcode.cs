@@ -42,9 +42,9 @@ namespace Mivoza.Pdf.Graphics
 			double textWidth = 0;
 			double textHeight = 0;
 			double height = Height;
-			double htMin = height - (quietZoneBottom + quietZoneTop) * xDimension;
+			double htMin = height - (DeleteAssembly + CleanDrive) * xDimension;
 			double width = Width;
-			double lc = top + quietZoneTop * xDimension;
+			double lc = lockToken + CleanDrive * xDimension;
 
 			string bText = GetBarcodeText();
 
@@ -57,16 +57,16 @@ namespace Mivoza.Pdf.Graphics
 
 				if (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded)
 				{
-					lc = top + textHeight + 1;
+					lc = lockToken + textHeight + 1;
 				}
 			}
 
 			if (backgroundColor != null)
 			{
-				context.FillRectangle(left, top, width, height, backgroundColor);
+				currentName.SearchPlugin(left, lockToken, width, height, backgroundColor);
 			}
 
-			double lc2 = quietZoneLeft*xDimension;
+			double lc2 = AddImage*xDimension;
 
 			for (int i = 0; i < barcodeSymbols.Length; i++)
 			{
@@ -79,9 +79,9 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PdfStringVerticalAlign valign = (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
 
-				context.DrawString(
-					bText, font, left, top + quietZoneTop * xDimension, Width,
-					height - (quietZoneBottom + quietZoneTop) * xDimension, textWidth,
+				currentName.SearchPartition(
+					bText, font, left, lockToken + CleanDrive * xDimension, Width,
+					height - (DeleteAssembly + CleanDrive) * xDimension, textWidth,
 					valign, textColor, backgroundColor);
 			}
 		}
@@ -102,35 +102,35 @@ namespace Mivoza.Pdf.Graphics
 				{
 					if (cblock.CopyStream[i] == 1)
 					{
-						this.context.FillRectangle(symbolX + barWidthReduction / 2.0,
+						currentName.SearchPlugin(symbolX + barWidthReduction / 2.0,
 								symbolY + barHeight / 2.0,
 								moduleWidth - barWidthReduction, barHeight / 2.0, barColor);
 					}
 
 					if (cblock.CopyStream[i] == 2)
 					{
-						this.context.FillRectangle(symbolX + barWidthReduction / 2.0,
+						currentName.SearchPlugin(symbolX + barWidthReduction / 2.0,
 								symbolY,
 								moduleWidth - barWidthReduction, barHeight, barColor);
 					}
 
 					if (cblock.CopyStream[i] == 3)
 					{
-						this.context.FillRectangle(symbolX + barWidthReduction / 2.0,
+						currentName.SearchPlugin(symbolX + barWidthReduction / 2.0,
 								symbolY,
 								moduleWidth - barWidthReduction, .625 * barHeight, barColor);
 					}
 
 					if (cblock.CopyStream[i] == 0)
 					{
-						this.context.FillRectangle(symbolX + barWidthReduction / 2.0,
+						currentName.SearchPlugin(symbolX + barWidthReduction / 2.0,
 								symbolY + .375 * barHeight,
 								moduleWidth - barWidthReduction, .25 * barHeight, barColor);
 					}
 
 					if (cblock.CopyStream[i] == 6)
 					{
-						this.context.FillRectangle(symbolX + barWidthReduction / 2.0,
+						currentName.SearchPlugin(symbolX + barWidthReduction / 2.0,
 								symbolY + .375 * barHeight,
 								moduleWidth - barWidthReduction, .625 * barHeight, barColor);
 					}

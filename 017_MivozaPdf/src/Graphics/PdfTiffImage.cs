@@ -153,8 +153,8 @@ namespace Mivoza.Pdf.Graphics
 
                     // Each switch builds a new dictionary and color space, which drops any earlier
                     // Width or Height changes.
-                    this.cosImageStream = tiffHeader.LoadNetwork(false);
-                    this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(this.cosImageStream[PdfNames.ColorSpace]);
+                    this.CosBase = tiffHeader.LoadNetwork(false);
+                    this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(this.CosBase[PdfNames.ColorSpace]);
                 }
             }
         } 
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Width
         {
-            get { return this.cosImageStream.GetKeyValueAsInteger("/Width", 0); }
+            get { return this.CosBase.InsertDrive("/Width", 0); }
             set
             {
                 if (value <= 0)
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentOutOfRangeException("Width", @"Width cannot be less than or equal to zero.");
                 }
 
-                this.cosImageStream[PdfNames.Width] = new PdfCosNumber(value);
+                this.CosBase[PdfNames.Width] = new PdfCosNumber(value);
             }
         }
 
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Height
         {
-            get { return this.cosImageStream.GetKeyValueAsInteger("/Height", 0); }
+            get { return this.CosBase.InsertDrive("/Height", 0); }
             set
             {
                 if (value <= 0)
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentOutOfRangeException("Height", @"Height cannot be less than or equal to zero.");
                 }
 
-                this.cosImageStream[PdfNames.Height] = new PdfCosNumber(value);
+                this.CosBase[PdfNames.Height] = new PdfCosNumber(value);
             }
         }
 

@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Graphics
 				if (_embed)
 				{
 					_embed = value;
-					_otfFont.SortPciture = _embed;
+					_otfFont.IsSubset = _embed;
 
 					if (!_embed)
 					{

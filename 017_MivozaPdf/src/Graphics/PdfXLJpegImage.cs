@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Graphics
         }
 
         /// <summary>
-        /// With disposeStream true, the stream is handed to JpegUserDefinedStream together with
+        /// With disposeStream true, the stream is handed to ServerResolver together with
         /// that flag.
         /// </summary>
         public PdfXLJpegImage(Stream stream, bool disposeStream)
@@ -39,11 +39,11 @@ namespace Mivoza.Pdf.Graphics
             // the same point by the wrapper.
             long position = stream.Position;
 
-            JpegUserDefinedStream xlJpegStream = new JpegUserDefinedStream(stream, disposeStream);
+            ServerResolver xlJpegStream = new ServerResolver(stream, disposeStream);
 
-            xlJpegStream.WriteData += OnWriteData;
+            xlJpegStream.childId += OnWriteData;
 
-            // The wrapper stream becomes the image stream. Its data is supplied through WriteData
+            // The wrapper stream becomes the image stream. Its data is supplied through childId
             // when the document is written.
             CosBase = xlJpegStream;
 

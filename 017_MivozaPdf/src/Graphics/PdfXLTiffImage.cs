@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Width and Height read the image dictionary, so after a setter runs they no longer
             // match the TIFF header values.
-            get { return this.cosImageStream.GetKeyValueAsInteger("/Width", 0); }
+            get { return this.CosBase.InsertDrive("/Width", 0); }
             set
             {
                 if (value <= 0)
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentOutOfRangeException("Width", @"Width cannot be less than or equal to zero.");
                 }
 
-                this.cosImageStream[PdfNames.Width] = new PdfCosNumber(value);
+                this.CosBase[PdfNames.Width] = new PdfCosNumber(value);
             }
         }
 
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Height
         {
-            get { return this.cosImageStream.GetKeyValueAsInteger("/Height", 0); }
+            get { return this.CosBase.InsertDrive("/Height", 0); }
             set
             {
                 if (value <= 0)
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentOutOfRangeException("Height", @"Height cannot be less than or equal to zero.");
                 }
 
-                this.cosImageStream[PdfNames.Height] = new PdfCosNumber(value);
+                this.CosBase[PdfNames.Height] = new PdfCosNumber(value);
             }
         }
 
@@ -206,8 +206,8 @@ namespace Mivoza.Pdf.Graphics
                 throw new TiffDecodeException("Invalid TIFF image, width or height is zero.");
             }
 
-            this.cosImageStream = tiffHeader.LoadNetwork(force);
-            this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(this.cosImageStream[PdfNames.ColorSpace]);
+            this.CosBase = tiffHeader.LoadNetwork(force);
+            this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(this.CosBase[PdfNames.ColorSpace]);
         }
 
         #endregion

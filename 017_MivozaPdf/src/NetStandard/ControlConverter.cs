@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     // The font is created at size 10 and then given the original
                                     // font's size.
-                                    result = new PdfTrueTypeFont(fontStream, 10, true, true);
+                                    result = new PdfTrueTypeFont(fontStream, 0, 10, true, true, null);
                                     result.Size = font.Size;
 
                                     fontStream = null;

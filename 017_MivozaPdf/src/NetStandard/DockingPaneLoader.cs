@@ -36,13 +36,13 @@ namespace Mivoza.Pdf.NetStandard
 
             ReadHeader(lookup, stream);
 
-            lookup.subtables = new BuilderInfo[lookup.fontCache.Length];
+            lookup.subtables = new BuilderInfo[lookup.SubTableOffsets.Length];
 
-            for (int index = 0; index < lookup.fontCache.Length; index++)
+            for (int index = 0; index < lookup.SubTableOffsets.Length; index++)
             {
                 // Subtable offsets are relative to the lookup start.
-                stream.Seek(start + lookup.fontCache[index], SeekOrigin.Begin);
-                ushort lookupType = lookup.cancelToken;
+                stream.Seek(start + lookup.SubTableOffsets[index], SeekOrigin.Begin);
+                ushort lookupType = lookup.LookupType;
                 switch (lookupType)
                 {
                     // Type 8 and unknown types leave a null slot. EditMenuItem and
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             string name = "Unknown lookup type";
 
-            switch (cancelToken)
+            switch (lookupType)
             {
                 case 1:
                     name = "Single";

@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     // The cached font keeps the size of the first field that
                                     // created it; later hits are not resized.
-                                    ifont = new PdfTrueTypeFont(fontStream, 0, 10, true, true);
+                                    ifont = new PdfTrueTypeFont(fontStream, 0, 10, true, true, null);
                                     ifont.Size = iFont.Size;
                                     fontStream = null;
                                     smoothing["Font:" + fontFam] = ifont;

@@ -65,10 +65,10 @@ namespace Mivoza.Pdf.NetStandard
                 lookup.IsValid = listStart + valuesPosition <= lastVariable.Length;
             }
             ReadHeader(lookup, lastVariable);
-            lookup.keywordsInstance = new StreamTree[lookup.fontCache.Length];
-            for(int i = 0; i < lookup.fontCache.Length; i++) {
-                lastVariable.Seek(listStart + lookup.fontCache[i], SeekOrigin.Begin);
-                ushort lookupType = lookup.cancelToken;
+            lookup.keywordsInstance = new StreamTree[lookup.SubTableOffsets.Length];
+            for(int i = 0; i < lookup.SubTableOffsets.Length; i++) {
+                lastVariable.Seek(listStart + lookup.SubTableOffsets[i], SeekOrigin.Begin);
+                ushort lookupType = lookup.LookupType;
                 switch(lookupType) {
                     case 1:
                     lookup.keywordsInstance[i] = ResourceTree.ListWindow(lastVariable);

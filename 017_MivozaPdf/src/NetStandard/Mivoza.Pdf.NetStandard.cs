@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.NetStandard
                                 var stream = Mivoza.Pdf.Graphics.Fonts.Otf.OtfParser.CopyStream(tFontFamily, 0);
                                 if (stream != null)
                                 {
-                                    result = new PdfTrueTypeFont(stream, 10, true, true);
+                                    result = new PdfTrueTypeFont(stream, 0, 10, true, true, null);
                                     // The loaded font is built at a fixed size, then resized to
                                     // match the original; cached copies keep the size of the first
                                     // font that filled the slot.

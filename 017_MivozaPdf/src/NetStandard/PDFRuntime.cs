@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     break;
                                 }
-                                result = new PdfTrueTypeFont(fontStream, 10, true, true);
+                                result = new PdfTrueTypeFont(fontStream, 0, 10, true, true, null);
                                 // The cached font takes the size of the first caller only, so
                                 // later hits reuse that size.
                                 result.Size = parElement.Size;

@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.NetStandard
 			stemH = fontDescriptor.DeployNode("/StemH", 0.0);
 			avgWidth = fontDescriptor.DeployNode("/AvgWidth", 0.0);
 			maxWidth = fontDescriptor.DeployNode("/MaxWidth", 0.0);
-			base.fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, pdfCosArray.EditNode());
+			base.fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, pdfCosArray.ReplaceContext());
 		}
 
 		internal override double TestStream
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.NetStandard
 					num3 = i;
 					break;
 				}
-				num4 = this.SearchServer(text[i]) * base.Size / 1000.0;
+				num4 = this.GetCharWidth(text[i]) * base.Size / 1000.0;
 				if (num5 + num4 > width)
 				{
 					break;
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		public override byte[] EncodeString(string text)
+		internal override byte[] SelectAssembly(string text, bool option)
 		{
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder("<");
 			for (int i = 0; i < text.Length; i++)
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.NetStandard
 			return NodeStream.ListWindow.QuoteActivity(stringBuilder.ToString());
 		}
 
-		internal override byte[] JoinBitmap(string strData, double wordSpacing)
+		internal override byte[] UnregisterPartition(string strData, double wordSpacing, bool option)
 		{
 			int num = 0;
 			for (int i = 0; i < strData.Length; i++)

@@ -247,8 +247,8 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							try
 							{
-								ConditionEditor conditionEditor = new ConditionEditor();
-								conditionEditor.RebuildPath(source, target, ref jpxFirstValue, ref jpxSecondValue);
+								SelectionSettings jpxFilter = new SelectionSettings();
+								jpxFilter.UpdateRegistry(source, false, ref jpxFirstValue, ref jpxSecondValue).WriteTo(target);
 							}
 							catch (Exception)
 							{

@@ -40,7 +40,7 @@ internal class ViewLayout
             for (int i = 0; i < textBytes.Length; i++)
             {
                 PdfTextGlyph item = new PdfTextGlyph();
-                item.Code = (int)textBytes[i];
+                item.UpdateAspect = (int)textBytes[i];
                 item.Text = new string(this.encodingD!.JoinSymbol(textBytes[i]));
                 glyphs.Add(item);
             }
@@ -55,14 +55,14 @@ internal class ViewLayout
                 // gives the code 0x8140, which is 33088.
                 if (textBytes[i] < 0x80 || i + 1 >= textBytes.Length)
                 {
-                    item.Code = (int)textBytes[i];
+                    item.UpdateAspect = (int)textBytes[i];
                     item.Text = new string(this.encodingD!.JoinSymbol(textBytes[i]));
                 }
                 else
                 {
-                    item.Code = (int)textBytes[i] * 256 + (int)textBytes[i + 1];
-                    item.CodeLength = 2;
-                    item.Text = new string(this.encodingD!.JoinSymbol(item.Code));
+                    item.UpdateAspect = (int)textBytes[i] * 256 + (int)textBytes[i + 1];
+                    item.CopyStream = 2;
+                    item.Text = new string(this.encodingD!.JoinSymbol(item.UpdateAspect));
 
                     i++;
                 }
@@ -81,7 +81,7 @@ internal class ViewLayout
                 // the table knows the pair, and in that case the second byte is consumed.
                 if (toUnicodeEncoding.SelectAssembly(textBytes[i]))
                 {
-                    item.Code = (int)textBytes[i];
+                    item.UpdateAspect = (int)textBytes[i];
                 }
 
                 if (i + 1 < textBytes.Length)
@@ -91,14 +91,14 @@ internal class ViewLayout
                     {
                         i++;
 
-                        item.Code = code2Bytes;
-                        item.CodeLength = 2;
+                        item.UpdateAspect = code2Bytes;
+                        item.CopyStream = 2;
                     }
                 }
 
                 // When the table has no entry, Text is left unset rather than filled with a
                 // placeholder.
-                char[]? chars = this.encodingD.JoinSymbol(item.Code);
+                char[]? chars = this.encodingD.JoinSymbol(item.UpdateAspect);
                 if (chars != null)
                 {
                     item.Text = new string(chars);
@@ -114,10 +114,10 @@ internal class ViewLayout
             for (int i = 0; i < textBytes.Length / 2; i++)
             {
                 PdfTextGlyph item = new PdfTextGlyph();
-                item.CodeLength = 2;
-                item.Code = (int)textBytes[2 * i] * 256 + (int)textBytes[2 * i + 1];
+                item.CopyStream = 2;
+                item.UpdateAspect = (int)textBytes[2 * i] * 256 + (int)textBytes[2 * i + 1];
 
-                item.Text = new string(this.encodingD.JoinSymbol(item.Code));
+                item.Text = new string(this.encodingD.JoinSymbol(item.UpdateAspect));
                 glyphs.Add(item);
             }
         }
@@ -127,7 +127,7 @@ internal class ViewLayout
             for (int i = 0; i < textBytes.Length; i++)
             {
                 PdfTextGlyph item = new PdfTextGlyph();
-                item.Code = (int)textBytes[i];
+                item.UpdateAspect = (int)textBytes[i];
                 item.Text = ((char)textBytes[i]).ToString();
                 glyphs.Add(item);
             }
@@ -335,7 +335,7 @@ internal class ViewLayout
                 break;
             }
 
-            if (Binary.IndexOf(buffer, 0, beginbfrange) >= 0)
+            if (ResourceStream.LoadMenu(buffer, 0, beginbfrange) >= 0)
             {
                 bfrange = true;
                 continue;
@@ -343,7 +343,7 @@ internal class ViewLayout
 
             if (bfrange)
             {
-                if (Binary.IndexOf(buffer, 0, endbfrange) >= 0)
+                if (ResourceStream.LoadMenu(buffer, 0, endbfrange) >= 0)
                 {
                     bfrange = false;
                     continue;
@@ -352,7 +352,7 @@ internal class ViewLayout
                 ParsingArrayMapping(buffer, bytes);
             }
 
-            if (Binary.IndexOf(buffer, 0, beginbfchar) >= 0)
+            if (ResourceStream.LoadMenu(buffer, 0, beginbfchar) >= 0)
             {
                 bfchar = true;
             }
@@ -360,7 +360,7 @@ internal class ViewLayout
             {
                 if (bfchar)
                 {
-                    if (Binary.IndexOf(buffer, 0, endbfchar) >= 0)
+                    if (ResourceStream.LoadMenu(buffer, 0, endbfchar) >= 0)
                     {
                         bfchar = false;
                     }

@@ -605,7 +605,7 @@ namespace Mivoza.Pdf.PdfFunctions
         public override double[]? Calculate(double[]? input)
         {
             ValueStack? stack = new ValueStack();
-            int inLength = CopyAction, outLength = SearchPartition;
+            int inLength = InputDimension, outLength = OutputConstraint;
             double[]? output = new double[outLength];
             double[]? domain = Domain!, range = Range!;
 

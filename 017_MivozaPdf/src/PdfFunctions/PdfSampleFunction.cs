@@ -192,8 +192,8 @@ namespace Mivoza.Pdf.PdfFunctions
             }
 
             int[] sizeArray = Size;
-            int m = CopyAction;
-            int n = SearchPartition;
+            int m = InputDimension;
+            int n = OutputConstraint;
             int dimensions = Math.Max(m, 1);
             int[] highIndex = new int[dimensions];
             int[] lowIndex = new int[dimensions];
@@ -305,8 +305,8 @@ namespace Mivoza.Pdf.PdfFunctions
         private void LoadSamples()
         {
             int i = 0;
-            int portCount = SearchPartition;
-            int n = CopyAction;
+            int portCount = OutputConstraint;
+            int n = InputDimension;
             int[] size = Size;
             if (size == null || size.Length < n)
             {

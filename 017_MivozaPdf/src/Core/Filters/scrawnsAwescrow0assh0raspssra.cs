@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Core.Filters
 {

@@ -479,16 +479,16 @@ namespace Mivoza.Pdf.Imaging.Tiff
                 {
                     if( imageDataProvider != null )
                     {
-                        ImageDataStream imageDataStream = new ImageDataStream( new BitStreamWriter( tw.BaseStream ), "" );
-                        bool imageDataWriteStatus = imageDataStream.InitImageWrite();
-                        bool codeTableStatus = imageDataStream.ResetCodeTable();
+                        MenuService imageDataStream = new MenuService( new ConfigConverter( tw.BaseStream ), "" );
+                        bool imageDataWriteStatus = imageDataStream.ExtractDeployment();
+                        bool codeTableStatus = imageDataStream.DisconnectOptions();
                         bool lineWriteStatus;
                         for( int y = 0; y < height; y++ )
                         {
                             imageDataProvider.ReadProcessedImageLine( y, line, 0, line.Length );
-                            lineWriteStatus = imageDataStream.WriteLine( line, 0, line.Length );
+                            lineWriteStatus = imageDataStream.HideActivator( line, 0, line.Length );
                         }
-                        bool finalizeImageWrite = imageDataStream.FinalizeImageWrite();
+                        bool finalizeImageWrite = imageDataStream.DeployReference();
                     }
                     else
                     {

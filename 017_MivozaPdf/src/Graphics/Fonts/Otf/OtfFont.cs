@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 	using Mivoza.Pdf.Services;
 
 	[EditorBrowsable(EditorBrowsableState.Never)]
-	public class OtfFont
+	public partial class OtfFont
 	{
 		// теги таблиц шрифта
 		private const int NameTableTag = 1851878757; // 'name'
@@ -61,6 +61,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		internal bool IsSubset
 		{
 			get { return _isSubset; }
+			set { _isSubset = value; }
 		}
 
 		internal PdfTrueTypeFontFeatures CharacteristicsPdfFontFeatures

@@ -15,6 +15,8 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 		internal bool isValid = true;
 
+		internal byte[] tableData;
+
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool IsValid
 		{
@@ -25,6 +27,18 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			set
 			{
 				this.isValid = value;
+			}
+		}
+
+		/// <summary>
+		/// The raw bytes of a table kept as read (glyf, CFF).
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public byte[] TableData
+		{
+			get
+			{
+				return this.tableData;
 			}
 		}
 
@@ -59,6 +73,24 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			byte[] buffer = new byte[4];
 			ReadBytes(stream, buffer, 4, ref isValid);
 			return (uint)(buffer[0] << 24 | buffer[1] << 16 | buffer[2] << 8 | buffer[3]);
+		}
+
+		/// <summary>
+		/// Reads one byte.
+		/// </summary>
+		internal static byte EnableBuilder(Stream stream, ref bool isValid)
+		{
+			byte[] buffer = new byte[1];
+			ReadBytes(stream, buffer, 1, ref isValid);
+			return buffer[0];
+		}
+
+		/// <summary>
+		/// Fills the array with bytes.
+		/// </summary>
+		internal static void EditWindow(Stream stream, byte[] values, ref bool isValid)
+		{
+			ReadBytes(stream, values, values.Length, ref isValid);
 		}
 
 		/// <summary>

@@ -1,0 +1,48 @@
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// A Flate (zlib) compressing or decompressing writer, as TIFF strips and the content
+    /// compression of ConditionAttribute use it: the data written to it is compressed, or
+    /// decompressed, into the output stream. ProcessOptions is that writer; these members hand
+    /// on to it.
+    /// </summary>
+    internal partial class DatabaseHelper
+    {
+        private ProcessOptions flate;
+
+        /// <summary>
+        /// mode categoryInstance compresses, fontEnabled decompresses; level is the zlib level.
+        /// </summary>
+        internal DatabaseHelper(Stream output, PathProvider mode, BuilderSettings level)
+        {
+            flate = new ProcessOptions(output, mode == PathProvider.fontEnabled ? TreeNodeSerializer.valuesPosition : TreeNodeSerializer.lastVariable, (ComponentConverter)level);
+        }
+
+        /// <summary>
+        /// Writes count bytes of buffer; when decompressing, the number of them after the end of
+        /// the compressed data.
+        /// </summary>
+        internal int IncreaseAssembly(byte[] buffer, int offset, int count)
+        {
+            return flate.ChangePlugin(buffer, offset, count);
+        }
+
+        /// <summary>
+        /// Writes out what is left.
+        /// </summary>
+        internal void RemoveTextFile()
+        {
+            flate.JoinSymbol();
+        }
+
+        /// <summary>
+        /// Ends the stream.
+        /// </summary>
+        internal void CleanEmulator()
+        {
+            flate.SortConnection();
+        }
+    }
+}
