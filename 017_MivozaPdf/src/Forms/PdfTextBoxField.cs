@@ -353,68 +353,67 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void InternalPrepareFieldMergeOld(FieldMergeData data)
+		internal override void ChangePlugin(DomainHelper data)
 		{
 			// ReadOnly is lifted temporarily so the imported value can be written, then put back.
 			bool originalReadOnly = ReadOnly;
 			ReadOnly = false;
-			Value = data.Value;
-			Text = data.Value;
+			Value = data.PublishServer;
+			Text = data.PublishServer;
 			ReadOnly = originalReadOnly;
 
-			base.InternalPrepareFieldMergeOld(data);
+			base.ChangePlugin(data);
 
 			// long.MaxValue means "not supplied". A full Flags value overrides SetFlags and
 			// ClearFlags, and the method returns early.
-			if (data.Flags != long.MaxValue)
+			if (data.JoinSymbol != long.MaxValue)
 			{
-				Multiline = (data.Flags & MultilineFlag) == MultilineFlag;
+				Multiline = (data.JoinSymbol & MultilineFlag) == MultilineFlag;
 
-				Password = (data.Flags & PasswordFlag) == PasswordFlag;
+				Password = (data.JoinSymbol & PasswordFlag) == PasswordFlag;
 
-				SpellCheck = !((data.Flags & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
+				SpellCheck = !((data.JoinSymbol & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
 
-				Scroll = !((data.Flags & DoNotScrollFlag) == DoNotScrollFlag);
+				Scroll = !((data.JoinSymbol & DoNotScrollFlag) == DoNotScrollFlag);
 
-				Comb = (data.Flags & CombFlag) == CombFlag;
+				Comb = (data.JoinSymbol & CombFlag) == CombFlag;
 
 				return;
 			}
 
-			if (data.SetFlags != long.MaxValue)
+			if (data.SortConnection != long.MaxValue)
 			{
-				Multiline = (data.SetFlags & MultilineFlag) == MultilineFlag;
+				Multiline = (data.SortConnection & MultilineFlag) == MultilineFlag;
 
-				Password = (data.SetFlags & PasswordFlag) == PasswordFlag;
+				Password = (data.SortConnection & PasswordFlag) == PasswordFlag;
 
-				SpellCheck = !((data.SetFlags & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
+				SpellCheck = !((data.SortConnection & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
 
-				Scroll = !((data.SetFlags & DoNotScrollFlag) == DoNotScrollFlag);
+				Scroll = !((data.SortConnection & DoNotScrollFlag) == DoNotScrollFlag);
 
-				Comb = (data.SetFlags & CombFlag) == CombFlag;
+				Comb = (data.SortConnection & CombFlag) == CombFlag;
 			}
 
-			// The clear branch tests data.Flags, not data.ClearFlags.
-			if (data.ClearFlags != long.MaxValue)
+			if (data.DisconnectServer != long.MaxValue)
 			{
-				Multiline = !((data.Flags & MultilineFlag) == MultilineFlag);
+				Multiline = !((data.DisconnectServer & MultilineFlag) == MultilineFlag);
 
-				Password = !((data.Flags & PasswordFlag) == PasswordFlag);
+				Password = !((data.DisconnectServer & PasswordFlag) == PasswordFlag);
 
-				SpellCheck = (data.Flags & DoNotSpellCheckFlag) == DoNotSpellCheckFlag;
+				SpellCheck = (data.DisconnectServer & DoNotSpellCheckFlag) == DoNotSpellCheckFlag;
 
-				Scroll = (data.Flags & DoNotScrollFlag) == DoNotScrollFlag;
+				Scroll = (data.DisconnectServer & DoNotScrollFlag) == DoNotScrollFlag;
 
-				Comb = !((data.Flags & CombFlag) == CombFlag);
+				Comb = !((data.DisconnectServer & CombFlag) == CombFlag);
 			}
 		}
 
-		internal override void InternalPrepareFieldMerge(FieldMergeValue data)
+		internal override void JoinSymbol(ServerOptions data)
 		{
 			bool originalReadOnly = ReadOnly;
 			ReadOnly = false;
-			Value = data.Value;
-			Text = data.Value;
+			Value = data.UpdateAspect;
+			Text = data.UpdateAspect;
 			ReadOnly = originalReadOnly;
 		}
 	}
