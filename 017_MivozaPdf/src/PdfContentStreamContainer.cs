@@ -106,6 +106,20 @@ namespace Mivoza.Pdf
         { 
         }
 
+        /// <summary>
+        /// Sets up the container's own coordinate system; form XObjects flip it top-down.
+        /// </summary>
+        internal virtual void InitializeCoordinateSystem()
+        {
+        }
+
+        /// <summary>
+        /// Writes the container's bounding box into its content; form XObjects use their /BBox.
+        /// </summary>
+        internal virtual void ApplyBoundingBox()
+        {
+        }
+
         #endregion
 
         /// <summary>

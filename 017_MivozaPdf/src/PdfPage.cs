@@ -371,7 +371,7 @@ namespace Mivoza.Pdf
                         PdfCosDictionaryContainer groupDictionary = properties[key] as PdfCosDictionaryContainer;
                         if (groupDictionary != null)
                         {
-                            if (groupDictionary.GetKeyValueAsString(PdfNames.Type) == "/OCG")
+                            if (groupDictionary.GetKeyValueAsString(PdfNames.Type, "") == "/OCG")
                             {
                                 PdfOptionalContentGroup group = new PdfOptionalContentGroup(groupDictionary);
                                 optionalContentGroups.SearchPartition(key, group);
@@ -551,14 +551,14 @@ namespace Mivoza.Pdf
                     // Every loaded annotation is pointed back at this page through /P, so
                     // annotations copied from another page no longer refer to the source page.
                     annotationDictionary[PdfNames.P] = ContentStreamContainer;
-                    string subtype = annotationDictionary.GetKeyValueAsString(PdfNames.Subtype);
+                    string subtype = annotationDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
                     // An entry with no /Subtype and no /Annot type is treated as a field node
                     // rather than an annotation. Only its direct dictionary kids are promoted into
                     // /Annots. Kids given as indirect references are not promoted and are lost
                     // when the parent is removed.
                     if (subtype == "")
                     {
-                        if ((annotationDictionary.GetKeyValueAsString(PdfNames.Type)) != "/Annot")
+                        if ((annotationDictionary.GetKeyValueAsString(PdfNames.Type, "")) != "/Annot")
                         {
                             PdfCosArray kids = annotationDictionary[PdfNames.Kids] as PdfCosArray;
                             if (kids != null)
@@ -691,7 +691,7 @@ namespace Mivoza.Pdf
 
             for (int i = 0; i < annotations.Count; i++)
             {
-                if (annotations[i].DisposeToolbar.SelectSolution("/Subtype") == "/Widget")
+                if (annotations[i].DisposeToolbar.SelectSolution("/Subtype", "") == "/Widget")
                 {
                     PdfCosDictionary fieldDictionary = DomainOptions.SearchPartition(annotations[i].DisposeToolbar);
                     if (fieldDictionary != null)
@@ -728,7 +728,7 @@ namespace Mivoza.Pdf
                     PdfCosStream stream = contents[i] as PdfCosStream;
                     if (stream != null)
                     {
-                        if(stream.GetKeyValueAsString(DatabaseHelper.valuesPosition) == DatabaseHelper.categoryDisposed.Value)
+                        if(stream.GetKeyValueAsString(DatabaseHelper.valuesPosition, "") == DatabaseHelper.categoryDisposed.Value)
                         {
                             formStream = stream;
                             isNewStream = false;
@@ -834,7 +834,7 @@ namespace Mivoza.Pdf
                         if (!visited.ContainsKey(xObject))
                         {
                             visited[xObject] = true;
-                            if (xObject.GetKeyValueAsString(PdfNames.Subtype) == "/Image")
+                            if (xObject.GetKeyValueAsString(PdfNames.Subtype, "") == "/Image")
                             {
                                 // Clearing the entry inside the foreach over Keys only changes the
                                 // value and does not add or remove keys. Whether that is allowed
@@ -1323,7 +1323,7 @@ namespace Mivoza.Pdf
             get
             {
                 PdfPageTabOrder returnValue = PdfPageTabOrder.Row;
-                string tabs = CosDictionary.GetKeyValueAsString(PdfNames.Tabs);
+                string tabs = CosDictionary.GetKeyValueAsString(PdfNames.Tabs, "");
                 switch (tabs)
                 {
                     case "/R":

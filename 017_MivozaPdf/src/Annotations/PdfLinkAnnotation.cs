@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Annotations
 
             apCosStream[PdfNames.BBox] = new Cos.PdfCosArray(boundingBox);
 
-            double[] matrix = Rasterizer.GetMatrix(boundingBox, rotate);
+            double[] matrix = TreeNodeService.BuildBuilder(boundingBox, rotate);
 
             apCosStream[PdfNames.Matrix] = new Cos.PdfCosArray(matrix);
 

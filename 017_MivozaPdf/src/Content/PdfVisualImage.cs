@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Content
             if (bitsPerComponent == 1 && colorSpace == PdfColorSpaceType.Gray)
             {
 
-                CcittEncoder encoder = new CcittEncoder(imageWidth, imageHeight, data, true);
+                Mivoza.Pdf.NetStandard.CcittEncoder encoder = new Mivoza.Pdf.NetStandard.CcittEncoder(imageWidth, imageHeight, data, true);
                 PdfStream compressed = encoder.Encode();
                 short whiteIsZero = 1;
                 if (cosStream[PdfNames.ImageMask] != null)

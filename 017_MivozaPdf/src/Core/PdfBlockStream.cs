@@ -143,6 +143,19 @@ namespace Mivoza.Pdf.Core
             }
         }
 
+        /// <summary>
+        /// The filter chains reuse a stream as the next output and pass false to keep its buffer;
+        /// true also gives back the room beyond the new length.
+        /// </summary>
+        internal void SetLength(long value, bool releaseBuffer)
+        {
+            this.SetLength(value);
+            if (releaseBuffer)
+            {
+                Array.Resize(ref this.buffer, (int)value);
+            }
+        }
+
         public override void Write(byte[] buffer, int offset, int count)
         {
             long end = this.position + count;

@@ -246,13 +246,13 @@ namespace Mivoza.Pdf.Forms
 						this.Form.Fields.CopyStream(this);
 
 						int pageCounter = 0;
-						while (pageCounter < this.form.QuoteResource.Pages.Count)
+						while (pageCounter < this.form.Document.Pages.Count)
 						{
-							this.form.QuoteResource.Pages[pageCounter].Fields.CopyStream(this);
+							this.form.Document.Pages[pageCounter].Fields.CopyStream(this);
 							pageCounter++;
 						}
 					}
-					this.Form.PublishServer(this);
+					this.Form.RemoveField(this);
 				}
 
 				//update name of the contained cos object

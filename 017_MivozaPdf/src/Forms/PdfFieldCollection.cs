@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Forms
 						Debug.Assert(removed);
 					}
 				}
-				form.PublishServer(removedField);
+				form.RemoveField(removedField);
 			}
 
 			base.RemoveItem(index);
@@ -185,10 +185,10 @@ namespace Mivoza.Pdf.Forms
 			else
 			{
 				//the ClearItems is executed before the field is removed from the fields list, so we clean up all fields, again, will only clean from document.
-				for (int i = 0; i < form.QuoteResource.Pages.Count; i++)
+				for (int i = 0; i < form.Document.Pages.Count; i++)
 				{
-					if (form.QuoteResource.Pages[i].Fields != null)
-						form.QuoteResource.Pages[i].Fields.Clear();
+					if (form.Document.Pages[i].Fields != null)
+						form.Document.Pages[i].Fields.Clear();
 				}
 			}
 			base.ClearItems();

@@ -45,9 +45,9 @@ namespace Mivoza.Pdf.Forms
 			this.DisconnectServer[PdfNames.BS] = bsDictionary;
 
 			// This snapshot is taken after all default keys are set, so it includes them.
-			this.displayText = this.DisconnectServer.Clone();
+			this.SearchOutline = Mivoza.Pdf.NetStandard.DomainOptions.CopyStream(this.DisconnectServer);
 
-			this.InternalCalculateSize();
+			this.SplitSelection();
 		}
 
 		internal PdfSignatureField(string name, PdfCosDictionary dictionary, bool preserveDisplayInformation)
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Forms
 
 			if (preserveDisplayInformation)
 			{
-				this.displayText = this.DisconnectServer.Clone();
+				this.SearchOutline = Mivoza.Pdf.NetStandard.DomainOptions.CopyStream(this.DisconnectServer);
 			}
 
 			PdfCosDictionary valueDictionary = this.DisconnectServer[PdfNames.V] as PdfCosDictionary;
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 
-			this.InternalCalculateSize();
+			this.SplitSelection();
 		}
 
 		/// <summary>
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// Assigning null removes the Lock entry, so the field no longer carries a lock
 					// rule.
-					Dictionary[PdfNames.Lock] = null;
+					base.DisconnectServer[PdfNames.Lock] = null;
 
 				}
 				else
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			else
 			{
-				widget.InternalCreateAppearance();
+				widget.DeployNode();
 			}
 		}
 	}

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Forms
 
 				// A missing Action is read as All, and any unrecognized value also falls back to
 				// All.
-				string action = this.dictionary.GetKeyValueAsString("/Action", "/All");
+				string action = this.dictionary.SelectSolution("/Action", "/All");
 
 				if (action == "/All")
 				{

@@ -53,9 +53,9 @@ namespace Mivoza.Pdf.Forms
 			this.Scroll = true;
 			this.ReadOnly = false;
 
-			this.displayText = this.DisconnectServer.Clone();
+			this.SearchOutline = DomainOptions.CopyStream(this.DisconnectServer);
 
-			this.InternalCalculateSize();
+			this.SplitSelection();
 
 			// The font and color are set after size calculation, and only on the first widget.
 			Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
@@ -70,11 +70,11 @@ namespace Mivoza.Pdf.Forms
 			if (preserveDisplayInformation)
 			{
 				this.name = name;
-				this.displayText = this.DisconnectServer.Clone();
+				this.SearchOutline = DomainOptions.CopyStream(this.DisconnectServer);
 				// The display snapshot takes the source AcroForm entry as its Parent.
-				this.displayText[PdfNames.Parent] = dictionary[PdfNames.AcroForm];
+				this.SearchOutline[PdfNames.Parent] = dictionary[PdfNames.AcroForm];
 			}
-			this.InternalCalculateSize();
+			this.SplitSelection();
 		}
 
 		/// <summary>
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return this.DisconnectServer.GetKeyValueAsString("/V", null);
+				return this.DisconnectServer.SelectSolution("/V", null);
 			}
 			set
 			{
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.Forms
 
 				for (int i = 0; i < Widgets.Count; i++)
 				{
-					Widgets[i].InternalCreateAppearance();
+					Widgets[i].DeployNode();
 				}
 			}
 		}

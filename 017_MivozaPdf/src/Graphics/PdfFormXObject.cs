@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Graphics
                     // An array whose length is not 6 is treated as if no matrix were set.
                     if (cosMatrix.Length == 6)
                     {
-                        result = new PdfMatrix(cosMatrix.ToDouble());
+                        result = new PdfMatrix(cosMatrix.ReplaceContext());
                     }
                 }
 

@@ -16,8 +16,8 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			DockingPaneCollection reader = new DockingPaneCollection(stream);
 			QueueStack header = this.ReadHeader(reader);
-			MemoryConverter extendedMetrics = this.ReadExtendedMetrics(reader, (long)header.childColor);
-			string faceName = this.ReadFaceName(reader, (long)header.timerCount);
+			MemoryConverter extendedMetrics = this.ReadExtendedMetrics(reader, (long)header.extMetricsOffset);
+			string faceName = this.ReadFaceName(reader, (long)header.driverInfo);
 			if (faceName == "")
 			{
 				int start = this.fileName.LastIndexOf("\\");
@@ -26,36 +26,36 @@ namespace Mivoza.Pdf.NetStandard
 				end = ((end == -1) ? this.fileName.Length : end);
 				faceName = this.fileName.Substring(start, end - start);
 			}
-			int[] widths = this.ReadWidths(reader, (long)header.currentSyncObject, header.rootData, header.activeColor);
+			int[] widths = this.ReadWidths(reader, (long)header.extentTable, header.firstChar, header.lastChar);
 			ActivatorDictionary activatorDictionary = new ActivatorDictionary();
-			activatorDictionary.SplitSelection = faceName;
-			bool fixedPitch = (header.rootQuery & 1) == 1 || header.messageAvailable == header.previousMessage;
-			activatorDictionary.CloseActivator = fixedPitch;
-			activatorDictionary.DisableForm = header.nodePosition;
-			activatorDictionary.GenerateDomain = extendedMetrics.variableCache;
-			activatorDictionary.RemovePlugin = extendedMetrics.categoryDisposed;
-			activatorDictionary.FormatDrive = new double[]
+			activatorDictionary.FontName = faceName;
+			bool fixedPitch = (header.pitchAndFamily & 1) == 1 || header.avgWidth == header.maxWidth;
+			activatorDictionary.IsFixedPitch = fixedPitch;
+			activatorDictionary.Ascender = header.ascent;
+			activatorDictionary.CapHeight = extendedMetrics.entrySelector;
+			activatorDictionary.Descender = extendedMetrics.minorVersion;
+			activatorDictionary.FontBBox = new double[]
 			{
-				activatorDictionary.CloseActivator ? -20.0 : -100.0,
-				-(extendedMetrics.categoryDisposed + 5),
-				header.previousMessage + 10,
-				header.nodePosition + 5
+				activatorDictionary.IsFixedPitch ? -20.0 : -100.0,
+				-(extendedMetrics.minorVersion + 5),
+				header.maxWidth + 10,
+				header.ascent + 5
 			};
-			activatorDictionary.SortPciture = (double)(extendedMetrics.parentColor / 10f);
-			activatorDictionary.DeployReference = 80.0;
-			activatorDictionary.SelectConfig = extendedMetrics.variableLength;
-			activatorDictionary.PublishDirectory = header.rootData;
-			activatorDictionary.ToggleSelection = header.activeColor;
+			activatorDictionary.ItalicAngle = (double)(extendedMetrics.ascender / 10f);
+			activatorDictionary.StdVW = 80.0;
+			activatorDictionary.XHeight = extendedMetrics.rangeShift;
+			activatorDictionary.FirstChar = header.firstChar;
+			activatorDictionary.LastChar = header.lastChar;
 			double spaceWidth = 0.0;
-			for (int i = header.rootData; i <= header.activeColor; i++)
+			for (int i = header.firstChar; i <= header.lastChar; i++)
 			{
-				activatorDictionary.ProcessXmlFile[i] = (double)widths[i - header.rootData];
+				activatorDictionary.WidthsCache[i] = (double)widths[i - header.firstChar];
 				if (i == 32)
 				{
-					spaceWidth = widths[i - header.rootData];
+					spaceWidth = widths[i - header.firstChar];
 				}
 			}
-			activatorDictionary.ViewAssistant = spaceWidth;
+			activatorDictionary.AvgWidth = spaceWidth;
 			return activatorDictionary;
 		}
 
@@ -63,42 +63,42 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			return new QueueStack
 			{
-				lastVariable = reader.SearchPlugin(),
-				valuesPosition = reader.UpdateAspect(),
-				variableCache = reader.SplitControl(60),
-				variableLength = reader.SearchPlugin(),
-				userDataID = reader.SearchPlugin(),
-				categoryDisposed = reader.SearchPlugin(),
-				parentColor = reader.SearchPlugin(),
-				nodePosition = reader.SearchPlugin(),
-				sessionCollection = reader.SearchPlugin(),
-				activeOptions = reader.SearchPlugin(),
-				timerAvailable = (byte)reader.CopyStream(),
-				activeTimer = (byte)reader.CopyStream(),
-				uriMap = (byte)reader.CopyStream(),
-				firstCategory = reader.SearchPlugin(),
-				fontHeader = (byte)reader.CopyStream(),
-				filterInitialized = reader.SearchPlugin(),
-				currentId = reader.SearchPlugin(),
-				rootQuery = (byte)reader.CopyStream(),
-				messageAvailable = reader.SearchPlugin(),
-				previousMessage = reader.SearchPlugin(),
-				rootData = (byte)reader.CopyStream(),
-				activeColor = (byte)reader.CopyStream(),
-				nextFilter = (byte)reader.CopyStream(),
-				logHeader = (byte)reader.CopyStream(),
-				containerHeader = reader.SearchPlugin(),
-				optionsHeader = reader.UpdateAspect(),
-				activeVariable = reader.UpdateAspect(),
-				wrapperInitialized = reader.UpdateAspect(),
-				nameAvailable = reader.UpdateAspect(),
-				managerSet = reader.SearchPlugin(),
-				childColor = reader.UpdateAspect(),
-				currentSyncObject = reader.UpdateAspect(),
-				wrapperInstance = reader.UpdateAspect(),
-				previousUserData = reader.UpdateAspect(),
-				generatorCount = reader.UpdateAspect(),
-				timerCount = reader.UpdateAspect()
+				version = reader.SearchPlugin(),
+				size = reader.UpdateAspect(),
+				copyright = reader.SplitControl(60),
+				type = reader.SearchPlugin(),
+				points = reader.SearchPlugin(),
+				vertRes = reader.SearchPlugin(),
+				horizRes = reader.SearchPlugin(),
+				ascent = reader.SearchPlugin(),
+				internalLeading = reader.SearchPlugin(),
+				externalLeading = reader.SearchPlugin(),
+				italic = (byte)reader.CopyStream(),
+				underline = (byte)reader.CopyStream(),
+				strikeOut = (byte)reader.CopyStream(),
+				weight = reader.SearchPlugin(),
+				charSet = (byte)reader.CopyStream(),
+				pixWidth = reader.SearchPlugin(),
+				pixHeight = reader.SearchPlugin(),
+				pitchAndFamily = (byte)reader.CopyStream(),
+				avgWidth = reader.SearchPlugin(),
+				maxWidth = reader.SearchPlugin(),
+				firstChar = (byte)reader.CopyStream(),
+				lastChar = (byte)reader.CopyStream(),
+				defaultChar = (byte)reader.CopyStream(),
+				breakChar = (byte)reader.CopyStream(),
+				widthBytes = reader.SearchPlugin(),
+				device = reader.UpdateAspect(),
+				face = reader.UpdateAspect(),
+				bitsPointer = reader.UpdateAspect(),
+				bitsOffset = reader.UpdateAspect(),
+				sizeFields = reader.SearchPlugin(),
+				extMetricsOffset = reader.UpdateAspect(),
+				extentTable = reader.UpdateAspect(),
+				originTable = reader.UpdateAspect(),
+				pairKernTable = reader.UpdateAspect(),
+				trackKernTable = reader.UpdateAspect(),
+				driverInfo = reader.UpdateAspect()
 			};
 		}
 
@@ -107,19 +107,19 @@ namespace Mivoza.Pdf.NetStandard
 			reader.CopyAction.Seek(offset, SeekOrigin.Begin);
 			return new MemoryConverter
 			{
-				lastVariable = reader.SearchPlugin(),
-				valuesPosition = reader.SplitControl(12),
-				variableCache = reader.SearchPlugin(),
-				variableLength = reader.SearchPlugin(),
-				userDataID = reader.SearchPlugin(),
-				categoryDisposed = reader.SearchPlugin(),
-				parentColor = reader.BuildBuilder(),
-				nodePosition = reader.BuildBuilder(),
-				sessionCollection = reader.BuildBuilder(),
-				activeOptions = reader.BuildBuilder(),
-				timerAvailable = reader.BuildBuilder(),
-				activeTimer = reader.BuildBuilder(),
-				uriMap = reader.BuildBuilder()
+				numTables = reader.SearchPlugin(),
+				searchVal = reader.SplitControl(12),
+				entrySelector = reader.SearchPlugin(),
+				rangeShift = reader.SearchPlugin(),
+				majorVersion = reader.SearchPlugin(),
+				minorVersion = reader.SearchPlugin(),
+				ascender = reader.BuildBuilder(),
+				descender = reader.BuildBuilder(),
+				linegap = reader.BuildBuilder(),
+				advanceWidthMax = reader.BuildBuilder(),
+				minLeftSideBearing = reader.BuildBuilder(),
+				minRightSideBearing = reader.BuildBuilder(),
+				xMaxExtent = reader.BuildBuilder()
 			};
 		}
 

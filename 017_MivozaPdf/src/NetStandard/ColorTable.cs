@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Mivoza.Pdf.Imaging.Tiff;
 using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
@@ -27,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
                 int strip = (userDataCollection != 0) ? (i / userDataCollection) : 0;
                 if (strip != currentStrip)
                 {
-                    dataInitialized = (strip >= 0 && strip < rootId.Length && rootId[strip] != null) ? rootId[strip] : new byte[0];
+                    dataInitialized = (strip >= 0 && strip < rootId.Count && rootId[strip] != null) ? rootId[strip] : new byte[0];
                     rootVersion = 0;
                     userDataList = dataInitialized.Length;
                     DisableToolbar();
@@ -66,11 +67,11 @@ namespace Mivoza.Pdf.NetStandard
             {
                 default:
                     return false;
-                case ControlService.fontEnabled:
+                case TiffCompression.CCITT1D:
                     return BuildToolbox(buffer, offset, count);
-                case ControlService.userDataCollection:
+                case TiffCompression.Group3Fax:
                     return SplitPane(buffer, offset, count);
-                case ControlService.rootId:
+                case TiffCompression.Group4Fax:
                     return ResolveBookmark(buffer, offset, count);
             }
         }
@@ -388,7 +389,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private bool DisableToolbar()
         {
-            bool twoDimensional = rootUrl == ControlService.userDataCollection || rootUrl == ControlService.rootId;
+            bool twoDimensional = rootUrl == TiffCompression.Group3Fax || rootUrl == TiffCompression.Group4Fax;
             nameID = null;
             int size = (categoryInstance + 31) / 32 * 32;
             if (twoDimensional)
@@ -407,7 +408,7 @@ namespace Mivoza.Pdf.NetStandard
             nameID = new int[2 * size];
             nextOptions = 0;
             messageInstance = ((!twoDimensional) ? (-1) : size);
-            if (rootUrl == ControlService.userDataCollection)
+            if (rootUrl == TiffCompression.Group3Fax)
             {
                 colorSet = TextFileTree.fontEnabled;
             }

@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.NetStandard
             DockingPaneLoader loader;
             try
             {
-                loader = base.OrderConfig.DisconnectToolbar.Replace[(int)lookupIndex] as DockingPaneLoader;
+                loader = base.OrderConfig.DisconnectToolbar.Lookups[(int)lookupIndex] as DockingPaneLoader;
             }
             catch (System.ArgumentOutOfRangeException)
             {

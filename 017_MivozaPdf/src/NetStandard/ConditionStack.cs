@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class ConditionStack
     {
         private bool _rgDesigner;
-        private ControlService _compress;
+        private TiffCompression _compress;
         private DatabaseTable _sampleValue;
         private int _colormapBitDepth;
         private EditorTable _pesDesigner;
@@ -472,11 +472,11 @@ namespace Mivoza.Pdf.NetStandard
                 throw new TiffDecodeException("Invalid TIFF frame, unknown colorspace.");
             }
 
-            _compress = ControlService.categoryInstance;
+            _compress = TiffCompression.Uncompressed;
             if (_ifdEntries.ContainsKey(StoreHelper.pathPosition))
             {
                 DockingPaneTree compressTag = _ifdEntries[StoreHelper.pathPosition];
-                _compress = (ControlService)(int)compressTag.CloneServer;
+                _compress = (TiffCompression)(int)compressTag.CloneServer;
             }
 
             _colormapBitDepth = 1;
@@ -525,7 +525,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        private PdfCosStream ChangeBookmark(ControlService compress, int colormapBitDepth, DatabaseTable photometricInterpretation, bool index)
+        private PdfCosStream ChangeBookmark(TiffCompression compress, int colormapBitDepth, DatabaseTable photometricInterpretation, bool index)
         {
             PdfCosStream result = null;
 
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (_sampleMaxs != null)
                 result[PdfNames.BitsPerComponent] = new PdfCosNumber(_sampleMaxs[0]);
-            else if (compress == ControlService.fontEnabled || compress == ControlService.userDataCollection)
+            else if (compress == TiffCompression.CCITT1D || compress == TiffCompression.Group3Fax)
                 result[PdfNames.BitsPerComponent] = new PdfCosNumber(1);
             else
                 throw new TiffDecodeException("BitsPerComponent cannot be determined for TIFF image.");
@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.NetStandard
 
             switch (compress)
             {
-                case ControlService.categoryInstance:
+                case TiffCompression.Uncompressed:
                     {
                         if (!_rgDesigner)
                         {
@@ -587,8 +587,8 @@ namespace Mivoza.Pdf.NetStandard
                         result[PdfNames.Filter] = PdfNames.FlateDecode;
                         break;
                     }
-                case ControlService.optionsLength:
-                case ControlService.outputDisposed:
+                case TiffCompression.AdobeDeflate:
+                case TiffCompression.Deflate:
                     {
 
                         if (!_rgDesigner)
@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.NetStandard
                         result[PdfNames.Filter] = PdfNames.FlateDecode;
                         break;
                     }
-                case ControlService.parentUrl:
+                case TiffCompression.LZW:
                     {
                         result[PdfNames.Filter] = PdfNames.FlateDecode;
 
@@ -622,13 +622,13 @@ namespace Mivoza.Pdf.NetStandard
                             predictorParms[PdfNames.Columns] = result[PdfNames.Width];
                             predictorParms[PdfNames.Predictor] = new PdfCosNumber(2);
 
-                            EmulatorDictionary memoryStreamToMemoryStreamFate = new EmulatorDictionary(null);
+                            LzwFilter memoryStreamToMemoryStreamFate = new LzwFilter(null);
 
                             for (int a = 0; a < _rgPackage.Count; ++a)
                             {
-                                memoryStreamToMemoryStreamFate.DeployProject(null, false);
+                                memoryStreamToMemoryStreamFate.QuoteResource(null, false);
 
-                                PdfBlockStream predictorStream = memoryStreamToMemoryStreamFate.IncreaseAssembly(new MemoryStream(_rgPackage[a]));
+                                PdfBlockStream predictorStream = memoryStreamToMemoryStreamFate.PublishServer(new MemoryStream(_rgPackage[a]));
 
                                 if (colormapBitDepth == 2)
                                 {
@@ -666,9 +666,9 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         break;
                     }
-                case ControlService.fontEnabled:
-                case ControlService.userDataCollection:
-                case ControlService.rootId:
+                case TiffCompression.CCITT1D:
+                case TiffCompression.Group3Fax:
+                case TiffCompression.Group4Fax:
                     {
                         PdfCosDictionary noCompressionParms = new PdfCosDictionary();
                         noCompressionParms[PdfNames.Columns] = new PdfCosNumber(HideDialog);
@@ -676,10 +676,10 @@ namespace Mivoza.Pdf.NetStandard
 
                         switch (compress)
                         {
-                            case ControlService.userDataCollection:
+                            case TiffCompression.Group3Fax:
                                 k = 0;
                                 break;
-                            case ControlService.fontEnabled:
+                            case TiffCompression.CCITT1D:
                                 k = 1;
                                 break;
                             default:
@@ -693,7 +693,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (!_rgDesigner)
                         {
-                            if (compress == ControlService.rootId)
+                            if (compress == TiffCompression.Group4Fax)
                             {
                                 int rowsPerStrip = 0;
 
@@ -734,11 +734,11 @@ namespace Mivoza.Pdf.NetStandard
                         result[PdfNames.DecodeParms] = noCompressionParms;
                         break;
                     }
-                case ControlService.pathPosition:
+                case TiffCompression.JPEG:
                     {
                         break;
                     }
-                case ControlService.previousUri:
+                case TiffCompression.JPEG2:
                     {
                         break;
                     }
@@ -836,7 +836,7 @@ namespace Mivoza.Pdf.NetStandard
             int rawRowLength = 0;
             switch (_compress)
             {
-                case ControlService.categoryInstance:
+                case TiffCompression.Uncompressed:
                     builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 
                     for (int a = 0; a < _rstripOffset.Length; ++a)
@@ -879,8 +879,8 @@ namespace Mivoza.Pdf.NetStandard
                     builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                     builder.SplitQueue.FormatDrive(builder.QuoteResource);
                     break;
-                case ControlService.optionsLength:
-                case ControlService.outputDisposed:
+                case TiffCompression.AdobeDeflate:
+                case TiffCompression.Deflate:
                     {
                         byte[] compressedRowData = null;
                         long compressedRowLength = 0;
@@ -978,11 +978,11 @@ namespace Mivoza.Pdf.NetStandard
                         builder.SplitQueue.FormatDrive(builder.QuoteResource);
                         break;
                     }
-                case ControlService.parentUrl:
+                case TiffCompression.LZW:
                     {
                         MemoryStream decompressStream = new MemoryStream(rawRowData);
                         PdfMemoryStream unpredictStream = new PdfMemoryStream(8388608);
-                        EmulatorDictionary memoryStreamToMemoryStreamFate = new EmulatorDictionary(null, true);
+                        LzwFilter memoryStreamToMemoryStreamFate = new LzwFilter(null, true);
                         int[] unpredictorHelper = { 0, 0, 0, 0 };
                         byte[] unpredictedRowData = null;
                         long unpredictedRowLength = 0;
@@ -1013,8 +1013,8 @@ namespace Mivoza.Pdf.NetStandard
                             unpredictorPos = 0;
                             unpredictorComponent = 0;
 
-                            memoryStreamToMemoryStreamFate.DeployProject(null, true);
-                            memoryStreamToMemoryStreamFate.LoadResource();
+                            memoryStreamToMemoryStreamFate.QuoteResource(null, true);
+                            memoryStreamToMemoryStreamFate.BeginDecode();
 
                             stream.Seek((long)_rstripOffset[a], SeekOrigin.Begin);
                             DeploymentLayout dds = new DeploymentLayout(stream, _rstripByteCount[a]);
@@ -1025,8 +1025,8 @@ namespace Mivoza.Pdf.NetStandard
                                 decompressStream.Position = 0;
                                 unpredictStream.Position = 0;
 
-                                memoryStreamToMemoryStreamFate.LoadMemory();
-                                memoryStreamToMemoryStreamFate.IncreaseAssembly(decompressStream, unpredictStream);
+                                memoryStreamToMemoryStreamFate.SplitQueue();
+                                memoryStreamToMemoryStreamFate.Decode(decompressStream, unpredictStream);
 
                                 unpredictedRowData = unpredictStream.Buffer;
                                 unpredictedRowLength = unpredictStream.Position;
@@ -1090,9 +1090,9 @@ namespace Mivoza.Pdf.NetStandard
                         builder.SplitQueue.FormatDrive(builder.QuoteResource);
                         break;
                     }
-                case ControlService.fontEnabled:
-                case ControlService.userDataCollection:
-                case ControlService.rootId:
+                case TiffCompression.CCITT1D:
+                case TiffCompression.Group3Fax:
+                case TiffCompression.Group4Fax:
                     {
                         PdfCosDictionary noCompressionParms = new PdfCosDictionary();
                         noCompressionParms[PdfNames.Columns] = new PdfCosNumber(HideDialog);
@@ -1101,10 +1101,10 @@ namespace Mivoza.Pdf.NetStandard
 
                         switch (_compress)
                         {
-                            case ControlService.userDataCollection:
+                            case TiffCompression.Group3Fax:
                                 k = 0;
                                 break;
-                            case ControlService.fontEnabled:
+                            case TiffCompression.CCITT1D:
                                 k = 1;
                                 break;
                             default:
@@ -1136,15 +1136,15 @@ namespace Mivoza.Pdf.NetStandard
                         CcittEncoder ccittEncoder = new CcittEncoder(HideDialog, SortFunction, outputStream);
 
                         outputStream = (PdfBlockStream)ccittEncoder.Encode();
-                        outputStream = (PdfBlockStream)builder.SplitQueue.CheckTreeNode(outputStream, (int)groupBreakIndex, 0);
+                        outputStream = (PdfBlockStream)builder.SplitQueue.UnregisterToolbar(outputStream, (int)groupBreakIndex, 0);
                         outputStream.WriteTo(builder.QuoteResource);
                         break;
                     }
-                case ControlService.pathPosition:
+                case TiffCompression.JPEG:
                     {
                         break;
                     }
-                case ControlService.previousUri:
+                case TiffCompression.JPEG2:
                     {
                         break;
                     }
@@ -1170,7 +1170,7 @@ namespace Mivoza.Pdf.NetStandard
             int rawRowLength = 0;
             switch (_compress)
             {
-                case ControlService.categoryInstance:
+                case TiffCompression.Uncompressed:
                     builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 
                     for (int a = 0; a < _rstripOffset.Length; ++a)
@@ -1201,8 +1201,8 @@ namespace Mivoza.Pdf.NetStandard
                     builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                     builder.SplitQueue.FormatDrive(builder.QuoteResource);
                     break;
-                case ControlService.optionsLength:
-                case ControlService.outputDisposed:
+                case TiffCompression.AdobeDeflate:
+                case TiffCompression.Deflate:
                     {
                         byte[] compressedRowData = null;
                         long compressedRowLength = 0;
@@ -1276,11 +1276,11 @@ namespace Mivoza.Pdf.NetStandard
                         builder.SplitQueue.FormatDrive(builder.QuoteResource);
                         break;
                     }
-                case ControlService.parentUrl:
+                case TiffCompression.LZW:
                     {
                         MemoryStream decompressStream = new MemoryStream(rawRowData);
                         PdfMemoryStream unpredictStream = new PdfMemoryStream(8388608);
-                        EmulatorDictionary memoryStreamToMemoryStreamFate = new EmulatorDictionary(null, true);
+                        LzwFilter memoryStreamToMemoryStreamFate = new LzwFilter(null, true);
                         int[] unpredictorHelper = { 0, 0, 0, 0 };
                         byte[] unpredictedRowData = null;
                         long unpredictedRowLength = 0;
@@ -1302,8 +1302,8 @@ namespace Mivoza.Pdf.NetStandard
                             unpredictorPos = 0;
                             unpredictorComponent = 0;
 
-                            memoryStreamToMemoryStreamFate.DeployProject(null, true);
-                            memoryStreamToMemoryStreamFate.LoadResource();
+                            memoryStreamToMemoryStreamFate.QuoteResource(null, true);
+                            memoryStreamToMemoryStreamFate.BeginDecode();
 
                             stream.Seek((long)_rstripOffset[a], SeekOrigin.Begin);
                             DeploymentLayout dds = new DeploymentLayout(stream, _rstripByteCount[a]);
@@ -1314,7 +1314,7 @@ namespace Mivoza.Pdf.NetStandard
                                 decompressStream.Position = 0;
                                 unpredictStream.Position = 0;
 
-                                memoryStreamToMemoryStreamFate.IncreaseAssembly(decompressStream, unpredictStream);
+                                memoryStreamToMemoryStreamFate.Decode(decompressStream, unpredictStream);
 
                                 unpredictedRowData = unpredictStream.Buffer;
                                 unpredictedRowLength = unpredictStream.Position;
@@ -1367,11 +1367,11 @@ namespace Mivoza.Pdf.NetStandard
                         builder.SplitQueue.FormatDrive(builder.QuoteResource);
                         break;
                     }
-                case ControlService.pathPosition:
+                case TiffCompression.JPEG:
                     {
                         break;
                     }
-                case ControlService.previousUri:
+                case TiffCompression.JPEG2:
                     {
                         break;
                     }

@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.NetStandard
                                             ushort glyph = sequenceIndex == 0 ? glyphs[index] : rule.PublishPane[sequenceIndex - 1];
                                             // Null, from a missing list, an index out of range or
                                             // a non-lookup entry, leaves the glyph as is.
-                                            DockingPaneLoader nested = LookupAt(OrderConfig.DisconnectToolbar.Replace, lookupIndex);
+                                            DockingPaneLoader nested = LookupAt(OrderConfig.DisconnectToolbar.Lookups, lookupIndex);
                                             if (nested != null)
                                             {
                                                 glyph = (ushort)nested.EditMenuItem(glyph);

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
                             continue;
                         }
                         ushort glyph = glyphs[index + sequenceIndex];
-                        DockingPaneLoader nested = LookupAt(OrderConfig.DisconnectToolbar.Replace, lookupIndex);
+                        DockingPaneLoader nested = LookupAt(OrderConfig.DisconnectToolbar.Lookups, lookupIndex);
                         if (nested != null)
                         {
                             glyph = (ushort)nested.EditMenuItem(glyph);

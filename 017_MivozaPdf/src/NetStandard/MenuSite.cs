@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard
 			long num = lastVariable.Seek(position + (long)((ulong)menuSite.idCollection), SeekOrigin.Begin);
 			menuSite.fontCount = DiskSet.ListWindow(lastVariable, 0U);
 			long num2 = lastVariable.Seek(position + (long)((ulong)menuSite.query), SeekOrigin.Begin);
-			menuSite.containerToken = DriveResolver.ListWindow(lastVariable, 0U, variableCache);
+			menuSite.containerToken = DriveResolver.Parse(lastVariable, 0, variableCache);
 			// Lookup lists are built only for features the caller enabled; the two remaining lists
 			// are never filled here and stay empty.
 			if (variableCache.EnableVerticalGlyphs)
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.NetStandard
 			// The lookup list is read last and receives this table, so it can rely on the fields
 			// filled above.
 			long num3 = lastVariable.Seek(position + (long)((ulong)menuSite.messageMap), SeekOrigin.Begin);
-			menuSite.logInstance = ClientSite.ListWindow(lastVariable, 0U, menuSite, null);
+			menuSite.logInstance = ClientSite.Parse(lastVariable, 0, menuSite, null);
 			return menuSite;
 		}
 
@@ -210,9 +210,9 @@ namespace Mivoza.Pdf.NetStandard
 				if (this.containerToken.Features[i].Tag == valuesPosition)
 				{
 					int j = 0;
-					while (j < this.containerToken.Features[i].RegisterConnection.RegisterIcon.Length)
+					while (j < this.containerToken.Features[i].Feature.LookupListIndices.Length)
 					{
-						bool flag = hashSet.Add((int)this.containerToken.Features[i].RegisterConnection.RegisterIcon[j]);
+						bool flag = hashSet.Add((int)this.containerToken.Features[i].Feature.LookupListIndices[j]);
 						j++;
 					}
 				}
@@ -235,9 +235,9 @@ namespace Mivoza.Pdf.NetStandard
 				int num2 = this.messageList[i];
 				if (num2 >= 0)
 				{
-					if (num2 < this.logInstance.Replace.Length)
+					if (num2 < this.logInstance.Lookups.Length)
 					{
-						num = (this.logInstance.Replace[num2] as DockingPaneLoader).EditMenuItem(num);
+						num = (this.logInstance.Lookups[num2] as DockingPaneLoader).EditMenuItem(num);
 					}
 				}
 				i++;
@@ -254,9 +254,9 @@ namespace Mivoza.Pdf.NetStandard
 				int num2 = this.reasonSet[i];
 				if (num2 >= 0)
 				{
-					if (num2 < this.logInstance.Replace.Length)
+					if (num2 < this.logInstance.Lookups.Length)
 					{
-						num = (this.logInstance.Replace[num2] as DockingPaneLoader).EditMenuItem(num);
+						num = (this.logInstance.Lookups[num2] as DockingPaneLoader).EditMenuItem(num);
 					}
 				}
 				i++;
@@ -273,9 +273,9 @@ namespace Mivoza.Pdf.NetStandard
 				int num2 = this.reasonHandle[i];
 				if (num2 >= 0)
 				{
-					if (num2 < this.logInstance.Replace.Length)
+					if (num2 < this.logInstance.Lookups.Length)
 					{
-						num = (this.logInstance.Replace[num2] as DockingPaneLoader).EditMenuItem(num);
+						num = (this.logInstance.Lookups[num2] as DockingPaneLoader).EditMenuItem(num);
 					}
 				}
 				i++;
@@ -292,9 +292,9 @@ namespace Mivoza.Pdf.NetStandard
 				int num2 = this.nextWindow[i];
 				if (num2 >= 0)
 				{
-					if (num2 < this.logInstance.Replace.Length)
+					if (num2 < this.logInstance.Lookups.Length)
 					{
-						num = (this.logInstance.Replace[num2] as DockingPaneLoader).EditMenuItem(num);
+						num = (this.logInstance.Lookups[num2] as DockingPaneLoader).EditMenuItem(num);
 					}
 				}
 				i++;
@@ -309,9 +309,9 @@ namespace Mivoza.Pdf.NetStandard
 			while (i < this.currentColor.Count)
 			{
 				int num2 = this.currentColor[i];
-				if (num2 >= 0 && num2 < this.logInstance.Replace.Length)
+				if (num2 >= 0 && num2 < this.logInstance.Lookups.Length)
 				{
-					num = (this.logInstance.Replace[num2] as DockingPaneLoader).EditMenuItem(num);
+					num = (this.logInstance.Lookups[num2] as DockingPaneLoader).EditMenuItem(num);
 				}
 				i++;
 			}
@@ -325,9 +325,9 @@ namespace Mivoza.Pdf.NetStandard
 			while (i < this.uriHandle.Count)
 			{
 				int num2 = this.uriHandle[i];
-				if (num2 >= 0 && num2 < this.logInstance.Replace.Length)
+				if (num2 >= 0 && num2 < this.logInstance.Lookups.Length)
 				{
-					num = (this.logInstance.Replace[num2] as DockingPaneLoader).EditMenuItem(num);
+					num = (this.logInstance.Lookups[num2] as DockingPaneLoader).EditMenuItem(num);
 				}
 				i++;
 			}
@@ -347,9 +347,9 @@ namespace Mivoza.Pdf.NetStandard
 				int num = this.handlerInstance[i];
 				if (num >= 0)
 				{
-					if (num < this.logInstance.Replace.Length)
+					if (num < this.logInstance.Lookups.Length)
 					{
-						array = (this.logInstance.Replace[num] as DockingPaneLoader).BatchBuildOptions(array);
+						array = (this.logInstance.Lookups[num] as DockingPaneLoader).BatchBuildOptions(array);
 					}
 				}
 				i++;
@@ -366,9 +366,9 @@ namespace Mivoza.Pdf.NetStandard
 				int num = this.handlerLength[i];
 				if (num >= 0)
 				{
-					if (num < this.logInstance.Replace.Length)
+					if (num < this.logInstance.Lookups.Length)
 					{
-						array = (this.logInstance.Replace[num] as DockingPaneLoader).BatchBuildOptions(array);
+						array = (this.logInstance.Lookups[num] as DockingPaneLoader).BatchBuildOptions(array);
 					}
 				}
 				i++;

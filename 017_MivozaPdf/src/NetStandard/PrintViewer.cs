@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 						PdfCosStream profileStream = colorSpaceArray[1] as PdfCosStream;
 						if (profileStream != null)
 						{
-							result = (profileStream.ClearPlugin(PdfNames.N, 0) == 4);
+							result = (profileStream.InsertDrive(PdfNames.N, 0) == 4);
 						}
 					}
 				}
@@ -264,11 +264,11 @@ namespace Mivoza.Pdf.NetStandard
 					case "/LZWDecode":
 					case "/LZW":
 					{
-						EmulatorDictionary emulatorDictionary = new EmulatorDictionary(decodeParms[i] as PdfCosDictionary);
-						emulatorDictionary.LoadResource();
+						Mivoza.Pdf.Core.Filters.LzwFilter emulatorDictionary = new Mivoza.Pdf.Core.Filters.LzwFilter(decodeParms[i] as PdfCosDictionary);
+						emulatorDictionary.BeginDecode();
 						try
 						{
-							emulatorDictionary.IncreaseAssembly(source, target);
+							emulatorDictionary.Decode(source, target);
 						}
 						catch
 						{

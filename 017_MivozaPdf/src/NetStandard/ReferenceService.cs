@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
                                     // The lookup index is resolved in the table's lookup list. An
                                     // index out of range, or an entry that is not a lookup, gives
                                     // null and the glyph passes through unchanged.
-                                    DockingPaneLoader nested = LookupAt(OrderConfig.DisconnectToolbar.Replace, lookupIndex);
+                                    DockingPaneLoader nested = LookupAt(OrderConfig.DisconnectToolbar.Lookups, lookupIndex);
                                     if (nested != null)
                                     {
                                         glyph = (ushort)nested.EditMenuItem(glyph);

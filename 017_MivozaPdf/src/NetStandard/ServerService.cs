@@ -162,9 +162,9 @@ namespace Mivoza.Pdf.NetStandard
             if (value3 != value4 || (value3 == value4 && value3 == ""))
             {
                 string value = lastVariable.GetKeyValueAsString(PdfNames.ImageMask, "false");
-                string value2 = valuesPosition.GetKeyValueAsString(PdfNames.ImageMask, "false");
+                string value5 = valuesPosition.GetKeyValueAsString(PdfNames.ImageMask, "false");
 
-                if (value != value2 || (value == value2 && value == "false"))
+                if (value != value5 || (value == value5 && value == "false"))
                 {
                     return false;
                 }

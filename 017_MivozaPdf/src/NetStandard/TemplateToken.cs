@@ -1,10 +1,11 @@
 using System.Collections.Generic;
+using Mivoza.Pdf.Imaging.Tiff;
 
 namespace Mivoza.Pdf.NetStandard
 {
     internal partial class TemplateToken
     {
-        private ControlService rootUrl;
+        private TiffCompression rootUrl;
         private int categoryInstance;
         private int fontEnabled;
         private int userDataCollection;
@@ -34,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Parameter names do not match the fields they fill, so go by position: the second
         /// argument lands in categoryInstance, the sixth in parentUrl.
         /// </summary>
-        internal TemplateToken(ControlService categoryInstance, int fontEnabled, int userDataCollection, int rootId, List<byte[]> parentUrl, int pathPosition)
+        internal TemplateToken(TiffCompression categoryInstance, int fontEnabled, int userDataCollection, int rootId, List<byte[]> parentUrl, int pathPosition)
         {
             rootUrl = categoryInstance;
 

@@ -105,13 +105,13 @@ namespace Mivoza.Pdf.Standards
 
 			// The PDF/A identification is written into the XMP metadata only after validation
 			// passes, so a failing document is never marked as conforming.
-			formatter.SplitControl(document);
+			formatter.ApplyMetadata(document);
 
             document.ToggleSelection = value;
             document.Save(stream);
         }
 
-        internal override void CopyAction(PdfFixedDocument document, bool checkFontEmbedding)
+        internal override void PrepareDocument(PdfFixedDocument document, bool checkFontEmbedding)
         {
             // Errors from an earlier call are cleared first, so each call reports only the
             // violations of this document.
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Standards
             }
         }
 
-        internal override void SplitControl(PdfFixedDocument document)
+        internal override void ApplyMetadata(PdfFixedDocument document)
         {
             // ChangePlugin receives the part number and JoinSymbol the conformance letter. For
             // example, PdfA2u gives "2" and "U", and PdfA1b gives "1" and "B". Any format not
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Standards
 
         private void ValidateDocument(PdfCosDictionary catalog, bool checkFontEmbedding)
         {
-            // The visited set is emptied before each run, so a formatter reused through CopyAction
+            // The visited set is emptied before each run, so a formatter reused through PrepareDocument
             // checks every XObject again instead of skipping ones seen in an earlier document.
             this.visitedXObjects.Clear();
 
@@ -384,9 +384,9 @@ namespace Mivoza.Pdf.Standards
 
                 // The flags are ORed after every stream, so a colour operator in any stream of the
                 // page marks the whole page.
-                usesRgb = usesRgb || parser.DisableProject;
-                usesCmyk = usesCmyk || parser.ProcessPackage;
-                usesGray = usesGray || parser.ClearProject;
+                usesRgb = usesRgb || parser.HasRgbOps;
+                usesCmyk = usesCmyk || parser.HasCmykOps;
+                usesGray = usesGray || parser.HasGrayOps;
             }
 
             parser.HandleEndParsing();

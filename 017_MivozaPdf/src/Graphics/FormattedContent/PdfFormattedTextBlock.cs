@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             }
 
             // A ConfigCollection block is never merged, whatever the other checks said.
-            if (block is ConfigCollection)
+            if (block is Mivoza.Pdf.NetStandard.ConfigCollection)
             {
                 allow = false;
             }

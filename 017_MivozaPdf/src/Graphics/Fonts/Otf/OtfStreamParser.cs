@@ -30,6 +30,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		private const int NameTag = 0x6E616D65;
 		private const int KernTag = 0x6B65726E;
 		private const int GsubTag = 0x47535542;
+		private const int CpalTag = 0x4350414C;
+		private const int ColrTag = 0x434F4C52;
+		private const int CblcTag = 0x43424C43;
+		private const int CbdtTag = 0x43424454;
+		private const int SvgTag = 0x53564720;
 
 		private Stream stream;
 		private int fontIndex;
@@ -173,6 +178,27 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			entryToRead = Seek(input, directory, GsubTag, false);
 			if (entryToRead != null)
 				font.GlyphSubstitution = Add(font, MenuSite.ListWindow(input, entryToRead.Length, features));
+
+			// The color glyph tables that PdfType3Font draws from.
+			entryToRead = Seek(input, directory, CpalTag, false);
+			if (entryToRead != null)
+				Add(font, SelectionScope.ListWindow(input, entryToRead.Length));
+
+			entryToRead = Seek(input, directory, ColrTag, false);
+			if (entryToRead != null)
+				Add(font, StoreQueue.ListWindow(input, entryToRead.Length));
+
+			entryToRead = Seek(input, directory, CblcTag, false);
+			if (entryToRead != null)
+				Add(font, RegistryProvider.ListWindow(input, entryToRead.Length));
+
+			entryToRead = Seek(input, directory, CbdtTag, false);
+			if (entryToRead != null)
+				Add(font, AspectTree.ListWindow(input, entryToRead.Length));
+
+			entryToRead = Seek(input, directory, SvgTag, false);
+			if (entryToRead != null)
+				Add(font, AssistantDesigner.ListWindow(input, entryToRead.Length));
 
 			if (font.HmtxTable != null)
 				font.SetFontSymbolsWidths();
