@@ -205,7 +205,7 @@ public class PdfOutputIntent
             {
                 // Only the profile stream is stored. Element 0 of the colour space array is the
                 // /ICCBased name.
-                dictionary[PdfNames.DestOutputProfile] = outputProfile.UnregisterPartition[1];
+                dictionary[PdfNames.DestOutputProfile] = outputProfile.CosArray[1];
             }
         }
     }

@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// Only the /JS entry of the script block is stored under OnInstantiate; the
 					// wrapper object is kept in a field for the getter.
-					PdfCosDictionary js = javaScript.BuildBuilder[PdfNames.JS] as PdfCosDictionary;
+					PdfCosDictionary js = javaScript.CosObject[PdfNames.JS] as PdfCosDictionary;
 
 					dictionary[PdfNames.OnInstantiate] = js;
 				}

@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor color = null;
 
-				string daString = this.DisposeToolbar.BuildBuilder();
+				string daString = DomainOptions.BuildBuilder(this.DisposeToolbar);
 				if (daString != "")
 				{
 					string[] daComponents = daString.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Annotations
 
 			string fontName = "";
 			double fontSize = 0;
-			string daString = this.DisposeToolbar.BuildBuilder();
+			string daString = DomainOptions.BuildBuilder(this.DisposeToolbar);
 			if (daString != "")
 			{
 				// Splitting on '/' drops the slash from the font name, so it is added back below.
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (fontName != "")
 			{
-				PdfCosDictionary fontDictionary = this.DisposeToolbar.SearchPlugin(fontName);
+				PdfCosDictionary fontDictionary = DomainOptions.SearchPlugin(this.DisposeToolbar, fontName);
 				if (fontDictionary != null)
 				{
 					this.font = PdfFont.DisconnectOptions(fontDictionary);
@@ -620,7 +620,7 @@ namespace Mivoza.Pdf.Annotations
 
 			PdfStringLayoutOptions options = new PdfStringLayoutOptions();
 			options.Width = width;
-			lines = contents.SearchPartition(font, options);
+			lines = ClientInvoker.SearchPartition(contents, font, options);
 
 			// The first baseline sits one font size below the top edge. If the box is shorter than
 			// the font, the baseline is set to 1 point so it stays inside the box.

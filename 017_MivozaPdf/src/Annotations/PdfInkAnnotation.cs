@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Annotations
                                     // unconverted.
                                     if (Page != null)
                                     {
-                                        path[i][j] = new PdfPoint(x, y).RebuildControl(Page);
+                                        path[i][j] = MemoryCollection.RebuildControl(new PdfPoint(x, y), Page);
                                     }
                                     else
                                     {
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Annotations
                         {
                             if (value[i][j] != null)
                             {
-                                PdfPoint point = value[i][j].UpdateRegistry(Page);
+                                PdfPoint point = MemoryCollection.UpdateRegistry(value[i][j], Page);
                                 pathSegment.Add(new PdfCosNumber(point.X));
                                 pathSegment.Add(new PdfCosNumber(point.Y));
                                 if (point.X < xmin)
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Annotations
                 }
             }
 
-            PdfStandardRectangle visuaRectangle = VisualServer;
+            PdfStandardRectangle visuaRectangle = HideServer;
             // Nothing changes when there are no points, so the default 0 0 1 1 rectangle stays.
             if (pointsFound && (!visuaRectangle.IsPointInRectangle(xmin, ymin) || !visuaRectangle.IsPointInRectangle(xmax, ymax)))
             {
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Annotations
             // The graphics state must be selected first so that it applies to every stroke that
             // follows.
             xFormDictionary.InternalStream.UpdateRegistry(opacityString);
-            PdfStandardRectangle visuaRectangle = VisualServer;
+            PdfStandardRectangle visuaRectangle = HideServer;
 
             double width = visuaRectangle.Width;
             double height = visuaRectangle.Height;

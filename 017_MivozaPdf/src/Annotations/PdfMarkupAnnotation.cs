@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     DisposeToolbar[PdfNames.CA] = new Cos.PdfCosNumber(value);
-                    UpdateAppearances();
+                    DeployNode();
                 }
             }
         }
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Annotations
                         return;
                     }
 
-                    DisposeToolbar[PdfNames.IRT] = m_pdfAnnotation.m_cosAnnotation;
+                    DisposeToolbar[PdfNames.IRT] = m_pdfAnnotation.DisposeToolbar;
 
                     // Replies are hidden, and an existing reply type is preserved, defaulting to
                     // R.
@@ -136,13 +136,13 @@ namespace Mivoza.Pdf.Annotations
 
                     if (DisposeToolbar[PdfNames.RT] == null)
                     {
-                        this.m_cosAnnotation[PdfNames.RT] = PdfNames.R;
+                        this.DisposeToolbar[PdfNames.RT] = PdfNames.R;
                     }
 
                     // A reply without its own rectangle shares the parent's rectangle object.
                     if (DisposeToolbar[PdfNames.Rect] == null)
                     {
-                        DisposeToolbar[PdfNames.Rect] = m_pdfAnnotation.m_cosAnnotation[PdfNames.Rect];
+                        DisposeToolbar[PdfNames.Rect] = m_pdfAnnotation.DisposeToolbar[PdfNames.Rect];
                     }
                 }
             }

@@ -19,14 +19,14 @@ namespace Mivoza.Pdf.Annotations
             DisposeToolbar[PdfNames.Rect] = new Cos.PdfCosArray(new double[] { 0, 0, 1, 1 });
             DisposeToolbar[PdfNames.C] = new Cos.PdfCosArray(new double[] { 1, 0, 0 });
 
-            m_type = Mivoza.Pdf.Annotations.PdfAnnotationType.Polygon;
-            UpdateAppearances();
+            annotationType = Mivoza.Pdf.Annotations.PdfAnnotationType.Polygon;
+            DeployNode();
         }
 
         internal PdfPolygonAnnotation(Cos.PdfCosDictionary baseannotation) :
             base(baseannotation)
         {
-            m_type = PdfAnnotationType.Polygon;
+            annotationType = PdfAnnotationType.Polygon;
         }
     }
 }

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         internal void ProcessDrive(PdfAnnotation parent)
         {
-            DisposeToolbar[PdfNames.Parent] = parent.internal_dictionary;
+            DisposeToolbar[PdfNames.Parent] = parent.DisposeToolbar;
             _parent = parent;
         }
     }

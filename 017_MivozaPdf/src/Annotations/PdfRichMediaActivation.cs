@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Annotations
       {
         _configuration = value;
         // Setting null removes the entry along with the field.
-        _cosDictionary[PdfNames.Configuration] = _configuration?.CosDictionary;
+        _cosDictionary[PdfNames.Configuration] = _configuration?.BuildBuilder;
       }
     }
   }

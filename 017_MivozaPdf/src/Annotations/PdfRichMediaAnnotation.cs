@@ -25,10 +25,10 @@ namespace Mivoza.Pdf.Annotations
 			richMediaContent = new PdfRichMediaContent();
 			// Both the content and settings dictionaries are attached at once, so the getters and
 			// setters find them present on a new annotation.
-			DisposeToolbar[PdfNames.RichMediaContent] = richMediaContent.CosDictionary;
+			DisposeToolbar[PdfNames.RichMediaContent] = richMediaContent.SearchPlugin;
 
 			richMediaSettings = new PdfRichMediaSettings();
-			DisposeToolbar[PdfNames.RichMediaSettings] = richMediaSettings.CosDictionary;
+			DisposeToolbar[PdfNames.RichMediaSettings] = richMediaSettings.SearchPlugin;
 		}
 
 		/// <summary>Initializes a new instance of the PdfRichMediaAnnotation class from existing PDF page annotation.</summary>
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Annotations
 			else
 			{
 				richMediaSettings = new PdfRichMediaSettings();
-				DisposeToolbar[PdfNames.RichMediaSettings] = richMediaSettings.CosDictionary;
+				DisposeToolbar[PdfNames.RichMediaSettings] = richMediaSettings.SearchPlugin;
 			}
 
 			PdfCosDictionary richMediaContentDictionary = this.DisposeToolbar[PdfNames.RichMediaContent] as PdfCosDictionary;
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
 			internal set
 			{
 				richMediaSettings = value;
-				this.DisposeToolbar[PdfNames.RichMediaSettings] = (richMediaSettings == null) ? null : richMediaSettings.CosDictionary;
+				this.DisposeToolbar[PdfNames.RichMediaSettings] = (richMediaSettings == null) ? null : richMediaSettings.SearchPlugin;
 			}
 		}
 
@@ -122,9 +122,9 @@ namespace Mivoza.Pdf.Annotations
 						if (richMediaContent.Assets.Count > 0)
 						{
 							// Assets[0].AssetData is read without a null check.
-							if (richMediaContent.Assets[0].AssetData.EmbFile != null)
+							if (richMediaContent.Assets[0].AssetData != null)
 							{
-								newValue = richMediaContent.Assets[0].AssetData.EmbFile.Content.Data;
+								newValue = richMediaContent.Assets[0].AssetData;
 							}
 						}
 					}
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Annotations
 				if (richMediaContent == null)
 				{
 					richMediaContent = new PdfRichMediaContent();
-					DisposeToolbar[PdfNames.RichMediaContent] = richMediaContent.CosDictionary;
+					DisposeToolbar[PdfNames.RichMediaContent] = richMediaContent.SearchPlugin;
 				}
 
 				PdfRichMediaAsset asset = new PdfRichMediaAsset("FlashData", value);
@@ -181,9 +181,9 @@ namespace Mivoza.Pdf.Annotations
 						{
 							if (richMediaContent.Assets[0].AssetData != null)
 							{
-								if (richMediaContent.Assets[0].AssetData.EmbFile != null)
+								if (richMediaContent.Assets[0].AssetData != null)
 								{
-									newValue = richMediaContent.Assets[0].AssetData.FileName;
+									newValue = richMediaContent.Assets[0].AssetName;
 								}
 							}
 						}
@@ -202,7 +202,6 @@ namespace Mivoza.Pdf.Annotations
 				// Only the file-name part of a path is stored; for example a path ending in
 				// movie.swf stores movie.swf. This requires an asset to exist, so FlashPayload
 				// must be set first.
-				richMediaContent.Assets[0].AssetData.FileName = System.IO.Path.GetFileName(value);
 				richMediaContent.Assets[0].AssetName = System.IO.Path.GetFileName(value);
 			}
 		}
@@ -229,7 +228,7 @@ namespace Mivoza.Pdf.Annotations
 				if (richMediaSettings == null)
 				{
 					richMediaSettings = new PdfRichMediaSettings();
-					DisposeToolbar[PdfNames.RichMediaSettings] = richMediaSettings.CosDictionary;
+					DisposeToolbar[PdfNames.RichMediaSettings] = richMediaSettings.SearchPlugin;
 				}
 
 				// This assumes MediaActivation is not null, although the getter checks it.
@@ -256,7 +255,7 @@ namespace Mivoza.Pdf.Annotations
 				if (richMediaSettings == null)
 				{
 					richMediaSettings = new PdfRichMediaSettings();
-					DisposeToolbar[PdfNames.RichMediaSettings] = richMediaSettings.CosDictionary;
+					DisposeToolbar[PdfNames.RichMediaSettings] = richMediaSettings.SearchPlugin;
 				}
 
 				richMediaSettings.MediaDeactivation.DeactivationCondition = value;
@@ -305,7 +304,7 @@ namespace Mivoza.Pdf.Annotations
 					// Setting a placeholder switches to the generated appearance, discarding any
 					// appearance loaded from the file.
 					isStandardAppearance = true;
-					UpdateAppearance();
+					DeployNode();
 				}
 			}
 		}
@@ -320,10 +319,10 @@ namespace Mivoza.Pdf.Annotations
 					double height = 0;
 
 					// When neither rectangle is available the placeholder is drawn at 0x0.
-					if (StandardRectangle != null)
+					if (HideServer != null)
 					{
-						width = StandardRectangle.Width;
-						height = StandardRectangle.Height;
+						width = HideServer.Width;
+						height = HideServer.Height;
 					}
 					else if (VisualRectangle != null)
 					{

@@ -19,12 +19,12 @@ namespace Mivoza.Pdf.Annotations
 
       // A missing Configurations array is created and attached up front, so the plugin dictionary
       // is changed even when it is only read.
-      var configurationsArray = _content.Plugin[PdfNames.Configurations] as PdfCosArray;
+      var configurationsArray = _content.SearchPlugin[PdfNames.Configurations] as PdfCosArray;
 
       if (configurationsArray == null)
       {
         configurationsArray = new PdfCosArray();
-        _content.Plugin[PdfNames.Configurations] = configurationsArray;
+        _content.SearchPlugin[PdfNames.Configurations] = configurationsArray;
       }
 
       var index = 0;
@@ -50,12 +50,12 @@ namespace Mivoza.Pdf.Annotations
       // Adding an item already in the list does nothing.
       if (this.IndexOf(newItem) == -1)
       {
-        var configurationsArray = _content.Plugin[PdfNames.Configurations] as PdfCosArray;
+        var configurationsArray = _content.SearchPlugin[PdfNames.Configurations] as PdfCosArray;
 
         if (configurationsArray == null)
         {
           configurationsArray = new PdfCosArray();
-          _content.Plugin[PdfNames.Configurations] = configurationsArray;
+          _content.SearchPlugin[PdfNames.Configurations] = configurationsArray;
         }
 
         base.InsertItem(index, newItem);
@@ -70,12 +70,12 @@ namespace Mivoza.Pdf.Annotations
     {
       base.SetItem(index, newItem);
 
-      var configurationsArray = _content.Plugin[PdfNames.Configurations] as PdfCosArray;
+      var configurationsArray = _content.SearchPlugin[PdfNames.Configurations] as PdfCosArray;
 
       if (configurationsArray == null)
       {
         configurationsArray = new PdfCosArray();
-        _content.Plugin[PdfNames.Configurations] = configurationsArray;
+        _content.SearchPlugin[PdfNames.Configurations] = configurationsArray;
       }
 
       // This assumes list and array positions still match.
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Annotations
     {
       base.RemoveItem(index);
 
-      var configurationsArray = _content.Plugin[PdfNames.Configurations] as PdfCosArray;
+      var configurationsArray = _content.SearchPlugin[PdfNames.Configurations] as PdfCosArray;
       if (configurationsArray != null)
         configurationsArray.RemoveAt(index);
     }
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Annotations
     protected override void ClearItems()
     {
       // The array is dropped entirely, not emptied. The next insert recreates it.
-      _content.Plugin[PdfNames.Configurations] = null;
+      _content.SearchPlugin[PdfNames.Configurations] = null;
       base.ClearItems();
     }
   }

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Annotations
       DisposeToolbar[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0d, 0.0d, 1.0d, 1.0d });
       DisposeToolbar[PdfNames.C] = new PdfCosArray(new double[] { 1.0d, 1.0d, 0.0d });
 
-      _annotationType = PdfAnnotationType.TextMarkup;
+      annotationType = PdfAnnotationType.TextMarkup;
 
       DeployNode();
     }
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Annotations
     internal PdfTextMarkupAnnotation(PdfCosDictionary cosDictionary)
       : base(cosDictionary)
     {
-      _annotationType = PdfAnnotationType.TextMarkup;
+      annotationType = PdfAnnotationType.TextMarkup;
     }
 
     public PdfTextMarkupAnnotationType TextMarkupType
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Annotations
       DisposeToolbar[PdfNames.AP] = apx;
 
       // Any earlier normal appearance is replaced.
-      _appearance = new PdfAnnotationAppearance(appearanceStream);
+      appearance = new PdfAnnotationAppearance(appearanceStream);
     }
   }
 }

@@ -809,7 +809,7 @@ namespace Mivoza.Pdf.Annotations {
                 // Null removes the Activation key. Otherwise the activation's own dictionary is
                 // stored, so later changes to it appear here.
                 this._registry[PdfNames.Activation] = ((this._richMediaActivation == null) 
-                            ? null : this._richMediaActivation.BuildBuilder);
+                            ? null : this._richMediaActivation.CosDictionary);
             }
         }
         

@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Content
                          if (colorSpaceID.Value == "/Pattern")
                          {
                                 gs.StrokePatternColorID = "/Pattern";
-                                gs.StrokeColorSpace = new PdfPatternColorSpace(null);
+                                gs.StrokeColorSpace = new PdfPatternColorSpace((PdfPattern)null);
                                 gs.StrokeColorSpace.SearchOutline = colorSpaceID.Value;
                          }
                   }
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Content
                          if (colorSpaceID.Value == "/Pattern")
                          {
                                 gs.FillPatternColorID = "/Pattern";
-                                gs.FillColorSpace = new PdfPatternColorSpace(null);
+                                gs.FillColorSpace = new PdfPatternColorSpace((PdfPattern)null);
                                 gs.FillColorSpace.SearchOutline = colorSpaceID.Value;
                          }
                   }

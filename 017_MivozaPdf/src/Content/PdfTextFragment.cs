@@ -322,10 +322,10 @@ namespace Mivoza.Pdf.Content
 					if (structureTree != null)
 					{
 						int extractDeployment = this.container.ExtractDeployment;
-						Mivoza.Pdf.NetStandard.EditorStack splitQueue = structureTree.SplitQueue;
+						Mivoza.Pdf.LogicalStructure.PdfTreeResourceRegistry splitQueue = structureTree.ParentTree;
 						if (splitQueue != null && extractDeployment != -1)
 						{
-							Mivoza.Pdf.Core.Cos.PdfCosObject pdfCosObject = splitQueue.SearchPartition(extractDeployment);
+							Mivoza.Pdf.Core.Cos.PdfCosObject pdfCosObject = splitQueue.GetTreeResource(extractDeployment);
 							Mivoza.Pdf.Core.Cos.PdfCosDictionary pdfCosDictionary = pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosDictionary;
 							Mivoza.Pdf.Core.Cos.PdfCosArray pdfCosArray = pdfCosObject as Mivoza.Pdf.Core.Cos.PdfCosArray;
 							// When the entry is an array, it is indexed by the marked-content id.

@@ -73,12 +73,12 @@ public abstract class PdfVisualObject
                 if (structureTree != null)
                 {
                     int extractDeployment = owner!.ExtractDeployment;
-                    EditorStack? splitQueue = structureTree.SplitQueue;
+                    PdfTreeResourceRegistry? splitQueue = structureTree.ParentTree;
                     // A container id of -1 means no parent tree entry, so there is nothing to look
                     // up.
                     if (splitQueue != null && extractDeployment != -1)
                     {
-                        PdfCosObject cosObject = splitQueue.SearchPartition(extractDeployment);
+                        PdfCosObject cosObject = splitQueue.GetTreeResource(extractDeployment);
                         PdfCosDictionary? pdfCosDictionary = cosObject as PdfCosDictionary;
                         PdfCosArray? pdfCosArray = cosObject as PdfCosArray;
 

@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Graphics
 						// registered.
 						string paintColorSpaceID = resources.AttachPath(patternPen.UncoloredPatternPaintColor.ColorSpace);
 						colorSpaceID = resources.AttachPath(pen.Color.ColorSpace);
-						(pen.Color.ColorSpace as PdfPatternColorSpace).DeployClient[1] = new PdfCosName(paintColorSpaceID);
+						(pen.Color.ColorSpace as PdfPatternColorSpace).Array[1] = new PdfCosName(paintColorSpaceID);
 					}
 					else
 					{
@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.Graphics
 
 					string paintColorSpaceID = resources.AttachPath(patternBrush.UncoloredPatternPaintColor.ColorSpace);
 					colorSpaceID = resources.AttachPath(brush.Color.ColorSpace);
-					(brush.Color.ColorSpace as PdfPatternColorSpace).DeployClient[1] = new PdfCosName(paintColorSpaceID);
+					(brush.Color.ColorSpace as PdfPatternColorSpace).Array[1] = new PdfCosName(paintColorSpaceID);
 				}
 				else
 				{

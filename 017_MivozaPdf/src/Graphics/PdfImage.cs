@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Graphics
 
                     filterName = PdfNames.FlateDecode;
 
-                    _cosStream.InternalStream = Filter.FlateEncode(_cosStream.InternalStream);
+                    _cosStream.InternalStream = Filter.QuoteResource(_cosStream.InternalStream);
                     break;
 
                 case PdfFilterType.LZWDecode:

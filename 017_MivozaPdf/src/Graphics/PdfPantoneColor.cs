@@ -5,6 +5,14 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public partial class PdfPantoneColor : PdfSeparationColor
     {
+        /// <summary>
+        /// Each named colour below is built on its own separation colour space.
+        /// </summary>
+        internal PdfPantoneColor(PdfSeparationColorSpace colorSpace)
+            : base(colorSpace)
+        {
+        }
+
         #region Properties
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // This is null if Cos is not a PdfCosArray. The constructors always pass an array.
-                return this.Cos as PdfCosArray;
+                return this.CosObject as PdfCosArray;
             }
         }
 

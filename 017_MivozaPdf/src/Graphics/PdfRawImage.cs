@@ -70,8 +70,8 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The data is Flate-compressed here, so the /Filter entry must name FlateDecode
                 // for readers to decode it.
-                blockStream = Filter.FlateEncode(imageStream);
-                this.cosImageStream[PdfNames.Filter] = PdfNames.FlateDecode;
+                blockStream = Filter.QuoteResource(imageStream);
+                this.CosBase[PdfNames.Filter] = PdfNames.FlateDecode;
             }
             else
             {
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
                 blockStream = new PdfBlockStream(imageStream);
             }
 
-            this.cosImageStream.InternalStream = blockStream;
+            this.CosBase.InternalStream = blockStream;
         }
 
         #endregion
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Width
         {
-            get { return this.cosImageStream.GetKeyValueAsInteger("/Width", 0); }
+            get { return this.CosBase.InsertDrive("/Width", 0); }
             set
             {
                 if (value <= 0)
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentOutOfRangeException("Width", @"Width cannot be less than or equal to zero.");
                 }
 
-                this.cosImageStream[PdfNames.Width] = new PdfCosNumber(value);
+                this.CosBase[PdfNames.Width] = new PdfCosNumber(value);
             }
         }
 
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override int Height
         {
-            get { return this.cosImageStream.GetKeyValueAsInteger("/Height", 0); }
+            get { return this.CosBase.InsertDrive("/Height", 0); }
             set
             {
                 if (value <= 0)
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentOutOfRangeException("Height", @"Height cannot be less than or equal to zero.");
                 }
 
-                this.cosImageStream[PdfNames.Height] = new PdfCosNumber(value);
+                this.CosBase[PdfNames.Height] = new PdfCosNumber(value);
             }
         }
 

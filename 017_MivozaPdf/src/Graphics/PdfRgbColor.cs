@@ -131,6 +131,19 @@ namespace Mivoza.Pdf.Graphics
             return 3;
         }
 
+        /// <summary>
+        /// Red, green and blue in the 0 to 1 range, as the structure attributes store them.
+        /// </summary>
+        internal double[] NormalizedComponents
+        {
+            get
+            {
+                double[] components = new double[3];
+                this.AllocateAspect(components, 0);
+                return components;
+            }
+        }
+
         #region Predefined Colors
         /// <summary>
         /// Each predefined color getter builds a new instance, so callers may change the result

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
             // The default function copies the tint t four times, giving the CMYK alternate (t, t,
             // t, t) over the domain [0, 1].
             tintTransform = new PdfPostScriptFunction { Domain = new double[] { 0, 1 }, Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 } };
-            (tintTransform as PdfPostScriptFunction).PostScript = "{dup dup dup}";
+            (tintTransform as PdfPostScriptFunction).PostScript = System.Text.Encoding.ASCII.GetBytes("{dup dup dup}");
             CosArray.Add(tintTransform.CosDictionary);
 
             type = PdfColorSpaceType.Separation;
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfCosArray CosArray
         {
-            get { return this.CosValue as PdfCosArray; }
+            get { return this.CosObject as PdfCosArray; }
         }
 
         /// <summary>

@@ -106,12 +106,19 @@ namespace Mivoza.Pdf.Graphics
         }
 
         /// <summary>
-        /// Called during writing. It copies the entry's data to the output, with the length
-        /// narrowed to int.
+        /// Called during writing with the JPEG source stream, the save context and the object
+        /// number. The source bytes go through the save's security handler into the file.
         /// </summary>
-        private void OnWriteData(Stream output, DirectoryDictionary entry, long length)
+        private void OnWriteData(Stream source, DirectoryDictionary entry, long objectNumber)
         {
-            entry.QuoteResource.Write(output, entry.Data, (int)length, 0);
+            entry.SplitQueue.CloseActivator((int)objectNumber, 0);
+            byte[] buffer = new byte[65536];
+            int read;
+            while ((read = source.Read(buffer, 0, buffer.Length)) > 0)
+            {
+                entry.SplitQueue.DeployClient(buffer, 0, read, entry.QuoteResource);
+            }
+            entry.SplitQueue.FormatDrive(entry.QuoteResource);
         }
 
         #endregion

@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			{
 				// The rectangle's own array object is stored in the dictionary, not a new array
 				// built here.
-				CosDictionary[PdfNames.BBox] = value != null ? value.CosArray : null;
+				CosDictionary[PdfNames.BBox] = value != null ? value.Array : null;
 			}
 		}
 

@@ -68,10 +68,10 @@ namespace Mivoza.Pdf.LogicalStructure
 			// A new tree starts its parent-tree key counter at zero and gets an empty parent tree
 			// registry.
 			dictionary = new PdfCosDictionaryContainer();
-			dictionary["Type"] = PdfNames.StructTreeRoot;
-			dictionary["ParentTreeNextKey"] = new PdfCosNumber(0);
+			dictionary["/Type"] = PdfNames.StructTreeRoot;
+			dictionary["/ParentTreeNextKey"] = new PdfCosNumber(0);
 			parentTree = new PdfTreeResourceRegistry();
-			dictionary["ParentTree"] = parentTree.CosObject;
+			dictionary["/ParentTree"] = parentTree.CosObject;
 			// Objects registered through MapObjectReference are kept here until
 			// RegisterStructureElementsInParentDocument writes their StructParent keys.
 			objectReferences = new Dictionary<PdfCosDictionary, PdfStructureElement>();
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
 			// K may be a single dictionary or an array of them. Any other kind, or a missing K,
 			// leaves the root null.
-			PdfCosObject kCosObj = cosDictionary["K"];
+			PdfCosObject kCosObj = cosDictionary["/K"];
 			if (kCosObj != null)
 			{
 				PdfCosDictionary dictCosObj = kCosObj as PdfCosDictionary;
@@ -111,25 +111,25 @@ namespace Mivoza.Pdf.LogicalStructure
 			// When loading, each optional entry that is missing or is not a dictionary leaves its
 			// field null. This includes the parent tree, so code that uses parentTree must allow
 			// for null on loaded documents.
-			PdfCosDictionary parentTreeCosObj = cosDictionary["ParentTree"] as PdfCosDictionary;
+			PdfCosDictionary parentTreeCosObj = cosDictionary["/ParentTree"] as PdfCosDictionary;
 			if (parentTreeCosObj != null)
 			{
 				parentTree = new PdfTreeResourceRegistry(parentTreeCosObj);
 			}
 
-			PdfCosDictionary idMapCosObj = cosDictionary["IDTree"] as PdfCosDictionary;
+			PdfCosDictionary idMapCosObj = cosDictionary["/IDTree"] as PdfCosDictionary;
 			if (idMapCosObj != null)
 			{
 				idMap = new PdfIdMap(idMapCosObj);
 			}
 
-			PdfCosDictionary roleMapCosObj = cosDictionary["RoleMap"] as PdfCosDictionary;
+			PdfCosDictionary roleMapCosObj = cosDictionary["/RoleMap"] as PdfCosDictionary;
 			if (roleMapCosObj != null)
 			{
 				roleMap = new PdfRoleMap(roleMapCosObj);
 			}
 
-			PdfCosDictionary attrClassMapCosObj = cosDictionary["ClassMap"] as PdfCosDictionary;
+			PdfCosDictionary attrClassMapCosObj = cosDictionary["/ClassMap"] as PdfCosDictionary;
 			if (attrClassMapCosObj != null)
 			{
 				attributeClassMap = new PdfAttributeClassMap(attrClassMapCosObj);
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			}
 			set
 			{
-				dictionary["ParentTreeNextKey"] = new PdfCosNumber(value);
+				dictionary["/ParentTreeNextKey"] = new PdfCosNumber(value);
 			}
 		}
 
@@ -218,27 +218,27 @@ namespace Mivoza.Pdf.LogicalStructure
                     PdfStructureElement pdfStructElem = value as PdfStructureElement;
                     if (pdfStructElem != null)
                     {
-                        dictionary["K"] = pdfStructElem.CosDictionary;
-                        pdfStructElem.ParentDocument = dictionary;
+                        dictionary["/K"] = pdfStructElem.CosDictionary;
+                        pdfStructElem.ParentObject = dictionary;
                         return;
                     }
                     PdfStructureElementCollection pdfStructElemArray = value as PdfStructureElementCollection;
                     if (pdfStructElemArray != null)
                     {
-                        dictionary["K"] = pdfStructElemArray.CosArray;
-                        pdfStructElemArray.ParentDocument = dictionary;
+                        dictionary["/K"] = pdfStructElemArray.ShowServer;
+                        pdfStructElemArray.DisconnectServer = dictionary;
                         // Each child of a root collection also gets the tree dictionary, so every
                         // top-level element refers back to the tree.
                         for (int i = 0; i < pdfStructElemArray.Count; i++)
                         {
-                            pdfStructElemArray[i].ParentDocument = dictionary;
+                            pdfStructElemArray[i].ParentObject = dictionary;
                         }
                         return;
                     }
                 }
                 else
                 {
-                    dictionary["K"] = null;
+                    dictionary["/K"] = null;
                 }
             }
 		}
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				idMap = value;
 				// Assigning null removes the entry from the COS dictionary as well as clearing the
 				// field.
-				dictionary["IDTree"] = idMap != null ? idMap.BuildBuilder : null;
+				dictionary["/IDTree"] = idMap != null ? idMap.BuildBuilder : null;
 			}
 		}
 
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			set
 			{
 				roleMap = value;
-				dictionary["RoleMap"] = roleMap != null ? roleMap.CosDictionary : null;
+				dictionary["/RoleMap"] = roleMap != null ? roleMap.UpdateRegistry : null;
 			}
 		}
 
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			set
 			{
 				attributeClassMap = value;
-				dictionary["ClassMap"] = attributeClassMap != null ? attributeClassMap.CosDictionary : null;
+				dictionary["/ClassMap"] = attributeClassMap != null ? attributeClassMap.CosDictionary : null;
 			}
 		}
 
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			
 			foreach (KeyValuePair<PdfCosDictionary, PdfStructureElement> kvp in objectReferences)
 			{
-				kvp.Key["StructParent"] = new PdfCosNumber(counter);
+				kvp.Key["/StructParent"] = new PdfCosNumber(counter);
                 parentTree.AddTreeResource(counter, kvp.Value.CosDictionary);
 				counter++;
 			}
@@ -372,13 +372,13 @@ namespace Mivoza.Pdf.LogicalStructure
                 pageDic[DatabaseHelper.lastVariable] = null;
 
                 int structParents = -1;
-                if (pageDic["StructParents"] == null)
+                if (pageDic["/StructParents"] == null)
                 {
                     // A key is taken from the counter only when the page has no StructParents yet.
                     // An existing value is reused, and its current parent-tree array is extended
                     // rather than replaced.
                     structParents = counter++;
-                    pageDic["StructParents"] = new PdfCosNumber(structParents);
+                    pageDic["/StructParents"] = new PdfCosNumber(structParents);
                 }
                 else
                 {
@@ -401,9 +401,9 @@ namespace Mivoza.Pdf.LogicalStructure
                 parentTree.AddTreeResource(structParents, structParentsArray);
             }
 
-            if (pageDic["Resources"] is PdfCosDictionary resources)
+            if (pageDic["/Resources"] is PdfCosDictionary resources)
             {
-                if (resources["XObject"] is PdfCosDictionary XObject)
+                if (resources["/XObject"] is PdfCosDictionary XObject)
                 {
                     string[] keys = XObject.Keys;
                     foreach (string key in keys)
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.LogicalStructure
                         {
                             // Only form XObjects can hold their own content and structure parents,
                             // so images are skipped.
-                            if (value.GetKeyValueAsString("Subtype", "") == PdfNames.Form.Value)
+                            if (value.GetKeyValueAsString(PdfNames.Subtype, "") == PdfNames.Form.Value)
                             {
                                 HandlePage(value, ref counter);
                             }

@@ -25,13 +25,13 @@ namespace Mivoza.Pdf.LogicalStructure
 		public PdfUserProperties()
 		{
 			// Owner
-			CosDictionary["O"] = PdfNames.UserProperties;
+			CosDictionary["/O"] = PdfNames.UserProperties;
 
 			// Properties
 			properties = new PdfUserPropertyCollection();
 			// The attribute's P entry is the collection's own COS array, so items added to
 			// Properties show up in the dictionary.
-			CosDictionary["P"] = properties.CosObject;
+			CosDictionary["/P"] = properties.CosObject;
 		}
 
 		/// <summary>

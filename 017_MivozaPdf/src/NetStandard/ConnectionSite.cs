@@ -17,6 +17,7 @@ namespace Mivoza.Pdf.NetStandard
         private MenuContext textConverter;
 
         internal ConnectionSite(PdfPageTransform transform)
+            : base(null)
         {
             this.transform = transform;
         }
@@ -295,7 +296,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             pdfCosArray = (objectOperands[0] as PdfCosArray);
                         }
-                        pdfContentStreamOperator = new PdfSetLineDashPatternOperator((pdfCosArray != null) ? pdfCosArray.DeleteGroup() : null, doubleOperands[1]);
+                        pdfContentStreamOperator = new PdfSetLineDashPatternOperator((pdfCosArray != null) ? pdfCosArray.ReplaceContext() : null, doubleOperands[1]);
                         break;
                     }
                 case PdfContentStreamOperatorType.DisplayXObject:
@@ -338,7 +339,7 @@ namespace Mivoza.Pdf.NetStandard
                         pdfSetTextFontAndSizeOperator.Context = (base.context as PdfContentStreamContainer);
                         if (resource != null)
                         {
-                            this.textConverter = new MenuContext(resource.LoadNetwork, null);
+                            this.textConverter = new MenuContext(resource.SelectConfig, null);
                         }
                         else
                         {
@@ -389,8 +390,8 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 case PdfContentStreamOperatorType.BeginImage:
                     {
-                        PdfCosDictionary dictionary = base.handlerLength.CloneServer(base.workBuffer, 0L, 0);
-                        PdfVisualImage pdfVisualImage = this.HandleInlineImage(base.context as PdfContentStreamContainer, dictionary, true);
+                        PdfCosDictionary dictionary = base.nameAvailable.CopyAction(base.workBuffer, 0L, 0);
+                        PdfVisualImage pdfVisualImage = this.HandleInlineImage(base.context as PdfContentStreamContainer, dictionary, true, null);
                         byte[] array = new byte[pdfVisualImage.ImageStream.Length];
                         using (Stream stream = new MemoryStream(array))
                         {

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
 
             // Entry values are carried over as they are; nested objects other than annotations and
             // contents stay shared with the source.
-            foreach (var pair in carriageControl.UpdateStub)
+            foreach (var pair in carriageControl.DeleteDisk)
                 clonedDictionary[pair.Key] = pair.Value;
 
             return clonedDictionary;

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             // The copy keeps the container kind of the source; values are assigned, not cloned.
             PdfCosDictionary dictionary = source is PdfCosDictionaryContainer ? new PdfCosDictionaryContainer() : new PdfCosDictionary();
-            foreach (var pair in source.ClearWindow)
+            foreach (var pair in source.DeleteDisk)
             {
                 dictionary[pair.Key] = pair.Value;
             }

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static void BuildAttribute(string value, PdfFont font, PdfStringHorizontalAlign alignHor, PdfStringVerticalAlign alignVert, ref double tx, ref double ty, double addition)
         {
-            BuildAttribute(font.GetValue(value), font, alignHor, alignVert, ref tx, ref ty, addition);
+            BuildAttribute(font.DeployClient(value), font, alignHor, alignVert, ref tx, ref ty, addition);
         }
 
         /// <summary>
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.NetStandard
         internal static List<string> CopyBytes(List<string> _lines, PdfStringAppearanceOptions options, PdfStringLayoutOptions layout, out double ty)
         {
             ty = double.NaN;
-            double currentHeight = options.Font.LineHeight;
+            double currentHeight = options.Font.DeployMenuItem;
 
             bool heightIsNotSet = layout.Height <= 0;
 
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.NetStandard
                         // The step picks up LineSpacingAdjustment only after the i > 0 pass, so
                         // the first two lines advance by plain LineHeight.
                         if (i > 0)
-                            currentHeight = options.Font.LineHeight + layout.LineSpacingAdjustment;
+                            currentHeight = options.Font.DeployMenuItem + layout.LineSpacingAdjustment;
                     }
                 }
             }
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.NetStandard
                         delta += y;
 
                         if (i > 0)
-                            currentHeight = options.Font.LineHeight + layout.LineSpacingAdjustment;
+                            currentHeight = options.Font.DeployMenuItem + layout.LineSpacingAdjustment;
                     }
                 }
             }
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         if (i > 0)
-                            currentHeight = options.Font.LineHeight + layout.LineSpacingAdjustment;
+                            currentHeight = options.Font.DeployMenuItem + layout.LineSpacingAdjustment;
                     }
                 }
             }

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             // Marks this as a container so scans treat it as a numbered entry rather than
             // recursing into it.
-            idHeader = PdfCosObjectType.CosContainer;
+            wrapperInstance = PdfCosObjectType.CosContainer;
             wrappedObject = obj;
         }
 

@@ -562,7 +562,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					PdfCosName patternName = objectOperands[0] as PdfCosName;
 					pdfGraphicsState.StrokePatternColorID = patternName.Value;
-					pdfGraphicsState.StrokeColorSpace = new PdfPatternColorSpace(null);
+					pdfGraphicsState.StrokeColorSpace = new PdfPatternColorSpace((PdfPattern)null);
 					pdfGraphicsState.StrokeColorSpace.SearchOutline = patternName.Value;
 				}
 			}
@@ -577,7 +577,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					PdfCosName patternName = objectOperands[0] as PdfCosName;
 					pdfGraphicsState.FillPatternColorID = patternName.Value;
-					pdfGraphicsState.FillColorSpace = new PdfPatternColorSpace(null);
+					pdfGraphicsState.FillColorSpace = new PdfPatternColorSpace((PdfPattern)null);
 					pdfGraphicsState.FillColorSpace.SearchOutline = patternName.Value;
 				}
 			}

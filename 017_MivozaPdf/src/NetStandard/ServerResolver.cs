@@ -54,27 +54,27 @@ namespace Mivoza.Pdf.NetStandard
 		/// <returns>String that represents a PdfCosStream object.</returns>
 		public override string ToString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", HidePackage, SearchNetwork, base.ToString());
+			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", ExtractDeployment, SequenceNumber, base.ToString());
 		}
 
 
 		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
 		{
-			// Written when AttachPane is true or the context has RemoveTextFile off.
-			if (AttachPane == true ||
-				 saveContext.RemoveTextFile == false)
+			// Written when HideActivator is true or the context has JoinSymbol off.
+			if (HideActivator == true ||
+				 saveContext.JoinSymbol == false)
 			{
 				if (saveContext.SplitControl != saveContextID)
 				{
 					saveContextID = saveContext.SplitControl;
 
-					saveContext.PublishServer[this.HidePackage] = saveContext.QuoteResource.Position;
+					saveContext.PublishServer[this.ExtractDeployment] = saveContext.QuoteResource.Position;
 
 					//write indirect object header.
-					StoreCollection.DisconnectBuilder(saveContext.QuoteResource, this.HidePackage);
+					StoreCollection.DisconnectBuilder(saveContext.QuoteResource, this.ExtractDeployment);
 					StoreCollection.ConnectPage(saveContext.QuoteResource, "0 obj\n");
 					//save dictionary.
-					Unregister(saveContext, this.HidePackage);
+					NavigateCondition(saveContext, this.ExtractDeployment);
 
 					StoreCollection.ConnectPage(saveContext.QuoteResource, "\nstream\n");
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
 					if (this.childId != null)
 					{
 						// Without a childId writer the stream body is empty and Length becomes 0.
-						this.childId(this.outputDisposed, saveContext, this.HidePackage);
+						this.childId(this.outputDisposed, saveContext, this.ExtractDeployment);
 					}
 
 					long endPosition = saveContext.QuoteResource.Position;

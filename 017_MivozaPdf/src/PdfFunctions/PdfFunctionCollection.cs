@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 PdfCosDictionaryContainer pdfDictionary = array[i] as PdfCosDictionaryContainer;
                 if (pdfDictionary is null)
                 {
-                    PdfCosDictionary pdfRefDictionary = array.GetDirect(i) as PdfCosDictionary;
+                    PdfCosDictionary pdfRefDictionary = array[i] as PdfCosDictionary;
                     if (!(pdfRefDictionary is null))
                     {
                         pdfDictionary = pdfRefDictionary.SaveComponent();

@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             byte[] buffer = new byte[bufferSize];
 
-            var flate = new ProcessOptions(output, mode, ComponentConverter.sessionCollection);
+            var flate = new ProcessOptions(output, mode, Mivoza.Pdf.NetStandard.ComponentConverter.sessionCollection);
 
             try
             {
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             byte[] buffer = new byte[bufferSize];
 
-            var flate = new ProcessOptions(output, TreeNodeSerializer.valuesPosition, ComponentConverter.sessionCollection);
+            var flate = new ProcessOptions(output, TreeNodeSerializer.valuesPosition, Mivoza.Pdf.NetStandard.ComponentConverter.sessionCollection);
 
             int count = input.Read(buffer, 0, bufferSize);
 
