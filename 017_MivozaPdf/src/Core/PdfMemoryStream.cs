@@ -19,6 +19,15 @@ namespace Mivoza.Pdf.Core
         }
 
         /// <summary>
+        /// Reads the given bytes from the start; the array is used as is, not copied.
+        /// </summary>
+        public PdfMemoryStream(byte[] data)
+        {
+            this.buffer = data;
+            this.length = data.Length;
+        }
+
+        /// <summary>
         /// Gets the underlying array; it can be longer than the data written.
         /// </summary>
         public byte[] Buffer

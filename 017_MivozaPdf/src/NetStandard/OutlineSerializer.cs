@@ -1,5 +1,10 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.CompilerServices;
+using BitMiracle.LibTiff.Classic;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Imaging.Tiff;
 
 namespace Mivoza.Pdf.NetStandard
@@ -23,6 +28,40 @@ namespace Mivoza.Pdf.NetStandard
 			// Rounds the bit count up to whole bytes, so a partial last byte still gets its own
 			// byte; for example, 10 bits per line gives (10 + 7) / 8 = 2 bytes.
 			this._bytesPerLine = (bitsPerLine + 7) / 8;
+		}
+
+		/// <summary>
+		/// Decodes the strips in turn through the CCITTFaxDecode filter into rows of 1-bit pixels,
+		/// 1 for black as the TIFF codes them. As the callers pass the constructor's arguments,
+		/// bitsPerLine is the image width, width the number of rows, height the rows per strip
+		/// (0 for one strip) and rowsPerStrip the TIFF FillOrder (2 when bits run low to high).
+		/// </summary>
+		internal PdfBlockStream ListResource()
+		{
+			PdfCosDictionary parameters = new PdfCosDictionary();
+			parameters[PdfNames.Columns] = new PdfCosNumber(this._bitsPerLine);
+			parameters[PdfNames.K] = new PdfCosNumber(this._compression == TiffCompression.Group4Fax ? -1 : 0);
+			parameters[PdfNames.BlackIs1] = new PdfCosBoolean(true);
+			// TIFF's 1D coding (compression 2) starts every row on a byte boundary.
+			parameters["/EncodedByteAlign"] = new PdfCosBoolean(this._compression == TiffCompression.CCITT1D);
+
+			PdfBlockStream result = new PdfBlockStream();
+			int rowsLeft = this._width;
+			for (int i = 0; i < this._strips.Count && rowsLeft > 0; i++)
+			{
+				int rows = this._height > 0 ? Math.Min(this._height, rowsLeft) : rowsLeft;
+				parameters[PdfNames.Rows] = new PdfCosNumber(rows);
+				byte[] strip = this._strips[i];
+				if (this._rowsPerStrip == 2)
+				{
+					strip = (byte[])strip.Clone();
+					Tiff.ReverseBits(strip, strip.Length);
+				}
+				new DirectoryTable(parameters).SaveOptions(new MemoryStream(strip), result);
+				rowsLeft -= rows;
+			}
+			result.Position = 0;
+			return result;
 		}
 
 		private int _bitsPerLine;

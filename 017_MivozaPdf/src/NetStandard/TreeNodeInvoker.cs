@@ -103,6 +103,32 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
+        /// Maps the codes start..end to UTF-16 text given big-endian in text[0..size), its last
+        /// unit counting up from code to code as a bfrange does. Text of one unit becomes a cid
+        /// range; longer text goes into m_values as its unit count followed by the units, which
+        /// the variableLength kind reads back.
+        /// </summary>
+        internal void AddText(ushort start, ushort end, byte[] text, int size)
+        {
+            int units = size / 2;
+            if (units <= 1)
+            {
+                AddCidRange(start, end, LoadValue(text, size));
+                return;
+            }
+            for (int code = start; code <= end; code++)
+            {
+                if (m_values.Count + units + 1 > 65536)
+                    return;
+                ushort index = (ushort)m_values.Count;
+                AddTarget((ushort)units);
+                for (int i = 0; i < units; i++)
+                    AddTarget((ushort)(256 * text[2 * i] + text[2 * i + 1] + (i == units - 1 ? code - start : 0)));
+                AddRange((ushort)code, (ushort)code, ProjectLoader.variableLength, index);
+            }
+        }
+
+        /// <summary>
         /// Sorts the ranges, then compacts them in place: j is the last kept slot and k scans
         /// ahead. Each range is either folded into m_ranges[j] or copied to the next slot.
         /// MapCharCode's binary search depends on this sorted order.
@@ -116,12 +142,11 @@ namespace Mivoza.Pdf.NetStandard
             m_ranges.Sort(new System.Comparison<ConnectionService>(ConnectionService.QuoteResource));
 
             int j = 0;
-            ConnectionService second = m_ranges[1];
             for (int k = 1; k < m_ranges.Count; k++)
             {
                 ConnectionService prev = m_ranges[j];
                 ConnectionService curr = m_ranges[k];
-                if (second.CopyAction == ProjectLoader.variableLength)
+                if (curr.CopyAction == ProjectLoader.variableLength)
                 {
                     m_ranges[++j] = m_ranges[k];
                     continue;
@@ -407,6 +432,8 @@ namespace Mivoza.Pdf.NetStandard
             bool begincidchar = false;
             bool begincidrange = false;
             bool begincodespacerange = false;
+            bool beginbfchar = false;
+            bool beginbfrange = false;
 
             PdfBlockStream blockStr = cmapStream.DecodedStream as PdfBlockStream;
             bool eof = false;
@@ -455,6 +482,20 @@ namespace Mivoza.Pdf.NetStandard
                     case "endcidrange":
                         begincidrange = false;
                         break;
+                    case "beginbfchar":
+                        beginbfchar = true;
+                        valCount = 0;
+                        break;
+                    case "beginbfrange":
+                        beginbfrange = true;
+                        valCount = 0;
+                        break;
+                    case "endbfchar":
+                        beginbfchar = false;
+                        break;
+                    case "endbfrange":
+                        beginbfrange = false;
+                        break;
                     default:
                         {
                             if (begincodespacerange)
@@ -484,7 +525,10 @@ namespace Mivoza.Pdf.NetStandard
                                     if (begincidchar)
                                     {
                                         // One cidchar entry becomes a range of a single code.
-                                        result.AddRange(parseValues[0], parseValues[0], ProjectLoader.lastVariable, parseValues[2]);
+                                        // Codes of more than two bytes do not fit the map's
+                                        // 16-bit codes, so their entries are skipped.
+                                        if (parseValues[1] <= 2)
+                                            result.AddRange(parseValues[0], parseValues[0], ProjectLoader.lastVariable, parseValues[2]);
                                         valCount = 0;
                                     }
                                     else if (!begincidrange)
@@ -492,10 +536,22 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 if (valCount == 6)
                                 {
-                                    if (begincidrange)
+                                    if (begincidrange && parseValues[1] <= 2)
                                     {
                                         result.AddRange(parseValues[0], parseValues[2], ProjectLoader.valuesPosition, parseValues[4]);
                                     }
+                                    valCount = 0;
+                                }
+                            }
+                            else if (beginbfchar || beginbfrange)
+                            {
+                                // A bfchar entry is a code and its UTF-16 text, a bfrange entry
+                                // two codes and the text of the first; the text is the last token.
+                                parseValues[valCount++] = LoadValue(buffer, size);
+                                parseValues[valCount++] = (ushort)size;
+                                if (valCount == (beginbfchar ? 4 : 6))
+                                {
+                                    result.AddText(parseValues[0], beginbfchar ? parseValues[0] : parseValues[2], buffer, size);
                                     valCount = 0;
                                 }
                             }
@@ -576,6 +632,47 @@ namespace Mivoza.Pdf.NetStandard
 
             return value;
         }
+
+        /// <summary>
+        /// Reads a predefined CMap from the Adobe CMap resources served on this machine: the
+        /// folder named by MIVOZA_PDF_CMAP_DIR, by default poppler-data's /usr/share/poppler/cMap,
+        /// holds them as &lt;Registry-Ordering&gt;/&lt;name&gt;.
+        /// </summary>
+        static TreeNodeInvoker LoadServedBranch(string ordering, string name)
+        {
+            string folder = Environment.GetEnvironmentVariable("MIVOZA_PDF_CMAP_DIR");
+            if (string.IsNullOrEmpty(folder))
+                folder = "/usr/share/poppler/cMap";
+
+            PdfCosStream cmapStream = new PdfCosStream();
+            using (FileStream file = File.OpenRead(Path.Combine(folder, ordering, name)))
+                cmapStream.InternalStream = new PdfBlockStream(file);
+
+            TreeNodeInvoker result = LoadBranch(cmapStream);
+            result.Name = name;
+            result.IsHorizontal = true;
+            return result;
+        }
+
+        static TreeNodeInvoker SortPciture() { return LoadServedBranch("Adobe-GB1", "Adobe-GB1-UCS2"); }
+        static TreeNodeInvoker GenerateDomain() { return LoadServedBranch("Adobe-CNS1", "UniCNS-UTF16-H"); }
+        static TreeNodeInvoker ProcessXmlFile() { return LoadServedBranch("Adobe-Japan1", "UniJIS-UTF16-H"); }
+        static TreeNodeInvoker CloseActivator() { return LoadServedBranch("Adobe-Japan1", "Adobe-Japan1-UCS2"); }
+        static TreeNodeInvoker DeployClient() { return LoadServedBranch("Adobe-Korea1", "Adobe-Korea1-UCS2"); }
+        static TreeNodeInvoker FormatDrive() { return LoadServedBranch("Adobe-Japan1", "83pv-RKSJ-H"); }
+        static TreeNodeInvoker PrintLine() { return LoadServedBranch("Adobe-Japan1", "90ms-RKSJ-H"); }
+        static TreeNodeInvoker AttachTreeNode() { return LoadServedBranch("Adobe-Korea1", "KSCpc-EUC-H"); }
+        static TreeNodeInvoker ToggleSelection() { return LoadServedBranch("Adobe-Korea1", "KSCms-UHC-H"); }
+        static TreeNodeInvoker ViewSymbol() { return LoadServedBranch("Adobe-Japan1", "90msp-RKSJ-H"); }
+        static TreeNodeInvoker SelectConfig() { return LoadServedBranch("Adobe-GB1", "UniGB-UCS2-H"); }
+        static TreeNodeInvoker ListResource() { return LoadServedBranch("Adobe-Korea1", "UniKS-UCS2-H"); }
+        static TreeNodeInvoker FreeConfig() { return LoadServedBranch("Adobe-CNS1", "UniCNS-UCS2-H"); }
+        static TreeNodeInvoker RemovePlugin() { return LoadServedBranch("Adobe-GB1", "UniGB-UTF16-H"); }
+        static TreeNodeInvoker ExtractDeployment() { return LoadServedBranch("Adobe-Korea1", "UniKS-UTF16-H"); }
+        static TreeNodeInvoker DisconnectOptions() { return LoadServedBranch("Adobe-GB1", "GBK-EUC-H"); }
+        static TreeNodeInvoker PublishDirectory() { return LoadServedBranch("Adobe-Korea1", "KSC-EUC-H"); }
+        static TreeNodeInvoker DeployReference() { return LoadServedBranch("Adobe-GB1", "GBK2K-H"); }
+        static TreeNodeInvoker UnregisterToolbar() { return LoadServedBranch("Adobe-CNS1", "Adobe-CNS1-UCS2"); }
 
         /// <summary>
         /// Selects a built-in map by its name, including the leading slash. Some names share one
