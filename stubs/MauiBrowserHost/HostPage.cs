@@ -1,14 +1,18 @@
+// Part of the stand-in for the MAUI host of Mobile.UI (see Program.cs): the page MainPage's
+// BlazorWebView loads, and the device input it passes to MainActivity.
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
+using Microsoft.JSInterop;
 
 namespace MauiBrowserHost;
 
 /// <summary>
 /// The page the BlazorWebView loads at every address: its host page, with the root component
 /// rendered interactively in the element the root component's selector names. The web view's own
-/// script tag is swapped for the Blazor script of this server.
+/// script tag is swapped for the Blazor script of this server, and the device around the web view
+/// (wwwroot/platform.js: back key, touches, dialogs) is added.
 /// </summary>
 [Route("/{*path}")]
 public sealed class HostPage : ComponentBase
@@ -34,6 +38,8 @@ public sealed class HostPage : ComponentBase
         var close = html.IndexOf("</" + open.Groups[1].Value + ">", open.Index + open.Length, StringComparison.OrdinalIgnoreCase);
         before = html.Substring(0, open.Index + open.Length);
         after = html.Substring(close);
+        var bodyEnd = after.LastIndexOf("</body>", StringComparison.OrdinalIgnoreCase);
+        after = after.Insert(bodyEnd < 0 ? after.Length : bodyEnd, "<script src=\"platform.js\"></script>\n");
         rootComponentType = componentType;
     }
 
@@ -47,4 +53,19 @@ public sealed class HostPage : ComponentBase
         builder.CloseComponent();
         builder.AddMarkupContent(2, after);
     }
+}
+
+/// <summary>
+/// The device's back key and touches, which Android delivers to the activity: platform.js reports
+/// them here and they go to MainActivity on the main thread.
+/// </summary>
+public static class ActivityInput
+{
+    public static Android.App.Activity Activity { get; set; }
+
+    [JSInvokable]
+    public static void BackPressed() => HostPlatform.BeginInvokeOnMainThread(Activity.OnBackPressed);
+
+    [JSInvokable]
+    public static void UserInteraction() => HostPlatform.BeginInvokeOnMainThread(Activity.OnUserInteraction);
 }

@@ -1,12 +1,19 @@
+// Part of the stand-in for the MAUI host of Mobile.UI (see Program.cs): what the Android platform
+// supplies to MAUI, its Essentials and the Android stand-in.
 using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Text.Json;
 using Microsoft.AspNetCore.Components.Server.Circuits;
 using Microsoft.Extensions.Configuration;
+using Microsoft.JSInterop;
+using Microsoft.Maui;
 using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Dispatching;
+using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
 
@@ -18,13 +25,16 @@ namespace MauiBrowserHost;
 /// device's location. Essentials take a platform's implementations through their internal
 /// SetDefault/SetCurrent/SetCustomImplementation hooks, so these are installed the same way.
 /// The main thread is the renderer of the browser's circuit: work queued for it before a browser
-/// connects runs once one does.
+/// connects runs once one does. An activity started to view a web address (a browser or custom
+/// tab on Android) opens the address in a new tab of that browser, and Android's dialogs and
+/// MAUI's action sheets are shown over the page (wwwroot/platform.js).
 /// </summary>
 internal static class HostPlatform
 {
     private static readonly object gate = new();
     private static readonly List<Action> queued = new();
     private static SynchronizationContext mainThread;
+    private static IJSRuntime browser;
 
     public static bool IsMainThread => mainThread != null && SynchronizationContext.Current == mainThread;
 
@@ -67,6 +77,44 @@ internal static class HostPlatform
         CallHook(typeof(Connectivity), "SetCurrent", new HostConnectivity());
         CallHook(typeof(Geolocation), "SetDefault", new HostGeolocation(settings.GetValue<double?>("Latitude"), settings.GetValue<double?>("Longitude")));
         CallHook(typeof(DeviceInfo), "SetCurrent", new HostDeviceInfo());
+        Android.Content.Context.ActivityStarted += OnActivityStarted;
+        AndroidX.AppCompat.App.AlertDialog.Showing += OnDialogShowing;
+    }
+
+    /// <summary>
+    /// A dialog is shown over the page until a button is pressed (or, if it is cancelable, until a
+    /// tap beside it); the user may take their time, so the call has no time limit.
+    /// </summary>
+    private static void OnDialogShowing(object sender, EventArgs e)
+    {
+        var dialog = (AndroidX.AppCompat.App.AlertDialog)sender;
+        var buttons = dialog.ButtonTexts.OrderBy(x => x.Key).Select(x => new { which = x.Key, text = x.Value }).ToArray();
+        BeginInvokeOnMainThread(async () =>
+        {
+            var which = await browser.InvokeAsync<int?>("hostShowDialog", CancellationToken.None, [dialog.Title, dialog.Message, buttons, dialog.Cancelable]);
+            if (!dialog.IsShowing)
+            {
+                return;
+            }
+            if (which.HasValue)
+            {
+                dialog.Click(which.Value);
+            }
+            else
+            {
+                dialog.Dismiss();
+            }
+        });
+    }
+
+    private static void OnActivityStarted(object sender, Android.Content.Intent intent)
+    {
+        var address = intent.Data?.ToString();
+        if (intent.Action == Android.Content.Intent.ActionView
+            && Uri.TryCreate(address, UriKind.Absolute, out var uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
+        {
+            BeginInvokeOnMainThread(() => _ = browser?.InvokeVoidAsync("open", address, "_blank").AsTask());
+        }
     }
 
     private static void CallHook(Type type, string name, params object[] arguments)
@@ -77,13 +125,134 @@ internal static class HostPlatform
     }
 
     /// <summary>
+    /// The context MAUI's window and pages get from the platform: the app's services, and the
+    /// platform's action sheet, which MAUI looks up under its DisplayActionSheet key.
+    /// </summary>
+    public static IMauiContext CreateMauiContext(IServiceProvider appServices) => new MauiContext(new PlatformServices(appServices));
+
+    /// <summary>
+    /// Gives the window and its page the handlers the platform would make, so that MAUI treats
+    /// them as shown (a page's action sheets wait until it is), and tells MAUI the window was
+    /// created.
+    /// </summary>
+    public static void ShowWindow(Microsoft.Maui.Controls.Window window, IMauiContext mauiContext)
+    {
+        window.Handler = new ElementHandler(mauiContext);
+        window.Page.Handler = new ViewHandler(mauiContext);
+        ((IWindow)window).Created();
+    }
+
+    private static Task<string> ShowActionSheet(Page page, ActionSheetArguments arguments)
+    {
+        var choice = new TaskCompletionSource<string>();
+        BeginInvokeOnMainThread(async () =>
+        {
+            try
+            {
+                choice.SetResult(await browser.InvokeAsync<string>("hostShowActionSheet", CancellationToken.None,
+                    [arguments.Title, arguments.Cancel, arguments.Destruction, arguments.Buttons]));
+            }
+            catch (Exception e)
+            {
+                choice.SetException(e);
+            }
+        });
+        return choice.Task;
+    }
+
+    private sealed class PlatformServices : IKeyedServiceProvider
+    {
+        private const string DisplayActionSheetServiceKey = "Microsoft.Maui.Controls.DisplayActionSheet";
+        private readonly IServiceProvider appServices;
+
+        public PlatformServices(IServiceProvider appServices)
+        {
+            this.appServices = appServices;
+        }
+
+        public object GetService(Type serviceType) => appServices.GetService(serviceType);
+
+        public object GetKeyedService(Type serviceType, object serviceKey)
+        {
+            if (serviceType == typeof(Func<Page, ActionSheetArguments, Task<string>>) && Equals(serviceKey, DisplayActionSheetServiceKey))
+            {
+                return (Func<Page, ActionSheetArguments, Task<string>>)ShowActionSheet;
+            }
+            return (appServices as IKeyedServiceProvider)?.GetKeyedService(serviceType, serviceKey);
+        }
+
+        public object GetRequiredKeyedService(Type serviceType, object serviceKey) =>
+            GetKeyedService(serviceType, serviceKey) ?? throw new InvalidOperationException($"No service for {serviceType} under {serviceKey}.");
+    }
+
+    /// <summary>
+    /// A handler with no native view: the browser draws the app, so it only carries the context.
+    /// </summary>
+    private class ElementHandler : IElementHandler
+    {
+        public ElementHandler(IMauiContext mauiContext)
+        {
+            MauiContext = mauiContext;
+        }
+
+        public object PlatformView => null;
+
+        public IElement VirtualView { get; private set; }
+
+        public IMauiContext MauiContext { get; private set; }
+
+        public void SetMauiContext(IMauiContext mauiContext) => MauiContext = mauiContext;
+
+        public void SetVirtualView(IElement view) => VirtualView = view;
+
+        public void UpdateValue(string property)
+        {
+        }
+
+        public void Invoke(string command, object args = null)
+        {
+        }
+
+        public void DisconnectHandler()
+        {
+        }
+    }
+
+    private sealed class ViewHandler : ElementHandler, IViewHandler
+    {
+        public ViewHandler(IMauiContext mauiContext) : base(mauiContext)
+        {
+        }
+
+        public bool HasContainer { get; set; }
+
+        public object ContainerView => null;
+
+        IView IViewHandler.VirtualView => (IView)VirtualView;
+
+        public Size GetDesiredSize(double widthConstraint, double heightConstraint) => new Size(widthConstraint, heightConstraint);
+
+        public void PlatformArrange(Rect frame)
+        {
+        }
+    }
+
+    /// <summary>
     /// A browser's circuit opens inside its renderer's synchronization context, which from then on
-    /// is the main thread.
+    /// is the main thread, and that browser is the device's screen.
     /// </summary>
     public sealed class MainThreadCircuitHandler : CircuitHandler
     {
+        private readonly IJSRuntime jsRuntime;
+
+        public MainThreadCircuitHandler(IJSRuntime jsRuntime)
+        {
+            this.jsRuntime = jsRuntime;
+        }
+
         public override Task OnCircuitOpenedAsync(Circuit circuit, CancellationToken cancellationToken)
         {
+            browser = jsRuntime;
             SetMainThread(SynchronizationContext.Current);
             return Task.CompletedTask;
         }

@@ -1,3 +1,5 @@
+// Part of the stand-in for the MAUI host of Mobile.UI (see Program.cs): the BlazorWebView's
+// services for the components, from the MAUI app's container.
 using System.Reflection;
 using Microsoft.AspNetCore.Components;
 

@@ -1,10 +1,10 @@
-// Stand-in for the MAUI host of Mobile.UI (015), which can't be had here: on Android the platform
-// (MauiApplication, MainActivity) calls MauiProgram.CreateMauiApp, creates the App and its window
-// with MainPage, and MainPage's BlazorWebView shows its root component, with the services that
-// CreateMauiApp registered, in a web view. This program does that part and no more, in a browser:
-// it supplies what the platform would (HostPlatform.cs), calls CreateMauiApp, creates App and
-// MainPage, and serves the BlazorWebView's host page and root component as a Blazor Server app on
-// 127.0.0.1, with Mobile.UI's wwwroot.
+// Stand-in for the MAUI host of Mobile.UI (015), which can't be had here. On Android the platform
+// creates MainApplication, whose OnCreate calls MauiProgram.CreateMauiApp, launches MainActivity,
+// which creates App's window with MainPage, and MainPage's BlazorWebView shows its root component
+// in a web view with the services CreateMauiApp registered. This program does that part and no
+// more, in a browser: it supplies what the platform would (HostPlatform.cs), does those steps, and
+// serves the BlazorWebView's host page and root component (HostPage.cs) as a Blazor Server app on
+// 127.0.0.1, with Mobile.UI's wwwroot. The Escape key is the device's back key.
 //
 // Settings (command line, e.g. --urls http://127.0.0.1:5090 --MauiBrowserHost:Width 412, or
 // environment MauiBrowserHost__...):
@@ -17,15 +17,14 @@
 // device.
 using System.Net;
 using System.Reflection;
+using Android.Runtime;
 using MauiBrowserHost;
-using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Server.Circuits;
 using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Extensions.FileProviders;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
-using Microsoft.Maui.Hosting;
 using Mobile.UI;
 using MudBlazor.Services;
 
@@ -47,12 +46,17 @@ builder.WebHost.UseStaticWebAssets();
 // The platform is in place before the app starts, as on the device.
 HostPlatform.Install(settings);
 
-MauiApp mauiApp = MauiProgram.CreateMauiApp();
-
-// As the platform does at launch: the application from the container, its window, and the main
-// page laid out at the window's size.
-var application = (Application)mauiApp.Services.GetRequiredService<IApplication>();
-var window = (Window)((IApplication)application).CreateWindow(new ActivationState(new MauiContext(mauiApp.Services)));
+// As Android starts the app: the Android application, whose OnCreate calls
+// MauiProgram.CreateMauiApp; the launcher activity; and the activity's window, made by the MAUI
+// application from the container, with its main page laid out at the window's size.
+var mainApplication = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+mainApplication.OnCreate();
+var mauiServices = mainApplication.Services;
+ActivityInput.Activity = new MainActivity();
+var application = (Application)mauiServices.GetRequiredService<IApplication>();
+var mauiContext = HostPlatform.CreateMauiContext(mauiServices);
+var window = (Window)((IApplication)application).CreateWindow(new ActivationState(mauiContext));
+HostPlatform.ShowWindow(window, mauiContext);
 var mainPage = (ContentPage)window.Page;
 mainPage.Arrange(new Rect(0, 0, settings.GetValue("Width", 412d), settings.GetValue("Height", 915d)));
 
@@ -65,10 +69,10 @@ var hostPageFile = Path.GetFullPath(Path.Combine(projectDirectory, blazorWebView
 HostPage.Configure(File.ReadAllText(hostPageFile), rootComponent.Selector, rootComponent.ComponentType);
 
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
-builder.Services.AddSingleton<CircuitHandler, HostPlatform.MainThreadCircuitHandler>();
+builder.Services.AddScoped<CircuitHandler, HostPlatform.MainThreadCircuitHandler>();
 // MudBlazor's services belong to each web view's scope, which here is the browser's circuit.
 builder.Services.AddMudServices();
-HostServices.AddFromMauiApp(builder.Services, mauiApp.Services, rootComponent.ComponentType.Assembly);
+HostServices.AddFromMauiApp(builder.Services, mauiServices, rootComponent.ComponentType.Assembly);
 
 var app = builder.Build();
 

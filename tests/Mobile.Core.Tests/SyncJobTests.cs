@@ -162,8 +162,8 @@ namespace Mobile.Core.Tests
     }
 
     /// <summary>
-    /// Runs stubs/ServerStub on a free 127.0.0.1 port, from its seed with the newsync feature on,
-    /// and builds AppStartup's container pointed at it (once a
+    /// Runs stubs/ServerStub on a free 127.0.0.1 port, from its seed with the newsync and
+    /// newdatasourcesync features on, and builds AppStartup's container pointed at it (once a
     /// process, as the program does).
     /// </summary>
     public sealed class MobileServer : IDisposable
@@ -190,6 +190,7 @@ namespace Mobile.Core.Tests
             foreach (var client in seed["Clients"])
             {
                 client["Client"]["Features"]["NewSync"] = true;
+                client["Client"]["Features"]["newdatasourcesync"] = true;
             }
             File.WriteAllText(Path.Combine(folder, "seed.json"), seed.ToString());
 

@@ -21,6 +21,7 @@ using DrabeRia.Common.Contracts.Shared.Types;
 using DrabeRia.Common.Contracts.Template.Dtos;
 using DrabeRia.Common.PdfGenerator.Core;
 using DrabeRia.Common.PdfGenerator.Core.Interfaces;
+using DrabeRia.Common.PdfGenerator.Mivoza;
 using DrabeRia.Common.Utilities;
 using Mobile.Common;
 using Mobile.Common.Dbos;

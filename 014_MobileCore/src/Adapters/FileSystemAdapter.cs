@@ -11,9 +11,22 @@ namespace Mobile.Core.Adapters
         FileManager _fileManager => Client.Core.Helpers.Services.Get<FileManager>();
 
         /// <summary>
-        /// Logs has no path here and throws.
+        /// Only Files, Database and Temp have a path here; Logs throws.
         /// </summary>
-        public async Task<string> GetFolderPath( FileSystemFolder folder ) => await _fileManager.GetDirectoryPath( ConverterAdapter.ToLegacyFileFolder( folder ) );
+        public async Task<string> GetFolderPath( FileSystemFolder folder )
+        {
+            switch( folder )
+            {
+                case FileSystemFolder.Files:
+                    return await _fileManager.GetDirectoryPath( GfDirectory.Files );
+                case FileSystemFolder.Database:
+                    return await _fileManager.GetDirectoryPath( GfDirectory.Database );
+                case FileSystemFolder.Temp:
+                    return await _fileManager.GetDirectoryPath( GfDirectory.Temp );
+                default:
+                    throw new ArgumentException( $"Folder path not supported: {folder}" );
+            }
+        }
 
         /// <summary>
         /// Folders default to Files, which is the legacy Files directory. An unmapped folder

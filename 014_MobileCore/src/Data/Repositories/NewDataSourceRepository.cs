@@ -67,8 +67,9 @@ public class NewDataSourceRepository : RepositoryBase, INewDataSourceRepository
         if (string.IsNullOrEmpty(filterSql))
             filterSql = "1 = 1";
 
-        var sql = $"select distinct {indexName} from DataSourceRow where (Deleted is null or Deleted = 0) and {filterSql} and {indexName} like ? " +
-                  $"order by {indexName} COLLATE NOCASE ASC limit ?";
+        // The rows take the alias dsr, as in the main database's lookup, which the filter may use.
+        var sql = $"select distinct dsr.{indexName} from DataSourceRow dsr where (dsr.Deleted is null or dsr.Deleted = 0) and {filterSql} and dsr.{indexName} like ? " +
+                  $"order by dsr.{indexName} COLLATE NOCASE ASC limit ?";
         return WithDataSource(dataSourceName, cnx => cnx.QueryScalars<string>(sql, "%" + searchText + "%", limit)) ?? new List<string>();
     }
 
@@ -92,24 +93,19 @@ public class NewDataSourceRepository : RepositoryBase, INewDataSourceRepository
     }
 
     /// <summary>
-    /// Saves the record sent by a full sync; the definition is fetched again because
-    /// DownloadRequired is set.
+    /// Saves only the minimal record sent by a full sync, so a data source first seen here counts
+    /// as newly copy-local when its definition is downloaded; rows are flagged when asked for.
     /// </summary>
     public void SaveMinimalForFullSync(IEnumerable<DataSourceDbo> dataSources)
     {
         foreach (var dataSource in dataSources)
         {
             Execute(DataSourceSql.UpsertId, dataSource);
-            Execute(@"
-                update DataSource set
-                    Name = @Name,
-                    ColumnNames = @ColumnNames,
-                    CopyLocal = @CopyLocal,
-                    LastUpdatedDate = @LastUpdatedDate,
-                    DownloadRequired = 1,
-                    DownloadRowsRequired = @DownloadRowsRequired,
-                    FullSyncPending = 0
-                where Id = @Id", dataSource);
+            Execute(DataSourceSql.UpdateMinimal, dataSource);
+            if (dataSource.DownloadRowsRequired)
+            {
+                Execute(DataSourceSql.SetRowsToNeedDownloading, dataSource);
+            }
         }
     }
 
