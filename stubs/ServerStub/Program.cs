@@ -60,6 +60,7 @@ async Task SeedBlobs(ILogger logger)
 var app = builder.Build();
 signIn.Map(app);
 new Gateway(store, signIn, blobs).Map(app);
+app.MapMobileCoreApi(store, signIn, blobs);
 app.MapPost("/reset", async () =>
 {
     store.Reset();
