@@ -16,6 +16,19 @@ public record Call(HttpRequest Request, string Body, ClientRecord Client, UserRe
     public T Read<T>() => JsonConvert.DeserializeObject<T>(Body);
     public string Query(string name) => Request.Query[name].ToString();
     public Guid Route(string name) => Guid.Parse(Request.RouteValues[name].ToString());
+
+    /// <summary>
+    /// The request with its body and the account and user its token names; null where the token is not valid.
+    /// </summary>
+    public static async Task<Call> Authenticate(HttpContext context, DataStore store, SignIn signIn)
+    {
+        var body = await new StreamReader(context.Request.Body).ReadToEndAsync();
+        lock (store)
+        {
+            var (client, user) = signIn.Authenticate(context.Request);
+            return user == null ? null : new Call(context.Request, body, client, user);
+        }
+    }
 }
 
 public class Gateway
@@ -55,16 +68,7 @@ public class Gateway
     /// </summary>
     private void MapAsync(string method, string pattern, Func<Call, Task<IResult>> handler) =>
         group.MapMethods(pattern, new[] { method }, async (HttpContext context) =>
-        {
-            var body = await new StreamReader(context.Request.Body).ReadToEndAsync();
-            ClientRecord client;
-            UserRecord user;
-            lock (store)
-            {
-                (client, user) = signIn.Authenticate(context.Request);
-            }
-            return user == null ? Fail(401, "invalid or expired token") : await handler(new Call(context.Request, body, client, user));
-        });
+            await Call.Authenticate(context, store, signIn) is { } call ? await handler(call) : Fail(401, "invalid or expired token"));
 
     public void Map(WebApplication app)
     {
@@ -237,33 +241,11 @@ public class Gateway
             {
                 return Fail(403, "form belongs to someone else");
             }
-            if (form.EmployeeId == null && form.GroupId == null)
-            {
-                form.EmployeeId = call.User.Id;
-            }
-            form.LastUpdatedBy = call.User.Id;
-            record.Form = form;
-            foreach (var tag in form.Tags ?? new List<TagDef>())
-            {
-                if (!string.IsNullOrWhiteSpace(tag.Name) && tag.Operation != Operations.Delete)
-                {
-                    call.Client.Tags.TryAdd(tag.Name, DateTime.UtcNow.Ticks);
-                }
-            }
-            call.Client.MarkChanged(form.Id);
+            call.Client.StoreForm(record, form, call.User);
             return Ok();
         });
         Map("POST", "/forms/{id}/actions/{actionId}", call =>
-        {
-            var record = call.Client.Forms.FirstOrDefault(x => x.Form.Id == call.Route("id"));
-            var template = call.Client.Templates.FirstOrDefault(t => t.Id == record?.Form.TemplateId);
-            if (record == null || template?.Actions?.Any(a => a.Id == call.Route("actionId")) != true)
-            {
-                return Fail(404, "form or action not found");
-            }
-            record.ExecutedActions.Add(call.Route("actionId"));
-            return Ok();
-        });
+            call.Client.RecordAction(call.Route("id"), call.Route("actionId")) ? Ok() : Fail(404, "form or action not found"));
         Map("POST", "/forms/{id}/assign", call =>
         {
             var form = VisibleForms(call.Client, call.User).FirstOrDefault(x => x.Id == call.Route("id"));

@@ -53,16 +53,7 @@ public static class MobileCoreApi
 
         void MapAsync(string method, string pattern, Func<Call, Task<IResult>> handler) =>
             (pattern.StartsWith("~") ? (IEndpointRouteBuilder)app : api).MapMethods(pattern.TrimStart('~'), new[] { method }, async (HttpContext context) =>
-            {
-                var body = await new StreamReader(context.Request.Body).ReadToEndAsync();
-                ClientRecord client;
-                UserRecord user;
-                lock (store)
-                {
-                    (client, user) = signIn.Authenticate(context.Request);
-                }
-                return user == null ? Json(new { errorCode = "unauthorized" }, 401) : await handler(new Call(context.Request, body, client, user));
-            });
+                await Call.Authenticate(context, store, signIn) is { } call ? await handler(call) : Json(new { errorCode = "unauthorized" }, 401));
 
         SyncState State() => States.GetValue(store.Data, _ => new SyncState());
 
@@ -190,33 +181,11 @@ public static class MobileCoreApi
                 call.Client.Forms.Add(record);
                 form.CreatedBy ??= call.User.Id;
             }
-            if (form.EmployeeId == null && form.GroupId == null)
-            {
-                form.EmployeeId = call.User.Id;
-            }
-            form.LastUpdatedBy = call.User.Id;
-            record.Form = form;
-            foreach (var tag in form.Tags ?? new List<TagDef>())
-            {
-                if (!string.IsNullOrWhiteSpace(tag.Name) && tag.Operation != Operations.Delete)
-                {
-                    call.Client.Tags.TryAdd(tag.Name, DateTime.UtcNow.Ticks);
-                }
-            }
-            call.Client.MarkChanged(form.Id);
+            call.Client.StoreForm(record, form, call.User);
             return Json(new { Errors = new object[0] });
         });
         Map("POST", "/forms/{id}/actions/{actionId}/execute", call =>
-        {
-            var record = call.Client.Forms.FirstOrDefault(x => x.Form.Id == call.Route("id"));
-            var template = call.Client.Templates.FirstOrDefault(t => t.Id == record?.Form.TemplateId);
-            if (record == null || template?.Actions?.Any(a => a.Id == call.Route("actionId")) != true)
-            {
-                return Json(new { errorCode = "not_found" }, 404);
-            }
-            record.ExecutedActions.Add(call.Route("actionId"));
-            return Results.Ok();
-        });
+            call.Client.RecordAction(call.Route("id"), call.Route("actionId")) ? Results.Ok() : Json(new { errorCode = "not_found" }, 404));
 
         // Data-source service; no data source is offered as a blob, so rows come through these paths.
         Map("GET", "/datasources/sync/datasources", call => Json(call.Client.DataSources.Where(x => x.Deleted != true).Select(x => DataSourceDto(call, x)).ToList()));

@@ -41,6 +41,44 @@ public class ClientRecord
 
     public long ChangedAt(Guid id) => Changed.TryGetValue(id, out var ticks) ? ticks : 0;
     public void MarkChanged(Guid id) => Changed[id] = DateTime.UtcNow.Ticks;
+
+    /// <summary>
+    /// Keeps a form the user saves in its record: the user's own where it has no owner, with its
+    /// tags added to the account's.
+    /// </summary>
+    public void StoreForm(FormRecord record, FormDef form, UserRecord user)
+    {
+        if (form.EmployeeId == null && form.GroupId == null)
+        {
+            form.EmployeeId = user.Id;
+        }
+        form.LastUpdatedBy = user.Id;
+        record.Form = form;
+        foreach (var tag in form.Tags ?? new List<TagDef>())
+        {
+            if (!string.IsNullOrWhiteSpace(tag.Name) && tag.Operation != Operations.Delete)
+            {
+                Tags.TryAdd(tag.Name, DateTime.UtcNow.Ticks);
+            }
+        }
+        MarkChanged(form.Id);
+    }
+
+    /// <summary>
+    /// Records that an action of the form's template ran on the form; false where there is no
+    /// such form or its template has no such action.
+    /// </summary>
+    public bool RecordAction(Guid formId, Guid actionId)
+    {
+        var record = Forms.FirstOrDefault(x => x.Form.Id == formId);
+        var template = Templates.FirstOrDefault(t => t.Id == record?.Form.TemplateId);
+        if (record == null || template?.Actions?.Any(a => a.Id == actionId) != true)
+        {
+            return false;
+        }
+        record.ExecutedActions.Add(actionId);
+        return true;
+    }
 }
 
 public class UserRecord

@@ -159,14 +159,23 @@ namespace Client.Core.Tests.WebServiceJobs
     /// <summary>
     /// Runs stubs/ServerStub on a free 127.0.0.1 port for the test run.
     /// </summary>
-    public sealed class ServerStubFixture : IDisposable
+    public class ServerStubFixture : IDisposable
     {
         readonly Process process;
+        readonly string folder;
         readonly HttpClient http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
 
         public string BaseUrl { get; }
 
-        public ServerStubFixture()
+        public ServerStubFixture() : this(null)
+        {
+        }
+
+        /// <summary>
+        /// Starts the stand-in from its seed, or, where changeSeed is given, from a copy of the seed
+        /// (and its seed files) that changeSeed alters first.
+        /// </summary>
+        protected ServerStubFixture(Action<JObject> changeSeed)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -178,6 +187,20 @@ namespace Client.Core.Tests.WebServiceJobs
                          System.Environment.GetEnvironmentVariable("AZURITE_BLOB_ENDPOINT") ?? "http://127.0.0.1:10000/devstoreaccount1" })
             {
                 start.ArgumentList.Add(argument);
+            }
+            if (changeSeed != null)
+            {
+                folder = Path.Combine(Path.GetTempPath(), "server-stub-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(Path.Combine(folder, "SeedFiles"));
+                foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "SeedFiles")))
+                {
+                    File.Copy(file, Path.Combine(folder, "SeedFiles", Path.GetFileName(file)));
+                }
+                var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+                changeSeed(seed);
+                File.WriteAllText(Path.Combine(folder, "seed.json"), seed.ToString());
+                start.ArgumentList.Add("--ServerStub:SeedFile");
+                start.ArgumentList.Add(Path.Combine(folder, "seed.json"));
             }
             process = Process.Start(start);
             process.OutputDataReceived += (_, _) => { };
@@ -234,19 +257,24 @@ namespace Client.Core.Tests.WebServiceJobs
             return (JObject)answer["Entity"][0]["Entity"];
         }
 
-        async Task<JObject> Send(HttpMethod method, string path, string accessToken, JToken body)
+        public async Task<JToken> Send(HttpMethod method, string path, string accessToken, JToken body = null)
         {
-            var request = new HttpRequestMessage(method, BaseUrl + path) { Content = new StringContent(body.ToString(), Encoding.UTF8, "application/json") };
+            var request = new HttpRequestMessage(method, BaseUrl + path) { Content = body == null ? null : new StringContent(body.ToString(), Encoding.UTF8, "application/json") };
             request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", accessToken);
             var response = await http.SendAsync(request);
             response.EnsureSuccessStatusCode();
-            return JObject.Parse(await response.Content.ReadAsStringAsync());
+            var text = await response.Content.ReadAsStringAsync();
+            return string.IsNullOrEmpty(text) ? null : JToken.Parse(text);
         }
 
         public void Dispose()
         {
             process.Kill(true);
             process.WaitForExit();
+            if (folder != null)
+            {
+                Directory.Delete(folder, true);
+            }
         }
     }
 
@@ -254,7 +282,7 @@ namespace Client.Core.Tests.WebServiceJobs
     /// The program's start (015 MauiProgram and Main) with plain in-memory platform parts, pointed
     /// at the stand-in through the HostingEnvironment routes.
     /// </summary>
-    public sealed class ClientApp : IDisposable
+    public class ClientApp : IDisposable
     {
         [ThreadStatic] static bool onUiThread;
 
@@ -263,33 +291,46 @@ namespace Client.Core.Tests.WebServiceJobs
         public ServiceManager ServiceManager { get; }
         public TestCredentialStore CredentialStore { get; } = new TestCredentialStore();
 
-        public ClientApp(string serverUrl)
+        public ClientApp(string serverUrl) : this(() =>
         {
-            Directory.CreateDirectory(root);
             Logger.LogManager = new LogManager();
-            JargonManager.Instance = new JargonManager("en-US");
-            EncapsulatedRegistry<Alert>.RegisterCreateInstanceType(typeof(TestAlert));
-            EncapsulatedRegistry<FullScreenAlert>.RegisterCreateInstanceType(typeof(TestFullScreenAlert));
-            EncapsulatedRegistry<Browser>.RegisterCreateInstanceType(typeof(TestBrowser));
             Services.Set<IOptions<HostingEnvironment>>(Options.Create(new HostingEnvironment
             {
                 Routes = new Dictionary<string, string> { { "SyncService", serverUrl + "/" }, { "APIM", serverUrl + "/internal/mobile" } }
             }));
-            Services.Set<NavigationManager>(new TestNavigationManager());
-            Services.Set<NotificationManager>(new TestNotificationManager());
-            Services.Set(new UserTrackingManager("Android"));
             foreach (var service in new[] { typeof(Mobile.Common.ISyncService), typeof(ISyncScheduler), typeof(IUserSettingsService),
                          typeof(IEventBroker), typeof(ISaveSync), typeof(IDataSourceService), typeof(IFormService) })
             {
                 NullService.Register(service);
             }
+        }, null, true)
+        {
+        }
+
+        /// <summary>
+        /// register: the services the run provides itself, set first; beforeStart: what runs between
+        /// the service manager's Initialize and Start; marksUiThread: whether the actions sent to the
+        /// UI thread count as on it (IsUIThread).
+        /// </summary>
+        protected ClientApp(Action register, Action beforeStart, bool marksUiThread)
+        {
+            Directory.CreateDirectory(root);
+            register?.Invoke();
+            JargonManager.Instance = new JargonManager("en-US");
+            EncapsulatedRegistry<Alert>.RegisterCreateInstanceType(typeof(TestAlert));
+            EncapsulatedRegistry<FullScreenAlert>.RegisterCreateInstanceType(typeof(TestFullScreenAlert));
+            EncapsulatedRegistry<Browser>.RegisterCreateInstanceType(typeof(TestBrowser));
+            Services.Set<NavigationManager>(new TestNavigationManager());
+            Services.Set<NotificationManager>(new TestNotificationManager());
+            Services.Set(new UserTrackingManager("Android"));
 
             ServiceManager = new ServiceManager(new TestFileManager(root), new TestDeviceManager(), new TestLocationManager(),
-                action => Task.Run(() => { onUiThread = true; try { action(); } finally { onUiThread = false; } }),
+                action => Task.Run(() => { onUiThread = marksUiThread; try { action(); } finally { onUiThread = false; } }),
                 CredentialStore, new TestConnectionManager(), Logger.LogManager);
             // The environment is cached statically; this applies this run's routes again.
             EnvironmentInfoManager.SetEnvironmentInfo(Client.Core.BusinessLayer.Environment.Production);
             ServiceManager.Initialize().Wait();
+            beforeStart?.Invoke();
             ServiceManager.Start().Wait();
         }
 
@@ -344,7 +385,7 @@ namespace Client.Core.Tests.WebServiceJobs
             }
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             ServiceManager.Stop();
             Services.Remove<SyncManager>();

@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -71,7 +66,7 @@ namespace Mobile.Core.Tests
         {
             await app.SignIn("alice@example.test", "alice-pass");
             var bob = await server.SignIn("bob@example.test", "bob-pass");
-            var formId = await server.SaveForm(bob, GroupId);
+            var formId = Guid.Parse(await server.SaveForm(bob, GroupId));
             var template = (JObject)(await server.Send(HttpMethod.Get, "/internal/mobile/templates/sync/templates", bob))[0];
             template["Name"] = "Site inspection v2";
             await server.Send(HttpMethod.Put, "/internal/mobile/templates/" + TemplateId, bob, template);
@@ -166,57 +161,17 @@ namespace Mobile.Core.Tests
     /// newdatasourcesync features on, and builds AppStartup's container pointed at it (once a
     /// process, as the program does).
     /// </summary>
-    public sealed class MobileServer : IDisposable
+    public sealed class MobileServer : ServerStubFixture
     {
-        readonly Process process;
-        readonly string folder = Path.Combine(Path.GetTempPath(), "mobile-core-server-" + Guid.NewGuid().ToString("N"));
-        readonly HttpClient http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-
-        public string BaseUrl { get; }
-
-        public MobileServer()
+        public MobileServer() : base(seed =>
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            BaseUrl = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
-            listener.Stop();
-
-            Directory.CreateDirectory(Path.Combine(folder, "SeedFiles"));
-            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "SeedFiles")))
-            {
-                File.Copy(file, Path.Combine(folder, "SeedFiles", Path.GetFileName(file)));
-            }
-            var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
             foreach (var client in seed["Clients"])
             {
                 client["Client"]["Features"]["NewSync"] = true;
                 client["Client"]["Features"]["newdatasourcesync"] = true;
             }
-            File.WriteAllText(Path.Combine(folder, "seed.json"), seed.ToString());
-
-            var start = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var argument in new[] { Path.Combine(AppContext.BaseDirectory, "ServerStub.dll"), "--urls", BaseUrl, "--ServerStub:SeedFile", Path.Combine(folder, "seed.json"),
-                         "--ServerStub:BlobEndpoint", System.Environment.GetEnvironmentVariable("AZURITE_BLOB_ENDPOINT") ?? "http://127.0.0.1:10000/devstoreaccount1" })
-            {
-                start.ArgumentList.Add(argument);
-            }
-            process = Process.Start(start);
-            process.OutputDataReceived += (_, _) => { };
-            process.ErrorDataReceived += (_, _) => { };
-            process.BeginOutputReadLine();
-            process.BeginErrorReadLine();
-            ClientApp.WaitUntil(() =>
-            {
-                try
-                {
-                    return http.GetAsync(BaseUrl + "/mobileapp/configuration").Result.IsSuccessStatusCode;
-                }
-                catch (AggregateException)
-                {
-                    return false;
-                }
-            }).Wait();
-
+        })
+        {
             Logger.LogManager ??= new LogManager();
             AppStartup.Initialize(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
             {
@@ -225,88 +180,16 @@ namespace Mobile.Core.Tests
                 { "MaxRecentItems", "10" }
             }).Build());
         }
-
-        public void Reset() => http.PostAsync(BaseUrl + "/reset", null).Result.EnsureSuccessStatusCode();
-
-        /// <summary>
-        /// Signs in as another device would, returning its access token.
-        /// </summary>
-        public async Task<string> SignIn(string username, string password)
-        {
-            var verifier = Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N");
-            var challenge = Convert.ToBase64String(SHA256.HashData(Encoding.ASCII.GetBytes(verifier))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-            var redirectUri = BaseUrl + "/login?mobileredirect=true";
-            var response = await http.PostAsync(BaseUrl + "/connect/authorize", new FormUrlEncodedContent(new Dictionary<string, string>
-            {
-                { "client_id", "mobileapp" }, { "redirect_uri", redirectUri }, { "code_challenge", challenge }, { "username", username }, { "password", password }
-            }));
-            var code = response.Headers.Location.Query.Split("code=")[1].Split('&')[0];
-            var token = await http.PostAsync(BaseUrl + "/connect/token", new FormUrlEncodedContent(new Dictionary<string, string>
-            {
-                { "grant_type", "authorization_code" }, { "code", code }, { "client_id", "mobileapp" }, { "client_secret", "mobileapp-secret" },
-                { "redirect_uri", redirectUri }, { "code_verifier", verifier }
-            }));
-            return (string)JObject.Parse(await token.Content.ReadAsStringAsync())["access_token"];
-        }
-
-        /// <summary>
-        /// A form that another user saves through the gateway, as the older app does.
-        /// </summary>
-        public async Task<Guid> SaveForm(string accessToken, string groupId)
-        {
-            var id = Guid.NewGuid();
-            var form = new JObject { ["Id"] = id, ["n"] = "Form " + id, ["t"] = "44444444-0000-0000-0000-000000000001", ["templateVersionId"] = "44444444-0000-0000-0001-000000000001", ["g"] = groupId };
-            await Send(HttpMethod.Put, "/mobileapp/forms/" + id, accessToken, new JObject { ["Form"] = form });
-            return id;
-        }
-
-        public async Task<JToken> Send(HttpMethod method, string path, string accessToken, JToken body = null)
-        {
-            var request = new HttpRequestMessage(method, BaseUrl + path) { Content = body == null ? null : new StringContent(body.ToString(), Encoding.UTF8, "application/json") };
-            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", accessToken);
-            var response = await http.SendAsync(request);
-            response.EnsureSuccessStatusCode();
-            var text = await response.Content.ReadAsStringAsync();
-            return string.IsNullOrEmpty(text) ? null : JToken.Parse(text);
-        }
-
-        public void Dispose()
-        {
-            process.Kill(true);
-            process.WaitForExit();
-            Directory.Delete(folder, true);
-        }
     }
 
     /// <summary>
     /// The program's start (015 MauiProgram and Main) with the in-memory platform parts of the
     /// Client.Core tests: ServiceManager, then AppStartup.InitializeServices, then Start.
     /// </summary>
-    public sealed class MobileApp : IDisposable
+    public sealed class MobileApp : ClientApp
     {
-        readonly string root = Path.Combine(Path.GetTempPath(), "mobile-core-tests-" + Guid.NewGuid().ToString("N"));
-
-        public ServiceManager ServiceManager { get; }
-        public TestCredentialStore CredentialStore { get; } = new TestCredentialStore();
-
-        public MobileApp()
+        public MobileApp() : base(null, () => AppStartup.InitializeServices().Wait(), false)
         {
-            Directory.CreateDirectory(root);
-            JargonManager.Instance = new JargonManager("en-US");
-            EncapsulatedRegistry<Alert>.RegisterCreateInstanceType(typeof(TestAlert));
-            EncapsulatedRegistry<FullScreenAlert>.RegisterCreateInstanceType(typeof(TestFullScreenAlert));
-            EncapsulatedRegistry<Browser>.RegisterCreateInstanceType(typeof(TestBrowser));
-            Services.Set<NavigationManager>(new TestNavigationManager());
-            Services.Set<NotificationManager>(new TestNotificationManager());
-            Services.Set(new UserTrackingManager("Android"));
-
-            ServiceManager = new ServiceManager(new TestFileManager(root), new TestDeviceManager(), new TestLocationManager(),
-                action => Task.Run(action), CredentialStore, new TestConnectionManager(), Logger.LogManager);
-            // The environment is cached statically; this applies the configured routes again.
-            EnvironmentInfoManager.SetEnvironmentInfo(Client.Core.BusinessLayer.Environment.Production);
-            ServiceManager.Initialize().Wait();
-            AppStartup.InitializeServices().Wait();
-            ServiceManager.Start().Wait();
         }
 
         /// <summary>
@@ -347,18 +230,10 @@ namespace Mobile.Core.Tests
             await Task.Delay(200);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             Services.Get<ISyncScheduler>().Stop();
-            ServiceManager.Stop();
-            Services.Remove<SyncManager>();
-            try
-            {
-                Directory.Delete(root, true);
-            }
-            catch (IOException)
-            {
-            }
+            base.Dispose();
         }
     }
 }
