@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Text;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Security;
+using Mivoza.Pdf.DigitalSignatures;
 using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics.OptionalContent;
 using Mivoza.Pdf.LogicalStructure;
@@ -214,14 +217,54 @@ namespace Mivoza.Pdf
 			{
 				sessionID = pdfFile.TestStream().Next();
 			}
-			// A document that SplitStore has just prepared for this session is not prepared twice.
+			// A document that SplitStore has just prepared for this session is not prepared twice;
+			// only its metadata packet is brought up to date, as a formatter may have changed it.
 			if (preparedSession != sessionID)
 			{
 				SplitStore(sessionID);
 			}
+			else
+			{
+				UpdateMetadata();
+			}
 			PrepareSecurityHandler(securityHandler);
+			long fileStart = stream.Position;
 			base.Save(stream, securityHandler, enableObjectCompression);
 			preparedSession = 0;
+			SignFields(stream, fileStart);
+		}
+
+		/// <summary>
+		/// With the file written, fills in the ByteRange and Contents each signature field reserved:
+		/// the signed ranges are the whole file except the Contents value.
+		/// </summary>
+		private void SignFields(Stream stream, long fileStart)
+		{
+			if (form == null)
+				return;
+			stream.Flush();
+			long fileEnd = stream.Position;
+			foreach (PdfField field in form.Fields)
+			{
+				PdfBaseDigitalSignature signature = (field as PdfSignatureField)?.Signature;
+				if (signature == null || signature.SplitQueue == 0)
+					continue;
+				long[] ranges = { 0, signature.SplitControl - fileStart, signature.QuoteResource - fileStart, fileEnd - signature.QuoteResource };
+				string byteRange = string.Format(CultureInfo.InvariantCulture, "[{0} {1} {2} {3}", ranges[0], ranges[1], ranges[2], ranges[3]);
+				WriteAt(stream, signature.SplitQueue, byteRange.PadRight(33) + "]");
+				byte[] value = signature.BuildBuilder(new MenuStack(stream, new long[] { fileStart, ranges[1], signature.QuoteResource, ranges[3] }));
+				byte[] contents = new byte[(signature.QuoteResource - signature.SplitControl - 2) / 2];
+				Array.Copy(value, contents, Math.Min(value.Length, contents.Length));
+				WriteAt(stream, signature.SplitControl, DatabaseContext.BuildBuilder(contents));
+			}
+			stream.Position = fileEnd;
+		}
+
+		private static void WriteAt(Stream stream, long position, string text)
+		{
+			byte[] bytes = Encoding.ASCII.GetBytes(text);
+			stream.Position = position;
+			stream.Write(bytes, 0, bytes.Length);
 		}
 
 		/// <summary>
@@ -268,11 +311,21 @@ namespace Mivoza.Pdf
 		{
 			sessionID = seed;
 			preparedSession = seed;
+			// Embeds the subset fonts and prepares the annotations of every page for this session.
+			for (int i = 0; i < pages.Count; i++)
+			{
+				pages[i].InsertDrive(seed);
+			}
 			if (structureTree != null)
 			{
 				structureTree.ParentDocument = this;
 				structureTree.RegisterStructureElementsInParentDocument();
 			}
+			UpdateMetadata();
+		}
+
+		private void UpdateMetadata()
+		{
 			// The packet follows the information dictionary when the document has one, and a
 			// PDF/A or PDF/UA identification is always written; otherwise the packet is kept as set.
 			PdfCosDictionaryContainer info = pdfFile.DisconnectServer;

@@ -68,6 +68,7 @@ namespace Mivoza.Pdf
 					allowRealContentFlow, valuesMapping);
 				page.Document = document;
 				page.ContentStreamContainer.HideActivator = false;
+				page.UncheckProcess();
 				base.InsertItem(i, page);
 			}
 		}

@@ -26,8 +26,9 @@ namespace Mivoza.Pdf.Core
 			}
 		}
 
-		public PdfFileEx(Stream stream, string password = null) : base(stream, password)
+		public PdfFileEx(Stream stream, string password = null)
 		{
+			this.DeployMenuItem(stream, password, null);
 		}
 
 		/// <summary>

@@ -379,6 +379,17 @@ namespace Mivoza.Pdf.Graphics
 
 		#endregion
 
+		/// <summary>
+		/// Draws the barcode with its top-left corner at (x, y).
+		/// </summary>
+		public void DrawBarcode(PdfBarcode barcode, double x, double y)
+		{
+			barcode.FreeStream = this;
+			barcode.ProcessDrive = x;
+			barcode.ReplaceDisk = y;
+			barcode.Render();
+		}
+
 		#region Images and forms
 
 		/// <summary>
@@ -575,6 +586,8 @@ namespace Mivoza.Pdf.Graphics
 					TreeNodeService.RebuildControl(layout.X, layout.Y, left, baseline, layout.Rotation, out originX, out originY);
 				}
 
+				// Marks the glyphs as used, for the embedded subset and its ToUnicode map.
+				font.CloseActivator(line);
 				byte[] buffer = justify ? font.UnregisterPartition(line, layout.Width, true) : font.SelectAssembly(line, false);
 				TreeNodeService.NavigateCondition(Output, buffer, fontName, font.Size, renderMode, font.CharacterSpacing, originX, originY, layout.Rotation);
 			}

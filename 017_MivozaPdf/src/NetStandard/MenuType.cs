@@ -11,9 +11,10 @@ namespace Mivoza.Pdf.NetStandard
 
         internal MenuType()
         {
+            wrapperInstance = PdfCosObjectType.Null;
         }
 
-        internal MenuType(object value)
+        internal MenuType(object value) : this()
         {
             tag = value;
         }

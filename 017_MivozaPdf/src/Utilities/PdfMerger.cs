@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Utilities
 
             // A tree that collected nothing is left out; if all three are empty, Save keeps the
             // base catalog's own /Names.
-            if (!destsNameTree.SortConnection())
+            if (destsNameTree.SortConnection())
             {
                 destsNameTree.DisconnectServer();
                 // The collected entries are rebuilt into a tree before UpdateRegistry is read, so
@@ -387,14 +387,14 @@ namespace Mivoza.Pdf.Utilities
                 namesDictionary[PdfNames.Dests] = destsNameTree.UpdateRegistry;
             }
 
-            if (!javaScriptNameTree.SortConnection())
+            if (javaScriptNameTree.SortConnection())
             {
                 javaScriptNameTree.DisconnectServer();
                 javaScriptNameTree.SearchOutline(32);
                 namesDictionary[PdfNames.JavaScript] = javaScriptNameTree.UpdateRegistry;
             }
 
-            if (!embeddedFilesNameTree.SortConnection())
+            if (embeddedFilesNameTree.SortConnection())
             {
                 embeddedFilesNameTree.DisconnectServer();
                 embeddedFilesNameTree.SearchOutline(32);

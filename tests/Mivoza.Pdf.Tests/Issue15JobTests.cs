@@ -1,0 +1,222 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Destinations;
+using Mivoza.Pdf.DigitalSignatures;
+using Mivoza.Pdf.Forms;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Text;
+using Mivoza.Pdf.Standards;
+using Mivoza.Pdf.Transforms;
+
+namespace Mivoza.Pdf.Tests
+{
+    public class Issue15JobTests
+    {
+        const string DejaVu = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
+
+        static string Save(PdfFixedDocument doc, string name)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "mivoza15-" + name + ".pdf");
+            using (var fs = File.Create(path)) doc.Save(fs);
+            return path;
+        }
+
+        static string Run(string tool, string args)
+        {
+            var psi = new ProcessStartInfo(tool, args) { RedirectStandardOutput = true, RedirectStandardError = true };
+            using var p = Process.Start(psi);
+            string output = p.StandardOutput.ReadToEnd();
+            string error = p.StandardError.ReadToEnd();
+            p.WaitForExit();
+            Assert.True(p.ExitCode == 0, tool + ": " + error);
+            return output;
+        }
+
+        static string PdfToText(string path) => Run("pdftotext", "-layout \"" + path + "\" -");
+
+        // Renders page 1 in 8-bit gray with pdftoppm and returns its pixels.
+        static byte[] RenderGray(string path, int dpi, out int width, out int height)
+        {
+            string prefix = Path.ChangeExtension(path, null);
+            Run("pdftoppm", "-gray -r " + dpi + " -singlefile \"" + path + "\" \"" + prefix + "\"");
+            byte[] pgm = File.ReadAllBytes(prefix + ".pgm");
+            int pos = 0;
+            string Next() { while (char.IsWhiteSpace((char)pgm[pos])) pos++; int s = pos; while (!char.IsWhiteSpace((char)pgm[pos])) pos++; return Encoding.ASCII.GetString(pgm, s, pos - s); }
+            Assert.Equal("P5", Next());
+            width = int.Parse(Next()); height = int.Parse(Next()); Next(); pos++;
+            byte[] pixels = new byte[width * height];
+            Array.Copy(pgm, pos, pixels, 0, pixels.Length);
+            return pixels;
+        }
+
+        static string Decode(byte[] gray, int width, int height)
+        {
+            var reader = new ZXing.BarcodeReaderGeneric();
+            reader.Options.TryHarder = true;
+            var result = reader.Decode(new ZXing.RGBLuminanceSource(gray, width, height, ZXing.RGBLuminanceSource.BitmapFormat.Gray8));
+            return result?.Text;
+        }
+
+        [Fact]
+        public void EmbeddedTrueTypeFontDrawsUnicodeText()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var font = new PdfUnicodeTrueTypeFont(DejaVu, 16, true);
+            page.Graphics.DrawString("Grüße Ωμέγα Привет", font, new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
+            string path = Save(doc, "ttf");
+
+            Assert.Contains("Grüße Ωμέγα Привет", PdfToText(path));
+            Assert.Matches(@"DejaVuSans\s+CID TrueType\s+Identity-H\s+yes\s+\w+\s+yes", Run("pdffonts", "\"" + path + "\""));
+        }
+
+        [Fact]
+        public void StandardFontMeasuresWithAfmWidthsAndDraws()
+        {
+            var font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
+            // Helvetica AFM widths: H 722, e 556, l 222, l 222, o 556.
+            Assert.Equal(22.78, PdfTextEngine.MeasureString("Hello", font).Width, 2);
+
+            var doc = new PdfFixedDocument();
+            doc.Pages.Add().Graphics.DrawString("Hello standard font", new PdfStandardFont(PdfStandardFontFace.TimesRomanBold, 14), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
+            Assert.Contains("Hello standard font", PdfToText(Save(doc, "std14")));
+        }
+
+        [Fact]
+        public void Code39AndQrBarcodesDecodeFromTheRenderedPage()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var code39 = new PdfCode39Barcode("MIVOZA-39");
+            code39.XDimension = 1.5;
+            page.Graphics.DrawBarcode(code39, 40, 40);
+            var qr = new PdfQrBarcode { Data = "https://example.org/q?x=15", XDimension = 4 };
+            page.Graphics.DrawBarcode(qr, 40, 300);
+            string path = Save(doc, "barcodes");
+
+            byte[] gray = RenderGray(path, 150, out int w, out int h);
+            int split = (int)(280 / 72.0 * 150);
+            byte[] top = new byte[w * split], bottom = new byte[w * (h - split)];
+            Array.Copy(gray, top, top.Length);
+            Array.Copy(gray, top.Length, bottom, 0, bottom.Length);
+            Assert.Equal("MIVOZA-39", Decode(top, w, split));
+            Assert.Equal("https://example.org/q?x=15", Decode(bottom, w, h - split));
+        }
+
+        [Fact]
+        public void FormFieldIsFilledExportedAndFlattened()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var field = new PdfTextBoxField("name");
+            field.Widgets.Add(new PdfTextBoxWidget { VisualRectangle = new PdfVisualRectangle(50, 50, 200, 20) });
+            page.Fields.Add(field);
+            field.Text = "Ada Lovelace";
+
+            var xfdf = new MemoryStream();
+            doc.Form.ExportData(xfdf, PdfFormDataFormat.XFDF, "form.pdf");
+            Assert.Matches("<field name=\"name\">\\s*<value>Ada Lovelace</value>", Encoding.UTF8.GetString(xfdf.ToArray()));
+
+            doc.Form.FlattenFields();
+            string path = Save(doc, "form");
+            Assert.Contains("Ada Lovelace", PdfToText(path));
+            using var reloaded = File.OpenRead(path);
+            Assert.Empty(new PdfFixedDocument(reloaded).Form.Fields);
+        }
+
+        [Fact]
+        public void TextIsExtractedFromALoadedPage()
+        {
+            var doc = new PdfFixedDocument();
+            doc.Pages.Add().Graphics.DrawString("Extract me 42", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
+            using var stream = File.OpenRead(Save(doc, "extract"));
+
+            var loaded = new PdfFixedDocument(stream);
+            Assert.Contains("Extract me 42", new PdfContentExtractor(loaded.Pages[0]).ExtractText());
+        }
+
+        [Fact]
+        public void SignatureMadeWithATestCertificateVerifies()
+        {
+            using var key = RSA.Create(2048);
+            var request = new CertificateRequest("CN=Issue 15 Signer, E=signer@example.org", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using var cert = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            page.Graphics.DrawString("Signed page", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
+            var field = new PdfSignatureField("signature");
+            field.Signature = new PdfCmsDigitalSignature { Certificate = cert };
+            page.Fields.Add(field);
+            string path = Save(doc, "signed");
+
+            Assert.Contains("Signature Validation: Signature is Valid.", Run("pdfsig", "\"" + path + "\""));
+            byte[] pdf = File.ReadAllBytes(path);
+            pdf[11] ^= 1; // a byte of the binary header comment, inside the signed range
+            File.WriteAllBytes(path, pdf);
+            Assert.Contains("Signature Validation: Digest Mismatch.", Run("pdfsig", "\"" + path + "\""));
+        }
+
+        [Fact]
+        public void LoadedPageConvertedToGrayRendersWithoutColour()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            page.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(220, 30, 30)), 0, 0, page.Width, page.Height);
+            using var source = File.OpenRead(Save(doc, "colour"));
+            var loaded = new PdfFixedDocument(source);
+            new PdfPageTransformer(loaded.Pages[0]).ApplyTransform(new PdfConvertToGrayTransform());
+            string path = Save(loaded, "gray");
+
+            string prefix = Path.ChangeExtension(path, null);
+            Run("pdftoppm", "-r 10 -singlefile \"" + path + "\" \"" + prefix + "\"");
+            byte[] ppm = File.ReadAllBytes(prefix + ".ppm");
+            byte rr = ppm[ppm.Length - 3], g = ppm[ppm.Length - 2], b = ppm[ppm.Length - 1];
+            Assert.True(rr == g && g == b && rr < 200, $"pixel {rr},{g},{b}");
+        }
+
+        [Fact]
+        public void AnnotationAndBookmarkSurviveSaveAndLoad()
+        {
+            var doc = new PdfFixedDocument();
+            doc.Pages.Add();
+            var page = doc.Pages.Add();
+            page.Annotations.Add(new PdfTextAnnotation { Contents = "Check this", Location = new PdfPoint(100, 100) });
+            doc.Outline.Add(new PdfOutlineItem { Title = "Second page", Destination = new PdfPageDirectDestination { Page = page } });
+            string path = Save(doc, "annot");
+            Assert.Contains("<item page=\"2\">Second page</item>", Run("pdftohtml", "-xml -stdout -i -q \"" + path + "\""));
+
+            using var stream = File.OpenRead(path);
+            var loaded = new PdfFixedDocument(stream);
+            var note = Assert.IsType<PdfTextAnnotation>(Assert.Single(loaded.Pages[1].Annotations));
+            Assert.Equal("Check this", note.Contents);
+            Assert.Equal("Second page", Assert.Single(loaded.Outline).Title);
+        }
+
+        [Fact]
+        public void PdfAOutputCarriesTheIdentificationAndRejectsUnembeddedFonts()
+        {
+            var doc = new PdfFixedDocument();
+            doc.XmpMetadata = new PdfXmpMetadata();
+            doc.Pages.Add().Graphics.DrawString("Archive", new PdfUnicodeTrueTypeFont(DejaVu, 12, true), new PdfBrush(new PdfGrayColor(0)), 50, 50);
+            string path = Path.Combine(Path.GetTempPath(), "mivoza15-pdfa.pdf");
+            PdfAFormatter.Save(doc, path, PdfAFormat.PdfA1b);
+            string xmp = Run("pdfinfo", "-meta \"" + path + "\"");
+            Assert.Matches(@"pdfaid:part(>|="")1", xmp);
+            Assert.Matches(@"pdfaid:conformance(>|="")B", xmp);
+            Assert.Contains("Archive", PdfToText(path));
+
+            var plain = new PdfFixedDocument();
+            plain.XmpMetadata = new PdfXmpMetadata();
+            plain.Pages.Add().Graphics.DrawString("Archive", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(new PdfGrayColor(0)), 50, 50);
+            Assert.ThrowsAny<PdfAException>(() => PdfAFormatter.Save(plain, new MemoryStream(), PdfAFormat.PdfA1b));
+        }
+    }
+}
