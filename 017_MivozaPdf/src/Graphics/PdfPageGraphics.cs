@@ -12,6 +12,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfPageGraphics(PdfPage page, bool disableForm, bool copyOnWrite) : base(page)
 		{
 			cosContentStream.InternalStream = new SymbolDictionary(true, disableForm, copyOnWrite);
+			cosContentStream.CopyPath = true;
 		}
 
 		/// <summary>

@@ -1,4 +1,3 @@
-#if PdfContentRedact
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -158,7 +157,7 @@ namespace Mivoza.Pdf.Redaction
 
             for (int i = 0; i < redactionAnnotations.Count; i++)
             {
-                var redactionAnnotationFormXObject = new PdfFormXObject(redactionAnnotations[i].ReplaceDisk());
+                var redactionAnnotationFormXObject = new PdfFormXObject(redactionAnnotations[i].CreateOverlayAppearanceStream());
                 var visualRectangle = redactionAnnotations[i].VisualRectangle;
 
                 this.page.Graphics.DrawFormXObject(redactionAnnotationFormXObject, visualRectangle.Left, visualRectangle.Top, visualRectangle.Width, visualRectangle.Height);
@@ -195,7 +194,7 @@ namespace Mivoza.Pdf.Redaction
 
             RedactContent(areas, colors, contentRedactTypes, partialCharacters);
 
-            var redactionAnnotationFormXObject = new PdfFormXObject(redactionAnnotation.ReplaceDisk());
+            var redactionAnnotationFormXObject = new PdfFormXObject(redactionAnnotation.CreateOverlayAppearanceStream());
             var visualRectangle = redactionAnnotation.VisualRectangle;
 
             this.page.Graphics.DrawFormXObject(redactionAnnotationFormXObject, visualRectangle.Left, visualRectangle.Top, visualRectangle.Width, visualRectangle.Height);         
@@ -306,4 +305,3 @@ namespace Mivoza.Pdf.Redaction
         #endregion
     }
 }
-#endif
