@@ -8,6 +8,7 @@ using Mobile.UI.Common;
 
 namespace Mobile.UI;
 
+[IntentFilter(new[] { Android.Content.Intent.ActionView }, Categories = new[] { Android.Content.Intent.CategoryDefault, Android.Content.Intent.CategoryBrowsable }, DataScheme = "formsapp")]
 [Activity(Theme = "@style/Maui.SplashTheme", MainLauncher = true, LaunchMode = LaunchMode.SingleInstance, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation | ConfigChanges.UiMode | ConfigChanges.ScreenLayout | ConfigChanges.SmallestScreenSize | ConfigChanges.Density)]
 public class MainActivity : MauiAppCompatActivity
 {
@@ -56,6 +57,19 @@ public class MainActivity : MauiAppCompatActivity
         });
     }
     
+    /// <summary>
+    /// The sign-in answer and other links in the app's scheme reach the running activity here.
+    /// </summary>
+    protected override void OnNewIntent(Android.Content.Intent intent)
+    {
+        base.OnNewIntent(intent);
+        var url = intent?.Data?.ToString();
+        if (url != null)
+        {
+            Threads.InvokeToWorkerThread(() => Services.Get<AppLaunchUrlProcessor>().ProcessIncomingUrl(url));
+        }
+    }
+
     public override void OnBackPressed()
     {
         var navigationManager = Services.Get<NavigationManager>();

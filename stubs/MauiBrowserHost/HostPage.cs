@@ -1,5 +1,5 @@
 // Part of the stand-in for the MAUI host of Mobile.UI (see Program.cs): the page MainPage's
-// BlazorWebView loads, and the device input it passes to MainActivity.
+// BlazorWebView loads, and the device input it passes to MainActivity (keys, touches, followed links).
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -68,4 +68,23 @@ public static class ActivityInput
 
     [JSInvokable]
     public static void UserInteraction() => HostPlatform.BeginInvokeOnMainThread(Activity.OnUserInteraction);
+
+    /// <summary>
+    /// A followed link: as Android does, it goes to the running activity's OnNewIntent when one of
+    /// the activity's intent filters names its scheme; otherwise nothing takes it.
+    /// </summary>
+    public static bool ViewLink(string link)
+    {
+        var scheme = Uri.TryCreate(link, UriKind.Absolute, out var uri) ? uri.Scheme : null;
+        if (!Activity.GetType().GetCustomAttributes(typeof(Android.App.IntentFilterAttribute), true)
+                .Cast<Android.App.IntentFilterAttribute>()
+                .Any(x => x.DataScheme == scheme && x.Actions.Contains(Android.Content.Intent.ActionView)))
+        {
+            return false;
+        }
+        var intent = new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(link));
+        var onNewIntent = typeof(Android.App.Activity).GetMethod("OnNewIntent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        HostPlatform.BeginInvokeOnMainThread(() => onNewIntent.Invoke(Activity, [intent]));
+        return true;
+    }
 }

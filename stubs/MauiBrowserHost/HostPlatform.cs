@@ -68,7 +68,10 @@ internal static class HostPlatform
 
     public static void Install(IConfiguration settings)
     {
-        var dataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Mobile.UI");
+        // The app's folders exist on the device from its install on; a folder missing here would
+        // read as "" and put the app's data in the working directory.
+        Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
+        var dataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Mobile.UI");
         Directory.CreateDirectory(dataDirectory);
 
         DispatcherProvider.SetCurrent(new HostDispatcherProvider());

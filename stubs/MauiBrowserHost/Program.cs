@@ -4,7 +4,8 @@
 // in a web view with the services CreateMauiApp registered. This program does that part and no
 // more, in a browser: it supplies what the platform would (HostPlatform.cs), does those steps, and
 // serves the BlazorWebView's host page and root component (HostPage.cs) as a Blazor Server app on
-// 127.0.0.1, with Mobile.UI's wwwroot. The Escape key is the device's back key.
+// 127.0.0.1, with Mobile.UI's wwwroot. The Escape key is the device's back key; a link in the
+// app's scheme (the sign-in answer) is followed with GET /intent?link=<link>.
 //
 // Settings (command line, e.g. --urls http://127.0.0.1:5090 --MauiBrowserHost:Width 412, or
 // environment MauiBrowserHost__...):
@@ -83,6 +84,9 @@ app.UseRouting();
 app.UseAntiforgery();
 app.MapStaticAssets();
 app.MapRazorComponents<HostPage>().AddInteractiveServerRenderMode();
+// A link in the app's scheme, such as the sign-in answer formsapp://idp?code=..., which a browser
+// can't follow: GET /intent?link=... hands it to the device as Android's "am start -a VIEW -d link".
+app.MapGet("/intent", (string link) => ActivityInput.ViewLink(link) ? Results.Accepted() : Results.NotFound());
 
 // Closing the window is the platform's last call to the app: App stops its ServiceManager there.
 app.Lifetime.ApplicationStopping.Register(() => ((IWindow)window).Destroying());

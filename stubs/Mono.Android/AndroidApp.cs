@@ -207,6 +207,8 @@ namespace Android.Content
     public class Intent : Java.Lang.Object
     {
         public const string ActionView = "android.intent.action.VIEW";
+        public const string CategoryDefault = "android.intent.category.DEFAULT";
+        public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ActionMediaScannerScanFile = "android.intent.action.MEDIA_SCANNER_SCAN_FILE";
@@ -402,6 +404,19 @@ namespace Android.App
         public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
     }
 
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions)
+        {
+            Actions = actions;
+        }
+
+        public string[] Actions { get; }
+        public string[] Categories { get; set; }
+        public string DataScheme { get; set; }
+    }
+
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ApplicationAttribute : Attribute
     {
@@ -433,6 +448,9 @@ namespace Android.App
         public virtual void OnUserInteraction() { }
 
         protected virtual void OnPostResume() { }
+
+        /// <summary>An intent for this running single-instance activity, such as a link in its scheme.</summary>
+        protected virtual void OnNewIntent(Android.Content.Intent intent) { }
 
         /// <summary>With no earlier activity to return to, the back press finishes this one.</summary>
         public virtual void OnBackPressed()

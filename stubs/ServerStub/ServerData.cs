@@ -92,7 +92,7 @@ public class UserRecord
     public bool UseSSO { get; set; }
     public bool SpecialAccess { get; set; }
     public List<Guid> GroupIds { get; set; } = new();
-    public UserSettings UserSettings { get; set; }
+    public UserSettings UserSettings { get; set; } = new();
 
     public EmployeeDef ToDef() => new() { Id = Id, Username = Username, FirstName = FirstName, LastName = LastName, PhoneNumber = PhoneNumber };
 }

@@ -32,6 +32,9 @@ namespace Mobile.UI.Pages.SelectTemplate
 		[Inject]
 		private TemplateListManager templateListManager { get; set; }
 
+		[Inject]
+		private Microsoft.AspNetCore.Components.NavigationManager uriHelper { get; set; }
+
 		private Virtualize<IListItem> virtualizeComponent;
 
 		private FolderListViewModel selectedFolder;
@@ -41,12 +44,8 @@ namespace Mobile.UI.Pages.SelectTemplate
 		{
 			public int Compare( IListItem listItem1 , IListItem listItem2 )
 			{
-				TemplateListViewModel template1 = listItem1 as TemplateListViewModel;
-				TemplateListViewModel template2 = listItem2 as TemplateListViewModel;
-
-				// Culture-sensitive ordering by Name. Each item is cast to TemplateListViewModel
-				// before comparing.
-				return template1.Name.CompareTo( template2.Name );
+				// Culture-sensitive ordering by Name; the root list holds folders as well as templates.
+				return listItem1.Name.CompareTo( listItem2.Name );
 			}
 		}
 
@@ -146,15 +145,50 @@ namespace Mobile.UI.Pages.SelectTemplate
 					}
 					builder.CloseElement();
 				}
+				else if ( item is FolderListViewModel folder )
+				{
+					builder.OpenElement( 22 , "a" );
+					builder.AddAttribute( 23 , "class" , "item folder use-clicked" );
+					builder.AddAttribute( 24 , "onclick" , EventCallback.Factory.Create<MouseEventArgs>( this , () => Threads.InvokeToWorkerThread( () => navigationManager.NavigateToSelectTemplateInFolder( folder ) ) ) );
+					builder.AddAttribute( 25 , ScopeAttribute );
+					builder.SetKey( folder.Name );
+					builder.OpenElement( 26 , "div" );
+					builder.AddAttribute( 27 , "class" , "content" );
+					builder.AddAttribute( 28 , ScopeAttribute );
+					builder.AddContent( 29 , folder.Name );
+					builder.CloseElement();
+					builder.CloseElement();
+				}
 			};
 		}
 
+		/// <summary>
+		/// The template list and a folder share this page, and the router keeps the page when one
+		/// of them follows the other, so each visit reads its list again.
+		/// </summary>
 		protected override void OnInitialized()
 		{
-			SelectTemplateInFolderParams parameters = navigationManager.GetPageParameters( NavigationManager.Page.TemplateListInFolder ) as SelectTemplateInFolderParams;
+			uriHelper.LocationChanged += LocationChanged;
+		}
 
-			selectedFolder = parameters.Folder;
-			folderItems = parameters.Folder?.Items;
+		private void LocationChanged( object sender , Microsoft.AspNetCore.Components.Routing.LocationChangedEventArgs e )
+		{
+			InvokeAsync( () => { OnParametersSet(); StateHasChanged(); } );
+		}
+
+		protected override void OnParametersSet()
+		{
+			if ( folderItems != null )
+			{
+				folderItems.CollectionChanged -= Items_CollectionChanged;
+			}
+
+			// As the template list (Page.TemplateList) the page shows the root of all templates.
+			SelectTemplateInFolderParams parameters = navigationManager.CurrentPage == NavigationManager.Page.TemplateList ? null
+				: navigationManager.GetPageParameters( NavigationManager.Page.TemplateListInFolder ) as SelectTemplateInFolderParams;
+
+			selectedFolder = parameters?.Folder;
+			folderItems = parameters != null ? parameters.Folder?.Items : templateListManager.AllTemplatesList;
 
 			if ( folderItems != null )
 			{
@@ -166,6 +200,7 @@ namespace Mobile.UI.Pages.SelectTemplate
 			// The refresh runs off the UI thread. Its results reach this page only through
 			// CollectionChanged on folderItems.
 			Threads.InvokeToWorkerThread( templateListManager.UpdateTemplateList );
+			virtualizeComponent?.RefreshDataAsync();
 		}
 
 		private ValueTask<ItemsProviderResult<IListItem>> LoadItems( ItemsProviderRequest request )
@@ -212,6 +247,7 @@ namespace Mobile.UI.Pages.SelectTemplate
 		/// </summary>
 		public void Dispose()
 		{
+			uriHelper.LocationChanged -= LocationChanged;
 			if ( folderItems != null )
 			{
 				folderItems.CollectionChanged -= Items_CollectionChanged;
