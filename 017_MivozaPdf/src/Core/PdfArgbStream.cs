@@ -25,21 +25,6 @@ namespace Mivoza.Pdf.Core
             get { return this.pixels; }
         }
 
-        public override bool CanRead
-        {
-            get { return true; }
-        }
-
-        public override bool CanSeek
-        {
-            get { return true; }
-        }
-
-        public override bool CanWrite
-        {
-            get { return true; }
-        }
-
         public override long Length
         {
             get { return this.pixels.Length * 4L; }
@@ -56,10 +41,6 @@ namespace Mivoza.Pdf.Core
                 }
                 this.position = value;
             }
-        }
-
-        public override void Flush()
-        {
         }
 
         public override int Read(byte[] buffer, int offset, int count)
@@ -88,23 +69,6 @@ namespace Mivoza.Pdf.Core
             int value = (this.pixels[this.position >> 2] >> shift) & 0xFF;
             this.position++;
             return value;
-        }
-
-        public override long Seek(long offset, SeekOrigin origin)
-        {
-            switch (origin)
-            {
-                case SeekOrigin.Begin:
-                    this.Position = offset;
-                    break;
-                case SeekOrigin.Current:
-                    this.Position = this.position + offset;
-                    break;
-                case SeekOrigin.End:
-                    this.Position = this.Length + offset;
-                    break;
-            }
-            return this.position;
         }
 
         /// <summary>

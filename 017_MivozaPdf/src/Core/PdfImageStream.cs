@@ -48,21 +48,6 @@ namespace Mivoza.Pdf.Core
             this.position = 0;
         }
 
-        public override bool CanRead
-        {
-            get { return true; }
-        }
-
-        public override bool CanSeek
-        {
-            get { return true; }
-        }
-
-        public override bool CanWrite
-        {
-            get { return true; }
-        }
-
         public override long Length
         {
             get { return this.length; }
@@ -79,10 +64,6 @@ namespace Mivoza.Pdf.Core
                 }
                 this.position = value;
             }
-        }
-
-        public override void Flush()
-        {
         }
 
         public override int Read(byte[] buffer, int offset, int count)
@@ -121,23 +102,6 @@ namespace Mivoza.Pdf.Core
                 return -1;
             }
             return this.strips[this.position / this.stripLength][this.position % this.stripLength];
-        }
-
-        public override long Seek(long offset, SeekOrigin origin)
-        {
-            switch (origin)
-            {
-                case SeekOrigin.Begin:
-                    this.Position = offset;
-                    break;
-                case SeekOrigin.Current:
-                    this.Position = this.position + offset;
-                    break;
-                case SeekOrigin.End:
-                    this.Position = this.length + offset;
-                    break;
-            }
-            return this.position;
         }
 
         /// <summary>

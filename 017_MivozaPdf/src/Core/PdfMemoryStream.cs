@@ -9,9 +9,9 @@ namespace Mivoza.Pdf.Core
     /// </summary>
     public class PdfMemoryStream : PdfStream
     {
-        private byte[] buffer;
-        private long length;
-        private long position;
+        private protected byte[] buffer;
+        private protected long length;
+        private protected long position;
 
         public PdfMemoryStream(int capacity)
         {
@@ -35,21 +35,6 @@ namespace Mivoza.Pdf.Core
             get { return this.buffer; }
         }
 
-        public override bool CanRead
-        {
-            get { return true; }
-        }
-
-        public override bool CanSeek
-        {
-            get { return true; }
-        }
-
-        public override bool CanWrite
-        {
-            get { return true; }
-        }
-
         public override long Length
         {
             get { return this.length; }
@@ -66,10 +51,6 @@ namespace Mivoza.Pdf.Core
                 }
                 this.position = value;
             }
-        }
-
-        public override void Flush()
-        {
         }
 
         public override int Read(byte[] buffer, int offset, int count)
@@ -94,23 +75,19 @@ namespace Mivoza.Pdf.Core
             return this.buffer[this.position++];
         }
 
-        public override long Seek(long offset, SeekOrigin origin)
+        public override int Peek()
         {
-            switch (origin)
+            if (this.position >= this.length)
             {
-                case SeekOrigin.Begin:
-                    this.Position = offset;
-                    break;
-                case SeekOrigin.Current:
-                    this.Position = this.position + offset;
-                    break;
-                case SeekOrigin.End:
-                    this.Position = this.length + offset;
-                    break;
+                return -1;
             }
-            return this.position;
+            return this.buffer[this.position];
         }
 
+        /// <summary>
+        /// Cutting the length also pulls the position back to the new end; growing fills the new
+        /// part with zeros.
+        /// </summary>
         public override void SetLength(long value)
         {
             if (value < 0)
@@ -118,6 +95,10 @@ namespace Mivoza.Pdf.Core
                 throw new ArgumentOutOfRangeException("value");
             }
             this.EnsureCapacity(value);
+            if (value > this.length)
+            {
+                Array.Clear(this.buffer, (int)this.length, (int)(value - this.length));
+            }
             this.length = value;
             if (this.position > value)
             {
@@ -127,18 +108,27 @@ namespace Mivoza.Pdf.Core
 
         public override void Write(byte[] buffer, int offset, int count)
         {
-            this.EnsureCapacity(this.position + count);
-            System.Buffer.BlockCopy(buffer, offset, this.buffer, (int)this.position, count);
-            this.position += count;
+            long end = this.position + count;
+            this.EnsureCapacity(end);
             if (this.position > this.length)
             {
-                this.length = this.position;
+                Array.Clear(this.buffer, (int)this.length, (int)(this.position - this.length));
+            }
+            System.Buffer.BlockCopy(buffer, offset, this.buffer, (int)this.position, count);
+            this.position = end;
+            if (end > this.length)
+            {
+                this.length = end;
             }
         }
 
         public override void WriteByte(byte value)
         {
             this.EnsureCapacity(this.position + 1);
+            if (this.position > this.length)
+            {
+                Array.Clear(this.buffer, (int)this.length, (int)(this.position - this.length));
+            }
             this.buffer[this.position++] = value;
             if (this.position > this.length)
             {
@@ -150,9 +140,17 @@ namespace Mivoza.Pdf.Core
         {
             if (required > this.buffer.Length)
             {
-                long newSize = Math.Max(required, this.buffer.Length * 2L);
+                long newSize = this.buffer.Length * 2L;
+                if (newSize < required)
+                {
+                    newSize = required;
+                }
+                if (newSize > int.MaxValue - 64)
+                {
+                    newSize = int.MaxValue - 64;
+                }
                 byte[] newBuffer = new byte[newSize];
-                System.Buffer.BlockCopy(this.buffer, 0, newBuffer, 0, (int)Math.Min(this.length, this.buffer.Length));
+                System.Buffer.BlockCopy(this.buffer, 0, newBuffer, 0, (int)this.length);
                 this.buffer = newBuffer;
             }
         }

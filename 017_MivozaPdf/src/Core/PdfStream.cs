@@ -17,6 +17,42 @@ namespace Mivoza.Pdf.Core
         {
         }
 
+        public override bool CanRead
+        {
+            get { return true; }
+        }
+
+        public override bool CanSeek
+        {
+            get { return true; }
+        }
+
+        public override bool CanWrite
+        {
+            get { return true; }
+        }
+
+        public override void Flush()
+        {
+        }
+
+        public override long Seek(long offset, SeekOrigin origin)
+        {
+            switch (origin)
+            {
+                case SeekOrigin.Begin:
+                    this.Position = offset;
+                    break;
+                case SeekOrigin.Current:
+                    this.Position = this.Position + offset;
+                    break;
+                case SeekOrigin.End:
+                    this.Position = this.Length + offset;
+                    break;
+            }
+            return this.Position;
+        }
+
         /// <summary>
         /// Returns the next byte without moving past it, or -1 at the end of the stream.
         /// </summary>
