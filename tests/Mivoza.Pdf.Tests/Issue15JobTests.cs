@@ -9,8 +9,10 @@ using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Destinations;
 using Mivoza.Pdf.DigitalSignatures;
+using Mivoza.Pdf.FlowDocument;
 using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.FormattedContent;
 using Mivoza.Pdf.Graphics.Text;
 using Mivoza.Pdf.Standards;
 using Mivoza.Pdf.Transforms;
@@ -217,6 +219,41 @@ namespace Mivoza.Pdf.Tests
             plain.XmpMetadata = new PdfXmpMetadata();
             plain.Pages.Add().Graphics.DrawString("Archive", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(new PdfGrayColor(0)), 50, 50);
             Assert.ThrowsAny<PdfAException>(() => PdfAFormatter.Save(plain, new MemoryStream(), PdfAFormat.PdfA1b));
+        }
+
+        [Fact]
+        public void FlowTableRunsOverTwoPagesWithItsRowsInOrder()
+        {
+            var flow = new PdfFlowDocument();
+            int pagesCreated = 0;
+            flow.PageCreated += (s, e) => pagesCreated++;
+            var title = new PdfFormattedContent();
+            title.Paragraphs.Add("Inventory of the flow table, laid out by the flow document from the top of the first page over as many pages as its rows need");
+            flow.AddContent(new PdfFlowTextContent(title));
+            var table = new PdfFlowTableContent();
+            table.DefaultCell.Borders = new PdfFlowContentBorders(new PdfPen(new PdfRgbColor(0, 0, 0), 0.5));
+            table.DefaultCell.InnerMargins = new PdfFlowContentMargins(3);
+            for (int i = 1; i <= 60; i++)
+                table.Rows.AddRowWithCells("Row " + i.ToString("00"), "Item " + i, i * 10);
+            flow.AddContent(table);
+            string path = Path.Combine(Path.GetTempPath(), "mivoza15-flow.pdf");
+            using (var fs = File.Create(path)) flow.Save(fs);
+
+            Assert.Matches(@"Pages:\s+2\b", Run("pdfinfo", "\"" + path + "\""));
+            Assert.Equal(2, pagesCreated);
+            string[] pages = PdfToText(path).Split('\f');
+            // The title wraps at the right margin and stands above the table.
+            Assert.Matches(@"^Inventory of the flow table,[^\n]+\n[^\n]*\bneed\s*\n\s*Row 01\s+Item 1\s+10\s*\n", pages[0]);
+            int last = 1;
+            while (pages[0].Contains("Row " + (last + 1).ToString("00")))
+            {
+                Assert.True(pages[0].IndexOf("Row " + last.ToString("00")) < pages[0].IndexOf("Row " + (last + 1).ToString("00")));
+                last++;
+            }
+            Assert.InRange(last, 30, 59);
+            Assert.DoesNotContain("Row " + last.ToString("00"), pages[1]);
+            Assert.Matches(@"^\s*Row " + (last + 1).ToString("00") + @"\s+Item " + (last + 1) + @"\s", pages[1]);
+            Assert.Matches(@"Row 60\s+Item 60\s+600", pages[1]);
         }
     }
 }

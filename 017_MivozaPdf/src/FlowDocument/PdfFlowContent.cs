@@ -292,6 +292,76 @@ namespace Mivoza.Pdf.FlowDocument
         internal virtual void SortPath(PdfStructureElement parent)
         {
         }
+
+        /// <summary>
+        /// Lays the content out at left, top and draws it; returns the height it used. A content
+        /// that does not fit on the first pass is placed by a second pass, which always places it.
+        /// </summary>
+        internal double Draw(PdfGraphics graphics, double left, double top, double width, double height)
+        {
+            PdfVisualRectangle[] contentArea = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
+            double drawnHeight = 0;
+            AttachPath();
+            if (HideActivator(left, top, width, height, contentArea, ref drawnHeight) == -1)
+            {
+                HideActivator(left, top, width, height, contentArea, ref drawnHeight);
+            }
+            SaveOptions(graphics, left, top, width, height, contentArea);
+            return drawnHeight;
+        }
+
+        /// <summary>
+        /// Sets the content areas of a content as wide as the width whose inner part is height
+        /// tall: the inner part, the part with inner margins and the whole with outer margins.
+        /// Returns the height of the whole.
+        /// </summary>
+        internal double SetContentArea(PdfVisualRectangle[] contentArea, double left, double top, double width, double height)
+        {
+            contentArea[2] = new PdfVisualRectangle(left, top, width, height + GetMarginsHeight());
+            contentArea[1] = new PdfVisualRectangle(left + outerMargins.Left, top + outerMargins.Top, width - outerMargins.Left - outerMargins.Right, height + innerMargins.Top + innerMargins.Bottom);
+            contentArea[0] = new PdfVisualRectangle(contentArea[1].Left + innerMargins.Left, contentArea[1].Top + innerMargins.Top, contentArea[1].Width - innerMargins.Left - innerMargins.Right, height);
+            return contentArea[2].Height;
+        }
+
+        /// <summary>
+        /// The width inside both margins of a content as wide as the width.
+        /// </summary>
+        internal double GetInnerWidth(double width)
+        {
+            return width - innerMargins.Left - innerMargins.Right - outerMargins.Left - outerMargins.Right;
+        }
+
+        /// <summary>
+        /// The height of the top and bottom margins, inner and outer.
+        /// </summary>
+        internal double GetMarginsHeight()
+        {
+            return innerMargins.Top + innerMargins.Bottom + outerMargins.Top + outerMargins.Bottom;
+        }
+
+        /// <summary>
+        /// Fills the area with the background, marked as an artifact so it stays out of the
+        /// tagged content.
+        /// </summary>
+        internal void DrawBackground(PdfGraphics graphics, PdfVisualRectangle area)
+        {
+            if (background != null)
+            {
+                graphics.BeginArtifactMarkedContent();
+                graphics.DrawRectangle(background, area.Left, area.Top, area.Width, area.Height);
+                graphics.EndMarkedContent();
+            }
+        }
+
+        /// <summary>
+        /// Gives a part of a split content the margins and background of the content.
+        /// </summary>
+        internal void CopyLayout(PdfFlowContent source)
+        {
+            innerMargins = new PdfFlowContentMargins(source.innerMargins);
+            outerMargins = new PdfFlowContentMargins(source.outerMargins);
+            background = source.background;
+        }
         #endregion
     }
 }
