@@ -67,8 +67,10 @@ namespace Mobile.UI.Tests
             string link = null;
             await WaitForAsync(() => Task.FromResult((link = signIn.Events.Select(x => (string)x["params"]?["request"]?["url"]).FirstOrDefault(x => x?.StartsWith("formsapp://idp?code=") == true)) != null), "the sign-in answer");
 
-            // Android hands the answer to the app's activity; the login sync then leads a first log-in to the tour.
+            // Android hands the answer to the app's activity, which comes back in front of the custom tab (a page
+            // left behind draws no form pages or list rows); the login sync then leads a first log-in to the tour.
             Assert.Equal(HttpStatusCode.Accepted, (await http.GetAsync(hostUrl + "/intent?link=" + Uri.EscapeDataString(link))).StatusCode);
+            await App.SendAsync("Page.bringToFront");
             await WaitForAsync(async () => await App.EvaluateAsync("location.pathname") == "/gettingstarted", "the tour after the login sync", 60);
         }
 

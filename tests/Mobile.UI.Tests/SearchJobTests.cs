@@ -1,0 +1,37 @@
+using System;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+
+namespace Mobile.UI.Tests
+{
+    /// <summary>
+    /// Search from the template list: part of a template's name, typed with the templates tab
+    /// chosen, lists the template on the device, which starts a new form.
+    /// </summary>
+    public class SearchJobTests : IDisposable
+    {
+        readonly AppDevice device = new();
+
+        [Fact]
+        public async Task TypingPartOfATemplateNameListsItAndItStartsAForm()
+        {
+            await device.StartAsync();
+            await device.SignInAsync();
+            await device.App.SendAsync("Page.navigate", new JsonObject { ["url"] = await device.App.EvaluateAsync("location.origin") + "/templates" });
+            await device.WaitForAsync("!!document.querySelector('.button-wrapper button')", "the template list's search button");
+            await device.App.ClickAsync(".button-wrapper button");
+            await device.WaitForAsync("location.pathname === '/search'", "the search page");
+
+            // The tab is chosen once the page answers (the button turns filled), then the name typed.
+            await device.WaitForAsync("(b => { if (!b.className.includes('filled')) b.click(); return b.className.includes('filled'); })(document.querySelectorAll('.toggle-wrapper button')[1])", "the templates tab");
+            await device.App.EvaluateAsync("document.querySelector('.search-wrapper input').focus()");
+            await device.App.SendAsync("Input.insertText", new JsonObject { ["text"] = "inspect" });
+            await device.WaitForAsync("document.querySelector('.template-item')?.innerText.trim() === 'Site inspection'", "the template among the results");
+
+            await device.App.ClickAsync(".template-item");
+            await device.WaitForAsync("location.pathname.startsWith('/formeditor/') && document.querySelectorAll('.page input').length > 0", "the new form", 60);
+        }
+
+        public void Dispose() => device.Dispose();
+    }
+}
