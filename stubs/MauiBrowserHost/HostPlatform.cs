@@ -3,6 +3,7 @@
 using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Text.Json;
+using HarmonyLib;
 using Microsoft.AspNetCore.Components.Server.Circuits;
 using Microsoft.Extensions.Configuration;
 using Microsoft.JSInterop;
@@ -14,6 +15,7 @@ using Microsoft.Maui.Devices;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Graphics;
+using Microsoft.Maui.Media;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
 
@@ -21,9 +23,11 @@ namespace MauiBrowserHost;
 
 /// <summary>
 /// What the Android platform supplies to MAUI and its Essentials, which throw on plain net10.0:
-/// the main thread and its dispatcher, preferences, network state, device details and the
-/// device's location. Essentials take a platform's implementations through their internal
-/// SetDefault/SetCurrent/SetCustomImplementation hooks, so these are installed the same way.
+/// the main thread and its dispatcher, preferences, network state, device details, the
+/// device's location, its photo library and its permissions. Essentials take a platform's
+/// implementations through their internal SetDefault/SetCurrent/SetCustomImplementation hooks, so
+/// these are installed the same way; their permission checks have no such hook and are patched
+/// (Lib.Harmony) to answer that the user has granted the app's permissions.
 /// The main thread is the renderer of the browser's circuit: work queued for it before a browser
 /// connects runs once one does. An activity started to view a web address (a browser or custom
 /// tab on Android) opens the address in a new tab of that browser, and Android's dialogs and
@@ -77,11 +81,34 @@ internal static class HostPlatform
         DispatcherProvider.SetCurrent(new HostDispatcherProvider());
         CallHook(typeof(MainThread), "SetCustomImplementation", (Func<bool>)(() => IsMainThread), (Action<Action>)BeginInvokeOnMainThread);
         CallHook(typeof(Preferences), "SetDefault", new HostPreferences(Path.Combine(dataDirectory, "preferences.json")));
+        CallHook(typeof(FilePicker), "SetDefault", new HostFilePicker(settings["PickedFile"]));
+        new Harmony(nameof(HostFilePicker)).Patch(AccessTools.Method(typeof(FileBase), "PlatformOpenReadAsync"), new HarmonyMethod(typeof(HostFilePicker), nameof(HostFilePicker.OpenRead)));
+        // The device is Android at API level 34; OperatingSystem answers for the machine this runs on.
+        new Harmony(nameof(AndroidApiLevel)).Patch(AccessTools.Method(typeof(OperatingSystem), nameof(OperatingSystem.IsAndroidVersionAtLeast)), new HarmonyMethod(typeof(HostPlatform), nameof(AndroidApiLevel)));
+        // The device has a microphone.
+        Android.Content.PM.PackageManager.SystemFeatures.Add(Android.Content.PM.PackageManager.FeatureMicrophone);
         CallHook(typeof(Connectivity), "SetCurrent", new HostConnectivity());
         CallHook(typeof(Geolocation), "SetDefault", new HostGeolocation(settings.GetValue<double?>("Latitude"), settings.GetValue<double?>("Longitude")));
         CallHook(typeof(DeviceInfo), "SetCurrent", new HostDeviceInfo());
+        foreach (var name in new[] { nameof(Permissions.BasePermission.CheckStatusAsync), nameof(Permissions.BasePermission.RequestAsync) })
+        {
+            new Harmony(nameof(HostPlatform)).Patch(AccessTools.Method(typeof(Permissions.BasePlatformPermission), name), new HarmonyMethod(typeof(HostPlatform), nameof(Granted)));
+        }
+        CallHook(typeof(MediaPicker), "SetDefault", new HostMediaPicker(settings["Photo"]));
         Android.Content.Context.ActivityStarted += OnActivityStarted;
         AndroidX.AppCompat.App.AlertDialog.Showing += OnDialogShowing;
+    }
+
+    private static bool AndroidApiLevel(int major, ref bool __result)
+    {
+        __result = major <= 34;
+        return false;
+    }
+
+    private static bool Granted(ref Task<PermissionStatus> __result)
+    {
+        __result = Task.FromResult(PermissionStatus.Granted);
+        return false;
     }
 
     /// <summary>
@@ -402,6 +429,31 @@ internal static class HostPlatform
     }
 
     /// <summary>
+    /// The platform's file picker: the user picks the file the setting PickedFile names, or, without
+    /// it, cancels. A picked file is read from its path, as the platform reads it; Essentials have
+    /// no hook for that, so their reading is patched.
+    /// </summary>
+    private sealed class HostFilePicker : IFilePicker
+    {
+        private readonly string file;
+
+        public HostFilePicker(string file)
+        {
+            this.file = file;
+        }
+
+        public Task<FileResult> PickAsync(PickOptions options = null) => Task.FromResult(file == null ? null : new FileResult(Path.GetFullPath(file)));
+
+        public async Task<IEnumerable<FileResult>> PickMultipleAsync(PickOptions options = null) => file == null ? [] : [await PickAsync(options)];
+
+        public static bool OpenRead(FileBase __instance, ref Task<Stream> __result)
+        {
+            __result = Task.FromResult<Stream>(File.OpenRead(__instance.FullPath));
+            return false;
+        }
+    }
+
+    /// <summary>
     /// The network state of this machine's interfaces. The loopback interface counts: the app's
     /// server stand-in is reached through it.
     /// </summary>
@@ -465,6 +517,35 @@ internal static class HostPlatform
             add { }
             remove { }
         }
+    }
+
+    /// <summary>
+    /// The device's media: its photo library holds the picture named by the setting Photo (without
+    /// it the user picks none); it has no camera.
+    /// </summary>
+    private sealed class HostMediaPicker : IMediaPicker
+    {
+        private readonly string photo;
+
+        public HostMediaPicker(string photo)
+        {
+            this.photo = photo == null ? null : Path.GetFullPath(photo);
+        }
+
+        public bool IsCaptureSupported => false;
+
+        public Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Task.FromResult(photo == null ? null : new FileResult(photo));
+
+        public Task<List<FileResult>> PickPhotosAsync(MediaPickerOptions options = null) =>
+            Task.FromResult(photo == null ? new List<FileResult>() : new List<FileResult> { new FileResult(photo) });
+
+        public Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => throw new FeatureNotSupportedException();
+
+        public Task<FileResult> PickVideoAsync(MediaPickerOptions options = null) => Task.FromResult<FileResult>(null);
+
+        public Task<List<FileResult>> PickVideosAsync(MediaPickerOptions options = null) => Task.FromResult(new List<FileResult>());
+
+        public Task<FileResult> CaptureVideoAsync(MediaPickerOptions options = null) => throw new FeatureNotSupportedException();
     }
 
     /// <summary>

@@ -14,6 +14,10 @@
 //                                       project folder in this source tree
 //   MauiBrowserHost:Width, :Height      the window size MainPage is laid out at; default 412 x 915
 //   MauiBrowserHost:Latitude, :Longitude  the device's location; default none
+//   MauiBrowserHost:PickedFile          the file the user picks in the platform's file picker;
+//                                       default none (the user cancels)
+//   MauiBrowserHost:Photo               an image file, the picture in the device's photo library;
+//                                       default none
 // The device's data (database, files, preferences) lives under $HOME, as the app's does on the
 // device.
 using System.Net;
@@ -87,6 +91,8 @@ app.MapRazorComponents<HostPage>().AddInteractiveServerRenderMode();
 // A link in the app's scheme, such as the sign-in answer formsapp://idp?code=..., which a browser
 // can't follow: GET /intent?link=... hands it to the device as Android's "am start -a VIEW -d link".
 app.MapGet("/intent", (string link) => ActivityInput.ViewLink(link) ? Results.Accepted() : Results.NotFound());
+// The web view's barcode detector reads the camera frames the page posts (HostBarcodeDetector.cs).
+app.MapPost("/barcode", (HttpRequest request) => HostBarcodeDetector.Detect(request.Body));
 
 // Closing the window is the platform's last call to the app: App stops its ServiceManager there.
 app.Lifetime.ApplicationStopping.Register(() => ((IWindow)window).Destroying());

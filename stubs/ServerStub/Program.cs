@@ -1,7 +1,8 @@
 // Stand-in for the product's server, which can't be had: one small program that serves, on
 // 127.0.0.1 only, the mobile-app gateway (Gateway.cs, under /mobileapp), the sign-in service
 // (SignIn.cs, /connect/authorize, /connect/token, /login) and keeps its data in memory, starting
-// from seed.json beside it (POST /reset starts over). File bytes go to the blob store (Azurite).
+// from seed.json beside it (POST /reset starts over). File bytes go to the blob store (Azurite);
+// the clients' branding images (seed BrandingImageUrl) are served from SeedFiles/ under /branding.
 //
 // Settings (command line, e.g. --urls http://127.0.0.1:5080 --ServerStub:TokenLifetimeSeconds 120,
 // or environment ServerStub__...):
@@ -67,6 +68,8 @@ app.MapPost("/reset", async () =>
     await SeedBlobs(app.Logger);
     return Results.Ok();
 });
+// The app downloads a branding image without signing in.
+app.MapGet("/branding/{name}", (string name) => Results.File(Path.Combine(seedFilesFolder, Path.GetFileName(name)), "image/png"));
 
 await SeedBlobs(app.Logger);
 app.Run();

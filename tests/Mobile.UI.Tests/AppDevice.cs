@@ -31,11 +31,14 @@ namespace Mobile.UI.Tests
         string devTools;
         string hostUrl;
 
+        /// <summary>A video (.y4m or .mjpeg) the device's camera sees; without it the device has no camera.</summary>
+        public string CameraCapture { get; set; }
+
         /// <summary>The app's page in the browser.</summary>
         public CdpSession App { get; private set; }
 
-        /// <summary>Starts the server stand-in, the host and the browser, and opens the app's first screen.</summary>
-        public async Task StartAsync()
+        /// <summary>Starts the server stand-in, the host (with the given host settings) and the browser, and opens the app's first screen.</summary>
+        public async Task StartAsync(params string[] hostSettings)
         {
             var root = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "EnterpriseApplications.slnx")))
@@ -46,7 +49,7 @@ namespace Mobile.UI.Tests
             hostUrl = "http://127.0.0.1:" + FreePort();
 
             Start(Path.Combine(root, "stubs", "ServerStub"), Path.Combine(output, "ServerStub.dll"), "--urls", ServerUrl);
-            Start(Path.Combine(root, "stubs", "MauiBrowserHost"), Path.Combine(output, "MauiBrowserHost.dll"), "--urls", hostUrl);
+            Start(Path.Combine(root, "stubs", "MauiBrowserHost"), Path.Combine(output, "MauiBrowserHost.dll"), ["--urls", hostUrl, .. hostSettings]);
             await WaitForAsync(async () => (await TryGetAsync(ServerUrl + "/mobileapp/configuration")) && (await TryGetAsync(hostUrl + "/")), "the server stand-in and the host to listen");
 
             devTools = StartChromium();
@@ -72,6 +75,41 @@ namespace Mobile.UI.Tests
             Assert.Equal(HttpStatusCode.Accepted, (await http.GetAsync(hostUrl + "/intent?link=" + Uri.EscapeDataString(link))).StatusCode);
             await App.SendAsync("Page.bringToFront");
             await WaitForAsync(async () => await App.EvaluateAsync("location.pathname") == "/gettingstarted", "the tour after the login sync", 60);
+        }
+
+        /// <summary>Starts a new form of the template through the app's deep link, as Android delivers it, and waits for its first page.</summary>
+        public async Task OpenNewFormAsync(string templateId = "44444444-0000-0000-0000-000000000001")
+        {
+            // Right after the login sync the template's page images may still be on their way: the
+            // form then tells of a download error and goes back, and is started again.
+            for (var attempt = 1; ; attempt++)
+            {
+                await OpenLinkAsync("formsapp://template?id=" + templateId);
+                await WaitForAsync("!!document.querySelector('.page svg svg, .host-dialog')", "the new form's first page", 60);
+                if (await App.EvaluateAsync("!!document.querySelector('.host-dialog')") == "false")
+                {
+                    return;
+                }
+                Assert.True(attempt < 10, "The template's files did not arrive");
+                await App.ClickAsync(".host-dialog button");
+                await Task.Delay(1000);
+            }
+        }
+
+        /// <summary>Hands a link in the app's scheme to the device, as Android delivers it to the app's activity.</summary>
+        public async Task OpenLinkAsync(string link)
+            => Assert.Equal(HttpStatusCode.Accepted, (await http.GetAsync(hostUrl + "/intent?link=" + Uri.EscapeDataString(link))).StatusCode);
+
+        /// <summary>Closes the app and starts it again on the same device, and opens its first screen.</summary>
+        public async Task RestartAppAsync()
+        {
+            processes[1].Kill(entireProcessTree: true);
+            processes[1].WaitForExit();
+            processes[1] = Process.Start(processes[1].StartInfo);
+            processes[1].BeginOutputReadLine();
+            processes[1].BeginErrorReadLine();
+            await WaitForAsync(() => TryGetAsync(hostUrl + "/"), "the host to listen again");
+            await App.SendAsync("Page.navigate", new JsonObject { ["url"] = hostUrl + "/" });
         }
 
         /// <summary>Waits until the expression is true in the app's page.</summary>
@@ -114,6 +152,12 @@ namespace Mobile.UI.Tests
                          "--disable-component-update", "--disable-sync", "--window-size=412,915", "--remote-debugging-port=0", "--user-data-dir=" + browserProfile, "about:blank" })
             {
                 start.ArgumentList.Add(argument);
+            }
+            if (CameraCapture != null)
+            {
+                start.ArgumentList.Add("--use-fake-device-for-media-stream");
+                start.ArgumentList.Add("--use-fake-ui-for-media-stream");
+                start.ArgumentList.Add("--use-file-for-fake-video-capture=" + CameraCapture);
             }
             var process = Process.Start(start);
             processes.Add(process);

@@ -1,5 +1,4 @@
 using System;
-using System.Net.Http;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 
@@ -19,8 +18,7 @@ namespace Mobile.UI.Tests
         {
             await device.StartAsync();
             await device.SignInAsync();
-            using var http = new HttpClient();
-            await http.GetAsync(await device.App.EvaluateAsync("location.origin") + "/intent?link=" + Uri.EscapeDataString("formsapp://template?id=44444444-0000-0000-0000-000000000001"));
+            await device.OpenNewFormAsync();
             await device.WaitForAsync("document.querySelectorAll('.page input').length > 0", "the form view", 60);
 
             await device.App.ClickAsync("footer img[src$=\"formEditor_listview.svg\"]");

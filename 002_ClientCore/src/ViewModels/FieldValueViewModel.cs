@@ -285,13 +285,13 @@ namespace Client.Core.ViewModels
                     // format. Input that cannot be parsed sets both to null.
                     DateTimeOffset? dt = FieldValueViewModel.GetDateTimeValue(Field.Type, value, DateTimeValueExtension.GetDateFormatter(Field));
                     DateTimeValue = dt.HasValue ? dt.Value.ToString("o", CultureInfo.InvariantCulture.DateTimeFormat) : null;
-                    Value = dt.HasValue ? dt.Value.ToString(Field.DateTimeFormat.FixFormat()) : null;
+                    Value = dt.HasValue ? DateTimeValueExtension.GetDateString(this, dt.Value) : null;
                 }
                 else if (Field.Type == FieldType.Time)
                 {
                     DateTimeOffset? dt = FieldValueViewModel.GetDateTimeValue(Field.Type, value, DateTimeValueExtension.GetDateFormatter(Field));
                     TimeValue = dt.HasValue ? dt.Value.ToString("o", CultureInfo.InvariantCulture.DateTimeFormat) : null;
-                    Value = dt.HasValue ? dt.Value.ToString(Field.DateTimeFormat.FixFormat()) : null;
+                    Value = dt.HasValue ? DateTimeValueExtension.GetDateString(this, dt.Value) : null;
                 }
                 else
                 {

@@ -1,27 +1,29 @@
 namespace Mivoza.Pdf.Graphics
 {
     /// <summary>
-    /// Blend modes (/BM of a graphic state); each name is the PDF name it writes.
+    /// Blend modes (/BM of a graphic state); each name is the PDF name it writes. The values follow
+    /// the order of the PDF specification (separable modes, then Hue to Luminosity), which the
+    /// renderer's table of blend compositors is indexed by; None (no /BM) is -1.
     /// </summary>
     public enum PdfBlendMode
     {
-        None = 0,
-        Normal = 1,
-        Color = 2,
-        ColorBurn = 3,
-        ColorDodge = 4,
-        Copy = 5,
-        Darken = 6,
-        Difference = 7,
-        Exclusion = 8,
-        HardLight = 9,
-        Hue = 10,
-        Lighten = 11,
-        Luminosity = 12,
-        Multiply = 13,
-        Overlay = 14,
-        Saturation = 15,
-        Screen = 16,
-        SoftLight = 17
+        None = -1,
+        Normal = 0,
+        Multiply = 1,
+        Screen = 2,
+        Overlay = 3,
+        Darken = 4,
+        Lighten = 5,
+        ColorDodge = 6,
+        ColorBurn = 7,
+        HardLight = 8,
+        SoftLight = 9,
+        Difference = 10,
+        Exclusion = 11,
+        Hue = 12,
+        Saturation = 13,
+        Color = 14,
+        Luminosity = 15,
+        Copy = 16
     }
 }

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
     /// vertical and horizontal modes, and the data end with EOFB. The input holds the rows packed
     /// eight pixels to a byte, each row starting on a byte.
     /// </summary>
-    internal class CcittEncoder
+    public class CcittEncoder
     {
         // Code and length in bits of each run length, from ITU-T T.4.
         private static readonly int[] WhiteTerminatingCodes = new int[]
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// An encoder for rows where 1 bits are black (blackIs1) or white.
         /// </summary>
-        internal CcittEncoder(int width, int height, Stream input, bool blackIs1)
+        public CcittEncoder(int width, int height, Stream input, bool blackIs1)
         {
             this.width = width;
             this.height = height;
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Encodes the rows; the stream returned is positioned at its start.
         /// </summary>
-        internal PdfStream Encode()
+        public PdfStream Encode()
         {
             output = new PdfBlockStream();
             bitBuffer = 0;

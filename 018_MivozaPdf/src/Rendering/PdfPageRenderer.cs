@@ -14,6 +14,7 @@ using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
 using Mivoza.Pdf.Render.NetStandard;
 using Mivoza.Pdf.Core.Filters;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Rendering
 {

@@ -275,6 +275,11 @@ namespace Mivoza.Pdf.Rendering
 			}
 		}
 
+		/// <summary>
+		/// Set on the state a form XObject is drawn with.
+		/// </summary>
+		internal bool SortPath { get; set; }
+
 		internal PdfMatrix FontMatrix
 		{
 			get

@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Rendering
 			double userUnit)
 		{
 			CopyStream(rs, pageImageBounds, pageBox, visibleBox, settings, rotation, userUnit);			
-			SplitControl(renderList.BuildBuilder, settings);
+			SplitControl(renderList.Builder, settings);
 			CopyAction();
 		}
 
@@ -123,11 +123,11 @@ namespace Mivoza.Pdf.Rendering
 
 			var rendererMatrix = _graphicRenderer.GetRenderingMatrix(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, pageRotation);
 
-			_graphicRenderer.Init(renderingSurface, rendererMatrix, pageImageBounds, pageBox, renderList.SearchPlugin, scale, scale, true);
+			_graphicRenderer.Init(renderingSurface, rendererMatrix, pageImageBounds, pageBox, renderList.Rotation, scale, scale, true);
 			
 			// SplitControl divides the DPI by 72, so this yields a factor equal to scale. For
 			// example, scale 2 gives 144 DPI, which gives a factor of 2.
-			SplitControl(renderList.BuildBuilder, new PdfRendererSettings(scale * 72, scale * 72));
+			SplitControl(renderList.Builder, new PdfRendererSettings(scale * 72, scale * 72));
 			
 			// Release runs only if rendering returns normally; an exception skips it.
 			_graphicRenderer.Release();
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Rendering
 			// The surface is cleared before its bounds are replaced below.
 			renderingSurface.Clear(settings.BackgroundColor);
 
-			renderingSurface.TestStream = !settings.ShowServer;
+			renderingSurface.TestStream = !settings.OverrideBackground;
 
 			// Moves the bounds to the origin while keeping their size. For example, X1=10 and
 			// X2=110 become X1=0 and X2=100. This changes the caller's pageImageBounds object.

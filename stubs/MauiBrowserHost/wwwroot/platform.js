@@ -74,4 +74,18 @@
         if (cancel) items.push({ text: cancel, value: cancel });
         return show('host-action-sheet', title, null, items, true, true, cancel || null);
     };
+
+    // The web view's barcode detector, where this browser has none: the host reads the frame.
+    if (!('BarcodeDetector' in window)) {
+        window.BarcodeDetector = function () { };
+        window.BarcodeDetector.prototype.detect = function (source) {
+            var canvas = document.createElement('canvas');
+            canvas.width = source.videoWidth || source.width;
+            canvas.height = source.videoHeight || source.height;
+            canvas.getContext('2d').drawImage(source, 0, 0);
+            return new Promise(function (resolve) { canvas.toBlob(resolve, 'image/png'); })
+                .then(function (frame) { return fetch('barcode', { method: 'POST', body: frame }); })
+                .then(function (response) { return response.json(); });
+        };
+    }
 })();

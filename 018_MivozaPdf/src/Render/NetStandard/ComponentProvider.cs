@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// changes to the state's matrix do not alter this node.
 			var node = new PdfRenderNode(PdfRenderCommand.SaveGraphicsState);
 
-			node.DisplayItem = state.HideActivator;
+			node.DisplayItem = state.Identifier;
 			node.CTM = new PdfMatrix(state.CTM);
 			node.RenderingMatrix = renderingMatrix;
 			node.ColorSpace = state.StrokeColorSpace;
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.Alpha = state.StrokeAlpha;
 			node.Pattern = state.StrokePattern;
 			node.BlendMode = state.BlendMode;
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 			variableLength.Next = node;
 			variableLength = node;
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// issued.
 			var node = new PdfRenderNode(PdfRenderCommand.RestoreGraphicsState);
 
-			node.DisplayItem = state.HideActivator;
+			node.DisplayItem = state.Identifier;
 			node.CTM = new PdfMatrix(state.CTM);
 			node.RenderingMatrix = renderingMatrix;
 			node.ColorSpace = state.StrokeColorSpace;
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.Alpha = state.StrokeAlpha;
 			node.Pattern = state.StrokePattern;
 			node.BlendMode = state.BlendMode;
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 			variableLength.Next = node;
 			variableLength = node;
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			node.BlendMode = state.BlendMode;
 
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 			this.variableLength.Next = node;
 			this.variableLength = node;
 		}
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			node.BlendMode = state.BlendMode;
 
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 			// Flag bits: 1 marks the flagged case, 2 marks the Alternate (even-odd) fill mode.
 			// Both set gives 3.
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			node.BlendMode = state.BlendMode;
 
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 			node.Flags = 0;
 
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				node.Flags = node.Flags + 1;
 
-				uint lowByte = (uint)(state.SortActivator & 0xFF);
+				uint lowByte = (uint)(state.ClippingToken & 0xFF);
 				node.Flags = node.Flags + (lowByte << 24);
 			}
 
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			node.BlendMode = state.BlendMode;
 
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 			variableLength.Next = node;
 			variableLength = node;
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.RenderingMatrix = renderingMatrix;
 			node.Alpha = (useStrokeAlpha ? state.StrokeAlpha : state.FillAlpha);
 			node.BlendMode = state.BlendMode;
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 			if (flagged == true)
 			{
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.RenderingMatrix = new PdfMatrix(state.CTM);
 			node.Alpha = state.FillAlpha;
 			node.BlendMode = state.BlendMode;
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 			// Bit 0x10 marks a filled image node.
 			node.Flags |= 0x0010;
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.RenderingMatrix = new PdfMatrix(state.CTM);
 			node.Alpha = state.FillAlpha;
 			node.BlendMode = state.BlendMode;
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 			variableLength.Next = node;
 			variableLength = node;
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			node.BlendMode = state.BlendMode;
 
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 
 			variableLength.Next = node;
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			node.BlendMode = state.BlendMode;
 
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 			variableLength.Next = node;
 			variableLength = node;
@@ -443,7 +443,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.DisplayItem = pattern;
 			node.CTM = new PdfMatrix(state.CTM);
 			node.RenderingMatrix = renderingMatrix;
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 			variableLength.Next = node;
 			variableLength = node;
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.StrokeCtx.LineWidth = state.LineWidth;
 			node.StrokeCtx.MiterLimit = state.MiterLimit;
 			node.Alpha = stroke ? state.StrokeAlpha : state.FillAlpha;
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 			this.variableLength.Next = node;
 			this.variableLength = node;
@@ -490,13 +490,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// Nothing is appended without a soft mask, so begin and end soft-mask steps must see
 			// the same mask to stay paired.
-			if (state.SaveOptions != null)
+			if (state.SoftMask != null)
 			{
 				var node = new PdfRenderNode(PdfRenderCommand.BeginSoftMask);
 
 				node.RenderingMatrix = new PdfMatrix();
-				node.DisplayItem = new object[] { state.SaveOptions, values };
-				node.SoftMask = state.SaveOptions;
+				node.DisplayItem = new object[] { state.SoftMask, values };
+				node.SoftMask = state.SoftMask;
 				node.CTM = new PdfMatrix(state.CTM);
 				variableLength.Next = node;
 				variableLength = node;
@@ -506,13 +506,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		internal virtual void SplitSelection(PdfRenderingGraphicsState state)
 		{
-			if (state.SaveOptions != null)
+			if (state.SoftMask != null)
 			{
 				var node = new PdfRenderNode(PdfRenderCommand.EndSoftMask);
 
 				node.RenderingMatrix = new PdfMatrix();
-				node.DisplayItem = state.SaveOptions;
-				node.SoftMask = state.SaveOptions;
+				node.DisplayItem = state.SoftMask;
+				node.SoftMask = state.SoftMask;
 				node.CTM = new PdfMatrix(state.CTM);
 				variableLength.Next = node;
 				variableLength = node;
@@ -525,8 +525,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			var node = new PdfRenderNode(PdfRenderCommand.SetSoftMask);
 
 			node.RenderingMatrix = new PdfMatrix();
-			node.DisplayItem = state.SaveOptions;
-			node.SoftMask = state.SaveOptions;
+			node.DisplayItem = state.SoftMask;
+			node.SoftMask = state.SoftMask;
 			node.CTM = new PdfMatrix(state.CTM);
 			variableLength.Next = node;
 			variableLength = node;
@@ -541,14 +541,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			node.RenderingMatrix = new PdfMatrix();
 			node.CTM = new PdfMatrix(state.CTM);
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 			node.DisplayItem = values;
 
 			// The group node is appended only when a soft mask or a blend mode other than Normal
 			// and other than -1 is present; otherwise the call adds nothing.
-			if (state.SaveOptions != null)
+			if (state.SoftMask != null)
 			{
-				node.SoftMask = state.SaveOptions;
+				node.SoftMask = state.SoftMask;
 				needed = true;
 			}
 
@@ -576,12 +576,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			var node = new PdfRenderNode(PdfRenderCommand.EndGroup);
 
 			node.RenderingMatrix = new PdfMatrix();
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 			node.CTM = new PdfMatrix(state.CTM);
 
-			if (state.SaveOptions != null)
+			if (state.SoftMask != null)
 			{
-				node.SoftMask = state.SaveOptions;
+				node.SoftMask = state.SoftMask;
 				needed = true;
 			}
 
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.CTM = new PdfMatrix(state.CTM);
 			node.Alpha = state.FillAlpha;
 			node.BlendMode = state.BlendMode;
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 			this.variableLength.Next = node;
 			this.variableLength = node;
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			state.FillAlpha = 1;
 			state.StrokeAlpha = 1;
 			state.BlendMode = PdfBlendMode.Normal;
-			state.SaveOptions = null;
+			state.SoftMask = null;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -637,7 +637,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.CTM = new PdfMatrix();
 			node.Alpha = state.FillAlpha;
 			node.BlendMode = state.BlendMode;
-			node.SoftMask = state.SaveOptions;
+			node.SoftMask = state.SoftMask;
 
 			variableLength.Next = node;
 			variableLength = node;

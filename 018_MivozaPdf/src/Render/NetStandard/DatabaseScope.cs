@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             }
                         }
                     }
-                    else if (fontCMapType == DomainScope.buildBuilder)
+                    else if (fontCMapType == DomainScope.lastVariable)
                     {
                         if (table.PlatformID == 1)
                         {
@@ -463,7 +463,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                 }
             }
-            else if (fontCMapType == DomainScope.buildBuilder)
+            else if (fontCMapType == DomainScope.lastVariable)
             {
                 // With a (3,x) subtable, each name is turned into a Unicode value through the
                 // glyph list, and the cmap is then looked up with that value.
@@ -736,7 +736,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // For these outline kinds the map is read a second time through PdfNumberReader,
             // replacing the array filled above.
-            if (fontCMapType == DomainScope.buildBuilder || fontCMapType == DomainScope.variableCache)
+            if (fontCMapType == DomainScope.lastVariable || fontCMapType == DomainScope.variableCache)
             {
                 var cidToGidMap2 = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
 
@@ -961,7 +961,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 if (fontMatrix.Length == 6)
                 {
 
-                    double[] vals = ProcessStack.UpdateRegistry(fontMatrix);
+                    double[] vals = DatabaseType.ChangeTemplate(fontMatrix);
 
                     type3Font.EnableDeployment = new PdfMatrix(vals[0], vals[1], vals[2], vals[3], vals[4], vals[5]);
                 }
@@ -972,7 +972,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (fontBBox.Length == 4)
                 {
-                    type3Font.FindPartition = ProcessStack.UpdateRegistry(fontBBox);
+                    type3Font.FindPartition = DatabaseType.ChangeTemplate(fontBBox);
                 }
             }
 

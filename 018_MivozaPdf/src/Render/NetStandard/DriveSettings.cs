@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private PdfRenderNode SortConnection ( ComponentProvider lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
 		{
 			activeOptions = variableLength.FontSubstitution;
-			timerAvailable = variableLength.AllocateAspect;
+			timerAvailable = variableLength.Settings;
 
 			this.lastVariable = userDataID.ContainsKey("Quadrifoglio");
 			this.userDataID = variableLength.ErrorHandling;
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			catch (PdfInvalidPageContentException)
 			{
-				if ((variableLength.ErrorHandling == PdfRenderingErrorHandling.Default) || (variableLength.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors))
+				if ((variableLength.ErrorHandling == PdfRenderingErrorHandling.ThrowException) || (variableLength.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors))
 				{
 					throw;
 				}
@@ -422,10 +422,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 						}
 
 						PdfCosArray usedMatrix = appStream[PdfNames.Matrix] as PdfCosArray;
-						PdfMatrix matrix = (usedMatrix != null) ? StubSettings.BuildBuilder(usedMatrix) : new PdfMatrix();
+						PdfMatrix matrix = (usedMatrix != null) ? MatrixHelper.FromArray(usedMatrix) : new PdfMatrix();
 
 						// modify transformed bbox to be same as annotation rectangle
-						StubSettings.SearchPlugin(matrix, bbox);
+						MatrixHelper.TransformRectangle(matrix, bbox);
 
 						// WARNING! These scale factors don't have to be equal!
 						double scaleX = bbox[2] == bbox[0] ? 0 : width / (bbox[2] - bbox[0]);
@@ -724,13 +724,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			gs.SortPath = true;
 			gs.CTM = matrix;
-			gs.HideActivator = "FormXObjectGS";
+			gs.Identifier = "FormXObjectGS";
 
 			PdfCosArray bboxArray = lastVariable[PdfNames.BBox] as PdfCosArray;
 
 			if (bboxArray != null)
 			{
-				double[] bbox = ProcessStack.UpdateRegistry(bboxArray);
+				double[] bbox = DatabaseType.ChangeTemplate(bboxArray);
 
 				// A box of 32768, 32768, -32768, -32768 is inverted on both axes and is treated as
 				// having nothing to draw.
@@ -745,11 +745,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					// A non-Normal blend mode or a soft mask opens a separate layer around the
 					// form, and that layer is closed by ViewAssistant after the content.
-					if (!(valuesPosition.BlendMode == PdfBlendMode.Normal) || (valuesPosition.SaveOptions != null))
+					if (!(valuesPosition.BlendMode == PdfBlendMode.Normal) || (valuesPosition.SoftMask != null))
 					{
 						if (!this.lastVariable)
 						{
-							StubSettings.SearchPlugin(matrix, bbox);
+							MatrixHelper.TransformRectangle(matrix, bbox);
 						}
 
 						UnregisterDeployment(bbox, gs);
@@ -761,7 +761,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						if (valuesPosition.BlendMode == PdfBlendMode.Normal && !this.lastVariable)
 						{
-							StubSettings.SearchPlugin(matrix, bbox);
+							MatrixHelper.TransformRectangle(matrix, bbox);
 						}
 						DeployReference(bbox, gs, transparencyGroup);
 					}
@@ -792,7 +792,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					catch (PdfInvalidPageContentException)
 					{
-						if ((userDataID == PdfRenderingErrorHandling.Default) || (userDataID == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors))
+						if ((userDataID == PdfRenderingErrorHandling.ThrowException) || (userDataID == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors))
 						{
 							throw;
 						}
@@ -813,7 +813,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						ProcessXmlFile(valuesPosition, transparencyGroup);
 					}
 
-					if (!(valuesPosition.BlendMode == PdfBlendMode.Normal) || (valuesPosition.SaveOptions != null))
+					if (!(valuesPosition.BlendMode == PdfBlendMode.Normal) || (valuesPosition.SoftMask != null))
 					{
 						ViewAssistant(valuesPosition);
 					}
@@ -828,22 +828,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		private void ViewSymbol ( PdfRenderingGraphicsState lastVariable )
 		{
-			if (lastVariable.SaveOptions != null)
+			if (lastVariable.SoftMask != null)
 			{
-				double[] bbox = ProcessStack.UpdateRegistry(lastVariable.SaveOptions.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
+				double[] bbox = DatabaseType.ChangeTemplate(lastVariable.SoftMask.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
 				PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
 				PdfMatrix savedCTM = lastVariable.CTM;
 
-				if (lastVariable.SaveOptions.Mask.Matrix != null)
+				if (lastVariable.SoftMask.Mask.Matrix != null)
 				{
-					matrix.Multiply(lastVariable.SaveOptions.Mask.Matrix, false);
+					matrix.Multiply(lastVariable.SoftMask.Mask.Matrix, false);
 				}
 
 				if (!this.lastVariable)
 				{
-					StubSettings.SearchPlugin(matrix, bbox);
-					StubSettings.SearchPlugin(categoryDisposed, bbox);
+					MatrixHelper.TransformRectangle(matrix, bbox);
+					MatrixHelper.TransformRectangle(categoryDisposed, bbox);
 				}
 				else
 				{
@@ -857,16 +857,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				PdfRenderingGraphicsState gs = new PdfRenderingGraphicsState(lastVariable);
 
-				gs.SaveOptions = null;
+				gs.SoftMask = null;
 				gs.BlendMode = PdfBlendMode.Normal;
 				gs.FillAlpha = 1;
 				gs.StrokeAlpha = 1;
 
-				PdfGroupXObject group = lastVariable.SaveOptions.Mask.TransparencyGroup;
-				lastVariable.SaveOptions.Mask.TransparencyGroup = null;
+				PdfGroupXObject group = lastVariable.SoftMask.Mask.TransparencyGroup;
+				lastVariable.SoftMask.Mask.TransparencyGroup = null;
 
-				PrintLine(lastVariable.SaveOptions.Mask.CosDictionary as PdfCosStream, gs, false);
-				lastVariable.SaveOptions.Mask.TransparencyGroup = group;
+				PrintLine(lastVariable.SoftMask.Mask.CosDictionary as PdfCosStream, gs, false);
+				lastVariable.SoftMask.Mask.TransparencyGroup = group;
 
 				parentColor.SplitSelection(lastVariable);
 			}
@@ -956,7 +956,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (matrix != null)
 				{
-					values = ProcessStack.UpdateRegistry(matrix);
+					values = DatabaseType.ChangeTemplate(matrix);
 				}
 
 				pattern.Matrix = new PdfMatrix(values[0], values[1], values[2], values[3], values[4], values[5]);
@@ -968,7 +968,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (bbox != null)
 				{
-					double[] rectangle = ProcessStack.UpdateRegistry(bbox);
+					double[] rectangle = DatabaseType.ChangeTemplate(bbox);
 
 					if (rectangle.Length >= 4)
 					{
@@ -1057,7 +1057,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Type 3 style glyphs are drawn as form content; every other glyph outline is gathered
 			// into a single path placed at each glyph's position.
-			if (lastVariable.SplitStore.SortPciture.SplitControl.FindOutline == DomainScope.userDataID)
+			if (lastVariable.ReferenceHelper.SortPciture.SplitControl.FindOutline == DomainScope.userDataID)
 			{
 				DisconnectOptions(lastVariable);
 			}
@@ -1067,18 +1067,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				GraphicPath pdfGlyphPath = new GraphicPath();
 
-				for (int index = 0; index < lastVariable.SaveEditor.Count; index++)
+				for (int index = 0; index < lastVariable.GlyphContexts.Count; index++)
 				{
-					pdfGlyphMatrix = new PdfMatrix(lastVariable.InsertAction);
+					pdfGlyphMatrix = new PdfMatrix(lastVariable.FontMatrix);
 
-					pdfGlyphMatrix.TX = lastVariable.SaveEditor[index].X;
-					pdfGlyphMatrix.TY = lastVariable.SaveEditor[index].Y;
+					pdfGlyphMatrix.TX = lastVariable.GlyphContexts[index].X;
+					pdfGlyphMatrix.TY = lastVariable.GlyphContexts[index].Y;
 
-					if (lastVariable.SaveEditor[index].VectorGlyph != null)
+					if (lastVariable.GlyphContexts[index].VectorGlyph != null)
 					{
-						for (int i = 0; i < lastVariable.SaveEditor[index].VectorGlyph.UpdateRegistry.Count; i++)
+						for (int i = 0; i < lastVariable.GlyphContexts[index].VectorGlyph.UpdateRegistry.Count; i++)
 						{
-							GraphicPath path = new GraphicPath(lastVariable.SaveEditor[index].VectorGlyph.UpdateRegistry[i]);
+							GraphicPath path = new GraphicPath(lastVariable.GlyphContexts[index].VectorGlyph.UpdateRegistry[i]);
 
 							path.SelectAssembly(pdfGlyphMatrix);
 							path.ChangePlugin(pdfGlyphMatrix.TX, pdfGlyphMatrix.TY);
@@ -1094,10 +1094,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// earlier clip-mode text, then clears it.
 				if (lastVariable.TextRenderingMode != PdfTextRenderingMode.Clip)
 				{
-					if (lastVariable.ReplaceContext != null)
+					if (lastVariable.CurrentClippingPath != null)
 					{
-						UnregisterPartition(lastVariable.ReplaceContext, lastVariable, PdfFillMode.Clip, false);
-						lastVariable.ReplaceContext = null;
+						UnregisterPartition(lastVariable.CurrentClippingPath, lastVariable, PdfFillMode.Clip, false);
+						lastVariable.CurrentClippingPath = null;
 					}
 				}
 
@@ -1135,13 +1135,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// Plain clip mode only collects the glyph outlines; the clip is applied when
 					// text is next drawn in a different mode.
 					case PdfTextRenderingMode.Clip:
-					if (lastVariable.ReplaceContext != null)
+					if (lastVariable.CurrentClippingPath != null)
 					{
-						lastVariable.ReplaceContext.QuoteResource(pdfGlyphPath);
+						lastVariable.CurrentClippingPath.QuoteResource(pdfGlyphPath);
 					}
 					else
 					{
-						lastVariable.ReplaceContext = pdfGlyphPath;
+						lastVariable.CurrentClippingPath = pdfGlyphPath;
 					}
 					break;
 				}
@@ -1153,7 +1153,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
 			PdfMatrix tempMatrix = null;
-			ClientScope clientScope = lastVariable.SplitStore.SortPciture.SplitControl as ClientScope;
+			ClientScope clientScope = lastVariable.ReferenceHelper.SortPciture.SplitControl as ClientScope;
 			// A glyph without its own resources takes the page resources.
 			if (lastVariable.FontDictionary[PdfNames.Resources] == null)
 			{
@@ -1167,23 +1167,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			double[] glyphRectangle = new double[3];
 
-			for (int index = 0; index < lastVariable.SaveEditor.Count; index++)
+			for (int index = 0; index < lastVariable.GlyphContexts.Count; index++)
 			{
-				tempMatrix = new PdfMatrix(lastVariable.InsertAction);
+				tempMatrix = new PdfMatrix(lastVariable.FontMatrix);
 
-				tempMatrix.TX = lastVariable.SaveEditor[index].X;
-				tempMatrix.TY = lastVariable.SaveEditor[index].Y;
+				tempMatrix.TX = lastVariable.GlyphContexts[index].X;
+				tempMatrix.TY = lastVariable.GlyphContexts[index].Y;
 
 				lastVariable.CTM = new PdfMatrix(matrix);
 				lastVariable.CTM.Multiply(tempMatrix);
 
 				PdfMatrix fontMatrix = clientScope.EnableDeployment;
 
-				PdfStream glyphStream = clientScope.OpenDatabase(lastVariable.SaveEditor[index].GlyphIndex);
+				PdfStream glyphStream = clientScope.OpenDatabase(lastVariable.GlyphContexts[index].GlyphIndex);
 
 				if (glyphStream != null)
 				{
-					lastVariable.SplitStore.DeployReference(lastVariable.SaveEditor[index].GlyphIndex, glyphRectangle);
+					lastVariable.ReferenceHelper.DeployReference(lastVariable.GlyphContexts[index].GlyphIndex, glyphRectangle);
 
 					// A glyph extent of 0 is replaced with 10, so the box becomes -100 to 100
 					// instead of collapsing to a point.
@@ -1238,7 +1238,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double[] pdfBbox = new double[lastVariable.Length];
 			Array.Copy(lastVariable, pdfBbox, lastVariable.Length);
 
-			StubSettings.SearchPlugin(categoryDisposed, pdfBbox);
+			MatrixHelper.TransformRectangle(categoryDisposed, pdfBbox);
 
 			parentColor.SortPciture(lastVariable, pdfBbox, valuesPosition, matrix, variableCache);
 		}
@@ -1253,7 +1253,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double[] pdfBboxCopy = new double[lastVariable.Length];
 			Array.Copy(lastVariable, pdfBboxCopy, lastVariable.Length);
 
-			StubSettings.SearchPlugin(categoryDisposed, pdfBboxCopy);
+			MatrixHelper.TransformRectangle(categoryDisposed, pdfBboxCopy);
 
 			parentColor.UnregisterPartition(pdfBboxCopy, valuesPosition);
 		}

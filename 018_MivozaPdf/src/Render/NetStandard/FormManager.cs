@@ -378,11 +378,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             int index = 0;
             ushort[] values = new ushort[128];
 
-            TextFileList cmapReader = new TextFileList(stream);
+            PdfLexer cmapReader = new PdfLexer(stream);
 
             while (eof == false)
             {
-                dataRead = cmapReader.SplitQueue(token, out tt);
+                dataRead = cmapReader.ReadToken(token, out tt);
 
                 if (dataRead < 0 || tt == DiskEditor.fontHeader)
                 {

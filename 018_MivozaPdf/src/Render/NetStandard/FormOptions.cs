@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
       // With no SaveOptions on the state, the base step is skipped and nothing is sent to the tile
       // renderer.
-      if (state.SaveOptions != null)
+      if (state.SoftMask != null)
       {
         base.DeployMenuItem(values, state);
         tileRenderer.SplitControl(variableLength, settings);
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void SplitSelection(PdfRenderingGraphicsState state)
     {
       // Same rule as DeployMenuItem: a null SaveOptions skips both the base step and the hand-off.
-      if (state.SaveOptions != null)
+      if (state.SoftMask != null)
       {
         base.SplitSelection(state); 
         tileRenderer.SplitControl(variableLength, settings); 

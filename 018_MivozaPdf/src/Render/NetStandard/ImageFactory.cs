@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 return glyphDefinition;
             }
 
-            byte[] restlet = variableLength.InsertDatabase(lastVariable);
+            byte[] restlet = variableLength.GetCharString(lastVariable);
 
             if (restlet != null)
             {
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // The path starts with a move to the origin so that relative drawing commands have
                 // a current point.
                 GraphicPathItem graphicPathItem = new GraphicPathItem();
-                graphicPathItem.ItemCommand = GraphicPathItem.GraphicPathCommands.MoveTo;
+                graphicPathItem.ItemCommand = GraphicPathItemCommand.MoveTo;
                 graphicPathItem.Points = new double[2];
 
                 GraphicPath graphicPath = new GraphicPath(graphicPathItem);
@@ -813,8 +813,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 base_index = (int)lastVariable.SplitControl();
                 index = (int)lastVariable.SplitControl();
 
-                variableCache = this.variableLength.UncheckReference(base_index);
-                valuesPosition = this.variableLength.UncheckReference(index);
+                variableCache = this.variableLength.GetStandardCharString(base_index);
+                valuesPosition = this.variableLength.GetStandardCharString(index);
             }
         }
 
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             userDataID[subr_index] = subr_index;
 
-            byte[] stream = this.variableLength.IncreaseCommand(subr_index);
+            byte[] stream = this.variableLength.GetSubRoutine(subr_index);
 
             if (stream != null)
             {

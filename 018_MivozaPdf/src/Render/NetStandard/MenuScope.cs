@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (timerAvailable.activeVariable != UInt16.MaxValue)
             {
-                AllocateDatabase = (Int32)(this.fontHeader.variableLength + 1);
+                AllocateDatabase = (Int32)(this.fontHeader.maxCode + 1);
             }
             else
             {
@@ -730,21 +730,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (valuesPosition > 2)
             {
-                this.fontHeader.lastVariable = (UInt32)PdfNumberReader.ReadByte(lastVariable);
-                this.fontHeader.valuesPosition = new UInt16[AllocateDatabase];
-                this.fontHeader.valuesPosition[0] = 0;
+                this.fontHeader.startIndex = (UInt32)PdfNumberReader.ReadByte(lastVariable);
+                this.fontHeader.lengths = new UInt16[AllocateDatabase];
+                this.fontHeader.lengths[0] = 0;
 
-                if (this.fontHeader.lastVariable == 0)
+                if (this.fontHeader.startIndex == 0)
                 {
                     textConfig = 1;
 
                     while (textConfig < AllocateDatabase)
                     {
-                        this.fontHeader.valuesPosition[textConfig] = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                        this.fontHeader.lengths[textConfig] = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
                         textConfig++;
                     }
                 }
-                else if (this.fontHeader.lastVariable == 1 || this.fontHeader.lastVariable == 2)
+                else if (this.fontHeader.startIndex == 1 || this.fontHeader.startIndex == 2)
                 {
                     textConfig = 1;
 
@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         UInt16 activeNode = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
                         Int32 textMode;
 
-                        if (this.fontHeader.lastVariable == 2)
+                        if (this.fontHeader.startIndex == 2)
                         {
                             textMode = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
                         }
@@ -771,7 +771,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         while (textConfig < AllocateDatabase && lastGlyph <= textMode)
                         {
-                            this.fontHeader.valuesPosition[textConfig] = activeNode;
+                            this.fontHeader.lengths[textConfig] = activeNode;
 
                             lastGlyph++;
                             textConfig++;
@@ -783,20 +783,20 @@ namespace Mivoza.Pdf.Render.NetStandard
             else
             {
                 this.fontHeader = new ClientAttribute();
-                this.fontHeader.lastVariable = (UInt32)valuesPosition;
-                this.fontHeader.valuesPosition = new UInt16[AllocateDatabase];
+                this.fontHeader.startIndex = (UInt32)valuesPosition;
+                this.fontHeader.lengths = new UInt16[AllocateDatabase];
 
                 if (valuesPosition == 0)
                 {
-                    Array.Copy(RegistryLoader.lastVariable, 0, this.fontHeader.valuesPosition, 0, Math.Min(AllocateDatabase, RegistryLoader.lastVariable.Length));
+                    Array.Copy(RegistryLoader.lastVariable, 0, this.fontHeader.lengths, 0, Math.Min(AllocateDatabase, RegistryLoader.lastVariable.Length));
                 }
                 else if (valuesPosition == 1)
                 {
-                    Array.Copy(RegistryLoader.valuesPosition, 0, this.fontHeader.valuesPosition, 0, Math.Min(AllocateDatabase, RegistryLoader.valuesPosition.Length));
+                    Array.Copy(RegistryLoader.valuesPosition, 0, this.fontHeader.lengths, 0, Math.Min(AllocateDatabase, RegistryLoader.valuesPosition.Length));
                 }
                 else if (valuesPosition == 2)
                 {
-                    Array.Copy(RegistryLoader.variableCache, 0, this.fontHeader.valuesPosition, 0, Math.Min(AllocateDatabase, RegistryLoader.variableCache.Length));
+                    Array.Copy(RegistryLoader.variableCache, 0, this.fontHeader.lengths, 0, Math.Min(AllocateDatabase, RegistryLoader.variableCache.Length));
                 }
             }
 
@@ -812,20 +812,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             for (int i = 0; i < AllocateDatabase; i++)
             {
-                if (lastVariable.valuesPosition[i] > messageComponent)
+                if (lastVariable.lengths[i] > messageComponent)
                 {
-                    messageComponent = lastVariable.valuesPosition[i];
+                    messageComponent = lastVariable.lengths[i];
                 }
             }
 
-            lastVariable.variableCache = new UInt16[messageComponent + 1];
+            lastVariable.lookup = new UInt16[messageComponent + 1];
 
             for (int i = AllocateDatabase - 1; i >= 0; i--)
             {
-                lastVariable.variableCache[lastVariable.valuesPosition[i]] = (UInt16)i;
+                lastVariable.lookup[lastVariable.lengths[i]] = (UInt16)i;
             }
 
-            lastVariable.variableLength = messageComponent;
+            lastVariable.maxCode = messageComponent;
         }
 
         private void ClosePlugin(Stream lastVariable, Int32 valuesPosition)
@@ -858,7 +858,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         if (status < AllocateDatabase)
                         {
                             this.filterInitialized.userDataID[textConfig] = (UInt16)status;
-                            this.filterInitialized.variableLength[textConfig] = this.fontHeader.valuesPosition[status];
+                            this.filterInitialized.variableLength[textConfig] = this.fontHeader.lengths[status];
                         }
                     }
                 }
@@ -891,7 +891,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             if (maskCollection < AllocateDatabase && textConfig < 256)
                             {
                                 this.filterInitialized.userDataID[textConfig] = (UInt16)maskCollection;
-                                this.filterInitialized.variableLength[textConfig] = this.fontHeader.valuesPosition[maskCollection];
+                                this.filterInitialized.variableLength[textConfig] = this.fontHeader.lengths[maskCollection];
                             }
 
                             maskCollection++;
@@ -921,7 +921,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         for (int i = 0; i < AllocateDatabase; i++)
                         {
-                            if (this.fontHeader.valuesPosition[i] == activeBitmap)
+                            if (this.fontHeader.lengths[i] == activeBitmap)
                             {
                                 this.filterInitialized.userDataID[textConfig] = (UInt16)i;
                                 break;
@@ -1117,7 +1117,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             String xonBuffer = null;
 
-            UInt16 outputAspect = this.fontHeader.valuesPosition[lastVariable];
+            UInt16 outputAspect = this.fontHeader.lengths[lastVariable];
 
             if (outputAspect > 390)
             {
@@ -1163,7 +1163,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal Int32 DisconnectStream(Int32 lastVariable)
         {
-            if (this.fontHeader.valuesPosition != null && lastVariable >= 0)
+            if (this.fontHeader.lengths != null && lastVariable >= 0)
             {
                 if (lastVariable <= 255)
                 {
@@ -1171,7 +1171,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     for (int i = 0; i < AllocateDatabase; i++)
                     {
-                        if (this.fontHeader.valuesPosition[i] == unicode)
+                        if (this.fontHeader.lengths[i] == unicode)
                         {
                             return i;
                         }

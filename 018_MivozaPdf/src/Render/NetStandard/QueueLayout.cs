@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.initialClipDepth = initialState.ClipDepth;
 			// Continues the caller's text-object numbering, so text objects in a nested stream get
 			// numbers after the caller's.
-			this.textObjectCounter = initialState.SortActivator;
+			this.textObjectCounter = initialState.ClippingToken;
 			this.errorHandling = PdfRenderingErrorHandling.IgnorePageContentErrors;
 			this.pageIndex = pageIndex;
 			this.renderingErrors = errors;
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				PdfGraphicsState state = this.graphicsState.Peek();
 				state.DashPhase = doubleOperands[1];
-				state.DashPattern = ProcessStack.UpdateRegistry(objectOperands[0] as PdfCosArray);
+				state.DashPattern = DatabaseType.ChangeTemplate(objectOperands[0] as PdfCosArray);
 			}
 			else if (op == PdfContentStreamOperatorType.S)
 			{
@@ -892,21 +892,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// Each BT gets a new number, stored on the state so nested streams and later text
 				// objects can continue the sequence.
 				this.textObjectCounter++;
-				textState.SortActivator = this.textObjectCounter;
+				textState.ClippingToken = this.textObjectCounter;
 				textState.Tm = new PdfMatrix();
 				// Tlm shares the same instance as Tm here. Td and T* translate Tlm in place and
 				// then copy it into Tm.
 				textState.Tlm = textState.Tm;
-				textState.DeleteDisk = new PdfMatrix();
+				textState.ActiveMatrix = new PdfMatrix();
 			}
 			else if (op == PdfContentStreamOperatorType.ET)
 			{
 				PdfRenderingGraphicsState textState = this.graphicsState.Peek() as PdfRenderingGraphicsState;
-				if (textState.ReplaceContext != null)
+				if (textState.CurrentClippingPath != null)
 				{
 					// Text clip modes accumulate glyph outlines in ReplaceContext. That clip is
 					// applied only here, at the end of the text object.
-					this.lastContainer(textState.ReplaceContext, textState, PdfFillMode.Nonzero, true);
+					this.lastContainer(textState.CurrentClippingPath, textState, PdfFillMode.Nonzero, true);
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.Tm)
@@ -915,7 +915,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfRenderingGraphicsState textState = this.graphicsState.Peek() as PdfRenderingGraphicsState;
 				textState.Tm = textMatrix;
 				textState.Tlm = textMatrix;
-				textState.DeleteDisk = new PdfMatrix(textMatrix);
+				textState.ActiveMatrix = new PdfMatrix(textMatrix);
 			}
 			else if (op == PdfContentStreamOperatorType.Tr)
 			{
@@ -946,7 +946,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfRenderingGraphicsState textState = this.graphicsState.Peek() as PdfRenderingGraphicsState;
 				textState.Tlm.Translate(doubleOperands[1], doubleOperands[2]);
 				textState.Tm = new PdfMatrix(textState.Tlm);
-				textState.DeleteDisk = new PdfMatrix(textState.Tlm);
+				textState.ActiveMatrix = new PdfMatrix(textState.Tlm);
 			}
 			else if (op == PdfContentStreamOperatorType.TD)
 			{
@@ -956,7 +956,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				textState.TextLeading = -doubleOperands[2];
 				textState.Tlm.Translate(doubleOperands[1], doubleOperands[2]);
 				textState.Tm = new PdfMatrix(textState.Tlm);
-				textState.DeleteDisk = new PdfMatrix(textState.Tlm);
+				textState.ActiveMatrix = new PdfMatrix(textState.Tlm);
 			}
 			else if (op == PdfContentStreamOperatorType.T_)
 			{
@@ -964,14 +964,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// T* moves down by the leading. For example, a leading of 14 translates y by -14.
 				textState.Tlm.Translate(0.0, -textState.TextLeading);
 				textState.Tm = new PdfMatrix(textState.Tlm);
-				textState.DeleteDisk = new PdfMatrix(textState.Tlm);
+				textState.ActiveMatrix = new PdfMatrix(textState.Tlm);
 			}
 			else if (op == PdfContentStreamOperatorType.Tf)
 			{
 				PdfCosName fontName = objectOperands[0] as PdfCosName;
 				double fontSize = doubleOperands[1];
 				PdfRenderingGraphicsState textState = this.graphicsState.Peek() as PdfRenderingGraphicsState;
-				textState.SplitStore = this.LoadFont(textState, fontName);
+				textState.ReferenceHelper = this.LoadFont(textState, fontName);
 				textState.FontSize = fontSize;
 			}
 			else if (op == PdfContentStreamOperatorType.Tj || op == PdfContentStreamOperatorType.TJ)
@@ -983,7 +983,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfRenderingGraphicsState textState = this.graphicsState.Peek() as PdfRenderingGraphicsState;
 				textState.Tlm.Translate(0.0, -textState.TextLeading);
 				textState.Tm = new PdfMatrix(textState.Tlm);
-				textState.DeleteDisk = new PdfMatrix(textState.Tlm);
+				textState.ActiveMatrix = new PdfMatrix(textState.Tlm);
 				this.ShowText(objectOperands[0]);
 			}
 			else if (op == PdfContentStreamOperatorType.DoubleQuote)
@@ -993,7 +993,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				textState.CharacterSpacing = doubleOperands[2];
 				textState.Tlm.Translate(0.0, -textState.TextLeading);
 				textState.Tm = new PdfMatrix(textState.Tlm);
-				textState.DeleteDisk = new PdfMatrix(textState.Tlm);
+				textState.ActiveMatrix = new PdfMatrix(textState.Tlm);
 				this.ShowText(objectOperands[0]);
 			}
 			else
@@ -1052,14 +1052,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfCosDictionary softMaskDictionary = graphicsStateResource[PdfNames.SMask] as PdfCosDictionary;
 				if (softMaskDictionary != null)
 				{
-					(state as PdfRenderingGraphicsState).SaveOptions = GraphicSoftMask.SplitControl(softMaskDictionary);
+					(state as PdfRenderingGraphicsState).SoftMask = GraphicSoftMask.SplitControl(softMaskDictionary);
 				}
 				else
 				{
 					PdfCosName softMaskName = graphicsStateResource[PdfNames.SMask] as PdfCosName;
 					if (softMaskName != null && softMaskName.Value == "/None")
 					{
-						(state as PdfRenderingGraphicsState).SaveOptions = null;
+						(state as PdfRenderingGraphicsState).SoftMask = null;
 					}
 				}
 				this.firstUri(state as PdfRenderingGraphicsState);
@@ -1084,6 +1084,54 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
+		/// <summary>
+		/// CS: sets the stroke colour space by name: a device space directly, any other name
+		/// through the resources of the content. The colour becomes the initial one of the space.
+		/// </summary>
+		private void LoadView(PdfCosName colorSpaceID)
+		{
+			PdfGraphicsState state = this.graphicsState.Peek();
+			PdfColorSpace device = PdfColorSpace.CreateFromCosColorSpace(colorSpaceID);
+			if (device == null || device.Type == PdfColorSpaceType.Pattern)
+			{
+				this.HandleSetStrokeColorSpace(state, (this.context as PdfContentStreamContainer).ContentStreamContainer, colorSpaceID);
+				return;
+			}
+			state.StrokeColorSpaceID = colorSpaceID.Value;
+			state.StrokeColorSpace = device;
+			state.StrokeColor = InitialColor(device);
+		}
+
+		/// <summary>
+		/// cs: sets the fill colour space by name, as LoadView does for the stroke.
+		/// </summary>
+		private void ReduceDrive(PdfCosName colorSpaceID)
+		{
+			PdfGraphicsState state = this.graphicsState.Peek();
+			PdfColorSpace device = PdfColorSpace.CreateFromCosColorSpace(colorSpaceID);
+			if (device == null || device.Type == PdfColorSpaceType.Pattern)
+			{
+				this.HandleSetFillColorSpace(state, (this.context as PdfContentStreamContainer).ContentStreamContainer, colorSpaceID);
+				return;
+			}
+			state.FillColorSpaceID = colorSpaceID.Value;
+			state.FillColorSpace = device;
+			state.FillColor = InitialColor(device);
+		}
+
+		/// <summary>
+		/// Black in a device space: all components 0, except CMYK 0 0 0 1.
+		/// </summary>
+		private static double[] InitialColor(PdfColorSpace space)
+		{
+			double[] color = new double[space.ColorComponentCount];
+			if (space.Type == PdfColorSpaceType.Cmyk)
+			{
+				color[3] = 1;
+			}
+			return color;
+		}
+
 		private GraphicShading CreateShading(PdfGraphicsState state, PdfCosName shadingName)
 		{
 			PdfCosDictionary shadingResource = (this.context as PdfContentStreamContainer).GetShadingResource(shadingName);
@@ -1103,7 +1151,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					PdfCosArray matrixArray = shadingDictionary[PdfNames.Matrix] as PdfCosArray;
 					if (matrixArray != null)
 					{
-						double[] values = ProcessStack.UpdateRegistry(matrixArray);
+						double[] values = DatabaseType.ChangeTemplate(matrixArray);
 						pdfMatrix = new PdfMatrix(values[0], values[1], values[2], values[3], values[4], values[5]);
 					}
 					shadingDictionary = (shadingDictionary[PdfNames.Shading] as PdfCosDictionary);
@@ -1253,13 +1301,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfRenderingGraphicsState textState = this.graphicsState.Peek() as PdfRenderingGraphicsState;
 			// Text shown without a usable font is skipped and produces no glyphs.
-			if (textState.SplitStore == null)
+			if (textState.ReferenceHelper == null)
 			{
 				return;
 			}
 			// A new glyph list is started for each show operator and handed to parentTimer after
 			// all strings are processed.
-			textState.SaveEditor = new List<GlyphDisplayContext>();
+			textState.GlyphContexts = new List<GlyphDisplayContext>();
 			if (textOperand.Type == PdfCosObjectType.Array)
 			{
 				PdfCosArray pdfCosArray = textOperand as PdfCosArray;
@@ -1296,8 +1344,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// byteCount is set by the encoding, so multi-byte codes advance by more than one
 				// byte.
-				charCode = textState.SplitStore.FormatDrive.SearchOutline(binaryValue, position, out byteCount);
-				glyphCode = textState.SplitStore.FormatDrive.AllocateAspect(charCode);
+				charCode = textState.ReferenceHelper.FormatDrive.SearchOutline(binaryValue, position, out byteCount);
+				glyphCode = textState.ReferenceHelper.FormatDrive.AllocateAspect(charCode);
 				if (glyphCode >= 0)
 				{
 					this.ShowGlyph(textState, glyphCode);
@@ -1314,71 +1362,71 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private void MoveTextPosition(PdfRenderingGraphicsState textState, double offset)
 		{
 			// DeployClient selects horizontal writing. Otherwise offsets move along y.
-			if (textState.SplitStore.DeployClient)
+			if (textState.ReferenceHelper.DeployClient)
 			{
-				textState.DeleteDisk.Translate(offset * textState.HorizontalScaling, 0.0);
+				textState.ActiveMatrix.Translate(offset * textState.HorizontalScaling, 0.0);
 				return;
 			}
-			textState.DeleteDisk.Translate(0.0, offset);
+			textState.ActiveMatrix.Translate(0.0, offset);
 		}
 
 		private void ShowGlyph(PdfRenderingGraphicsState textState, int glyphCode)
 		{
 			// For example, size 10 at 0.5 scaling with rise 2 gives the matrix [5 0 0 10 0 2].
 			PdfMatrix fontMatrix = new PdfMatrix(textState.FontSize * textState.HorizontalScaling, 0.0, 0.0, textState.FontSize, 0.0, textState.TextRise);
-			int glyphIndex = textState.SplitStore.ViewAssistant(glyphCode);
+			int glyphIndex = textState.ReferenceHelper.ViewAssistant(glyphCode);
 			PdfMatrix savedTextMatrix = null;
-			if (!textState.SplitStore.DeployClient)
+			if (!textState.ReferenceHelper.DeployClient)
 			{
 				// In vertical writing the glyph is drawn shifted by its origin vector. The matrix
 				// is saved so the advance is applied from the unshifted position.
-				savedTextMatrix = new PdfMatrix(textState.DeleteDisk);
-				textState.SplitStore.ProcessXmlFile(glyphCode, this.glyphMetrics);
+				savedTextMatrix = new PdfMatrix(textState.ActiveMatrix);
+				textState.ReferenceHelper.ProcessXmlFile(glyphCode, this.glyphMetrics);
 				double originX = this.glyphMetrics[3] * 0.001;
 				double originY = this.glyphMetrics[4] * 0.001;
 				// Metrics are in thousandths of a unit. For example, an origin x of 500 at size 12
 				// gives an offset of 6.
 				double offsetX = originX * textState.FontSize;
 				double offsetY = originY * textState.FontSize;
-				textState.DeleteDisk.Translate(-offsetX, -offsetY);
+				textState.ActiveMatrix.Translate(-offsetX, -offsetY);
 			}
-			PdfMatrix glyphMatrix = new PdfMatrix(textState.DeleteDisk);
+			PdfMatrix glyphMatrix = new PdfMatrix(textState.ActiveMatrix);
 			glyphMatrix.Multiply(fontMatrix);
 			// The first glyph's matrix, without translation, is kept as the shared orientation and
 			// scale for this run of glyphs.
-			if (textState.SaveEditor.Count == 0)
+			if (textState.GlyphContexts.Count == 0)
 			{
-				textState.InsertAction = new PdfMatrix(glyphMatrix);
-				textState.InsertAction.TX = 0.0;
-				textState.InsertAction.TY = 0.0;
+				textState.FontMatrix = new PdfMatrix(glyphMatrix);
+				textState.FontMatrix.TX = 0.0;
+				textState.FontMatrix.TY = 0.0;
 			}
 			GlyphDisplayContext glyphDisplayContext = new GlyphDisplayContext();
 			glyphDisplayContext.GlyphIndex = glyphIndex;
 			glyphDisplayContext.X = glyphMatrix.TX;
 			glyphDisplayContext.Y = glyphMatrix.TY;
-			textState.SaveEditor.Add(glyphDisplayContext);
+			textState.GlyphContexts.Add(glyphDisplayContext);
 			// The outline is skipped when the font's outline type equals DomainScope.userDataID.
 			// It is also skipped for a space that maps to glyph 0 under WinAnsiEncoding, whose
 			// position is still recorded.
-			if (textState.SplitStore.SortPciture.SplitControl.FindOutline != DomainScope.userDataID && (glyphCode != 32 || glyphIndex != 0 || !(textState.SplitStore.FormatDrive.CopyStream == "/WinAnsiEncoding")))
+			if (textState.ReferenceHelper.SortPciture.SplitControl.FindOutline != DomainScope.userDataID && (glyphCode != 32 || glyphIndex != 0 || !(textState.ReferenceHelper.FormatDrive.CopyStream == "/WinAnsiEncoding")))
 			{
-				GlyphDefinition glyphDefinition = textState.SplitStore.SortPciture.SplitControl.NavigatePane(glyphIndex, textState.SplitStore);
+				GlyphDefinition glyphDefinition = textState.ReferenceHelper.SortPciture.SplitControl.NavigatePane(glyphIndex, textState.ReferenceHelper);
 				glyphDisplayContext.VectorGlyph = glyphDefinition;
 			}
-			if (textState.SplitStore.DeployClient)
+			if (textState.ReferenceHelper.DeployClient)
 			{
-				textState.SplitStore.DeployReference(glyphCode, this.glyphMetrics);
+				textState.ReferenceHelper.DeployReference(glyphCode, this.glyphMetrics);
 				// For example, a width of 600 at size 10, spacing 1 and scaling 1 gives an advance
 				// of 7. Word spacing is added separately in ShowString.
 				double advanceX = (this.glyphMetrics[2] * 0.001 * textState.FontSize + textState.CharacterSpacing) * textState.HorizontalScaling;
-				textState.DeleteDisk.Translate(advanceX, 0.0);
+				textState.ActiveMatrix.Translate(advanceX, 0.0);
 				return;
 			}
-			textState.SplitStore.ProcessXmlFile(glyphCode, this.glyphMetrics);
+			textState.ReferenceHelper.ProcessXmlFile(glyphCode, this.glyphMetrics);
 			// Vertical advance does not use horizontal scaling.
 			double advanceY = this.glyphMetrics[2] * 0.001 * textState.FontSize + textState.CharacterSpacing;
-			textState.DeleteDisk = savedTextMatrix;
-			textState.DeleteDisk.Translate(0.0, advanceY);
+			textState.ActiveMatrix = savedTextMatrix;
+			textState.ActiveMatrix.Translate(0.0, advanceY);
 		}
 
 		private int pageIndex;

@@ -14,6 +14,40 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.lastVariable = new byte[32];
         }
 
+        /// <summary>
+        /// Outline of a glyph by index, from the glyf and loca tables of the font, scaled to the
+        /// unit em. Composite glyphs are assembled from their components.
+        /// </summary>
+        internal Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition BuildBuilder(int glyphIndex)
+        {
+            Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition glyph = new Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition();
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfLocaTable loca = this.valuesPosition.CleanImage.GetFontTable(0x6C6F6361) as Mivoza.Pdf.Graphics.Fonts.Otf.OtfLocaTable;
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable glyf = this.valuesPosition.CleanImage.GetFontTable(0x676C7966);
+            if (loca == null || glyf == null || glyphIndex < 0 || glyphIndex + 1 >= loca.Offsets.Length || loca.Offsets[glyphIndex] == loca.Offsets[glyphIndex + 1])
+            {
+                return glyph;
+            }
+            System.IO.MemoryStream stream = new System.IO.MemoryStream(glyf.TableData);
+            stream.Seek(loca.Offsets[glyphIndex], System.IO.SeekOrigin.Begin);
+            if (Mivoza.Pdf.Services.PdfNumberReader.ReadShort(stream, this.lastVariable) < 0)
+            {
+                this.SearchPartition(stream, loca.Offsets, glyph);
+            }
+            else
+            {
+                this.SearchPlugin(stream, loca.Offsets, glyphIndex, glyph, null);
+            }
+            double scale = 1.0 / this.valuesPosition.ExitPciture;
+            foreach (Mivoza.Pdf.Rendering.Core.GraphicPath path in glyph.UpdateRegistry)
+            {
+                if (path != null)
+                {
+                    path.SelectAssembly(new Mivoza.Pdf.Graphics.PdfMatrix(scale, 0, 0, scale, 0, 0));
+                }
+            }
+            return glyph;
+        }
+
         private void SearchPlugin(System.IO.Stream lastVariable, uint[] valuesPosition, int variableCache, Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition variableLength, Mivoza.Pdf.Graphics.PdfMatrix userDataID)
         {
             if (variableCache < 0 || variableCache >= valuesPosition.Length)
@@ -301,7 +335,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             Mivoza.Pdf.Rendering.Core.GraphicPath result = new Mivoza.Pdf.Rendering.Core.GraphicPath(new Mivoza.Pdf.Rendering.Core.GraphicPathItem()
             {
-                ItemCommand = PathItemCommand.CloseFigure,
+                ItemCommand = Mivoza.Pdf.Rendering.Core.GraphicPathItemCommand.Close,
                 Points = new double[0]
             });
 

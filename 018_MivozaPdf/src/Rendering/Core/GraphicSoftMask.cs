@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				if (bc != null)
 				{
-					result.BackdropColor = ProcessStack.UpdateRegistry(bc);
+					result.BackdropColor = DatabaseType.ChangeTemplate(bc);
 				}
 				else
 				{

@@ -8,7 +8,7 @@ using Mivoza.Pdf.Core.Objects;
 using Mivoza.Pdf.Rendering.Core;
 using Mivoza.Pdf.Graphics;
 using PackageLayout = Mivoza.Pdf.Render.NetStandard.PackageLayout;
-using ActivityService = Mivoza.Pdf.Render.NetStandard.ActivityService;
+using ActivityService = Mivoza.Pdf.Render.NetStandard.ArgbByteRenderingSurface;
 using AssistantToken = Mivoza.Pdf.Render.NetStandard.AssistantToken;
 using MenuTree = Mivoza.Pdf.Render.NetStandard.MenuTree;
 using MenuItemInfo = Mivoza.Pdf.Render.NetStandard.MenuItemInfo;

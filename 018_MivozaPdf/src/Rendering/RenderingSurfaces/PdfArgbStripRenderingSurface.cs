@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			if (typeof(T) == typeof(byte))
 			{
-				this.driver = new DeviceCollection(this as PdfStripRenderingSurface<byte>);
+				this.categoryDisposed = new DeviceCollection(this as PdfStripRenderingSurface<byte>);
 				this.type = PdfRenderingSurfaceType.ArgbByte;
 				// pixelSize counts array elements per pixel: four bytes per pixel for byte strips,
 				// one packed int per pixel for int strips.
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 			else
 			{
-				driver = new ConfigManager(this as PdfStripRenderingSurface<int>);
+				categoryDisposed = new ConfigManager(this as PdfStripRenderingSurface<int>);
 				this.type = PdfRenderingSurfaceType.ArgbInt;
 				this.pixelSize = 1;
 			}
@@ -266,8 +266,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				// Only int strips are supported; byte surfaces throw.
 				PdfGray8StripRenderingSurface rs = new PdfGray8StripRenderingSurface(X, Y, Width, Height);
 
-				var stripsCount = this.bitmapHeight;
-				var bytesPerStrip = this.bitmapWidth;
+				var stripsCount = this.nodePosition;
+				var bytesPerStrip = this.parentColor;
 
 				byte[][] otputStrips = rs.Bitmap;
 
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		internal override void SplitSelection(Stream stream, int[] offsets, int[] lengths)
 		{
-			int bytesCountPerLine = this.bitmapWidth * 4;
+			int bytesCountPerLine = this.parentColor * 4;
 
 			byte temp;
 			byte[] scanLine = new byte[bytesCountPerLine];
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				byte[][] strips = this.Bitmap as byte[][];
 
-				for (int i = 0; i < bitmapHeight; i++)
+				for (int i = 0; i < nodePosition; i++)
 				{
 					Buffer.BlockCopy(strips[i], 0, scanLine, 0, bytesCountPerLine);
 
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 						scanLine[j + 3] = temp;
 					}
 					// The position is cast to int, so offsets past 2 GB would overflow. offsets
-					// and lengths each need at least bitmapHeight entries.
+					// and lengths each need at least nodePosition entries.
 					offsets[i] = (int)stream.Position;
 					stream.Write(scanLine, 0, bytesCountPerLine);
 					lengths[i] = bytesCountPerLine;
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				int[][] strips = this.Bitmap as int[][];
 
-				for (int i = 0; i < bitmapHeight; i++)
+				for (int i = 0; i < nodePosition; i++)
 				{
 					// Each int is copied in memory byte order; on little-endian machines
 					// 0xAARRGGBB is laid out as B,G,R,A, and swapping bytes 0 and 2 gives R,G,B,A.

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             if (typeof(T) == typeof(byte))
             {
-                this.driver = new DeviceCollection(this as PdfStripRenderingSurface<byte>);
+                this.categoryDisposed = new DeviceCollection(this as PdfStripRenderingSurface<byte>);
                 // Uses the same surface type values as the ARGB surface; only the channel order
                 // differs in the conversion code below.
                 this.type = PdfRenderingSurfaceType.ArgbByte;
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
             else
             {
-                driver = new ConfigManager(this as PdfStripRenderingSurface<int>);
+                categoryDisposed = new ConfigManager(this as PdfStripRenderingSurface<int>);
                 this.type = PdfRenderingSurfaceType.ArgbInt;
                 this.pixelSize = 1;
             }
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal override void SplitSelection(Stream stream, int[] offsets, int[] lengths)
         {
-            int scanLength = this.bitmapWidth * 4;
+            int scanLength = this.parentColor * 4;
 
             byte temp;
             byte[] scanLine = new byte[scanLength];
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             {
                 byte[][] bitmap = this.Bitmap as byte[][];
 
-                for (int i = 0; i < bitmapHeight; i++)
+                for (int i = 0; i < nodePosition; i++)
                 {
                     // Byte strips are B,G,R,A; swapping bytes 0 and 2 writes R,G,B,A.
                     Buffer.BlockCopy(bitmap[i], 0, scanLine, 0, scanLength);
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             {
                 int[][] strips = this.Bitmap as int[][];
 
-                for (int i = 0; i < bitmapHeight; i++)
+                for (int i = 0; i < nodePosition; i++)
                 {
                     Buffer.BlockCopy(strips[i], 0, scanLine, 0, scanLength);
 
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void ReadProcessedImageLine(int y, byte[] buffer, int offset, int count)
 		{
-			// Uses Bounds.Width, while SplitSelection uses bitmapWidth; the two must agree or rows
+			// Uses Bounds.Width, while SplitSelection uses parentColor; the two must agree or rows
 			// will come out with different lengths.
 			int lineWidth = this.Bounds.Width * 4;
 

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Filters;
+using Mivoza.Pdf.NetStandard;
 using Mivoza.Pdf.Core.Objects;
 using Mivoza.Pdf.Rendering.Core;
 using PdfBinarizationFilter = Mivoza.Pdf.Rendering.Imaging.PdfBinarizationFilter;

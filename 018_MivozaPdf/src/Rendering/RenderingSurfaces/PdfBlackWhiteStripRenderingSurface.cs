@@ -5,6 +5,7 @@ using System.IO;
 
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Filters;
+using Mivoza.Pdf.NetStandard;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Render.NetStandard;
 using Mivoza.Pdf.Rendering.Core;

@@ -42,16 +42,16 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		internal override void DisconnectServer(int x, int y, int width, int height)
 		{
-			this.bitmapWidth = width;
-			this.bitmapHeight = height;
+			this.parentColor = width;
+			this.nodePosition = height;
 			// Three bytes per pixel with no row padding, so a row is width * 3 bytes; a zero width
 			// or height gives an empty buffer.
 			this.bitmap = new byte[width * height * 3];
 			this.channelCount = 3;
 			this.colorSpace = new PdfRgbColorSpace();
 			this.type = PdfRenderingSurfaceType.RgbByte;
-			this.Bounds = new BoundingBox(x, y, x + this.bitmapWidth, y + this.bitmapHeight);
-			this.driver = new PackageLayout(this);
+			this.Bounds = new BoundingBox(x, y, x + this.parentColor, y + this.nodePosition);
+			this.categoryDisposed = new PackageLayout(this);
 		}
 
 		internal override PdfRenderingSurface SearchOutline()
@@ -81,9 +81,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 					for (var vi= 0; vi < width; vi++)
 					{
 						// x and y are used directly as indexes into this bitmap, with no
-						// adjustment for Bounds.X1 or Bounds.Y1. For example, with bitmapWidth 10,
+						// adjustment for Bounds.X1 or Bounds.Y1. For example, with parentColor 10,
 						// pixel (2,1) starts at 3 * (1 * 10 + 2) = 36.
-						theSrc = 3*((index + y) * bitmapWidth + (vi + x));
+						theSrc = 3*((index + y) * parentColor + (vi + x));
 						pdd = 4*(index*width + vi);
 						surface.Bitmap[pdd] = this.bitmap[theSrc];
 						surface.Bitmap[pdd + 1] = this.bitmap[theSrc + 1];
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// Callers get a four-byte RGBA pixel: three bytes are copied and alpha is filled in as
 			// 255. The color buffer therefore needs room for colorOffset + 4 bytes.
-			int bitmapOffset = 3 * (y * bitmapWidth + x);
+			int bitmapOffset = 3 * (y * parentColor + x);
 			Array.Copy(this.bitmap, bitmapOffset, color, colorOffset, 3);
 			color[colorOffset + 3] = 255;
 			return this.channelCount;
@@ -122,14 +122,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int bitmapOffset = 3 * (y * bitmapWidth + x);
+			int bitmapOffset = 3 * (y * parentColor + x);
 			Array.Copy(color, colorOffset, this.bitmap, bitmapOffset, 3);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int bitmapOffset = 3 * (y * bitmapWidth + x);
+			int bitmapOffset = 3 * (y * parentColor + x);
 			for (int i = 0; i < width; i++)
 			{
 				Array.Copy(this.bitmap, bitmapOffset, span, spanOffset, 3);
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int bitmapOffset = bitmapWidth * 3 * y + x * 3;
+			int bitmapOffset = parentColor * 3 * y + x * 3;
 
 			for (int i = 0; i < width; i++)
 			{
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// Writes width * height * 3 bytes and no more, even when the buffer is larger after a
 			// shrink.
-			stream.Write(this.bitmap, 0, this.bitmapWidth * this.bitmapHeight * 3);
+			stream.Write(this.bitmap, 0, this.parentColor * this.nodePosition * 3);
 		}
 
 		internal override bool ShowServer(int width, int height)

@@ -62,8 +62,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			// int layout was picked above.
 			this.type = this.baseSurface.Type;
 			this.channelCount = this.baseSurface.SortPciture;
-			this.bitmapWidth = width;
-			this.bitmapHeight = height;
+			this.parentColor = width;
+			this.nodePosition = height;
 		}
 
 		#endregion
@@ -105,8 +105,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// </summary>
 		internal override void DisconnectServer(int x, int y, int width, int height)
 		{
-			this.bitmapWidth = width;
-			this.bitmapHeight = height;
+			this.parentColor = width;
+			this.nodePosition = height;
 
 			this.baseSurface.DisconnectServer(x, y, width, height);
 

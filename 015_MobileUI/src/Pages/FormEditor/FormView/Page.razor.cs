@@ -97,7 +97,9 @@ namespace Mobile.UI.Pages.FormEditor.FormView
             // 1. The svg range (10–43) and html range (50–59) must not overlap.
             switch (field.FieldType)
             {
+                // A checkbox group is placed as one box per item (the position's ItemId).
                 case FieldType.CheckBox:
+                case FieldType.CheckBoxGroup:
                     AddField<CheckBoxField>(builder, 10, field);
                     break;
                 case FieldType.AutoNumber:

@@ -1,0 +1,125 @@
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Span renderer: writes the spans of one scanline, or whole pixel rows, into the storage of a
+	/// surface. parentColor is the blend renderer the pixels are composited with and nodePosition
+	/// the solid ARGB colour spans are filled with.
+	/// </summary>
+	internal abstract class BitmapLayout
+	{
+		internal XmlFileAttribute parentColor;
+		internal int nodePosition;
+
+		/// <summary>
+		/// Sets the solid ARGB colour of the following spans.
+		/// </summary>
+		internal virtual void PublishServer(int color)
+		{
+			nodePosition = color;
+		}
+
+		/// <summary>
+		/// Fills the spans of the scanline with the solid colour, weighted by their covers.
+		/// </summary>
+		internal abstract void SplitControl(ActivityProvider scanline);
+
+		/// <summary>
+		/// Composites count ARGB pixels from colors[sx] on at x, y, weighted by mask from maskIndex.
+		/// </summary>
+		internal virtual void QuoteResource(int x, int y, int count, int[] colors, int sx, byte[] mask, int maskIndex)
+		{
+		}
+
+		/// <summary>
+		/// Composites a width x height block of source from sx, sy at dx, dy, through an optional mask.
+		/// </summary>
+		internal virtual void SplitQueue(PdfRenderingSurface source, int sx, int sy, int width, int height, int dx, int dy, IMaskRenderingSurface mask, int maskIndex)
+		{
+		}
+
+		/// <summary>
+		/// The mask surface a mask renderer draws into; null for colour renderers.
+		/// </summary>
+		internal virtual IMaskRenderingSurface ChangePlugin()
+		{
+			return null;
+		}
+	}
+
+	/// <summary>
+	/// One span of a scanline: lastVariable is its x, valuesPosition its length and variableCache the
+	/// offset of its covers in the scanline's cover array.
+	/// </summary>
+	internal class AddinSerializer
+	{
+		internal int lastVariable;
+		internal int valuesPosition;
+		internal int variableCache;
+	}
+
+	/// <summary>
+	/// One scanline handed to a span renderer: SearchOutline is its y, timerAvailable[1..n] its spans
+	/// and activeOptions the covers (0..255) they point into. sessionCollection, when set, is the soft
+	/// mask applied to the covers; nodePosition asks for aliased (0 or 255) covers.
+	/// </summary>
+	internal class ActivityProvider
+	{
+		internal int SearchOutline;
+		internal AddinSerializer[] timerAvailable = new AddinSerializer[1];
+		internal byte[] activeOptions = new byte[0];
+		internal ConfigHelper sessionCollection;
+		internal bool nodePosition;
+		private int spanCount;
+
+		/// <summary>
+		/// Number of spans of the scanline.
+		/// </summary>
+		internal int AllocateAspect()
+		{
+			return spanCount;
+		}
+
+		/// <summary>
+		/// Starts scanline y for cells from minX to maxX.
+		/// </summary>
+		internal void Reset(int y, int minX, int maxX)
+		{
+			SearchOutline = y;
+			spanCount = 0;
+			int length = maxX - minX + 2;
+			if (activeOptions.Length < length)
+			{
+				activeOptions = new byte[length];
+				timerAvailable = new AddinSerializer[length + 1];
+			}
+		}
+
+		/// <summary>
+		/// Adds count pixels at x with one cover; joins the previous span when it ends at x.
+		/// </summary>
+		internal void AddSpan(int x, int count, int cover, int coverOffset)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				activeOptions[coverOffset + i] = (byte)cover;
+			}
+			AddinSerializer last = spanCount > 0 ? timerAvailable[spanCount] : null;
+			if (last != null && last.lastVariable + last.valuesPosition == x && last.variableCache + last.valuesPosition == coverOffset)
+			{
+				last.valuesPosition += count;
+				return;
+			}
+			spanCount++;
+			if (timerAvailable[spanCount] == null)
+			{
+				timerAvailable[spanCount] = new AddinSerializer();
+			}
+			AddinSerializer span = timerAvailable[spanCount];
+			span.lastVariable = x;
+			span.valuesPosition = count;
+			span.variableCache = coverOffset;
+		}
+	}
+}

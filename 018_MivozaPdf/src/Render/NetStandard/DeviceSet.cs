@@ -1,0 +1,121 @@
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// Clip region of one drawing state: lastVariable is the clip rectangle every draw call is
+    /// limited to and variableLength the rectangle the state started from; valuesPosition is the
+    /// mask that shapes the clip inside the rectangle (soft mask and clip paths combined, null for a
+    /// plain rectangle) and variableCache the soft mask it was cut from. categoryDisposed is set
+    /// while clip paths are being collected (text clipping): the next ones are added to the mask
+    /// instead of cutting it further.
+    /// </summary>
+    internal class DeviceSet
+    {
+        internal BoundingBox lastVariable;
+        internal BoundingBox variableLength;
+        internal IMaskRenderingSurface valuesPosition;
+        internal IMaskRenderingSurface variableCache;
+        internal bool categoryDisposed;
+
+        internal DeviceSet()
+        {
+        }
+
+        internal DeviceSet(DeviceSet source)
+        {
+            lastVariable = new BoundingBox(source.lastVariable);
+            variableLength = new BoundingBox(source.variableLength);
+            valuesPosition = source.valuesPosition;
+            variableCache = source.variableCache;
+            categoryDisposed = source.categoryDisposed;
+        }
+
+        /// <summary>
+        /// Sets the clip to mask within bounds. The mask was drawn through the previous clip, so it
+        /// replaces it; while collecting (collect and categoryDisposed both set) it is added to the
+        /// mask collected so far.
+        /// </summary>
+        internal void CopyStream(IMaskRenderingSurface mask, BoundingBox bounds, bool collect)
+        {
+            if (collect && categoryDisposed && valuesPosition != null)
+            {
+                if (mask != null)
+                {
+                    valuesPosition = valuesPosition.Union(valuesPosition, mask);
+                    lastVariable = BoundingBox.Union(lastVariable, bounds);
+                }
+                return;
+            }
+            lastVariable = bounds;
+            valuesPosition = mask;
+            categoryDisposed = collect;
+        }
+
+        /// <summary>
+        /// Applies a soft mask: it is cut to the clip rectangle and combined with the clip mask.
+        /// </summary>
+        internal void CopyAction(IMaskRenderingSurface mask)
+        {
+            variableCache = mask;
+            if (mask == null)
+            {
+                return;
+            }
+            IMaskRenderingSurface softMask = mask.Extract(lastVariable);
+            valuesPosition = valuesPosition == null ? softMask : valuesPosition.Merge(softMask, lastVariable);
+        }
+    }
+
+    /// <summary>
+    /// Soft mask applied to the covers of a scanline: the mask surface and the rectangle (origin
+    /// and width) its pixels are laid out over.
+    /// </summary>
+    internal class ConfigHelper
+    {
+        private IMaskRenderingSurface mask;
+        private int x;
+        private int y;
+        private int width;
+        private int height;
+
+        internal ConfigHelper()
+        {
+        }
+
+        internal void CopyAction(IMaskRenderingSurface mask, int x, int y, int width, int height)
+        {
+            this.mask = mask;
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+
+        /// <summary>
+        /// Scales count covers of row py from px on by the mask; pixels outside the mask rectangle
+        /// get cover 0.
+        /// </summary>
+        internal void Apply(int px, int py, byte[] covers, int offset, int count)
+        {
+            if (py < y || py >= y + height)
+            {
+                System.Array.Clear(covers, offset, count);
+                return;
+            }
+            byte[] line = mask.GetMaskLine(py, y);
+            for (int i = 0; i < count; i++)
+            {
+                int cx = px + i;
+                if (cx < x || cx >= x + width)
+                {
+                    covers[offset + i] = 0;
+                    continue;
+                }
+                int m = line[mask.GetIndexForPixel(cx, py, x, y, width)];
+                covers[offset + i] = (byte)((covers[offset + i] * m + 255) >> 8);
+            }
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System.IO;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// Loads the font program a page font is drawn with and holds it in SplitControl. A program
+    /// from the file (or a substitution stream) is read by its kind: Type 1, CFF, TrueType or
+    /// OpenType; without a program, Type 3 fonts get their CharProcs font and every other font the
+    /// built-in outlines of the standard font its name maps to.
+    /// </summary>
+    internal class TemplateDictionary
+    {
+        internal ToolboxEventArgs SplitControl;
+
+        /// <param name="data">The font program, or null.</param>
+        /// <param name="subtype">The program or font subtype ("/Type1C", "/TrueType", ...).</param>
+        /// <param name="fontName">The base font name.</param>
+        /// <param name="index">The font index inside a collection.</param>
+        /// <param name="outlines">Whether glyph outlines are drawn from the program (false for Type 3).</param>
+        /// <param name="isCidFont">Whether the program is that of a CID font.</param>
+        /// <param name="useBuiltInEncoding">Whether a standard font keeps its built-in encoding.</param>
+        internal static TemplateDictionary AllocateAspect(Stream data, string subtype, string fontName, int index, bool outlines, bool isCidFont, bool useBuiltInEncoding)
+        {
+            TemplateDictionary program = new TemplateDictionary();
+            if (data == null)
+            {
+                if (!outlines || subtype == "/Type3")
+                {
+                    program.SplitControl = new ClientScope();
+                }
+                else if (subtype == "" || useBuiltInEncoding)
+                {
+                    PageContext standardFont = new PageContext();
+                    standardFont.TestActivity(fontName == "" ? "/Helvetica" : fontName);
+                    program.SplitControl = standardFont;
+                }
+                else
+                {
+                    StreamEventArgs systemFont = new StreamEventArgs();
+                    systemFont.TestActivity(fontName == "" ? "/Helvetica" : fontName);
+                    program.SplitControl = systemFont;
+                }
+                return program;
+            }
+
+            long start = data.Position;
+            if (subtype == "/Type1C" || subtype == "/CIDFontType0C")
+            {
+                program.SplitControl = LoadCff(data, isCidFont);
+            }
+            else if (AssemblyResolver.IsType1Font(data))
+            {
+                data.Position = start;
+                AssemblyResolver type1Font = new AssemblyResolver();
+                type1Font.ParsePrivateDictionary(data);
+                program.SplitControl = type1Font;
+            }
+            else
+            {
+                data.Position = start;
+                ImageInfo trueTypeFont = new ImageInfo();
+                byte[] cff = trueTypeFont.TestActivity(data, index);
+                program.SplitControl = cff != null ? LoadCff(new MemoryStream(cff), isCidFont) : trueTypeFont;
+            }
+            return program;
+        }
+
+        private static ToolboxEventArgs LoadCff(Stream data, bool isCidFont)
+        {
+            MenuScope cffFont = new MenuScope();
+            cffFont.TestActivity(data, isCidFont);
+            return cffFont;
+        }
+    }
+}

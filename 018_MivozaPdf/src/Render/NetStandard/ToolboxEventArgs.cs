@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// Base of the font programs the renderer draws glyphs from (TrueType, Type 1, CFF, Type 3).
+    /// AttachDrive holds the cmap subtables of the program, ReplaceDisk the one character codes are
+    /// looked up in, ShowEditor the built-in encoding (glyph name per code) and FindOutline the kind
+    /// of cmap lookup the program needs.
+    /// </summary>
+    internal abstract class ToolboxEventArgs
+    {
+        private Dictionary<int, GlyphDefinition> glyphCache = new Dictionary<int, GlyphDefinition>();
+
+        /// <summary>
+        /// Kind of lookup: TrueType cmap, CFF, Type 3 (no outlines) and so on.
+        /// </summary>
+        internal DomainScope messageAvailable;
+
+        /// <summary>
+        /// Built-in encoding: glyph name of each code.
+        /// </summary>
+        internal string[] nameAvailable;
+
+        /// <summary>
+        /// The cmap subtable codes are looked up in.
+        /// </summary>
+        internal OtfEncodingRecordTable wrapperInitialized;
+
+        /// <summary>
+        /// Font units per em and font bounding box.
+        /// </summary>
+        internal ushort childColor = 1000;
+        internal BoundingBox managerSet;
+
+        /// <summary>
+        /// Glyph count, then the vertical metrics in font units: ascender, descender, line gap,
+        /// line height, maximum advance, underline position and thickness.
+        /// </summary>
+        internal int AllocateDatabase;
+        internal int currentSyncObject;
+        internal int wrapperInstance;
+        internal int ShowView;
+        internal int previousUserData;
+        internal int timerCount;
+        internal int generatorCount;
+        internal int currentName;
+        internal int lockToken;
+
+        /// <summary>
+        /// The page font whose glyph is being built.
+        /// </summary>
+        internal ReferenceHelper SelectCommand;
+
+        internal OtfEncodingRecordTable ReplaceDisk
+        {
+            get { return wrapperInitialized; }
+            set { wrapperInitialized = value; }
+        }
+
+        internal DomainScope FindOutline
+        {
+            get { return messageAvailable; }
+        }
+
+        internal ushort ExitPciture
+        {
+            get { return childColor; }
+        }
+
+        internal BoundingBox ProcessView
+        {
+            get { return managerSet; }
+        }
+
+        /// <summary>
+        /// Font flags the program reports for a standard font (4 = symbolic).
+        /// </summary>
+        internal int AddToolbox;
+
+        /// <summary>
+        /// Family of a symbolic standard font ("Symbol", "ZapfDingbats").
+        /// </summary>
+        internal string JoinServer;
+
+        internal virtual OtfEncodingRecordTable[] AttachDrive
+        {
+            get { return null; }
+        }
+
+        internal virtual string[] ShowEditor
+        {
+            get { return nameAvailable; }
+            set { nameAvailable = value; }
+        }
+
+        /// <summary>
+        /// Glyph index of a glyph name, or 0 when the program has no such glyph.
+        /// </summary>
+        internal abstract int ProcessDrive(string glyphName);
+
+        /// <summary>
+        /// Maps a character code to the code the program's own tables use.
+        /// </summary>
+        internal virtual int DeleteAssembly(int characterCode)
+        {
+            return characterCode;
+        }
+
+        /// <summary>
+        /// Builds the outline of a glyph.
+        /// </summary>
+        protected abstract GlyphDefinition CleanDrive(int glyphIndex);
+
+        /// <summary>
+        /// Picks the cmap subtable codes are looked up in: the Windows Unicode one (3, 1) when the
+        /// program has it, else the Windows symbol one (3, 0), else the first.
+        /// </summary>
+        internal void OrderEmulator()
+        {
+            OtfEncodingRecordTable[] tables = AttachDrive;
+            if (tables == null || tables.Length == 0)
+            {
+                return;
+            }
+            OtfEncodingRecordTable chosen = null;
+            foreach (OtfEncodingRecordTable table in tables)
+            {
+                if (table != null && table.PlatformID == 3 && (table.EncodingID == 1 || (table.EncodingID == 0 && chosen == null)))
+                {
+                    chosen = table;
+                }
+            }
+            ReplaceDisk = chosen ?? tables[0];
+        }
+
+        /// <summary>
+        /// Glyph index of a character code through the chosen cmap subtable; 0 (.notdef) when the
+        /// code is not mapped.
+        /// </summary>
+        internal int NavigateNode(int code)
+        {
+            int glyphIndex;
+            if (ReplaceDisk != null && ReplaceDisk.EncodingMap != null && ReplaceDisk.EncodingMap.TryGetValue(DeleteAssembly(code), out glyphIndex))
+            {
+                return glyphIndex;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Outline of a glyph, built once per glyph index and then reused.
+        /// </summary>
+        internal GlyphDefinition NavigatePane(int glyphIndex, ReferenceHelper fontInfo)
+        {
+            GlyphDefinition glyph;
+            if (!glyphCache.TryGetValue(glyphIndex, out glyph))
+            {
+                SelectCommand = fontInfo;
+                glyph = CleanDrive(glyphIndex);
+                glyphCache[glyphIndex] = glyph;
+            }
+            return glyph;
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// One mapping range of a CMap: codes SearchPartition to CopyStream (SearchPartition plus
+    /// UpdateAspect) map to SplitControl onwards; CopyAction tells how (single code, range, table
+    /// entry, several values).
+    /// </summary>
+    internal class XmlFileOptions
+    {
+        internal ushort SearchPartition;
+        internal ushort UpdateAspect;
+        internal ConfigSerializer CopyAction;
+        internal ushort SplitControl;
+
+        /// <summary>
+        /// Orders ranges by their first code, for the binary searches of FormManager.
+        /// </summary>
+        internal static readonly Comparison<XmlFileOptions> QuoteResource = (a, b) => a.SearchPartition.CompareTo(b.SearchPartition);
+
+        internal XmlFileOptions()
+        {
+        }
+
+        internal XmlFileOptions(ushort start, ushort length, ConfigSerializer type, ushort value)
+        {
+            SearchPartition = start;
+            UpdateAspect = length;
+            CopyAction = type;
+            SplitControl = value;
+        }
+
+        /// <summary>
+        /// Last code of the range.
+        /// </summary>
+        internal int CopyStream
+        {
+            get { return SearchPartition + UpdateAspect; }
+        }
+    }
+
+    /// <summary>
+    /// One codespace range of a CMap: codes of SearchPlugin bytes from SearchPartition to
+    /// UpdateAspect.
+    /// </summary>
+    internal class ToolboxSite
+    {
+        internal ushort SearchPlugin;
+        internal ushort SearchPartition;
+        internal ushort UpdateAspect;
+
+        internal ToolboxSite(ushort byteCount, ushort low, ushort high)
+        {
+            SearchPlugin = byteCount;
+            SearchPartition = low;
+            UpdateAspect = high;
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+
+namespace Mobile.UI.Tests
+{
+    /// <summary>
+    /// Form details, opened from the form editor's actions: the history, a new name and a tag
+    /// kept with the form, and the back key (Escape, through MainActivity) back to the editor.
+    /// </summary>
+    public class FormDetailsJobTests : IDisposable
+    {
+        readonly AppDevice device = new();
+
+        [Fact]
+        public async Task DetailsShowHistoryRenameAndTagTheFormAndBackReturnsToTheEditor()
+        {
+            await device.StartAsync();
+            await device.SignInAsync();
+            await device.OpenNewFormAsync();
+            // Ticking the "Checked" field saves the new form.
+            await device.WaitForAsync("!!document.querySelector('svg[x=\"72\"][y=\"336\"]')", "the new form");
+            await device.App.ClickAsync("svg[x=\"72\"][y=\"336\"]");
+            await device.WaitForAsync("!!document.querySelector('svg[x=\"72\"][y=\"336\"] line')", "the ticked field");
+
+            await device.App.ClickAsync(".actions-button");
+            await device.WaitForAsync("!!document.querySelector('.host-action-sheet')", "the form's actions");
+            await device.App.EvaluateAsync("[...document.querySelectorAll('.host-action-sheet button')].find(b => /detail/i.test(b.textContent)).click()");
+            await device.WaitForAsync("location.pathname === '/formdetails' && document.querySelectorAll('.history-item').length > 0", "the details with the form's history");
+
+            await device.App.ClickAsync(".details-wrapper input");
+            await device.App.EvaluateAsync("document.activeElement.select()");
+            await device.App.SendAsync("Input.insertText", new JsonObject { ["text"] = "Renamed inspection" });
+            await device.App.ClickAsync(".add-tag input");
+            await device.App.SendAsync("Input.insertText", new JsonObject { ["text"] = "Urg" });
+            await device.WaitForAsync("!!document.querySelector('.mud-popover-open .mud-list-item')", "the account's tag offered");
+            await device.App.ClickAsync(".mud-popover-open .mud-list-item");
+            await device.WaitForAsync("!document.querySelector('.mud-popover-open .mud-list-item')", "the tag chosen");
+            await device.App.ClickAsync(".add-tag > .mud-button-root");
+            await device.WaitForAsync("document.querySelector('.tag-chips')?.innerText.includes('Urgent')", "the form's tag");
+
+            foreach (var type in new[] { "keyDown", "keyUp" })
+            {
+                await device.App.SendAsync("Input.dispatchKeyEvent", new JsonObject { ["type"] = type, ["key"] = "Escape", ["code"] = "Escape", ["windowsVirtualKeyCode"] = 27 });
+            }
+            await device.WaitForAsync("location.pathname.startsWith('/formeditor/') && document.querySelector('.mud-appbar .title')?.innerText === 'Renamed inspection'", "the editor of the renamed form");
+        }
+
+        public void Dispose() => device.Dispose();
+    }
+}
