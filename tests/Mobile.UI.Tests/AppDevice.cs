@@ -81,17 +81,25 @@ namespace Mobile.UI.Tests
         public async Task OpenNewFormAsync(string templateId = "44444444-0000-0000-0000-000000000001")
         {
             // Right after the login sync the template's page images may still be on their way: the
-            // form then tells of a download error and goes back, and is started again.
+            // form then tells of a download error and goes back (or, seldom, never shows), and is started again.
             for (var attempt = 1; ; attempt++)
             {
                 await OpenLinkAsync("formsapp://template?id=" + templateId);
-                await WaitForAsync("!!document.querySelector('.page svg svg, .host-dialog')", "the new form's first page", 60);
-                if (await App.EvaluateAsync("!!document.querySelector('.host-dialog')") == "false")
+                var until = DateTime.UtcNow.AddSeconds(20);
+                string shown;
+                while ((shown = await App.EvaluateAsync("document.querySelector('.page svg svg') ? 'form' : document.querySelector('.host-dialog') ? 'dialog' : ''")) == "" && DateTime.UtcNow < until)
+                {
+                    await Task.Delay(250);
+                }
+                if (shown == "form")
                 {
                     return;
                 }
-                Assert.True(attempt < 10, "The template's files did not arrive");
-                await App.ClickAsync(".host-dialog button");
+                Assert.True(attempt < 6, "The new form's first page did not show");
+                if (shown == "dialog")
+                {
+                    await App.ClickAsync(".host-dialog button");
+                }
                 await Task.Delay(1000);
             }
         }
