@@ -30,6 +30,7 @@ namespace Mobile.UI.Tests
         readonly HttpClient http = new();
         string devTools;
         string hostUrl;
+        string root;
 
         /// <summary>A video (.y4m or .mjpeg) the device's camera sees; without it the device has no camera.</summary>
         public string CameraCapture { get; set; }
@@ -40,7 +41,7 @@ namespace Mobile.UI.Tests
         /// <summary>Starts the server stand-in, the host (with the given host settings) and the browser, and opens the app's first screen.</summary>
         public async Task StartAsync(params string[] hostSettings)
         {
-            var root = AppContext.BaseDirectory;
+            root = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "EnterpriseApplications.slnx")))
             {
                 root = Path.GetDirectoryName(root);
@@ -81,7 +82,11 @@ namespace Mobile.UI.Tests
         public async Task OpenNewFormAsync(string templateId = "44444444-0000-0000-0000-000000000001")
         {
             // Right after the login sync the template's page images may still be on their way: the
-            // form then tells of a download error and goes back (or, seldom, never shows), and is started again.
+            // form then tells of a download error and goes back, or its page fails to show (the page
+            // reads a background file not yet stored); the user goes back and starts it again.
+            // The login sync leaves the template's files to download in the background; the user waits for its page image.
+            var pageImage = new FileInfo(Path.Combine(root, "stubs", "ServerStub", "SeedFiles", "inspection-page1.png")).Length;
+            await WaitForAsync(() => Task.FromResult(Directory.EnumerateFiles(deviceHome, "*", SearchOption.AllDirectories).Any(x => new FileInfo(x).Length == pageImage)), "the template's page image on the device", 60);
             for (var attempt = 1; ; attempt++)
             {
                 await OpenLinkAsync("formsapp://template?id=" + templateId);
@@ -99,6 +104,10 @@ namespace Mobile.UI.Tests
                 if (shown == "dialog")
                 {
                     await App.ClickAsync(".host-dialog button");
+                }
+                else
+                {
+                    await App.EvaluateAsync("history.back()");
                 }
                 await Task.Delay(1000);
             }
