@@ -81,10 +81,11 @@ internal static class HostPlatform
         DispatcherProvider.SetCurrent(new HostDispatcherProvider());
         CallHook(typeof(MainThread), "SetCustomImplementation", (Func<bool>)(() => IsMainThread), (Action<Action>)BeginInvokeOnMainThread);
         CallHook(typeof(Preferences), "SetDefault", new HostPreferences(Path.Combine(dataDirectory, "preferences.json")));
+        var harmony = new Harmony(nameof(HostPlatform));
         CallHook(typeof(FilePicker), "SetDefault", new HostFilePicker(settings["PickedFile"]));
-        new Harmony(nameof(HostFilePicker)).Patch(AccessTools.Method(typeof(FileBase), "PlatformOpenReadAsync"), new HarmonyMethod(typeof(HostFilePicker), nameof(HostFilePicker.OpenRead)));
+        harmony.Patch(AccessTools.Method(typeof(FileBase), "PlatformOpenReadAsync"), new HarmonyMethod(typeof(HostFilePicker), nameof(HostFilePicker.OpenRead)));
         // The device is Android at API level 34; OperatingSystem answers for the machine this runs on.
-        new Harmony(nameof(AndroidApiLevel)).Patch(AccessTools.Method(typeof(OperatingSystem), nameof(OperatingSystem.IsAndroidVersionAtLeast)), new HarmonyMethod(typeof(HostPlatform), nameof(AndroidApiLevel)));
+        harmony.Patch(AccessTools.Method(typeof(OperatingSystem), nameof(OperatingSystem.IsAndroidVersionAtLeast)), new HarmonyMethod(typeof(HostPlatform), nameof(AndroidApiLevel)));
         // The device has a microphone.
         Android.Content.PM.PackageManager.SystemFeatures.Add(Android.Content.PM.PackageManager.FeatureMicrophone);
         CallHook(typeof(Connectivity), "SetCurrent", new HostConnectivity());
@@ -92,7 +93,7 @@ internal static class HostPlatform
         CallHook(typeof(DeviceInfo), "SetCurrent", new HostDeviceInfo());
         foreach (var name in new[] { nameof(Permissions.BasePermission.CheckStatusAsync), nameof(Permissions.BasePermission.RequestAsync) })
         {
-            new Harmony(nameof(HostPlatform)).Patch(AccessTools.Method(typeof(Permissions.BasePlatformPermission), name), new HarmonyMethod(typeof(HostPlatform), nameof(Granted)));
+            harmony.Patch(AccessTools.Method(typeof(Permissions.BasePlatformPermission), name), new HarmonyMethod(typeof(HostPlatform), nameof(Granted)));
         }
         CallHook(typeof(MediaPicker), "SetDefault", new HostMediaPicker(settings["Photo"]));
         Android.Content.Context.ActivityStarted += OnActivityStarted;

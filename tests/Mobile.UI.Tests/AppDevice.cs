@@ -30,7 +30,9 @@ namespace Mobile.UI.Tests
         readonly HttpClient http = new();
         string devTools;
         string hostUrl;
-        string root;
+
+        /// <summary>The source tree's root, where EnterpriseApplications.slnx is.</summary>
+        public static string Root { get; } = FindRoot();
 
         /// <summary>A video (.y4m or .mjpeg) the device's camera sees; without it the device has no camera.</summary>
         public string CameraCapture { get; set; }
@@ -41,16 +43,11 @@ namespace Mobile.UI.Tests
         /// <summary>Starts the server stand-in, the host (with the given host settings) and the browser, and opens the app's first screen.</summary>
         public async Task StartAsync(params string[] hostSettings)
         {
-            root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "EnterpriseApplications.slnx")))
-            {
-                root = Path.GetDirectoryName(root);
-            }
             var output = Path.Combine("bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0");
             hostUrl = "http://127.0.0.1:" + FreePort();
 
-            Start(Path.Combine(root, "stubs", "ServerStub"), Path.Combine(output, "ServerStub.dll"), "--urls", ServerUrl);
-            Start(Path.Combine(root, "stubs", "MauiBrowserHost"), Path.Combine(output, "MauiBrowserHost.dll"), ["--urls", hostUrl, .. hostSettings]);
+            Start(Path.Combine(Root, "stubs", "ServerStub"), Path.Combine(output, "ServerStub.dll"), "--urls", ServerUrl);
+            Start(Path.Combine(Root, "stubs", "MauiBrowserHost"), Path.Combine(output, "MauiBrowserHost.dll"), ["--urls", hostUrl, .. hostSettings]);
             await WaitForAsync(async () => (await TryGetAsync(ServerUrl + "/mobileapp/configuration")) && (await TryGetAsync(hostUrl + "/")), "the server stand-in and the host to listen");
 
             devTools = StartChromium();
@@ -81,12 +78,11 @@ namespace Mobile.UI.Tests
         /// <summary>Starts a new form of the template through the app's deep link, as Android delivers it, and waits for its first page.</summary>
         public async Task OpenNewFormAsync(string templateId = "44444444-0000-0000-0000-000000000001")
         {
-            // Right after the login sync the template's page images may still be on their way: the
-            // form then tells of a download error and goes back, or its page fails to show (the page
-            // reads a background file not yet stored); the user goes back and starts it again.
             // The login sync leaves the template's files to download in the background; the user waits for its page image.
-            var pageImage = new FileInfo(Path.Combine(root, "stubs", "ServerStub", "SeedFiles", "inspection-page1.png")).Length;
+            var pageImage = new FileInfo(Path.Combine(Root, "stubs", "ServerStub", "SeedFiles", "inspection-page1.png")).Length;
             await WaitForAsync(() => Task.FromResult(Directory.EnumerateFiles(deviceHome, "*", SearchOption.AllDirectories).Any(x => new FileInfo(x).Length == pageImage)), "the template's page image on the device", 60);
+            // The template may not yet be marked as downloaded: the form then tells of a download
+            // error and goes back, and is started again.
             for (var attempt = 1; ; attempt++)
             {
                 await OpenLinkAsync("formsapp://template?id=" + templateId);
@@ -104,10 +100,6 @@ namespace Mobile.UI.Tests
                 if (shown == "dialog")
                 {
                     await App.ClickAsync(".host-dialog button");
-                }
-                else
-                {
-                    await App.EvaluateAsync("history.back()");
                 }
                 await Task.Delay(1000);
             }
@@ -132,6 +124,16 @@ namespace Mobile.UI.Tests
         /// <summary>Waits until the expression is true in the app's page.</summary>
         public Task WaitForAsync(string expression, string what, int seconds = 30)
             => WaitForAsync(async () => await App.EvaluateAsync(expression) == "true", what, seconds);
+
+        static string FindRoot()
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "EnterpriseApplications.slnx")))
+            {
+                root = Path.GetDirectoryName(root);
+            }
+            return root;
+        }
 
         static int FreePort()
         {
