@@ -1,4 +1,7 @@
+using System.Diagnostics;
 using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Rendering;
 
@@ -29,6 +32,50 @@ namespace Mivoza.Pdf.Render.Tests
             Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(51, 150));
             Assert.Equal(new byte[] { 255, 255, 255 }, Pixel(46, 150));
             Assert.Equal(new byte[] { 255, 255, 255 }, Pixel(300, 400));
+        }
+
+        [Fact]
+        public void StandardFontTextIsDrawnWherePopplerDrawsIt()
+        {
+            // Mivoza.Pdf writes standard fonts without a font program: the renderer draws them with its built-in fonts.
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawString("Helvetica words", new PdfStandardFont(PdfStandardFontFace.Helvetica, 24), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
+            page.Graphics.DrawString("Times words", new PdfStandardFont(PdfStandardFontFace.TimesRoman, 24), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 100);
+            string pdf = Path.GetTempFileName();
+            using (FileStream file = File.Create(pdf))
+                document.Save(file);
+
+            MemoryStream image = new MemoryStream();
+            new PdfPageRenderer(new PdfFixedDocument(File.OpenRead(pdf)).Pages[0]).ConvertPageToImage(72, image, PdfPageImageFormat.Raw);
+            byte[] ours = image.ToArray();
+            // poppler's gray page (PGM; the pixels are its last 612 × 792 bytes) and its word boxes, in points = pixels at 72 dpi.
+            byte[] theirs = Run("pdftoppm", "-r 72 -gray " + pdf);
+            MatchCollection words = Regex.Matches(Encoding.UTF8.GetString(Run("pdftotext", "-bbox " + pdf + " -")),
+                "xMin=\"(\\d+)\\S* yMin=\"(\\d+)\\S* xMax=\"(\\d+)\\S* yMax=\"(\\d+)");
+            File.Delete(pdf);
+
+            Assert.Equal(4, words.Count);
+            foreach (Match word in words)
+            {
+                double ourInk = 0, theirInk = 0;
+                for (int y = int.Parse(word.Groups[2].Value); y <= int.Parse(word.Groups[4].Value); y++)
+                    for (int x = int.Parse(word.Groups[1].Value); x <= int.Parse(word.Groups[3].Value); x++)
+                    {
+                        ourInk += 255 - ours[(y * 612 + x) * 4];
+                        theirInk += 255 - theirs[theirs.Length - 612 * 792 + y * 612 + x];
+                    }
+                Assert.InRange(ourInk, theirInk * 0.95, theirInk * 1.05);
+            }
+        }
+
+        private static byte[] Run(string tool, string arguments)
+        {
+            Process process = Process.Start(new ProcessStartInfo(tool, arguments) { RedirectStandardOutput = true });
+            MemoryStream output = new MemoryStream();
+            process.StandardOutput.BaseStream.CopyTo(output);
+            process.WaitForExit();
+            return output.ToArray();
         }
     }
 }

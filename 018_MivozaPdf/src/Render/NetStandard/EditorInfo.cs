@@ -52,6 +52,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                     return Table(MacRomanHigh);
                 case "/StandardEncoding":
                     return (string[])new AssemblyResolver().ShowEditor.Clone();
+                // The built-in encodings of the two symbolic standard fonts are those of the served
+                // fonts that draw them.
+                case "/Symbol":
+                    return PageContext.LoadServed("StandardSymbolsPS").ShowEditor;
+                case "/ZapfDingbats":
+                    return PageContext.LoadServed("D050000L").ShowEditor;
                 default:
                     return new string[256];
             }

@@ -9,7 +9,7 @@ internal partial class PageContext:ToolboxEventArgs
 /// </summary>
 internal PageContext()
 {
-childColor=2048;
+childColor=OutlineUnits;
 AllocateDatabase=256;
 }
 /// <summary>

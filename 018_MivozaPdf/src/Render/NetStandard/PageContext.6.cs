@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using Mivoza.Pdf.Rendering.Core;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    internal partial class PageContext : ToolboxEventArgs
+    {
+        /// <summary>
+        /// Units per em of the built-in outlines; every PageContext reports it as its ExitPciture.
+        /// </summary>
+        private const int OutlineUnits = 2048;
+
+        /// <summary>
+        /// Fills the built-in tables when the standard-font class is first used: the name maps from
+        /// their initializers, the alias groups, and the widths and outlines of each of the 14 fonts
+        /// from its metric-compatible URW font served on this machine (see LoadServed).
+        /// </summary>
+        static PageContext()
+        {
+            DisconnectMemory();
+            ExtractAssembly();
+            RegisterBuilder();
+            DeleteDialog();
+            ChangeDrive();
+            ChangeCondition();
+            DeleteOutline();
+            CopyEmulator();
+            FreeOptions();
+            DeleteSelection();
+            PublishNetwork();
+            // Times-Bold, -BoldItalic and -Italic have no initializer of their own; their glyphs sit
+            // at the places Times-Roman's map gives.
+            parentUrl = logPosition = urlList = lineEnabled;
+
+            // The first name of a group is the standard font; the others are the names PDF viewers
+            // accept for it (PDF Reference 1.7, H.3, note on 5.5.1).
+            generatorInstance = new string[][]
+            {
+                new string[] { "Helvetica", "Arial" },
+                new string[] { "Helvetica-Bold", "Arial,Bold" },
+                new string[] { "Helvetica-BoldOblique", "Arial,BoldItalic" },
+                new string[] { "Helvetica-Oblique", "Arial,Italic" },
+                new string[] { "Courier", "CourierNew" },
+                new string[] { "Courier-Bold", "CourierNew,Bold" },
+                new string[] { "Courier-BoldOblique", "CourierNew,BoldItalic" },
+                new string[] { "Courier-Oblique", "CourierNew,Italic" },
+                new string[] { "Times-Roman", "TimesNewRoman" },
+                new string[] { "Times-Bold", "TimesNewRoman,Bold" },
+                new string[] { "Times-BoldItalic", "TimesNewRoman,BoldItalic" },
+                new string[] { "Times-Italic", "TimesNewRoman,Italic" },
+                new string[] { "Symbol" },
+                new string[] { "ZapfDingbats" },
+            };
+
+            FillTables("NimbusSans-Regular", lastContainer, out rootFilter, out propStoreInstance);
+            FillTables("NimbusSans-Bold", lineCache, out urlMap, out firstUri);
+            FillTables("NimbusSans-BoldItalic", dataDisposed, out dataHandle, out managerID);
+            FillTables("NimbusSans-Italic", activeManager, out lastManager, out rootLock);
+            FillTables("NimbusMonoPS-Regular", managerCount, out childOptions, out variableEnabled);
+            FillTables("NimbusMonoPS-Bold", lineMap, out rootCategory, out activeName);
+            FillTables("NimbusMonoPS-BoldItalic", previousColor, out previousWindow, out nameLength);
+            FillTables("NimbusMonoPS-Italic", dataInstance, out colorDisposed, out currentOptions);
+            FillTables("NimbusRoman-Regular", lineEnabled, out windowPosition, out uriInitialized);
+            FillTables("NimbusRoman-Bold", parentUrl, out captionCollection, out logDisposed);
+            FillTables("NimbusRoman-BoldItalic", logPosition, out nextLog, out syncObjectCache);
+            FillTables("NimbusRoman-Italic", urlList, out parentSession, out currentReason);
+            FillTables("StandardSymbolsPS", parentTimer, out parentUri, out optionsSet);
+            FillTables("D050000L", lineCollection, out queryEnabled, out lineHandle);
+        }
+
+        /// <summary>
+        /// Path of a font of the URW base-35 set served on this machine: the folder named by
+        /// MIVOZA_PDF_FONT_DIR, by default Debian fonts-urw-base35's /usr/share/fonts/type1/urw-base35,
+        /// holds each as a Type 1 program (.t1) with its metrics (.afm).
+        /// </summary>
+        private static string ServedFile(string fontName, string extension)
+        {
+            string folder = Environment.GetEnvironmentVariable("MIVOZA_PDF_FONT_DIR");
+            if (string.IsNullOrEmpty(folder))
+                folder = "/usr/share/fonts/type1/urw-base35";
+            return Path.Combine(folder, fontName + extension);
+        }
+
+        /// <summary>
+        /// The Type 1 program of a served font; its ShowEditor is the font's own encoding.
+        /// </summary>
+        internal static AssemblyResolver LoadServed(string fontName)
+        {
+            AssemblyResolver program = new AssemblyResolver();
+            using (FileStream file = File.OpenRead(ServedFile(fontName, ".t1")))
+                program.ParsePrivateDictionary(file);
+            return program;
+        }
+
+        /// <summary>
+        /// Widths (from the font's metrics, in thousandths of an em) and outlines (m/l/c/h records in
+        /// OutlineUnits, as AssemblyInvoker reads them) at the places the name map gives. Where
+        /// several names share a place, the first the font has draws it.
+        /// </summary>
+        private static void FillTables(string fontName, Dictionary<string, int> names, out int[] widths, out byte[][] outlines)
+        {
+            Dictionary<string, int> metrics = new Dictionary<string, int>();
+            foreach (string line in File.ReadLines(ServedFile(fontName, ".afm")))
+            {
+                // C 65 ; WX 667 ; N A ; B 14 0 654 718 ;
+                if (!line.StartsWith("C "))
+                    continue;
+                string[] parts = line.Split(';');
+                metrics[parts[2].Trim().Substring(2)] = int.Parse(parts[1].Trim().Substring(3), CultureInfo.InvariantCulture);
+            }
+
+            int count = 0;
+            foreach (int index in names.Values)
+                count = Math.Max(count, index + 1);
+            widths = new int[count];
+            outlines = new byte[count][];
+            string[] glyphNames = new string[count];
+            foreach (KeyValuePair<string, int> name in names)
+            {
+                if (glyphNames[name.Value] == null && metrics.ContainsKey(name.Key))
+                {
+                    glyphNames[name.Value] = name.Key;
+                    widths[name.Value] = metrics[name.Key];
+                }
+            }
+
+            // The program draws the glyph of each place when its codes are the places.
+            AssemblyResolver program = LoadServed(fontName);
+            program.ShowEditor = glyphNames;
+            for (int i = 0; i < count; i++)
+            {
+                if (glyphNames[i] != null)
+                    outlines[i] = Outline(program.NavigatePane(i, null).UpdateRegistry[0]);
+            }
+        }
+
+        private static byte[] Outline(GraphicPath path)
+        {
+            MemoryStream outline = new MemoryStream();
+            for (GraphicPathItem item = path.Start; item != null; item = item.Next)
+            {
+                switch (item.ItemCommand)
+                {
+                    case GraphicPathItemCommand.MoveTo: outline.WriteByte(109); break;
+                    case GraphicPathItemCommand.LineTo: outline.WriteByte(108); break;
+                    case GraphicPathItemCommand.CCurve: outline.WriteByte(99); break;
+                    case GraphicPathItemCommand.Close: outline.WriteByte(104); break;
+                    default: continue;
+                }
+                // The program's path is in ems; each coordinate is stored as a big-endian short.
+                foreach (double point in item.Points)
+                {
+                    short value = (short)Math.Round(point * OutlineUnits);
+                    outline.WriteByte((byte)(value >> 8));
+                    outline.WriteByte((byte)value);
+                }
+            }
+            return outline.ToArray();
+        }
+    }
+}
