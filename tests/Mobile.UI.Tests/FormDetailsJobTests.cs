@@ -25,7 +25,7 @@ namespace Mobile.UI.Tests
 
             await device.App.ClickAsync(".actions-button");
             await device.WaitForAsync("!!document.querySelector('.host-action-sheet')", "the form's actions");
-            await device.App.EvaluateAsync("[...document.querySelectorAll('.host-action-sheet button')].find(b => /detail/i.test(b.textContent)).click()");
+            await device.App.EvaluateAsync("[...document.querySelectorAll('.host-action-sheet button')].find(b => b.textContent === 'Details and history').click()");
             await device.WaitForAsync("location.pathname === '/formdetails' && document.querySelectorAll('.history-item').length > 0", "the details with the form's history");
 
             await device.App.ClickAsync(".details-wrapper input");

@@ -19,6 +19,7 @@ namespace Mobile.UI.Tests
         public async Task FirstScreenShowsMainAndSignInWithLoginSyncGoesOnToTheTour()
         {
             await device.StartAsync();
+            await device.WaitForAsync("document.querySelector('.login-button').innerText === 'Log in'", "the log-in button in words");
             await device.SignInAsync();
         }
 
