@@ -23,14 +23,15 @@ namespace MauiBrowserHost;
 
 /// <summary>
 /// What the Android platform supplies to MAUI and its Essentials, which throw on plain net10.0:
-/// the main thread and its dispatcher, preferences, network state, device details, the
+/// the main thread and its dispatcher, preferences, network state, device and app details, the
 /// device's location, its photo library and its permissions. Essentials take a platform's
 /// implementations through their internal SetDefault/SetCurrent/SetCustomImplementation hooks, so
 /// these are installed the same way; their permission checks have no such hook and are patched
 /// (Lib.Harmony) to answer that the user has granted the app's permissions.
 /// The main thread is the renderer of the browser's circuit: work queued for it before a browser
 /// connects runs once one does. An activity started to view a web address (a browser or custom
-/// tab on Android) opens the address in a new tab of that browser, and Android's dialogs and
+/// tab on Android) opens the address in a new tab of that browser, a file shared or opened through
+/// Android's chooser opens there too (HostChooser.cs), and Android's dialogs and
 /// MAUI's action sheets are shown over the page (wwwroot/platform.js).
 /// </summary>
 internal static class HostPlatform
@@ -91,6 +92,7 @@ internal static class HostPlatform
         CallHook(typeof(Connectivity), "SetCurrent", new HostConnectivity());
         CallHook(typeof(Geolocation), "SetDefault", new HostGeolocation(settings.GetValue<double?>("Latitude"), settings.GetValue<double?>("Longitude")));
         CallHook(typeof(DeviceInfo), "SetCurrent", new HostDeviceInfo());
+        CallHook(typeof(AppInfo), "SetCurrent", new HostAppInfo());
         foreach (var name in new[] { nameof(Permissions.BasePermission.CheckStatusAsync), nameof(Permissions.BasePermission.RequestAsync) })
         {
             harmony.Patch(AccessTools.Method(typeof(Permissions.BasePlatformPermission), name), new HarmonyMethod(typeof(HostPlatform), nameof(Granted)));
@@ -145,6 +147,10 @@ internal static class HostPlatform
             && Uri.TryCreate(address, UriKind.Absolute, out var uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
         {
             BeginInvokeOnMainThread(() => _ = browser?.InvokeVoidAsync("open", address, "_blank").AsTask());
+        }
+        else if (intent.Action == Android.Content.Intent.ActionChooser && HostChooser.Keep(intent) is { } shared)
+        {
+            BeginInvokeOnMainThread(() => _ = browser?.InvokeVoidAsync("open", shared, "_blank").AsTask());
         }
     }
 
@@ -547,6 +553,33 @@ internal static class HostPlatform
         public Task<List<FileResult>> PickVideosAsync(MediaPickerOptions options = null) => Task.FromResult(new List<FileResult>());
 
         public Task<FileResult> CaptureVideoAsync(MediaPickerOptions options = null) => throw new FeatureNotSupportedException();
+    }
+
+    /// <summary>
+    /// The installed app as Android lists it: its label (the name its desktop window carries, as
+    /// no manifest is in the source), its package and Mobile.UI's version.
+    /// </summary>
+    private sealed class HostAppInfo : IAppInfo
+    {
+        public string PackageName => Android.App.Application.Context.PackageName;
+
+        public string Name => "DrabeRia";
+
+        public string VersionString => Version.ToString();
+
+        public Version Version => typeof(Mobile.UI.MauiProgram).Assembly.GetName().Version;
+
+        public string BuildString => Version.Build.ToString();
+
+        public void ShowSettingsUI()
+        {
+        }
+
+        public AppTheme RequestedTheme => AppTheme.Light;
+
+        public AppPackagingModel PackagingModel => AppPackagingModel.Packaged;
+
+        public LayoutDirection RequestedLayoutDirection => LayoutDirection.LeftToRight;
     }
 
     /// <summary>

@@ -5,7 +5,8 @@
 // more, in a browser: it supplies what the platform would (HostPlatform.cs), does those steps, and
 // serves the BlazorWebView's host page and root component (HostPage.cs) as a Blazor Server app on
 // 127.0.0.1, with Mobile.UI's wwwroot. The Escape key is the device's back key; a link in the
-// app's scheme (the sign-in answer) is followed with GET /intent?link=<link>.
+// app's scheme (the sign-in answer) is followed with GET /intent?link=<link>. A file the app shares
+// or opens (the form's PDF) is given to the browser, which opens it in a new tab at /shared/<n>/<name>.
 //
 // Settings (command line, e.g. --urls http://127.0.0.1:5090 --MauiBrowserHost:Width 412, or
 // environment MauiBrowserHost__...):
@@ -93,6 +94,8 @@ app.MapRazorComponents<HostPage>().AddInteractiveServerRenderMode();
 app.MapGet("/intent", (string link) => ActivityInput.ViewLink(link) ? Results.Accepted() : Results.NotFound());
 // The web view's barcode detector reads the camera frames the page posts (HostBarcodeDetector.cs).
 app.MapPost("/barcode", (HttpRequest request) => HostBarcodeDetector.Detect(request.Body));
+// A file the app shared or opened through Android's chooser, which the browser was given (HostChooser.cs).
+app.MapGet("/shared/{number:int}/{name}", (int number) => HostChooser.Serve(number));
 
 // Closing the window is the platform's last call to the app: App stops its ServiceManager there.
 app.Lifetime.ApplicationStopping.Register(() => ((IWindow)window).Destroying());

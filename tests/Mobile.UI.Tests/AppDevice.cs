@@ -109,6 +109,15 @@ namespace Mobile.UI.Tests
         public async Task OpenLinkAsync(string link)
             => Assert.Equal(HttpStatusCode.Accepted, (await http.GetAsync(hostUrl + "/intent?link=" + Uri.EscapeDataString(link))).StatusCode);
 
+        /// <summary>Waits for a tab the browser opened at the host's path; answers its address.</summary>
+        public async Task<string> WaitForTabAsync(string path)
+        {
+            string url = null;
+            await WaitForAsync(async () => (url = JsonNode.Parse(await http.GetStringAsync(devTools + "/json/list")).AsArray()
+                .Select(x => (string)x["url"]).FirstOrDefault(x => x.StartsWith(hostUrl + path))) != null, "a browser tab at " + path);
+            return url;
+        }
+
         /// <summary>Closes the app and starts it again on the same device, and opens its first screen.</summary>
         public async Task RestartAppAsync()
         {
