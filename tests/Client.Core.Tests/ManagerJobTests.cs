@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Client.Core.BusinessLayer;
+using Client.Core.BusinessLayer.Calculation;
 using Client.Core.BusinessLayer.Onboarding;
 using Client.Core.BusinessLayer.Onboarding.ViewModels;
 using Client.Core.DataAccessLayer;
@@ -147,6 +148,23 @@ namespace Client.Core.Tests.ManagerJobs
             var employee = database.GetEmployeeById(app.CredentialStore.CurrentUser.Id.ToString());
             Assert.Equal("Alicia", employee.FirstName);
             Assert.Null(employee.RevisionId);
+        }
+
+        [Fact]
+        public async Task AFormulaThatFailsLeavesTheFormsOtherFormulasRunning()
+        {
+            await app.SignIn("alice@example.test", "alice-pass");
+            var form = await Services.Get<FormManager>().GetNewForm(TemplateId);
+            // Notes fails on a function that isn't there, in the same run as Total (=[Count]*[Price]).
+            ((Field)form.Template.Fields.Single(x => x.Name == "Notes")).DefaultValue = "=NOWHERE([Count])";
+            var runner = new CalculationRunner(form);
+            runner.InjectCalculatorIntoForm();
+
+            await runner.Process(form.ValuesMap["Price"], new CalculationFieldValue("4"));
+            await runner.Process(form.ValuesMap["Count"], new CalculationFieldValue("3"));
+
+            Assert.Equal("12", form.ValuesMap["Total"].Value);
+            Assert.Contains("NOWHERE", Logger.LogManager.LastFormError);
         }
 
         [Fact]

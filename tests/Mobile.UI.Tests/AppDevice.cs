@@ -78,31 +78,21 @@ namespace Mobile.UI.Tests
         /// <summary>Starts a new form of the template through the app's deep link, as Android delivers it, and waits for its first page.</summary>
         public async Task OpenNewFormAsync(string templateId = "44444444-0000-0000-0000-000000000001")
         {
-            // The login sync leaves the template's files to download in the background; the user waits for its page image.
-            var pageImage = new FileInfo(Path.Combine(Root, "stubs", "ServerStub", "SeedFiles", "inspection-page1.png")).Length;
-            await WaitForAsync(() => Task.FromResult(Directory.EnumerateFiles(deviceHome, "*", SearchOption.AllDirectories).Any(x => new FileInfo(x).Length == pageImage)), "the template's page image on the device", 60);
-            // The template may not yet be marked as downloaded: the form then tells of a download
-            // error and goes back, and is started again.
-            for (var attempt = 1; ; attempt++)
+            await OpenLinkAsync("formsapp://template?id=" + templateId);
+            // A form started while its template's page images are still downloading says so and
+            // shows its list view; the user turns to the form view, which shows once they are there.
+            await WaitForAsync(async () =>
             {
-                await OpenLinkAsync("formsapp://template?id=" + templateId);
-                var until = DateTime.UtcNow.AddSeconds(20);
-                string shown;
-                while ((shown = await App.EvaluateAsync("document.querySelector('.page svg svg') ? 'form' : document.querySelector('.host-dialog') ? 'dialog' : ''")) == "" && DateTime.UtcNow < until)
-                {
-                    await Task.Delay(250);
-                }
-                if (shown == "form")
-                {
-                    return;
-                }
-                Assert.True(attempt < 6, "The new form's first page did not show");
-                if (shown == "dialog")
+                if (await App.EvaluateAsync("!!document.querySelector('.host-dialog button')") == "true")
                 {
                     await App.ClickAsync(".host-dialog button");
                 }
-                await Task.Delay(1000);
-            }
+                else if (await App.EvaluateAsync("!!document.querySelector('footer img[src$=\"formEditor_formview.svg\"]')") == "true")
+                {
+                    await App.ClickAsync("footer img[src$=\"formEditor_formview.svg\"]");
+                }
+                return await App.EvaluateAsync("!!document.querySelector('.page svg svg')") == "true";
+            }, "the new form's first page", 60);
         }
 
         /// <summary>Hands a link in the app's scheme to the device, as Android delivers it to the app's activity.</summary>

@@ -127,12 +127,15 @@ namespace Client.Core.BusinessLayer
         }
 
         /// <summary>
-        /// Downloads the page files that are missing and records whether all are now present.
+        /// Downloads the page files that are missing and records whether all are now present. The
+        /// files are listed before the template is marked downloaded: a form page drawn once it is
+        /// marked finds its background among them.
         /// </summary>
         public async Task LoadTemplateFiles(TemplateViewModel template)
         {
-            template.AllFilesExist = await Services.Get<FileManager>().LoadTemplateFiles(template);
+            var allFilesExist = await Services.Get<FileManager>().LoadTemplateFiles(template);
             template.FileIdsToFiles = GetFilesForTemplate(template);
+            template.AllFilesExist = allFilesExist;
             Database.SetTemplateFilesDownloaded(template.Id.ToString(), template.AllFilesExist);
         }
 

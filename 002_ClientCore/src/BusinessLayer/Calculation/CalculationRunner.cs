@@ -191,6 +191,12 @@ namespace Client.Core.BusinessLayer.Calculation
                 calculationResult.Calculations.AddRange(this.ClearSignatures(this.GetCalcName(target, column, row)));
             }
 
+            // A formula that fails is logged; the others of the run keep their results.
+            foreach (FormulaError error in calculationResult.FormulaErrors)
+            {
+                Logger.LogFormError(this.Form.Id, $"RunFormulaList {error.PropertyName} {error.Formula}", error.ErrorMessage);
+            }
+
             if (target is FieldValueViewModel)
             {
                 // This runs after the calculations and before UpdateValues, but the location is

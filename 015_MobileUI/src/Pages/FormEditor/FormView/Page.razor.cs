@@ -207,20 +207,24 @@ namespace Mobile.UI.Pages.FormEditor.FormView
         protected override async Task OnInitializedAsync()
         {
             pageView = formManager.CurrentForm.DocumentView.Pages.FirstOrDefault(x => x.Page.Id == PageViewId);
+            // The background is read from the template's files as they are now: the page view
+            // keeps the file listed when the form was built, before a download that was still
+            // running when the form started.
+            var location = pageView.Page.BackgroundImageFile.Location;
 
             // The cache is shared by all pages and keyed by image location. A page reopened, or
             // two pages with the same background, load the image only once.
-            if (FormView.CachedPageBackgroundUrls.ContainsKey(pageView.BackgroundImageFile.Location))
+            if (FormView.CachedPageBackgroundUrls.ContainsKey(location))
             {
-                backgroundImageUrl = FormView.CachedPageBackgroundUrls[pageView.BackgroundImageFile.Location];
+                backgroundImageUrl = FormView.CachedPageBackgroundUrls[location];
             }
             else
             {
                 // Until this await completes, backgroundImageUrl stays null and the img element is
                 // skipped. The render after initialization adds it.
-                backgroundImageUrl = await Components.StreamedImageHelper.LoadImageIntoMemory(pageView.BackgroundImageFile.Location, JS);
+                backgroundImageUrl = await Components.StreamedImageHelper.LoadImageIntoMemory(location, JS);
                 // TryAdd does not throw if another page cached the same location during the await.
-                FormView.CachedPageBackgroundUrls.TryAdd(pageView.BackgroundImageFile.Location, backgroundImageUrl);
+                FormView.CachedPageBackgroundUrls.TryAdd(location, backgroundImageUrl);
             }
         }
 
