@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Client.Core.Authentication;
 using Client.Core.ServiceAccessLayer;
 using Newtonsoft.Json;
@@ -17,7 +18,7 @@ namespace MiroLor
     const string passwordKey = "password";
     const string authTokenKey = "authtoken";
 
-    protected override void StoreCredentialsOnPlatform(Credential credentials)
+    protected override Task StoreCredentialsOnPlatform(Credential credentials)
     {
       if (credentials != null)
       {
@@ -33,9 +34,10 @@ namespace MiroLor
 
 
       }
+      return Task.CompletedTask;
     }
 
-    protected override Credential RetrieveCredentialsFromPlatform()
+    protected override Task<Credential> RetrieveCredentialsFromPlatform()
     {
       var userName = sharedPref.GetString(usernameKey, null);
       string authTokenString = sharedPref.GetString(authTokenKey, null);
@@ -43,20 +45,21 @@ namespace MiroLor
       // Both the name and the token must be present, otherwise the user counts as signed out.
       if (string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(authTokenString))
       {
-        return null;
+        return Task.FromResult<Credential>(null);
       }
 
       // The stored name is only checked here; the returned credential is built from the token
       // alone.
-      return Credential.CreateCredential(JsonConvert.DeserializeObject<OAuthToken>(authTokenString));
+      return Task.FromResult(Credential.CreateCredential(JsonConvert.DeserializeObject<OAuthToken>(authTokenString)));
     }
 
-    protected override void ClearCredentialsOnPlatform()
+    protected override Task ClearCredentialsOnPlatform()
     {
       SetLocalStorageValue(usernameKey, null);
       // Also clears the password key, although nothing here writes it.
       SetLocalStorageValue(passwordKey, null);
       SetLocalStorageValue(authTokenKey, null);
+      return Task.CompletedTask;
     }
 
     public override string GetBasicAuthCredentialUserNameFromPlatform()

@@ -77,7 +77,7 @@ namespace MiroLor
 
     public override Client.Core.ServiceAccessLayer.Platform Platform
     {
-      get { return Client.Core.ServiceAccessLayer.Platform.Droid; }
+      get { return Client.Core.ServiceAccessLayer.Platform.Android; }
     }
 
     public override string GetModel()
@@ -106,7 +106,7 @@ namespace MiroLor
       {
         return DeviceType.Tablet;
       }
-      return  DeviceType.Mobile;
+      return  DeviceType.Phone;
     }
 
     public override string GetAppVersion()
@@ -278,6 +278,11 @@ namespace MiroLor
 
     public override void CheckShouldUpgrade()
     {
+    }
+
+    public override Task<bool> HasCamera()
+    {
+      return Task.FromResult(context.PackageManager.HasSystemFeature(PackageManager.FeatureCameraAny));
     }
 
     public override void ShowOverlayWaitingIndicator()

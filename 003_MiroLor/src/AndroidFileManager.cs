@@ -16,13 +16,13 @@ using MiroLor.UI.Helpers;
 using MiroLor.UI.Tools;
 using Java.Interop;
 using Mobile.Common.Helpers;
-using Mobile.Common.Interfaces.DrabeRiaSDK;
 using PlatformShared;
 using Color = Xamarin.Forms.Color;
 using Environment = System.Environment;
 using File = Java.IO.File;
 using Uri = Android.Net.Uri;
 using Path = System.IO.Path;
+using Stream = System.IO.Stream;
 using StandardStorage;
 using FileAccess = StandardStorage.FileAccess;
 
@@ -84,7 +84,7 @@ namespace MiroLor
         /// </summary>
         /// <returns>The thumbnail uri.</returns>
         /// <param name="fileName">File name.</param>
-        public async Task<Uri> GetUri(string fileName, GfDirectory dir = GfDirectory.databaseDirectory)
+        public async Task<Uri> GetUri(string fileName, GfDirectory dir = GfDirectory.Files)
         {
             // The cache is keyed by file name only, so a second call with the same name but
             // another directory returns the first URI. Entries are never removed, and the
@@ -105,7 +105,7 @@ namespace MiroLor
         /// must lie inside the image or CreateBitmap throws. The result always goes to the database
         /// directory, whatever dir is passed.
         /// </summary>
-        public override async Task<string> GetImageClipping(string imageLocation, int x, int y, int w, int h, string saveName, GfDirectory dir = GfDirectory.databaseDirectory)
+        public override async Task<string> GetImageClipping(string imageLocation, int x, int y, int w, int h, string saveName, GfDirectory dir = GfDirectory.Files)
         {
 
             BitmapFactory.Options opt = new BitmapFactory.Options();
@@ -124,7 +124,7 @@ namespace MiroLor
 
             // The source bitmaps are freed only after the save, and only on success. An exception
             // before this point leaves them for the garbage collector.
-            string result = await SaveLocalFile(blob, saveName, GfDirectory.databaseDirectory);
+            string result = await SaveLocalFile(blob, saveName, GfDirectory.Files);
             if (!image.IsRecycled)
                 image.Recycle();
             image.Dispose();
@@ -140,7 +140,7 @@ namespace MiroLor
         /// and width are added only when the file decodes as an image, so non-image files get a
         /// "size" entry alone.
         /// </summary>
-        public override async Task<Dictionary<string, string>> GetFileMetadata(string path)
+        public override async Task<Dictionary<string, string>> GetFileMetadata(string path, string fileName = "")
         {
             // get image metadata
             Dictionary<string, string> metadata = new Dictionary<string, string>();
@@ -224,7 +224,7 @@ namespace MiroLor
         /// <param name="maxWidth">Max width.</param>
         /// <param name="maxHeight">Max height.</param>
         /// <param name="dateStampOptions"></param>
-        public override async Task<string> ResizeAndSaveImage(FileFromPicker image, float maxWidth, float maxHeight, DateStampOptions dateStampOptions)
+        public override async Task<string> ResizeAndSaveImage(FileFromPicker image, float maxWidth, float maxHeight, DateStampOptions dateStampOptions, bool imageFromCamera)
         {
             // A full collection is forced before decoding a large photo, to lower the chance of an
             // OutOfMemoryError.
@@ -240,7 +240,7 @@ namespace MiroLor
                     Paint paint = new Paint
                     {
                         TextSize             = dateStampOptions.FontSize,
-                        Color                = dateStampOptions.ForegroundColor.HexStringToColor(),
+                        Color                = ColorHelper.HexStringToColor(dateStampOptions.ForegroundColor),
                     };
                     paint.SetStyle(Paint.Style.Fill);
                     paint.SetTypeface(Typeface.Create(dateStampOptions.FontName, TypefaceStyle.Normal));
@@ -437,7 +437,7 @@ namespace MiroLor
                 try
                 {
                     var folderPath = await GetDirectoryPath(dir);
-                    var cacheFolderPath = await GetDirectoryPath(GfDirectory.cacheDirectory);
+                    var cacheFolderPath = await GetDirectoryPath(GfDirectory.Temp);
                     // The zip is written into the cache directory under zipPath.
                     // CreateFromDirectory throws if that file already exists, and here that shows
                     // up as false.
@@ -540,7 +540,7 @@ namespace MiroLor
         /// PNG is written at 100 (lossless); anything else is re-encoded as JPEG at the configured
         /// quality.
         /// </summary>
-        public override Stream GetBitmapStream(string path, FileExtension fileExtension)
+        public override async Task<Stream> GetBitmapStream(string path, FileExtension fileExtension)
         {
             using (var bitmap = BitmapFactory.DecodeFile(path))
             {
@@ -563,7 +563,7 @@ namespace MiroLor
         {
             // Only JPEGs are tagged, because ExifInterface can write attributes only to those.
             var extension = GetFileExtension(path);
-            if (extension == FileExtension.Jpg)
+            if (extension == FileExtension.Jpeg)
             {
                 var currentLocation = new ExifInterface(path);
                 var lattitude = currentLocation.GetAttribute(ExifInterface.TagGpsLatitude);

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Android.OS;
 using Client.Core.Helpers;
 using GFLocation = Client.Core.ServiceAccessLayer.Location;
-using GFPermission = Client.Core.ServiceAccessLayer.Permissions;
 using MiroLor.Common;
 using Location = Android.Locations.Location;
 

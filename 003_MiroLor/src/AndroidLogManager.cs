@@ -20,16 +20,16 @@ namespace MiroLor
             get { return username; }
             // Setting the user also updates the Raygun user, so later crash reports carry the
             // user's name.
-            set { username = value; RaygunClient.Current.User = value; }
+            protected set { username = value; RaygunClient.Current.User = value; }
         }
 
         public override void LogToDeviceConsole(string message, LogLevel logLevel = LogLevel.Error)
         {
             switch (logLevel)
             {
-                // Fatal has no matching logcat level, so it is logged as Error. Levels not listed
+                // Critical has no matching logcat level, so it is logged as Error. Levels not listed
                 // here are dropped.
-                case LogLevel.Fatal:
+                case LogLevel.Critical:
                     Android.Util.Log.Error("draberia", message);
                     break;
                 case LogLevel.Error:
@@ -38,10 +38,10 @@ namespace MiroLor
                 case LogLevel.Warning:
                     Android.Util.Log.Warn("draberia", message);
                     break;
-                case LogLevel.Performance:
+                case LogLevel.Info:
                     Android.Util.Log.Info("draberia", message);
                     break;
-                case LogLevel.Analytics:
+                case LogLevel.Debug:
                     Android.Util.Log.Debug("draberia", message);
                     break;
             }

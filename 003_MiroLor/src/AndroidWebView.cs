@@ -36,7 +36,7 @@ namespace MiroLor
 			// Only a WebViewActivity in front is closed; otherwise nothing happens.
 			if (_currentActivity != null && _currentActivity is UI.Activities.WebViewActivity)
 			{
-				_currentActivity.SetResult(Result.Canceled);
+				_currentActivity.SetResult(Android.App.Result.Canceled);
 				_currentActivity.Finish();
 				_currentActivity = null;
 			}

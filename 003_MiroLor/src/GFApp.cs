@@ -17,13 +17,13 @@ using Android.Gms.Common;
 using FileManager = Client.Core.ServiceAccessLayer.FileManager;
 using CoreImpl = MiroLor.CoreImpl;
 using UI = MiroLor.UI;
-using DrabeRiaLib.Android.Core;
 using MiroLor.Common.Managers;
 using StandardStorage;
 using Android.Webkit;
 using Mindscape.Raygun4Net;
 using Client.Core.ServiceAccessLayer.SSO;
 using Mobile.Core;
+using Microsoft.Extensions.Configuration;
 
 namespace MiroLor
 {
@@ -169,25 +169,30 @@ namespace MiroLor
 				Logger.Log(Client.Core.ServiceAccessLayer.LogLevel.Debug, "begin servicemanager start");
 				FileManager = new AndroidFileManager();
 				CredentialStore = new AndroidCredentialStore();
-				LogManager = new AndroidLogManager();
+				Logger.LogManager = LogManager = new AndroidLogManager();
 				ConnectionManager = new ConnectionManager(this);
 				OfflineTransferManager = new CoreImpl.OfflineTransferManagerBaseImpl();
 				DeviceManager = new AndroidDeviceManager(this);
 				JargonManager.Instance = new JargonManager(Java.Util.Locale.Default.ToString());
+				// The server's addresses come from the embedded settings, which ServiceManager's
+				// EnvironmentInfoManager reads, so AppStartup is set up first.
+				AppStartup.Initialize(new ConfigurationBuilder().AddJsonStream(typeof(GFApp).Assembly.GetManifestResourceStream("MiroLor.appsettings.json")).Build());
 				// Posted actions are marshalled through UIHandler onto the main thread.
 				ServiceManager = new ServiceManager(FileManager, DeviceManager, GetLocationManager(), (Action action) =>
 				                                    {
 					UIHandler.Post(action);
-				}, CredentialStore, ConnectionManager, OfflineTransferManager, LogManager);
+				}, CredentialStore, ConnectionManager, LogManager);
+				Services.Set<Client.Core.ServiceAccessLayer.OfflineTransfer.OfflineTransferManagerBase>(OfflineTransferManager);
 
-				AppStartup.Initialize(null);
+				await GFApp.ServiceManager.Initialize();
 				await AppStartup.InitializeServices();
 				// The service manager starts only after AppStartup has set up services, because
 				// SyncManager is resolved from Services just below.
 				await GFApp.ServiceManager.Start();
 
 				// When no credentials are stored, a placeholder name is logged instead of null.
-				Logger.LogManager.Username = this.CredentialStore.Credentials != null ? this.CredentialStore.Credentials.Username : "loggedin user with null name";
+				var credentials = await this.CredentialStore.GetCredentials();
+				Logger.LogManager.SetMetaInfo(Logger.LogManager.UserId, credentials != null ? credentials.Username : "loggedin user with null name", Logger.LogManager.ClientId, null);
 
 				if (this.CredentialStore.IsLoggedIn ) { 
 					Log.Debug("GFAPP", "restart ServiceManager before startsync");

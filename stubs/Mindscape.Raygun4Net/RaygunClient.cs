@@ -27,6 +27,21 @@ namespace Mindscape.Raygun4Net
 
         public string ApiKey { get; }
 
+        /// <summary>
+        /// The client that Attach made for the app.
+        /// </summary>
+        public static RaygunClient Current { get; private set; }
+
+        /// <summary>
+        /// Makes the app's client; no crash handler is hooked, as nothing is sent.
+        /// </summary>
+        public static void Attach(string apiKey)
+        {
+            Current = new RaygunClient(apiKey);
+        }
+
+        public string User { get; set; }
+
         public RaygunIdentifierMessage UserInfo { get; set; }
 
         public string ApplicationVersion { get; set; }

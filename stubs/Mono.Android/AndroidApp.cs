@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 namespace Android.Runtime
@@ -16,31 +17,109 @@ namespace Android.Util
 {
     public static class Log
     {
-        public static int Debug(string tag, string msg)
+        /// <summary>The device's log (logcat) is this process's standard error.</summary>
+        private static int Write(string level, string tag, string msg)
         {
-            System.Diagnostics.Debug.WriteLine($"{tag}: {msg}");
+            Console.Error.WriteLine($"{level}/{tag}: {msg}");
             return 0;
         }
+
+        public static int Debug(string tag, string msg) => Write("D", tag, msg);
+
+        public static int Info(string tag, string msg) => Write("I", tag, msg);
+
+        public static int Warn(string tag, string msg) => Write("W", tag, msg);
+
+        public static int Error(string tag, string msg) => Write("E", tag, msg);
     }
 }
 
 namespace Android.Database
 {
-    /// <summary>Rows returned by a content query; nothing here queries one.</summary>
+    /// <summary>Rows returned by a content query.</summary>
     public interface ICursor : IDisposable
     {
+        int Count { get; }
+
+        bool MoveToFirst();
+
+        bool MoveToNext();
+
+        int GetColumnIndex(string columnName);
+
+        string GetString(int columnIndex);
+
+        long GetLong(int columnIndex);
+
+        void Close();
+    }
+
+    /// <summary>Rows held in memory, each a value per column.</summary>
+    public class MatrixCursor : Java.Lang.Object, ICursor
+    {
+        private readonly string[] columns;
+        private readonly List<object[]> rows = new List<object[]>();
+        private int position = -1;
+
+        public MatrixCursor(string[] columnNames)
+        {
+            columns = columnNames;
+        }
+
+        public void AddRow(object[] columnValues) => rows.Add(columnValues);
+
+        public int Count => rows.Count;
+
+        public bool MoveToFirst() => (position = 0) < rows.Count;
+
+        public bool MoveToNext() => ++position < rows.Count;
+
+        public int GetColumnIndex(string columnName) => Array.IndexOf(columns, columnName);
+
+        public string GetString(int columnIndex) => rows[position][columnIndex]?.ToString();
+
+        public long GetLong(int columnIndex) => Convert.ToInt64(rows[position][columnIndex]);
+
+        public void Close() => rows.Clear();
     }
 }
 
 namespace Android.Provider
 {
-    /// <summary>Android system settings; only imported (using static) by the callers.</summary>
+    public interface IOpenableColumns
+    {
+        const string DisplayName = "_display_name";
+        const string Size = "_size";
+    }
+
     public sealed class Settings
     {
+        public static class Secure
+        {
+            public const string AndroidId = "android_id";
+
+            /// <summary>The stand-in device's id: made once and kept with the device's data.</summary>
+            public static string GetString(Android.Content.ContentResolver resolver, string name)
+            {
+                if (name != AndroidId)
+                    return null;
+                var preferences = Android.App.Application.Context.GetSharedPreferences("android_secure", Android.Content.FileCreationMode.Private);
+                string id = preferences.GetString(name, null);
+                if (id == null)
+                {
+                    id = Guid.NewGuid().ToString("N").Substring(0, 16);
+                    preferences.Edit().PutString(name, id).Commit();
+                }
+                return id;
+            }
+        }
     }
 
     public static class MediaStore
     {
+        public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
+        public const string ExtraOutput = "output";
+
         public static class MediaColumns
         {
             public const string IsPending = "is_pending";
@@ -94,10 +173,6 @@ namespace Android.OS
             System.Diagnostics.Process.GetProcessById(pid).Kill();
         }
     }
-
-    public class Bundle : Java.Lang.Object
-    {
-    }
 }
 
 namespace Android.Net
@@ -113,6 +188,29 @@ namespace Android.Net
 
         public static Uri Parse(string uriString) => new Uri(uriString);
 
+        private System.Uri Parsed => System.Uri.TryCreate(uriString, UriKind.Absolute, out var parsed) ? parsed : null;
+
+        public string Scheme => Parsed?.Scheme;
+
+        public string Host => Parsed?.Host;
+
+        /// <summary>The decoded path, as Android's getPath gives it.</summary>
+        public string Path => Parsed == null ? uriString : System.Uri.UnescapeDataString(Parsed.AbsolutePath);
+
+        public string LastPathSegment => Path?.Split('/', StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
+
+        public string GetQueryParameter(string key)
+        {
+            var query = Parsed?.Query.TrimStart('?') ?? "";
+            foreach (var pair in query.Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                var parts = pair.Split('=', 2);
+                if (System.Uri.UnescapeDataString(parts[0]) == key)
+                    return parts.Length > 1 ? System.Uri.UnescapeDataString(parts[1].Replace('+', ' ')) : "";
+            }
+            return null;
+        }
+
         public static Uri FromFile(Java.IO.File file) => new Uri(new System.Uri(file.AbsolutePath).AbsoluteUri);
 
         public override string ToString() => uriString;
@@ -125,8 +223,14 @@ namespace Android.Net
 
     public class ConnectivityManager : Java.Lang.Object
     {
-        /// <summary>This machine's network counts as connected while any interface is up.</summary>
-        public NetworkInfo ActiveNetworkInfo => new NetworkInfo { IsConnected = System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable() };
+        /// <summary>
+        /// The stand-in device is connected while any of this machine's interfaces is up; the
+        /// loopback one counts, as the app's server stand-in is reached through it.
+        /// </summary>
+        internal static bool AnyNetworkUp => System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
+            .Any(n => n.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up);
+
+        public NetworkInfo ActiveNetworkInfo => new NetworkInfo { IsConnected = AnyNetworkUp };
     }
 }
 
@@ -135,17 +239,68 @@ namespace Android.Net.Wifi
     public class WifiInfo : Java.Lang.Object
     {
         public string SSID { get; set; } = "<unknown ssid>";
+
+        /// <summary>-1 while the device is on no network, as Android answers.</summary>
+        public int NetworkId => Android.Net.ConnectivityManager.AnyNetworkUp ? 1 : -1;
+
+        /// <summary>The device's IPv4 address as Android gives it (little-endian), 0 when it has none.</summary>
+        public int IpAddress
+        {
+            get
+            {
+                var address = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
+                    .Where(n => n.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up && n.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Loopback)
+                    .SelectMany(n => n.GetIPProperties().UnicastAddresses)
+                    .Select(a => a.Address)
+                    .FirstOrDefault(a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork);
+                return address == null ? 0 : BitConverter.ToInt32(address.GetAddressBytes(), 0);
+            }
+        }
     }
 
     public class WifiManager : Java.Lang.Object
     {
         public WifiInfo ConnectionInfo { get; } = new WifiInfo();
+
+        /// <summary>The stand-in device's network counts as Wi-Fi.</summary>
+        public bool IsWifiEnabled => Android.Net.ConnectivityManager.AnyNetworkUp;
+
+        public MulticastLock CreateMulticastLock(string tag) => new MulticastLock(tag);
+
+        /// <summary>Lets multicast packets through while held; counted as Android counts it.</summary>
+        public class MulticastLock : Java.Lang.Object
+        {
+            private int count;
+            private bool referenceCounted = true;
+
+            internal MulticastLock(string tag)
+            {
+                Tag = tag;
+            }
+
+            public string Tag { get; }
+
+            public bool IsHeld => count > 0;
+
+            public void SetReferenceCounted(bool refCounted) => referenceCounted = refCounted;
+
+            public void Acquire() => count = referenceCounted ? count + 1 : 1;
+
+            public void Release()
+            {
+                if (count == 0)
+                    throw new Java.Lang.UnsupportedOperationException("MulticastLock under-locked " + Tag);
+                count = referenceCounted ? count - 1 : 0;
+            }
+        }
     }
 }
 
 namespace Android.Content.PM
 {
     public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+
+    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, Sensor = 4, Locked = 14 }
 
     [Flags]
     public enum ConfigChanges
@@ -167,6 +322,8 @@ namespace Android.Content.PM
 
     public class ActivityInfo : Java.Lang.Object
     {
+        public string Name { get; set; }
+
         public string PackageName { get; set; }
 
         public bool IsEnabled { get; set; }
@@ -175,11 +332,18 @@ namespace Android.Content.PM
     public class ResolveInfo : Java.Lang.Object
     {
         public ActivityInfo ActivityInfo { get; set; }
+
+        public string Label { get; set; }
+
+        public string LoadLabel(PackageManager pm) => Label ?? ActivityInfo?.Name;
+
+        public Android.Graphics.Drawables.Drawable LoadIcon(PackageManager pm) => null;
     }
 
     public class PackageManager : Java.Lang.Object
     {
         public const string FeatureMicrophone = "android.hardware.microphone";
+        public const string FeatureCameraAny = "android.hardware.camera.any";
 
         /// <summary>Hardware this stand-in device declares; none unless the host adds some.</summary>
         public static HashSet<string> SystemFeatures { get; } = new HashSet<string>();
@@ -202,19 +366,30 @@ namespace Android.Content.PM
 namespace Android.Content
 {
     [Flags]
-    public enum ActivityFlags { GrantReadUriPermission = 0x1, ClearTop = 0x4000000, NewTask = 0x10000000 }
+    public enum ActivityFlags
+    {
+        GrantReadUriPermission = 0x1, GrantWriteUriPermission = 0x2, GrantPersistableUriPermission = 0x40, GrantPrefixUriPermission = 0x80,
+        NoHistory = 0x40000000, SingleTop = 0x20000000, ClearTop = 0x4000000, NewTask = 0x10000000, ClearTask = 0x8000
+    }
 
     public class Intent : Java.Lang.Object
     {
         public const string ActionView = "android.intent.action.VIEW";
+        public const string ActionMain = "android.intent.action.MAIN";
+        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
+        public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ActionMediaScannerScanFile = "android.intent.action.MEDIA_SCANNER_SCAN_FILE";
         public const string ExtraStream = "android.intent.extra.STREAM";
         public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
+        public const string ExtraText = "android.intent.extra.TEXT";
+        public const string ExtraSubject = "android.intent.extra.SUBJECT";
+
+        private readonly HashSet<string> categories = new HashSet<string>();
 
         public Intent() { }
 
@@ -228,6 +403,25 @@ namespace Android.Content
             Data = uri;
         }
 
+        /// <summary>An explicit intent for an activity (or service) class of the app.</summary>
+        public Intent(Context packageContext, Type type)
+        {
+            ComponentType = type;
+        }
+
+        public Intent(Intent source)
+        {
+            Action = source.Action;
+            Data = source.Data;
+            Type = source.Type;
+            Package = source.Package;
+            Flags = source.Flags;
+            ComponentType = source.ComponentType;
+            Component = source.Component;
+            Extras.PutAll(source.Extras);
+            categories.UnionWith(source.categories);
+        }
+
         public string Action { get; private set; }
 
         public Android.Net.Uri Data { get; private set; }
@@ -238,7 +432,16 @@ namespace Android.Content
 
         public ActivityFlags Flags { get; private set; }
 
-        public Dictionary<string, object> Extras { get; } = new Dictionary<string, object>();
+        /// <summary>The class an explicit intent names.</summary>
+        internal Type ComponentType { get; private set; }
+
+        public ComponentName Component { get; private set; }
+
+        public ICollection<string> Categories => categories;
+
+        public Intent Selector { get; private set; }
+
+        public Android.OS.Bundle Extras { get; } = new Android.OS.Bundle();
 
         public Intent SetAction(string action) { Action = action; return this; }
 
@@ -250,22 +453,93 @@ namespace Android.Content
 
         public Intent SetPackage(string packageName) { Package = packageName; return this; }
 
+        public Intent SetComponent(ComponentName component) { Component = component; return this; }
+
+        public Intent SetClass(Context packageContext, Type type) { ComponentType = type; return this; }
+
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
 
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
 
-        public Intent PutExtra(string name, Java.Lang.Object value) { Extras[name] = value; return this; }
+        public void RemoveFlags(ActivityFlags flags) => Flags &= ~flags;
 
-        public Intent PutExtra(string name, string value) { Extras[name] = value; return this; }
+        public Intent AddCategory(string category) { categories.Add(category); return this; }
+
+        public void SetSelector(Intent selector) => Selector = selector;
+
+        public bool HasExtra(string name) => Extras.ContainsKey(name);
+
+        public Intent PutExtra(string name, Java.Lang.Object value) { Extras.Put(name, value); return this; }
+
+        public Intent PutExtra(string name, Android.OS.IParcelable value) { Extras.Put(name, value); return this; }
+
+        public Intent PutExtra(string name, string value) { Extras.PutString(name, value); return this; }
+
+        public Intent PutExtra(string name, string[] value) { Extras.Put(name, value); return this; }
+
+        public Intent PutExtra(string name, int value) { Extras.PutInt(name, value); return this; }
+
+        public Intent PutExtra(string name, long value) { Extras.PutLong(name, value); return this; }
+
+        public Intent PutExtra(string name, bool value) { Extras.PutBoolean(name, value); return this; }
+
+        public Intent PutExtra(string name, float value) { Extras.PutFloat(name, value); return this; }
+
+        public Intent PutExtra(string name, double value) { Extras.PutDouble(name, value); return this; }
+
+        public Intent PutExtra(string name, Android.OS.Bundle value) { Extras.PutBundle(name, value); return this; }
+
+        public Intent PutExtras(Android.OS.Bundle extras) { Extras.PutAll(extras); return this; }
+
+        public string GetStringExtra(string name) => Extras.GetString(name);
+
+        public int GetIntExtra(string name, int defaultValue) => Extras.GetInt(name, defaultValue);
+
+        public long GetLongExtra(string name, long defaultValue) => Extras.GetLong(name, defaultValue);
+
+        public bool GetBooleanExtra(string name, bool defaultValue) => Extras.GetBoolean(name, defaultValue);
+
+        public float GetFloatExtra(string name, float defaultValue) => Extras.ContainsKey(name) ? Extras.GetFloat(name) : defaultValue;
+
+        public double GetDoubleExtra(string name, double defaultValue) => Extras.ContainsKey(name) ? Extras.GetDouble(name) : defaultValue;
+
+        public Android.OS.Bundle GetBundleExtra(string name) => Extras.GetBundle(name);
 
         public static Intent CreateChooser(Intent target, string title)
         {
             var chooser = new Intent(ActionChooser);
-            chooser.Extras[ExtraIntent] = target;
-            chooser.Extras[ExtraTitle] = title;
+            chooser.PutExtra(ExtraIntent, target);
+            chooser.PutExtra(ExtraTitle, title);
             return chooser;
         }
+
+        /// <summary>Reads an intent: URI (intent://…#Intent;scheme=…;end) into its data URI, or a plain URI as a VIEW intent.</summary>
+        public static Intent ParseUri(string uri, IntentUriType flags)
+        {
+            int fragment = uri.IndexOf("#Intent;", StringComparison.Ordinal);
+            if (!uri.StartsWith("intent:", StringComparison.Ordinal) || fragment < 0)
+                return new Intent(ActionView, Android.Net.Uri.Parse(uri));
+            var intent = new Intent(ActionView);
+            string scheme = null;
+            foreach (var part in uri.Substring(fragment + 8).Split(';'))
+            {
+                int eq = part.IndexOf('=');
+                if (eq < 0)
+                    continue;
+                string key = part.Substring(0, eq), value = System.Uri.UnescapeDataString(part.Substring(eq + 1));
+                if (key == "scheme") scheme = value;
+                else if (key == "package") intent.Package = value;
+                else if (key == "action") intent.Action = value;
+                else if (key.StartsWith("S.", StringComparison.Ordinal)) intent.PutExtra(key.Substring(2), value);
+            }
+            string rest = uri.Substring(uri.IndexOf(':') + 1, fragment - uri.IndexOf(':') - 1);
+            intent.Data = Android.Net.Uri.Parse((scheme ?? "http") + ":" + rest);
+            return intent;
+        }
     }
+
+    [Flags]
+    public enum IntentUriType { None = 0, Scheme = 1, AndroidAppScheme = 2 }
 
     public class ContentValues : Java.Lang.Object
     {
@@ -308,9 +582,43 @@ namespace Android.Content
         {
             return files.ContainsKey(uri.ToString()) ? 1 : 0;
         }
+
+        /// <summary>The file a URI stands for: a row inserted here, a file: URI or a file provider's content URI.</summary>
+        private string PathOf(Android.Net.Uri uri)
+        {
+            if (files.TryGetValue(uri.ToString(), out var path))
+                return path;
+            if (uri.Scheme == "file")
+                return uri.Path;
+            const string root = "/root/";
+            if (uri.Scheme == "content" && uri.Path.StartsWith(root, StringComparison.Ordinal))
+                return uri.Path.Substring(root.Length - 1);
+            throw new FileNotFoundException("No content provider: " + uri);
+        }
+
+        public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(PathOf(uri));
+
+        /// <summary>A file's row: its path (_data), display name and size, for the columns asked.</summary>
+        public Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
+        {
+            string path = PathOf(uri);
+            var columns = projection ?? new[] { "_data", Android.Provider.IOpenableColumns.DisplayName, Android.Provider.IOpenableColumns.Size };
+            var cursor = new Android.Database.MatrixCursor(columns);
+            if (File.Exists(path))
+            {
+                cursor.AddRow(columns.Select(c => c switch
+                {
+                    "_data" => path,
+                    Android.Provider.IOpenableColumns.DisplayName => (object)Path.GetFileName(path),
+                    Android.Provider.IOpenableColumns.Size => new FileInfo(path).Length,
+                    _ => null
+                }).ToArray());
+            }
+            return cursor;
+        }
     }
 
-    public class Context : Java.Lang.Object
+    public partial class Context : Java.Lang.Object
     {
         public const string InputMethodService = "input_method";
         public const string ConnectivityService = "connectivity";
@@ -353,6 +661,11 @@ namespace Android.Content
                         InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
                         ConnectivityService => new Android.Net.ConnectivityManager(),
                         WifiService => new Android.Net.Wifi.WifiManager(),
+                        RestrictionsService => new RestrictionsManager(),
+                        VibratorService => new Android.OS.Vibrator(),
+                        LocationService => new Android.Locations.LocationManager(),
+                        WindowService => new Android.Views.WindowManager(),
+                        LayoutInflaterService => new Android.Views.LayoutInflater(this),
                         _ => null
                     };
                     services[name] = service;
@@ -364,6 +677,8 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent)
         {
             ActivityStarted?.Invoke(this, intent);
+            if (Android.App.HostRuntime.MainThread != null)
+                Android.App.HostRuntime.StartActivity(this, intent);
         }
 
         public virtual void SendBroadcast(Intent intent)
@@ -382,6 +697,8 @@ namespace Android.Content
         public int Which { get; }
     }
 
+    public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
+
     public interface IDialogInterface
     {
         void Dismiss();
@@ -399,7 +716,12 @@ namespace Android.App
     public sealed class ActivityAttribute : Attribute
     {
         public string Theme { get; set; }
+        public string Label { get; set; }
         public bool MainLauncher { get; set; }
+        public bool NoHistory { get; set; }
+        public bool Exported { get; set; }
+        public Android.Views.SoftInput WindowSoftInputMode { get; set; }
+        public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
         public Android.Content.PM.LaunchMode LaunchMode { get; set; }
         public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
     }
@@ -422,7 +744,7 @@ namespace Android.App
     {
     }
 
-    public class Application : Android.Content.Context
+    public partial class Application : Android.Content.Context
     {
         private static Android.Content.Context context;
 
@@ -439,7 +761,7 @@ namespace Android.App
         public override Android.Content.Context ApplicationContext => this;
     }
 
-    public class Activity : Android.Content.Context
+    public partial class Activity : Android.Content.Context
     {
         public Android.Views.Window Window { get; } = new Android.Views.Window();
 
@@ -458,8 +780,13 @@ namespace Android.App
             Finish();
         }
 
-        public void Finish() => IsFinishing = true;
+        public void Finish()
+        {
+            IsFinishing = true;
+            if (HostRuntime.MainThread != null)
+                HostRuntime.Finish(this);
+        }
 
-        public void FinishAffinity() => IsFinishing = true;
+        public void FinishAffinity() => Finish();
     }
 }

@@ -135,7 +135,7 @@ namespace AndroidX.Browser.CustomTabs
 
     public class CustomTabsIntent : Java.Lang.Object
     {
-        private CustomTabsIntent(Intent intent)
+        protected CustomTabsIntent(Intent intent)
         {
             Intent = intent;
         }
@@ -188,6 +188,15 @@ namespace Android.Content
 {
     public class ComponentName : Java.Lang.Object
     {
+        public ComponentName(string pkg, string cls)
+        {
+            PackageName = pkg;
+            ClassName = cls;
+        }
+
+        public string PackageName { get; }
+
+        public string ClassName { get; }
     }
 }
 

@@ -2514,6 +2514,14 @@ namespace Client.Core.BusinessLayer
             get { return Instance.GetValue("TRANSFER.STATE.WHOAREYOUSUCCESS"); }
         }
 
+        public static string TRANSFER_CONFIRMINCOMING
+        {
+            get
+            {
+                return Instance.GetValue("TRANSFER.CONFIRMINCOMING");
+            }
+        }
+
         public static string TRANSFER_CONFIRM
         {
             get
@@ -4034,6 +4042,71 @@ namespace Client.Core.BusinessLayer
         public static string TRANSFER_LOCAL
         {
             get { return Instance.GetValue("TRANSFER.LOCAL"); }
+        }
+
+        public static string TRANSFER_CONFIRMTITLE
+        {
+            get { return Instance.GetValue("TRANSFER.CONFIRMTITLE"); }
+        }
+
+        public static string TRANSFER_ADDUSERBYIP
+        {
+            get { return Instance.GetValue("TRANSFER.ADDUSERBYIP"); }
+        }
+
+        public static string TRANSFER_ENTERPEERIP
+        {
+            get { return Instance.GetValue("TRANSFER.ENTERPEERIP"); }
+        }
+
+        public static string TRANSFER_ENABLELOCALNETWORKTRANSFER
+        {
+            get { return Instance.GetValue("TRANSFER.ENABLELOCALNETWORKTRANSFER"); }
+        }
+
+        public static string TRANSFER_DISABLELOCALNETWORKTRANSFER
+        {
+            get { return Instance.GetValue("TRANSFER.DISABLELOCALNETWORKTRANSFER"); }
+        }
+
+        public static string TRANSFER_LOCALNETWORKTITLE
+        {
+            get { return Instance.GetValue("TRANSFER.LOCALNETWORKTITLE"); }
+        }
+
+        public static string TRANSFER_LOCALNETWORKDESCRIPTION
+        {
+            get { return Instance.GetValue("TRANSFER.LOCALNETWORKDESCRIPTION"); }
+        }
+
+        public static string TRANSFER_STATE_ENABLEFAIL_MESSAGE
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.ENABLEFAIL.MESSAGE"); }
+        }
+
+        public static string TRANSFER_STATE_DISABLEFAIL_MESSAGE
+        {
+            get { return Instance.GetValue("TRANSFER.STATE.DISABLEFAIL.MESSAGE"); }
+        }
+
+        public static string TRANSFER_NOUSERSFOUNDONNETWORK
+        {
+            get { return Instance.GetValue("TRANSFER.NOUSERSFOUNDONNETWORK"); }
+        }
+
+        public static string TRANSFER_DIAGNOSTICSTEPS
+        {
+            get { return Instance.GetValue("TRANSFER.DIAGNOSTICSTEPS"); }
+        }
+
+        public static string TRANSFER_DIAGNOSTICSTEP1
+        {
+            get { return Instance.GetValue("TRANSFER.DIAGNOSTICSTEP1"); }
+        }
+
+        public static string TRANSFER_DIAGNOSTICSTEP2
+        {
+            get { return Instance.GetValue("TRANSFER.DIAGNOSTICSTEP2"); }
         }
 
         public static string FORM_NOACTIVITYYET

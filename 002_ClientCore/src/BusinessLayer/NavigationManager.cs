@@ -62,6 +62,7 @@ namespace Client.Core.BusinessLayer
             TourGettingStarted,
             TourNewSignup,
             TourComplete,
+            DeviceTest,
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System.Threading;
 using System.Threading.Tasks;
 using Client.Core.ServiceAccessLayer;
 using Android.Content;
@@ -13,11 +14,9 @@ using Client.Core.ServiceAccessLayer.OfflineTransfer.Messages;
 using Client.Core.BusinessLayer;
 using System.IO.Compression;
 using Com.Draberia.Jmdns;
-using Client.Core.ViewModels.FormsLibrary;
 using Android.Util;
 using Android.App;
 using System;
-using PCLStorage;
 
 namespace MiroLor.CoreImpl
 {
@@ -32,10 +31,26 @@ namespace MiroLor.CoreImpl
         private WifiManager.MulticastLock multicastLock;
         private Helper helper;
 
+        /// <summary>
+        /// An incoming form is accepted or refused in OfflineTransferConfirmDialog; how a transfer
+        /// ended is shown as a toast.
+        /// </summary>
+        public OfflineTransferManagerBaseImpl() : base(ConfirmIncomingForm, state => Services.Get<NotificationManager>().ShowToast(null, state))
+        {
+        }
+
+        static async Task<bool> ConfirmIncomingForm(string formName, string senderName, CancellationToken cancelToken)
+        {
+            var dialog = OfflineTransferConfirmDialog.NewInstance(formName, senderName, cancelToken);
+            var answer = OfflineTransferConfirmDialog.OkOrCancel.Task;
+            Threads.InvokeToUIThread(() => dialog.Show(GFApp.CurrentActivity.FragmentManager, "OfflineTransferConfirmDialog"));
+            return await answer;
+        }
+
         protected async override Task<OfflineTransferManagerStates> StartDiscovery(DiscoveryInfo di, int port)
         {
             string serviceName = di.Id.ToString();
-            var returnState = OfflineTransferManagerStates.Discovering;
+            var returnState = OfflineTransferManagerStates.EnableSuccess;
 
             WifiManager wifi = (WifiManager)GFApp.Current.ApplicationContext.GetSystemService(Context.WifiService);
 
@@ -51,12 +66,12 @@ namespace MiroLor.CoreImpl
             var r = helper.Start("_draberia._tcp.local.", ServiceName, port, String.Format("'Id={0}", di.Id), new HelperListener() { Manager = this }, true, GFApp.Current.DeviceManager.GetIPAddress(), "DrabeRiaJmDNS");
             if (r == null)
             {
-                returnState = OfflineTransferManagerStates.Discovering;
+                returnState = OfflineTransferManagerStates.EnableSuccess;
             }
             else
             {
                 Logger.Log(LogLevel.Info, "Failed to startDiscovery " + r);
-                returnState = OfflineTransferManagerStates.DiscoveryFailed;
+                returnState = OfflineTransferManagerStates.EnableFail;
             }
 
             return await Task.FromResult(returnState);
@@ -86,7 +101,7 @@ namespace MiroLor.CoreImpl
 
         protected async override Task<OfflineTransferManagerStates> StopDiscovery()
         {
-            var rState = OfflineTransferManagerStates.Stopped;
+            var rState = OfflineTransferManagerStates.DisableSuccess;
 
             try
             {
@@ -103,14 +118,14 @@ namespace MiroLor.CoreImpl
                     // As with Start, a non-null result from Stop means failure.
                     if (helper.Stop() != null)
                     {
-                        rState = OfflineTransferManagerStates.StopFailed;
+                        rState = OfflineTransferManagerStates.DisableFail;
                     }
                 }
             }
             catch (System.Exception ex)
             {
                 Logger.LogException(ex);
-                rState = OfflineTransferManagerStates.StopFailed;
+                rState = OfflineTransferManagerStates.DisableFail;
             }
 
             return await Task.FromResult(rState);

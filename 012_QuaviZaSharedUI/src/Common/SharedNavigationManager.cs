@@ -19,8 +19,8 @@ namespace QuaviZa.SharedUI.Common
             switch (page)
             {
                 case Page.FileAttachments:
-                case Page.Transfer:
-                case Page.Test:
+                case Page.FormTransferXF:
+                case Page.TestPage:
                     return true;
             }
 
@@ -41,14 +41,14 @@ namespace QuaviZa.SharedUI.Common
                     GoToContentPageOnPlatform(new FileAttachmentsPage(parms.FieldValue), exitAnimation);
 
                     break;
-                case Page.Transfer:
+                case Page.FormTransferXF:
                     var formTransferParams = GetPageParameters(page) as FormTransferParams;
 
                     GoToContentPageOnPlatform(new TransferPage(formTransferParams.Form), exitAnimation);
 
                     break;
                 // Takes no parameters, so none are looked up.
-                case Page.Test:
+                case Page.TestPage:
                     GoToContentPageOnPlatform(new TestPage(), exitAnimation);
                     break;
             }

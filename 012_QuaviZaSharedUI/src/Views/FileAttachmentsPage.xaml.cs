@@ -12,6 +12,7 @@ using DrabeRia.Common.Contracts.Shared.Types;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
+using FileAttachment = DrabeRia.Common.PdfGenerator.Core.Utilities.FileAttachment;
 
 namespace QuaviZa.SharedUI.Views
 {
@@ -32,9 +33,9 @@ namespace QuaviZa.SharedUI.Views
             InitializeComponent();
             this.fieldValue = fieldValue;
 
-            // Add and Delete are offered only for ReadWrite fields. For any other state
+            // Add and Delete are offered only for Enabled fields. For any other state
             // NavigationBarButtons stays null and cells get no context actions.
-            if (fieldValue.FieldState == FieldStates.ReadWrite) {
+            if (fieldValue.FieldState == FieldStates.Enabled) {
                 NavigationBarButtons = new List<NavigationBarButton>() {
                     new NavigationBarButton() { Title = JargonManager.FILE_ATTACHMENTS_ADD_FILE, Handler = () => {
 
@@ -53,7 +54,7 @@ namespace QuaviZa.SharedUI.Views
 
             // The view is recorded as "Form View" only when the current form is in FormView. Every
             // other view type is reported as "List View".
-            TrackEvent(UserTrackingEvent.Attachment_FieldView, new Dictionary<string, object> {
+            TrackEvent(UserTrackingEvent.FileAttachmentFieldOpened, new Dictionary<string, object> {
                 {"view" , (Services.Get<FormManager>().CurrentForm.CurrentView == FormManager.FormViewType.FormView) ?"Form View" :"List View" },
                 {"templateId",fieldValue.ParentForm.TemplateId },
                 {"templateName",fieldValue.ParentForm.Template.Name },
@@ -69,7 +70,7 @@ namespace QuaviZa.SharedUI.Views
             // This calls the page's own OnBindingContextChanged, not the cell's. Cell-level
             // handling is done entirely by the code below.
             base.OnBindingContextChanged();
-            if (fieldValue.FieldState == FieldStates.ReadWrite) {
+            if (fieldValue.FieldState == FieldStates.Enabled) {
                 var viewCell = (ViewCell) sender;
                 var attachment = viewCell.BindingContext as FileAttachment;
                 // Cells are recycled, so old context actions are cleared before new ones are
@@ -125,7 +126,7 @@ namespace QuaviZa.SharedUI.Views
 
         async void addFileButton_Clicked(object sender, EventArgs e)
         {
-            var filePickerType = FileManager.FilePickerType.Document;
+            var filePickerType = FileManager.FilePickerType.File;
             // Only iOS asks whether to pick a photo or a document. Other platforms always use the
             // document picker.
             if (Device.RuntimePlatform == "iOS")
@@ -134,11 +135,11 @@ namespace QuaviZa.SharedUI.Views
                     JargonManager.FILE_ATTACHMENTS_PHOTO_LIBRARY, JargonManager.FILE_ATTACHMENTS_FILES);
                 if (actionSheetResponse == JargonManager.FILE_ATTACHMENTS_PHOTO_LIBRARY)
                 {
-                    filePickerType = FileManager.FilePickerType.Photo;
+                    filePickerType = FileManager.FilePickerType.Image;
                 }
                 else if (actionSheetResponse == JargonManager.FILE_ATTACHMENTS_FILES)
                 {
-                    filePickerType = FileManager.FilePickerType.Document;
+                    filePickerType = FileManager.FilePickerType.File;
                 }
                 else
                 {
@@ -149,9 +150,9 @@ namespace QuaviZa.SharedUI.Views
 
             // The platform picker call and FileAttachmentHelper.OnSelectFile run on a worker
             // thread. The list refresh arrives through the PropertyChanged handler.
-            Threads.InvokeToWorkerThread(() =>
+            Threads.InvokeToWorkerThread(async () =>
             {
-                var selectedFile = Services.Get<FileManager>()
+                var selectedFile = await Services.Get<FileManager>()
                                            .GetFileFromPlatformFilePicker(filePickerType);
                 // PERF: force not to run on the main thread
                 if (selectedFile != null)
@@ -169,7 +170,7 @@ namespace QuaviZa.SharedUI.Views
                 // The delete event is sent only after the removal completes. If
                 // RemoveFileAttachment throws, no event is recorded.
                 await fieldValue.RemoveFileAttachment(attachment);
-                TrackEvent(UserTrackingEvent.Delete_Attachment, new Dictionary<string, object> {
+                TrackEvent(UserTrackingEvent.AttachmentRemoved, new Dictionary<string, object> {
                         {"view" , (Services.Get<FormManager>().CurrentForm.CurrentView == FormManager.FormViewType.FormView) ?"Form View" :"List View" },
                         {"templateId",fieldValue.ParentForm.TemplateId },
                         {"templateName",fieldValue.ParentForm.Template.Name },
@@ -199,7 +200,7 @@ namespace QuaviZa.SharedUI.Views
                     // id. A name without an extension passes an empty string.
                     var fileName = await Services.Get<FileManager>().GetOrDownloadFileLocation(attachment.FileId, Path.GetExtension(attachment.Name));
                     var localFileFullPath = await Services.Get<FileManager>()
-                                                    .GetFullFilePath(fileName, GfDirectory.SyncedFormImages);
+                                                    .GetFullFilePath(fileName, GfDirectory.Files);
                     // Opening the file and hiding the indicator must run on the UI thread. The
                     // indicator is hidden only after OpenAsync returns, so a launch that throws
                     // lands in the catch below, which hides it there.
@@ -217,7 +218,7 @@ namespace QuaviZa.SharedUI.Views
                     // This event is recorded right after the UI work is queued, not after the file
                     // has actually opened. A failure inside the UI-thread block does not prevent
                     // it.
-                    TrackEvent(UserTrackingEvent.Open_Attachment, new Dictionary<string, object> {
+                    TrackEvent(UserTrackingEvent.AttachmentAccessed, new Dictionary<string, object> {
                         {"view" , (Services.Get<FormManager>().CurrentForm.CurrentView == FormManager.FormViewType.FormView) ?"Form View" :"List View" },
                         {"templateId",fieldValue.ParentForm.TemplateId },
                         {"templateName",fieldValue.ParentForm.Template.Name },

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
-using Client.Core.BusinessLayer.NavigationManager;
+using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ViewModels;
@@ -66,7 +66,7 @@ namespace MiroLor.Common.Managers
 					return typeof(MiroLor.UI.Activities.FormAttachmentInfoActivity);
 				case Page.FormEditor:
 					return typeof(MiroLor.UI.Activities.FormEditorActivity);
-				case Page.Previews:
+				case Page.TemplateList:
 					return typeof(MiroLor.UI.Activities.SelectTemplateActivity);
 				case Page.FormDetails:
 					return typeof(MiroLor.UI.Activities.FormDetailsActivity);
@@ -74,11 +74,11 @@ namespace MiroLor.Common.Managers
 					return typeof(MiroLor.UI.Activities.LoginActivity);
 				case Page.CreateAccount:
 					return typeof(MiroLor.UI.Activities.CreateAccountActivity);
-				case Page.FormShare:
+				case Page.Share:
 					return typeof(MiroLor.UI.Activities.FormShareActivity);
 				case Page.Settings:
 					return typeof(MiroLor.UI.Activities.SettingsActivity);
-				case Page.Transfer:
+				case Page.FormTransfer:
 					return typeof(MiroLor.UI.Activities.TransferActivity);
 				case Page.FormTags:
 					return typeof(MiroLor.UI.Activities.FormTagsActivity);
@@ -90,11 +90,11 @@ namespace MiroLor.Common.Managers
 					return typeof(MiroLor.UI.Activities.HowToBuildTemplateActivity);
 				case Page.FillForm:
 					return typeof(MiroLor.UI.Activities.FillFormActivity);
-				case Page.LoginSync:
+				case Page.Syncing:
 					return typeof(MiroLor.UI.Activities.LoginSyncActivity);
 				case Page.FormComplete:
 					return typeof(MiroLor.UI.Activities.FormCompleteActivity);
-				case Page.RecentItems:
+				case Page.Recents:
 					return typeof(MiroLor.UI.Activities.RecentItemsActivity);
 				case Page.Upgrade:
 					return typeof(MiroLor.UI.Activities.UpgradeActivity);
@@ -121,6 +121,19 @@ namespace MiroLor.Common.Managers
 		public override void NavigateToFormRename(object sender, FormViewModel form)
 		{
 			GenericEditDialog.ShowRenameFormDialog(form);
+		}
+
+		public override void NavigateToPreSignup()
+		{
+			GoToPage(Page.Welcome);
+		}
+
+		public override void NavigateToFormSetPinCode(Func<Task> pincodeSet)
+		{
+		}
+
+		public override void NavigateToUnlockForm()
+		{
 		}
 
 		public static void ShowExitAppWarning()

@@ -6,11 +6,9 @@ using Android.OS;
 using Android.Support.V4.App;
 using Android.Text;
 using Android.Widget;
-using Client.Core.DataAccessLayer.Models;
 using Client.Core.BusinessLayer;
 using Newtonsoft.Json;
 using ZXing.Mobile;
-using MiroLor.Activities;
 using Android.Views;
 using Client.Core.ServiceAccessLayer;
 

@@ -16,12 +16,7 @@ using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ViewModels;
 using Client.Core.BusinessLayer;
-using Client.Core.ServiceAccessLayer.Logger;
-using EVTAVEL.UI.Activities;
-using Client.Core.UI.Forms;
 using Client.Core.ServiceAccessLayer.Sync;
-using MiroLor.Core.ServiceAccessLayer.Forms;
-using Mobile.Common.Enums;
 using MiroLor.UI.Controls.Drawers;
 using Toolbar = Android.Support.V7.Widget.Toolbar;
 using SearchView = Android.Support.V7.Widget.SearchView;
@@ -202,7 +197,7 @@ namespace MiroLor.UI.Activities
 		{
 			Threads.InvokeToWorkerThread(() =>
 			{
-				Services.Get<SyncManager>().StartBackgroundSync(SyncManager.SyncType.DELTA, true);
+				Services.Get<SyncManager>().StartBackgroundSync(SyncManager.SyncType.Manual, true);
 			});
 		}
 
@@ -221,7 +216,7 @@ namespace MiroLor.UI.Activities
         /// </summary>
         void SyncStatusUpdate()
         {
-            if (SyncStatus.Detail.Status != SyncStatusStates.IDLE)
+            if (SyncStatus.Detail.Status != SyncStatusStates.SyncSuccess)
 			{
 				UpdateSyncMessage();
 				return;
@@ -353,17 +348,17 @@ namespace MiroLor.UI.Activities
 						drawerList.FindViewById<TextView>(Resource.Id.syncStatusMessage).Text = SyncStatus.Detail.MsgDetails;
 
                         switch(SyncStatus.Detail.Status){
-                            case SyncStatusStates.IN_PROGRESS:
+                            case SyncStatusStates.SyncInProgress:
 						        drawerList.FindViewById<ImageView>(Resource.Id.syncstatus_icon).SetImageResource(Resource.Drawable.ic_sync_grey);
                                 break;
-                            case SyncStatusStates.PENDING:
+                            case SyncStatusStates.SyncOffline:
+                            case SyncStatusStates.SyncWiFiOnly:
 						        drawerList.FindViewById<ImageView>(Resource.Id.syncstatus_icon).SetImageResource(Resource.Drawable.ic_pending);
                                 break;
-                            case SyncStatusStates.IDLE:
-                            case SyncStatusStates.COMPLETED:
+                            case SyncStatusStates.SyncSuccess:
 						        drawerList.FindViewById<ImageView>(Resource.Id.syncstatus_icon).SetImageResource(Resource.Drawable.ic_sync);
                                 break;
-                            case SyncStatusStates.FAILED:
+                            case SyncStatusStates.SyncFail:
 						        drawerList.FindViewById<ImageView>(Resource.Id.syncstatus_icon).SetImageResource(Resource.Drawable.ic_sync_warning);
                                 break;
 
@@ -372,7 +367,7 @@ namespace MiroLor.UI.Activities
 				}
 				catch (Exception ex)
 				{
-					LogManager.LogException(ex);
+					Logger.LogException(ex);
 				}
 			});
 		}

@@ -9,8 +9,6 @@ using Android.Views;
 using Android.Widget;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
-using Client.Core.ServiceAccessLayer.Logger;
-using EVTAVEL.UI.Activities;
 
 namespace MiroLor.UI.Activities
 {
@@ -38,7 +36,7 @@ namespace MiroLor.UI.Activities
 				RequestedOrientation = ScreenOrientation.Portrait;
 
 				var imageFilePath = Services.Get<FileManager>().BrandingImageFilePath;
-				var bytes = await Services.Get<FileManager>().GetFileBytes(imageFilePath, GfDirectory.WhiteLabel);
+				var bytes = await Services.Get<FileManager>().GetFileBytes(imageFilePath, GfDirectory.Files);
 
 				var bitmap = BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length);
 				// The bitmap is scaled to its own size, so its dimensions stay the same.
@@ -48,7 +46,7 @@ namespace MiroLor.UI.Activities
 			}
 			catch(Exception ex)
 			{
-				LogManager.LogException(ex);
+				Logger.LogException(ex);
 				Finish();
 			}
 		}

@@ -16,23 +16,13 @@ using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ServiceAccessLayer.Files;
-using Client.Core.ServiceAccessLayer.Logger;
-using Client.Core.UI.Forms;
-using EVTAVEL.UI.Activities;
 using MiroLor;
 using MiroLor.Core.ServiceAccessLayer.Attachments;
 using Java.Util;
-using Client.Core.BusinessLayer.ViewModels;
 using Client.Core.ServiceAccessLayer.Sync;
-using Client.Core.ServiceAccessLayer.ViewModels;
-using EVTAVEL.UI.Adapters.ViewHolders;
-using MiroLor.UI.Adapters.ViewHolders;
 using MaterialChipView;
 using static Android.Support.V7.Widget.PopupMenu;
-using Client.Core.ServiceAccessLayer.Exceptions;
 using MiroLor.UI.Controls;
-using MiroLor.UI.Controls.Sheet.Material.BottomSheet;
-using MiroLor.UI.Controls.Sheet.Material.Interface;
 
 namespace MiroLor.UI.Activities
 {

@@ -9,6 +9,7 @@ using Android.Content.PM;
 using Android.Widget;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ServiceAccessLayer.Files;
+using MiroLor.Core.ServiceAccessLayer.Attachments;
 using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer.Files.FileManagementModels;
@@ -66,7 +67,7 @@ namespace MiroLor.UI.Activities
         {
             // The cast yields null if the stored parameters are of another type, and Params.FormId
             // would then throw.
-            FormAttachmentsParams Params = Services.Get<NavigationManager>().GetPageParameters(NavigationManager.Page.FormAttachmentsList) as FormAttachmentsParams;
+            FormAttachmentsParams Params = Services.Get<NavigationManager>().GetPageParameters(NavigationManager.Page.FormAttachments) as FormAttachmentsParams;
 
             _viewModel = new FileAttachmentsListViewModel();
             _viewModel.FormId = Params.FormId;

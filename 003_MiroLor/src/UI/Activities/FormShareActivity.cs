@@ -9,9 +9,7 @@ using Client.Core.Helpers;
 using DrabeRia.Common.Contracts.Shared.Types;
 using MiroLor.Common;
 using MiroLor.UI.Adapters;
-using MiroLor.UI.Layout;
 using Plugin.FilePicker;
-using Plugin.FilePicker.Abstractions;
 using static Client.Core.BusinessLayer.FormManager;
 
 namespace MiroLor.UI.Activities
@@ -43,7 +41,7 @@ namespace MiroLor.UI.Activities
         protected override void SetupView()
         {
             // Throws if the navigation parameters are missing or are not ShareFormParams.
-            parms = Services.Get<NavigationManager>().GetPageParameters(NavigationManager.Page.FormShare) as ShareFormParams;
+            parms = Services.Get<NavigationManager>().GetPageParameters(NavigationManager.Page.Share) as ShareFormParams;
             printConfigsAdapter = new PrintConfigsAdapter(parms.Form.Template.PrintConfigs, this);
 
             printConfigs = subContentView.FindViewById<RecyclerView>(Resource.Id.PrintConfigsList);

@@ -14,8 +14,6 @@ using Client.Core.ViewModels;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.BusinessLayer;
-using Client.Core.BusinessLayer.DataObjects;
-using MiroLor.UI.Views;
 using MiroLor.UI.Adapters;
 using DrabeRia.Common.Contracts.Shared.Types;
 using MiroLor.Common;

@@ -72,7 +72,7 @@ namespace MiroLor.UI.Activities
         {
             if (parameters == null)
             {
-                Logger.Log(LogLevel.EXCEPTION, "Missing FullScreenAlertParameters");
+                Logger.Log(LogLevel.Error, "Missing FullScreenAlertParameters");
                 return;
             }
             this.parameters = parameters;
@@ -81,7 +81,7 @@ namespace MiroLor.UI.Activities
                 title.Text = parameters.title;
                 message.Text = parameters.message;
 
-                if (parameters.alertType == FullScreenAlertType.TooManyDevices)
+                if (parameters.alertType == FullScreenAlertType.DeviceRegistration)
                 {
                     devicesListView.Visibility = ViewStates.Visible;
 

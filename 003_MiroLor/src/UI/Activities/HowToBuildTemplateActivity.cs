@@ -9,6 +9,7 @@ using Client.Core.BusinessLayer.Onboarding;
 using Client.Core.BusinessLayer.Onboarding.ViewModels;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
+using WebView = Android.Webkit.WebView;
 
 namespace MiroLor.UI.Activities
 {

@@ -6,9 +6,7 @@ using Client.Core;
 using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
-using Client.Core.ServiceAccessLayer.Accounts;
 using MiroLor.Common;
-using MiroLor.UI.Views;
 
 namespace MiroLor.UI.Activities
 {

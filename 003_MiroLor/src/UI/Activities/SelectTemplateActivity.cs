@@ -111,7 +111,7 @@ namespace MiroLor.UI.Activities
         {
             // Navigation runs on a worker thread; the navigation manager is expected to switch
             // back to the UI thread itself.
-            Threads.InvokeToWorkerThread(() => { Services.Get<NavigationManager>().NavigateToOnboardingView(OnboardingSteps.CreateTemplates); });
+            Threads.InvokeToWorkerThread(() => { Services.Get<NavigationManager>().NavigateToOnboardingView(OnboardingSteps.HowToBuildTemplate); });
         }
 
         public override void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)

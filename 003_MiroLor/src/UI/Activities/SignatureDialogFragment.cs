@@ -400,7 +400,7 @@ public class SignatureDialogFragment : Android.App.DialogFragment, ViewTreeObser
             // The hosting activity must implement IGetFieldData. The dialog closes only after the
             // form field has received the data. If sending throws, the exception is logged and the
             // dialog stays open.
-            await ((IGetFieldData)Activity).GetFieldFromName(_fieldName).SendToCalc(data);
+            await ((IGetFieldData)Activity).GetFieldFromName(_fieldName).SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(data));
             Dismiss();
         }
         catch (Exception e)

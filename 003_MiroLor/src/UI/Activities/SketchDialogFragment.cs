@@ -26,6 +26,8 @@ using DrabeRia.UI.Fragments;
 using MiroLor.UI.Controls.Image;
 using MiroLor.UI.Fragments;
 using Uri = System.Uri;
+using WebView = Android.Webkit.WebView;
+using Result = Android.App.Result;
 
 namespace MiroLor.UI.Activities
 {
@@ -285,7 +287,7 @@ namespace MiroLor.UI.Activities
 			Confirm,
 			fileManager,
 			deviceManager,
-			async p => await fileManager.GetFullFilePath(p, GfDirectory.Private));
+			async p => await fileManager.GetFullFilePath(p, GfDirectory.Files));
 
 			var _webChromeClient = new CustomWebChromeClient(this.Activity);
 
@@ -330,7 +332,7 @@ namespace MiroLor.UI.Activities
 				string url;
 				if (_webView != null) 
 				{
-					url = await Services.Get<FileManager>().GetDirectoryPath(GfDirectory.Private);
+					url = await Services.Get<FileManager>().GetDirectoryPath(GfDirectory.Files);
 					// The private directory is the base URL so relative file references in the
 					// generated HTML resolve against app files, which AllowFileAccess permits.
 					_webView.LoadDataWithBaseURL(new Uri(url).AbsoluteUri, SketchHelper.GetHtml(), "text/html", "UTF-8", "");
@@ -523,7 +525,7 @@ namespace MiroLor.UI.Activities
 				_doneButton.Click -= OnDoneButtonClicked;
 			
 			string val = await _sketchHelper.GetValue();
-			await _fieldValueViewModel.SendToCalc (val);
+			await _fieldValueViewModel.SendToCalc (new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(val));
 			Dismiss ();
 		}
 

@@ -18,6 +18,7 @@ using Color = Android.Graphics.Color;
 using ICharSequence = Java.Lang.ICharSequence;
 using DataLayoutSectionDef = DrabeRia.Common.Contracts.Shared.Types.DataLayoutSectionDef;
 using FloatLabelEditText = MiroLor.UI.Tools.FloatLabelEditText;
+using TableField = MiroLor.UI.Controls.FieldView.TableField;
 
 namespace MiroLor.UI.Adapters
 {
@@ -170,7 +171,7 @@ namespace MiroLor.UI.Adapters
 					// option is left as it was.
 					for (int seaching = position + 1; seaching < _items.Count; seaching++)
 					{
-						if (_items[seaching].Position != null && _items[seaching].Position.Field.Type.Equals(FieldType.Text))
+						if (_items[seaching].Position != null && _items[seaching].Position.Field.Type.Equals(FieldType.TextBox))
 						{
 							nextFieldIsEditText = true;
 							break;
@@ -206,7 +207,7 @@ namespace MiroLor.UI.Adapters
 					for (var i = positionOfView + 1; i < _items.Count; i++)
 					{
 						var item = _items[i].Position;
-						if (item != null && item.Field.Type.Equals(FieldType.Text))
+						if (item != null && item.Field.Type.Equals(FieldType.TextBox))
 						{
 							// The target view may not exist yet, so focus is set later by the
 							// posted action rather than here.
@@ -288,11 +289,11 @@ namespace MiroLor.UI.Adapters
 					baseField = new AutoNumberField(position);
 					break;
 
-				case (FieldType.Checkbox):
+				case (FieldType.CheckBox):
 					baseField = new CheckboxField(position);
 					break;
 
-				case (FieldType.CheckboxGroup):
+				case (FieldType.CheckBoxGroup):
 					baseField = new CheckboxGroupField(position);
 					break;
 
@@ -306,27 +307,27 @@ namespace MiroLor.UI.Adapters
 				case (FieldType.Date):
 					baseField = new DateTimeField(position);
 					break;
-				case (FieldType.Dropdown):
+				case (FieldType.DropDown):
 					baseField = new DropDownField(position);
 					break;
-				case (FieldType.Gps):
+				case (FieldType.GPS):
 					baseField = new GPSField(position);
 					break;
 				case (FieldType.Image):
 					baseField = new ImageField(position);
 					break;
-				case (FieldType.Numeric):
+				case (FieldType.Number):
 					baseField = new NumberField(position);
 					break;
-				case (FieldType.HandDrawn):
+				case (FieldType.eSignature):
 				case (FieldType.Signature):
-				case (FieldType.SignatureInitials):
+				case (FieldType.eSignatureInitials):
 					baseField = new SignatureField(position);
 					break;
 				case (FieldType.Barcode):
 					baseField = new BarcodeField(position, dataLayoutPositionOrSections);
 					break;
-				case (FieldType.File):
+				case (FieldType.FileAttachment):
 					baseField = new FileAttachmentField(position, dataLayoutPositionOrSections);
 					break;
 				case (FieldType.Sketch):
@@ -335,10 +336,10 @@ namespace MiroLor.UI.Adapters
 				case (FieldType.Table):
 					baseField = new TableField(position);
 					break;
-				case (FieldType.Textarea):
+				case (FieldType.TextArea):
 					baseField = new TextAreaField(position);
 					break;
-				case (FieldType.Text):
+				case (FieldType.TextBox):
 					baseField = new TextField(position);
 					break;
 				case (FieldType.Time):

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using Android.Views;
 using Android.Widget;
-using MiroLor.Resources;
 using Client.Core.ServiceAccessLayer.Files.FileManagementModels;
 using Client.Core.ServiceAccessLayer.Files;
+using MiroLor.Core.ServiceAccessLayer.Attachments;
 using Android.App;
 using Android.Graphics;
 
@@ -49,7 +49,7 @@ namespace MiroLor.UI.Adapters
             view.FindViewById<TextView>(Android.Resource.Id.Text1).Text = item.Name;
 
             var secondary = view.FindViewById<TextView>(Android.Resource.Id.Text2);
-            secondary.Text = Client.Core.ServiceAccessLayer.Files.Helpers.FileExtensionAndDate(item);
+            secondary.Text = FileManagementServiceAttachments.FileExtensionAndDate(item);
             secondary.SetTextColor(Color.Gray);
 
             return view;

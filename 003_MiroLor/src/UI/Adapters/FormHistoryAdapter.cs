@@ -82,12 +82,12 @@ namespace MiroLor.UI.Adapters
         {
             switch (item.Type)
             {
-                case HistoryType.SavedLocally:
+                case HistoryType.CREATED:
                     return Resource.Drawable.images_icon_history_saved_local;
-                case HistoryType.SavedToServer:
+                case HistoryType.TRANSFER:
                     return Resource.Drawable.images_icon_history_saved_server;
                 // Completed, and any HistoryType without its own case, share the completed icon.
-                case HistoryType.Completed:
+                case HistoryType.COMPLETED:
                 default:
                     return Resource.Drawable.images_icon_history_completed;
             }

@@ -2,7 +2,6 @@ using System;
 using Android.Support.V7.Widget;
 using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
-using Client.Core.Models;
 using Client.Core.ViewModels;
 using MiroLor.UI.Activities;
 using MiroLor.UI.Fragments;

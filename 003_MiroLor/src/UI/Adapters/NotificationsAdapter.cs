@@ -12,7 +12,6 @@ using Android.Widget;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ViewModels;
-using MiroLor.Extensions;
 using Java.Lang;
 using Exception = System.Exception;
 using Object = Java.Lang.Object;
@@ -26,7 +25,7 @@ namespace MiroLor.UI.Adapters
     /// </summary>
     public class NotificationsAdapter : ArrayAdapter
     {
-        public IOnTouchListener TouchListener { get; set; }
+        public View.IOnTouchListener TouchListener { get; set; }
 
         /// <summary>
         /// Wraps a view model so it can be stored in the Java-backed ArrayAdapter, which only holds

@@ -6,7 +6,6 @@ using Android.Support.V4.View;
 using Android.Views;
 using Android.Widget;
 using Client.Core.BusinessLayer;
-using MiroLor.Presenters;
 using Debug = System.Diagnostics.Debug;
 
 namespace MiroLor.UI.Adapters

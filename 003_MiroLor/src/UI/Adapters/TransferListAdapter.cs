@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using Client.Core.ViewModels;
-using MiroLor.UI.DataItems;
 using Java.Lang;
 using Java.Util.Concurrent.Atomic;
 using String= Java.Lang.String;

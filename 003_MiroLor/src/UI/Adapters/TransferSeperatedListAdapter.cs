@@ -4,7 +4,6 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using Client.Core.ViewModels;
-using MiroLor.UI.DataItems;
 
 namespace MiroLor.UI.Adapters
 {

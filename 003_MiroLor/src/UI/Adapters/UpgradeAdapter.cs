@@ -11,7 +11,7 @@ using Android.Widget;
 using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
-using PCLCrypto;
+using WebView = Android.Webkit.WebView;
 
 namespace MiroLor.UI.Adapters
 {
@@ -51,7 +51,7 @@ namespace MiroLor.UI.Adapters
 
             if (service == null)
             {
-                Logger.Log(LogLevel.WARNING, "No Configuration Manager found for Upgrade Screen necessary for Upgrade Video");
+                Logger.Log(LogLevel.Warning, "No Configuration Manager found for Upgrade Screen necessary for Upgrade Video");
                 return;
             }
 

@@ -1,4 +1,6 @@
 using Android.App;
+using Android.Content;
+using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;

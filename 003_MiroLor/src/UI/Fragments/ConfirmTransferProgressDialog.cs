@@ -1,4 +1,5 @@
 using Android.App;
+using Android.Content;
 using Android.OS;
 using Android.Views;
 using System;
@@ -125,12 +126,11 @@ namespace MiroLor.UI.Fragments
                         var fvm = await fm.GetExistingForm(formId, false, false, false, false, true);
 
                         var isp = Client.Core.Helpers.Services.Get<OfflineTransferManagerBase>();
-                        // Throws FormatException if the target id is not a GUID; that is caught
-                        // and logged below.
-                        var newState = await isp.SendFormToPeer(Guid.Parse(target.Id), target, fvm, this, cts.Token);
+                        // The sender is this device's user, whose name the receiver is asked to accept the form from.
+                        var newState = await isp.SendFormToPeer(Client.Core.Helpers.Services.Get<CredentialStore>().CurrentUser.Id, target, fvm, this, cts.Token);
                         // Only a completed transfer moves back a screen; other end states leave
                         // the dialog showing.
-                        if (newState == OfflineTransferManagerStates.TransferComplete) {
+                        if (newState == OfflineTransferManagerStates.TransferSuccess) {
                             Client.Core.Helpers.Services.Get<NavigationManager>().GoToPreviousScreen(false);
                         }
                     }

@@ -12,17 +12,10 @@ using Android.Widget;
 using Client.Core;
 using Client.Core.BusinessLayer;
 using Client.Core.BusinessLayer.Calculation;
-using Client.Core.BusinessLayer.Cameras;
-using Client.Core.BusinessLayer.Cameras.Android;
-using Client.Core.BusinessLayer.Cameras.Enums;
 using Client.Core.BusinessLayer.DataSources;
-using Client.Core.BusinessLayer.Fields;
-using Client.Core.BusinessLayer.ValidationRules;
 using Client.Core.Helpers;
-using Client.Core.Models;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ViewModels;
-using DrabeRia.Common.Contracts.Shared.Common;
 using DrabeRia.Common.Contracts.Shared.Types;
 using System;
 using System.IO;
@@ -282,7 +275,7 @@ namespace MiroLor.UI.Fragments
                 // A tapped row sends its displayed text straight to the calculation, even when
                 // AllowOther is false, because the row came from the data source. The dialog is
                 // closed only if that succeeds.
-                await _fieldValueViewModel.SendToCalc(tv.Text);
+                await _fieldValueViewModel.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(tv.Text));
 
                 this.Dismiss();
             }
@@ -380,7 +373,7 @@ namespace MiroLor.UI.Fragments
                     }
                 }
                 var tempValue = _searchEditText.Text;
-                await _fieldValueViewModel.SendToCalc(tempValue);
+                await _fieldValueViewModel.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(tempValue));
             }
             catch (Exception ex)
             {
@@ -398,7 +391,7 @@ namespace MiroLor.UI.Fragments
             try
             {
                 // Clear sends an empty string to the calculation rather than null.
-                await _fieldValueViewModel.SendToCalc(string.Empty);
+                await _fieldValueViewModel.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(string.Empty));
             }
             catch (Exception ex)
             {

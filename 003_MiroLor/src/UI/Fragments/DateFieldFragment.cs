@@ -9,7 +9,6 @@ using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
 using Client.Core.ViewModels;
 using Client.Core.ViewModels.Helpers;
-using Client.Core.Exceptions;
 using Client.Core.ServiceAccessLayer;
 
 
@@ -91,7 +90,7 @@ namespace MiroLor.UI.Fragments
             // The host activity must implement IGetFieldData, or this cast throws.
             var fieldShared = ((IGetFieldData)Activity).GetFieldFromName(Arguments.GetString(FieldNameKey));
             // An empty string is sent to clear the field's value.
-            await fieldShared.SendToCalc("");
+            await fieldShared.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(""));
         }
 
         public void OnCancel(object sender, DialogClickEventArgs args)

@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Client.Core.BusinessLayer;
-using Client.Core.Exceptions;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ViewModels;
@@ -101,7 +100,7 @@ namespace MiroLor.UI.Fragments
             try
             {
                 var fieldShared = ((IGetFieldData)Activity).GetFieldFromName(Arguments.GetString(FieldNameKey));
-                await fieldShared.SendToCalc("");
+                await fieldShared.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(""));
             }
             catch (Exception e)
             {

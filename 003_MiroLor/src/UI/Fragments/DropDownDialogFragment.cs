@@ -170,7 +170,7 @@ namespace MiroLor.UI.Fragments
         async void OnDoneButtonClicked(object sender, DialogClickEventArgs e)
         {
             // Sends the typed text as is; no match against the item list is made.
-            await _fieldValueViewModel.SendToCalc(_editText.Text);
+            await _fieldValueViewModel.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(_editText.Text));
             Dismiss();
         }
 
@@ -179,7 +179,7 @@ namespace MiroLor.UI.Fragments
             try
             {
                 var txt = (TextView)e.View;
-                await _fieldValueViewModel.SendToCalc(txt.Text);
+                await _fieldValueViewModel.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(txt.Text));
                 Dismiss();
             }
             catch (Exception ex)
@@ -191,12 +191,12 @@ namespace MiroLor.UI.Fragments
         async void OnEditTextTextChanged
             (object sender, Android.Text.TextChangedEventArgs args)
         {
-            await _fieldValueViewModel.SendToCalc(((TextView)sender).Text);
+            await _fieldValueViewModel.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(((TextView)sender).Text));
         }
 
         async void OnClearButtonClicked(object sender, DialogClickEventArgs dialogClickEventArgs)
         {
-            await _fieldValueViewModel.SendToCalc(string.Empty);
+            await _fieldValueViewModel.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(string.Empty));
             Dismiss();
         }
 
@@ -212,7 +212,7 @@ namespace MiroLor.UI.Fragments
             {
                 Logger.Log(LogLevel.Error, "Couldn't get drop down value for " + selectedValue + " " + _fieldValueViewModel.Field.Id.ToString());
             }
-            await _fieldValueViewModel.SendToCalc(selectedValue);
+            await _fieldValueViewModel.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(selectedValue));
             Dismiss();
         }
 

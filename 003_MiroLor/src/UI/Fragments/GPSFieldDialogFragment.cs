@@ -10,7 +10,6 @@ using Client.Core.BusinessLayer.Calculation;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
 using static Client.Core.ServiceAccessLayer.LocationManager;
-using Client.Core.UI;
 using Client.Core.ViewModels;
 using Client.Core.ViewModels.ControlFieldValues;
 using MiroLor.UI.Controls.FormView;

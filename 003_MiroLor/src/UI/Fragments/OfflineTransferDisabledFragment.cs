@@ -5,7 +5,6 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using Client.Core.BusinessLayer;
-using Client.Core.Exceptions;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ServiceAccessLayer.OfflineTransfer;
@@ -65,7 +64,7 @@ namespace MiroLor.UI.Fragments
         {
             // Any state other than started counts as failure: the spinner is hidden, the button
             // re-enabled and an alert shown.
-            if (state == OfflineTransferManagerStates.started)
+            if (state == OfflineTransferManagerStates.EnableSuccess)
             {
                 // replace this fragment with the OfflineTransferEnabledFragment
                 var parentFragment = (OfflineTransferFragment)ParentFragment;

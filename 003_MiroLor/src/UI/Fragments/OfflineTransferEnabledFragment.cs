@@ -3,7 +3,6 @@ using System.Collections.Specialized;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Client.Core.Exceptions;
 using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
@@ -90,7 +89,7 @@ namespace MiroLor.UI.Fragments
         {
             // Any state other than stopped counts as failure and leaves this screen in place with
             // the button re-enabled.
-            if (state == OfflineTransferManagerStates.stopped)
+            if (state == OfflineTransferManagerStates.DisableSuccess)
             {
                 // replace this fragment with the OfflineTransferDisabledFragment
                 var parentFragment = (OfflineTransferFragment)ParentFragment;
@@ -176,8 +175,8 @@ namespace MiroLor.UI.Fragments
                 {
                     ITransferTargetViewModel selectedPeer = selectedPeerWrapper.Peer;
                     var navigationService = Services.Get<NavigationManager>();
-                    var parameters = navigationService.GetPageParameters(NavigationManager.Page.TransferForm) as FormTransferParams;
-                    // The form id comes from the parameters of the TransferForm page, so the
+                    var parameters = navigationService.GetPageParameters(NavigationManager.Page.FormTransfer) as FormTransferParams;
+                    // The form id comes from the parameters of the FormTransfer page, so the
                     // transfer screen must have been opened with FormTransferParams.
                     var dialog = ConfirmTransferDialog.NewInstance(selectedPeer as Peer, parameters.Form.Id.ToString());
                     dialog.Show(Activity.FragmentManager, "confirmTransferDialog");

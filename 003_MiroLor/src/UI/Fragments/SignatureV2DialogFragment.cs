@@ -16,6 +16,7 @@ using DrabeRia.Common.Contracts.Shared.Types;
 using MiroLor.UI.Activities;
 using Java.Lang;
 using Math = System.Math;
+using WebView = Android.Webkit.WebView;
 
 namespace MiroLor.UI.Fragments
 {
@@ -146,7 +147,7 @@ namespace MiroLor.UI.Fragments
                 {
                     // The applets directory is the base URL, so relative CSS and script references
                     // in the generated HTML resolve against local files.
-                    var cssPath = await Services.Get<FileManager>().GetDirectoryPath(GfDirectory.Applets);
+                    var cssPath = await Services.Get<FileManager>().GetDirectoryPath(GfDirectory.Files);
                     var cssUri = new Uri(cssPath).AbsoluteUri;
 
                     _webView.LoadDataWithBaseURL(cssUri, SignatureV2Helper.GetHtml(), "text/html", "UTF-8", "");
@@ -191,7 +192,7 @@ namespace MiroLor.UI.Fragments
 
             var legalHeight = 0;
             // Legal Disclaimer Adds ~100
-            if (_fieldValueViewModel.Field.Type == FieldType.eSignature || _fieldValueViewModel.Field.Type == FieldType.EInit)
+            if (_fieldValueViewModel.Field.Type == FieldType.eSignature || _fieldValueViewModel.Field.Type == FieldType.eSignatureInitials)
             {
                 legalHeight = size.X > 1200 ? 80 : 100;
             }
@@ -269,7 +270,7 @@ namespace MiroLor.UI.Fragments
             _doneButton = btnSignDone;
             // Plain initials get a Done button. The e-signature types get a Sign button and the
             // legal text.
-            if (_fieldValueViewModel.Field.Type == FieldType.Init)
+            if (_fieldValueViewModel.Field.Type == FieldType.eSignatureInitials)
             {
                 btnSignDone.Text = JargonManager.BUTTON_DONE;
             }
@@ -293,7 +294,7 @@ namespace MiroLor.UI.Fragments
 
             var esignLegalTx = Dialog.FindViewById<TextView>(Resource.Id.esign_legal_txt);
 
-            if ( _fieldValueViewModel.Field.Type == FieldType.Init)
+            if ( _fieldValueViewModel.Field.Type == FieldType.eSignatureInitials)
                 esignLegalTx.Visibility = ViewStates.Gone;
             else
             {
@@ -302,7 +303,7 @@ namespace MiroLor.UI.Fragments
                 var legalEsign = "";
                 if (_fieldValueViewModel.Field.Type == FieldType.eSignature)
                     legalEsign = JargonManager.ESIGN_SIGNATURE_LEGAL;
-                else if (_fieldValueViewModel.Field.Type == FieldType.EInit)
+                else if (_fieldValueViewModel.Field.Type == FieldType.eSignatureInitials)
                     legalEsign = JargonManager.ESIGN_INITIALS_LEGAL;
 
                 // LinkMovementMethod is needed for the terms link inside the HTML text to respond
@@ -325,7 +326,7 @@ namespace MiroLor.UI.Fragments
             var actionDoType = Dialog.FindViewById<Button>(Resource.Id.btnSignType);
             var actionDoDraw = Dialog.FindViewById<Button>(Resource.Id.btnSignDraw);
             var actionButton = Dialog.FindViewById<ImageButton>(Resource.Id.btnSignClear);
-            if (_signatureHelper.SigningMethod == SigningMethod.SigningByDraw)
+            if (_signatureHelper.SigningMethod == SigningMethod.Draw)
             {
                 // drawMode
                 actionText.Visibility = ViewStates.Gone;
@@ -344,7 +345,7 @@ namespace MiroLor.UI.Fragments
 
             // For plain initials the type/draw toggle is hidden unless the field's signing method
             // is 2.
-            if (_fieldValueViewModel.Field.Type == FieldType.Init)
+            if (_fieldValueViewModel.Field.Type == FieldType.eSignatureInitials)
             {
                 if (_fieldValueViewModel.Field.SigningMethod != 2)
                 {
@@ -382,14 +383,14 @@ namespace MiroLor.UI.Fragments
 
         private void OnTypeButtonClicked(object sender, EventArgs clickEventArgs)
         {
-            _signatureHelper.SetSigningMethod(SigningMethod.SigningByType);
+            _signatureHelper.SetSigningMethod(SigningMethod.Type);
             UpdateUI();
             ResizeUI();
         }
 
         private void OnDrawButtonClicked(object sender, EventArgs clickEventArgs)
         {
-            _signatureHelper.SetSigningMethod(SigningMethod.SigningByDraw);
+            _signatureHelper.SetSigningMethod(SigningMethod.Draw);
             UpdateUI();
             ResizeUI();
         }
@@ -406,10 +407,10 @@ namespace MiroLor.UI.Fragments
             if (_doneButton != null)
                 _doneButton.Click -= OnDoneButtonClicked;
 
-            if ( _fieldValueViewModel.Field.Type == FieldType.Init)
+            if ( _fieldValueViewModel.Field.Type == FieldType.eSignatureInitials)
             {
                 string retString = await _signatureHelper.GetValue();
-                await _fieldValueViewModel.SendToCalc(retString);
+                await _fieldValueViewModel.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(retString));
             }
             else
             {
@@ -433,7 +434,7 @@ namespace MiroLor.UI.Fragments
         private void OnActionButtonClicked(object sender, EventArgs clickEventArgs)
         {
             // Clear mode
-            if (_signatureHelper.SigningMethod == SigningMethod.SigningByDraw)
+            if (_signatureHelper.SigningMethod == SigningMethod.Draw)
             {
                 _signatureHelper.ClearDrawing();
             }

@@ -85,7 +85,7 @@ namespace MiroLor.UI.Fragments
                 var fieldData = ((IGetFieldData)Activity).GetFieldFromName(Arguments.GetString(FieldNameKey));
                 // Clearing sends an empty string to the calculation rather than setting a null
                 // date.
-                await fieldData.SendToCalc(string.Empty);
+                await fieldData.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(string.Empty));
             }
             catch (Exception ex)
             {

@@ -7,14 +7,11 @@ using Android.Net;
 using Android.OS;
 using Android.Support.CustomTabs;
 using Android.Util;
-using BrowserTest;
 using Client.Core.Authentication;
 using Client.Core.Helpers;
 using Client.Core.ServiceAccessLayer.SSO;
 using Xamarin.Forms;
-using MiroLor.Activities;
 using Java.Util;
-using IDevice = Client.Core.ServiceAccessLayer.IDevice;
 
 namespace MiroLor.UI.Helpers
 {
@@ -192,7 +189,7 @@ namespace MiroLor.UI.Helpers
             WebViewProvider.Instance.WillCancel = () => { };
             WebViewProvider.Instance.DidClose = () => { };
 
-            var router = new ActivityRouter(currentActivity, typeof(MiroLor.Activities.WebView));
+            var router = new ActivityRouter(currentActivity, MiroLor.Activities.WebView);
             router.Intent.PutExtra("URL", url);
             router.StartForResult(111);
         }

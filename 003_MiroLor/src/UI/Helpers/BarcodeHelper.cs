@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
-using Client.Core.Repositories;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ViewModels;
 using DrabeRia.Common.Contracts.Shared.Types;
@@ -35,7 +34,7 @@ namespace MiroLor.UI.Helpers
             // barcode field.
             var barcodeFieldList = new List<FieldNameValuePair>();
 
-            if (current.position.Field.Type != FieldType.BARCODE)
+            if (current.position.Field.Type != FieldType.Barcode)
                 return barcodeFieldList;
 
             // Hidden positions are dropped, so a barcode chain skips them. A null Visible counts
@@ -92,7 +91,7 @@ namespace MiroLor.UI.Helpers
                 if (orderedList.Count > currentIndex + 1)
                 {
                     var nextDrawPosition = orderedList.ElementAt(currentIndex + 1);
-                    if (nextDrawPosition != null && nextDrawPosition.position.Field.Type == FieldType.BARCODE)
+                    if (nextDrawPosition != null && nextDrawPosition.position.Field.Type == FieldType.Barcode)
                         return nextDrawPosition;
                 }
             }
@@ -109,7 +108,7 @@ namespace MiroLor.UI.Helpers
         {
             IList<FieldNameValuePair> barcodeFieldList = new List<FieldNameValuePair>();
 
-            if (current.Field.Type != FieldType.BARCODE)
+            if (current.Field.Type != FieldType.Barcode)
                 return barcodeFieldList;
 
 			// Top-level positions come first and section positions are appended after them.
@@ -146,7 +145,7 @@ namespace MiroLor.UI.Helpers
             for (var i = 0; i < layoutToEvaluate.Count(); i++)
             {
                 var dataLayoutPosition = layoutToEvaluate[i];
-                if (dataLayoutPosition.Field.Type != FieldType.BARCODE)
+                if (dataLayoutPosition.Field.Type != FieldType.Barcode)
                     break;
 
                 barcodeFieldList.Add(new FieldNameValuePair(fieldName: dataLayoutPosition.Field.Name, fieldValue: dataLayoutPosition.FieldValue.Value, keyboard: dataLayoutPosition.Field.Keyboard));
@@ -174,7 +173,7 @@ namespace MiroLor.UI.Helpers
                     // The activity must implement IGetFieldData. Fields are sent one at a time in
                     // scan order, awaiting each so calculations run in sequence. A failure on one
                     // field abandons the rest.
-                    await ((IGetFieldData)activity).GetFieldFromName(item.FieldName).SendToCalc(item.FieldValue);
+                    await ((IGetFieldData)activity).GetFieldFromName(item.FieldName).SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(item.FieldValue));
                 }
             }
             catch (Exception ex)

@@ -89,7 +89,7 @@ namespace MiroLor.UI.Helpers
             {
                 // Completed actions go in group 1 and all others in group 0, so the sheet can
                 // separate them.
-                int groupId = (FormActions[i].ActionType == FormActionViewModel.FormActionTypes.Completed) ? 1 : 0;
+                int groupId = (FormActions[i].ActionType == FormActionViewModel.FormActionTypes.Complete) ? 1 : 0;
 
                 var itemTitle = new Java.Lang.String(FormActions[i].Name);
                 int resourceIcon = GetFormActionIcon(FormActions[i].ActionType);
@@ -109,29 +109,26 @@ namespace MiroLor.UI.Helpers
         {
             switch (action)
             {
-				case FormActionViewModel.FormActionTypes.Attachment:
+				case FormActionViewModel.FormActionTypes.FormAttachments:
 					return Resource.Drawable.ic_attachment_white_24dp;
 				
 				case FormActionViewModel.FormActionTypes.Delete:
 					return Resource.Drawable.ic_delete_white_24dp;
 				
-				case FormActionViewModel.FormActionTypes.Completed:
+				case FormActionViewModel.FormActionTypes.Complete:
                     return Resource.Drawable.ic_complete_white_24dp;
 				
-				case FormActionViewModel.FormActionTypes.YourFormHistory:
+				case FormActionViewModel.FormActionTypes.Details:
 					return Resource.Drawable.ic_formhistory_white_24dp;
 				
-				case FormActionViewModel.FormActionTypes.DownloadAttachments:
+				case FormActionViewModel.FormActionTypes.DownloadPDF:
 					return Resource.Drawable.ic_download_attachments_white_24dp;
 				
-				case FormActionViewModel.FormActionTypes.Share:
+				case FormActionViewModel.FormActionTypes.SendTo:
                     return Resource.Drawable.ic_share_white_24dp;
 				
-				case FormActionViewModel.FormActionTypes.FormStatus:
+				case FormActionViewModel.FormActionTypes.Reopen:
 					return Resource.Drawable.ic_formstatus_white_24dp;
-				
-				case FormActionViewModel.FormActionTypes.FormHistory:
-					return Resource.Drawable.ic_formhistory_white_24dp;
 				
 				default:
 					// Action types with no case here get a generic icon.

@@ -81,7 +81,7 @@ namespace MiroLor.UI.Helpers
         {
             // The field view button shows the page icon, so it offers switching back to page mode.
             // The grid button is selected only in form view.
-            if(viewType == Client.Core.BusinessLayer.FormManager.FormViewType.Field)
+            if(viewType == Client.Core.BusinessLayer.FormManager.FormViewType.ListView)
             {
 				formViewBtn.SetImageResource(Resource.Drawable.grid_icon);
 				fieldViewBtn.SetImageResource(Resource.Drawable.page_form_icon);

@@ -2,7 +2,6 @@ using Android.App;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
-using MiroLor.UI.Activities.TemplateSelectionActivity;
 using MiroLor.UI.Adapters;
 using System.Collections.Generic;
 using Android.Support.V7.Widget;

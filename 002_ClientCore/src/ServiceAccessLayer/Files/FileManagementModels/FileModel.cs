@@ -13,5 +13,8 @@ namespace Client.Core.ServiceAccessLayer.Files.FileManagementModels
         public FileType Type { get; set; }
         public string Name { get; set; }
         public List<Guid> FormIds { get; set; }
+        public string Description { get; set; }
+        public List<string> Tags { get; set; } = new List<string>();
+        public DateTime CreatedDate { get; set; }
     }
 }

@@ -10,7 +10,6 @@ using Android.Widget;
 using Client.Core.ViewModels.Helpers;
 using MiroLor;
 using MiroLor.UI.Helpers;
-using DrabeRiaShared;
 using Mindscape.Raygun4Net;
 using Java.Lang;
 namespace DrabeRia.UI.Fragments
@@ -273,18 +272,18 @@ namespace DrabeRia.UI.Fragments
         /// </summary>
         public SketchHelper.SketchMode[] Modes = new SketchHelper.SketchMode[]
         {
-            SketchHelper.SketchMode.Select,
-            SketchHelper.SketchMode.PenDraw,
-            SketchHelper.SketchMode.Highlighter,
-            SketchHelper.SketchMode.Text,
-            SketchHelper.SketchMode.Fill,
-            SketchHelper.SketchMode.Line,
-            SketchHelper.SketchMode.Arrow,
-            SketchHelper.SketchMode.Ellipse,
-            SketchHelper.SketchMode.Rectangle,
-            SketchHelper.SketchMode.Triangle,
-            SketchHelper.SketchMode.SendBackward,
-            SketchHelper.SketchMode.BringForward,
+            SketchHelper.SketchMode.NONE,
+            SketchHelper.SketchMode.FREEDRAW,
+            SketchHelper.SketchMode.HIGHLIGHT,
+            SketchHelper.SketchMode.TEXT,
+            SketchHelper.SketchMode.FILL,
+            SketchHelper.SketchMode.LINE,
+            SketchHelper.SketchMode.ARROW,
+            SketchHelper.SketchMode.CIRCLE,
+            SketchHelper.SketchMode.RECTANGLE,
+            SketchHelper.SketchMode.TRIANGLE,
+            SketchHelper.SketchMode.MOVEBEHIND,
+            SketchHelper.SketchMode.MOVEFRONT,
         };
 
         string[] files = new string[]

@@ -54,7 +54,7 @@ namespace MiroLor.UI.Controls.Drawers
 
             switch (menuId)
             {
-                case Resource.Id.drawerHome:
+                case Resource.Id.navigation_item_recent:
                     // Already on the target page, so nothing happens beyond closing the drawer.
                     if (page != NavigationManager.Page.Recents)
                     {
@@ -63,20 +63,20 @@ namespace MiroLor.UI.Controls.Drawers
                         Threads.InvokeToWorkerThread(() => Services.Get<NavigationManager>().NavigateToRecents());
                     }
                     break;
-                case Resource.Id.drawerSettings:
+                case Resource.Id.navigation_item_settings:
                     if (page != NavigationManager.Page.Settings)
                     {
                         Threads.InvokeToWorkerThread(() => Services.Get<NavigationManager>().NavigateToSettings());
                     }
                     break;
-                case Resource.Id.drawerTaskLists:
+                case Resource.Id.navigation_item_forms:
                     if (page != NavigationManager.Page.FormList)
                     {
                         Threads.InvokeToWorkerThread(() => Services.Get<NavigationManager>().NavigateToFormList());
                     }
                     break;
                 // Sign-out has no current-page check and always runs.
-                case Resource.Id.drawerSignOut:
+                case Resource.Id.navigation_item_logout:
                     Threads.InvokeToWorkerThread(() => Services.Get<LoginManager>().LogoutFromSettingsButton());
                     break;
             }

@@ -22,7 +22,7 @@ namespace MiroLor.UI.Controls.FieldView
 
         protected override void view_Click(object sender, EventArgs e)
         {
-            if (value.FieldState == FieldStates.Clean)
+            if (value.FieldState == FieldStates.Enabled)
             {
                 base.view_Click(sender, e);
                 // Generation is only triggered from an editable field; the pending state then

@@ -27,7 +27,7 @@ namespace MiroLor.UI.Controls.FieldView
         protected override async void button_Click(object sender, EventArgs e)
         {
             // Scanning writes values, so it is allowed only while the field is editable.
-            if (value.FieldState != Client.Core.ViewModels.FieldStates.Clean)
+            if (value.FieldState != Client.Core.ViewModels.FieldStates.Enabled)
                 return;
 
             if (_dataLayoutPositionOrSections == null)
@@ -45,7 +45,7 @@ namespace MiroLor.UI.Controls.FieldView
                     var barcodeFieldsJson = JsonConvert.SerializeObject(barcodeFields);
 
                     // "flow scanning"
-                    var activityHandler = new ActivityRouter(_view.Context, Activities.BarcodeScan);
+                    var activityHandler = new ActivityRouter(_view.Context, MiroLor.Activities.BarcodeScan);
                     activityHandler.Intent.PutExtra("MiroLor.Fields", barcodeFieldsJson);
                     activityHandler.Intent.PutExtra("MiroLor.CurrentFieldIndex", 0);
                     // The result comes back through HandleActivityResult; the request code is not

@@ -41,14 +41,14 @@ namespace MiroLor.UI.Controls.FieldView
 
         protected override void view_Click(object sender, EventArgs e)
         {
-            if (value.FieldState == FieldStates.Input)
+            if (value.FieldState == FieldStates.Enabled)
             {
                 base.view_Click(sender, e);
 
                 var switcher = (ViewSwitcher)_view;
                 // Only flips forward when the label is showing, so a second tap while the picker
                 // is open does not switch back.
-                if (value.FieldState == FieldStates.Input && switcher.CurrentView.Id == Resource.Id.floatLabelEditText)
+                if (value.FieldState == FieldStates.Enabled && switcher.CurrentView.Id == Resource.Id.floatLabelEditText)
                 {
                     switcher.ShowNext();
                 }

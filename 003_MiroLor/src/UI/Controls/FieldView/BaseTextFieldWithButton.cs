@@ -9,6 +9,7 @@ using Android.Widget;
 using Client.Core.Helpers;
 using Client.Core.ViewModels;
 using MiroLor.UI.Activities;
+using Result = Android.App.Result;
 
 namespace MiroLor.UI.Controls.FieldView
 {

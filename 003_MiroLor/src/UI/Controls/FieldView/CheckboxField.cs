@@ -49,7 +49,7 @@ namespace MiroLor.UI.Controls.FieldView
 
         protected override void view_Click(object sender, EventArgs e)
         {
-            if (value.FieldState == FieldStates.Clean)
+            if (value.FieldState == FieldStates.Enabled)
             {
                 base.view_Click(sender, e);
                 // Toggling is delegated to the position; the checkbox display is refreshed from
@@ -75,7 +75,7 @@ namespace MiroLor.UI.Controls.FieldView
                 base.FieldValueChangedHandler(sender, e);
 
                 // Only Clean fields can be toggled; any other state disables the checkbox.
-                if (value.FieldState == FieldStates.Clean)
+                if (value.FieldState == FieldStates.Enabled)
                 {
                     _view.Enabled = true;
                 }

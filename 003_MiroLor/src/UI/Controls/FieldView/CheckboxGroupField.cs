@@ -141,7 +141,7 @@ namespace MiroLor.UI.Controls.FieldView
                         if (control is CheckBox || control is RadioButton)
                         {
                             // Buttons are editable only while the field is in Input state.
-                            control.Enabled = value.FieldState == FieldStates.Input;
+                            control.Enabled = value.FieldState == FieldStates.Enabled;
                         }
                     }
                 }
@@ -150,7 +150,7 @@ namespace MiroLor.UI.Controls.FieldView
 
         protected override void view_Click(object sender, EventArgs e)
         {
-            if (value.FieldState == FieldStates.Input)
+            if (value.FieldState == FieldStates.Enabled)
             {
                 base.view_Click(sender, e);
 

@@ -31,7 +31,7 @@ namespace MiroLor.UI.Controls.FieldView
 		protected override void view_Click(object sender, EventArgs e)
 		{
 			// Don't change anything if still loading.
-			if (value.FieldState == FieldStates.Input)
+			if (value.FieldState == FieldStates.Enabled)
 			{
                 try
                 {

@@ -58,7 +58,7 @@ namespace MiroLor.UI.Controls.FieldView
             try
             {
                 // An empty string clears the value.
-                await value.SendToCalc("");
+                await value.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(""));
 
                 var datePicker = _view.FindViewById<DatePicker>(Resource.Id.datePicker);
                 // Resets the picker to the stored date, or today once cleared.

@@ -58,7 +58,7 @@ namespace MiroLor.UI.Controls.FieldView
 
 		async private void clear_Click(object sender, EventArgs e)
 		{
-		    await value.SendToCalc("");
+		    await value.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(""));
 		    // After clearing, the pickers show the current time.
 		    SetTimePicker(_view, DateTimeOffset.Now);
 			((ViewSwitcher)_view).ShowNext();

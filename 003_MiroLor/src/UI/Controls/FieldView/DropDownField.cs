@@ -39,7 +39,7 @@ namespace MiroLor.UI.Controls.FieldView
 		protected override void view_Click(object sender, EventArgs e)
 		{
 			// Don't change anything if still loading.
-			if (value.FieldState == FieldStates.Input)
+			if (value.FieldState == FieldStates.Enabled)
 			{
                 base.view_Click(sender, e);
 
@@ -74,7 +74,7 @@ namespace MiroLor.UI.Controls.FieldView
             }
 
 
-            await value.SendToCalc(selectedValue);
+            await value.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(selectedValue));
             // Dismissed only after the value has been sent.
             dropdownDialog.Dismiss();
         }

@@ -25,7 +25,7 @@ namespace MiroLor.UI.Controls.FieldView
         {
             // A read-only field with no attachments has nothing to view, so the tap is ignored. A
             // null attachment list does not count as empty here.
-            if (value.FieldState != Client.Core.ViewModels.FieldStates.Clean &&
+            if (value.FieldState != Client.Core.ViewModels.FieldStates.Enabled &&
                 value.GetFileAttachmentValue()?.Count == 0)
                 return;
 
@@ -56,7 +56,7 @@ namespace MiroLor.UI.Controls.FieldView
         protected override string GetButtonTextWithValue()
         {
             // Read-only fields offer only viewing; editable ones offer adding as well.
-            if (value.FieldState != Client.Core.ViewModels.FieldStates.Clean)
+            if (value.FieldState != Client.Core.ViewModels.FieldStates.Enabled)
                 return JargonManager.FILE_ATTACHMENTS_VIEW_FILES;
             else
                 return JargonManager.FILE_ATTACHMENTS_ADD_VIEW_FILES;
@@ -64,7 +64,7 @@ namespace MiroLor.UI.Controls.FieldView
 
         protected override string GetButtonTextWithNoValue()
         {
-            if (value.FieldState != Client.Core.ViewModels.FieldStates.Clean)
+            if (value.FieldState != Client.Core.ViewModels.FieldStates.Enabled)
                 return JargonManager.FILE_ATTACHMENTS_NO_FILES;
             else
                 return JargonManager.FILE_ATTACHMENTS_ADD_FILES;

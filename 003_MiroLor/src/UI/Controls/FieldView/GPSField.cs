@@ -29,7 +29,7 @@ namespace MiroLor.UI.Controls.FieldView
         protected override void button_Click(object sender, EventArgs e)
 		{
 			// Don't change anything if still loading.
-			if (value.FieldState == FieldStates.Input)
+			if (value.FieldState == FieldStates.Enabled)
 			{
                 // prompt to take a photo of the surrounding area if required
                 if (DataLayoutPosition.Field.RequireMapImage.HasValue &&

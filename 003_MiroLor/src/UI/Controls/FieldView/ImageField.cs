@@ -14,6 +14,7 @@ using Client.Core.DataLayer;
 using Client.Core.ServiceAccessLayer;
 using Newtonsoft.Json;
 using System.Collections.Generic;
+using Result = Android.App.Result;
 
 namespace MiroLor.UI.Controls.FieldView
 {
@@ -29,7 +30,7 @@ namespace MiroLor.UI.Controls.FieldView
         /// </summary>
         protected async override void button_Click(object sender, EventArgs e)
         {
-            if (value.FieldState == FieldStates.Input)
+            if (value.FieldState == FieldStates.Enabled)
             {
                 // A null DateStamp means no stamp.
                 var stampImage = field.DateStamp != null && field.DateStamp.Value == true;
@@ -60,7 +61,7 @@ namespace MiroLor.UI.Controls.FieldView
             var meta = JsonConvert.DeserializeObject<Dictionary<string, string>>(metadata);
             var saveFilePath = Services.Get<Database>().SaveFile(filePath, value.ParentForm.Id.ToString(), null, meta, originalFileId);
             var attachmentId = saveFilePath.AttachmentId;
-            await value.SendToCalc(attachmentId);
+            await value.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(attachmentId));
         }
 
         public override async void HandleActivityResult(int requestCode, Result resultCode, Intent data)
@@ -85,7 +86,7 @@ namespace MiroLor.UI.Controls.FieldView
 
                 if (actionResult == ImageActivity.ActionResult.Clear)
                 {
-                    await value.SendToCalc("");
+                    await value.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(""));
                 }
             }
             catch (Exception e)

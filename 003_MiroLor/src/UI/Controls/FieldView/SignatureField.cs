@@ -17,9 +17,9 @@ using Client.Core.ViewModels;
 using DrabeRia.Common.Contracts.Shared;
 using DrabeRia.Common.Contracts.Shared.Types;
 using MiroLor.UI.Activities;
-using MiroLor.UI.Controls.Framelayout;
 using MiroLor.UI.Fragments;
 using Newtonsoft.Json;
+using Result = Android.App.Result;
 
 namespace MiroLor.UI.Controls.FieldView
 {
@@ -53,12 +53,12 @@ namespace MiroLor.UI.Controls.FieldView
         /// </summary>
         protected override async void button_Click (object sender, EventArgs e)
 		{
-            if (value.FieldState != FieldStates.Normal)
+            if (value.FieldState != FieldStates.Enabled)
             {
                 return;
             }
 
-            if (value.Field.Type == FieldType.ESignature || value.Field.Type == FieldType.ESignatureV2)
+            if (value.Field.Type == FieldType.eSignature || value.Field.Type == FieldType.eSignatureInitials)
             {
                 await value.TapESignField(() =>
                 {
@@ -79,7 +79,7 @@ namespace MiroLor.UI.Controls.FieldView
                 string backgroundimagepath = null;
                 if (!string.IsNullOrEmpty(filepath))
                 {
-                    backgroundimagepath = await fileManager.GetFullFilePath(filepath, GfDirectory.NoBackup);
+                    backgroundimagepath = await fileManager.GetFullFilePath(filepath, GfDirectory.Files);
                 }
 
                 // Falls back to a null page when no page matches the crop's page number;
@@ -145,7 +145,7 @@ namespace MiroLor.UI.Controls.FieldView
             var filepath = await fm.getSignatureClipping(value.ParentForm, @field);
             // Unlike the sketch version this passes an empty clipping path straight on to
             // GetFullFilePath.
-            return await fm.GetFullFilePath(filepath, GfDirectory.NoBackup);
+            return await fm.GetFullFilePath(filepath, GfDirectory.Files);
 
         }
 

@@ -14,6 +14,7 @@ using DrabeRia.Common.Contracts.Shared.Types;
 using MiroLor.UI.Activities;
 using MiroLor.UI.Controls.Image;
 using Newtonsoft.Json;
+using Result = Android.App.Result;
 
 namespace MiroLor.UI.Controls.FieldView
 {
@@ -34,7 +35,7 @@ namespace MiroLor.UI.Controls.FieldView
 		/// </summary>
 		protected override async void button_Click(object sender, EventArgs e)
 		{
-			if (value.FieldState == FieldStates.Normal)
+			if (value.FieldState == FieldStates.Enabled)
 			{
 				try
 				{
@@ -80,7 +81,7 @@ namespace MiroLor.UI.Controls.FieldView
 			if (string.IsNullOrEmpty (filepath)) {
 				return null;
 			}
-            return await fm.GetFullFilePath(filepath, GfDirectory.NoBackup);
+            return await fm.GetFullFilePath(filepath, GfDirectory.Files);
 
 		}
 

@@ -3,11 +3,9 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Client.Core.Controller;
 using Client.Core.ViewModels;
 using MiroLor.UI.Activities;
 using MiroLor.UI.Adapters;
-using MiroLor.UI.Utilities;
 
 namespace MiroLor.UI.Controls.FieldView
 {

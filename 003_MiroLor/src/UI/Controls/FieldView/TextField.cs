@@ -52,7 +52,7 @@ namespace MiroLor.UI.Controls.FieldView
             // unchanged field does not trigger a recalculation.
             if (!focusChangeEventArgs.HasFocus && control.Text != value.Value)
             {
-                await value.SendToCalc(control.Text);
+                await value.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(control.Text));
             }
         }
 
@@ -67,7 +67,7 @@ namespace MiroLor.UI.Controls.FieldView
                 // enablement is left unchanged.
                 if ((e?.PropertyName ?? string.Empty).Equals("FieldState"))
                 {
-                    if (value.FieldState == FieldStates.WriteAllowed)
+                    if (value.FieldState == FieldStates.Enabled)
                         _editText.Enabled = true;
                     else
                         _editText.Enabled = false;
@@ -84,7 +84,7 @@ namespace MiroLor.UI.Controls.FieldView
                 // update yet.
                 if (_view != null)
                 {
-                    if (value.FieldState == FieldStates.WriteAllowed)
+                    if (value.FieldState == FieldStates.Enabled)
                     {
                         (_view as FloatLabelEditText).EditText.Focusable = true;
                         (_view as FloatLabelEditText).EditText.FocusableInTouchMode = true;

@@ -80,7 +80,7 @@ namespace MiroLor.UI.Controls.FieldView
             {
                 // An empty string clears the value; the picker goes back to now so the next
                 // opening does not show the old time.
-                await value.SendToCalc("");
+                await value.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(""));
                 SetTimePicker(_view, DateTimeOffset.Now); // Reset the picker to the current time
                 (_view as ViewSwitcher).ShowNext();
             }
@@ -117,7 +117,7 @@ namespace MiroLor.UI.Controls.FieldView
         {
             // Only reacts while the display child is showing and writes are allowed, so taps while
             // the picker is open or the field is read-only do nothing.
-            if (value.FieldState == FieldStates.WriteAllowed && (_view as ViewSwitcher).CurrentView.Id == Resource.Id.control_mode)
+            if (value.FieldState == FieldStates.Enabled && (_view as ViewSwitcher).CurrentView.Id == Resource.Id.control_mode)
             {
                 //USE CURRENT IF EMPTY
                 bool useCurrentTimeFirstTime = field.UseCurrent == true;

@@ -13,7 +13,7 @@ namespace MiroLor.UI.Controls.FormView
         public static void Draw(MegaView mv, DrawPosition dp, Canvas c)
         {
             // Draw Background Color
-            if (dp.value.FieldState == FieldStates.Open)
+            if (dp.value.FieldState == FieldStates.Enabled)
             {
                 // The rectangle is drawn in local coordinates, from 0,0 to the field's width and
                 // height, for example l=10, r=110 gives a width of 100.

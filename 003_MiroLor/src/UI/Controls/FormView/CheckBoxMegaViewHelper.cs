@@ -47,7 +47,7 @@ namespace MiroLor.UI.Controls.FormView
 	                height2 = (int)((float)(dp.position.PaddingValues.H) * mv.FormScaleRatio);
 	            }
 	            
-	            switch ((DisplayType) dp.position.DisplayType)
+	            switch ((DisplayType) (dp.position.DisplayType ?? (int)DisplayType.CHECKMARK))
 	            {
 	                case DisplayType.CHECKMARK:
 	                    // The checkmark's short stroke runs from 4/7 down the left edge to 3/7
@@ -96,7 +96,7 @@ namespace MiroLor.UI.Controls.FormView
 
                 // This must come after the Stroke style is set, so that only this type ends up
                 // filled.
-                if ((DisplayType) dp.position.DisplayType == DisplayType.CHECKMARK_OVAL)
+                if ((DisplayType) (dp.position.DisplayType ?? (int)DisplayType.CHECKMARK) == DisplayType.CHECKMARK_OVAL)
                 {
                     dp.fgPaint.SetStyle(Paint.Style.Fill);
                 }

@@ -47,7 +47,7 @@ namespace MiroLor.UI.Controls.FormView
             try
             {
                 // Taps are ignored unless the field state is nochange.
-                if (dp.position.FieldValue.FieldState == FieldStates.nochange)
+                if (dp.position.FieldValue.FieldState == FieldStates.Enabled)
                 {
                     var useTodayButton = dp.position.Field.UseCurrent;
                     // With UseCurrent set, the first tap on an empty field fills in the current

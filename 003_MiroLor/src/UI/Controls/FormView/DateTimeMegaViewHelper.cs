@@ -42,7 +42,7 @@ namespace MiroLor.UI.Controls.FormView
         {
             try
             {
-                if (dp.position.FieldValue.FieldState == FieldStates.nochange)
+                if (dp.position.FieldValue.FieldState == FieldStates.Enabled)
                 {
                     var useTodayButton = dp.position.Field.UseCurrent;
                     // On an empty field with UseCurrent set, the first tap stores the current

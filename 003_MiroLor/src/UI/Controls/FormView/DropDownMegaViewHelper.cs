@@ -34,13 +34,13 @@ namespace MiroLor.UI.Controls.FormView
 
             public async void DoTextChanged (object sender, TextChangedEventArgs args)
             {
-                await Value.SendToCalc(((TextView)sender).Text);
+                await Value.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(((TextView)sender).Text));
             }
 
             public async void DoClear(object sender, DialogClickEventArgs args)
             {
                 // Clearing sends an empty string, not null.
-                await Value.SendToCalc("");
+                await Value.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(""));
             }
 
             public async void DoItemClick (object sender, AdapterView.ItemClickEventArgs args)
@@ -60,7 +60,7 @@ namespace MiroLor.UI.Controls.FormView
                 {
                     Logger.Log(LogLevel.Warning, "Couldn't get drop down value for " + selectedValue + " " + Value.Field.Id);
                 }
-                await Value.SendToCalc(selectedValue);
+                await Value.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(selectedValue));
 
                 // The dialog is found by the same tag that Click uses when it shows it, and it is
                 // dismissed only after the value has been sent.

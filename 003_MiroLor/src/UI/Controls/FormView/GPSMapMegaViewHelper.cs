@@ -22,6 +22,7 @@ using MiroLor.UI.Tools;
 using Android.OS;
 using Client.Core.DataLayer;
 using MiroLor.UI.Fragments;
+using Activity = Android.App.Activity;
 
 namespace MiroLor.UI.Controls.FormView
 {
@@ -39,7 +40,7 @@ namespace MiroLor.UI.Controls.FormView
         private static MegaView megaview;
         private static DrawPosition drawPosition;
         public const int DefaultZoom = 16;
-        public const LocationManager.GPSMapType DefaultMapType = LocationManager.GPSMapType.Road;
+        public const LocationManager.GPSMapType DefaultMapType = LocationManager.GPSMapType.roadmap;
 
         /// <summary>
         /// A location field is painted exactly like an image field; the map picture is just the
@@ -285,9 +286,9 @@ namespace MiroLor.UI.Controls.FormView
 
             public void MapClick(object sender, EventArgs e)
             {
-                if (MapType != LocationManager.GPSMapType.Road)
+                if (MapType != LocationManager.GPSMapType.roadmap)
                 {
-                    MapType = LocationManager.GPSMapType.Road;
+                    MapType = LocationManager.GPSMapType.roadmap;
                     UpdateImage();
                 }
             }
@@ -353,18 +354,18 @@ namespace MiroLor.UI.Controls.FormView
 
             public void SatelliteClick(object sender, EventArgs e)
             {
-                if (MapType != LocationManager.GPSMapType.Satellite)
+                if (MapType != LocationManager.GPSMapType.hybrid)
                 {
-                    MapType = LocationManager.GPSMapType.Satellite;
+                    MapType = LocationManager.GPSMapType.hybrid;
                     UpdateImage();
                 }
             }
 
             public void TerrainClick(object sender, EventArgs e)
             {
-                if (MapType != LocationManager.GPSMapType.Terran)
+                if (MapType != LocationManager.GPSMapType.terrain)
                 {
-                    MapType = LocationManager.GPSMapType.Terran;
+                    MapType = LocationManager.GPSMapType.terrain;
                     UpdateImage();
                 }
             }

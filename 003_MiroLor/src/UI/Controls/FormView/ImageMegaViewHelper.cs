@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 using System.ComponentModel;
 using Newtonsoft.Json;
 using File = Client.Core.DataAccessLayer.File;
+using Result = Android.App.Result;
 
 namespace MiroLor.UI.Controls.FormView
 {
@@ -292,7 +293,7 @@ namespace MiroLor.UI.Controls.FormView
                 // The metadata must be a JSON object of string values. Null metadata gives a null
                 // dictionary, and bad JSON throws.
                 var file = Services.Get<Database>().SaveFile(filePath, fieldValue.ParentForm.Id.ToString(), null, JsonConvert.DeserializeObject<Dictionary<string, string>>(metadata), originalFileId, "", null);
-                await fieldValue.SendToCalc(file.AttachmentId);
+                await fieldValue.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(file.AttachmentId));
             }
         }
 
@@ -319,7 +320,7 @@ namespace MiroLor.UI.Controls.FormView
                 else if (actionresult == ImageActivity.ActionResult.Clear)
                 {
                     // Clear sends an empty value to calculation instead of an attachment id.
-                    await fieldValue.SendToCalc("");
+                    await fieldValue.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(""));
                 }
             }
             catch (Exception ex)

@@ -15,6 +15,7 @@ using MiroLor.Common;
 using MiroLor.UI.Activities;
 using MiroLor.UI.Fragments;
 using MiroLor.UI.Layouts.FormView;
+using Result = Android.App.Result;
 
 namespace MiroLor.UI.Controls.FormView
 {
@@ -36,7 +37,7 @@ namespace MiroLor.UI.Controls.FormView
             BaseMegaViewHelper.Draw(mv, dp, c);
             // Signature fields that already have a stored file, and every other signature type,
             // show a bitmap. Plain signature fields without a file draw stroke segments.
-            if (dp.value.Field.Type != FieldType.SIGNATURE || dp.value.GetSignatureJson()?.FileId != null)
+            if (dp.value.Field.Type != FieldType.Signature || dp.value.GetSignatureJson()?.FileId != null)
             {
                 if (dp.Images != null && dp.Images.Length > 0)
                 {
@@ -104,7 +105,7 @@ namespace MiroLor.UI.Controls.FormView
         {
             await BaseMegaViewHelper.ValueUpdateHandler(megaView, value, dp, e);
             bool triggerDefaultRefresh = true;            
-            if (dp.value.Field.Type == FieldType.ESIGN_V2 || dp.value.Field.Type == FieldType.HANDSIGN_V2)
+            if (dp.value.Field.Type == FieldType.eSignature || dp.value.Field.Type == FieldType.eSignatureInitials)
             {
                 // Strokes are cleared so Draw cannot mix old segments with the new image.
                 dp.sigPoints = null;                
@@ -168,7 +169,7 @@ namespace MiroLor.UI.Controls.FormView
             megaview = megaView;
             drawPosition = dp;
 
-            if (dp.value.Field.Type == FieldType.ESIGN_V2 || dp.value.Field.Type == FieldType.HANDSIGN_V2)
+            if (dp.value.Field.Type == FieldType.eSignature || dp.value.Field.Type == FieldType.eSignatureInitials)
             {
                 await dp.value.TapESignField(() => { LaunchSignatureV2Dialog(); });
             }
@@ -209,7 +210,7 @@ namespace MiroLor.UI.Controls.FormView
                     var _ = GFApp.ServiceManager;
                     AndroidFileManager fileManager = Services.Get<FileManager>() as AndroidFileManager;
                     var filename = await fileManager.getSignatureClipping(drawPosition.value.ParentForm, drawPosition.position.Field);
-                    var newBackground = await fileManager.GetFullFilePath(filename, GfDirectory.Signatures);
+                    var newBackground = await fileManager.GetFullFilePath(filename, GfDirectory.Files);
 
                     // The page is chosen by the crop page number. If no page matches, the scale
                     // lines below throw and the error is logged by the catch.
@@ -279,7 +280,7 @@ namespace MiroLor.UI.Controls.FormView
             var _ = GFApp.ServiceManager;
             AndroidFileManager fm = Services.Get<FileManager>() as AndroidFileManager;
             var filename = await fm.getSignatureClipping(position);
-            return await fm.GetFullFilePath(filename, GfDirectory.Signatures);
+            return await fm.GetFullFilePath(filename, GfDirectory.Files);
         }
         /// <summary>
         /// Decoding and scaling run off the UI thread. The bitmaps are swapped in only if the view

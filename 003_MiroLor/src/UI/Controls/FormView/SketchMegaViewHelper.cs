@@ -1,6 +1,5 @@
 using Android.Graphics;
 using Client.Core.Helpers;
-using Client.Core.UnityHelpers;
 using DrabeRia.Common.Contracts.Shared.Types;
 using System;
 using System.Collections.Generic;
@@ -10,7 +9,6 @@ using System.Threading.Tasks;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ViewModels;
 using Client.Core.ViewModels.ControlFieldValues;
-using Client.Core.ViewModels.FieldFunctions;
 using MiroLor.UI.Activities;
 using MiroLor.UI.Layouts.FormView;
 using MiroLor.UI.Tools;
@@ -19,6 +17,7 @@ using MiroLor.UI.Controls.Image;
 using Android.OS;
 using Android.Content;
 using Android.App;
+using Result = Android.App.Result;
 
 namespace MiroLor.UI.Controls.FormView
 {
@@ -116,7 +115,7 @@ namespace MiroLor.UI.Controls.FormView
             try
             {
                 // Only an open field opens the dialog; taps on other states are ignored.
-                if (dp.position.FieldValue.FieldState == FieldStates.Open)
+                if (dp.position.FieldValue.FieldState == FieldStates.Enabled)
                 {
                     string backgroundImageUrl = await setBackgroundFilePath(dp);
 
@@ -175,7 +174,7 @@ namespace MiroLor.UI.Controls.FormView
             // The field's clipping image is saved under FormsData and its full path handed to the
             // dialog.
             string filename = await fm.getSignatureClipping(dp.position);
-            string fullpath = await fm.GetFullFilePath(filename, GfDirectory.FormsData);
+            string fullpath = await fm.GetFullFilePath(filename, GfDirectory.Files);
 
             return fullpath;
         }

@@ -10,7 +10,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using DrabeRia.Common.Contracts.Shared.Types;
-using Client.Core.BusinessLayer.WorkThreadProcessing;
 using Android.Runtime;
 using Android.App;
 using MiroLor.UI.Layouts.FormView;
@@ -164,7 +163,7 @@ namespace MiroLor.UI.Controls.FormView
                 editText.InputType = Android.Text.InputTypes.ClassNumber | Android.Text.InputTypes.NumberFlagSigned | Android.Text.InputTypes.NumberFlagDecimal;
                 editText.Gravity = GravityFlags.CenterVertical | gFlags;
             }
-            else if (drawPosition.position.Field.Type == FieldType.Numeric)
+            else if (drawPosition.position.Field.Type == FieldType.Number)
             {
                 // text
                 editText.InputType = Android.Text.InputTypes.ClassText;
@@ -276,7 +275,7 @@ namespace MiroLor.UI.Controls.FormView
                     {
                         // The value is committed before the view is disposed, since Text cannot be
                         // read after Dispose.
-                        et.DrawPosition.value.SendToCalc(et.Text);
+                        et.DrawPosition.value.SendToCalc(new Client.Core.BusinessLayer.Calculation.CalculationFieldValue(et.Text));
                         et.FocusChange -= OnEditTextFocusChange;
                         if (et.MegaView.MainParent != null)
                             et.MegaView.MainParent.RemoveView(et);
@@ -368,9 +367,9 @@ namespace MiroLor.UI.Controls.FormView
             }
 
             var wrapText = dp.position.WrapText ?? false;
-            // Textareas always wrap; Text and PhoneNumber wrap only when WrapText is set. All
+            // Textareas always wrap; Text wraps only when WrapText is set. All
             // other types are drawn as a single block.
-            bool isMultiLine = dp.position.Field.Type == FieldType.TextArea || (wrapText && (dp.position.Field.Type == FieldType.Text || dp.position.Field.Type == FieldType.PhoneNumber));
+            bool isMultiLine = dp.position.Field.Type == FieldType.TextArea || (wrapText && (dp.position.Field.Type == FieldType.TextBox));
             var isPendingAutoNumber = dp.value.IsPendingAutoNumber;
 
             string source = GetStaticLayoutSource(dp.value, isPendingAutoNumber);
@@ -425,7 +424,7 @@ namespace MiroLor.UI.Controls.FormView
 
                 // A blank colour falls back to opaque black; any given colour is forced to full
                 // alpha.
-                Android.Graphics.Color col = (((!string.IsNullOrWhiteSpace(color)) ? Helpers.ColorHelper.HexStringToColor(color, alpha: 255) : Android.Graphics.Color.Black));
+                Android.Graphics.Color col = (((!string.IsNullOrWhiteSpace(color)) ? Helpers.ColorHelper.HexStringToColor(color, defaultAlpha: 255) : Android.Graphics.Color.Black));
                 paint.Color = col;
 
                 // Font names map only to Android's built-in families; unknown or null names use

@@ -3,7 +3,6 @@ using Android.Graphics;
 using Android.Views;
 using System.Threading.Tasks;
 using DrabeRia.Common.Contracts.Shared.Types;
-using Client.Core.BusinessLayer.WorkThreadProcessing;
 using Client.Core.ViewModels;
 using Android.Text;
 using Android.Text.Style;
@@ -43,7 +42,7 @@ namespace MiroLor.UI.Controls.FormView
             try
             {
                 // Taps do nothing unless the field is editable (Clean).
-                if (dp.position.FieldValue.FieldState == FieldStates.Clean)
+                if (dp.position.FieldValue.FieldState == FieldStates.Enabled)
                 {
                     // With UseCurrent set, the first tap on an empty field stamps the current time
                     // instead of opening a picker.

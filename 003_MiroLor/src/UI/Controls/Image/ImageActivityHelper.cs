@@ -6,7 +6,6 @@ using Android.Widget;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Client.Core.Models;
 using Client.Core.ServiceAccessLayer;
 using Client.Core.ServiceAccessLayer.Files.FileManagementModels;
 using FieldTypeCode = MiroLor.UI.Activities.FieldTypeCode;
@@ -27,6 +26,7 @@ using System.Threading.Tasks;
 using Client.Core.ViewModels.Helpers;
 using System.Globalization;
 using Plugin.FilePicker;
+using Result = Android.App.Result;
 
 namespace MiroLor.UI.Controls.Image
 {
@@ -162,7 +162,7 @@ namespace MiroLor.UI.Controls.Image
                 // ReturnFileToActivity.
                 Threads.InvokeToWorkerThread(async () =>
                 {
-                    var file = await Services.Get<FileManager>().HandleImageSelection(new FileFromPicker(path), imageMetadataOptions.FormId, fieldName, imageMetadataOptions.ImageQuality, retainImageQuality, (int)fieldWidth, (int)fieldHeight, dateStampOptions);
+                    var file = await Services.Get<FileManager>().HandleImageSelection(new FileFromPicker(path), imageMetadataOptions.FormId, fieldName, imageMetadataOptions.ImageQuality, retainImageQuality, (int)fieldWidth, (int)fieldHeight, dateStampOptions, data?.Data == null);
                     Services.Get<DeviceManager>().HideOverlayWaitingIndicator();
                     ReturnFileToActivity(imageActivity, file, resultCode);
                 });
@@ -183,8 +183,8 @@ namespace MiroLor.UI.Controls.Image
         {
             Threads.InvokeToUIThread(() =>
             {
-                // Even with no saved file, the activity still finishes with the original result
-                // code and the Back action.
+                // A saved file goes back as Selected; with no saved file the activity still
+                // finishes with the original result code and the Back action.
                 if (file != null)
                 {
                     imageActivity.Intent.PutExtra("attachmentId", file?.AttachmentId);
@@ -193,7 +193,7 @@ namespace MiroLor.UI.Controls.Image
                 }
 
                 imageActivity.Intent.PutExtra(typeof(ImageActivity.ActionResult).FullName,
-                    (int) ImageActivity.ActionResult.Back);
+                    (int) (file != null ? ImageActivity.ActionResult.Selected : ImageActivity.ActionResult.Back));
                 imageActivity.SetResult(resultCode, imageActivity.Intent);
                 imageActivity.Finish();
             });
@@ -298,7 +298,7 @@ namespace MiroLor.UI.Controls.Image
                 
                 var embeddedImgId = await Services.Get<FileManager>().SaveFileFromPicker(Guid.NewGuid().ToString(), new FileFromPicker($"{Guid.NewGuid()}{extension}", bytes));
                 
-                path = await Services.Get<FileManager>().GetFullFilePath(embeddedImgId, GfDirectory.Databases);
+                path = await Services.Get<FileManager>().GetFullFilePath(embeddedImgId, GfDirectory.Database);
                                 
                 if (string.IsNullOrEmpty(path)) return "";
                 return path;

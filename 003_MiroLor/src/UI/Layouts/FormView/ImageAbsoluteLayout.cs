@@ -36,7 +36,7 @@ namespace MiroLor.UI.Layouts.FormView
             public int ImageLoadedStatus { get; set; }
 
 
-            public SavedState() : base(null)
+            public SavedState() : base((Parcel)null)
             {
             }
 

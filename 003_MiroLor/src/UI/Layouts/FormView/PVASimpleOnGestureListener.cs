@@ -6,7 +6,7 @@ namespace MiroLor.UI.Layouts.FormView
     /// Forwards a long press to the photo view's long-click listener. PV must be set before
     /// gestures arrive.
     /// </summary>
-    public class PVASimpleOnGestureListener : GestureDetector.SimpleOnGestureListener
+    public class PVASimpleOnGestureListener : Android.Views.GestureDetector.SimpleOnGestureListener
     {
         public IPhotoView PV { get; set; }
         public override void OnLongPress(MotionEvent e)

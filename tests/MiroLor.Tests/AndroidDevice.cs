@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace MiroLor.Tests
+{
+    /// <summary>
+    /// A device for the job tests: MiroLor on its Android host (stubs/AndroidHost), driven by the
+    /// host's typed commands and read from the screens it prints, against the server stand-in
+    /// (stubs/ServerStub) at 127.0.0.1:5080, where the app's settings point. The device's data lives
+    /// under its own home, new for each device: the app starts as installed.
+    /// </summary>
+    public sealed class AndroidDevice : IDisposable
+    {
+        const string ServerUrl = "http://127.0.0.1:5080";
+        readonly List<Process> processes = new();
+        readonly string deviceHome = Directory.CreateTempSubdirectory("mirolor-device").FullName;
+        readonly List<string> screens = new();
+        string screen = "";
+        Process host;
+
+        /// <summary>A form the server stand-in holds for alice besides its seed, of the seed's template.</summary>
+        public string SeededForm { get; set; }
+
+        /// <summary>The device's home folder, where its data lives.</summary>
+        public string Home => deviceHome;
+
+        /// <summary>Starts the server stand-in and the host, and waits for the app's first screen (with the texts); answers it.</summary>
+        public Task<string> StartAsync(params string[] firstScreen) => StartAsync(Array.Empty<string>(), firstScreen);
+
+        /// <summary>As StartAsync, with the host's settings (e.g. "--AndroidHost:PickedFile", path).</summary>
+        public async Task<string> StartAsync(string[] hostArguments, params string[] firstScreen)
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "EnterpriseApplications.slnx")))
+            {
+                root = Path.GetDirectoryName(root);
+            }
+            var output = Path.Combine("bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0");
+            var server = Path.Combine(root, "stubs", "ServerStub");
+            var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(server, "seed.json")));
+            var client = seed["Clients"][0];
+            if (SeededForm != null)
+            {
+                var template = client["Templates"][0];
+                var alice = client["Users"][0]["Id"].GetValue<string>();
+                client["Forms"].AsArray().Add(new JsonObject
+                {
+                    ["Form"] = new JsonObject
+                    {
+                        ["Id"] = Guid.NewGuid().ToString(), ["n"] = SeededForm, ["t"] = template["Id"].GetValue<string>(),
+                        ["templateVersionId"] = template["VersionId"].GetValue<string>(), ["e"] = alice, ["cb"] = alice,
+                        ["lu"] = DateTime.UtcNow.ToString("o")
+                    }
+                });
+            }
+            // The server's seed and its files, beside each other as the stand-in reads them.
+            var seedFile = Path.Combine(Directory.CreateDirectory(Path.Combine(deviceHome, "server", "SeedFiles")).Parent.FullName, "seed.json");
+            File.WriteAllText(seedFile, seed.ToJsonString());
+            foreach (var file in Directory.GetFiles(Path.Combine(server, "SeedFiles")))
+            {
+                File.Copy(file, Path.Combine(deviceHome, "server", "SeedFiles", Path.GetFileName(file)));
+            }
+            Start(server, Path.Combine(output, "ServerStub.dll"), "--urls", ServerUrl, "--ServerStub:SeedFile", seedFile);
+            using (var http = new HttpClient())
+            {
+                for (var until = DateTime.UtcNow.AddSeconds(30); ; await Task.Delay(250))
+                {
+                    try
+                    {
+                        (await http.GetAsync(ServerUrl + "/mobileapp/configuration")).EnsureSuccessStatusCode();
+                        break;
+                    }
+                    catch (HttpRequestException) when (DateTime.UtcNow < until)
+                    {
+                    }
+                }
+            }
+            host = Start(Path.Combine(root, "stubs", "AndroidHost"), Path.Combine(output, "AndroidHost.dll"), hostArguments);
+            return await ScreenAsync(firstScreen);
+        }
+
+        /// <summary>Types a command of the host, as a person does.</summary>
+        public void Send(string command) => host.StandardInput.WriteLine(command);
+
+        /// <summary>Waits for a screen holding all the texts; answers it.</summary>
+        public async Task<string> ScreenAsync(params string[] texts)
+        {
+            for (var until = DateTime.UtcNow.AddSeconds(60); ; await Task.Delay(200))
+            {
+                lock (screens)
+                {
+                    if (screens.LastOrDefault() is string last && texts.All(last.Contains))
+                    {
+                        return last;
+                    }
+                }
+                Assert.True(DateTime.UtcNow < until, $"Timed out waiting for a screen with {string.Join(", ", texts)}; the last one:\n{screens.LastOrDefault()}");
+            }
+        }
+
+        Process Start(string directory, string program, params string[] arguments)
+        {
+            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = directory, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
+            start.Environment["HOME"] = deviceHome;
+            start.ArgumentList.Add(program);
+            foreach (var argument in arguments)
+            {
+                start.ArgumentList.Add(argument);
+            }
+            var process = Process.Start(start);
+            processes.Add(process);
+            if (program.EndsWith("AndroidHost.dll"))
+            {
+                process.OutputDataReceived += (_, e) => Read(e.Data);
+            }
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            return process;
+        }
+
+        /// <summary>The host prints each screen, ending with its prompt line.</summary>
+        void Read(string line)
+        {
+            lock (screens)
+            {
+                if (line == "> ")
+                {
+                    screens.Add(screen);
+                    screen = "";
+                }
+                else if (line != null)
+                {
+                    screen += line + "\n";
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            foreach (var process in processes)
+            {
+                try
+                {
+                    process.Kill(entireProcessTree: true);
+                    process.WaitForExit(10000);
+                }
+                catch (InvalidOperationException)
+                {
+                }
+            }
+            Directory.Delete(deviceHome, true);
+        }
+    }
+}
