@@ -20,12 +20,12 @@ internal static class HostChooser
     /// </summary>
     public static string Keep(Android.Content.Intent chooser)
     {
-        if (!chooser.Extras.TryGetValue(Android.Content.Intent.ExtraIntent, out var extra) || extra is not Android.Content.Intent target)
+        if (chooser.Extras.Get(Android.Content.Intent.ExtraIntent) is not Android.Content.Intent target)
         {
             return null;
         }
         var content = target.Action == Android.Content.Intent.ActionSend
-            ? target.Extras.GetValueOrDefault(Android.Content.Intent.ExtraStream) as Android.Net.Uri
+            ? target.Extras.Get(Android.Content.Intent.ExtraStream) as Android.Net.Uri
             : target.Data;
         if (content == null)
         {
