@@ -28,6 +28,9 @@ namespace MiroLor.Tests
         /// <summary>A form the server stand-in holds for alice besides its seed, of the seed's template.</summary>
         public string SeededForm { get; set; }
 
+        /// <summary>The seeded form's value of the template's first field, if any.</summary>
+        public string SeededValue { get; set; }
+
         /// <summary>The device's home folder, where its data lives.</summary>
         public string Home => deviceHome;
 
@@ -56,7 +59,8 @@ namespace MiroLor.Tests
                     {
                         ["Id"] = Guid.NewGuid().ToString(), ["n"] = SeededForm, ["t"] = template["Id"].GetValue<string>(),
                         ["templateVersionId"] = template["VersionId"].GetValue<string>(), ["e"] = alice, ["cb"] = alice,
-                        ["lu"] = DateTime.UtcNow.ToString("o")
+                        ["lu"] = DateTime.UtcNow.ToString("o"),
+                        ["v"] = SeededValue == null ? new JsonArray() : new JsonArray(new JsonObject { ["f"] = template["Fields"][0]["Id"].GetValue<string>(), ["v"] = SeededValue })
                     }
                 });
             }

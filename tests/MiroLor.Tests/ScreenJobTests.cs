@@ -1,11 +1,13 @@
 using System;
+using System.Diagnostics;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 namespace MiroLor.Tests
 {
     /// <summary>
-    /// The screens around the form list as alice reaches them on the Android host: the template picker
-    /// and settings.
+    /// The screens around the form list as alice reaches them on the Android host: the template picker,
+    /// share and settings.
     /// </summary>
     public class ScreenJobTests : IDisposable
     {
@@ -16,6 +18,24 @@ namespace MiroLor.Tests
         {
             await SignInAsync();
             await StartFormAsync();
+        }
+
+        [Fact]
+        public async Task ShareGivesThePdfOfTheForm()
+        {
+            device.SeededForm = "Main Street inspection";
+            device.SeededValue = "Ann Surveyor";
+            await SignInAsync();
+            await device.ScreenAsync("\"Main Street inspection\"");
+            device.Send("tap list_form_item_action_container");
+            await device.ScreenAsync("-- dialog BottomSheet");
+            device.Send("tap Share");
+            await device.ScreenAsync("== MiroLor.UI.Activities.FormShareActivity", "PagesToPrint");
+            device.Send("type PagesToPrint 1");
+            device.Send("menu shareButton");
+            var shared = Regex.Match(await device.ScreenAsync("-- shared application/pdf"), "-- shared application/pdf (.*)").Groups[1].Value.Trim();
+            var text = Process.Start(new ProcessStartInfo("pdftotext", $"\"{shared}\" -") { RedirectStandardOutput = true }).StandardOutput.ReadToEnd();
+            Assert.Contains("Ann Surveyor", text);
         }
 
         [Fact]
