@@ -173,10 +173,21 @@ public sealed class Screen
     {
         // The item views first: laying a list out clears its request for them.
         MakeItemViews(root);
+        var requested = Tree(root).Any(v => v.IsLayoutRequested);
         var (width, height) = ((int)Display.ScreenWidth, (int)Display.ScreenHeight);
         root.Measure(View.MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(height, MeasureSpecMode.Exactly));
         root.Layout(0, 0, width, height);
+        // As Android after a layout pass: the window's global layout listeners hear of it.
+        if (requested)
+        {
+            foreach (var view in Tree(root).ToList())
+            {
+                view.ViewTreeObserver.DispatchOnGlobalLayout();
+            }
+        }
     }
+
+    static IEnumerable<View> Tree(View view) => Children(view).SelectMany(Tree).Prepend(view);
 
     static void MakeItemViews(View view)
     {
@@ -312,6 +323,19 @@ public sealed class Screen
         return root.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Up, x, y, 0));
     });
 
+    /// <summary>A finger drawn in a straight line from one point of the screen to another (down, ten moves, up), in pixels.</summary>
+    public void Drag(float x1, float y1, float x2, float y2) => HostRuntime.Run(() =>
+    {
+        var root = TopWindowView();
+        Layout(root);
+        root.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x1, y1, 0));
+        for (var i = 1; i <= 10; i++)
+        {
+            root.DispatchTouchEvent(MotionEvent.Obtain(0, 10 * i, MotionEventActions.Move, x1 + (x2 - x1) * i / 10, y1 + (y2 - y1) * i / 10, 0));
+        }
+        return root.DispatchTouchEvent(MotionEvent.Obtain(0, 110, MotionEventActions.Up, x2, y2, 0));
+    });
+
     /// <summary>Types into the edit view that has the focus (its text is replaced), as a keyboard does.</summary>
     public void TypeFocused(string text) => HostRuntime.Run(() =>
     {
@@ -322,6 +346,11 @@ public sealed class Screen
         edit.Text = text;
         return 0;
     });
+
+    /// <summary>The keyboard's action key (done, next...) on the edit view that has the focus.</summary>
+    public void Done() => HostRuntime.Run(() => TopWindowView().FindFocus() is EditText edit
+        ? edit.OnEditorAction(edit.ImeOptions == 0 ? Android.Views.InputMethods.ImeAction.Done : edit.ImeOptions)
+        : throw new ArgumentException("no edit view has the focus"));
 
     static View TopWindowView() =>
         HostRuntime.Dialogs.Reverse().Select(DialogView).FirstOrDefault(v => v != null) ?? HostRuntime.Current.Window.DecorView;

@@ -1023,6 +1023,8 @@ namespace Android.App
             Activity = activity;
             OnAttach((Context)activity);
             OnCreate(null);
+            // As Android's DialogFragment makes its dialog (for its layout inflater) before OnCreateView.
+            (this as DialogFragment)?.CreatePendingDialog();
             if (showsView)
             {
                 View = OnCreateView(activity.LayoutInflater, container, null);
@@ -1116,18 +1118,18 @@ namespace Android.App
 
         internal bool DialogPending { get; set; }
 
+        internal void CreatePendingDialog()
+        {
+            if (DialogPending)
+                Dialog = OnCreateDialog(null);
+        }
+
+        /// <summary>Shows the dialog made before the view, with the fragment's view as its content.</summary>
         internal void ShowPendingDialog()
         {
             if (!DialogPending)
                 return;
             DialogPending = false;
-            ShowDialog();
-        }
-
-        /// <summary>Makes the dialog with the fragment's view as its content, then shows it.</summary>
-        internal void ShowDialog()
-        {
-            Dialog = OnCreateDialog(null);
             if (Dialog == null)
                 return;
             Dialog.SetCancelable(Cancelable);

@@ -337,7 +337,8 @@ namespace Android.Content.PM
 
         public string LoadLabel(PackageManager pm) => Label ?? ActivityInfo?.Name;
 
-        public Android.Graphics.Drawables.Drawable LoadIcon(PackageManager pm) => null;
+        /// <summary>The app's icon: a blank one, as the stand-in draws no icons.</summary>
+        public Android.Graphics.Drawables.Drawable LoadIcon(PackageManager pm) => new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent);
     }
 
     public class PackageManager : Java.Lang.Object
@@ -356,8 +357,11 @@ namespace Android.Content.PM
             return new PackageInfo { PackageName = packageName, VersionName = assembly.GetName().Version?.ToString() };
         }
 
-        /// <summary>No other apps are installed on the stand-in device.</summary>
-        public IList<ResolveInfo> QueryIntentActivities(Android.Content.Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
+        /// <summary>The other apps' activities on the stand-in device, by the action they take: none unless the host installs some (it answers them through HostRuntime.ExternalResult).</summary>
+        internal static Dictionary<string, ResolveInfo> OtherApps { get; } = new Dictionary<string, ResolveInfo>();
+
+        public IList<ResolveInfo> QueryIntentActivities(Android.Content.Intent intent, PackageInfoFlags flags) =>
+            OtherApps.TryGetValue(intent.Action ?? "", out var app) ? new List<ResolveInfo> { app } : new List<ResolveInfo>();
 
         public ResolveInfo ResolveService(Android.Content.Intent intent, PackageInfoFlags flags) => null;
     }

@@ -938,7 +938,7 @@ namespace Android.Support.Design.Widget
         }
     }
 
-    /// <summary>Tabs; set up with a pager, one tab per page titled by the pager's adapter.</summary>
+    /// <summary>Tabs; set up with a pager, one tab per page titled by the pager's adapter, each shown as its title (a tap selects it).</summary>
     public class TabLayout : HorizontalScrollView
     {
         private readonly List<Tab> tabs = new List<Tab>();
@@ -966,6 +966,15 @@ namespace Android.Support.Design.Widget
             var adapter = viewPager?.Adapter;
             for (int i = 0; i < (adapter?.Count ?? 0); i++)
                 tabs.Add(new Tab(this, i, adapter.GetPageTitleFormatted(i)?.ToString()));
+            RemoveAllViews();
+            var strip = new LinearLayout(Context);
+            foreach (var tab in tabs)
+            {
+                var view = new TextView(Context) { Text = tab.Text };
+                view.Click += (sender, e) => tab.Select();
+                strip.AddView(view);
+            }
+            AddView(strip);
         }
 
         public sealed class Tab : Java.Lang.Object

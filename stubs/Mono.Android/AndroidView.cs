@@ -383,8 +383,13 @@ namespace Android.Views
 
         public bool RequestFocus()
         {
-            if (!Focusable && !FocusableInTouchMode || Visibility != ViewStates.Visible)
+            if (Visibility != ViewStates.Visible)
                 return false;
+            if (focused)
+                return true;
+            // A group that can't take the focus passes it to its first child that can, as Android's default does.
+            if (!Focusable && !FocusableInTouchMode)
+                return this is ViewGroup group && Enumerable.Range(0, group.ChildCount).Any(i => group.GetChildAt(i).RequestFocus());
             (RootView.FindFocus())?.ChangeFocus(false);
             ChangeFocus(true);
             return true;
@@ -1393,6 +1398,35 @@ namespace Android.Views
         public ISurfaceHolder Holder => this;
 
         public void AddCallback(ISurfaceHolderCallback callback) => callbacks.Add(callback);
+
+        private bool surfaceCreated;
+
+        /// <summary>As Android: the surface is made when the view first has a size, and changes with it.</summary>
+        protected override void OnSizeChanged(int w, int h, int oldw, int oldh)
+        {
+            base.OnSizeChanged(w, h, oldw, oldh);
+            if (w <= 0 || h <= 0)
+                return;
+            if (!surfaceCreated)
+            {
+                surfaceCreated = true;
+                foreach (var callback in callbacks.ToList())
+                    callback.SurfaceCreated(this);
+            }
+            foreach (var callback in callbacks.ToList())
+                callback.SurfaceChanged(this, Android.Graphics.Format.Opaque, w, h);
+        }
+
+        internal override void DispatchDetachedFromWindow()
+        {
+            if (surfaceCreated)
+            {
+                surfaceCreated = false;
+                foreach (var callback in callbacks.ToList())
+                    callback.SurfaceDestroyed(this);
+            }
+            base.DispatchDetachedFromWindow();
+        }
     }
 }
 

@@ -279,6 +279,8 @@ namespace Android.Webkit
     /// its JavaScript interfaces and the scripts run in it. A page load tells the client that the
     /// page started and finished (through the main looper); a host that renders the page can
     /// follow a link with Navigate, which asks the client first, as a user's tap does.
+    /// No script runs: a page's answer to a call of one of its functions (the link its script
+    /// would go to) is given by the host with Answer, and followed when the app calls the function.
     /// </summary>
     public class WebView : Android.Views.View
     {
@@ -319,11 +321,31 @@ namespace Android.Webkit
 
         public void RemoveJavascriptInterface(string name) => javascriptInterfaces.Remove(name);
 
+        /// <summary>The pages' answers: the function called, the link the page then goes to.</summary>
+        private static readonly Dictionary<string, string> answers = new Dictionary<string, string>();
+
+        /// <summary>From now on a page answers a call of the function by going to the link (the host's command).</summary>
+        internal static void Answer(string function, string url)
+        {
+            lock (answers)
+                answers[function] = url;
+        }
+
+        private void Run(string script)
+        {
+            scripts.Add(script);
+            string url;
+            lock (answers)
+                answers.TryGetValue(script.Split('(')[0].Trim(), out url);
+            if (url != null)
+                Post(() => Navigate(url));
+        }
+
         public void LoadUrl(string url)
         {
             if (url.StartsWith("javascript:", StringComparison.Ordinal))
             {
-                scripts.Add(url.Substring("javascript:".Length));
+                Run(url.Substring("javascript:".Length));
                 return;
             }
             Data = null;
@@ -355,7 +377,7 @@ namespace Android.Webkit
                 LoadUrl(url);
         }
 
-        public void EvaluateJavascript(string script, IValueCallback resultCallback) => scripts.Add(script);
+        public void EvaluateJavascript(string script, IValueCallback resultCallback) => Run(script);
 
         public void StopLoading() { }
 

@@ -621,7 +621,8 @@ namespace Android.Widget
                 int main = vertical ? lp.Height : lp.Width;
                 if (main == 0 && (lp as LayoutParams)?.Weight > 0)
                     continue;
-                MeasureAlong(child, vertical, MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), GetChildMeasureSpec(crossSpec, crossPadding, vertical ? lp.Width : lp.Height));
+                // An exact size along stays (Android's rule); else the child takes the size it asks for.
+                MeasureAlong(child, vertical, main >= 0 ? MeasureSpec.MakeMeasureSpec(main, MeasureSpecMode.Exactly) : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), GetChildMeasureSpec(crossSpec, crossPadding, vertical ? lp.Width : lp.Height));
                 used += vertical ? child.MeasuredHeight : child.MeasuredWidth;
             }
             int left = Math.Max(0, MeasureSpec.GetSize(mainSpec) - mainPadding - used);

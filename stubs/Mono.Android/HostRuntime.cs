@@ -39,6 +39,9 @@ namespace Android.App
         /// <summary>Raised for an intent that no activity of the app takes (a browser's VIEW of a web page, a share…).</summary>
         public static event Action<Intent> ExternalIntent;
 
+        /// <summary>Another app's answer to an intent started for a result (the host stands in for that app): its result data, or null when it gives none.</summary>
+        public static Func<Intent, Intent> ExternalResult { get; set; }
+
         /// <summary>Raised on the main thread after an error escaped the app's code there (the app would crash).</summary>
         public static event Action<Exception> Crashed;
 
@@ -124,6 +127,8 @@ namespace Android.App
                 if (type == null)
                 {
                     ExternalIntent?.Invoke(intent);
+                    if (requestCode >= 0 && from is Activity caller && ExternalResult?.Invoke(intent) is Intent result)
+                        Call(caller, "OnActivityResult", requestCode, Result.Ok, result);
                     return;
                 }
                 var running = stack.FindLastIndex(r => r.Activity.GetType() == type);

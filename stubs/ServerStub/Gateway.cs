@@ -163,7 +163,6 @@ public class Gateway
     private static SyncObjectDef BuildSync(ClientRecord client, UserRecord user, DeviceRecord device, long since)
     {
         var forms = VisibleForms(client, user).ToList();
-        device.Device.RevokeAccess = !device.Device.IsActive;
         return new SyncObjectDef
         {
             SyncStartTime = DateTime.UtcNow.Ticks,

@@ -1,6 +1,7 @@
 // Stand-in for ZXing.Net.Mobile's scanner fragment (no registry serves it): the stand-in device
-// has no camera, so the host shows the scanner pictures (ShowPicture, as the camera would see
-// them); each is decoded with ZXing.Net and a found code goes to the scan callback.
+// has no camera, so the host shows the scanner pictures (ShowPicture, or CameraPicture when
+// scanning starts, as the camera would see them); each is decoded with ZXing.Net and a found code
+// goes to the scan callback.
 using System;
 using Android.OS;
 using Android.Views;
@@ -33,10 +34,17 @@ namespace ZXing.Mobile
             return frame;
         }
 
+        /// <summary>What the device's camera sees (an encoded picture, set by the host), or null.</summary>
+        internal static byte[] CameraPicture { get; set; }
+
+        /// <summary>Scanning starts: the camera's picture is shown once the caller is done.</summary>
         public void StartScanning(Action<Result> scanResultHandler, MobileBarcodeScanningOptions options = null)
         {
             scanCallback = scanResultHandler;
             this.options = options;
+            var picture = CameraPicture;
+            if (picture != null)
+                new Handler(Looper.MainLooper).Post(() => ShowPicture(picture));
         }
 
         public void StopScanning() => scanCallback = null;

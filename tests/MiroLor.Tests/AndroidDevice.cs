@@ -22,6 +22,7 @@ namespace MiroLor.Tests
         readonly List<Process> processes = new();
         readonly string deviceHome = Directory.CreateTempSubdirectory("mirolor-device").FullName;
         readonly List<string> screens = new();
+        readonly System.Text.StringBuilder log = new();
         string screen = "";
         Process host;
 
@@ -30,6 +31,12 @@ namespace MiroLor.Tests
 
         /// <summary>The seeded form's value of the template's first field, if any.</summary>
         public string SeededValue { get; set; }
+
+        /// <summary>The names of alice's other active devices that the server stand-in holds, if any.</summary>
+        public string[] SeededDevices { get; set; } = Array.Empty<string>();
+
+        /// <summary>A change to the seed's template for this device's server, if any.</summary>
+        public Action<JsonNode> SeededTemplate { get; set; }
 
         /// <summary>The device's home folder, where its data lives.</summary>
         public string Home => deviceHome;
@@ -49,6 +56,15 @@ namespace MiroLor.Tests
             var server = Path.Combine(root, "stubs", "ServerStub");
             var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(server, "seed.json")));
             var client = seed["Clients"][0];
+            SeededTemplate?.Invoke(client["Templates"][0]);
+            foreach (var name in SeededDevices)
+            {
+                client["Devices"].AsArray().Add(new JsonObject
+                {
+                    ["UserId"] = client["Users"][0]["Id"].GetValue<string>(),
+                    ["Device"] = new JsonObject { ["Id"] = Guid.NewGuid().ToString(), ["Name"] = name, ["SerialNumber"] = name, ["IsActive"] = true }
+                });
+            }
             if (SeededForm != null)
             {
                 var template = client["Templates"][0];
@@ -59,7 +75,7 @@ namespace MiroLor.Tests
                     {
                         ["Id"] = Guid.NewGuid().ToString(), ["n"] = SeededForm, ["t"] = template["Id"].GetValue<string>(),
                         ["templateVersionId"] = template["VersionId"].GetValue<string>(), ["e"] = alice, ["cb"] = alice,
-                        ["lu"] = DateTime.UtcNow.ToString("o"),
+                        ["cd"] = DateTime.UtcNow.ToString("o"), ["lu"] = DateTime.UtcNow.ToString("o"),
                         ["v"] = SeededValue == null ? new JsonArray() : new JsonArray(new JsonObject { ["f"] = template["Fields"][0]["Id"].GetValue<string>(), ["v"] = SeededValue })
                     }
                 });
@@ -93,6 +109,36 @@ namespace MiroLor.Tests
         /// <summary>Types a command of the host, as a person does.</summary>
         public void Send(string command) => host.StandardInput.WriteLine(command);
 
+        /// <summary>Starts the device (with the host's settings) and signs alice in from the first screen; answers the form list.</summary>
+        public async Task<string> SignInAsync(params string[] hostArguments)
+        {
+            await StartAsync(hostArguments, "loginButton Button");
+            Send("tap loginButton");
+            await ScreenAsync("-- browser http://127.0.0.1:5080/connect/authorize");
+            Send("signin alice@example.test alice-pass");
+            return await ScreenAsync("== MiroLor.UI.Activities.FormListActivity", "create_form_fab");
+        }
+
+        /// <summary>The forms whose name holds the text, as the server stand-in answers alice's search (JSON), signed in as another device would.</summary>
+        public async Task<string> ServerFormsAsync(string text)
+        {
+            using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+            var verifier = Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N");
+            var challenge = Convert.ToBase64String(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.ASCII.GetBytes(verifier))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+            var redirect = ServerUrl + "/login?mobileredirect=true";
+            var signIn = await http.PostAsync(ServerUrl + "/connect/authorize", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["client_id"] = "mobileapp", ["redirect_uri"] = redirect, ["code_challenge"] = challenge, ["username"] = "alice@example.test", ["password"] = "alice-pass"
+            }));
+            var token = await http.PostAsync(ServerUrl + "/connect/token", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["grant_type"] = "authorization_code", ["code"] = signIn.Headers.Location.Query.Split("code=")[1].Split('&')[0], ["client_id"] = "mobileapp",
+                ["client_secret"] = "mobileapp-secret", ["redirect_uri"] = redirect, ["code_verifier"] = verifier
+            }));
+            http.DefaultRequestHeaders.Authorization = new("Bearer", JsonNode.Parse(await token.Content.ReadAsStringAsync())["access_token"].GetValue<string>());
+            return await http.GetStringAsync(ServerUrl + "/mobileapp/forms/search?text=" + Uri.EscapeDataString(text));
+        }
+
         /// <summary>Waits for a screen holding all the texts; answers it.</summary>
         public async Task<string> ScreenAsync(params string[] texts)
         {
@@ -106,6 +152,22 @@ namespace MiroLor.Tests
                     }
                 }
                 Assert.True(DateTime.UtcNow < until, $"Timed out waiting for a screen with {string.Join(", ", texts)}; the last one:\n{screens.LastOrDefault()}");
+            }
+        }
+
+        /// <summary>Waits until the app has logged the text (e.g. "End full sync").</summary>
+        public async Task LoggedAsync(string text)
+        {
+            for (var until = DateTime.UtcNow.AddSeconds(60); ; await Task.Delay(200))
+            {
+                lock (log)
+                {
+                    if (log.ToString().Contains(text))
+                    {
+                        return;
+                    }
+                }
+                Assert.True(DateTime.UtcNow < until, $"Timed out waiting for the app to log {text}");
             }
         }
 
@@ -123,6 +185,8 @@ namespace MiroLor.Tests
             if (program.EndsWith("AndroidHost.dll"))
             {
                 process.OutputDataReceived += (_, e) => Read(e.Data);
+                // The app's log goes to the host's standard error, as to Android's logcat.
+                process.ErrorDataReceived += (_, e) => { lock (log) log.AppendLine(e.Data); };
             }
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();

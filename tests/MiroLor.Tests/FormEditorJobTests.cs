@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 
 namespace MiroLor.Tests
@@ -6,30 +8,47 @@ namespace MiroLor.Tests
     /// <summary>
     /// Filling in a form on the Android host: a new form of the seed's template "Site inspection"
     /// (started by its link, as the template list does), its fields tapped on the drawn page and
-    /// typed into, then completed. Page 1 is 612 points wide, drawn 412 pixels wide, so a point
-    /// of the template is 412/612 of a pixel; the toolbar takes no height on the host.
+    /// typed into or set by their editors from the device (location, gallery picture, camera's
+    /// barcode: the host's settings), then completed or left; the server stand-in then has it. Page 1
+    /// is 612 points wide, drawn 412 pixels wide, so a point of the template is 412/612 of a pixel;
+    /// the toolbar takes no height on the host.
     /// </summary>
     public class FormEditorJobTests : IDisposable
     {
         const string Inspector = "touch 149 89";
         const string Count = "touch 116 196";
+        const string Price = "touch 80 525";
+        const string Photo = "touch 116 340";
+        const string Code = "touch 270 272";
+        const string Where = "touch 116 491";
 
         readonly AndroidDevice device = new();
 
         [Fact]
-        public async Task AFilledInFormIsCompletedAndThenOffersReopen()
+        public async Task AFilledInFormCalculatesItsTotalAndReachesTheServerCompleted()
         {
             await OpenNewFormAsync();
-            // The page's picture and fields come in off the main thread once the page is on screen.
-            await Task.Delay(TimeSpan.FromSeconds(5));
             device.Send(Inspector);
             device.Send("type focused Ada Lovelace");
             await device.ScreenAsync("TextMegaViewHelperEditText \"Ada Lovelace\"");
             device.Send(Count);
-            device.Send("type focused 7");
+            device.Send("type focused 3");
+            device.Send(Price);
+            device.Send("type focused 4");
             device.Send(Inspector);
+            // The list of fields shows the calculated Total = Count * Price.
+            device.Send("tap BottomBtnFormModeView");
+            await device.ScreenAsync("\"Total\"\n      - EditText \"12\"");
+            // Typed into the list (Price's box, found by its text); leaving the box recalculates.
+            device.Send("type 4 5");
+            device.Send("type 3 3");
+            await device.ScreenAsync("\"Total\"\n      - EditText \"15\"");
             device.Send("tap CompleteSwitch");
             await device.ScreenAsync("CompleteSwitch TextView \"Reopen\"");
+            // The server has the form completed ("c"), with the values typed and calculated.
+            var form = await ServerFormAsync(x => x["c"] != null);
+            Assert.Equal("Ada Lovelace", Value(form, "001"));
+            Assert.Equal("15", Value(form, "118"));
         }
 
         [Fact]
@@ -41,15 +60,71 @@ namespace MiroLor.Tests
             Assert.Contains("CompleteSwitch TextView \"Complete\"", screen);
         }
 
-        async Task OpenNewFormAsync()
+        [Fact]
+        public async Task TheLocationPictureAndBarcodeEditorsSetTheirFieldsFromTheDevice()
         {
-            await device.StartAsync("MiroLor.UI.Activities.LoginActivity");
-            device.Send("tap loginButton");
-            await device.ScreenAsync("-- browser http://127.0.0.1:5080/connect/authorize");
-            device.Send("signin alice@example.test alice-pass");
-            await device.ScreenAsync("== MiroLor.UI.Activities.FormListActivity");
+            const string picture = "../../tests/MiroLor.Tests/code.png";
+            await OpenNewFormAsync("--AndroidHost:Location", "51.5,-0.12", "--AndroidHost:Picture", picture, "--AndroidHost:ScannerPicture", picture);
+            device.Send(Where);
+            await device.ScreenAsync("-- dialog AlertDialog \"Where\": Latitude: 51.5");
+            device.Send("tap OK");
+            device.Send(Photo);
+            await device.ScreenAsync("== MiroLor.UI.Activities.ImageActivity", "\"Gallery\"");
+            device.Send("tap Gallery");
+            await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity");
+            device.Send(Code);
+            await device.ScreenAsync("textViewInputFieldValue EditText \"SN-4711\"");
+            device.Send("tap buttonFormViewBarcodeScannerDone");
+            await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity");
+            // Leaving the editor saves the form and sends it.
+            device.Send("back");
+            var form = await ServerFormAsync(x => Value(x, "115") != null);
+            Assert.Equal("SN-4711", Value(form, "115"));
+            Assert.StartsWith("{\"Latitude\":51.5,\"Longitude\":-0.12,", Value(form, "112"));
+            Assert.Contains("\"AttachmentId\":", Value(form, "107"));
+        }
+
+        [Fact]
+        public async Task AGpsFieldShownAsAMapIsSetInItsDialogFromTheDevicesLocation()
+        {
+            // The seed's GPS field "Where" drawn as a map (display type 0).
+            device.SeededTemplate = template => template["Pages"][0]["FieldPositions"].AsArray().Single(x => x["f"].GetValue<string>().EndsWith("112"))["dt"] = 0;
+            await OpenNewFormAsync("--AndroidHost:Location", "51.5,-0.12");
+            device.Send(Where);
+            await device.ScreenAsync("-- dialog", "gf_ok_button_gpsfield Button \"OK\"");
+            device.Send("tap gf_ok_button_gpsfield");
+            await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity");
+            device.Send("back");
+            var form = await ServerFormAsync(x => Value(x, "112") != null);
+            Assert.StartsWith("{\"Latitude\":51.5,\"Longitude\":-0.12,", Value(form, "112"));
+        }
+
+        /// <summary>The new form as the server has it, once it is there and matches (within 30 s).</summary>
+        async Task<JsonNode> ServerFormAsync(Func<JsonNode, bool> done)
+        {
+            for (var until = DateTime.UtcNow.AddSeconds(30); ; await Task.Delay(500))
+            {
+                var form = JsonNode.Parse(await device.ServerFormsAsync("Site inspection"))["Entity"].AsArray().SingleOrDefault();
+                if (form != null && done(form) || DateTime.UtcNow > until)
+                {
+                    return form;
+                }
+            }
+        }
+
+        /// <summary>A form's value of the seed template's field whose id ends so.</summary>
+        static string Value(JsonNode form, string field) =>
+            form?["v"].AsArray().FirstOrDefault(x => x["f"].GetValue<string>().EndsWith(field))?["v"].GetValue<string>();
+
+        async Task OpenNewFormAsync(params string[] hostSettings)
+        {
+            await device.SignInAsync(hostSettings);
+            // The template's page pictures come with the first sync; without them the form opens as a list.
+            await device.LoggedAsync("End full sync");
             device.Send("open formsapp://template?id=44444444-0000-0000-0000-000000000001");
             await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity", "CompleteSwitch TextView \"Complete\"");
+            // The page's picture and fields come in off the main thread once the page is on screen.
+            await Task.Delay(TimeSpan.FromSeconds(5));
         }
 
         public void Dispose() => device.Dispose();

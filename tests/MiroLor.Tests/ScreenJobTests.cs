@@ -7,10 +7,13 @@ namespace MiroLor.Tests
 {
     /// <summary>
     /// The screens around the form list as alice reaches them on the Android host: the template picker,
-    /// share and settings.
+    /// search, a form's details and tags, share, settings and the too-many-devices alert.
     /// </summary>
     public class ScreenJobTests : IDisposable
     {
+        const string FormList = "== MiroLor.UI.Activities.FormListActivity";
+        const string Details = "== MiroLor.UI.Activities.FormDetailsActivity";
+
         readonly AndroidDevice device = new();
 
         [Fact]
@@ -18,6 +21,51 @@ namespace MiroLor.Tests
         {
             await SignInAsync();
             await StartFormAsync();
+        }
+
+        [Fact]
+        public async Task SearchFindsTheFormByAWordOfItsName()
+        {
+            device.SeededForm = "Main Street inspection";
+            await SignInAsync();
+            await OpenTemplatesAsync();
+            device.Send("menu searchButton");
+            await device.ScreenAsync("== MiroLor.UI.Activities.SearchActivity", "searchText");
+            device.Send("type searchText Street");
+            await device.ScreenAsync("searchResultsList", "list_forms_item_text TextView \"Main Street inspection\"");
+        }
+
+        [Fact]
+        public async Task DetailsRenameTheFormAndAddATagWhichTheFormListShows()
+        {
+            await OpenDetailsAsync();
+            device.Send("type editText Gate inspection");
+            device.Send("tap positive");
+            await device.ScreenAsync("formDetailsName TextView \"Gate inspection\"");
+
+            device.Send("tap formDetailsTagsButton");
+            await device.ScreenAsync("== MiroLor.UI.Activities.FormTagsActivity", "Formtags_enter");
+            device.Send("type Formtags_enter Urg");
+            await device.ScreenAsync("tagName TextView \"Urgent\"");
+            device.Send("tap choose");
+            await device.ScreenAsync("choose CheckBox checked");
+            device.Send("back");
+            await device.ScreenAsync(Details, "Tags: Urgent");
+            device.Send("back");
+            await device.ScreenAsync(FormList, "\"Gate inspection\"", "1 tag(s)");
+        }
+
+        [Fact]
+        public async Task AnEmptyNameLeavesTheFormsName()
+        {
+            await OpenDetailsAsync();
+            device.Send("type editText");
+            device.Send("tap positive");
+            // The rename, had it been made, runs off the main thread and shows on the details.
+            await Task.Delay(TimeSpan.FromSeconds(3));
+            var screen = await device.ScreenAsync(Details);
+            Assert.DoesNotContain("-- dialog", screen);
+            Assert.Contains("formDetailsName TextView \"Main Street inspection\"", screen);
         }
 
         [Fact]
@@ -50,13 +98,23 @@ namespace MiroLor.Tests
             await device.ScreenAsync("loginButton Button");
         }
 
-        async Task SignInAsync(params string[] hostSettings)
+        [Fact]
+        public async Task OverTheDeviceLimitTheAlertListsTheOtherDevicesAndDisconnectingOneLetsAliceIn()
         {
-            await device.StartAsync(hostSettings, "loginButton Button");
+            device.SeededDevices = new[] { "Tablet", "Old phone" };
+            await SignInAsync("== MiroLor.UI.Activities.FullScreenAlertActivity", "deviceNameText TextView \"Tablet\"", "deviceNameText TextView \"Old phone\"");
+            device.Send("tap disconnectDeviceButton");
+            await device.ScreenAsync(FormList, "create_form_fab");
+        }
+
+        /// <summary>A new device signed in as alice; answers on the screen with the texts (the form list).</summary>
+        async Task SignInAsync(params string[] landing)
+        {
+            await device.StartAsync("loginButton Button");
             device.Send("tap loginButton");
             await device.ScreenAsync("-- browser http://127.0.0.1:5080/connect/authorize");
             device.Send("signin alice@example.test alice-pass");
-            await device.ScreenAsync("== MiroLor.UI.Activities.FormListActivity", "create_form_fab");
+            await device.ScreenAsync(landing.Length > 0 ? landing : new[] { FormList, "create_form_fab" });
         }
 
         /// <summary>From the form list, the new-form button; on its first way there a new device shows the upgrade screen.</summary>
@@ -65,7 +123,7 @@ namespace MiroLor.Tests
             device.Send("tap create_form_fab");
             await device.ScreenAsync("== MiroLor.UI.Activities.UpgradeActivity", "upgradeNotNowButton");
             device.Send("tap upgradeNotNowButton");
-            await device.ScreenAsync("== MiroLor.UI.Activities.FormListActivity");
+            await device.ScreenAsync(FormList);
             device.Send("tap create_form_fab");
             await device.ScreenAsync("== MiroLor.UI.Activities.SelectTemplateActivity", "Examples");
         }
@@ -78,6 +136,19 @@ namespace MiroLor.Tests
             await device.ScreenAsync("templateName TextView \"Site inspection\"");
             device.Send("tap Site inspection");
             await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity");
+        }
+
+        /// <summary>The seeded form's details and history, from its actions in the form list, with the rename dialog open.</summary>
+        async Task OpenDetailsAsync()
+        {
+            device.SeededForm = "Main Street inspection";
+            await SignInAsync(FormList, "\"Main Street inspection\"");
+            device.Send("tap list_form_item_action_container");
+            await device.ScreenAsync("-- dialog BottomSheet");
+            device.Send("tap Details and history");
+            await device.ScreenAsync(Details, "formDetailsName TextView \"Main Street inspection\"");
+            device.Send("tap formDetailsRenameButton");
+            await device.ScreenAsync("-- dialog AlertDialog \"Rename form\"", "editText");
         }
 
         public void Dispose() => device.Dispose();

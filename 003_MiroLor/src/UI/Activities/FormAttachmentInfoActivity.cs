@@ -60,6 +60,8 @@ namespace MiroLor.UI.Activities
 
 		protected override void ActivityOnPause()
 		{
+			// An edit still open (the screen closed while typing) ends here, so its text is saved below.
+			ClearEditStates();
 			_fileDescription.Click -= editDescription;
 			_fileDescriptionEdit.FocusChange -= unFocus;
 			_fileNameEdit.FocusChange -= unFocus;

@@ -86,15 +86,18 @@ namespace MiroLor.Core.ServiceAccessLayer.Attachments
                     IsNew = isNew,
                     IsEditable = IsFormEditable(service, formId)
                 };
-                if (!string.IsNullOrEmpty(file.LocalPath) && File.Exists(file.LocalPath))
+                // LocalPath names the file in the app's files folder.
+                var localPath = string.IsNullOrEmpty(file.LocalPath) ? null : Path.Combine(Services.Get<FileManager>().GetPathForDirectory(GfDirectory.Files), file.LocalPath);
+                if (localPath != null && File.Exists(localPath))
                 {
-                    viewModel.FileDetails.Size = $"{Math.Ceiling(new FileInfo(file.LocalPath).Length / 1024.0)} KB";
+                    viewModel.FileDetails.Size = $"{Math.Ceiling(new FileInfo(localPath).Length / 1024.0)} KB";
                 }
                 return viewModel;
             }
 
             /// <summary>
-            /// Keeps the edited name, description and tags; a file not yet uploaded stays an addition.
+            /// Keeps the edited name, description and tags; a file not yet uploaded stays an addition. The form's attachment
+            /// list, which shows again as the attachment's screen closes and may have been read before, gets the new one.
             /// </summary>
             public void UpdateAttachment(Guid id, FileModel attachment)
             {
@@ -110,6 +113,10 @@ namespace MiroLor.Core.ServiceAccessLayer.Attachments
                     file.Operation = (int)DatabaseOperation.Update;
                 }
                 service.Database.InsertOrUpdateFile(file);
+                if (attachment.FormIds?.Count > 0)
+                {
+                    service.GetFileAttachmentsListViewModel(attachment.FormIds[0].ToString());
+                }
             }
 
             /// <summary>

@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using SQLite;
+
+namespace MiroLor.Tests
+{
+    /// <summary>
+    /// The field editors of the form view whose kinds 015's tests don't reach, on the Android host:
+    /// each field of the seed's template is tapped on the drawn page (a template point is 412/612 of
+    /// a pixel), set in its dialog, and its value found in the form the app saved on the device.
+    /// </summary>
+    public class FieldEditorJobTests : IDisposable
+    {
+        readonly AndroidDevice device = new();
+
+        [Fact]
+        public async Task ADropDownItemAndADatabaseRowFoundBySearchArePutInTheirFields()
+        {
+            await device.SignInAsync();
+            device.Send("open formsapp://template?id=44444444-0000-0000-0000-000000000001");
+            await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity", "CompleteSwitch TextView \"Complete\"");
+            // The page's fields come in off the main thread once the page is on screen.
+            await Task.Delay(TimeSpan.FromSeconds(5));
+            device.Send("touch 116 116");
+            await device.ScreenAsync("drop_down_list ListView", "TextView \"Fail\"");
+            device.Send("tap Fail");
+            Assert.Equal("Fail", await SavedValueAsync("66666666-0000-0000-0000-000000000002"));
+            device.Send("touch 149 170");
+            await device.ScreenAsync("dbFieldResult ListView", "TextView \"South yard\"");
+            device.Send("type dbFieldLookup quay");
+            // The search runs a moment after the typing; then only the matching row is listed.
+            for (var until = DateTime.UtcNow.AddSeconds(30); (await device.ScreenAsync("TextView \"North quay\"")).Contains("South yard"); await Task.Delay(200))
+            {
+                Assert.True(DateTime.UtcNow < until, "The search did not narrow the list.");
+            }
+            device.Send("tap North quay");
+            Assert.Equal("North quay", await SavedValueAsync("66666666-0000-0000-0000-000000000004"));
+        }
+
+        /// <summary>Waits for the field's value in the form the app keeps in its database on the device.</summary>
+        async Task<string> SavedValueAsync(string fieldId)
+        {
+            var database = Path.Combine(device.Home, "Documents", "database", "database.db3");
+            for (var until = DateTime.UtcNow.AddSeconds(30); ; await Task.Delay(500))
+            {
+                using var connection = new SQLiteConnection(database, SQLiteOpenFlags.ReadOnly) { BusyTimeout = TimeSpan.FromSeconds(5) };
+                var value = connection.QueryScalars<string>("select Value from Form").SelectMany(x => JsonNode.Parse(x)["v"]?.AsArray() ?? new JsonArray())
+                    .FirstOrDefault(x => (string)x["f"] == fieldId)?["v"];
+                if (value != null || DateTime.UtcNow > until)
+                {
+                    return (string)value;
+                }
+            }
+        }
+
+        public void Dispose() => device.Dispose();
+    }
+}
