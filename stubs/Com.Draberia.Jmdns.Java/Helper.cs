@@ -7,7 +7,7 @@
 // HelperListener as JmDNS does (added when seen, changed when resolved to an address and port,
 // removed when it says goodbye); stop takes the service off the network. Both return null on success
 // and the error's text otherwise. Like JmDNS, an instance name that another device on the network
-// already answers for gets a number appended.
+// already answers for, or probes for at the same time from a lower address, gets a number appended.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -115,10 +115,18 @@ namespace Com.Draberia.Jmdns.Java
                     if (e.Message.Answers.Concat(e.Message.AdditionalRecords).Any(r => r.Name == candidate.FullyQualifiedName || r.Name == candidate.HostName))
                         taken.Set();
                 };
+                // Another device probing for the same name at the same time: the lower address keeps it.
+                EventHandler<MessageEventArgs> probed = (_, e) =>
+                {
+                    if (e.Message.Questions.Any(q => q.Name == candidate.FullyQualifiedName) && e.RemoteEndPoint.Address.GetAddressBytes().AsSpan().SequenceCompareTo(ip.GetAddressBytes()) < 0)
+                        taken.Set();
+                };
                 mdns.AnswerReceived += answered;
+                mdns.QueryReceived += probed;
                 mdns.SendQuery(candidate.FullyQualifiedName, type: DnsType.SRV);
                 var isTaken = taken.Wait(ProbeMilliseconds);
                 mdns.AnswerReceived -= answered;
+                mdns.QueryReceived -= probed;
                 if (!isTaken)
                 {
                     var txt = candidate.Resources.OfType<TXTRecord>().Single();

@@ -31,6 +31,12 @@ namespace MiroLor.Tests
         /// <summary>The seeded form's value of the template's first field, if any.</summary>
         public string SeededValue { get; set; }
 
+        /// <summary>The seed's user the seeded form belongs to: 0 alice, 1 bob.</summary>
+        public int SeededOwner { get; set; }
+
+        /// <summary>A process whose network and mount namespaces the device's programs run in (nsenter, as root); none: the test's own.</summary>
+        public int? Namespace { get; set; }
+
         /// <summary>The device's home folder, where its data lives.</summary>
         public string Home => deviceHome;
 
@@ -52,13 +58,13 @@ namespace MiroLor.Tests
             if (SeededForm != null)
             {
                 var template = client["Templates"][0];
-                var alice = client["Users"][0]["Id"].GetValue<string>();
+                var owner = client["Users"][SeededOwner]["Id"].GetValue<string>();
                 client["Forms"].AsArray().Add(new JsonObject
                 {
                     ["Form"] = new JsonObject
                     {
                         ["Id"] = Guid.NewGuid().ToString(), ["n"] = SeededForm, ["t"] = template["Id"].GetValue<string>(),
-                        ["templateVersionId"] = template["VersionId"].GetValue<string>(), ["e"] = alice, ["cb"] = alice,
+                        ["templateVersionId"] = template["VersionId"].GetValue<string>(), ["e"] = owner, ["cb"] = owner,
                         ["lu"] = DateTime.UtcNow.ToString("o"),
                         ["v"] = SeededValue == null ? new JsonArray() : new JsonArray(new JsonObject { ["f"] = template["Fields"][0]["Id"].GetValue<string>(), ["v"] = SeededValue })
                     }
@@ -72,7 +78,14 @@ namespace MiroLor.Tests
                 File.Copy(file, Path.Combine(deviceHome, "server", "SeedFiles", Path.GetFileName(file)));
             }
             Start(server, Path.Combine(output, "ServerStub.dll"), "--urls", ServerUrl, "--ServerStub:SeedFile", seedFile);
-            using (var http = new HttpClient())
+            if (Namespace != null)
+            {
+                // The server listens in the device's namespace, out of the test's reach: bash connects from there.
+                var wait = Process.Start("nsenter", $"-t {Namespace} -n timeout 30 bash -c \"until (exec 3<>/dev/tcp/127.0.0.1/5080) 2>/dev/null; do sleep 0.25; done\"");
+                wait.WaitForExit();
+                Assert.True(wait.ExitCode == 0, "The server stand-in did not start");
+            }
+            else using (var http = new HttpClient())
             {
                 for (var until = DateTime.UtcNow.AddSeconds(30); ; await Task.Delay(250))
                 {
@@ -111,8 +124,12 @@ namespace MiroLor.Tests
 
         Process Start(string directory, string program, params string[] arguments)
         {
-            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = directory, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
+            var start = new ProcessStartInfo(Namespace == null ? "dotnet" : "nsenter") { WorkingDirectory = directory, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
             start.Environment["HOME"] = deviceHome;
+            foreach (var argument in Namespace == null ? Array.Empty<string>() : new[] { "-t", Namespace.ToString(), "-n", "-m", "--wd=" + directory, "dotnet" })
+            {
+                start.ArgumentList.Add(argument);
+            }
             start.ArgumentList.Add(program);
             foreach (var argument in arguments)
             {

@@ -45,10 +45,9 @@ namespace QuaviZa.SharedUI.Views
             }
             FieldNameLabel.Text = fieldValue.Field.Name;
             MaximumFilesLabel.Text = String.Format(JargonManager.FILE_ATTACHMENTS_MAX_FILES_ALLOWED, fieldValue.Field.MaxFileCount);
-            // An empty AllowedFileTypes shows the "all file types" text. Otherwise a comma list is
-            // shown with a space after each comma: "pdf,png" becomes "pdf, png". A null value
-            // would throw in Split.
-            FileTypesLabel.Text = String.Format(JargonManager.FILE_ATTACHMENTS_FILE_TYPES_ACCEPTED,(fieldValue.Field.AllowedFileTypes == "" ? JargonManager.FILE_ATTACHMENTS_ALL_FILE_TYPES : string.Join(", ", fieldValue.Field.AllowedFileTypes.Split(','))));
+            // An empty or unset AllowedFileTypes shows the "all file types" text. Otherwise a comma list is
+            // shown with a space after each comma: "pdf,png" becomes "pdf, png".
+            FileTypesLabel.Text = String.Format(JargonManager.FILE_ATTACHMENTS_FILE_TYPES_ACCEPTED,(string.IsNullOrEmpty(fieldValue.Field.AllowedFileTypes) ? JargonManager.FILE_ATTACHMENTS_ALL_FILE_TYPES : string.Join(", ", fieldValue.Field.AllowedFileTypes.Split(','))));
 
             UpdateList();
 
