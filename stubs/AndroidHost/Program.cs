@@ -13,7 +13,7 @@
 //   done                      the keyboard's action key (done, next...) on the edit view that has the focus
 //   touch <x> <y>             a finger's touch (down, up) at that point of the screen, in pixels
 //   drag <x1> <y1> <x2> <y2>  a finger drawn in a straight line from one point to the other (down, moves, up)
-//   menu <item id>            picks an item of the options menu or of the open navigation drawer's menu;
+//   menu <item id>            picks an item of the options menu (one without an id by its title) or of the open navigation drawer's menu;
 //                             menu home is the action bar's home button (up, or the drawer)
 //   back                      the back key
 //   open <link>               a link given to the app as Android would (a VIEW intent), e.g. the sign-in answer

@@ -293,7 +293,8 @@ public sealed class Screen
             // The action bar's home (up or drawer) button.
             return activity.OnOptionsItemSelected(new Android.Views.Menu().Add(0, itemId, 0, ""));
         }
-        if (OptionsMenu(activity).FirstOrDefault(i => i.ItemId == itemId) is IMenuItem item)
+        // An item without a resource id (one the app adds by code) is picked by its title.
+        if (OptionsMenu(activity).FirstOrDefault(i => itemId != 0 ? i.ItemId == itemId : i.TitleFormatted == id) is IMenuItem item)
         {
             return activity.OnOptionsItemSelected(item);
         }

@@ -45,7 +45,9 @@ namespace Android.Content.Res
                             ids[key] = byName = new Dictionary<string, int>();
                         var id = (int)field.GetValue(null);
                         byName[field.Name] = id;
-                        names.TryAdd(id, (key, field.Name));
+                        // A styleable's attribute indexes (0, 1...) are no resource ids.
+                        if (kind.Name != "Styleable")
+                            names.TryAdd(id, (key, field.Name));
                     }
                 }
             }

@@ -19,11 +19,7 @@ namespace MiroLor.Tests
         [Fact]
         public async Task ADropDownItemAndADatabaseRowFoundBySearchArePutInTheirFields()
         {
-            await device.SignInAsync();
-            device.Send("open formsapp://template?id=44444444-0000-0000-0000-000000000001");
-            await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity", "CompleteSwitch TextView \"Complete\"");
-            // The page's fields come in off the main thread once the page is on screen.
-            await Task.Delay(TimeSpan.FromSeconds(5));
+            await FormEditorJobTests.OpenNewFormAsync(device);
             device.Send("touch 116 116");
             await device.ScreenAsync("drop_down_list ListView", "TextView \"Fail\"");
             device.Send("tap Fail");
@@ -38,6 +34,14 @@ namespace MiroLor.Tests
             }
             device.Send("tap North quay");
             Assert.Equal("North quay", await SavedValueAsync("66666666-0000-0000-0000-000000000004"));
+        }
+
+        [Fact]
+        public async Task TheFileAttachmentFieldOpensItsPageWithTheAddFileMenu()
+        {
+            await FormEditorJobTests.OpenNewFormAsync(device);
+            device.Send("touch 116 510");
+            await device.ScreenAsync("== MiroLor.UI.Activities.XFActivity", "TextView \"Attach\"", "menu  \"Add file\"");
         }
 
         /// <summary>Waits for the field's value in the form the app keeps in its database on the device.</summary>

@@ -27,7 +27,7 @@ namespace MiroLor.Tests
         [Fact]
         public async Task AFilledInFormCalculatesItsTotalAndReachesTheServerCompleted()
         {
-            await OpenNewFormAsync();
+            await OpenNewFormAsync(device);
             device.Send(Inspector);
             device.Send("type focused Ada Lovelace");
             await device.ScreenAsync("TextMegaViewHelperEditText \"Ada Lovelace\"");
@@ -54,7 +54,7 @@ namespace MiroLor.Tests
         [Fact]
         public async Task CompletingWithTheRequiredInspectorEmptyListsItAndLeavesTheFormOpen()
         {
-            await OpenNewFormAsync();
+            await OpenNewFormAsync(device);
             device.Send("tap CompleteSwitch");
             var screen = await device.ScreenAsync("-- dialog", "Fill in these required fields", "Inspector");
             Assert.Contains("CompleteSwitch TextView \"Complete\"", screen);
@@ -64,7 +64,7 @@ namespace MiroLor.Tests
         public async Task TheLocationPictureAndBarcodeEditorsSetTheirFieldsFromTheDevice()
         {
             const string picture = "../../tests/MiroLor.Tests/code.png";
-            await OpenNewFormAsync("--AndroidHost:Location", "51.5,-0.12", "--AndroidHost:Picture", picture, "--AndroidHost:ScannerPicture", picture);
+            await OpenNewFormAsync(device, "--AndroidHost:Location", "51.5,-0.12", "--AndroidHost:Picture", picture, "--AndroidHost:ScannerPicture", picture);
             device.Send(Where);
             await device.ScreenAsync("-- dialog AlertDialog \"Where\": Latitude: 51.5");
             device.Send("tap OK");
@@ -89,7 +89,7 @@ namespace MiroLor.Tests
         {
             // The seed's GPS field "Where" drawn as a map (display type 0).
             device.SeededTemplate = template => template["Pages"][0]["FieldPositions"].AsArray().Single(x => x["f"].GetValue<string>().EndsWith("112"))["dt"] = 0;
-            await OpenNewFormAsync("--AndroidHost:Location", "51.5,-0.12");
+            await OpenNewFormAsync(device, "--AndroidHost:Location", "51.5,-0.12");
             device.Send(Where);
             await device.ScreenAsync("-- dialog", "gf_ok_button_gpsfield Button \"OK\"");
             device.Send("tap gf_ok_button_gpsfield");
@@ -116,7 +116,7 @@ namespace MiroLor.Tests
         static string Value(JsonNode form, string field) =>
             form?["v"].AsArray().FirstOrDefault(x => x["f"].GetValue<string>().EndsWith(field))?["v"].GetValue<string>();
 
-        async Task OpenNewFormAsync(params string[] hostSettings)
+        internal static async Task OpenNewFormAsync(AndroidDevice device, params string[] hostSettings)
         {
             await device.SignInAsync(hostSettings);
             // The template's page pictures come with the first sync; without them the form opens as a list.
