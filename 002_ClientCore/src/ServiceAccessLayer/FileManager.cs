@@ -543,14 +543,21 @@ namespace Client.Core.ServiceAccessLayer
             }
             return result;
         }
+
+        private readonly System.Threading.SemaphoreSlim loadingTemplateFiles = new System.Threading.SemaphoreSlim(1, 1);
+
         /// <summary>
         /// Loads the files for a template, making sure to not double-download anything.
         /// A file is considered "loaded" if it copy exists locally or WON'T exist locally
+        /// Loads run one at a time: the sync's and a form's load of the same template would
+        /// otherwise save the same file at once, and the one that fails reports the template as
+        /// not downloaded.
         /// </summary>
         /// <param name="templateDef"></param>
         /// <returns></returns>
         public async Task<bool> LoadTemplateFiles(TemplateDef templateDef)
         {
+            await loadingTemplateFiles.WaitAsync();
             try {
                 var webService = Services.Get<WebService>();
                 if (templateDef.Pages == null) {
@@ -613,6 +620,9 @@ namespace Client.Core.ServiceAccessLayer
                 Logger.LogExceptionIfConnected(ex);
 
                 return false;
+            }
+            finally {
+                loadingTemplateFiles.Release();
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;
@@ -23,6 +24,8 @@ namespace Client.Core.BusinessLayer.Calculation
         private CalculationEngine calculator;
 
         private IDialect dialect;
+
+        private readonly SemaphoreSlim processing = new SemaphoreSlim(1, 1);
 
         public FormViewModel Form { get; private set; }
 
@@ -129,7 +132,25 @@ namespace Client.Core.BusinessLayer.Calculation
             return await calculator.ExecuteFormula(context, filter);
         }
 
+        /// <summary>
+        /// Runs one at a time: a run reads the form's values when it starts and writes its results
+        /// when it ends, so a run beside another (two fields left in quick succession) would miss
+        /// the other's edit and could overwrite its results.
+        /// </summary>
         public async Task<bool> Process(IMobileCalculable target = null, CalculationFieldValue newValue = null, int column = -1, int row = -1, bool runOnLoadCalcsOnly = false)
+        {
+            await this.processing.WaitAsync();
+            try
+            {
+                return await this.ProcessAlone(target, newValue, column, row, runOnLoadCalcsOnly);
+            }
+            finally
+            {
+                this.processing.Release();
+            }
+        }
+
+        private async Task<bool> ProcessAlone(IMobileCalculable target, CalculationFieldValue newValue, int column, int row, bool runOnLoadCalcsOnly)
         {
             // Check if calculations are turned on
             if (this.ClientLicenseIsBasic())
