@@ -375,6 +375,29 @@ namespace Android.Support.V4.Widget
             foreach (var drawer in openDrawers.ToList())
                 CloseDrawer(drawer);
         }
+
+        /// <summary>As Android's: the content at the layout's exact size; a drawer as wide as it asks, as high as the layout.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var child = GetChildAt(i);
+                var spec = child == Drawer(0) ? GetChildMeasureSpec(widthMeasureSpec, 0, child.LayoutParameters?.Width ?? LayoutParams.MatchParent) : MeasureSpec.MakeMeasureSpec(MeasuredWidth, MeasureSpecMode.Exactly);
+                child.Measure(spec, MeasureSpec.MakeMeasureSpec(MeasuredHeight, MeasureSpecMode.Exactly));
+            }
+        }
+
+        /// <summary>The content at the top left; a closed drawer just off the left edge, an open one on it.</summary>
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var child = GetChildAt(i);
+                int left = child == Drawer(0) && !openDrawers.Contains(child) ? -child.MeasuredWidth : 0;
+                child.Layout(left, 0, left + child.MeasuredWidth, child.MeasuredHeight);
+            }
+        }
     }
 
     public class NestedScrollView : FrameLayout

@@ -226,6 +226,17 @@ namespace Android.Widget
 
         public bool Editable { get; protected set; }
 
+        /// <summary>As Android: as the spec allows, the text's (else the hint's) width and its lines' height (one at least), with the padding.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            string shown = text.Length == 0 ? Hint ?? "" : text;
+            Paint.TextSize = TextSize;
+            int width = ResolveSize(Math.Max(MinimumWidth, (int)Math.Ceiling(Paint.MeasureText(shown)) + PaddingLeft + PaddingRight), widthMeasureSpec);
+            var layout = new StaticLayout(shown, Paint, Math.Max(1, width - PaddingLeft - PaddingRight), Android.Text.Layout.Alignment.AlignNormal, LineSpacingMultiplier, LineSpacingExtra, false);
+            int lines = Math.Max(layout.Height, (int)Math.Ceiling(Paint.FontSpacing));
+            SetMeasuredDimension(width, ResolveSize(Math.Max(MinimumHeight, lines + PaddingTop + PaddingBottom), heightMeasureSpec));
+        }
+
         /// <summary>The text (else the hint, in the hint colour) in lines within the padding, from the top.</summary>
         protected override void OnDraw(Canvas canvas)
         {

@@ -228,6 +228,14 @@ namespace Android.Views
                     text.Text = value;
                 if (ResourceTable.Attr(element, "hint") is string hint)
                     text.Hint = hint;
+                // The right-hand drawable (a shape) at its intrinsic size, in its solid colour.
+                if (ResourceTable.Attr(element, "drawableRight") is string right && ResourceTable.Xml(ResourceTable.IdOf(right)) is var shape)
+                {
+                    XElement Part(string name) => shape.Elements().First(e => e.Name.LocalName == name);
+                    var drawable = new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.ParseColor(ResourceTable.Attr(Part("solid"), "color")));
+                    drawable.SetBounds(0, 0, (int)ResourceTable.Pixels(ResourceTable.Attr(Part("size"), "width")), (int)ResourceTable.Pixels(ResourceTable.Attr(Part("size"), "height")));
+                    text.SetCompoundDrawables(null, null, drawable, null);
+                }
             }
             if (view is CompoundButton button && ResourceTable.Attr(element, "checked") == "true")
                 button.Checked = true;

@@ -89,13 +89,31 @@ namespace MiroLor.Tests
         [Fact]
         public async Task SettingsLogOutReturnsToTheFirstScreen()
         {
+            await OpenSettingsAsync();
+            device.Send("tap settingsLogoutButton");
+            await device.ScreenAsync("loginButton Button");
+        }
+
+        [Fact]
+        public async Task TheFirstNamesEditIconUpdatesTheProfile()
+        {
+            await OpenSettingsAsync();
+            // The icon at the right end of the first name's field.
+            device.Send("touch 400 8");
+            await device.ScreenAsync("-- dialog AlertDialog", "editText");
+            device.Send("type editText Alicia");
+            device.Send("tap positive");
+            await device.ScreenAsync("FirstNameEditText TextInputEditText \"Alicia\"");
+        }
+
+        /// <summary>Alice's settings, from the form list's drawer.</summary>
+        async Task OpenSettingsAsync()
+        {
             await SignInAsync();
             device.Send("menu home");
             await device.ScreenAsync("navigation_drawer");
             device.Send("menu navigation_item_settings");
-            await device.ScreenAsync("== MiroLor.UI.Activities.SettingsActivity", "FirstNameEditText");
-            device.Send("tap settingsLogoutButton");
-            await device.ScreenAsync("loginButton Button");
+            await device.ScreenAsync("== MiroLor.UI.Activities.SettingsActivity", "FirstNameEditText TextInputEditText \"Alice\"");
         }
 
         [Fact]

@@ -98,11 +98,13 @@ namespace MiroLor.UI.Fragments
         }
 
         /// <summary>
-        /// Refills the fields from the settings object held here, so the dialog must update that
-        /// same object for new values to show.
+        /// Refills the fields from the settings loaded anew, as the dialog updated its own settings object.
         /// </summary>
         void GenericEditDialog_ProfileUpdated(object sender, System.EventArgs e)
         {
+            Threads.WaitOnWorkerThread(async c => {
+                settings = await Services.Get<SettingsManager>().GetSettings();
+            }, 1000);
             firstNameLayout.EditText.Text = settings.FirstName;
             lastNameLayout.EditText.Text = settings.LastName;
             phoneNumberLayout.EditText.Text = settings.PhoneNumber;
