@@ -123,13 +123,25 @@ namespace MiroLor.Tests
         public void Send(string command) => host.StandardInput.WriteLine(command);
 
         /// <summary>Starts the device (with the host's settings) and signs alice in from the first screen; answers the form list.</summary>
-        public async Task<string> SignInAsync(params string[] hostArguments)
+        public Task<string> SignInAsync(params string[] hostArguments) => SignInAsAsync("alice", hostArguments, "== MiroLor.UI.Activities.FormListActivity", "create_form_fab");
+
+        /// <summary>Starts the device (with the host's settings) and signs the seed's user in from the first screen; answers the screen with the texts.</summary>
+        public async Task<string> SignInAsAsync(string user, string[] hostArguments, params string[] landing)
         {
             await StartAsync(hostArguments, "loginButton Button");
             Send("tap loginButton");
             await ScreenAsync("-- browser http://127.0.0.1:5080/connect/authorize");
-            Send("signin alice@example.test alice-pass");
-            return await ScreenAsync("== MiroLor.UI.Activities.FormListActivity", "create_form_fab");
+            Send($"signin {user}@example.test {user}-pass");
+            return await ScreenAsync(landing);
+        }
+
+        /// <summary>From the form list: the form's actions, and the one named; answers the screen with the texts.</summary>
+        public async Task<string> FormActionAsync(string action, params string[] screen)
+        {
+            Send("tap list_form_item_action_container");
+            await ScreenAsync("-- dialog BottomSheet", $"\"{action}\"");
+            Send("tap " + action);
+            return await ScreenAsync(screen);
         }
 
         /// <summary>The forms whose name holds the text, as the server stand-in answers alice's search (JSON), signed in as another device would.</summary>

@@ -20,10 +20,7 @@ namespace MiroLor.Tests
             device.SeededForm = "Main Street inspection";
             await device.SignInAsync("--AndroidHost:PickedFile", picked);
             await device.ScreenAsync("\"Main Street inspection\"");
-            device.Send("tap list_form_item_action_container");
-            await device.ScreenAsync("-- dialog BottomSheet");
-            device.Send("tap Details and history");
-            await device.ScreenAsync("formDetailsAttachmentsButton");
+            await device.FormActionAsync("Details and history", "formDetailsAttachmentsButton");
             device.Send("tap formDetailsAttachmentsButton");
             await device.ScreenAsync("== MiroLor.UI.Activities.FormAttachmentsActivity", "This form has no attachments.");
             device.Send("menu FormAttachments_AddButton");

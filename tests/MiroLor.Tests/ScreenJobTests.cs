@@ -19,7 +19,7 @@ namespace MiroLor.Tests
         [Fact]
         public async Task PickingTheTemplateInItsFolderStartsAForm()
         {
-            await SignInAsync();
+            await device.SignInAsync();
             await StartFormAsync();
         }
 
@@ -27,7 +27,7 @@ namespace MiroLor.Tests
         public async Task SearchFindsTheFormByAWordOfItsName()
         {
             device.SeededForm = "Main Street inspection";
-            await SignInAsync();
+            await device.SignInAsync();
             await OpenTemplatesAsync();
             device.Send("menu searchButton");
             await device.ScreenAsync("== MiroLor.UI.Activities.SearchActivity", "searchText");
@@ -73,12 +73,9 @@ namespace MiroLor.Tests
         {
             device.SeededForm = "Main Street inspection";
             device.SeededValue = "Ann Surveyor";
-            await SignInAsync();
+            await device.SignInAsync();
             await device.ScreenAsync("\"Main Street inspection\"");
-            device.Send("tap list_form_item_action_container");
-            await device.ScreenAsync("-- dialog BottomSheet");
-            device.Send("tap Share");
-            await device.ScreenAsync("== MiroLor.UI.Activities.FormShareActivity", "PagesToPrint");
+            await device.FormActionAsync("Share", "== MiroLor.UI.Activities.FormShareActivity", "PagesToPrint");
             device.Send("type PagesToPrint 1");
             device.Send("menu shareButton");
             var shared = Regex.Match(await device.ScreenAsync("-- shared application/pdf"), "-- shared application/pdf (.*)").Groups[1].Value.Trim();
@@ -109,7 +106,7 @@ namespace MiroLor.Tests
         /// <summary>Alice's settings, from the form list's drawer.</summary>
         async Task OpenSettingsAsync()
         {
-            await SignInAsync();
+            await device.SignInAsync();
             device.Send("menu home");
             await device.ScreenAsync("navigation_drawer");
             device.Send("menu navigation_item_settings");
@@ -120,19 +117,9 @@ namespace MiroLor.Tests
         public async Task OverTheDeviceLimitTheAlertListsTheOtherDevicesAndDisconnectingOneLetsAliceIn()
         {
             device.SeededDevices = new[] { "Tablet", "Old phone" };
-            await SignInAsync("== MiroLor.UI.Activities.FullScreenAlertActivity", "deviceNameText TextView \"Tablet\"", "deviceNameText TextView \"Old phone\"");
+            await device.SignInAsAsync("alice", Array.Empty<string>(), "== MiroLor.UI.Activities.FullScreenAlertActivity", "deviceNameText TextView \"Tablet\"", "deviceNameText TextView \"Old phone\"");
             device.Send("tap disconnectDeviceButton");
             await device.ScreenAsync(FormList, "create_form_fab");
-        }
-
-        /// <summary>A new device signed in as alice; answers on the screen with the texts (the form list).</summary>
-        async Task SignInAsync(params string[] landing)
-        {
-            await device.StartAsync("loginButton Button");
-            device.Send("tap loginButton");
-            await device.ScreenAsync("-- browser http://127.0.0.1:5080/connect/authorize");
-            device.Send("signin alice@example.test alice-pass");
-            await device.ScreenAsync(landing.Length > 0 ? landing : new[] { FormList, "create_form_fab" });
         }
 
         /// <summary>From the form list, the new-form button; on its first way there a new device shows the upgrade screen.</summary>
@@ -160,11 +147,8 @@ namespace MiroLor.Tests
         async Task OpenDetailsAsync()
         {
             device.SeededForm = "Main Street inspection";
-            await SignInAsync(FormList, "\"Main Street inspection\"");
-            device.Send("tap list_form_item_action_container");
-            await device.ScreenAsync("-- dialog BottomSheet");
-            device.Send("tap Details and history");
-            await device.ScreenAsync(Details, "formDetailsName TextView \"Main Street inspection\"");
+            await device.SignInAsAsync("alice", Array.Empty<string>(), FormList, "\"Main Street inspection\"");
+            await device.FormActionAsync("Details and history", Details, "formDetailsName TextView \"Main Street inspection\"");
             device.Send("tap formDetailsRenameButton");
             await device.ScreenAsync("-- dialog AlertDialog \"Rename form\"", "editText");
         }

@@ -91,15 +91,8 @@ namespace MiroLor.Tests
 
         static async Task OpenTransferAsync(AndroidDevice device, string user, string form)
         {
-            await device.StartAsync("loginButton Button");
-            device.Send("tap loginButton");
-            await device.ScreenAsync("-- browser http://127.0.0.1:5080/connect/authorize");
-            device.Send($"signin {user}@example.test {user}-pass");
-            await device.ScreenAsync("== MiroLor.UI.Activities.FormListActivity", $"\"{form}\"");
-            device.Send("tap list_form_item_action_container");
-            await device.ScreenAsync("-- dialog BottomSheet", "\"Transfer\"");
-            device.Send("tap Transfer");
-            await device.ScreenAsync("== MiroLor.UI.Activities.TransferActivity", "enableOTbutton");
+            await device.SignInAsAsync(user, Array.Empty<string>(), "== MiroLor.UI.Activities.FormListActivity", $"\"{form}\"");
+            await device.FormActionAsync("Transfer", "== MiroLor.UI.Activities.TransferActivity", "enableOTbutton");
         }
 
         /// <summary>A network and mount namespace (the latter for its own /sys) whose first process is its Azurite.</summary>
