@@ -117,7 +117,7 @@ while (Console.ReadLine() is string line)
         "tap" => () => screen.Tap(rest),
         "type" => () => { if (first == "focused") screen.TypeFocused(second); else screen.Type(first, second); },
         "done" => screen.Done,
-        "touch" => () => screen.Touch(float.Parse(first, System.Globalization.CultureInfo.InvariantCulture), float.Parse(second, System.Globalization.CultureInfo.InvariantCulture)),
+        "touch" => () => screen.Touch(Number(0), Number(1)),
         "drag" => () => screen.Drag(Number(0), Number(1), Number(2), Number(3)),
         "menu" => () => screen.Menu(rest),
         "back" => HostRuntime.Back,
