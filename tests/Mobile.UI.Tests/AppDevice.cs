@@ -308,10 +308,12 @@ namespace Mobile.UI.Tests
                     : value?.GetValueKind() == System.Text.Json.JsonValueKind.False ? "false" : value?.ToString();
             }
 
-            /// <summary>A real press and release at the element's middle, so the page sees a user's gesture.</summary>
+            /// <summary>A real press and release at the element's middle, so the page sees a user's gesture; waits for the element to be drawn.</summary>
             public async Task ClickAsync(string selector)
             {
-                var box = JsonNode.Parse(await EvaluateAsync($"JSON.stringify(document.querySelector('{selector}').getBoundingClientRect())"));
+                string rect = null;
+                await WaitForAsync(async () => (rect = await EvaluateAsync($"document.querySelector('{selector}') && JSON.stringify(document.querySelector('{selector}').getBoundingClientRect())")) != null, selector);
+                var box = JsonNode.Parse(rect);
                 foreach (var type in new[] { "mousePressed", "mouseReleased" })
                 {
                     await SendAsync("Input.dispatchMouseEvent", new JsonObject
