@@ -24,7 +24,7 @@ namespace Mobile.UI.Tests
             await device.App.EvaluateAsync("document.querySelector('.formstep-checkbox input').click()");
             await device.WaitForAsync("!!document.querySelector('.formstep-checkbox .mud-checkbox-true')", "\"don't practise\" ticked");
             await device.App.EvaluateAsync("document.querySelector('.formstep-button-container button').click()");
-            await device.WaitForAsync("location.pathname === '/forms'", "the form list");
+            await device.WaitForAsync("location.pathname === '/forms' && !!document.querySelector('.footer-nav-item')", "the form list");
 
             // The footer runs past the window's width here, so its last item is pressed by script.
             await device.App.EvaluateAsync("document.querySelector('.footer-nav-item:last-child').click()");
