@@ -11,6 +11,7 @@ namespace Mobile.UI.Tests
     /// Sharing a filled form as PDF from its actions: the share page makes the PDF of the typed page
     /// range, then of the template's print configuration, and Android's chooser (the host) gives it
     /// to the browser; a range the form has no page of shows the app's error; download opens the PDF.
+    /// Back on the form, its transfer to Bob shows the app's toast, its title in bold.
     /// </summary>
     public class ShareJobTests : IDisposable
     {
@@ -50,6 +51,21 @@ namespace Mobile.UI.Tests
             await device.App.ClickAsync(".print-config");
             await device.App.ClickAsync(".download-button");
             await AssertPdfHoldsValuesAsync(await device.WaitForTabAsync("/shared/3/"));
+
+            // Back (Escape) to the form, and its transfer to Bob from its actions.
+            await device.App.SendAsync("Input.dispatchKeyEvent", new JsonObject { ["type"] = "keyDown", ["key"] = "Escape", ["code"] = "Escape", ["windowsVirtualKeyCode"] = 27 });
+            await device.WaitForAsync("location.pathname.startsWith('/formeditor/')", "the form again");
+            await device.App.ClickAsync(".actions-button");
+            await device.WaitForAsync("!!document.querySelector('.host-action-sheet')", "the form's actions");
+            await device.App.EvaluateAsync("[...document.querySelectorAll('.host-action-sheet button')].find(b => b.textContent === 'Transfer').click()");
+            await device.WaitForAsync("[...document.querySelectorAll('.item')].some(x => x.innerText.includes('Bob Baker'))", "Bob among the transfer targets");
+            await device.App.EvaluateAsync("[...document.querySelectorAll('.item')].find(x => x.innerText.includes('Bob Baker')).click()");
+            await device.WaitForAsync("!!document.querySelector('.host-dialog')", "the transfer's confirmation");
+            await device.App.EvaluateAsync("[...document.querySelectorAll('.host-dialog button')].find(b => /yes/i.test(b.textContent)).click()");
+            await device.WaitForAsync("document.querySelector('.mud-snackbar div[style*=\"font-weight\"]')?.innerText === 'Form transferred'", "the toast's bold title");
+            var toast = await device.App.EvaluateAsync("document.querySelector('.mud-snackbar').innerText");
+            Assert.Contains("was transferred to Bob Baker", toast);
+            Assert.DoesNotContain("<", toast);
         }
 
         async Task TypeAsync(string selector, string text)

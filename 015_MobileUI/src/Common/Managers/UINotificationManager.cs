@@ -1,5 +1,6 @@
 using Client.Core.BusinessLayer;
 using Client.Core.Helpers;
+using Microsoft.AspNetCore.Components;
 using MudBlazor;
 using System.Net;
 
@@ -29,7 +30,7 @@ namespace Mobile.UI.Common.Managers
             // This sets the shared snackbar configuration, so later snackbars also appear top
             // centre.
             snackbar.Configuration.PositionClass = Defaults.Classes.Position.TopCenter;
-            snackbar.Add(msg, Severity.Normal, config => { config.HideIcon = true; }, "");
+            snackbar.Add(new MarkupString(msg), Severity.Normal, config => { config.HideIcon = true; }, "");
         }
     }
 }
