@@ -144,8 +144,8 @@ namespace MiroLor.Tests
             return await ScreenAsync(screen);
         }
 
-        /// <summary>The forms whose name holds the text, as the server stand-in answers alice's search (JSON), signed in as another device would.</summary>
-        public async Task<string> ServerFormsAsync(string text)
+        /// <summary>The forms whose name holds the text, as the server stand-in answers the seed user's (alice's unless named) search (JSON), signed in as another device would.</summary>
+        public async Task<string> ServerFormsAsync(string text, string user = "alice")
         {
             using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
             var verifier = Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N");
@@ -153,7 +153,7 @@ namespace MiroLor.Tests
             var redirect = ServerUrl + "/login?mobileredirect=true";
             var signIn = await http.PostAsync(ServerUrl + "/connect/authorize", new FormUrlEncodedContent(new Dictionary<string, string>
             {
-                ["client_id"] = "mobileapp", ["redirect_uri"] = redirect, ["code_challenge"] = challenge, ["username"] = "alice@example.test", ["password"] = "alice-pass"
+                ["client_id"] = "mobileapp", ["redirect_uri"] = redirect, ["code_challenge"] = challenge, ["username"] = $"{user}@example.test", ["password"] = $"{user}-pass"
             }));
             var token = await http.PostAsync(ServerUrl + "/connect/token", new FormUrlEncodedContent(new Dictionary<string, string>
             {

@@ -10,6 +10,7 @@ namespace MiroLor.Tests
     /// Local network transfer of a form between two devices, without the server: alice's and bob's
     /// devices each in a network namespace of its own (each with its own server stand-in and Azurite
     /// on 127.0.0.1, and the transfer's fixed port), joined by a veth pair as by one Wi-Fi. Needs root.
+    /// And a transfer to bob through the server, from alice's device alone.
     /// </summary>
     public class TransferJobTests : IDisposable
     {
@@ -55,6 +56,23 @@ namespace MiroLor.Tests
             alice.Send("tap negative");
             alice.Send("back");
             await alice.ScreenAsync("== MiroLor.UI.Activities.FormListActivity", "\"Gate inspection\"");
+        }
+
+        [Fact]
+        public async Task AFormAliceTransfersToBobThroughTheServerIsBobsAndLeavesHerList()
+        {
+            await alice.SignInAsAsync("alice", Array.Empty<string>(), "== MiroLor.UI.Activities.FormListActivity", "\"Gate inspection\"");
+            await alice.FormActionAsync("Transfer", "== MiroLor.UI.Activities.TransferActivity", "transferTargetText TextView \"Bob Baker\"");
+            alice.Send("tap Bob Baker");
+            // The way back to the list shows a new device's upgrade screen first.
+            await alice.ScreenAsync("== MiroLor.UI.Activities.UpgradeActivity", "upgradeNotNowButton");
+            alice.Send("tap upgradeNotNowButton");
+            Assert.DoesNotContain("Gate inspection", await alice.ScreenAsync("== MiroLor.UI.Activities.FormListActivity", "create_form_fab"));
+            // Bob finds the form on the server once alice's device has sent it (within 30 s).
+            for (var until = DateTime.UtcNow.AddSeconds(30); !(await alice.ServerFormsAsync("Gate inspection", "bob")).Contains("Gate inspection"); await Task.Delay(500))
+            {
+                Assert.True(DateTime.UtcNow < until, "The server stand-in does not give bob the form");
+            }
         }
 
         /// <summary>Alice picks bob in her list of peers and confirms; bob is asked.</summary>
