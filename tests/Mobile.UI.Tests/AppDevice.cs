@@ -159,7 +159,7 @@ namespace Mobile.UI.Tests
         }
 
         /// <summary>Starts Chromium; answers its DevTools address.</summary>
-        string StartChromium()
+        internal string StartChromium()
         {
             var chromium = new[] { "chromium", "chromium-browser", "google-chrome" }
                 .Select(x => Environment.GetEnvironmentVariable("PATH").Split(':').Select(d => Path.Combine(d, x)).FirstOrDefault(File.Exists))
@@ -205,7 +205,7 @@ namespace Mobile.UI.Tests
             }
         }
 
-        async Task<string> WaitForPageAsync(string devTools, string urlStart)
+        internal async Task<string> WaitForPageAsync(string devTools, string urlStart)
         {
             string webSocket = null;
             await WaitForAsync(async () =>
