@@ -456,37 +456,14 @@ public class Gateway
             Results.Content(JsonConvert.SerializeObject(new { code, message, templateCount = 0, AuthToken = token, errors = code == 200 ? new string[0] : new[] { message } }),
                 "application/json", statusCode: code);
 
-        var email = signUp?.email?.Trim() ?? "";
-        var at = email.IndexOf('@');
-        if (at < 1 || email.IndexOf('.', at) < at + 2 || email.EndsWith('.'))
-        {
-            return Answer(400, "email invalid");
-        }
-        if (!signUp.termsServiceAccepted)
+        if (signUp?.termsServiceAccepted != true)
         {
             return Answer(400, "terms of service not accepted");
         }
         lock (store)
         {
-            if (store.FindUser(email).user != null)
-            {
-                return Answer(400, "email in use");
-            }
-            var client = new ClientRecord
-            {
-                Client = new ClientDef
-                {
-                    Id = Guid.NewGuid(), Subscription = "gf-basic", TrialEndDate = DateTime.UtcNow.AddDays(14), SyncTimer = 60,
-                    Locale = "en-US", Features = new Dictionary<string, object> { { "NewSync", false } }
-                }
-            };
-            var user = new UserRecord
-            {
-                Id = Guid.NewGuid(), Username = email, Password = signUp.password, FirstName = signUp.firstName, LastName = signUp.lastName, PhoneNumber = signUp.phone
-            };
-            client.Users.Add(user);
-            store.Data.Clients.Add(client);
-            return Answer(200, "created", signIn.CreateAuthToken(client, user, $"{request.Scheme}://{request.Host}"));
+            var (client, user, error) = store.CreateAccount(signUp.email, signUp.password, signUp.firstName, signUp.lastName, signUp.phone);
+            return error != null ? Answer(400, error) : Answer(200, "created", signIn.CreateAuthToken(client, user, $"{request.Scheme}://{request.Host}"));
         }
     }
 

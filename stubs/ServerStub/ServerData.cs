@@ -156,4 +156,37 @@ public class DataStore
         var client = Data.Clients.FirstOrDefault(c => c.Client.Id == clientId);
         return (client, client?.Users.FirstOrDefault(u => u.Id == userId));
     }
+
+    /// <summary>
+    /// A new trial account, as the gateway's and the sign-in service's sign-up make it: its own client
+    /// with the signing-up user as its first user; the reason instead where the email is not valid or in use.
+    /// </summary>
+    public (ClientRecord client, UserRecord user, string error) CreateAccount(string email, string password, string firstName, string lastName, string phone)
+    {
+        email = email?.Trim() ?? "";
+        var at = email.IndexOf('@');
+        if (at < 1 || email.IndexOf('.', at) < at + 2 || email.EndsWith('.'))
+        {
+            return (null, null, "email invalid");
+        }
+        if (FindUser(email).user != null)
+        {
+            return (null, null, "email in use");
+        }
+        var client = new ClientRecord
+        {
+            Client = new ClientDef
+            {
+                Id = Guid.NewGuid(), Subscription = "gf-basic", TrialEndDate = DateTime.UtcNow.AddDays(14), SyncTimer = 60,
+                Locale = "en-US", Features = new Dictionary<string, object> { { "NewSync", false } }
+            }
+        };
+        var user = new UserRecord
+        {
+            Id = Guid.NewGuid(), Username = email, Password = password, FirstName = firstName, LastName = lastName, PhoneNumber = phone
+        };
+        client.Users.Add(user);
+        Data.Clients.Add(client);
+        return (client, user, null);
+    }
 }

@@ -175,7 +175,7 @@ namespace Client.Core.Tests.ManagerJobs
 
             Assert.True(onboardingManager.HasDemoTemplate());
             Assert.Equal(TemplateId, onboardingManager.GetDemoTemplateId());
-            Assert.False(onboardingManager.HasVideoUrl());
+            Assert.True(onboardingManager.HasVideoUrl());
             var welcome = Assert.IsType<WelcomeViewModel>(onboardingManager.GetViewModelForStep(OnboardingSteps.Welcome));
             Assert.Equal(JargonManager.ONBOARDING_FILLFORM_BUTTONTEXT, welcome.PrimaryActionText);
         }

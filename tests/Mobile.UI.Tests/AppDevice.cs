@@ -58,13 +58,21 @@ namespace Mobile.UI.Tests
         }
 
         /// <summary>Signs in from the welcome screen and waits for the login sync to lead a first log-in to the tour.</summary>
-        public async Task SignInAsync(string user = "alice@example.test", string password = "alice-pass")
+        public Task SignInAsync(string user = "alice@example.test", string password = "alice-pass")
+            => SignInFromWelcomeAsync(".login-button", $"document.getElementById('username').value = '{user}'; document.getElementById('password').value = '{password}'; document.getElementById('signin').click()", "/gettingstarted");
+
+        /// <summary>Makes a new account from the welcome screen's sign-up button and waits for the login sync to lead its first log-in to the new-signup tour.</summary>
+        public Task SignUpAsync(string email, string password)
+            => SignInFromWelcomeAsync(".create-account-button", "document.getElementById('firstname').value = 'Nora'; document.getElementById('lastname').value = 'New';"
+                + $" document.getElementById('email').value = '{email}'; document.getElementById('password').value = '{password}'; document.getElementById('signup').click()", "/newsignup");
+
+        async Task SignInFromWelcomeAsync(string button, string form, string tour)
         {
-            // The log-in button opens the stand-in's sign-in page in the browser, as a custom tab.
-            await App.ClickAsync(".login-button");
+            // The button opens the stand-in's sign-in page in the browser, as a custom tab.
+            await App.ClickAsync(button);
             using var signIn = await CdpSession.ConnectAsync(await WaitForPageAsync(devTools, ServerUrl + "/connect/authorize"));
             await signIn.SendAsync("Network.enable");
-            await signIn.EvaluateAsync($"document.getElementById('username').value = '{user}'; document.getElementById('password').value = '{password}'; document.getElementById('signin').click()");
+            await signIn.EvaluateAsync(form);
             string link = null;
             await WaitForAsync(() => Task.FromResult((link = signIn.Events.Select(x => (string)x["params"]?["request"]?["url"]).FirstOrDefault(x => x?.StartsWith("formsapp://idp?code=") == true)) != null), "the sign-in answer");
 
@@ -72,7 +80,7 @@ namespace Mobile.UI.Tests
             // left behind draws no form pages or list rows); the login sync then leads a first log-in to the tour.
             Assert.Equal(HttpStatusCode.Accepted, (await http.GetAsync(hostUrl + "/intent?link=" + Uri.EscapeDataString(link))).StatusCode);
             await App.SendAsync("Page.bringToFront");
-            await WaitForAsync(async () => await App.EvaluateAsync("location.pathname") == "/gettingstarted", "the tour after the login sync", 60);
+            await WaitForAsync(async () => await App.EvaluateAsync("location.pathname") == tour, "the tour after the login sync", 60);
         }
 
         /// <summary>Starts a new form of the template through the app's deep link, as Android delivers it, and waits for its first page.</summary>
