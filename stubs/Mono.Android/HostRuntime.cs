@@ -134,9 +134,9 @@ namespace Android.App
                 var running = stack.FindLastIndex(r => r.Activity.GetType() == type);
                 if (running >= 0 && SingleTask.Contains(type))
                 {
-                    // singleTask: the activities above it finish, and it gets the intent.
+                    // singleTask: the activities above it finish (only the top one is paused; the stopped ones below it are not resumed on the way), and it gets the intent.
                     while (stack.Count > running + 1)
-                        Remove(stack[stack.Count - 1], false);
+                        Remove(stack[running + 1], false);
                     var activity = stack[running].Activity;
                     Call(activity, "OnNewIntent", intent);
                     Resume(activity);

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using SQLite;
 
 namespace MiroLor.Tests
 {
@@ -20,7 +21,7 @@ namespace MiroLor.Tests
         [Fact]
         public async Task AFormSentToBobIsAcceptedAndBobFindsItWithItsValues()
         {
-            await OpenTransfersAsync(multicast: true);
+            await OpenTransfersAsync(multicast: true, aliceOpenedHerForm: true);
             await SendAsync();
             bob.Send("tap positive");
             await alice.ScreenAsync("-- dialog", "Form transferred");
@@ -32,6 +33,14 @@ namespace MiroLor.Tests
             await Task.Delay(TimeSpan.FromSeconds(5));
             bob.Send("touch 149 89");
             await bob.ScreenAsync("TextMegaViewHelperEditText \"Ada Lovelace\"");
+            // Alice goes on working: she starts another form; the one she gave away stays off her device.
+            alice.Send("tap negative");
+            alice.Send("open formsapp://template?id=44444444-0000-0000-0000-000000000001");
+            await alice.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity \"Site inspection\"", "CompleteSwitch");
+            alice.Send("back");
+            Assert.DoesNotContain("Gate inspection", await alice.ScreenAsync("== MiroLor.UI.Activities.FormListActivity", "\"Site inspection\""));
+            using var database = new SQLiteConnection(Path.Combine(alice.Home, "Documents", "database", "database.db3"), SQLiteOpenFlags.ReadOnly);
+            Assert.Equal(0, database.ExecuteScalar<int>("select count(*) from Form where Name = ?", "Gate inspection"));
         }
 
         [Fact]
@@ -69,9 +78,9 @@ namespace MiroLor.Tests
 
         /// <summary>
         /// Joins the devices' namespaces (multicast: with the default route that multicast needs), then
-        /// signs each in, opens the transfer from its seeded form and turns it on.
+        /// signs each in, opens the transfer from its seeded form (alice's, if so, once she has had it open) and turns it on.
         /// </summary>
-        async Task OpenTransfersAsync(bool multicast)
+        async Task OpenTransfersAsync(bool multicast, bool aliceOpenedHerForm = false)
         {
             alice.Namespace = StartNamespace(0, alice.Home);
             bob.Namespace = StartNamespace(1, bob.Home);
@@ -80,7 +89,7 @@ namespace MiroLor.Tests
             {
                 Run("nsenter", $"-t {azurites[i].Id} -n sh -c \"ip addr add 10.78.0.{i + 1}/24 dev otx{i} && ip link set otx{i} up{(multicast ? $" && ip route add default dev otx{i}" : "")}\"");
             }
-            await Task.WhenAll(OpenTransferAsync(alice, "alice", "Gate inspection"), OpenTransferAsync(bob, "bob", "Own inspection"));
+            await Task.WhenAll(OpenTransferAsync(alice, "alice", "Gate inspection", aliceOpenedHerForm), OpenTransferAsync(bob, "bob", "Own inspection", false));
             // Bob's first and alice once his announcements (two, a second apart) are over: she finds him by browsing.
             bob.Send("tap enableOTbutton");
             await bob.ScreenAsync("disableOTbutton");
@@ -89,9 +98,18 @@ namespace MiroLor.Tests
             await alice.ScreenAsync("disableOTbutton");
         }
 
-        static async Task OpenTransferAsync(AndroidDevice device, string user, string form)
+        static async Task OpenTransferAsync(AndroidDevice device, string user, string form, bool opened)
         {
             await device.SignInAsAsync(user, Array.Empty<string>(), "== MiroLor.UI.Activities.FormListActivity", $"\"{form}\"");
+            if (opened)
+            {
+                // Opened in the editor (with the template's pictures of the first sync) and left: the editor stays behind on the back stack.
+                await device.LoggedAsync("End full sync");
+                device.Send($"tap {form}");
+                await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity", "CompleteSwitch");
+                device.Send("back");
+                await device.ScreenAsync("== MiroLor.UI.Activities.FormListActivity", $"\"{form}\"");
+            }
             await device.FormActionAsync("Transfer", "== MiroLor.UI.Activities.TransferActivity", "enableOTbutton");
         }
 
@@ -110,6 +128,8 @@ namespace MiroLor.Tests
             {
                 Thread.Sleep(50);
             }
+            // It takes files once it listens: the server stand-in puts its seed's files there as it starts.
+            Run("nsenter", $"-t {azurites[index].Id} -n timeout 30 bash -c \"until (exec 3<>/dev/tcp/127.0.0.1/10000) 2>/dev/null; do sleep 0.25; done\"");
             return azurites[index].Id;
         }
 
