@@ -23,7 +23,7 @@ namespace MiroLor.Tests
             device.Send("touch 116 116");
             await device.ScreenAsync("drop_down_list ListView", "TextView \"Fail\"");
             device.Send("tap Fail");
-            Assert.Equal("Fail", await SavedValueAsync("66666666-0000-0000-0000-000000000002"));
+            Assert.Equal("Fail", await SavedValueAsync(device, "66666666-0000-0000-0000-000000000002"));
             device.Send("touch 149 170");
             await device.ScreenAsync("dbFieldResult ListView", "TextView \"South yard\"");
             device.Send("type dbFieldLookup quay");
@@ -33,7 +33,7 @@ namespace MiroLor.Tests
                 Assert.True(DateTime.UtcNow < until, "The search did not narrow the list.");
             }
             device.Send("tap North quay");
-            Assert.Equal("North quay", await SavedValueAsync("66666666-0000-0000-0000-000000000004"));
+            Assert.Equal("North quay", await SavedValueAsync(device, "66666666-0000-0000-0000-000000000004"));
         }
 
         [Fact]
@@ -45,7 +45,7 @@ namespace MiroLor.Tests
         }
 
         /// <summary>Waits for the field's value in the form the app keeps in its database on the device.</summary>
-        async Task<string> SavedValueAsync(string fieldId)
+        internal static async Task<string> SavedValueAsync(AndroidDevice device, string fieldId)
         {
             var database = Path.Combine(device.Home, "Documents", "database", "database.db3");
             for (var until = DateTime.UtcNow.AddSeconds(30); ; await Task.Delay(500))

@@ -52,6 +52,20 @@ namespace MiroLor.Tests
         }
 
         [Fact]
+        public async Task TextStillBeingTypedWhenTheUserGoesBackIsKeptOnTheDeviceAndSent()
+        {
+            const string typed = "Keep me";
+            await OpenNewFormAsync(device);
+            device.Send(Inspector);
+            device.Send("type focused " + typed);
+            await device.ScreenAsync($"TextMegaViewHelperEditText \"{typed}\"");
+            // Back straight away: the editor still has the focus, its text not yet in the form.
+            device.Send("back");
+            Assert.Equal(typed, await FieldEditorJobTests.SavedValueAsync(device, "66666666-0000-0000-0000-000000000001"));
+            Assert.Equal(typed, Value(await ServerFormAsync(x => Value(x, "001") != null), "001"));
+        }
+
+        [Fact]
         public async Task CompletingWithTheRequiredInspectorEmptyListsItAndLeavesTheFormOpen()
         {
             await OpenNewFormAsync(device);

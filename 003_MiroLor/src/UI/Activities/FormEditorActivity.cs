@@ -225,13 +225,22 @@ namespace MiroLor.UI.Activities
 		}
 
 		/// <summary>
-		/// Leaving the editor saves the form and sends it to the server.
+		/// Leaving the editor saves the form and sends it to the server. A field still being typed
+		/// in is committed first (as in CompleteClicked); its value is calculated on a worker thread
+		/// after that, so the form is saved and sent again once the calculation has updated it.
 		/// </summary>
 		protected override void OnPause()
 		{
 			base.OnPause();
 			if (Form != null)
 			{
+				if (CurrentFocus != null)
+				{
+					var calculator = Form.Calculator;
+					void Committed(FormViewModel form) { calculator.FormValuesUpdated -= Committed; formManager.Save(form, true); }
+					calculator.FormValuesUpdated += Committed;
+					CurrentFocus.ClearFocus();
+				}
 				formManager.Save(Form, true);
 			}
 		}
