@@ -6,7 +6,7 @@
 // components on a main thread, layouts come from 003's Resources folder; this program reads the
 // manifest, prints the current screen for a person whenever it changes (the activity, then each
 // visible view: id, class, text, checked/disabled; dialogs; the options menu; what the browser
-// shows) and takes typed commands, one a line, from standard input:
+// shows), prints each toast the app shows in a line, and takes typed commands, one a line, from standard input:
 //   tap <id or text>          taps a view; in a dialog also its button by text or positive/negative/neutral
 //   type <id> <text>          types the text into an edit view (its text is replaced);
 //                             type focused <text> into the edit view that has the focus
@@ -87,6 +87,8 @@ HostRuntime.ExternalIntent += screen.Share;
 // As the user allows each permission at the app's prompt: the manifest's permissions are granted.
 Android.Content.Context.GrantedPermissions.UnionWith(manifest.Permissions);
 HostRuntime.Crashed += e => Console.WriteLine("!! the app stopped: " + e);
+// A toast as it shows, in a line of its own (its lines joined by " / ").
+Android.Widget.Toast.Shown += (toast, _) => Console.WriteLine("-- toast " + ((Android.Widget.Toast)toast).Text.Replace("\n", " / "));
 
 // The Java classes that the app's package carries: com.draberia.jmdns.Helper, which 001 binds.
 Com.Draberia.Jmdns.Java.Helper.Install();

@@ -180,7 +180,7 @@ namespace MiroLor.Tests
             }
         }
 
-        /// <summary>Waits until the app has logged the text (e.g. "End full sync").</summary>
+        /// <summary>Waits until the app has logged the text (e.g. "End full sync") or the host printed it as a toast ("-- toast ...").</summary>
         public async Task LoggedAsync(string text)
         {
             for (var until = DateTime.UtcNow.AddSeconds(60); ; await Task.Delay(200))
@@ -222,7 +222,7 @@ namespace MiroLor.Tests
             return process;
         }
 
-        /// <summary>The host prints each screen, ending with its prompt line.</summary>
+        /// <summary>The host prints each screen, ending with its prompt line, and each toast in a line, kept with the log.</summary>
         void Read(string line)
         {
             lock (screens)
@@ -231,6 +231,10 @@ namespace MiroLor.Tests
                 {
                     screens.Add(screen);
                     screen = "";
+                }
+                else if (line?.StartsWith("-- toast ") == true)
+                {
+                    lock (log) log.AppendLine(line);
                 }
                 else if (line != null)
                 {

@@ -73,6 +73,7 @@ namespace MiroLor.Tests
             await alice.SignInAsAsync("alice", Array.Empty<string>(), "== MiroLor.UI.Activities.FormListActivity", "\"Gate inspection\"");
             await alice.FormActionAsync("Transfer", "== MiroLor.UI.Activities.TransferActivity", "transferTargetText TextView \"Bob Baker\"");
             alice.Send("tap Bob Baker");
+            await alice.LoggedAsync("-- toast Form transferred / Gate inspection was transferred to Bob Baker.");
             // The way back to the list shows a new device's upgrade screen first.
             await alice.ScreenAsync("== MiroLor.UI.Activities.UpgradeActivity", "upgradeNotNowButton");
             alice.Send("tap upgradeNotNowButton");
