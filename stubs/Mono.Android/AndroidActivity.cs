@@ -1260,6 +1260,7 @@ namespace Android
         {
             public const int Home = 0x0102002c;
             public const int List = 0x0102000a;
+            public const int Empty = 0x01020004;
             public const int Button1 = 0x01020019;
             public const int Button2 = 0x0102001a;
             public const int Button3 = 0x0102001b;

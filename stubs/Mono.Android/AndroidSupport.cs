@@ -59,6 +59,8 @@ namespace Android.Support.V4.App
             ListView ??= view.FindViewById<ListView>(Android.Resource.Id.List);
             if (ListView == null)
                 return;
+            // As Android's: the layout's @android:id/empty view shows while the list is empty.
+            ListView.EmptyView = view.FindViewById(Android.Resource.Id.Empty);
             ListView.Adapter = listAdapter;
             ListView.ItemClick += (sender, e) => OnListItemClick(ListView, e.View, e.Position, e.Id);
         }

@@ -88,7 +88,8 @@ namespace MiroLor.Tests
         /// <summary>Alice picks bob in her list of peers and confirms; bob is asked.</summary>
         async Task SendAsync()
         {
-            await alice.ScreenAsync("text1 TextView \"Bob Baker\"");
+            // As on Android, the list's empty view (no users found, what to try) is gone once it lists someone.
+            Assert.DoesNotContain("No users found on this network.", await alice.ScreenAsync("text1 TextView \"Bob Baker\""));
             alice.Send("tap Bob Baker");
             await alice.ScreenAsync("-- dialog", "Transfer this form to Bob Baker?");
             alice.Send("tap positive");
