@@ -24,7 +24,7 @@ namespace MauiBrowserHost;
 /// <summary>
 /// What the Android platform supplies to MAUI and its Essentials, which throw on plain net10.0:
 /// the main thread and its dispatcher, preferences, network state, device and app details, the
-/// device's location, its photo library and its permissions. Essentials take a platform's
+/// device's location, its photo library, its launcher and its permissions. Essentials take a platform's
 /// implementations through their internal SetDefault/SetCurrent/SetCustomImplementation hooks, so
 /// these are installed the same way; their permission checks have no such hook and are patched
 /// (Lib.Harmony) to answer that the user has granted the app's permissions.
@@ -98,6 +98,7 @@ internal static class HostPlatform
             harmony.Patch(AccessTools.Method(typeof(Permissions.BasePlatformPermission), name), new HarmonyMethod(typeof(HostPlatform), nameof(Granted)));
         }
         CallHook(typeof(MediaPicker), "SetDefault", new HostMediaPicker(settings["Photo"]));
+        CallHook(typeof(Launcher), "SetDefault", new HostLauncher());
         Android.Content.Context.ActivityStarted += OnActivityStarted;
         AndroidX.AppCompat.App.AlertDialog.Showing += OnDialogShowing;
     }
@@ -553,6 +554,32 @@ internal static class HostPlatform
         public Task<List<FileResult>> PickVideosAsync(MediaPickerOptions options = null) => Task.FromResult(new List<FileResult>());
 
         public Task<FileResult> CaptureVideoAsync(MediaPickerOptions options = null) => throw new FeatureNotSupportedException();
+    }
+
+    /// <summary>
+    /// MAUI's launcher, as on Android: an address is viewed by the app that takes it (a web address
+    /// by the browser), a file through Android's chooser by its content URI (HostChooser.cs).
+    /// </summary>
+    private sealed class HostLauncher : ILauncher
+    {
+        public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
+
+        public Task<bool> OpenAsync(Uri uri)
+        {
+            Android.App.Application.Context.StartActivity(new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(uri.AbsoluteUri)));
+            return Task.FromResult(true);
+        }
+
+        public Task<bool> OpenAsync(OpenFileRequest request)
+        {
+            var context = Android.App.Application.Context;
+            var view = new Android.Content.Intent(Android.Content.Intent.ActionView)
+                .SetData(AndroidX.Core.Content.FileProvider.GetUriForFile(context, context.PackageName + ".fileProvider", new Java.IO.File(request.File.FullPath)));
+            context.StartActivity(Android.Content.Intent.CreateChooser(view, request.Title));
+            return Task.FromResult(true);
+        }
+
+        public async Task<bool> TryOpenAsync(Uri uri) => await CanOpenAsync(uri) && await OpenAsync(uri);
     }
 
     /// <summary>
