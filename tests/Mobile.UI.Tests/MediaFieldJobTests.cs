@@ -8,7 +8,7 @@ namespace Mobile.UI.Tests
     /// <summary>
     /// The form view's drawn and picked fields of the seed template "Site inspection": each is
     /// tapped on the page, filled in its editor (the signature and sketch pads take a finger's
-    /// strokes) and shows its picture in the field.
+    /// strokes) and shows its picture in the field, also when the form is opened again.
     /// </summary>
     public class MediaFieldJobTests : IDisposable
     {
@@ -46,6 +46,27 @@ namespace Mobile.UI.Tests
             await OpenEditorAsync(Drawing);
             await DrawAsync("sketchIFrame");
             await DoneAsync(Drawing);
+        }
+
+        [Fact]
+        public async Task SignatureAndSketchShowTheirPicturesEachTimeTheFormIsOpenedAgain()
+        {
+            await StartFormAsync();
+            await OpenEditorAsync(Sig);
+            await DoneAsync(Sig);
+            await OpenEditorAsync(Drawing);
+            await DrawAsync("sketchIFrame");
+            await DoneAsync(Drawing);
+            for (var i = 0; i < 5; i++)
+            {
+                // Back (Escape) leaves the form; the recent forms open it again.
+                await device.App.SendAsync("Input.dispatchKeyEvent", new JsonObject { ["type"] = "keyDown", ["key"] = "Escape", ["code"] = "Escape", ["windowsVirtualKeyCode"] = 27 });
+                await device.WaitForAsync("!location.pathname.startsWith('/formeditor')", "the form to close");
+                await device.App.SendAsync("Page.navigate", new JsonObject { ["url"] = await device.App.EvaluateAsync("location.origin") + "/recents" });
+                await device.WaitForAsync("!!document.querySelector('.forms .item')", "the form in the recent forms");
+                await device.App.ClickAsync(".forms .item");
+                await device.WaitForAsync($"!!document.querySelector('{Field(Sig)} img[src^=\"blob:\"]') && !!document.querySelector('{Field(Drawing)} img[src^=\"blob:\"]')", "both pictures", 15);
+            }
         }
 
         [Fact]

@@ -62,8 +62,18 @@ internal class StreamedImageHelper
     static async Task ProcessNextItem()
     {
         var fileManager = Services.Get<FileManager>();
-        while (_queue.Count > 0)
+        while (true)
         {
+            // The worker decides to stop under the lock in which QueueImage decides to start one,
+            // so an item queued as the worker stops finds the count lowered and starts a worker.
+            lock (lockObj)
+            {
+                if (_queue.Count == 0)
+                {
+                    _processCount--;
+                    return;
+                }
+            }
             // Grab an item.
             var item = _queue.First();
             // Remove fails if Cancel took the key after First. The loop then simply moves on.
@@ -93,11 +103,6 @@ internal class StreamedImageHelper
                     Logger.LogException(ex);
                 }
             }
-        }
-
-        lock (lockObj)
-        {
-            _processCount--;
         }
     }
 
