@@ -44,8 +44,14 @@ namespace Mobile.UI.Tests
         {
             await StartFormAsync();
             await OpenEditorAsync(Drawing);
+            // A colour picked in the colour picker's grid (closed again by its button) is the next stroke's.
+            await device.App.ClickAsync(".color-picker-button");
+            await device.App.ClickAsync(".mud-picker-color-dot[style*=\"rgba(208,58,32,1)\"]");
+            await device.App.ClickAsync(".color-picker-button");
+            await device.WaitForAsync("!document.querySelector('.sketch-modal .mud-overlay')", "the colour picker to close");
             await DrawAsync("sketchIFrame");
             await DoneAsync(Drawing);
+            Assert.Contains("#D03A20", await device.App.EvaluateAsync("window.replies.find(x => x.includes('retrieveValue'))"));
         }
 
         [Fact]
