@@ -43,12 +43,22 @@ namespace MiroLor.Tests
             device.Send("type 4 5");
             device.Send("type 3 3");
             await device.ScreenAsync("\"Total\"\n      - EditText \"15\"");
+            device.Send("tap BottomBtnFormView");
             device.Send("tap CompleteSwitch");
             await device.ScreenAsync("CompleteSwitch TextView \"Reopen\"");
             // The server has the form completed ("c"), with the values typed and calculated.
             var form = await ServerFormAsync(x => x["c"] != null);
             Assert.Equal("Ada Lovelace", Value(form, "001"));
             Assert.Equal("15", Value(form, "118"));
+            // Completed, the page opens no editor; reopened, it does again.
+            device.Send(Inspector);
+            device.Send("type focused Changed");
+            await device.ScreenAsync("no edit view has the focus");
+            Assert.Equal("Ada Lovelace", await FieldEditorJobTests.SavedValueAsync(device, "66666666-0000-0000-0000-000000000001"));
+            device.Send("tap CompleteSwitch");
+            await device.ScreenAsync("CompleteSwitch TextView \"Complete\"");
+            device.Send(Inspector);
+            await device.ScreenAsync("TextMegaViewHelperEditText \"Ada Lovelace\"");
         }
 
         [Fact]

@@ -113,7 +113,8 @@ namespace MiroLor.UI.Activities
 			{
 				Form = current.GetSourceForm();
 				Title = Form.Name;
-				Form.AvailableFormActions.CollectionChanged += (s, e) => Threads.InvokeToUIThread(() => menuHelper.Show(Form));
+				// Complete and Reopen change the form's actions: the editor is locked while the form is completed.
+				Form.AvailableFormActions.CollectionChanged += (s, e) => Threads.InvokeToUIThread(() => { menuHelper.Show(Form); Lock(Form.CompletedDate != null); });
 				menuHelper.Show(Form);
 				ShowView(current.CurrentView);
 			});
@@ -142,6 +143,8 @@ namespace MiroLor.UI.Activities
 			SupportFragmentManager.BeginTransaction()
 				.Replace(Resource.Id.FormEditorContent, fragment)
 				.Commit();
+			SupportFragmentManager.ExecutePendingTransactions();
+			Lock(Form.CompletedDate != null);
 			menuHelper.SwitchViewType(viewType);
 		}
 
