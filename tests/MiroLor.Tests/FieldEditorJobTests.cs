@@ -42,6 +42,13 @@ namespace MiroLor.Tests
             await FormEditorJobTests.OpenNewFormAsync(device);
             device.Send("touch 116 510");
             await device.ScreenAsync("== MiroLor.UI.Activities.XFActivity", "TextView \"Attach\"", "menu  \"Add file\"");
+            // Back leaves the page for the editor, and the editor's Back reaches the list: no other form is made.
+            device.Send("back");
+            await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity");
+            device.Send("back");
+            await device.ScreenAsync("== MiroLor.UI.Activities.FormListActivity");
+            using var connection = new SQLiteConnection(Path.Combine(device.Home, "Documents", "database", "database.db3"), SQLiteOpenFlags.ReadOnly);
+            Assert.Equal(1, connection.ExecuteScalar<int>("select count(*) from Form"));
         }
 
         /// <summary>Waits for the field's value in the form the app keeps in its database on the device.</summary>

@@ -1,6 +1,8 @@
 using Android.App;
 using Android.OS;
 using Android.Views;
+using Client.Core.BusinessLayer;
+using Client.Core.Helpers;
 using MiroLor.Common.Managers;
 using QuaviZa.SharedUI.Views;
 using Xamarin.Forms;
@@ -44,6 +46,16 @@ namespace MiroLor.UI.Activities
 				buttons[item.ItemId].Handler();
 			}
 			return base.OnOptionsItemSelected(item);
+		}
+
+		/// <summary>
+		/// Back takes the page off NavigationManager's page stack too, as it closes the activity: the
+		/// screen below (the form editor, with its form) is then the current page again.
+		/// </summary>
+		public override void OnBackPressed()
+		{
+			Services.Get<NavigationManager>().pageStack.Pop();
+			base.OnBackPressed();
 		}
 	}
 }
