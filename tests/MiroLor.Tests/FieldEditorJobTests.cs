@@ -41,7 +41,7 @@ namespace MiroLor.Tests
         {
             await FormEditorJobTests.OpenNewFormAsync(device);
             device.Send("touch 116 510");
-            await device.ScreenAsync("== MiroLor.UI.Activities.XFActivity", "TextView \"Attach\"", "menu  \"Add file\"");
+            await device.ScreenAsync("== MiroLor.UI.Activities.XFActivity", "TextView \"Attach\"", "Maximum files allowed: 5", "menu  \"Add file\"");
             // Back leaves the page for the editor, and the editor's Back reaches the list: no other form is made.
             device.Send("back");
             await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity");

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 namespace MiroLor.Tests
@@ -21,6 +22,7 @@ namespace MiroLor.Tests
         const string Photo = "touch 116 340";
         const string Code = "touch 270 272";
         const string Where = "touch 116 491";
+        const string When = "touch 116 310";
 
         readonly AndroidDevice device = new();
 
@@ -36,9 +38,18 @@ namespace MiroLor.Tests
             device.Send(Price);
             device.Send("type focused 4");
             device.Send(Inspector);
-            // The list of fields shows the calculated Total = Count * Price.
+            device.Send(When);
+            await device.ScreenAsync("-- dialog", "fragment_datepicker_tp TimePicker");
+            device.Send("tap OK");
+            // The list of fields shows the calculated Total = Count * Price, and the group's choices.
             device.Send("tap BottomBtnFormModeView");
-            await device.ScreenAsync("\"Total\"\n      - EditText \"12\"");
+            var list = await device.ScreenAsync("\"Total\"\n      - EditText \"12\"", "- RadioButton \"A\"\n      - RadioButton \"B\"\n      - RadioButton \"C\"");
+            // The date-time field opens date and time pickers there; OK keeps the time it has.
+            var when = Regex.Match(list, "\"When\"\n *- EditText \"(.+)\"").Groups[1].Value;
+            device.Send("tap " + when);
+            await device.ScreenAsync("timePicker TimePicker");
+            device.Send("tap button_ok");
+            await device.ScreenAsync($"\"When\"\n        - EditText \"{when}\"");
             // Typed into the list (Price's box, found by its text); leaving the box recalculates.
             device.Send("type 4 5");
             device.Send("type 3 3");
@@ -90,6 +101,9 @@ namespace MiroLor.Tests
             await device.ScreenAsync("textViewInputFieldValue EditText \"SN-4711\"");
             device.Send("tap buttonFormViewBarcodeScannerDone");
             await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity");
+            // In the list the picture's button offers to change it.
+            device.Send("tap BottomBtnFormModeView");
+            await device.ScreenAsync("\"Photo\"\n      textfield_button_button Button \"Change image\"");
             // Leaving the editor saves the form and sends it.
             device.Send("back");
             var form = await ServerFormAsync(x => Value(x, "115") != null);

@@ -300,12 +300,12 @@ namespace MiroLor.UI.Adapters
 				case (FieldType.Database):
 					baseField = new DatabaseField(position);
 					break;
-				// DateTime maps to DateField and Date to DateTimeField; the pairing is as written.
+				// DateTime maps to DateTimeField (date and time pickers) and Date to DateField.
 				case (FieldType.DateTime):
-					baseField = new DateField(position);
+					baseField = new DateTimeField(position);
 					break;
 				case (FieldType.Date):
-					baseField = new DateTimeField(position);
+					baseField = new DateField(position);
 					break;
 				case (FieldType.DropDown):
 					baseField = new DropDownField(position);

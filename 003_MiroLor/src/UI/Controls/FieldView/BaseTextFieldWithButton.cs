@@ -60,9 +60,9 @@ namespace MiroLor.UI.Controls.FieldView
                 if (_view != null)
                 {
                     var button = _view.FindViewById<Button>(Resource.Id.textfield_button_button);
-                    // Either a blank value or an attachment list that is present but empty counts
-                    // as "no value"; a null attachment list does not.
-                    if (string.IsNullOrWhiteSpace(value.Value) || value.GetFileAttachmentValue()?.Count == 0)
+                    // Either a blank value or an attachment field's list that is present but empty
+                    // counts as "no value"; a null attachment list does not, nor another field's value.
+                    if (string.IsNullOrWhiteSpace(value.Value) || this is FileAttachmentField && value.GetFileAttachmentValue()?.Count == 0)
                     {
                         button.Text = GetButtonTextWithNoValue();
                     }
