@@ -21,6 +21,16 @@ namespace MiroLor.Tests
         {
             await device.SignInAsync();
             await StartFormAsync();
+            // Its details and Back return to that form; Back through the templates, the list holds it once.
+            device.Send("tap MoreButton");
+            device.Send("tap Details and history");
+            await device.ScreenAsync(Details);
+            device.Send("back");
+            await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity \"Site inspection\"");
+            device.Send("back");
+            await device.ScreenAsync("== MiroLor.UI.Activities.SelectTemplateActivity");
+            device.Send("back");
+            await device.ScreenAsync(FormList, "\"Site inspection (1)\"");
         }
 
         [Fact]

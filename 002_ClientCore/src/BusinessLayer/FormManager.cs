@@ -962,8 +962,9 @@ namespace Client.Core.BusinessLayer
 
             UpdateAvailableActions(formModel);
 
-            // Force HUD's reload (update) of values for the currently open form.
-            if (formModel.Id == CurrentForm?.Id && Services.Get<DeviceManager>().IsMAUI)
+            // Force HUD's reload (update) of values for the currently open form; the editor's parameters
+            // now name the saved form, so a return to the editor (003 opens a new activity) opens it, not another new form.
+            if (formModel.Id == CurrentForm?.Id)
             {
                 var navigationManager = Services.Get<NavigationManager>();
                 navigationManager.UpdateNavigationToExistingForm(formModel.Id.ToString(), formModel.Name);
