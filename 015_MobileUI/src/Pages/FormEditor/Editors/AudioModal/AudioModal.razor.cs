@@ -753,6 +753,7 @@ namespace Mobile.UI.Pages.FormEditor.Editors.AudioModal
                 };
 
                 string androidDirectory = new Java.IO.File(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads), AppInfo.Name).AbsolutePath;
+                Directory.CreateDirectory(androidDirectory);
                 string publicDownloadFile = await Task.FromResult(Path.Combine(androidDirectory, fileName));
                 // The overwrite flag replaces a file with the same name that an earlier share left
                 // there.

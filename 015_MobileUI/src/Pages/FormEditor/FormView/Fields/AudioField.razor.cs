@@ -89,9 +89,8 @@ namespace Mobile.UI.Pages.FormEditor.FormView.Fields
         {
             var minutes = Math.Floor(seconds / 60);
             var remainingseconds = Math.Floor(seconds % 60);
-            // The "#.##" format renders zero as an empty string, so an exact minute such as 120 s
-            // needs the explicit "00" to show "2:00".
-            var secondsString = remainingseconds == 0 ? "00" : $"{remainingseconds:#.##}";
+            // The seconds always take two digits, as in the dialog: 65 s shows "1:05", 120 s "2:00".
+            var secondsString = $"{remainingseconds:00}";
 
             return $"{minutes}:{secondsString}";
         }
