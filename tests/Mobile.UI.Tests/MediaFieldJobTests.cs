@@ -32,6 +32,7 @@ namespace Mobile.UI.Tests
         {
             await StartFormAsync();
             await OpenEditorAsync(ESig);
+            await device.WaitForAsync("document.querySelector('.legal-jargon').innerText.startsWith('By signing')", "the signature's legal text");
             await DrawAsync("signatureIFrame");
             await DoneAsync(ESig);
             // The initials start typed from the user's name, a value with no picture yet.
