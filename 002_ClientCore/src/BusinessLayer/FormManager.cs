@@ -1317,7 +1317,7 @@ namespace Client.Core.BusinessLayer
                 // Signature and initials values are left out of copies, so a copy is never
                 // pre-signed.
                 return template.Fields.Any((templateField) => (templateField.Id == formValue.FieldId)
-                                                    && (templateField.Type == FieldType.Signature || templateField.Type == FieldType.eSignatureInitials));
+                                                    && (templateField.Type == FieldType.Signature || templateField.Type == FieldType.eSignature || templateField.Type == FieldType.eSignatureInitials));
             });
 
             formValues = formValues.Except(formValuesToRemove);
