@@ -29,6 +29,7 @@ namespace MiroLor.Tests
             await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity \"Site inspection\"");
             device.Send("back");
             await device.ScreenAsync("== MiroLor.UI.Activities.SelectTemplateActivity");
+            await device.ScreenAsync("folderName TextView \"Examples\"", "EmptyTemplatesMessage TextView \"No other templates\"");
             device.Send("back");
             await device.ScreenAsync(FormList, "\"Site inspection (1)\"");
         }
