@@ -23,6 +23,8 @@ namespace MiroLor.Tests
         const string Code = "touch 270 272";
         const string Where = "touch 116 491";
         const string When = "touch 116 310";
+        const string Part = "touch 250 195";
+        const string Qty = "touch 330 195";
 
         readonly AndroidDevice device = new();
 
@@ -70,6 +72,19 @@ namespace MiroLor.Tests
             await device.ScreenAsync("CompleteSwitch TextView \"Complete\"");
             device.Send(Inspector);
             await device.ScreenAsync("TextMegaViewHelperEditText \"Ada Lovelace\"");
+            // Completed again and shown as the list, then reopened there: its boxes take typing again.
+            device.Send("tap CompleteSwitch");
+            await device.ScreenAsync("CompleteSwitch TextView \"Reopen\"");
+            device.Send("tap BottomBtnFormModeView");
+            await device.ScreenAsync("\"Price\"\n      - EditText \"5\"");
+            device.Send("tap CompleteSwitch");
+            await device.ScreenAsync("CompleteSwitch TextView \"Complete\"");
+            device.Send("type 5 6");
+            device.Send("back");
+            for (var until = DateTime.UtcNow.AddSeconds(30); await FieldEditorJobTests.SavedValueAsync(device, "66666666-0000-0000-0000-000000000117") != "6"; await Task.Delay(500))
+            {
+                Assert.True(DateTime.UtcNow < until, "The price typed after reopening was not kept.");
+            }
         }
 
         [Fact]
@@ -111,9 +126,15 @@ namespace MiroLor.Tests
             await device.ScreenAsync("textViewInputFieldValue EditText \"SN-4711\"");
             device.Send("tap buttonFormViewBarcodeScannerDone");
             await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity");
-            // In the list the picture's button offers to change it.
+            // The first row of the table, typed into on the page.
+            device.Send(Part);
+            device.Send("type focused Bolt");
+            device.Send(Qty);
+            device.Send("type focused 7");
+            device.Send(Inspector);
+            // In the list the picture's button offers to change it, and the table lists its rows.
             device.Send("tap BottomBtnFormModeView");
-            await device.ScreenAsync("\"Photo\"\n      textfield_button_button Button \"Change image\"");
+            await device.ScreenAsync("\"Photo\"\n      textfield_button_button Button \"Change image\"", "- TableHeader \"Parts\" disabled\n      - TextView \"Row 1\"\n      - EditText \"Bolt, 7\"");
             // Leaving the editor saves the form and sends it.
             device.Send("back");
             var form = await ServerFormAsync(x => Value(x, "115") != null);

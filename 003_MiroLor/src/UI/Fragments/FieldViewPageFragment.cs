@@ -57,7 +57,7 @@ namespace MiroLor.UI.Fragments
                 dataHolder.Add(new DataLayoutPositionOrSection { Section = dataDef.DataLayoutSections[i], Position = null });
                 for (int j = 0; j < dataDef.DataLayoutSections[i].DataLayoutPositions.Count; j++)
                 {
-                    if (dataDef.DataLayoutSections[i].DataLayoutPositions[j].Field.Type != FieldType.Sketch)
+                    if (dataDef.DataLayoutSections[i].DataLayoutPositions[j].Field.Type != FieldType.Table)
                     {
                         dataHolder.Add(new DataLayoutPositionOrSection
                         {
@@ -68,7 +68,7 @@ namespace MiroLor.UI.Fragments
                     }
                     else
                     {
-                        // A sketch position adds one item for itself plus one item per row,
+                        // A table position adds one item for itself plus one item per row,
                         // numbered from 0 to RowCount - 1. For example, RowCount 3 gives 4 items.
                         dataHolder.Add(new DataLayoutPositionOrSection {
                             Position = dataDef.DataLayoutSections[i].DataLayoutPositions[j],
@@ -91,7 +91,7 @@ namespace MiroLor.UI.Fragments
                         }
                     }
 
-                    // A margin item follows every position, sketch or not.
+                    // A margin item follows every position, table or not.
                     dataHolder.Add(new DataLayoutPositionOrSection { Position = null, Section = null, isMargin = true });
                 }
             }

@@ -67,10 +67,8 @@ namespace MiroLor.UI.Controls.FieldView
                 // enablement is left unchanged.
                 if ((e?.PropertyName ?? string.Empty).Equals("FieldState"))
                 {
-                    if (value.FieldState == FieldStates.Enabled)
-                        _editText.Enabled = true;
-                    else
-                        _editText.Enabled = false;
+                    // Focusable too: a view built while the field was disabled is not focusable.
+                    _editText.Enabled = _editText.Focusable = _editText.FocusableInTouchMode = value.FieldState == FieldStates.Enabled;
                 }
             });
         }
