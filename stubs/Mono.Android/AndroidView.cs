@@ -769,9 +769,11 @@ namespace Android.Views
                 RemoveViewAt(index);
         }
 
+        /// <summary>As Android, a child taken out that holds the focus loses it first (its listeners hear so).</summary>
         public virtual void RemoveViewAt(int index)
         {
             var child = children[index];
+            child.FindFocus()?.ClearFocus();
             children.RemoveAt(index);
             child.Parent = null;
             if (child.IsAttachedToWindow)

@@ -111,13 +111,18 @@ namespace MiroLor.Tests
             await device.ScreenAsync("textViewInputFieldValue EditText \"SN-4711\"");
             device.Send("tap buttonFormViewBarcodeScannerDone");
             await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity");
+            // Typed into and switched to the list at once: the editor, taken away, keeps its text.
+            device.Send(Inspector);
+            device.Send("type focused Ada");
             // In the list the picture's button offers to change it.
             device.Send("tap BottomBtnFormModeView");
-            await device.ScreenAsync("\"Photo\"\n      textfield_button_button Button \"Change image\"");
+            await device.ScreenAsync("\"Photo\"\n      textfield_button_button Button \"Change image\"", "\"Inspector\"\n      - EditText \"Ada\"");
+            Assert.Equal("Ada", await FieldEditorJobTests.SavedValueAsync(device, "66666666-0000-0000-0000-000000000001"));
             // Leaving the editor saves the form and sends it.
             device.Send("back");
             var form = await ServerFormAsync(x => Value(x, "115") != null);
             Assert.Equal("SN-4711", Value(form, "115"));
+            Assert.Equal("Ada", Value(form, "001"));
             Assert.StartsWith("{\"Latitude\":51.5,\"Longitude\":-0.12,", Value(form, "112"));
             Assert.Contains("\"AttachmentId\":", Value(form, "107"));
         }
