@@ -131,14 +131,18 @@ namespace MiroLor.Tests
             device.Send("type focused Bolt");
             device.Send(Qty);
             device.Send("type focused 7");
+            // Typed into and switched to the list at once: the editor, taken away, keeps its text.
             device.Send(Inspector);
+            device.Send("type focused Ada");
             // In the list the picture's button offers to change it, and the table lists its rows.
             device.Send("tap BottomBtnFormModeView");
-            await device.ScreenAsync("\"Photo\"\n      textfield_button_button Button \"Change image\"", "- TableHeader \"Parts\" disabled\n      - TextView \"Row 1\"\n      - EditText \"Bolt, 7\"");
+            await device.ScreenAsync("\"Photo\"\n      textfield_button_button Button \"Change image\"", "\"Inspector\"\n      - EditText \"Ada\"", "- TableHeader \"Parts\" disabled\n      - TextView \"Row 1\"\n      - EditText \"Bolt, 7\"");
+            Assert.Equal("Ada", await FieldEditorJobTests.SavedValueAsync(device, "66666666-0000-0000-0000-000000000001"));
             // Leaving the editor saves the form and sends it.
             device.Send("back");
             var form = await ServerFormAsync(x => Value(x, "115") != null);
             Assert.Equal("SN-4711", Value(form, "115"));
+            Assert.Equal("Ada", Value(form, "001"));
             Assert.StartsWith("{\"Latitude\":51.5,\"Longitude\":-0.12,", Value(form, "112"));
             Assert.Contains("\"AttachmentId\":", Value(form, "107"));
         }
