@@ -3,6 +3,7 @@ using Client.Core.Helpers;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
+using Microsoft.JSInterop;
 using MudBlazor;
 using Mobile.UI.Common;
 using Mobile.UI.Common.Managers;
@@ -32,6 +33,9 @@ public class Main : ComponentBase
 
     [Inject]
     private Microsoft.AspNetCore.Components.NavigationManager UriHelper { get; set; }
+
+    [Inject]
+    IJSRuntime JS { get; set; }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -72,6 +76,9 @@ public class Main : ComponentBase
         Snackbar = snackbar;
 
         UINavigationManager.UriHelper = this.UriHelper;
+        // Text fields save on focus loss, and the back key navigates without moving the focus, so
+        // every navigation first takes the focus off the field being typed in.
+        UriHelper.RegisterLocationChangingHandler(_ => JS.InvokeVoidAsync("blurActiveElement"));
 
         keyboardService.SetKeyboardBehavior(KeyboardService.KeyboardBehaviorOptions.AdjustNothing);
 

@@ -36,9 +36,6 @@ namespace Mobile.UI.Tests
             await device.App.EvaluateAsync("[...document.querySelectorAll('.host-action-sheet button')].find(b => b.textContent === 'Details and history').click()");
             await device.WaitForAsync("location.pathname === '/formdetails' && document.querySelectorAll('.history-item').length > 0", "the details with the form's history");
 
-            await device.App.ClickAsync(".details-wrapper input");
-            await device.App.EvaluateAsync("document.activeElement.select()");
-            await device.App.SendAsync("Input.insertText", new JsonObject { ["text"] = "Renamed inspection" });
             await device.App.ClickAsync(".add-tag input");
             await device.App.SendAsync("Input.insertText", new JsonObject { ["text"] = "Urg" });
             await device.WaitForAsync("!!document.querySelector('.mud-popover-open .mud-list-item')", "the account's tag offered");
@@ -52,6 +49,10 @@ namespace Mobile.UI.Tests
             await device.WaitForAsync("!!document.querySelector('.mud-overlay')", "the list of tags, open with none");
             await device.App.ClickAsync(".add-tag > .mud-button-root");
             await device.WaitForAsync("document.querySelector('.tag-chips')?.innerText.includes('Pump room')", "the typed tag");
+
+            // A new name, typed under the tag list's overlay, is kept by the back key pressed straight after.
+            await device.App.EvaluateAsync("document.querySelector('.details-wrapper input').focus(); document.activeElement.select()");
+            await device.App.SendAsync("Input.insertText", new JsonObject { ["text"] = "Renamed inspection" });
 
             foreach (var type in new[] { "keyDown", "keyUp" })
             {

@@ -30,7 +30,7 @@ namespace Mobile.UI.Tests
             await device.WaitForAsync("document.querySelectorAll('.table-row')[1]?.querySelector('.table-cell input') != null", "the added row's cells");
             await EnterAsync("document.querySelectorAll('.table-row')[1].querySelector('.table-cell input')", "Nut");
 
-            // Back (Escape) leaves the form; the recent forms open it again, in list view as last used.
+            // Back (Escape) straight after typing leaves the form with the typed cell; the recent forms open it again, in list view as last used.
             await device.App.SendAsync("Input.dispatchKeyEvent", new JsonObject { ["type"] = "keyDown", ["key"] = "Escape", ["code"] = "Escape", ["windowsVirtualKeyCode"] = 27 });
             await device.WaitForAsync("!location.pathname.startsWith('/formeditor')", "the form to close");
             await device.App.SendAsync("Page.navigate", new JsonObject { ["url"] = await device.App.EvaluateAsync("location.origin") + "/recents" });
@@ -43,7 +43,6 @@ namespace Mobile.UI.Tests
         {
             await device.App.EvaluateAsync(input + ".focus()");
             await device.App.SendAsync("Input.insertText", new JsonObject { ["text"] = text });
-            await device.App.EvaluateAsync("document.activeElement.blur()");
         }
 
         public void Dispose() => device.Dispose();

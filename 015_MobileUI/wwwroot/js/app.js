@@ -27,6 +27,10 @@ window.scrollToElement = function (id) {
     if (element) element.scrollIntoView({ block: 'center', behavior: 'smooth' });
 };
 
+window.blurActiveElement = function () {
+    document.activeElement.blur();
+};
+
 window.removeClass = function (element, className) {
     if (element) element.classList.remove(className);
 };
