@@ -21,10 +21,10 @@ namespace MiroLor.Tests
         {
             await device.SignInAsync();
             await StartFormAsync();
-            // Its details and Back return to that form; Back through the templates, the list holds it once.
+            // Its details (changed today, when saved) and Back return to that form; Back through the templates, the list holds it once.
             device.Send("tap MoreButton");
             device.Send("tap Details and history");
-            await device.ScreenAsync(Details);
+            await device.ScreenAsync(Details, $"formDetailsModified TextView \"Last changed {DateTime.Now:MM'/'dd'/'yyyy} ");
             device.Send("back");
             await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity \"Site inspection\"");
             device.Send("back");

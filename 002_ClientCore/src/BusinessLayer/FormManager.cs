@@ -476,6 +476,7 @@ namespace Client.Core.BusinessLayer
                     TrackEvent(UserTrackingEvent.FormCompleted, new Dictionary<string, object> { { "templateName", form.Template.Name } });
                     //Refresh search list / form list. This will also handle removing the form from the list if it's not supposed to show up there anymore.
                     Services.Get<FormListManager>().RefreshFormList();
+                    await Services.Get<SearchManager>().RefreshSearchLists(Services.Get<FormListManager>().savedSearchTerm);
                     await Services.Get<RecentItemManager>().UpdateRecentForms();
                     return new ReturnValue<Result, string>(Result.Success);
                 default:
@@ -499,6 +500,7 @@ namespace Client.Core.BusinessLayer
             TrackEvent(UserTrackingEvent.FormReopened);
 
             Services.Get<FormListManager>().RefreshFormList();
+            await Services.Get<SearchManager>().RefreshSearchLists(Services.Get<FormListManager>().savedSearchTerm);
             await Services.Get<RecentItemManager>().UpdateRecentForms();
 
             return true;
@@ -919,6 +921,7 @@ namespace Client.Core.BusinessLayer
                     Operation = Operations.Update
                 };
                 database.InsertOrUpdateForm(form);
+                formModel.LastUpdatedDate = form.LastUpdatedDate;
             }
             else
             {
@@ -956,6 +959,7 @@ namespace Client.Core.BusinessLayer
                 legacyForm.RevisionId = Guid.NewGuid().ToString();
 
                 Services.Get<Database>().InsertOrUpdateForm(legacyForm);
+                formModel.LastUpdatedDate = legacyForm.LastUpdatedDate;
             }
 
             if (trySync) SaveFormData(formModel.Id.ToString());
@@ -1056,8 +1060,9 @@ namespace Client.Core.BusinessLayer
             {
                 Save(form);
 
-                //Refresh form list to get it to reflect the name changes.
+                //Refresh form list and search list to get them to reflect the name changes.
                 Services.Get<FormListManager>().RefreshFormList();
+                await Services.Get<SearchManager>().RefreshSearchLists(Services.Get<FormListManager>().savedSearchTerm);
                 await Services.Get<RecentItemManager>().UpdateRecentForms();
             }
         }
