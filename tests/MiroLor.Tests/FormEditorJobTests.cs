@@ -32,7 +32,12 @@ namespace MiroLor.Tests
             await OpenNewFormAsync(device);
             device.Send(Inspector);
             device.Send("type focused Ada Lovelace");
-            await device.ScreenAsync("TextMegaViewHelperEditText \"Ada Lovelace\"");
+            // Complete tapped at once, the required Inspector still being typed in: its text is in the form first.
+            device.Send("tap CompleteSwitch");
+            await device.ScreenAsync("CompleteSwitch TextView \"Reopen\"");
+            Assert.Equal("Ada Lovelace", await FieldEditorJobTests.SavedValueAsync(device, "66666666-0000-0000-0000-000000000001"));
+            device.Send("tap CompleteSwitch");
+            await device.ScreenAsync("CompleteSwitch TextView \"Complete\"");
             device.Send(Count);
             device.Send("type focused 3");
             device.Send(Price);

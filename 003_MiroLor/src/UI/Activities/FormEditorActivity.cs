@@ -11,6 +11,9 @@ using Client.Core.ServiceAccessLayer;
 using Client.Core.ViewModels;
 using Android.Content;
 using Android.Runtime;
+using Android.Widget;
+using MiroLor.UI.Controls;
+using MiroLor.UI.Controls.FormView;
 using MiroLor.UI.Fragments;
 using MiroLor.UI.Helpers;
 using MiroLor.UI.Tools;
@@ -149,8 +152,8 @@ namespace MiroLor.UI.Activities
 		}
 
 		/// <summary>
-		/// A field still being typed in is committed first: its editor commits when it loses
-		/// focus, on the UI thread, so the action starts after that.
+		/// A field still being typed in is committed first (CommitFocused): the action starts once
+		/// its text is in the form.
 		/// </summary>
 		private void CompleteClicked(object sender, EventArgs e)
 		{
@@ -158,14 +161,37 @@ namespace MiroLor.UI.Activities
 			var form = Form;
 			if (form == null)
 				return;
-			CurrentFocus?.ClearFocus();
 			var type = form.CompletedDate == null ? FormActionViewModel.FormActionTypes.Complete : FormActionViewModel.FormActionTypes.Reopen;
 			var action = new FormActionViewModel(form, type);
-			Threads.InvokeToUIThread(() => Threads.InvokeToWorkerThread(async () =>
+			void Run() => Threads.InvokeToWorkerThread(async () =>
 			{
 				await action.Execute(new ActionContext());
 				Threads.InvokeToUIThread(() => menuHelper.Show(form));
-			}));
+			});
+			if (!CommitFocused(Run))
+				Run();
+		}
+
+		/// <summary>
+		/// Takes the focus away, which makes a text box being typed in (the page's editor, or the
+		/// list's box, whose parent carries its field as Tag) commit its text. Text that differs from
+		/// the field's value is calculated into the form on a worker thread, which then raises
+		/// FormValuesUpdated: committed runs then, and this answers true. An unchanged box, or
+		/// anything else focused, commits no change and raises no event: this answers false.
+		/// </summary>
+		private bool CommitFocused(Action committed)
+		{
+			var focused = CurrentFocus;
+			var field = (focused as TextMegaViewHelper.TextMegaViewHelperEditText)?.DrawPosition.value ?? ((focused?.Parent as View)?.Tag as BaseField)?.DataLayoutPosition.FieldValue;
+			var commits = focused is EditText box && field != null && box.Text != field.Value;
+			if (commits)
+			{
+				var calculator = Form.Calculator;
+				void Committed(FormViewModel form) { calculator.FormValuesUpdated -= Committed; committed(); }
+				calculator.FormValuesUpdated += Committed;
+			}
+			focused?.ClearFocus();
+			return commits;
 		}
 
 		private void ActionsClicked(object sender, EventArgs e)
@@ -229,7 +255,7 @@ namespace MiroLor.UI.Activities
 
 		/// <summary>
 		/// Leaving the editor saves the form and sends it to the server. A field still being typed
-		/// in is committed first (as in CompleteClicked); its value is calculated on a worker thread
+		/// in is committed (CommitFocused); its text is calculated into the form on a worker thread
 		/// after that, so the form is saved and sent again once the calculation has updated it.
 		/// </summary>
 		protected override void OnPause()
@@ -237,13 +263,7 @@ namespace MiroLor.UI.Activities
 			base.OnPause();
 			if (Form != null)
 			{
-				if (CurrentFocus != null)
-				{
-					var calculator = Form.Calculator;
-					void Committed(FormViewModel form) { calculator.FormValuesUpdated -= Committed; formManager.Save(form, true); }
-					calculator.FormValuesUpdated += Committed;
-					CurrentFocus.ClearFocus();
-				}
+				CommitFocused(() => formManager.Save(Form, true));
 				formManager.Save(Form, true);
 			}
 		}
