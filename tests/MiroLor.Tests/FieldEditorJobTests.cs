@@ -34,12 +34,27 @@ namespace MiroLor.Tests
             }
             device.Send("tap North quay");
             Assert.Equal("North quay", await SavedValueAsync(device, "66666666-0000-0000-0000-000000000004"));
+            // The time field set on the page opens its picker again when tapped in the list.
+            device.Send("touch 116 291");
+            await device.ScreenAsync("-- dialog AlertDialog", "TimePicker TimePicker");
+            device.Send("tap OK");
+            device.Send("tap BottomBtnFormModeView");
+            await device.ScreenAsync("- TextView \"Clock\"");
+            device.Send("tap Clock");
+            await device.ScreenAsync("time_ok_button Button \"OK\"");
         }
 
         [Fact]
         public async Task TheFileAttachmentFieldOpensItsPageWithTheAddFileMenu()
         {
             await FormEditorJobTests.OpenNewFormAsync(device);
+            // The sketch field above it opens its editor, whose tool button opens the tool picker, and the app does not stop.
+            device.Send("touch 116 462");
+            await device.ScreenAsync("-- dialog", "sketch_toolbar_tool ImageButton");
+            device.Send("tap sketch_toolbar_tool");
+            Assert.DoesNotContain("!! the app stopped", await device.ScreenAsync("toolTypeGridView GridView"));
+            device.Send("back");
+            device.Send("tap cancel_button");
             device.Send("touch 116 510");
             await device.ScreenAsync("== MiroLor.UI.Activities.XFActivity", "TextView \"Attach\"", "Maximum files allowed: 5", "menu  \"Add file\"");
             // Back leaves the page for the editor, and the editor's Back reaches the list: no other form is made.

@@ -117,7 +117,7 @@ namespace MiroLor.UI.Controls.FieldView
         {
             // Only reacts while the display child is showing and writes are allowed, so taps while
             // the picker is open or the field is read-only do nothing.
-            if (value.FieldState == FieldStates.Enabled && (_view as ViewSwitcher).CurrentView.Id == Resource.Id.control_mode)
+            if (value.FieldState == FieldStates.Enabled && (_view as ViewSwitcher).CurrentView.Id == Resource.Id.floatLabelEditText)
             {
                 //USE CURRENT IF EMPTY
                 bool useCurrentTimeFirstTime = field.UseCurrent == true;
