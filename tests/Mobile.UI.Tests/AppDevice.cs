@@ -57,9 +57,9 @@ namespace Mobile.UI.Tests
             await WaitForAsync(async () => await App.EvaluateAsync("location.pathname === '/login' && !!document.querySelector('.login-button')") == "true", "the welcome screen");
         }
 
-        /// <summary>Signs in from the welcome screen and waits for the login sync to lead a first log-in to the tour.</summary>
-        public Task SignInAsync(string user = "alice@example.test", string password = "alice-pass")
-            => SignInFromWelcomeAsync(".login-button", $"document.getElementById('username').value = '{user}'; document.getElementById('password').value = '{password}'; document.getElementById('signin').click()", "/gettingstarted");
+        /// <summary>Signs in from the welcome screen and waits for the login sync to lead a first log-in to the tour (or to the page given).</summary>
+        public Task SignInAsync(string user = "alice@example.test", string password = "alice-pass", string page = "/gettingstarted")
+            => SignInFromWelcomeAsync(".login-button", $"document.getElementById('username').value = '{user}'; document.getElementById('password').value = '{password}'; document.getElementById('signin').click()", page);
 
         /// <summary>Makes a new account from the welcome screen's sign-up button and waits for the login sync to lead its first log-in to the new-signup tour.</summary>
         public Task SignUpAsync(string email, string password)
@@ -75,6 +75,8 @@ namespace Mobile.UI.Tests
             await signIn.EvaluateAsync(form);
             string link = null;
             await WaitForAsync(() => Task.FromResult((link = signIn.Events.Select(x => (string)x["params"]?["request"]?["url"]).FirstOrDefault(x => x?.StartsWith("formsapp://idp?code=") == true)) != null), "the sign-in answer");
+            // The tab is done with (a later sign-in opens its own).
+            await signIn.SendAsync("Page.close");
 
             // Android hands the answer to the app's activity, which comes back in front of the custom tab (a page
             // left behind draws no form pages or list rows); the login sync then leads a first log-in to the tour.

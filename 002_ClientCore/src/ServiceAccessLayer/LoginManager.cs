@@ -463,6 +463,7 @@ namespace Client.Core.ServiceAccessLayer
             }
             await Services.Get<FileManager>().DeleteFileDirectories();
             await Services.Get<CredentialStore>().ClearCredentialsAndCurrentUser();
+            await Services.Get<SearchManager>().RefreshSearchLists(null);
             _device = null;
         }
 

@@ -191,9 +191,8 @@ namespace Mobile.UI.Pages.Recents
             builder.AddContent(67, JargonManager.TITLE_FORMS);
             builder.CloseElement();
 
-            // An empty recent-templates list is taken as no activity, so this message shows even
-            // when the Virtualize below still lists forms.
-            if (templateListManager.RecentTemplatesList.Count == 0)
+            // No recent forms is no activity; the Virtualize below is then empty.
+            if (formListManager.RecentFormsCount == 0)
             {
                 builder.OpenElement(68, "div");
                 builder.AddAttribute(69, "class", "empty-form-container");
