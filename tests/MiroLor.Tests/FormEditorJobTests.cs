@@ -31,6 +31,17 @@ namespace MiroLor.Tests
         [Fact]
         public async Task AFilledInFormCalculatesItsTotalAndReachesTheServerCompleted()
         {
+            // A second page (page 1's picture, no fields), so the pages are taller than the screen.
+            device.SeededTemplate = template =>
+            {
+                var page = template["Pages"][0].DeepClone();
+                (page["Id"], page["Number"], page["FileId"], page["FieldPositions"]) = ("88888888-0000-0000-0000-000000000002", 2, "55555555-0000-0000-0000-000000000009", new JsonArray());
+                template["Pages"].AsArray().Add(page);
+                var files = template.Parent.Parent["Files"].AsArray();
+                var file = files.Single(x => x["Id"].GetValue<string>() == template["Pages"][0]["FileId"].GetValue<string>()).DeepClone();
+                file["Id"] = "55555555-0000-0000-0000-000000000009";
+                files.Add(file);
+            };
             await OpenNewFormAsync(device);
             device.Send(Inspector);
             device.Send("type focused Ada Lovelace");
@@ -73,10 +84,14 @@ namespace MiroLor.Tests
             device.Send("type focused Changed");
             await device.ScreenAsync("no edit view has the focus");
             Assert.Equal("Ada Lovelace", await FieldEditorJobTests.SavedValueAsync(device, "66666666-0000-0000-0000-000000000001"));
+            // It still scrolls: drawn up as far as it goes (208 pixels), Price (at 525) is at 317. After a
+            // drag's fling the pages take no tap until moved again: a sideways drag, which moves nothing.
+            device.Send("drag 200 800 200 300");
             device.Send("tap CompleteSwitch");
             await device.ScreenAsync("CompleteSwitch TextView \"Complete\"");
-            device.Send(Inspector);
-            await device.ScreenAsync("TextMegaViewHelperEditText \"Ada Lovelace\"");
+            device.Send("drag 100 400 300 400");
+            device.Send("touch 80 317");
+            await device.ScreenAsync("TextMegaViewHelperEditText \"5\"");
             // Completed again and shown as the list, then reopened there: its boxes take typing again.
             device.Send("tap CompleteSwitch");
             await device.ScreenAsync("CompleteSwitch TextView \"Reopen\"");

@@ -21,6 +21,11 @@ namespace MiroLor.Tests
             await OpenSignInPageAsync();
             device.Send("signin alice@example.test alice-pass");
             await device.ScreenAsync("== MiroLor.UI.Activities.FormListActivity", "\"Main Street inspection\"");
+            // The sync over, the drawer opened by the home button tells so at once.
+            await device.LoggedAsync("End full sync");
+            await Task.Delay(TimeSpan.FromSeconds(1));
+            device.Send("menu home");
+            Assert.Contains("syncStatusTitle TextView \"All files synced\"", await device.ScreenAsync("syncStatusTitle"));
         }
 
         [Fact]

@@ -212,7 +212,7 @@ namespace MiroLor.UI.Activities
 
         /// <summary>
         /// Non-idle states always refresh the drawer text; an idle status refreshes it only when
-        /// the drawer is open.
+        /// the drawer is open; the home button refreshes it as it opens the drawer.
         /// </summary>
         void SyncStatusUpdate()
         {
@@ -447,6 +447,7 @@ namespace MiroLor.UI.Activities
 			{
 				if (useNavDrawer)
 				{
+					UpdateSyncMessage();
 					navigationDrawer.Toggle();
 				}
 				else

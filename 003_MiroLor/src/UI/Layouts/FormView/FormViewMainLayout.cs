@@ -180,11 +180,12 @@ namespace MiroLor.UI.Layouts.FormView
             fvl.ScaledMotionXY = mv2;
 
 
-            // When locked, the event is consumed here and children never see it, but focus is
-            // still cleared.
+            // When locked, children never see the event, but focus is still cleared and the
+            // LayoutAttacher still drags and zooms the pages (MegaView.DoTap refuses taps).
             if (EditorLocked)
             {
                 OnTouchEvent(e);
+                la?.OnTouch(fvl, e);
                 return true;
             }
             else
