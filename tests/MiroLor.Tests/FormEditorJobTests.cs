@@ -84,12 +84,10 @@ namespace MiroLor.Tests
             device.Send("type focused Changed");
             await device.ScreenAsync("no edit view has the focus");
             Assert.Equal("Ada Lovelace", await FieldEditorJobTests.SavedValueAsync(device, "66666666-0000-0000-0000-000000000001"));
-            // It still scrolls: drawn up as far as it goes (208 pixels), Price (at 525) is at 317. After a
-            // drag's fling the pages take no tap until moved again: a sideways drag, which moves nothing.
+            // It still scrolls: drawn up as far as it goes (208 pixels), Price (at 525) is at 317.
             device.Send("drag 200 800 200 300");
             device.Send("tap CompleteSwitch");
             await device.ScreenAsync("CompleteSwitch TextView \"Complete\"");
-            device.Send("drag 100 400 300 400");
             device.Send("touch 80 317");
             await device.ScreenAsync("TextMegaViewHelperEditText \"5\"");
             // Completed again and shown as the list, then reopened there: its boxes take typing again.

@@ -72,7 +72,13 @@ namespace MiroLor.UI.Layouts.FormView
         {
             if (scroller.IsFinished)
             {
-                // Posts still queued after a finish or cancelFling return here.
+                // Posts still queued after a finish or cancelFling return here; the pages the fling
+                // stopped on are on screen again, and take taps.
+                if (pva.GetView() is IMatrixSettable layout && layout.IsFling)
+                {
+                    layout.IsFling = false;
+                    pva.SetViewMatrix(pva.GetDrawMatrix());
+                }
                 return; // remaining post that should not be handled
             }
 
