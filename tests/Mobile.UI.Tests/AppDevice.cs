@@ -130,6 +130,13 @@ namespace Mobile.UI.Tests
             await App.SendAsync("Page.navigate", new JsonObject { ["url"] = hostUrl + "/" });
         }
 
+        /// <summary>Presses the device's back key (Escape in the host).</summary>
+        public async Task BackAsync()
+        {
+            foreach (var type in new[] { "keyDown", "keyUp" })
+                await App.SendAsync("Input.dispatchKeyEvent", new JsonObject { ["type"] = type, ["key"] = "Escape", ["code"] = "Escape", ["windowsVirtualKeyCode"] = 27 });
+        }
+
         /// <summary>Waits until the expression is true in the app's page.</summary>
         public Task WaitForAsync(string expression, string what, int seconds = 30)
             => WaitForAsync(async () => await App.EvaluateAsync(expression) == "true", what, seconds);

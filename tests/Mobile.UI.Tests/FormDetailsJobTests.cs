@@ -54,10 +54,7 @@ namespace Mobile.UI.Tests
             await device.App.EvaluateAsync("document.querySelector('.details-wrapper input').focus(); document.activeElement.select()");
             await device.App.SendAsync("Input.insertText", new JsonObject { ["text"] = "Renamed inspection" });
 
-            foreach (var type in new[] { "keyDown", "keyUp" })
-            {
-                await device.App.SendAsync("Input.dispatchKeyEvent", new JsonObject { ["type"] = type, ["key"] = "Escape", ["code"] = "Escape", ["windowsVirtualKeyCode"] = 27 });
-            }
+            await device.BackAsync();
             await device.WaitForAsync("location.pathname.startsWith('/formeditor/') && document.querySelector('.mud-appbar .title')?.innerText === 'Renamed inspection'", "the editor of the renamed form");
 
             // A copy, made from the form list, is never signed.

@@ -67,7 +67,7 @@ namespace Mobile.UI.Tests
             for (var i = 0; i < 5; i++)
             {
                 // Back (Escape) leaves the form; the recent forms open it again.
-                await device.App.SendAsync("Input.dispatchKeyEvent", new JsonObject { ["type"] = "keyDown", ["key"] = "Escape", ["code"] = "Escape", ["windowsVirtualKeyCode"] = 27 });
+                await device.BackAsync();
                 await device.WaitForAsync("!location.pathname.startsWith('/formeditor')", "the form to close");
                 await device.App.SendAsync("Page.navigate", new JsonObject { ["url"] = await device.App.EvaluateAsync("location.origin") + "/recents" });
                 await device.WaitForAsync("!!document.querySelector('.forms .item')", "the form in the recent forms");

@@ -33,18 +33,17 @@ namespace Mobile.UI.Tests
             await device.WaitForAsync("location.pathname.startsWith('/formeditor/') && document.querySelectorAll('.page input').length > 0", "the new form", 60);
 
             // The form (Inspector typed), found by "site" among the forms, completed: Back (Escape), its row reads Completed.
-            async Task BackAsync() { foreach (var type in new[] { "keyDown", "keyUp" }) await device.App.SendAsync("Input.dispatchKeyEvent", new JsonObject { ["type"] = type, ["key"] = "Escape", ["code"] = "Escape", ["windowsVirtualKeyCode"] = 27 }); }
             await device.App.ClickAsync(".page input");
             await device.App.SendAsync("Input.insertText", new JsonObject { ["text"] = "Ada" });
             await device.App.EvaluateAsync("document.activeElement.blur()");
-            await BackAsync();
+            await device.BackAsync();
             await device.WaitForAsync("(b => { if (!b.className.includes('filled')) b.click(); return b.className.includes('filled'); })(document.querySelectorAll('.toggle-wrapper button')[0])", "the forms tab");
             await device.App.EvaluateAsync("document.querySelector('.search-wrapper input').focus(); document.activeElement.select()");
             await device.App.SendAsync("Input.insertText", new JsonObject { ["text"] = "site" });
             await device.WaitForAsync("document.querySelector('.form-item .status')?.textContent.startsWith('Draft')", "the form among the results");
             await device.App.ClickAsync(".form-item");
             await device.WaitForAsync("([...document.querySelectorAll('.right button')].find(b => b.textContent === 'Complete')?.click(), [...document.querySelectorAll('.right button')].some(b => b.textContent === 'Reopen'))", "the form completed", 60);
-            await BackAsync();
+            await device.BackAsync();
             await device.WaitForAsync("document.querySelector('.form-item .status')?.textContent.startsWith('Completed')", "the form's row completed");
         }
 

@@ -53,7 +53,7 @@ namespace Mobile.UI.Tests
             await AssertPdfHoldsValuesAsync(await device.WaitForTabAsync("/shared/3/"));
 
             // Back (Escape) to the form, and its transfer to Bob from its actions.
-            await device.App.SendAsync("Input.dispatchKeyEvent", new JsonObject { ["type"] = "keyDown", ["key"] = "Escape", ["code"] = "Escape", ["windowsVirtualKeyCode"] = 27 });
+            await device.BackAsync();
             await device.WaitForAsync("location.pathname.startsWith('/formeditor/')", "the form again");
             await device.App.ClickAsync(".actions-button");
             await device.WaitForAsync("!!document.querySelector('.host-action-sheet')", "the form's actions");

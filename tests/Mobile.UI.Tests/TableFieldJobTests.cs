@@ -31,7 +31,7 @@ namespace Mobile.UI.Tests
             await EnterAsync("document.querySelectorAll('.table-row')[1].querySelector('.table-cell input')", "Nut");
 
             // Back (Escape) straight after typing leaves the form with the typed cell; the recent forms open it again, in list view as last used.
-            await device.App.SendAsync("Input.dispatchKeyEvent", new JsonObject { ["type"] = "keyDown", ["key"] = "Escape", ["code"] = "Escape", ["windowsVirtualKeyCode"] = 27 });
+            await device.BackAsync();
             await device.WaitForAsync("!location.pathname.startsWith('/formeditor')", "the form to close");
             await device.App.SendAsync("Page.navigate", new JsonObject { ["url"] = await device.App.EvaluateAsync("location.origin") + "/recents" });
             await device.WaitForAsync("!!document.querySelector('.forms .item')", "the form in the recent forms");

@@ -476,7 +476,7 @@ namespace Client.Core.BusinessLayer
                     TrackEvent(UserTrackingEvent.FormCompleted, new Dictionary<string, object> { { "templateName", form.Template.Name } });
                     //Refresh search list / form list. This will also handle removing the form from the list if it's not supposed to show up there anymore.
                     Services.Get<FormListManager>().RefreshFormList();
-                    await Services.Get<SearchManager>().RefreshSearchLists(Services.Get<FormListManager>().savedSearchTerm);
+                    await RefreshSearchResults();
                     await Services.Get<RecentItemManager>().UpdateRecentForms();
                     return new ReturnValue<Result, string>(Result.Success);
                 default:
@@ -500,7 +500,7 @@ namespace Client.Core.BusinessLayer
             TrackEvent(UserTrackingEvent.FormReopened);
 
             Services.Get<FormListManager>().RefreshFormList();
-            await Services.Get<SearchManager>().RefreshSearchLists(Services.Get<FormListManager>().savedSearchTerm);
+            await RefreshSearchResults();
             await Services.Get<RecentItemManager>().UpdateRecentForms();
 
             return true;
@@ -716,7 +716,7 @@ namespace Client.Core.BusinessLayer
                     await Services.Get<RecentItemManager>().UpdateRecentForms();
 
                     //Remove the form from the search results, but have to refresh the entire search list because the search results need to be in order, and we don't know what data the currently displayed search isn't showing.
-                    await Services.Get<SearchManager>().RefreshSearchLists(Services.Get<FormListManager>().savedSearchTerm);
+                    await RefreshSearchResults();
                 }
 
                 return true;
@@ -837,6 +837,11 @@ namespace Client.Core.BusinessLayer
                 throw;
             }
         }
+
+        /// <summary>
+        /// Searches again for the term last searched, so the results show a form's new status or name.
+        /// </summary>
+        private Task RefreshSearchResults() => Services.Get<SearchManager>().RefreshSearchLists(Services.Get<FormListManager>().savedSearchTerm);
 
         /// <summary>
         /// This is async void because it is an event handler, so an exception thrown after the
@@ -1062,7 +1067,7 @@ namespace Client.Core.BusinessLayer
 
                 //Refresh form list and search list to get them to reflect the name changes.
                 Services.Get<FormListManager>().RefreshFormList();
-                await Services.Get<SearchManager>().RefreshSearchLists(Services.Get<FormListManager>().savedSearchTerm);
+                await RefreshSearchResults();
                 await Services.Get<RecentItemManager>().UpdateRecentForms();
             }
         }
