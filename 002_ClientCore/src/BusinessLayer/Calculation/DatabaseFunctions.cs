@@ -54,10 +54,10 @@ namespace Client.Core.BusinessLayer.Calculation
 
                     if (result.ReturnStatus == Client.Core.ServiceAccessLayer.WebServices.WSResult.Success)
                     {
-                        // The number is reparsed and re-rendered, so any padding applied by the
-                        // service is dropped here: "0007" comes back as "7".
+                        // The number is checked to be an integer and returned as the service
+                        // rendered it, so any padding applied by the service is kept: "0007" stays "0007".
                         if (int.TryParse(result.ExtraInformation, out int autoNumber))                    
-                            autoNumberToReturn = autoNumber.ToString();                                            
+                            autoNumberToReturn = result.ExtraInformation;                                            
                         else                    
                             autoNumberToReturn = AutoNumberHelper.GetAutoNumberPlaceholder(ops[0].ToString());                                            
 
