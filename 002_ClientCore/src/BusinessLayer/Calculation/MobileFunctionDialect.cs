@@ -67,9 +67,8 @@ namespace Client.Core.BusinessLayer.Calculation
         private static Task<ICalculationValue> Now2(IFunctionArguments ops, CalculatorContext context)
         {
 
-            // Indexer lookup: throws if the current field has no DATE_TIME_FORMAT property at all,
-            // rather than falling back.
-            var format = (string)context.CurrentField.Properties["DATE_TIME_FORMAT"];
+            // Falls back to default formatting if the current field has no DATE_TIME_FORMAT property.
+            var format = context.CurrentField.Properties.ContainsKey("DATE_TIME_FORMAT") ? (string)context.CurrentField.Properties["DATE_TIME_FORMAT"] : null;
             ICalculationValue result = new CalculationValue(format == null ? context.Now.ToString() : context.Now.ToString(format)) { DateValue = context.Now };
             return Task.FromResult(result);
         }       
