@@ -243,7 +243,7 @@ namespace Client.Core.BusinessLayer.FormLayer.ViewModels
                 section.OnIsVisibleChanged -= OnIsVisibleChanged;
             }
             
-            foreach (FieldOnSectionView fieldView in AllFieldViews)
+            foreach (FieldOnSectionView fieldView in AllFieldViews ?? Enumerable.Empty<FieldOnSectionView>())
             {
                 fieldView.OnIsVisibleChanged -= OnIsVisibleChanged;
             }
