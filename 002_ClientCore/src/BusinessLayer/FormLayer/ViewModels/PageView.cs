@@ -78,8 +78,8 @@ namespace Client.Core.BusinessLayer.FormLayer.ViewModels
             Dimensions = new PointF(pageViewModel.ScaledWidth, pageViewModel.ScaledHeight);
             BackgroundImageFile = pageViewModel.BackgroundImageFile;
 
-            // With no field positions, fieldPositions and valuesMap stay null, and Initialize will
-            // then fail when it enumerates them.
+            // With no field positions, fieldPositions and valuesMap stay null, and Initialize then
+            // adds no fields.
             if (pageViewModel.FieldPositions != null)
             {
                 fieldPositions = pageViewModel.FieldPositions.Cast<FieldPositionViewModel>();
@@ -95,7 +95,7 @@ namespace Client.Core.BusinessLayer.FormLayer.ViewModels
         {
             // Fields are built before the page handler is attached; Dispose removes that handler
             // from Page, so it expects Initialize to have run.
-            await AddFields(fieldPositions, valuesMap);
+            await AddFields(fieldPositions ?? Enumerable.Empty<FieldPositionViewModel>(), valuesMap);
             Page.PropertyChanged += Page_PropertyChanged;
         }
 
