@@ -126,11 +126,11 @@ namespace Client.Core.BusinessLayer
                 string text;
                 if (item.Type == 0)
                 {
-                    text = GetUserName(users.SingleOrDefault(x => x.Id == item.DestId.Value.ToString()), currentUserId);
+                    text = GetUserName(users.SingleOrDefault(x => x.Id == item.DestId?.ToString()), currentUserId);
                 }
                 else
                 {
-                    var group = groups.SingleOrDefault(x => x.Id == item.DestId.Value.ToString());
+                    var group = groups.SingleOrDefault(x => x.Id == item.DestId?.ToString());
                     text = group != null ? group.Name : JargonManager.UNKNOWN;
                 }
                 entries.Add(new FormHistoryItem()
