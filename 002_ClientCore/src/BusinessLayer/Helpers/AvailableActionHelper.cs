@@ -92,6 +92,7 @@ namespace Client.Core.BusinessLayer.Helpers
                             // Take-ownership is offered only for group forms in one of the user's
                             // groups that have no employee yet; see FormIsAvailable.
                             this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.TakeOwnership, FormIsAvailable(form), availableFormActions, form: form);
+                            this.toggleAction(ViewModels.FormActionViewModel.FormActionTypes.LockedMode, false, availableFormActions, form: form);
 
                             // do the actions with the template
                             if (form.Template?.Actions != null)
