@@ -63,6 +63,8 @@ namespace Client.Core.BusinessLayer.Helpers
             Threads.InvokeToWorkerThread(async () =>
             {
                 Services.Get<DeviceManager>().ShowOverlayWaitingIndicator();
+                try
+                {
                 var fileRecord = await Services.Get<FileManager>().HandleFileSelection(file, fieldValue);
 
                 if (fileRecord != null)
@@ -105,7 +107,11 @@ namespace Client.Core.BusinessLayer.Helpers
                     });
                 }
 
-                Services.Get<DeviceManager>().HideOverlayWaitingIndicator();
+                }
+                finally
+                {
+                    Services.Get<DeviceManager>().HideOverlayWaitingIndicator();
+                }
             });
         }
     }
