@@ -160,10 +160,10 @@ namespace Client.Core.BusinessLayer.Helpers
                     int fieldPositionRowNumber = rowNumber - (startingRowNumber -1);
                     
                     // Calculate Column Position
-                    var columnPos = fieldPosition.Columns.FirstOrDefault(x => x.ColumnId == column.Id);
+                    var columnPos = fieldPosition.Columns?.FirstOrDefault(x => x.ColumnId == column.Id);
 
                     // Calculate Row Position
-                    var rowPos = fieldPosition.Rows.FirstOrDefault(x => x.RowNumber == fieldPositionRowNumber );
+                    var rowPos = fieldPosition.Rows?.FirstOrDefault(x => x.RowNumber == fieldPositionRowNumber );
                     // Only rows with an explicit height count toward the Y offset.
                     double priorRowsInTableHeight =  fieldPosition.Rows?.Where(x=>x.RowNumber < fieldPositionRowNumber && x.H != null)?.Select(x=>x.H.Value).Sum() ?? 0;
 
@@ -173,10 +173,10 @@ namespace Client.Core.BusinessLayer.Helpers
                         // row wins; null when no fragment has that row.
                         backOut = new BackgroundCropDimensionDef()
                         {
-                            X = fieldPosition.X + columnPos.X,
+                            X = fieldPosition.X + (columnPos?.X ?? column.X),
                             Y = (int)(fieldPosition.Y + priorRowsInTableHeight ), // add the height of rows that are prior to the current row
                             H = (int)rowPos.H - 1,
-                            W = columnPos.W,
+                            W = columnPos != null ? columnPos.W : GetColumnWidths(field, fieldPosition)[field.Columns.FindIndex(c => c.Id == column.Id)],
                             PageNumber = pageNumber,
                         };
                     }
