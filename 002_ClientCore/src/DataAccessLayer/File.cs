@@ -71,10 +71,11 @@ namespace Client.Core.DataAccessLayer
                 Id = Guid.Parse(this.Id),
                 Height = this.Height,
                 Width = this.Width,
-                FileStorageUrl = this.FileStorageUrl
+                FileStorageUrl = this.FileStorageUrl,
+                ContentType = this.ContentType
             };
 
-            // A stored ContentType is not copied into the contract; a type is only derived from
+            // A stored ContentType is copied into the contract; a type is only derived from
             // the file extension when none is stored.
             if (ContentType == null && Location != null)
             {
