@@ -428,7 +428,7 @@ namespace Client.Core.DataLayer
         {
             lock (this)
             {
-                var employee = db.Query<Employee>("SELECT * FROM " + db.GetMapping<Employee>().TableName + " WHERE Username = ?", username).First();
+                var employee = db.Query<Employee>("SELECT * FROM " + db.GetMapping<Employee>().TableName + " WHERE Username = ?", username).FirstOrDefault();
                 return employee;
             }
         }
@@ -920,7 +920,7 @@ namespace Client.Core.DataLayer
                 SerializedModel = JsonConvert.SerializeObject(model),
                 FileType = (int)model.Type,
                 Id = model.Id.ToString(),
-                Operation = (int)DatabaseOperation.Add,
+                Operation = (int)operation,
                 LocalPath = filePath
             };
             InsertOrUpdateFile(fileUnit);
