@@ -35,6 +35,12 @@ namespace Client.Core.FormActions
                 {
                     var res = await Executor.Exec(action.Url, (CalculatorContext)form.Calculator.CreateContext(new MobileFunctionDialect(form.Template), null, null, 0, 0));
                     url = res;
+
+                    if (!Services.Get<CustomActionManager>().ValidateUrl(url, true))
+                    {
+                        EncapsulatedSingleton<Alert>.SingletonInstance.Show(JargonManager.ERROR_GENERIC_TITLE, JargonManager.ERROR_CUSTOMACTION, JargonManager.BUTTON_OK, null, null, null, null, true, false);
+                        return;
+                    }
                 }
 
                 url = Uri.EscapeUriString(url);
@@ -68,12 +74,12 @@ namespace Client.Core.FormActions
 
         private static async Task DoWebViewUpdates(Uri resultUrl, WebViewFormActionViewModel action, FormViewModel form)
         {
-            // The whole query is decoded before splitting, so an encoded '&' or '=' inside a value
-            // breaks the split. A pair without '=' or a repeated key throws.
-            var parameters = WebUtility.UrlDecode(resultUrl.Query).Substring(1)
+            // The query is split first, then each key and value is decoded on its own.
+            // A pair without '=' or a repeated key throws.
+            var parameters = resultUrl.Query.Substring(1)
                 .Split('&')
-                .ToDictionary(x => x.Substring(0, x.IndexOf("=", StringComparison.Ordinal)),
-                    x => x.Substring(x.IndexOf("=", StringComparison.Ordinal) + 1));
+                .ToDictionary(x => WebUtility.UrlDecode(x.Substring(0, x.IndexOf("=", StringComparison.Ordinal))),
+                    x => WebUtility.UrlDecode(x.Substring(x.IndexOf("=", StringComparison.Ordinal) + 1)));
 
             foreach (var map in action.Mapping)
             {
