@@ -56,7 +56,7 @@ namespace Client.Core.Helpers
                 }
 
                 // if we are not trimming last element to fit, we should just bomb out when the next string will make it so that the currentString is longer than the max
-                if (!trimLastElementToFit && currentString.Length + source[i]?.Length > lengthLimit)
+                if (!trimLastElementToFit && currentString.Length + (i >= 1 ? (separator?.Length ?? 0) : 0) + source[i]?.Length > lengthLimit)
                 {
                     // A null item gives a null length, so this comparison is false; null items
                     // never stop the join and add no text.
