@@ -13,7 +13,7 @@ namespace Client.Core.Helpers
 
         private static Action<Action> internalInvokeToUIThread;
 
-        public static int CurrentThreadId => TaskScheduler.Current.Id;
+        public static int CurrentThreadId => Environment.CurrentManagedThreadId;
 
         /// <summary>
         /// Without a registered DeviceManager this reports false, so every caller treats the thread
