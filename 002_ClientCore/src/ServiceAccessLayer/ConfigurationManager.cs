@@ -97,8 +97,15 @@ namespace Client.Core.ServiceAccessLayer
             // back to downloading.
             if (!string.IsNullOrWhiteSpace(configurationAsJson))
             {
-                var loadedConfiguration = JsonConvert.DeserializeObject<MobileAppConfiguration>(configurationAsJson);
-                if (loadedConfiguration.IsValid())
+                MobileAppConfiguration loadedConfiguration = null;
+                try
+                {
+                    loadedConfiguration = JsonConvert.DeserializeObject<MobileAppConfiguration>(configurationAsJson);
+                }
+                catch (JsonException)
+                {
+                }
+                if (loadedConfiguration != null && loadedConfiguration.IsValid())
                 {
                     configuration = loadedConfiguration;
                 }
