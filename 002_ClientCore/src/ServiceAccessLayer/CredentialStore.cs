@@ -371,6 +371,10 @@ namespace Client.Core.ServiceAccessLayer
                 await refreshAuthLock.WaitAsync();
                 try
                 {
+                    storedCredential = await RetrieveCredentialsFromPlatform();
+                    if (forceRefresh == false && (storedCredential == null || !storedCredential.AuthToken.TokenWilExpireIn(TimeSpan.FromMinutes(1))))
+                        return storedCredential;
+
                     var idpResult = IdpHelper.GetIdpConfig();
                     var client = new TokenClient(new Uri(idpResult.Idp.TokenUrl), idpResult.Idp.AuthClientAppId, idpResult.Idp.AuthClientSecret);
                     var response = await client.RequestTokenFromRefreshTokenAsync(storedCredential.AuthToken.RefreshToken);
