@@ -54,12 +54,12 @@ namespace Client.Core.ServiceAccessLayer
 					w = w / 2;
 					h = h / 2;
 
-					if (w > 640)
+					if (w > 640 && w >= h)
 					{
 						w = 640;
 					}
 
-					if (h > 640)
+					else if (h > 640)
 					{
 						h = 640;
 					}
@@ -68,12 +68,12 @@ namespace Client.Core.ServiceAccessLayer
 
 				//both x and y ban not be greater than 640 so they should scale based on ratio
 
-				if (w == 640 && h < 640)
+				if (w == 640 && requestw >= requesth)
 				{
 					//scale h
 					h = requesth * w / requestw;
 				}
-				else if (h == 640 && w < 640)
+				else if (h == 640 && requesth > requestw)
 				{
 					w = requestw * h / requesth;
 				}
