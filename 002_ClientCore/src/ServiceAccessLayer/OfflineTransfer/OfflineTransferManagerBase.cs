@@ -55,6 +55,11 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
         private CancellationTokenSource _confirmCancelationTokenSource;
 
         /// <summary>
+        /// Ids of forms whose transfer was accepted and that have not been received yet
+        /// </summary>
+        private readonly HashSet<Guid> _confirmedForms = new HashSet<Guid>();
+
+        /// <summary>
         /// The port used for server / discovery ... this will change per platform so it can be overridden base on service option chosen
         /// </summary>
         public const int ServerPort = 43769;
@@ -1061,6 +1066,11 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
                             }
                         }
 
+                        lock (this._confirmedForms)
+                        {
+                            this._confirmedForms.Add(confirmReq.FormId);
+                        }
+
                         // Reply with confirmation and list of form ids still needed
                         await this.WriteString(client.WriteStream, this.GetMessageString(new Messages.SendFormConfirmResponse { ReasonCode = OfflineTransferManagerStates.ConfirmOK, NeededFileIds = neededIds }));
                     }
@@ -1129,6 +1139,17 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
 
             try
             {
+                bool confirmed;
+                lock (this._confirmedForms)
+                {
+                    confirmed = Guid.TryParse(sendFormReq.FormId, out Guid formId) && this._confirmedForms.Remove(formId);
+                }
+
+                if (!confirmed)
+                {
+                    throw new InvalidOperationException("Form transmit received without a confirmed transfer");
+                }
+
                 DataAccessLayer.Form formDef = JsonConvert.DeserializeObject<DataAccessLayer.Form>(sendFormReq.FormJSON);
                 formDef.UpdateRequired = false;
 
