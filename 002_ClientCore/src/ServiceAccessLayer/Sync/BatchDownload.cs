@@ -72,8 +72,10 @@ namespace Client.Core.ServiceAccessLayer.Sync
                 // get all results back and enqueue them
                 foreach (var task in allTasks)
                 {
-                    // Reading Result blocks until the task finishes and rethrows its failure, so
-                    // the timeout above does not stop a slow request from stalling this loop.
+                    // Only requests that completed successfully within the wait are read; slow or
+                    // failed requests are skipped so they do not stall or abort this loop.
+                    if (task.Status != TaskStatus.RanToCompletion)
+                        continue;
                     downLoadedItems.AddRange(task.Result.Where(z => z.Status == OperationResultStatus.Success).Select(z => z.Entity).ToList());
                 }               
             }
