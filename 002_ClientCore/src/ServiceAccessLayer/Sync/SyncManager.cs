@@ -103,7 +103,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
         /// </summary>
         public void RefreshSyncTimer()
         {
-            if (Services.IsSet<CredentialStore>() && Services.Get<CredentialStore>().Client != null)
+            if (Services.IsSet<CredentialStore>() && Services.Get<CredentialStore>().Client != null && Services.Get<CredentialStore>().Client.SyncTimer > 0)
             {
                 TimerInterval = Services.Get<CredentialStore>().Client.SyncTimer * 1000;
             }
@@ -349,7 +349,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
                                 });
             // If LogExceptions swallowed an exception thrown before loginResultObj was assigned,
             // it is still null here.
-            if (loginResultObj.UseNewSync)
+            if (loginResultObj?.UseNewSync == true)
             {
                 Services.Get<ISyncService>().SetUseNewSync();
                 // The new engine's calls need the token, so the credentials are stored before it starts.
@@ -358,7 +358,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
             // The new scheduler is started on every login, but its result is returned only when
             // the server chose the new sync engine.
             var newSyncSchedulerResult = await StartNewSyncScheduler();
-            if (loginResultObj.UseNewSync)
+            if (loginResultObj?.UseNewSync == true)
             {
                 return newSyncSchedulerResult;
             }
@@ -476,7 +476,7 @@ namespace Client.Core.ServiceAccessLayer.Sync
                 {
                     syncResult = WSResult.NoConnection;
                 }
-                else if (IsAutoSyncAndNotConnectedToWifi(syncType))
+                else if (IsAutoSyncAndNotConnectedToWifi(currentSyncType))
                 {
                     syncResult = WSResult.NoWifi;
                 }
