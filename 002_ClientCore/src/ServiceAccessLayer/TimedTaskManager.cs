@@ -38,13 +38,13 @@ namespace Client.Core.ServiceAccessLayer
 
 			// Ids wrap on overflow and skip 0, which StartTask returns to signal a missing action.
 			taskId++;
-			if (taskId == 0)
+			while (taskId == 0 || taskDictionary.ContainsKey(taskId))
 			{
 				taskId++;
 			}
 
 			var source = new CancellationTokenSource();
-			// Add throws if the id is still in use, as can happen after StopAllTasks resets the
+			// Ids still in use are skipped above, as can happen after StopAllTasks resets the
 			// counter while cancelled tasks have not yet removed themselves.
 			taskDictionary.Add(taskId, source);
 
@@ -72,6 +72,7 @@ namespace Client.Core.ServiceAccessLayer
 		{
 			do
 			{
+				if ((int)(delay * 1000) == 0) await Task.Yield();
 				await Task.Delay((int)(delay * 1000));
 				if (taskDictionary.ContainsKey(taskId))
 				{
