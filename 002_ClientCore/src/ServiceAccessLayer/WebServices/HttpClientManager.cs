@@ -27,6 +27,9 @@ namespace Client.Core.ServiceAccessLayer.WebServices
         /// call decides the handler and the version header.
         /// </summary>
         private static HttpClientWrapper httpClient;
+        private static readonly object httpClientLock = new object();
+        private static int liveInstances;
+        private bool disposed;
 
         public virtual string AppVersion
         {
@@ -41,8 +44,11 @@ namespace Client.Core.ServiceAccessLayer.WebServices
 
             // Only the first instance creates the client; later instances reuse it until Dispose
             // sets it back to null.
-            if (httpClient == null) {
-                httpClient = CreateHttpClient();
+            lock (httpClientLock) {
+                liveInstances++;
+                if (httpClient == null) {
+                    httpClient = CreateHttpClient();
+                }
             }
         }
 
@@ -252,11 +258,16 @@ namespace Client.Core.ServiceAccessLayer.WebServices
         public void Dispose()
         {
             // In-flight requests are cancelled before the shared client is disposed. That client
-            // is static, so every other instance loses it too until a new instance recreates it.
+            // is static, so it is only disposed once the last live instance is disposed.
             CancelAllRequests();
 
-            httpClient?.Dispose();
-            httpClient = null;
+            lock (httpClientLock) {
+                if (disposed) return;
+                disposed = true;
+                if (--liveInstances > 0) return;
+                httpClient?.Dispose();
+                httpClient = null;
+            }
         }
     }
 }
