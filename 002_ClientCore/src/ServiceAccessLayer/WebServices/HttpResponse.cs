@@ -120,11 +120,10 @@ namespace Client.Core.ServiceAccessLayer.WebServices
 
                 var memoryStream = new System.IO.MemoryStream();
 
-                // After this copy the source is already at its end. The synchronous CopyTo below
-                // then adds nothing for a forward-only stream, and the buffer's position is left
-                // at the end.
+                // After this copy the source is already at its end, so the buffer's position is
+                // moved back to the start for readers of Content.
                 await netStream?.CopyToAsync(memoryStream);
-                netStream.CopyTo(memoryStream);
+                memoryStream.Position = 0;
                 SetContent(memoryStream);
             }
         }
