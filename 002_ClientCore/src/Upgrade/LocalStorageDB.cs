@@ -102,11 +102,14 @@ namespace Client.Core.Upgrade
 		}
 
 		/// <summary>
-		/// Clears the shared instance, so GetDB throws until CreateDB is called again.
+		/// Clears the shared instance when it is this one, so GetDB throws until CreateDB is called again.
 		/// </summary>
 		public void Dispose()
 		{
-			database = null;
+			if (database == this)
+			{
+				database = null;
+			}
 			db.Close();
 			db.Dispose();
 			GC.Collect();
