@@ -88,7 +88,7 @@ namespace Client.Core.ViewModels
                     RaisePropertyChange(nameof(Hidden));
                     break;
                 case "BorderColor":
-                    this.BorderColor = value.ToString();
+                    this.BorderColor = value?.ToString();
                     RaisePropertyChange(nameof(BorderColor));
                     break;
             }
