@@ -142,8 +142,8 @@ namespace Client.Core.ViewModels.Helpers
         }
 
         /// <summary>
-        /// Builds a call such as setText("a \"b\""). Each parameter is wrapped in double quotes and
-        /// has inner double quotes escaped; with no parameters the call is methodName().
+        /// Builds a call such as setText("a \"b\""). Each parameter is written as a double-quoted
+        /// JSON string literal; with no parameters the call is methodName().
         /// </summary>
         private string CreateMethodScript(string methodName, List<string> parameters)
         {
@@ -153,7 +153,7 @@ namespace Client.Core.ViewModels.Helpers
                 {
                     if (i > 0)
                         parametersString += ", ";
-                    parametersString += "\"" + parameters[i].Replace("\"", "\\\"") + "\"";
+                    parametersString += JsonConvert.SerializeObject(parameters[i]);
                 }
             var retval = $"{methodName}({parametersString})";
 
