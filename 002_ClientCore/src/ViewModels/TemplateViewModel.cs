@@ -45,7 +45,7 @@ namespace Client.Core.ViewModels
                                 .Where(x => x.Formulas != null && x.Formulas.Count > 0)
                         );
                         this._iFormulas = this._iFormulas.Concat(
-                            this.Pages
+                            this.Pages.Where(fp => fp != null)
                                 .SelectMany(
                                     x => x.FieldPositions != null
                                         ? x.FieldPositions.Where(fp => fp != null)
@@ -63,14 +63,14 @@ namespace Client.Core.ViewModels
                         );
 
                         this._iFormulas = this._iFormulas.Concat(
-                            this.DataLayoutVMs.SelectMany(x => x.DataLayoutTabVMs)
+                            this.DataLayoutVMs.SelectMany(x => x.DataLayoutTabVMs.Where(fp => fp != null))
                                 .SelectMany(x => x.DataLayoutSections.Where(fp => fp != null))
                                 .Where(x => x.Formulas != null && x.Formulas.Count > 0)
                         );
 
                         this._iFormulas = this._iFormulas.Concat(
-                            this.DataLayoutVMs.SelectMany(x => x.DataLayoutTabVMs)
-                                .SelectMany(x => x.DataLayoutSections)
+                            this.DataLayoutVMs.SelectMany(x => x.DataLayoutTabVMs.Where(fp => fp != null))
+                                .SelectMany(x => x.DataLayoutSections.Where(fp => fp != null))
                                 .SelectMany(x => x.DataLayoutPositions.Where(fp => fp != null))
                                 .Where(x => x.Formulas != null && x.Formulas.Count > 0)
                         );
