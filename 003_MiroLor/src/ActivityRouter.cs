@@ -76,7 +76,9 @@ namespace MiroLor
         {
             if (_current == Activities.GFApp)
             {
-                Intent.AddFlags(ActivityFlags.ClearTop);
+                Intent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.NewTask);
+                _context.StartActivity(Intent);
+                return;
             }
 
             // Code 0 is passed straight through. Any other code is swapped for a generated one,
@@ -138,7 +140,7 @@ namespace MiroLor
         {
             if (_current == Activities.GFApp)
             {
-                Intent.AddFlags(ActivityFlags.ClearTop);
+                Intent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.NewTask);
             }
 
             _context.StartActivity(Intent);
