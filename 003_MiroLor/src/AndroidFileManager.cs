@@ -49,17 +49,18 @@ namespace MiroLor
         public async Task<Bitmap> GetImage(string fileLocation, int width, int height)
         {
             BitmapFactory.Options opts = new BitmapFactory.Options();
-            if (width > 0 && height > 0)
-            {
-                // The options are fresh here, so no bounds have been decoded yet; the sample size
-                // is derived from whatever values they hold when unset, not from the image's real
-                // size.
-                opts.InSampleSize = BitmapCache.calculateInSampleSize(opts, width, height, false);
-            }
-
             // Relative names are resolved before decoding, because BitmapFactory needs an absolute
             // path.
             fileLocation = await GetFullFilePath(fileLocation);
+            if (width > 0 && height > 0)
+            {
+                // The bounds are decoded first, so the sample size follows the image's real size.
+                opts.InJustDecodeBounds = true;
+                BitmapFactory.DecodeFile(fileLocation, opts);
+                opts.InJustDecodeBounds = false;
+                opts.InSampleSize = BitmapCache.calculateInSampleSize(opts, width, height, false);
+            }
+
             return BitmapFactory.DecodeFile(fileLocation, opts);
         }
 
@@ -233,7 +234,7 @@ namespace MiroLor
             using (Bitmap resizedBitmap = RotateAndScaleImage(pathImage, maxWidth, maxHeight))
             {
                 // The stamp is drawn straight onto the resized bitmap, which is mutable because
-                // CreateScaledBitmap produced it.
+                // it is decoded as mutable and scaled or rotated copies are mutable too.
                 if (dateStampOptions.DateStamp)
                 {
                     Canvas canvas = new Canvas(resizedBitmap);
@@ -340,6 +341,7 @@ namespace MiroLor
             // CreateScaledBitmap then brings it to the exact size. This keeps the peak memory low.
             options.InSampleSize = calculateInSampleSize(options, rotated, scaleWidth, scaleHeight);
             options.InJustDecodeBounds = false;
+            options.InMutable = true;
             var bmp = BitmapFactory.DecodeFile(path, options);
             try
             {
