@@ -16,7 +16,7 @@ namespace MiroLor
     {
         PersistentActivity<FullScreenAlertActivity, FullScreenAlertParameters> persistentActivity;
 
-        bool isCurrentActivity => GFApp.CurrentActivity == persistentActivity?.ActivityInstance;
+        bool isCurrentActivity => persistentActivity?.ActivityInstance != null && GFApp.CurrentActivity == persistentActivity.ActivityInstance;
         public override bool IsShowing => isCurrentActivity;
 
         protected override void ShowOnDevice()
