@@ -50,6 +50,7 @@ namespace MiroLor
       catch (Exception e)
       {
         Logger.LogException(e);
+        tcs?.TrySetResult(null);
       }
     }
 
@@ -81,13 +82,16 @@ namespace MiroLor
           }
           else
           {
-            // A new completion source per forced request; the awaiting caller waits until the
-            // callback completes it, and a failed request leaves it waiting.
-            tcs = new TaskCompletionSource<GFLocation>();
-            Threads.InvokeToUIThread(async () =>
+            // Forced requests made while one is pending share its completion source; the awaiting
+            // callers wait until the callback completes it, and a failed request completes it with null.
+            if (tcs == null || tcs.Task.IsCompleted)
             {
-              await CheckForLocationRequestAsync();
-            });
+              tcs = new TaskCompletionSource<GFLocation>();
+              Threads.InvokeToUIThread(async () =>
+              {
+                await CheckForLocationRequestAsync();
+              });
+            }
             return await tcs.Task;
           }          
         }
