@@ -30,10 +30,12 @@ namespace MiroLor.CoreImpl
             frag.Arguments = args;
 
             // A weak reference keeps the token registration from holding the fragment alive. If
-            // the fragment is already collected, cancelling does nothing.
+            // the fragment is already collected, cancelling only ends the pending answer.
             var wffrag = new System.WeakReference<OfflineTransferConfirmDialog>(frag);
+            var tcs = OkOrCancel;
 
             cancelToken.Register(() => {
+                tcs.TrySetCanceled();
                 OfflineTransferConfirmDialog ofrag = null;
                 if (wffrag != null && wffrag.TryGetTarget(out ofrag))
                 {
