@@ -44,8 +44,8 @@ namespace DrabeRia.UI.Fragments
 
         /// <summary>
         /// The helper is held only in this field and is not written to the bundle. A fragment
-        /// rebuilt through the empty constructor has no helper, and the item click handlers would
-        /// then dereference null.
+        /// rebuilt through the empty constructor has no helper, and the item click handlers then
+        /// only move the highlight.
         /// </summary>
         public SketchToolPickerFragment(SketchHelper sketchHelper)
         {
@@ -159,7 +159,7 @@ namespace DrabeRia.UI.Fragments
             var adapter = gridView.Adapter as SketchAdapter;
 
             // If the previously selected cell is scrolled out of view, GetChildAt returns null,
-            // and SetSelected receives that null.
+            // and SetSelected skips that cell.
             var prevView = gridView.GetChildAt(adapter.SelectedPositionIndex - gridView.FirstVisiblePosition);
             adapter.SelectedPositionIndex = newPosition;
             var currentView = gridView.GetChildAt(adapter.SelectedPositionIndex - gridView.FirstVisiblePosition);
@@ -172,19 +172,19 @@ namespace DrabeRia.UI.Fragments
             SelectedGridViewItemChanged((GridView)sender, e.Position);
             // The click position indexes Modes directly, so Modes must stay in the same order as
             // the grid items.
-            sketchHelper.SetCurrentMode(toolTypeAdapter.Modes[e.Position]);
+            sketchHelper?.SetCurrentMode(toolTypeAdapter.Modes[e.Position]);
         }
       
         void colorGridView_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             SelectedGridViewItemChanged((GridView)sender, e.Position);
-            sketchHelper.SetStrokeColor(toolColorAdapter.Colors[e.Position]);
+            sketchHelper?.SetStrokeColor(toolColorAdapter.Colors[e.Position]);
         }
 
         void sizeGridView_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             SelectedGridViewItemChanged((GridView)sender, e.Position);
-            sketchHelper.SetObjectScale(toolSizeAdapter.Sizes[e.Position]);
+            sketchHelper?.SetObjectScale(toolSizeAdapter.Sizes[e.Position]);
         }
     }
 
@@ -241,8 +241,8 @@ namespace DrabeRia.UI.Fragments
 
         public void SetSelected(View previousView, View currentView)
         { 
-            previousView.SetBackgroundResource(Resource.Drawable.shadowView);
-            currentView.SetBackgroundResource(Resource.Drawable.shadowViewHighlighted);
+            previousView?.SetBackgroundResource(Resource.Drawable.shadowView);
+            currentView?.SetBackgroundResource(Resource.Drawable.shadowViewHighlighted);
         }
 
         /// <summary>
