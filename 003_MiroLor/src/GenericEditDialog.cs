@@ -126,12 +126,18 @@ namespace MiroLor
 
                                                   // Blocks the UI thread while the settings are
                                                   // loaded, using a 1000 argument. If the load does
-                                                  // not complete, settings stays null and the
-                                                  // assignment below throws.
+                                                  // not complete, settings stays null and no value
+                                                  // is written.
                                                   Threads.WaitOnWorkerThread(async (c) =>
                                                   {
                                                       settings = await Services.Get<SettingsManager>().GetSettings();
                                                   }, 1000);
+
+                                                  if (settings == null)
+                                                  {
+                                                      HideDialogs();
+                                                      return;
+                                                  }
 
 
                                                   if (profileType == JargonManager.SETTINGS_FIRSTNAME)
