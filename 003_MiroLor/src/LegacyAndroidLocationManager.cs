@@ -80,9 +80,6 @@ namespace MiroLor
             catch (Exception ex)
             {
                 Logger.LogException(ex);
-            }
-            finally
-            {
                 StopLocationUpdates();
             }
 
@@ -90,6 +87,12 @@ namespace MiroLor
                 return null;
 
             Client.Core.ServiceAccessLayer.Location result = await tcs.Task;
+
+            // Removed on the UI thread so this runs after the posted start.
+            Threads.InvokeToUIThread(() =>
+            {
+                StopLocationUpdates();
+            });
 
             // Elapsed is subscribed on every request, so it is detached here to keep later
             // requests from running the handler twice.
