@@ -173,11 +173,10 @@ namespace MiroLor.UI.Activities
         private void OnDoneButtonClicked(object sender, EventArgs e)
         {
             // Any edit or scan replaces the pair with a new one made from the label and text; that
-            // pair gets the default keyboard "alpha", so a numeric field loses its numeric
-            // keyboard.
+            // pair keeps the field's keyboard setting.
             if (_inputFieldValue.Text != _fields[_currFieldIndex].FieldValue)
             {
-                _fields[_currFieldIndex] = new FieldNameValuePair(_inputFieldLabel.Text, _inputFieldValue.Text);
+                _fields[_currFieldIndex] = new FieldNameValuePair(_inputFieldLabel.Text, _inputFieldValue.Text, _fields[_currFieldIndex].Keyboard);
             }
             // The whole list goes back as JSON under the same key used for input, so the caller
             // reads it the way it wrote it.
@@ -194,7 +193,7 @@ namespace MiroLor.UI.Activities
             bool isMoveToNextField = _fields.Count > _currFieldIndex + 1;
             if (_inputFieldValue.Text != _fields[_currFieldIndex].FieldValue)
             {
-                _fields[_currFieldIndex] = new FieldNameValuePair(_inputFieldLabel.Text, _inputFieldValue.Text);                
+                _fields[_currFieldIndex] = new FieldNameValuePair(_inputFieldLabel.Text, _inputFieldValue.Text, _fields[_currFieldIndex].Keyboard);
             }
             if (isMoveToNextField)
             {
