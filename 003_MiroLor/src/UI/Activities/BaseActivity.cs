@@ -448,7 +448,7 @@ namespace MiroLor.UI.Activities
 				if (useNavDrawer)
 				{
 					UpdateSyncMessage();
-					navigationDrawer.Toggle();
+					navigationDrawer?.Toggle();
 				}
 				else
 				{
