@@ -202,12 +202,13 @@ namespace MiroLor.UI.Activities
                 if (_viewModel.Attachments.Count > 0)
                 {
                     _emptylist.Visibility = ViewStates.Gone;
-                    // The adapter is replaced only when there are items; with an empty list the
-                    // old adapter stays behind the empty-list message.
+                    // The adapter is replaced on every update; with an empty list it is replaced
+                    // by an empty one behind the empty-list message.
                     attachmentsList.Adapter = new FormAttachmentsAdapter(this, _viewModel.Attachments);
                 }
                 else
                 {
+                    attachmentsList.Adapter = new FormAttachmentsAdapter(this, _viewModel.Attachments);
                     _emptylist.Visibility = ViewStates.Visible;
                 }
             }
