@@ -30,15 +30,28 @@ namespace MiroLor.UI.Activities
 
         public string Password
         {
-            // The text is read on the UI thread; the returned value is only right if RunOnUIThread
-            // has finished before the return, such as when the caller is on the UI thread itself.
+            // The text is read on the UI thread; a caller on another thread waits until the read
+            // has finished before the value is returned.
             get
             {
+                if (Looper.MyLooper() == Looper.MainLooper)
+                {
+                    return password.Text;
+                }
                 string passwordValue = "";
+                var readDone = new System.Threading.ManualResetEventSlim(false);
                 Threads.RunOnUIThread(() =>
                 {
-                    passwordValue = password.Text;
+                    try
+                    {
+                        passwordValue = password.Text;
+                    }
+                    finally
+                    {
+                        readDone.Set();
+                    }
                 });
+                readDone.Wait();
                 return passwordValue;
             }
         }
