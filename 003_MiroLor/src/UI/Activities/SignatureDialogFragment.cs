@@ -304,7 +304,7 @@ public class SignatureDialogFragment : Android.App.DialogFragment, ViewTreeObser
                 viewHeight = (Convert.ToDouble(viewWidth * _fieldH) / _fieldW);
         }
 
-        var height = (int) viewHeight + toolBarHeight;
+        var height = (int) viewHeight;
         var width = (int) viewWidth;
 
         Activity.RunOnUiThread(() =>
