@@ -69,9 +69,9 @@ namespace MiroLor.UI.Adapters
             //Don't need to look for secondary item type for this example since we don't have differently structued
             //main views.
             var historyItem = historyList[position];
-            // An entry is a header only when Item1 is non-empty. Item entries are added with "",
-            // so they are rows.
-            if (!string.IsNullOrEmpty(historyItem.Item1))
+            // An entry is a header when its item is null, whatever its key. Item entries carry
+            // their item, so they are rows.
+            if (historyItem.Item2 == null)
             {
                 return Header;
             }
