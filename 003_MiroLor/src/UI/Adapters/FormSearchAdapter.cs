@@ -75,6 +75,7 @@ namespace MiroLor.UI.Adapters
 
         void ItemView_Click(object sender, EventArgs e, int position)
         {
+            if (position == RecyclerView.NoPosition) return;
             var form = forms[position];
             // Async because it's not entirely clear this doesn't take a long time to
             // run through.
@@ -83,6 +84,7 @@ namespace MiroLor.UI.Adapters
 
         void ActionsClick(object sender, EventArgs e, int position)
         {
+            if (position == RecyclerView.NoPosition) return;
             parent.FormActionsClick(forms[position]);
         }
 
@@ -101,7 +103,7 @@ namespace MiroLor.UI.Adapters
             var holder = new FormsListHolder(itemView);
             // AdapterPosition is read when the click happens, not when the holder is created, so a
             // recycled holder targets its current row. It is -1 while a layout is pending, and
-            // forms[-1] would then throw.
+            // such a click is then ignored.
             holder.ActionsContainer.Click += (object sender, EventArgs EventArgs) => ActionsClick(sender, EventArgs, holder.AdapterPosition);
             holder.ItemView.Click += (object sender, EventArgs EventArgs) =>
              ItemView_Click(sender, EventArgs, holder.AdapterPosition);
