@@ -37,7 +37,7 @@ namespace MiroLor.UI.Adapters
         }
 
         /// <summary>
-        /// The list passed to the constructor is kept for tap lookups by position. UpdateList
+        /// The list passed to the constructor is kept as given; taps look up the adapter's items. UpdateList
         /// refreshes only the wrapped copy held by the adapter, so after an update this list can
         /// differ from what is shown.
         /// </summary>
@@ -53,7 +53,7 @@ namespace MiroLor.UI.Adapters
             // The message view's Tag holds the row position as a boxed int, set in GetView.
             var pos = (int)((TextView)sender).Tag;
 
-            items[pos].Select();
+            (GetItem(pos) as NotificationVMWrapper).Model.Select();
         }
 
         async void NotificationsAdapter_RemoveClick(object sender, EventArgs e)
