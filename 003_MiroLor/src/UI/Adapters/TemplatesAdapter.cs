@@ -101,6 +101,8 @@ namespace MiroLor.UI.Adapters
 
         void ItemView_Click(object sender, System.EventArgs e, int position)
         {
+            if (position == RecyclerView.NoPosition)
+                return;
             var template = templates[position];
             // Navigation runs on a worker thread, off the UI thread that delivered the click.
             Threads.InvokeToWorkerThread(() => {
