@@ -47,10 +47,10 @@ namespace MiroLor.UI.Controls.FieldView
             layout.AddView(nameControl, new LinearLayout.LayoutParams(Android.Views.ViewGroup.LayoutParams.MatchParent, Android.Views.ViewGroup.LayoutParams.WrapContent));
 
             // Items are laid out in the order of DataLayoutPosition.ItemIds; an id with no
-            // matching item yields null, and SingleOrDefault throws if two items share an id.
+            // matching item is skipped, and SingleOrDefault throws if two items share an id.
             if (field.Items != null && DataLayoutPosition.ItemIds != null)
             {
-                foreach (var item in DataLayoutPosition.ItemIds.Select(x => field.Items.SingleOrDefault(item => item.Id == x)))
+                foreach (var item in DataLayoutPosition.ItemIds.Select(x => field.Items.SingleOrDefault(item => item.Id == x)).Where(x => x != null))
                 {
                     View control = null;
                     if (field.MultiSelect == true)
