@@ -13,8 +13,8 @@ using Client.Core.ViewModels.Helpers;
 namespace MiroLor.UI.Controls.FieldView
 {
 	/// <summary>
-	/// Date and time picker field; OK combines both pickers into one value in the device's current
-	/// offset.
+	/// Date and time picker field; OK combines both pickers into one value in the device's local
+	/// offset in force on the chosen date.
 	/// </summary>
 	public class DateTimeField : BaseSwitchableField
 	{
@@ -83,7 +83,7 @@ namespace MiroLor.UI.Controls.FieldView
                 var datePicker = _view.FindViewById<DatePicker>(Resource.Id.dateTimeDatePicker);
                 var timePicker = _view.FindViewById<TimePicker>(Resource.Id.timePicker);
                 // Month is zero-based in DatePicker, hence +1; seconds are always zero.
-                DateTimeOffset datetime = new DateTimeOffset(datePicker.Year, datePicker.Month + 1, datePicker.DayOfMonth, timePicker.CurrentHour.IntValue(), timePicker.CurrentMinute.IntValue(), 0, DateTimeOffset.Now.Offset);
+                DateTimeOffset datetime = new DateTimeOffset(new DateTime(datePicker.Year, datePicker.Month + 1, datePicker.DayOfMonth, timePicker.CurrentHour.IntValue(), timePicker.CurrentMinute.IntValue(), 0, DateTimeKind.Local));
 
                 await value.SetDateValue(datetime);
                 ((ViewSwitcher)_view).ShowNext();
