@@ -304,20 +304,30 @@ namespace MiroLor.UI.Controls.FormView
             }
 
             /// <summary>
-            /// OK saves a fresh fix, not the coordinates shown on the map. With no fix nothing is
-            /// saved, but the dialog still closes.
+            /// OK keeps a saved location while its coordinates are still the ones shown; otherwise
+            /// it saves a fresh fix. With no fix nothing is saved, but the dialog still closes.
             /// </summary>
             public async void OkClick(object sender, EventArgs e)
             {
                 try
                 {
-                    Location gpsLocation = await Services.Get<LocationManager>().GetCurrentLocation();
-                    if (gpsLocation != null)
+                    GPSValue saved = Value.GetGPSValue();
+                    if (saved != null && (double)saved.Latitude.Value == Latitude && (double)saved.Longitude.Value == Longitude)
                     {
-                        var value = GPSTextMegaViewHelper.GetGPSValueFromLocation(gpsLocation);
-                        value.AttachmentId = TempAttachmentId;
-                        value.FileId = TempFileAttachmentId;
-                        Value.SetGPSValue(value);
+                        saved.AttachmentId = TempAttachmentId;
+                        saved.FileId = TempFileAttachmentId;
+                        Value.SetGPSValue(saved);
+                    }
+                    else
+                    {
+                        Location gpsLocation = await Services.Get<LocationManager>().GetCurrentLocation();
+                        if (gpsLocation != null)
+                        {
+                            var value = GPSTextMegaViewHelper.GetGPSValueFromLocation(gpsLocation);
+                            value.AttachmentId = TempAttachmentId;
+                            value.FileId = TempFileAttachmentId;
+                            Value.SetGPSValue(value);
+                        }
                     }
                 }
                 catch (Exception ex)
