@@ -183,7 +183,7 @@ namespace MiroLor.UI.Controls.FormView
 
                         // The unscaled decode is recycled once the scaled copy exists; only the
                         // scaled bitmap is kept in Images.
-                        if (bitmap != null)
+                        if (bitmap != null && !ReferenceEquals(bitmap, scaledBitmap))
                         {
                             if (!bitmap.IsRecycled)
                             {
