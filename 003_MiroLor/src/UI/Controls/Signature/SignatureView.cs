@@ -194,8 +194,8 @@ namespace MiroLor.UI.Controls.Signature
         /// <returns>The signature data.</returns>
         public string GetSignatureData()
         {
-            // ToString converts points back to field coordinates in place, so the on-screen points
-            // stay in that scale afterwards until they are scaled again.
+            // ToString converts points to field coordinates for the data and then scales them back
+            // to the control size.
             return _signature.ToString();
         }
 
@@ -348,7 +348,9 @@ namespace MiroLor.UI.Controls.Signature
                 // This removes only one trailing character; where NewLine is two characters the
                 // last line keeps a carriage return.
                 if (sb.Length > 0) sb.Remove(sb.Length - 1, 1);
-                return sb.ToString();
+                var result = sb.ToString();
+                TransformPoints(false);
+                return result;
             }
 
             public void Clear()
@@ -440,9 +442,8 @@ namespace MiroLor.UI.Controls.Signature
                         point.Item2.Y = point.Item2.Y * scaleFactorHeight;
                     }
 
-                    // Every transform also redraws each segment, including the conversion back to
-                    // field units.
-                    DrawLine(point.Item1, point.Item2);
+                    // Only the transform to control size redraws each segment.
+                    if (!toPlugin) DrawLine(point.Item1, point.Item2);
                 }
             }
 
