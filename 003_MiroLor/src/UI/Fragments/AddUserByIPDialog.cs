@@ -35,6 +35,7 @@ namespace MiroLor.UI.Fragments
 
         string iptext;
         TaskHelper taskHelper;
+        Dialog wiredDialog;
 
 		public override Dialog OnCreateDialog (Bundle savedInstanceState)
 		{
@@ -61,6 +62,9 @@ namespace MiroLor.UI.Fragments
 		public  override void OnStart ()
 		{
 			base.OnStart ();
+			if (Dialog == null || Dialog == wiredDialog)
+				return;
+			wiredDialog = Dialog;
 			((AlertDialog)Dialog).GetButton ((int)DialogButtonType.Positive).Click += (s, e) => {
 			    try {
 			        var stringText = Dialog.FindViewById<EditText> (Resource.Id.ip).Text;
@@ -90,6 +94,7 @@ namespace MiroLor.UI.Fragments
 			// view is torn down on rotation.
 			if (Dialog != null && RetainInstance)
 				Dialog.SetDismissMessage (null);
+			wiredDialog = null;
 			base.OnDestroyView ();
 		}
 
