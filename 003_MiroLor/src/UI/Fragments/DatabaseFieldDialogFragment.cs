@@ -361,13 +361,14 @@ namespace MiroLor.UI.Fragments
         {
             try
             {
-                if (_dataSourceFoundValue != null)
+                var foundMatchesText = _dataSourceFoundValue != null && _dataSourceFoundValue.Equals(_searchEditText.Text, StringComparison.OrdinalIgnoreCase);
+                if (foundMatchesText)
                     _searchEditText.Text = _dataSourceFoundValue;
 
                 // A null AllowOther means no restriction, and the typed text is sent as is.
                 if (_fieldValueViewModel.Field.AllowOther != null)
                 {
-                    if (!_fieldValueViewModel.Field.AllowOther.Value && !_hasSearchResults)
+                    if (!_fieldValueViewModel.Field.AllowOther.Value && !foundMatchesText)
                     {
                         _searchEditText.Text = _previousValue;
                     }
