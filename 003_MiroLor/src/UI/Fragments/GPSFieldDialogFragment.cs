@@ -65,6 +65,8 @@ namespace MiroLor.UI.Fragments
 
 		private ProgressBar _mapProgressBar;
 
+		private GPSValue _currentGPSValue;
+
         public event EventHandler<DatabaseFieldEventArgs> OnValueSelected;
 
         public override async void OnStart()
@@ -99,6 +101,7 @@ namespace MiroLor.UI.Fragments
                         // Accuracy passes through float before being stored as double, so stored
                         // precision beyond float is dropped.
                         _accuracy = (float)gpsValue.Accuracy.Value;
+                        _currentGPSValue = gpsValue;
 
                         UpdateImage();
                     }
@@ -127,6 +130,7 @@ namespace MiroLor.UI.Fragments
 			        _latitude = location.Latitude.Value;
 			        _longitude = location.Longitude.Value;
 			        _accuracy = location.Accuracy.Value;
+			        _currentGPSValue = GPSTextMegaViewHelper.GetGPSValueFromLocation(location);
 
 			        UpdateImage();
 		        }
@@ -437,14 +441,15 @@ namespace MiroLor.UI.Fragments
         {
 	        try
 	        {
-		        // OK takes a new fix rather than the one shown, so the saved coordinates can
-		        // differ from the previewed map; if no fix is obtained nothing is saved.
+		        // OK saves the coordinates of the map shown; with none shown yet it takes a new
+		        // fix, and if no fix is obtained nothing is saved.
+		        GPSValue shown = _currentGPSValue;
 		        Threads.InvokeToWorkerThread(async () =>
 		        {
-			        Location location = await Services.Get<LocationManager>().GetCurrentLocation(false);
-			        if (location != null)
+			        Location location = shown == null ? await Services.Get<LocationManager>().GetCurrentLocation(false) : null;
+			        if (shown != null || location != null)
 			        {
-				        GPSValue gpsValue = GPSTextMegaViewHelper.GetGPSValueFromLocation(location);
+				        GPSValue gpsValue = shown ?? GPSTextMegaViewHelper.GetGPSValueFromLocation(location);
 
 				        gpsValue.AttachmentId = _tempAttachmentId;
 				        gpsValue.FileId = _tempFileId;
