@@ -18,6 +18,7 @@ namespace MiroLor.UI.Fragments
     public class OfflineTransferDisabledFragment: Fragment
     {
         private AsyncHelper _asyncHelper;
+        private Action<OfflineTransferManagerStates> _afterEnableOfflineTransfer;
         private View _view;
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
@@ -36,7 +37,8 @@ namespace MiroLor.UI.Fragments
             {
                 // The callback is held weakly so a pending enable does not keep this fragment
                 // alive; created once, so a second OnActivityCreated reuses the helper.
-                _asyncHelper = new AsyncHelper() { AfterEnableOfflineTransfer = new WeakReference<Action<OfflineTransferManagerStates>>(HandleEnableOfflineTransfer) };
+                _afterEnableOfflineTransfer = HandleEnableOfflineTransfer;
+                _asyncHelper = new AsyncHelper() { AfterEnableOfflineTransfer = new WeakReference<Action<OfflineTransferManagerStates>>(_afterEnableOfflineTransfer) };
             }
         }
 
@@ -126,6 +128,10 @@ namespace MiroLor.UI.Fragments
                 catch (Exception ex)
                 {
                     Logger.LogException(ex);
+                    if (AfterEnableOfflineTransfer != null && AfterEnableOfflineTransfer.TryGetTarget(out var failTarget))
+                    {
+                        failTarget(OfflineTransferManagerStates.EnableFail);
+                    }
                 }
             }
         }
