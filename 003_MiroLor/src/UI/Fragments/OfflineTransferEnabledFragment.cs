@@ -24,6 +24,8 @@ namespace MiroLor.UI.Fragments
         private ObservableRangeCollection<ITransferTargetViewModel> _peers;
         private AsyncHelper _asyncHelper;
         private View _view;
+        private Action<ObservableRangeCollection<ITransferTargetViewModel>> _afterServiceManagerLoad;
+        private Action<OfflineTransferManagerStates> _afterDisableOfflineTransfer;
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             _view = inflater.Inflate(Resource.Layout.fragment_transfer_enabled, null);
@@ -43,7 +45,9 @@ namespace MiroLor.UI.Fragments
             {
                 // Both callbacks are weak references so the async helper never keeps the fragment
                 // alive past OnDestroy.
-                _asyncHelper = new AsyncHelper() { AfterServiceManagerLoad = new WeakReference<Action<ObservableRangeCollection<ITransferTargetViewModel>>>(HandleServiceManagerLoad), AfterDisableOfflineTransfer = new WeakReference<Action<OfflineTransferManagerStates>>(HandleDisableOfflineTransfer) };
+                _afterServiceManagerLoad = HandleServiceManagerLoad;
+                _afterDisableOfflineTransfer = HandleDisableOfflineTransfer;
+                _asyncHelper = new AsyncHelper() { AfterServiceManagerLoad = new WeakReference<Action<ObservableRangeCollection<ITransferTargetViewModel>>>(_afterServiceManagerLoad), AfterDisableOfflineTransfer = new WeakReference<Action<OfflineTransferManagerStates>>(_afterDisableOfflineTransfer) };
                 _asyncHelper.DoServiceManagerLoad();
             }             
         }
@@ -59,13 +63,27 @@ namespace MiroLor.UI.Fragments
             _asyncHelper = null;
         }
 
+        public override void OnResume()
+        {
+            base.OnResume();
+
+            if (_peers != null)
+            {
+                _peers.CollectionChanged -= peers_CollectionChanged;
+                _peers.CollectionChanged += peers_CollectionChanged;
+            }
+        }
+
         public override void OnPause()
         {
             base.OnPause();           
 
             // Unsubscribe so the shared peer collection stops holding and calling this fragment
             // while it is paused.
-            _peers.CollectionChanged -= peers_CollectionChanged;     
+            if (_peers != null)
+            {
+                _peers.CollectionChanged -= peers_CollectionChanged;
+            }
         }
 
         private void HandleServiceManagerLoad(ObservableRangeCollection<ITransferTargetViewModel> targets)
