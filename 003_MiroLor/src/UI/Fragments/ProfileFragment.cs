@@ -48,19 +48,19 @@ namespace MiroLor.UI.Fragments
             firstNameLayout = view.FindViewById<TextInputLayout>(Resource.Id.FirstNameLayout);
             // Each field is filled through its layout's EditText; the same text boxes are fetched
             // again by id below for touch handling.
-            firstNameLayout.EditText.Text = settings.FirstName;
+            firstNameLayout.EditText.Text = settings?.FirstName;
             firstNameLayout.Hint = JargonManager.SETTINGS_FIRSTNAME;
 
             lastNameLayout = view.FindViewById<TextInputLayout>(Resource.Id.LastNameLayout);
-            lastNameLayout.EditText.Text = settings.LastName;
+            lastNameLayout.EditText.Text = settings?.LastName;
             lastNameLayout.Hint = JargonManager.SETTINGS_LASTNAME;
 
             var emailLayout = view.FindViewById<TextInputLayout>(Resource.Id.EmailLayout);
-            emailLayout.EditText.Text = settings.Username;
+            emailLayout.EditText.Text = settings?.Username;
             emailLayout.Hint = JargonManager.SETTINGS_EMAILADDRESS;
 
             phoneNumberLayout = view.FindViewById<TextInputLayout>(Resource.Id.PhoneNumberLayout);
-            phoneNumberLayout.EditText.Text = settings.PhoneNumber;
+            phoneNumberLayout.EditText.Text = settings?.PhoneNumber;
             phoneNumberLayout.Hint = JargonManager.SETTINGS_PHONENUMBER;
 
             retakeTourButton = view.FindViewById<Button>(Resource.Id.retakeTourButton);
@@ -69,6 +69,18 @@ namespace MiroLor.UI.Fragments
             firstNameEditText = view.FindViewById<TextInputEditText>(Resource.Id.FirstNameEditText);
             lastNameEditText = view.FindViewById<TextInputEditText>(Resource.Id.LastNameEditText);
             phoneNumberEditText = view.FindViewById<TextInputEditText>(Resource.Id.PhoneNumberEditText);
+
+            if (settings == null)
+                LoadSettingsAsync();
+        }
+
+        private async void LoadSettingsAsync()
+        {
+            settings = await Services.Get<SettingsManager>().GetSettings();
+            GenericEditDialog_ProfileUpdated(this, EventArgs.Empty);
+            var emailLayout = View?.FindViewById<TextInputLayout>(Resource.Id.EmailLayout);
+            if (emailLayout != null)
+                emailLayout.EditText.Text = settings.Username;
         }
 
         public override void OnResume()
