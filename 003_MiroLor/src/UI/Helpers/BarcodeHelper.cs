@@ -71,7 +71,7 @@ namespace MiroLor.UI.Helpers
                 nextBarcodeField = GetNextBarcodeFieldInList(returnIndexOrderedList, current.position.TabIndex.Value);
             }
 
-            if (nextBarcodeField == null)
+            if (nextBarcodeField == null || barcodeFieldList.Any(x => x.FieldName == nextBarcodeField.position.Field.Name))
                 return;
 
             //keep going as long as next barcode field is present
