@@ -78,7 +78,7 @@ namespace MiroLor.UI.Helpers
             // An explicit listener wins. Otherwise the current activity is used, and it becomes
             // null if the activity does not implement the interface.
             var listener = dialogListener ?? (GFApp.CurrentActivity as IDialogInterfaceOnClickListener);
-            FormActionsSheet = new BottomSheet.Builder(GFApp.CurrentActivity).Title(title).Listener(listener).Limit(Resource.Menu.popp_menu).Build();
+            FormActionsSheet = new BottomSheet.Builder(GFApp.CurrentActivity).Title(title).Listener(listener).Build();
             AddAvailableFormActions();
             FormActionsSheet.Show();
         }
