@@ -175,9 +175,12 @@ namespace MiroLor.UI.Layouts.FormView
             // stored before dispatch so FormViewLayout's handlers use this event's values.
             float[] mv = { e.GetX(), e.GetY() };
             float[] mv2 = { e.GetX(), e.GetY() };
-            fvl.screenPointsToScaledPoints(mv2);
-            fvl.ScreenMotionXY = mv;
-            fvl.ScaledMotionXY = mv2;
+            if (fvl != null)
+            {
+                fvl.screenPointsToScaledPoints(mv2);
+                fvl.ScreenMotionXY = mv;
+                fvl.ScaledMotionXY = mv2;
+            }
 
 
             // When locked, children never see the event, but focus is still cleared and the
