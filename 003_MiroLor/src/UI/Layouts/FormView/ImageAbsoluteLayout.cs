@@ -367,7 +367,8 @@ namespace MiroLor.UI.Layouts.FormView
                     r.CancelLoad = delegate
                     {
                         Log.Debug("IAL", "CancelLoad 1 ");
-                        MainParent.Cache.CancelDecode(PageBackground.Location, minW, minH, forceDownSample);
+                        if (PageBackground != null)
+                            MainParent.Cache.CancelDecode(PageBackground.Location, minW, minH, forceDownSample);
                     };
                 }
 
@@ -395,7 +396,8 @@ namespace MiroLor.UI.Layouts.FormView
                         r.CancelLoad = delegate
                         {
                             Log.Debug("IAL", "CancelLoad 2 ");
-                            MainParent.Cache.CancelDecode(PageBackground.Location, minW, minH, false);
+                            if (PageBackground != null)
+                                MainParent.Cache.CancelDecode(PageBackground.Location, minW, minH, false);
                         };
                         r = null;
 
