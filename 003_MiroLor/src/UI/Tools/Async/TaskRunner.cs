@@ -33,7 +33,7 @@ namespace MiroLor.UI.Tools.Async
 
         public bool IsRunning()
         {
-            return _runningTask != null && _runningTask.Status !=  TaskStatus.RanToCompletion;
+            return _runningTask != null && !_runningTask.IsCompleted;
         }
 
         public TaskRunner(string taskName, IAsyncTask<TArgs, TResult, TProgress> task)
