@@ -753,11 +753,11 @@ namespace DrabeRia.Azure.Storage.Blob
 
                 using (var memoryStream = new MemoryStream())
                 {
-                    // The loop stops on end of stream or on cancellation. Cancellation returns the
-                    // bytes read so far without throwing, so a partial result is indistinguishable
-                    // from a complete one.
-                    while ((bytesRead = stream.Read(bytes, 0, bytes.Length)) > 0 && !cancellationToken.IsCancellationRequested)
+                    // The loop stops on end of stream. Cancellation throws rather than returning
+                    // the bytes read so far, so a partial result is never returned.
+                    while ((bytesRead = stream.Read(bytes, 0, bytes.Length)) > 0)
                     {
+                        cancellationToken.ThrowIfCancellationRequested();
                         memoryStream.Write(bytes, 0, bytesRead);
                     }
 
