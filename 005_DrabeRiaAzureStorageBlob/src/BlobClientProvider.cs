@@ -52,7 +52,7 @@ namespace DrabeRia.Azure.Storage.Blob
             // ".../box/dir/a%20b.txt" has segments "/", "box/", "dir/", "a%20b.txt", which join to
             // "dir/a%20b.txt" and decode to "dir/a b.txt".
             blobPath = string.Join(string.Empty,blobUri.Segments.Skip(2));
-            blobPath = WebUtility.UrlDecode(blobPath);
+            blobPath = Uri.UnescapeDataString(blobPath);
 
             return new AzureBlobClient(_storageAccountConnectionString, containerName);
         }
@@ -81,7 +81,7 @@ namespace DrabeRia.Azure.Storage.Blob
                 throw new ArgumentException("Uri has too few segments");
 
             blobPath = string.Join(string.Empty, blobUri.Segments.Skip(2));
-            blobPath = WebUtility.UrlDecode(blobPath);
+            blobPath = Uri.UnescapeDataString(blobPath);
 
             return new AzureBlobUriClient(blobUri);
         }
