@@ -21,9 +21,10 @@ namespace DrabeRia.Azure.Storage.Blob
             this IServiceCollection services,
             T provider) where T : class, IBlobClientProvider
         {
-            // Registered under T, not IBlobClientProvider. Resolving the interface finds it only
-            // when T is the interface itself.
+            // Registered under T and under IBlobClientProvider, so either type resolves this instance.
             services.AddSingleton(provider);
+            if (typeof(T) != typeof(IBlobClientProvider))
+                services.AddSingleton<IBlobClientProvider>(provider);
             return services;
         }
 
