@@ -339,7 +339,7 @@ namespace DrabeRia.Calculator {
                         break;
 
                     case "m":
-                        if (hourFoundAlready || (i < matches.Count - 1 && matches[i + 1].Value.Equals("s", StringComparison.CurrentCultureIgnoreCase )))
+                        if (hourFoundAlready || (i < matches.Count - 1 && matches[i + 1].Value.StartsWith("s", StringComparison.CurrentCultureIgnoreCase )))
                             break;
                         output = output.Substring(0, match.Index) + "M" + output.Substring(match.Index + match.Length);
                         break;
