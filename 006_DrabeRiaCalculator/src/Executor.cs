@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;
+using System.Globalization;
 using Newtonsoft.Json;
 
 namespace DrabeRia.Calculator
@@ -224,9 +225,9 @@ namespace DrabeRia.Calculator
             {
                 if (node.Token.Subtype == "number")
                 {
-                    // Number tokens are parsed with the current culture, so a formula tokenized
-                    // with "." decimals can fail to parse under a comma-decimal culture.
-                    return new CalculationValue(decimal.Parse(node.Token.Value));
+                    // Number tokens are parsed with the invariant culture, so "." decimals are
+                    // read the same under any thread culture.
+                    return new CalculationValue(decimal.Parse(node.Token.Value, CultureInfo.InvariantCulture));
                 }
                 if (node.Token.Subtype == "text")
                 {
@@ -422,7 +423,7 @@ namespace DrabeRia.Calculator
                             {
                                 break;
                             }
-                        } while (Executor.GetPriority(ops.Peek().Token, newOp.Token) == 1);
+                        } while (Executor.GetPriority(ops.Peek().Token, newOp.Token) >= 0);
                         // then add this operator to the stack
                         ops.Push(newOp);
                     }
