@@ -38,7 +38,7 @@ namespace DrabeRia.Calculator
             {
                 var arg = await functionArguments.GetArgument(i, false);
                 if (string.IsNullOrWhiteSpace(arg?.ToString())) { continue; }
-                if (FunctionDialect.EvalTruthiness(arg))
+                if (FunctionDialect.EvalTruthiness(arg?.Value))
                 {
                     return new CalculationValue(true) as ICalculationValue;
                 }
