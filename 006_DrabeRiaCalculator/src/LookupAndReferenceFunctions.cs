@@ -48,7 +48,12 @@ namespace DrabeRia.Calculator
             // scanned.
             int columnTotal = rowEnd - rowStart + 1;
             int rowTotal = columnEnd - columnStart + 1;
-            int column = (int)TextFunctions.Value(columnIndex).Value;
+            var columnNumber = TextFunctions.Value(columnIndex);
+            if (columnNumber == null)
+            {
+                return new CalculationErrorValue(context.CurrentField?.DefaultValueOnError ?? "");
+            }
+            int column = (int)columnNumber.Value;
 
             if (column <= 0 || column > columnTotal)
             {
@@ -132,7 +137,7 @@ namespace DrabeRia.Calculator
                 }
                 // Also runs for strings, so a single number in text such as "2" is added here; a
                 // comma list fails to parse here and is not added twice.
-                if (int.TryParse(rowObject.Value.ToString(), out int rowResult))
+                if (int.TryParse(rowObject.Value?.ToString(), out int rowResult))
                 {
                     rowIndices.Add(rowResult - 1);
                 }
