@@ -109,9 +109,18 @@ namespace DrabeRia.Calculator
                 return new CalculationValue(ff);
             }
             // Multiplies in long. The loop starts at 2 because the factors 0 and 1 add nothing.
-            for (long i = 2; i <= number; i++)
+            try
             {
-                ff *= i;
+                for (long i = 2; i <= number; i++)
+                {
+                    ff = checked(ff * i);
+                }
+            }
+            catch (OverflowException)
+            {
+                double fd = 1;
+                for (int i = 2; i <= number; i++) fd *= i;
+                return new CalculationValue(fd);
             }
             return new CalculationValue(ff);
         }
@@ -381,7 +390,7 @@ namespace DrabeRia.Calculator
                 if (val is RangeList)
                 {
                     // Each range counts as found even if none of its cells are numeric.
-                    product *= (val as RangeList).Select(t => TextFunctions.Value(t)).Where(v => v != null && v != null).Aggregate((a, b) => a * b) ?? decimal.One;
+                    product *= (val as RangeList).Select(t => TextFunctions.Value(t)).Where(v => v != null && v != null).Aggregate((decimal?) decimal.One, (a, b) => a * b) ?? decimal.One;
                     found = true;
                 }
                 else
@@ -666,6 +675,11 @@ namespace DrabeRia.Calculator
             if (values.Count == 0)
             {
                 return null;
+            }
+
+            if (values.Count == 1)
+            {
+                return new CalculationErrorValue("");
             }
 
             var avg = values.Sum() / values.Count;
