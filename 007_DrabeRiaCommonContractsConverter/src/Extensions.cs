@@ -100,10 +100,10 @@ namespace DrabeRia.Common.Contracts.Converters.Template
 
                         if (dictionary != null)
                         {
-                            foreach (var key in dictionary.Keys)
+                            foreach (var key in dictionary.Keys.Cast<object>().ToList())
                             {
-                                // Writing while iterating over Keys can throw for some dictionary
-                                // types, since an indexer set may invalidate the enumeration.
+                                // Keys are copied first, so the indexer writes below do not
+                                // disturb the enumeration.
                                 dictionary[key] = isDateTime
                                     ? ((DateTime)dictionary[key]).SetAsUtc()
                                     : (isNullableDateTime
