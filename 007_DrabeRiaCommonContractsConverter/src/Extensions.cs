@@ -59,8 +59,7 @@ namespace DrabeRia.Common.Contracts.Converters.Template
                 return new {Prop = (T) obj}.SetDatesAsUtc().Prop;
             }
 
-            // Properties are cached per declared type but read from the first runtime object seen
-            // for that type.
+            // Properties are read and cached per declared type.
             var propertyInfos = ReflectionCache.GetProperties(obj, type);
 
             foreach (var propertyInfo in propertyInfos)

@@ -23,7 +23,7 @@ namespace DrabeRia.Common.Contracts.Converters.Template
             // results are equivalent.
             if (!PropertyCache.TryGetValue(type, out propertyInfos))
             {
-                propertyInfos = obj.GetType().GetProperties();
+                propertyInfos = type.GetProperties();
                 PropertyCache.TryAdd(type, propertyInfos);
             }
 
