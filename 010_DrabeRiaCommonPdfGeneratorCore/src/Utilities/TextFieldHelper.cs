@@ -45,7 +45,7 @@ namespace DrabeRia.Common.PdfGenerator.Core.Utilities
                         // throw, and JSON null makes gpsValue null.
                         var gpsValue = JsonConvert.DeserializeObject<GPSValue>(value);
 
-                        if (gpsValue.Latitude != null && gpsValue.Longitude != null)
+                        if (gpsValue?.Latitude != null && gpsValue.Longitude != null)
                         {
                             // Output is "lat, lon" using the current culture's number formatting.
                             return gpsValue.Latitude + ", " + gpsValue.Longitude;
