@@ -119,6 +119,9 @@ namespace DrabeRia.Common.Utilities
                 // Same sequential rewriting toward .NET notation. Example: "d-F-Y h:i A" becomes
                 // "d-MMMM-yyyy h:mm tt".
                 var retValueDotNet = dateTimeString
+                    // Short date string from the outdated version of date picker ("d/m/Y" output: 07-01-2020)
+                    .Replace("d/m/Y", "dd-MM-Y")
+
                     // Ordinal Suffix for day of the month: (st, nd, rd, and th)
                     .Replace("S", "")
 
