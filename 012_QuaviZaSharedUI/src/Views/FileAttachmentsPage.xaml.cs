@@ -202,13 +202,25 @@ namespace QuaviZa.SharedUI.Views
                                                     .GetFullFilePath(fileName, GfDirectory.Files);
                     // Opening the file and hiding the indicator must run on the UI thread. The
                     // indicator is hidden only after OpenAsync returns, so a launch that throws
-                    // lands in the catch below, which hides it there.
+                    // is caught inside this block, which shows the alert and then hides it.
                     Threads.InvokeToUIThread(async () =>
                     {
-                        await Xamarin.Essentials.Launcher.OpenAsync(new OpenFileRequest
+                        try
                         {
-                            File = new ReadOnlyFile(localFileFullPath)
-                        });
+                            await Xamarin.Essentials.Launcher.OpenAsync(new OpenFileRequest
+                            {
+                                File = new ReadOnlyFile(localFileFullPath)
+                            });
+                        }
+                        catch (Exception openEx)
+                        {
+                            Logger.LogExceptionIfConnected(openEx);
+                            var openAlert = EncapsulatedSingleton<Client.Core.ServiceAccessLayer.Alert>.SingletonInstance;
+                            openAlert.Show(
+                                JargonManager.FILE_ATTACHMENTS_FILENOTDOWNLOADED_TITLE,
+                                JargonManager.FILE_ATTACHMENTS_FILENOTDOWNLOADED_MSG,
+                                JargonManager.BUTTON_OK);
+                        }
                         LoadingIndicator.IsEnabled = false;
                         LoadingIndicator.IsVisible = false;
                         LoadingIndicator.IsRunning = false;
