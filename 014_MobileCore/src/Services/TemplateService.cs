@@ -341,7 +341,7 @@ namespace Mobile.Core.Services
                 if (versionFileIds.ContainsKey(version.Id) && versionFileIds[version.Id].All(x => results.Contains(x)))
                 {
                     _templateRepository.SetAllFilesExist(new TemplateVersionId { TemplateId = version.TemplateId, VersionId = version.Id });
-                    _templateVersionRepository.SetAllFilesExist(version.Id);
+                    _templateVersionRepository.SetAllFilesExist(version.TemplateId, version.Id);
                 }
             }
         }

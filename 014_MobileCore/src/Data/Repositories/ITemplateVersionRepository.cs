@@ -27,5 +27,5 @@ public interface ITemplateVersionRepository : IRepository
     IEnumerable<TemplateVersionId> GetTemplateVersionsToDownload(int minSyncLevel);
     IEnumerable<TemplateVersionDbo> GetTemplateVersionsNeedingFiles();
     IEnumerable<TemplateVersionId> GetTemplateVersionsUsedByForms();
-    void SetAllFilesExist(Guid versionId);
+    void SetAllFilesExist(Guid templateId, Guid versionId);
 }

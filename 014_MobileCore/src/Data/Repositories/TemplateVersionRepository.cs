@@ -79,5 +79,5 @@ public class TemplateVersionRepository : RepositoryBase, ITemplateVersionReposit
 
     public IEnumerable<TemplateVersionId> GetTemplateVersionsUsedByForms() => GetMany<TemplateVersionId>(TemplateVersionSql.GetTemplateVersionsUsedByForms);
 
-    public void SetAllFilesExist(Guid versionId) => Execute(TemplateVersionSql.SetAllFilesExist, new { Id = versionId });
+    public void SetAllFilesExist(Guid templateId, Guid versionId) => Execute(TemplateVersionSql.SetAllFilesExist, new { Id = versionId, TemplateId = templateId });
 }

@@ -127,5 +127,5 @@ public static class TemplateVersionSql
         "select distinct TemplateId, TemplateVersionId as VersionId from Form where DeletedDate is null";
 
     public const string SetAllFilesExist = 
-        "update TemplateVersion set AllFilesExist = 1 where Id = @Id";
+        "update TemplateVersion set AllFilesExist = 1 where Id = @Id and TemplateId = @TemplateId";
 }
