@@ -288,7 +288,7 @@ public class FormService(
 				var result = await apimClient.Put<FormsSaveResultDto>("TemplateService", $"forms/{dto.Id}", dto, cancellationToken);
 				// A DeletePermission error still deletes the form locally, since the server will
 				// never accept the delete. Any other error keeps the form for a later retry.
-				if (result.Errors.Any())
+				if (result?.Errors?.Any() ?? false)
 				{
 					if (result?.Errors?.FirstOrDefault()?.Error?.Code != "DeletePermission")
 					{
