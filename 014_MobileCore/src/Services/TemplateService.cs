@@ -541,9 +541,8 @@ namespace Mobile.Core.Services
                     // "3f2a...-thumb.png" yields "3f2a...".
                     var storedFileId = Path.GetFileNameWithoutExtension(originalTemplate.ThumbPath).Replace("-thumb", "");
 
-                    // This compares against the template's previous file id, read before the
-                    // update above.
-                    if (originalTemplate.FileId?.ToString() != storedFileId)
+                    // This compares against the template's new file id, set by the update above.
+                    if (template.FileId?.ToString() != storedFileId)
                     {
                         _templateRepository.UpdateThumbnail(template.Id, null, null);
                     }
