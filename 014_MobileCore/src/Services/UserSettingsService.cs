@@ -119,6 +119,12 @@ namespace Mobile.Core.Services
             {
                 var profile = await _apimClient.Get<UserProfileDto>("AccountService", "profile", cancellationToken);
 
+                settings = GetUserSettings();
+                if (settings.SignatureUpdatedDate != null || settings.InitialsUpdatedDate != null)
+                {
+                    return 0;
+                }
+
                 settings.SavedSignatures.Signature = profile.SavedSignatures.Signature;
                 settings.SavedSignatures.Initials = profile.SavedSignatures.Initials;
 
@@ -151,6 +157,8 @@ namespace Mobile.Core.Services
             var settings = GetUserSettings();
             
             var changed = false;
+            var signatureDate = settings.SignatureUpdatedDate;
+            var initialsDate = settings.InitialsUpdatedDate;
             
             // Signature and initials upload separately; if one fails, its date stays set and it is
             // retried later, while the other can still succeed.
@@ -193,7 +201,16 @@ namespace Mobile.Core.Services
             // Saves only when at least one upload cleared its date, which avoids a needless write.
             if (changed)
             {
-                OverwriteUserSettings(settings);
+                var current = GetUserSettings();
+                if (settings.SignatureUpdatedDate == null && current.SignatureUpdatedDate == signatureDate)
+                {
+                    current.SignatureUpdatedDate = null;
+                }
+                if (settings.InitialsUpdatedDate == null && current.InitialsUpdatedDate == initialsDate)
+                {
+                    current.InitialsUpdatedDate = null;
+                }
+                OverwriteUserSettings(current);
             }
         }
     }
