@@ -210,9 +210,16 @@ namespace Mobile.Core.Sync
 
 				await _syncService.DownloadRecentResources(cancellationToken);
 
-				// Set only when both downloads succeed. Any failure above is rethrown as
-				// LoginSyncException, and Run answers that with a relogin request.
+				// Set only when both downloads succeed. Any other failure above, apart from a
+				// stop or lost network, is rethrown as LoginSyncException, and Run answers that
+				// with a relogin request.
 				_syncService.SetOkToShowUi(true);
+			} catch (StoppingException)
+			{
+				throw;
+			} catch (NetworkLostException)
+			{
+				throw;
 			} catch (Exception e)
 			{
 				throw new LoginSyncException(e);
