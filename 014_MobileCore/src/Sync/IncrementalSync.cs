@@ -283,7 +283,7 @@ public class IncrementalSync : IIncrementalSync
         ProcessAccountSettingChanges(changes);
         
         cancellationToken.ThrowIfStopping();       
-        ProcessAccountFeatureChanges(changes);
+        await ProcessAccountFeatureChanges(changes);
 
         cancellationToken.ThrowIfStopping();
         await ProcessFormChanges(changes);
@@ -406,11 +406,11 @@ public class IncrementalSync : IIncrementalSync
     }
 
     /// <summary>
-    /// This is async void, so ProcessResourceChanges does not wait for it and any exception it
-    /// throws is not caught by the handlers in RunProcessResourceChanges. It selects only the
+    /// ProcessResourceChanges awaits this, so any exception it throws reaches the handlers in
+    /// RunProcessResourceChanges. It selects only the
     /// newest AccountFeatures change by TimeStamp.
     /// </summary>
-    private async void ProcessAccountFeatureChanges(IEnumerable<ResourceChangeDto> allChanges)
+    private async Task ProcessAccountFeatureChanges(IEnumerable<ResourceChangeDto> allChanges)
     {
         var latest = allChanges.Where(x => x.ResourceType == "AccountFeatures").OrderByDescending(x => x.TimeStamp).FirstOrDefault();
         if (latest != null)
