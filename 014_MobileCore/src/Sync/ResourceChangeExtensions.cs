@@ -27,10 +27,9 @@ namespace Mobile.Core.Sync
                 // settings and does not stop the others.
                 dictionaries.Add(resourceChange.ToDictionary(logger));
             }
-            // Each change is flattened into one dictionary. ToDictionary throws ArgumentException
-            // when two changes carry the same setting key, so the whole batch fails rather than
-            // the later value winning.
-            var values = dictionaries.SelectMany(x => x).ToDictionary(x => x.Key, x => x.Value);
+            // Each change is flattened into one dictionary. When two changes carry the same
+            // setting key, the later value wins.
+            var values = dictionaries.SelectMany(x => x).GroupBy(x => x.Key).ToDictionary(g => g.Key, g => g.Last().Value);
             return values;
         }
 
