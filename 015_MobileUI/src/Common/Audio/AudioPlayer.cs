@@ -129,6 +129,7 @@ namespace Mobile.UI.Common.Audio
             {
                 // Wraps any failure from setting the source or preparing, keeping the cause as the
                 // inner exception.
+                DisposePlayer();
                 throw new System.Exception("Unable to Prepare Player", ex);
             }
         }
