@@ -49,7 +49,16 @@ namespace Mobile.UI.Common.Audio
 			// the start-up time.
 			_recordingStopwatch = new Stopwatch();
 			_recordingStopwatch.Start();
-			_recorder.Start();
+			try
+			{
+				_recorder.Start();
+			}
+			catch
+			{
+				_recordingStopwatch.Stop();
+				DisposeRecorder();
+				throw;
+			}
 
 			return Task.CompletedTask;
 		}
@@ -59,7 +68,14 @@ namespace Mobile.UI.Common.Audio
 			// The stopwatch stops but is kept, so RecordingLengthMilliseconds still gives the
 			// final length after stopping.
 			_recordingStopwatch?.Stop();
-			DisposeRecorder();
+			try
+			{
+				_recorder?.Stop();
+			}
+			finally
+			{
+				DisposeRecorder();
+			}
 			return Task.CompletedTask;
 		}
 
