@@ -129,7 +129,7 @@ public static class ImagePickerHelper
       else
       {
          // ParseExact throws if the tag is not in the EXIF "yyyy:MM:dd HH:mm:ss" form.
-         date = DateTime.ParseExact(imageDateAsString, "yyyy:MM:dd HH:mm:ss", CultureInfo.CurrentCulture.DateTimeFormat)
+         date = DateTime.ParseExact(imageDateAsString, "yyyy:MM:dd HH:mm:ss", CultureInfo.InvariantCulture)
                         .ToString("F", DateTimeValueExtension.GetDateFormatter());
       }
 		
@@ -300,12 +300,14 @@ public static class ImagePickerHelper
 
 	public static void OnSelectImageFieldFile(FieldValueViewModel fieldValue, FileFromPicker sourceFile, Action<Client.Core.DataAccessLayer.File> OnSelectImage, bool imageFromCamera)
 	{
-		// Runs on a worker thread with a waiting overlay. If anything throws before the hide call,
-		// the overlay stays visible.
+		// Runs on a worker thread with a waiting overlay. The overlay is hidden even if anything
+		// throws.
 		Threads.InvokeToWorkerThread(async () =>
 		{
 			var deviceManager = Services.Get<DeviceManager>();
 			deviceManager.ShowOverlayWaitingIndicator();
+			try
+			{
 
 			// The image date is read only when date stamping is on. The font size defaults to 14.
 			var dateStampOptions = new DateStampOptions()
@@ -332,10 +334,14 @@ public static class ImagePickerHelper
 			);
 
 			OnSelectImage?.Invoke(newImageFile);
+			}
+			finally
+			{
 			#pragma warning disable CA1416 // Analyze device compatibility
 
 			Services.Get<DeviceManager>().HideOverlayWaitingIndicator();
 			#pragma warning restore CA1416 // Analyze device compatibility
+			}
 		});
 	}
 }
