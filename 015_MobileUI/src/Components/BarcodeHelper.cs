@@ -46,9 +46,9 @@ internal class BarcodeHelper
 
     private static void LaunchBrowserBarcode(FieldView fieldView)
     {
-        // This check is false on every platform except Android at API 26 or later, so all other
+        // This check is false only on Android below API 26, so only those
         // devices get the Android upgrade notice.
-        if (OperatingSystem.IsAndroidVersionAtLeast(26))
+        if (!OperatingSystem.IsAndroid() || OperatingSystem.IsAndroidVersionAtLeast(26))
         {
             BrowserBarcode.Show(fieldView);
         }
