@@ -180,7 +180,10 @@ namespace Mobile.UI.Components
         /// </summary>
         private async void SizeChanged(object sender, EventArgs e)
         {
-            await _instance.InvokeVoidAsync("restart");
+            if (_instance is not null)
+            {
+                await _instance.InvokeVoidAsync("restart");
+            }
         }
 
         /// <summary>
