@@ -142,16 +142,19 @@ public class PanZoomView : ComponentBase, IDisposable
 	/// </summary>
 	private async void SizeChanged(object sender, EventArgs e)
 	{
+		if (jsPanZoomView == null) return;
 		await jsPanZoomView.InvokeVoidAsync("updateDimensions");
 	}
 
 	private async void KeyboardIsShown(object sender, EventArgs e)
 	{
+		if (jsPanZoomView == null) return;
 		await jsPanZoomView.InvokeVoidAsync("panZoomViewKeyboardIsShown", keyboardArea, keyboardService.KeyboardFrame.Height);
 	}
 
 	private async void KeyboardIsHidden(object sender, EventArgs e)
 	{
+		if (jsPanZoomView == null) return;
 		await jsPanZoomView.InvokeVoidAsync("panZoomViewKeyboardIsHidden", keyboardArea);
 	}
 
