@@ -82,9 +82,9 @@ namespace Mobile.UI.Components.SVG
                     break;
                 case "left":
                 default:
-                    // The left case gives (Left - Right) / 2, not Padding.Left; e.g. Width 100,
-                    // Left 10, Right 4 gives dx 3.
-                    dx = Width / 2f - adjustedW / 2f;
+                    // The left case places the text at the left padding; e.g. Width 100,
+                    // Left 10, Right 4 gives dx 10.
+                    dx = Padding.Left;
                     textAnchor = "start";
                     break;
             }
