@@ -199,11 +199,17 @@ public partial class CameraPage : ContentPage
                     if (barcodeText.StartsWith("@\n\u001e\rANSI"))
                     {
                         Dictionary<string,string> dmvResult = new Dictionary<string, string>();
-                        // Skips the 9-character header, normalizes line endings, and drops the
-                        // first remaining line, which holds the header rest rather than an
-                        // element. Each later line is a 3-character element ID followed by its
+                        // Skips the 9-character header and normalizes line endings. The first
+                        // remaining line holds the header rest (IIN, version, an optional
+                        // jurisdiction version from version 2, entry count, 10-character subfile
+                        // designators and the 2-character subfile type); only what follows is kept
+                        // as an element. Each line is a 3-character element ID followed by its
                         // value, e.g. "DCSSMITH" becomes "DCS": "SMITH".
-                        var lines = barcodeText.Substring(9).ReplaceLineEndings().Split(Environment.NewLine).Skip(1);
+                        var lines = barcodeText.Substring(9).ReplaceLineEndings().Split(Environment.NewLine);
+                        var header = lines[0];
+                        var countAt = (header.Length >= 8 && int.TryParse(header.Substring(6, 2), out var version) && version >= 2) ? 10 : 8;
+                        var elementAt = (header.Length >= countAt + 2 && int.TryParse(header.Substring(countAt, 2), out var entries)) ? countAt + 2 + entries * 10 + 2 : header.Length;
+                        lines[0] = (elementAt >= 0 && elementAt < header.Length) ? header.Substring(elementAt) : "";
                         foreach (var line in lines) {
                             if (line.Length >= 3) {
                                 // Dictionary.Add throws on a repeated element ID, so a barcode
