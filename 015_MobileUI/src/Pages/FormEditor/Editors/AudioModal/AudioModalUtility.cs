@@ -39,23 +39,29 @@ internal class AudioModalUtility
 				Services.Get<DeviceManager>().HideOverlayWaitingIndicator();
 				return;
 			}
-			Client.Core.DataAccessLayer.File file = await Services.Get<FileManager>().SaveAudioFileToDatabase(filePath, audioValue.FileId.Value, fieldValue, audioValue.Name);
-			if (file != null)
+			try
 			{
-				Dictionary<string, string> dictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(file.Metadata);
-				Client.Core.ViewModels.ControlFieldValues.AudioValue audioValue2 = new Client.Core.ViewModels.ControlFieldValues.AudioValue
+				Client.Core.DataAccessLayer.File file = await Services.Get<FileManager>().SaveAudioFileToDatabase(filePath, audioValue.FileId.Value, fieldValue, audioValue.Name);
+				if (file != null)
 				{
-					Name = audioValue.Name,
-					Type = "audio/mp3",
-					Size = int.Parse(dictionary["size"]),
-					Length = audioValue.Length.GetValueOrDefault(),
-					TimeStamp = DateTime.UtcNow,
-					FileId = audioValue.FileId.Value
-				};
-				await fieldValue.SetAudioValue(audioValue2);
+					Dictionary<string, string> dictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(file.Metadata);
+					Client.Core.ViewModels.ControlFieldValues.AudioValue audioValue2 = new Client.Core.ViewModels.ControlFieldValues.AudioValue
+					{
+						Name = audioValue.Name,
+						Type = "audio/mp3",
+						Size = int.Parse(dictionary["size"]),
+						Length = audioValue.Length.GetValueOrDefault(),
+						TimeStamp = DateTime.UtcNow,
+						FileId = audioValue.FileId.Value
+					};
+					await fieldValue.SetAudioValue(audioValue2);
+				}
 			}
-			// Hidden even when no file was saved, so the overlay never stays up after a save.
-			Services.Get<DeviceManager>().HideOverlayWaitingIndicator();
+			finally
+			{
+				// Hidden even when no file was saved, so the overlay never stays up after a save.
+				Services.Get<DeviceManager>().HideOverlayWaitingIndicator();
+			}
 		});
 	}
 
