@@ -242,29 +242,42 @@ namespace Mobile.UI.Pages.FormEditor.Editors
             loading = true;
             errorMessage = "";
 
+            var query = InputValue;
             Threads.InvokeToWorkerThread(async () =>
             {
+                List<string> result = null;
+                bool failed = false;
                 try
                 {
                     // The query is capped at 500 options and uses the field's data source, filter,
                     // display column and calculator, so the search matches the rules the field is
                     // configured with.
-                    Items = await dataSourceManager.GetAutoCompleteOptions(InputValue,  FieldView.FieldValueViewModel.Field.DataSource, FieldView.FieldValueViewModel.Field.Filter, FieldView.FieldValueViewModel.Field.DisplayColumn, 500, FieldView.FieldValueViewModel.Calculator);
-
-                    loading = false;
+                    result = await dataSourceManager.GetAutoCompleteOptions(query,  FieldView.FieldValueViewModel.Field.DataSource, FieldView.FieldValueViewModel.Field.Filter, FieldView.FieldValueViewModel.Field.DisplayColumn, 500, FieldView.FieldValueViewModel.Calculator);
                 }
                 catch (DataSourceException)
                 {
-                    loading = false;
-                    // Falls back to an empty string so GetNoResultsMessage never returns null.
-                    errorMessage = JargonManager.SYNC_DATASOURCENOTFOUND ?? "";
+                    failed = true;
                 }
 
                 // UI refresh is skipped during initialization because virtualizeComponent is only
                 // captured on the first render. RefreshDataAsync and StateHasChanged must then run
                 // on the UI thread.
-                if (!preventStateUpdate) Threads.InvokeToUIThread(async () =>
+                Threads.InvokeToUIThread(async () =>
                 {
+                    // Only the query for the current text may replace the shown results.
+                    if (query != InputValue) return;
+                    loading = false;
+                    if (failed)
+                    {
+                        // Falls back to an empty string so GetNoResultsMessage never returns null.
+                        errorMessage = JargonManager.SYNC_DATASOURCENOTFOUND ?? "";
+                    }
+                    else
+                    {
+                        Items = result;
+                    }
+
+                    if (preventStateUpdate) return;
                     await virtualizeComponent.RefreshDataAsync();
                     StateHasChanged();
                 });
