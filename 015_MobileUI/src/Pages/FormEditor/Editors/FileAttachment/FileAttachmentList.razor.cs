@@ -177,10 +177,18 @@ public class FileAttachmentList : ComponentBase
                 // viewer opens.
                 Threads.InvokeToUIThread(async () =>
                 {
-                    await Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Microsoft.Maui.ApplicationModel.OpenFileRequest
+                    try
                     {
-                        File = new Microsoft.Maui.Storage.ReadOnlyFile(localFileFullPath)
-                    });
+                        await Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Microsoft.Maui.ApplicationModel.OpenFileRequest
+                        {
+                            File = new Microsoft.Maui.Storage.ReadOnlyFile(localFileFullPath)
+                        });
+                    }
+                    catch (Exception openEx)
+                    {
+                        Logger.LogExceptionIfConnected(openEx);
+                        EncapsulatedSingleton<Alert>.SingletonInstance.Show(JargonManager.FILE_ATTACHMENTS_FILENOTDOWNLOADED_TITLE, JargonManager.FILE_ATTACHMENTS_FILENOTDOWNLOADED_MSG, JargonManager.BUTTON_OK);
+                    }
 
                     downloadingFile = false;
                     StateHasChanged();
