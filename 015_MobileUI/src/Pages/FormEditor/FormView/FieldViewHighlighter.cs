@@ -102,7 +102,13 @@ namespace Mobile.UI.Pages.FormEditor.FormView
             if (_instance != null)
             {
                 await _instance.InvokeVoidAsync("dispose");
+                await _instance.DisposeAsync();
             }
+            if (_module != null)
+            {
+                await _module.DisposeAsync();
+            }
+            dotNetHighlighter?.Dispose();
         }
     }
 }
