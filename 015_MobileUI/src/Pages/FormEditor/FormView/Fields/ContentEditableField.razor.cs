@@ -88,8 +88,9 @@ public class ContentEditableField : ComponentBase, IDisposable
 
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
-        if (firstRender)
+        if ((firstRender || applyValueOnNextRender) && FieldView.IsVisible)
         {
+            applyValueOnNextRender = false;
             // This is null when there is no next field.
             var nextTabIndex = FieldView.GetNextField(NextFieldType.Tab)?.TabIndex;
                 
