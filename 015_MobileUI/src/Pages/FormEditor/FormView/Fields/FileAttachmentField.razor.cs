@@ -120,7 +120,7 @@ namespace Mobile.UI.Pages.FormEditor.FormView.Fields
         {  
             // Only a locked field with an empty attachment list ignores the tap. A locked field
             // with attachments still opens the modal.
-            if(((FieldView.Value as FileAttachmentValue)?.FileAttachments?.Count == 0) && FieldView.IsLocked)
+            if((((FieldView.Value as FileAttachmentValue)?.FileAttachments?.Count ?? 0) == 0) && FieldView.IsLocked)
             {
                 return;
             }
