@@ -175,7 +175,9 @@ public class FormView : ComponentBase, IAsyncDisposable {
 	}
 
 	public async ValueTask DisposeAsync() {
-		Current = null;
+		if (Current == this) {
+			Current = null;
+		}
 		
 		// Unsubscribing stops page views from calling into a disposed component and from keeping
 		// it alive.
