@@ -97,8 +97,6 @@ namespace Mobile.UI.Pages.FormEditor.FormView
                 }
             }
 
-            dotNetFormView = DotNetObjectReference.Create(this);
-            formViewJS = await JS.InvokeAsync<IJSObjectReference>("initializeFormView", dotNetFormView);
         }
 
         protected override async Task OnAfterRenderAsync(bool firstRender)
@@ -109,6 +107,9 @@ namespace Mobile.UI.Pages.FormEditor.FormView
                 // events are subscribed only after that, so no change notice reaches the script
                 // before it knows the field. Drawing into the captured div waits until after the
                 // first render, when formViewElement is set.
+                dotNetFormView = DotNetObjectReference.Create(this);
+                formViewJS = await JS.InvokeAsync<IJSObjectReference>("initializeFormView", dotNetFormView);
+
                 await formViewJS.InvokeVoidAsync(
                     "initialize",
                     await GetJSPages()
@@ -250,6 +251,13 @@ namespace Mobile.UI.Pages.FormEditor.FormView
             {
                 await StreamedImageHelper.CleanupImageFromMemory(url, JS);
             }
+
+            if (formViewJS != null)
+            {
+                await formViewJS.DisposeAsync();
+            }
+
+            dotNetFormView?.Dispose();
         }
 
 
