@@ -20,7 +20,8 @@ namespace Mobile.UI.Pages.FormEditor.ListView
 {
     /// <summary>
     /// Shows the tab strip and the selected tab's content. The static Current points at the last
-    /// initialised instance so other code can call ShowFieldView. Dispose sets it back to null.
+    /// initialised instance so other code can call ShowFieldView. Dispose sets it back to null
+    /// when it still points at the disposed instance.
     /// </summary>
     public class ListView : ComponentBase, IDisposable
     {
@@ -122,7 +123,8 @@ namespace Mobile.UI.Pages.FormEditor.ListView
 
         public void Dispose()
         {
-            Current = null;
+            if (Current == this)
+                Current = null;
             DataLayoutView.OnSelectedTabChanged -= OnSelectedTabChanged;
             foreach (var tabView in DataLayoutView.Tabs)
             {
