@@ -27,8 +27,8 @@ namespace Mobile.UI.Pages.Recents
         #region [ Fields ]
         /// <summary>
         /// Captured during render of the Virtualize component; it is null until the forms list has
-        /// rendered once, so FormCollectionChanged relies on the forms list having been rendered
-        /// before any change arrives.
+        /// rendered once, so FormCollectionChanged skips the reload until the forms list has been
+        /// rendered.
         /// </summary>
         private Microsoft.AspNetCore.Components.Web.Virtualization.Virtualize<FormListViewModel> virtualizeComponent;
 
@@ -289,7 +289,8 @@ namespace Mobile.UI.Pages.Recents
             {
                 // Virtualize caches pages from ItemsProvider, so it has to be told to reload
                 // before the re-render shows new forms.
-                await virtualizeComponent.RefreshDataAsync();
+                if (virtualizeComponent != null)
+                    await virtualizeComponent.RefreshDataAsync();
                 StateHasChanged();
             });
         }
