@@ -463,7 +463,7 @@ public class Search : ComponentBase, IDisposable
         // items. A start past the end yields an empty page.
         int numItems = Math.Min(request.Count, totalItems - request.StartIndex);
         return ValueTask.FromResult(new ItemsProviderResult<TemplateListViewModel>(
-            searchManager.TemplateSearchResults.Skip(request.StartIndex).Take(numItems).Select(x => x as TemplateListViewModel),
+            searchManager.TemplateSearchResults.ToList().Skip(request.StartIndex).Take(numItems).Select(x => x as TemplateListViewModel).ToList(),
             totalItems));
     }
 
