@@ -24,8 +24,8 @@ public class Tour : ComponentBase
     private bool hasDemoTemplate = false;
     private int carouselItemCount;
     /// <summary>
-    /// Nullable because the setting may be missing. Null counts as not complete for the item count,
-    /// but it is not equal to false for the button rule.
+    /// Nullable because the setting may be missing. Only false leaves the fourth slide out of the
+    /// item count, as only false shows the button on the third slide.
     /// </summary>
     private bool? formComplete;
 
@@ -117,9 +117,9 @@ public class Tour : ComponentBase
         hasDemoTemplate = onboardingManager.HasDemoTemplate();
 
         formComplete = settingsRepository.GetBoolSetting("FormComplete");
-        // For example, demo template with FormComplete true gives 4. Demo template with
-        // FormComplete null or false gives 3, and no demo template gives 3.
-        carouselItemCount = hasDemoTemplate && formComplete.GetValueOrDefault() ? 4 : 3;
+        // For example, demo template with FormComplete true or null gives 4. Demo template with
+        // FormComplete false gives 3, and no demo template gives 3.
+        carouselItemCount = hasDemoTemplate && formComplete != false ? 4 : 3;
     }
 
     #endregion
