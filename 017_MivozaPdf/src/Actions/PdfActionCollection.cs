@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Actions
                     PdfAction action = PdfAction.CreateAction(actionDictionary);
                     // Calls the base method so the override does not insert the dictionary into
                     // the array it was just read from.
-                    base.InsertItem(i, action);
+                    base.InsertItem(this.Count, action);
                 }
             }
         }
@@ -59,8 +59,15 @@ namespace Mivoza.Pdf.Actions
 
         protected override void SetItem(int index, PdfAction action)
         {
-            // Only the managed list is changed here; the underlying array keeps the old action.
+            // The old action's entry in the underlying array is replaced by the new action.
+            PdfAction oldAction = base[index];
             base.SetItem(index, action);
+            int cosIndex = cosActions.IndexOf(oldAction.CosAction);
+            if (cosIndex != -1)
+            {
+                cosActions.Remove(oldAction.CosAction);
+                cosActions.Insert(cosIndex, action.CosAction);
+            }
         }
 
         protected override void RemoveItem(int index)
