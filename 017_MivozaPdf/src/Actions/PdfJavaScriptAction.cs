@@ -76,15 +76,15 @@ namespace Mivoza.Pdf.Actions
 
                 byte[] scriptBytes = Encoding.BigEndianUnicode.GetBytes("\uFEFF" + value);
 
-                if (scriptBytes.Length > 64)
+                if (scriptBytes.Length > 64 || scriptStream[PdfNames.Filter] != null)
                 {
                     scriptStream.InternalStream = Filter.QuoteResource(new MemoryStream(scriptBytes));
                     scriptStream[PdfNames.Filter] = PdfNames.FlateDecode;
                 }
                 else
                 {
-                    // The short path does not remove an old /Filter entry left by an earlier long
-                    // script.
+                    // The short path is only taken when the stream has no /Filter entry, so the
+                    // plain bytes are read back as they are.
                     scriptStream.InternalStream = new PdfBlockStream();
                     scriptStream.InternalStream.Write(scriptBytes, 0, scriptBytes.Length);
                 }
