@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Actions
                 string result = "";
 
                 // Reads the Unicode /UF name first and falls back to /F; without a file
-                // specification it reads /UF on the action.
+                // specification it reads /F on the action.
                 PdfCosDictionary fileSpec = this.CosAction[PdfNames.F] as PdfCosDictionary;
                 if (fileSpec != null)
                 {
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Actions
                 }
                 else
                 {
-                    result = this.CosAction.GetKeyValueAsString(PdfNames.UF, "");
+                    result = this.CosAction.GetKeyValueAsString(PdfNames.F, "");
                 }
 
                 return result;
