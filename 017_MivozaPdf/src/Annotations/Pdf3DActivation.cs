@@ -152,8 +152,8 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				// A missing /NP reads as true, but the public constructor writes false explicitly.
-				return base.UpdateRegistry.ExitClient("/NP", true);
+				// A missing /NP reads as false, and the public constructor writes false explicitly.
+				return base.UpdateRegistry.ExitClient("/NP", false);
 			}
 			set
 			{
