@@ -91,9 +91,9 @@ namespace Mivoza.Pdf.Annotations
 						}
 						else
 						{
-							// Non-null entries are cast as double after boxing, so an int or float
-							// in the array throws InvalidCastException.
-							pdfCosArray.Add(new PdfCosNumber((double)value[i]));
+							// Non-null entries are converted to double, so an int or float
+							// in the array is accepted as well.
+							pdfCosArray.Add(new PdfCosNumber(Convert.ToDouble(value[i])));
 						}
 					}
 					this.dictionary[PdfNames.O] = pdfCosArray;
