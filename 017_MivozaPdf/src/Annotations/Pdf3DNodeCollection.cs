@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Annotations
 					if (item != null)
 					{
 						Pdf3DNode node = new Pdf3DNode(item);
-						this.Add(node);
+						this.Items.Add(node);
 					}
 				}
 			}
