@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations
                 if (v != null)
                 {
                     Pdf3DView view = new Pdf3DView(v);
-                    Add(view);
+                    Items.Add(view);
                 }
             }
         }
