@@ -786,9 +786,18 @@ namespace Mivoza.Pdf.Annotations
       {
         PdfCosStream currContent = null;
         bool isContentArrayNew = true;
-        // This assumes the page's /Contents entry is an array; a single stream or a missing entry
-        // leaves this null, and the loop then fails.
+        // A single stream or a missing /Contents entry is replaced by an array holding that stream,
+        // if any.
         PdfCosArray contentArray = Page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+
+        if (contentArray == null)
+        {
+          PdfCosStream singleContent = Page.ContentStreamContainer[PdfNames.Contents] as PdfCosStream;
+          contentArray = new PdfCosArray(new double[0]);
+          if (singleContent != null)
+            contentArray.Add(singleContent);
+          Page.ContentStreamContainer[PdfNames.Contents] = contentArray;
+        }
 
         for (int i = 0; i < contentArray.Length; i++)
         {
