@@ -545,6 +545,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (this.Font == null)
 			{
+				this.appearance.Graphics.CompressAndClose();
 				return;
 			}
 
@@ -565,7 +566,7 @@ namespace Mivoza.Pdf.Annotations
 			this.DisposeToolbar[PdfNames.DA] = new PdfCosString(daString);
 
 			//优先使用appearanceFont并解决文字识别问题
-			string contents = this.Contents;
+			string contents = this.Contents ?? "";
 			PdfFont font = this.appearanceFont;
 			if (font == null)
 			{
@@ -574,8 +575,8 @@ namespace Mivoza.Pdf.Annotations
 				if (ttFont != null)
 				{
 					bool flag = false;
-					// Contents is read here without a null check. When the font is TrueType and
-					// Contents is null, this line throws.
+					// A null Contents was turned into an empty string above, so this loop always
+					// has text to scan.
 					for (int i = 0; i < contents.Length; i++)
 					{
 						if (contents[i] > 255)
