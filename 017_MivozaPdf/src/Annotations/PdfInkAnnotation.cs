@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.Annotations
                         {
                             double[] pathm = path.ReplaceContext();
                             // A stroke needs at least one full pair to start with a move; the l
-                            // loop reads j+1, so it assumes an even length.
+                            // loop skips an odd trailing number.
                             if (pathm.Length > 1)
                             {
                                 double x = pathm[0] - visuaRectangle.LLX;
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.Annotations
                                 xFormDictionary.InternalStream.BuildBuilder(new double[] { x, y });
                                 xFormDictionary.InternalStream.UpdateRegistry("m\n");
                             }
-                            for (int j = 2; j < pathm.Length; j += 2)
+                            for (int j = 2; j + 1 < pathm.Length; j += 2)
                             {
                                 double x = pathm[j] - visuaRectangle.LLX;
                                 double y = pathm[j + 1] - visuaRectangle.LLY;
