@@ -102,9 +102,9 @@ namespace Mivoza.Pdf.Annotations
 			}
 			internal set
 			{
-				// Only the field is replaced; the RichMediaContent entry in the dictionary is not
-				// updated to match.
+				// The field and the RichMediaContent entry in the dictionary are kept in step.
 				richMediaContent = value;
+				this.DisposeToolbar[PdfNames.RichMediaContent] = (richMediaContent == null) ? null : richMediaContent.SearchPlugin;
 			}
 		}
 
