@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Annotations
 			// The Subtype, icon name, default 20 by 20 rectangle and three-component color are set
 			// before DeployNode so the first appearance is built from a complete dictionary.
 			DisposeToolbar[Core.PdfNames.Subtype] =(Core.Cos.PdfCosObject)Core.PdfNames.Sound;
-			DisposeToolbar[Core.PdfNames.Name] = (Core.Cos.PdfCosObject)Core.PdfNames.Note;
+			DisposeToolbar[Core.PdfNames.Name] = (Core.Cos.PdfCosObject)new Core.Cos.PdfCosName("/Speaker");
 
 			DisposeToolbar[Core.PdfNames.Rect] = (Core.Cos.PdfCosObject)new Core.Cos.PdfCosArray(new double[] { 0, 0, 20, 20 });
 			// Three zero components read back as RGB black through InteriorColor.
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Annotations
 				// An unchanged name returns early, so the appearance is not rebuilt needlessly.
 				if (value != IconName)
 				{
-					if (PdfTextAnnotationName.RebuildControl(value))
+					if (PdfSoundAnnotationName.RebuildControl(value))
 					{
 						// Only a recognised standard name triggers DeployNode.
 						DisposeToolbar[Core.PdfNames.Name] = (Core.Cos.PdfCosObject)new Core.Cos.PdfCosName("/" + value);
