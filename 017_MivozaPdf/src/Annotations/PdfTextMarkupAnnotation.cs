@@ -412,10 +412,10 @@ namespace Mivoza.Pdf.Annotations
 
                   double cSegWidth = 2;
 
-                  // The zigzag spans the full box width rather than the quad's width, in 2-unit
+                  // The zigzag spans the quad's width, in 2-unit
                   // steps alternating between 2 units up and 0. A width of 7 gives points at 2, 4
                   // and 6.
-                  for (double xj = cSegWidth; xj < width; xj += cSegWidth)
+                  for (double xj = cSegWidth; xj < xe - xs; xj += cSegWidth)
                   {
                     appearanceStream.InternalStream.BuildBuilder(xs + xj, ys + (isUp ? cSegWidth : 0));
                     appearanceStream.InternalStream.UpdateRegistry("l ");
