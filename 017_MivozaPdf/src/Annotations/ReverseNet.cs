@@ -117,10 +117,9 @@ namespace Mivoza.Pdf.Annotations {
                     this._configuration.BuildBuilder[PdfNames.Instances] = instances;
                 }
                 base.InsertItem(index, newItem);
-                // The instance dictionary is appended to the end of the array whatever index was
-                // given. Array order matches collection order only when items are added at the
-                // end.
-                instances.Add(newItem.SearchPlugin);
+                // The instance dictionary is inserted into the array at the given index, so array
+                // order matches collection order.
+                instances.Insert(index, newItem.SearchPlugin);
             }
         }
         
