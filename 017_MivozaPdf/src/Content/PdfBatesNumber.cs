@@ -212,6 +212,7 @@ namespace Mivoza.Pdf.Content
 									contents.RemoveAt (selectedIndex);
 								}
 								contents.Insert (selectedIndex, contentStream);
+								index = selectedIndex;
 								selectedIndex = -1;
 								transferBlock.SetLength (0);
 							}
