@@ -93,8 +93,8 @@ namespace Mivoza.Pdf.Content
         internal string SearchPartition()
         {
             // Settings as a Bates XML element; the invariant culture keeps the numbers free of
-            // culture-specific formatting. Prefix and suffix are inserted unescaped.
-            return string.Format(CultureInfo.InvariantCulture, "<Bates start=\"{0}\" ndigits=\"{1}\" prefix=\"{2}\" suffix=\"{3}\"/>", mediaType, isValid, stackImpl, deltaValue);
+            // culture-specific formatting. Prefix and suffix are XML-escaped.
+            return string.Format(CultureInfo.InvariantCulture, "<Bates start=\"{0}\" ndigits=\"{1}\" prefix=\"{2}\" suffix=\"{3}\"/>", mediaType, isValid, System.Security.SecurityElement.Escape(stackImpl), System.Security.SecurityElement.Escape(deltaValue));
         }
 
         /// <summary>
