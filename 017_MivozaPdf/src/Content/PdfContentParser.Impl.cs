@@ -725,7 +725,7 @@ namespace Mivoza.Pdf.Content
                          nameAvailable.SearchPlugin.ReadByte();
                          int nextCode = nameAvailable.SearchPlugin.Peek();
  
-                         if (nextCode == '\n')
+                         if (searchRange == '\r' && nextCode == '\n')
                          {
                                 searchRange = nameAvailable.SearchPlugin.ReadByte();
                          }
