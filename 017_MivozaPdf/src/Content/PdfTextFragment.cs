@@ -475,6 +475,7 @@ namespace Mivoza.Pdf.Content
 			PdfTextFragment pdfTextFragment = new PdfTextFragment(this.container);
 			pdfTextFragment.PostScriptFontName = this.postScriptFontName;
 			pdfTextFragment.FontSize = this.fontSize;
+			pdfTextFragment.TransformedFontSize = this.transformedFontSize;
 			pdfTextFragment.Pen = this.pen;
 			pdfTextFragment.Brush = this.brush;
 			System.Collections.Generic.List<PdfTextGlyph> list = new System.Collections.Generic.List<PdfTextGlyph>();
@@ -496,18 +497,18 @@ namespace Mivoza.Pdf.Content
 		{
 			if (this.glyphs.Count > 0)
 			{
-				// In reversed runs the last glyph comes first on the page, so corners 0 and 1 come
-				// from it and corners 2 and 3 from the first glyph.
+				// In reversed runs the last glyph comes first on the page, so corners 0 and 3 come
+				// from it and corners 1 and 2 from the first glyph.
 				if (this.isReversed)
 				{
 					this.fragmentCorners[0] = this.glyphs[this.glyphs.Count - 1].GlyphCorners[0];
-					this.fragmentCorners[1] = this.glyphs[this.glyphs.Count - 1].GlyphCorners[1];
+					this.fragmentCorners[1] = this.glyphs[0].GlyphCorners[1];
 					this.fragmentCorners[2] = this.glyphs[0].GlyphCorners[2];
-					this.fragmentCorners[3] = this.glyphs[0].GlyphCorners[3];
+					this.fragmentCorners[3] = this.glyphs[this.glyphs.Count - 1].GlyphCorners[3];
 					this.typographicFragmentCorners[0] = this.glyphs[this.glyphs.Count - 1].TypographicGlyphCorners[0];
-					this.typographicFragmentCorners[1] = this.glyphs[this.glyphs.Count - 1].TypographicGlyphCorners[1];
+					this.typographicFragmentCorners[1] = this.glyphs[0].TypographicGlyphCorners[1];
 					this.typographicFragmentCorners[2] = this.glyphs[0].TypographicGlyphCorners[2];
-					this.typographicFragmentCorners[3] = this.glyphs[0].TypographicGlyphCorners[3];
+					this.typographicFragmentCorners[3] = this.glyphs[this.glyphs.Count - 1].TypographicGlyphCorners[3];
 					return;
 				}
 				this.fragmentCorners[0] = this.glyphs[0].GlyphCorners[0];
