@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Content
             imageCorners = source.imageCorners;
             // Each copy gets its own data stream, so redacting one copy's samples or moving its
             // position does not change the source.
-            imageData = source.imageData.Clone();
+            imageData = source.imageData != null ? source.imageData.Clone() : null;
             bitsPerComponent = source.bitsPerComponent;
             imageColorSpace = source.imageColorSpace;
             chromaKeyMask = source.chromaKeyMask;
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.Content
 
                 // This uses the color space type itself, not the ICC alternate chosen above, so
                 // ICC images go to the default branch and are converted to RGB.
-                switch (imageColorSpace.Type)
+                switch (imageColorSpace != null ? imageColorSpace.Type : PdfColorSpaceType.Gray)
                 {
                     case PdfColorSpaceType.Cmyk:
                         encoder.PhotometricInterpretation = 5;
@@ -744,7 +744,7 @@ namespace Mivoza.Pdf.Content
             int count = Math.Min(repaintCount, (8 - bitIndex));
             // Clears count bits starting at bitIndex inside the first byte. Example: bitIndex 2,
             // count 3 clears mask 0x38 and keeps the other bits.
-            int mask2 = 255 >> bitIndex;
+            int mask2 = (1 << count) - 1;
             mask2 = mask2 << (8 - (bitIndex + count));
             mask2 = ~mask2;
             mask.Strips[0][index] = (byte)(value & mask2);
