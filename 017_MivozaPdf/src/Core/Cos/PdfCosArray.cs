@@ -251,6 +251,7 @@ namespace Mivoza.Pdf.Core.Cos
         public void Clear()
         {
             elements.Clear();
+            isModified = true;
         }
 
         public void RemoveAt(int index)
