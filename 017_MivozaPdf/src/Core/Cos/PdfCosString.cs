@@ -3,6 +3,7 @@ namespace Mivoza.Pdf.Core.Cos
 
     using System.ComponentModel;
     using System.IO;
+    using System.Linq;
     using Mivoza.Pdf.NetStandard;
 
     /// <summary>
@@ -175,15 +176,15 @@ namespace Mivoza.Pdf.Core.Cos
             }
 
 
-            // Matching compares only the text values, so two strings that differ in binary content
-            // alone count as equal.
-            return str.Value == this.Value;
+            // Matching compares both the text values and the binary content.
+            return str.Value == this.Value
+                && (this.syncObjectSet == null ? str.syncObjectSet == null : str.syncObjectSet != null && this.syncObjectSet.SequenceEqual(str.syncObjectSet));
         }
 
         internal override PdfCosObject ViewAssistant()
         {
-            // The copy carries only the text value, not any binary content.
-            return new PdfCosString(this.uriMap);
+            // The copy carries the text value and a copy of any binary content.
+            return new PdfCosString(this.uriMap) { syncObjectSet = this.syncObjectSet == null ? null : (byte[])this.syncObjectSet.Clone() };
         }
     }
 }
