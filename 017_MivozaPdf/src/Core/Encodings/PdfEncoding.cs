@@ -35,14 +35,18 @@ namespace Mivoza.Pdf.Core.Encodings
 		public static PdfEncoding CreateEncoding(Stream stream)
 		{
 			LineType encoding = new LineType();
-			// The header line must fit in 32 bytes; a longer first line overruns the buffer.
+			// The buffer starts at 32 bytes and grows when the first line is longer.
 			byte[] buffer = new byte[0x20];
 			int count = 0;
 			int num2 = stream.ReadByte();
 			// The first line, up to a line feed, names the encoding. End of stream before a line
-			// feed never leaves this loop, because ReadByte then keeps returning -1.
-			while (num2 != 10)
+			// feed also ends the line, because ReadByte then returns -1.
+			while (num2 != 10 && num2 != -1)
 			{
+				if (count == buffer.Length)
+				{
+					System.Array.Resize(ref buffer, buffer.Length * 2);
+				}
 				buffer[count++] = (byte)num2;
 				num2 = stream.ReadByte();
 			}
@@ -123,8 +127,7 @@ namespace Mivoza.Pdf.Core.Encodings
 					if (array != null)
 					{
 						// In /Differences, a number sets the next code and each following name
-						// takes that code. The increment of num is not shown here, so every name
-						// after a number is given the same code.
+						// takes that code, with num advancing by one after each name.
 						int num = 0;
 						int num2 = 0;
 						while (num2 < array.Length)
@@ -143,6 +146,7 @@ namespace Mivoza.Pdf.Core.Encodings
 									char ch = (char)PdfAdobeGlyphList.LookupGlyphCode(name.Value.Substring(1));
 									encoding.AllocateAspect(num, ch.ToString());
 								}
+								num++;
 							}
 							num2++;
 						}
