@@ -726,6 +726,7 @@ namespace Mivoza.Pdf.Core.Filters
                                 break;
 
                             case 16:
+                                value = (inputRow[bitIndex * 2] << 8) | inputRow[(bitIndex * 2) + 1];
                                 break;
                         }
 
@@ -749,6 +750,11 @@ namespace Mivoza.Pdf.Core.Filters
 
                             case 8:
                                 outputRow[bitIndex] = (byte)result;
+                                break;
+
+                            case 16:
+                                outputRow[bitIndex * 2] = (byte)(result >> 8);
+                                outputRow[(bitIndex * 2) + 1] = (byte)result;
                                 break;
                         }
 
@@ -838,7 +844,8 @@ namespace Mivoza.Pdf.Core.Filters
                         break;
                 }
 
-                output.Write(current, 0, rowLength);
+                if (running == true)
+                    output.Write(current, 0, rowLength);
 
                 if (bytesRead < rowLength)
                 {
