@@ -128,6 +128,7 @@ namespace Mivoza.Pdf.Core.Filters
         /// </summary>
         internal PdfBlockStream PublishServer(System.IO.Stream input)
         {
+            SplitQueue();
             BeginDecode();
             var decoded = new PdfBlockStream();
             this.Decode(input, decoded);
