@@ -1577,7 +1577,7 @@ namespace Mivoza.Pdf.Core
 				xrefOffset = WriteXrefTable(writer);
 			}
 
-			WriteTrailer(writer, xrefOffset, previousXrefOffset, documentId, false);
+			WriteTrailer(writer, xrefOffset, writer.JoinSymbol ? previousXrefOffset : 0, documentId, false);
 		}
 
 		internal void GenerateDomain(Stream stream, byte[] documentId, PdfSecurityHandler encryptionHandler, long nextObjectNumber)
