@@ -37,13 +37,14 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		public void FlattenFormFields()
 		{
-			// Once a page already holds a marked value stream, this stays false, so later pages
-			// get no new q/Q wrapper or appended stream.
+			// When a page already holds a marked value stream, this is false for that page, so
+			// it gets no new q/Q wrapper or appended stream.
 			bool splitTabs = true;
 
 			for (int i = this.PageCount, j = 0; j < i; j++)
 			{
 				PdfCosStream valuesStream = null;
+				splitTabs = true;
 
 				var page = this.AllocateAspect.FreeResource(j);
 				var contents = page[PdfNames.Contents] as PdfCosArray;
@@ -53,7 +54,10 @@ namespace Mivoza.Pdf.Core
 				if (contents == null)
 				{
 					contents = new PdfCosArray();
-					contents.Add(page[PdfNames.Contents]);
+					if (page[PdfNames.Contents] != null)
+					{
+						contents.Add(page[PdfNames.Contents]);
+					}
 				}
 
 				for (int k = 0; k < contents.Length; k++)
@@ -246,10 +250,12 @@ namespace Mivoza.Pdf.Core
                     throw new ArgumentOutOfRangeException("widgetIndex");
                 }
 
-				// The cast result is used without a null check, so a widget with no /P page
-				// reference throws here.
+				// A widget with no /P page reference leaves the result at -1.
 				var pageDict = field.Widgets[widgetIndex].CosDictionary[PdfNames.P] as PdfCosDictionaryContainer;
-                retval = this.AllocateAspect.SaveComponent(pageDict.OriginalObjectNumber);
+                if (pageDict != null)
+                {
+                    retval = this.AllocateAspect.SaveComponent(pageDict.OriginalObjectNumber);
+                }
 			}
 
             return retval;
