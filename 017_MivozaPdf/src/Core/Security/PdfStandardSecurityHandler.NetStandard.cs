@@ -829,6 +829,10 @@ namespace Mivoza.Pdf.Core.Security
 						handler = new PdfRc4SecurityHandler();
 					}
 				}
+				if (handler == null)
+				{
+					throw new PdfEncryptionException("Unknown encryption algorithm.");
+				}
 				handler.EncryptMetadata = encryptDictionary.ExitClient("/EncryptMetadata", true);
 			}
 			else
