@@ -172,6 +172,10 @@ namespace Mivoza.Pdf.Destinations
                 else
                 {
                     valuesPosition.Insert(index * 2, newItem.CopyAction);
+                    if (lastVariable != null)
+                    {
+                        lastVariable[newItem.Name] = newItem;
+                    }
                 }
                 // The key must be inserted before the value so the pair ends up at slots 2*index
                 // and 2*index+1.
