@@ -205,8 +205,8 @@ namespace Mivoza.Pdf.DigitalSignatures
 
         /// <summary>
         /// Returns the certificates to embed, ordered from the signing certificate up through the
-        /// chain. keepRoot forces the root to stay even under ExcludeRoot, because OCSP needs it as
-        /// the issuer of the last link.
+        /// chain. keepRoot returns the whole chain, even under EndCertOnly or ExcludeRoot, because
+        /// OCSP needs each issuer, up to the root as the issuer of the last link.
         /// </summary>
         internal virtual List<X509Certificate2> UpdateAspect(bool keepRoot)
         {
@@ -216,6 +216,11 @@ namespace Mivoza.Pdf.DigitalSignatures
             {
                 case PdfX509CertificateIncludeOption.EndCertOnly:
                     {
+                        if (keepRoot)
+                        {
+                            goto case PdfX509CertificateIncludeOption.ExcludeRoot;
+                        }
+
                         result.Add(certificate);
                         break;
                     }
