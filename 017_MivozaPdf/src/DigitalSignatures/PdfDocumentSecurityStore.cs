@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             for (int i = 0; i < cosDataArray.Length; i++)
             {
                 PdfDocumentSecurityStoreItem item = new PdfDocumentSecurityStoreItem(cosDataArray[i] as PdfCosStream);
-                base.InsertItem(0, item);
+                base.InsertItem(i, item);
             }
         }
 
