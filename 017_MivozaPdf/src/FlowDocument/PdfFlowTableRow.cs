@@ -39,6 +39,10 @@ namespace Mivoza.Pdf.FlowDocument
 					{
 						m_cells.Add(new PdfFlowTableStringCell(cellContents[i].ToString()));
 					}
+					else
+					{
+						m_cells.Add(new PdfFlowTableStringCell(string.Empty));
+					}
 				}
 			}
 		}
