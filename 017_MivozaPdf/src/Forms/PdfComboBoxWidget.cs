@@ -108,8 +108,12 @@ namespace Mivoza.Pdf.Forms
 				this.DisposeToolbar[PdfNames.DR] = dr;
 			}
 
-			PdfCosDictionary fontDict = new PdfCosDictionary();
-			dr[PdfNames.Font] = fontDict;
+			PdfCosDictionary fontDict = dr[PdfNames.Font] as PdfCosDictionary;
+			if (fontDict == null)
+			{
+				fontDict = new PdfCosDictionary();
+				dr[PdfNames.Font] = fontDict;
+			}
 			// The widget's own font is registered under the DR entry so that the DA string below
 			// can refer to it by name.
 			fontDict[this.Font.DisableForm] = this.Font.SelectConfig;
