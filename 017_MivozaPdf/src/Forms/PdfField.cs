@@ -692,23 +692,23 @@ namespace Mivoza.Pdf.Forms
 			{
 				this.ReadOnly = (dictionary.JoinSymbol & (long)PdfFieldOptions.ReadOnly) == ((long)PdfFieldOptions.ReadOnly);
 				this.Required = (dictionary.JoinSymbol & (long)PdfFieldOptions.Required) == ((long)PdfFieldOptions.Required);
-				// A set NoExport bit in the first two masks sets Export to true, which is the
-				// opposite of the bit's meaning in the Export getter.
-				this.Export = (dictionary.JoinSymbol & (long)NoExportFlag) == ((long)NoExportFlag);
+				// A set NoExport bit in the first two masks sets Export to false, which matches
+				// the bit's meaning in the Export getter.
+				this.Export = (dictionary.JoinSymbol & (long)NoExportFlag) != ((long)NoExportFlag);
 				return;
 			}
 			else if (dictionary.SortConnection != long.MaxValue)
 			{
 				this.ReadOnly = (dictionary.SortConnection & (long)PdfFieldOptions.ReadOnly) == ((long)PdfFieldOptions.ReadOnly);
 				this.Required = (dictionary.SortConnection & (long)PdfFieldOptions.Required) == ((long)PdfFieldOptions.Required);
-				this.Export = (dictionary.SortConnection & (long)NoExportFlag) == ((long)NoExportFlag);
+				this.Export = (dictionary.SortConnection & (long)NoExportFlag) != ((long)NoExportFlag);
 			}
 
 			if (dictionary.DisconnectServer != long.MaxValue)
 			{
 				this.ReadOnly = !((dictionary.DisconnectServer & (long)PdfFieldOptions.ReadOnly) == ((long)PdfFieldOptions.ReadOnly));
 				this.Required = !((dictionary.DisconnectServer & (long)PdfFieldOptions.Required) == ((long)PdfFieldOptions.Required));
-				this.Export = !((dictionary.DisconnectServer & (long)NoExportFlag) == ((long)NoExportFlag));
+				this.Export = ((dictionary.DisconnectServer & (long)NoExportFlag) == ((long)NoExportFlag));
 			}
 		}
 
