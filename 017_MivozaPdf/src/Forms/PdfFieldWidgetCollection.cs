@@ -116,10 +116,13 @@ namespace Mivoza.Pdf.Forms
 
         protected override void SetItem(int index, PdfFieldWidget newItem)
         {
-            // The replaced widget is detached from the field but stays in /Kids.
-            this.Items[index].Field = null;
-            base.SetItem(index, newItem);
-            newItem.Field = this.field;
+            // The new widget is inserted through the same checks as Add, then the replaced widget is removed.
+            if (this.Items[index] == newItem)
+            {
+                return;
+            }
+            this.InsertItem(index, newItem);
+            this.RemoveItem(index + 1);
         }
 
         protected override void RemoveItem(int index)
@@ -146,10 +149,14 @@ namespace Mivoza.Pdf.Forms
         }
 
         /// <summary>
-        /// Clearing bypasses RemoveItem, so the widgets keep their Field, /Kids and /Parent links.
+        /// Clearing goes through RemoveItem, so the widgets lose their Field, /Kids and /Parent links.
         /// </summary>
         protected override void ClearItems()
         {
+            while (this.Count > 0)
+            {
+                this.RemoveItem(this.Count - 1);
+            }
             base.ClearItems();
         }
 		#endregion
