@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Forms
 
 			_fields.Clear();
 			var fields = _acrofotmDictionary[PdfNames.Fields] as PdfCosArray;
-			for (int i = 0; i < fields.Length; i++)
+			for (int i = 0; fields != null && i < fields.Length; i++)
 			{
 				PdfCosDictionary dict;
 				dict = fields[i] as PdfCosDictionary;
@@ -849,7 +849,7 @@ namespace Mivoza.Pdf.Forms
 				if (Char.IsDigit(fieldName[0]))
 				{
 					writer.WriteStartElement("field");
-					writer.WriteAttributeString("xfdf:original", fieldName);
+					writer.WriteAttributeString("xfdf", "original", "http://ns.adobe.com/xfdf/", fieldName);
 				}
 				else
 				{
