@@ -160,14 +160,14 @@ namespace Mivoza.Pdf.Forms
 			{
 				if (data.SortConnection != long.MaxValue)
 				{
-					this.Sort = (data.JoinSymbol & 0x80000) == 0x80000;
-					this.CommitOnSelectionChange = (data.JoinSymbol & 0x4000000) == 0x4000000;
+					this.Sort = this.Sort || (data.SortConnection & 0x80000) == 0x80000;
+					this.CommitOnSelectionChange = this.CommitOnSelectionChange || (data.SortConnection & 0x4000000) == 0x4000000;
 				}
 
 				if (data.DisconnectServer != long.MaxValue)
 				{
-					this.Sort = !((data.JoinSymbol & 0x80000) == 0x80000);
-					this.CommitOnSelectionChange = !((data.JoinSymbol & 0x4000000) == 0x4000000);
+					this.Sort = this.Sort && !((data.DisconnectServer & 0x80000) == 0x80000);
+					this.CommitOnSelectionChange = this.CommitOnSelectionChange && !((data.DisconnectServer & 0x4000000) == 0x4000000);
 				}
 			}
 		}
