@@ -5,6 +5,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Mivoza.Pdf;
+using Mivoza.Pdf.Actions;
 using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Destinations;
@@ -200,6 +201,33 @@ namespace Mivoza.Pdf.Tests
             var note = Assert.IsType<PdfTextAnnotation>(Assert.Single(loaded.Pages[1].Annotations));
             Assert.Equal("Check this", note.Contents);
             Assert.Equal("Second page", Assert.Single(loaded.Outline).Title);
+        }
+
+        [Fact]
+        public void FieldWhoseNameStartsWithADigitIsExportedAsXmlAndReadBack()
+        {
+            var doc = new PdfFixedDocument();
+            var field = new PdfTextBoxField("1st");
+            field.Widgets.Add(new PdfTextBoxWidget { VisualRectangle = new PdfVisualRectangle(50, 50, 200, 20) });
+            doc.Pages.Add().Fields.Add(field);
+            field.Text = "Ada";
+
+            var xml = new MemoryStream();
+            doc.Form.ExportData(xml, PdfFormDataFormat.XML, "form.pdf");
+            Assert.Contains("xfdf:original=\"1st\"", Encoding.UTF8.GetString(xml.ToArray()));
+            field.Text = "";
+            xml.Position = 0;
+            doc.Form.ImportData(xml, PdfFormDataFormat.XML);
+            Assert.Equal("Ada", field.Text);
+        }
+
+        [Fact]
+        public void JavaScriptActionReadsBackAShortScriptSetAfterALongOne()
+        {
+            var action = new PdfJavaScriptAction();
+            action.Script = "app.alert('" + new string('x', 80) + "');";
+            action.Script = "app.beep(0);";
+            Assert.Equal("app.beep(0);", action.Script);
         }
 
         [Fact]
