@@ -55,6 +55,11 @@ namespace Client.Core.ServiceAccessLayer
                 if (url.Substring(0, 1).Equals("="))
                 {
                     url = await Executor.Exec(url, form.Calculator.CreateContext(new MobileFunctionDialect(form.Template), null));
+                    if (!ValidateUrl(url, true))
+                    {
+                        EncapsulatedSingleton<Alert>.SingletonInstance.Show(JargonManager.ERROR_DEEPLINK_TITLE, JargonManager.ERROR_DEEPLINK, JargonManager.BUTTON_OK);
+                        return;
+                    }
                 }
                 url = Uri.EscapeUriString(url);
                 await Services.Get<NavigationManager>().LaunchDeepLink(url);
