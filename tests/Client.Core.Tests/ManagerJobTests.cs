@@ -87,6 +87,20 @@ namespace Client.Core.Tests.ManagerJobs
         }
 
         [Fact]
+        public async Task AFormWhosePageHasNoFieldsOpens()
+        {
+            await app.SignIn("alice@example.test", "alice-pass");
+            var form = await Services.Get<FormManager>().GetNewForm(TemplateId);
+            // A page with nothing on it (a cover page) comes without field positions.
+            ((PageViewModel)form.Template.Pages[0]).FieldPositions = null;
+
+            var formView = new Client.Core.BusinessLayer.FormLayer.ViewModels.FormView(form, FormManager.FormViewType.FormView);
+            await formView.Initialize();
+
+            Assert.Empty(formView.DocumentView.Pages.Single().Fields);
+        }
+
+        [Fact]
         public async Task TemplateListHasFoldersAndRecentTemplates()
         {
             await app.SignIn("alice@example.test", "alice-pass");
