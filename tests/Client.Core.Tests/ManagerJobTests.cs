@@ -182,6 +182,19 @@ namespace Client.Core.Tests.ManagerJobs
         }
 
         [Fact]
+        public async Task AutoNumberKeepsThePaddingTheFormulaAsksFor()
+        {
+            await app.SignIn("alice@example.test", "alice-pass");
+            var form = await Services.Get<FormManager>().GetNewForm(TemplateId);
+            var context = form.Calculator.CreateContext(new MobileFunctionDialect(form.Template));
+
+            // Report number's numbers start at 100; the server pads the next one to 6 digits.
+            var number = await DrabeRia.Calculator.Executor.Exec("=AUTONUMBER(\"66666666-0000-0000-0000-000000000003\", 6)", context);
+
+            Assert.Equal("000100", number);
+        }
+
+        [Fact]
         public async Task TourUsesTheConfiguredDemoTemplate()
         {
             await app.SignIn("alice@example.test", "alice-pass");
