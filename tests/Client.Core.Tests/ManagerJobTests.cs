@@ -208,6 +208,38 @@ namespace Client.Core.Tests.ManagerJobs
         }
 
         [Fact]
+        public async Task WebViewActionFillsTheMappedFieldWithTheReturnedValue()
+        {
+            await app.SignIn("alice@example.test", "alice-pass");
+            var form = await Services.Get<FormManager>().GetNewForm(TemplateId);
+            EncapsulatedRegistry<WebView>.RegisterCreateInstanceType(typeof(ReturningWebView));
+            var action = new WebViewFormActionViewModel(form, new DrabeRia.Common.Contracts.Shared.Types.ActionDef
+            {
+                Id = Guid.NewGuid(),
+                Name = "Pick inspector",
+                Url = "https://lookup.example/inspectors",
+                Mapping = new() { new() { TemplateProperty = "Inspector", WebViewProperty = "name" } }
+            });
+
+            await action.Execute(new ActionContext());
+
+            await ClientApp.WaitUntil(() => form.ValuesMap["Inspector"].Value == "Smith & Sons", 5000);
+        }
+
+        /// <summary>
+        /// A web page that at once goes to the return address with name "Smith & Sons".
+        /// </summary>
+        public class ReturningWebView : WebView
+        {
+            public override void Show(string url, ActionContext context, Func<Uri, bool> urlInterceptor, Action willCancel, Action didClose) =>
+                urlInterceptor(new Uri("https://postback.formservice.example/webviewreturn?name=Smith%20%26%20Sons"));
+
+            public override void Hide() { }
+
+            public override void Dispose() { }
+        }
+
+        [Fact]
         public async Task AttachmentGoesToStorageAndComesBackToTheDevice()
         {
             await app.SignIn("alice@example.test", "alice-pass");
