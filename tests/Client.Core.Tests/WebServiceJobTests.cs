@@ -148,6 +148,21 @@ namespace Client.Core.Tests.WebServiceJobs
             Assert.Equal(WSResult.Unauthorized, (await Services.Get<WebService>().GetTags()).ReturnStatus);
             await ClientApp.WaitUntil(() => Services.Get<SyncManager>().IsBackgroundSyncStopped);
         }
+
+        [Fact]
+        public async Task TwoCallsWithAnExpiredTokenBothGetTheRefreshedOne()
+        {
+            await app.SignIn("alice@example.test", "alice-pass");
+            var stored = await app.CredentialStore.GetCredentials();
+            var expired = new OAuthToken(DateTime.UtcNow.AddHours(-2), 3600, "Bearer", stored.AuthToken.AccessToken, stored.AuthToken.RefreshToken);
+            await app.CredentialStore.SetCredentials(Credential.CreateCredential(stored.Username, expired));
+
+            var both = await Task.WhenAll(app.CredentialStore.RequestValidAuthCredentials(), app.CredentialStore.RequestValidAuthCredentials());
+
+            Assert.All(both, Assert.NotNull);
+            Assert.Equal(both[0].AuthToken.RefreshToken, both[1].AuthToken.RefreshToken);
+            Assert.False(Services.Get<SyncManager>().IsBackgroundSyncStopped);
+        }
     }
 
     [CollectionDefinition(Name)]
