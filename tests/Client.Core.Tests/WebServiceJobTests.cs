@@ -163,6 +163,17 @@ namespace Client.Core.Tests.WebServiceJobs
             Assert.Equal(both[0].AuthToken.RefreshToken, both[1].AuthToken.RefreshToken);
             Assert.False(Services.Get<SyncManager>().IsBackgroundSyncStopped);
         }
+
+        [Fact]
+        public void AnUnreadableStoredConfigurationIsDownloadedAgain()
+        {
+            app.CredentialStore.SetLocalStorageValue("MobileAppConfiguration", "{\"AccountsUrl\":");
+
+            var result = Services.Get<ConfigurationManager>().WaitForConfiguration();
+
+            Assert.Equal(WSResult.Success, result.Result);
+            Assert.Equal(server.BaseUrl, result.Configuration.AccountsUrl.TrimEnd('/'));
+        }
     }
 
     [CollectionDefinition(Name)]
