@@ -32,6 +32,12 @@ namespace DrabeRia.Azure.Storage.Blob.Tests
 
             Assert.Equal("dir/a b.txt", blobPath);
             Assert.Equal("by uri", await client.ReadString(blobPath));
+
+            // A plus in the path is a plus, not an encoded space.
+            await provider.GetBlobClient(container).WriteString("dir/a+b.txt", "plus");
+            client = provider.GetBlobClient(Azurite.HostStyleUri(container, "dir/a+b.txt"), out blobPath);
+            Assert.Equal("dir/a+b.txt", blobPath);
+            Assert.Equal("plus", await client.ReadString(blobPath));
         }
 
         [Fact]
