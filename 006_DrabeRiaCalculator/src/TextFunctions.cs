@@ -444,7 +444,7 @@ namespace DrabeRia.Calculator
                                     // followed by a seconds token "s"/"S"; otherwise it is the
                                     // month. The next match is checked with an index guard so the
                                     // last token never reads past the collection.
-                                    if (minuteFormt || ((dpI < c.Count - 1) && c[dpI + 1].Value.Equals("s", StringComparison.CurrentCultureIgnoreCase)))
+                                    if (minuteFormt || ((dpI < c.Count - 1) && c[dpI + 1].Value.StartsWith("s", StringComparison.CurrentCultureIgnoreCase)))
                                     {
                                         ret += Math.Abs(dT.Minute) < 10 ? "0" + dT.Minute : dT.Minute.ToString();
                                     }
@@ -457,7 +457,7 @@ namespace DrabeRia.Calculator
                             case "m":
                                 {
                                     // Same minute-versus-month rule as "mm", without zero padding.
-                                    if (minuteFormt || ((dpI < c.Count - 1) && c[dpI + 1].Value.Equals("s", StringComparison.CurrentCultureIgnoreCase)))
+                                    if (minuteFormt || ((dpI < c.Count - 1) && c[dpI + 1].Value.StartsWith("s", StringComparison.CurrentCultureIgnoreCase)))
                                     {
                                         ret += dT.Minute.ToString();
                                     }
