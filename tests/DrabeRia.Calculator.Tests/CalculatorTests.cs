@@ -39,6 +39,40 @@ namespace DrabeRia.Calculator.Tests
         }
 
         [Fact]
+        public async Task Equal_operators_group_from_the_left_past_a_higher_one()
+        {
+            var context = new CalculatorContext();
+
+            Assert.Equal("5", await engine.ExecuteFormula(context, "=8-2*2+1"));
+        }
+
+        [Fact]
+        public async Task Number_literals_keep_their_point_under_a_comma_decimal_locale()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                var context = new CalculatorContext();
+                context.SetCalculatorCulture("de-DE");
+
+                Assert.Equal("3", await engine.ExecuteFormula(context, "=1.5*2"));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public async Task Minutes_before_seconds_are_read_as_minutes()
+        {
+            var context = new CalculatorContext();
+
+            Assert.Equal("330", await engine.ExecuteFormula(context, "=ROUND(DATEVALUE(\"5:30\", \"m:ss\")*86400, 0)"));
+            Assert.Equal("05:30", await engine.ExecuteFormula(context, "=TEXT(330/86400, \"mm:ss\")"));
+        }
+
+        [Fact]
         public async Task Text_functions_concatenate_and_unescape_quotes()
         {
             var context = new CalculatorContext();
