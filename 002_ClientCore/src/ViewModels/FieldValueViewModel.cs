@@ -168,7 +168,7 @@ namespace Client.Core.ViewModels
                             GPSValue gp = JsonConvert.DeserializeAnonymousType(this.Value, new GPSValue());
                             // Returns null when either coordinate is missing, for example when the
                             // value only carries an error.
-                            if (gp.Latitude.HasValue && gp.Longitude.HasValue)
+                            if (gp != null && gp.Latitude.HasValue && gp.Longitude.HasValue)
                             {
                                 return gp.Latitude.ToString() + ", " + gp.Longitude.ToString();
                             }
