@@ -27,5 +27,20 @@ namespace Mobile.Core.Tests
             Assert.Equal(templateId, form.TemplateId);
             Assert.Equal(timeStamp.ToDbDate(), form.LastUpdatedDate);
         }
+
+        [Fact]
+        public void ASettingInTwoChangesTakesTheLaterValue()
+        {
+            var changes = new[]
+            {
+                new ResourceChangeDto { ResourceId = Guid.NewGuid().ToString(), ResourceType = "AccountSettings", Data = new { SyncTimer = 60, Theme = "light" } },
+                new ResourceChangeDto { ResourceId = Guid.NewGuid().ToString(), ResourceType = "AccountSettings", Data = new { SyncTimer = 120 } }
+            };
+
+            var settings = changes.ToAccountSettings(null);
+
+            Assert.Equal(120L, settings["SyncTimer"]);
+            Assert.Equal("light", settings["Theme"]);
+        }
     }
 }
