@@ -162,6 +162,7 @@ namespace MiroLor.UI.Adapters
 
         void ItemView_Click(object sender, EventArgs e, int position)
         {
+            if (position == RecyclerView.NoPosition) return;
             //Need to use the grouped list otherwise headers get counted in the index.
             var form = groupedForms[position].Item2;
 
@@ -178,6 +179,7 @@ namespace MiroLor.UI.Adapters
         /// </summary>
         void ActionsClick(object sender, EventArgs e, int position)
         {
+            if (position == RecyclerView.NoPosition) return;
             //Ask the correct parent for the form list to perform the actions. 
             if (component == Component.RecentForms)
                 ((parent as RecentItemsActivity)).FormActionsClick(groupedForms[position].Item2);
