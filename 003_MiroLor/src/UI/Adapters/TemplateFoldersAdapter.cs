@@ -40,6 +40,7 @@ namespace MiroLor.UI.Adapters
 		/// </summary>
 		void ItemView_Click(object sender, System.EventArgs e, int position)
 		{
+			if (position == RecyclerView.NoPosition) return;
 			var folder = folders[position];
 			(parent as SelectTemplateActivity).SelectFolder(folder);
 		}
