@@ -60,6 +60,7 @@ namespace MiroLor.UI.Adapters
 		/// </summary>
 		void ActionsClick(object sender, EventArgs e, int position)
 		{
+			if (position == RecyclerView.NoPosition) return;
 			var tagItem = tagsList[position];
 			var activity = parent as FormTagsActivity;
 
