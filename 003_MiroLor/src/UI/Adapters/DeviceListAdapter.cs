@@ -41,6 +41,7 @@ namespace MiroLor.UI.Adapters
 
         void Disconnect_Click(object sender, EventArgs e, int position)
         {
+            if (position == RecyclerView.NoPosition) return;
             // Only the device is disconnected; the list is not changed or refreshed here.
             PlatformDeviceRegistration.DisconnectDevice(devices[position]); 
         }
