@@ -81,6 +81,7 @@ namespace MiroLor
             {
                 Logger.LogException(ex);
                 StopLocationUpdates();
+                tcs?.TrySetResult(null);
             }
 
             if (tcs == null)
