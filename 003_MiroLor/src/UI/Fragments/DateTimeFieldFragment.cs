@@ -128,16 +128,16 @@ namespace MiroLor.UI.Fragments
         public DateTimeOffset GetDateTimeOffset()
         {
             // Month is zero-based on Android (0 = January, hence +1); the result uses the device's
-            // current offset, not the original value's offset.
-            return new DateTimeOffset(
+            // offset in force on the chosen date, not the original value's offset.
+            return new DateTimeOffset(new DateTime(
                 _datePicker.Year,
                 _datePicker.Month + 1,
                 _datePicker.DayOfMonth,
                 _timePicker.CurrentHour.IntValue(),
                 _timePicker.CurrentMinute.IntValue(),
                 0,
-                DateTimeOffset.Now.Offset
-            );
+                DateTimeKind.Local
+            ));
         }
 
     }
