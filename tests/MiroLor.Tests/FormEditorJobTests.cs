@@ -180,6 +180,36 @@ namespace MiroLor.Tests
             Assert.StartsWith("{\"Latitude\":51.5,\"Longitude\":-0.12,", Value(form, "112"));
         }
 
+        [Fact]
+        public async Task OkInTheGpsMapDialogKeepsTheSavedLocationItShows()
+        {
+            // A form whose GPS field "Where" (drawn as a map) holds a location other than the device's:
+            // the seeded form's value is of the template's first field, so "Where" is put first.
+            device.SeededTemplate = template =>
+            {
+                var fields = template["Fields"].AsArray();
+                var where = fields.Single(x => x["Id"].GetValue<string>().EndsWith("112"));
+                fields.Remove(where);
+                fields.Insert(0, where);
+                template["Pages"][0]["FieldPositions"].AsArray().Single(x => x["f"].GetValue<string>().EndsWith("112"))["dt"] = 0;
+            };
+            device.SeededForm = "Site inspection";
+            device.SeededValue = "{\"Accuracy\":5,\"Latitude\":48.85,\"Longitude\":2.35}";
+            await device.SignInAsync("--AndroidHost:Location", "51.5,-0.12");
+            await device.LoggedAsync("End full sync");
+            device.Send("tap Site inspection");
+            await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity", "CompleteSwitch TextView \"Complete\"");
+            await Task.Delay(TimeSpan.FromSeconds(5));
+            device.Send(Where);
+            await device.ScreenAsync("-- dialog", "gf_ok_button_gpsfield Button \"OK\"");
+            device.Send("tap gf_ok_button_gpsfield");
+            await device.ScreenAsync("== MiroLor.UI.Activities.FormEditorActivity");
+            device.Send("back");
+            // Saved again, the value is written in the app's order of keys.
+            var form = await ServerFormAsync(x => Value(x, "112")?.StartsWith("{\"Latitude\"") == true);
+            Assert.StartsWith("{\"Latitude\":48.85,\"Longitude\":2.35,", Value(form, "112"));
+        }
+
         /// <summary>The new form as the server has it, once it is there and matches (within 30 s).</summary>
         async Task<JsonNode> ServerFormAsync(Func<JsonNode, bool> done)
         {
