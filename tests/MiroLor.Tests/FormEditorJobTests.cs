@@ -210,6 +210,17 @@ namespace MiroLor.Tests
             Assert.StartsWith("{\"Latitude\":48.85,\"Longitude\":2.35,", Value(form, "112"));
         }
 
+        [Fact]
+        public async Task TheListShowsAChoiceGroupWhoseLayoutStillListsARemovedChoice()
+        {
+            // The data layout lists a choice that the field no longer has.
+            device.SeededTemplate = template => template["DataLayouts"][0]["DataLayoutTabs"][0]["Sections"][0]["Positions"].AsArray()
+                .Single(x => x["f"].GetValue<string>().EndsWith("103"))["ids"].AsArray().Add("77777777-0000-0000-0000-000000000199");
+            await OpenNewFormAsync(device);
+            device.Send("tap BottomBtnFormModeView");
+            Assert.DoesNotContain("!! the app stopped", await device.ScreenAsync("- RadioButton \"A\"\n      - RadioButton \"B\"\n      - RadioButton \"C\""));
+        }
+
         /// <summary>The new form as the server has it, once it is there and matches (within 30 s).</summary>
         async Task<JsonNode> ServerFormAsync(Func<JsonNode, bool> done)
         {
