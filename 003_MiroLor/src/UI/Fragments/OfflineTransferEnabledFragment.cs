@@ -249,6 +249,10 @@ namespace MiroLor.UI.Fragments
                 catch (Exception ex)
                 {
                     Logger.LogException(ex);
+                    if (AfterDisableOfflineTransfer != null && AfterDisableOfflineTransfer.TryGetTarget(out var failTarget))
+                    {
+                        failTarget(OfflineTransferManagerStates.DisableFail);
+                    }
                 }
             }
         }
