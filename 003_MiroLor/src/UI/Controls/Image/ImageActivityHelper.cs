@@ -215,7 +215,7 @@ namespace MiroLor.UI.Controls.Image
                 textString = dateTimeString;
                 // EXIF stores dates as "yyyy:MM:dd HH:mm:ss"; the parsed value is shown in the
                 // long full date/time pattern. A date that does not match throws.
-                textString = DateTime.ParseExact(dateTimeString, pattern, CultureInfo.CurrentCulture.DateTimeFormat)
+                textString = DateTime.ParseExact(dateTimeString, pattern, CultureInfo.InvariantCulture)
                     .ToString("F", DateTimeValueExtension.GetDateFormatter());
             }
            
