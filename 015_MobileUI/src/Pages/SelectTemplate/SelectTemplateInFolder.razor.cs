@@ -226,7 +226,8 @@ namespace Mobile.UI.Pages.SelectTemplate
 			// on RefreshDataAsync, so without this call the list would keep showing stale rows.
 			Threads.InvokeToUIThread( async () => {
 				folderItems.Sort( new TemplateListComparer() );
-				await virtualizeComponent.RefreshDataAsync();
+				if ( virtualizeComponent != null )
+					await virtualizeComponent.RefreshDataAsync();
 				StateHasChanged();
 			});
 		}
