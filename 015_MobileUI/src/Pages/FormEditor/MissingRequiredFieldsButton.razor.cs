@@ -136,5 +136,8 @@ public partial class MissingRequiredFieldsButton : IAsyncDisposable
 
         // Tells the script the popover is closed even if it was open when the component went away.
         await _instance.InvokeVoidAsync("onClose");
+        await _instance.DisposeAsync();
+        await _module.DisposeAsync();
+        dotNetReference?.Dispose();
     }
 }
