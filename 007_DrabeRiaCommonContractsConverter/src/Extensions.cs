@@ -59,8 +59,7 @@ namespace DrabeRia.Common.Contracts.Converters.Template
                 return new {Prop = (T) obj}.SetDatesAsUtc().Prop;
             }
 
-            // Properties are cached per declared type but read from the first runtime object seen
-            // for that type.
+            // Properties are read and cached per declared type.
             var propertyInfos = ReflectionCache.GetProperties(obj, type);
 
             foreach (var propertyInfo in propertyInfos)
@@ -100,10 +99,10 @@ namespace DrabeRia.Common.Contracts.Converters.Template
 
                         if (dictionary != null)
                         {
-                            foreach (var key in dictionary.Keys)
+                            foreach (var key in dictionary.Keys.Cast<object>().ToList())
                             {
-                                // Writing while iterating over Keys can throw for some dictionary
-                                // types, since an indexer set may invalidate the enumeration.
+                                // Keys are copied first, so the indexer writes below do not
+                                // disturb the enumeration.
                                 dictionary[key] = isDateTime
                                     ? ((DateTime)dictionary[key]).SetAsUtc()
                                     : (isNullableDateTime

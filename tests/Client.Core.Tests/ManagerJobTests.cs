@@ -87,6 +87,20 @@ namespace Client.Core.Tests.ManagerJobs
         }
 
         [Fact]
+        public async Task AFormWhosePageHasNoFieldsOpens()
+        {
+            await app.SignIn("alice@example.test", "alice-pass");
+            var form = await Services.Get<FormManager>().GetNewForm(TemplateId);
+            // A page with nothing on it (a cover page) comes without field positions.
+            ((PageViewModel)form.Template.Pages[0]).FieldPositions = null;
+
+            var formView = new Client.Core.BusinessLayer.FormLayer.ViewModels.FormView(form, FormManager.FormViewType.FormView);
+            await formView.Initialize();
+
+            Assert.Empty(formView.DocumentView.Pages.Single().Fields);
+        }
+
+        [Fact]
         public async Task TemplateListHasFoldersAndRecentTemplates()
         {
             await app.SignIn("alice@example.test", "alice-pass");
@@ -168,6 +182,19 @@ namespace Client.Core.Tests.ManagerJobs
         }
 
         [Fact]
+        public async Task AutoNumberKeepsThePaddingTheFormulaAsksFor()
+        {
+            await app.SignIn("alice@example.test", "alice-pass");
+            var form = await Services.Get<FormManager>().GetNewForm(TemplateId);
+            var context = form.Calculator.CreateContext(new MobileFunctionDialect(form.Template));
+
+            // Report number's numbers start at 100; the server pads the next one to 6 digits.
+            var number = await DrabeRia.Calculator.Executor.Exec("=AUTONUMBER(\"66666666-0000-0000-0000-000000000003\", 6)", context);
+
+            Assert.Equal("000100", number);
+        }
+
+        [Fact]
         public async Task TourUsesTheConfiguredDemoTemplate()
         {
             await app.SignIn("alice@example.test", "alice-pass");
@@ -178,6 +205,38 @@ namespace Client.Core.Tests.ManagerJobs
             Assert.True(onboardingManager.HasVideoUrl());
             var welcome = Assert.IsType<WelcomeViewModel>(onboardingManager.GetViewModelForStep(OnboardingSteps.Welcome));
             Assert.Equal(JargonManager.ONBOARDING_FILLFORM_BUTTONTEXT, welcome.PrimaryActionText);
+        }
+
+        [Fact]
+        public async Task WebViewActionFillsTheMappedFieldWithTheReturnedValue()
+        {
+            await app.SignIn("alice@example.test", "alice-pass");
+            var form = await Services.Get<FormManager>().GetNewForm(TemplateId);
+            EncapsulatedRegistry<WebView>.RegisterCreateInstanceType(typeof(ReturningWebView));
+            var action = new WebViewFormActionViewModel(form, new DrabeRia.Common.Contracts.Shared.Types.ActionDef
+            {
+                Id = Guid.NewGuid(),
+                Name = "Pick inspector",
+                Url = "https://lookup.example/inspectors",
+                Mapping = new() { new() { TemplateProperty = "Inspector", WebViewProperty = "name" } }
+            });
+
+            await action.Execute(new ActionContext());
+
+            await ClientApp.WaitUntil(() => form.ValuesMap["Inspector"].Value == "Smith & Sons", 5000);
+        }
+
+        /// <summary>
+        /// A web page that at once goes to the return address with name "Smith & Sons".
+        /// </summary>
+        public class ReturningWebView : WebView
+        {
+            public override void Show(string url, ActionContext context, Func<Uri, bool> urlInterceptor, Action willCancel, Action didClose) =>
+                urlInterceptor(new Uri("https://postback.formservice.example/webviewreturn?name=Smith%20%26%20Sons"));
+
+            public override void Hide() { }
+
+            public override void Dispose() { }
         }
 
         [Fact]
