@@ -1,7 +1,8 @@
 namespace Mivoza.Pdf.Graphics
 {
     /// <summary>
-    /// Color space families.
+    /// Color space families. The renderer names the device and ICC families DeviceRgb, DeviceGray, DeviceCmyk and Icc; they are
+    /// the same values as Rgb, Gray, Cmyk and IccBased, which the color spaces report.
     /// </summary>
     public enum PdfColorSpaceType
     {
@@ -9,12 +10,12 @@ namespace Mivoza.Pdf.Graphics
         CalGray = 1,
         CalRgb = 2,
         Cmyk = 3,
-        DeviceCmyk = 4,
-        DeviceGray = 5,
+        DeviceCmyk = Cmyk,
+        DeviceGray = Gray,
         DeviceN = 6,
-        DeviceRgb = 7,
+        DeviceRgb = Rgb,
         Gray = 8,
-        Icc = 9,
+        Icc = IccBased,
         IccBased = 10,
         Indexed = 11,
         Lab = 12,
