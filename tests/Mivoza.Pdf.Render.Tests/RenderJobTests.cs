@@ -35,6 +35,27 @@ namespace Mivoza.Pdf.Render.Tests
         }
 
         [Fact]
+        public void ImageIsDrawnWithItsPixels()
+        {
+            // An 8 × 8 RGB PNG: red top left and bottom right quarters, blue top right and bottom left.
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(new PdfPngImage(new MemoryStream(System.Convert.FromBase64String(
+                "iVBORw0KGgoAAAANSUhEUgAAAAgAAAAICAIAAABLbSncAAAAGklEQVR4nGP4z8AAR0jM/wxUlEDmoCqimgQA6TA/wXDrFcoAAAAASUVORK5CYII="))), 100, 100, 80, 80);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+            PdfFixedDocument loaded = (PdfFixedDocument)PdfDocument.Load(new MemoryStream(saved.ToArray()));
+
+            MemoryStream image = new MemoryStream();
+            new PdfPageRenderer(loaded.Pages[0]).ConvertPageToImage(72, image, PdfPageImageFormat.Raw);
+            byte[] pixels = image.ToArray();
+            byte[] Pixel(int x, int y) => new[] { pixels[(y * 612 + x) * 4], pixels[(y * 612 + x) * 4 + 1], pixels[(y * 612 + x) * 4 + 2] };
+
+            Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(120, 120));
+            Assert.Equal(new byte[] { 0, 0, 255 }, Pixel(160, 120));
+            Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(160, 160));
+        }
+
+        [Fact]
         public void StandardFontTextIsDrawnWherePopplerDrawsIt()
         {
             // Mivoza.Pdf writes standard fonts without a font program: the renderer draws them with its built-in fonts.

@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             unitSquare.JoinSymbol();
 
             NetworkHelper clippingPath = new NetworkHelper(1.0f);
-            clippingPath.DeployMenuItem(unitSquare.Start, currentMatrix, false);
+            clippingPath.DeployMenuItem(unitSquare.Start, currentMatrix, true);
 
             SolutionHelper currentFOPS = stateStack.Peek();
 
