@@ -123,8 +123,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			if ( x >= 2.0 )
 				return 0.0;
 
-			// At x = 0 this divides 0 by 0 and yields NaN, so callers must not pass a distance of
-			// exactly zero, or must handle the NaN.
+			// At x = 0 the formula would divide 0 by 0, so that distance returns the limit value 1.
+			if ( x == 0.0 )
+				return 1.0;
 			return Math.Sin( Math.PI * x ) * Math.Sin( Math.PI * x / 2.0 ) / (Math.PI * x) / (Math.PI * x / 2.0);
 		}
 
@@ -132,6 +133,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		private static double Lanczos3Filter( double x ) {
 			if ( x >= 3.0 )
 				return 0.0;
+
+			if ( x == 0.0 )
+				return 1.0;
 
 			return Math.Sin( Math.PI * x ) * Math.Sin( Math.PI * x / 3.0 ) / (Math.PI * x) / (Math.PI * x / 3.0);
 		}
