@@ -42,7 +42,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 case 1:
                     {
-                        input = new byte[(count + 7) / 8];
+                        int bit_offset = x0 % 8;
+                        input = new byte[(bit_offset + count + 7) / 8];
                         rows_bytes = (image.Width + 7) / 8;
 
                         image.ImageStream.Position = y0 * rows_bytes + x0 / 8;
@@ -50,7 +51,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         for (int i = 0; i < count; ++i)
                         {
-                            row_buffer[dst] = (byte)(255 * ((input[i / 8] >> (7 - i % 8)) &
+                            int bit = i + bit_offset;
+                            row_buffer[dst] = (byte)(255 * ((input[bit / 8] >> (7 - bit % 8)) &
                                 0x01));
                             row_buffer[dst + 1] = 255;
                             dst += 2;
