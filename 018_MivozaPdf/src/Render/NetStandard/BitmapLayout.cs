@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private void AddCurrentCell()
 		{
 			// Empty cells are not linked, but their pool slot is still used.
-			if(this.currentCell.variableLength != 0 || this.currentCell.variableCache != 0)
+			if((this.currentCell.variableLength != 0 || this.currentCell.variableCache != 0) && this.lastCell != this.currentCell)
 			{
 				this.lastCell.parentColor = this.currentCell;
 				this.lastCell = this.currentCell;
@@ -697,6 +697,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if(this.sortedRows[xgss.valuesPosition - this.categoryDisposed] == null)
 				{
 					//YGSS -> Method now of inserting into list since XGss are not necessarily ordered!
+					xgss.userDataID = null;
 					this.sortedRows[xgss.valuesPosition - this.categoryDisposed] = xgss;
 				}
 				else
