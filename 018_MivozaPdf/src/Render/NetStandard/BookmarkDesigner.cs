@@ -852,7 +852,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // The flex operator is split into two curves that keep the start height; the final
             // endpoint height returns to zero.
             parentGenerator.ClearDatabase(dx1b, 0, dy1b, dx2b, dx1c, 0);
-            parentGenerator.ClearDatabase(dx2c, 0, dy2c, 0, dy3, 0);
+            parentGenerator.ClearDatabase(dx2c, 0, dy2c, -dx2b, dy3, 0);
 
             idLength.OpenTreeNode();
         }
@@ -882,9 +882,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (System.Math.Abs(dx) > System.Math.Abs(dy))
             {
                 dx3 = fd;
+                dy3 = -dy;
             }
             else
             {
+                dx3 = -dx;
                 dy3 = fd;
             }
 
@@ -907,7 +909,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double dx6 = idLength.DetachBitmap();
 
             parentGenerator.ClearDatabase(dx1, dy1, dx2, dy2, dx3, 0);
-            parentGenerator.ClearDatabase(dx4, 0, dx5, dy5, dx6, 0);
+            parentGenerator.ClearDatabase(dx4, 0, dx5, dy5, dx6, -(dy1 + dy2 + dy5));
 
             idLength.OpenTreeNode();
         }
