@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override PdfRenderingSurface SearchOutline()
 		{
 			// The new surface shares this bitmap array rather than copying it.
-			return new BuilderLoader(0, 0) { bitmap = this.bitmap };
+			return new BuilderLoader(this.parentColor, this.nodePosition) { bitmap = this.bitmap, Bounds = this.Bounds };
 		}
 
 		/// <summary>
@@ -161,9 +161,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <param name="outputStream">The output stream.</param>
 		internal override void AllocateAspect(Stream outputStream)
 		{
-			// Writes width * height bytes, which is the first half of the two-byte-per-pixel
+			// Writes width * height * 2 bytes, which is the whole two-byte-per-pixel
 			// buffer.
-			outputStream.Write(this.bitmap, 0, (this.parentColor * this.nodePosition));
+			outputStream.Write(this.bitmap, 0, (this.parentColor * this.nodePosition * 2));
 		}
 
 		/// <summary>
