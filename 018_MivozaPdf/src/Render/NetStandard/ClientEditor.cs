@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
 	/// Compositor for the overlay blend mode over the same buffer kinds. Whether the multiply or
-	/// the screen branch applies is decided per channel from the unpremultiplied destination colour
+	/// the screen branch applies is decided per channel from the premultiplied destination colour
 	/// against the destination alpha.
 	/// </summary>
 	internal class ClientEditor : XmlFileAttribute
@@ -49,9 +49,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 						// otherwise. Screen, premultiplied, expands to sA*dA - 2(dA-d)(sA-s) plus
 						// the uncovered terms. Signed int arithmetic keeps the subtraction from
 						// wrapping before the shift.
-						c1Out = (byte)((2 * c1Out < aOut ? 2 * p1In * p1Out + p1In * invAOut + p1Out * invAIn : p1In * (255 + aOut) + p1Out * (255 + aIn) - 2 * p1Out * p1In - aOut * aIn + 0xff) >> 8);
-						c2Out = (byte)((2 * c2Out < aOut ? 2 * p2In * p2Out + p2In * invAOut + p2Out * invAIn : p2In * (255 + aOut) + p2Out * (255 + aIn) - 2 * p2Out * p2In - aOut * aIn + 0xff) >> 8);
-						c3Out = (byte)((2 * c3Out < aOut ? 2 * p3In * p3Out + p3In * invAOut + p3Out * invAIn : p3In * (255 + aOut) + p3Out * (255 + aIn) - 2 * p3Out * p3In - aOut * aIn + 0xff) >> 8);
+						c1Out = (byte)((2 * p1Out < aOut ? 2 * p1In * p1Out + p1In * invAOut + p1Out * invAIn : p1In * (255 + aOut) + p1Out * (255 + aIn) - 2 * p1Out * p1In - aOut * aIn + 0xff) >> 8);
+						c2Out = (byte)((2 * p2Out < aOut ? 2 * p2In * p2Out + p2In * invAOut + p2Out * invAIn : p2In * (255 + aOut) + p2Out * (255 + aIn) - 2 * p2Out * p2In - aOut * aIn + 0xff) >> 8);
+						c3Out = (byte)((2 * p3Out < aOut ? 2 * p3In * p3Out + p3In * invAOut + p3Out * invAIn : p3In * (255 + aOut) + p3Out * (255 + aIn) - 2 * p3Out * p3In - aOut * aIn + 0xff) >> 8);
 						// Alpha is combined only after all three channels are done, because each
 						// channel test above reads the old aOut.
 						aOut = (byte)(aIn + aOut - ((aIn * aOut + 0xff) >> 8));
@@ -94,9 +94,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 						byte p3Out = (byte)((c3Out * aOut + 0xff) >> 8);
 						byte invAOut = (byte)(255 - aOut);
 						byte invAIn = (byte)(255 - aIn);
-						c1Out = (byte)((2 * c1Out < aOut ? 2 * p1In * p1Out + p1In * invAOut + p1Out * invAIn : p1In * (255 + aOut) + p1Out * (255 + aIn) - 2 * p1Out * p1In - aOut * aIn + 0xff) >> 8);
-						c2Out = (byte)((2 * c2Out < aOut ? 2 * p2In * p2Out + p2In * invAOut + p2Out * invAIn : p2In * (255 + aOut) + p2Out * (255 + aIn) - 2 * p2Out * p2In - aOut * aIn + 0xff) >> 8);
-						c3Out = (byte)((2 * c3Out < aOut ? 2 * p3In * p3Out + p3In * invAOut + p3Out * invAIn : p3In * (255 + aOut) + p3Out * (255 + aIn) - 2 * p3Out * p3In - aOut * aIn + 0xff) >> 8);
+						c1Out = (byte)((2 * p1Out < aOut ? 2 * p1In * p1Out + p1In * invAOut + p1Out * invAIn : p1In * (255 + aOut) + p1Out * (255 + aIn) - 2 * p1Out * p1In - aOut * aIn + 0xff) >> 8);
+						c2Out = (byte)((2 * p2Out < aOut ? 2 * p2In * p2Out + p2In * invAOut + p2Out * invAIn : p2In * (255 + aOut) + p2Out * (255 + aIn) - 2 * p2Out * p2In - aOut * aIn + 0xff) >> 8);
+						c3Out = (byte)((2 * p3Out < aOut ? 2 * p3In * p3Out + p3In * invAOut + p3Out * invAIn : p3In * (255 + aOut) + p3Out * (255 + aIn) - 2 * p3Out * p3In - aOut * aIn + 0xff) >> 8);
 						aOut = (byte)(aIn + aOut - ((aIn * aOut + 0xff) >> 8));
 						destination[destinationOffset + i] = (aOut << 24) + (c1Out << 16) + (c2Out << 8) + c3Out;
 					}
@@ -137,9 +137,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 						byte p3Out = (byte)((c3Out * aOut + 0xff) >> 8);
 						byte invAOut = (byte)(255 - aOut);
 						byte invAIn = (byte)(255 - aIn);
-						c1Out = (byte)((2 * c1Out < aOut ? 2 * p1In * p1Out + p1In * invAOut + p1Out * invAIn : p1In * (255 + aOut) + p1Out * (255 + aIn) - 2 * p1Out * p1In - aOut * aIn + 0xff) >> 8);
-						c2Out = (byte)((2 * c2Out < aOut ? 2 * p2In * p2Out + p2In * invAOut + p2Out * invAIn : p2In * (255 + aOut) + p2Out * (255 + aIn) - 2 * p2Out * p2In - aOut * aIn + 0xff) >> 8);
-						c3Out = (byte)((2 * c3Out < aOut ? 2 * p3In * p3Out + p3In * invAOut + p3Out * invAIn : p3In * (255 + aOut) + p3Out * (255 + aIn) - 2 * p3Out * p3In - aOut * aIn + 0xff) >> 8);
+						c1Out = (byte)((2 * p1Out < aOut ? 2 * p1In * p1Out + p1In * invAOut + p1Out * invAIn : p1In * (255 + aOut) + p1Out * (255 + aIn) - 2 * p1Out * p1In - aOut * aIn + 0xff) >> 8);
+						c2Out = (byte)((2 * p2Out < aOut ? 2 * p2In * p2Out + p2In * invAOut + p2Out * invAIn : p2In * (255 + aOut) + p2Out * (255 + aIn) - 2 * p2Out * p2In - aOut * aIn + 0xff) >> 8);
+						c3Out = (byte)((2 * p3Out < aOut ? 2 * p3In * p3Out + p3In * invAOut + p3Out * invAIn : p3In * (255 + aOut) + p3Out * (255 + aIn) - 2 * p3Out * p3In - aOut * aIn + 0xff) >> 8);
 						aOut = (byte)(aIn + aOut - ((aIn * aOut + 0xff) >> 8));
 						destination[destinationOffset + (ii << 2)] = c1Out;
 						destination[destinationOffset + (ii << 2) + 1] = c2Out;
@@ -183,9 +183,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 						byte p3Out = (byte)((c3Out * aOut + 0xff) >> 8);
 						byte invAOut = (byte)(255 - aOut);
 						byte invAIn = (byte)(255 - aIn);
-						c1Out = (byte)((2 * c1Out < aOut ? 2 * p1In * p1Out + p1In * invAOut + p1Out * invAIn : p1In * (255 + aOut) + p1Out * (255 + aIn) - 2 * p1Out * p1In - aOut * aIn + 0xff) >> 8);
-						c2Out = (byte)((2 * c2Out < aOut ? 2 * p2In * p2Out + p2In * invAOut + p2Out * invAIn : p2In * (255 + aOut) + p2Out * (255 + aIn) - 2 * p2Out * p2In - aOut * aIn + 0xff) >> 8);
-						c3Out = (byte)((2 * c3Out < aOut ? 2 * p3In * p3Out + p3In * invAOut + p3Out * invAIn : p3In * (255 + aOut) + p3Out * (255 + aIn) - 2 * p3Out * p3In - aOut * aIn + 0xff) >> 8);
+						c1Out = (byte)((2 * p1Out < aOut ? 2 * p1In * p1Out + p1In * invAOut + p1Out * invAIn : p1In * (255 + aOut) + p1Out * (255 + aIn) - 2 * p1Out * p1In - aOut * aIn + 0xff) >> 8);
+						c2Out = (byte)((2 * p2Out < aOut ? 2 * p2In * p2Out + p2In * invAOut + p2Out * invAIn : p2In * (255 + aOut) + p2Out * (255 + aIn) - 2 * p2Out * p2In - aOut * aIn + 0xff) >> 8);
+						c3Out = (byte)((2 * p3Out < aOut ? 2 * p3In * p3Out + p3In * invAOut + p3Out * invAIn : p3In * (255 + aOut) + p3Out * (255 + aIn) - 2 * p3Out * p3In - aOut * aIn + 0xff) >> 8);
 						aOut = (byte)(aIn + aOut - ((aIn * aOut + 0xff) >> 8));
 						destination[destinationOffset + (ii << 2)] = c1Out;
 						destination[destinationOffset + (ii << 2) + 1] = c2Out;
