@@ -61,18 +61,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			catch
 			{
+				dataDefinitionGlyph = new GlyphDefinition();
 			}
 			return dataDefinitionGlyph;
 		}
 
 		private void UnregisterStream(int idLength, GlyphDefinition parentGenerator, PdfMatrix previousKeywords)
 		{
-			if (idLength < 0 || idLength >= this.parentGenerator.OpenIcon.Length)
+			if (idLength < 0 || idLength >= this.parentGenerator.OpenIcon.Length - 1 || this.parentGenerator.OpenIcon[idLength + 1] - this.parentGenerator.OpenIcon[idLength] <= 10)
 			{
 				return;
 			}
 			this.parentGenerator.BatchBuildResource.Seek((long)this.parentGenerator.OpenIcon[idLength], SeekOrigin.Begin);
 			short contourCount = PdfNumberReader.ReadShort(this.parentGenerator.BatchBuildResource, this.idLength);
+			if (contourCount <= 0)
+			{
+				return;
+			}
 			// These four shorts are the bounding box; they are read only to move past them.
 			short block = PdfNumberReader.ReadShort(this.parentGenerator.BatchBuildResource, this.idLength);
 			short yMin = PdfNumberReader.ReadShort(this.parentGenerator.BatchBuildResource, this.idLength);
@@ -258,16 +263,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 			while ((flags & 32) != 0);
-			// These values are declared outside the loop, so an offset or scale set by one
-			// component carries over to later components that do not set their own.
-			double scaleX = 1.0;
-			double scale01 = 0.0;
-			double scale10 = 0.0;
-			double scaleY = 1.0;
-			double offsetX = 0.0;
-			double offsetY = 0.0;
 			for (int i = 0; i < list.Count; i++)
 			{
+				// These values are declared inside the loop, so an offset or scale set by one
+				// component does not carry over to later components that do not set their own.
+				double scaleX = 1.0;
+				double scale01 = 0.0;
+				double scale10 = 0.0;
+				double scaleY = 1.0;
+				double offsetX = 0.0;
+				double offsetY = 0.0;
 				compositeGlyph = list[i];
 				// Bit 2 marks the arguments as X/Y offsets.
 				if ((compositeGlyph.Flags & 2) == 2)
