@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // 1 bit depth
             if (image.BitsPerComponent == 1)
             {
-                int bytesrow = (count + 7) / 8;
+                int bytesrow = (x0 % 8 + count + 7) / 8;
                 byte[] input = new byte[bytesrow];
                 streamPosition = y0 * bytesPerRow + x0 / 8;
 
@@ -55,14 +55,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 for (int i = 0; i < count; ++i)
                 {
-                    row_buffer[dst + 2 * i] = (byte)((input[i / 8] >> (7 - i % 8)) & 0x01);
+                    row_buffer[dst + 2 * i] = (byte)((input[(i + x0 % 8) / 8] >> (7 - (i + x0) % 8)) & 0x01);
                     row_buffer[dst + 2 * i + 1] = (byte)((row_buffer[dst + 2 * i] >= chromaKey[0] && row_buffer[dst + 2 * i] <= chromaKey[1]) ? 0 : 255);
                 }
             }
             // 2 bits depth
             else if (image.BitsPerComponent == 2)
             {
-                int bytesrow = (count + 3) / 4;
+                int bytesrow = (x0 % 4 + count + 3) / 4;
                 byte[] input = new byte[bytesrow];
                 streamPosition = y0 * bytesPerRow + x0 / 4;
 
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 for (int i = 0; i < count; ++i)
                 {
-                    row_buffer[dst + 2 * i] = (byte)((((input[i / 4] >> (2 * (3 - ((i + x0) % 4)))) &
+                    row_buffer[dst + 2 * i] = (byte)((((input[(i + x0 % 4) / 4] >> (2 * (3 - ((i + x0) % 4)))) &
                         0x03)));
                     row_buffer[dst + 2 * i + 1] = (byte)((row_buffer[dst + 2 * i] >= chromaKey[0] && row_buffer[dst + 2 * i] <= chromaKey[1]) ? 0 : 255);
                 }
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // 4 bits depth
             else if (image.BitsPerComponent == 4)
             {
-                int bytesrow = (count + 1) / 2;
+                int bytesrow = (x0 % 2 + count + 1) / 2;
                 byte[] input = new byte[bytesrow];
                 streamPosition = y0 * bytesPerRow + x0 / 2;
 
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 for (int i = 0; i < count; ++i)
                 {
-                    row_buffer[dst + 2 * i] = (byte)((((input[i / 2] >> (4 - 4 * (i % 2))) &
+                    row_buffer[dst + 2 * i] = (byte)((((input[(i + x0 % 2) / 2] >> (4 - 4 * ((i + x0) % 2))) &
                         0x0F)));
                     row_buffer[dst + 2 * i + 1] = (byte)((row_buffer[dst + 2 * i] >= chromaKey[0] && row_buffer[dst + 2 * i] <= chromaKey[1]) ? 0 : 255);
                 }
