@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else if (image.BitsPerComponent == 2)
             {
-                int bytesrow = (count + 3) / 4;
+                int bytesrow = (x0 % 4 + count + 3) / 4;
                 byte[] input = new byte[bytesrow];
                 streamPosition = y0 * bytesPerRow + x0 / 4;
 
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     for (int i = 0; i < count; ++i)
                     {
-                        row_buffer[off + 2 * i] = (byte)(85 * ((input[i / 4] >> (2 * (3 - x0 % 4))) & 0x03));
+                        row_buffer[off + 2 * i] = (byte)(85 * ((input[(x0 % 4 + i) / 4] >> (2 * (3 - (x0 + i) % 4))) & 0x03));
                         row_buffer[off + 2 * i + 1] = 255;
                     }
                 }
@@ -99,13 +99,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     for (int i = 0; i < count; ++i)
                     {
-                        row_buffer[off + i] = (byte)(85 * ((input[i / 4] >> (2 * (3 - x0 % 4))) & 0x03));
+                        row_buffer[off + i] = (byte)(85 * ((input[(x0 % 4 + i) / 4] >> (2 * (3 - (x0 + i) % 4))) & 0x03));
                     }
                 }
             }
             else if (image.BitsPerComponent == 4)
             {
-                int bytesrow = (count + 1) / 2;
+                int bytesrow = (x0 % 2 + count + 1) / 2;
                 byte[] input = new byte[bytesrow];
                 streamPosition = y0 * bytesPerRow + x0 / 2;
 
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     for (int i = 0; i < count; ++i)
                     {
-                        row_buffer[off + 2 * i] = (byte)(((input[i / 2] >> (4 - 4 * (i % 2))) & 0x0F));
+                        row_buffer[off + 2 * i] = (byte)(((input[(x0 % 2 + i) / 2] >> (4 - 4 * ((x0 + i) % 2))) & 0x0F));
                         row_buffer[off + 2 * i] = (byte)(row_buffer[off + 2 * i] << 4 | row_buffer[off + 2 * i]);
                         row_buffer[off + 2 * i + 1] = 255;
                     }
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     for (int i = 0; i < count; ++i)
                     {
-                        row_buffer[off + i] = (byte)(((input[i / 2] >> (4 - 4 * (i % 2))) & 0x0F));
+                        row_buffer[off + i] = (byte)(((input[(x0 % 2 + i) / 2] >> (4 - 4 * ((x0 + i) % 2))) & 0x0F));
                         row_buffer[off + i] = (byte)(row_buffer[off + i] << 4 | row_buffer[off + i]);
                     }
                 }
