@@ -190,7 +190,8 @@ namespace Mivoza.Pdf.Render.NetStandard
       font.ExtractDirectory = FunctionToken.SearchServer(null, "", baseFontName, 0, true, false);
 
       // Get custom base font
-      font.SearchServer = font.ExtractDirectory.DetachBitmap.DetachActivity;
+      if (font.ExtractDirectory.DetachBitmap != null)
+        font.SearchServer = font.ExtractDirectory.DetachBitmap.DetachActivity;
     }
 
     private static void LoadSystemFont(PcitureSerializer font, string baseFontName, bool isSubstitute, bool isCidFont)
