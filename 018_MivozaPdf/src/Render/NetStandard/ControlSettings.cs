@@ -272,18 +272,18 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			double filterScale;
 			double weightScale;
 
-			// When shrinking, the kernel is stretched by the inverse ratio and the weights keep
-			// full scale; when enlarging, the kernel keeps its shape and weightScale sums the taps
-			// near 256.
+			// When shrinking, the kernel is stretched by the inverse ratio and weightScale sums
+			// the taps near 256; when enlarging, the kernel keeps its shape in source pixels and
+			// the weights keep full scale.
 			if ( destinationLength < sourceLength ) {
-				filterScale = destinationLength / sourceLength;
-				weightScale = 1.0;
-			} else {
 				filterScale = 1.0;
-				weightScale = sourceLength / destinationLength;
+				weightScale = destinationLength / sourceLength;
+			} else {
+				filterScale = sourceLength / destinationLength;
+				weightScale = 1.0;
 			}
 
-			double radius = filter.DetachBitmap / filterScale;
+			double radius = destinationLength < sourceLength ? filter.DetachBitmap / weightScale : filter.DetachBitmap;
 			settings = DeleteSelection( filter, sourceLength, destinationLength, count, mode, flag );
 			if ( settings == null ) {
 				return null;
