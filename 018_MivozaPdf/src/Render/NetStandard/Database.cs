@@ -30,17 +30,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			PdfRgbByteRenderingSurface t = (PdfRgbByteRenderingSurface)surface;
 
-			// Writes whole 4-byte groups, so count and offset should be multiples of 4.
+			// Writes one output byte at a time, starting at the current component within the pixel.
+			int component = (int)(position % 4);
 			while (count > 0)
 			{
-				buffer[offset] = t.Bitmap[bitmapOffset];
-				buffer[offset + 1] = t.Bitmap[bitmapOffset + 1];
-				buffer[offset + 2] = t.Bitmap[bitmapOffset + 2];
-				buffer[offset + 3] = 0xFF;
+				buffer[offset] = component == 3 ? (byte)0xFF : t.Bitmap[bitmapOffset + component];
 
-				bitmapOffset += 3;
-				count -= 4;
-				offset += 4;
+				if (++component == 4)
+				{
+					component = 0;
+					bitmapOffset += 3;
+				}
+				count--;
+				offset++;
 			}
 
 			position += bytesToRead;
