@@ -689,7 +689,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             string subtype = cidFont.GetKeyValueAsString(PdfNames.Subtype, "");
 
             LoadDescriptor(fontInfo, fontDescriptor, cidFont.GetKeyValueAsString(PdfNames.BaseFont, ""), subtype, true, substitution);
-            ToolboxEventArgs font = fontInfo.SortPciture.SplitControl;
+            ToolboxEventArgs font = fontInfo.SortPciture != null ? fontInfo.SortPciture.SplitControl : null;
             if (font == null)
                 return null;
 
