@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 				this.collectionNode[4 * i + 2] = (byte)((buffer[aX + i] >> 0) & 0xFF);
 			}
 
-			this.parentColor.RebuildControl(this.provider.Bitmap[y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, this.collectionNode, aX * 4, pixelCoverage, pixelCoverageOffset);
+			this.parentColor.RebuildControl(this.provider.Bitmap[y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, this.collectionNode, 0, pixelCoverage, pixelCoverageOffset);
 		}
 
 		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
