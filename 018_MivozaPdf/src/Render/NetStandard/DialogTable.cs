@@ -770,7 +770,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 vertices[i] = new Editor();
             }
 
-            if (!reader.DeployMenuItem(vertices, 0, vertices.Length, matrix))
+            if (!reader.DeployMenuItem(vertices, 0, verticesPerRow, matrix))
             {
                 return;
             }
@@ -826,7 +826,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 vertices[i] = new Editor();
             }
 
-            if (!reader.DeployMenuItem(vertices, 0, vertices.Length, matrix))
+            if (!reader.DeployMenuItem(vertices, 0, verticesPerRow, matrix))
             {
                 return;
             }
@@ -1561,7 +1561,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 vertices[i] = new Editor();
             }
 
-            if (!reader.DeployMenuItem(vertices, 0, vertices.Length, matrix))
+            if (!reader.DeployMenuItem(vertices, 0, verticesPerRow, matrix))
             {
                 return;
             }
