@@ -178,13 +178,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             private const int RtldNow = 0x2;
 
-            [DllImport("libdl.so", EntryPoint = "dlopen")]
+            [DllImport("libdl.so.2", EntryPoint = "dlopen")]
             public static extern IntPtr Open(string fileName, int flags);
 
-            [DllImport("libdl.so", EntryPoint = "dlsym")]
+            [DllImport("libdl.so.2", EntryPoint = "dlsym")]
             public static extern IntPtr GetSymbol(IntPtr handle, string symbolName);
 
-            [DllImport("libdl.so", EntryPoint = "dlclose")]
+            [DllImport("libdl.so.2", EntryPoint = "dlclose")]
             public static extern void Close(IntPtr handle);
 
             public static IntPtr Open(string fileName, bool lazy = true)
