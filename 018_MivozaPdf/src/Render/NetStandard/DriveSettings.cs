@@ -259,6 +259,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 				variableLength.RenderImages = true;
 				variableLength.RenderGraphics = true;
 
+				try
+				{
 				for (int i = 0; i < this.valuesPosition.Annotations.Count; i++)
 				{
 					if (activeTimer)
@@ -281,11 +283,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 				}
 
-				// These restores sit inside the try, so if drawing an annotation throws, the
-				// forced-on values stay in the settings object.
+				}
+				finally
+				{
+				// These restores run in a finally block, so the caller's values are put back even
+				// when drawing an annotation throws or the render is cancelled.
 				variableLength.RenderText = renderText;
 				variableLength.RenderImages = renderImages;
 				variableLength.RenderGraphics = renderGraphics;
+				}
 			}
 			catch (PdfInvalidPageContentException)
 			{
