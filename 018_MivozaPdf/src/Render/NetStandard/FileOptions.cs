@@ -317,10 +317,10 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // The stroke width is scaled by M11. When M11 is close to zero, as with a
                 // 90-degree rotation, M12 is used instead.
-                Double lineScale = currentMatrix.M11;
+                Double lineScale = Math.Abs(currentMatrix.M11);
                 if (lineScale < 0.0001)
                 {
-                    lineScale = currentMatrix.M12;
+                    lineScale = Math.Abs(currentMatrix.M12);
                 }
 
                 rasterizer.DisableForm(clippingPath, stroke, currentMatrix, lineScale, false, false);
