@@ -18,6 +18,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         bool categoryDisposed;
         PdfPoint[] parentColor;
         int nodePosition;
+        double sideBearing;
         #endregion
 
         #region Constructors
@@ -56,6 +57,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 valuesPosition = 0;
                 categoryDisposed = false;
                 nodePosition = 0;
+                sideBearing = 0;
 
                 // The path starts with a move to the origin so that relative drawing commands have
                 // a current point.
@@ -414,6 +416,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             double variableLength = lastVariable.CopyAction();
             double v1 = lastVariable.CopyAction();
+            sideBearing = v1;
             valuesPosition.DisconnectServer(v1, 0);
             lastVariable.QuoteResource();
         }
@@ -428,6 +431,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double l_2 = lastVariable.CopyAction();
             double l_3 = lastVariable.CopyAction();
             double l_4 = lastVariable.CopyAction();
+            sideBearing = l_4;
             valuesPosition.DisconnectServer(l_4, l_3);
             lastVariable.QuoteResource();
         }
@@ -802,13 +806,16 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (lastVariable.SearchPartition >= 4)
             {
                 // Extra leading operands are dropped so that the last four remain in the order
-                // offset x, offset y, base code, accent code.
+                // offset x, offset y, base code, accent code; the last dropped value is the accent
+                // side bearing. The accent origin is offset x plus this glyph's side bearing less
+                // the accent side bearing, as the accent's own side bearing is applied again.
+                double v = 0;
                 while (lastVariable.SearchPartition >= 5)
                 {
-                    double v = lastVariable.SplitControl();
+                    v = lastVariable.SplitControl();
                 }
 
-                variableLength = lastVariable.SplitControl();
+                variableLength = lastVariable.SplitControl() - v + sideBearing;
                 userDataID = lastVariable.SplitControl();
                 base_index = (int)lastVariable.SplitControl();
                 index = (int)lastVariable.SplitControl();
