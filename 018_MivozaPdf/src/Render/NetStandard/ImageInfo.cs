@@ -69,6 +69,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // Line height comes from hhea: ascender 800, descender -200 and line gap 100 give
             // 1100.
             ShowView = (short)(currentSyncObject - wrapperInstance + hhea.LineGap);
+            previousUserData = ShowView;
             OtfOS2Table os2 = idCollection.Os2Table;
             // OS/2 values are used only when hhea gives both ascender and descender as zero and an
             // OS/2 table exists.
@@ -94,8 +95,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
             generatorCount = (short)hhea.AdvanceWidthMax;
-            // previousUserData is set only in the fallback branch above, so otherwise timerCount
-            // takes whatever value it already held.
+            // previousUserData holds the hhea line height unless the fallback branch above
+            // replaced it with the OS/2 line height.
             timerCount = previousUserData;
             OtfPostTable post = idCollection.PostTable;
             if (post != null)
