@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 		{
 			this.renderCompletion = renderCompletion;
 			// The scratch line keeps four bytes per pixel even though the destination uses three,
-			// so the source offset is aX * 4.
+			// so packed pixels start at offset 0.
 			this.line = new byte[4 * MaxLineLength];
 		}
 
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 				this.line[4 * i + 2] = (byte)((buffer[aX + i] >> 0) & 0xFF);
 			}
 
-			this.parentColor.SearchPlugin(this.renderCompletion.Bitmap[y - this.renderCompletion.Bounds.Y1], (x - this.renderCompletion.Bounds.X1) * 3, pixelCount, this.line, aX * 4, pixelCoverage, pixelCoverageOffset);
+			this.parentColor.SearchPlugin(this.renderCompletion.Bitmap[y - this.renderCompletion.Bounds.Y1], (x - this.renderCompletion.Bounds.X1) * 3, pixelCount, this.line, 0, pixelCoverage, pixelCoverageOffset);
 		}
 
 		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
