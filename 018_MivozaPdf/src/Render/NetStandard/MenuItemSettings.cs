@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			}
 
 			byte[][] baseBitmap = this.surface.Bitmap;
-			this.parentColor.UpdateRegistry(baseBitmap[y - this.surface.Bounds.Y1], x - this.surface.Bounds.X1, pixelCount, this.color, aX * 2, pixelCoverage, pixelCoverageOffset);
+			this.parentColor.UpdateRegistry(baseBitmap[y - this.surface.Bounds.Y1], x - this.surface.Bounds.X1, pixelCount, this.color, 0, pixelCoverage, pixelCoverageOffset);
 		}
 
 		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
