@@ -101,6 +101,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     this.IncreaseServer(cbData, parentColor[i], false);
                     activeTimer.Add(cbData);
+                    List<Byte[]> childReference = null;
 
                     if (cbData.nextFilter != 0 && cbData.logHeader != 0)
                     {
@@ -115,10 +116,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                         if (sdcSet.rootQuery > 0)
                         {
                             Int64 countReference = lastVariable.Seek(cbData.nextFilter + sdcSet.rootQuery, SeekOrigin.Begin);
-                            List<Byte[]> childReference = this.HideComponent(lastVariable);
-                            nodePosition.Add(childReference);
+                            childReference = this.HideComponent(lastVariable);
                         }
                     }
+
+                    nodePosition.Add(childReference);
                 }
 
                 Int64 currentColor = lastVariable.Seek(timerAvailable.timerCount, SeekOrigin.Begin);
