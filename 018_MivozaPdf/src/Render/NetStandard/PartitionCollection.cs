@@ -265,9 +265,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             for (; j < count; j++)
             {
-                // The factor is built from the inverse of the byte after the current one, which is
-                // read as the source alpha.
-                factor = StubList.LoadMenu((byte)(0xff - source[sourceOffset + 1]));
+                // The factor is built from the inverse of the current byte, which is read as the
+                // source alpha.
+                factor = StubList.LoadMenu((byte)(0xff - source[sourceOffset]));
                 buffer[j] = (byte)(source[sourceOffset++] + StubList.ChangeTemplate(buffer[j], factor));
             }
 
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 target.GetPixel(x, y, buffer, 128);
 
                 for (; i < channels; i++)
-                    buffer[i] = (byte)StubList.UnregisterResource(source[sourceOffset++], buffer[i], factor);
+                    buffer[i] = (byte)StubList.UnregisterResource(source[sourceOffset++], buffer[128 + i], factor);
 
                 target.SetPixel(x, y, buffer, 0);
                 x++;
