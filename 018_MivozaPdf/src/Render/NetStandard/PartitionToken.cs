@@ -282,8 +282,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // 100.
                         double sx = ((array[2] == array[0]) ? 0.0 : (num5 / (array[2] - array[0])));
                         double sy = ((array[3] == array[1]) ? 0.0 : (num6 / (array[3] - array[1])));
-                        double tx = num - array[0];
-                        double ty = num2 - array[1];
+                        double tx = num - array[0] * sx;
+                        double ty = num2 - array[1] * sy;
                         PdfRenderingGraphicsState pdfRenderingGraphicsState = new PdfRenderingGraphicsState();
                         pdfRenderingGraphicsState.CTM = new PdfMatrix(sx, 0.0, 0.0, sy, tx, ty);
                         RenderForm(pdfCosStream, pdfRenderingGraphicsState);
