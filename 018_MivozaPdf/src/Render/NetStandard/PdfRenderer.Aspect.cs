@@ -86,8 +86,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// Each raw value maps linearly onto the Decode range. With 8 bits, a raw 0 gives xMin
 			// and a raw 255 gives xMax.
-			x = this.xMin + (double)this.reader.ReadBits(this.bitsPerCoordinate) * (this.xMax - this.xMin) / (double)this.coordinateMaxValue;
-			y = this.yMin + (double)this.reader.ReadBits(this.bitsPerCoordinate) * (this.yMax - this.yMin) / (double)this.coordinateMaxValue;
+			x = this.xMin + (double)(uint)this.reader.ReadBits(this.bitsPerCoordinate) * (this.xMax - this.xMin) / (double)(uint)this.coordinateMaxValue;
+			y = this.yMin + (double)(uint)this.reader.ReadBits(this.bitsPerCoordinate) * (this.yMax - this.yMin) / (double)(uint)this.coordinateMaxValue;
 		}
 
 		private void ReadColor(ref double red, ref double green, ref double blue)
@@ -102,8 +102,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 			byte[] array2 = new byte[3];
 			if (this.functions.Length != 0)
 			{
-				// Only the last function in the array is applied.
-				array = this.functions[this.functions.Length - 1].Calculate(array);
+				// A single function yields all components; otherwise each function yields one.
+				if (this.functions.Length == 1)
+				{
+					array = this.functions[0].Calculate(array);
+				}
+				else
+				{
+					double[] array3 = new double[this.functions.Length];
+					for (int j = 0; j < this.functions.Length; j++)
+					{
+						array3[j] = this.functions[j].Calculate(array)[0];
+					}
+					array = array3;
+				}
 			}
 			this.colorSpace.ConvertToRgb(array, 0, array2, 0);
 			// The RGB bytes are scaled to 0..1, so 255 becomes 1.0.
