@@ -172,10 +172,11 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			int cellIndex = 0;
 			int index = 0;
 			if ( opaque ) {
-				// In opaque mode every pixel in the range is fully covered, whatever the cells
-				// hold.
-				while ( count-- > 0 )
-					coverage[index++] = 255;
+				// In opaque mode every pixel with any coverage in the cells is fully covered.
+				while ( count-- > 0 ) {
+					sum += cells[cellIndex++];
+					coverage[index++] = sum != 0 ? (byte)255 : (byte)0;
+				}
 				return;
 			}
 
