@@ -94,6 +94,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // inverse weights the existing value of every channel, including alpha itself.
                     int value = ChangeTemplate(topLeft[componentCount - 1], topRight[componentCount - 1], bottomLeft[componentCount - 1], bottomRight[componentCount - 1], fractionX, fractionY);
                     int inverseAlpha = 255 - StubList.ReplaceBookmark(value, valuesDisposed);
+                    idLength.GetNthPixel(offset, pixel, 0);
                     for (component = 0; component < componentCount; component++)
                     {
                         value = ChangeTemplate(topLeft[component], topRight[component], bottomLeft[component], bottomRight[component], fractionX, fractionY);
@@ -141,6 +142,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // channel written below.
                     int alpha = ChangeTemplate(topLeft[1], topRight[1], bottomLeft[1], bottomRight[1], fractionX, fractionY);
                     int inverseAlpha = 255 - StubList.ReplaceBookmark(alpha, valuesDisposed);
+                    idLength.GetNthPixel(offset, pixel, 0);
                     int gray = ChangeTemplate(topLeft[0], topRight[0], bottomLeft[0], bottomRight[0], fractionX, fractionY);
                     gray = StubList.ReplaceBookmark(gray, valuesDisposed);
                     pixel[0] = (byte)(gray + StubList.ReplaceBookmark(pixel[0], inverseAlpha));
@@ -176,6 +178,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     childKeywords.GetNthPixel((sourceY * sourceWidth) + sourceX, source, 0);
                     int inverseAlpha = 255 - StubList.ReplaceBookmark(source[componentCount - 1], valuesDisposed);
+                    idLength.GetNthPixel(offset, pixel, 0);
                     for (component = 0; component < componentCount; component++)
                     {
                         pixel[component] = (byte)(StubList.ReplaceBookmark(source[component], valuesDisposed) + StubList.ReplaceBookmark(pixel[component], inverseAlpha));
@@ -207,6 +210,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     childKeywords.GetNthPixel((sourceY * width) + sourceX, source, 0);
                     int inverseAlpha = 255 - StubList.ReplaceBookmark(source[1], valuesDisposed);
+                    idLength.GetNthPixel(offset, pixel, 0);
                     int gray = StubList.ReplaceBookmark(source[0], valuesDisposed);
                     pixel[0] = (byte)(gray + StubList.ReplaceBookmark(pixel[0], inverseAlpha));
                     pixel[1] = (byte)(gray + StubList.ReplaceBookmark(pixel[1], inverseAlpha));
@@ -378,6 +382,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     childKeywords.GetNthPixel((sourceY * width) + sourceX, source, 0);
                     int inverseAlpha = 255 - source[1];
+                    idLength.GetNthPixel(offset, pixel, 0);
                     pixel[0] = (byte)(source[0] + StubList.ReplaceBookmark(pixel[0], inverseAlpha));
                     pixel[1] = (byte)(source[0] + StubList.ReplaceBookmark(pixel[1], inverseAlpha));
                     pixel[2] = (byte)(source[0] + StubList.ReplaceBookmark(pixel[2], inverseAlpha));
@@ -427,7 +432,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // toward 255. After the loop, i indexes that last channel.
                     for (i = 0; i < componentCount - 1; i++)
                     {
-                        pixel[i] = (byte)StubList.UnregisterResource(valuesDisposed[i], pixel[i], coverage);
+                        pixel[i] = (byte)StubList.UnregisterResource(valuesDisposed[previousPropStore + i], pixel[i], coverage);
                     }
                     pixel[i] = (byte)StubList.UnregisterResource(255, pixel[i], coverage);
                     idLength.SetNthPixel(offset, pixel, 0);
@@ -467,7 +472,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     int i;
                     for (i = 0; i < componentCount - 1; i++)
                     {
-                        pixels[pixelOffset + i] = (byte)StubList.UnregisterResource(valuesDisposed[i], pixels[pixelOffset + i], coverage);
+                        pixels[pixelOffset + i] = (byte)StubList.UnregisterResource(valuesDisposed[previousPropStore + i], pixels[pixelOffset + i], coverage);
                     }
                     pixels[pixelOffset + i] = (byte)StubList.UnregisterResource(255, pixels[pixelOffset + i], coverage);
                 }
