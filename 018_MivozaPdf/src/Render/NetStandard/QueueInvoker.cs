@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			}
 
 			byte[][] baseBitmap = this.provider.Bitmap;
-			this.parentColor.BuildBuilder(baseBitmap[y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 2, pixelCount, this.tempLine, aX * 2, pixelCoverage, pixelCoverageOffset);
+			this.parentColor.BuildBuilder(baseBitmap[y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 2, pixelCount, this.tempLine, 0, pixelCoverage, pixelCoverageOffset);
 		}
 
 		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
