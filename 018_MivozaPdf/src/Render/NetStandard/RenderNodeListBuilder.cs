@@ -442,6 +442,7 @@ lastNode = node;
 internal virtual void BeginTransparencyGroup(double[] bounds, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfTransparencyGroup group) {
 PdfRenderNode node = new PdfRenderNode(PdfRenderCommand.BeginTransparencyGroup);
 node.DisplayItem = new object[]{group, bounds};
+node.BlendMode = state.BlendMode;
 node.RenderingMatrix = matrix;
 node.CTM = new PdfMatrix(state.CTM);
 // The group keeps the incoming fill alpha and applies it once when it is composited.
