@@ -4,8 +4,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 	internal class ResourceFactory : XmlFileAttribute
 	{
 		/// <summary>
-		/// Packed ARGB source and destination. In this mode the mask scales only the source alpha,
-		/// and the colour channels are used unscaled.
+		/// Packed ARGB source and destination. In this mode the mask scales the source alpha
+		/// and the colour channels alike.
 		/// </summary>
 		internal override void RebuildControl(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
@@ -19,9 +19,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 					byte srcBlue = (byte)(source[sourceOffset + i] & 255);
 					if (mask[maskOffset + i] < 255)
 					{
-						// Only alpha is reduced here. The srcAlpha != 0 test below therefore
+						// Alpha and colour are reduced together here. The srcAlpha != 0 test below therefore
 						// reflects coverage times the source's own alpha.
 						srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
+						srcRed = (byte)((srcRed * mask[maskOffset + i] + 255) >> 8);
+						srcGreen = (byte)((srcGreen * mask[maskOffset + i] + 255) >> 8);
+						srcBlue = (byte)((srcBlue * mask[maskOffset + i] + 255) >> 8);
 					}
 					if (srcAlpha != 0)
 					{
@@ -50,7 +53,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// Solid ARGB colour variant. Only the alpha is scaled by the mask.
+		/// Solid ARGB colour variant. The alpha and colour are scaled by the mask.
 		/// </summary>
 		internal override void RebuildControl(int[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
@@ -65,6 +68,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					if (mask[maskOffset + i] < 255)
 					{
 						srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
+						srcRed = (byte)((srcRed * mask[maskOffset + i] + 255) >> 8);
+						srcGreen = (byte)((srcGreen * mask[maskOffset + i] + 255) >> 8);
+						srcBlue = (byte)((srcBlue * mask[maskOffset + i] + 255) >> 8);
 					}
 					if (srcAlpha != 0)
 					{
@@ -86,7 +92,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// RGBA byte buffers at 4 bytes per pixel. Only source alpha is scaled by coverage.
+		/// RGBA byte buffers at 4 bytes per pixel. The source alpha and colour are scaled by coverage.
 		/// </summary>
 		internal override void RebuildControl(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
@@ -101,6 +107,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					if (mask[maskOffset + i] < 255)
 					{
 						srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
+						srcRed = (byte)((srcRed * mask[maskOffset + i] + 255) >> 8);
+						srcGreen = (byte)((srcGreen * mask[maskOffset + i] + 255) >> 8);
+						srcBlue = (byte)((srcBlue * mask[maskOffset + i] + 255) >> 8);
 					}
 					if (srcAlpha != 0)
 					{
@@ -142,6 +151,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					if (mask[maskOffset + i] < 255)
 					{
 						srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
+						srcRed = (byte)((srcRed * mask[maskOffset + i] + 255) >> 8);
+						srcGreen = (byte)((srcGreen * mask[maskOffset + i] + 255) >> 8);
+						srcBlue = (byte)((srcBlue * mask[maskOffset + i] + 255) >> 8);
 					}
 					if (srcAlpha != 0)
 					{
@@ -185,6 +197,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					if (mask[maskOffset + i] < 255)
 					{
 						srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
+						srcRed = (byte)((srcRed * mask[maskOffset + i] + 255) >> 8);
+						srcGreen = (byte)((srcGreen * mask[maskOffset + i] + 255) >> 8);
+						srcBlue = (byte)((srcBlue * mask[maskOffset + i] + 255) >> 8);
 					}
 					if (srcAlpha != 0)
 					{
@@ -224,6 +239,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					if (mask[maskOffset + i] < 255)
 					{
 						srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
+						srcRed = (byte)((srcRed * mask[maskOffset + i] + 255) >> 8);
+						srcGreen = (byte)((srcGreen * mask[maskOffset + i] + 255) >> 8);
+						srcBlue = (byte)((srcBlue * mask[maskOffset + i] + 255) >> 8);
 					}
 					if (srcAlpha != 0)
 					{
@@ -260,6 +278,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					if (mask[maskOffset + i] < 255)
 					{
 						srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
+						srcGray = (byte)((srcGray * mask[maskOffset + i] + 255) >> 8);
 					}
 					if (srcAlpha != 0)
 					{
@@ -294,6 +313,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					if (mask[maskOffset + i] < 255)
 					{
 						srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
+						srcGray = (byte)((srcGray * mask[maskOffset + i] + 255) >> 8);
 					}
 					if (srcAlpha != 0)
 					{
