@@ -281,9 +281,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             while ((num & 32) != 0);
 
-            // These values carry over from one component to the next. A component with no offset
-            // or scale of its own therefore reuses the previous component's values, not the
-            // identity.
+            // These values are reset for each component. A component with no offset or scale of
+            // its own therefore uses the identity, not the previous component's values.
             double num6 = 1d;
             double scale = 0d;
             double scale2 = 0d;
@@ -294,6 +293,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (int i = 0; i < list.Count; i++)
             {
                 otfCompositeGlyph = list[i];
+                num6 = 1d;
+                scale = 0d;
+                scale2 = 0d;
+                yScale = 1d;
+                argument1 = 0d;
+                argument2 = 0d;
 
                 if ((otfCompositeGlyph.Flags & 2) == 2)
                 {
