@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else
 			{
-				return Screen(backdrop, t);
+				return Screen(backdrop, t - 0xFF);
 			}
 		}
 
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (backdrop < 64)
 				{
 					// Polynomial approximation for dark backdrops, kept in integer steps.
-					w = Multiply(Multiply((backdrop << 4) - 12, backdrop) + 4, backdrop);
+					w = Multiply(Multiply((backdrop << 4) - 12 * 0xFF, backdrop) + 4 * 0xFF, backdrop);
 				}
 				else
 				{
