@@ -752,7 +752,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			BoundingBox boundingBox = null;
 			if (lastVariable != null)
 			{
-				if (lastVariable.ContainsKey(mask))
+				if (lastVariable.ContainsKey(mask) && lastVariable[mask] is object[])
 				{
 					object[] obj = lastVariable[mask] as object[];
 					maskSurface = (obj[0] as PdfRenderingSurface);
