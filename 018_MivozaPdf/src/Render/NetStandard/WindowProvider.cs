@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			while (itemIdx < addressCollection.Count)
 			{
 				// Entries of kind childKeywords are always kept as they are and never merged.
-				if (item.QuoteActivity == PcitureInvoker.childKeywords)
+				if (addressCollection[itemIdx].QuoteActivity == PcitureInvoker.childKeywords)
 				{
 					addressCollection[++resultIdx] = addressCollection[itemIdx];
 				}
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					else if (addressCollection[resultIdx].QuoteActivity == 0 && addressCollection[itemIdx].QuoteActivity == 0)
 					{
-						if (!(this.DeleteSelection(addressCollection[resultIdx].DetachBitmap) | this.DeleteSelection(addressCollection[itemIdx].DetachBitmap)))
+						if (this.DeleteSelection(addressCollection[resultIdx].DetachBitmap) && this.DeleteSelection(addressCollection[itemIdx].DetachBitmap))
 						{
 							addressCollection[resultIdx].QuoteActivity = PcitureInvoker.previousKeywords;
 							addressCollection[resultIdx].UnregisterResource = (ushort)((addressCollection[itemIdx].ReplaceBookmark - addressCollection[resultIdx].AddStore));
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					else if (addressCollection[resultIdx].QuoteActivity == PcitureInvoker.previousKeywords && addressCollection[itemIdx].QuoteActivity == 0 && addressCollection[itemIdx].ReplaceBookmark - addressCollection[resultIdx].AddStore <= 0x3FFF)
 					{
-						if (!this.DeleteSelection(addressCollection[itemIdx].DetachBitmap))
+						if (this.DeleteSelection(addressCollection[itemIdx].DetachBitmap))
 						{
 							addressCollection[resultIdx].UnregisterResource = (ushort)((addressCollection[itemIdx].ReplaceBookmark - addressCollection[resultIdx].AddStore));
 						}
