@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		/// <summary>
 		/// Gray+alpha to a 5-channel CMYK+alpha surface: cyan, magenta and yellow are zero and the
-		/// gray byte goes into the black channel unchanged.
+		/// inverted gray byte goes into the black channel.
 		/// </summary>
 		internal static PdfRenderingSurface AddStore(PdfRenderingSurface source, int width, int height)
 		{
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				for (int x = 0; x < width; x++)
 				{
 					cmykSpan[5 * x] = (cmykSpan[5 * x + 1] = (cmykSpan[5 * x + 2] = 0));
-					cmykSpan[5 * x + 3] = graySpan[2 * x];
+					cmykSpan[5 * x + 3] = (byte)(0xFF - graySpan[2 * x]);
 					cmykSpan[5 * x + 4] = graySpan[2 * x + 1];
 				}
 				cmykSurface.SetSpan(0, y, width, cmykSpan, 0);
