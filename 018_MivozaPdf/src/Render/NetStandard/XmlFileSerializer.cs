@@ -467,9 +467,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (shading.UseBackground)
 			{
 				shading.ColorSpace.ConvertToRgb(shading.Background, 0, this.colors, 0);
-				// The alpha byte goes right after the color components, at index
-				// ColorComponentCount.
-				this.colors[shading.ColorSpace.ColorComponentCount] = 255;
+				// The alpha byte goes right after the three RGB bytes, at index 3.
+				this.colors[3] = 255;
 				if ((renderingModel.Type == PdfRenderingSurfaceType.GrayscaleByte)
 					|| (renderingModel.SearchServer == 2))
 				{
@@ -488,7 +487,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 
-			StubTree.DetachBitmap(shading, renderingMatrix, this.renderModel, bbox);
+			StubTree.DetachBitmap(shading, renderingMatrix, renderingModel, bbox);
 			if (node.Alpha < 1)
 				PartitionCollection.LoadMenu(this.renderModel, renderingModel, (int)(node.Alpha * 255), this.colors);
 
