@@ -400,9 +400,10 @@ namespace Mivoza.Pdf.Rendering
 			_pipelineSettings = new DriveSettings(_page, pageNumber, renderingErrors);
 
 			// A stop request made before or during setup returns null here instead of a render
-			// list, and the flag is never cleared.
+			// list, and the flag is cleared so later conversions run normally.
 			if (_aborted)
 			{
+				_aborted = false;
 				return null;
 			}
 
@@ -422,6 +423,8 @@ namespace Mivoza.Pdf.Rendering
 			// The render list is built without a target surface or scale, so it does not depend on
 			// any resolution.
 			var renderList = new PdfRenderList(_pipelineSettings.ChangePlugin(null, 0, 0, settings, capabilities));
+
+			_aborted = false;
 
 			renderList.Rotation = _page.Rotation;
 
@@ -480,9 +483,16 @@ namespace Mivoza.Pdf.Rendering
 
 				if (surface.Type == PdfRenderingSurfaceType.BlackWhite)
 				{
-					// Unlike the direct conversion, a black-and-white strip surface gets a plain
-					// gray surface here, not a strip one.
-					surface = new PdfGray8RenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
+					// As in the direct conversion, a black-and-white strip surface gets a gray
+					// strip surface.
+					if (surface is PdfBlackWhiteStripRenderingSurface)
+					{
+						surface = new PdfGray8StripRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
+					}
+					else
+					{
+						surface = new PdfGray8RenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
+					}
 				}
 			}
 			else
