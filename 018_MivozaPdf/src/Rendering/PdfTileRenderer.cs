@@ -50,6 +50,7 @@ namespace Mivoza.Pdf.Rendering
 			set
 			{
 				_graphicRenderer = value;
+				_defaultTileRenderer = false;
 			}
 		}
 
@@ -57,6 +58,7 @@ namespace Mivoza.Pdf.Rendering
 		private Dictionary<object, object> _renderingCache;
 		private bool _enableRenderingCache;
 		private IGraphicRenderer _graphicRenderer;
+		private bool _defaultTileRenderer;
 		/// <summary>
 		/// Volatile so that CancelRendering on another thread is seen by the render loop on its
 		/// next node. Once set, every later node is skipped.
@@ -105,11 +107,12 @@ namespace Mivoza.Pdf.Rendering
 
 			// With no renderer assigned, a plain ARGB int surface and a default renderer are used.
 			// Otherwise the renderer picks the surface, and page rotation is forced to 0 for it.
-			if (_graphicRenderer == null)
+			if (_graphicRenderer == null || _defaultTileRenderer)
 			{
 				renderingSurface = new PdfArgbIntRenderingSurface(tileSurface, x, y, width, height);
 
 				_graphicRenderer = new Mivoza.Pdf.Render.NetStandard.TextFileDesigner(new Dictionary<object, object>());
+				_defaultTileRenderer = true;
 			}
 			else
 			{
@@ -198,9 +201,9 @@ namespace Mivoza.Pdf.Rendering
 				// The X column and TX are scaled by dpix, and the Y column and TY by dpiy. For
 				// example, at 144 by 72 DPI, TX=10 becomes 20 and TY is unchanged.
 				dpiAdjustedMatrix.M11 *= dpix;
-				dpiAdjustedMatrix.M12 *= dpix;
+				dpiAdjustedMatrix.M12 *= dpiy;
 
-				dpiAdjustedMatrix.M21 *= dpiy;
+				dpiAdjustedMatrix.M21 *= dpix;
 				dpiAdjustedMatrix.M22 *= dpiy;
 
 				dpiAdjustedMatrix.TX *= dpix;
@@ -315,9 +318,11 @@ namespace Mivoza.Pdf.Rendering
 						// image to its matrix. Both must be written together.
 						object scaledImage = null;
 
-						// Locking the node lets only one thread scale a given node. The inner lock
-						// guards the dictionary writes themselves.
+						// Locking the node lets only one thread scale a given node; locking the
+						// cache keeps lookups, writes and clears from other threads apart. The
+						// inner lock guards the dictionary writes themselves.
 						lock (renderNode)
+						lock (_renderingCache)
 						{
 							if (!_renderingCache.TryGetValue(renderNode, out scaledImage))
 							{
@@ -353,6 +358,7 @@ namespace Mivoza.Pdf.Rendering
 						object clipMask = null;
 
 						lock (renderNode)
+						lock (_renderingCache)
 						{
 							if (!_renderingCache.TryGetValue(renderNode, out clipMask))
 							{
@@ -391,6 +397,7 @@ namespace Mivoza.Pdf.Rendering
 						object clipMaskImage = null;
 
 						lock (renderNode)
+						lock (_renderingCache)
 						{
 							if (!_renderingCache.TryGetValue(renderNode, out scaledImageMask))
 							{
@@ -461,6 +468,7 @@ namespace Mivoza.Pdf.Rendering
 						object scaledMask = null;
 
 						lock (renderNode)
+						lock (_renderingCache)
 						{
 							if (!_renderingCache.TryGetValue(renderNode, out scaledMask))
 							{
