@@ -87,8 +87,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
             if (colorSpace.Type == PdfColorSpaceType.DeviceN)
             {
-                // DeviceN sources get a two-channel surface, whatever their component count.
-                return new NChannelRenderingSurface(x , y , width , height , 2);
+                // DeviceN sources get a surface with this surface's channel count.
+                return new NChannelRenderingSurface(x , y , width , height , channelCount);
             }
 
             // All other colour spaces are rendered into ARGB ints.
