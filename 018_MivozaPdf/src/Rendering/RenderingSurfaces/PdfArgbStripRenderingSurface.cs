@@ -190,9 +190,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 						{
 							if (a == 0)
 							{
-								// Only the alpha byte changes to 0xFF; the colour bits stay as
-								// they are, unlike the byte path, which turns the pixel white.
-								line[i] = unchecked((int)0xFF000000) + (line[i] & 0xFFFFFF);
+								// Fully transparent pixels become opaque white, as in the byte path.
+								line[i] = unchecked((int)0xFFFFFFFF);
 							}
 							else
 							{
