@@ -74,16 +74,16 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     [EditorBrowsable(EditorBrowsableState.Never)]
     public override void Clear(int color)
     {
-      // The alpha byte of color is ignored. r is written to the first byte of each pixel and b to
-      // the third, so the order is the reverse of what GetPixel reads back as R and B.
+      // The alpha byte of color is ignored. b is written to the first byte of each pixel and r to
+      // the third, matching the order GetPixel reads back as R and B.
       byte r = (byte)((color >> 16) & 0xFF);
       byte g = (byte)((color >> 8) & 0xFF);
       byte b = (byte)(color & 0xFF);
       for (int i = 0; i < pixels.Length; i += 3)
       {
-        pixels[i] = r;
+        pixels[i] = b;
         pixels[i + 1] = g;
-        pixels[i + 2] = b;
+        pixels[i + 2] = r;
       }
     }
 
