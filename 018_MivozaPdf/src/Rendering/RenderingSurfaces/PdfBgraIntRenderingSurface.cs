@@ -82,10 +82,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     /// </summary>
     internal override PdfRenderingSurface OpenEmulator()
     {
-      PdfBgraIntRenderingSurface bgraIntRenderingSurface = new PdfBgraIntRenderingSurface(0, 0)
-      {
-        pixels = pixels
-      };
+      PdfBgraIntRenderingSurface bgraIntRenderingSurface = new PdfBgraIntRenderingSurface(pixels, (int)Bounds.X1, (int)Bounds.Y1, versionPosition, windowHandle);
       return bgraIntRenderingSurface;
     }
 
