@@ -112,9 +112,8 @@ public class PdfBlackWhiteStripRenderingSurface : PdfStripRenderingSurface<byte>
 	internal override bool ShowServer(int width, int height)
 	{
 		byte[][] array = Bitmap;
-		// Checks against the row width in bytes computed from the stored width, not the width
-		// argument.
-		int num = (parentColor + 7) / 8;
+		// Checks against the row width in bytes computed from the width argument.
+		int num = (width + 7) / 8;
 		if (array.Length < height)
 		{
 			return false;
