@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 				this.color[4 * i + 2] = (byte)((buffer[aX + i] >> 0) & 0xFF);
 			}
 
-			this.parentColor.RebuildControl(this.renderImage.Bitmap, ((y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, pixelCount, this.color, aX * 4, pixelCoverage, pixelCoverageOffset);
+			this.parentColor.RebuildControl(this.renderImage.Bitmap, ((y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, pixelCount, this.color, 0, pixelCoverage, pixelCoverageOffset);
 		}
 
 		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
