@@ -47,9 +47,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // The new surface shares this bitmap array rather than copying it, so writes through
             // either surface are seen by both.
-            return new ArgbByteRenderingSurface(0 , 0)
+            return new ArgbByteRenderingSurface(parentColor , nodePosition)
             {
-                bitmap = bitmap
+                bitmap = bitmap,
+                Bounds = Bounds
             };
         }
 
