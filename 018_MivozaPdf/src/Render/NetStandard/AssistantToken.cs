@@ -65,9 +65,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// The returned surface shares this bitmap array, so writes through either surface are
 			// seen by both.
-			return new AssistantToken(0, 0)
+			return new AssistantToken(parentColor, nodePosition)
 			{
-				bitmap = bitmap
+				bitmap = bitmap,
+				Bounds = Bounds
 			};
 		}
 
