@@ -45,9 +45,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             // A shell with channel count 1 that shares this bitmap, so its channelCount does not
             // describe the shared data.
-            return new NChannelRenderingSurface(0 , 0 , 1)
+            return new NChannelRenderingSurface(parentColor , nodePosition , 1)
             {
-                bitmap = bitmap
+                bitmap = bitmap,
+                Bounds = Bounds
             };
         }
 
