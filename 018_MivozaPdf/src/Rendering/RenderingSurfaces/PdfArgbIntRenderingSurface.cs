@@ -67,9 +67,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal override PdfRenderingSurface SearchOutline()
         {
-            return new PdfArgbIntRenderingSurface(0 , 0)
+            return new PdfArgbIntRenderingSurface(parentColor , nodePosition)
             {
-                bitmap = bitmap
+                bitmap = bitmap,
+                Bounds = Bounds
             };
         }
 
