@@ -63,9 +63,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             // The new surface shares this surface's array rather than copying it, so writes
             // through either surface are visible in both.
-            PdfRenderingSurface a = new PdfBgrRenderingSurface(0, 0)
+            PdfRenderingSurface a = new PdfBgrRenderingSurface(this.parentColor, this.nodePosition)
             {
-                bitmap = this.bitmap
+                bitmap = this.bitmap,
+                Bounds = this.Bounds
             };
 
             return a;
