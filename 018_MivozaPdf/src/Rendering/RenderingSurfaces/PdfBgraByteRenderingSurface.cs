@@ -50,9 +50,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal override PdfRenderingSurface SearchOutline()
         {
-            return new PdfBgraByteRenderingSurface(0 , 0)
+            return new PdfBgraByteRenderingSurface(parentColor , nodePosition)
             {
-                bitmap = bitmap
+                bitmap = bitmap,
+                Bounds = Bounds
             };
         }
 
