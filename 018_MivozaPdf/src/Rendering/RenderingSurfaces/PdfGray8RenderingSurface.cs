@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// The new surface shares this bitmap array rather than copying it, so writes to either
 			// show in both.
-			return new PdfGray8RenderingSurface(0, 0) { bitmap = this.bitmap };
+			return new PdfGray8RenderingSurface(this.parentColor, this.nodePosition) { bitmap = this.bitmap, Bounds = this.Bounds };
 		}
 
 		/// <summary>
