@@ -53,9 +53,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		internal override PdfRenderingSurface SearchOutline()
 		{
 			// The returned surface shares this bitmap array rather than copying it.
-			return new PdfGrayscaleByteRenderingSurface(0, 0)
+			return new PdfGrayscaleByteRenderingSurface(parentColor, nodePosition)
 			{
-				bitmap = bitmap
+				bitmap = bitmap,
+				Bounds = Bounds
 			};
 		}
 
