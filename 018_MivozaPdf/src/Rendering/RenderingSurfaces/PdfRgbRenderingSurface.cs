@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// The new surface shares this buffer rather than copying it, so writes through either
 			// surface show up in both.
-			return new PdfRgbRenderingSurface(0, 0) { bitmap = this.bitmap };
+			return new PdfRgbRenderingSurface(this.parentColor, this.nodePosition) { bitmap = this.bitmap, Bounds = this.Bounds };
 		}
 
 		internal override int SelectAssembly()
