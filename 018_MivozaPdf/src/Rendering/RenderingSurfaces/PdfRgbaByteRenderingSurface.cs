@@ -40,9 +40,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal override PdfRenderingSurface SearchOutline()
         {
-            return new PdfRgbaByteRenderingSurface(0, 0)
+            return new PdfRgbaByteRenderingSurface(parentColor, nodePosition)
             {
-                bitmap = bitmap
+                bitmap = bitmap,
+                Bounds = Bounds
             };
         }
 
