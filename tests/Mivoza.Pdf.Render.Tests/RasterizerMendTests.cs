@@ -1,0 +1,159 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Render.Tests
+{
+    public class RasterizerMendTests
+    {
+        [Fact]
+        public void ImageSurfaceReadsEachSampleFromItsOwnBits()
+        {
+            // Indexed images: GetPixel and GetSpan give the palette index, then alpha.
+            ImageRenderingSurface indexed1 = ImageSurface("/ColorSpace[/Indexed/DeviceRGB 1 <FF0000 0000FF>]/BitsPerComponent 1", 0x5C);
+            Assert.Equal(new byte[] { 0, 1, 0, 1, 1, 1, 0, 0 }, Pixels(indexed1));
+            ImageRenderingSurface indexed4 = ImageSurface("/ColorSpace[/Indexed/DeviceRGB 15 <" + new string('0', 96) + ">]/BitsPerComponent 4", 0x01, 0x23, 0x45, 0x67);
+            Assert.Equal(new byte[] { 0, 1, 2, 3, 4, 5, 6, 7 }, Pixels(indexed4));
+            ImageRenderingSurface indexed2 = ImageSurface("/ColorSpace[/Indexed/DeviceRGB 3 <FF0000 00FF00 0000FF 000000>]/BitsPerComponent 2", 0x1B, 0xE4);
+            Assert.Equal(new byte[] { 3, 3, 2, 1, 0 }, SpanFrom3(indexed2));
+
+            // A 1-bit separation image gives 255 for a set bit.
+            ImageRenderingSurface separation = ImageSurface("/ColorSpace[/Separation/Spot/DeviceGray<</FunctionType 2/Domain[0 1]/C0[1]/C1[0]/N 1>>]/BitsPerComponent 1", 0x5C);
+            Assert.Equal(new byte[] { 255, 255, 255, 0, 0 }, SpanFrom3(separation));
+        }
+
+        [Fact]
+        public void OverlayOverTranslucentBackdropMultipliesADarkBackdrop()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfExtendedGraphicState overlay = new PdfExtendedGraphicState();
+            overlay.BlendMode = PdfBlendMode.Overlay;
+            page.Graphics.SetExtendedGraphicState(overlay);
+            page.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(204, 204, 204)), 100, 100, 100, 100);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+
+            // Backdrop gray 100 at alpha 128: its colour is below half, so overlay multiplies.
+            // The PDF formula gives (127 * 204 + 128 * 2 * 0.8 * 100) / 255 = 182; screen would give 198.
+            PdfRendererSettings settings = new PdfRendererSettings(72, 72);
+            settings.BackgroundColor = unchecked((int)0x80646464);
+            MemoryStream image = new MemoryStream();
+            new PdfPageRenderer(new PdfFixedDocument(new MemoryStream(saved.ToArray())).Pages[0]).ConvertPageToImage(image, PdfPageImageFormat.Raw, settings);
+            byte[] pixels = image.ToArray();
+
+            Assert.InRange(pixels[(150 * 612 + 150) * 4], 178, 186);
+            Assert.Equal(255, pixels[(150 * 612 + 150) * 4 + 3]);
+        }
+
+        [Fact]
+        public void LatticeShadingPaintsTheBandBetweenItsFirstTwoRows()
+        {
+            // Two rows of two red vertices over the whole 100 x 100 page: one band, the page.
+            byte[] mesh = { 0, 0, 255, 0, 0, 100, 0, 255, 0, 0, 0, 100, 255, 0, 0, 100, 100, 255, 0, 0 };
+            byte[] pdf = Pdf("<</Shading<</Sh0 5 0 R>>>>", "/Sh0 sh",
+                Stream("/ShadingType 5/ColorSpace/DeviceRGB/BitsPerCoordinate 8/BitsPerComponent 8/VerticesPerRow 2/Decode[0 255 0 255 0 1 0 1 0 1]", mesh));
+
+            MemoryStream image = new MemoryStream();
+            new PdfPageRenderer(new PdfFixedDocument(new MemoryStream(pdf)).Pages[0]).ConvertPageToImage(72, image, PdfPageImageFormat.Raw);
+            byte[] pixels = image.ToArray();
+
+            Assert.Equal(new byte[] { 255, 0, 0 }, new[] { pixels[(50 * 100 + 50) * 4], pixels[(50 * 100 + 50) * 4 + 1], pixels[(50 * 100 + 50) * 4 + 2] });
+        }
+
+        [Fact]
+        public void GrayAlphaSurfaceRawOutputHoldsTheWholePage()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 100;
+            page.Height = 100;
+            page.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 0, 0)), 0, 60, 100, 40);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+
+            // A gray surface's compatible surface holds gray then alpha, two bytes a pixel.
+            PdfRenderingSurface surface = new PdfGray8RenderingSurface(100, 100).CreateCompatibleSurface(0, 0, 100, 100);
+            MemoryStream image = new MemoryStream();
+            new PdfPageRenderer(new PdfFixedDocument(new MemoryStream(saved.ToArray())).Pages[0]).ConvertPageToImage(image, PdfPageImageFormat.Raw, new PdfRendererSettings(72, 72, surface));
+            byte[] pixels = image.ToArray();
+
+            Assert.Equal(100 * 100 * 2, pixels.Length);
+            Assert.Equal(new byte[] { 0, 255 }, new[] { pixels[(90 * 100 + 50) * 2], pixels[(90 * 100 + 50) * 2 + 1] });
+        }
+
+        // An 8 x 1 image with the given dictionary entries and samples, drawn on a page and taken back from it.
+        private static ImageRenderingSurface ImageSurface(string entries, params byte[] samples)
+        {
+            byte[] pdf = Pdf("<</XObject<</Im0 5 0 R>>>>", "q 80 0 0 10 0 0 cm /Im0 Do Q",
+                Stream("/Type/XObject/Subtype/Image/Width 8/Height 1" + entries, samples));
+            PdfVisualImage image = new PdfContentExtractor(new PdfFixedDocument(new MemoryStream(pdf)).Pages[0]).ExtractImages(true)[0];
+            return new ImageRenderingSurface(image, false);
+        }
+
+        private static byte[] Pixels(ImageRenderingSurface surface)
+        {
+            byte[] values = new byte[surface.Width];
+            byte[] pixel = new byte[4];
+            for (int x = 0; x < surface.Width; x++)
+            {
+                surface.GetPixel(x, 0, pixel, 0);
+                values[x] = pixel[0];
+            }
+            return values;
+        }
+
+        private static byte[] SpanFrom3(ImageRenderingSurface surface)
+        {
+            byte[] span = new byte[2 * (surface.Width - 3)];
+            surface.GetSpan(3, 0, surface.Width - 3, span, 0);
+            byte[] values = new byte[surface.Width - 3];
+            for (int i = 0; i < values.Length; i++)
+                values[i] = span[2 * i];
+            return values;
+        }
+
+        private static byte[] Stream(string entries, byte[] data)
+        {
+            MemoryStream stream = new MemoryStream();
+            stream.Write(Encoding.ASCII.GetBytes("<<" + entries + "/Length " + data.Length + ">>\nstream\n"));
+            stream.Write(data);
+            stream.Write(Encoding.ASCII.GetBytes("\nendstream"));
+            return stream.ToArray();
+        }
+
+        // A one-page file: catalog, pages, a 100 x 100 page with the resources and content given, and object 5.
+        private static byte[] Pdf(string resources, string content, byte[] object5)
+        {
+            List<byte[]> objects = new List<byte[]>
+            {
+                Encoding.ASCII.GetBytes("<</Type/Catalog/Pages 2 0 R>>"),
+                Encoding.ASCII.GetBytes("<</Type/Pages/Kids[3 0 R]/Count 1>>"),
+                Encoding.ASCII.GetBytes("<</Type/Page/Parent 2 0 R/MediaBox[0 0 100 100]/Resources" + resources + "/Contents[4 0 R]>>"),
+                Stream("", Encoding.ASCII.GetBytes(content)),
+                object5,
+            };
+            MemoryStream file = new MemoryStream();
+            void Write(string text) => file.Write(Encoding.ASCII.GetBytes(text));
+            Write("%PDF-1.4\n");
+            List<long> offsets = new List<long>();
+            for (int i = 0; i < objects.Count; i++)
+            {
+                offsets.Add(file.Position);
+                Write((i + 1) + " 0 obj\n");
+                file.Write(objects[i]);
+                Write("\nendobj\n");
+            }
+            long xref = file.Position;
+            Write("xref\n0 " + (objects.Count + 1) + "\n0000000000 65535 f \n");
+            foreach (long offset in offsets)
+                Write(offset.ToString("D10") + " 00000 n \n");
+            Write("trailer\n<</Size " + (objects.Count + 1) + "/Root 1 0 R>>\nstartxref\n" + xref + "\n%%EOF\n");
+            return file.ToArray();
+        }
+    }
+}
