@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			//composite
 
-			this.parentColor.UpdateRegistry(this.surface.Bitmap, (y - this.surface.Bounds.Y1) * this.surface.parentColor + x - this.surface.Bounds.X1, sEnd, this.lineBuffer, sx * 2, mask, maskIndex);
+			this.parentColor.UpdateRegistry(this.surface.Bitmap, (y - this.surface.Bounds.Y1) * this.surface.parentColor + x - this.surface.Bounds.X1, sEnd, this.lineBuffer, 0, mask, maskIndex);
 		}
 
 		internal override void SplitQueue(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface source, int sx, int sy, int width, int height, int dx, int dy, Mivoza.Pdf.Rendering.RenderingSurfaces.IMaskRenderingSurface mask, int maskIndex)
