@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.lineBuffer[2 * i + 1] = alpha; //A
 			}
 
-			this.parentColor.BuildBuilder(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.parentColor + x - this.surface.Bounds.X1) * 2, sEnd, this.lineBuffer, sx * 2, mask, maskIndex);
+			this.parentColor.BuildBuilder(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.parentColor + x - this.surface.Bounds.X1) * 2, sEnd, this.lineBuffer, 0, mask, maskIndex);
 		}
 
 		internal override void SplitQueue(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface source, int sx, int sy, int width, int height, int dx, int dy, Mivoza.Pdf.Rendering.RenderingSurfaces.IMaskRenderingSurface mask, int maskIndex)
