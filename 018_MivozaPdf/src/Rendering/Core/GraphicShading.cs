@@ -910,7 +910,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		internal static double ReadValueScaled(BitStreamReader reader, int bitsPerValue, double min, double max)
 		{
 			double maxValue = 1 / (Math.Pow(2, bitsPerValue) - 1);
-			return min + (reader.ReadBits(bitsPerValue) * (max - min) * maxValue);
+			return min + ((uint)reader.ReadBits(bitsPerValue) * (max - min) * maxValue);
 		}
 
 		internal static StreamDesigner DeployClient(int nParts, MethodAttribute[] ptData)
