@@ -133,9 +133,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
                 if (alpha == 0)
                 {
-                    // A transparent pixel is made opaque by setting the top byte to 0xFF, while
-                    // its RGB bits are kept.
-                    bitmap[ i ] = -16777216 + ( bitmap[ i ] & 16777215 );
+                    // A transparent pixel becomes opaque white.
+                    bitmap[ i ] = -1;
                 }
                 else
                 {
