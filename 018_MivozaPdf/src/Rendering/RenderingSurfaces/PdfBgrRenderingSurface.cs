@@ -123,13 +123,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void Clear(byte r, byte g, byte b, byte a)
         {
-            // Alpha is ignored because there is no alpha channel; the colour is stored in B,G,R
-            // order.
+            // Alpha is ignored because there is no alpha channel; the colour is stored in R,G,B
+            // order, as drawing writes it, and JoinSymbol swaps it to B,G,R at the end.
             for (int i = 0; i < bitmap.Length; i += 3)
             {
-                bitmap[i] = b;
+                bitmap[i] = r;
                 bitmap[i + 1] = g;
-                bitmap[i + 2] = r;
+                bitmap[i + 2] = b;
             }
         }
 
