@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             XmlFileOptions compareRange = mappingRanges[j];
             for (; j < mappingRanges.Count; j++)
             {
-                if (compareRange.CopyAction == ConfigSerializer.variableLength)
+                if (mappingRanges[j].CopyAction == ConfigSerializer.variableLength)
                 {
                     mappingRanges[++i] = mappingRanges[j];
                 }
@@ -172,8 +172,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                         if (mappingRanges[j].CopyAction == ConfigSerializer.lastVariable)
                         {
                             bool failedMarker = false;
-                            failedMarker |= AddConfig(mappingRanges[i].SplitControl);
-                            failedMarker |= AddConfig(mappingRanges[j].SplitControl);
+                            failedMarker |= !AddConfig(mappingRanges[i].SplitControl);
+                            failedMarker |= !AddConfig(mappingRanges[j].SplitControl);
 
                             if (failedMarker == false)
                             {
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         {
                             if (mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition <= 16383)
                             {
-                                if (AddConfig(mappingRanges[j].SplitControl))
+                                if (!AddConfig(mappingRanges[j].SplitControl))
                                 {
                                     mappingRanges[++i] = mappingRanges[j];
                                 }
