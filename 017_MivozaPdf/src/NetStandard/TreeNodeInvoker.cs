@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (curr.CopyAction == ProjectLoader.lastVariable)
                         {
-                            if (!(AddTarget(prev.SplitControl) | AddTarget(curr.SplitControl)))
+                            if (AddTarget(prev.SplitControl) && AddTarget(curr.SplitControl))
                             {
                                 prev.CopyAction = ProjectLoader.variableCache;
                                 prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (curr.CopyStream - prev.SearchPartition <= 0x3FFF)
                             {
-                                if (!AddTarget(curr.SplitControl))
+                                if (AddTarget(curr.SplitControl))
                                 {
                                     prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
                                     continue;
