@@ -56,6 +56,29 @@ namespace Mivoza.Pdf.Render.Tests
         }
 
         [Fact]
+        public void PaletteImageWithTransparencyIsDrawnWithItsPixels()
+        {
+            // An 8 × 8 palette PNG with a tRNS chunk: red top left and bottom right quarters, blue bottom left,
+            // transparent top right; drawn as an indexed image with a soft mask.
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(new PdfPngImage(new MemoryStream(System.Convert.FromBase64String(
+                "iVBORw0KGgoAAAANSUhEUgAAAAgAAAAICAMAAADz0U65AAAACVBMVEX/AAAAAP8A/wCHDR4IAAAAA3RSTlP//wDXyg1BAAAAF0lEQVR42mNgAAImIGDAw2AEAjAPNwMACAgAMf/9RTQAAAAASUVORK5CYII="))), 100, 100, 80, 80);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+            PdfFixedDocument loaded = (PdfFixedDocument)PdfDocument.Load(new MemoryStream(saved.ToArray()));
+
+            MemoryStream image = new MemoryStream();
+            new PdfPageRenderer(loaded.Pages[0]).ConvertPageToImage(72, image, PdfPageImageFormat.Raw);
+            byte[] pixels = image.ToArray();
+            byte[] Pixel(int x, int y) => new[] { pixels[(y * 612 + x) * 4], pixels[(y * 612 + x) * 4 + 1], pixels[(y * 612 + x) * 4 + 2] };
+
+            Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(120, 120));
+            Assert.Equal(new byte[] { 255, 255, 255 }, Pixel(160, 120));
+            Assert.Equal(new byte[] { 0, 0, 255 }, Pixel(120, 160));
+            Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(160, 160));
+        }
+
+        [Fact]
         public void StandardFontTextIsDrawnWherePopplerDrawsIt()
         {
             // Mivoza.Pdf writes standard fonts without a font program: the renderer draws them with its built-in fonts.

@@ -659,8 +659,7 @@ namespace Mivoza.Pdf.Content
         }
 
         /// <summary>
-        /// Zeroes all bytes of the first strip, which blanks the whole image when the samples are
-        /// held in one strip.
+        /// Zeroes all bytes of the first strip, which holds the whole image.
         /// </summary>
         internal void CopyCondition()
         {

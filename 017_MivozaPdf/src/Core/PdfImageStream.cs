@@ -4,8 +4,10 @@ namespace Mivoza.Pdf.Core
     using System.IO;
 
     /// <summary>
-    /// Decoded image samples kept in strips of equal length, for example one strip per image row.
-    /// The length starts as strip length times strip count; writing past the end adds strips.
+    /// Decoded image samples kept in strips of equal length. A new stream keeps its rows in one
+    /// strip, so the first strip holds the whole image, as the decoder's conversions, redaction
+    /// and the renderer read it. The length starts as row length times row count; writing past
+    /// the end adds strips.
     /// Peek reads the byte at the position without moving, so a byte can be read and then
     /// overwritten in place.
     /// </summary>
@@ -18,7 +20,7 @@ namespace Mivoza.Pdf.Core
 
         public PdfImageStream(int stripLength, int stripCount)
         {
-            this.SetStrips(stripLength, stripCount, null);
+            this.SetStrips(stripLength * stripCount, 1, null);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Rendering.Core.PixelProviders;
 
@@ -93,10 +94,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                MemoryStream buffer = new MemoryStream();
-                image.ImageStream.Position = 0;
-                image.ImageStream.CopyTo(buffer);
-                data = buffer.ToArray();
+                data = (image.ImageStream as PdfImageStream).Strips[0];
             }
         }
 
