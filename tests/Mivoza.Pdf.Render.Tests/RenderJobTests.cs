@@ -79,6 +79,33 @@ namespace Mivoza.Pdf.Render.Tests
         }
 
         [Fact]
+        public void CmykImageIsDrawnWithItsPixels()
+        {
+            // A 2 × 2 DeviceCMYK image: cyan, magenta / yellow, black. pdftoppm draws 0,172,239 / 236,0,139 /
+            // 255,241,0 / 35,31,32.
+            PdfRawImage cmyk = new PdfRawImage(new MemoryStream(new byte[] { 255, 0, 0, 0, 0, 255, 0, 0, 0, 0, 255, 0, 0, 0, 0, 255 }));
+            cmyk.Width = 2;
+            cmyk.Height = 2;
+            cmyk.BitsPerComponent = 8;
+            cmyk.ColorSpace = new PdfCmykColorSpace();
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(cmyk, 100, 100, 80, 80);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+            PdfFixedDocument loaded = (PdfFixedDocument)PdfDocument.Load(new MemoryStream(saved.ToArray()));
+
+            MemoryStream image = new MemoryStream();
+            new PdfPageRenderer(loaded.Pages[0]).ConvertPageToImage(72, image, PdfPageImageFormat.Raw);
+            byte[] pixels = image.ToArray();
+            byte[] Pixel(int x, int y) => new[] { pixels[(y * 612 + x) * 4], pixels[(y * 612 + x) * 4 + 1], pixels[(y * 612 + x) * 4 + 2] };
+
+            Assert.Equal(new byte[] { 0, 173, 239 }, Pixel(120, 120));
+            Assert.Equal(new byte[] { 236, 0, 140 }, Pixel(160, 120));
+            Assert.Equal(new byte[] { 255, 242, 0 }, Pixel(120, 160));
+            Assert.Equal(new byte[] { 35, 31, 32 }, Pixel(160, 160));
+        }
+
+        [Fact]
         public void StandardFontTextIsDrawnWherePopplerDrawsIt()
         {
             // Mivoza.Pdf writes standard fonts without a font program: the renderer draws them with its built-in fonts.

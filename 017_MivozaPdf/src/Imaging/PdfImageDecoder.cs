@@ -1328,6 +1328,7 @@ namespace Mivoza.Pdf.Imaging
             }
 
             stream.Strips[0] = newData;
+            image.ColorSpace = new PdfRgbColorSpace();
 
             return image;
         }
