@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -38,17 +39,8 @@ namespace Mivoza.Pdf.Render.Tests
         public void ImageIsDrawnWithItsPixels()
         {
             // An 8 × 8 RGB PNG: red top left and bottom right quarters, blue top right and bottom left.
-            PdfFixedDocument document = new PdfFixedDocument();
-            document.Pages.Add().Graphics.DrawImage(new PdfPngImage(new MemoryStream(System.Convert.FromBase64String(
-                "iVBORw0KGgoAAAANSUhEUgAAAAgAAAAICAIAAABLbSncAAAAGklEQVR4nGP4z8AAR0jM/wxUlEDmoCqimgQA6TA/wXDrFcoAAAAASUVORK5CYII="))), 100, 100, 80, 80);
-            MemoryStream saved = new MemoryStream();
-            document.Save(saved);
-            PdfFixedDocument loaded = (PdfFixedDocument)PdfDocument.Load(new MemoryStream(saved.ToArray()));
-
-            MemoryStream image = new MemoryStream();
-            new PdfPageRenderer(loaded.Pages[0]).ConvertPageToImage(72, image, PdfPageImageFormat.Raw);
-            byte[] pixels = image.ToArray();
-            byte[] Pixel(int x, int y) => new[] { pixels[(y * 612 + x) * 4], pixels[(y * 612 + x) * 4 + 1], pixels[(y * 612 + x) * 4 + 2] };
+            Func<int, int, byte[]> Pixel = DrawImage(new PdfPngImage(new MemoryStream(Convert.FromBase64String(
+                "iVBORw0KGgoAAAANSUhEUgAAAAgAAAAICAIAAABLbSncAAAAGklEQVR4nGP4z8AAR0jM/wxUlEDmoCqimgQA6TA/wXDrFcoAAAAASUVORK5CYII="))));
 
             Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(120, 120));
             Assert.Equal(new byte[] { 0, 0, 255 }, Pixel(160, 120));
@@ -60,17 +52,8 @@ namespace Mivoza.Pdf.Render.Tests
         {
             // An 8 × 8 palette PNG with a tRNS chunk: red top left and bottom right quarters, blue bottom left,
             // transparent top right; drawn as an indexed image with a soft mask.
-            PdfFixedDocument document = new PdfFixedDocument();
-            document.Pages.Add().Graphics.DrawImage(new PdfPngImage(new MemoryStream(System.Convert.FromBase64String(
-                "iVBORw0KGgoAAAANSUhEUgAAAAgAAAAICAMAAADz0U65AAAACVBMVEX/AAAAAP8A/wCHDR4IAAAAA3RSTlP//wDXyg1BAAAAF0lEQVR42mNgAAImIGDAw2AEAjAPNwMACAgAMf/9RTQAAAAASUVORK5CYII="))), 100, 100, 80, 80);
-            MemoryStream saved = new MemoryStream();
-            document.Save(saved);
-            PdfFixedDocument loaded = (PdfFixedDocument)PdfDocument.Load(new MemoryStream(saved.ToArray()));
-
-            MemoryStream image = new MemoryStream();
-            new PdfPageRenderer(loaded.Pages[0]).ConvertPageToImage(72, image, PdfPageImageFormat.Raw);
-            byte[] pixels = image.ToArray();
-            byte[] Pixel(int x, int y) => new[] { pixels[(y * 612 + x) * 4], pixels[(y * 612 + x) * 4 + 1], pixels[(y * 612 + x) * 4 + 2] };
+            Func<int, int, byte[]> Pixel = DrawImage(new PdfPngImage(new MemoryStream(Convert.FromBase64String(
+                "iVBORw0KGgoAAAANSUhEUgAAAAgAAAAICAMAAADz0U65AAAACVBMVEX/AAAAAP8A/wCHDR4IAAAAA3RSTlP//wDXyg1BAAAAF0lEQVR42mNgAAImIGDAw2AEAjAPNwMACAgAMf/9RTQAAAAASUVORK5CYII="))));
 
             Assert.Equal(new byte[] { 255, 0, 0 }, Pixel(120, 120));
             Assert.Equal(new byte[] { 255, 255, 255 }, Pixel(160, 120));
@@ -88,16 +71,7 @@ namespace Mivoza.Pdf.Render.Tests
             cmyk.Height = 2;
             cmyk.BitsPerComponent = 8;
             cmyk.ColorSpace = new PdfCmykColorSpace();
-            PdfFixedDocument document = new PdfFixedDocument();
-            document.Pages.Add().Graphics.DrawImage(cmyk, 100, 100, 80, 80);
-            MemoryStream saved = new MemoryStream();
-            document.Save(saved);
-            PdfFixedDocument loaded = (PdfFixedDocument)PdfDocument.Load(new MemoryStream(saved.ToArray()));
-
-            MemoryStream image = new MemoryStream();
-            new PdfPageRenderer(loaded.Pages[0]).ConvertPageToImage(72, image, PdfPageImageFormat.Raw);
-            byte[] pixels = image.ToArray();
-            byte[] Pixel(int x, int y) => new[] { pixels[(y * 612 + x) * 4], pixels[(y * 612 + x) * 4 + 1], pixels[(y * 612 + x) * 4 + 2] };
+            Func<int, int, byte[]> Pixel = DrawImage(cmyk);
 
             Assert.Equal(new byte[] { 0, 173, 239 }, Pixel(120, 120));
             Assert.Equal(new byte[] { 236, 0, 140 }, Pixel(160, 120));
@@ -138,6 +112,22 @@ namespace Mivoza.Pdf.Render.Tests
                     }
                 Assert.InRange(ourInk, theirInk * 0.95, theirInk * 1.05);
             }
+        }
+
+        // Draws the image at 100, 100, 80 × 80 points on a saved and loaded page, renders it at 72 dpi (one pixel a point,
+        // from the top left) and returns the R, G, B of a pixel.
+        private static Func<int, int, byte[]> DrawImage(PdfImage drawn)
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(drawn, 100, 100, 80, 80);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+            PdfFixedDocument loaded = (PdfFixedDocument)PdfDocument.Load(new MemoryStream(saved.ToArray()));
+
+            MemoryStream image = new MemoryStream();
+            new PdfPageRenderer(loaded.Pages[0]).ConvertPageToImage(72, image, PdfPageImageFormat.Raw);
+            byte[] pixels = image.ToArray();
+            return (x, y) => new[] { pixels[(y * 612 + x) * 4], pixels[(y * 612 + x) * 4 + 1], pixels[(y * 612 + x) * 4 + 2] };
         }
 
         private static byte[] Run(string tool, string arguments)
