@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Graphics;

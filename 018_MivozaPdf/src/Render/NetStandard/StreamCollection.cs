@@ -281,24 +281,17 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             while ((num & 32) != 0);
 
-            // These values are reset for each component. A component with no offset or scale of
-            // its own therefore uses the identity, not the previous component's values.
-            double num6 = 1d;
-            double scale = 0d;
-            double scale2 = 0d;
-            double yScale = 1d;
-            double argument1 = 0d;
-            double argument2 = 0d;
-
             for (int i = 0; i < list.Count; i++)
             {
                 otfCompositeGlyph = list[i];
-                num6 = 1d;
-                scale = 0d;
-                scale2 = 0d;
-                yScale = 1d;
-                argument1 = 0d;
-                argument2 = 0d;
+                // These values are declared for each component. A component with no offset or scale
+                // of its own therefore uses the identity, not the previous component's values.
+                double num6 = 1d;
+                double scale = 0d;
+                double scale2 = 0d;
+                double yScale = 1d;
+                double argument1 = 0d;
+                double argument2 = 0d;
 
                 if ((otfCompositeGlyph.Flags & 2) == 2)
                 {
