@@ -5,6 +5,8 @@ using System.Text;
 using Mivoza.Pdf.Rendering;
 using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
+using static Mivoza.Pdf.Render.Tests.PdfFile;
+
 namespace Mivoza.Pdf.Render.Tests
 {
     public class PageContentMendTests
@@ -18,7 +20,7 @@ namespace Mivoza.Pdf.Render.Tests
             uint[] corners = { 0, 0, half, 0, 0, top, half, 0, half, top, 0, top };
             for (int i = 0; i < corners.Length; i += 2)
                 data.Append(Vertex(corners[i], corners[i + 1], 0, 128, 255));
-            byte[] pixels = Render(Pdf("/Sh1 sh", "<< /Shading << /Sh1 5 0 R >> >>",
+            byte[] pixels = Render(Page(200, "/Sh1 sh", "<< /Shading << /Sh1 5 0 R >> >>",
                 Stream("/ShadingType 4 /ColorSpace /DeviceRGB /BitsPerCoordinate 32 /BitsPerComponent 8 /BitsPerFlag 8 /Decode [0 200 0 200 0 1 0 1 0 1]", data.ToString())));
 
             Assert.Equal(new byte[] { 0, 128, 255 }, Pixel(pixels, 95, 5));
@@ -34,7 +36,7 @@ namespace Mivoza.Pdf.Render.Tests
             for (int i = 0; i < corners.Length; i += 2)
                 data.Append((char)0).Append((char)corners[i]).Append((char)corners[i + 1]).Append((char)255);
             string functions = "[<< /FunctionType 2 /Domain [0 1] /C0 [0] /C1 [0] /N 1 >> << /FunctionType 2 /Domain [0 1] /C0 [0] /C1 [0.5] /N 1 >> << /FunctionType 2 /Domain [0 1] /C0 [0] /C1 [1] /N 1 >>]";
-            byte[] pixels = Render(Pdf("/Sh1 sh", "<< /Shading << /Sh1 5 0 R >> >>",
+            byte[] pixels = Render(Page(200, "/Sh1 sh", "<< /Shading << /Sh1 5 0 R >> >>",
                 Stream("/ShadingType 4 /ColorSpace /DeviceRGB /BitsPerCoordinate 8 /BitsPerComponent 8 /BitsPerFlag 8 /Decode [0 200 0 200 0 1] /Function " + functions, data.ToString())));
 
             Assert.Equal(new byte[] { 0, 128, 255 }, Pixel(pixels, 100, 100));
@@ -45,7 +47,7 @@ namespace Mivoza.Pdf.Render.Tests
         {
             // GS2 sets no mask of its own, so GS1's mask is drawn again, this time under a clip with no area.
             string mask = "0 g 0 0 200 200 re f 1 g 0 0 100 100 re f";
-            byte[] pdf = Pdf("/GS1 gs 0 0 1 rg 0 0 200 200 re f q 0 0 0 0 re W n /GS2 gs Q 1 0 0 rg 40 40 20 20 re f",
+            byte[] pdf = Page(200, "/GS1 gs 0 0 1 rg 0 0 200 200 re f q 0 0 0 0 re W n /GS2 gs Q 1 0 0 rg 40 40 20 20 re f",
                 "<< /ExtGState << /GS1 << /SMask << /S /Luminosity /G 5 0 R >> >> /GS2 << /ca 1 >> >> >>",
                 Stream("/Type /XObject /Subtype /Form /BBox [0 0 200 200] /Group << /S /Transparency /CS /DeviceGray >>", mask));
             PdfPageRenderer renderer = new PdfPageRenderer(new PdfFixedDocument(new MemoryStream(pdf)).Pages[0]);
@@ -63,7 +65,7 @@ namespace Mivoza.Pdf.Render.Tests
         public void HardLightEdgesStayBetweenBackdropAndBlend()
         {
             // Hard light of gray 204 over gray 102 gives 194; a partly covered edge pixel lies in between.
-            byte[] pdf = Pdf("0.4 g 0 0 200 200 re f /GS1 gs 0.8 g 10 10 m 190 30 l 10 190 l f", "<< /ExtGState << /GS1 << /BM /HardLight >> >> >>");
+            byte[] pdf = Page(200, "0.4 g 0 0 200 200 re f /GS1 gs 0.8 g 10 10 m 190 30 l 10 190 l f", "<< /ExtGState << /GS1 << /BM /HardLight >> >> >>");
             foreach (bool packed in new[] { true, false })
             {
                 PdfPageRenderer renderer = new PdfPageRenderer(new PdfFixedDocument(new MemoryStream(pdf)).Pages[0]);
@@ -88,7 +90,7 @@ namespace Mivoza.Pdf.Render.Tests
         public void MultiplyBlendMultipliesShadingWithBackdrop()
         {
             string shading = "<< /ShadingType 2 /ColorSpace /DeviceRGB /Coords [0 0 200 0] /Function << /FunctionType 2 /Domain [0 1] /C0 [0 0.5 1] /C1 [0 0.5 1] /N 1 >> >>";
-            byte[] pixels = Render(Pdf("1 1 0 rg 0 0 200 200 re f /GS1 gs 0 0 100 200 re W n /Sh1 sh",
+            byte[] pixels = Render(Page(200, "1 1 0 rg 0 0 200 200 re f /GS1 gs 0 0 100 200 re W n /Sh1 sh",
                 "<< /ExtGState << /GS1 << /BM /Multiply >> >> /Shading << /Sh1 5 0 R >> >>", shading));
 
             Assert.Equal(new byte[] { 0, 128, 0 }, Pixel(pixels, 50, 100));
@@ -100,7 +102,7 @@ namespace Mivoza.Pdf.Render.Tests
         {
             // A 20 pt line stroked with a red shading pattern and a plain blue one, the page content turned by 180°.
             string shading = "<< /ShadingType 2 /ColorSpace /DeviceRGB /Coords [0 0 200 0] /Function << /FunctionType 2 /Domain [0 1] /C0 [1 0 0] /C1 [1 0 0] /N 1 >> >>";
-            byte[] pixels = Render(Pdf("-1 0 0 -1 200 200 cm 20 w /Pattern CS /P1 SCN 20 150 m 180 150 l S 0 0 1 RG 20 50 m 180 50 l S",
+            byte[] pixels = Render(Page(200, "-1 0 0 -1 200 200 cm 20 w /Pattern CS /P1 SCN 20 150 m 180 150 l S 0 0 1 RG 20 50 m 180 50 l S",
                 "<< /Pattern << /P1 5 0 R >> >>", "<< /PatternType 2 /Shading " + shading + " >>"));
 
             int red = 0, blue = 0;
@@ -135,7 +137,7 @@ namespace Mivoza.Pdf.Render.Tests
             string clear = "%!PS-AdobeFont-1.0: Test 001\n11 dict begin\n/FontInfo 1 dict dup begin end readonly def\n/FontName /Test def\n/PaintType 0 def\n/FontType 1 def\n/FontMatrix [0.001 0 0 0.001 0 0] readonly def\n/Encoding StandardEncoding def\n/FontBBox {0 0 1000 1000} readonly def\ncurrentdict end\ncurrentfile eexec\n";
             string encrypted = Encoding.Latin1.GetString(Encrypt(Encoding.Latin1.GetBytes(program.ToString()), 55665));
             string trailer = new StringBuilder().Insert(0, new string('0', 64) + "\n", 8).Append("cleartomark\n").ToString();
-            byte[] pixels = Render(Pdf("BT /F1 100 Tf 10 20 Td (B) Tj ET", "<< /Font << /F1 5 0 R >> >>",
+            byte[] pixels = Render(Page(200, "BT /F1 100 Tf 10 20 Td (B) Tj ET", "<< /Font << /F1 5 0 R >> >>",
                 "<< /Type /Font /Subtype /Type1 /BaseFont /Test /FirstChar 65 /LastChar 66 /Widths [600 600] /Encoding << /Type /Encoding /Differences [65 /A /Aacute] >> /FontDescriptor 6 0 R >>",
                 "<< /Type /FontDescriptor /FontName /Test /Flags 32 /FontBBox [0 0 1000 1000] /ItalicAngle 0 /Ascent 1000 /Descent 0 /CapHeight 500 /StemV 80 /FontFile 7 0 R >>",
                 Stream("/Length1 " + clear.Length + " /Length2 " + encrypted.Length + " /Length3 " + trailer.Length, clear + encrypted + trailer)));
@@ -201,39 +203,6 @@ namespace Mivoza.Pdf.Render.Tests
             foreach (byte component in color)
                 vertex.Append((char)component);
             return vertex.ToString();
-        }
-
-        private static string Stream(string entries, string data)
-        {
-            return "<< " + entries + " /Length " + data.Length + " >>\nstream\n" + data + "\nendstream";
-        }
-
-        /// <summary>
-        /// A one-page 200 × 200 pt document: content, the page's resources, then objects 5, 6, ... as given.
-        /// </summary>
-        private static byte[] Pdf(string content, string resources, params string[] objects)
-        {
-            List<string> all = new List<string>
-            {
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 200 200] /Resources " + resources + " /Contents 4 0 R >>",
-                Stream("", content),
-            };
-            all.AddRange(objects);
-            StringBuilder pdf = new StringBuilder("%PDF-1.7\n");
-            List<int> offsets = new List<int>();
-            for (int i = 0; i < all.Count; i++)
-            {
-                offsets.Add(pdf.Length);
-                pdf.Append(i + 1).Append(" 0 obj\n").Append(all[i]).Append("\nendobj\n");
-            }
-            int xref = pdf.Length;
-            pdf.Append("xref\n0 ").Append(all.Count + 1).Append("\n0000000000 65535 f \n");
-            foreach (int offset in offsets)
-                pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
-            pdf.Append("trailer\n<< /Size ").Append(all.Count + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
-            return Encoding.Latin1.GetBytes(pdf.ToString());
         }
 
         /// <summary>

@@ -1,10 +1,11 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Rendering;
 using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+using static Mivoza.Pdf.Render.Tests.PdfFile;
 
 namespace Mivoza.Pdf.Render.Tests
 {
@@ -55,8 +56,8 @@ namespace Mivoza.Pdf.Render.Tests
         {
             // Two rows of two red vertices over the whole 100 x 100 page: one band, the page.
             byte[] mesh = { 0, 0, 255, 0, 0, 100, 0, 255, 0, 0, 0, 100, 255, 0, 0, 100, 100, 255, 0, 0 };
-            byte[] pdf = Pdf("<</Shading<</Sh0 5 0 R>>>>", "/Sh0 sh",
-                Stream("/ShadingType 5/ColorSpace/DeviceRGB/BitsPerCoordinate 8/BitsPerComponent 8/VerticesPerRow 2/Decode[0 255 0 255 0 1 0 1 0 1]", mesh));
+            byte[] pdf = Page(100, "/Sh0 sh", "<</Shading<</Sh0 5 0 R>>>>",
+                Stream("/ShadingType 5/ColorSpace/DeviceRGB/BitsPerCoordinate 8/BitsPerComponent 8/VerticesPerRow 2/Decode[0 255 0 255 0 1 0 1 0 1]", Encoding.Latin1.GetString(mesh)));
 
             MemoryStream image = new MemoryStream();
             new PdfPageRenderer(new PdfFixedDocument(new MemoryStream(pdf)).Pages[0]).ConvertPageToImage(72, image, PdfPageImageFormat.Raw);
@@ -89,8 +90,8 @@ namespace Mivoza.Pdf.Render.Tests
         // An 8 x 1 image with the given dictionary entries and samples, drawn on a page and taken back from it.
         private static ImageRenderingSurface ImageSurface(string entries, params byte[] samples)
         {
-            byte[] pdf = Pdf("<</XObject<</Im0 5 0 R>>>>", "q 80 0 0 10 0 0 cm /Im0 Do Q",
-                Stream("/Type/XObject/Subtype/Image/Width 8/Height 1" + entries, samples));
+            byte[] pdf = Page(100, "q 80 0 0 10 0 0 cm /Im0 Do Q", "<</XObject<</Im0 5 0 R>>>>",
+                Stream("/Type/XObject/Subtype/Image/Width 8/Height 1" + entries, Encoding.Latin1.GetString(samples)));
             PdfVisualImage image = new PdfContentExtractor(new PdfFixedDocument(new MemoryStream(pdf)).Pages[0]).ExtractImages(true)[0];
             return new ImageRenderingSurface(image, false);
         }
@@ -115,45 +116,6 @@ namespace Mivoza.Pdf.Render.Tests
             for (int i = 0; i < values.Length; i++)
                 values[i] = span[2 * i];
             return values;
-        }
-
-        private static byte[] Stream(string entries, byte[] data)
-        {
-            MemoryStream stream = new MemoryStream();
-            stream.Write(Encoding.ASCII.GetBytes("<<" + entries + "/Length " + data.Length + ">>\nstream\n"));
-            stream.Write(data);
-            stream.Write(Encoding.ASCII.GetBytes("\nendstream"));
-            return stream.ToArray();
-        }
-
-        // A one-page file: catalog, pages, a 100 x 100 page with the resources and content given, and object 5.
-        private static byte[] Pdf(string resources, string content, byte[] object5)
-        {
-            List<byte[]> objects = new List<byte[]>
-            {
-                Encoding.ASCII.GetBytes("<</Type/Catalog/Pages 2 0 R>>"),
-                Encoding.ASCII.GetBytes("<</Type/Pages/Kids[3 0 R]/Count 1>>"),
-                Encoding.ASCII.GetBytes("<</Type/Page/Parent 2 0 R/MediaBox[0 0 100 100]/Resources" + resources + "/Contents[4 0 R]>>"),
-                Stream("", Encoding.ASCII.GetBytes(content)),
-                object5,
-            };
-            MemoryStream file = new MemoryStream();
-            void Write(string text) => file.Write(Encoding.ASCII.GetBytes(text));
-            Write("%PDF-1.4\n");
-            List<long> offsets = new List<long>();
-            for (int i = 0; i < objects.Count; i++)
-            {
-                offsets.Add(file.Position);
-                Write((i + 1) + " 0 obj\n");
-                file.Write(objects[i]);
-                Write("\nendobj\n");
-            }
-            long xref = file.Position;
-            Write("xref\n0 " + (objects.Count + 1) + "\n0000000000 65535 f \n");
-            foreach (long offset in offsets)
-                Write(offset.ToString("D10") + " 00000 n \n");
-            Write("trailer\n<</Size " + (objects.Count + 1) + "/Root 1 0 R>>\nstartxref\n" + xref + "\n%%EOF\n");
-            return file.ToArray();
         }
     }
 }
