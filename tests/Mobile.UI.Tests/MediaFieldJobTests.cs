@@ -79,7 +79,7 @@ namespace Mobile.UI.Tests
         [Fact]
         public async Task ImageChosenFromThePhotoLibraryIsStoredInTheField()
         {
-            await StartFormAsync("--MauiBrowserHost:Photo", Path.Combine(AppDevice.Root, "015_MobileUI", "wwwroot", "images", "thumbnail.png"));
+            await StartFormAsync("--MauiBrowserHost:Photo", Path.Combine(AppDevice.Root, "Mobile.UI", "wwwroot", "images", "thumbnail.png"));
             await device.App.ClickAsync(Field(Photo));
             await device.WaitForAsync("!!document.querySelector('.host-action-sheet')", "the action sheet");
             await device.App.ClickAsync(".host-action-sheet button:first-child");
