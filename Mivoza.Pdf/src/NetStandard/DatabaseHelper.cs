@@ -1,17 +1,48 @@
-using Mivoza.Pdf.Core.Cos;
+using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Fixed PDF name objects, built once and shared by all callers.
+    /// A Flate (zlib) compressing or decompressing writer, as TIFF strips and the content
+    /// compression of ConditionAttribute use it: the data written to it is compressed, or
+    /// decompressed, into the output stream. ProcessOptions is that writer; these members hand
+    /// on to it.
     /// </summary>
     internal partial class DatabaseHelper
     {
-        internal static PdfCosName lastVariable = new FunctionEventArgs("/XFSPDF:StructureElements");
-        internal static PdfCosName valuesPosition = new FunctionEventArgs("/XFSPDF:Type");
-        internal static PdfCosName variableCache = new FunctionEventArgs("/XFSPDF:TrueTypeParser");
-        internal static PdfCosName variableLength = new FunctionEventArgs("/XFSPDF:SessionID");
-        internal static PdfCosName userDataID = new FunctionEventArgs("/AnnotationsLayer");
-        internal static PdfCosName categoryDisposed = new FunctionEventArgs("/FormFieldsLayer");
+        private ProcessOptions flate;
+
+        /// <summary>
+        /// mode categoryInstance compresses, fontEnabled decompresses; level is the zlib level.
+        /// </summary>
+        internal DatabaseHelper(Stream output, PathProvider mode, BuilderSettings level)
+        {
+            flate = new ProcessOptions(output, mode == PathProvider.fontEnabled ? TreeNodeSerializer.valuesPosition : TreeNodeSerializer.lastVariable, (ComponentConverter)level);
+        }
+
+        /// <summary>
+        /// Writes count bytes of buffer; when decompressing, the number of them after the end of
+        /// the compressed data.
+        /// </summary>
+        internal int IncreaseAssembly(byte[] buffer, int offset, int count)
+        {
+            return flate.ChangePlugin(buffer, offset, count);
+        }
+
+        /// <summary>
+        /// Writes out what is left.
+        /// </summary>
+        internal void RemoveTextFile()
+        {
+            flate.JoinSymbol();
+        }
+
+        /// <summary>
+        /// Ends the stream.
+        /// </summary>
+        internal void CleanEmulator()
+        {
+            flate.SortConnection();
+        }
     }
 }
