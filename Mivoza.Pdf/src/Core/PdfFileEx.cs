@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Core
 
 					// A stream tagged with this key and value was added by an earlier flatten, so
 					// it is reused and not duplicated.
-					if (cosStream.GetKeyValueAsString(DatabaseHelper.valuesPosition, "") == DatabaseHelper.categoryDisposed.Value)
+					if (cosStream.GetKeyValueAsString(FlateWriter.valuesPosition, "") == FlateWriter.categoryDisposed.Value)
 					{
 						valuesStream = cosStream;
 
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Core
 				if (valuesStream == null)
 				{
 					valuesStream = new PdfCosStream();
-					valuesStream[DatabaseHelper.valuesPosition] = DatabaseHelper.categoryDisposed;
+					valuesStream[FlateWriter.valuesPosition] = FlateWriter.categoryDisposed;
 
 					valuesStream.InternalStream = new PdfBlockStream();
 				}

@@ -830,7 +830,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] stripBuffer = new byte[1048576];
             byte[] convertBuffer = new byte[5242880]; //Take 5 MB for convert buffer
             MemoryStream b2mConvertBuffer = new MemoryStream(convertBuffer);
-            DatabaseHelper btomConvertBuffer = new DatabaseHelper(b2mConvertBuffer, PathProvider.categoryInstance, BuilderSettings.outputDisposed);
+            FlateWriter btomConvertBuffer = new FlateWriter(b2mConvertBuffer, PathProvider.categoryInstance, BuilderSettings.outputDisposed);
 
             int count = 0;
             int rawRowLength = 0;
@@ -858,13 +858,13 @@ namespace Mivoza.Pdf.NetStandard
                                     stripBuffer[count++] = rawRowData[j + 2];
                                 }
                                 b2mConvertBuffer.Position = 0;
-                                btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
+                                btomConvertBuffer.Write(stripBuffer, 0, count);
                                 builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                             }
                             else
                             {
                                 b2mConvertBuffer.Position = 0;
-                                btomConvertBuffer.IncreaseAssembly(rawRowData, 0, rawRowLength);
+                                btomConvertBuffer.Write(rawRowData, 0, rawRowLength);
                                 builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                             }
 
@@ -874,7 +874,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     b2mConvertBuffer.Position = 0;
                     btomConvertBuffer.RemoveTextFile();
-                    btomConvertBuffer.CleanEmulator();
+                    btomConvertBuffer.End();
 
                     builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                     builder.SplitQueue.FormatDrive(builder.QuoteResource);
@@ -885,7 +885,7 @@ namespace Mivoza.Pdf.NetStandard
                         byte[] compressedRowData = null;
                         long compressedRowLength = 0;
                         PdfMemoryStream decompressWriteStream = new PdfMemoryStream(8388608); //Reserve 8 MB for decompression buffer
-                        DatabaseHelper decompressStream = new DatabaseHelper(decompressWriteStream, PathProvider.fontEnabled, BuilderSettings.outputDisposed);
+                        FlateWriter decompressStream = new FlateWriter(decompressWriteStream, PathProvider.fontEnabled, BuilderSettings.outputDisposed);
 
                         builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 
@@ -898,7 +898,7 @@ namespace Mivoza.Pdf.NetStandard
                             while (rawRowLength > 0)
                             {
                                 decompressWriteStream.Position = 0;
-                                decompressStream.IncreaseAssembly(rawRowData, 0, rawRowLength);
+                                decompressStream.Write(rawRowData, 0, rawRowLength);
                                 compressedRowData = decompressWriteStream.Buffer;
                                 compressedRowLength = decompressWriteStream.Position;
 
@@ -917,14 +917,14 @@ namespace Mivoza.Pdf.NetStandard
 
                                     b2mConvertBuffer.Position = 0;
 
-                                    btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
+                                    btomConvertBuffer.Write(stripBuffer, 0, count);
                                     builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                                 }
                                 else
                                 {
                                     b2mConvertBuffer.Position = 0;
 
-                                    btomConvertBuffer.IncreaseAssembly(compressedRowData, 0, (int)compressedRowLength);
+                                    btomConvertBuffer.Write(compressedRowData, 0, (int)compressedRowLength);
                                     builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                                 }
 
@@ -934,7 +934,7 @@ namespace Mivoza.Pdf.NetStandard
                             decompressWriteStream.Position = 0;
 
                             decompressStream.RemoveTextFile();
-                            decompressStream.CleanEmulator();
+                            decompressStream.End();
 
                             compressedRowData = decompressWriteStream.Buffer;
                             compressedRowLength = decompressWriteStream.Position;
@@ -956,14 +956,14 @@ namespace Mivoza.Pdf.NetStandard
 
                                     b2mConvertBuffer.Position = 0;
 
-                                    btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
+                                    btomConvertBuffer.Write(stripBuffer, 0, count);
                                     builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                                 }
                                 else
                                 {
                                     b2mConvertBuffer.Position = 0;
 
-                                    int writeStreamResult = btomConvertBuffer.IncreaseAssembly(compressedRowData, 0, (int)compressedRowLength);
+                                    int writeStreamResult = btomConvertBuffer.Write(compressedRowData, 0, (int)compressedRowLength);
                                     builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                                 }
                             }
@@ -972,7 +972,7 @@ namespace Mivoza.Pdf.NetStandard
                         b2mConvertBuffer.Position = 0;
 
                         btomConvertBuffer.RemoveTextFile();
-                        btomConvertBuffer.CleanEmulator();
+                        btomConvertBuffer.End();
 
                         builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                         builder.SplitQueue.FormatDrive(builder.QuoteResource);
@@ -1067,13 +1067,13 @@ namespace Mivoza.Pdf.NetStandard
 
                                     b2mConvertBuffer.Position = 0;
 
-                                    int writeSteamResult = btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
+                                    int writeSteamResult = btomConvertBuffer.Write(stripBuffer, 0, count);
                                     builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                                 }
                                 else
                                 {
                                     b2mConvertBuffer.Position = 0;
-                                    int writeSteamResult = btomConvertBuffer.IncreaseAssembly(unpredictedRowData, 0, (int)unpredictedRowLength);
+                                    int writeSteamResult = btomConvertBuffer.Write(unpredictedRowData, 0, (int)unpredictedRowLength);
                                     builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                                 }
 
@@ -1084,7 +1084,7 @@ namespace Mivoza.Pdf.NetStandard
                         b2mConvertBuffer.Position = 0;
 
                         btomConvertBuffer.RemoveTextFile();
-                        btomConvertBuffer.CleanEmulator();
+                        btomConvertBuffer.End();
 
                         builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                         builder.SplitQueue.FormatDrive(builder.QuoteResource);
@@ -1165,7 +1165,7 @@ namespace Mivoza.Pdf.NetStandard
             int count = 0;
             byte[] convertBuffer = new byte[90000];
             MemoryStream b2mConvertBuffer = new MemoryStream(convertBuffer);
-            DatabaseHelper btomConvertBuffer = new DatabaseHelper(b2mConvertBuffer, PathProvider.categoryInstance, BuilderSettings.outputDisposed);
+            FlateWriter btomConvertBuffer = new FlateWriter(b2mConvertBuffer, PathProvider.categoryInstance, BuilderSettings.outputDisposed);
 
             int rawRowLength = 0;
             switch (_compress)
@@ -1187,7 +1187,7 @@ namespace Mivoza.Pdf.NetStandard
                                 stripBuffer[count++] = rawRowData[j + 3];
                             }
                             b2mConvertBuffer.Position = 0;
-                            btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
+                            btomConvertBuffer.Write(stripBuffer, 0, count);
                             builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
 
                             rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
@@ -1196,7 +1196,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     b2mConvertBuffer.Position = 0;
                     btomConvertBuffer.RemoveTextFile();
-                    btomConvertBuffer.CleanEmulator();
+                    btomConvertBuffer.End();
 
                     builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                     builder.SplitQueue.FormatDrive(builder.QuoteResource);
@@ -1207,7 +1207,7 @@ namespace Mivoza.Pdf.NetStandard
                         byte[] compressedRowData = null;
                         long compressedRowLength = 0;
                         PdfMemoryStream decompressWriteStream = new PdfMemoryStream(8388608); //Reserve 8 MB for decompression buffer
-                        DatabaseHelper decompressStream = new DatabaseHelper(decompressWriteStream, PathProvider.fontEnabled, BuilderSettings.outputDisposed);
+                        FlateWriter decompressStream = new FlateWriter(decompressWriteStream, PathProvider.fontEnabled, BuilderSettings.outputDisposed);
 
                         builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 
@@ -1220,7 +1220,7 @@ namespace Mivoza.Pdf.NetStandard
                             while (rawRowLength > 0)
                             {
                                 decompressWriteStream.Position = 0;
-                                decompressStream.IncreaseAssembly(rawRowData, 0, rawRowLength);
+                                decompressStream.Write(rawRowData, 0, rawRowLength);
                                 compressedRowData = decompressWriteStream.Buffer;
                                 compressedRowLength = decompressWriteStream.Position;
 
@@ -1235,7 +1235,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 b2mConvertBuffer.Position = 0;
 
-                                btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
+                                btomConvertBuffer.Write(stripBuffer, 0, count);
                                 builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
 
                                 rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
@@ -1244,7 +1244,7 @@ namespace Mivoza.Pdf.NetStandard
                             decompressWriteStream.Position = 0;
 
                             decompressStream.RemoveTextFile();
-                            decompressStream.CleanEmulator();
+                            decompressStream.End();
 
                             compressedRowData = decompressWriteStream.Buffer;
                             compressedRowLength = decompressWriteStream.Position;
@@ -1262,7 +1262,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 b2mConvertBuffer.Position = 0;
 
-                                btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
+                                btomConvertBuffer.Write(stripBuffer, 0, count);
                                 builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                             }
                         }
@@ -1270,7 +1270,7 @@ namespace Mivoza.Pdf.NetStandard
                         b2mConvertBuffer.Position = 0;
 
                         btomConvertBuffer.RemoveTextFile();
-                        btomConvertBuffer.CleanEmulator();
+                        btomConvertBuffer.End();
 
                         builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                         builder.SplitQueue.FormatDrive(builder.QuoteResource);
@@ -1351,7 +1351,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 b2mConvertBuffer.Position = 0;
 
-                                btomConvertBuffer.IncreaseAssembly(stripBuffer, 0, count);
+                                btomConvertBuffer.Write(stripBuffer, 0, count);
                                 builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
 
                                 rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
@@ -1361,7 +1361,7 @@ namespace Mivoza.Pdf.NetStandard
                         b2mConvertBuffer.Position = 0;
 
                         btomConvertBuffer.RemoveTextFile();
-                        btomConvertBuffer.CleanEmulator();
+                        btomConvertBuffer.End();
 
                         builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
                         builder.SplitQueue.FormatDrive(builder.QuoteResource);

@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// One range of a CMap (TreeNodeInvoker): codes SearchPartition to CopyStream map to values
+	/// One range of a CMap (CMap): codes SearchPartition to CopyStream map to values
 	/// from SplitControl on, in the way CopyAction gives.
 	/// </summary>
 	internal class ConnectionService

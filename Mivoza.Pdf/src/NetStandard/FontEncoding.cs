@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		#region Private Fields
 
-		private TreeNodeInvoker cMap;
+		private CMap cMap;
 		private static EditorDesigner instance;
 
 		#endregion Private Fields
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal EditorDesigner()
 		{
 			// The map is loaded once, when the first instance is created.
-			this.cMap = TreeNodeInvoker.LoadEmbeded("/Adobe-Japan1-UCS2");
+			this.cMap = CMap.LoadEmbeded("/Adobe-Japan1-UCS2");
 		}
 
 		#endregion Constructors

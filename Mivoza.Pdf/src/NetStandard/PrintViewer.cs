@@ -101,28 +101,28 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		private Stream outputStream;
 
-		private DatabaseHelper compressor;
+		private FlateWriter compressor;
 
 		private byte[] buffer = new byte[16384];
 
 		internal ImageProvider(Stream outputStream)
 		{
 			this.outputStream = outputStream;
-			compressor = new DatabaseHelper(outputStream, PathProvider.categoryInstance, BuilderSettings.outputDisposed);
+			compressor = new FlateWriter(outputStream, PathProvider.categoryInstance, BuilderSettings.outputDisposed);
 		}
 
 		internal void ProcessView(Stream input)
 		{
 			for (int count = input.Read(buffer, 0, buffer.Length); count > 0; count = input.Read(buffer, 0, buffer.Length))
 			{
-				compressor.IncreaseAssembly(buffer, 0, count);
+				compressor.Write(buffer, 0, count);
 			}
 		}
 
 		internal void RebuildPath()
 		{
 			compressor.RemoveTextFile();
-			compressor.CleanEmulator();
+			compressor.End();
 			outputStream.Position = 0L;
 		}
 	}
@@ -456,15 +456,15 @@ namespace Mivoza.Pdf.NetStandard
 			long startPosition = output.Position;
 			int bufferSize = 4096;
 			byte[] buffer = new byte[bufferSize];
-			DatabaseHelper databaseHelper = new DatabaseHelper(output, mode, BuilderSettings.outputDisposed);
+			FlateWriter databaseHelper = new FlateWriter(output, mode, BuilderSettings.outputDisposed);
 			try
 			{
 				for (int count = input.Read(buffer, 0, bufferSize); count > 0; count = input.Read(buffer, 0, bufferSize))
 				{
-					databaseHelper.IncreaseAssembly(buffer, 0, count);
+					databaseHelper.Write(buffer, 0, count);
 				}
 				databaseHelper.RemoveTextFile();
-				databaseHelper.CleanEmulator();
+				databaseHelper.End();
 			}
 			catch
 			{
@@ -478,10 +478,10 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			int bufferSize = 4096;
 			byte[] buffer = new byte[bufferSize];
-			DatabaseHelper databaseHelper = new DatabaseHelper(output, PathProvider.fontEnabled, BuilderSettings.outputDisposed);
+			FlateWriter databaseHelper = new FlateWriter(output, PathProvider.fontEnabled, BuilderSettings.outputDisposed);
 			for (int count = input.Read(buffer, 0, bufferSize); count > 0; count = input.Read(buffer, 0, bufferSize))
 			{
-				int remaining = databaseHelper.IncreaseAssembly(buffer, 0, count);
+				int remaining = databaseHelper.Write(buffer, 0, count);
 				if (remaining > 0)
 				{
 					input.Position -= remaining;
@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 			databaseHelper.RemoveTextFile();
-			databaseHelper.CleanEmulator();
+			databaseHelper.End();
 			output.Position = 0L;
 		}
 

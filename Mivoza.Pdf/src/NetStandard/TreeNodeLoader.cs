@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// One codespace range of a CMap (TreeNodeInvoker): codes of SearchPlugin bytes from
+	/// One codespace range of a CMap (CMap): codes of SearchPlugin bytes from
 	/// SearchPartition to UpdateAspect.
 	/// </summary>
 	internal class TreeNodeLoader

@@ -7,17 +7,17 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal partial class TreeNodeInvoker
+    internal partial class CMap
     {
         string m_name;
-        TreeNodeInvoker m_next;
+        CMap m_next;
         bool m_isHorizontal;
 
         List<TreeNodeLoader> m_codespaceList;
         List<ConnectionService> m_ranges;
         List<ushort> m_values;
 
-        internal TreeNodeInvoker()
+        internal CMap()
         {
             m_codespaceList = new List<TreeNodeLoader>();
             m_ranges = new List<ConnectionService>();
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
             set { m_name = value; }
         }
 
-        internal TreeNodeInvoker Next
+        internal CMap Next
         {
             get { return m_next; }
             set { m_next = value; }
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             get { return m_values; }
         }
-        bool AddTarget(ushort value)
+        bool AddValue(ushort value)
         {
             // The value table is capped at 65536 entries. Past that nothing is added and false is
             // returned, so callers must check the result before pointing a range at the table.
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
             int units = size / 2;
             if (units <= 1)
             {
-                AddCidRange(start, end, LoadValue(text, size));
+                AddCidRange(start, end, ReadCode(text, size));
                 return;
             }
             for (int code = start; code <= end; code++)
@@ -121,9 +121,9 @@ namespace Mivoza.Pdf.NetStandard
                 if (m_values.Count + units + 1 > 65536)
                     return;
                 ushort index = (ushort)m_values.Count;
-                AddTarget((ushort)units);
+                AddValue((ushort)units);
                 for (int i = 0; i < units; i++)
-                    AddTarget((ushort)(256 * text[2 * i] + text[2 * i + 1] + (i == units - 1 ? code - start : 0)));
+                    AddValue((ushort)(256 * text[2 * i] + text[2 * i + 1] + (i == units - 1 ? code - start : 0)));
                 AddRange((ushort)code, (ushort)code, ProjectLoader.variableLength, index);
             }
         }
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (curr.CopyStream - prev.SearchPartition <= 0x3FFF)
                             {
-                                if (AddTarget(curr.SplitControl))
+                                if (AddValue(curr.SplitControl))
                                 {
                                     prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
                                     continue;
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (curr.CopyAction == ProjectLoader.lastVariable)
                         {
-                            if (AddTarget(prev.SplitControl) && AddTarget(curr.SplitControl))
+                            if (AddValue(prev.SplitControl) && AddValue(curr.SplitControl))
                             {
                                 prev.CopyAction = ProjectLoader.variableCache;
                                 prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (curr.CopyStream - prev.SearchPartition <= 0x3FFF)
                             {
-                                if (AddTarget(curr.SplitControl))
+                                if (AddValue(curr.SplitControl))
                                 {
                                     prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
                                     continue;
@@ -403,9 +403,9 @@ namespace Mivoza.Pdf.NetStandard
         /// maps to itself, because the single cid range starts at value 0. AddRange splits that
         /// range into 0x3FFF-sized chunks.
         /// </summary>
-        internal static TreeNodeInvoker CreateIdentityBranch(bool horizontal, int id)
+        internal static CMap CreateIdentity(bool horizontal, int id)
         {
-            TreeNodeInvoker result = new TreeNodeInvoker();
+            CMap result = new CMap();
 
             result.m_name = "Identity-" + (horizontal ? "H" : "V");
             result.m_isHorizontal = horizontal;
@@ -421,9 +421,9 @@ namespace Mivoza.Pdf.NetStandard
         /// outside a section are ignored. Reading stops when the parser returns a negative size or
         /// the fontHeader kind.
         /// </summary>
-        internal static TreeNodeInvoker LoadBranch(PdfCosStream cmapStream)
+        internal static CMap Parse(PdfCosStream cmapStream)
         {
-            TreeNodeInvoker result = new TreeNodeInvoker();
+            CMap result = new CMap();
 
             result.m_isHorizontal = true;
 
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (begincodespacerange)
                             {
-                                parseValues[valCount++] = LoadValue(buffer, size);
+                                parseValues[valCount++] = ReadCode(buffer, size);
                                 parseValues[valCount++] = (ushort)size;
                                 if (valCount == 4)
                                 {
@@ -515,9 +515,9 @@ namespace Mivoza.Pdf.NetStandard
                                 // Tokens of the logHeader kind are read as raw bytes, and all
                                 // others as decimal text.
                                 if (kind == OutlineFactory.logHeader)
-                                    parseValues[valCount++] = LoadValue(buffer, size);
+                                    parseValues[valCount++] = ReadCode(buffer, size);
                                 else
-                                    parseValues[valCount++] = (ushort)LoadIntNumber(buffer, size);
+                                    parseValues[valCount++] = (ushort)ParseDecimal(buffer, size);
 
                                 parseValues[valCount++] = (ushort)size;
                                 if (valCount == 4)
@@ -547,7 +547,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 // A bfchar entry is a code and its UTF-16 text, a bfrange entry
                                 // two codes and the text of the first; the text is the last token.
-                                parseValues[valCount++] = LoadValue(buffer, size);
+                                parseValues[valCount++] = ReadCode(buffer, size);
                                 parseValues[valCount++] = (ushort)size;
                                 if (valCount == (beginbfchar ? 4 : 6))
                                 {
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.NetStandard
         /// or a full buffer. It returns the byte count, which is 0 when the stream is already
         /// exhausted.
         /// </summary>
-        static int LoadStreamValue(Stream str, byte[] buffer)
+        static int ReadToken(Stream str, byte[] buffer)
         {
             int i = 0;
             int val = 0;
@@ -598,7 +598,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Reads one or two bytes big-endian: 0x81 0x40 gives 33088. Any other size gives 0.
         /// </summary>
-        static ushort LoadValue(byte[] buffer, int size)
+        static ushort ReadCode(byte[] buffer, int size)
         {
             ushort result = 0;
             if (size == 1)
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads ASCII decimal digits with no sign or separators: "123" gives 123. Callers cast the
         /// result to ushort, so larger numbers wrap.
         /// </summary>
-        static int LoadIntNumber(byte[] buffer, int size)
+        static int ParseDecimal(byte[] buffer, int size)
         {
             int mult = 1;
             int value = 0;
@@ -638,7 +638,7 @@ namespace Mivoza.Pdf.NetStandard
         /// folder named by MIVOZA_PDF_CMAP_DIR, by default poppler-data's /usr/share/poppler/cMap,
         /// holds them as &lt;Registry-Ordering&gt;/&lt;name&gt;.
         /// </summary>
-        static TreeNodeInvoker LoadServedBranch(string ordering, string name)
+        static CMap LoadServed(string ordering, string name)
         {
             string folder = Environment.GetEnvironmentVariable("MIVOZA_PDF_CMAP_DIR");
             if (string.IsNullOrEmpty(folder))
@@ -648,37 +648,37 @@ namespace Mivoza.Pdf.NetStandard
             using (FileStream file = File.OpenRead(Path.Combine(folder, ordering, name)))
                 cmapStream.InternalStream = new PdfBlockStream(file);
 
-            TreeNodeInvoker result = LoadBranch(cmapStream);
+            CMap result = Parse(cmapStream);
             result.Name = name;
             result.IsHorizontal = true;
             return result;
         }
 
-        static TreeNodeInvoker SortPciture() { return LoadServedBranch("Adobe-GB1", "Adobe-GB1-UCS2"); }
-        static TreeNodeInvoker GenerateDomain() { return LoadServedBranch("Adobe-CNS1", "UniCNS-UTF16-H"); }
-        static TreeNodeInvoker ProcessXmlFile() { return LoadServedBranch("Adobe-Japan1", "UniJIS-UTF16-H"); }
-        static TreeNodeInvoker CloseActivator() { return LoadServedBranch("Adobe-Japan1", "Adobe-Japan1-UCS2"); }
-        static TreeNodeInvoker DeployClient() { return LoadServedBranch("Adobe-Korea1", "Adobe-Korea1-UCS2"); }
-        static TreeNodeInvoker FormatDrive() { return LoadServedBranch("Adobe-Japan1", "83pv-RKSJ-H"); }
-        static TreeNodeInvoker PrintLine() { return LoadServedBranch("Adobe-Japan1", "90ms-RKSJ-H"); }
-        static TreeNodeInvoker AttachTreeNode() { return LoadServedBranch("Adobe-Korea1", "KSCpc-EUC-H"); }
-        static TreeNodeInvoker ToggleSelection() { return LoadServedBranch("Adobe-Korea1", "KSCms-UHC-H"); }
-        static TreeNodeInvoker ViewSymbol() { return LoadServedBranch("Adobe-Japan1", "90msp-RKSJ-H"); }
-        static TreeNodeInvoker SelectConfig() { return LoadServedBranch("Adobe-GB1", "UniGB-UCS2-H"); }
-        static TreeNodeInvoker ListResource() { return LoadServedBranch("Adobe-Korea1", "UniKS-UCS2-H"); }
-        static TreeNodeInvoker FreeConfig() { return LoadServedBranch("Adobe-CNS1", "UniCNS-UCS2-H"); }
-        static TreeNodeInvoker RemovePlugin() { return LoadServedBranch("Adobe-GB1", "UniGB-UTF16-H"); }
-        static TreeNodeInvoker ExtractDeployment() { return LoadServedBranch("Adobe-Korea1", "UniKS-UTF16-H"); }
-        static TreeNodeInvoker DisconnectOptions() { return LoadServedBranch("Adobe-GB1", "GBK-EUC-H"); }
-        static TreeNodeInvoker PublishDirectory() { return LoadServedBranch("Adobe-Korea1", "KSC-EUC-H"); }
-        static TreeNodeInvoker DeployReference() { return LoadServedBranch("Adobe-GB1", "GBK2K-H"); }
-        static TreeNodeInvoker UnregisterToolbar() { return LoadServedBranch("Adobe-CNS1", "Adobe-CNS1-UCS2"); }
+        static CMap SortPciture() { return LoadServed("Adobe-GB1", "Adobe-GB1-UCS2"); }
+        static CMap GenerateDomain() { return LoadServed("Adobe-CNS1", "UniCNS-UTF16-H"); }
+        static CMap ProcessXmlFile() { return LoadServed("Adobe-Japan1", "UniJIS-UTF16-H"); }
+        static CMap CloseActivator() { return LoadServed("Adobe-Japan1", "Adobe-Japan1-UCS2"); }
+        static CMap DeployClient() { return LoadServed("Adobe-Korea1", "Adobe-Korea1-UCS2"); }
+        static CMap FormatDrive() { return LoadServed("Adobe-Japan1", "83pv-RKSJ-H"); }
+        static CMap PrintLine() { return LoadServed("Adobe-Japan1", "90ms-RKSJ-H"); }
+        static CMap AttachTreeNode() { return LoadServed("Adobe-Korea1", "KSCpc-EUC-H"); }
+        static CMap ToggleSelection() { return LoadServed("Adobe-Korea1", "KSCms-UHC-H"); }
+        static CMap ViewSymbol() { return LoadServed("Adobe-Japan1", "90msp-RKSJ-H"); }
+        static CMap SelectConfig() { return LoadServed("Adobe-GB1", "UniGB-UCS2-H"); }
+        static CMap ListResource() { return LoadServed("Adobe-Korea1", "UniKS-UCS2-H"); }
+        static CMap FreeConfig() { return LoadServed("Adobe-CNS1", "UniCNS-UCS2-H"); }
+        static CMap RemovePlugin() { return LoadServed("Adobe-GB1", "UniGB-UTF16-H"); }
+        static CMap ExtractDeployment() { return LoadServed("Adobe-Korea1", "UniKS-UTF16-H"); }
+        static CMap DisconnectOptions() { return LoadServed("Adobe-GB1", "GBK-EUC-H"); }
+        static CMap PublishDirectory() { return LoadServed("Adobe-Korea1", "KSC-EUC-H"); }
+        static CMap DeployReference() { return LoadServed("Adobe-GB1", "GBK2K-H"); }
+        static CMap UnregisterToolbar() { return LoadServed("Adobe-CNS1", "Adobe-CNS1-UCS2"); }
 
         /// <summary>
         /// Selects a built-in map by its name, including the leading slash. Some names share one
         /// map, and an unknown name throws NotSupportedException.
         /// </summary>
-        internal static TreeNodeInvoker LoadEmbeded(string name)
+        internal static CMap LoadEmbeded(string name)
         {
             switch (name)
             {

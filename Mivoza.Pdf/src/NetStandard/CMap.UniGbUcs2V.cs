@@ -3,13 +3,13 @@ using System.Collections.Generic;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal partial class TreeNodeInvoker
+	internal partial class CMap
 	{
 		#region private static methods
 
-		private static TreeNodeInvoker DisableForm()
+		private static CMap DisableForm()
 		{
-			TreeNodeInvoker provider = new TreeNodeInvoker();
+			CMap provider = new CMap();
 			provider.Name = "UniGB-UCS2-V";
 			provider.IsHorizontal = true;
 			provider.CodespaceList.Add(new TreeNodeLoader(0, 0, 0));

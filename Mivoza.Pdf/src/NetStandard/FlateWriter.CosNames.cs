@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Fixed PDF name objects, built once and shared by all callers.
     /// </summary>
-    internal partial class DatabaseHelper
+    internal partial class FlateWriter
     {
         internal static PdfCosName lastVariable = new FunctionEventArgs("/XFSPDF:StructureElements");
         internal static PdfCosName valuesPosition = new FunctionEventArgs("/XFSPDF:Type");

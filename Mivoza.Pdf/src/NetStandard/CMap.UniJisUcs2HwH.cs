@@ -2,11 +2,11 @@ using System.Collections.Generic;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal partial class TreeNodeInvoker
+    internal partial class CMap
     {
-        private static TreeNodeInvoker UnregisterDeployment()
+        private static CMap UnregisterDeployment()
         {
-            TreeNodeInvoker instance = new TreeNodeInvoker();
+            CMap instance = new CMap();
             instance.Name = "UniJIS-UCS2-HW-H";
             instance.IsHorizontal = true;
 

@@ -8,14 +8,14 @@ namespace Mivoza.Pdf.NetStandard
     /// decompressed, into the output stream. ProcessOptions is that writer; these members hand
     /// on to it.
     /// </summary>
-    internal partial class DatabaseHelper
+    internal partial class FlateWriter
     {
         private ProcessOptions flate;
 
         /// <summary>
         /// mode categoryInstance compresses, fontEnabled decompresses; level is the zlib level.
         /// </summary>
-        internal DatabaseHelper(Stream output, PathProvider mode, BuilderSettings level)
+        internal FlateWriter(Stream output, PathProvider mode, BuilderSettings level)
         {
             flate = new ProcessOptions(output, mode == PathProvider.fontEnabled ? TreeNodeSerializer.valuesPosition : TreeNodeSerializer.lastVariable, (ComponentConverter)level);
         }
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Writes count bytes of buffer; when decompressing, the number of them after the end of
         /// the compressed data.
         /// </summary>
-        internal int IncreaseAssembly(byte[] buffer, int offset, int count)
+        internal int Write(byte[] buffer, int offset, int count)
         {
             return flate.ChangePlugin(buffer, offset, count);
         }
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Ends the stream.
         /// </summary>
-        internal void CleanEmulator()
+        internal void End()
         {
             flate.SortConnection();
         }
