@@ -3,7 +3,7 @@ using System;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Time zone helper of the date writers. StoreService holds the same helper under another
+	/// Time zone helper of the date writers. LocalTimeZone holds the same helper under another
 	/// name; this member hands on to it.
 	/// </summary>
 	internal static class AddinQueue
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static TimeSpan RebuildControl(DateTime date)
 		{
-			return StoreService.LoadMenu(date);
+			return LocalTimeZone.LoadMenu(date);
 		}
 	}
 }

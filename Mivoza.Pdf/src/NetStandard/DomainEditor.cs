@@ -110,11 +110,11 @@ namespace Mivoza.Pdf.NetStandard
 					case DeploymentContext.idLength:
 						if (b == 0)
 						{
-							r = (int)PluginQueue.UnregisterStream(stringBuffer, 0, til);
+							r = (int)PdfStringHelper.UnregisterStream(stringBuffer, 0, til);
 						}
 						if (b == 1)
 						{
-							g = (int)PluginQueue.UnregisterStream(stringBuffer, 0, til);
+							g = (int)PdfStringHelper.UnregisterStream(stringBuffer, 0, til);
 						}
 						b++;
 						break;
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 
 					case DeploymentContext.parentGenerator:
-						array.Add(new PdfCosNumber(PluginQueue.UnregisterStream(stringBuffer, 0, til)));
+						array.Add(new PdfCosNumber(PdfStringHelper.UnregisterStream(stringBuffer, 0, til)));
 						break;
 
 					case DeploymentContext.idHeader:
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.NetStandard
 						// A null decrypt result becomes an empty string, so the element is kept
 						// and positions after it do not shift.
 						if (ffg == null) ffg = new byte[0];
-						PdfCosString pcs = new PdfCosString(PluginQueue.ChangeTemplate(ffg, 0, ffg.Length));
+						PdfCosString pcs = new PdfCosString(PdfStringHelper.ChangeTemplate(ffg, 0, ffg.Length));
 						pcs.BinaryValue = ffg;
 						array.Add(pcs);
 						break;
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.NetStandard
 							break;
 
 						case DeploymentContext.parentGenerator:
-							value = new PdfCosNumber(PluginQueue.UnregisterStream(stringBuffer, 0, til));
+							value = new PdfCosNumber(PdfStringHelper.UnregisterStream(stringBuffer, 0, til));
 							break;
 
 						case DeploymentContext.idHeader:
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.NetStandard
 							ffg = _securityHandler.SortPciture(ffg, (int)index, size);
 							if (ffg != null)
 							{
-								value = new PdfCosString(PluginQueue.ChangeTemplate(ffg, 0, ffg.Length));
+								value = new PdfCosString(PdfStringHelper.ChangeTemplate(ffg, 0, ffg.Length));
 								((PdfCosString)value).BinaryValue = ffg;
 							}
 							else
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.NetStandard
 							break;
 
 						case DeploymentContext.idLength:
-							re = (long)PluginQueue.UnregisterStream(stringBuffer, 0, til);
+							re = (long)PdfStringHelper.UnregisterStream(stringBuffer, 0, til);
 							til = _tokenGenerator.OpenEmulator(stringBuffer, out t);
 							if (til < 0) return null;
 
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.NetStandard
 								//check for reference
 								if (t == DeploymentContext.idLength)
 								{
-									ad = (long)PluginQueue.UnregisterStream(stringBuffer, 0, til);
+									ad = (long)PdfStringHelper.UnregisterStream(stringBuffer, 0, til);
 
 									til = _tokenGenerator.OpenEmulator(stringBuffer, out t);
 									if (til < 0) return null;
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				case DeploymentContext.idLength:
 				case DeploymentContext.parentGenerator:
-					value = new PdfCosNumber(PluginQueue.UnregisterStream(stringBuffer, 0, til));
+					value = new PdfCosNumber(PdfStringHelper.UnregisterStream(stringBuffer, 0, til));
 					break;
 
 				case DeploymentContext.childKeywords:
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.NetStandard
 					break;
 
 				case DeploymentContext.idHeader:
-					value = new PdfCosString(PluginQueue.ChangeTemplate(stringBuffer, 0, til));
+					value = new PdfCosString(PdfStringHelper.ChangeTemplate(stringBuffer, 0, til));
 					break;
 
 				default:
@@ -433,14 +433,14 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (t != DeploymentContext.idLength) return null;
 
-			re = (int)PluginQueue.UnregisterStream(stringBuffer, 0, til);
+			re = (int)PdfStringHelper.UnregisterStream(stringBuffer, 0, til);
 
 			til = _tokenGenerator.OpenEmulator(stringBuffer, out t);
 			if (til < 0) return null;
 
 			if (t != DeploymentContext.idLength) return null;
 
-			gen = (int)PluginQueue.UnregisterStream(stringBuffer, 0, til);
+			gen = (int)PdfStringHelper.UnregisterStream(stringBuffer, 0, til);
 
 			til = _tokenGenerator.OpenEmulator(stringBuffer, out t);
 			if (til < 0) return null;
@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.NetStandard
 					break;
 
 				case DeploymentContext.parentGenerator:
-					value = new PdfCosNumber(PluginQueue.UnregisterStream(stringBuffer, 0, til));
+					value = new PdfCosNumber(PdfStringHelper.UnregisterStream(stringBuffer, 0, til));
 					break;
 
 				case DeploymentContext.idHeader:
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.NetStandard
 					ffg = _securityHandler.SortPciture(ffg, (int)re, gen);
 					if (ffg != null)
 					{
-						value = new PdfCosString(PluginQueue.ChangeTemplate(ffg, 0, ffg.Length));
+						value = new PdfCosString(PdfStringHelper.ChangeTemplate(ffg, 0, ffg.Length));
 					}
 					else
 					{
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.NetStandard
 					break;
 
 				case DeploymentContext.idLength:
-					int tr = (int)PluginQueue.UnregisterStream(stringBuffer, 0, til);
+					int tr = (int)PdfStringHelper.UnregisterStream(stringBuffer, 0, til);
 					til = _tokenGenerator.OpenEmulator(stringBuffer, out t);
 					if (til < 0) return null;
 
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else if (t == DeploymentContext.idLength)
 					{
-						int gr = (int)PluginQueue.UnregisterStream(stringBuffer, 0, til);
+						int gr = (int)PdfStringHelper.UnregisterStream(stringBuffer, 0, til);
 						til = _tokenGenerator.OpenEmulator(stringBuffer, out t);
 						if (til < 0) return null;
 

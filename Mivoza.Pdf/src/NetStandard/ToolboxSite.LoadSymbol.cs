@@ -49,13 +49,13 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if( _objects == null )
 			{
-				_objects = new DatabaseManager[ objectCount ];
+				_objects = new XrefEntry[ objectCount ];
 			}
 			else
 			{
 				if( objectCount > _objects.Length )
 				{
-					DatabaseManager[] newObjects = new DatabaseManager[ objectCount ];
+					XrefEntry[] newObjects = new XrefEntry[ objectCount ];
 					Array.Copy( _objects, 0, newObjects, 0, _objects.Length );
 					_objects = newObjects;
 				}
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 						}
 
-						startXrefPosition = PluginQueue.UnregisterStream( startBuffer, start, i - start );
+						startXrefPosition = PdfStringHelper.UnregisterStream( startBuffer, start, i - start );
 						break;
 					}
 				}
@@ -189,13 +189,13 @@ namespace Mivoza.Pdf.NetStandard
 					if( token != DeploymentContext.timerLength ) // should be number read number of entries
 						return false;
 
-					int start = ( int )PluginQueue.UnregisterStream( buffer, 0, tokensize );
+					int start = ( int )PdfStringHelper.UnregisterStream( buffer, 0, tokensize );
 
 					tokensize = _parser.AddStore.OpenEmulator( buffer, out token );
 					if( token != DeploymentContext.timerLength ) // should be number read number of entries
 						return false;
 
-					int count = ( int )PluginQueue.UnregisterStream( buffer, 0, tokensize );
+					int count = ( int )PdfStringHelper.UnregisterStream( buffer, 0, tokensize );
 
 					if( start < 0 || count < 0 || ( long )start + count > int.MaxValue )
 						return false;
@@ -207,14 +207,14 @@ namespace Mivoza.Pdf.NetStandard
 						if( token != DeploymentContext.timerLength ) // should be number
 							return false;
 
-						long offset = ( long )PluginQueue.UnregisterStream( buffer, 0, tokensize );
+						long offset = ( long )PdfStringHelper.UnregisterStream( buffer, 0, tokensize );
 
 						//read generation
 						tokensize = _parser.AddStore.OpenEmulator( buffer, out token );
 						if( token != DeploymentContext.timerLength ) // should be number
 							return false;
 
-						int generation = ( int )PluginQueue.UnregisterStream( buffer, 0, tokensize );
+						int generation = ( int )PdfStringHelper.UnregisterStream( buffer, 0, tokensize );
 
 						//read if object is compressed or normal
 						tokensize = _parser.AddStore.OpenEmulator( buffer, out token );
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						if( _objects[ i ] == null )
 						{
-							_objects[ i ] = new DatabaseManager( offset, generation, maintype );
+							_objects[ i ] = new XrefEntry( offset, generation, maintype );
 						}
 					}
 				} // if( chr>= '0' && chr<= '9')
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.NetStandard
 					long f2Value = w1 != 0 ? f2 : 0;
 					int f3Value = w2 != 0 ? f3 : 0;
 
-					_objects[ j ] = new DatabaseManager( f2Value, f3Value, type );
+					_objects[ j ] = new XrefEntry( f2Value, f3Value, type );
 				}
 			}
 
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.NetStandard
 				if( objNumber < _objects.Length )
 				{
 					//Finding object
-					DatabaseManager xobj = _objects[ objNumber ];
+					XrefEntry xobj = _objects[ objNumber ];
 
 					if( xobj != null )
 					{
@@ -461,13 +461,13 @@ namespace Mivoza.Pdf.NetStandard
 				int length = tempParser.AddStore.OpenEmulator( _buffer, out token );
 				if( token == DeploymentContext.timerLength )
 				{
-					objectNumber = ( int )PluginQueue.UnregisterStream( _buffer, 0, length );
+					objectNumber = ( int )PdfStringHelper.UnregisterStream( _buffer, 0, length );
 				}
 
 				length = tempParser.AddStore.OpenEmulator( _buffer, out token );
 				if( token == DeploymentContext.timerLength )
 				{
-					offset = ( int )PluginQueue.UnregisterStream( _buffer, 0, length );
+					offset = ( int )PdfStringHelper.UnregisterStream( _buffer, 0, length );
 				}
 
 				objectNumbers.Add( objectNumber );
@@ -796,7 +796,7 @@ namespace Mivoza.Pdf.NetStandard
 					generationx = nextPosition;
 					position = generation;
 					nextPosition = currentPosition;
-					generation = ( int )PluginQueue.UnregisterStream( _buffer, 0, length );
+					generation = ( int )PdfStringHelper.UnregisterStream( _buffer, 0, length );
 				}
 
 				if( token == DeploymentContext.windowHandle )
@@ -884,10 +884,10 @@ namespace Mivoza.Pdf.NetStandard
 				objNo = array[ 0 ];
 				generation = array[ 1 ];
 				generationx = array[ 2 ];
-				_objects[ objNo ] = new DatabaseManager( generationx, ( int )generation, 'n' );
+				_objects[ objNo ] = new XrefEntry( generationx, ( int )generation, 'n' );
 			}
 
-			_objects[ 0 ] = new DatabaseManager( 0, 65536, 'f' );
+			_objects[ 0 ] = new XrefEntry( 0, 65536, 'f' );
 
 			return true;
 		}
@@ -985,7 +985,7 @@ namespace Mivoza.Pdf.NetStandard
 			AddinSite rootObj = _xrefs[ 0 ][ Mivoza.Pdf.Core.PdfNames.Root ] as AddinSite;
 			if( rootObj != null && rootObj.DisableStream >= 0 && rootObj.DisableStream < this.ProcessPackage.Length )
 			{
-				DatabaseManager catalog = this.ProcessPackage[ rootObj.DisableStream ];
+				XrefEntry catalog = this.ProcessPackage[ rootObj.DisableStream ];
 				if( catalog != null )
 					this._root = new TextFileTable( catalog.QuoteActivity as Mivoza.Pdf.Core.Cos.PdfCosDictionary );
 			}

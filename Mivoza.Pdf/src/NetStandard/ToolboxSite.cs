@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	internal partial class ToolboxSite
 	{
 		byte[] _buffer = new byte[1024 * 1024];
-		MemoryInfo _reader;
+		ReadAheadStream _reader;
 		DomainEditor _parser;
 		Mivoza.Pdf.Core.Security.PdfSecurityHandler _securityHandler;
 		long _startXrefOffset;
@@ -16,14 +16,14 @@ namespace Mivoza.Pdf.NetStandard
 		TextFileTable _root;
 		Mivoza.Pdf.Core.Cos.PdfCosDictionary _ocp;
 		Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer _info;
-		DatabaseManager[] _objects;
+		XrefEntry[] _objects;
 		List<Mivoza.Pdf.Core.Cos.PdfCosObject> _pageObjects;
 		List<long> _pageObjectNumbers;
 		int _pageCount;
 		
 		internal ToolboxSite( System.IO.Stream inStream )
 		{
-			_reader = new MemoryInfo( inStream );
+			_reader = new ReadAheadStream( inStream );
 			_parser = new DomainEditor( _reader );
 
 			_xrefs = new List<Mivoza.Pdf.Core.Cos.PdfCosStream>();
@@ -729,16 +729,16 @@ namespace Mivoza.Pdf.NetStandard
 			if( pageNumber < 0 || pageNumber >= _pageCount )
 				throw new System.ArgumentOutOfRangeException( "pageNumber" );
 
-			DatabaseManager[] objects = this._objects;
+			XrefEntry[] objects = this._objects;
 			Mivoza.Pdf.Core.Cos.PdfCosDictionary page;
 			if( replaceAnnots && !replaceStreams )
 			{
-				DatabaseManager[] copy = new DatabaseManager[ this._objects.Length ];
+				XrefEntry[] copy = new XrefEntry[ this._objects.Length ];
 				for( int i = 0; i < copy.Length; i++ )
 				{
 					if( this._objects[ i ] != null )
 					{
-						copy[ i ] = new DatabaseManager( this._objects[ i ] );
+						copy[ i ] = new XrefEntry( this._objects[ i ] );
 					}
 				}
 				this._objects = copy;
@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.NetStandard
 						if( parent.DisableStream < 0 || parent.DisableStream >= _objects.Length )
 							break;
 
-						DatabaseManager xobj = _objects[ parent.DisableStream ];
+						XrefEntry xobj = _objects[ parent.DisableStream ];
 						if( xobj == null )
 							break;
 
@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.NetStandard
 								if( boxNumber < 0 || boxNumber >= _objects.Length )
 									break;
 
-								DatabaseManager xobj = _objects[ boxNumber ];
+								XrefEntry xobj = _objects[ boxNumber ];
 
 								if( xobj == null )
 									break;
@@ -843,7 +843,7 @@ namespace Mivoza.Pdf.NetStandard
 						if( parent.DisableStream < 0 || parent.DisableStream >= _objects.Length )
 							break;
 
-						DatabaseManager xobj = _objects[ parent.DisableStream ];
+						XrefEntry xobj = _objects[ parent.DisableStream ];
 						if( xobj == null )
 							break;
 
@@ -905,7 +905,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal TextFileTable EnableGroup => _root;
 		internal Mivoza.Pdf.Core.Cos.PdfCosDictionary FormatDatabase => _ocp;
 		internal Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer SearchAssistant => _info;
-		internal DatabaseManager[] ProcessPackage => _objects;
+		internal XrefEntry[] ProcessPackage => _objects;
 		internal List<Mivoza.Pdf.Core.Cos.PdfCosObject> PublishRegistry => _pageObjects;
 		internal int EditImage => _pageCount;
 		internal long ExitAssistant => _objects.Length;

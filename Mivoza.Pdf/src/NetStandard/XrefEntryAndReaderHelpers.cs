@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.NetStandard
     /// One cross-reference entry: the byte offset, the generation number and the entry type
     /// character, plus the loaded object once it is known.
     /// </summary>
-    internal class DatabaseManager
+    internal class XrefEntry
     {
         long offset;
 
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.NetStandard
         char entryType;
 
         PdfCosObject cosObject;
-        internal DatabaseManager(long offset, int generation, char entryType)
+        internal XrefEntry(long offset, int generation, char entryType)
         {
             this.offset = offset;
             this.generation = generation;
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// The copy shares the same loaded object instance and does not clone it.
         /// </summary>
-        internal DatabaseManager(DatabaseManager other)
+        internal XrefEntry(XrefEntry other)
         {
             this.offset = other.offset;
             this.generation = other.generation;
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class PluginQueue
+    internal class PdfStringHelper
     {
         /// <summary>
         /// Encodes text as UTF-16BE with a leading FE FF mark when PdfEncoding.ExitDisk reports
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.NetStandard
         /// library's default encoding. A null array or a count of zero or less yields an empty
         /// string.
         /// </summary>
-        internal static string ChangeTemplate(byte[] data, int offset, int count)
+        internal static string DecodeText(byte[] data, int offset, int count)
         {
             if (data != null)
             {
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.NetStandard
 
             string returnValue = date.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
 
-            TimeSpan zone = StoreService.LoadMenu(date);
+            TimeSpan zone = LocalTimeZone.LoadMenu(date);
 
             // The sign comes from Ticks, and the parts are made absolute so that an offset such as
             // -05:30 prints as -05:30 rather than -0-30.
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.NetStandard
 
             string returnValue = "D:" + date.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
-            TimeSpan zone = StoreService.LoadMenu(date);
+            TimeSpan zone = LocalTimeZone.LoadMenu(date);
 
             string sign = zone.Ticks < 0 ? "-" : "+";
             int hours = zone.Hours < 0 ? -zone.Hours : zone.Hours;
@@ -443,14 +443,14 @@ namespace Mivoza.Pdf.NetStandard
 /// A read-ahead wrapper that keeps a 64 KiB window of the base stream, starting at the base
 /// stream's position when it is built. Writes pass straight through and do not update the buffer.
 /// </summary>
-internal class MemoryInfo : PdfStream
+internal class ReadAheadStream : PdfStream
     {
         Stream baseStream;
         byte[] readBuffer;
         int bufferLength;
         int bufferPosition;
         long bufferStart;
-        internal MemoryInfo(Stream stream)
+        internal ReadAheadStream(Stream stream)
         {
             this.baseStream = stream;
             this.bufferPosition = 0;
@@ -691,14 +691,14 @@ internal class MemoryInfo : PdfStream
     /// A read-only window of the given length starting at the base stream's current position.
     /// Positions are relative to that start, and reads stop at the length.
     /// </summary>
-    internal class ToolboxContext : Stream
+    internal class WindowStream : Stream
     {
         Stream baseStream;
         long position;
         long startPosition;
         long length;
 
-        internal ToolboxContext(Stream stream, long length)
+        internal WindowStream(Stream stream, long length)
         {
             this.baseStream = stream;
             this.length = length;
@@ -812,7 +812,7 @@ internal class MemoryInfo : PdfStream
     }
     
 
-    internal class StoreService
+    internal class LocalTimeZone
     {
         internal static TimeSpan LoadMenu(DateTime date)
         {
