@@ -1,14 +1,14 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Turns the outline bytes that a PageContext holds for one character code into a single scaled
+    /// Turns the outline bytes that a StandardFont holds for one character code into a single scaled
     /// glyph path.
     /// </summary>
     class AssemblyInvoker
     {
-        private PageContext lastVariable;
+        private StandardFont lastVariable;
 
-        internal AssemblyInvoker(PageContext lastVariable)
+        internal AssemblyInvoker(StandardFont lastVariable)
         {
             this.lastVariable = lastVariable;
         }
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // Only codes below 256 are looked up. Larger codes yield an empty glyph rather than an
             // error.
             if (lastVariable >= 256) return glyph;
-            byte[] outlineData = this.lastVariable.InsertDatabase(lastVariable);
+            byte[] outlineData = this.lastVariable.GetOutline(lastVariable);
             // Outline data that is null or empty also gives an empty glyph with no path added.
             if (outlineData == null || outlineData.Length == 0) return glyph;
             // The path is seeded with a command-1 item holding two zero coordinates before any

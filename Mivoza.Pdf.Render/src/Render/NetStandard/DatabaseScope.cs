@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 fontInfo.SortPciture = substitution.BuildBuilder["/Default"].SortPciture;
                 fontInfo.CloseActivator = false;
             }
-            else if (!isCidFont && PageContext.EditView(fontName) && subtype != "/TrueType")
+            else if (!isCidFont && StandardFont.IsStandardFontName(fontName) && subtype != "/TrueType")
             {
                 LoadStandardFont(fontInfo, baseFont, true, false);
             }
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 case "/TrueType":
                     {
-                        if (font is PageContext || font is MenuScope)
+                        if (font is StandardFont || font is MenuScope)
                             fontCMapType = DomainScope.valuesPosition;
                         else if (font is StreamEventArgs)
                             fontCMapType = ((StreamEventArgs)font).ChangeMenu;
@@ -550,7 +550,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             fontInfo.FreeConfig = glyphs;
 
             // Simple fonts always use a one-byte horizontal code mapping.
-            fontInfo.FormatDrive = FormManager.CopyCondition(true, 1);
+            fontInfo.FormatDrive = CMap.CopyCondition(true, 1);
 
             if (encodingName != null)
             {
@@ -616,12 +616,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             else
             {
                 // Without Widths, every code defaults to 1000, and the widths come from
-                // PageContext by base font name. Helvetica is used when BaseFont is missing.
+                // StandardFont by base font name. Helvetica is used when BaseFont is missing.
                 fontInfo.SelectConfig = new int[] { 0, 0xffff, 1000 };
                 string fontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
                 if (fontName == "")
                     fontName = "/Helvetica";
-                fontInfo.DisableForm = PageContext.QuoteDrive(fontName, fontInfo.SortPciture.SplitControl.ShowEditor);
+                fontInfo.DisableForm = StandardFont.GetWidths(fontName, fontInfo.SortPciture.SplitControl.ShowEditor);
             }
         }
 
@@ -650,15 +650,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (encodingName.Value == "/Identity-H")
                 {
-                    fontInfo.FormatDrive = FormManager.CopyCondition(true, 2);
+                    fontInfo.FormatDrive = CMap.CopyCondition(true, 2);
                 }
                 else if (encodingName.Value == "/Identity-V")
                 {
-                    fontInfo.FormatDrive = FormManager.CopyCondition(false, 2);
+                    fontInfo.FormatDrive = CMap.CopyCondition(false, 2);
                 }
                 else
                 {
-                    fontInfo.FormatDrive = FormManager.UnregisterPartition(encodingName.Value);
+                    fontInfo.FormatDrive = CMap.UnregisterPartition(encodingName.Value);
                 }
             }
             else if (encoding is PdfCosStream)
@@ -671,18 +671,18 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (encodingName2.Value == "/GB-EUC-H")
                     {
-                        fontInfo.FormatDrive = FormManager.UnregisterPartition("/GBK-EUC-H");
+                        fontInfo.FormatDrive = CMap.UnregisterPartition("/GBK-EUC-H");
                     }
                     else if (encodingName2.Value == "/DLIdent-H")
                     {
-                        fontInfo.FormatDrive = FormManager.CopyCondition(true, 2);
+                        fontInfo.FormatDrive = CMap.CopyCondition(true, 2);
                     }
                 }
 
                 // Any other CMap stream, or one with no CMapName, is parsed from its own contents.
                 if (fontInfo.FormatDrive == null)
                 {
-                    fontInfo.FormatDrive = FormManager.TestStream((PdfCosStream)encoding);
+                    fontInfo.FormatDrive = CMap.TestStream((PdfCosStream)encoding);
                 }
             }
 
@@ -716,15 +716,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                     font.OrderEmulator();
                     switch (registryOrdering)
                     {
-                        case "Adobe-CNS1": fontInfo.ViewSymbol = FormManager.UnregisterPartition("/Adobe-CNS1-UCS2");
+                        case "Adobe-CNS1": fontInfo.ViewSymbol = CMap.UnregisterPartition("/Adobe-CNS1-UCS2");
                             break;
-                        case "Adobe-GB1": fontInfo.ViewSymbol = FormManager.UnregisterPartition("/Adobe-GB1-UCS2");
+                        case "Adobe-GB1": fontInfo.ViewSymbol = CMap.UnregisterPartition("/Adobe-GB1-UCS2");
                             break;
-                        case "Adobe-Japan1": fontInfo.ViewSymbol = FormManager.UnregisterPartition("/Adobe-Japan1-UCS2");
+                        case "Adobe-Japan1": fontInfo.ViewSymbol = CMap.UnregisterPartition("/Adobe-Japan1-UCS2");
                             break;
-                        case "Adobe-Japan2": fontInfo.ViewSymbol = FormManager.UnregisterPartition("/Adobe-Japan2-UCS2");
+                        case "Adobe-Japan2": fontInfo.ViewSymbol = CMap.UnregisterPartition("/Adobe-Japan2-UCS2");
                             break;
-                        case "Adobe-Korea1": fontInfo.ViewSymbol = FormManager.UnregisterPartition("/Adobe-Korea1-UCS2");
+                        case "Adobe-Korea1": fontInfo.ViewSymbol = CMap.UnregisterPartition("/Adobe-Korea1-UCS2");
                             break;
                     }
                 }

@@ -675,17 +675,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal static void CopyStream(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
-            DirectoryInfo reader = new DirectoryInfo();
+            MeshShadingReader reader = new MeshShadingReader();
             if (!reader.SearchOutline(shading))
             {
                 return;
             }
 
-            Editor[] triangle = new Editor[] { new Editor(), new Editor(), new Editor() };
+            MeshVertex[] triangle = new MeshVertex[] { new MeshVertex(), new MeshVertex(), new MeshVertex() };
 
             while (!reader.DisconnectServer)
             {
-                Editor vertex = new Editor();
+                MeshVertex vertex = new MeshVertex();
                 int flag = reader.TestStream(vertex, matrix);
                 if (flag == 0)
                 {
@@ -712,17 +712,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal static void CopyStream(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
-            DirectoryInfo reader = new DirectoryInfo();
+            MeshShadingReader reader = new MeshShadingReader();
             if (!reader.SearchOutline(shading))
             {
                 return;
             }
 
-            Editor[] triangle = new Editor[] { new Editor(), new Editor(), new Editor() };
+            MeshVertex[] triangle = new MeshVertex[] { new MeshVertex(), new MeshVertex(), new MeshVertex() };
 
             while (!reader.DisconnectServer)
             {
-                Editor vertex = new Editor();
+                MeshVertex vertex = new MeshVertex();
                 int flag = reader.TestStream(vertex, matrix);
                 if (flag == 0)
                 {
@@ -757,17 +757,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             int verticesPerRow = (int)verticesPerRowValue;
 
-            DirectoryInfo reader = new DirectoryInfo();
+            MeshShadingReader reader = new MeshShadingReader();
             if (!reader.SearchOutline(shading))
             {
                 return;
             }
 
-            Editor[] vertices = new Editor[verticesPerRow * 2];
+            MeshVertex[] vertices = new MeshVertex[verticesPerRow * 2];
 
             for (int i = 0; i < vertices.Length; i++)
             {
-                vertices[i] = new Editor();
+                vertices[i] = new MeshVertex();
             }
 
             if (!reader.DeployMenuItem(vertices, 0, verticesPerRow, matrix))
@@ -787,7 +787,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     return;
                 }
 
-                Editor[] triangle = new Editor[3];
+                MeshVertex[] triangle = new MeshVertex[3];
 
                 for (int i = 1; i < verticesPerRow; i++)
                 {
@@ -813,17 +813,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             int verticesPerRow = (int)verticesPerRowValue;
 
-            DirectoryInfo reader = new DirectoryInfo();
+            MeshShadingReader reader = new MeshShadingReader();
             if (!reader.SearchOutline(shading))
             {
                 return;
             }
 
-            Editor[] vertices = new Editor[verticesPerRow * 2];
+            MeshVertex[] vertices = new MeshVertex[verticesPerRow * 2];
 
             for (int i = 0; i < vertices.Length; i++)
             {
-                vertices[i] = new Editor();
+                vertices[i] = new MeshVertex();
             }
 
             if (!reader.DeployMenuItem(vertices, 0, verticesPerRow, matrix))
@@ -843,7 +843,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     return;
                 }
 
-                Editor[] triangle = new Editor[3];
+                MeshVertex[] triangle = new MeshVertex[3];
 
                 for (int i = 1; i < verticesPerRow; i++)
                 {
@@ -859,7 +859,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private static void FillTriangle(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, int alpha, Editor[] triangle)
+        private static void FillTriangle(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, int alpha, MeshVertex[] triangle)
         {
             double minY = triangle[0].valuesPosition;
             double maxY = triangle[0].valuesPosition;
@@ -917,8 +917,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 for (int edge = 0; edge < 3; edge++)
                 {
-                    Editor start = triangle[edge];
-                    Editor end = triangle[(edge + 1) % 3];
+                    MeshVertex start = triangle[edge];
+                    MeshVertex end = triangle[(edge + 1) % 3];
 
                     if (GetEdgeIntersection(row, start.lastVariable, start.valuesPosition, end.lastVariable, end.valuesPosition, ref edgeX[count]))
                     {
@@ -983,7 +983,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private static void FillTriangle(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, int alpha, Editor[] triangle)
+        private static void FillTriangle(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, int alpha, MeshVertex[] triangle)
         {
             double minY = triangle[0].valuesPosition;
             double maxY = triangle[0].valuesPosition;
@@ -1041,8 +1041,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 for (int edge = 0; edge < 3; edge++)
                 {
-                    Editor start = triangle[edge];
-                    Editor end = triangle[(edge + 1) % 3];
+                    MeshVertex start = triangle[edge];
+                    MeshVertex end = triangle[(edge + 1) % 3];
 
                     if (GetEdgeIntersection(row, start.lastVariable, start.valuesPosition, end.lastVariable, end.valuesPosition, ref edgeX[count]))
                     {
@@ -1503,17 +1503,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal static void CopyStream(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
-            DirectoryInfo reader = new DirectoryInfo();
+            MeshShadingReader reader = new MeshShadingReader();
             if (!reader.SearchOutline(shading))
             {
                 return;
             }
 
-            Editor[] triangle = new Editor[] { new Editor(), new Editor(), new Editor() };
+            MeshVertex[] triangle = new MeshVertex[] { new MeshVertex(), new MeshVertex(), new MeshVertex() };
 
             while (!reader.DisconnectServer)
             {
-                Editor vertex = new Editor();
+                MeshVertex vertex = new MeshVertex();
                 int flag = reader.TestStream(vertex, matrix);
                 if (flag == 0)
                 {
@@ -1548,17 +1548,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             int verticesPerRow = (int)verticesPerRowValue;
 
-            DirectoryInfo reader = new DirectoryInfo();
+            MeshShadingReader reader = new MeshShadingReader();
             if (!reader.SearchOutline(shading))
             {
                 return;
             }
 
-            Editor[] vertices = new Editor[verticesPerRow * 2];
+            MeshVertex[] vertices = new MeshVertex[verticesPerRow * 2];
 
             for (int i = 0; i < vertices.Length; i++)
             {
-                vertices[i] = new Editor();
+                vertices[i] = new MeshVertex();
             }
 
             if (!reader.DeployMenuItem(vertices, 0, verticesPerRow, matrix))
@@ -1578,7 +1578,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     return;
                 }
 
-                Editor[] triangle = new Editor[3];
+                MeshVertex[] triangle = new MeshVertex[3];
 
                 for (int i = 1; i < verticesPerRow; i++)
                 {
@@ -1594,7 +1594,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private static void FillTriangle(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, int alpha, Editor[] triangle)
+        private static void FillTriangle(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, int alpha, MeshVertex[] triangle)
         {
             double minY = triangle[0].valuesPosition;
             double maxY = triangle[0].valuesPosition;
@@ -1676,8 +1676,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 for (int edge = 0; edge < 3; edge++)
                 {
-                    Editor start = triangle[edge];
-                    Editor end = triangle[(edge + 1) % 3];
+                    MeshVertex start = triangle[edge];
+                    MeshVertex end = triangle[(edge + 1) % 3];
 
                     if (GetEdgeIntersection(row, start.lastVariable, start.valuesPosition, end.lastVariable, end.valuesPosition, ref edgeX[count]))
                     {

@@ -55,9 +55,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // The built-in encodings of the two symbolic standard fonts are those of the served
                 // fonts that draw them.
                 case "/Symbol":
-                    return PageContext.LoadServed("StandardSymbolsPS").ShowEditor;
+                    return StandardFont.LoadServed("StandardSymbolsPS").ShowEditor;
                 case "/ZapfDingbats":
-                    return PageContext.LoadServed("D050000L").ShowEditor;
+                    return StandardFont.LoadServed("D050000L").ShowEditor;
                 default:
                     return new string[256];
             }

@@ -77,14 +77,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             blendRenderers = new XmlFileAttribute[16];
             blendRenderers[0] = new PageTree();
             blendRenderers[1] = new QueueSerializer();
-            blendRenderers[2] = new PaneSet();
+            blendRenderers[2] = new ScreenCompositor();
             blendRenderers[3] = new ClientEditor();
             blendRenderers[4] = new FunctionFactory();
             blendRenderers[5] = new ImageLayout();
             blendRenderers[6] = new ConditionSerializer();
             blendRenderers[7] = new PaneSettings();
             blendRenderers[8] = new ResourceFactory();
-            blendRenderers[9] = new FormSettings();
+            blendRenderers[9] = new SoftLightCompositor();
             blendRenderers[10] = new AssistantStack();
             blendRenderers[11] = new FileTree();
             blendRenderers[12] = new PageTree();

@@ -11,8 +11,8 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
         internal TemplateDictionary SortPciture;
         internal bool CloseActivator;
-        internal FormManager FormatDrive;
-        internal FormManager ViewSymbol;
+        internal CMap FormatDrive;
+        internal CMap ViewSymbol;
         internal ushort[] FreeConfig;
         internal int[] DisableForm;
         internal int[] SelectConfig = new int[] { 0, 0xffff, 0 };

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// first scaled by its coverage byte. Pixels with zero coverage, or whose scaled source alpha
     /// is zero, are left untouched.
     /// </summary>
-    internal class PaneSet : XmlFileAttribute
+    internal class ScreenCompositor : XmlFileAttribute
     {
         /// <summary>
         /// Per-pixel source taken from a packed int array. variableCache pixels are processed,
@@ -387,9 +387,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     /// <summary>
     /// Soft-light blending in double precision for packed-int and four-byte R, G, B, A pixels,
-    /// under the same coverage-mask convention as PaneSet.
+    /// under the same coverage-mask convention as ScreenCompositor.
     /// </summary>
-    internal class FormSettings : XmlFileAttribute
+    internal class SoftLightCompositor : XmlFileAttribute
     {
         /// <summary>
         /// Per-pixel packed-int source. Colour and alpha become fractions from 0 to 1 that already
@@ -751,7 +751,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
     }
-    internal class Editor
+    internal class MeshVertex
     {
         internal double lastVariable, valuesPosition, variableCache, variableLength, userDataID;
     }

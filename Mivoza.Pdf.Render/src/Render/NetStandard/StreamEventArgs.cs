@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     class StreamEventArgs : ToolboxEventArgs
     {
-        private PageContext lastNames;
+        private StandardFont lastNames;
 
         public StreamEventArgs() { }
 
@@ -18,21 +18,21 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// Loads metrics into a fresh PageContext and replaces any earlier one. The forwarding
+        /// Loads metrics into a fresh StandardFont and replaces any earlier one. The forwarding
         /// members dereference it, so this must run before them.
         /// </summary>
         internal void TestActivity(string lastVariable)
         {
-            lastNames = new PageContext();
+            lastNames = new StandardFont();
             // This is an exact, case-sensitive match, and only this one name is redirected to
             // "/Courier".
             if (lastVariable == "/Lucida Console")
             {
-                lastNames.TestActivity("/Courier");
+                lastNames.SelectFont("/Courier");
             }
             else
             {
-                lastNames.TestActivity(lastVariable);
+                lastNames.SelectFont(lastVariable);
             }
             // Resets the name table to 256 empty slots after loading, whatever the load put there.
             lastNames.ShowEditor = new string[256];

@@ -30,8 +30,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
                 else if (subtype == "" || useBuiltInEncoding)
                 {
-                    PageContext standardFont = new PageContext();
-                    standardFont.TestActivity(fontName == "" ? "/Helvetica" : fontName);
+                    StandardFont standardFont = new StandardFont();
+                    standardFont.SelectFont(fontName == "" ? "/Helvetica" : fontName);
                     program.SplitControl = standardFont;
                 }
                 else

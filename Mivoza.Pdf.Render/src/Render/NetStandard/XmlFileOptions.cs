@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal ushort SplitControl;
 
         /// <summary>
-        /// Orders ranges by their first code, for the binary searches of FormManager.
+        /// Orders ranges by their first code, for the binary searches of CMap.
         /// </summary>
         internal static readonly Comparison<XmlFileOptions> QuoteResource = (a, b) => a.SearchPartition.CompareTo(b.SearchPartition);
 

@@ -1,13 +1,13 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal partial class FormManager
+    internal partial class CMap
     {
         /// <summary>
         /// Builds a new instance on every call, so callers never share one table.
         /// </summary>
-        private static FormManager DisableForm()
+        private static CMap DisableForm()
         {
-            FormManager autoData0 = new FormManager();
+            CMap autoData0 = new CMap();
             autoData0.CopyStream = "UniGB-UCS2-V";
             autoData0.SplitControl = true;
             autoData0.QuoteResource.Add(new ToolboxSite(0, 0, 0));

@@ -7,9 +7,9 @@ using Mivoza.Pdf.Rendering.Core;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal class DirectoryInfo
+	internal class MeshShadingReader
 	{
-		internal DirectoryInfo()
+		internal MeshShadingReader()
 		{
 		}
 
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			blue = (double)array2[2] / 255.0;
 		}
 
-		internal int TestStream(Editor vertex, PdfMatrix matrix)
+		internal int TestStream(MeshVertex vertex, PdfMatrix matrix)
 		{
 			// Each record holds the flag, then the coordinates, then the color; the reads must
 			// follow that order.
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// These vertices carry no flag. The method returns false if the data ends before count
 		/// vertices are read, leaving the earlier ones filled.
 		/// </summary>
-		internal bool DeployMenuItem(Editor[] vertices, int start, int count, PdfMatrix matrix)
+		internal bool DeployMenuItem(MeshVertex[] vertices, int start, int count, PdfMatrix matrix)
 		{
 			for (int i = start; i < start + count; i++)
 			{

@@ -6,10 +6,10 @@ using Mivoza.Pdf.Rendering.Core;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal partial class PageContext : ToolboxEventArgs
+    internal partial class StandardFont : ToolboxEventArgs
     {
         /// <summary>
-        /// Units per em of the built-in outlines; every PageContext reports it as its ExitPciture.
+        /// Units per em of the built-in outlines; every StandardFont reports it as its ExitPciture.
         /// </summary>
         private const int OutlineUnits = 2048;
 
@@ -18,26 +18,26 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// their initializers, the alias groups, and the widths and outlines of each of the 14 fonts
         /// from its metric-compatible URW font served on this machine (see LoadServed).
         /// </summary>
-        static PageContext()
+        static StandardFont()
         {
-            DisconnectMemory();
-            ExtractAssembly();
-            RegisterBuilder();
-            DeleteDialog();
-            ChangeDrive();
-            ChangeCondition();
-            DeleteOutline();
-            CopyEmulator();
-            FreeOptions();
-            DeleteSelection();
-            PublishNetwork();
+            FillCourierGlyphNames();
+            FillCourierBoldGlyphNames();
+            FillCourierBoldObliqueGlyphNames();
+            FillCourierObliqueGlyphNames();
+            FillHelveticaGlyphNames();
+            FillHelveticaBoldGlyphNames();
+            FillHelveticaBoldObliqueGlyphNames();
+            FillHelveticaObliqueGlyphNames();
+            FillSymbolGlyphNames();
+            FillTimesRomanGlyphNames();
+            FillZapfDingbatsGlyphNames();
             // Times-Bold, -BoldItalic and -Italic have no initializer of their own; their glyphs sit
             // at the places Times-Roman's map gives.
-            parentUrl = logPosition = urlList = lineEnabled;
+            timesBoldNames = timesBoldItalicNames = timesItalicNames = timesRomanNames;
 
             // The first name of a group is the standard font; the others are the names PDF viewers
             // accept for it (PDF Reference 1.7, H.3, note on 5.5.1).
-            generatorInstance = new string[][]
+            aliasGroups = new string[][]
             {
                 new string[] { "Helvetica", "Arial" },
                 new string[] { "Helvetica-Bold", "Arial,Bold" },
@@ -55,20 +55,20 @@ namespace Mivoza.Pdf.Render.NetStandard
                 new string[] { "ZapfDingbats" },
             };
 
-            FillTables("NimbusSans-Regular", lastContainer, out rootFilter, out propStoreInstance);
-            FillTables("NimbusSans-Bold", lineCache, out urlMap, out firstUri);
-            FillTables("NimbusSans-BoldItalic", dataDisposed, out dataHandle, out managerID);
-            FillTables("NimbusSans-Italic", activeManager, out lastManager, out rootLock);
-            FillTables("NimbusMonoPS-Regular", managerCount, out childOptions, out variableEnabled);
-            FillTables("NimbusMonoPS-Bold", lineMap, out rootCategory, out activeName);
-            FillTables("NimbusMonoPS-BoldItalic", previousColor, out previousWindow, out nameLength);
-            FillTables("NimbusMonoPS-Italic", dataInstance, out colorDisposed, out currentOptions);
-            FillTables("NimbusRoman-Regular", lineEnabled, out windowPosition, out uriInitialized);
-            FillTables("NimbusRoman-Bold", parentUrl, out captionCollection, out logDisposed);
-            FillTables("NimbusRoman-BoldItalic", logPosition, out nextLog, out syncObjectCache);
-            FillTables("NimbusRoman-Italic", urlList, out parentSession, out currentReason);
-            FillTables("StandardSymbolsPS", parentTimer, out parentUri, out optionsSet);
-            FillTables("D050000L", lineCollection, out queryEnabled, out lineHandle);
+            FillTables("NimbusSans-Regular", helveticaNames, out rootFilter, out helveticaOutlines);
+            FillTables("NimbusSans-Bold", helveticaBoldNames, out helveticaBoldWidths, out helveticaBoldOutlines);
+            FillTables("NimbusSans-BoldItalic", dataDisposed, out helveticaBoldObliqueWidths, out helveticaBoldObliqueOutlines);
+            FillTables("NimbusSans-Italic", helveticaObliqueNames, out helveticaObliqueWidths, out helveticaObliqueOutlines);
+            FillTables("NimbusMonoPS-Regular", courierNames, out courierWidths, out courierOutlines);
+            FillTables("NimbusMonoPS-Bold", courierBoldNames, out courierBoldWidths, out courierBoldOutlines);
+            FillTables("NimbusMonoPS-BoldItalic", courierBoldObliqueNames, out courierBoldObliqueWidths, out courierBoldObliqueOutlines);
+            FillTables("NimbusMonoPS-Italic", courierObliqueNames, out courierObliqueWidths, out courierObliqueOutlines);
+            FillTables("NimbusRoman-Regular", timesRomanNames, out timesRomanWidths, out timesRomanOutlines);
+            FillTables("NimbusRoman-Bold", timesBoldNames, out timesBoldWidths, out timesBoldOutlines);
+            FillTables("NimbusRoman-BoldItalic", timesBoldItalicNames, out timesBoldItalicWidths, out timesBoldItalicOutlines);
+            FillTables("NimbusRoman-Italic", timesItalicNames, out timesItalicWidths, out timesItalicOutlines);
+            FillTables("StandardSymbolsPS", parentTimer, out symbolWidths, out symbolOutlines);
+            FillTables("D050000L", zapfDingbatsNames, out zapfDingbatsWidths, out zapfDingbatsOutlines);
         }
 
         /// <summary>

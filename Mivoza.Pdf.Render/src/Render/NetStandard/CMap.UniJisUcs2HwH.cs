@@ -4,11 +4,11 @@ using System.Collections.Generic;
 namespace Mivoza.Pdf.Render.NetStandard 
 {
 	
-	internal partial class FormManager
+	internal partial class CMap
     {
-		private static FormManager UnregisterDeployment()
+		private static CMap UnregisterDeployment()
         {
-			FormManager manager = new FormManager();
+			CMap manager = new CMap();
 			manager.CopyStream = "UniJIS-UCS2-HW-H";
 			manager.SplitControl = true;
 			manager.QuoteResource.Add(new ToolboxSite(0, 0, 0));

@@ -3,16 +3,16 @@ using System.Collections.Generic;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal partial class FormManager
+    internal partial class CMap
     {
         string cmapName;
-        FormManager baseCMap;
+        CMap baseCMap;
         bool horizontal;
         List<ToolboxSite> codespaceRanges;
         List<XmlFileOptions> mappingRanges;
         List<ushort> mappedValues;
 
-        internal FormManager()
+        internal CMap()
         {
             codespaceRanges = new List<ToolboxSite>();
             mappingRanges = new List<XmlFileOptions>();
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             set { this.cmapName = value; }
         }
 
-        internal FormManager CopyAction
+        internal CMap CopyAction
         {
             get { return this.baseCMap; }
             set { this.baseCMap = value; }
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             get { return this.mappedValues; }
         }
 
-        bool AddConfig(ushort par_ArrayElement)
+        bool AddValue(ushort par_ArrayElement)
         {
             if (mappedValues.Count >= 65536)
             {
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             {
                                 if (mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition <= 16383)
                                 {
-                                    if (AddConfig(mappingRanges[j].SplitControl))
+                                    if (AddValue(mappingRanges[j].SplitControl))
                                     {
                                         mappingRanges[i].UpdateAspect = (ushort)(mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition);
                                     }
@@ -172,8 +172,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                         if (mappingRanges[j].CopyAction == ConfigSerializer.lastVariable)
                         {
                             bool failedMarker = false;
-                            failedMarker |= !AddConfig(mappingRanges[i].SplitControl);
-                            failedMarker |= !AddConfig(mappingRanges[j].SplitControl);
+                            failedMarker |= !AddValue(mappingRanges[i].SplitControl);
+                            failedMarker |= !AddValue(mappingRanges[j].SplitControl);
 
                             if (failedMarker == false)
                             {
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         {
                             if (mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition <= 16383)
                             {
-                                if (!AddConfig(mappingRanges[j].SplitControl))
+                                if (!AddValue(mappingRanges[j].SplitControl))
                                 {
                                     mappingRanges[++i] = mappingRanges[j];
                                 }
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return -1;
         }
 
-        internal int ShowServer(int c, int[] values)
+        internal int MapCharCode(int c, int[] values)
         {
             int mid = 0;
             int offset = 0;
@@ -339,16 +339,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (baseCMap != null)
             {
-                return baseCMap.ShowServer(c, values);
+                return baseCMap.MapCharCode(c, values);
             }
 
             return 0;
         }
 
 
-        internal static FormManager CopyCondition(bool par_Horizontal, int par_Ordering)
+        internal static CMap CopyCondition(bool par_Horizontal, int par_Ordering)
         {
-            FormManager ret = new FormManager();
+            CMap ret = new CMap();
             ret.CopyStream = "Identity-" + (par_Horizontal == false ? "V" : "H");
             ret.SplitControl = par_Horizontal;
 
@@ -359,9 +359,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             return ret;
         }
 
-        internal static FormManager TestStream(Core.Cos.PdfCosStream par_CMapStream)
+        internal static CMap TestStream(Core.Cos.PdfCosStream par_CMapStream)
         {
-            FormManager ret = new FormManager();
+            CMap ret = new CMap();
             ret.SplitControl = true;
 
             byte[] token = new byte[16384];
@@ -539,9 +539,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             return result;
         }
 
-        internal static FormManager UnregisterPartition(string par_CMapName)
+        internal static CMap UnregisterPartition(string par_CMapName)
         {
-            FormManager result = null;
+            CMap result = null;
 
             if (par_CMapName != null)
             {
