@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Formats bytes as a PDF hexadecimal string, for example {0x0A, 0xFF} becomes
         /// "&lt;0AFF&gt;". Null gives "&lt;&gt;".
         /// </summary>
-        internal static string ViewLine(byte[] data)
+        internal static string ToHexString(byte[] data)
         {
             var returnValue = new StringBuilder();
             StringBuilder temp = returnValue.Append("<");
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.NetStandard
         /// divides by 10 to 0.5, then adds 2 and 10 for 12.5. CR, LF, space and any other byte are
         /// skipped, so they neither end the number nor shift the place weight.
         /// </summary>
-        internal static double UnregisterStream(byte[] data, int offset, int count)
+        internal static double ParseNumber(byte[] data, int offset, int count)
         {
             double returnValue = 0;
             double denominator = 1;
