@@ -22,7 +22,7 @@ using Mivoza.Pdf.Transforms;
 
 namespace Mivoza.Pdf.Tests
 {
-    public class Issue15JobTests
+    public class FeatureJobTests
     {
         const string DejaVu = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
 

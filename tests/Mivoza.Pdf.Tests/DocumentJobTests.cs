@@ -10,7 +10,7 @@ using Mivoza.Pdf.Utilities;
 
 namespace Mivoza.Pdf.Tests
 {
-    public class Issue14JobTests
+    public class DocumentJobTests
     {
         // An 8x8 RGB PNG: red and blue quarters.
         private const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAgAAAAICAIAAABLbSncAAAAGklEQVR4nGP4z8AAR0jM/wxUlEDmoCqimgQA6TA/wXDrFcoAAAAASUVORK5CYII=";
