@@ -9,7 +9,7 @@ using static Mivoza.Pdf.Render.Tests.PdfFile;
 
 namespace Mivoza.Pdf.Render.Tests
 {
-    public class PageContentMendTests
+    public class PageContentTests
     {
         [Fact]
         public void MeshShadingWith32BitCoordinatesCoversThePage()

@@ -9,7 +9,7 @@ using static Mivoza.Pdf.Render.Tests.PdfFile;
 
 namespace Mivoza.Pdf.Render.Tests
 {
-    public class RasterizerMendTests
+    public class RasterizerTests
     {
         [Fact]
         public void ImageSurfaceReadsEachSampleFromItsOwnBits()
