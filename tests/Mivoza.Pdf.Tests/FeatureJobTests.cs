@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Tests
 
         static string Save(PdfFixedDocument doc, string name)
         {
-            string path = Path.Combine(Path.GetTempPath(), "mivoza15-" + name + ".pdf");
+            string path = Path.Combine(Path.GetTempPath(), "mivoza-" + name + ".pdf");
             using (var fs = File.Create(path)) doc.Save(fs);
             return path;
         }
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Tests
 
             var file = new Mivoza.Pdf.Core.PdfFileEx(new MemoryStream(Encoding.Latin1.GetBytes(pdf)));
             file.FlattenFormFields();
-            string path = Path.Combine(Path.GetTempPath(), "mivoza15-flatten-nop.pdf");
+            string path = Path.Combine(Path.GetTempPath(), "mivoza-flatten-nop.pdf");
             file.Save(path);
             Assert.Contains("Ada Lovelace", PdfToText(path));
         }
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Tests
         public void SignatureMadeWithATestCertificateVerifies()
         {
             using var key = RSA.Create(2048);
-            var request = new CertificateRequest("CN=Issue 15 Signer, E=signer@example.org", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            var request = new CertificateRequest("CN=Test Signer, E=signer@example.org", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             using var cert = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
 
             var doc = new PdfFixedDocument();
@@ -443,7 +443,7 @@ namespace Mivoza.Pdf.Tests
             var doc = new PdfFixedDocument();
             doc.XmpMetadata = new PdfXmpMetadata();
             doc.Pages.Add().Graphics.DrawString("Archive", new PdfUnicodeTrueTypeFont(DejaVu, 12, true), new PdfBrush(new PdfGrayColor(0)), 50, 50);
-            string path = Path.Combine(Path.GetTempPath(), "mivoza15-pdfa.pdf");
+            string path = Path.Combine(Path.GetTempPath(), "mivoza-pdfa.pdf");
             PdfAFormatter.Save(doc, path, PdfAFormat.PdfA1b);
             string xmp = Run("pdfinfo", "-meta \"" + path + "\"");
             Assert.Matches(@"pdfaid:part(>|="")1", xmp);
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Tests
             for (int i = 1; i <= 60; i++)
                 table.Rows.AddRowWithCells("Row " + i.ToString("00"), "Item " + i, i * 10);
             flow.AddContent(table);
-            string path = Path.Combine(Path.GetTempPath(), "mivoza15-flow.pdf");
+            string path = Path.Combine(Path.GetTempPath(), "mivoza-flow.pdf");
             using (var fs = File.Create(path)) flow.Save(fs);
 
             Assert.Matches(@"Pages:\s+2\b", Run("pdfinfo", "\"" + path + "\""));
