@@ -454,10 +454,10 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             if (keyName.ContainsKey("Font:HanyangSystemsGothicMedium"))
                             {
-                                result = keyName["Font:HanyangSystemsGothicMedium"] as FlateWriter;
+                                result = keyName["Font:HanyangSystemsGothicMedium"] as DatabaseHelper;
                                 break;
                             }
-                            result = new FlateWriter(XmlFileStack.rootCancel, parElement.Size);
+                            result = new DatabaseHelper(XmlFileStack.rootCancel, parElement.Size);
                             keyName["Font:HanyangSystemsGothicMedium"] = result;
                             break;
                         }
@@ -470,10 +470,10 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             if (keyName.ContainsKey("Font:SinoTypeSongLight"))
                             {
-                                result = keyName["Font:SinoTypeSongLight"] as FlateWriter;
+                                result = keyName["Font:SinoTypeSongLight"] as DatabaseHelper;
                                 break;
                             }
-                            result = new FlateWriter(XmlFileStack.timerMap, parElement.Size);
+                            result = new DatabaseHelper(XmlFileStack.timerMap, parElement.Size);
                             keyName["Font:SinoTypeSongLight"] = result;
                             break;
                         }
@@ -486,10 +486,10 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             if (keyName.ContainsKey("Font:KozMinProVIRegular"))
                             {
-                                result = keyName["Font:KozMinProVIRegular"] as FlateWriter;
+                                result = keyName["Font:KozMinProVIRegular"] as DatabaseHelper;
                                 break;
                             }
-                            result = new FlateWriter(XmlFileStack.fontCache, parElement.Size);
+                            result = new DatabaseHelper(XmlFileStack.fontCache, parElement.Size);
                             keyName["Font:KozMinProVIRegular"] = result;
                             break;
                         }

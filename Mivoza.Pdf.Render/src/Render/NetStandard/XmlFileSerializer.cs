@@ -1398,7 +1398,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // The handlers are detached after parsing so the measuring helper is not kept alive by
             // the processor.
             csProcessor.reasonDisposed += new GroupSerializer(helper.UnregisterStream);
-            csProcessor.wrapperDisposed += new MeshVertex(helper.AddStore);
+            csProcessor.wrapperDisposed += new Editor(helper.AddStore);
             csProcessor.namesInstance += new BookmarkConverter(helper.UnregisterResource);
             csProcessor.childLock += new SelectionCollection(helper.ReplaceBookmark);
             csProcessor.lastValues += new DiskCollection(helper.QuoteActivity);
@@ -1412,7 +1412,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             csProcessor.ParseContent(content, true, true);
 
             csProcessor.reasonDisposed -= new GroupSerializer(helper.UnregisterStream);
-            csProcessor.wrapperDisposed -= new MeshVertex(helper.AddStore);
+            csProcessor.wrapperDisposed -= new Editor(helper.AddStore);
             csProcessor.namesInstance -= new BookmarkConverter(helper.UnregisterResource);
             csProcessor.childLock -= new SelectionCollection(helper.ReplaceBookmark);
             csProcessor.lastValues -= new DiskCollection(helper.QuoteActivity);
