@@ -796,7 +796,7 @@ namespace Mivoza.Pdf
 
         internal override void ProcessXmlFile()
         {
-            TreeNodeService.SelectAssembly(graphics.SearchPlugin.InternalStream);
+            PdfOperatorWriter.SelectAssembly(graphics.SearchPlugin.InternalStream);
         }
 
         /// <summary>
@@ -805,10 +805,10 @@ namespace Mivoza.Pdf
         /// </summary>
         internal override void UnregisterDeployment()
         {
-            TreeNodeService.SplitSelection(graphics.SearchPlugin.InternalStream);
+            PdfOperatorWriter.SplitSelection(graphics.SearchPlugin.InternalStream);
             PdfStandardRectangle visibleBox = cropBox != null ? cropBox : mediaBox;
 
-            TreeNodeService.SortConnection(graphics.SearchPlugin.InternalStream, visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY, Rotation);
+            PdfOperatorWriter.SortConnection(graphics.SearchPlugin.InternalStream, visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY, Rotation);
         }
 
         internal override PdfOptionalContentGroup ViewAssistant(string name)

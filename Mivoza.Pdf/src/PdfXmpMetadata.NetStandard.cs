@@ -293,7 +293,7 @@ namespace Mivoza.Pdf
 				// writer is created, so it sits ahead of the root element. The matching trailer is
 				// appended only after the writer has flushed, so it lands after the last
 				// serialized byte.
-				Mivoza.Pdf.NetStandard.StoreCollection.ConnectPage(this.cosStream.InternalStream, "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
+				Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectPage(this.cosStream.InternalStream, "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
 
 				System.Xml.XmlWriterSettings settings = new System.Xml.XmlWriterSettings();
 				settings.Encoding = System.Text.Encoding.UTF8;
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf
 				// trailer is appended, and the trailer would land in the middle of the XML.
 				writer.Flush();
 
-				Mivoza.Pdf.NetStandard.StoreCollection.ConnectPage(this.cosStream.InternalStream, "\r\n<?xpacket end=\"w\"?>");
+				Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectPage(this.cosStream.InternalStream, "\r\n<?xpacket end=\"w\"?>");
 			}
 			catch
 			{

@@ -4,19 +4,19 @@ using Mivoza.Pdf.NetStandard;
 namespace Mivoza.Pdf.Annotations
 {
 	/// <summary>
-	/// Writes the operands and operators of annotation appearance streams. StoreCollection holds
+	/// Writes the operands and operators of annotation appearance streams. PdfTokenWriter holds
 	/// the same writers under other names; these members hand on to it.
 	/// </summary>
 	internal static class PdfAnnotationEncodingWorker
 	{
 		internal static void WriteString(Stream stream, string text)
 		{
-			StoreCollection.ConnectPage(stream, text);
+			PdfTokenWriter.ConnectPage(stream, text);
 		}
 
 		internal static void WriteNumbers(Stream stream, double[] values)
 		{
-			StoreCollection.RebuildPath(stream, values);
+			PdfTokenWriter.WriteNumbers(stream, values);
 		}
 
 		/// <summary>
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		internal static void WriteColor(Stream stream, double[] values, int offset, int count, bool stroking)
 		{
-			StoreCollection.FindDialog(stream, values, offset, count, stroking);
+			PdfTokenWriter.FindDialog(stream, values, offset, count, stroking);
 		}
 	}
 }

@@ -186,12 +186,12 @@ namespace Mivoza.Pdf.Annotations
             double[] bBox = new double[] { 0, 0, annotationWidth, annotationHeight };
             cosStream[PdfNames.BBox] = new PdfCosArray(bBox);
 
-            double[] matrix = TreeNodeService.BuildBuilder(bBox, rotation);
+            double[] matrix = PdfOperatorWriter.BuildBuilder(bBox, rotation);
             cosStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             cosStream.InternalStream = new PdfBlockStream();
 
-            StoreCollection.ConnectPage(cosStream.InternalStream, opacityOperator);
+            PdfTokenWriter.ConnectPage(cosStream.InternalStream, opacityOperator);
 
             // The index picks the paint operator: 0 none, 1 fill only, 2 stroke only, 3 fill and
             // stroke. Stroke adds 2 and fill adds 1.
@@ -215,21 +215,21 @@ namespace Mivoza.Pdf.Annotations
             if (strokeColor != null && b > 0)
             {
                 int strokingColorIndex = strokeColor.AllocateAspect(this.doubleBuffer, 0);
-                StoreCollection.FindDialog(cosStream.InternalStream, this.doubleBuffer, 0, strokingColorIndex, true);
+                PdfTokenWriter.FindDialog(cosStream.InternalStream, this.doubleBuffer, 0, strokingColorIndex, true);
                 strokeOperatorIndex = 2;
             }
 
             if (this.InteriorColor != null)
             {
                 int nonStrokingColorIndex = this.InteriorColor.AllocateAspect(this.doubleBuffer, 0);
-                StoreCollection.FindDialog(cosStream.InternalStream, this.doubleBuffer, 0, nonStrokingColorIndex, false);
+                PdfTokenWriter.FindDialog(cosStream.InternalStream, this.doubleBuffer, 0, nonStrokingColorIndex, false);
                 strokeOperatorIndex++;
             }
 
             if (b > 0)
             {
-                StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { b });
-                StoreCollection.ConnectPage(cosStream.InternalStream, "w\n");
+                PdfTokenWriter.WriteNumbers(cosStream.InternalStream, new double[] { b });
+                PdfTokenWriter.ConnectPage(cosStream.InternalStream, "w\n");
             }
 
             if (borderStyle == PdfAnnotationBorderStyle.Dashed)
@@ -239,9 +239,9 @@ namespace Mivoza.Pdf.Annotations
                     // Dashed with no pattern falls back to 3 on, 3 off.
                     borderDashPattern = new double[] { 3, 3};
                 }
-                StoreCollection.ConnectPage(cosStream.InternalStream, "[");
-                StoreCollection.RebuildPath(cosStream.InternalStream, borderDashPattern);
-                StoreCollection.ConnectPage(cosStream.InternalStream, "] d\n");
+                PdfTokenWriter.ConnectPage(cosStream.InternalStream, "[");
+                PdfTokenWriter.WriteNumbers(cosStream.InternalStream, borderDashPattern);
+                PdfTokenWriter.ConnectPage(cosStream.InternalStream, "] d\n");
             }
 
             // Four cubic curves with control points at this fraction of each radius approximate a
@@ -255,18 +255,18 @@ namespace Mivoza.Pdf.Annotations
             double w = (annotationWidth - b) / 2d - 1;
             double h = (annotationHeight - b) / 2d - 1;
 
-            StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { x + w, y });
-            StoreCollection.ConnectPage(cosStream.InternalStream, "m\n");
-            StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { x + w, y + h * c, x + w * c, y + h, x, y + h });
-            StoreCollection.ConnectPage(cosStream.InternalStream, "c\n");
-            StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { x - w * c, y + h, x - w, y + h * c, x - w, y });
-            StoreCollection.ConnectPage(cosStream.InternalStream, "c\n");
-            StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { x - w, y - h * c, x - w * c, y - h, x, y - h });
-            StoreCollection.ConnectPage(cosStream.InternalStream, "c\n");
-            StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { x + w * c, y - h, x + w, y - h * c, x + w, y });
-            StoreCollection.ConnectPage(cosStream.InternalStream, "c\n");
+            PdfTokenWriter.WriteNumbers(cosStream.InternalStream, new double[] { x + w, y });
+            PdfTokenWriter.ConnectPage(cosStream.InternalStream, "m\n");
+            PdfTokenWriter.WriteNumbers(cosStream.InternalStream, new double[] { x + w, y + h * c, x + w * c, y + h, x, y + h });
+            PdfTokenWriter.ConnectPage(cosStream.InternalStream, "c\n");
+            PdfTokenWriter.WriteNumbers(cosStream.InternalStream, new double[] { x - w * c, y + h, x - w, y + h * c, x - w, y });
+            PdfTokenWriter.ConnectPage(cosStream.InternalStream, "c\n");
+            PdfTokenWriter.WriteNumbers(cosStream.InternalStream, new double[] { x - w, y - h * c, x - w * c, y - h, x, y - h });
+            PdfTokenWriter.ConnectPage(cosStream.InternalStream, "c\n");
+            PdfTokenWriter.WriteNumbers(cosStream.InternalStream, new double[] { x + w * c, y - h, x + w, y - h * c, x + w, y });
+            PdfTokenWriter.ConnectPage(cosStream.InternalStream, "c\n");
 
-            StoreCollection.ConnectPage(cosStream.InternalStream, strokeInteriorOperator[strokeOperatorIndex] + "\n");
+            PdfTokenWriter.ConnectPage(cosStream.InternalStream, strokeInteriorOperator[strokeOperatorIndex] + "\n");
 
             // Compression runs only after all operators are written; the /Filter entry must match
             // the encoded data.

@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
 
             cosStream.InternalStream = new PdfBlockStream();
 
-            StoreCollection.ConnectPage(cosStream.InternalStream, opacityOperator);
+            PdfTokenWriter.ConnectPage(cosStream.InternalStream, opacityOperator);
 
             PdfStandardRectangle annotationRectangle = this.HideServer;
 
@@ -126,16 +126,16 @@ namespace Mivoza.Pdf.Annotations
                 double scaleX = (double)annotationRectangle.Width / annotationWidth;
                 double scaleY = (double)annotationRectangle.Height / annotationHeight;
                 //work around to swap annotation width and height. Draw cloud functionality does not support rotate.
-                StoreCollection.RebuildPath(cosStream.InternalStream, new double[] { scaleY, 0, 0, scaleX});
+                PdfTokenWriter.WriteNumbers(cosStream.InternalStream, new double[] { scaleY, 0, 0, scaleX});
                 // This cm is written before any drawing, so it scales every cloud coordinate
                 // emitted afterwards.
-                StoreCollection.ConnectPage(cosStream.InternalStream, "0 0 cm\n");
+                PdfTokenWriter.ConnectPage(cosStream.InternalStream, "0 0 cm\n");
             }
 
             double[] bBox = new double[] { 0, 0, annotationWidth, annotationHeight };
             cosStream[PdfNames.BBox] = new PdfCosArray(bBox);
 
-            double[] matrix = TreeNodeService.BuildBuilder(bBox, rotation);
+            double[] matrix = PdfOperatorWriter.BuildBuilder(bBox, rotation);
             cosStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             //stream is is generated with coordinate system is relative to the bottom left corner, 

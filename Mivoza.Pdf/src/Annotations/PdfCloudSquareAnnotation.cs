@@ -105,13 +105,13 @@ public class PdfCloudSquareAnnotation : PdfSquareAnnotation
 		double[] bbox = new double[]{0, 0, width, height};
 		ap[PdfNames.BBox] = new PdfCosArray(bbox);
 		//matrix
-		double[] matrix = TreeNodeService.BuildBuilder(bbox, rotation);
+		double[] matrix = PdfOperatorWriter.BuildBuilder(bbox, rotation);
 		ap[PdfNames.Matrix] = new PdfCosArray(matrix);
 		//create block stream
 		ap.InternalStream = new PdfBlockStream();
 		// The resource-definition text is written first so the gs operator comes before any
 		// drawing.
-		StoreCollection.ConnectPage(ap.InternalStream, resDef);
+		PdfTokenWriter.ConnectPage(ap.InternalStream, resDef);
 		PdfFormXObject formXObject = new PdfFormXObject(ap);
 		//content
 		double borderWidth = 0;

@@ -3,7 +3,7 @@ using Mivoza.Pdf.NetStandard;
 namespace Mivoza.Pdf.Annotations
 {
 	/// <summary>
-	/// Appearance matrix helper. TreeNodeService holds the same helper under another name; this
+	/// Appearance matrix helper. PdfOperatorWriter holds the same helper under another name; this
 	/// member hands on to it.
 	/// </summary>
 	internal static class PdfCommandsTreeNode
@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		internal static double[] CreateTransformationMatrix(double[] bbox, int rotation)
 		{
-			return TreeNodeService.BuildBuilder(bbox, rotation);
+			return PdfOperatorWriter.BuildBuilder(bbox, rotation);
 		}
 	}
 }

@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Annotations
             normalAppearanceStream.InternalStream = new PdfBlockStream();
 
             //set opacity command in stream.
-            StoreCollection.ConnectPage(normalAppearanceStream.InternalStream, opacityCommand);
+            PdfTokenWriter.ConnectPage(normalAppearanceStream.InternalStream, opacityCommand);
 
             //--- Set bounding box and matrix ---
 
@@ -657,9 +657,9 @@ namespace Mivoza.Pdf.Annotations
                 double D = hiddenRectangle.Height / height;
 
                 //apply scale.
-                StoreCollection.RebuildPath(normalAppearanceStream.InternalStream, new double[] { D, 0, 0, A });
+                PdfTokenWriter.WriteNumbers(normalAppearanceStream.InternalStream, new double[] { D, 0, 0, A });
 
-                StoreCollection.ConnectPage(normalAppearanceStream.InternalStream, "0 0 cm\n");
+                PdfTokenWriter.ConnectPage(normalAppearanceStream.InternalStream, "0 0 cm\n");
             }
 
             //set BBox.
@@ -669,7 +669,7 @@ namespace Mivoza.Pdf.Annotations
             normalAppearanceStream[PdfNames.BBox] = new PdfCosArray(boundingBox);
 
             //set matrix.
-            double[] matrix = TreeNodeService.BuildBuilder(boundingBox, rotation);
+            double[] matrix = PdfOperatorWriter.BuildBuilder(boundingBox, rotation);
             normalAppearanceStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             //--- build appearance command stream ---
@@ -687,7 +687,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The final true argument selects the stroking colour, and the call for the
                 // interior colour below passes false for non-stroking.
-                StoreCollection.FindDialog(normalAppearanceStream.InternalStream, doubleBuffer, 0, strokingColorSpaceResourceID, true);
+                PdfTokenWriter.FindDialog(normalAppearanceStream.InternalStream, doubleBuffer, 0, strokingColorSpaceResourceID, true);
 
                 paintOperatorIndex = 2;
             }
@@ -696,7 +696,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 int nonStrokingColorSpaceResourceID = InteriorColor.AllocateAspect(doubleBuffer, 0);
 
-                StoreCollection.FindDialog(normalAppearanceStream.InternalStream, doubleBuffer, 0, nonStrokingColorSpaceResourceID, false);
+                PdfTokenWriter.FindDialog(normalAppearanceStream.InternalStream, doubleBuffer, 0, nonStrokingColorSpaceResourceID, false);
 
                 paintOperatorIndex += 1;
             }
@@ -704,9 +704,9 @@ namespace Mivoza.Pdf.Annotations
             // The width operator is written only for positive widths.
             if (lineWidth > 0)
             {
-                StoreCollection.RebuildPath(normalAppearanceStream.InternalStream, new double[] { lineWidth });
+                PdfTokenWriter.WriteNumbers(normalAppearanceStream.InternalStream, new double[] { lineWidth });
 
-                StoreCollection.ConnectPage(normalAppearanceStream.InternalStream, "w\n");
+                PdfTokenWriter.ConnectPage(normalAppearanceStream.InternalStream, "w\n");
             }
 
             PdfCosArray linePoints = DisposeToolbar[PdfNames.L] as PdfCosArray;
@@ -729,15 +729,15 @@ namespace Mivoza.Pdf.Annotations
 
                     PdfPoint lineEnd = BuildEndSymbol(normalAppearanceStream.InternalStream, startPoint, endPoint);
 
-                    StoreCollection.RebuildPath(normalAppearanceStream.InternalStream, new double[] { lineStart.X, lineStart.Y });
+                    PdfTokenWriter.WriteNumbers(normalAppearanceStream.InternalStream, new double[] { lineStart.X, lineStart.Y });
 
-                    StoreCollection.ConnectPage(normalAppearanceStream.InternalStream, "m\n");
+                    PdfTokenWriter.ConnectPage(normalAppearanceStream.InternalStream, "m\n");
 
-                    StoreCollection.RebuildPath(normalAppearanceStream.InternalStream, new double[] { lineEnd.X, lineEnd.Y });
+                    PdfTokenWriter.WriteNumbers(normalAppearanceStream.InternalStream, new double[] { lineEnd.X, lineEnd.Y });
 
                     // A single painting operator after the line applies to the symbol subpaths as
                     // well, so circles and arrows use the same stroke and fill as the line.
-                    StoreCollection.ConnectPage(normalAppearanceStream.InternalStream, "l " + paintOperators[paintOperatorIndex] + "\n");
+                    PdfTokenWriter.ConnectPage(normalAppearanceStream.InternalStream, "l " + paintOperators[paintOperatorIndex] + "\n");
                 }
             }
 
@@ -863,19 +863,19 @@ namespace Mivoza.Pdf.Annotations
             double x3 = x1 + (arrowSize / 2) * Math.Sin(angle);
             double y3 = y1 + (arrowSize / 2) * Math.Cos(angle);
 
-            StoreCollection.RebuildPath(blockStream, new double[] { x2, y2 });
-            StoreCollection.ConnectPage(blockStream, "m ");
+            PdfTokenWriter.WriteNumbers(blockStream, new double[] { x2, y2 });
+            PdfTokenWriter.ConnectPage(blockStream, "m ");
 
-            StoreCollection.RebuildPath(blockStream, new double[] { startPoint.X, startPoint.Y });
-            StoreCollection.ConnectPage(blockStream, "l ");
+            PdfTokenWriter.WriteNumbers(blockStream, new double[] { startPoint.X, startPoint.Y });
+            PdfTokenWriter.ConnectPage(blockStream, "l ");
 
-            StoreCollection.RebuildPath(blockStream, new double[] { x3, y3 });
-            StoreCollection.ConnectPage(blockStream, "l ");
+            PdfTokenWriter.WriteNumbers(blockStream, new double[] { x3, y3 });
+            PdfTokenWriter.ConnectPage(blockStream, "l ");
 
             // Only a closed arrow gets h, which closes the triangle so that a fill covers it.
             if (!isOpenArrow)
             {
-                StoreCollection.ConnectPage(blockStream, "h ");
+                PdfTokenWriter.ConnectPage(blockStream, "h ");
             }
 
             // A closed arrow returns its base point, so the line stops at the triangle. An open
@@ -910,24 +910,24 @@ namespace Mivoza.Pdf.Annotations
 
             // The circle starts at its rightmost point and is drawn as four quarter curves,
             // counterclockwise, ending where it started.
-            StoreCollection.RebuildPath(stream, new double[] { center.X + radius, center.Y });
-            StoreCollection.ConnectPage(stream, "m\n");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { center.X + radius, center.Y });
+            PdfTokenWriter.ConnectPage(stream, "m\n");
 
-            StoreCollection.RebuildPath(stream, new double[]
+            PdfTokenWriter.WriteNumbers(stream, new double[]
             { center.X + radius, center.Y + radius * bezierFactor, center.X + radius * bezierFactor, center.Y + radius, center.X, center.Y + radius });
-            StoreCollection.ConnectPage(stream, "c\n");
+            PdfTokenWriter.ConnectPage(stream, "c\n");
 
-            StoreCollection.RebuildPath(stream, new double[]
+            PdfTokenWriter.WriteNumbers(stream, new double[]
             { center.X - radius * bezierFactor, center.Y + radius, center.X - radius, center.Y + radius * bezierFactor, center.X - radius, center.Y });
-            StoreCollection.ConnectPage(stream, "c\n");
+            PdfTokenWriter.ConnectPage(stream, "c\n");
 
-            StoreCollection.RebuildPath(stream, new double[]
+            PdfTokenWriter.WriteNumbers(stream, new double[]
             { center.X - radius, center.Y - radius * bezierFactor, center.X - radius * bezierFactor, center.Y - radius, center.X, center.Y - radius });
-            StoreCollection.ConnectPage(stream, "c\n");
+            PdfTokenWriter.ConnectPage(stream, "c\n");
 
-            StoreCollection.RebuildPath(stream, new double[]
+            PdfTokenWriter.WriteNumbers(stream, new double[]
             { center.X + radius * bezierFactor, center.Y - radius, center.X + radius, center.Y - radius * bezierFactor, center.X + radius, center.Y });
-            StoreCollection.ConnectPage(stream, "c\n");
+            PdfTokenWriter.ConnectPage(stream, "c\n");
 
             return new PdfPoint(x1, y1);
         }

@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Annotations
             ap[PdfNames.Resources] = res;
 
             ap.InternalStream = new PdfBlockStream();
-            StoreCollection.ConnectPage(ap.InternalStream, opacityPreludeOperator);
+            PdfTokenWriter.ConnectPage(ap.InternalStream, opacityPreludeOperator);
 
             PdfStandardRectangle rect = HideServer;
             double w = rect.Width;
@@ -291,14 +291,14 @@ namespace Mivoza.Pdf.Annotations
                 h = rect.Width;
                 double scaleX = rect.Width / w;
                 double scaleY = rect.Height / h;
-                StoreCollection.RebuildPath(ap.InternalStream, new double[] { scaleY, 0, 0, scaleX });
-                StoreCollection.ConnectPage(ap.InternalStream, "0 0 cm\n");
+                PdfTokenWriter.WriteNumbers(ap.InternalStream, new double[] { scaleY, 0, 0, scaleX });
+                PdfTokenWriter.ConnectPage(ap.InternalStream, "0 0 cm\n");
             }
 
             double[] bboxKey = new double[] { 0, 0, w, h };
 
             ap[PdfNames.BBox] = new PdfCosArray(bboxKey);
-            double[] m = TreeNodeService.BuildBuilder(bboxKey, rotate);
+            double[] m = PdfOperatorWriter.BuildBuilder(bboxKey, rotate);
             ap[PdfNames.Matrix] = new PdfCosArray(m);
 
             // Index bit 1 means fill and bit 2 means stroke: 1 gives f, 2 gives S, 3 gives B, and
@@ -321,21 +321,21 @@ namespace Mivoza.Pdf.Annotations
             {
                 int index = strokecolor.AllocateAspect(doubleBuffer, 0);
 
-                StoreCollection.FindDialog(ap.InternalStream, doubleBuffer, 0, index, true);
+                PdfTokenWriter.FindDialog(ap.InternalStream, doubleBuffer, 0, index, true);
                 operatorIndex |= 2;
             }
             if (InteriorColor != null)
             {
                 int index = InteriorColor.AllocateAspect(doubleBuffer, 0);
 
-                StoreCollection.FindDialog(ap.InternalStream, doubleBuffer, 0, index, false);
+                PdfTokenWriter.FindDialog(ap.InternalStream, doubleBuffer, 0, index, false);
                 operatorIndex |= 1;
             }
 
             if (borderWidth > 0)
             {
-                StoreCollection.RebuildPath(ap.InternalStream, new double[] { borderWidth });
-                StoreCollection.ConnectPage(ap.InternalStream, "w\n");
+                PdfTokenWriter.WriteNumbers(ap.InternalStream, new double[] { borderWidth });
+                PdfTokenWriter.ConnectPage(ap.InternalStream, "w\n");
             }
 
             if (borderStyle == PdfAnnotationBorderStyle.Dashed)
@@ -345,9 +345,9 @@ namespace Mivoza.Pdf.Annotations
                 {
                     dashPattern = new double[] { 3, 3 };
                 }
-                StoreCollection.ConnectPage(ap.InternalStream, "[");
-                StoreCollection.RebuildPath(ap.InternalStream, dashPattern);
-                StoreCollection.ConnectPage(ap.InternalStream, "] d\n");
+                PdfTokenWriter.ConnectPage(ap.InternalStream, "[");
+                PdfTokenWriter.WriteNumbers(ap.InternalStream, dashPattern);
+                PdfTokenWriter.ConnectPage(ap.InternalStream, "] d\n");
             }
 
             PdfCosArray vertices = DisposeToolbar[PdfNames.Vertices] as PdfCosArray;
@@ -362,15 +362,15 @@ namespace Mivoza.Pdf.Annotations
                         // starts at 0,0.
                         double x = pointArray[0] - rect.LLX;
                         double y = pointArray[1] - rect.LLY;
-                        StoreCollection.RebuildPath(ap.InternalStream, new double[] { x, y });
-                        StoreCollection.ConnectPage(ap.InternalStream, "m\n");
+                        PdfTokenWriter.WriteNumbers(ap.InternalStream, new double[] { x, y });
+                        PdfTokenWriter.ConnectPage(ap.InternalStream, "m\n");
                     }
                     for (int j = 2; j < pointArray.Length; j = j + 2)
                     {
                         double x = pointArray[j] - rect.LLX;
                         double y = pointArray[j + 1] - rect.LLY;
-                        StoreCollection.RebuildPath(ap.InternalStream, new double[] { x, y });
-                        StoreCollection.ConnectPage(ap.InternalStream, "l\n");
+                        PdfTokenWriter.WriteNumbers(ap.InternalStream, new double[] { x, y });
+                        PdfTokenWriter.ConnectPage(ap.InternalStream, "l\n");
                     }
                     // At least two points are needed before painting; a single point produces a
                     // moveto with no paint operator.
@@ -379,9 +379,9 @@ namespace Mivoza.Pdf.Annotations
                         // Only polygons close the path with h; polylines stay open.
                         if (annotationType == PdfAnnotationType.Polygon)
                         {
-                            StoreCollection.ConnectPage(ap.InternalStream, "h ");
+                            PdfTokenWriter.ConnectPage(ap.InternalStream, "h ");
                         }
-                        StoreCollection.ConnectPage(ap.InternalStream, operators[operatorIndex] + "\n");
+                        PdfTokenWriter.ConnectPage(ap.InternalStream, operators[operatorIndex] + "\n");
                     }
                 }
             }

@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Annotations
 
             appearanceStream [ PdfNames.Resources ] = resources ;
             appearanceStream.InternalStream = new PdfBlockStream ( ) ;
-            StoreCollection.ConnectPage ( appearanceStream.InternalStream, drawingOperations ) ;
+            PdfTokenWriter.ConnectPage ( appearanceStream.InternalStream, drawingOperations ) ;
 
             double[] rectangle = this.HideServer.GetValues ( ) ;
             // The bounding box starts at the origin with the rectangle's width and height; Abs
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Annotations
             }
 
             appearanceStream [ PdfNames.BBox ] = new PdfCosArray ( boundingBox ) ;
-            double[] matrix = TreeNodeService.BuildBuilder ( boundingBox, this.Rotation ) ;
+            double[] matrix = PdfOperatorWriter.BuildBuilder ( boundingBox, this.Rotation ) ;
             appearanceStream [ PdfNames.Matrix ] = new PdfCosArray ( matrix ) ;
 
             // Without a color only the opacity setting is written, so the stamp shows neither a
@@ -275,20 +275,20 @@ namespace Mivoza.Pdf.Annotations
             if ( Color != null )
             {
                 int componentCount = Color.AllocateAspect ( doubleBuffer, 0 ) ;
-                TreeNodeService.SortPciture ( appearanceStream.InternalStream, Color.ColorSpace.SearchOutline ) ;
-                TreeNodeService.DeployClient ( appearanceStream.InternalStream, Color.ColorSpace, doubleBuffer, 0, componentCount ) ;
-                TreeNodeService.CloseActivator ( appearanceStream.InternalStream, Color.ColorSpace.SearchOutline ) ;
-                TreeNodeService.PrintLine ( appearanceStream.InternalStream, Color.ColorSpace, doubleBuffer, 0, componentCount ) ;
-                TreeNodeService.DisconnectServer ( appearanceStream.InternalStream, 1 ) ;
+                PdfOperatorWriter.SortPciture ( appearanceStream.InternalStream, Color.ColorSpace.SearchOutline ) ;
+                PdfOperatorWriter.DeployClient ( appearanceStream.InternalStream, Color.ColorSpace, doubleBuffer, 0, componentCount ) ;
+                PdfOperatorWriter.CloseActivator ( appearanceStream.InternalStream, Color.ColorSpace.SearchOutline ) ;
+                PdfOperatorWriter.WriteFillColor ( appearanceStream.InternalStream, Color.ColorSpace, doubleBuffer, 0, componentCount ) ;
+                PdfOperatorWriter.WriteLineWidth ( appearanceStream.InternalStream, 1 ) ;
                 // The rounded border is inset 1 unit from each edge with 5 unit corner radii, and
                 // drawn with the 1 unit line width set above.
-                TreeNodeService.AttachPath ( appearanceStream.InternalStream, 1, 1, boundingBox [ 2 ] - 2, boundingBox [ 3 ] - 2, 5, 5, 0 ) ;
-                TreeNodeService.FreeConfig ( appearanceStream.InternalStream ) ;
-                TreeNodeService.TestStream ( appearanceStream.InternalStream, 1, 0, 0, -1, 0, 10 ) ;
+                PdfOperatorWriter.AttachPath ( appearanceStream.InternalStream, 1, 1, boundingBox [ 2 ] - 2, boundingBox [ 3 ] - 2, 5, 5, 0 ) ;
+                PdfOperatorWriter.FreeConfig ( appearanceStream.InternalStream ) ;
+                PdfOperatorWriter.TestStream ( appearanceStream.InternalStream, 1, 0, 0, -1, 0, 10 ) ;
                 // The text form is placed 4 units from the left edge. It is scaled to the box
                 // width minus 8, which leaves 4 units of margin on each side, and to the full box
                 // height.
-                TreeNodeService.DeleteDisk ( appearanceStream.InternalStream, "/StampText", 4, 0, stampDrawing.Width, stampDrawing.Height, 0, ( boundingBox [ 2 ] - 8 ) / stampDrawing.Width, boundingBox [ 3 ] / stampDrawing.Height, 1, 1, false ) ;
+                PdfOperatorWriter.DrawImage ( appearanceStream.InternalStream, "/StampText", 4, 0, stampDrawing.Width, stampDrawing.Height, 0, ( boundingBox [ 2 ] - 8 ) / stampDrawing.Width, boundingBox [ 3 ] / stampDrawing.Height, 1, 1, false ) ;
 
                 // Compress stream
                 appearanceStream.InternalStream = Filter.QuoteResource ( appearanceStream.InternalStream ) ;

@@ -192,12 +192,12 @@ namespace Mivoza.Pdf.Annotations
 			double[] bbox = new double[] { 0, 0, width, height };
 			ap[Core.PdfNames.BBox] = (Core.Cos.PdfCosObject)new Core.Cos.PdfCosArray(bbox);
 
-			double[] matrix = NetStandard.TreeNodeService.BuildBuilder(bbox, Rotation);
+			double[] matrix = NetStandard.PdfOperatorWriter.BuildBuilder(bbox, Rotation);
 			ap[Core.PdfNames.Matrix] = (Core.Cos.PdfCosObject)new Core.Cos.PdfCosArray(matrix);
 
 			ap.InternalStream = new Core.PdfBlockStream();
 
-			NetStandard.StoreCollection.ConnectPage(ap.InternalStream, opacityCommands);
+			NetStandard.PdfTokenWriter.ConnectPage(ap.InternalStream, opacityCommands);
 
 			// Paint operator index: 0 none, 1 fill, 2 stroke, 3 fill and stroke.
 			string[] ops = new string[] { "", "f", "S", "B" };
@@ -220,14 +220,14 @@ namespace Mivoza.Pdf.Annotations
 			if (borderColor != null && borderWidth > 0)
 			{
 				int bColor = borderColor.AllocateAspect(doubleBuffer, 0);
-				NetStandard.StoreCollection.FindDialog(ap.InternalStream, doubleBuffer, 0, bColor, true);
+				NetStandard.PdfTokenWriter.FindDialog(ap.InternalStream, doubleBuffer, 0, bColor, true);
 				operation = 2;
 			}
 
 			if (InteriorColor != null)
 			{
 				int innerColor = InteriorColor.AllocateAspect(doubleBuffer, 0);
-				NetStandard.StoreCollection.FindDialog(ap.InternalStream, doubleBuffer, 0, innerColor, false);
+				NetStandard.PdfTokenWriter.FindDialog(ap.InternalStream, doubleBuffer, 0, innerColor, false);
 				// Adding the fill gives 1 without a border or 3 with one, e.g. red border plus
 				// white interior paints with "B".
 				operation += 1;
@@ -235,8 +235,8 @@ namespace Mivoza.Pdf.Annotations
 
 			if (borderWidth > 0)
 			{
-				NetStandard.StoreCollection.RebuildPath(ap.InternalStream, new double[] { borderWidth });
-				NetStandard.StoreCollection.ConnectPage(ap.InternalStream, "w\n");
+				NetStandard.PdfTokenWriter.WriteNumbers(ap.InternalStream, new double[] { borderWidth });
+				NetStandard.PdfTokenWriter.ConnectPage(ap.InternalStream, "w\n");
 			}
 
 			if (borderStyle == PdfAnnotationBorderStyle.Dashed)
@@ -247,16 +247,16 @@ namespace Mivoza.Pdf.Annotations
 					borderDashPattern = new double[] { 3, 3 };
 				}
 
-				NetStandard.StoreCollection.ConnectPage(ap.InternalStream, "[");
-				NetStandard.StoreCollection.RebuildPath(ap.InternalStream, borderDashPattern);
-				NetStandard.StoreCollection.ConnectPage(ap.InternalStream, "] d\n");
+				NetStandard.PdfTokenWriter.ConnectPage(ap.InternalStream, "[");
+				NetStandard.PdfTokenWriter.WriteNumbers(ap.InternalStream, borderDashPattern);
+				NetStandard.PdfTokenWriter.ConnectPage(ap.InternalStream, "] d\n");
 			}
 
 			// The rectangle is inset by half the border width so the stroke stays inside the box:
 			// width 100 with a border of 4 gives re 2 2 96 96.
-			NetStandard.StoreCollection.RebuildPath(ap.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
-			NetStandard.StoreCollection.ConnectPage(ap.InternalStream, "re\n");
-			NetStandard.StoreCollection.ConnectPage(ap.InternalStream, ops[operation] + "\n");
+			NetStandard.PdfTokenWriter.WriteNumbers(ap.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
+			NetStandard.PdfTokenWriter.ConnectPage(ap.InternalStream, "re\n");
+			NetStandard.PdfTokenWriter.ConnectPage(ap.InternalStream, ops[operation] + "\n");
 
 			// Compression runs after all drawing commands are written, and the Filter entry must
 			// match it.

@@ -11,8 +11,8 @@ namespace Mivoza.Pdf.Content
 	/// </summary>
 	public class PdfContentExtractionContext
 	{
-		private SymbolTable _symbolTable;
-		private SolutionList _solutionList;
+		private ExtractionResources _symbolTable;
+		private VisualExtractionResources _solutionList;
 
 		/// <summary>
 		/// Initializes a new instance of the PdfContentExtractionContext class.
@@ -21,12 +21,12 @@ namespace Mivoza.Pdf.Content
 		{
 			// The extraction options live inside the symbol table rather than a field here, so the
 			// table must exist before TextExtractionOptions is assigned below.
-			_symbolTable = new SymbolTable(null);
-			_solutionList = new SolutionList(null);
+			_symbolTable = new ExtractionResources(null);
+			_solutionList = new VisualExtractionResources(null);
 			this.TextExtractionOptions = new PdfTextExtractionOptions();
 		}
 
-		internal SymbolTable BuildBuilder
+		internal ExtractionResources BuildBuilder
 		{
 			get
 			{
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Content
 			}
 		}
 
-		internal SolutionList SearchPlugin
+		internal VisualExtractionResources SearchPlugin
 		{
 			get
 			{

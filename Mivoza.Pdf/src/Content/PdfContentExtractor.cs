@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Content
       PdfCosArray contentStreams = _page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
       if (contentStreams != null)
       {
-        SelectionCollection visualObjectsParser = new SelectionCollection(_page, -1);
+        VisualObjectParser visualObjectsParser = new VisualObjectParser(_page, -1);
         context.SearchPlugin.JoinSymbol = _page.ContentStreamContainer;
         context.SearchPlugin.SearchOutline = _encodings;
         context.SearchPlugin.ShowServer = includeImageData;
@@ -120,9 +120,9 @@ namespace Mivoza.Pdf.Content
         combinedContent.Position = 0;
         visualObjectsParser.ParseContent(combinedContent, true, true);
         // Converts all positions to page space before the objects are returned.
-        UpdateAspect(visualObjectsParser.ReplaceDisk);
+        UpdateAspect(visualObjectsParser.VisualObjects);
 
-        result = new PdfVisualObjectCollection(visualObjectsParser.ReplaceDisk);
+        result = new PdfVisualObjectCollection(visualObjectsParser.VisualObjects);
       }
 
       return result;
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Content
             context.BuildBuilder.AllocateAspect.SearchPlugin = MemoryCollection.SearchPlugin(context.BuildBuilder.AllocateAspect.VisualExtractionBounds, _page);
           }
         }
-        RegistryStream textParser = (RegistryStream)(object)new T();
+        TextFragmentParser textParser = (TextFragmentParser)(object)new T();
         textParser.AddImage(_page);
         context.BuildBuilder.JoinSymbol = _page.ContentStreamContainer;
         context.BuildBuilder.SearchOutline = _encodings;
@@ -341,17 +341,17 @@ namespace Mivoza.Pdf.Content
           {
             // With extraction bounds set, fragments left with no glyphs are dropped. The loop runs
             // backwards so removals do not skip entries.
-            for (int i = textParser.PublishPath.Count - 1; i >= 0; i--)
+            for (int i = textParser.Fragments.Count - 1; i >= 0; i--)
             {
-              if (textParser.PublishPath[i].Glyphs.Count == 0)
+              if (textParser.Fragments[i].Glyphs.Count == 0)
               {
-                textParser.PublishPath.RemoveAt(i);
+                textParser.Fragments.RemoveAt(i);
               }
             }
           }
         }
 
-        result = new PdfTextFragmentCollection(textParser.PublishPath);
+        result = new PdfTextFragmentCollection(textParser.Fragments);
         PdfStandardRectangle cropBox = _page.CropBox;
         // Falls back to the media box when the page has no crop box.
         if (cropBox == null)
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Content
       }
 
       StringBuilder result = new StringBuilder();
-      PdfTextFragmentCollection fragments = CopyStream<RegistryStream>(context);
+      PdfTextFragmentCollection fragments = CopyStream<TextFragmentParser>(context);
       for (int i = 0; i < fragments.Count; i++)
       {
         if (i > 0)
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Content
 
       List<PdfTextLine> textLines = new List<PdfTextLine>();
       List<PdfTextFragment> textFragments = new List<PdfTextFragment>();
-      PdfTextFragmentCollection fragments = CopyStream<RegistryStream>(context);
+      PdfTextFragmentCollection fragments = CopyStream<TextFragmentParser>(context);
       for (int i = 0; i < fragments.Count; i++)
       {
         if (i > 0)

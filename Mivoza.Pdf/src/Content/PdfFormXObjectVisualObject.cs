@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Content
 			{
 				// Bounds come from the placed corners rather than Width and Height, so any
 				// transformation is taken into account.
-				return Mivoza.Pdf.NetStandard.TemplateStack.BuildBuilder(this.formXObjectCorners);
+				return Mivoza.Pdf.NetStandard.PdfMath.BuildBuilder(this.formXObjectCorners);
 			}
 		}
 

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Content
 		{
 			get
 			{
-				return Mivoza.Pdf.NetStandard.TemplateStack.BuildBuilder(this.image.ImageCorners);
+				return Mivoza.Pdf.NetStandard.PdfMath.BuildBuilder(this.image.ImageCorners);
 			}
 		}
 

@@ -82,7 +82,7 @@ public class PdfTextVisualObject : PdfVisualObject
         {
             // Bounds come from the fragment's corner points, so a fragment created without corners
             // cannot be measured.
-            return TemplateStack.BuildBuilder(textFragment!.FragmentCorners);
+            return PdfMath.BuildBuilder(textFragment!.FragmentCorners);
         }
     }
 

@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Core
             while (true)
             {
                 int next = this.stream.Peek();
-                if (next < 0 || ResourceStream.ViewLine(next) || ResourceStream.UnregisterStream(next) || next == '%')
+                if (next < 0 || PdfLexer.ViewLine(next) || PdfLexer.UnregisterStream(next) || next == '%')
                 {
                     break;
                 }
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Core
                     while (c >= 0 && c != '\r' && c != '\n');
                     continue;
                 }
-                if (!ResourceStream.ViewLine(c))
+                if (!PdfLexer.ViewLine(c))
                 {
                     return c;
                 }
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Core
                 int digit = HexValue(c);
                 if (digit < 0)
                 {
-                    if (ResourceStream.ViewLine(c))
+                    if (PdfLexer.ViewLine(c))
                     {
                         continue;
                     }

@@ -454,11 +454,11 @@ namespace Mivoza.Pdf.Core
 					stream.InternalStream = new PdfBlockStream();
 					// The original content is wrapped in q ... Q so its graphics state does not
 					// carry over into the annotation appearances appended after it.
-					StoreCollection.ConnectPage(stream.InternalStream, "q\r\n");
+					PdfTokenWriter.ConnectPage(stream.InternalStream, "q\r\n");
 					contents.Insert(0, stream);
 					var stream2 = new PdfCosStream();
 					stream2.InternalStream = new PdfBlockStream();
-					StoreCollection.ConnectPage(stream2.InternalStream, " Q\r\n");
+					PdfTokenWriter.ConnectPage(stream2.InternalStream, " Q\r\n");
 					contents.Add(stream2);
 
 					contents.Add(annotationsGraphicsStream);
@@ -1255,7 +1255,7 @@ namespace Mivoza.Pdf.Core
 			var header = catalog.GetKeyValueAsString(PdfNames.Version, "/1.4");
 			header = header.Substring(1);
 
-			StoreCollection.CopyBuilder(stream, header);
+			PdfTokenWriter.CopyBuilder(stream, header);
 
 			if (headerBytes != null)
 			{
@@ -1369,14 +1369,14 @@ namespace Mivoza.Pdf.Core
 			// Entry lines are fixed at 20 bytes: a 10-digit offset, a 5-digit generation, the type
 			// and CRLF.
 			var sectionHeader = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", writer.PublishServer.Length);
-			StoreCollection.ConnectPage(writer.QuoteResource, sectionHeader);
+			PdfTokenWriter.ConnectPage(writer.QuoteResource, sectionHeader);
 
-			StoreCollection.ConnectPage(writer.QuoteResource, "0000000000 65535 f\r\n");
+			PdfTokenWriter.ConnectPage(writer.QuoteResource, "0000000000 65535 f\r\n");
 
 			for (var i = 1; i < writer.PublishServer.Length; i++)
 			{
 				var entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.PublishServer[i]);
-				StoreCollection.ConnectPage(writer.QuoteResource, entry);
+				PdfTokenWriter.ConnectPage(writer.QuoteResource, entry);
 			}
 
 			return xrefOffset;
@@ -1400,7 +1400,7 @@ namespace Mivoza.Pdf.Core
 			// the trailer keys in a stream instead.
 			if (previousOffset >= 0 && !useXrefStream)
 			{
-				StoreCollection.ConnectPage(writer.QuoteResource, "trailer\r\n");
+				PdfTokenWriter.ConnectPage(writer.QuoteResource, "trailer\r\n");
 
 				var trailer = new PdfCosDictionary();
 				trailer[PdfNames.Size] = new PdfCosNumber(writer.PublishServer.Length);
@@ -1454,18 +1454,18 @@ namespace Mivoza.Pdf.Core
 			}
 
 			// The bytes in trailerBytes are placed between the trailer and startxref.
-			StoreCollection.ConnectPage(writer.QuoteResource, "\r\n");
+			PdfTokenWriter.ConnectPage(writer.QuoteResource, "\r\n");
 
 			if (trailerBytes != null)
 			{
 				writer.QuoteResource.Write(trailerBytes, 0, trailerBytes.Length);
 			}
 
-			StoreCollection.ConnectPage(writer.QuoteResource, "startxref\r\n");
+			PdfTokenWriter.ConnectPage(writer.QuoteResource, "startxref\r\n");
 			// The value after startxref points at the cross-reference table or stream written
 			// above.
-			StoreCollection.DisconnectBuilder(writer.QuoteResource, new long[] { xrefOffset });
-			StoreCollection.ConnectPage(writer.QuoteResource, "\r\n%%EOF\r\n");
+			PdfTokenWriter.DisconnectBuilder(writer.QuoteResource, new long[] { xrefOffset });
+			PdfTokenWriter.ConnectPage(writer.QuoteResource, "\r\n%%EOF\r\n");
 		}
 
 		internal DirectoryDictionary PrintLine(Stream stream, PdfSecurityHandler encryptionHandler, long nextObjectNumber, int writerSeed)
@@ -1649,7 +1649,7 @@ namespace Mivoza.Pdf.Core
 
 			if (!useXrefStream)
 			{
-				StoreCollection.ConnectPage(writer.QuoteResource, "xref\n");
+				PdfTokenWriter.ConnectPage(writer.QuoteResource, "xref\n");
 
 				for (var i = 1; i < writer.PublishServer.Length; i++)
 				{
@@ -1668,13 +1668,13 @@ namespace Mivoza.Pdf.Core
 						}
 
 						var subSectionHeader = string.Format(CultureInfo.InvariantCulture, "{0} {1}\n", i, entryCount);
-						StoreCollection.ConnectPage(writer.QuoteResource, subSectionHeader);
+						PdfTokenWriter.ConnectPage(writer.QuoteResource, subSectionHeader);
 
 						j = i;
 						while (j < i + entryCount)
 						{
 							var entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.PublishServer[j]);
-							StoreCollection.ConnectPage(writer.QuoteResource, entry);
+							PdfTokenWriter.ConnectPage(writer.QuoteResource, entry);
 							j++;
 						}
 
@@ -1686,7 +1686,7 @@ namespace Mivoza.Pdf.Core
 				// added so the section is not left without one.
 				if (writer.QuoteResource.Position - xrefOffset <= 5)
 				{
-					StoreCollection.ConnectPage(writer.QuoteResource, "0 0\n");
+					PdfTokenWriter.ConnectPage(writer.QuoteResource, "0 0\n");
 				}
 			}
 

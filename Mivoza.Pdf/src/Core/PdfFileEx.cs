@@ -136,13 +136,13 @@ namespace Mivoza.Pdf.Core
 				{
 					var startStream = new PdfCosStream();
 					startStream.InternalStream = new PdfBlockStream();
-					StoreCollection.ConnectPage(startStream.InternalStream, "q\r\n");
+					PdfTokenWriter.ConnectPage(startStream.InternalStream, "q\r\n");
 
 					contents.Insert(0, startStream);
 
 					var endStream = new PdfCosStream();
 					endStream.InternalStream = new PdfBlockStream();
-					StoreCollection.ConnectPage(endStream.InternalStream, " Q\r\n");
+					PdfTokenWriter.ConnectPage(endStream.InternalStream, " Q\r\n");
 
 					contents.Add(endStream);
 

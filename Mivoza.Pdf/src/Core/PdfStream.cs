@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void UpdateRegistry(string text)
         {
-            StoreCollection.ConnectPage(this, text);
+            PdfTokenWriter.ConnectPage(this, text);
         }
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void BuildBuilder(params double[] values)
         {
-            StoreCollection.RebuildPath(this, values);
+            PdfTokenWriter.WriteNumbers(this, values);
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void RebuildControl(double[] values, int offset, int count, bool stroking)
         {
-            StoreCollection.FindDialog(this, values, offset, count, stroking);
+            PdfTokenWriter.FindDialog(this, values, offset, count, stroking);
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void WriteRectangle(double left, double top, double right, double bottom, int rotation)
         {
-            TreeNodeService.SortConnection(this, left, top, right, bottom, rotation);
+            PdfOperatorWriter.SortConnection(this, left, top, right, bottom, rotation);
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void WriteMatrix(double a, double b, double c, double d, double e, double f)
         {
-            TreeNodeService.TestStream(this, a, b, c, d, e, f);
+            PdfOperatorWriter.TestStream(this, a, b, c, d, e, f);
         }
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void ListResource(double left, double top, double width, double height, double angle)
         {
-            TreeNodeService.ListResource(this, left, top, width, height, angle);
+            PdfOperatorWriter.ListResource(this, left, top, width, height, angle);
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void UnregisterPartition()
         {
-            TreeNodeService.UnregisterPartition(this);
+            PdfOperatorWriter.Clip(this);
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void UnregisterDeployment(double x, double y)
         {
-            TreeNodeService.UnregisterDeployment(this, x, y);
+            PdfOperatorWriter.UnregisterDeployment(this, x, y);
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void ViewAssistant(double x, double y)
         {
-            TreeNodeService.ViewAssistant(this, x, y);
+            PdfOperatorWriter.ViewAssistant(this, x, y);
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void ProcessXmlFile()
         {
-            TreeNodeService.ProcessXmlFile(this);
+            PdfOperatorWriter.ProcessXmlFile(this);
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void SortPciture(string colorSpaceName)
         {
-            TreeNodeService.SortPciture(this, colorSpaceName);
+            PdfOperatorWriter.SortPciture(this, colorSpaceName);
         }
 
         /// <summary>
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void CloseActivator(string colorSpaceName)
         {
-            TreeNodeService.CloseActivator(this, colorSpaceName);
+            PdfOperatorWriter.CloseActivator(this, colorSpaceName);
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void DeployClient(PdfColorSpace colorSpace, double[] color, int offset, int count)
         {
-            TreeNodeService.DeployClient(this, colorSpace, color, offset, count);
+            PdfOperatorWriter.DeployClient(this, colorSpace, color, offset, count);
         }
 
         /// <summary>
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void PrintLine(PdfColorSpace colorSpace, double[] color, int offset, int count)
         {
-            TreeNodeService.PrintLine(this, colorSpace, color, offset, count);
+            PdfOperatorWriter.WriteFillColor(this, colorSpace, color, offset, count);
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void DisconnectServer(double lineWidth)
         {
-            TreeNodeService.DisconnectServer(this, lineWidth);
+            PdfOperatorWriter.WriteLineWidth(this, lineWidth);
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void FreeConfig()
         {
-            TreeNodeService.FreeConfig(this);
+            PdfOperatorWriter.FreeConfig(this);
         }
 
         /// <summary>
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void GenerateDomain()
         {
-            TreeNodeService.GenerateDomain(this);
+            PdfOperatorWriter.GenerateDomain(this);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// <summary>
         /// Contains stream object for this signature.
         /// </summary>
-        private ServerStream signatureStream;
+        private SignaturePlaceholderDictionary signatureStream;
 
         /// <summary>
         /// Contains certificate used to sign the document.
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// <summary>
         /// Gets or sets the stream object which contains the signature dictionary.
         /// </summary>
-        internal ServerStream CopyStream
+        internal SignaturePlaceholderDictionary CopyStream
         {
             get { return this.signatureStream; }
             set { this.signatureStream = value; }

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         {
             // Wraps the signature dictionary that was read from the file; every other member reads
             // its entries through this object.
-            CopyStream = new ServerStream(signatureDictionary);
+            CopyStream = new SignaturePlaceholderDictionary(signatureDictionary);
             CopyStream.HideActivator = false;
         }
 
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.DigitalSignatures
                 {
                     // This must run between the two range copies, so the Contents text lands at
                     // the position it held in the source file.
-                    StoreCollection.ConnectPage(output, rawSignatureData);
+                    PdfTokenWriter.ConnectPage(output, rawSignatureData);
                 }
                 CopyRange(signedFile, array[2], array[3], output, buffer);
             }
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             {
                 // The decoded ASN.1 tree has only its top-level objects kept, and the first of
                 // these is taken as the ContentInfo.
-                List<CommandAttribute> list = ResourceEventArgs.FindDialog(signatureData, 999);
+                List<CommandAttribute> list = BerReader.FindDialog(signatureData, 999);
                 List<Asn1Object> list2 = new List<Asn1Object>();
                 PaneList.SearchPlugin(list, list2);
                 asn1Objects = list2.ToArray();

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             // signatureSize is the number of reserved bytes. The Contents placeholder is built
             // from that many zero bytes, so the real signature must fit inside it.
             contentsLength = signatureSize;
-            CopyStream = new ServerStream(this);
+            CopyStream = new SignaturePlaceholderDictionary(this);
             // This is a blank placeholder wide enough for the real ByteRange values to be written
             // over it in place, without shifting any file offsets.
             CopyStream[PdfNames.ByteRange] = new PdfCosRawString("[                                ]");

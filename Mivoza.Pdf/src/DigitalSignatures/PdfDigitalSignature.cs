@@ -46,13 +46,13 @@ namespace Mivoza.Pdf.DigitalSignatures
 
         internal PdfDigitalSignature(PdfCosDictionary container)
         {
-            CopyStream = new ServerStream(container);
+            CopyStream = new SignaturePlaceholderDictionary(container);
             CopyStream.HideActivator = false;
         }
 
         internal PdfDigitalSignature()
         {
-            CopyStream = new ServerStream(this);
+            CopyStream = new SignaturePlaceholderDictionary(this);
             // Placeholder wide enough for the byte range values that are written in once the final
             // offsets are known.
             CopyStream[PdfNames.ByteRange] = new PdfCosRawString("[                                ]");
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
                 if (ocspUrlExtension != null)
                 {
-                    List<Asn1Object> asn1Objects = ResourceEventArgs.CloseAspect(ocspUrlExtension);
+                    List<Asn1Object> asn1Objects = BerReader.ParseObjects(ocspUrlExtension);
 
                     if (asn1Objects.Count > 0)
                     {
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
                     if (crdl != null)
                     {
-                        List<Asn1Object> asn1Objects = ResourceEventArgs.CloseAspect(crdl);
+                        List<Asn1Object> asn1Objects = BerReader.ParseObjects(crdl);
 
                         if (asn1Objects.Count > 0)
                         {

@@ -731,59 +731,59 @@ namespace Mivoza.Pdf.Forms
 			if (textColor != null)
 			{
 				int num2 = textColor.AllocateAspect(this.doubleBuffer, 0);
-				TreeNodeService.CloseActivator(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace.SearchOutline);
-				TreeNodeService.PrintLine(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace, this.doubleBuffer, 0, num2);
-                TreeNodeService.SortPciture(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace.SearchOutline);
-				TreeNodeService.DeployClient(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace, this.doubleBuffer, 0, num2);
+				PdfOperatorWriter.CloseActivator(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace.SearchOutline);
+				PdfOperatorWriter.WriteFillColor(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace, this.doubleBuffer, 0, num2);
+                PdfOperatorWriter.SortPciture(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace.SearchOutline);
+				PdfOperatorWriter.DeployClient(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace, this.doubleBuffer, 0, num2);
 
 				PdfCheckStyle checkBoxCheckSymbolStyle = this.CheckStyle;
 				switch (checkBoxCheckSymbolStyle)
 				{
 					case PdfCheckStyle.Check:
-						TreeNodeService.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, checkContentArea.LLX, checkContentArea.URY);
+						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, checkContentArea.LLX, checkContentArea.URY);
 						// The check path is drawn in a box about 11.83 by 11.426 units, so this
 						// scale stretches it to fill the content area.
-						TreeNodeService.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.Width / 11.83, 0d, 0d, checkContentArea.Height / 11.426, 0d, 0d);
-						TreeNodeService.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, -1.3007813, 1.4000387);
+						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.Width / 11.83, 0d, 0d, checkContentArea.Height / 11.426, 0d, 0d);
+						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, -1.3007813, 1.4000387);
 						// The y axis is flipped because the path is laid out downward from the
 						// top-left corner placed at LLX, URY.
-						TreeNodeService.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, -1d, 0d, 0d);
+						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, -1d, 0d, 0d);
 						string checkMark = "12.867188 1.4000387 m 13.130859 1.85707 l 11.414063 3.0699606 9.8232422 4.6051168 8.3583984 6.4625387 c 6.8935547 8.3199606 5.8359375 10.139297 5.1855469 11.920547 c 4.7988281 12.175429 l 4.4648438 12.392226 4.1777344 12.609023 3.9375 12.82582 c 3.8964844 12.614882 3.7822266 12.275039 3.5947266 11.806289 c 3.3925781 11.305312 l 2.953125 10.221328 2.5825195 9.4640036 2.2807617 9.0333395 c 1.9790039 8.6026754 1.6523438 8.3697653 1.3007813 8.334609 c 1.7753906 7.9010153 2.1884766 7.6842184 2.5400391 7.6842184 c 3.0263672 7.6842184 3.5595703 8.3375387 4.1396484 9.6441793 c 4.4560547 10.347304 l 5.4931641 8.4898825 6.7456055 6.778945 8.2133789 5.2144918 c 9.6811523 3.6500387 11.232422 2.3785543 12.867188 1.4000387 c f "; 
 						
-						StoreCollection.ConnectPage(stateAppearance.Graphics.SearchPlugin.InternalStream, checkMark);
+						PdfTokenWriter.ConnectPage(stateAppearance.Graphics.SearchPlugin.InternalStream, checkMark);
 						break;
 					case PdfCheckStyle.Circle:
-						TreeNodeService.SortActivator(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY, checkContentArea.Width, checkContentArea.Height, 0d);
-						TreeNodeService.GenerateDomain(stateAppearance.Graphics.SearchPlugin.InternalStream);
+						PdfOperatorWriter.Ellipse(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY, checkContentArea.Width, checkContentArea.Height, 0d);
+						PdfOperatorWriter.GenerateDomain(stateAppearance.Graphics.SearchPlugin.InternalStream);
 						break;
 					case PdfCheckStyle.Cross:
 						// The cross is two stroked diagonals with a line width of 1.
-						TreeNodeService.DisconnectServer(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d);
-						TreeNodeService.ExtractDeployment(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY, checkContentArea.URX, checkContentArea.URY);
-						TreeNodeService.ExtractDeployment(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.URY, checkContentArea.URX, checkContentArea.LLY);
-						TreeNodeService.FreeConfig(stateAppearance.Graphics.SearchPlugin.InternalStream);
+						PdfOperatorWriter.WriteLineWidth(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d);
+						PdfOperatorWriter.ExtractDeployment(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY, checkContentArea.URX, checkContentArea.URY);
+						PdfOperatorWriter.ExtractDeployment(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.URY, checkContentArea.URX, checkContentArea.LLY);
+						PdfOperatorWriter.FreeConfig(stateAppearance.Graphics.SearchPlugin.InternalStream);
 						break;
 					case PdfCheckStyle.Diamond:
-						TreeNodeService.UnregisterDeployment(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY + (checkContentArea.Height / 2));
-						TreeNodeService.ViewAssistant(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX + (checkContentArea.Width / 2), checkContentArea.URY);
-						TreeNodeService.ViewAssistant(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.URX, checkContentArea.LLY + (checkContentArea.Height / 2));
-						TreeNodeService.ViewAssistant(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX + (checkContentArea.Width / 2), checkContentArea.LLY);
-						TreeNodeService.GenerateDomain(stateAppearance.Graphics.SearchPlugin.InternalStream);
+						PdfOperatorWriter.UnregisterDeployment(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY + (checkContentArea.Height / 2));
+						PdfOperatorWriter.ViewAssistant(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX + (checkContentArea.Width / 2), checkContentArea.URY);
+						PdfOperatorWriter.ViewAssistant(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.URX, checkContentArea.LLY + (checkContentArea.Height / 2));
+						PdfOperatorWriter.ViewAssistant(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX + (checkContentArea.Width / 2), checkContentArea.LLY);
+						PdfOperatorWriter.GenerateDomain(stateAppearance.Graphics.SearchPlugin.InternalStream);
 						break;
 					case PdfCheckStyle.Square:
-						TreeNodeService.ListResource(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY, checkContentArea.Width, checkContentArea.Height, 0d);
-						TreeNodeService.GenerateDomain(stateAppearance.Graphics.SearchPlugin.InternalStream);
+						PdfOperatorWriter.ListResource(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY, checkContentArea.Width, checkContentArea.Height, 0d);
+						PdfOperatorWriter.GenerateDomain(stateAppearance.Graphics.SearchPlugin.InternalStream);
 						break;
 					case PdfCheckStyle.Star:
-						TreeNodeService.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, checkContentArea.LLX, checkContentArea.URY);
+						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, checkContentArea.LLX, checkContentArea.URY);
 						// The star path spans about 11.9 by 11.324 units and is scaled and flipped
 						// the same way as the check mark.
-						TreeNodeService.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.Width / 11.9, 0d, 0d, checkContentArea.Height / 11.324, 0d, 0d);
-						TreeNodeService.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, -1.7688802, 3.052578);
-						TreeNodeService.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, -1d, 0d, 0d);
+						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.Width / 11.9, 0d, 0d, checkContentArea.Height / 11.324, 0d, 0d);
+						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, -1.7688802, 3.052578);
+						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, -1d, 0d, 0d);
 
 						string starMark = "7.71875 3.052578 m 9.1236982 7.3774481 l 13.66862 7.3774481 l 9.9954424 10.051928 l 11.400391 14.376797 l 7.71875 11.702318 l 4.0371094 14.376797 l 5.4420571 10.051928 l 1.7688802 7.3774481 l 6.3138022 7.3774481 l f";
-						StoreCollection.ConnectPage(stateAppearance.Graphics.SearchPlugin.InternalStream, starMark);
+						PdfTokenWriter.ConnectPage(stateAppearance.Graphics.SearchPlugin.InternalStream, starMark);
 						break;
 				}
 			}

@@ -88,8 +88,8 @@ namespace Mivoza.Pdf.Forms
 			double[] adjusts = this.ExitClient(this.appearance, false);
             // The adjusts array holds left, bottom, right and top insets; for example a 100x20 box
             // with all insets at 1 gives a 98x18 area.
-            TreeNodeService.ListResource(this.appearance.Graphics.SearchPlugin.InternalStream, adjusts[0], adjusts[1], width - adjusts[0] - adjusts[2], height - adjusts[1] - adjusts[3], 0d);
-            TreeNodeService.UnregisterPartition(this.appearance.Graphics.SearchPlugin.InternalStream);
+            PdfOperatorWriter.ListResource(this.appearance.Graphics.SearchPlugin.InternalStream, adjusts[0], adjusts[1], width - adjusts[0] - adjusts[2], height - adjusts[1] - adjusts[3], 0d);
+            PdfOperatorWriter.Clip(this.appearance.Graphics.SearchPlugin.InternalStream);
 
 			if (this.Font == null)
 				return;
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Forms
 
 			resources[PdfNames.ProcSet] = procSet;
 
-            StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "/Tx BMC\nBT\n");
+            PdfTokenWriter.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "/Tx BMC\nBT\n");
 
 			double revertedDepth = fontOut.TestStream;
 
@@ -194,8 +194,8 @@ namespace Mivoza.Pdf.Forms
 				fontOut.Size = 0d;
 			}
 
-            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, fs);
-            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "\n");
+            PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, fs);
+            PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "\n");
 
 			// This centres the text vertically; for example a height of 20 and a depth of 8 gives
 			// an offset of 6, and a negative offset is clamped to 1.
@@ -207,15 +207,15 @@ namespace Mivoza.Pdf.Forms
 			// The horizontal start is twice the left inset, and never less than 2.
 			double xOffset = Math.Max(adjusts[0] * 2, 2);
 
-            StoreCollection.RebuildPath(appearance.Graphics.SearchPlugin.InternalStream, xOffset, offset);
-            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
+            PdfTokenWriter.WriteNumbers(appearance.Graphics.SearchPlugin.InternalStream, xOffset, offset);
+            PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
 			// The text is encoded with the chosen font, so the bytes are only valid with the font
 			// registered under Resources above.
 			byte[] data = fontOut.SelectAssembly(text, false);
             appearance.Graphics.SearchPlugin.InternalStream.Write(data, 0, data.Length);
-            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
+            PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
 
-            StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "ET\nEMC\n");
+            PdfTokenWriter.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "ET\nEMC\n");
 
 			this.appearance.Graphics.CompressAndClose();
 		}

@@ -747,15 +747,15 @@ namespace Mivoza.Pdf.Forms
                 double width = appearance.Width;
                 double height = appearance.Height;
 
-                TreeNodeService.UnregisterDeployment(appearance.Graphics.SearchPlugin.InternalStream, 0, 0);
-                TreeNodeService.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, width, 0);
-                TreeNodeService.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, width, height);
-                TreeNodeService.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, 0, height);
-                TreeNodeService.ProcessXmlFile(appearance.Graphics.SearchPlugin.InternalStream);
-                TreeNodeService.CloseActivator(appearance.Graphics.SearchPlugin.InternalStream, fillColor.ColorSpace.SearchOutline);
+                PdfOperatorWriter.UnregisterDeployment(appearance.Graphics.SearchPlugin.InternalStream, 0, 0);
+                PdfOperatorWriter.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, width, 0);
+                PdfOperatorWriter.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, width, height);
+                PdfOperatorWriter.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, 0, height);
+                PdfOperatorWriter.ProcessXmlFile(appearance.Graphics.SearchPlugin.InternalStream);
+                PdfOperatorWriter.CloseActivator(appearance.Graphics.SearchPlugin.InternalStream, fillColor.ColorSpace.SearchOutline);
                 int componentCount = fillColor.AllocateAspect(doubleBuffer, 0);
-                TreeNodeService.PrintLine(appearance.Graphics.SearchPlugin.InternalStream, fillColor.ColorSpace, doubleBuffer, 0, componentCount);
-                TreeNodeService.GenerateDomain(appearance.Graphics.SearchPlugin.InternalStream);
+                PdfOperatorWriter.WriteFillColor(appearance.Graphics.SearchPlugin.InternalStream, fillColor.ColorSpace, doubleBuffer, 0, componentCount);
+                PdfOperatorWriter.GenerateDomain(appearance.Graphics.SearchPlugin.InternalStream);
             }
         }
 
@@ -781,16 +781,16 @@ namespace Mivoza.Pdf.Forms
                     double width = appearance.Width;
                     double height = appearance.Height;
 
-                    TreeNodeService.UnregisterDeployment(appearance.Graphics.SearchPlugin.InternalStream, borderWidth / 2, borderWidth / 2);
-                    TreeNodeService.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, width - borderWidth / 2, borderWidth / 2);
-                    TreeNodeService.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
-                    TreeNodeService.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, borderWidth / 2, height - borderWidth / 2);
-                    TreeNodeService.ProcessXmlFile(appearance.Graphics.SearchPlugin.InternalStream);
-                    TreeNodeService.SortPciture(appearance.Graphics.SearchPlugin.InternalStream, strokeColor.ColorSpace.SearchOutline);
+                    PdfOperatorWriter.UnregisterDeployment(appearance.Graphics.SearchPlugin.InternalStream, borderWidth / 2, borderWidth / 2);
+                    PdfOperatorWriter.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, width - borderWidth / 2, borderWidth / 2);
+                    PdfOperatorWriter.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
+                    PdfOperatorWriter.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, borderWidth / 2, height - borderWidth / 2);
+                    PdfOperatorWriter.ProcessXmlFile(appearance.Graphics.SearchPlugin.InternalStream);
+                    PdfOperatorWriter.SortPciture(appearance.Graphics.SearchPlugin.InternalStream, strokeColor.ColorSpace.SearchOutline);
                     int componentCount = strokeColor.AllocateAspect(doubleBuffer, 0);
-                    TreeNodeService.DeployClient(appearance.Graphics.SearchPlugin.InternalStream, strokeColor.ColorSpace, doubleBuffer, 0, componentCount);
-                    TreeNodeService.DisconnectServer(appearance.Graphics.SearchPlugin.InternalStream, borderWidth);
-                    TreeNodeService.FreeConfig(appearance.Graphics.SearchPlugin.InternalStream);
+                    PdfOperatorWriter.DeployClient(appearance.Graphics.SearchPlugin.InternalStream, strokeColor.ColorSpace, doubleBuffer, 0, componentCount);
+                    PdfOperatorWriter.WriteLineWidth(appearance.Graphics.SearchPlugin.InternalStream, borderWidth);
+                    PdfOperatorWriter.FreeConfig(appearance.Graphics.SearchPlugin.InternalStream);
 
                     paddingTop = paddingRight = paddingBottom = paddingLeft = borderWidth;
                 }

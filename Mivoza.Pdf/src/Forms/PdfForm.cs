@@ -665,7 +665,7 @@ namespace Mivoza.Pdf.Forms
 			// whose Root points to object 1.
 			DirectoryDictionary fdfWriter = new DirectoryDictionary(1, stream, new DomainResolver(), false);
 			fdfWriter.PublishServer = new long[2];
-			StoreCollection.ConnectPage(stream, "%FDF-1.2\n");
+			PdfTokenWriter.ConnectPage(stream, "%FDF-1.2\n");
 			var rootContainer = new PdfCosDictionaryContainer();
 			rootContainer.PublishDirectory(fdfWriter, 1);
 			PdfCosDictionary fdfDict = new PdfCosDictionary();
@@ -691,7 +691,7 @@ namespace Mivoza.Pdf.Forms
 			rootContainer[PdfNames.FDF] = fdfDict;
 
 			rootContainer.Save(fdfWriter, 1);
-			StoreCollection.ConnectPage(stream, "trailer\n<</Root 1 0 R>>\n");
+			PdfTokenWriter.ConnectPage(stream, "trailer\n<</Root 1 0 R>>\n");
 			stream.Flush();
 		}
 

@@ -68,14 +68,14 @@ namespace Mivoza.Pdf.Forms
 
 			double[] margins = ExitClient(this.appearance, false);
 
-			TreeNodeService.ListResource(this.appearance.Graphics.SearchPlugin.InternalStream,
+			PdfOperatorWriter.ListResource(this.appearance.Graphics.SearchPlugin.InternalStream,
 				margins[0],
 				margins[1],
 				aw - margins[0] - margins[2],
 				ah - margins[1] - margins[3],
 				0);
 
-			TreeNodeService.UnregisterPartition(this.appearance.Graphics.SearchPlugin.InternalStream);
+			PdfOperatorWriter.Clip(this.appearance.Graphics.SearchPlugin.InternalStream);
 
 			if (this.Font == null)
 			{
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 
-			StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "/Tx BMC\n");
+			PdfTokenWriter.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "/Tx BMC\n");
 
 			int[] selectedIndexes = RemoveDisk.SelectedIndexes;
 
@@ -194,13 +194,13 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 
-			StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "BT\n");
+			PdfTokenWriter.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "BT\n");
 
 			string hiddenStream = InsertDrive(this.Font, this.TextColor);
 
-			StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, hiddenStream);
+			PdfTokenWriter.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, hiddenStream);
 
-			StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "\n");
+			PdfTokenWriter.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "\n");
 
 			double sl = top;
 			double startX = Math.Max(margins[0] * 2, 2);
@@ -209,21 +209,21 @@ namespace Mivoza.Pdf.Forms
 			// leading relative to the previous line.
 			for (int i = startPosition; i <= endPosition; i++)
 			{
-				StoreCollection.RebuildPath(this.appearance.Graphics.SearchPlugin.InternalStream, new double[] { startX, sl });
+				PdfTokenWriter.WriteNumbers(this.appearance.Graphics.SearchPlugin.InternalStream, new double[] { startX, sl });
 
-				StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
+				PdfTokenWriter.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
 
 				byte[] buf = this.Font.SelectAssembly(RemoveDisk.Items[i].Name, false);
 
 				this.appearance.Graphics.SearchPlugin.InternalStream.Write(buf, 0, buf.Length);
 
-				StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
+				PdfTokenWriter.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
 
 				startX = 0;
 				sl = (this.Font.Size * BR_LEADING) * -1;
 			}
 
-			StoreCollection.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "ET\nEMC\n");
+			PdfTokenWriter.ConnectPage(this.appearance.Graphics.SearchPlugin.InternalStream, "ET\nEMC\n");
 
 			this.appearance.Graphics.CompressAndClose();
 		}

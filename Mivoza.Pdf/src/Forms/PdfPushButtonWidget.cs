@@ -444,8 +444,8 @@ namespace Mivoza.Pdf.Forms
 			// left, bottom, right and top offsets.
 			double[] m = ExitClient(appearance, mode == "/D");
 
-			TreeNodeService.ListResource(appearance.Graphics.SearchPlugin.InternalStream, m[0], m[1], aw - m[0] - m[2], ah - m[1] - m[3], 0);
-			TreeNodeService.UnregisterPartition(appearance.Graphics.SearchPlugin.InternalStream);
+			PdfOperatorWriter.ListResource(appearance.Graphics.SearchPlugin.InternalStream, m[0], m[1], aw - m[0] - m[2], ah - m[1] - m[3], 0);
+			PdfOperatorWriter.Clip(appearance.Graphics.SearchPlugin.InternalStream);
 
 			string caption = this.Caption;
 
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Forms
 
 			resourcesDic[PdfNames.ProcSet] = pa;
 
-			StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "BT\n");
+			PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "BT\n");
 
 			string pdfColor = InsertDrive(text, TextColor);
 
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.Forms
 				pdfColor = InsertDrive(text, TextColor);
 			}
 
-			StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, pdfColor + "\n");
+			PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, pdfColor + "\n");
 
 			// Vertical centring; if the text is taller than the box the offset is clamped to 1
 			// instead of going negative.
@@ -616,15 +616,15 @@ namespace Mivoza.Pdf.Forms
 			// IconOnly suppresses the caption; IconOverlay draws it over the centred icon.
 			if (this.IconLayout != PdfPushButtonIconLayout.IconOnly)
 			{
-				StoreCollection.RebuildPath(appearance.Graphics.SearchPlugin.InternalStream, new double[2] { deltax, deltay });
-				StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
+				PdfTokenWriter.WriteNumbers(appearance.Graphics.SearchPlugin.InternalStream, new double[2] { deltax, deltay });
+				PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
 
 				// The caption is written as encoded bytes straight into the stream, between the Td
 				// and Tj operators.
 				byte[] textBytes = text.SelectAssembly(caption, false);
 				appearance.Graphics.SearchPlugin.InternalStream.Write(textBytes, 0, textBytes.Length);
-				StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
-				StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "ET\n");
+				PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
+				PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "ET\n");
 			}
 
 			// Closing compresses the stream, so no more content may be written to this appearance

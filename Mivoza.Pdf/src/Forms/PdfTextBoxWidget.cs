@@ -111,8 +111,8 @@ namespace Mivoza.Pdf.Forms
             // The margins are ordered left, bottom, right, top, as the inner rectangle passed next
             // shows. For example, margins of 1 on a 100 by 20 box give a 98 by 18 area at (1, 1).
             double[] margin = ExitClient(appearance, false);
-            TreeNodeService.ListResource(appearance.Graphics.SearchPlugin.InternalStream, margin[0], margin[1], width - margin[0] - margin[2], height - margin[1] - margin[3], 0);
-            TreeNodeService.UnregisterPartition(appearance.Graphics.SearchPlugin.InternalStream);
+            PdfOperatorWriter.ListResource(appearance.Graphics.SearchPlugin.InternalStream, margin[0], margin[1], width - margin[0] - margin[2], height - margin[1] - margin[3], 0);
+            PdfOperatorWriter.Clip(appearance.Graphics.SearchPlugin.InternalStream);
 
             double cellWidth = 0;
             // Comb fields split the width into MaxLength equal cells, so a width of 100 with
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Forms
             // The marked block and text object opened here are closed by "ET\nEMC\n" at the end,
             // and both must stay balanced. "0 Tr" selects fill rendering and "0 Tc" clears
             // character spacing.
-            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "/Tx BMC\nBT\n0 Tr\n0 Tc\n");
+            PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "/Tx BMC\nBT\n0 Tr\n0 Tc\n");
 
             string operatorFont = InsertDrive(mDPIFont, TextColor);
 
@@ -286,8 +286,8 @@ namespace Mivoza.Pdf.Forms
                 operatorFont = InsertDrive(mDPIFont, TextColor);
             }
 
-            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, operatorFont);
-            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "\n");
+            PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, operatorFont);
+            PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "\n");
 
             bool xfaForm = (Field.Form != null && Field.Form.CosDictionary[PdfNames.XFA] != null);
 
@@ -389,8 +389,8 @@ namespace Mivoza.Pdf.Forms
                             mDPIFont.Size = mDPIFont.Size * height / fitHeight;
 
                             operatorFont = InsertDrive(mDPIFont, TextColor);
-                            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, operatorFont);
-                            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "\n");
+                            PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, operatorFont);
+                            PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "\n");
 
                             if (Field.Form == null || Field.Form.FormFillOptions.PaddingForMultilineTextBoxFields && !autoFont)
                             {
@@ -423,15 +423,15 @@ namespace Mivoza.Pdf.Forms
                             break;
                     }
 
-                    StoreCollection.RebuildPath(appearance.Graphics.SearchPlugin.InternalStream, new[] { xPadding - prevX, transformY });
-                    StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
+                    PdfTokenWriter.WriteNumbers(appearance.Graphics.SearchPlugin.InternalStream, new[] { xPadding - prevX, transformY });
+                    PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
 
                     // Trailing CR and LF are trimmed so they are not encoded into the shown
                     // string.
                     byte[] textBytes = mDPIFont.SelectAssembly(lines[lineIndex].TrimEnd('\r', '\n'), false);
                     appearance.Graphics.SearchPlugin.InternalStream.Write(textBytes, 0, textBytes.Length);
 
-                    StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
+                    PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
 
                     prevX = xPadding;
                     // After the first line, y becomes a relative step down of one line, for
@@ -468,13 +468,13 @@ namespace Mivoza.Pdf.Forms
 
                     double deltaX = transformX - prevPositionX;
 
-                    StoreCollection.RebuildPath(appearance.Graphics.SearchPlugin.InternalStream, new[] { deltaX, transformY });
-                    StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
+                    PdfTokenWriter.WriteNumbers(appearance.Graphics.SearchPlugin.InternalStream, new[] { deltaX, transformY });
+                    PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "Td\n");
 
                     byte[] textBytes = mDPIFont.SelectAssembly(newValue.Substring(charIndex, 1), false);
                     appearance.Graphics.SearchPlugin.InternalStream.Write(textBytes, 0, textBytes.Length);
 
-                    StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
+                    PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
 
                     prevPositionX = transformX;
                     // The y offset applies only to the first Td, and later characters stay on the
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            StoreCollection.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "ET\nEMC\n");
+            PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "ET\nEMC\n");
 
             appearance.Graphics.CompressAndClose();
         }

@@ -303,21 +303,21 @@ public class PdfType3Font : PdfFont
                 if (this.trueTypeFont.ProcessXmlFile.TableTags.ContainsKey(ColrTableTag) && this.trueTypeFont.ProcessXmlFile.TableTags.ContainsKey(CpalTableTag))
                 {
                     // color font (requires COLR and CPAL in font).
-                    var palette = this.trueTypeFont.ProcessXmlFile.TableTags[CpalTableTag] as SelectionScope;
-                    var colorLayers = this.trueTypeFont.ProcessXmlFile.TableTags[ColrTableTag] as StoreQueue;
+                    var palette = this.trueTypeFont.ProcessXmlFile.TableTags[CpalTableTag] as OtfCpalTable;
+                    var colorLayers = this.trueTypeFont.ProcessXmlFile.TableTags[ColrTableTag] as OtfColrTable;
                     SymbolHelper layers;
-                    if (colorLayers.LoadDomain.TryGetValue((ushort)glyphIndex, out layers))
+                    if (colorLayers.BaseGlyphRecords.TryGetValue((ushort)glyphIndex, out layers))
                     {
                         t3Glyph.Graphics.ScaleTransform(1, -1); // fit, flip from screen to pdf typing
 
                         for (int layerIndex = 0; layerIndex < layers.QuoteAssistant; layerIndex++)
                         {
-                            MenuItemInvoker layer = colorLayers.UnregisterCondition[layerIndex + layers.FreeDatabase];
+                            MenuItemInvoker layer = colorLayers.LayerRecords[layerIndex + layers.FreeDatabase];
 
                             var glyphPath = this.trueTypeFont.ProcessXmlFile.GetGlyphGeometry(layer.FindAssistant);
                             if (glyphPath != null)
                             {
-                                uint layerColor = layer.RebuildToolbox < palette.RegisterCondition.Length ? (uint)palette.RegisterCondition[layer.RebuildToolbox] : 255;
+                                uint layerColor = layer.RebuildToolbox < palette.ColorRecords.Length ? (uint)palette.ColorRecords[layer.RebuildToolbox] : 255;
                                 var layerAlpha = layerColor & 0xFF;
                                 if (layerAlpha != 0xFF)
                                 {
@@ -338,11 +338,11 @@ public class PdfType3Font : PdfFont
                 }
                 else if (this.trueTypeFont.ProcessXmlFile.TableTags.ContainsKey(CblcTableTag) && this.trueTypeFont.ProcessXmlFile.TableTags.ContainsKey(CbdtTableTag))
                 {
-                    var bitmapLocations = this.trueTypeFont.ProcessXmlFile.TableTags[CblcTableTag] as RegistryProvider;
+                    var bitmapLocations = this.trueTypeFont.ProcessXmlFile.TableTags[CblcTableTag] as OtfCblcTable;
                     var bitmapData = this.trueTypeFont.ProcessXmlFile.TableTags[CbdtTableTag] as AspectTree;
                     uint key;
                     ushort subKey;
-                    bitmapLocations.SearchComponent((ushort)glyphIndex, out key, out subKey);
+                    bitmapLocations.FindGlyphImage((ushort)glyphIndex, out key, out subKey);
 
                     NodeLoader bmp1;
                     BookmarkSite bmp2;
@@ -472,15 +472,15 @@ public class PdfType3Glyph : PdfContentStreamContainer
 
         if (coloredGlyph)
         {
-            StoreCollection.RebuildPath(this.graphics.SearchPlugin.InternalStream, new double[]
+            PdfTokenWriter.WriteNumbers(this.graphics.SearchPlugin.InternalStream, new double[]
             {
                 size.Width
             });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, " 0 d0\n");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, " 0 d0\n");
         }
         else
         {
-            StoreCollection.RebuildPath(this.graphics.SearchPlugin.InternalStream, new double[]
+            PdfTokenWriter.WriteNumbers(this.graphics.SearchPlugin.InternalStream, new double[]
             {
                 size.Width,
                 0.0,
@@ -489,10 +489,10 @@ public class PdfType3Glyph : PdfContentStreamContainer
                 bbox.URX,
                 bbox.URY
             });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, " d1\n");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, " d1\n");
         }
 
-        TreeNodeService.SortConnection(this.graphics.SearchPlugin.InternalStream, 0.0, 0.0, size.Width, size.Height, 0);
+        PdfOperatorWriter.SortConnection(this.graphics.SearchPlugin.InternalStream, 0.0, 0.0, size.Width, size.Height, 0);
     }
 
     internal byte ExitClient

@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Graphics
             // PDF content syntax is postfix: this method only emits the painting operator, so the
             // path must already be built. Any fill mode other than NonZeroWinding falls through to
             // the even-odd form "b*".
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, (fillMode == PdfFillMode.NonZeroWinding) ? "b " : "b* ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, (fillMode == PdfFillMode.NonZeroWinding) ? "b " : "b* ");
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
         public void FillNonZeroStroke(PdfFillMode fillMode)
         {
             // Same choice as above: only NonZeroWinding gives "B"; every other value gives "B*".
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, (fillMode == PdfFillMode.NonZeroWinding) ? "B " : "B* ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, (fillMode == PdfFillMode.NonZeroWinding) ? "B " : "B* ");
         }
 
         #endregion
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The leading space separates the operator from the last saved operand, which may end
             // without a delimiter; the trailing space separates it from whatever is written next.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, " BDC ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, " BDC ");
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // BI must be followed by the image's key-value pairs, then ID, the data and EI; this
             // method writes only the opening keyword.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "BI ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "BI ");
         }
 
         /// <summary>
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Graphics
             name = FunctionResolver.UpdateAspect(name, true);
             // Tag operand first, then the operator, as PDF's postfix syntax requires. Every BMC
             // needs a later EMC from EndMarkedContent.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " BMC ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " BMC ");
         }
 
         /// <summary>
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Text-showing and text-positioning operators are only valid between this and a
             // matching EndText; text objects cannot be nested.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "BT ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "BT ");
         }
 
         /// <summary>
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Must be balanced by EndCompatibilitySection; operators a reader does not recognise
             // are ignored only inside this section.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "BX ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "BX ");
         }
 
         /// <summary>
@@ -266,8 +266,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The six coordinates are written in this order, first control point, second control
             // point, end point, because "c" reads them positionally.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { x1, y1, x2, y2, x3, y3 });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "c ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { x1, y1, x2, y2, x3, y3 });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "c ");
         }
 
         /// <summary>
@@ -284,8 +284,8 @@ namespace Mivoza.Pdf.Graphics
             // Operand order a, b, c, d, e, f matches the "cm" operator. For example, 1 0 0 1 100
             // 50 translates by 100 units in x and 50 in y, and 2 0 0 2 0 0 doubles the scale. The
             // new matrix is concatenated, so calls accumulate until a RestoreGraphicsState.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { a, b, c, d, e, f });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "cm ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { a, b, c, d, e, f });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "cm ");
         }
 
         /// <summary>
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Graphics
             // name is what the content stream refers to.
             string name = this.graphics.BuildBuilder.AttachPath(colorSpace);
             // "cs" affects fill operations only; the stroke counterpart uses "CS".
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " cs ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " cs ");
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Graphics
             // entry when given the same object.
             string name = this.graphics.BuildBuilder.AttachPath(colorSpace);
             // Uppercase "CS" is the stroking form.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " CS ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " CS ");
         }
 
         /// <summary>
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Spaces on both sides keep the operator apart from the preceding saved object and
             // from the next token.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, " DP ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, " DP ");
         }
 
         /// <summary>
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Closes an inline image started with BeginInlineImage and BeginInlineImageData; the
             // image bytes must already have been written, for example with WriteBytes.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "EI ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "EI ");
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Closes the innermost open BMC or BDC sequence; each call must match exactly one
             // earlier begin.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "EMC ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "EMC ");
         }
 
         /// <summary>
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Graphics
         public void EndText()
         {
             // Closes the text object opened by BeginText.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "ET ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "ET ");
         }
 
         /// <summary>
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Graphics
         public void EndCompatibilitySection()
         {
             // Closes the section opened by BeginCompatibilitySection.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "EX ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "EX ");
         }
 
         #endregion
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Graphics
         public void FillPath(PdfFillMode fillMode)
         {
             // NonZeroWinding gives "f"; any other fill mode gives the even-odd "f*".
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, (fillMode == PdfFillMode.NonZeroWinding) ? "f " : "f* ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, (fillMode == PdfFillMode.NonZeroWinding) ? "f " : "f* ");
         }
 
         /// <summary>
@@ -426,8 +426,8 @@ namespace Mivoza.Pdf.Graphics
             // Gray is clamped to the 0 to 1 range before writing: -0.2 becomes 0, 1.5 becomes 1,
             // and 0.4 is written unchanged.
             g = (g < 0) ? 0 : (g > 1) ? 1 : g;
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { g });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "g ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { g });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "g ");
         }
 
         /// <summary>
@@ -438,8 +438,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Same clamp as the fill version, applied to the stroke gray level.
             g = (g < 0) ? 0 : (g > 1) ? 1 : g;
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { g });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "G ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { g });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "G ");
         }
 
         /// <summary>
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.Graphics
             // The state object is registered as an ExtGState resource, and the operator refers to
             // it by the returned name.
             string name = this.graphics.BuildBuilder.SaveOptions(gs);
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " gs ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " gs ");
         }
 
         /// <summary>
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Graphics
         public void CloseSubpath()
         {
             // Closing an already closed subpath has no effect, so repeated calls are harmless.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "h ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "h ");
         }
 
         /// <summary>
@@ -480,8 +480,8 @@ namespace Mivoza.Pdf.Graphics
             // Flatness is clamped to 0 to 100: -5 becomes 0, which selects the device default, and
             // 150 becomes 100.
             flatness = (flatness < 0) ? 0 : (flatness > 100) ? 100 : flatness;
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { flatness });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "i ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { flatness });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "i ");
         }
 
         /// <summary>
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // After "ID" the raw image bytes follow directly, so the next thing written must be
             // the image data, not another operator.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "ID ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "ID ");
         }
 
         /// <summary>
@@ -502,8 +502,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetLineJoin(PdfLineJoin lineJoin)
         {
             // The enum's integer value is written as the operand: 0 miter, 1 round, 2 bevel.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { (int)lineJoin });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "j ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { (int)lineJoin });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "j ");
         }
 
         /// <summary>
@@ -515,8 +515,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The enum's integer value is written as the operand: 0 butt, 1 round, 2 projecting
             // square.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { (int)lineCap });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "J ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { (int)lineCap });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "J ");
         }
 
         /// <summary>
@@ -530,8 +530,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Components are written in c, m, y, k order without clamping, so values outside 0 to
             // 1 reach the stream as given.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { c, m, y, k });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "k ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { c, m, y, k });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "k ");
         }
 
         /// <summary>
@@ -544,8 +544,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetCmykStrokeColor(double c, double m, double y, double k)
         {
             // Same as the fill form but with the stroking operator "K".
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { c, m, y, k });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "K ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { c, m, y, k });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "K ");
         }
 
         /// <summary>
@@ -556,8 +556,8 @@ namespace Mivoza.Pdf.Graphics
         public void LineTo(double x, double y)
         {
             // Needs a current point, normally set by MoveTo, before it is written.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { x, y });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "l ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { x, y });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "l ");
         }
 
         /// <summary>
@@ -571,8 +571,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Starts a new subpath; a MoveTo directly before a painting operator has undefined
             // effect in PDF.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { x, y });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "m ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { x, y });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "m ");
         }
 
         /// <summary>
@@ -582,8 +582,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetMiterLimit(double miterLimit)
         {
             // The value is written unchanged; PDF requires it to be at least 1.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { miterLimit });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "M ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { miterLimit });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "M ");
         }
 
         /// <summary>
@@ -601,7 +601,7 @@ namespace Mivoza.Pdf.Graphics
             string name = tag.Value;
             // The same name conversion as in BeginMarkedContent is applied before writing.
             name = FunctionResolver.UpdateAspect(name, true);
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " MP ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " MP ");
         }
 
         /// <summary>
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Typically follows SetClipPath: the clip only takes effect when the path is ended by
             // a painting operator such as this one.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "n ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "n ");
         }
 
         /// <summary>
@@ -622,7 +622,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Each "q" must be balanced by a later "Q"; state changes made in between, including
             // matrix and clip, are undone on restore.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "q ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "q ");
         }
 
         /// <summary>
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf.Graphics
         public void RestoreGraphicsState()
         {
             // Restores the state saved by the most recent unmatched SaveGraphicsState.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Q ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Q ");
         }
 
         /// <summary>
@@ -646,8 +646,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Width and height may be negative, which places the rectangle to the left of or below
             // (x, y).
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { x, y, width, height });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "re ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { x, y, width, height });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "re ");
         }
 
         /// <summary>
@@ -659,8 +659,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetRgbFillColor(double r, double g, double b)
         {
             // Components are written in r, g, b order without clamping.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { r, g, b });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "rg ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { r, g, b });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "rg ");
         }
 
         /// <summary>
@@ -672,8 +672,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetRgbStrokeColor(double r, double g, double b)
         {
             // Same as the fill form, using the stroking operator "RG".
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { r, g, b });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "RG ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { r, g, b });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "RG ");
         }
 
         /// <summary>
@@ -683,7 +683,7 @@ namespace Mivoza.Pdf.Graphics
         public void CloseAndStrokePath()
         {
             // Equivalent to CloseSubpath followed by StrokePath.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "s ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "s ");
         }
 
         /// <summary>
@@ -691,7 +691,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void StrokePath()
         {
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "S ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "S ");
         }
 
         /// <summary>
@@ -702,8 +702,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The number of components must match the current fill colour space set with
             // SetFillColorSpace; the array is written as given.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, color);
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "sc ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, color);
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "sc ");
         }
 
         /// <summary>
@@ -713,8 +713,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetStrokeColor(double[] color)
         {
             // The number of components must match the current stroke colour space.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, color);
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "SC ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, color);
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "SC ");
         }
 
         /// <summary>
@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.Graphics
             // operator is written.
             if (color != null)
             {
-                StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, color);
+                PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, color);
             }
 
             if (pattern != null)
@@ -761,10 +761,10 @@ namespace Mivoza.Pdf.Graphics
                 // The pattern is registered as a resource, and its returned name becomes the final
                 // operand.
                 string name = this.graphics.BuildBuilder.SortPath(pattern);
-                StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " ");
+                PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " ");
             }
 
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "scn ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "scn ");
         }
 
         /// <summary>
@@ -804,17 +804,17 @@ namespace Mivoza.Pdf.Graphics
             // "SCN".
             if (color != null)
             {
-                StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, color);
+                PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, color);
             }
 
             if (pattern != null)
             {
                 // The pattern is registered the same way as for fill patterns.
                 string name = this.graphics.BuildBuilder.SortPath(pattern);
-                StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " ");
+                PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " ");
             }
 
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "SCN ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "SCN ");
         }
 
         /// <summary>
@@ -832,7 +832,7 @@ namespace Mivoza.Pdf.Graphics
             // "sh" paints the shading directly, clipped by the current clip, without needing a
             // path.
             string name = this.graphics.BuildBuilder.SortActivator(sh);
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " sh ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " sh ");
         }
 
         #endregion
@@ -846,7 +846,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Uses the current leading, so SetTextLeading or MoveTextPositionAndSetLeading should
             // run first.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "T* ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "T* ");
         }
 
         /// <summary>
@@ -855,8 +855,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="characterSpacing">Extra space between characters in unscaled text space units.</param>
         public void SetCharacterSpacing(double characterSpacing)
         {
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { characterSpacing });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tc ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { characterSpacing });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tc ");
         }
 
         /// <summary>
@@ -868,8 +868,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The offset is relative to the start of the current line, not to the last glyph
             // drawn.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { tx, ty });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Td ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { tx, ty });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Td ");
         }
 
         /// <summary>
@@ -880,8 +880,8 @@ namespace Mivoza.Pdf.Graphics
         public void MoveTextPositionAndSetLeading(double tx, double ty)
         {
             // Also sets the leading to -ty, so a ty of -14 gives a leading of 14.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { tx, ty });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "TD ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { tx, ty });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "TD ");
         }
 
         /// <summary>
@@ -899,9 +899,9 @@ namespace Mivoza.Pdf.Graphics
 
             // The font name is written before the size, matching the operand order "name size Tf".
             string name = this.graphics.BuildBuilder.HideActivator(font);
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " ");
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { size });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tf ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { size });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tf ");
         }
 
         /// <summary>
@@ -918,7 +918,7 @@ namespace Mivoza.Pdf.Graphics
             // The string is saved in COS syntax so it is correctly delimited before the operator.
             DirectoryDictionary dic = new DirectoryDictionary(0, this.graphics.SearchPlugin.InternalStream, new DomainResolver(), false);
             text.Save(dic, 0);
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tj ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tj ");
         }
 
         /// <summary>
@@ -936,7 +936,7 @@ namespace Mivoza.Pdf.Graphics
             // "TJ".
             DirectoryDictionary dic = new DirectoryDictionary(0, this.graphics.SearchPlugin.InternalStream, new DomainResolver(), false);
             textArray.Save(dic, 0);
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "TJ ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "TJ ");
         }
 
         /// <summary>
@@ -945,8 +945,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="textLeading">Leading.</param>
         public void SetTextLeading(double textLeading)
         {
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { textLeading });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "TL ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { textLeading });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "TL ");
         }
 
         /// <summary>
@@ -960,8 +960,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="f">Value of position [3, 2] in the 3×3 text matrix.</param>
         public void SetTextMatrix(double a, double b, double c, double d, double e, double f)
         {
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { a, b, c, d, e, f });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tm ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { a, b, c, d, e, f });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tm ");
         }
 
         /// <summary>
@@ -972,8 +972,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetTextRendering(PdfTextRenderingMode textRenderingMode)
         {
             // The rendering mode is written as an integer operand rather than a real number.
-            StoreCollection.DisconnectBuilder(this.graphics.SearchPlugin.InternalStream, new long[] { (int)textRenderingMode });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tr ");
+            PdfTokenWriter.DisconnectBuilder(this.graphics.SearchPlugin.InternalStream, new long[] { (int)textRenderingMode });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tr ");
         }
 
         /// <summary>
@@ -982,8 +982,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="textRise">Value that pecifies the distance, in unscaled text space units, to move the baseline up or down from its default location.</param>
         public void SetTextRise(double textRise)
         {
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { textRise });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Ts ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { textRise });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Ts ");
         }
 
         /// <summary>
@@ -992,8 +992,8 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="wordSpacing">Extra space added to each ASCII space, in unscaled text space units.</param>
         public void SetWordSpacing(double wordSpacing)
         {
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { wordSpacing });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tw ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { wordSpacing });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tw ");
         }
 
         /// <summary>
@@ -1003,8 +1003,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetTextHorizontalScaling(double horizontalScaling)
         {
             // The value is a percentage: 100 is normal width and 50 is half width.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { horizontalScaling });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tz ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { horizontalScaling });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tz ");
         }
 
         #endregion
@@ -1023,8 +1023,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // Only the second control point and the end point are written; the current point
             // serves as the first control point.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { x2, y2, x3, y3 });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "v ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { x2, y2, x3, y3 });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "v ");
         }
 
         /// <summary>
@@ -1039,8 +1039,8 @@ namespace Mivoza.Pdf.Graphics
         {
             // The end point also serves as the second control point, so only four values are
             // written.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { x1, y1, x3, y3 });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "y ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { x1, y1, x3, y3 });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "y ");
         }
 
         #endregion
@@ -1054,8 +1054,8 @@ namespace Mivoza.Pdf.Graphics
         public void SetLineWidth(double lineWidth)
         {
             // A width of 0 asks for the thinnest line the device can render.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { lineWidth });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "w ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { lineWidth });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "w ");
         }
 
         /// <summary>
@@ -1066,7 +1066,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Only NonZeroWinding gives "W"; any other mode gives "W*". The clip applies only
             // after the next painting or EndPath operator.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, (fillMode == PdfFillMode.NonZeroWinding) ? "W " : "W* ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, (fillMode == PdfFillMode.NonZeroWinding) ? "W " : "W* ");
         }
 
         /// <summary>
@@ -1078,18 +1078,18 @@ namespace Mivoza.Pdf.Graphics
         {
             // The brackets are always written, so a null or empty pattern yields "[]", which gives
             // a solid line.
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "[");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "[");
             
             if (dashPattern != null && dashPattern.Length > 0)
             {
-                StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, dashPattern);
+                PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, dashPattern);
             }
 
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "]");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "]");
             // The phase follows the array, giving "[pattern] phase d". For example, [3 2] with
             // phase 1 starts the line one unit into the first dash.
-            StoreCollection.RebuildPath((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { dashPhase });
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, "d ");
+            PdfTokenWriter.WriteNumbers((Stream)this.graphics.SearchPlugin.InternalStream, new double[] { dashPhase });
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "d ");
         }
 
         /// <summary>
@@ -1101,7 +1101,7 @@ namespace Mivoza.Pdf.Graphics
             // The image's dictionary is registered as an XObject resource, and "Do" refers to it
             // by the returned name.
             string name = this.graphics.BuildBuilder.ListResource(image.CosDictionary);
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " Do ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " Do ");
         }
 
         /// <summary>
@@ -1113,7 +1113,7 @@ namespace Mivoza.Pdf.Graphics
             // Forms are registered in the same way as images and are painted with the same "Do"
             // operator.
             string name = this.graphics.BuildBuilder.ListResource(xObject.CosDictionary);
-            StoreCollection.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " Do ");
+            PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " Do ");
         }
 
         #endregion

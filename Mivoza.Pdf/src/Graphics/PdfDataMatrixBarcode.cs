@@ -17,38 +17,38 @@ namespace Mivoza.Pdf.Graphics
 		/// an explicit BarcodeSize is used as an index into this table, so the enum order must
 		/// follow the table order.
 		/// </summary>
-		private static StubList[] symbolSizes = new StubList[]
+		private static DataMatrixSymbolSize[] symbolSizes = new DataMatrixSymbolSize[]
 		{
-			new StubList(10, 10, 1, 1, 3, 5, 1, 3),
-			new StubList(12, 12, 1, 1, 5, 7, 1, 5),
-			new StubList(14, 14, 1, 1, 8, 10, 1, 8),
-			new StubList(16, 16, 1, 1, 12, 12, 1, 12),
-			new StubList(18, 18, 1, 1, 18, 14, 1, 18),
-			new StubList(20, 20, 1, 1, 22, 18, 1, 22),
-			new StubList(22, 22, 1, 1, 30, 20, 1, 30),
-			new StubList(24, 24, 1, 1, 36, 24, 1, 32),
-			new StubList(26, 26, 1, 1, 44, 28, 1, 44),
-			new StubList(32, 32, 2, 2, 62, 36, 1, 62),
-			new StubList(36, 36, 2, 2, 86, 42, 1, 86),
-			new StubList(40, 40, 2, 2, 114, 48, 1, 114),
-			new StubList(44, 44, 2, 2, 144, 56, 1, 144),
-			new StubList(48, 48, 2, 2, 174, 68, 1, 174),
-			new StubList(52, 52, 2, 2, 204, 84, 2, 102),
-			new StubList(64, 64, 4, 4, 280, 112, 2, 140),
-			new StubList(72, 72, 4, 4, 368, 144, 4, 92),
-			new StubList(80, 80, 4, 4, 456, 192, 4, 114),
-			new StubList(88, 88, 4, 4, 576, 224, 4, 144),
-			new StubList(96, 96, 4, 4, 696, 272, 4, 174),
-			new StubList(104, 104, 4, 4, 816, 336, 6, 136),
-			new StubList(120, 120, 6, 6, 1050, 408, 6, 175),
-			new StubList(132, 132, 6, 6, 1304, 496, 8, 163),
-			new StubList(144, 144, 6, 6, 1558, 620, 10, 156),
-			new StubList(8, 18, 1, 1, 5, 7, 1, 5),
-			new StubList(8, 32, 2, 1, 10, 11, 1, 10),
-			new StubList(12, 26, 1, 1, 16, 14, 1, 16),
-			new StubList(12, 36, 2, 1, 22, 18, 1, 22),
-			new StubList(16, 36, 2, 1, 32, 24, 1, 32),
-			new StubList(16, 48, 2, 1, 49, 28, 1, 49)
+			new DataMatrixSymbolSize(10, 10, 1, 1, 3, 5, 1, 3),
+			new DataMatrixSymbolSize(12, 12, 1, 1, 5, 7, 1, 5),
+			new DataMatrixSymbolSize(14, 14, 1, 1, 8, 10, 1, 8),
+			new DataMatrixSymbolSize(16, 16, 1, 1, 12, 12, 1, 12),
+			new DataMatrixSymbolSize(18, 18, 1, 1, 18, 14, 1, 18),
+			new DataMatrixSymbolSize(20, 20, 1, 1, 22, 18, 1, 22),
+			new DataMatrixSymbolSize(22, 22, 1, 1, 30, 20, 1, 30),
+			new DataMatrixSymbolSize(24, 24, 1, 1, 36, 24, 1, 32),
+			new DataMatrixSymbolSize(26, 26, 1, 1, 44, 28, 1, 44),
+			new DataMatrixSymbolSize(32, 32, 2, 2, 62, 36, 1, 62),
+			new DataMatrixSymbolSize(36, 36, 2, 2, 86, 42, 1, 86),
+			new DataMatrixSymbolSize(40, 40, 2, 2, 114, 48, 1, 114),
+			new DataMatrixSymbolSize(44, 44, 2, 2, 144, 56, 1, 144),
+			new DataMatrixSymbolSize(48, 48, 2, 2, 174, 68, 1, 174),
+			new DataMatrixSymbolSize(52, 52, 2, 2, 204, 84, 2, 102),
+			new DataMatrixSymbolSize(64, 64, 4, 4, 280, 112, 2, 140),
+			new DataMatrixSymbolSize(72, 72, 4, 4, 368, 144, 4, 92),
+			new DataMatrixSymbolSize(80, 80, 4, 4, 456, 192, 4, 114),
+			new DataMatrixSymbolSize(88, 88, 4, 4, 576, 224, 4, 144),
+			new DataMatrixSymbolSize(96, 96, 4, 4, 696, 272, 4, 174),
+			new DataMatrixSymbolSize(104, 104, 4, 4, 816, 336, 6, 136),
+			new DataMatrixSymbolSize(120, 120, 6, 6, 1050, 408, 6, 175),
+			new DataMatrixSymbolSize(132, 132, 6, 6, 1304, 496, 8, 163),
+			new DataMatrixSymbolSize(144, 144, 6, 6, 1558, 620, 10, 156),
+			new DataMatrixSymbolSize(8, 18, 1, 1, 5, 7, 1, 5),
+			new DataMatrixSymbolSize(8, 32, 2, 1, 10, 11, 1, 10),
+			new DataMatrixSymbolSize(12, 26, 1, 1, 16, 14, 1, 16),
+			new DataMatrixSymbolSize(12, 36, 2, 1, 22, 18, 1, 22),
+			new DataMatrixSymbolSize(16, 36, 2, 1, 32, 24, 1, 32),
+			new DataMatrixSymbolSize(16, 48, 2, 1, 49, 28, 1, 49)
 		};
 		public DataMatrixBarcodeSize BarcodeSize
 		{
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
 			// Returns 0 rather than throwing when no size fits; only Render throws.
 			double result = 0.0;
 			byte[] data = this.EncodeData();
-            StubList dataMatrixDimensions = this.FindSymbolSize(data);
+            DataMatrixSymbolSize dataMatrixDimensions = this.FindSymbolSize(data);
 			if (dataMatrixDimensions != null)
 			{
                 result = (double)dataMatrixDimensions.QuoteResource * this.xDimension + (double)(this.AddImage + this.AttachDrive) * this.xDimension;
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			double result = 0.0;
 			byte[] data = this.EncodeData();
-            StubList dataMatrixDimensions = this.FindSymbolSize(data);
+            DataMatrixSymbolSize dataMatrixDimensions = this.FindSymbolSize(data);
 			if (dataMatrixDimensions != null)
 			{
 				result = (double)dataMatrixDimensions.SplitControl * this.xDimension + (double)(this.CleanDrive + this.DeleteAssembly) * this.xDimension;
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			else
 			{
-				selectedItem = new ReferenceAttribute();
+				selectedItem = new DataMatrixNumericEncoder();
 			}
 			return selectedItem;
 		}
@@ -203,9 +203,9 @@ namespace Mivoza.Pdf.Graphics
 				this.CreateEncoder(dataMatrixEncoding);
 			return encodingProvider.RebuildControl(base.GetData());
 		}
-        private StubList FindSymbolSize(byte[] data)
+        private DataMatrixSymbolSize FindSymbolSize(byte[] data)
 		{
-            StubList result = null;
+            DataMatrixSymbolSize result = null;
 			if (this.barcodeSize != DataMatrixBarcodeSize.Auto)
 			{
 				result = PdfDataMatrixBarcode.symbolSizes[(int)this.barcodeSize];
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			return result;
 		}
-        private byte[] PadCodewords(byte[] data, StubList symbolSize)
+        private byte[] PadCodewords(byte[] data, DataMatrixSymbolSize symbolSize)
 		{
 			byte[] padded = data;
 			// Data already at or over capacity is returned as the same array.
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			return padded;
 		}
-        private byte[] AddErrorCorrection(byte[] data, StubList symbolSize)
+        private byte[] AddErrorCorrection(byte[] data, DataMatrixSymbolSize symbolSize)
 		{
 			byte[] result = null;
 			byte[] padded = this.PadCodewords(data, symbolSize);
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Graphics
 		protected internal override void Render()
 		{
 			byte[] data = this.EncodeData();
-            StubList dataMatrixDimensions = this.FindSymbolSize(data);
+            DataMatrixSymbolSize dataMatrixDimensions = this.FindSymbolSize(data);
 			if (dataMatrixDimensions == null)
 			{
 				throw new PdfBarcodeException("The data can not be encoded as a DataMatrix barcode.");

@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics
 		public void SaveGraphicsState()
 		{
 			graphicsState.Push(new PdfGraphicsState(graphicsState.Peek()));
-			TreeNodeService.SplitSelection(Output);
+			PdfOperatorWriter.SplitSelection(Output);
 		}
 
 		/// <summary>
@@ -127,22 +127,22 @@ namespace Mivoza.Pdf.Graphics
 			{
 				graphicsState.Pop();
 			}
-			TreeNodeService.SelectAssembly(Output);
+			PdfOperatorWriter.SelectAssembly(Output);
 		}
 
 		public void TranslateTransform(double tx, double ty)
 		{
-			TreeNodeService.TestStream(Output, 1, 0, 0, 1, tx, ty);
+			PdfOperatorWriter.TestStream(Output, 1, 0, 0, 1, tx, ty);
 		}
 
 		public void ScaleTransform(double sx, double sy)
 		{
-			TreeNodeService.TestStream(Output, sx, 0, 0, sy, 0, 0);
+			PdfOperatorWriter.TestStream(Output, sx, 0, 0, sy, 0, 0);
 		}
 
 		public void MultiplyTransform(double m11, double m12, double m21, double m22, double tx, double ty)
 		{
-			TreeNodeService.TestStream(Output, m11, m12, m21, m22, tx, ty);
+			PdfOperatorWriter.TestStream(Output, m11, m12, m21, m22, tx, ty);
 		}
 
 		public void SetExtendedGraphicState(PdfExtendedGraphicState gs)
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException("gs");
 			}
 			string name = graphicsContainer.SaveOptions(gs);
-			TreeNodeService.DeployMenuItem(Output, name);
+			PdfOperatorWriter.DeployMenuItem(Output, name);
 		}
 
 		/// <summary>
@@ -172,11 +172,11 @@ namespace Mivoza.Pdf.Graphics
 			path.SplitControl.WriteTo(Output);
 			if (fillMode == PdfFillMode.Alternate)
 			{
-				TreeNodeService.UnregisterToolbar(Output);
+				PdfOperatorWriter.ClipEvenOdd(Output);
 			}
 			else
 			{
-				TreeNodeService.UnregisterPartition(Output);
+				PdfOperatorWriter.Clip(Output);
 			}
 		}
 
@@ -191,8 +191,8 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException("pen");
 			}
 			graphicsState.Peek().ListResource(Output, pen, graphicsContainer);
-			TreeNodeService.ExtractDeployment(Output, x1, y1, x2, y2);
-			TreeNodeService.FreeConfig(Output);
+			PdfOperatorWriter.ExtractDeployment(Output, x1, y1, x2, y2);
+			PdfOperatorWriter.FreeConfig(Output);
 		}
 
 		public void DrawRectangle(PdfPen pen, double x, double y, double width, double height)
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Graphics
 		public void DrawRectangle(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double angle)
 		{
 			WritePaint(pen, brush);
-			TreeNodeService.ListResource(Output, x, y, width, height, angle);
+			PdfOperatorWriter.ListResource(Output, x, y, width, height, angle);
 			Paint(pen, brush);
 		}
 
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Graphics
 		public void DrawRoundRectangle(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double ellipseWidth, double ellipseHeight)
 		{
 			WritePaint(pen, brush);
-			TreeNodeService.HideActivator(Output, x, y, width, height, ellipseWidth, ellipseHeight, 0);
+			PdfOperatorWriter.HideActivator(Output, x, y, width, height, ellipseWidth, ellipseHeight, 0);
 			Paint(pen, brush);
 		}
 
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Graphics
 		public void DrawEllipse(PdfPen pen, PdfBrush brush, double x, double y, double width, double height)
 		{
 			WritePaint(pen, brush);
-			TreeNodeService.SortActivator(Output, x, y, width, height, 0);
+			PdfOperatorWriter.Ellipse(Output, x, y, width, height, 0);
 			Paint(pen, brush);
 		}
 
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Graphics
 
 			WritePaint(pen, brush);
 			Stream output = Output;
-			TreeNodeService.UnregisterDeployment(output, points[0].X, points[0].Y);
+			PdfOperatorWriter.UnregisterDeployment(output, points[0].X, points[0].Y);
 			int sides = closed ? points.Length : points.Length - 1;
 			for (int i = 0; i < sides; i++)
 			{
@@ -335,13 +335,13 @@ namespace Mivoza.Pdf.Graphics
 					double py = ay + uy * r + ny * r;
 					double bx = ax + ux * 2 * r;
 					double by = ay + uy * 2 * r;
-					TreeNodeService.AttachTreeNode(output, ax + nx * k, ay + ny * k, px - ux * k, py - uy * k, px, py);
-					TreeNodeService.AttachTreeNode(output, px + ux * k, py + uy * k, bx + nx * k, by + ny * k, bx, by);
+					PdfOperatorWriter.CurveTo(output, ax + nx * k, ay + ny * k, px - ux * k, py - uy * k, px, py);
+					PdfOperatorWriter.CurveTo(output, px + ux * k, py + uy * k, bx + nx * k, by + ny * k, bx, by);
 				}
 			}
 			if (closed)
 			{
-				TreeNodeService.ProcessXmlFile(output);
+				PdfOperatorWriter.ProcessXmlFile(output);
 			}
 			Paint(pen, brush);
 		}
@@ -361,19 +361,19 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (pen != null && brush != null)
 			{
-				TreeNodeService.DisableForm(Output);
+				PdfOperatorWriter.DisableForm(Output);
 			}
 			else if (brush != null)
 			{
-				TreeNodeService.GenerateDomain(Output);
+				PdfOperatorWriter.GenerateDomain(Output);
 			}
 			else if (pen != null)
 			{
-				TreeNodeService.FreeConfig(Output);
+				PdfOperatorWriter.FreeConfig(Output);
 			}
 			else
 			{
-				TreeNodeService.DisconnectOptions(Output);
+				PdfOperatorWriter.EndPath(Output);
 			}
 		}
 
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				name = graphicsContainer.ListResource(image.CosDictionary);
 			}
-			TreeNodeService.DeleteDisk(Output, name, x, y, width, height, angle, scaleX, scaleY, vFlip, hFlip, hasFlip);
+			PdfOperatorWriter.DrawImage(Output, name, x, y, width, height, angle, scaleX, scaleY, vFlip, hFlip, hasFlip);
 		}
 
 		/// <summary>
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.Graphics
 			double formHeight = formXObject.Height;
 			double scaleX = formWidth != 0 ? width / formWidth : 1;
 			double scaleY = formHeight != 0 ? height / formHeight : 1;
-			TreeNodeService.DeleteDisk(Output, name, x, y, width, height, 0, scaleX, scaleY, 1, 1, false);
+			PdfOperatorWriter.DrawImage(Output, name, x, y, width, height, 0, scaleX, scaleY, 1, 1, false);
 		}
 
 		#endregion
@@ -583,13 +583,13 @@ namespace Mivoza.Pdf.Graphics
 				double originY = baseline;
 				if (layout.Rotation != 0)
 				{
-					TreeNodeService.RebuildControl(layout.X, layout.Y, left, baseline, layout.Rotation, out originX, out originY);
+					PdfOperatorWriter.RebuildControl(layout.X, layout.Y, left, baseline, layout.Rotation, out originX, out originY);
 				}
 
 				// Marks the glyphs as used, for the embedded subset and its ToUnicode map.
 				font.CloseActivator(line);
 				byte[] buffer = justify ? font.UnregisterPartition(line, layout.Width, true) : font.SelectAssembly(line, false);
-				TreeNodeService.NavigateCondition(Output, buffer, fontName, font.Size, renderMode, font.CharacterSpacing, originX, originY, layout.Rotation);
+				PdfOperatorWriter.WriteTextObject(Output, buffer, fontName, font.Size, renderMode, font.CharacterSpacing, originX, originY, layout.Rotation);
 			}
 
 			if (structureElement != null)
@@ -623,12 +623,12 @@ namespace Mivoza.Pdf.Graphics
 
 			PdfCosDictionary properties = new PdfCosDictionary();
 			properties[PdfNames.MCID] = new PdfCosNumber(mcid);
-			TreeNodeService.ExitClient(Output, "/" + structureElement.Type, properties);
+			PdfOperatorWriter.BeginMarkedContent(Output, "/" + structureElement.Type, properties);
 		}
 
 		public void EndStructureElement()
 		{
-			TreeNodeService.SaveComponent(Output);
+			PdfOperatorWriter.SaveComponent(Output);
 		}
 
 		/// <summary>
@@ -637,7 +637,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void BeginArtifactMarkedContent()
 		{
-			TreeNodeService.ExitClient(Output, "/Artifact");
+			PdfOperatorWriter.BeginMarkedContent(Output, "/Artifact");
 		}
 
 		public void BeginMarkedContent(string tag, PdfCosDictionary properties)
@@ -648,17 +648,17 @@ namespace Mivoza.Pdf.Graphics
 			}
 			if (properties == null)
 			{
-				TreeNodeService.ExitClient(Output, tag);
+				PdfOperatorWriter.BeginMarkedContent(Output, tag);
 			}
 			else
 			{
-				TreeNodeService.ExitClient(Output, tag, properties);
+				PdfOperatorWriter.BeginMarkedContent(Output, tag, properties);
 			}
 		}
 
 		public void EndMarkedContent()
 		{
-			TreeNodeService.SaveComponent(Output);
+			PdfOperatorWriter.SaveComponent(Output);
 		}
 
 		#endregion

@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					if (!pen.Color.ColorSpace.Equals(this.strokeColorSpace))
 					{
-						TreeNodeService.SortPciture(stream, colorSpaceID);
+						PdfOperatorWriter.SortPciture(stream, colorSpaceID);
 					}
 
 					strokeColor = pen.Color.ShowServer;
@@ -415,17 +415,17 @@ namespace Mivoza.Pdf.Graphics
 					// name, plus paint components only for an uncolored pattern.
 					if (patternID == null)
 					{
-						TreeNodeService.DeployClient(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);						
+						PdfOperatorWriter.DeployClient(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);						
 					}
 					else
 					{
 						if (paintColor == null)
 						{
-							TreeNodeService.FormatDrive(stream, strokeColorSpace, patternID, null, 0, 0);
+							PdfOperatorWriter.FormatDrive(stream, strokeColorSpace, patternID, null, 0, 0);
 						}
 						else
 						{
-							TreeNodeService.FormatDrive(stream, strokeColorSpace, patternID, paintColor, 0, paintColor.Length);
+							PdfOperatorWriter.FormatDrive(stream, strokeColorSpace, patternID, paintColor, 0, paintColor.Length);
 						}
 					}					
 				}
@@ -434,19 +434,19 @@ namespace Mivoza.Pdf.Graphics
 			if (pen.Width != lineWidth)
 			{
 				lineWidth = pen.Width;
-				TreeNodeService.DisconnectServer(stream, lineWidth);
+				PdfOperatorWriter.WriteLineWidth(stream, lineWidth);
 			}
 
 			if (pen.LineCap != lineCap)
 			{
 				lineCap = pen.LineCap;
-				TreeNodeService.AllocateAspect(stream, (int)lineCap);
+				PdfOperatorWriter.AllocateAspect(stream, (int)lineCap);
 			}
 
 			if (pen.LineJoin != lineJoin)
 			{
 				lineJoin = pen.LineJoin;
-				TreeNodeService.ShowServer(stream, (int)lineJoin);
+				PdfOperatorWriter.ShowServer(stream, (int)lineJoin);
 			}
 
 			// The dash arrays are compared by reference. A pen's array is cloned before it is
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 			    dashPhase = pen.DashOffset;
 			    dashPattern = (pen.DashPattern != null) ? (double[])pen.DashPattern.Clone() : null;
-                TreeNodeService.CopyCondition(stream, dashPattern, dashPhase);
+                PdfOperatorWriter.CopyCondition(stream, dashPattern, dashPhase);
 			}
 		}
 
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				if (!brush.Color.ColorSpace.Equals(this.fillColorSpace))
 				{
-					TreeNodeService.CloseActivator(stream, colorSpaceID);
+					PdfOperatorWriter.CloseActivator(stream, colorSpaceID);
 				}
 
 				this.fillColor = brush.Color.ShowServer;
@@ -522,17 +522,17 @@ namespace Mivoza.Pdf.Graphics
                 
                 if (patternID == null)
 				{
-					TreeNodeService.PrintLine(stream, fillColorSpace, fillColor, 0, fillColor.Length);
+					PdfOperatorWriter.WriteFillColor(stream, fillColorSpace, fillColor, 0, fillColor.Length);
 				}
 				else
 				{
 					if (paintColor == null)
 					{
-						TreeNodeService.ViewSymbol(stream, fillColorSpace, patternID, null, 0, 0);
+						PdfOperatorWriter.WriteFillPatternColor(stream, fillColorSpace, patternID, null, 0, 0);
 					}
 					else
 					{
-						TreeNodeService.ViewSymbol(stream, fillColorSpace, patternID, paintColor, 0, paintColor.Length);
+						PdfOperatorWriter.WriteFillPatternColor(stream, fillColorSpace, patternID, paintColor, 0, paintColor.Length);
 					}
 				}
 			}

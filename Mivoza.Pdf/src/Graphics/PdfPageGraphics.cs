@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Graphics
 	{
 		internal PdfPageGraphics(PdfPage page, bool disableForm, bool copyOnWrite) : base(page)
 		{
-			cosContentStream.InternalStream = new SymbolDictionary(true, disableForm, copyOnWrite);
+			cosContentStream.InternalStream = new ChunkedContentStream(true, disableForm, copyOnWrite);
 			cosContentStream.CopyPath = true;
 		}
 
@@ -24,9 +24,9 @@ namespace Mivoza.Pdf.Graphics
 			var page = graphicsContainer as PdfPage;
 			int rotation = page.Rotation;
 			var stream = new MemoryStream(128);
-			TreeNodeService.SortConnection(stream, rectangle.LLX, rectangle.LLY, rectangle.URX, rectangle.URY, rotation);
-			var syntaxProvider = cosContentStream.InternalStream as SymbolDictionary;
-			syntaxProvider.RemovePlugin(stream.GetBuffer(), 0, (int)stream.Length);
+			PdfOperatorWriter.SortConnection(stream, rectangle.LLX, rectangle.LLY, rectangle.URX, rectangle.URY, rotation);
+			var syntaxProvider = cosContentStream.InternalStream as ChunkedContentStream;
+			syntaxProvider.SetInsert(stream.GetBuffer(), 0, (int)stream.Length);
 		}
 
 		/// <summary>
@@ -53,24 +53,24 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void Compress()
 		{
-			var syntaxProvider = SearchPlugin.InternalStream as SymbolDictionary;
-			syntaxProvider.DisconnectOptions();
+			var syntaxProvider = SearchPlugin.InternalStream as ChunkedContentStream;
+			syntaxProvider.DetachSuffix();
 			SearchPlugin[PdfNames.Filter] = PdfNames.FlateDecode;
 			SearchPlugin.InternalStream = syntaxProvider.DeployReference();
 			var contentsArray = graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
 			int currentContentStreamIndex = contentsArray.IndexOf(SearchPlugin);
 			SearchPlugin = new PdfCosStream();
-			SearchPlugin.InternalStream = new SymbolDictionary(false, syntaxProvider.DisableForm, false);
+			SearchPlugin.InternalStream = new ChunkedContentStream(false, syntaxProvider.DisableForm, false);
 			SearchPlugin.CopyPath = true;
 			contentsArray.Insert(currentContentStreamIndex + 1, SearchPlugin);
 		}
 
 		/// <summary>
-		/// Does nothing when the current stream is not a SymbolDictionary.
+		/// Does nothing when the current stream is not a ChunkedContentStream.
 		/// </summary>
 		public override void CompressAndClose()
 		{
-			var syntaxProvider = SearchPlugin.InternalStream as SymbolDictionary;
+			var syntaxProvider = SearchPlugin.InternalStream as ChunkedContentStream;
 			if (syntaxProvider != null)
 			{
 				cosContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
 			mcidCount = 0;
 			graphicsState.Push(state);
 			SearchPlugin = new PdfCosStream();
-			SearchPlugin.InternalStream = new SymbolDictionary(true, false, false);
+			SearchPlugin.InternalStream = new ChunkedContentStream(true, false, false);
 			SearchPlugin.CopyPath = true;
 			// Replaces Contents and Resources entirely, dropping everything that was on the page.
 			var contentsArray = new PdfCosArray();
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Graphics
 				page.OptionalContentGroups.BuildBuilder = false;
 			}
 
-			TreeNodeService.HideServer(SearchPlugin.InternalStream, ocg.UpdateAspect);
+			PdfOperatorWriter.HideServer(SearchPlugin.InternalStream, ocg.UpdateAspect);
 		}
 
 		/// <summary>
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void EndOptionalContentGroup()
 		{
-			TreeNodeService.SaveComponent(SearchPlugin.InternalStream);
+			PdfOperatorWriter.SaveComponent(SearchPlugin.InternalStream);
 		}
 	}
 }

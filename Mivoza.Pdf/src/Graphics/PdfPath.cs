@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Graphics
 			this.startSubpath.X = x;
 			this.startSubpath.Y = y;
 
-			TreeNodeService.UnregisterDeployment(streamPlugin, x, y);
+			PdfOperatorWriter.UnregisterDeployment(streamPlugin, x, y);
 			// A move ends any curve chain, so no reflected control point carries into the next
 			// segment.
 			this.nextControlPoint = null;
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics
 			this.startSubpath.X = this.startPoint.X;
 			this.startSubpath.Y = this.startPoint.Y;
 
-			TreeNodeService.UnregisterDeployment(streamPlugin, this.startPoint.X, this.startPoint.Y);
+			PdfOperatorWriter.UnregisterDeployment(streamPlugin, this.startPoint.X, this.startPoint.Y);
 			this.nextControlPoint = null;
 
 			PublishServer(this.startPoint.X, this.startPoint.Y);
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
 			this.startPoint.X = x;
 			this.startPoint.Y = y;
 
-			TreeNodeService.ViewAssistant(streamPlugin, x, y);
+			PdfOperatorWriter.ViewAssistant(streamPlugin, x, y);
 			this.nextControlPoint = null;
 
 			PublishServer(this.startPoint.X, this.startPoint.Y);
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Graphics
 			this.startPoint.X += x;
 			this.startPoint.Y += y;
 
-			TreeNodeService.ViewAssistant(streamPlugin, this.startPoint.X, this.startPoint.Y);
+			PdfOperatorWriter.ViewAssistant(streamPlugin, this.startPoint.X, this.startPoint.Y);
 			this.nextControlPoint = null;
 
 			PublishServer(this.startPoint.X, this.startPoint.Y);
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics
 
 			for (int i = 0; i < points.Length; i++)
 			{
-				TreeNodeService.ViewAssistant(streamPlugin, points[i].X, points[i].Y);
+				PdfOperatorWriter.ViewAssistant(streamPlugin, points[i].X, points[i].Y);
 				PublishServer(points[i].X, points[i].Y);
 			}
 
@@ -194,16 +194,16 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			// The first point starts the subpath and, like the later points, is added to the bounds.
-			TreeNodeService.UnregisterDeployment(streamPlugin, points[0].X, points[0].Y);
+			PdfOperatorWriter.UnregisterDeployment(streamPlugin, points[0].X, points[0].Y);
 			PublishServer(points[0].X, points[0].Y);
 
 			for (int i = 1; i < points.Length; i++)
 			{
-				TreeNodeService.ViewAssistant(streamPlugin, points[i].X, points[i].Y);
+				PdfOperatorWriter.ViewAssistant(streamPlugin, points[i].X, points[i].Y);
 				PublishServer(points[i].X, points[i].Y);
 			}
 
-			TreeNodeService.ProcessXmlFile(streamPlugin);
+			PdfOperatorWriter.ProcessXmlFile(streamPlugin);
 
 			this.startPoint.X = points[points.Length - 1].X;
 			this.startPoint.Y = points[points.Length - 1].Y;
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="sweepAngle">The sweep angle in degree.</param>
 		public void AddArc(double left, double top, double width, double height, double startAngle, double sweepAngle)
 		{
-			TreeNodeService.SplitStore(streamPlugin, left, top, width, height, startAngle, sweepAngle, 0, 0, false);
+			PdfOperatorWriter.SplitStore(streamPlugin, left, top, width, height, startAngle, sweepAngle, 0, 0, false);
 
 			// Bounds take the full bounding rectangle, not the extent of the arc itself, so they
 			// can be larger than the drawn curve. The current point is not moved.
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="fromCurrentPoint">Use of the current point as the start point.</param>
 		public void AddArcFromCurrentPoint(double left, double top, double width, double height, double startAngle, double sweepAngle, bool fromCurrentPoint)
 		{
-			TreeNodeService.SaveEditor(streamPlugin, left, top, width, height, startAngle, sweepAngle, 0, fromCurrentPoint);
+			PdfOperatorWriter.ReverseArc(streamPlugin, left, top, width, height, startAngle, sweepAngle, 0, fromCurrentPoint);
 
 			PublishServer(left, top);
 			PublishServer(left + width, top + height);
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="height">The height of the rectangle.</param>
 		public void AddRectangle(double left, double top, double width, double height)
 		{
-			TreeNodeService.ListResource(streamPlugin, left, top, width, height, 0);
+			PdfOperatorWriter.ListResource(streamPlugin, left, top, width, height, 0);
 
 			PublishServer(left, top);
 			PublishServer(left + width, top + height);
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="ellipseHeight">The height of the ellipse used to round the corners.</param>
 		public void AddRoundRectangle(double left, double top, double width, double height, double ellipseWidth, double ellipseHeight)
 		{
-			TreeNodeService.AttachPath(streamPlugin, left, top, width, height, ellipseWidth, ellipseHeight, 0);
+			PdfOperatorWriter.AttachPath(streamPlugin, left, top, width, height, ellipseWidth, ellipseHeight, 0);
 
 			PublishServer(left, top);
 			PublishServer(left + width, top + height);
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="y3">The y-coordinate of the end point.</param>
 		public void AddBezierTo(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
-			TreeNodeService.AttachTreeNode(streamPlugin, x1, y1, x2, y2, x3, y3);
+			PdfOperatorWriter.CurveTo(streamPlugin, x1, y1, x2, y2, x3, y3);
 
 			this.startPoint.X = x3;
 			this.startPoint.Y = y3;
@@ -320,12 +320,12 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (this.nextControlPoint != null)
 			{
-				TreeNodeService.AttachTreeNode(streamPlugin, this.nextControlPoint.X, this.nextControlPoint.Y, deltaX1, deltaY1, deltaX2, deltaY2);
+				PdfOperatorWriter.CurveTo(streamPlugin, this.nextControlPoint.X, this.nextControlPoint.Y, deltaX1, deltaY1, deltaX2, deltaY2);
 				PublishServer(this.nextControlPoint.X, this.nextControlPoint.Y);
 			}
 			else
 			{
-				TreeNodeService.AttachTreeNode(streamPlugin, this.startPoint.X, this.startPoint.Y, deltaX1, deltaY1, deltaX2, deltaY2);
+				PdfOperatorWriter.CurveTo(streamPlugin, this.startPoint.X, this.startPoint.Y, deltaX1, deltaY1, deltaX2, deltaY2);
 				PublishServer(this.startPoint.X, this.startPoint.Y);
 			}
 
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Graphics
 			double x2 = ((deltaX1 * 2) + deltaX2) / 3;
 			double y2 = ((deltaY1 * 2) + deltaY2) / 3;
 
-			TreeNodeService.AttachTreeNode(streamPlugin, x1, y1, x2, y2, deltaX2, deltaY2);
+			PdfOperatorWriter.CurveTo(streamPlugin, x1, y1, x2, y2, deltaX2, deltaY2);
 
 			this.startPoint.X = deltaX2;
 			this.startPoint.Y = deltaY2;
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="height">The height of the ellipse bounding rectangle.</param>
 		public void AddEllipse(double left, double top, double width, double height)
 		{
-			TreeNodeService.SortActivator(streamPlugin, left, top, width, height, 0);
+			PdfOperatorWriter.Ellipse(streamPlugin, left, top, width, height, 0);
 
 			PublishServer(left, top);
 			PublishServer(left + width, top + height);
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Graphics
 			this.startPoint.X = this.startSubpath.X;
 			this.startPoint.Y = this.startSubpath.Y;
 			
-			TreeNodeService.ProcessXmlFile(streamPlugin);
+			PdfOperatorWriter.ProcessXmlFile(streamPlugin);
 		}
 	}
 }

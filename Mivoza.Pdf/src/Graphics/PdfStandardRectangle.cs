@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfPoint[] CloneArrayArray(PdfPoint[] points)
 		{
-			return TreeNodeService.UpdateAspect(
+			return PdfOperatorWriter.UpdateAspect(
 				new PdfPoint[]{
 					new PdfPoint(LLX, LLY),
 					new PdfPoint(URX, URY)

@@ -131,9 +131,9 @@ namespace Mivoza.Pdf.Graphics
 
                     // The activeFrame field is already updated before this check, so if it throws,
                     // ActiveFrame reports a frame whose dictionary was never built.
-                    if (tiffHeader.RemoveTextFile.ContainsKey(StoreHelper.pathPosition))
+                    if (tiffHeader.RemoveTextFile.ContainsKey(TiffTagCode.pathPosition))
                     {
-                        var compressionMode = (TiffCompression)(int)tiffHeader.RemoveTextFile[StoreHelper.pathPosition].CloneServer;
+                        var compressionMode = (TiffCompression)(int)tiffHeader.RemoveTextFile[TiffTagCode.pathPosition].CloneServer;
 
                         if (compressionMode == TiffCompression.JPEG
                             || compressionMode == TiffCompression.JPEG2

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Graphics
         }
 
         /// <summary>
-        /// With disposeStream true, the stream is handed to ServerResolver together with
+        /// With disposeStream true, the stream is handed to IndirectLengthStream together with
         /// that flag.
         /// </summary>
         public PdfXLJpegImage(Stream stream, bool disposeStream)
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
             // the same point by the wrapper.
             long position = stream.Position;
 
-            ServerResolver xlJpegStream = new ServerResolver(stream, disposeStream);
+            IndirectLengthStream xlJpegStream = new IndirectLengthStream(stream, disposeStream);
 
             xlJpegStream.childId += OnWriteData;
 

@@ -184,9 +184,9 @@ namespace Mivoza.Pdf.Graphics
 
             // JPEG and PackBits frames are refused before any image dictionary is built, so a
             // failed call leaves the previous dictionary in place.
-            if (tiffHeader.RemoveTextFile.ContainsKey(StoreHelper.pathPosition))
+            if (tiffHeader.RemoveTextFile.ContainsKey(TiffTagCode.pathPosition))
             {
-                var compressionMode = (TiffCompression)(int)tiffHeader.RemoveTextFile[StoreHelper.pathPosition].CloneServer;
+                var compressionMode = (TiffCompression)(int)tiffHeader.RemoveTextFile[TiffTagCode.pathPosition].CloneServer;
 
                 if (compressionMode == TiffCompression.JPEG
                     || compressionMode == TiffCompression.JPEG2

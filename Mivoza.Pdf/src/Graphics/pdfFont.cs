@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.Graphics
                             else
                             {
                                 // now CIDFontType0
-                                solution = new TreeNodeEditor(fontDictionary);
+                                solution = new CidType0PdfFont(fontDictionary);
                             }
                         }
                     }

@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.Graphics
                         double descent = descriptor.DeployNode("/Descent", -250);
                         Double capHeight = descriptor.DeployNode("/CapHeight", 750);
 
-                        ToolboxConverter cftm = new ToolboxConverter(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[4]);
+                        CidFontMetrics cftm = new CidFontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[4]);
 
                         // /DW defaults to 1000, as the PDF specification for CID fonts does.
                         cftm.UnregisterPartition = fontDictionary.DeployNode("/DW", 1000);

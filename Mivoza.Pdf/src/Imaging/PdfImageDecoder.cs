@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.Imaging
                     for (int i = 0; i < colorComponentCount; i++)
                     {
                         datai = imageStream.Peek();
-                        datai = aux_data_0[i] + TemplateStack.RebuildControl(datai, aux_data_1[i]);
+                        datai = aux_data_0[i] + PdfMath.RebuildControl(datai, aux_data_1[i]);
                         if (datai > 255)
                             datai = 255;
                         imageStream.WriteByte((byte)datai);
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Imaging
             PdfImageStream imageStream = new PdfImageStream(imageWidth * 3, imageHeight);
 
             imageObject.InternalStream.Position = 0;
-            TemplateType fs = new TemplateType(imageObject);
+            DctDecodeFilter fs = new DctDecodeFilter(imageObject);
             fs.SearchPartition = false;
             fs.CopyStream(imageObject.InternalStream, imageStream, true, false);
 

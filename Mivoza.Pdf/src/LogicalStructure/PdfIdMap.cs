@@ -15,14 +15,14 @@ namespace Mivoza.Pdf.LogicalStructure
         /// appear in it.
         /// </summary>
         private Dictionary<string, PdfStructureElement> dictionary;
-        private XmlFileResolver idTree;
+        private PdfNameTree idTree;
 
         /// <summary>
         /// Initializes a new instance of the PdfIdMap class.
         /// </summary>
         public PdfIdMap()
         {
-            idTree = new XmlFileResolver();
+            idTree = new PdfNameTree();
             dictionary = new Dictionary<string, PdfStructureElement>();
         }
 
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// <param name="cosDictionary">A PdfCosDictionary that specifies ID map.</param>
         internal PdfIdMap(PdfCosDictionary cosDictionary)
         {
-            idTree = new XmlFileResolver(cosDictionary);
+            idTree = new PdfNameTree(cosDictionary);
             dictionary = new Dictionary<string, PdfStructureElement>();
         }
 

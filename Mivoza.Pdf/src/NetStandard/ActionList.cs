@@ -10,9 +10,9 @@ namespace Mivoza.Pdf.NetStandard
 			childUrl = AssemblyCollection.keywordsHandle;
 		}
 
-		internal override void RegisterFunction(System.IO.Stream lastNames)
+		internal override void WriteTo(System.IO.Stream lastNames)
 		{
-			base.RegisterFunction(lastNames);
+			base.WriteTo(lastNames);
 		}
 	}
 }

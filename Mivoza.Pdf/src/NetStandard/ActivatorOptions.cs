@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.parentColor = stream;
 			// When true, the source stream is disposed after writing.
 			this.nodePosition = optional;
-			ServerContext context = new ServerContext(new PdfCosNumber());
+			IndirectObjectContainer context = new IndirectObjectContainer(new PdfCosNumber());
 			base[PdfNames.Length] = context;
 		}
 
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 			DirectoryDictionary dictionary = saveContextObj as DirectoryDictionary;
 			this.saveContextID = dictionary.SplitControl;
 			dictionary.PublishServer[this.ExtractDeployment] = dictionary.QuoteResource.Position;
-			StoreCollection.DisconnectBuilder(dictionary.QuoteResource, new long[] { this.ExtractDeployment });
+			PdfTokenWriter.DisconnectBuilder(dictionary.QuoteResource, new long[] { this.ExtractDeployment });
 			dictionary.QuoteResource.Write(containerHeader, 0, optionsHeader);
 			this.NavigateCondition(dictionary, this.ExtractDeployment);
 			dictionary.QuoteResource.Write(nameAvailable, 0, managerSet);
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
 			long num2 = dictionary.QuoteResource.Position;
 			dictionary.QuoteResource.Write(childColor, 0, currentSyncObject);
 			dictionary.QuoteResource.Write(activeVariable, 0, wrapperInitialized);
-			((this[PdfNames.Length] as ServerContext).ToggleSelection as PdfCosNumber).Value = num2 - position;
+			((this[PdfNames.Length] as IndirectObjectContainer).ToggleSelection as PdfCosNumber).Value = num2 - position;
 			if (this.nodePosition)
 			{
 				this.parentColor.Dispose();

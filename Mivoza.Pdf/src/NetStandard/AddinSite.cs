@@ -57,8 +57,8 @@ namespace Mivoza.Pdf.NetStandard
         // Serializes object as PDF object.
         internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
-            StoreCollection.DisconnectBuilder(saveContext.QuoteResource, this.objectNumber, this.generationNumber);
-            StoreCollection.ConnectPage(saveContext.QuoteResource, "R");
+            PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, this.objectNumber, this.generationNumber);
+            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "R");
         }
         /// <summary>
         /// Two references match only when both object and generation numbers are equal; any other

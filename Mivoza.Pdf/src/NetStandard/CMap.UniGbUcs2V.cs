@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 			CMap provider = new CMap();
 			provider.Name = "UniGB-UCS2-V";
 			provider.IsHorizontal = true;
-			provider.CodespaceList.Add(new TreeNodeLoader(0, 0, 0));
+			provider.CodespaceList.Add(new CodespaceRange(0, 0, 0));
 
 			// Each row holds a code point, a packed value split in the loop below, and a glyph ID.
 			var specialChars =

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
             instance.Name = "UniJIS-UCS2-HW-H";
             instance.IsHorizontal = true;
 
-            instance.CodespaceList.Add(new TreeNodeLoader(0, 0, 0));
+            instance.CodespaceList.Add(new CodespaceRange(0, 0, 0));
 
             // Each row holds a start code, a packed field and a glyph offset; the packed field is
             // split below.

@@ -13,13 +13,13 @@ namespace Mivoza.Pdf.NetStandard
         CMap m_next;
         bool m_isHorizontal;
 
-        List<TreeNodeLoader> m_codespaceList;
+        List<CodespaceRange> m_codespaceList;
         List<ConnectionService> m_ranges;
         List<ushort> m_values;
 
         internal CMap()
         {
-            m_codespaceList = new List<TreeNodeLoader>();
+            m_codespaceList = new List<CodespaceRange>();
             m_ranges = new List<ConnectionService>();
             m_values = new List<ushort>();
         }
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
             set { m_isHorizontal = value; }
         }
 
-        internal List<TreeNodeLoader> CodespaceList
+        internal List<CodespaceRange> CodespaceList
         {
             get { return m_codespaceList; }
         }
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 for (int j = 0; j < m_codespaceList.Count; j++)
                 {
-                    TreeNodeLoader item = m_codespaceList[j];
+                    CodespaceRange item = m_codespaceList[j];
                     if (item.SearchPlugin == (i + 1))
                     {
                         if (result >= item.SearchPartition)
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.NetStandard
 
             result.m_name = "Identity-" + (horizontal ? "H" : "V");
             result.m_isHorizontal = horizontal;
-            result.CodespaceList.Add(new TreeNodeLoader((ushort)id, 0, 65535));
+            result.CodespaceList.Add(new CodespaceRange((ushort)id, 0, 65535));
             result.AddCidRange(0, 65535, 0);
             result.SortRanges();
 
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     // The byte length of the low bound, parseValues[1], becomes
                                     // the codespace's byte length.
-                                    result.CodespaceList.Add(new TreeNodeLoader(parseValues[1], parseValues[0], parseValues[2]));
+                                    result.CodespaceList.Add(new CodespaceRange(parseValues[1], parseValues[0], parseValues[2]));
                                     valCount = 0;
                                 }
                             }

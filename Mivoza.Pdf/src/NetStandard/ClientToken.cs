@@ -151,13 +151,13 @@ namespace Mivoza.Pdf.NetStandard
 				saveContext.PublishServer[this.indirectNumber] = saveContext.QuoteResource.Position;
 
 				//write indirect object header.
-				StoreCollection.DisconnectBuilder(saveContext.QuoteResource, this.indirectNumber);
+				PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, this.indirectNumber);
 				// The generation is always written as 0.
-				StoreCollection.ConnectPage(saveContext.QuoteResource, "0 obj\n");
+				PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "0 obj\n");
 				//write contained object.
 				this.DisconnectCondition.Save(saveContext, this.indirectNumber);
 				//write indirect object footer.
-				StoreCollection.ConnectPage(saveContext.QuoteResource, "\nendobj\n");
+				PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "\nendobj\n");
 			}
 		}
 

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal partial class TemplateToken
+    internal partial class TiffFaxDecoder
     {
         private static readonly int[] wrapperDisposed;
 
@@ -1040,7 +1040,7 @@ namespace Mivoza.Pdf.NetStandard
                 value = reader.DisconnectBuilder();
             }
             DockingPaneTree dockingPaneTree = new DockingPaneTree();
-            dockingPaneTree.DisconnectBuilder = (StoreHelper)tag;
+            dockingPaneTree.DisconnectBuilder = (TiffTagCode)tag;
             dockingPaneTree.CopyBuilder = partitionEventArgs;
             dockingPaneTree.CloneServer = value;
             dockingPaneTree.DeployProject = count;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// One element of a BER/DER tree as ResourceEventArgs.FindDialog reads it: its identifier
+    /// One element of a BER/DER tree as BerReader.FindDialog reads it: its identifier
     /// (the raw identifier octets packed big-endian), the length of its contents, the size of its
     /// identifier and length octets, the element's bytes and, for a constructed element, the
     /// elements read from its contents.

@@ -3,7 +3,7 @@ using System.Text;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class CommandFactory : RegistryCollection
+	internal class CommandFactory : DerElement
 	{
 		/// <summary>
 		/// Encodes a string as UTF-8 bytes after a tag and length.
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.lastNames = true;
 		}
 
-		internal override int EditClient()
+		internal override int GetEncodedLength()
 		{
 			return queryToken.Length;
 		}

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// Encodes a string of '0' and '1' characters as a bit string; any character other than '1'
 	/// counts as a zero bit.
 	/// </summary>
-	internal class CommandLayout : RegistryCollection
+	internal class CommandLayout : DerElement
 	{
 		internal CommandLayout(String lastNames)
 		{
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.lastNames = true;
 		}
 
-		internal override int EditClient()
+		internal override int GetEncodedLength()
 		{
 			return queryToken.Length;
 		}

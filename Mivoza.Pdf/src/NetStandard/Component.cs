@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case PdfCosObjectType.CosContainer:
                     {
-                        ServerContext container = current as ServerContext;
+                        IndirectObjectContainer container = current as IndirectObjectContainer;
                         if (container.ProcessObject(lastVariable))
                         {
                             LinkedListNode<ProjectHelper> node = linkedList.AddLast(container);
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case PdfCosObjectType.CosContainer:
                     {
-                        ServerContext container = current as ServerContext;
+                        IndirectObjectContainer container = current as IndirectObjectContainer;
                         if (!cosObjects.ContainsKey(container))
                         {
                             cosObjects[container] = true;
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case PdfCosObjectType.CosContainer:
                     {
-                        ServerContext objectContainer = current as ServerContext;
+                        IndirectObjectContainer objectContainer = current as IndirectObjectContainer;
                         if (!addKids.ContainsKey(objectContainer))
                         {
                             addKids[objectContainer] = true;

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// Wraps an already encoded element whose type has no dedicated class, keeping its bytes
 	/// unchanged.
 	/// </summary>
-	internal class ComponentScope : RegistryCollection
+	internal class ComponentScope : DerElement
 	{
 		internal AssemblyCollection ProcessControl => childUrl;
 
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.lastNames = true;
 		}
 
-		internal override int EditClient()
+		internal override int GetEncodedLength()
 		{
 			return queryToken.Length;
 		}

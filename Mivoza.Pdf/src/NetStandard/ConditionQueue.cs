@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     internal abstract class ConditionQueue : System.Collections.Generic.IComparer<ConditionQueue>
     {
         protected bool encoded;
-        protected SolutionEditor typetag;
+        protected DerTag typetag;
         protected byte[] contents;
 
         internal ConditionQueue()

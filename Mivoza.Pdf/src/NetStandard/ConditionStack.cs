@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
         private DatabaseTable _sampleValue;
         private int _colormapBitDepth;
         private EditorTable _pesDesigner;
-        private Dictionary<StoreHelper, DockingPaneTree> _ifdEntries;
+        private Dictionary<TiffTagCode, DockingPaneTree> _ifdEntries;
         private uint[] _rstripOffset;
         private uint[] _rstripByteCount;
         private List<byte[]> _rgPackage;
@@ -28,12 +28,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             _pesDesigner = pesDesigner;
             _rgDesigner = rgDataDesigner;
-            _ifdEntries = new Dictionary<StoreHelper, DockingPaneTree>();
+            _ifdEntries = new Dictionary<TiffTagCode, DockingPaneTree>();
             _rgPackage = new List<byte[]>();
             _rgData = new List<byte[]>();
         }
 
-        internal Dictionary<StoreHelper, DockingPaneTree> RemoveTextFile
+        internal Dictionary<TiffTagCode, DockingPaneTree> RemoveTextFile
         {
             get { return _ifdEntries; }
         }
@@ -72,8 +72,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 int v = -1;
 
-                if (_ifdEntries.ContainsKey(StoreHelper.userDataCollection))
-                    v = (int)_ifdEntries[StoreHelper.userDataCollection].CloneServer;
+                if (_ifdEntries.ContainsKey(TiffTagCode.ImageWidth))
+                    v = (int)_ifdEntries[TiffTagCode.ImageWidth].CloneServer;
 
                 return v;
             }
@@ -85,8 +85,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 int v = -1;
 
-                if (_ifdEntries.ContainsKey(StoreHelper.rootId))
-                    v = (int)_ifdEntries[StoreHelper.rootId].CloneServer;
+                if (_ifdEntries.ContainsKey(TiffTagCode.rootId))
+                    v = (int)_ifdEntries[TiffTagCode.rootId].CloneServer;
 
                 return v;
             }
@@ -98,8 +98,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 double v = 0;
 
-                if (_ifdEntries.ContainsKey(StoreHelper.rootFilter))
-                    v = (int)_ifdEntries[StoreHelper.rootFilter].NavigateStub;
+                if (_ifdEntries.ContainsKey(TiffTagCode.XResolution))
+                    v = (int)_ifdEntries[TiffTagCode.XResolution].NavigateStub;
 
                 return v;
             }
@@ -111,8 +111,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 double v = 0;
 
-                if (_ifdEntries.ContainsKey(StoreHelper.sessionInstance))
-                    v = (int)_ifdEntries[StoreHelper.sessionInstance].NavigateStub;
+                if (_ifdEntries.ContainsKey(TiffTagCode.YResolution))
+                    v = (int)_ifdEntries[TiffTagCode.YResolution].NavigateStub;
 
                 return v;
             }
@@ -124,8 +124,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 int v = -1;
 
-                if (_ifdEntries.ContainsKey(StoreHelper.handlerToken))
-                    v = (int)_ifdEntries[StoreHelper.handlerToken].CloneServer;
+                if (_ifdEntries.ContainsKey(TiffTagCode.TileWidth))
+                    v = (int)_ifdEntries[TiffTagCode.TileWidth].CloneServer;
 
                 return v;
             }
@@ -137,8 +137,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 int v = -1;
 
-                if (_ifdEntries.ContainsKey(StoreHelper.logSet))
-                    v = (int)_ifdEntries[StoreHelper.logSet].CloneServer;
+                if (_ifdEntries.ContainsKey(TiffTagCode.TileLength))
+                    v = (int)_ifdEntries[TiffTagCode.TileLength].CloneServer;
 
                 return v;
             }
@@ -146,26 +146,26 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void CheckTreeNode()
         {
-            if (_ifdEntries.ContainsKey(StoreHelper.logHeader))
+            if (_ifdEntries.ContainsKey(TiffTagCode.logHeader))
             {
-                if (_ifdEntries.ContainsKey(StoreHelper.categoryAvailable))
+                if (_ifdEntries.ContainsKey(TiffTagCode.TileByteCounts))
                 {
                     DetachNetwork();
                     return;
                 }
             }
 
-            if (_ifdEntries.ContainsKey(StoreHelper.nodeToken) && _ifdEntries.ContainsKey(StoreHelper.nodeList))
+            if (_ifdEntries.ContainsKey(TiffTagCode.nodeToken) && _ifdEntries.ContainsKey(TiffTagCode.StripByteCounts))
                 ChangeBitmap();
         }
 
         internal void DetachNetwork()
         {
-            if (_ifdEntries.ContainsKey(StoreHelper.logHeader))
+            if (_ifdEntries.ContainsKey(TiffTagCode.logHeader))
             {
-                if (_ifdEntries.ContainsKey(StoreHelper.categoryAvailable))
+                if (_ifdEntries.ContainsKey(TiffTagCode.TileByteCounts))
                 {
-                    DockingPaneTree rstripOffsetId = _ifdEntries[StoreHelper.nodeToken];
+                    DockingPaneTree rstripOffsetId = _ifdEntries[TiffTagCode.nodeToken];
 
                     if (!CountFitsInStream(rstripOffsetId))
                         return;
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
 
-                    rstripByteCountId = _ifdEntries[StoreHelper.nodeList];
+                    rstripByteCountId = _ifdEntries[TiffTagCode.StripByteCounts];
 
                     if (!CountFitsInStream(rstripByteCountId))
                         return;
@@ -246,9 +246,9 @@ namespace Mivoza.Pdf.NetStandard
 
         private void QuotePciture()
         {
-            if (_ifdEntries.ContainsKey(StoreHelper.nodeToken) && _ifdEntries.ContainsKey(StoreHelper.nodeList))
+            if (_ifdEntries.ContainsKey(TiffTagCode.nodeToken) && _ifdEntries.ContainsKey(TiffTagCode.StripByteCounts))
             {
-                DockingPaneTree rstripOffsetId = _ifdEntries[StoreHelper.nodeToken];
+                DockingPaneTree rstripOffsetId = _ifdEntries[TiffTagCode.nodeToken];
 
                 if (!CountFitsInStream(rstripOffsetId))
                 {
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                DockingPaneTree rstripByteCountId = _ifdEntries[StoreHelper.nodeList];
+                DockingPaneTree rstripByteCountId = _ifdEntries[TiffTagCode.StripByteCounts];
 
                 if (!CountFitsInStream(rstripByteCountId))
                 {
@@ -351,9 +351,9 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void AllocatePlugin()
         {
-            if (_ifdEntries.ContainsKey(StoreHelper.filterToken))
+            if (_ifdEntries.ContainsKey(TiffTagCode.ColorMap))
             {
-                DockingPaneTree colormapTag = _ifdEntries[StoreHelper.filterToken];
+                DockingPaneTree colormapTag = _ifdEntries[TiffTagCode.ColorMap];
 
                 if (!CountFitsInStream(colormapTag))
                     return;
@@ -391,9 +391,9 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void NavigateAction()
         {
-            if (_ifdEntries.ContainsKey(StoreHelper.parentUrl))
+            if (_ifdEntries.ContainsKey(TiffTagCode.parentUrl))
             {
-                DockingPaneTree nbitstag = _ifdEntries[StoreHelper.parentUrl];
+                DockingPaneTree nbitstag = _ifdEntries[TiffTagCode.parentUrl];
 
                 if (!CountFitsInStream(nbitstag))
                     return;
@@ -425,9 +425,9 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void AddBookmark()
         {
-            if (_ifdEntries.ContainsKey(StoreHelper.parentCategory))
+            if (_ifdEntries.ContainsKey(TiffTagCode.ExtraSamples))
             {
-                DockingPaneTree sampleValuestag = _ifdEntries[StoreHelper.parentCategory];
+                DockingPaneTree sampleValuestag = _ifdEntries[TiffTagCode.ExtraSamples];
 
                 if (!CountFitsInStream(sampleValuestag))
                     return;
@@ -462,9 +462,9 @@ namespace Mivoza.Pdf.NetStandard
             DockingPaneTree photometricTag = null;
 
             _sampleValue = DatabaseTable.categoryInstance;
-            if (_ifdEntries.ContainsKey(StoreHelper.previousUri))  //Photometric interpretation tag
+            if (_ifdEntries.ContainsKey(TiffTagCode.previousUri))  //Photometric interpretation tag
             {
-                photometricTag = _ifdEntries[StoreHelper.previousUri];
+                photometricTag = _ifdEntries[TiffTagCode.previousUri];
                 _sampleValue = (DatabaseTable)(int)photometricTag.CloneServer;
             }
             else
@@ -473,16 +473,16 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             _compress = TiffCompression.Uncompressed;
-            if (_ifdEntries.ContainsKey(StoreHelper.pathPosition))
+            if (_ifdEntries.ContainsKey(TiffTagCode.pathPosition))
             {
-                DockingPaneTree compressTag = _ifdEntries[StoreHelper.pathPosition];
+                DockingPaneTree compressTag = _ifdEntries[TiffTagCode.pathPosition];
                 _compress = (TiffCompression)(int)compressTag.CloneServer;
             }
 
             _colormapBitDepth = 1;
-            if (_ifdEntries.ContainsKey(StoreHelper.timerInstance))
+            if (_ifdEntries.ContainsKey(TiffTagCode.timerInstance))
             {
-                DockingPaneTree colormapBitDepthTag = _ifdEntries[StoreHelper.timerInstance];
+                DockingPaneTree colormapBitDepthTag = _ifdEntries[TiffTagCode.timerInstance];
                 _colormapBitDepth = (int)colormapBitDepthTag.CloneServer;
             }
 
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                ServerResolver memoryStreamConvertResult = new ServerResolver(_pesDesigner.CloneServer, (_sampleMins != null) ? false : index);
+                IndirectLengthStream memoryStreamConvertResult = new IndirectLengthStream(_pesDesigner.CloneServer, (_sampleMins != null) ? false : index);
                 memoryStreamConvertResult.childId += AllocateTemplate;
                 result = memoryStreamConvertResult;
             }
@@ -698,19 +698,19 @@ namespace Mivoza.Pdf.NetStandard
                                 int rowsPerStrip = 0;
 
                                 int blackIsZero = 1;
-                                if (_ifdEntries.ContainsKey(StoreHelper.containerList))
-                                    rowsPerStrip = (int)_ifdEntries[StoreHelper.containerList].CloneServer;
-                                if (_ifdEntries.ContainsKey(StoreHelper.childId))
-                                    blackIsZero = (int)_ifdEntries[StoreHelper.childId].CloneServer;
+                                if (_ifdEntries.ContainsKey(TiffTagCode.RowsPerStrip))
+                                    rowsPerStrip = (int)_ifdEntries[TiffTagCode.RowsPerStrip].CloneServer;
+                                if (_ifdEntries.ContainsKey(TiffTagCode.childId))
+                                    blackIsZero = (int)_ifdEntries[TiffTagCode.childId].CloneServer;
 
-                                TemplateToken lzwEncoder = new TemplateToken(compress, HideDialog, SortFunction, rowsPerStrip, _rgPackage, blackIsZero);
+                                TiffFaxDecoder lzwEncoder = new TiffFaxDecoder(compress, HideDialog, SortFunction, rowsPerStrip, _rgPackage, blackIsZero);
                                 inputStream = lzwEncoder.DeleteReference();
                             }
                             else
                             {
-                                if (_ifdEntries.ContainsKey(StoreHelper.containerList))
-                                    noCompressionParms[PdfNames.Rows] = new PdfCosNumber(_ifdEntries[StoreHelper.containerList].CloneServer);
-                                VectorAttribute embeddedImageDecoder = new VectorAttribute(noCompressionParms);
+                                if (_ifdEntries.ContainsKey(TiffTagCode.RowsPerStrip))
+                                    noCompressionParms[PdfNames.Rows] = new PdfCosNumber(_ifdEntries[TiffTagCode.RowsPerStrip].CloneServer);
+                                CcittFaxFilter embeddedImageDecoder = new CcittFaxFilter(noCompressionParms);
 
                                 for (int a = 0; a < _rgPackage.Count; ++a)
                                 {
@@ -750,7 +750,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (_rgDesigner)
                 {
-                    ServerResolver memoryStreamConvertResult = new ServerResolver(_pesDesigner.CloneServer, index);
+                    IndirectLengthStream memoryStreamConvertResult = new IndirectLengthStream(_pesDesigner.CloneServer, index);
                     memoryStreamConvertResult.childId += BatchBuildFile;
                     alphaStream = memoryStreamConvertResult;
                 }
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.NetStandard
                     for (int a = 0; a < _rstripOffset.Length; ++a)
                     {
                         stream.Seek((long)_rstripOffset[a], SeekOrigin.Begin);
-                        DeploymentLayout dds = new DeploymentLayout(stream, _rstripByteCount[a]);
+                        StreamSlice dds = new StreamSlice(stream, _rstripByteCount[a]);
                         rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
 
                         while (rawRowLength > 0)
@@ -892,7 +892,7 @@ namespace Mivoza.Pdf.NetStandard
                         for (int a = 0; a < _rstripOffset.Length; ++a)
                         {
                             stream.Seek((long)_rstripOffset[a], SeekOrigin.Begin);
-                            DeploymentLayout dds = new DeploymentLayout(stream, _rstripByteCount[a]);
+                            StreamSlice dds = new StreamSlice(stream, _rstripByteCount[a]);
                             rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
 
                             while (rawRowLength > 0)
@@ -1017,7 +1017,7 @@ namespace Mivoza.Pdf.NetStandard
                             memoryStreamToMemoryStreamFate.BeginDecode();
 
                             stream.Seek((long)_rstripOffset[a], SeekOrigin.Begin);
-                            DeploymentLayout dds = new DeploymentLayout(stream, _rstripByteCount[a]);
+                            StreamSlice dds = new StreamSlice(stream, _rstripByteCount[a]);
                             rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
 
                             while (rawRowLength > 0)
@@ -1120,12 +1120,12 @@ namespace Mivoza.Pdf.NetStandard
                         PdfBlockStream outputStream = new PdfBlockStream();
                         PdfBlockStream inputStream = new PdfBlockStream();
 
-                        VectorAttribute embeddedImageDecoder = new VectorAttribute(noCompressionParms);
+                        CcittFaxFilter embeddedImageDecoder = new CcittFaxFilter(noCompressionParms);
 
                         for (int a = 0; a < _rstripOffset.Length; ++a)
                         {
                             stream.Seek((long)_rstripOffset[a], SeekOrigin.Begin);
-                            DeploymentLayout dds = new DeploymentLayout(stream, _rstripByteCount[a]);
+                            StreamSlice dds = new StreamSlice(stream, _rstripByteCount[a]);
 
                             outputStream.SetLength(0, false);
                             embeddedImageDecoder.HidePackage(dds, inputStream);
@@ -1176,7 +1176,7 @@ namespace Mivoza.Pdf.NetStandard
                     for (int a = 0; a < _rstripOffset.Length; ++a)
                     {
                         stream.Seek((long)_rstripOffset[a], SeekOrigin.Begin);
-                        DeploymentLayout dds = new DeploymentLayout(stream, _rstripByteCount[a]);
+                        StreamSlice dds = new StreamSlice(stream, _rstripByteCount[a]);
                         rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
 
                         while (rawRowLength > 0)
@@ -1214,7 +1214,7 @@ namespace Mivoza.Pdf.NetStandard
                         for (int a = 0; a < _rstripOffset.Length; ++a)
                         {
                             stream.Seek((long)_rstripOffset[a], SeekOrigin.Begin);
-                            DeploymentLayout dds = new DeploymentLayout(stream, _rstripByteCount[a]);
+                            StreamSlice dds = new StreamSlice(stream, _rstripByteCount[a]);
                             rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
 
                             while (rawRowLength > 0)
@@ -1306,7 +1306,7 @@ namespace Mivoza.Pdf.NetStandard
                             memoryStreamToMemoryStreamFate.BeginDecode();
 
                             stream.Seek((long)_rstripOffset[a], SeekOrigin.Begin);
-                            DeploymentLayout dds = new DeploymentLayout(stream, _rstripByteCount[a]);
+                            StreamSlice dds = new StreamSlice(stream, _rstripByteCount[a]);
                             rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
 
                             while (rawRowLength > 0)

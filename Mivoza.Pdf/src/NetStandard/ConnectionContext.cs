@@ -6,19 +6,19 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Container whose content is the encoding of its children in list order.
 	/// </summary>
-	internal class ConnectionContext : RegistryCollection
+	internal class ConnectionContext : DerElement
 	{
-		protected List<RegistryCollection> lineSet;
+		protected List<DerElement> lineSet;
 
-		internal List<RegistryCollection> FormatAddin => lineSet;
+		internal List<DerElement> FormatAddin => lineSet;
 
 		internal ConnectionContext()
 		{
 			childUrl = AssemblyCollection.fontCache;
-			lineSet = new List<RegistryCollection>();
+			lineSet = new List<DerElement>();
 		}
 
-		internal override void RegisterFunction(Stream lastNames)
+		internal override void WriteTo(Stream lastNames)
 		{
 			// Adding 32 sets the constructed bit on the tag.
 			lastNames.WriteByte((byte)((int)childUrl + 32));
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
 			lastNames.Write(array, 0, array.Length);
 			for (int i = 0; i < lineSet.Count; i++)
 			{
-				lineSet[i].RegisterFunction(lastNames);
+				lineSet[i].WriteTo(lastNames);
 			}
 		}
 
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Full size is the content size plus its length prefix and one tag byte; it is recomputed
 		/// from the children on every call.
 		/// </summary>
-		internal override int EditClient()
+		internal override int GetEncodedLength()
 		{
 			int num = GenerateActivator();
 			num += RemovePath(num).Length + 1;
@@ -48,8 +48,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		protected override void RegisterBookmark()
 		{
-			MemoryStream memoryStream = new MemoryStream(EditClient());
-			RegisterFunction(memoryStream);
+			MemoryStream memoryStream = new MemoryStream(GetEncodedLength());
+			WriteTo(memoryStream);
 			
 			queryToken = memoryStream.ToArray();
 		}
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
 			int num = 0;
 			for (int i = 0; i < lineSet.Count; i++)
 			{
-				num += lineSet[i].EditClient();
+				num += lineSet[i].GetEncodedLength();
 			}
 			return num;
 		}

@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
 	/// The characters that have a compatibility decomposition, as pairs (character, index of its
-	/// decomposition in ToolboxInfo.lastVariable) sorted by character; PartitionResolver searches it
+	/// decomposition in CompatibilityDecompositions.lastVariable) sorted by character; PartitionResolver searches it
 	/// binarily.
 	/// </summary>
 	internal static class ContextManager
@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private static int[] Build()
 		{
-			char[] characters = ToolboxInfo.characters;
+			char[] characters = CompatibilityDecompositions.characters;
 			int[] pairs = new int[characters.Length * 2];
 			for (int i = 0; i < characters.Length; i++)
 			{

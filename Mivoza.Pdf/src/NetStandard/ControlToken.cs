@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
         internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
             // The tag is never written; only the keyword null is.
-            StoreCollection.ConnectPage(saveContext.QuoteResource, "null");
+            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "null");
         }
     }
 }

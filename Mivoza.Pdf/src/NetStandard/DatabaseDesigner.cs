@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class DatabaseDesigner : OtfTable
     {
         protected ushort lookupType;
-        protected StreamType lookupFlag;
+        protected OtfLookupFlags lookupFlag;
         protected ushort subTableCount;
         protected ushort[] subTableOffsets;
         protected ushort markFilteringSet;
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
             set => lookupType = value;
         }
 
-        internal StreamType LookupFlag
+        internal OtfLookupFlags LookupFlag
         {
             get => lookupFlag;
             set => lookupFlag = value;
@@ -56,14 +56,14 @@ namespace Mivoza.Pdf.NetStandard
         internal static void ReadHeader(DatabaseDesigner aSubstLookupRecord1, Stream myStream)
         {
             aSubstLookupRecord1.lookupType = OtfTable.ReadUShort(myStream, ref aSubstLookupRecord1.isValid);
-            aSubstLookupRecord1.lookupFlag = (StreamType)OtfTable.ReadUShort(myStream, ref aSubstLookupRecord1.isValid);
+            aSubstLookupRecord1.lookupFlag = (OtfLookupFlags)OtfTable.ReadUShort(myStream, ref aSubstLookupRecord1.isValid);
             aSubstLookupRecord1.subTableCount = OtfTable.ReadUShort(myStream, ref aSubstLookupRecord1.isValid);
             aSubstLookupRecord1.subTableOffsets = new ushort[aSubstLookupRecord1.subTableCount];
             OtfTable.ReadUShortArray(myStream, aSubstLookupRecord1.subTableOffsets, ref aSubstLookupRecord1.isValid);
 
             // The mark filtering set field is present only when this flag bit is set, so it must
             // be read last and only then.
-            if ((aSubstLookupRecord1.LookupFlag & StreamType.userDataID) == StreamType.userDataID)
+            if ((aSubstLookupRecord1.LookupFlag & OtfLookupFlags.userDataID) == OtfLookupFlags.userDataID)
             {
                 aSubstLookupRecord1.markFilteringSet = OtfTable.ReadUShort(myStream, ref aSubstLookupRecord1.isValid);
             }

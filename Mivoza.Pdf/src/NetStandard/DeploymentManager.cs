@@ -36,8 +36,8 @@ internal interface DeploymentManager
   int NavigateToolbar();
   int NavigateAddin(int lastNames);
   /// <summary>
-  /// Takes and returns ServerService, so results can feed the next call.
+  /// Takes and returns ImageMerger, so results can feed the next call.
   /// </summary>
-  ServerService Change(ServerService lastNames, int childUrl);
-  ServerService ChangeActivator(ServerService lastNames, int childUrl);
+  ImageMerger Change(ImageMerger lastNames, int childUrl);
+  ImageMerger ChangeActivator(ImageMerger lastNames, int childUrl);
 }

@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
                         lookup.subtables[index] = CommandTree.Parse(stream);
                         continue;
                     case 2:
-                        lookup.subtables[index] = XmlFileTree.ListWindow(stream);
+                        lookup.subtables[index] = OtfMultipleSubstitution.ListWindow(stream);
                         continue;
                     case 3:
                         lookup.subtables[index] = OptionsTable.ListWindow(stream);

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The entry's tag.
 		/// </summary>
-		internal StoreHelper DisconnectBuilder;
+		internal TiffTagCode DisconnectBuilder;
 
 		/// <summary>
 		/// The field type of the entry's values.

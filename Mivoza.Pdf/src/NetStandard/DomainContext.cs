@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 					domainContext = DeviceEditor.ListWindow(lastVariable);
 					break;
 				case 3:
-					domainContext = ViewTree.ListWindow(lastVariable, valuesPosition);
+					domainContext = OtfIndexSubtableFormat3.ListWindow(lastVariable, valuesPosition);
 					break;
 				case 4:
 					domainContext = NodeSettings.ListWindow(lastVariable);

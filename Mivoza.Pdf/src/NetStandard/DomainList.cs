@@ -4,8 +4,8 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// GPOS chaining context positioning subtable (lookup type 8); VectorSettings reads format 2
-	/// and PluginCollection format 3.
+	/// GPOS chaining context positioning subtable (lookup type 8); OtfChainingContextPositioningFormat2 reads format 2
+	/// and OtfChainingContextPositioningFormat3 format 3.
 	/// </summary>
 	internal class DomainList : StreamTree
 	{
@@ -43,10 +43,10 @@ namespace Mivoza.Pdf.NetStandard
 				lastVariable.Seek(-2, SeekOrigin.Current);
 				switch(format) {
 					case 0x2:
-					table = VectorSettings.CloneClient(lastVariable);
+					table = OtfChainingContextPositioningFormat2.CloneClient(lastVariable);
 					break;
 					case 0x3:
-					table = PluginCollection.EnableOutline(lastVariable);
+					table = OtfChainingContextPositioningFormat3.EnableOutline(lastVariable);
 					break;
 				}
 			}

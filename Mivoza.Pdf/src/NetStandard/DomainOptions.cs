@@ -810,13 +810,13 @@ namespace Mivoza.Pdf.NetStandard
                 long cLenprev = pageContent.Seek(0, SeekOrigin.End);
                 // The q ... Q pair isolates the cm transform so it does not leak into content
                 // appended after this widget.
-                StoreCollection.ConnectPage(pageContent, "q ");
+                PdfTokenWriter.ConnectPage(pageContent, "q ");
                 //WidgetField have translate /Rect lower-left X and Y
                 //This matrix is preconcatenated with the matrix that maps the form’s
                 //bounding box into user space. Translating the origin this way ensures that the form’s contents will be
                 //placed within the annotation rectangle, which is used by some applications when importing forms.
-                StoreCollection.RebuildPath(pageContent, new double[] { hscale, 0, 0, vscale, hOffset, vOffset });
-                StoreCollection.ConnectPage(pageContent, " cm ");
+                PdfTokenWriter.WriteNumbers(pageContent, new double[] { hscale, 0, 0, vscale, hOffset, vOffset });
+                PdfTokenWriter.ConnectPage(pageContent, " cm ");
 
                 //fix common mistakes - name collisions
                 int nCount = 1;
@@ -826,7 +826,7 @@ namespace Mivoza.Pdf.NetStandard
                     nCount++;
                     widgetName = "/An" + nCount.ToString();
                 }
-                StoreCollection.ConnectPage(pageContent, widgetName + " Do Q\n");
+                PdfTokenWriter.ConnectPage(pageContent, widgetName + " Do Q\n");
                 // The name is registered after the Do operator is written. Both use the same
                 // widgetName, so the content and the resource stay consistent.
                 xobjsDict[widgetName] = copStream;

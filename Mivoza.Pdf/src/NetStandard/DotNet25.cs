@@ -117,8 +117,8 @@ internal class BuilderAttribute
         int num = input.Read(array, 0, array.Length);
         ClientList clientList = MemorySet.FindDialog(BuilderTable.categoryInstance, this.globals);
         int num2 = MemorySet.ProcessView(clientList, array);
-        int num3 = TreeNodeCollection.RemoveTextFile(clientList);
-        ControlEventArgs controlEventArgs = TreeNodeCollection.NavigateAspect(clientList);
+        int num3 = Jbig2PageReader.RemoveTextFile(clientList);
+        ControlEventArgs controlEventArgs = Jbig2PageReader.NavigateAspect(clientList);
         int i = 0;
         while (i < controlEventArgs.rootId.Length)
         {

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         // Array items that are neither dictionaries nor references are dropped
                         // from the new array.
-                        GroupScope reference = annotations[i] as GroupScope;
+                        PdfReference reference = annotations[i] as PdfReference;
                         if (reference != null)
                         {
                             newAnnotations.Add(reference);

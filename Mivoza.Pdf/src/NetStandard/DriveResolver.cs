@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class DriveResolver : OtfTable
     {
         private ushort featureCount;
-        private List<StoreScope> features;
+        private List<OtfFeatureRecord> features;
 
         internal DriveResolver()
         {
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
             set => featureCount = value;
         }
 
-        internal List<StoreScope> Features
+        internal List<OtfFeatureRecord> Features
         {
             get => features;
             set => features = value;
@@ -43,13 +43,13 @@ namespace Mivoza.Pdf.NetStandard
 
             featureList.featureCount = OtfTable.ReadUShort(myStream, ref featureList.isValid);
 
-            featureList.features = new List<StoreScope>();
+            featureList.features = new List<OtfFeatureRecord>();
 
             for (var i = 0; i < featureList.featureCount; i++)
             {
                 // Records are read sequentially; the record parser restores the position after
                 // following an offset so the next record follows.
-                var featureRecord = StoreScope.Parse(myStream, 0, startPosition1, aFontFeatures);
+                var featureRecord = OtfFeatureRecord.Parse(myStream, 0, startPosition1, aFontFeatures);
 
                 // Null means the feature is not enabled, so FeatureCount can exceed the number of
                 // kept features.

@@ -82,10 +82,10 @@ namespace Mivoza.Pdf.NetStandard
 		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.</param>
 		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
 		{
-			StoreCollection.DisconnectBuilder(saveContext.QuoteResource, this.objectNumber, this.generationNumber);
+			PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, this.objectNumber, this.generationNumber);
 
 			// Only "R" is written here; DisconnectBuilder is expected to write "N G " before it.
-			StoreCollection.ConnectPage(saveContext.QuoteResource, "R");
+			PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "R");
 		}
 
 

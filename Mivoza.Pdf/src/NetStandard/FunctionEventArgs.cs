@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
 		{
-			StoreCollection.ConnectPage(saveContext.QuoteResource, this.value);
+			PdfTokenWriter.ConnectPage(saveContext.QuoteResource, this.value);
 		}
 	}
 }

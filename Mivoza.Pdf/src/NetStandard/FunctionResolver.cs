@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Byte and PDF name helpers of the file parser and the writers. ResourceStream holds the same
+	/// Byte and PDF name helpers of the file parser and the writers. PdfLexer holds the same
 	/// helpers under other names; these members hand on to it.
 	/// </summary>
 	internal static class FunctionResolver
@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static int UpdateRegistry(byte[] data, int startIndex, byte[] pattern)
 		{
-			return ResourceStream.LoadMenu(data, startIndex, pattern);
+			return PdfLexer.LoadMenu(data, startIndex, pattern);
 		}
 
 		/// <summary>
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static bool BuildBuilder(byte[] data, int dataOffset, byte[] pattern, int patternOffset, int count)
 		{
-			return ResourceStream.ChangeTemplate(data, dataOffset, pattern, patternOffset, count);
+			return PdfLexer.RangeEquals(data, dataOffset, pattern, patternOffset, count);
 		}
 
 		/// <summary>
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static bool SearchPlugin(int value)
 		{
-			return ResourceStream.ViewLine(value);
+			return PdfLexer.ViewLine(value);
 		}
 
 		/// <summary>
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static string UpdateAspect(string name)
 		{
-			return ResourceStream.AddStore(name);
+			return PdfLexer.EscapeName(name);
 		}
 
 		/// <summary>
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static string UpdateAspect(string name, bool withSlash)
 		{
-			return ResourceStream.AddStore(name, withSlash);
+			return PdfLexer.EscapeName(name, withSlash);
 		}
 
 		/// <summary>
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static string CopyStream(string name)
 		{
-			return ResourceStream.UnregisterResource(name);
+			return PdfLexer.UnregisterResource(name);
 		}
 
 		/// <summary>
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static string QuoteResource(int length)
 		{
-			byte[] bytes = ResourceStream.QuoteActivity(length);
+			byte[] bytes = PdfLexer.QuoteActivity(length);
 			char[] chars = new char[length];
 			for (int i = 0; i < length; i++)
 			{

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
                 switch (format)
                 {
                     case 1:
-                        lookup = ReferenceService.CleanMenu(stream);
+                        lookup = OtfContextSubstitutionFormat1.CleanMenu(stream);
                         break;
                     case 2:
                         lookup = DiskResolver.CloneClient(stream);

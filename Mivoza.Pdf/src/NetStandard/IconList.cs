@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
                 case 1:
                     return CommandTree.Parse(stream);
                 case 2:
-                    return XmlFileTree.ListWindow(stream);
+                    return OtfMultipleSubstitution.ListWindow(stream);
                 case 3:
                     return OptionsTable.ListWindow(stream);
                 case 4:

@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
 	/// Shared state handed from a font to the lookup tables read for it; a positioning lookup
-	/// keeps the one it was read with (ToolbarResolver.OrderConfig, DomainList.OrderConfig).
+	/// keeps the one it was read with (OtfContextPositioning.OrderConfig, DomainList.OrderConfig).
 	/// </summary>
 	internal class IconScope
 	{

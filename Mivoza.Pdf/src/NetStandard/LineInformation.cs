@@ -16,11 +16,11 @@ namespace Mivoza.Pdf.NetStandard
             lastVariable.Seek(tableStart + extensionOffset, SeekOrigin.Begin);
             switch(variableCache) {
                 case 1:
-                return ResourceTree.ListWindow(lastVariable);
+                return OtfSinglePositioning.ListWindow(lastVariable);
                 case 2:
                 return ProjectDictionary.ListWindow(lastVariable);
                 case 3:
-                return StubDesigner.ListWindow(lastVariable);
+                return OtfCursivePositioning.ListWindow(lastVariable);
                 case 4:
                 return IconSettings.ListWindow(lastVariable);
                 case 5:
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
                 case 6:
                 return DatabaseCollection.ListWindow(lastVariable);
                 case 7:
-                return ToolbarResolver.ListWindow(lastVariable, valuesPosition);
+                return OtfContextPositioning.ListWindow(lastVariable, valuesPosition);
                 case 8:
                 return DomainList.ListWindow(lastVariable, valuesPosition);
                 case 9:
@@ -71,13 +71,13 @@ namespace Mivoza.Pdf.NetStandard
                 ushort lookupType = lookup.LookupType;
                 switch(lookupType) {
                     case 1:
-                    lookup.keywordsInstance[i] = ResourceTree.ListWindow(lastVariable);
+                    lookup.keywordsInstance[i] = OtfSinglePositioning.ListWindow(lastVariable);
                     break;
                     case 2:
                     lookup.keywordsInstance[i] = ProjectDictionary.ListWindow(lastVariable);
                     break;
                     case 3:
-                    lookup.keywordsInstance[i] = StubDesigner.ListWindow(lastVariable);
+                    lookup.keywordsInstance[i] = OtfCursivePositioning.ListWindow(lastVariable);
                     break;
                     case 4:
                     lookup.keywordsInstance[i] = IconSettings.ListWindow(lastVariable);
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
                     lookup.keywordsInstance[i] = DatabaseCollection.ListWindow(lastVariable);
                     break;
                     case 7:
-                    lookup.keywordsInstance[i] = ToolbarResolver.ListWindow(lastVariable, variableCache);
+                    lookup.keywordsInstance[i] = OtfContextPositioning.ListWindow(lastVariable, variableCache);
                     break;
                     case 8:
                     lookup.keywordsInstance[i] = DomainList.ListWindow(lastVariable, variableCache);

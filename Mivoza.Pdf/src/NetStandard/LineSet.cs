@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Encodes a null value: tag followed by a zero length, with no content.
 	/// </summary>
-	internal class LineSet : RegistryCollection
+	internal class LineSet : DerElement
 	{
 		internal LineSet()
 		{
@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 			lastNames = true;
 		}
 
-		internal override int EditClient()
+		internal override int GetEncodedLength()
 		{
 			return 2;
 		}

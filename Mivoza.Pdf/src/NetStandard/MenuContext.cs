@@ -39,9 +39,9 @@ namespace Mivoza.Pdf.NetStandard
 				LineType builder = (LineType)this.lastVariable;
 				list.AddRange(builder.SearchOutline(lastVariable));
 			}
-			else if (this.lastVariable is TemplateSerializer)
+			else if (this.lastVariable is ToUnicodeEncoding)
 			{
-				TemplateSerializer templateSerializer = (TemplateSerializer)this.lastVariable;
+				ToUnicodeEncoding templateSerializer = (ToUnicodeEncoding)this.lastVariable;
 				for (int j = 0; j < lastVariable.Length; j++)
 				{
 					PdfTextGlyph pdfTextGlyph2 = new PdfTextGlyph();
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfCosStream pdfCosStream4 = lastVariable[PdfNames.ToUnicode] as PdfCosStream;
 			if (!flag && pdfCosStream4 != null)
 			{
-				this.lastVariable = new TemplateSerializer(this.lastVariable as PackageConverter);
+				this.lastVariable = new ToUnicodeEncoding(this.lastVariable as PackageConverter);
 				UpdateAspect(pdfCosStream4);
 			}
 			if (text == "/Identity-H" && pdfCosStream4 == null)
@@ -180,13 +180,13 @@ namespace Mivoza.Pdf.NetStandard
 				case "/StandardEncoding":
 				case "/AdobeStandardEncoding":
 				case "/WinAnsiEncoding":
-					this.lastVariable = (valuesPosition ? new SolutionDictionary() : FunctionQueue.DeployMenuItem);
+					this.lastVariable = (valuesPosition ? new MultiCharWinAnsiEncoding() : FunctionQueue.DeployMenuItem);
 					break;
 				case "/MacRomanEncoding":
 					this.lastVariable = (valuesPosition ? new PluginDesigner() : PluginDesigner.DeployMenuItem);
 					break;
 				case "/PDFDocEncoding":
-					this.lastVariable = (valuesPosition ? new TreeNodeDictionary() : TreeNodeDictionary.DeployMenuItem);
+					this.lastVariable = (valuesPosition ? new PdfDocEncoding() : PdfDocEncoding.DeployMenuItem);
 					break;
 				case "/Identity-H":
 				case "/UniJIS-UCS2-HW-H":
@@ -552,7 +552,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						string values = new string(list3.ToArray());
 						this.lastVariable.AllocateAspect(j, values);
-						(this.lastVariable as TemplateSerializer).UnregisterToolbar(j, array2[0]);
+						(this.lastVariable as ToUnicodeEncoding).SetCodeLength(j, array2[0]);
 						num4++;
 						list3[list3.Count - 1] = (char)num4;
 					}
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					string values2 = new string(list[k - array[0]].ToArray());
 					this.lastVariable.AllocateAspect(k, values2);
-					(this.lastVariable as TemplateSerializer).UnregisterToolbar(k, array2[0]);
+					(this.lastVariable as ToUnicodeEncoding).SetCodeLength(k, array2[0]);
 				}
 			}
 		}
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.NetStandard
 				char c = (char)(num2 + (j - array[0]));
 				string values = c.ToString();
 				this.lastVariable.AllocateAspect(j, values);
-				(this.lastVariable as TemplateSerializer).UnregisterToolbar(j, array2[0]);
+				(this.lastVariable as ToUnicodeEncoding).SetCodeLength(j, array2[0]);
 			}
 		}
 
@@ -692,7 +692,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				string values = new string(list[0].ToArray());
 				this.lastVariable.AllocateAspect(array[0], values);
-				(this.lastVariable as TemplateSerializer).UnregisterToolbar(array[0], array2[0]);
+				(this.lastVariable as ToUnicodeEncoding).SetCodeLength(array[0], array2[0]);
 			}
 		}
 	}

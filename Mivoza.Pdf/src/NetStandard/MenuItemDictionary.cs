@@ -7,7 +7,7 @@ using Mivoza.Pdf.Graphics.Text;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class MenuItemDictionary : RegistryStream
+    internal class MenuItemDictionary : TextFragmentParser
     {
         #region Constructors
 
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
                 return;
             }
 
-            SymbolTable finder = context as SymbolTable;
+            ExtractionResources finder = context as ExtractionResources;
             // Every handler below mutates the state on top of the stack, so changes apply to the
             // current save level and are discarded when that level is popped.
             PdfGraphicsState lastState = graphicsState.Peek();

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (contents != null || singleContents != null)
             {
-                ToolboxEditor parser = new ToolboxEditor(null, this);
+                PageTransformParser parser = new PageTransformParser(null, this);
                 parser.Context = context;
 
                 for (int i = 0; contents != null && i < contents.Length; i++)

@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Appends every feature record whose tag equals the given one; existing entries in the
 		/// target list are kept.
 		/// </summary>
-		internal void AllocateConnection(List<StoreScope> lastVariable, QueueProvider valuesPosition)
+		internal void AllocateConnection(List<OtfFeatureRecord> lastVariable, QueueProvider valuesPosition)
 		{
 			int i = 0;
 			while (i < this.containerToken.Features.Count)

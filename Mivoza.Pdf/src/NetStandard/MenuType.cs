@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
-            StoreCollection.ConnectPage(saveContext.QuoteResource, "null");
+            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "null");
         }
     }
 }

@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.NetStandard
                 ApplyMask(mask);
                 DrawFormatBits(ecl, mask);
                 IconSerializer candidate = ToSymbol(0, 0, 0, 0, false);
-                int penalty = TreeNodeToken.RebuildControl(candidate) + TreeNodeToken.UpdateRegistry(candidate) + TreeNodeToken.BuildBuilder(candidate) + TreeNodeToken.SearchPlugin(candidate);
+                int penalty = QrMaskPenalty.RebuildControl(candidate) + QrMaskPenalty.UpdateRegistry(candidate) + QrMaskPenalty.BuildBuilder(candidate) + QrMaskPenalty.SearchPlugin(candidate);
                 if (penalty < bestPenalty)
                 {
                     bestMask = mask;
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 for (int x = 0; x < size; x++)
                 {
-                    if (!isFunction[y][x] && TreeNodeToken.SearchPartition(mask, x, y))
+                    if (!isFunction[y][x] && QrMaskPenalty.SearchPartition(mask, x, y))
                         modules[y][x] ^= 1;
                 }
             }

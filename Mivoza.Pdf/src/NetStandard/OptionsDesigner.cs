@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.NetStandard
       do
       {
         value = stream.ReadByte();
-        isWhiteSpace = RegistryInfo.CloseAspect(value);
+        isWhiteSpace = PdfSyntax.IsWhitespace(value);
       } while (isWhiteSpace);
       if (value != -1)
       {

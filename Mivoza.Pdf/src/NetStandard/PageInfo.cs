@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.tag = 1801810542U;
 		}
 
-		internal WindowConverter[] FormatPlugin
+		internal OtfKernSubtable[] FormatPlugin
 		{
 			get
 			{
@@ -52,16 +52,16 @@ namespace Mivoza.Pdf.NetStandard
 			ushort num = OtfTable.DisposeBitmap(lastVariable, ref pageInfo.isValid);
 			// The count comes from the stream, so a zero count gives an empty array and the getter
 			// above returns false.
-			pageInfo.keywordsInstance = new WindowConverter[(int)num];
+			pageInfo.keywordsInstance = new OtfKernSubtable[(int)num];
 			for (int i = 0; i < (int)num; i++)
 			{
-				pageInfo.keywordsInstance[i] = WindowConverter.ListWindow(lastVariable, 0U, variableCache);
+				pageInfo.keywordsInstance[i] = OtfKernSubtable.ListWindow(lastVariable, 0U, variableCache);
 			}
 			return pageInfo;
 		}
 
 		private ushort activeOptions;
 
-		private WindowConverter[] keywordsInstance;
+		private OtfKernSubtable[] keywordsInstance;
 	}
 }

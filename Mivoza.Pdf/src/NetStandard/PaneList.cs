@@ -4,7 +4,7 @@ using Mivoza.Pdf.DigitalSignatures.Asn1;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Turns the BER/DER elements ResourceEventArgs.FindDialog reads from signature contents
+    /// Turns the BER/DER elements BerReader.FindDialog reads from signature contents
     /// into typed ASN.1 objects.
     /// </summary>
     internal static class PaneList

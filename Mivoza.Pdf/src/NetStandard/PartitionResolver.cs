@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        result.Append(ToolboxInfo.lastVariable[decompositionIndex]);
+                        result.Append(CompatibilityDecompositions.lastVariable[decompositionIndex]);
                     }
                 }
                 position++;
@@ -136,8 +136,8 @@ namespace Mivoza.Pdf.NetStandard
             // it. A page index of -1 means every character on that page has class 0.
             var page = character >> 8;
             var offset = character & 255;
-            var pageIndex = ToolboxProvider.valuesPosition[page];
-            return pageIndex > -1 ? ToolboxProvider.lastVariable[pageIndex, offset] : 0;
+            var pageIndex = CanonicalCombiningClasses.valuesPosition[page];
+            return pageIndex > -1 ? CanonicalCombiningClasses.lastVariable[pageIndex, offset] : 0;
         }
         
         private static void ReorderCombiningMarks(System.Text.StringBuilder text)

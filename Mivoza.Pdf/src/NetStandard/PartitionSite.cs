@@ -1826,7 +1826,7 @@ namespace Mivoza.Pdf.NetStandard
             DriveSettings settings = new DriveSettings();
             settings.CloseAspect(appStream, tiffStart, false, false);
             DockingPaneTree entry = null;
-            if (settings.ConnectPage[0].RemoveTextFile.TryGetValue(StoreHelper.addressSet, out entry))
+            if (settings.ConnectPage[0].RemoveTextFile.TryGetValue(TiffTagCode.addressSet, out entry))
             {
                 orientation = (int)entry.CloneServer;
             }
@@ -1938,7 +1938,7 @@ namespace Mivoza.Pdf.NetStandard
         short[][] quantTables = new short[4][];
         FileProvider[] dcTables = new FileProvider[4];
         FileProvider[] acTables = new FileProvider[4];
-        VectorProvider scan = new VectorProvider();
+        JpegDecoderScanHeader scan = new JpegDecoderScanHeader();
 
         // restart interval
         int restartInterval;

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
       /// Parses a text metric stream that must start with StartFontMetrics and contain
       /// StartCharMetrics, EndCharMetrics and EndFontMetrics, in that order.
       /// </summary>
-      internal static XmlFileSettings FindDialog(Stream stream)
+      internal static AfmFontInfo FindDialog(Stream stream)
       {
          StreamReader textReader = new StreamReader(stream, Encoding.UTF8);
          string line = textReader.ReadLine();
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
             throw new Exception("The AFM Stream is not valid because it does not starts with StartFontMetrics tag.");
          }
 
-         XmlFileSettings info = new XmlFileSettings();
+         AfmFontInfo info = new AfmFontInfo();
 
          bool charMetricsStarted = false;
          // Header keys are read only up to StartCharMetrics; later keys of this kind are ignored.
@@ -54,57 +54,57 @@ namespace Mivoza.Pdf.NetStandard
                switch (param)
                {
                   case "FontName":
-                     info.CloseRegistry = Params[1];
+                     info.FontName = Params[1];
                      break;
                   case "FullName":
-                     info.InsertProject = Params[1];
+                     info.FullName = Params[1];
                      break;
                   case "FamilyName":
-                     info.ChangeProject = Params[1];
+                     info.FamilyName = Params[1];
                      break;
                   case "Weight":
-                     info.CheckTreeNode = Params[1];
+                     info.Weight = Params[1];
                      break;
                   case "FontBBox":
                      // Values are parsed with the invariant culture, as the format always uses a period.
-                     info.AllocatePlugin = new double[] { Double.Parse(Params[1], CultureInfo.InvariantCulture), Double.Parse(Params[2], CultureInfo.InvariantCulture), Double.Parse(Params[3], CultureInfo.InvariantCulture), Double.Parse(Params[4], CultureInfo.InvariantCulture) };
+                     info.FontBBox = new double[] { Double.Parse(Params[1], CultureInfo.InvariantCulture), Double.Parse(Params[2], CultureInfo.InvariantCulture), Double.Parse(Params[3], CultureInfo.InvariantCulture), Double.Parse(Params[4], CultureInfo.InvariantCulture) };
                      break;
                   case "EncodingScheme":
-                     info.LoadNetwork = Params[1];
+                     info.EncodingScheme = Params[1];
                      break;
                   case "CharacterSet":
-                     info.ChangeBitmap = Params[1];
+                     info.CharacterSet = Params[1];
                      break;
                   case "CapHeight":
-                     info.ChangeBookmark = Double.Parse(Params[1], CultureInfo.InvariantCulture);
+                     info.CapHeight = Double.Parse(Params[1], CultureInfo.InvariantCulture);
                      break;
                   case "XHeight":
-                     info.NavigateContext = Double.Parse(Params[1], CultureInfo.InvariantCulture);
+                     info.XHeight = Double.Parse(Params[1], CultureInfo.InvariantCulture);
                      break;
                   case "Ascender":
-                     info.AllocateTemplate = Double.Parse(Params[1], CultureInfo.InvariantCulture);
+                     info.Ascent = Double.Parse(Params[1], CultureInfo.InvariantCulture);
                      break;
                   case "Descender":
-                     info.BatchBuildFile = Double.Parse(Params[1], CultureInfo.InvariantCulture);
+                     info.Descent = Double.Parse(Params[1], CultureInfo.InvariantCulture);
                      break;
                   case "StdHW":
                      info.CloseBitmap = Double.Parse(Params[1], CultureInfo.InvariantCulture);
                      break;
                   case "StdVW":
-                     info.SearchTemplate = Double.Parse(Params[1], CultureInfo.InvariantCulture);
+                     info.StemV = Double.Parse(Params[1], CultureInfo.InvariantCulture);
                      break;
                   case "UnderlinePosition":
-                     info.NavigateAction = Double.Parse(Params[1], CultureInfo.InvariantCulture);
+                     info.UnderlinePosition = Double.Parse(Params[1], CultureInfo.InvariantCulture);
                      break;
                   case "UnderlineThickness":
-                     info.AddBookmark = Double.Parse(Params[1], CultureInfo.InvariantCulture);
+                     info.UnderlineThickness = Double.Parse(Params[1], CultureInfo.InvariantCulture);
                      break;
                   case "ItalicAngle":
-                     info.DetachNetwork = Double.Parse(Params[1], CultureInfo.InvariantCulture);
+                     info.ItalicAngle = Double.Parse(Params[1], CultureInfo.InvariantCulture);
                      break;
                   case "IsFixedPitch":
                      // Only the exact lowercase "true" counts as fixed pitch.
-                     info.QuotePciture = Params[1] == "true";
+                     info.IsFixedPitch = Params[1] == "true";
                      break;
                   case "StartCharMetrics":
                      charMetricsStarted = true;
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
                   case "WX":
                      // Scanning stops at the first WX, so the line's code must come before its
                      // width.
-                     info.ReduceDrive[position] = Double.Parse(Params[i + 1], CultureInfo.InvariantCulture);
+                     info.Widths[position] = Double.Parse(Params[i + 1], CultureInfo.InvariantCulture);
                      breakLoop = true;
                      break;
                   default:
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.NetStandard
                // Code 0x20 is the space character; its width becomes ReplaceSymbol.
                if (position == 0x20)
                {
-                  spaceWidth = info.ReduceDrive[position];
+                  spaceWidth = info.Widths[position];
                }
 
                if (position < firstChar)
@@ -192,9 +192,9 @@ namespace Mivoza.Pdf.NetStandard
                   lastChar = position;
                }
 
-               if (info.ReduceDrive[position] > widestWidth)
+               if (info.Widths[position] > widestWidth)
                {
-                  widestWidth = info.ReduceDrive[position];
+                  widestWidth = info.Widths[position];
                }
             }
 
@@ -203,10 +203,10 @@ namespace Mivoza.Pdf.NetStandard
 
          // These values are stored before the EndCharMetrics check, but the info object is
          // discarded if that check throws.
-         info.ReplaceSymbol = spaceWidth;
-         info.SplitMenu = firstChar;
-         info.RebuildXmlFile = lastChar;
-         info.ShowMethod = widestWidth;
+         info.SpaceWidth = spaceWidth;
+         info.FirstChar = firstChar;
+         info.LastChar = lastChar;
+         info.MaxWidth = widestWidth;
 
          if (!charMetricssEnded)
          {

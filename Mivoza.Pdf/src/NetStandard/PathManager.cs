@@ -72,11 +72,11 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// A TJ array is rebuilt element by element and written out in place of the
 				// original operator.
-				WriteTextArray(graphicsState.Peek(), context as SymbolTable, objectOperands[0] as PdfCosArray);
+				WriteTextArray(graphicsState.Peek(), context as ExtractionResources, objectOperands[0] as PdfCosArray);
 			}
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
-				PdfCosDictionary resources = (context as SymbolTable).JoinSymbol;
+				PdfCosDictionary resources = (context as ExtractionResources).JoinSymbol;
 				PdfCosName xobjectName = objectOperands[0] as PdfCosName;
 				// A name absent from the XObject resources writes nothing, so that Do is dropped
 				// from the output.
@@ -89,12 +89,12 @@ namespace Mivoza.Pdf.NetStandard
 						RedactImage(graphicsState.Peek(), context as ProjectService, xobject);
 						// The XObject stream is modified in place, so the original Do invocation
 						// stays valid and is written back unchanged.
-						StoreCollection.ConnectPage(outputStream, xobjectName.Value + " Do\n");
+						PdfTokenWriter.ConnectPage(outputStream, xobjectName.Value + " Do\n");
 					}
 					else if (subtype == "/Form")
 					{
 						RedactForm(graphicsState.Peek(), context as ProjectService, xobject);
-						StoreCollection.ConnectPage(outputStream, xobjectName.Value + " Do\n");
+						PdfTokenWriter.ConnectPage(outputStream, xobjectName.Value + " Do\n");
 					}
 				}
 			}
@@ -135,14 +135,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// Called for a single-string text operator; a redacted result is written as a TJ array,
 		/// otherwise the original bytes are kept.
 		/// </summary>
-		protected internal override void FreeResource(PdfGraphicsState state, SymbolTable symbols, PdfCosString text, PdfContentStreamOperatorType op, int index)
+		protected internal override void FreeResource(PdfGraphicsState state, ExtractionResources symbols, PdfCosString text, PdfContentStreamOperatorType op, int index)
 		{
 			PdfCosArray array = RedactTextString(state, symbols, text, 0.0);
 			if (array != null)
 			{
 				DirectoryDictionary writer = new DirectoryDictionary(0, outputStream, new DomainResolver(), false);
 				array.Save(writer, 0L);
-				StoreCollection.ConnectPage(outputStream, "TJ\n");
+				PdfTokenWriter.ConnectPage(outputStream, "TJ\n");
 			}
 			else
 			{
@@ -163,9 +163,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// Rebuilds a TJ array, keeping kerning numbers and replacing each string with its redacted
 		/// parts.
 		/// </summary>
-		private void WriteTextArray(PdfGraphicsState state, SymbolTable symbols, PdfCosArray textArray)
+		private void WriteTextArray(PdfGraphicsState state, ExtractionResources symbols, PdfCosArray textArray)
 		{
-			StoreCollection.ConnectPage(outputStream, "\n");
+			PdfTokenWriter.ConnectPage(outputStream, "\n");
 			PdfCosArray array = new PdfCosArray();
 			double offset = 0.0;
 			int i;
@@ -203,14 +203,14 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			DirectoryDictionary writer = new DirectoryDictionary(0, outputStream, new DomainResolver(), false);
 			array.Save(writer, 0L);
-			StoreCollection.ConnectPage(outputStream, "TJ\n");
+			PdfTokenWriter.ConnectPage(outputStream, "TJ\n");
 		}
 
 		/// <summary>
 		/// Returns null when nothing is redacted or the font is unknown; otherwise an array of kept
 		/// byte strings and negative spacing numbers that cover the removed glyphs.
 		/// </summary>
-		private PdfCosArray RedactTextString(PdfGraphicsState state, SymbolTable symbols, PdfCosString text, double offset)
+		private PdfCosArray RedactTextString(PdfGraphicsState state, ExtractionResources symbols, PdfCosString text, double offset)
 		{
 			PdfCosArray array = null;
 			byte[] binaryValue = text.BinaryValue;
@@ -241,9 +241,9 @@ namespace Mivoza.Pdf.NetStandard
 			// computed in device units.
 			fragment.TransformedFontSize = state.FontSize * scale.Y;
 			fragment.Glyphs = new PdfTextGlyphCollection(glyphs);
-			if (symbols.DisconnectServer.ContainsKey(state.FontDictionary))
+			if (symbols.FontMetrics.ContainsKey(state.FontDictionary))
 			{
-				PdfFontMetrics metrics = symbols.DisconnectServer[state.FontDictionary];
+				PdfFontMetrics metrics = symbols.FontMetrics[state.FontDictionary];
 				AttachDrive(fragment, state, metrics, null);
 				for (int j = fragment.Glyphs.Count - 1; j >= 0; j--)
 				{
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						// The per-area flag selects which overlap test is used for a glyph; only
 						// areas whose types include Text are checked.
-						if ((service.PublishServer[l] & PdfContentRedactType.Text) != 0 && ((service.ChangePlugin[l] && TreeNodeService.SearchPartition(service.SplitQueue[l], glyphs[k].GlyphCorners)) || (!service.ChangePlugin[l] && TreeNodeService.SearchPlugin(service.SplitQueue[l], glyphs[k].GlyphCorners))))
+						if ((service.PublishServer[l] & PdfContentRedactType.Text) != 0 && ((service.ChangePlugin[l] && PdfOperatorWriter.SearchPartition(service.SplitQueue[l], glyphs[k].GlyphCorners)) || (!service.ChangePlugin[l] && PdfOperatorWriter.SearchPlugin(service.SplitQueue[l], glyphs[k].GlyphCorners))))
 						{
 							// runs stores (start, length) pairs; a glyph next to the previous run
 							// extends it. Example: glyphs 3,4,7 give [3,2,7,1].

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class PcitureCollection : RegistryCollection
+	internal class PcitureCollection : DerElement
 	{
 		/// <summary>
 		/// Encodes the time in two-digit-year form ending in "Z"; the value is formatted as given
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.lastNames = true;
 		}
 
-		internal override int EditClient()
+		internal override int GetEncodedLength()
 		{
 			return queryToken.Length;
 		}

@@ -188,9 +188,9 @@ namespace Mivoza.Pdf.NetStandard {
 				// even outside the layer.
 				PdfCosDictionary imageDictionary = nameAvailable.CopyAction(workBuffer, 0L, 0); /// inline dictionary
 				if (markedContentDepth > 0) {
-					StoreCollection.ConnectPage(outputStream, "\nBI\n");
+					PdfTokenWriter.ConnectPage(outputStream, "\nBI\n");
 					imageDictionary.UncheckProcess(outputWriter, 0L);
-					StoreCollection.ConnectPage(outputStream, "\nID");
+					PdfTokenWriter.ConnectPage(outputStream, "\nID");
 				}
 				int currentByte = nameAvailable.SearchPlugin.ReadByte();
 				if (markedContentDepth > 0) {
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.NetStandard {
 					if (propertyList.SelectSolution("/Name", "") == optionalContentName) {
 						isInside = true;
 						if (markedContentDepth == 0) {
-							StoreCollection.ConnectPage(outputStream, "\n");
+							PdfTokenWriter.ConnectPage(outputStream, "\n");
 							// Rebuilds the enclosing save levels so the extracted part can run on
 							// its own. The stack is emptied into a bottom-first list, each level
 							// below the top is written followed by q, then the list is pushed back
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.NetStandard {
 							}
 							for (int i = 0; i < (stateCount - 1); i++) {
 								WriteGraphicsState(outputStream, states[i]);
-								StoreCollection.ConnectPage(outputStream, "q\n");
+								PdfTokenWriter.ConnectPage(outputStream, "q\n");
 								
 							}
 							for (int i = 0; i < states.Count; i++) {
@@ -354,16 +354,16 @@ namespace Mivoza.Pdf.NetStandard {
 							// render mode and text matrix lets the text operators that follow stay
 							// valid.
 							if (insideTextObject) {
-								StoreCollection.ConnectPage(outputStream, "BT\n");
+								PdfTokenWriter.ConnectPage(outputStream, "BT\n");
 								if (!string.IsNullOrEmpty(currentState.FontDictionaryID)) {
-									StoreCollection.ConnectPage(outputStream, currentState.FontDictionaryID + " ");
-									StoreCollection.RebuildPath((Stream)outputStream, new double[] { currentState.FontSize });
-									StoreCollection.ConnectPage(outputStream, "Tf\n");
+									PdfTokenWriter.ConnectPage(outputStream, currentState.FontDictionaryID + " ");
+									PdfTokenWriter.WriteNumbers((Stream)outputStream, new double[] { currentState.FontSize });
+									PdfTokenWriter.ConnectPage(outputStream, "Tf\n");
 								}
-								StoreCollection.DisconnectBuilder(outputStream, new long[] { (long)currentState.TextRenderingMode });
-								StoreCollection.ConnectPage(outputStream, "Tr\n");
-								StoreCollection.RebuildPath((Stream)outputStream, new double[] { currentState.Tm.M11, currentState.Tm.M12, currentState.Tm.M21, currentState.Tm.M22, currentState.Tm.TX, currentState.Tm.TY });
-								StoreCollection.ConnectPage(outputStream, "Tm\n");
+								PdfTokenWriter.DisconnectBuilder(outputStream, new long[] { (long)currentState.TextRenderingMode });
+								PdfTokenWriter.ConnectPage(outputStream, "Tr\n");
+								PdfTokenWriter.WriteNumbers((Stream)outputStream, new double[] { currentState.Tm.M11, currentState.Tm.M12, currentState.Tm.M21, currentState.Tm.M22, currentState.Tm.TX, currentState.Tm.TY });
+								PdfTokenWriter.ConnectPage(outputStream, "Tm\n");
 							}
 						}
 					}
@@ -389,13 +389,13 @@ namespace Mivoza.Pdf.NetStandard {
 					// Closes the BT opened by the prefix when the layer ends while a text object
 					// is still open.
 					if (insideTextObject) {
-						StoreCollection.ConnectPage(outputStream, "ET\n");
+						PdfTokenWriter.ConnectPage(outputStream, "ET\n");
 					}
-					StoreCollection.ConnectPage(outputStream, "\nEMC\n");
+					PdfTokenWriter.ConnectPage(outputStream, "\nEMC\n");
 					// One Q per level below the top balances the q written when the layer opened.
 					// This holds only if the stack is back at the depth it had at that point.
 					for (int i = 0; i < graphicsState.Count - 1; i++) {
-						StoreCollection.ConnectPage(outputStream, "Q\n");
+						PdfTokenWriter.ConnectPage(outputStream, "Q\n");
 					}
 				}
 				if (markedContentDepth > 0) {
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.NetStandard {
 				// operator puts names first, as in "/F1 12 Tf".
 				if (op == PdfContentStreamOperatorType.SetStrokeColorN || op == PdfContentStreamOperatorType.SetFillColorN) {
 					if (doubleOperands[0] > 0) {
-						StoreCollection.RebuildPath((Stream)outputStream, doubleOperands, 1, (int)doubleOperands[0]); /// color components
+						PdfTokenWriter.WriteNumbers((Stream)outputStream, doubleOperands, 1, (int)doubleOperands[0]); /// color components
 					}
 					for (int i = 0; i < objectOperands.Count; i++) {
 						objectOperands[i].Save(outputWriter, 0L);
@@ -422,11 +422,11 @@ namespace Mivoza.Pdf.NetStandard {
 						outputStream.WriteByte(0x20); /// space character
 					}
 					if (doubleOperands[0] > 0) {
-						StoreCollection.RebuildPath((Stream)outputStream, doubleOperands, 1, (int)doubleOperands[0]); /// operands
+						PdfTokenWriter.WriteNumbers((Stream)outputStream, doubleOperands, 1, (int)doubleOperands[0]); /// operands
 					}
 				}
 				string operatorText = PdfContentStreamOperator.UncheckCommand(op); /// operator
-				StoreCollection.ConnectPage(outputStream, operatorText + "\n");
+				PdfTokenWriter.ConnectPage(outputStream, operatorText + "\n");
 			}
 		}
 		/// <summary>
@@ -435,38 +435,38 @@ namespace Mivoza.Pdf.NetStandard {
 		/// <param name="stream">The stream to which the operators are written.</param>
 		/// <param name="state">The <see cref="PdfGraphicsState" /> to write.</param>
 		private void WriteGraphicsState(Stream stream, PdfGraphicsState state) {
-			TreeNodeService.TestStream(stream, state.CTM.M11, state.CTM.M12, state.CTM.M21, state.CTM.M22, state.CTM.TX, state.CTM.TY);
-			TreeNodeService.AllocateAspect(stream, (int)state.LineCap);
-			TreeNodeService.ShowServer(stream, (int)state.LineJoin);
-			TreeNodeService.DisconnectServer(stream, state.LineWidth);
-			TreeNodeService.SearchOutline(stream, state.MiterLimit);
-            TreeNodeService.SortPciture(stream, state.StrokeColorSpaceID);
+			PdfOperatorWriter.TestStream(stream, state.CTM.M11, state.CTM.M12, state.CTM.M21, state.CTM.M22, state.CTM.TX, state.CTM.TY);
+			PdfOperatorWriter.AllocateAspect(stream, (int)state.LineCap);
+			PdfOperatorWriter.ShowServer(stream, (int)state.LineJoin);
+			PdfOperatorWriter.WriteLineWidth(stream, state.LineWidth);
+			PdfOperatorWriter.SearchOutline(stream, state.MiterLimit);
+            PdfOperatorWriter.SortPciture(stream, state.StrokeColorSpaceID);
 			// In a pattern space the pattern name is written along with the components.
 			if (state.StrokeColorSpaceID == "/Pattern" || (state.StrokeColorSpace != null && state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)) {
-				TreeNodeService.FormatDrive(stream, state.StrokeColorSpace, state.StrokePatternColorID, state.StrokeColor, 0, state.StrokeColor.Length);
+				PdfOperatorWriter.FormatDrive(stream, state.StrokeColorSpace, state.StrokePatternColorID, state.StrokeColor, 0, state.StrokeColor.Length);
 			} else {
-				TreeNodeService.DeployClient(stream, state.StrokeColorSpace, state.StrokeColor, 0, state.StrokeColor.Length);
+				PdfOperatorWriter.DeployClient(stream, state.StrokeColorSpace, state.StrokeColor, 0, state.StrokeColor.Length);
 			}
-			TreeNodeService.CloseActivator(stream, state.FillColorSpaceID);
+			PdfOperatorWriter.CloseActivator(stream, state.FillColorSpaceID);
 			if (state.FillColorSpaceID == "/Pattern" || (state.FillColorSpace != null && state.FillColorSpace.Type == PdfColorSpaceType.Pattern)) {
-				TreeNodeService.ViewSymbol(stream, state.FillColorSpace, state.FillPatternColorID, state.FillColor, 0, state.FillColor.Length);
+				PdfOperatorWriter.WriteFillPatternColor(stream, state.FillColorSpace, state.FillPatternColorID, state.FillColor, 0, state.FillColor.Length);
 			} else {
-				TreeNodeService.PrintLine(stream, state.FillColorSpace, state.FillColor, 0, state.FillColor.Length);
+				PdfOperatorWriter.WriteFillColor(stream, state.FillColorSpace, state.FillColor, 0, state.FillColor.Length);
 			}
-			TreeNodeService.CopyCondition(stream, state.DashPattern, state.DashPhase);
+			PdfOperatorWriter.CopyCondition(stream, state.DashPattern, state.DashPhase);
 			// Text state is only valid inside a text object, so it is written in its own BT/ET
 			// pair.
-			StoreCollection.ConnectPage(stream, "BT\n");
+			PdfTokenWriter.ConnectPage(stream, "BT\n");
 			if (!string.IsNullOrEmpty(state.FontDictionaryID)) {
-				StoreCollection.ConnectPage(stream, state.FontDictionaryID + " ");
-				StoreCollection.RebuildPath(stream, new double[] { state.FontSize });
-				StoreCollection.ConnectPage(stream, "Tf\n");
+				PdfTokenWriter.ConnectPage(stream, state.FontDictionaryID + " ");
+				PdfTokenWriter.WriteNumbers(stream, new double[] { state.FontSize });
+				PdfTokenWriter.ConnectPage(stream, "Tf\n");
 			}
-			StoreCollection.DisconnectBuilder(stream, new long[] { (long)state.TextRenderingMode });
-			StoreCollection.ConnectPage(stream, "Tr\n");
-			StoreCollection.RebuildPath(stream, new double[] { state.Tm.M11, state.Tm.M12, state.Tm.M21, state.Tm.M22, state.Tm.TX, state.Tm.TY });
-			StoreCollection.ConnectPage(stream, "Tm\n");
-			StoreCollection.ConnectPage(stream, "ET\n");
+			PdfTokenWriter.DisconnectBuilder(stream, new long[] { (long)state.TextRenderingMode });
+			PdfTokenWriter.ConnectPage(stream, "Tr\n");
+			PdfTokenWriter.WriteNumbers(stream, new double[] { state.Tm.M11, state.Tm.M12, state.Tm.M21, state.Tm.M22, state.Tm.TX, state.Tm.TY });
+			PdfTokenWriter.ConnectPage(stream, "Tm\n");
+			PdfTokenWriter.ConnectPage(stream, "ET\n");
 		}
 	}
 }

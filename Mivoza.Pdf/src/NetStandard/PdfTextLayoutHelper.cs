@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             double ttx = tx - dx;
             double tty = ty + dy;
-            ResizeField.Copy(tx, ty, ttx, tty, addition, out tx, out ty);
+            PointRotation.Copy(tx, ty, ttx, tty, addition, out tx, out ty);
         }
 
         /// <summary>

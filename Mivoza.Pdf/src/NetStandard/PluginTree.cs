@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Encodes a byte array as tag, length and the bytes copied unchanged.
 	/// </summary>
-	internal class PluginTree : RegistryCollection
+	internal class PluginTree : DerElement
 	{
 		internal PluginTree(byte[] lastNames)
 		{
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.lastNames = true;
 		}
 
-		internal override int EditClient()
+		internal override int GetEncodedLength()
 		{
 			return queryToken.Length;
 		}

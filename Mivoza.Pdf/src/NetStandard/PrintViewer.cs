@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.NetStandard
 					case "/CCITTFaxDecode":
 					case "/CCF":
 					{
-						VectorAttribute vectorAttribute = new VectorAttribute(decodeParms[i] as PdfCosDictionary);
+						CcittFaxFilter vectorAttribute = new CcittFaxFilter(decodeParms[i] as PdfCosDictionary);
 						vectorAttribute.HidePackage(source, target);
 						decoded = true;
 						break;
@@ -371,7 +371,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						break;
 					}
-					if (!RegistryInfo.CloseAspect(current))
+					if (!PdfSyntax.IsWhitespace(current))
 					{
 						break;
 					}
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						break;
 					}
-					if (!RegistryInfo.CloseAspect(current))
+					if (!PdfSyntax.IsWhitespace(current))
 					{
 						break;
 					}

@@ -8,14 +8,14 @@ namespace Mivoza.Pdf.NetStandard
         private BitmapInfo _codec;
         private bool _isEndOfInputStream;
         private EditorSettings _flushMode;
-        private TreeNodeSerializer _mode;
+        private ZlibCodecMode _mode;
         private ComponentConverter _level;
         private byte[] _buffer;
         private Stream _streamToFlate;
         private ActivityScope _strategy;
         private int _bufferSize = 16384;
 
-        internal ProcessOptions(Stream stream, TreeNodeSerializer mode, ComponentConverter level)
+        internal ProcessOptions(Stream stream, ZlibCodecMode mode, ComponentConverter level)
         {
             _flushMode = EditorSettings.lastVariable;
             _streamToFlate = stream;
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (_codec == null)
                 {
                     _codec = new BitmapInfo();
-                    if (_mode == TreeNodeSerializer.valuesPosition)
+                    if (_mode == ZlibCodecMode.valuesPosition)
                         _codec.SearchOutline(true);
                     else
                     {
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.NetStandard
             if (count == 0)
                 return 0;
 
-            if (_isEndOfInputStream && _mode == TreeNodeSerializer.recourseSort)
+            if (_isEndOfInputStream && _mode == ZlibCodecMode.recourseSort)
                 return 0;
 
             if (array == null)
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
                         _isEndOfInputStream = true;
                 }
 
-                if (_mode == TreeNodeSerializer.recourseSort)
+                if (_mode == ZlibCodecMode.recourseSort)
                     bytesCopied = _codec.SplitSelection(_flushMode);
                 else
                     bytesCopied = _codec.AllocateAspect(_flushMode);
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (_codec.parentColor > 0)
             {
-                if (_isEndOfInputStream && _mode == TreeNodeSerializer.recourseSort)
+                if (_isEndOfInputStream && _mode == ZlibCodecMode.recourseSort)
                 {
                     bytesCopied = _codec.SplitSelection(EditorSettings.userDataID);
                     if (bytesCopied != 0 && bytesCopied != 1)
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.NetStandard
                 _codec.categoryDisposed = 0;
                 _codec.parentColor = _buffer.Length;
 
-                if (_mode == TreeNodeSerializer.recourseSort)
+                if (_mode == ZlibCodecMode.recourseSort)
                     bytesCopied = _codec.SplitSelection(_flushMode);
                 else
                     bytesCopied = _codec.AllocateAspect(_flushMode);
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.NetStandard
                 _codec.parentColor = _buffer.Length;
 
                 int result;
-                if (_mode == TreeNodeSerializer.recourseSort)
+                if (_mode == ZlibCodecMode.recourseSort)
                     result = _codec.SplitSelection(EditorSettings.userDataID);
                 else
                     result = _codec.AllocateAspect(EditorSettings.userDataID);
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.NetStandard
             if (Codec == null)
                 return;
 
-            if (_mode == TreeNodeSerializer.recourseSort)
+            if (_mode == ZlibCodecMode.recourseSort)
             {
                 int result = _codec.SelectAssembly();
             }

@@ -3,7 +3,7 @@ using System.Text;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class ProjectSerializer : RegistryCollection
+	internal class ProjectSerializer : DerElement
 	{
 		/// <summary>
 		/// Encodes the string as ASCII; characters outside ASCII turn into question marks.
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.lastNames = true;
 		}
 
-		internal override int EditClient()
+		internal override int GetEncodedLength()
 		{
 			return queryToken.Length;
 		}

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Holds the redaction areas with per-area content types and partial-glyph flags.
 	/// </summary>
-	internal class ProjectService: SymbolTable
+	internal class ProjectService: ExtractionResources
 	{
 		#region Private Fields
 		/// <summary>

@@ -108,12 +108,12 @@ namespace Mivoza.Pdf.NetStandard
                 // Records the byte offset where this object starts, keyed by its number, before
                 // anything is written.
                 saveContext.PublishServer[this.assignedNumber] = saveContext.QuoteResource.Position;
-                StoreCollection.DisconnectBuilder(saveContext.QuoteResource, this.assignedNumber);
-                StoreCollection.ConnectPage(saveContext.QuoteResource, "0 obj\n");
+                PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, this.assignedNumber);
+                PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "0 obj\n");
                 // The wrapped object is written between the header and endobj, so it must not
                 // write its own obj header.
                 this.ExitAssistant.Save(saveContext, assignedNumber);
-                StoreCollection.ConnectPage(saveContext.QuoteResource, "\nendobj\n");
+                PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "\nendobj\n");
             }
         }
 

@@ -3,18 +3,18 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class VectorSettings : DomainList
+    internal class OtfChainingContextPositioningFormat2 : DomainList
     {
         private FunctionHelper optionsInstance;
         private Dialog childId;
         private Dialog optionsCache;
         private Dialog logHandle;
         private ProcessQueue[][] timerEnabled;
-        internal VectorSettings() { }
+        internal OtfChainingContextPositioningFormat2() { }
 
-        internal static VectorSettings CloneClient(Stream lastVariable) {
+        internal static OtfChainingContextPositioningFormat2 CloneClient(Stream lastVariable) {
             long tableStart = lastVariable.Position;
-            VectorSettings table = new VectorSettings();
+            OtfChainingContextPositioningFormat2 table = new OtfChainingContextPositioningFormat2();
             table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort lookup1Offset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort lookup2Offset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
@@ -60,17 +60,17 @@ namespace Mivoza.Pdf.NetStandard
             return "Chaining context lookup - format 2";
         }
     }
-    internal class PluginCollection : DomainList
+    internal class OtfChainingContextPositioningFormat3 : DomainList
     {
         private FunctionHelper[] propStoreHeader;
         private FunctionHelper[] childUserData;
         private FunctionHelper[] wrapperSet;
         private ushort[] windowCache;
-        internal PluginCollection() { }
+        internal OtfChainingContextPositioningFormat3() { }
 
-        internal static PluginCollection EnableOutline(Stream lastVariable) {
+        internal static OtfChainingContextPositioningFormat3 EnableOutline(Stream lastVariable) {
             long tableStart = lastVariable.Position;
-            PluginCollection table = new PluginCollection();
+            OtfChainingContextPositioningFormat3 table = new OtfChainingContextPositioningFormat3();
             table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort backtrackGlyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort[] backtrackOffsets = new ushort[backtrackGlyphCount];
@@ -112,12 +112,12 @@ namespace Mivoza.Pdf.NetStandard
             return "Chaining context lookup - format 3";
         }
     }
-    internal class ToolbarResolver : StreamTree
+    internal class OtfContextPositioning : StreamTree
     {
         protected ushort filterInitialized;
         private IconScope timerInstance;
 
-        public ToolbarResolver() { }
+        public OtfContextPositioning() { }
 
         internal ushort ReduceDialog {
             get {
@@ -137,21 +137,21 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static ToolbarResolver ListWindow(Stream lastVariable, IconScope valuesPosition) {
-            ToolbarResolver table = null;
+        internal static OtfContextPositioning ListWindow(Stream lastVariable, IconScope valuesPosition) {
+            OtfContextPositioning table = null;
             bool isValid = true;
             ushort format = OtfTable.DisposeBitmap(lastVariable, ref isValid);
             if(isValid) {
                 lastVariable.Seek(-2, SeekOrigin.Current);
                 switch(format) {
                     case 0x1:
-                    table = PartitionLoader.CleanMenu(lastVariable);
+                    table = OtfContextPositioningFormat1.CleanMenu(lastVariable);
                     break;
                     case 0x2:
-                    table = WindowList.CloneClient(lastVariable);
+                    table = OtfContextPositioningFormat2.CloneClient(lastVariable);
                     break;
                     case 0x3:
-                    table = PluginTable.EnableOutline(lastVariable);
+                    table = OtfContextPositioningFormat3.EnableOutline(lastVariable);
                     break;
                 }
             }
@@ -165,16 +165,16 @@ namespace Mivoza.Pdf.NetStandard
             return "Context lookup";
         }
     }
-    internal class PartitionLoader : ToolbarResolver
+    internal class OtfContextPositioningFormat1 : OtfContextPositioning
     {
         private FunctionHelper optionsInstance;
         private EditorProvider[][] handlerHeader;
 
-        internal PartitionLoader() { }
+        internal OtfContextPositioningFormat1() { }
 
-        internal static PartitionLoader CleanMenu(Stream lastVariable) {
+        internal static OtfContextPositioningFormat1 CleanMenu(Stream lastVariable) {
             long tableStart = lastVariable.Position;
-            PartitionLoader table = new PartitionLoader();
+            OtfContextPositioningFormat1 table = new OtfContextPositioningFormat1();
             table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort coverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort glyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
@@ -205,17 +205,17 @@ namespace Mivoza.Pdf.NetStandard
             return "Context lookup - format 1";
         }
     }
-    internal class WindowList : ToolbarResolver
+    internal class OtfContextPositioningFormat2 : OtfContextPositioning
     {
         private FunctionHelper optionsInstance;
         private Dialog firstMessage;
         private EditorProvider[][] handlerHeader;
 
-        internal WindowList() { }
+        internal OtfContextPositioningFormat2() { }
 
-        internal static WindowList CloneClient(Stream lastVariable) {
+        internal static OtfContextPositioningFormat2 CloneClient(Stream lastVariable) {
             long tableStart = lastVariable.Position;
-            WindowList table = new WindowList();
+            OtfContextPositioningFormat2 table = new OtfContextPositioningFormat2();
             table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort coverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort classDefOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
@@ -251,15 +251,15 @@ namespace Mivoza.Pdf.NetStandard
             return "Context lookup - format 2";
         }
     }
-    internal class PluginTable : ToolbarResolver
+    internal class OtfContextPositioningFormat3 : OtfContextPositioning
     {
         private FunctionHelper[] childFont;
         private ushort[] windowCache;
-        internal PluginTable() { }
+        internal OtfContextPositioningFormat3() { }
 
-        internal static PluginTable EnableOutline(Stream lastVariable) {
+        internal static OtfContextPositioningFormat3 EnableOutline(Stream lastVariable) {
             long tableStart = lastVariable.Position;
-            PluginTable table = new PluginTable();
+            OtfContextPositioningFormat3 table = new OtfContextPositioningFormat3();
             table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort glyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort backtrackGlyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
@@ -281,12 +281,12 @@ namespace Mivoza.Pdf.NetStandard
             return "Context lookup - format 3";
         }
     }
-    internal class StubDesigner : StreamTree
+    internal class OtfCursivePositioning : StreamTree
     {
         protected ushort filterInitialized;
         protected FunctionHelper optionsInstance;
         protected ActivatorScope[] previousLog;
-        public StubDesigner() { }
+        public OtfCursivePositioning() { }
 
         internal ushort ReduceDialog {
             get {
@@ -297,9 +297,9 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static StubDesigner ListWindow(Stream lastVariable) {
+        internal static OtfCursivePositioning ListWindow(Stream lastVariable) {
             long tableStart = lastVariable.Position;
-            StubDesigner table = new StubDesigner();
+            OtfCursivePositioning table = new OtfCursivePositioning();
             table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort coverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort entryExitCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);

@@ -2,9 +2,9 @@ using Mivoza.Pdf.DigitalSignatures.Asn1;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class ResourceEventArgs
+    internal class BerReader
     {
-        public ResourceEventArgs()
+        public BerReader()
         {
         }
 
@@ -104,11 +104,11 @@ namespace Mivoza.Pdf.NetStandard
         }
 
 
-        internal static System.Collections.Generic.List<Asn1Object> CloseAspect(byte[] categoryInstance)
+        internal static System.Collections.Generic.List<Asn1Object> ParseObjects(byte[] categoryInstance)
         {
             System.Collections.Generic.List<Asn1Object> list = new System.Collections.Generic.List<Asn1Object>();
 
-            CloseAspect(categoryInstance, 0, categoryInstance.Length, list);
+            ParseObjects(categoryInstance, 0, categoryInstance.Length, list);
 
             return list;
         }
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Same walk as FindDialog, limited to the window from offset for length bytes (clamped to
         /// the buffer end), but builds typed nodes instead of raw slices and always recurses fully.
         /// </summary>
-        internal static void CloseAspect(byte[] categoryInstance, int fontEnabled, int userDataCollection, System.Collections.Generic.List<Asn1Object> rootId)
+        internal static void ParseObjects(byte[] categoryInstance, int fontEnabled, int userDataCollection, System.Collections.Generic.List<Asn1Object> rootId)
         {
             int i1 = fontEnabled;
             int i2 = fontEnabled;
@@ -146,11 +146,11 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (i1 >= end) return;
 
-                RegistryTable tagId = (RegistryTable)ConnectPage(categoryInstance, i2, i1 - i2);
+                BerTag tagId = (BerTag)ConnectPage(categoryInstance, i2, i1 - i2);
 
                 // The constructed bit is cleared so constructed and primitive forms of one tag map
                 // to the same enum value.
-                if (bVal0) tagId &= ~(RegistryTable)0x20;
+                if (bVal0) tagId &= ~(BerTag)0x20;
 
                 bool bVal1 = (categoryInstance[i1] & 0x80) != 0;
 
@@ -175,18 +175,18 @@ namespace Mivoza.Pdf.NetStandard
 
                 switch (tagId)
                 {
-                    case RegistryTable.outputDisposed:
+                    case BerTag.outputDisposed:
                         {
                             Asn1Sequence array = new Asn1Sequence();
                             rootId.Add(array);
-                            if (bVal0) CloseAspect(categoryInstance, iTemp, tagLen, array.PublishServer);
+                            if (bVal0) ParseObjects(categoryInstance, iTemp, tagLen, array.PublishServer);
                         }
                         break;
-                    case RegistryTable.syncObjectToken:
+                    case BerTag.syncObjectToken:
                         {
                             Asn1Set dictionary = new Asn1Set();
                             rootId.Add(dictionary);
-                            if (bVal0) CloseAspect(categoryInstance, iTemp, tagLen, dictionary.PublishServer);
+                            if (bVal0) ParseObjects(categoryInstance, iTemp, tagLen, dictionary.PublishServer);
                         }
                         break;
                     default:
@@ -194,11 +194,11 @@ namespace Mivoza.Pdf.NetStandard
                         // Constructed items with bit 0x80 of the packed id set become scoped nodes
                         // numbered by the low four bits of the id, and their content is parsed as
                         // child nodes.
-                        if (bVal0 && ((tagId & (RegistryTable)0x80) == (RegistryTable)0x80))
+                        if (bVal0 && ((tagId & (BerTag)0x80) == (BerTag)0x80))
                         {
                             Asn1ContextSpecificSequence ctag = new Asn1ContextSpecificSequence((int)tagId & (int)0x0F);
                             rootId.Add(ctag);
-                            CloseAspect(categoryInstance, iTemp, tagLen, ctag.PublishServer);
+                            ParseObjects(categoryInstance, iTemp, tagLen, ctag.PublishServer);
                         }
                         else
                         {

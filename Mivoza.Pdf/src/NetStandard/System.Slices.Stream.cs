@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Exposes a window of given length that starts at the inner stream's position at construction.
     /// Position is relative to that start, and reads never go past the length.
     /// </summary>
-    internal class DeploymentLayout : System.IO.Stream
+    internal class StreamSlice : System.IO.Stream
     {
         private System.IO.Stream categoryInstance;
         private long fontEnabled;
@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
         private long rootId;
 
 
-        internal DeploymentLayout(System.IO.Stream categoryInstance, long fontEnabled)
+        internal StreamSlice(System.IO.Stream categoryInstance, long fontEnabled)
         {
             this.categoryInstance = categoryInstance;
             this.rootId = fontEnabled;

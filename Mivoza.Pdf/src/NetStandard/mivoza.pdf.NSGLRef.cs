@@ -6,15 +6,15 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Indirect object reference made of an object number and generation.
     /// </summary>
-    internal class GroupScope : PdfCosObject
+    internal class PdfReference : PdfCosObject
     {
         private long number;
         private int generation;
-        public GroupScope() { wrapperInstance = PdfCosObjectType.IndirectReference; }
+        public PdfReference() { wrapperInstance = PdfCosObjectType.IndirectReference; }
 
-        public GroupScope(int number, int generation) : this() { this.number = number; this.generation = generation; }
+        public PdfReference(int number, int generation) : this() { this.number = number; this.generation = generation; }
 
-        public long DeployPartition
+        public long ObjectNumber
         {
             get { return number; }
             set { number = value; }
@@ -30,12 +30,12 @@ namespace Mivoza.Pdf.NetStandard
         /// Example: number 12, generation 0 gives "12 0 R", with invariant digits whatever the
         /// current culture.
         /// </summary>
-        public virtual string DetachComponent() => string.Format(CultureInfo.InvariantCulture, "{0} {1} R", number, generation);
+        public virtual string ToReferenceString() => string.Format(CultureInfo.InvariantCulture, "{0} {1} R", number, generation);
 
         internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
-            StoreCollection.DisconnectBuilder(saveContext.QuoteResource, number, generation);
-            StoreCollection.ConnectPage(saveContext.QuoteResource, "R");
+            PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, number, generation);
+            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "R");
         }
 
         /// <summary>
@@ -43,12 +43,12 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
         {
-            GroupScope other = objectToMatch as GroupScope;
+            PdfReference other = objectToMatch as PdfReference;
             if (other == null)
             {
                 return false;
             }
-            if (other.DeployPartition != DeployPartition)
+            if (other.ObjectNumber != ObjectNumber)
             {
                 return false;
             }

@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.PdfFunctions
             for (; j < m; j++)
             {
                 valueInput = input[j] > domain[2 * j + 1] ? domain[2 * j + 1] : (input[j] < domain[2 * j] ? domain[2 * j] : input[j]);
-                valueInput = TemplateStack.UpdateRegistry(valueInput, domain[2 * j], domain[2 * j + 1], encode[2 * j], encode[2 * j + 1]);
+                valueInput = PdfMath.UpdateRegistry(valueInput, domain[2 * j], domain[2 * j + 1], encode[2 * j], encode[2 * j + 1]);
                 valueInput = valueInput > sizeArray[j] - 1 ? sizeArray[j] - 1 : (valueInput < 0 ? 0 : valueInput);
                 highIndex[j] = (int)Math.Floor(valueInput);
                 lowIndex[j] = (int)Math.Ceiling(valueInput);
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     double lowValue = calcValues[highIndex[0] * n + j];
                     double highValue = calcValues[lowIndex[0] * n + j];
                     double value = lowValue + ((highValue - lowValue) * diff[0]);
-                    result[j] = TemplateStack.UpdateRegistry(value, 0, 1, decode[2 * j], decode[2 * j + 1]);
+                    result[j] = PdfMath.UpdateRegistry(value, 0, 1, decode[2 * j], decode[2 * j + 1]);
                     result[j] = result[j] > range[2 * j + 1] ? range[2 * j + 1] : (result[j] < range[2 * j] ? range[2 * j] : result[j]);
                 }
                 else if (m == 2)
@@ -268,13 +268,13 @@ namespace Mivoza.Pdf.PdfFunctions
                     double valuePart1 = val1 + ((val2 - val1) * diff[0]);
                     double valuePart2 = val3 + ((val4 - val3) * diff[0]);
                     double value = valuePart1 + ((valuePart2 - valuePart1) * diff[1]);
-                    result[j] = TemplateStack.UpdateRegistry(value, 0, 1, decode[2 * j], decode[2 * j + 1]);
+                    result[j] = PdfMath.UpdateRegistry(value, 0, 1, decode[2 * j], decode[2 * j + 1]);
                     result[j] = result[j] > range[2 * j + 1] ? range[2 * j + 1] : (result[j] < range[2 * j] ? range[2 * j] : result[j]);
                 }
                 else
                 {
                     valueInput = this.Interpolate(calcValues, curIndex, highIndex, lowIndex, diff, m - 1, j);
-                    result[j] = TemplateStack.UpdateRegistry(valueInput, 0, 1, decode[2 * j], decode[2 * j + 1]);
+                    result[j] = PdfMath.UpdateRegistry(valueInput, 0, 1, decode[2 * j], decode[2 * j + 1]);
                     result[j] = result[j] > range[2 * j + 1] ? range[2 * j + 1] : (result[j] < range[2 * j] ? range[2 * j] : result[j]);
                 }
             }

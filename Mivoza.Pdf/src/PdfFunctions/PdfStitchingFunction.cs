@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 right = bounds[i];
             }
 
-            input[0] = TemplateStack.UpdateRegistry(input[0], left, right, encode[2 * i], encode[(2 * i) + 1]);
+            input[0] = PdfMath.UpdateRegistry(input[0], left, right, encode[2 * i], encode[(2 * i) + 1]);
             return functions[i].Calculate(input);
         }
 

@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Standards
             var usesCmyk = false;
             var usesGray = false;
 
-            var parser = new StubService(null);
+            var parser = new ColorUsageParser(null);
             // The parser takes the page as its context, so it can look up the page's resources
             // while parsing the content.
             parser.Context = page;

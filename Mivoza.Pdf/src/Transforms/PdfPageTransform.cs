@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Transforms
 
 			if (contents != null)
 			{
-				ToolboxEditor parser = new ToolboxEditor(null, this);
+				PageTransformParser parser = new PageTransformParser(null, this);
 				parser.Context = context;
 				PdfBlockStream concatStream = new PdfBlockStream();
 				for (int i = 0; i < contents.Length; i++)

@@ -9,26 +9,26 @@ namespace Mivoza.Pdf.Utilities
     public class PdfMerger
     {
         PdfFile baseFile;
-        XmlFileResolver destsNameTree;
-        XmlFileResolver javaScriptNameTree;
-        XmlFileResolver embeddedFilesNameTree;
+        PdfNameTree destsNameTree;
+        PdfNameTree javaScriptNameTree;
+        PdfNameTree embeddedFilesNameTree;
         PdfDocumentInformation documentInformation;
 
         public PdfMerger()
         {
-            destsNameTree = new XmlFileResolver(
+            destsNameTree = new PdfNameTree(
                 new PdfCosDictionaryContainer(
                     PdfNames.Names, new PdfCosArray()
                     ) 
                     );
 
-            javaScriptNameTree = new XmlFileResolver(
+            javaScriptNameTree = new PdfNameTree(
                  new PdfCosDictionaryContainer(
                      PdfNames.Names, new PdfCosArray()
                      )
                      );
 
-            embeddedFilesNameTree = new XmlFileResolver(
+            embeddedFilesNameTree = new PdfNameTree(
                  new PdfCosDictionaryContainer(
                      PdfNames.Names, new PdfCosArray()
                      )
@@ -358,14 +358,14 @@ namespace Mivoza.Pdf.Utilities
             }
         }
 
-        private void CollectNameTree(XmlFileResolver store, PdfCosDictionary namesDictionary, PdfCosName treeName)
+        private void CollectNameTree(PdfNameTree store, PdfCosDictionary namesDictionary, PdfCosName treeName)
         {
             if (namesDictionary != null)
             {
                 PdfCosDictionary nameTree = namesDictionary[treeName] as PdfCosDictionary;
                 if (nameTree != null)
                 {
-                    XmlFileResolver connection = new XmlFileResolver(nameTree);
+                    PdfNameTree connection = new PdfNameTree(nameTree);
                     connection.ChangePlugin();
                     store.UpdateAspect(connection);
                 }
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Utilities
             // base catalog's own /Names.
             if (destsNameTree.SortConnection())
             {
-                destsNameTree.DisconnectServer();
+                destsNameTree.SortNames();
                 // The collected entries are rebuilt into a tree before UpdateRegistry is read, so
                 // the order of these two calls matters.
                 destsNameTree.SearchOutline(32);
@@ -389,14 +389,14 @@ namespace Mivoza.Pdf.Utilities
 
             if (javaScriptNameTree.SortConnection())
             {
-                javaScriptNameTree.DisconnectServer();
+                javaScriptNameTree.SortNames();
                 javaScriptNameTree.SearchOutline(32);
                 namesDictionary[PdfNames.JavaScript] = javaScriptNameTree.UpdateRegistry;
             }
 
             if (embeddedFilesNameTree.SortConnection())
             {
-                embeddedFilesNameTree.DisconnectServer();
+                embeddedFilesNameTree.SortNames();
                 embeddedFilesNameTree.SearchOutline(32);
                 namesDictionary[PdfNames.EmbeddedFiles] = embeddedFilesNameTree.UpdateRegistry;
             }

@@ -409,22 +409,22 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
-            StoreCollection.ConnectPage(saveContext.QuoteResource, "[");
+            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "[");
             for (int i = 0; i < elements.Count; i++)
             {
                 PdfCosDictionaryContainer pdfCosDictionaryContainer = elements[i] as PdfCosDictionaryContainer;
                 if (pdfCosDictionaryContainer != null)
                 {
-                    StoreCollection.DisconnectBuilder(saveContext.QuoteResource, pdfCosDictionaryContainer.ExtractDeployment);
-                    StoreCollection.ConnectPage(saveContext.QuoteResource, "0 R ");
+                    PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, pdfCosDictionaryContainer.ExtractDeployment);
+                    PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "0 R ");
                 }
                 else
                 {
                     elements[i].Save(saveContext, objectNumber);
-                    StoreCollection.ConnectPage(saveContext.QuoteResource, " ");
+                    PdfTokenWriter.ConnectPage(saveContext.QuoteResource, " ");
                 }
             }
-            StoreCollection.ConnectPage(saveContext.QuoteResource, "]");
+            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "]");
         }
 
         /// <summary>

@@ -236,9 +236,9 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal void NavigateCondition(DirectoryDictionary saveContext, long objectNumber)
         {
-            StoreCollection.ConnectPage(saveContext.QuoteResource, "<<");
+            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "<<");
             UncheckProcess(saveContext, objectNumber);
-            StoreCollection.ConnectPage(saveContext.QuoteResource, ">>");
+            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, ">>");
         }
 
         internal void UncheckProcess(DirectoryDictionary saveContext, long objectNumber)
@@ -250,15 +250,15 @@ namespace Mivoza.Pdf.Core.Cos
                     KeyValuePair<PdfCosName, PdfCosObject> current = enumerator.Current;
                     // The key is encoded by FunctionResolver.UpdateAspect and followed by one
                     // space.
-                    StoreCollection.ConnectPage(saveContext.QuoteResource, FunctionResolver.UpdateAspect(current.Key.Value, true));
+                    PdfTokenWriter.ConnectPage(saveContext.QuoteResource, FunctionResolver.UpdateAspect(current.Key.Value, true));
                     saveContext.QuoteResource.WriteByte(32);
                     // Indirect objects are written as "N 0 R" references, so their contents are
                     // written only where the object itself is saved.
                     ProjectHelper projectHelper = current.Value as ProjectHelper;
                     if (projectHelper != null)
                     {
-                        StoreCollection.DisconnectBuilder(saveContext.QuoteResource, projectHelper.Number);
-                        StoreCollection.ConnectPage(saveContext.QuoteResource, "0 R");
+                        PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, projectHelper.Number);
+                        PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "0 R");
                     }
                     else
                     {

@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Core.Cos
             DirectoryDictionary directoryDictionary = saveContextObj as DirectoryDictionary;
             saveContextID = directoryDictionary.SplitControl;
             directoryDictionary.PublishServer[number] = directoryDictionary.QuoteResource.Position;
-            StoreCollection.DisconnectBuilder(directoryDictionary.QuoteResource, number);
+            PdfTokenWriter.DisconnectBuilder(directoryDictionary.QuoteResource, number);
             directoryDictionary.QuoteResource.Write(PdfCosObject.containerHeader, 0, PdfCosObject.optionsHeader);
             base.Save(directoryDictionary, number);
             directoryDictionary.QuoteResource.Write(PdfCosObject.activeVariable, 0, PdfCosObject.wrapperInitialized);

@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // The numbers are written by a shared number writer, then R; the spacing comes from
             // that helper.
-            StoreCollection.DisconnectBuilder(saveContext.QuoteResource, new long[] { this.valuesPosition, this.nextFilter });
-            StoreCollection.ConnectPage(saveContext.QuoteResource, "R");
+            PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, new long[] { this.valuesPosition, this.nextFilter });
+            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "R");
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(DirectoryDictionary saveContext, long objectNumber)
         {
-            StoreCollection.RebuildPath(saveContext.QuoteResource, new double[] { this.uriMap });
+            PdfTokenWriter.WriteNumbers(saveContext.QuoteResource, new double[] { this.uriMap });
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

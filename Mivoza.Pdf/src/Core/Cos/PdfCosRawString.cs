@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
 		{
-			StoreCollection.ConnectPage(saveContext.QuoteResource, this.ToString());
+			PdfTokenWriter.ConnectPage(saveContext.QuoteResource, this.ToString());
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Core.Cos
 			// its bytes are written.
 			saveContext.PublishServer[this.ExtractDeployment] = saveContext.QuoteResource.Position;
 
-			StoreCollection.DisconnectBuilder(saveContext.QuoteResource, new long[] { this.ExtractDeployment });
+			PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, new long[] { this.ExtractDeployment });
 
 			saveContext.QuoteResource.Write(PdfCosObject.containerHeader, 0, PdfCosObject.optionsHeader);
 

@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Core.Filters
                 else if (filterName == "/JBIG2Decode" || filterName == "/JBIG2")
                     try
                     {
-                        var jbig2Filter = new VectorInvoker(decodeParams[index] as PdfCosDictionary);
+                        var jbig2Filter = new Jbig2Filter(decodeParams[index] as PdfCosDictionary);
 
                         result = jbig2Filter.UpdateRegistry(result);
                     }
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Core.Filters
 
                 else if (filterName == "/DCTDecode" || filterName == "/DCT")
                 {
-                    var dctFilter = new TemplateType(decodeParams[index] as PdfCosDictionary) { SearchPartition = inlineImage };
+                    var dctFilter = new DctDecodeFilter(decodeParams[index] as PdfCosDictionary) { SearchPartition = inlineImage };
 
                     var decoded = dctFilter.CopyStream(result, false, true);
 
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Core.Filters
                 {
                     try
                     {
-                        var jbig2Filter = new VectorInvoker(lastParams);
+                        var jbig2Filter = new Jbig2Filter(lastParams);
 
                         jbig2Filter.UpdateRegistry(decoded, image);
                     }
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Core.Filters
                 }
                 else if (filterName == "/DCTDecode" || filterName == "/DCT")
                 {
-                    var dctFilter = new TemplateType(lastParams) { SearchPartition = inlineImage };
+                    var dctFilter = new DctDecodeFilter(lastParams) { SearchPartition = inlineImage };
 
                     dctFilter.CopyStream(decoded, image, false, true);
                 }
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Core.Filters
             output.Position = 0;
         }
 
-        static long RunFlate(Stream input, Stream output, TreeNodeSerializer mode)
+        static long RunFlate(Stream input, Stream output, ZlibCodecMode mode)
         {
             long startPosition = output.Position;
 
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             byte[] buffer = new byte[bufferSize];
 
-            var flate = new ProcessOptions(output, TreeNodeSerializer.valuesPosition, Mivoza.Pdf.NetStandard.ComponentConverter.sessionCollection);
+            var flate = new ProcessOptions(output, ZlibCodecMode.valuesPosition, Mivoza.Pdf.NetStandard.ComponentConverter.sessionCollection);
 
             int count = input.Read(buffer, 0, bufferSize);
 
@@ -571,14 +571,14 @@ namespace Mivoza.Pdf.Core.Filters
         {
             PdfBlockStream output = new PdfBlockStream();
 
-            RunFlate(input, output, TreeNodeSerializer.valuesPosition);
+            RunFlate(input, output, ZlibCodecMode.valuesPosition);
 
             return output;
         }
 
         internal static void SplitControl(Stream input, PdfStream output)
         {
-            long length = RunFlate(input, output, TreeNodeSerializer.valuesPosition);
+            long length = RunFlate(input, output, ZlibCodecMode.valuesPosition);
         }
 
         internal static PdfBlockStream QuoteResource(Stream input)
@@ -587,7 +587,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             PdfBlockStream output = new PdfBlockStream();
 
-            long length = RunFlate(input, output, TreeNodeSerializer.lastVariable);
+            long length = RunFlate(input, output, ZlibCodecMode.lastVariable);
 
             return output;
         }
@@ -597,7 +597,7 @@ namespace Mivoza.Pdf.Core.Filters
         {
             input.Position = 0;
 
-            return RunFlate(input, output, TreeNodeSerializer.lastVariable);
+            return RunFlate(input, output, ZlibCodecMode.lastVariable);
         }
 
         internal static PdfStream SplitQueue(Stream input, PdfCosDictionary predictorParams)

@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Core.Filters
             state.SortConnection = -1;
             if (alternateReader)
             {
-                bitReader = new Mivoza.Pdf.NetStandard.SolutionCollection();
+                bitReader = new Mivoza.Pdf.NetStandard.ChainedBitReader();
             }
             else
             {
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private int nextCode;
 
-        private ViewContext[] table;
+        private LzwTableEntry[] table;
 
         private byte[] stack;
 
@@ -355,10 +355,10 @@ namespace Mivoza.Pdf.NetStandard
         {
             // 8192 entries are allocated up front and each slot is filled so table lookups never
             // hit a null entry.
-            this.table = new ViewContext[8192];
+            this.table = new LzwTableEntry[8192];
             for (int i = 0; i < this.table.Length; i++)
             {
-                this.table[i] = new ViewContext();
+                this.table[i] = new LzwTableEntry();
             }
 
             // stack for decodeLzw
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal ViewContext[] SearchOutline
+        internal LzwTableEntry[] SearchOutline
         {
             get
             {

@@ -677,8 +677,8 @@ namespace Mivoza.Pdf.Core.Security
 			IconInvoker[] hashes = new IconInvoker[3]
 			{
 				new FormConverter(),
-				new ToolboxSerializer(384),
-				new ToolboxSerializer(512)
+				new Sha384Or512Digest(384),
+				new Sha384Or512Digest(512)
 			};
 			byte[] buffer = new byte[65536];
 			byte[] aesKey = new byte[16];

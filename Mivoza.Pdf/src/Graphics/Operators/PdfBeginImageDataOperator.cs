@@ -80,14 +80,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 
                 // Operator text is written with newline separators so BI, each key and ID sit on
                 // their own lines.
-                StoreCollection.ConnectPage(stream, "BI\n");
+                PdfTokenWriter.ConnectPage(stream, "BI\n");
 
                 var dicom = new DirectoryDictionary(0, stream, new DomainResolver(), false);
 
                 // Each entry is written as key, a space, the value and a newline.
                 foreach (var pair in this.imageDictionary.DeleteDisk)
                 {
-                    StoreCollection.ConnectPage(stream, pair.Key.Value);
+                    PdfTokenWriter.ConnectPage(stream, pair.Key.Value);
                     stream.WriteByte(0x20);
 
                     var value = pair.Value as PdfCosDictionaryContainer;
@@ -95,8 +95,8 @@ namespace Mivoza.Pdf.Graphics.Operators
                     // inline.
                     if (value != null)
                     {
-                        StoreCollection.DisconnectBuilder(stream, new long[] { value.ExtractDeployment });
-                        StoreCollection.ConnectPage(stream, "0 R");
+                        PdfTokenWriter.DisconnectBuilder(stream, new long[] { value.ExtractDeployment });
+                        PdfTokenWriter.ConnectPage(stream, "0 R");
                     }
                     else
                     {
@@ -107,12 +107,12 @@ namespace Mivoza.Pdf.Graphics.Operators
                     stream.WriteByte(0x0A);
                 }
 
-                StoreCollection.ConnectPage(stream, "ID\n");
+                PdfTokenWriter.ConnectPage(stream, "ID\n");
                 // The raw image bytes follow ID; the newline after them separates the data from
                 // EI.
                 stream.Write(this.imageData, 0, this.imageData.Length);
                 stream.WriteByte(0x0A);
-                StoreCollection.ConnectPage(stream, "EI\n");
+                PdfTokenWriter.ConnectPage(stream, "EI\n");
             }
         }
 

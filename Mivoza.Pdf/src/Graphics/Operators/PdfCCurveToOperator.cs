@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The array order is the operand order in the output; for example (1,2,3,4,5,6) is
             // written before c as the six numbers in that order.
-            StoreCollection.RebuildPath(stream, new double[] {x1, y1, x2, y2, x3, y3});
+            PdfTokenWriter.WriteNumbers(stream, new double[] {x1, y1, x2, y2, x3, y3});
             base.ProcessPackage(stream);
         }
     }

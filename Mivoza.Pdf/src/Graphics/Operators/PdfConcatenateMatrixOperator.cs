@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The operands are written in cm order a b c d e f; for example a translation by (10,
             // 20) is 1 0 0 1 10 20.
-            StoreCollection.RebuildPath(stream, new double[] { m11, m12, m21, m22, dx, dy });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { m11, m12, m21, m22, dx, dy });
             base.ProcessPackage(stream);
         }
     }

@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal virtual void ProcessPackage(Stream stream)
         {
             // The code is written after the operands, since subclasses call this last.
-            StoreCollection.ConnectPage(stream, opCodes[type]);
+            PdfTokenWriter.ConnectPage(stream, opCodes[type]);
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // With no tag, only "MP" is written, without its operand.
             if (tag != null)
             {
-                NetStandard.StoreCollection.ConnectPage(stream, tag.Value);
+                NetStandard.PdfTokenWriter.ConnectPage(stream, tag.Value);
                 stream.WriteByte((byte)' ');
             }
 

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (tag != null)
             {
-                NetStandard.StoreCollection.ConnectPage(stream, tag.Value);
+                NetStandard.PdfTokenWriter.ConnectPage(stream, tag.Value);
                 stream.WriteByte((byte)' ');
             }
 

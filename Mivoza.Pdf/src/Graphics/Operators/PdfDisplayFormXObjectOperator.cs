@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // With no name, nothing at all is written, not even "Do".
             if (formXObjectID != null)
             {
-                NetStandard.StoreCollection.ConnectPage(stream, formXObjectID.Value);
+                NetStandard.PdfTokenWriter.ConnectPage(stream, formXObjectID.Value);
                 stream.WriteByte((byte)' ');
                 base.ProcessPackage(stream);
             }

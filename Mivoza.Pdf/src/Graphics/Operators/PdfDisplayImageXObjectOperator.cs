@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // With no name, as after the parameterless constructor, nothing at all is written.
             if (imageId != null)
             {
-                StoreCollection.ConnectPage(stream, imageId.Value);
+                PdfTokenWriter.ConnectPage(stream, imageId.Value);
                 
                 // The space separates the name from what the base call writes, so the name comes
                 // first as the operand.

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The operands are written as x then y, followed by "l"; for example (10, 20) gives 10
             // 20 l.
-            StoreCollection.RebuildPath(stream, new double[] { x, y });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { x, y });
             base.ProcessPackage(stream);
         }
     }

@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The operands are written as tx then ty, ahead of "Td"; for example (0, -14) moves
             // down one 14-unit line.
-            StoreCollection.RebuildPath(stream, new double[] { tx, ty });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { tx, ty });
             base.ProcessPackage(stream);
         }
     }

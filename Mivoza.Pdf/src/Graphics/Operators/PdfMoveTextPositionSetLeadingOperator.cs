@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ProcessPackage(Stream stream)
         {
             // For example (0, -14) moves down 14 units and sets the leading to 14.
-            StoreCollection.RebuildPath(stream, new double[] { tx, ty });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { tx, ty });
             base.ProcessPackage(stream);
         }
     }

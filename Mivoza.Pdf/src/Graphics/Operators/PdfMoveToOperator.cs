@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ProcessPackage(Stream stream)
         {
             // The operands are written as x then y, ahead of "m".
-            StoreCollection.RebuildPath(stream, new double[] { x, y });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { x, y });
             base.ProcessPackage(stream);
         }
     }

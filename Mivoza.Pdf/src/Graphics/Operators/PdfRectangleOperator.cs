@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // Operand order is x y width height; for example (0, 0, 100, 50) is written as 0 0 100
             // 50 re.
-            StoreCollection.RebuildPath(stream, new double[] {x, y, width, height });
+            PdfTokenWriter.WriteNumbers(stream, new double[] {x, y, width, height });
             base.ProcessPackage(stream);
         }
     }

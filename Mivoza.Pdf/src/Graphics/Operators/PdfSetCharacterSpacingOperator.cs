@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ProcessPackage(Stream stream)
         {
             // A single operand; for example 0.5 gives 0.5 Tc.
-            StoreCollection.RebuildPath(stream, new double[] {characterSpacing });
+            PdfTokenWriter.WriteNumbers(stream, new double[] {characterSpacing });
             base.ProcessPackage(stream);
         }
     }

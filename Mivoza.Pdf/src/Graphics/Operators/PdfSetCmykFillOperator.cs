@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ProcessPackage(Stream stream)
         {
             // Operand order is c m y k, ahead of "k".
-            StoreCollection.RebuildPath(stream, new double[] { c, m, y, k });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { c, m, y, k });
             base.ProcessPackage(stream);
         }
     }

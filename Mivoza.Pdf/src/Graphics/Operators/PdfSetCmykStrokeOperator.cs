@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// Components are written in the fixed order cyan, magenta, yellow, black, before the
 			// operator itself.
-			StoreCollection.RebuildPath(stream, new double[4] { cyan, magenta, yellow, black });
+			PdfTokenWriter.WriteNumbers(stream, new double[4] { cyan, magenta, yellow, black });
 			base.ProcessPackage(stream);
 		}
 	}

@@ -57,11 +57,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			if (components != null)
 			{
-				StoreCollection.RebuildPath(stream, components);
+				PdfTokenWriter.WriteNumbers(stream, components);
 			}
 			if (patternName != null)
 			{
-				StoreCollection.ConnectPage(stream, patternName.Value);
+				PdfTokenWriter.ConnectPage(stream, patternName.Value);
 				// Byte 32 is a space, which separates the name from the operator that follows.
 				stream.WriteByte(32);
 			}

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			if (colorSpaceName != null)
 			{
-				StoreCollection.ConnectPage(stream, colorSpaceName.Value);
+				PdfTokenWriter.ConnectPage(stream, colorSpaceName.Value);
 				stream.WriteByte(32);
 				base.ProcessPackage(stream);
 				// The resource entry is added only after the operator has been written, and only

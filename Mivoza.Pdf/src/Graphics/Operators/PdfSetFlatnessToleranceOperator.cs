@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
 		internal override void ProcessPackage(Stream stream)
 		{
-			StoreCollection.RebuildPath(stream, new double[1] { tolerance });
+			PdfTokenWriter.WriteNumbers(stream, new double[1] { tolerance });
 			base.ProcessPackage(stream);
 		}
 	}

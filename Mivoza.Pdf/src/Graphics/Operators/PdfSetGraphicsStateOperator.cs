@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			if (graphicsStateName != null)
 			{
-				StoreCollection.ConnectPage(stream, graphicsStateName.Value);
+				PdfTokenWriter.ConnectPage(stream, graphicsStateName.Value);
 				stream.WriteByte(32);
 				base.ProcessPackage(stream);
 			}

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
 		internal override void ProcessPackage(Stream stream)
 		{
-			StoreCollection.RebuildPath(stream, new double[1] { gray });
+			PdfTokenWriter.WriteNumbers(stream, new double[1] { gray });
 			base.ProcessPackage(stream);
 		}
 	}

@@ -57,11 +57,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 			stream.WriteByte(91);
 			if (dashes != null)
 			{
-				StoreCollection.RebuildPath(stream, dashes);
+				PdfTokenWriter.WriteNumbers(stream, dashes);
 			}
 			stream.WriteByte(93);
 			stream.WriteByte(32);
-			StoreCollection.RebuildPath(stream, new double[1] { phase });
+			PdfTokenWriter.WriteNumbers(stream, new double[1] { phase });
 			base.ProcessPackage(stream);
 		}
 	}

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void ProcessPackage(Stream stream)
 		{
 			// A negative or zero width is passed through unchanged.
-			StoreCollection.RebuildPath(stream, new double[1] { width });
+			PdfTokenWriter.WriteNumbers(stream, new double[1] { width });
 			base.ProcessPackage(stream);
 		}
 	}

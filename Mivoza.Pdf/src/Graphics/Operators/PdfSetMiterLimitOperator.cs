@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void ProcessPackage(Stream stream)
 		{
 			// The value is not limited here, so values below 1 are written unchanged.
-			StoreCollection.RebuildPath(stream, new double[1] { miterLimit });
+			PdfTokenWriter.WriteNumbers(stream, new double[1] { miterLimit });
 			base.ProcessPackage(stream);
 		}
 	}

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			if (intent != null)
 			{
-				StoreCollection.ConnectPage(stream, intent.Value);
+				PdfTokenWriter.ConnectPage(stream, intent.Value);
 				stream.WriteByte(32);
 				base.ProcessPackage(stream);
 			}

@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void ProcessPackage(Stream stream)
 		{
 			// Components are written in the order red, green, blue.
-			StoreCollection.RebuildPath(stream, new double[3] { red, green, blue });
+			PdfTokenWriter.WriteNumbers(stream, new double[3] { red, green, blue });
 			base.ProcessPackage(stream);
 		}
 	}

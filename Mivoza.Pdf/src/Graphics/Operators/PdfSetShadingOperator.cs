@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			if (shadingName != null)
 			{
-				StoreCollection.ConnectPage(stream, shadingName.Value);
+				PdfTokenWriter.ConnectPage(stream, shadingName.Value);
 				stream.WriteByte(32);
 				base.ProcessPackage(stream);
 			}

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		internal override void ProcessPackage(Stream stream)
 		{
-			StoreCollection.RebuildPath(stream, components);
+			PdfTokenWriter.WriteNumbers(stream, components);
 			base.ProcessPackage(stream);
 		}
 	}

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				return;
 			}
-			StoreCollection.ConnectPage(stream, colorSpaceName.Value);
+			PdfTokenWriter.ConnectPage(stream, colorSpaceName.Value);
 			stream.WriteByte(32);
 			base.ProcessPackage(stream);
 			// The operator is already written at this point; the code below only updates the

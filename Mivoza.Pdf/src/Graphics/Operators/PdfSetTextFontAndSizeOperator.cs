@@ -93,9 +93,9 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				return;
 			}
-			StoreCollection.ConnectPage(stream, fontName.Value);
+			PdfTokenWriter.ConnectPage(stream, fontName.Value);
 			stream.WriteByte(32);
-			StoreCollection.RebuildPath(stream, new double[1] { size });
+			PdfTokenWriter.WriteNumbers(stream, new double[1] { size });
 			base.ProcessPackage(stream);
 			// The resource entry is added only after the operator text has been written, and only
 			// when a context exists.

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// The value is written exactly as stored, so a negative or zero scaling is not
 			// rejected.
-			StoreCollection.RebuildPath(stream, new double[1] { scaling });
+			PdfTokenWriter.WriteNumbers(stream, new double[1] { scaling });
 			base.ProcessPackage(stream);
 		}
 	}

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void ProcessPackage(Stream stream)
 		{
 			// Negative leading is written unchanged.
-			StoreCollection.RebuildPath(stream, new double[1] { leading });
+			PdfTokenWriter.WriteNumbers(stream, new double[1] { leading });
 			base.ProcessPackage(stream);
 		}
 	}

@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ProcessPackage(Stream stream)
         {
             // The operands are written in the order the operator takes them.
-            StoreCollection.RebuildPath(stream, new double[] { a, b, c, d, e, f });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { a, b, c, d, e, f });
             base.ProcessPackage(stream);
         }
     }

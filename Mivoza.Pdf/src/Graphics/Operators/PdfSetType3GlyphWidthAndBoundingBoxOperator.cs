@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ProcessPackage(Stream stream)
         {
             // The operands are written in the order the operator takes them.
-            StoreCollection.RebuildPath(stream, new double[] { wx, wy, llx, lly, urx, ury });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { wx, wy, llx, lly, urx, ury });
             base.ProcessPackage(stream);
         }
     }

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ProcessPackage(Stream stream)
         {
             // The operands are written in the order the operator takes them.
-            StoreCollection.RebuildPath(stream, new double[] { wx, wy });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { wx, wy });
             base.ProcessPackage(stream);
         }
     }

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ProcessPackage(Stream stream)
         {
             // The operands are written in the order the operator takes them.
-            StoreCollection.RebuildPath(stream, new double[] { wordSpacing });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { wordSpacing });
             base.ProcessPackage(stream);
         }
     }

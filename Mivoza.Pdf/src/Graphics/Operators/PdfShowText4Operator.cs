@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ProcessPackage(Stream stream)
         {
             // The spacing operands come before the string: aw ac string ".
-            StoreCollection.RebuildPath(stream, new double[] { wordSpacing, characterSpacing });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { wordSpacing, characterSpacing });
             // The operand is saved in COS syntax so it is delimited before the operator; with no
             // operand only the operator is written.
             if (text != null)

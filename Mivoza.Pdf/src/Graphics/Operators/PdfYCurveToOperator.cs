@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ProcessPackage(Stream stream)
         {
             // The operands are written in the order the operator takes them.
-            StoreCollection.RebuildPath(stream, new double[] { x1, y1, x3, y3 });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { x1, y1, x3, y3 });
             base.ProcessPackage(stream);
         }
     }

@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			// found nowhere yields 0. A font without a kern table makes tableKern null here, so
 			// callers must check first.
 			for ( int j = 0; j < tableKern.FormatPlugin.Length; j++ ) {
-				if ( tableKern.FormatPlugin[j].ToggleToolbar.TryGetValue( key, out result ) )
+				if ( tableKern.FormatPlugin[j].KerningPairs.TryGetValue( key, out result ) )
 					return result;
 			}
 			return (short)0;
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		{
 			// The CMap builder may clear the minimize flag while writing, so its value is copied
 			// back afterwards to keep later calls consistent.
-			StubCollection cmapStream = new StubCollection(this, _symbolMap);
+			Type0CMapBuilder cmapStream = new Type0CMapBuilder(this, _symbolMap);
 
 			cmapStream.SearchOutline = _minimize;
 			PdfBlockStream result = cmapStream.FormatDrive();

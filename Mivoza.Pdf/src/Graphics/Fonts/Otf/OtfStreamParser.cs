@@ -182,15 +182,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			// The color glyph tables that PdfType3Font draws from.
 			entryToRead = Seek(input, directory, CpalTag, false);
 			if (entryToRead != null)
-				Add(font, SelectionScope.ListWindow(input, entryToRead.Length));
+				Add(font, OtfCpalTable.ListWindow(input, entryToRead.Length));
 
 			entryToRead = Seek(input, directory, ColrTag, false);
 			if (entryToRead != null)
-				Add(font, StoreQueue.ListWindow(input, entryToRead.Length));
+				Add(font, OtfColrTable.ListWindow(input, entryToRead.Length));
 
 			entryToRead = Seek(input, directory, CblcTag, false);
 			if (entryToRead != null)
-				Add(font, RegistryProvider.ListWindow(input, entryToRead.Length));
+				Add(font, OtfCblcTable.ListWindow(input, entryToRead.Length));
 
 			entryToRead = Seek(input, directory, CbdtTag, false);
 			if (entryToRead != null)

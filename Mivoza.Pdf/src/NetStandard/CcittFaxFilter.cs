@@ -1,0 +1,36 @@
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// The CCITTFaxDecode filter as TIFF strips and filter chains call it. DirectoryTable holds
+	/// the same filter under other names; these members hand on to it.
+	/// </summary>
+	internal class CcittFaxFilter
+	{
+		private DirectoryTable filter;
+
+		internal CcittFaxFilter(PdfCosDictionary parameters)
+		{
+			filter = new DirectoryTable(parameters);
+		}
+
+		/// <summary>
+		/// Decodes input and writes the rows to output.
+		/// </summary>
+		internal void HidePackage(Stream input, PdfBlockStream output)
+		{
+			filter.SaveOptions(input, output);
+		}
+
+		/// <summary>
+		/// Readies the filter for the next strip.
+		/// </summary>
+		internal void ReduceDrive()
+		{
+			filter.UnregisterDeployment();
+		}
+	}
+}

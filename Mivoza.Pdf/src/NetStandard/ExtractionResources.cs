@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Encodings;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Holds the lookup context for one extraction pass: the current resource dictionary plus
+    /// caches keyed by dictionary reference.
+    /// </summary>
+    internal class ExtractionResources
+    {
+        internal ExtractionResources(PdfCosDictionary resources)
+        {
+            // This resource dictionary can be replaced later through its setter, for example when
+            // nested content uses its own resources.
+            dictionary = resources;
+            // Both caches compare keys by reference, so the same dictionary object is resolved
+            // only once per table.
+            contextObjects = new Dictionary<PdfCosDictionary, MenuContext>();
+            cachedFonts = new Dictionary<PdfCosDictionary, PdfFontMetrics>();
+        }
+
+        #region Properties
+
+        #region Internal
+
+        internal PdfCosDictionary JoinSymbol
+        {
+            get { return dictionary; }
+            set { dictionary = value; }
+        }
+
+        internal Dictionary<PdfCosDictionary, MenuContext> SortConnection { get { return contextObjects; }}
+
+        internal Dictionary<PdfCosDictionary, PdfFontMetrics> FontMetrics { get { return cachedFonts; } }
+
+        internal PdfEncodingCollection SearchOutline { get; set; }
+
+        internal PdfTextExtractionOptions AllocateAspect { get; set; }
+        #endregion
+
+        #endregion
+
+        #region Fields
+        private PdfCosDictionary dictionary;
+
+        private Dictionary<PdfCosDictionary, MenuContext> contextObjects;
+
+        private Dictionary<PdfCosDictionary, PdfFontMetrics> cachedFonts;
+        #endregion
+    }
+}

@@ -1,0 +1,112 @@
+using System;
+using System.Globalization;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Stream object written as an indirect object; its /Length is a separate indirect number
+	/// object filled in after the data is written.
+	/// </summary>
+	internal class IndirectLengthStream : PdfCosStream
+	{
+		protected Stream outputDisposed;
+
+		private bool disposeStream;
+
+		internal PackageSettings childId;
+
+		/// <summary>
+		/// Creates new instance of PdfCosStream class.
+		/// </summary>
+		internal IndirectLengthStream(Stream stream, bool disposeStream)
+		{
+			this.outputDisposed = stream;
+
+			this.disposeStream = disposeStream;
+
+			//Add empty length value.
+			ClientToken lengthObject = new ClientToken(new PdfCosNumber());
+
+			// Length is indirect because its value is known only after the data is written, which
+			// comes after the dictionary.
+			this[PdfNames.Length] = lengthObject;
+		}
+
+		internal bool DisposeStream
+		{
+			get
+			{
+				return this.disposeStream;
+			}
+			set
+			{
+				this.disposeStream = value;
+			}
+		}
+
+
+		/// <summary>
+		/// Creates a string representation of PdfCosStream object.
+		/// </summary>
+		/// <returns>String that represents a PdfCosStream object.</returns>
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", ExtractDeployment, SequenceNumber, base.ToString());
+		}
+
+
+		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+		{
+			// Written when HideActivator is true or the context has JoinSymbol off.
+			if (HideActivator == true ||
+				 saveContext.JoinSymbol == false)
+			{
+				if (saveContext.SplitControl != saveContextID)
+				{
+					saveContextID = saveContext.SplitControl;
+
+					saveContext.PublishServer[this.ExtractDeployment] = saveContext.QuoteResource.Position;
+
+					//write indirect object header.
+					PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, this.ExtractDeployment);
+					PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "0 obj\n");
+					//save dictionary.
+					NavigateCondition(saveContext, this.ExtractDeployment);
+
+					PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "\nstream\n");
+
+					// Length counts only bytes between "stream\n" and "\nendstream", e.g.
+					// positions 100 and 350 give 250.
+					long startPosition = saveContext.QuoteResource.Position;
+
+					//write data from stream directly.
+					if (this.childId != null)
+					{
+						// Without a childId writer the stream body is empty and Length becomes 0.
+						this.childId(this.outputDisposed, saveContext, this.ExtractDeployment);
+					}
+
+					long endPosition = saveContext.QuoteResource.Position;
+
+					//write footer.
+					PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "\nendstream");
+
+					PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "\nendobj\n");
+
+					//set stream length.
+					(((this[PdfNames.Length] as ClientToken).DisconnectCondition) as PdfCosNumber).Value = (endPosition - startPosition);
+
+					// Disposes the source stream, so a second save cannot read it again.
+					if (this.disposeStream == true)
+					{
+						//dispose stream if core must dispose stream after save.
+						this.outputDisposed.Dispose();
+					}
+				}
+			}
+		}
+	}
+}

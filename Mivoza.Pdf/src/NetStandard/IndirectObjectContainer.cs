@@ -1,0 +1,153 @@
+using System.ComponentModel;
+using Mivoza;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Stands in for an indirect object, such as a stream /Length, whose value is written after the
+	/// object that refers to it.
+	/// </summary>
+	internal class IndirectObjectContainer : PdfCosObject, ProjectHelper
+	{
+		// Fields
+		private PdfCosObject lastVariable;
+		/// <summary>
+		/// Object number assigned to the wrapped object.
+		/// </summary>
+		private long valuesPosition;
+		private long variableCache;
+		/// <summary>
+		/// Id of the save pass that assigned the number. It is used so one pass numbers the object
+		/// only once.
+		/// </summary>
+		private int variableLength;
+		private int userDataID;
+		/// <summary>
+		/// Separate id tracking ProcessObject, which reports true only on the first call of each
+		/// pass.
+		/// </summary>
+		private int categoryDisposed;
+
+		// Methods
+		internal IndirectObjectContainer(PdfCosObject lastVariable)
+		{
+			this.wrapperInstance = PdfCosObjectType.CosContainer;
+			this.lastVariable = lastVariable;
+		}
+
+		internal long PublishDirectory(DirectoryDictionary lastVariable, long valuesPosition)
+		{
+			if (lastVariable.SplitControl != this.variableLength)
+			{
+				this.variableLength = lastVariable.SplitControl;
+				// The post-increment stores the old number and hands the next free number back to
+				// the caller.
+				this.valuesPosition = valuesPosition++;
+			}
+			return valuesPosition;
+		}
+
+		public bool ProcessObject(object saveContext)
+		{
+			DirectoryDictionary context = saveContext as DirectoryDictionary;
+			bool channelType = this.categoryDisposed != context.SplitControl;
+			this.categoryDisposed = context.SplitControl;
+			return channelType;
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long AssignObjectNumber(object saveContext, long objectNumber)
+		{
+			return this.PublishDirectory(saveContext as DirectoryDictionary, objectNumber);
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
+		{
+			this.variableLength = (saveContext as DirectoryDictionary).SplitControl;
+			this.valuesPosition = objectNumber;
+			return ((objectNumber += 1L));
+		}
+
+		/// <summary>
+		/// Writes the object at most once per save pass. The start offset goes into the
+		/// cross-reference table before the header is written.
+		/// </summary>
+		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+		{
+			if (saveContext.SplitControl != this.userDataID)
+			{
+				this.userDataID = saveContext.SplitControl;
+				saveContext.PublishServer[this.valuesPosition] = saveContext.QuoteResource.Position;
+				PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, new long[] { this.valuesPosition });
+				saveContext.QuoteResource.Write(containerHeader, 0, optionsHeader);
+				// The wrapped object is written inside the object's header and trailer using this
+				// object's number.
+				this.ToggleSelection.Save(saveContext, this.valuesPosition);
+				saveContext.QuoteResource.Write(activeVariable, 0, wrapperInitialized);
+			}
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public void Write(object saveContext, long objectNumber)
+		{
+			this.Save(saveContext as DirectoryDictionary, objectNumber);
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public void WriteNoCheck(object saveContext, long objectNumber)
+		{
+			this.Save(saveContext as DirectoryDictionary, objectNumber);
+		}
+
+		// Properties
+		internal PdfCosObject ToggleSelection
+		{
+			get
+			{
+				return this.lastVariable;
+			}
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long Number
+		{
+			get
+			{
+				return this.ExtractDeployment;
+			}
+			// The setter ignores assignments, so the number can change only through
+			// ExtractDeployment or the assign methods.
+			set
+			{
+			}
+		}
+
+		internal long ExtractDeployment
+		{
+			get
+			{
+				return this.valuesPosition;
+			}
+			set
+			{
+				this.valuesPosition = value;
+			}
+		}
+
+		internal long ListResource
+		{
+			get
+			{
+				return this.variableCache;
+			}
+			set
+			{
+				this.variableCache = value;
+			}
+		}
+	}
+}

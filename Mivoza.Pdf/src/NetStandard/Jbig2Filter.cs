@@ -1,0 +1,50 @@
+using System.Linq;
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class Jbig2Filter
+    {
+        internal Jbig2Filter(Mivoza.Pdf.Core.Cos.PdfCosDictionary decodeParameters)
+        {
+            _globalsDecoder = null;
+            if (decodeParameters != null)
+            {
+                Mivoza.Pdf.Core.Cos.PdfCosStream jbig2Globals = decodeParameters[Mivoza.Pdf.Core.PdfNames.JBIG2Globals] as Mivoza.Pdf.Core.Cos.PdfCosStream;
+                if (jbig2Globals != null)
+                {
+                    byte[] globalsStreamBuffer = (jbig2Globals.DecodedStream as Mivoza.Pdf.Core.PdfBlockStream).ToArray();
+                    _globalsDecoder = FunctionScope.RebuildControl(DatabaseSet.lastVariable, null);
+                    int processingResult = FunctionScope.SearchPlugin(_globalsDecoder, globalsStreamBuffer);
+                }
+            }
+        }
+
+        internal Mivoza.Pdf.Core.PdfBlockStream UpdateRegistry(Stream stream)
+        {
+            Mivoza.Pdf.Core.PdfBlockStream destinationStream = new Mivoza.Pdf.Core.PdfBlockStream();
+            UpdateRegistry(stream, destinationStream);
+            return destinationStream;
+        }
+
+        internal void UpdateRegistry(Stream stream, Mivoza.Pdf.Core.PdfStream destinationStream)
+        {
+            byte[] buffer = new byte[stream.Length];
+            int read = stream.Read(buffer, 0, buffer.Length);
+            FileLayout decoder = FunctionScope.RebuildControl(DatabaseSet.lastVariable, _globalsDecoder);
+            int processingResult = FunctionScope.SearchPlugin(decoder, buffer);
+
+            int itemsCount = OutlineDesigner.JoinSymbol(decoder);
+
+            Directory directByte = OutlineDesigner.SearchOutline(decoder);
+            for (int i = 0; i < directByte.variableLength.Length; i++)
+            {
+                directByte.variableLength[i] = (byte)(directByte.variableLength[i] ^ 0xFF);
+            }
+            destinationStream.Write(directByte.variableLength, 0, directByte.variableLength.Length);
+            destinationStream.Position = 0;
+        }
+
+        private FileLayout _globalsDecoder;
+    }
+}

@@ -1,0 +1,21 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Decodes the page of a JBIG2 context for BuilderAttribute. OutlineDesigner does the same
+	/// under other names; these members hand on to it.
+	/// </summary>
+	internal static class Jbig2PageReader
+	{
+		internal static int RemoveTextFile(ClientList context)
+		{
+			return OutlineDesigner.JoinSymbol(context);
+		}
+
+		internal static ControlEventArgs NavigateAspect(ClientList context)
+		{
+			ControlEventArgs page = new ControlEventArgs();
+			page.rootId = OutlineDesigner.SearchOutline(context).variableLength;
+			return page;
+		}
+	}
+}

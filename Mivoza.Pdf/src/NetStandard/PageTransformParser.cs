@@ -1,0 +1,17 @@
+using Mivoza.Pdf.Transforms;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Content parser of a page transform: each operator of the parsed content goes to the
+	/// transform (see ConnectionSite). The text converter is set up from the fonts the content
+	/// selects, so callers pass none.
+	/// </summary>
+	internal class PageTransformParser : ConnectionSite
+	{
+		internal PageTransformParser(MenuContext textConverter, PdfPageTransform transform)
+			: base(transform)
+		{
+		}
+	}
+}
