@@ -53,7 +53,7 @@ namespace Client.Core.BusinessLayer
                     {
                         var folder = AllTemplatesList.OfType<FolderListViewModel>().FirstOrDefault(x => x.Name == group.Key)
                                      ?? new FolderListViewModel { Name = group.Key, Items = new ObservableRangeCollection<IListItem>() };
-                        folder.Items.ClearThenAddRange(group.OrderBy(x => (IListItem)x, comparer));
+                        folder.Items.ClearThenAddRange(group.OrderBy(x => x, comparer));
                         folders.Add(folder);
                     }
 

@@ -87,13 +87,13 @@ namespace Client.Core.BusinessLayer.Calculation
         public static async Task<ICalculationValue> and(IFunctionArguments functionArguments, CalculatorContext context)
         {
             var arguments = await functionArguments.GetAllArguments();
-            return new CalculationValue($@"({string.Join(" AND ", arguments.Select(x=>(object)x.Value))})");
+            return new CalculationValue($@"({string.Join(" AND ", arguments.Select(x=>x.Value))})");
         }
 
         public static async Task<ICalculationValue> or(IFunctionArguments functionArguments, CalculatorContext context)
         {
             var arguments = await functionArguments.GetAllArguments();
-            return new CalculationValue($@"({string.Join(" OR ", arguments.Select(x => (object)x.Value))})");
+            return new CalculationValue($@"({string.Join(" OR ", arguments.Select(x => x.Value))})");
         }
 
         /// <summary>

@@ -556,7 +556,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
             form.LoadValues();
             form = transferHelper.TransferForm(form, Guid.Parse(newOwnerId), BusinessLayer.Helpers.FormTransferHelper.TransferType.Employee);
 
-            return new DataAccessLayer.Form((FormDef)form, false)
+            return new DataAccessLayer.Form(form, false)
             {
                 // ChangeOwner makes a new Id but the constructor from FormViewModel doesn't take can't get the transferred one so hard coding this in
                 RevisionId = System.Guid.NewGuid().ToString(),
@@ -858,7 +858,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
                             return false;
                         }
 
-                        Stream writeStream = (Stream)client.WriteStream;
+                        Stream writeStream = client.WriteStream;
 
                         var sendFileTransmitMsg = new Messages.SendFileTransmitRequest();
                         sendFileTransmitMsg.FileJSON = JsonConvert.SerializeObject(file);
@@ -1180,7 +1180,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
         /// </summary>
         private async Task HandleWhoAreYou(object msg, ITcpSocketClient client)
         {
-            Stream writeStream = (Stream)client.WriteStream;
+            Stream writeStream = client.WriteStream;
             
             await this.WriteString(writeStream, this.GetMessageString(new Messages.WhoAreYouResponse { EmployeeId = this.CurrentUserId ?? Services.Get<CredentialStore>().CurrentUser.Id }));
         }

@@ -58,7 +58,7 @@ namespace Client.Core.BusinessLayer.FormLayer.ViewModels
              }
 
             // Assume First Data Layout, there should only be one on forms designed in the solution.
-            dataLayout = (DataLayout)formViewModel.Template.DataLayoutVMs[0];      
+            dataLayout = formViewModel.Template.DataLayoutVMs[0];      
             if (dataLayout == null)
             {
                 throw new ArgumentNullException("formViewModel.Template.DataLayoutVMs[0]");
