@@ -14,7 +14,7 @@ namespace DrabeRia.Calculator
             var args = await functionArguments.GetAllArguments();
             if (args.Length == 0)
             {
-                return new CalculationValue(false) as ICalculationValue;
+                return new CalculationValue(false);
             }
             bool hasValues = false;
             foreach (var arg in args)
@@ -24,10 +24,10 @@ namespace DrabeRia.Calculator
                 if (!FunctionDialect.EvalTruthiness(arg?.Value))
                 {
                     // Returns false at the first non-truthy value without checking the rest.
-                    return new CalculationValue(false) as ICalculationValue;
+                    return new CalculationValue(false);
                 }
             }
-            return new CalculationValue(hasValues) as ICalculationValue;
+            return new CalculationValue(hasValues);
         }
 
         public static async Task<ICalculationValue> Or(IFunctionArguments functionArguments, CalculatorContext context)
@@ -40,10 +40,10 @@ namespace DrabeRia.Calculator
                 if (string.IsNullOrWhiteSpace(arg?.ToString())) { continue; }
                 if (FunctionDialect.EvalTruthiness(arg?.Value))
                 {
-                    return new CalculationValue(true) as ICalculationValue;
+                    return new CalculationValue(true);
                 }
             }
-            return new CalculationValue(false) as ICalculationValue;
+            return new CalculationValue(false);
         }
 
         public static async Task<ICalculationValue> If(IFunctionArguments functionArguments, CalculatorContext context)

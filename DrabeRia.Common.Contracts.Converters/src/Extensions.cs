@@ -56,7 +56,7 @@ namespace DrabeRia.Common.Contracts.Converters.Template
             // anonymous object. Its one property then takes the collection path below.
             if (type.GetInterfaces().Contains(typeof(IEnumerable)))
             {
-                return new {Prop = (T) obj}.SetDatesAsUtc().Prop;
+                return new {Prop = obj}.SetDatesAsUtc().Prop;
             }
 
             // Properties are read and cached per declared type.

@@ -31,7 +31,7 @@ namespace DrabeRia.Common.Contracts.Shared.Types
             // serialised.
             get
             {
-                return _multiselect.HasValue && _multiselect.Value ? (bool?)_multiselect : null;
+                return _multiselect.HasValue && _multiselect.Value ? _multiselect : null;
             }
             set
             {
@@ -292,7 +292,7 @@ namespace DrabeRia.Common.Contracts.Shared.Types
             // As in FieldDef, only true survives; false reads back as null.
             get
             {
-                return _multiselect.HasValue && _multiselect.Value ? (bool?)_multiselect : null;
+                return _multiselect.HasValue && _multiselect.Value ? _multiselect : null;
             }
             set
             {

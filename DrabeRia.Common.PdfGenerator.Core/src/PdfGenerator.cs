@@ -79,7 +79,7 @@ namespace DrabeRia.Common.PdfGenerator.Core
                         allTableFields.Add(new Tuple<Guid, int, int>(field.Id, tableField.Column, tableField.Row), tableField);
                         // Table cells are also registered as ordinary fields so that positions and
                         // values can find them by their own id.
-                        allFields[tableField.Id] = (FieldDto)tableField;
+                        allFields[tableField.Id] = tableField;
                     }
                 }
                 // The table itself is assigned after its cells, so if a cell id equals the table

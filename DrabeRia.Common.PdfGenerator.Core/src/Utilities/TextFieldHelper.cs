@@ -12,7 +12,7 @@ namespace DrabeRia.Common.PdfGenerator.Core.Utilities
         internal static string GetDisplayText(ValueDto v, FieldDto field, IEnumerable<ItemCollectionDto> itemCollections)
         {
             // A null value becomes empty, which makes the overload return null.
-            return GetDisplayText((FieldType)field.Type, v?.Value ?? "", field.Items, field.ItemCollectionTemplateId, itemCollections);
+            return GetDisplayText(field.Type, v?.Value ?? "", field.Items, field.ItemCollectionTemplateId, itemCollections);
         }
 
         internal static string GetDisplayText(FieldType fieldType, string value, IEnumerable<ItemDto> items,
