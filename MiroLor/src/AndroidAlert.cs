@@ -50,7 +50,7 @@ namespace MiroLor
 
             public void OnShow(IDialogInterface dialog)
             {
-                var titleField = (TextView)((AlertDialog)dialog).FindViewById<TextView>(Android.Resource.Id.Message);
+                var titleField = ((AlertDialog)dialog).FindViewById<TextView>(Android.Resource.Id.Message);
                 titleField.LongClick += (s, e) => { this.OnLongPress(); };
             }
         }

@@ -101,7 +101,7 @@ namespace MiroLor
     public override DeviceType GetDeviceType()
     {
       // Masks out the size bits; large and extra-large screens count as tablets.
-      var deviceType = (GFApp.Current as Context).ApplicationContext.Resources.Configuration.ScreenLayout & ScreenLayout.SizeMask;
+      var deviceType = GFApp.Current.ApplicationContext.Resources.Configuration.ScreenLayout & ScreenLayout.SizeMask;
       if (deviceType >= ScreenLayout.SizeLarge)
       {
         return DeviceType.Tablet;

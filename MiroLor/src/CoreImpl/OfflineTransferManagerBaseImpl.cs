@@ -90,12 +90,12 @@ namespace MiroLor.CoreImpl
             public void PeerInfoChanged(PeerInfo peerInfo)
             {
                 Log.Debug("OTMBI", "PeerInfoChanged " + peerInfo.Name + " " + peerInfo.Host);
-                Manager.AddPeer((String)peerInfo.Host, (int)peerInfo.Port, (String)peerInfo.Description);
+                Manager.AddPeer(peerInfo.Host, peerInfo.Port, peerInfo.Description);
             }
             public void PeerInfoRemoved(PeerInfo peerInfo)
             {
                 Log.Debug("OTMBI", "PeerInfoChanged " + peerInfo.Name + " " + peerInfo.Host);
-                Manager.RemovePeer((String)peerInfo.Host, (int)peerInfo.Port, (String)peerInfo.Description);
+                Manager.RemovePeer(peerInfo.Host, peerInfo.Port, peerInfo.Description);
             }
         }
 

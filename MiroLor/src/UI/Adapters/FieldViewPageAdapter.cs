@@ -16,7 +16,6 @@ using Client.Core.ViewModels;
 using Client.Core.ServiceAccessLayer;
 using Color = Android.Graphics.Color;
 using ICharSequence = Java.Lang.ICharSequence;
-using DataLayoutSectionDef = DrabeRia.Common.Contracts.Shared.Types.DataLayoutSectionDef;
 using FloatLabelEditText = MiroLor.UI.Tools.FloatLabelEditText;
 using TableField = MiroLor.UI.Controls.FieldView.TableField;
 
@@ -133,15 +132,15 @@ namespace MiroLor.UI.Adapters
 			var viewtype = GetItemViewType(position);
 			if (viewtype == SectionHeaderType)
 			{
-				convertView = new SectionHeader(Context) { Text = ((DataLayoutSectionDef)item.Section).Name };
-				if (String.IsNullOrWhiteSpace(((DataLayoutSectionDef)item.Section).Name))
+				convertView = new SectionHeader(Context) { Text = item.Section.Name };
+				if (String.IsNullOrWhiteSpace(item.Section.Name))
 				{
 					convertView.SetBackgroundColor(Color.White);
 				}
 			}
 			else if (viewtype == TableHeaderType)
 			{
-				convertView = new TableHeader(Context) { Text = ((FieldDef)item.Position.Field).Name };
+				convertView = new TableHeader(Context) { Text = item.Position.Field.Name };
 			}
 			else if (viewtype == RowHeaderType)
 			{

@@ -50,8 +50,8 @@ namespace MiroLor.UI.Adapters
 			// the keys are sorted again.
 			foreach (var kv in GroupTargets(targets).OrderBy(de => de.Key))
 			{
-				var header = (string)kv.Key;
-				var list = (IList<ITransferTargetViewModel>)kv.Value;
+				var header = kv.Key;
+				var list = kv.Value;
 				AddSection(header, new TransferAdapter_Obsolete(Context, list));
 			}
 		}

@@ -96,8 +96,8 @@ namespace MiroLor.UI.Fragments
                     {
                         // Longitude and Accuracy are read with .Value on the assumption they are
                         // set whenever Latitude is; a null one throws and is only logged.
-                        _latitude = (double)gpsValue.Latitude.Value;
-                        _longitude = (double)gpsValue.Longitude.Value;
+                        _latitude = gpsValue.Latitude.Value;
+                        _longitude = gpsValue.Longitude.Value;
                         // Accuracy passes through float before being stored as double, so stored
                         // precision beyond float is dropped.
                         _accuracy = (float)gpsValue.Accuracy.Value;

@@ -91,7 +91,7 @@ namespace MiroLor.UI.Fragments
             try
             {
                 // refresh the ListView with OfflineTransferManager's peers
-                ListAdapter = new TransferSeperatedListAdapter_Obsolete((Context)Activity, targets);
+                ListAdapter = new TransferSeperatedListAdapter_Obsolete(Activity, targets);
                 // Kept so the change handler can rebuild the adapter from the same collection and
                 // OnPause can unsubscribe from it.
                 _peers = targets;
@@ -156,7 +156,7 @@ namespace MiroLor.UI.Fragments
                 {
                     // A new adapter is created on every change rather than notifying the existing
                     // one.
-                    ListAdapter = new TransferSeperatedListAdapter_Obsolete((Context)Activity, _peers);
+                    ListAdapter = new TransferSeperatedListAdapter_Obsolete(Activity, _peers);
                 }
             });
         }

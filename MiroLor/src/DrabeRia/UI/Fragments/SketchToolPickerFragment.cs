@@ -490,7 +490,7 @@ namespace DrabeRia.UI.Fragments
             var shape = new Android.Graphics.Drawables.ShapeDrawable(new Android.Graphics.Drawables.Shapes.OvalShape());
             // Dot diameter is the size times the thumbnail width dimension. For example, size 4
             // with a 10 px base gives a 40 px circle.
-            var baseSize = (int)(context.Resources.GetDimensionPixelSize(Resource.Dimension.grid_thumbnail_width));
+            var baseSize = context.Resources.GetDimensionPixelSize(Resource.Dimension.grid_thumbnail_width);
 
             float newDimension = Convert.ToSingle(Sizes[position]);
             newDimension *= baseSize;

@@ -41,10 +41,10 @@ namespace MiroLor.UI.Controls.FormView
 	            // the scale ratio; without them it fills the whole position from 0,0.
 	            if (dp.position.PaddingValues != null)
 	            {
-	                x = (int)((float)(dp.position.PaddingValues.X) * mv.FormScaleRatio);
-	                y = (int)((float)(dp.position.PaddingValues.Y) * mv.FormScaleRatio);
-	                width2 = (int)((float)(dp.position.PaddingValues.W) * mv.FormScaleRatio);
-	                height2 = (int)((float)(dp.position.PaddingValues.H) * mv.FormScaleRatio);
+	                x = (int)(dp.position.PaddingValues.X * mv.FormScaleRatio);
+	                y = (int)(dp.position.PaddingValues.Y * mv.FormScaleRatio);
+	                width2 = (int)(dp.position.PaddingValues.W * mv.FormScaleRatio);
+	                height2 = (int)(dp.position.PaddingValues.H * mv.FormScaleRatio);
 	            }
 	            
 	            switch ((DisplayType) (dp.position.DisplayType ?? (int)DisplayType.CHECKMARK))

@@ -346,7 +346,7 @@ namespace MiroLor.UI.Controls.FormView
         /// </summary>
         public static void SetStaticLayout(DrawPosition dp, float formScaleRatio, Dictionary<string, GFTextPaint> textPaints)
         {
-            var paint = GetPaint(dp.position.ScaledFontSize ?? 0, dp.position.Color, ((FieldPositionDef)dp.position).FontName, formScaleRatio, textPaints);
+            var paint = GetPaint(dp.position.ScaledFontSize ?? 0, dp.position.Color, dp.position.FontName, formScaleRatio, textPaints);
             dp.fgPaint = paint;
 
             Layout.Alignment alignment = Layout.Alignment.AlignNormal;
@@ -376,7 +376,7 @@ namespace MiroLor.UI.Controls.FormView
 
             // need to modify the paint to put the user in some way that the
             // auto number is pending determination from the web.
-            var newPaint = isPendingAutoNumber ? GetPaint(dp.position.ScaledFontSize ?? 0, "#777777", ((FieldPositionDef)dp.position).FontName, formScaleRatio, textPaints, Android.Graphics.TypefaceStyle.Italic) : paint;
+            var newPaint = isPendingAutoNumber ? GetPaint(dp.position.ScaledFontSize ?? 0, "#777777", dp.position.FontName, formScaleRatio, textPaints, Android.Graphics.TypefaceStyle.Italic) : paint;
 
             // The width is the field width in pixels. spacingAdd is the configured line height
             // minus the font's natural spacing for multi-line fields; for single-line fields it is
