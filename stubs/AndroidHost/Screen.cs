@@ -174,7 +174,7 @@ public sealed class Screen
         // The item views first: laying a list out clears its request for them.
         MakeItemViews(root);
         var requested = Tree(root).Any(v => v.IsLayoutRequested);
-        var (width, height) = ((int)Display.ScreenWidth, (int)Display.ScreenHeight);
+        var (width, height) = (Display.ScreenWidth, Display.ScreenHeight);
         root.Measure(View.MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(height, MeasureSpecMode.Exactly));
         root.Layout(0, 0, width, height);
         // As Android after a layout pass: the window's global layout listeners hear of it.

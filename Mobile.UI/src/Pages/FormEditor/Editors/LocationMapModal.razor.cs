@@ -289,8 +289,8 @@ public class LocationMapModal : ComponentBase, IDisposable
 
         // Reads W and H with .Value, so it throws if the field has no crop dimensions set. The map
         // image keeps the aspect ratio of these dimensions.
-        int width = ((FieldDef)FieldView.FieldValueViewModel.Field).BackgroundCropDimensions.W.Value;
-        int height = ((FieldDef)FieldView.FieldValueViewModel.Field).BackgroundCropDimensions.H.Value;
+        int width = FieldView.FieldValueViewModel.Field.BackgroundCropDimensions.W.Value;
+        int height = FieldView.FieldValueViewModel.Field.BackgroundCropDimensions.H.Value;
 
         // The width is at least 460 and at most 800. It also stays 32 less than the safe area so
         // the modal fits. For example, with a crop width of 300 on a 400-wide screen, max(300,

@@ -413,7 +413,7 @@ namespace Mobile.UI.Pages.FormEditor.Editors.Sketch
             var availableHeight = (float)size.Height - 196f;
             // The ratio comes from the field's background crop width and height values. A zero
             // height gives an infinite or NaN ratio, and a missing value throws.
-            var imageRatio = (float)((FieldDef)FieldView.FieldValueViewModel.Field).BackgroundCropDimensions.W.Value / (float)((FieldDef)FieldView.FieldValueViewModel.Field).BackgroundCropDimensions.H.Value;
+            var imageRatio = (float)FieldView.FieldValueViewModel.Field.BackgroundCropDimensions.W.Value / (float)FieldView.FieldValueViewModel.Field.BackgroundCropDimensions.H.Value;
             var sketchSize = Drawing.CalculateMaxSizeWithAspectRatio(availableWidth, availableHeight, (float)imageRatio);
 
 

@@ -23,9 +23,9 @@ namespace Mobile.UI.Pages.FormEditor.ListView.Fields
         List<FileAttachment> fileAttachments;
 
         /// <summary>
-        /// Unset MaxFileCount means a limit of 10. Field must be a FieldDef or this cast throws.
+        /// Unset MaxFileCount means a limit of 10.
         /// </summary>
-        private int maxFileCount => ((FieldDef)FieldView.FieldValueViewModel.Field).MaxFileCount.GetValueOrDefault(10);
+        private int maxFileCount => FieldView.FieldValueViewModel.Field.MaxFileCount.GetValueOrDefault(10);
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {

@@ -43,7 +43,7 @@ namespace Mobile.UI.Pages.FormEditor.ListView.Fields.Table
 			}
 
 			builder.OpenElement(0, "div");
-			builder.AddAttribute(1, "style", "border-width: 2px; border-color: " + ((DataLayoutPositionDef)FieldView.DataLayoutPosition).BorderColor);
+			builder.AddAttribute(1, "style", "border-width: 2px; border-color: " + FieldView.DataLayoutPosition.BorderColor);
 			builder.AddAttribute(2, "class", "position-view");
 			builder.AddAttribute(3, "b-w4vgm7dbq0");
 
