@@ -126,7 +126,7 @@ namespace MiroLor
       try
       {
         // From API 26 onward the Android ID is used in place of the hardware serial.
-        if ((int)Build.VERSION.SdkInt >= 26)
+        if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
         {
           return Android.Provider.Settings.Secure.GetString(GFApp.CurrentActivity.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
         }

@@ -466,7 +466,7 @@ namespace MiroLor.UI.Activities
 		public static void SetElevation(this Android.Support.V7.Widget.Toolbar ob, int elevation)
 		{
             // Elevation is set only from API level 22; on older versions the call does nothing.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 22)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.LollipopMr1)
             {
                 ob.Elevation = (float)elevation;
             }

@@ -63,7 +63,7 @@ namespace MiroLor.UI.Helpers
 			fieldViewBtn.SetImageResource(Resource.Drawable.field_form_icon);
 
 			// Devices below API 22 get the smaller actions icon.
-			if ((int)Android.OS.Build.VERSION.SdkInt < 22)
+			if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.LollipopMr1)
 			{
 				actionsBtn.SetImageResource(Resource.Drawable.actions_icon_small);
 			}
@@ -110,7 +110,7 @@ namespace MiroLor.UI.Helpers
             // visible.
             if (bottomMenu.Visibility != Android.Views.ViewStates.Visible)
             {
-                if((int)Android.OS.Build.VERSION.SdkInt >= 22)
+                if(Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.LollipopMr1)
                 {
 					// Elevation is set only on API 22 and above.
 					bottomMenu.Elevation = 6;
