@@ -2,6 +2,7 @@ using System;
 using MiroLor.Common;
 using MiroLor.UI.Adapters;
 using MiroLor.UI.Helpers;
+using MiroLor.UI.Activities;
 using System.Collections.Generic;
 using Client.Core.BusinessLayer;
 using Client.Core.ServiceAccessLayer;
@@ -50,7 +51,7 @@ namespace MiroLor.UI.Controls.FieldView
                     activityHandler.Intent.PutExtra("MiroLor.CurrentFieldIndex", 0);
                     // The result comes back through HandleActivityResult; the request code is not
                     // checked there.
-                    activityHandler.StartForResult(113);
+                    activityHandler.StartForResult(BarcodeScanFragmentActivity.BARCODE_SCAN_REQUEST_CODE);
                 }
             }
             catch (Exception ex)

@@ -13,6 +13,7 @@ using Client.Core.ViewModels;
 using Newtonsoft.Json;
 using Android;
 using MiroLor.Common;
+using MiroLor.UI.Activities;
 
 namespace MiroLor.UI.Controls.FormView
 {
@@ -77,7 +78,7 @@ namespace MiroLor.UI.Controls.FormView
             // alive while the scanner runs.
             megaview = null;
             drawPosition = null;
-            intent.StartForResult(113);
+            intent.StartForResult(BarcodeScanFragmentActivity.BARCODE_SCAN_REQUEST_CODE);
         }
     }
 }
