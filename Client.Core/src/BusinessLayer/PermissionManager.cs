@@ -98,8 +98,7 @@ namespace Client.Core.BusinessLayer
                 try {
                     // Only InvalidCastException is caught; a value ChangeType cannot parse, such
                     // as non-numeric text for an int, throws FormatException to the caller.
-                    var valueAsT = (T)Convert.ChangeType(features[clientFeature], typeof(T));
-                    return valueAsT;
+                    return (T)Convert.ChangeType(features[clientFeature], typeof(T));
                  } 
                 catch (InvalidCastException) {
                     Logger.Log(LogLevel.Error, "Error converting client feature flag " + clientFeature + " to type " + typeof(T).Name);

@@ -99,8 +99,7 @@ namespace Client.Core.DataAccessLayer
         /// </summary>
         public TemplateDef ToDef()
         {
-            var result = JsonConvert.DeserializeObject<TemplateDef>(Value);
-            return result;
+            return JsonConvert.DeserializeObject<TemplateDef>(Value);
         }
     }
 }

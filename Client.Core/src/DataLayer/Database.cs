@@ -89,8 +89,7 @@ namespace Client.Core.DataLayer
             lock (this)
             {
                 var tableName = db.GetMapping<T>().TableName;
-                var list = db.Query<T>("SELECT * FROM " + tableName + " WHERE (Deleted IS NULL OR Deleted = 0) AND " + query);
-                return list;
+                return db.Query<T>("SELECT * FROM " + tableName + " WHERE (Deleted IS NULL OR Deleted = 0) AND " + query);
             }
         }
         public List<T> GetIdListByQuery<T>(string query) where T : class, new()
@@ -98,8 +97,7 @@ namespace Client.Core.DataLayer
             lock (this)
             {
                 var tableName = db.GetMapping<T>().TableName;
-                var list = db.Query<T>("SELECT Id FROM " + tableName + " WHERE (Deleted IS NULL OR Deleted = 0) AND " + query);
-                return list;
+                return db.Query<T>("SELECT Id FROM " + tableName + " WHERE (Deleted IS NULL OR Deleted = 0) AND " + query);
             }
         }
 
@@ -108,8 +106,7 @@ namespace Client.Core.DataLayer
             lock (this)
             {
                 var tableName = db.GetMapping<T>().TableName;
-                var list = db.Query<T>("SELECT " + selectList + " FROM " + tableName + " WHERE (Deleted IS NULL OR Deleted = 0) AND " + query);
-                return list;
+                return db.Query<T>("SELECT " + selectList + " FROM " + tableName + " WHERE (Deleted IS NULL OR Deleted = 0) AND " + query);
             }
         }
 
@@ -419,8 +416,7 @@ namespace Client.Core.DataLayer
                 var groups = db.Query<Group>(groupsQuery, search + "%").Cast<Entity>();
                 limit -= groups.Count();
                 var result = db.Query<Employee>("SELECT * FROM " + db.GetMapping<Employee>().TableName + " WHERE " + "(FirstName || ' ' || LastName LIKE ? OR Username LIKE ?) AND Deleted is null ORDER By " + "LastName,FirstName LIMIT " + limit, "%" + search + "%", search + "%").Cast<Entity>();
-                var allEntities = groups.Concat(result);
-                return allEntities;
+                return groups.Concat(result);
             }
         }
 
@@ -428,8 +424,7 @@ namespace Client.Core.DataLayer
         {
             lock (this)
             {
-                var employee = db.Query<Employee>("SELECT * FROM " + db.GetMapping<Employee>().TableName + " WHERE Username = ?", username).FirstOrDefault();
-                return employee;
+                return db.Query<Employee>("SELECT * FROM " + db.GetMapping<Employee>().TableName + " WHERE Username = ?", username).FirstOrDefault();
             }
         }
 
@@ -615,8 +610,7 @@ namespace Client.Core.DataLayer
             lock (this)
             {
                 var tableName = db.GetMapping<DataSource>().TableName;
-                var list = db.Query<DataSource>("SELECT * FROM " + tableName + " WHERE (Deleted IS NULL OR Deleted = 0) AND " + query);
-                return list;
+                return db.Query<DataSource>("SELECT * FROM " + tableName + " WHERE (Deleted IS NULL OR Deleted = 0) AND " + query);
             }
         }
 
@@ -975,8 +969,7 @@ namespace Client.Core.DataLayer
             lock (this)
             {
                 var tableName = db.GetMapping<FileManagementFile>().TableName;
-                var list = db.Query<FileManagementFile>("SELECT * FROM " + tableName + " WHERE Operation != 0 AND FileType = 2");
-                return list;
+                return db.Query<FileManagementFile>("SELECT * FROM " + tableName + " WHERE Operation != 0 AND FileType = 2");
             }
         }
 
@@ -985,8 +978,7 @@ namespace Client.Core.DataLayer
             lock (this)
             {
                 var tableName = db.GetMapping<FileManagementFile>().TableName;
-                var list = db.Query<FileManagementFile>("SELECT * FROM " + tableName + " WHERE Operation != 0 AND FileType = 1");
-                return list;
+                return db.Query<FileManagementFile>("SELECT * FROM " + tableName + " WHERE Operation != 0 AND FileType = 1");
             }
         }
 
@@ -999,8 +991,7 @@ namespace Client.Core.DataLayer
             lock (this)
             {
                 var tableName = db.GetMapping<FileManagementFile>().TableName;
-                var list = db.Query<FileManagementFile>("SELECT * FROM " + tableName + " WHERE FileType IN (1,2) AND Operation != 3");
-                return list;
+                return db.Query<FileManagementFile>("SELECT * FROM " + tableName + " WHERE FileType IN (1,2) AND Operation != 3");
             }
         }
 

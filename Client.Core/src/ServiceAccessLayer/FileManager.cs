@@ -347,8 +347,7 @@ namespace Client.Core.ServiceAccessLayer
                 return null;
             }
 
-            var retVal = new FieldBackgroundClipping { Location = location, Width = w, Height = h };
-            return retVal;
+            return new FieldBackgroundClipping { Location = location, Width = w, Height = h };
         }
 
         public async Task<string> getSignatureClipping(FormViewModel form, Field field)

@@ -62,8 +62,7 @@ namespace Client.Core.ServiceAccessLayer
             var isEmailInvalid = EmailNotValidOrUnavailable(createResult.ExtraInformation);
             if (!string.IsNullOrWhiteSpace(isEmailInvalid))
             {
-                var apiResult = new CreateAccountResult(WSResult.FailedOther, isEmailInvalid);
-                return apiResult;
+                return new CreateAccountResult(WSResult.FailedOther, isEmailInvalid);
             }
 
             return new CreateAccountResult(WSResult.FailedOther, JargonManager.SIGNUP_FAILED,

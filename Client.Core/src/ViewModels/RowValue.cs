@@ -21,8 +21,7 @@ namespace Client.Core.ViewModels
             get
             {
                 var col = GetColumnValue(true);
-                var content = col?.Value;
-                return content;
+                return col?.Value;
             }
             set
             {

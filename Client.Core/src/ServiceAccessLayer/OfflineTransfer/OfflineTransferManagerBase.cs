@@ -142,8 +142,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
         {
             get
             {
-                var retval = "DrabeRiaSharing " + Services.Get<DeviceManager>().GetName();
-                return retval;
+                return "DrabeRiaSharing " + Services.Get<DeviceManager>().GetName();
             }
         }
 
@@ -614,8 +613,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
             settings.Formatting = Formatting.None;
             settings.StringEscapeHandling = StringEscapeHandling.Default;
             settings.SerializationBinder = new MessageSerializationBinder();
-            var retval = JsonConvert.DeserializeObject(json, settings);
-            return retval;
+            return JsonConvert.DeserializeObject(json, settings);
         }
 
         /// <summary>
@@ -822,8 +820,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
             await this.WriteString(client.WriteStream, this.GetMessageString(new Messages.PingRequest()));
             string respStr = await this.ReadString(client.ReadStream);
 
-            bool msg = this.GetMessage(respStr) as Messages.PingResponse != null;
-            return msg;
+            return this.GetMessage(respStr) as Messages.PingResponse != null;
         }
 
         /// <summary>
@@ -913,8 +910,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
                     string respStr = await this.ReadString(client.ReadStream);
 
                     var resp = this.GetMessage(respStr) as Messages.WhoAreYouResponse;
-                    Guid retval = resp != null && resp.EmployeeId.HasValue ? resp.EmployeeId.Value: Guid.Empty;
-                    return retval;
+                    return resp != null && resp.EmployeeId.HasValue ? resp.EmployeeId.Value: Guid.Empty;
                 }
             }
             catch (System.IO.IOException)

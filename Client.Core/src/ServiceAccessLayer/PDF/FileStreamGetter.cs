@@ -13,8 +13,7 @@ public class FileStreamGetter : IFileStreamGetter
     public async Task<Stream> GetStreamForFile(Guid fileId)
     {
         var filePath = await GetFilePath(fileId);
-        var result = await GetStream(filePath);
-        return result;
+        return await GetStream(filePath);
     }
 
     public async Task<Stream> GetImageStreamForFile(Guid fileId, DrabeRia.Common.PdfGenerator.Core.Enums.FileExtension fileExtension)
@@ -43,8 +42,7 @@ public class FileStreamGetter : IFileStreamGetter
         var fileManager = Services.Get<FileManager>();
         var filePath = await fileManager.GetFullFilePath(file.Location, GfDirectory.Files);
 
-        var image = await fileManager.GetBitmapStream(filePath, ConvertExtension(fileExtension));
-        return image;
+        return await fileManager.GetBitmapStream(filePath, ConvertExtension(fileExtension));
     }
 
     /// <summary>
@@ -80,7 +78,6 @@ public class FileStreamGetter : IFileStreamGetter
     private async Task<Stream> GetStream(string path)
     {
         var file = await Services.Get<FileManager>().LocalStorage.GetFileAsync(path);
-        var stream = await file.OpenAsync(StandardStorage.FileAccess.Read);
-        return stream;
+        return await file.OpenAsync(StandardStorage.FileAccess.Read);
     }
 }
