@@ -574,8 +574,7 @@ namespace DrabeRia.Common.PdfGenerator.Core
 
         private async Task<Stream> GetPdfPageBackground(IFileStreamGetter fileStreamGetter, PageDto page)
         {
-            var stream = await fileStreamGetter.GetStreamForFile(page.OriginalPdfFileId);
-            return stream;
+            return await fileStreamGetter.GetStreamForFile(page.OriginalPdfFileId);
         }
 
         /// <summary>

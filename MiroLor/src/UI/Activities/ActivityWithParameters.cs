@@ -30,8 +30,7 @@ namespace MiroLor.UI.Activities
             {
                 // 0 means no index was put in the intent; ids handed out start at 1, so 0 never
                 // matches stored parameters.
-                int activityId = this.Intent.GetIntExtra(ActivityWithParameters<T>.INTENT_ACTIVITY_INDEX, 0);
-                return activityId;
+                return this.Intent.GetIntExtra(ActivityWithParameters<T>.INTENT_ACTIVITY_INDEX, 0);
             }
         }
 

@@ -62,8 +62,7 @@ public class SignatureDialogFragment : Android.App.DialogFragment, ViewTreeObser
 
     public static SignatureDialogFragment NewInstance(Bundle arguments)
     {
-        var fragment = new SignatureDialogFragment { Arguments = arguments };
-        return fragment;
+        return new SignatureDialogFragment { Arguments = arguments };
     }
 
     public override Dialog OnCreateDialog(Bundle savedInstanceState)

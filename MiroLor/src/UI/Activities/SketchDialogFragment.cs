@@ -156,8 +156,7 @@ namespace MiroLor.UI.Activities
 
 		public static SketchDialogFragment NewInstance(Bundle arguments)
 		{
-			SketchDialogFragment fragment = new SketchDialogFragment { Arguments = arguments };
-			return fragment;
+			return new SketchDialogFragment { Arguments = arguments };
 		}
 			
 		#region Arguments

@@ -146,8 +146,7 @@ namespace MiroLor.UI.Fragments
             builder.SetView(_dialogView);
             builder.SetCancelable(true);
             //create the alert dialog
-            var dialog = builder.Create();
-            return dialog;
+            return builder.Create();
         }
 
         public void OnGlobalLayout()
