@@ -56,15 +56,13 @@ namespace Mobile.Core
 			// Resolved on each call from the shared locator rather than injected, so
 			// AppStartup.Initialize must have run first.
 			var uris = Client.Core.Helpers.Services.Get<Uris>();
-			var baseAddress = uris.GetAPIMUrl(serviceName);
-			return baseAddress;
+			return uris.GetAPIMUrl(serviceName);
 		}
 
 		public Uri? GetSyncServiceUrl()
 		{
 			var uris = Client.Core.Helpers.Services.Get<Uris>();
-			var baseAddress = uris.ApiUrl;
-			return baseAddress;
+			return uris.ApiUrl;
 		}
 	}
 

@@ -55,8 +55,7 @@ public class AuthAdapter : IAuthAdapter
     public async Task<string> GetCurrentAccessToken()
     {
         var credentials = await _credentialStore.GetCredentials();
-        var result = credentials?.AuthToken?.AccessToken;
-        return result;
+        return credentials?.AuthToken?.AccessToken;
     }
 
     public Task<string> GetOrRefreshAccessToken()
@@ -67,8 +66,7 @@ public class AuthAdapter : IAuthAdapter
             // Gets credentials that are valid, possibly by refreshing them; the false argument is
             // passed as is.
             var credentials = await _credentialStore.RequestValidAuthCredentials(false);
-            var result = credentials?.AuthToken?.AccessToken;
-            return result;
+            return credentials?.AuthToken?.AccessToken;
         });
     }
 

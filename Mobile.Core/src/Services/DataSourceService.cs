@@ -71,33 +71,28 @@ public class DataSourceService : IDataSourceService
 
     public DataSourceDbo? GetMainDbDataSource(Guid id)
     {
-        var result = _newDataSourceRepository.GetMainDbDataSource(id);
-        return result;
+        return _newDataSourceRepository.GetMainDbDataSource(id);
     }
 
     public string? GetName(Guid id)
     {
-        var name = _newDataSourceRepository.GetMainDbDataSource(id)?.Name;
-        return name;
+        return _newDataSourceRepository.GetMainDbDataSource(id)?.Name;
     }
 
     public DataSourceRowDbo? GetRow(string dataSourceName, Guid rowId)
     {
-        var row = _newDataSourceRepository.GetRow(dataSourceName, rowId);
-        return row;
+        return _newDataSourceRepository.GetRow(dataSourceName, rowId);
     }
 
     public DataSourceRowDbo? GetRowByKeyValue(string dataSourceName, string keyValue)
     {
-        var row = _newDataSourceRepository.GetRowByKeyValue(dataSourceName, keyValue);
-        return row;
+        return _newDataSourceRepository.GetRowByKeyValue(dataSourceName, keyValue);
     }
 
     public IEnumerable<string> GetRowKeys(string dataSourceName, string? indexName = null, string? searchText = null, string? filterSql = null,
         int limit = 500)
     {
-        var results = _newDataSourceRepository.GetRowKeys(dataSourceName, indexName, searchText, filterSql, limit);
-        return results;
+        return _newDataSourceRepository.GetRowKeys(dataSourceName, indexName, searchText, filterSql, limit);
     }
 
     public void SaveMinimalForFullSync(IEnumerable<DataSourceDbo> dataSources)
@@ -171,21 +166,18 @@ public class DataSourceService : IDataSourceService
             return _dataSourceRepository.GetDataSourcesToDownload();
         }
 
-        var result = _newDataSourceRepository.GetDataSourcesToDownload();
-        return result;
+        return _newDataSourceRepository.GetDataSourcesToDownload();
     }
 
     public async Task<IEnumerable<DataSourceRowsSyncDate>> GetDataSourcesToDownloadRowsFor()
     {
         if (UseNewDataSourceSync())
         {
-            var result = await _newDataSourceRepository.GetDataSourcesToDownloadRowsFor();
-            return result;
+            return await _newDataSourceRepository.GetDataSourcesToDownloadRowsFor();
         }
         else
         {
-            var result = _dataSourceRepository.GetDataSourcesToDownloadRowsFor();
-            return result;
+            return _dataSourceRepository.GetDataSourcesToDownloadRowsFor();
         }
     }
 

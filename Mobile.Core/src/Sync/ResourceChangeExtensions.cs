@@ -29,8 +29,7 @@ namespace Mobile.Core.Sync
             }
             // Each change is flattened into one dictionary. When two changes carry the same
             // setting key, the later value wins.
-            var values = dictionaries.SelectMany(x => x).GroupBy(x => x.Key).ToDictionary(g => g.Key, g => g.Last().Value);
-            return values;
+            return dictionaries.SelectMany(x => x).GroupBy(x => x.Key).ToDictionary(g => g.Key, g => g.Last().Value);
         }
 
         public static IDictionary<string,object> ToAccountFeatures(this ResourceChangeDto change, ILogger logger)
