@@ -1000,8 +1000,7 @@ namespace Client.Core.DataLayer
             lock (this)
             {
                 var tableName = db.GetMapping<FileManagementFile>().TableName;
-                var List = db.Query<FileManagementFile>($"SELECT * FROM {tableName} WHERE Id=?", id);
-                return List.SingleOrDefault();
+                return db.Query<FileManagementFile>($"SELECT * FROM {tableName} WHERE Id=?", id).SingleOrDefault();
             }
         }        public List<File> GetEmbeddedImageFilesWaitingForUpload(string formid)
         {

@@ -20,8 +20,7 @@ namespace Client.Core.ViewModels
         {
             get
             {
-                var col = GetColumnValue(true);
-                return col?.Value;
+                return GetColumnValue(true)?.Value;
             }
             set
             {

@@ -443,8 +443,7 @@ namespace DrabeRia.Common.PdfGenerator.Core.Utilities
         {
             get
             {
-                var columnValue = GetColumnValue(true);
-                return columnValue?.Value;
+                return GetColumnValue(true)?.Value;
             }
 
             set
@@ -461,8 +460,7 @@ namespace DrabeRia.Common.PdfGenerator.Core.Utilities
         {
             get
             {
-                var columnValue = GetColumnValue(true);
-                return columnValue?.Latitude;
+                return GetColumnValue(true)?.Latitude;
             }
 
             set
@@ -476,8 +474,7 @@ namespace DrabeRia.Common.PdfGenerator.Core.Utilities
         {
             get
             {
-                var columnValue = GetColumnValue(true);
-                return columnValue?.Longitude;
+                return GetColumnValue(true)?.Longitude;
             }
 
             set
@@ -490,8 +487,7 @@ namespace DrabeRia.Common.PdfGenerator.Core.Utilities
         {
             get
             {
-                var columnValue = GetColumnValue(true);
-                return columnValue?.TimeValue;
+                return GetColumnValue(true)?.TimeValue;
             }
 
             set
@@ -504,8 +500,7 @@ namespace DrabeRia.Common.PdfGenerator.Core.Utilities
         {
             get
             {
-                var columnValue = GetColumnValue(true);
-                return columnValue?.DateTimeValue;
+                return GetColumnValue(true)?.DateTimeValue;
             }
 
             set

@@ -53,8 +53,7 @@ namespace Mobile.Core.Adapters
 
         public static FormDto ToFormDto( Client.Core.DataAccessLayer.Form form )
         {
-            var def = form.ToDef();
-            return def.ConvertToFormDto();
+            return form.ToDef().ConvertToFormDto();
         }
 
         public static string ToValue( FormDto dto )
@@ -95,8 +94,7 @@ namespace Mobile.Core.Adapters
             }
             else
             {
-                var templateDef = version.Value.FromJson<TemplateDef>();
-                return templateDef.ConvertToTemplateDto();
+                return version.Value.FromJson<TemplateDef>().ConvertToTemplateDto();
             }
         }
 

@@ -38,7 +38,6 @@ public class LocalStorageClient : ILocalStorageClient
     /// </summary>
     public T GetJsonValue<T>(string key) where T : class
     {
-        var json = GetValue(key);
-        return json?.FromJson<T>();
+        return GetValue(key)?.FromJson<T>();
     }
 }

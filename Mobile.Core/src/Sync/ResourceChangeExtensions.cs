@@ -264,8 +264,7 @@ namespace Mobile.Core.Sync
             }
             try
             {
-                var json = change.Data.ToJsonNoFormatting();
-                return json.FromJson<Dictionary<string, object>>();
+                return change.Data.ToJsonNoFormatting().FromJson<Dictionary<string, object>>();
             }
             catch (JsonException ex)
             {
