@@ -85,11 +85,11 @@ namespace DrabeRia.Calculator
             }
             hasRun.Add(formula.Id);
 
-            var temp = formula.IsDependedOnBy;
+            var dependents = formula.IsDependedOnBy;
 
-            if (temp != null)
+            if (dependents != null)
             {
-                foreach (var i in temp)
+                foreach (var i in dependents)
                 {
                     if (!hasRun.Contains(i.Id))
                     {

@@ -31,9 +31,9 @@ namespace DrabeRia.Calculator
 
             // Bounds are read from the range's own token text, expected as [r][c]:[r][c] with an
             // optional "[...]!" sheet prefix.
-            var s2 = functionArguments.GetNodeForArgument(1).Token.Value;
+            var rangeText = functionArguments.GetNodeForArgument(1).Token.Value;
             string rangePattern = @"(\[.*\]!)?\[(\d+)\]\[(\d+)\]:\[(\d+)\]\[(\d+)\]";
-            var rangeMatch = Regex.Match(s2, rangePattern, RegexOptions.IgnoreCase);
+            var rangeMatch = Regex.Match(rangeText, rangePattern, RegexOptions.IgnoreCase);
             if (!rangeMatch.Success)
             {
                 return new CalculationErrorValue(context.CurrentField?.DefaultValueOnError ?? "");
@@ -87,9 +87,9 @@ namespace DrabeRia.Calculator
             if (range == null) { return null; }
             if (args[1]?.Value == null) { return null; }
 
-            var s2 = functionArguments.GetNodeForArgument(0).Token.Value;
+            var rangeText = functionArguments.GetNodeForArgument(0).Token.Value;
             string rangePattern = @"(\[.*\]!)?\[(\d+)\]\[(\d+)\]:\[(\d+)\]\[(\d+)\]";
-            var rangeMatch = Regex.Match(s2, rangePattern, RegexOptions.IgnoreCase);
+            var rangeMatch = Regex.Match(rangeText, rangePattern, RegexOptions.IgnoreCase);
             if (!rangeMatch.Success)
             {
                 return new CalculationErrorValue(context.CurrentField?.DefaultValueOnError ?? "");

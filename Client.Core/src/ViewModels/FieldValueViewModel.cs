@@ -826,18 +826,18 @@ namespace Client.Core.ViewModels
             {
                 if (Field.Type == FieldType.CheckBox)
                 {
-                    bool boo = false;
+                    bool isChecked = false;
                     // Boolean.TryParse accepts "true" and "false" in any case. Null or unparseable
                     // text counts as unchecked.
-                    return Boolean.TryParse(this.Value, out boo) && boo ? true : false;
+                    return Boolean.TryParse(this.Value, out isChecked) && isChecked ? true : false;
                 }
                 else if (Field.Type == FieldType.CheckBoxGroup)
                 {
                     var itemDef = Field.Items.FirstOrDefault(x => x.Id == itemId);
                     // A group value is a ';'-separated list of item values, matched exactly. For
                     // example, "a;c" checks items "a" and "c", and "a" does not match "ab".
-                    List<string> boo = this.Value?.Split(';').ToList() ?? new List<string>();
-                    return itemDef != null && boo.Contains(itemDef.Value) ? true : false;
+                    List<string> checkedValues = this.Value?.Split(';').ToList() ?? new List<string>();
+                    return itemDef != null && checkedValues.Contains(itemDef.Value) ? true : false;
                 }
             }
 
@@ -887,11 +887,11 @@ namespace Client.Core.ViewModels
                     {
                         // For example, with Value "a;c", toggling "b" gives "a;c;b" and toggling
                         // "a" gives "c". Remove drops only the first occurrence.
-                        List<string> boo = String.IsNullOrWhiteSpace(this.Value) ? new List<string>() : this.Value.Split(';').ToList(); //check for nil
-                        if (boo.Contains(itemDef.Value)) { boo.Remove(itemDef.Value); }
-                        else { boo.Add(itemDef.Value); }
+                        List<string> checkedValues = String.IsNullOrWhiteSpace(this.Value) ? new List<string>() : this.Value.Split(';').ToList(); //check for nil
+                        if (checkedValues.Contains(itemDef.Value)) { checkedValues.Remove(itemDef.Value); }
+                        else { checkedValues.Add(itemDef.Value); }
 
-                        await this.SendToCalc(new CalculationFieldValue(string.Join(";", boo.ToArray())));
+                        await this.SendToCalc(new CalculationFieldValue(string.Join(";", checkedValues.ToArray())));
                     }
                     else
                     {
@@ -911,17 +911,17 @@ namespace Client.Core.ViewModels
                 { //SEND INDIV CHECK VALUE
                     if (Field.MultiSelect.GetValueOrDefault())
                     {
-                        List<string> boo = String.IsNullOrWhiteSpace(this.Value) ? new List<string>() : this.Value.Split(';').ToList(); //check for nil
+                        List<string> checkedValues = String.IsNullOrWhiteSpace(this.Value) ? new List<string>() : this.Value.Split(';').ToList(); //check for nil
                         if (check.Value == true)
                         { //IF CHECKED, ADD TO COLLECTION
                             // Checking an item that is already present adds no duplicate.
-                            if (!boo.Contains(itemDef.Value)) { boo.Add(itemDef.Value); }
+                            if (!checkedValues.Contains(itemDef.Value)) { checkedValues.Add(itemDef.Value); }
                         }
                         else
                         { //IF NOT CHECKED, REMOVE FROM COLLECTION
-                            if (boo.Contains(itemDef.Value)) { boo.Remove(itemDef.Value); }
+                            if (checkedValues.Contains(itemDef.Value)) { checkedValues.Remove(itemDef.Value); }
                         }
-                        await SendToCalc(new CalculationFieldValue(Field.MultiSelect.GetValueOrDefault() ? string.Join(";", boo.ToArray()) : itemDef.Value));
+                        await SendToCalc(new CalculationFieldValue(Field.MultiSelect.GetValueOrDefault() ? string.Join(";", checkedValues.ToArray()) : itemDef.Value));
                     }
                     else
                     {

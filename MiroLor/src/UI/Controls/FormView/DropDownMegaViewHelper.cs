@@ -46,7 +46,7 @@ namespace MiroLor.UI.Controls.FormView
             public async void DoItemClick (object sender, AdapterView.ItemClickEventArgs args)
             {
                 var lv = (ListView)sender;
-                var ddd = ((Activity)lv.Context).FragmentManager.FindFragmentByTag("Dropdown tag") as DialogAlertFragment;
+                var dropDownDialog = ((Activity)lv.Context).FragmentManager.FindFragmentByTag("Dropdown tag") as DialogAlertFragment;
                 var selectedValue = lv.Adapter.GetItem(args.Position).ToString();
 
                 // The list shows display names; the matching item's Value is what gets stored. If
@@ -64,7 +64,7 @@ namespace MiroLor.UI.Controls.FormView
 
                 // The dialog is found by the same tag that Click uses when it shows it, and it is
                 // dismissed only after the value has been sent.
-                ddd.Dialog.Dismiss();
+                dropDownDialog.Dialog.Dismiss();
             }
         }
 
