@@ -15,7 +15,7 @@ public class MainActivity : MauiAppCompatActivity
 	/// <summary>
 	/// MinValue makes sure the first interaction is always registered.
 	/// </summary>
-	private DateTime lastActivityRegistreationTime = DateTime.MinValue;
+	private DateTime lastActivityRegistrationTime = DateTime.MinValue;
 
     public MainActivity ()
     {
@@ -30,9 +30,9 @@ public class MainActivity : MauiAppCompatActivity
 
         // Activity is reported at most once per second so that a stream of touches does not flood
         // the inactivity manager.
-        if ((DateTime.Now - lastActivityRegistreationTime).TotalSeconds >= 1)
+        if ((DateTime.Now - lastActivityRegistrationTime).TotalSeconds >= 1)
         {
-            lastActivityRegistreationTime = DateTime.Now;
+            lastActivityRegistrationTime = DateTime.Now;
 
             if (Services.TryGet(out InactivityManager inactivityManager))
             {

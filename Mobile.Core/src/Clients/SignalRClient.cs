@@ -47,12 +47,12 @@ public class SignalRClient : ISignalRClient
         _eventBroker = eventBroker;
     }
 
-    private HubConnection _hubConnction;
+    private HubConnection _hubConnection;
 
     /// <summary>
     /// Reports Disconnected before any hub exists, so callers need not check for null.
     /// </summary>
-    public HubConnectionState State => _hubConnction?.State ?? HubConnectionState.Disconnected;
+    public HubConnectionState State => _hubConnection?.State ?? HubConnectionState.Disconnected;
 
     public async Task Start()
     {
@@ -68,7 +68,7 @@ public class SignalRClient : ISignalRClient
         try
         {
             // Stop before Start does nothing; stop errors are logged and not rethrown.
-            if (_hubConnction != null) await _hubConnction.StopAsync();
+            if (_hubConnection != null) await _hubConnection.StopAsync();
         }
         catch (Exception ex)
         {
@@ -80,7 +80,7 @@ public class SignalRClient : ISignalRClient
     {
         // Throws if called before Start has built the hub, since the connection field is still
         // null.
-        await _hubConnction.InvokeAsync(_acknowledgementMethod, acknowledgements, cancellationToken);
+        await _hubConnection.InvokeAsync(_acknowledgementMethod, acknowledgements, cancellationToken);
     }
     
     private void IncrementalSync(IEnumerable<ResourceChangeDto> changes)
@@ -117,7 +117,7 @@ public class SignalRClient : ISignalRClient
     {
         var ok = false;
 
-        if (_hubConnction.State == HubConnectionState.Connected)
+        if (_hubConnection.State == HubConnectionState.Connected)
         {
             ok = true;
         }
@@ -125,7 +125,7 @@ public class SignalRClient : ISignalRClient
         {
             try
             {
-                await _hubConnction.StartAsync();
+                await _hubConnection.StartAsync();
                 ok = true;
             }
             catch (HttpRequestException)
@@ -148,7 +148,7 @@ public class SignalRClient : ISignalRClient
     {
         var ok = true;
 
-        if (_hubConnction == null)
+        if (_hubConnection == null)
         {
             try
             {
@@ -157,7 +157,7 @@ public class SignalRClient : ISignalRClient
 
                 var sessionInfo = await _sessionManager.GetSessionInfo();
 
-                _hubConnction = new HubConnectionBuilder()
+                _hubConnection = new HubConnectionBuilder()
                     .WithUrl(uriBuilder.Uri, options =>
                     {
                         // Passed as a delegate so each connect or reconnect fetches the current
@@ -173,17 +173,17 @@ public class SignalRClient : ISignalRClient
 
                 // Handler names and payload types must match what the server sends; a mismatch
                 // means the push is dropped on the client.
-                _hubConnction.On<IEnumerable<ResourceChangeDto>>(_incrementalSyncMethod,
+                _hubConnection.On<IEnumerable<ResourceChangeDto>>(_incrementalSyncMethod,
                     (changes) => { IncrementalSync(changes); });
 
-                _hubConnction.On<MaxDevicesDto>(_registeredDevicesMethod,
+                _hubConnection.On<MaxDevicesDto>(_registeredDevicesMethod,
                     (maxDvices) => { RegisteredDevices(maxDvices); });
 
                 // The string payload is ignored; only the arrival of the message matters.
-                _hubConnction.On<string>(_revokeMethod,
+                _hubConnection.On<string>(_revokeMethod,
                     (message) => { RevokeDevice(); });
 
-                _hubConnction.On<string>(_forceFullSyncMethod,
+                _hubConnection.On<string>(_forceFullSyncMethod,
                     (message) => { ForceFullSync(); });
             }
             catch (Exception ex)

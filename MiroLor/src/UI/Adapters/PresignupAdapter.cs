@@ -16,7 +16,7 @@ namespace MiroLor.UI.Adapters
     public class PresignupAdapter : PagerAdapter
     {
         private Context context;
-        private LayoutInflater layoutInflator;
+        private LayoutInflater layoutInflater;
 
         public class PresignupStep
         {
@@ -38,7 +38,7 @@ namespace MiroLor.UI.Adapters
             this.steps = steps;
             this.context = context;
 
-            layoutInflator = LayoutInflater.From(context);
+            layoutInflater = LayoutInflater.From(context);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace MiroLor.UI.Adapters
 
         public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
         {
-            var view = layoutInflator.Inflate(Resource.Layout.part_PresignupCarouselView, container, false);
+            var view = layoutInflater.Inflate(Resource.Layout.part_PresignupCarouselView, container, false);
 
             var text = view.FindViewById<TextView>(Resource.Id.carouselText);
             text.Text = steps[position].Heading;

@@ -22,7 +22,7 @@ namespace MiroLor.UI.Adapters
     {
         private Context context;
         private WebView webView;
-        private LayoutInflater layoutInflator;
+        private LayoutInflater layoutInflater;
 
         private const int carouselPageCount = 2;
         /// <summary>
@@ -35,7 +35,7 @@ namespace MiroLor.UI.Adapters
         {
             this.context = context;
 
-            layoutInflator = LayoutInflater.From(context);
+            layoutInflater = LayoutInflater.From(context);
 
             // This blocks the constructor until configuration is available, so the adapter should
             // be built off the UI thread or after configuration has loaded.
@@ -61,7 +61,7 @@ namespace MiroLor.UI.Adapters
         }
         private View GetUpgradeVideoView(ViewGroup container)
         {
-            var view = layoutInflator.Inflate(Resource.Layout.part_UpgradeVideoCarouselView, container, false);
+            var view = layoutInflater.Inflate(Resource.Layout.part_UpgradeVideoCarouselView, container, false);
             view.FindViewById<TextView>(Resource.Id.upgradeVideoHeader).Text = JargonManager.UPGRADE_VIDEO_HEADER_ANDROID;
 
             // Only the most recently created video page's WebView is kept.
@@ -98,7 +98,7 @@ namespace MiroLor.UI.Adapters
 
         private View GetUpgradeInfoView(ViewGroup container) 
         {
-            var view = layoutInflator.Inflate(Resource.Layout.part_UpgradeInfoCarouselView, container, false);
+            var view = layoutInflater.Inflate(Resource.Layout.part_UpgradeInfoCarouselView, container, false);
 
             view.FindViewById<TextView>(Resource.Id.upgradeInfoHeader).Text = JargonManager.UPGRADE_HEADER;
 
