@@ -399,14 +399,14 @@ namespace Client.Core.ServiceAccessLayer.WebServices
             {
                 return WSResult.Success;
             }
-            switch ((int)response.StatusCode)
+            switch (response.StatusCode)
             {
-                case 401: return WSResult.Unauthorized;
-                case 403: return WSResult.Forbidden;
-                case 404: return WSResult.NotFound;
-                case 408: return WSResult.Timeout;
-                case 409: return WSResult.DeviceInUse;
-                case 451: return WSResult.UnavailableForLegalReasons;
+                case HttpStatusCode.Unauthorized: return WSResult.Unauthorized;
+                case HttpStatusCode.Forbidden: return WSResult.Forbidden;
+                case HttpStatusCode.NotFound: return WSResult.NotFound;
+                case HttpStatusCode.RequestTimeout: return WSResult.Timeout;
+                case HttpStatusCode.Conflict: return WSResult.DeviceInUse;
+                case HttpStatusCode.UnavailableForLegalReasons: return WSResult.UnavailableForLegalReasons;
                 default: return WSResult.FailedOther;
             }
         }
