@@ -102,8 +102,8 @@ namespace Client.Core.BusinessLayer
             userIds.Add(form.CreatedBy.Value);
             // Transfer type 0 is a transfer to a user and type 1 a transfer to a group. Their
             // destination IDs are fetched in one batch each.
-            userIds.UnionWith(form.TransferHistory.Where(x => x.Type == 0 && x.DestId.HasValue).Select(x => x.DestId.Value).Distinct());
-            groupIds.UnionWith(form.TransferHistory.Where(x => x.Type == 1 && x.DestId.HasValue).Select(x => x.DestId.Value).Distinct());
+            userIds.UnionWith(form.TransferHistory.Where(x => x.Type == (int)FormTransferHelper.TransferType.Employee && x.DestId.HasValue).Select(x => x.DestId.Value).Distinct());
+            groupIds.UnionWith(form.TransferHistory.Where(x => x.Type == (int)FormTransferHelper.TransferType.Group && x.DestId.HasValue).Select(x => x.DestId.Value).Distinct());
             // The completing user is looked up only for completed forms. CreatedBy and EmployeeId
             // must be non-null or .Value throws.
             if (!string.IsNullOrWhiteSpace(form.CompletedDate))
@@ -124,7 +124,7 @@ namespace Client.Core.BusinessLayer
             foreach (var item in form.TransferHistory)
             {
                 string text;
-                if (item.Type == 0)
+                if (item.Type == (int)FormTransferHelper.TransferType.Employee)
                 {
                     text = GetUserName(users.SingleOrDefault(x => x.Id == item.DestId?.ToString()), currentUserId);
                 }

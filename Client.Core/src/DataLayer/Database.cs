@@ -937,7 +937,7 @@ namespace Client.Core.DataLayer
                     db.InsertOrReplace(serializeAttachment, typeof(FileManagementFile));
                     return DatabaseOperation.Add;
                 }
-                else if (localAttachment != null && localAttachment.Operation == 0)
+                else if (localAttachment != null && localAttachment.Operation == (int)DatabaseOperation.None)
                 {
                     localAttachment.SerializedModel = serializeAttachment.SerializedModel;
                     db.InsertOrReplace(localAttachment, typeof(FileManagementFile));
