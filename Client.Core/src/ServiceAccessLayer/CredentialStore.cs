@@ -304,8 +304,8 @@ namespace Client.Core.ServiceAccessLayer
         {
             try
             {
-                string temp = GetLocalStorageValue("NukeOnNextAppLaunch");
-                if (!string.IsNullOrEmpty(temp) && temp == TrueKey)
+                string nukeOnNextAppLaunch = GetLocalStorageValue("NukeOnNextAppLaunch");
+                if (!string.IsNullOrEmpty(nukeOnNextAppLaunch) && nukeOnNextAppLaunch == TrueKey)
                 {
                     await Services.Get<FileManager>().DeleteFileDirectories();
                     SetLocalStorageValue("NukeOnNextAppLaunch", FalseKey);
