@@ -33,8 +33,7 @@ namespace Client.Core.FormActions
                 // real URL. An empty URL throws at Substring and is logged.
                 if (url.Substring(0, 1) == "=")
                 {
-                    var res = await Executor.Exec(action.Url, form.Calculator.CreateContext(new MobileFunctionDialect(form.Template), null, null, 0, 0));
-                    url = res;
+                    url = await Executor.Exec(action.Url, form.Calculator.CreateContext(new MobileFunctionDialect(form.Template), null, null, 0, 0));
 
                     if (!Services.Get<CustomActionManager>().ValidateUrl(url, true))
                     {

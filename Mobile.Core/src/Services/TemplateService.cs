@@ -201,8 +201,7 @@ namespace Mobile.Core.Services
                     cancellationToken.ThrowIfStopping();
 
                     // Return all versions of the templateIds that failed to update
-                    var response = await _apimClient.Post<IEnumerable<TemplateDto>>("TemplateService", "templates/getbatch", new TemplateBatchRequestDto { Templates = ids}, cancellationToken);
-                    var templateDtos = response;
+                    var templateDtos = await _apimClient.Post<IEnumerable<TemplateDto>>("TemplateService", "templates/getbatch", new TemplateBatchRequestDto { Templates = ids}, cancellationToken);
 
                     templateDtos.SetDatesAsUtc();
 

@@ -50,9 +50,7 @@ namespace MiroLor.UI.Adapters
 			// the keys are sorted again.
 			foreach (var kv in GroupTargets(targets).OrderBy(de => de.Key))
 			{
-				var header = kv.Key;
-				var list = kv.Value;
-				AddSection(header, new TransferAdapter_Obsolete(Context, list));
+				AddSection(kv.Key, new TransferAdapter_Obsolete(Context, kv.Value));
 			}
 		}
 	}
