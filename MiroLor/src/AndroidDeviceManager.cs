@@ -101,7 +101,7 @@ namespace MiroLor
     public override DeviceType GetDeviceType()
     {
       // Masks out the size bits; large and extra-large screens count as tablets.
-      var deviceType = (GFApp.Current as Context).ApplicationContext.Resources.Configuration.ScreenLayout & ScreenLayout.SizeMask;
+      var deviceType = GFApp.Current.ApplicationContext.Resources.Configuration.ScreenLayout & ScreenLayout.SizeMask;
       if (deviceType >= ScreenLayout.SizeLarge)
       {
         return DeviceType.Tablet;
@@ -126,7 +126,7 @@ namespace MiroLor
       try
       {
         // From API 26 onward the Android ID is used in place of the hardware serial.
-        if ((int)Build.VERSION.SdkInt >= 26)
+        if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
         {
           return Android.Provider.Settings.Secure.GetString(GFApp.CurrentActivity.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
         }

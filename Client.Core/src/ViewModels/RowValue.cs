@@ -20,9 +20,7 @@ namespace Client.Core.ViewModels
         {
             get
             {
-                var col = GetColumnValue(true);
-                var content = col?.Value;
-                return content;
+                return GetColumnValue(true)?.Value;
             }
             set
             {

@@ -142,8 +142,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
         {
             get
             {
-                var retval = "DrabeRiaSharing " + Services.Get<DeviceManager>().GetName();
-                return retval;
+                return "DrabeRiaSharing " + Services.Get<DeviceManager>().GetName();
             }
         }
 
@@ -556,7 +555,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
             form.LoadValues();
             form = transferHelper.TransferForm(form, Guid.Parse(newOwnerId), BusinessLayer.Helpers.FormTransferHelper.TransferType.Employee);
 
-            return new DataAccessLayer.Form((FormDef)form, false)
+            return new DataAccessLayer.Form(form, false)
             {
                 // ChangeOwner makes a new Id but the constructor from FormViewModel doesn't take can't get the transferred one so hard coding this in
                 RevisionId = System.Guid.NewGuid().ToString(),
@@ -614,8 +613,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
             settings.Formatting = Formatting.None;
             settings.StringEscapeHandling = StringEscapeHandling.Default;
             settings.SerializationBinder = new MessageSerializationBinder();
-            var retval = JsonConvert.DeserializeObject(json, settings);
-            return retval;
+            return JsonConvert.DeserializeObject(json, settings);
         }
 
         /// <summary>
@@ -822,8 +820,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
             await this.WriteString(client.WriteStream, this.GetMessageString(new Messages.PingRequest()));
             string respStr = await this.ReadString(client.ReadStream);
 
-            bool msg = this.GetMessage(respStr) as Messages.PingResponse != null;
-            return msg;
+            return this.GetMessage(respStr) as Messages.PingResponse != null;
         }
 
         /// <summary>
@@ -858,7 +855,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
                             return false;
                         }
 
-                        Stream writeStream = (Stream)client.WriteStream;
+                        Stream writeStream = client.WriteStream;
 
                         var sendFileTransmitMsg = new Messages.SendFileTransmitRequest();
                         sendFileTransmitMsg.FileJSON = JsonConvert.SerializeObject(file);
@@ -913,8 +910,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
                     string respStr = await this.ReadString(client.ReadStream);
 
                     var resp = this.GetMessage(respStr) as Messages.WhoAreYouResponse;
-                    Guid retval = resp != null && resp.EmployeeId.HasValue ? resp.EmployeeId.Value: Guid.Empty;
-                    return retval;
+                    return resp != null && resp.EmployeeId.HasValue ? resp.EmployeeId.Value: Guid.Empty;
                 }
             }
             catch (System.IO.IOException)
@@ -1180,7 +1176,7 @@ namespace Client.Core.ServiceAccessLayer.OfflineTransfer
         /// </summary>
         private async Task HandleWhoAreYou(object msg, ITcpSocketClient client)
         {
-            Stream writeStream = (Stream)client.WriteStream;
+            Stream writeStream = client.WriteStream;
             
             await this.WriteString(writeStream, this.GetMessageString(new Messages.WhoAreYouResponse { EmployeeId = this.CurrentUserId ?? Services.Get<CredentialStore>().CurrentUser.Id }));
         }
