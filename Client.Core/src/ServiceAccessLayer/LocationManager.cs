@@ -115,7 +115,7 @@ namespace Client.Core.ServiceAccessLayer
 			return ret;
 		}
 
-		// See [CST-1333] -> When we have an error, we provide a different format for the JSON string (including GPS message instead of the System error messages)
+		// When we have an error, we provide a different format for the JSON string (including GPS message instead of the System error messages)
 		public static string GetGPSFieldValue(Location loc, bool wasImageRequired = false, string attachmentId = null, string fileId = null)
 		{
 			// A null location produces an object with only a Value message, a different shape from
@@ -127,7 +127,7 @@ namespace Client.Core.ServiceAccessLayer
 					if (attachmentId != null)
 					{
 
-						// See [CST-1436] -> Useless info here but needed if the user deletes the image
+						// Useless info here but needed if the user deletes the image
 						// We keep the attachment in case the user deletes the image and needs to go back to its previous state
 						return JsonConvert.SerializeObject(new
 						{

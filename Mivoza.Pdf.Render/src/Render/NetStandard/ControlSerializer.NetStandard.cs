@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
       AddinService _SubtypeImplementation = _FontType;
 
-      // on a embeded true type font, cmap index 0 need to be used as is (#50617)
+      // on a embeded true type font, cmap index 0 need to be used as is
       switch (fontDictionary.GetKeyValueAsString(PdfNames.Subtype, ""))
       {
         // The PDF Subtype decides whether glyphs are found by name or through the cmap, regardless
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         int _FirstChar = (int)fontDictionary.GetKeyValueAsNumber(PdfNames.FirstChar, 0);
         int _LastChar = (int)fontDictionary.GetKeyValueAsNumber(PdfNames.LastChar, 0);
 
-        // (#47153) file is so corrupted that it prevents even to produce error messages ...
+        // file is so corrupted that it prevents even to produce error messages ...
         if (_FirstChar < 0 || _LastChar > 255 || _FirstChar > _LastChar)
           _LastChar = _FirstChar = 0;
 
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       // get font type
       string _Subtype = cidFont.GetKeyValueAsString(PdfNames.Subtype, "");
 
-      // #46583 base font name will be overwritten to get descendant base font name
+      // base font name will be overwritten to get descendant base font name
       LoadFontDescriptor(_Font, _FontDescriptor, "", cidFont.GetKeyValueAsString(PdfNames.BaseFont, ""), _Subtype, true, fontSubstitution);
 
       DockingPaneScope _PdfFont = _Font.ExtractDirectory.DetachBitmap;

@@ -61,7 +61,7 @@ namespace MiroLor.UI.Controls.FieldView
         {
             string selectedValue = dropDownAdapter.GetItem(e.Position).ToString();
 
-            // For Form name change, use the Item.Value - DC-328
+            // For Form name change, use the Item.Value
             var itemDef = field.Items.FirstOrDefault(x => x.DisplayName == selectedValue);
 
             if (itemDef != null)
