@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
       this.stream = stream;
 
       processOptions =
-          new ProcessOptions(stream, ZlibCodecMode.lastVariable, ComponentConverter.sessionCollection);
+          new ProcessOptions(stream, ZlibCodecMode.Compress, ComponentConverter.sessionCollection);
     }
 
     /// <summary>

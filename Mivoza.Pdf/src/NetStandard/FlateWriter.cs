@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal FlateWriter(Stream output, PathProvider mode, BuilderSettings level)
         {
-            flate = new ProcessOptions(output, mode == PathProvider.fontEnabled ? ZlibCodecMode.valuesPosition : ZlibCodecMode.lastVariable, (ComponentConverter)level);
+            flate = new ProcessOptions(output, mode == PathProvider.fontEnabled ? ZlibCodecMode.Decompress : ZlibCodecMode.Compress, (ComponentConverter)level);
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (_codec == null)
                 {
                     _codec = new BitmapInfo();
-                    if (_mode == ZlibCodecMode.valuesPosition)
+                    if (_mode == ZlibCodecMode.Decompress)
                         _codec.SearchOutline(true);
                     else
                     {

@@ -1,15 +1,15 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Two members, 0 and 1; lastVariable is the default value.
+	/// Two members, 0 and 1; Compress is the default value.
 	/// </summary>
 	internal enum ZlibCodecMode
 	{
-		lastVariable,
-		valuesPosition,
+		Compress,
+		Decompress,
 		/// <summary>
 		/// ProcessOptions reads the decompress mode under this name as well.
 		/// </summary>
-		recourseSort = valuesPosition
+		recourseSort = Decompress
 	}
 }

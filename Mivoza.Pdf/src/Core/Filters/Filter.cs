@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             byte[] buffer = new byte[bufferSize];
 
-            var flate = new ProcessOptions(output, ZlibCodecMode.valuesPosition, Mivoza.Pdf.NetStandard.ComponentConverter.sessionCollection);
+            var flate = new ProcessOptions(output, ZlibCodecMode.Decompress, Mivoza.Pdf.NetStandard.ComponentConverter.sessionCollection);
 
             int count = input.Read(buffer, 0, bufferSize);
 
@@ -571,14 +571,14 @@ namespace Mivoza.Pdf.Core.Filters
         {
             PdfBlockStream output = new PdfBlockStream();
 
-            RunFlate(input, output, ZlibCodecMode.valuesPosition);
+            RunFlate(input, output, ZlibCodecMode.Decompress);
 
             return output;
         }
 
         internal static void SplitControl(Stream input, PdfStream output)
         {
-            long length = RunFlate(input, output, ZlibCodecMode.valuesPosition);
+            long length = RunFlate(input, output, ZlibCodecMode.Decompress);
         }
 
         internal static PdfBlockStream QuoteResource(Stream input)
@@ -587,7 +587,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             PdfBlockStream output = new PdfBlockStream();
 
-            long length = RunFlate(input, output, ZlibCodecMode.lastVariable);
+            long length = RunFlate(input, output, ZlibCodecMode.Compress);
 
             return output;
         }
@@ -597,7 +597,7 @@ namespace Mivoza.Pdf.Core.Filters
         {
             input.Position = 0;
 
-            return RunFlate(input, output, ZlibCodecMode.lastVariable);
+            return RunFlate(input, output, ZlibCodecMode.Compress);
         }
 
         internal static PdfStream SplitQueue(Stream input, PdfCosDictionary predictorParams)
