@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// </summary>
 	internal abstract class BitmapLayout
 	{
-		internal XmlFileAttribute parentColor;
+		internal BlendCompositor parentColor;
 		internal int nodePosition;
 
 		/// <summary>

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 				AddinSerializer span = activity.timerAvailable[j];
 				int x = span.lastVariable;
 				int[][] baseBitmap = this.renderingImage.Bitmap;
-				this.parentColor.RebuildControl(baseBitmap[y1 - this.renderingImage.Bounds.Y1], x - this.renderingImage.Bounds.X1, span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
+				this.parentColor.BlendRgba(baseBitmap[y1 - this.renderingImage.Bounds.Y1], x - this.renderingImage.Bounds.X1, span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
 			}
 		}
 
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 		{
 			// No repacking is needed because the source buffer already holds packed ints in the
 			// destination format.
-			this.parentColor.RebuildControl(this.renderingImage.Bitmap[y - this.renderingImage.Bounds.Y1], x - this.renderingImage.Bounds.X1, pixelCount, buffer, aX, pixelCoverage, pixelCoverageOffset);
+			this.parentColor.BlendRgba(this.renderingImage.Bitmap[y - this.renderingImage.Bounds.Y1], x - this.renderingImage.Bounds.X1, pixelCount, buffer, aX, pixelCoverage, pixelCoverageOffset);
 		}
 
 		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 
 			for (int k = 0; k < rowCount; ++k)
 			{
-				this.parentColor.RebuildControl(this.renderingImage.Bitmap[k + y - this.renderingImage.Bounds.Y1], x - this.renderingImage.Bounds.X1, pixelCount, baseBitmap[k + sourceY - bmImage.Bounds.Y1], sourceX, maskCoverage[k * mEachPix], maskDev);
+				this.parentColor.BlendRgba(this.renderingImage.Bitmap[k + y - this.renderingImage.Bounds.Y1], x - this.renderingImage.Bounds.X1, pixelCount, baseBitmap[k + sourceY - bmImage.Bounds.Y1], sourceX, maskCoverage[k * mEachPix], maskDev);
 			}
 		}
 	}

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 				int x = span.lastVariable;
 				// Destination offset is in bytes: a span starting 10 pixels right of Bounds.X1
 				// begins at byte 40.
-				this.parentColor.RebuildControl(this.provider.Bitmap[y1 - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
+				this.parentColor.BlendRgba(this.provider.Bitmap[y1 - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
 			}
 		}
 
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 				this.collectionNode[4 * i + 2] = (byte)((buffer[aX + i] >> 0) & 0xFF);
 			}
 
-			this.parentColor.RebuildControl(this.provider.Bitmap[y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, this.collectionNode, 0, pixelCoverage, pixelCoverageOffset);
+			this.parentColor.BlendRgba(this.provider.Bitmap[y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, this.collectionNode, 0, pixelCoverage, pixelCoverageOffset);
 		}
 
 		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 
 			for (int k = 0; k < rowCount; ++k)
 			{
-				this.parentColor.RebuildControl(this.provider.Bitmap[k + y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, baseBitmap[k + sourceY - surface.Bounds.Y1], sourceX * 4, maskCoverage[k * mEachPix], maskDev);
+				this.parentColor.BlendRgba(this.provider.Bitmap[k + y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, baseBitmap[k + sourceY - surface.Bounds.Y1], sourceX * 4, maskCoverage[k * mEachPix], maskDev);
 			}
 		}
 	}

@@ -26,10 +26,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         private PdfMatrix patternMatrix;
 
         /// <summary>
-        /// Indexed by the integer value of PdfBlendMode. Slots 12 to 15 reuse PageTree, the same
+        /// Indexed by the integer value of PdfBlendMode. Slots 12 to 15 reuse NormalCompositor, the same
         /// type as slot 0, so those mode values draw with the slot 0 renderer.
         /// </summary>
-        private XmlFileAttribute[] blendRenderers;
+        private BlendCompositor[] blendRenderers;
 
         private object userData;
         internal object SplitQueue
@@ -74,23 +74,23 @@ namespace Mivoza.Pdf.Render.NetStandard
             rootState.valuesPosition = clipState;
             stateStack.Push(rootState);
 
-            blendRenderers = new XmlFileAttribute[16];
-            blendRenderers[0] = new PageTree();
-            blendRenderers[1] = new QueueSerializer();
+            blendRenderers = new BlendCompositor[16];
+            blendRenderers[0] = new NormalCompositor();
+            blendRenderers[1] = new MultiplyCompositor();
             blendRenderers[2] = new ScreenCompositor();
-            blendRenderers[3] = new ClientEditor();
-            blendRenderers[4] = new FunctionFactory();
-            blendRenderers[5] = new ImageLayout();
-            blendRenderers[6] = new ConditionSerializer();
-            blendRenderers[7] = new PaneSettings();
-            blendRenderers[8] = new ResourceFactory();
+            blendRenderers[3] = new OverlayCompositor();
+            blendRenderers[4] = new DarkenCompositor();
+            blendRenderers[5] = new LightenCompositor();
+            blendRenderers[6] = new ColorDodgeCompositor();
+            blendRenderers[7] = new ColorBurnCompositor();
+            blendRenderers[8] = new HardLightCompositor();
             blendRenderers[9] = new SoftLightCompositor();
-            blendRenderers[10] = new AssistantStack();
-            blendRenderers[11] = new FileTree();
-            blendRenderers[12] = new PageTree();
-            blendRenderers[13] = new PageTree();
-            blendRenderers[14] = new PageTree();
-            blendRenderers[15] = new PageTree();
+            blendRenderers[10] = new DifferenceCompositor();
+            blendRenderers[11] = new ExclusionCompositor();
+            blendRenderers[12] = new NormalCompositor();
+            blendRenderers[13] = new NormalCompositor();
+            blendRenderers[14] = new NormalCompositor();
+            blendRenderers[15] = new NormalCompositor();
         }
 
         /// <summary>

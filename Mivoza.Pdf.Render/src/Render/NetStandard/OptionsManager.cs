@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 				int x = span.lastVariable;
 				// The flat offset is (row * width + column) * 4. For example, row 2 and column 3
 				// at width 100 give byte 812.
-				this.parentColor.RebuildControl(this.renderImage.Bitmap, ((y1 - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
+				this.parentColor.BlendRgba(this.renderImage.Bitmap, ((y1 - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
 			}
 		}
 
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 				this.color[4 * i + 2] = (byte)((buffer[aX + i] >> 0) & 0xFF);
 			}
 
-			this.parentColor.RebuildControl(this.renderImage.Bitmap, ((y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, pixelCount, this.color, 0, pixelCoverage, pixelCoverageOffset);
+			this.parentColor.BlendRgba(this.renderImage.Bitmap, ((y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, pixelCount, this.color, 0, pixelCoverage, pixelCoverageOffset);
 		}
 
 		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 
 			for (int k = 0; k < rowCount; ++k)
 			{
-				this.parentColor.RebuildControl(this.renderImage.Bitmap, ((k + y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, pixelCount, baseBitmap, ((k + sourceY - surface.Bounds.Y1) * surface.parentColor + sourceX) * 4, maskCoverage, k * mWidth + maskDev);
+				this.parentColor.BlendRgba(this.renderImage.Bitmap, ((k + y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, pixelCount, baseBitmap, ((k + sourceY - surface.Bounds.Y1) * surface.parentColor + sourceX) * 4, maskCoverage, k * mWidth + maskDev);
 			}
 		}
 	}

@@ -25,13 +25,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
 				AddinSerializer span = activity.timerAvailable[j];
-				this.parentColor.RebuildControl(this.renderImage.Bitmap, Offset(span.lastVariable, activity.SearchOutline), span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
+				this.parentColor.BlendRgba(this.renderImage.Bitmap, Offset(span.lastVariable, activity.SearchOutline), span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
 			}
 		}
 
 		internal override void QuoteResource(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
 		{
-			this.parentColor.RebuildControl(this.renderImage.Bitmap, Offset(x, y), pixelCount, buffer, aX, pixelCoverage, pixelCoverageOffset);
+			this.parentColor.BlendRgba(this.renderImage.Bitmap, Offset(x, y), pixelCount, buffer, aX, pixelCoverage, pixelCoverageOffset);
 		}
 
 		/// <summary>
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			for (int k = 0; k < rowCount; ++k)
 			{
-				this.parentColor.RebuildControl(this.renderImage.Bitmap, Offset(x, k + y), pixelCount, source, (k + sourceY - surface.Bounds.Y1) * surface.parentColor + sourceX, maskCoverage, k * rowStep + maskOffset);
+				this.parentColor.BlendRgba(this.renderImage.Bitmap, Offset(x, k + y), pixelCount, source, (k + sourceY - surface.Bounds.Y1) * surface.parentColor + sourceX, maskCoverage, k * rowStep + maskOffset);
 			}
 		}
 	}

@@ -8,14 +8,14 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// first scaled by its coverage byte. Pixels with zero coverage, or whose scaled source alpha
     /// is zero, are left untouched.
     /// </summary>
-    internal class ScreenCompositor : XmlFileAttribute
+    internal class ScreenCompositor : BlendCompositor
     {
         /// <summary>
         /// Per-pixel source taken from a packed int array. variableCache pixels are processed,
         /// starting at valuesPosition in the destination, userDataID in the source and parentColor
         /// in the mask. The caller must keep all three ranges inside their arrays.
         /// </summary>
-        internal override void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             byte a, r, g, b, A, R, G, B, cA, cR, cG, cB;
             int i;
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// userDataID is the coverage mask starting at categoryDisposed. The colour is unpacked
         /// again for each pixel, because coverage scaling overwrites the unpacked channels.
         /// </summary>
-        internal override void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte a, r, g, b, A, R, G, B, cA, cR, cG, cB;
             int i;
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Per-pixel variant for four-byte pixels. Source and destination both store R, G, B, A in
         /// that byte order, four bytes per pixel.
         /// </summary>
-        internal override void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             byte a, r, g, b, A, R, G, B, cA, cR, cG, cB;
             int i;
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid packed colour blended into four-byte R, G, B, A pixels. The colour is unpacked
         /// each iteration for the same reason as the packed-int solid variant.
         /// </summary>
-        internal override void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte a, r, g, b, A, R, G, B, cA, cR, cG, cB;
             int i;
@@ -389,13 +389,13 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Soft-light blending in double precision for packed-int and four-byte R, G, B, A pixels,
     /// under the same coverage-mask convention as ScreenCompositor.
     /// </summary>
-    internal class SoftLightCompositor : XmlFileAttribute
+    internal class SoftLightCompositor : BlendCompositor
     {
         /// <summary>
         /// Per-pixel packed-int source. Colour and alpha become fractions from 0 to 1 that already
         /// include coverage.
         /// </summary>
-        internal override void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             byte dA, dR, dG, dB, sA, sR, sG, sB;
             double sComp, dComp, fsComp, myA, novA;
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid packed colour soft-light variant. The colour is unpacked once, before the loop,
         /// because it does not change between pixels.
         /// </summary>
-        internal override void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte dA, dR, dG, dB, sA, sR, sG, sB;
             double sComp, dComp, fsComp, myA, novA;
@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Per-pixel four-byte R, G, B, A variant of the soft-light blend. In-place scaling of sA
         /// is fine here because sA is re-read for every pixel.
         /// </summary>
-        internal override void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             byte dA, dR, dG, dB, sA, sR, sG, sB;
             double sComp, dComp, fsComp, myA, novA;
@@ -668,7 +668,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid packed colour blended into four-byte R, G, B, A pixels. The colour is unpacked
         /// once before the loop, so coverage scaling must go into coverA rather than sA.
         /// </summary>
-        internal override void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte dA, dR, dG, dB, sA, sR, sG, sB;
             double sComp, dComp, fsComp, myA, novA;

@@ -5,14 +5,14 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Base class for pixel compositing operations.
     /// </summary>
-    internal class XmlFileAttribute
+    internal class BlendCompositor
     {
         /// <summary>
         /// Each operation has an overload for a per-pixel source buffer and one for a single color.
         /// Each overload takes a byte mask with its own offset and a pixel count, and layouts can
         /// be int ARGB, 4-byte alpha-last, gray+alpha or 3-byte.
         /// </summary>
-        public XmlFileAttribute() { }
+        public BlendCompositor() { }
 
         /// <summary>
         /// Blends pixels of a 32-bit ARGB source buffer into a 32-bit ARGB destination buffer through a coverage mask.
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="userDataID">Offset of the first source pixel in the buffer.</param>
         /// <param name="categoryDisposed">Coverage mask.</param>
         /// <param name="parentColor">Offset of the first mask value.</param>
-        internal virtual void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal virtual void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             // A subclass overrides only the layouts it supports, and any other call fails at run
             // time.
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableLength">Source color.</param>
         /// <param name="userDataID">Coverage mask.</param>
         /// <param name="categoryDisposed">Offset of the first mask value.</param>
-        internal virtual void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal virtual void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             throw new NotSupportedException();
         }
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="userDataID">Offset of the first source pixel in the buffer.</param>
         /// <param name="categoryDisposed">Coverage mask.</param>
         /// <param name="parentColor">Offset of the first mask value.</param>
-        internal virtual void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal virtual void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             throw new NotSupportedException();
         }
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableLength">Source color.</param>
         /// <param name="userDataID">Coverage mask.</param>
         /// <param name="categoryDisposed">Offset of the first mask value.</param>
-        internal virtual void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal virtual void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             throw new NotSupportedException();
         }

@@ -5,9 +5,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// colour-with-alpha, three-byte opaque colour, and gray with or without alpha. A zero mask
 	/// byte or a zero effective source alpha leaves the destination pixel untouched.
 	/// </summary>
-	internal class QueueSerializer : XmlFileAttribute
+	internal class MultiplyCompositor : BlendCompositor
 	{
-		public QueueSerializer()
+		public MultiplyCompositor()
 		{
 		}
 
@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Packed-int source over packed-int destination, alpha in the top byte. mask, source and
 		/// destination are each indexed from their own offset for count pixels.
 		/// </summary>
-		internal override void RebuildControl(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendRgba(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			int i = 0;
 			while (i < count)
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Solid colour variant. The colour channels are read once outside the loop; alpha is
 		/// re-read per pixel because the mask scaling overwrites it.
 		/// </summary>
-		internal override void RebuildControl(int[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendRgba(int[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			byte c1In = (byte)((color >> 16) & 0xff);
 			byte c2In = (byte)((color >> 8) & 0xff);
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Byte buffers with four bytes per pixel, colour first and alpha last; i&lt;&lt;2 is the
 		/// pixel's byte offset. The source uses this layout too.
 		/// </summary>
-		internal override void RebuildControl(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendRgba(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			int i = 0;
 			while (i < count)
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Solid packed ARGB colour drawn into a four-byte colour-with-alpha buffer.
 		/// </summary>
-		internal override void RebuildControl(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendRgba(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			byte c1In = (byte)((color >> 16) & 0xff);
 			byte c2In = (byte)((color >> 8) & 0xff);

@@ -5,9 +5,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// the screen branch applies is decided per channel from the premultiplied destination colour
 	/// against the destination alpha.
 	/// </summary>
-	internal class ClientEditor : XmlFileAttribute
+	internal class OverlayCompositor : BlendCompositor
 	{
-		public ClientEditor()
+		public OverlayCompositor()
 		{
 		}
 
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// p*Out and the src*dst terms are zero, so the source passes through scaled only by its
 		/// own alpha.
 		/// </summary>
-		internal override void RebuildControl(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendRgba(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			int i = 0;
 			while (i < count)
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Solid-colour overlay on packed ints; every channel is re-extracted per pixel.
 		/// </summary>
-		internal override void RebuildControl(int[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendRgba(int[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			int i = 0;
 			while (i < count)
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Overlay on four-byte colour-with-alpha buffers, with the source in the same layout.
 		/// </summary>
-		internal override void RebuildControl(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendRgba(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			int ii = 0;
 			while (ii < count)
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Solid packed colour overlaid onto a four-byte colour-with-alpha buffer.
 		/// </summary>
-		internal override void RebuildControl(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendRgba(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			int ii = 0;
 			while (ii < count)

@@ -5,9 +5,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// 255), and each channel result is then (source·(255−destA) + dest·(255−srcA) + extra)
     /// &gt;&gt; 8. The extra term is added only when source·destA + dest·srcA exceeds srcA·destA.
     /// </summary>
-    internal class PaneSettings : XmlFileAttribute
+    internal class ColorBurnCompositor : BlendCompositor
     {
-        public PaneSettings() { }
+        public ColorBurnCompositor() { }
 
         /// <summary>
         /// Blends pixels of a 32-bit ARGB source buffer into a 32-bit ARGB destination buffer through a coverage mask.
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="userDataID">Offset of the first source pixel in the buffer.</param>
         /// <param name="categoryDisposed">Coverage mask.</param>
         /// <param name="parentColor">Offset of the first mask value.</param>
-        internal override void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             unchecked
             {
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableLength">Source color.</param>
         /// <param name="userDataID">Coverage mask.</param>
         /// <param name="categoryDisposed">Offset of the first mask value.</param>
-        internal override void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte asset, authenticated, bitmap, camera, saved;
             byte pane = (byte)((variableLength >> 16) & 0xFF);
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="userDataID">Offset of the first source pixel in the buffer.</param>
         /// <param name="categoryDisposed">Coverage mask.</param>
         /// <param name="parentColor">Offset of the first mask value.</param>
-        internal override void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             unchecked
             {
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableLength">Source color.</param>
         /// <param name="userDataID">Coverage mask.</param>
         /// <param name="categoryDisposed">Offset of the first mask value.</param>
-        internal override void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte asset, authenticated, bitmap, camera, saved;
             byte pane = (byte)((variableLength >> 16) & 0xFF);

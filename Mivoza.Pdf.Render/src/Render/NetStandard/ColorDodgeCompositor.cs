@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.Render.NetStandard;
 /// non-zero. Only the source alpha is scaled by the mask; the source colour channels are used as
 /// read.
 /// </summary>
-internal class ConditionSerializer : XmlFileAttribute
+internal class ColorDodgeCompositor : BlendCompositor
 {
-	public ConditionSerializer()
+	public ColorDodgeCompositor()
     {
 		
 	}
@@ -18,7 +18,7 @@ internal class ConditionSerializer : XmlFileAttribute
 	/// it. Source pixels start at userDataID, mask bytes at parentColor, destination pixels at
 	/// valuesPosition, all indexed by the same j.
 	/// </summary>
-	internal override void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+	internal override void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
 	{
 		byte a;
 		byte b;
@@ -100,7 +100,7 @@ internal class ConditionSerializer : XmlFileAttribute
 	/// The same dodge with one packed int source colour (alpha in bits 24-31) applied under every
 	/// mask byte. The mask starts at categoryDisposed in userDataID.
 	/// </summary>
-	internal override void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+	internal override void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
 	{
 		byte a;
 		byte b;
@@ -165,7 +165,7 @@ internal class ConditionSerializer : XmlFileAttribute
 	/// use the same order. The mask has one byte per pixel, so its index steps by 1 while the
 	/// buffers step by 4.
 	/// </summary>
-	internal override void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+	internal override void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
 	{
 		byte a;
 		byte b;
@@ -232,7 +232,7 @@ internal class ConditionSerializer : XmlFileAttribute
 	/// A single packed int source colour (alpha in bits 24-31) dodged onto a 4-byte-per-pixel
 	/// destination. The mask starts at categoryDisposed in userDataID.
 	/// </summary>
-	internal override void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+	internal override void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
 	{
 		byte a;
 		byte b;

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// + 255) &gt;&gt; 8, which maps 255*255 to 255 and 0 to 0, so full and empty values survive
     /// exactly.
     /// </summary>
-    internal class ImageLayout:XmlFileAttribute
+    internal class LightenCompositor:BlendCompositor
     {
 
         /// <summary>
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// green, blue. The destination is premultiplied before blending and is written back
         /// premultiplied in the same layout.
         /// </summary>
-        override internal void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        override internal void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
 
             byte ia, irb, ib, ig, ie, im, im2, im3, ia2;
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid colour onto packed words: the colour is one int with alpha in the top byte, so its
         /// channels are unpacked once outside the loop.
         /// </summary>
-        override internal void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        override internal void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte ia, irb, ib, ig, ie;
 
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Byte buffers with four bytes per pixel in channel order 1, 2, 3 then alpha, for both
         /// source and destination; pixel i starts at offset 4 * i.
         /// </summary>
-        override internal void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        override internal void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
 
             byte ia, ib, ig, ie, im, im2, im3, ia2, ib2, ig2, ie2;
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid packed colour onto a four-byte-per-pixel buffer; only the alpha is recomputed per
         /// pixel.
         /// </summary>
-        override internal void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        override internal void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte ia, ib, ig, ie;
 

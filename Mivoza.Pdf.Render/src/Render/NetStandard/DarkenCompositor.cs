@@ -4,9 +4,9 @@ namespace Mivoza.Pdf.Render.NetStandard;
 /// Darken blend. It has the same loop, mask and layout rules as the dodge class, but here the mask
 /// scales the three source colour channels as well as its alpha.
 /// </summary>
-internal class FunctionFactory : XmlFileAttribute
+internal class DarkenCompositor : BlendCompositor
 {
-	public FunctionFactory()
+	public DarkenCompositor()
     {
 		
 	}
@@ -15,7 +15,7 @@ internal class FunctionFactory : XmlFileAttribute
 	/// Int pixels on both sides, with alpha in bits 24-31. Source starts at userDataID, mask at
 	/// parentColor, destination at valuesPosition.
 	/// </summary>
-	internal override void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+	internal override void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
 	{
 		byte a;
 		byte b;
@@ -72,7 +72,7 @@ internal class FunctionFactory : XmlFileAttribute
 	/// A single packed int source colour (alpha in bits 24-31) darkened onto int pixels under each
 	/// mask byte.
 	/// </summary>
-	internal override void RebuildControl(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+	internal override void BlendRgba(int[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
 	{
 		byte a;
 		byte b;
@@ -122,7 +122,7 @@ internal class FunctionFactory : XmlFileAttribute
 	/// <summary>
 	/// Byte buffers of 4 bytes per pixel: three colour bytes, then alpha, on both sides.
 	/// </summary>
-	internal override void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+	internal override void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
 	{
 		byte a;
 		byte b;
@@ -173,7 +173,7 @@ internal class FunctionFactory : XmlFileAttribute
 	/// <summary>
 	/// A single packed int source colour darkened onto a 4-byte-per-pixel destination.
 	/// </summary>
-	internal override void RebuildControl(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+	internal override void BlendRgba(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
 	{
 		byte a;
 		byte b;

@@ -1,13 +1,13 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>Represents the Hard Light blend mode, which multiplies or screens the colors depending on the source color, as if a harsh spotlight were shone on the backdrop.</summary>
-	internal class ResourceFactory : XmlFileAttribute
+	internal class HardLightCompositor : BlendCompositor
 	{
 		/// <summary>
 		/// Packed ARGB source and destination. In this mode the mask scales the source alpha
 		/// and the colour channels alike.
 		/// </summary>
-		internal override void RebuildControl(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendRgba(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			for (int i = 0; i < count; i++)
 			{
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Solid ARGB colour variant. The alpha and colour are scaled by the mask.
 		/// </summary>
-		internal override void RebuildControl(int[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendRgba(int[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			for (int i = 0; i < count; i++)
 			{
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// RGBA byte buffers at 4 bytes per pixel. The source alpha and colour are scaled by coverage.
 		/// </summary>
-		internal override void RebuildControl(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendRgba(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			for (int i = 0; i < count; i++)
 			{
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Solid ARGB colour into RGBA bytes.
 		/// </summary>
-		internal override void RebuildControl(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendRgba(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			for (int i = 0; i < count; i++)
 			{

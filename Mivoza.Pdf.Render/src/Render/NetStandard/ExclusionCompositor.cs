@@ -1,15 +1,12 @@
-using System;
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	/// <summary>Represents the Difference blend mode, which subtracts the darker of the colors from the lighter color. Blending with white inverts the underlying color values; blending with black produces no change.</summary>
-	internal class AssistantStack : XmlFileAttribute
+	/// <summary>Represents the Exclusion blend mode, which produces an effect similar to the Difference mode but lower in contrast. Blending with white inverts the underlying color values; blending with black produces no change.</summary>
+	internal class ExclusionCompositor : BlendCompositor
 	{
 		/// <summary>
-		/// Packed-int overload: each element holds alpha in bits 24-31, then red, green and blue,
-		/// so source and destination share the index i. The caller must ensure count elements exist
-		/// from each offset in destination, source and mask.
+		/// Packed ARGB ints for both source and destination, indexed directly by i.
 		/// </summary>
-		internal override void RebuildControl(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendRgba(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			byte dstAlpha;
 			byte dstRed;
@@ -27,9 +24,6 @@ namespace Mivoza.Pdf.Render.NetStandard
 					srcRed = (byte)((source[sourceOffset + i] >> 16) & 255);
 					srcGreen = (byte)((source[sourceOffset + i] >> 8) & 255);
 					srcBlue = (byte)(source[sourceOffset + i] & 255);
-					// A mask of 255 is full coverage, so scaling is skipped. Otherwise (c * m +
-					// 255) >> 8 approximates c * m / 255 for every channel and alpha. For example,
-					// 200 at mask 128 gives 25855 >> 8 = 100.
 					if (mask[maskOffset + i] < 255)
 					{
 						srcRed = (byte)((srcRed * mask[maskOffset + i] + 255) >> 8);
@@ -37,27 +31,25 @@ namespace Mivoza.Pdf.Render.NetStandard
 						srcBlue = (byte)((srcBlue * mask[maskOffset + i] + 255) >> 8);
 						srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
 					}
-					// Coverage can scale a small alpha down to 0. For example, alpha 1 at mask 1
-					// gives 256 >> 8 = 1, but alpha 0 stays 0, and the pixel is then left
-					// unchanged.
 					if (srcAlpha != 0)
 					{
 						dstAlpha = (byte)((destination[destinationOffset + i] >> 24) & 255);
 						dstRed = (byte)((destination[destinationOffset + i] >> 16) & 255);
 						dstGreen = (byte)((destination[destinationOffset + i] >> 8) & 255);
 						dstBlue = (byte)(destination[destinationOffset + i] & 255);
-						// Difference on premultiplied values: s + d - 2 * min(s * da, d * sa) /
-						// 255. For example, s = 200 and d = 50, both opaque, gives 250 - (25755 >>
-						// 8) = 150, which equals |200 - 50|.
-						dstRed = (byte)((srcRed + dstRed) - ((((2 * Math.Min(srcRed * dstAlpha, dstRed * srcAlpha)) + 255) >> 8)));
-						dstGreen = (byte)((srcGreen + dstGreen) - ((((2 * Math.Min(srcGreen * dstAlpha, dstGreen * srcAlpha)) + 255) >> 8)));
-						dstBlue = (byte)((srcBlue + dstBlue) - ((((2 * Math.Min(srcBlue * dstAlpha, dstBlue * srcAlpha)) + 255) >> 8)));
-						// Alpha union: sa + da - sa * da / 255. For example, 128 over 128 gives
-						// 256 - (16639 >> 8) = 192. The same formula is used in every RGBA
-						// overload of all three modes.
-						dstAlpha = (byte)((srcAlpha + dstAlpha) - (((srcAlpha * dstAlpha) + 255) >> 8));
-						// An alpha of 128 or more sets the sign bit, so the int goes negative. The
-						// >> 24 & 255 read above still recovers the byte.
+						// Complements of the two alphas weight each colour by the part of it the
+						// other layer does not cover.
+						byte invDstAlpha = (byte)(255 - (int)dstAlpha);
+						byte invSrcAlpha = (byte)(255 - (int)srcAlpha);
+						// The sum reduces to 255s + 255d - 2sd, which is s + d - 2sd / 255 scaled
+						// by 255. For example, s = 200 and d = 50 gives (44005 >> 8) = 171. White
+						// on white gives 255 >> 8 = 0, which is the inversion described above.
+						dstRed = (byte)((((int)srcRed * (int)dstAlpha + (int)dstRed * (int)srcAlpha - 2 * (int)srcRed * (int)dstRed + (int)srcRed * (int)invDstAlpha + (int)dstRed * (int)invSrcAlpha + 255) >> 8));
+						dstGreen = (byte)((((int)srcGreen * (int)dstAlpha + (int)dstGreen * (int)srcAlpha - 2 * (int)srcGreen * (int)dstGreen + (int)srcGreen * (int)invDstAlpha + (int)dstGreen * (int)invSrcAlpha + 255) >> 8));
+						dstBlue = (byte)((((int)srcBlue * (int)dstAlpha + (int)dstBlue * (int)srcAlpha - 2 * (int)srcBlue * (int)dstBlue + (int)srcBlue * (int)invDstAlpha + (int)dstBlue * (int)invSrcAlpha + 255) >> 8));
+						// The union alpha is computed only after the three channels, because those
+						// channels must read the destination's original alpha.
+						dstAlpha = (byte)((srcAlpha + dstAlpha) - ((((int)srcAlpha * (int)dstAlpha + 255) >> 8)));
 						destination[destinationOffset + i] = (dstAlpha << 24) + (dstRed << 16) + dstGreen * 256 + (int)dstBlue;
 					}
 				}
@@ -65,10 +57,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// Solid-colour overload: one packed ARGB colour is unpacked again for every covered pixel,
-		/// because mask scaling overwrites the channel locals.
+		/// Solid-colour ARGB variant. The colour is re-extracted for every pixel because the mask
+		/// scaling overwrites the locals.
 		/// </summary>
-		internal override void RebuildControl(int[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendRgba(int[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			byte dstAlpha;
 			byte dstRed;
@@ -99,10 +91,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 						dstRed = (byte)((destination[destinationOffset + i] >> 16) & 255);
 						dstGreen = (byte)((destination[destinationOffset + i] >> 8) & 255);
 						dstBlue = (byte)(destination[destinationOffset + i] & 255);
-						dstRed = (byte)((srcRed + dstRed) - ((((2 * Math.Min(srcRed * dstAlpha, dstRed * srcAlpha)) + 255) >> 8)));
-						dstGreen = (byte)((srcGreen + dstGreen) - ((((2 * Math.Min(srcGreen * dstAlpha, dstGreen * srcAlpha)) + 255) >> 8)));
-						dstBlue = (byte)((srcBlue + dstBlue) - ((((2 * Math.Min(srcBlue * dstAlpha, dstBlue * srcAlpha)) + 255) >> 8)));
-						dstAlpha = (byte)((srcAlpha + dstAlpha) - (((srcAlpha * dstAlpha) + 255) >> 8));
+						byte invDstAlpha = (byte)(255 - (int)dstAlpha);
+						byte invSrcAlpha = (byte)(255 - (int)srcAlpha);
+						dstRed = (byte)((((int)srcRed * (int)dstAlpha + (int)dstRed * (int)srcAlpha - 2 * (int)srcRed * (int)dstRed + (int)srcRed * (int)invDstAlpha + (int)dstRed * (int)invSrcAlpha + 255) >> 8));
+						dstGreen = (byte)((((int)srcGreen * (int)dstAlpha + (int)dstGreen * (int)srcAlpha - 2 * (int)srcGreen * (int)dstGreen + (int)srcGreen * (int)invDstAlpha + (int)dstGreen * (int)invSrcAlpha + 255) >> 8));
+						dstBlue = (byte)((((int)srcBlue * (int)dstAlpha + (int)dstBlue * (int)srcAlpha - 2 * (int)srcBlue * (int)dstBlue + (int)srcBlue * (int)invDstAlpha + (int)dstBlue * (int)invSrcAlpha + 255) >> 8));
+						dstAlpha = (byte)((srcAlpha + dstAlpha) - ((((int)srcAlpha * (int)dstAlpha + 255) >> 8)));
 						destination[destinationOffset + i] = (dstAlpha << 24) + (dstRed << 16) + dstGreen * 256 + (int)dstBlue;
 					}
 				}
@@ -110,10 +104,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// Byte-array overload: 4 bytes per pixel in R, G, B, A order, so pixel i starts at offset
-		/// + 4 * i. The mask still advances by one byte per pixel.
+		/// RGBA byte layout, 4 bytes per pixel. Red is read from the lowest byte, unlike the
+		/// packed-int form where alpha is highest.
 		/// </summary>
-		internal override void RebuildControl(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendRgba(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			byte dstAlpha;
 			byte dstGreen;
@@ -144,10 +138,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 						dstGreen = destination[destinationOffset + 4 * i + 1];
 						dstBlue = destination[destinationOffset + 4 * i + 2];
 						dstAlpha = destination[destinationOffset + 4 * i + 3];
-						dstRed = (byte)((srcRed + dstRed) - ((((2 * Math.Min(srcRed * dstAlpha, dstRed * srcAlpha)) + 255) >> 8)));
-						dstGreen = (byte)((srcGreen + dstGreen) - ((((2 * Math.Min(srcGreen * dstAlpha, dstGreen * srcAlpha)) + 255) >> 8)));
-						dstBlue = (byte)((srcBlue + dstBlue) - ((((2 * Math.Min(srcBlue * dstAlpha, dstBlue * srcAlpha)) + 255) >> 8)));
-						dstAlpha = (byte)((srcAlpha + dstAlpha) - (((srcAlpha * dstAlpha) + 255) >> 8));
+						// The complements are kept as bytes. They stay within 0..255 because the
+						// alphas are bytes.
+						byte invDstAlpha = (byte)(255 - (int)dstAlpha);
+						byte invSrcAlpha = (byte)(255 - (int)srcAlpha);
+						dstRed = (byte)((((int)srcRed * (int)dstAlpha + (int)dstRed * (int)srcAlpha - 2 * (int)srcRed * (int)dstRed + (int)srcRed * (int)invDstAlpha + (int)dstRed * (int)invSrcAlpha + 255) >> 8));
+						dstGreen = (byte)((((int)srcGreen * (int)dstAlpha + (int)dstGreen * (int)srcAlpha - 2 * (int)srcGreen * (int)dstGreen + (int)srcGreen * (int)invDstAlpha + (int)dstGreen * (int)invSrcAlpha + 255) >> 8));
+						dstBlue = (byte)((((int)srcBlue * (int)dstAlpha + (int)dstBlue * (int)srcAlpha - 2 * (int)srcBlue * (int)dstBlue + (int)srcBlue * (int)invDstAlpha + (int)dstBlue * (int)invSrcAlpha + 255) >> 8));
+						dstAlpha = (byte)((srcAlpha + dstAlpha) - ((((int)srcAlpha * (int)dstAlpha + 255) >> 8)));
 						destination[destinationOffset + 4 * i] = dstRed;
 						destination[destinationOffset + 4 * i + 1] = dstGreen;
 						destination[destinationOffset + 4 * i + 2] = dstBlue;
@@ -158,10 +156,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// Solid colour packed as ARGB in an int, blended into an RGBA byte buffer, with the mask
-		/// at one byte per pixel.
+		/// Solid ARGB colour blended into an RGBA byte buffer.
 		/// </summary>
-		internal override void RebuildControl(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendRgba(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			byte dstAlpha;
 			byte dstGreen;
@@ -192,10 +189,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 						dstGreen = destination[destinationOffset + 4 * i + 1];
 						dstBlue = destination[destinationOffset + 4 * i + 2];
 						dstAlpha = destination[destinationOffset + 4 * i + 3];
-						dstRed = (byte)((srcRed + dstRed) - ((((2 * Math.Min(srcRed * dstAlpha, dstRed * srcAlpha)) + 255) >> 8)));
-						dstGreen = (byte)((srcGreen + dstGreen) - ((((2 * Math.Min(srcGreen * dstAlpha, dstGreen * srcAlpha)) + 255) >> 8)));
-						dstBlue = (byte)((srcBlue + dstBlue) - ((((2 * Math.Min(srcBlue * dstAlpha, dstBlue * srcAlpha)) + 255) >> 8)));
-						dstAlpha = (byte)((srcAlpha + dstAlpha) - (((srcAlpha * dstAlpha) + 255) >> 8));
+						byte invDstAlpha = (byte)(255 - (int)dstAlpha);
+						byte invSrcAlpha = (byte)(255 - (int)srcAlpha);
+						dstRed = (byte)((((int)srcRed * (int)dstAlpha + (int)dstRed * (int)srcAlpha - 2 * (int)srcRed * (int)dstRed + (int)srcRed * (int)invDstAlpha + (int)dstRed * (int)invSrcAlpha + 255) >> 8));
+						dstGreen = (byte)((((int)srcGreen * (int)dstAlpha + (int)dstGreen * (int)srcAlpha - 2 * (int)srcGreen * (int)dstGreen + (int)srcGreen * (int)invDstAlpha + (int)dstGreen * (int)invSrcAlpha + 255) >> 8));
+						dstBlue = (byte)((((int)srcBlue * (int)dstAlpha + (int)dstBlue * (int)srcAlpha - 2 * (int)srcBlue * (int)dstBlue + (int)srcBlue * (int)invDstAlpha + (int)dstBlue * (int)invSrcAlpha + 255) >> 8));
+						dstAlpha = (byte)((srcAlpha + dstAlpha) - ((((int)srcAlpha * (int)dstAlpha + 255) >> 8)));
 						destination[destinationOffset + 4 * i] = dstRed;
 						destination[destinationOffset + 4 * i + 1] = dstGreen;
 						destination[destinationOffset + 4 * i + 2] = dstBlue;
