@@ -4,14 +4,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// The destination holds one byte per pixel, so its offsets are not doubled; the line buffer
 	/// and source bitmap hold gray and alpha pairs, so their offsets are.
 	/// </summary>
-	internal class ProcessList : BitmapLayout
+	internal class GraySpanRenderer : SpanRenderer
 	{
 		private int solidColor;
 		private Mivoza.Pdf.Rendering.RenderingSurfaces.PdfByteRenderingSurface surface;
 		private byte[] lineBuffer;
 		private const int MaxLineLength = 16384;
 
-		internal ProcessList(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfByteRenderingSurface surface)
+		internal GraySpanRenderer(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfByteRenderingSurface surface)
 		{
 			this.surface = surface;
 			this.lineBuffer = new byte[16384 * 2];
@@ -29,13 +29,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.solidColor = alpha << 8 | luma;
 		}
 
-		internal override void SplitControl(ActivityProvider scanline)
+		internal override void SplitControl(Scanline scanline)
 		{
 			int ts_i = scanline.SearchOutline;
 			int n = scanline.AllocateAspect();
 			for (int i = 1; i <= n; i++)
 			{
-				AddinSerializer gss = scanline.timerAvailable[i];
+				ScanlineSpan gss = scanline.timerAvailable[i];
 				this.parentColor.UpdateRegistry(this.surface.Bitmap, (ts_i - this.surface.Bounds.Y1) * this.surface.parentColor + gss.lastVariable - this.surface.Bounds.X1, gss.valuesPosition, this.solidColor, scanline.activeOptions, gss.variableCache);
 			}
 		}

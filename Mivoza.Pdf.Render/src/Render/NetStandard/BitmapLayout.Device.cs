@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Paints onto a bitmap of two bytes per pixel, gray then alpha, so every destination offset is
 	/// the pixel index times 2.
 	/// </summary>
-	internal class DeviceToken : BitmapLayout
+	internal class GrayAlphaSpanRenderer : SpanRenderer
 	{
 		#region Variables
 
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		#region InternalFunctions
 
-		internal DeviceToken(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfByteRenderingSurface surface)
+		internal GrayAlphaSpanRenderer(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfByteRenderingSurface surface)
 		{
 			this.surface = surface;
 			this.lineBuffer = new byte[32768];
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.solidColor = alpha << 8 | luma;
 		}
 
-		internal override void SplitControl(ActivityProvider scanline)
+		internal override void SplitControl(Scanline scanline)
 		{
 			//Index in destiation
 			int ts_i = scanline.SearchOutline;
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Spans are read from index 1 through n inclusive.
 			for (int i = 1; i <= n; i++)
 			{
-				AddinSerializer gss = scanline.timerAvailable[i];
+				ScanlineSpan gss = scanline.timerAvailable[i];
 				this.parentColor.BuildBuilder(this.surface.Bitmap, ((ts_i - this.surface.Bounds.Y1) * this.surface.parentColor + gss.lastVariable - this.surface.Bounds.X1) * 2, gss.valuesPosition, this.solidColor, scanline.activeOptions, gss.variableCache);
 			}
 		}

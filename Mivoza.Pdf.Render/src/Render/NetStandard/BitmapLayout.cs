@@ -10,31 +10,31 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// out. SearchPlugin rewinds the pool so the chain is reused instead of reallocated, and cells
 	/// handed out before a rewind are then overwritten.
 	/// </summary>
-	internal class WindowOptions
+	internal class CellPool
 	{
 
 		#region Variables
 
-		private StoreSettings firstCell;
-		private StoreSettings currentCell;
+		private CoverageCell firstCell;
+		private CoverageCell currentCell;
 
 		#endregion
 
 		#region Baisc functions
 
-		internal WindowOptions()
+		internal CellPool()
 		{
 			this.SearchPartition();
 		}
 
-		internal StoreSettings BuildBuilder(int x, int y, int cover, int area)
+		internal CoverageCell BuildBuilder(int x, int y, int cover, int area)
 		{
 			// Takes the cell after the current one and allocates and appends only when the chain
 			// runs out.
-			StoreSettings gssRcycled = this.currentCell.categoryDisposed;
+			CoverageCell gssRcycled = this.currentCell.categoryDisposed;
 			if(gssRcycled == null)
 			{
-				gssRcycled = new StoreSettings(x, y, cover, area);
+				gssRcycled = new CoverageCell(x, y, cover, area);
 				this.currentCell.categoryDisposed = gssRcycled;
 			}
 			else
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal void SearchPartition()
 		{
-			this.firstCell = this.currentCell = new StoreSettings(PackageStream.MaxScanlineX, PackageStream.MaxScanlineX, 0, 0);
+			this.firstCell = this.currentCell = new CoverageCell(CellRasterizer.MaxScanlineX, CellRasterizer.MaxScanlineX, 0, 0);
 		}
 
 		#endregion
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// after sorting, categoryDisposed the next pool cell, and parentColor the next cell in the
 	/// order added.
 	/// </summary>
-	internal class StoreSettings
+	internal class CoverageCell
 	{
 
 		#region Variables
@@ -80,11 +80,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal int valuesPosition;
 		internal int variableCache;
 		internal int variableLength;
-		internal StoreSettings userDataID;
-		internal StoreSettings categoryDisposed;
-		internal StoreSettings parentColor;
+		internal CoverageCell userDataID;
+		internal CoverageCell categoryDisposed;
+		internal CoverageCell parentColor;
 
-		internal StoreSettings(int x, int y, int cover, int area)
+		internal CoverageCell(int x, int y, int cover, int area)
 		{
 			this.lastVariable = x;
 			this.valuesPosition = y;
@@ -125,11 +125,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Coverage bytes are copied straight over the one-byte-per-pixel mask with no blending, so
 	/// mask content under a span is replaced.
 	/// </summary>
-	internal class ConditionDictionary : BitmapLayout
+	internal class MaskSpanRenderer : SpanRenderer
 	{
 		private Mivoza.Pdf.Rendering.RenderingSurfaces.PdfGray8RenderingSurface maskSurface;
 
-		internal ConditionDictionary(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfGray8RenderingSurface surface)
+		internal MaskSpanRenderer(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfGray8RenderingSurface surface)
 		{
 			this.maskSurface = surface;
 		}
@@ -141,14 +141,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		//Paints a clipped polygon with a solid color
 		//and no AntiAliasing
-		internal override void SplitControl(ActivityProvider scanline)
+		internal override void SplitControl(Scanline scanline)
 		{
 			//Index in destiation
 			int ts_i = scanline.SearchOutline;
 			int n = scanline.AllocateAspect();
 			for (int i = 1; i <= n; i++)
 			{
-				AddinSerializer gss = scanline.timerAvailable[i];
+				ScanlineSpan gss = scanline.timerAvailable[i];
 				System.Buffer.BlockCopy(scanline.activeOptions, gss.variableCache, this.maskSurface.Bitmap, (ts_i - this.maskSurface.Bounds.Y1) * this.maskSurface.parentColor + gss.lastVariable - this.maskSurface.Bounds.X1, gss.valuesPosition);
 			}
 		}
@@ -158,15 +158,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Coordinates are fixed point with 8 fraction bits, giving 256 subpixels per pixel; e.g. 640
 	/// is pixel 2 at offset 128.
 	/// </summary>
-	internal class PackageStream
+	internal class CellRasterizer
 	{
 		internal const int MaxScanlineX = 32767;
 		private const int RasterShift = 8;
 		private const int RasterMask = 255;
 		private const int RasterModifier = 256;
 
-		private StoreSettings currentCell;
-		private WindowOptions cellPool;
+		private CoverageCell currentCell;
+		private CellPool cellPool;
 
 		//Internal clipping info
 		private int lastX;
@@ -178,19 +178,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private bool sorted;
 
 		//For AA Property
-		private StoreSettings lastCell;
-		private StoreSettings firstCell;
+		private CoverageCell lastCell;
+		private CoverageCell firstCell;
 
-		private StoreSettings[] sortedRows;
+		private CoverageCell[] sortedRows;
 
 
 		#region Initialize / Exit
 
-		internal PackageStream(WindowOptions cellPool)
+		internal CellRasterizer(CellPool cellPool)
 		{
 			// Head of the added-order list; it holds no coverage, and SortConnection returns its
 			// successor.
-			this.firstCell = new StoreSettings(MaxScanlineX, MaxScanlineX, 0, 0);
+			this.firstCell = new CoverageCell(MaxScanlineX, MaxScanlineX, 0, 0);
 			this.lastCell = this.firstCell;
 			this.sortedRows = null;
 			this.cellPool = cellPool;
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.sorted = false;
 		}
 
-		internal PackageStream(PackageStream source)
+		internal CellRasterizer(CellRasterizer source)
 		{
 		}
 
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			get {return (this.userDataID != Int32.MaxValue);}
 		}
 
-		internal StoreSettings SortConnection
+		internal CoverageCell SortConnection
 		{
 			get {return(this.firstCell.parentColor);}
 		}
@@ -688,9 +688,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// One slot per row from min y to max y; the slot index is y - categoryDisposed.
 			int nsize = this.nodePosition - this.categoryDisposed + 1;
-			this.sortedRows = new StoreSettings[nsize];
+			this.sortedRows = new CoverageCell[nsize];
 
-			StoreSettings xgss, ggssCur, ggssPrev;
+			CoverageCell xgss, ggssCur, ggssPrev;
 			xgss = this.firstCell.parentColor;
 			while(xgss != null)
 			{
@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return 0;
 		}
 
-		internal StoreSettings UnregisterPartition(uint y)
+		internal CoverageCell UnregisterPartition(uint y)
 		{
 			// Needs SplitSelection to have built the rows and y within min..max y; the long cast
 			// keeps the subtraction from wrapping. A row with no cells yields null.

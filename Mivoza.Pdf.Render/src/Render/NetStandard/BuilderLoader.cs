@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.type = PdfRenderingSurfaceType.Gray8;
 			this.Bounds = new BoundingBox(x, y, x + this.parentColor, y + this.nodePosition);
 			// Sets the two-channel layout that CreateCompatibleSurface and the alpha loops assume.
-			this.categoryDisposed = new DeviceToken(this);
+			this.categoryDisposed = new GrayAlphaSpanRenderer(this);
 		}
 
 		/// <summary>

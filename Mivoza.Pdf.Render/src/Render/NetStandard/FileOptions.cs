@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         private Stack<SolutionHelper> stateStack;
 
-        private ActivityProvider renderParams;
-        private ConfigHelper maskParams;
-        private WindowOptions scanBuffer;
+        private Scanline renderParams;
+        private ScanlineMask maskParams;
+        private CellPool scanBuffer;
 
         private PdfMatrix patternMatrix;
 
@@ -60,14 +60,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             baseMatrix = new PdfMatrix();
             patternMatrix = new PdfMatrix();
 
-            renderParams = new ActivityProvider();
-            scanBuffer = new WindowOptions();
-            maskParams = new ConfigHelper();
+            renderParams = new Scanline();
+            scanBuffer = new CellPool();
+            maskParams = new ScanlineMask();
 
             stateStack = new Stack<SolutionHelper>();
             // Both clip rectangles start equal to the surface bounds. lastVariable is the one
             // every draw call reads as its limits.
-            DeviceSet clipState = new DeviceSet();
+            ClipRegion clipState = new ClipRegion();
             clipState.variableLength = new BoundingBox(targetSurface.Bounds);
             clipState.lastVariable = new BoundingBox(targetSurface.Bounds);
             SolutionHelper rootState = new SolutionHelper();
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             clippingPath.DeployMenuItem(path.Start, new PdfMatrix(), false);
 
             SolutionHelper currentFOPS = stateStack.Peek();
-            TreeNodeStream rasterizer = new TreeNodeStream(scanBuffer);
+            PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
             rasterizer.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);          
             rasterizer.DisableForm(clippingPath, stroke, currentMatrix, 1.0f, false, renderFlag);
 
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // matter.
             int argb = (color[3] << 24) + (color[0] << 16) + (color[1] << 8) + color[2];
 
-            BitmapLayout spanRenderer = surface.DisableForm(argb);
+            SpanRenderer spanRenderer = surface.DisableForm(argb);
             spanRenderer.parentColor = blendRenderers[(int)currentFOPS.variableCache];
 
             // When the state has a soft mask, maskParams is reused and aligned to the clip
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 renderParams.sessionCollection = null;
             }
 
-            AssemblyDesigner renderer = new AssemblyDesigner();
+            ScanlineSweeper renderer = new ScanlineSweeper();
             renderer.UpdateRegistry(rasterizer, renderParams, spanRenderer, false);
         }
 
@@ -253,13 +253,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             clippingPath.DeployMenuItem(path.Start, currentMatrix, true);
 
             SolutionHelper currentFOPS = stateStack.Peek();
-            TreeNodeStream rasterizer = new TreeNodeStream(scanBuffer);
+            PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
             rasterizer.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);
             rasterizer.CloseActivator(clippingPath, 0);
             rasterizer.SearchOutline(fillMode);
 
             Int32 argb = (color[3] << 24) + (color[0] << 16) + (color[1] << 8) + color[2];
-            BitmapLayout spanRenderer = surface.DisableForm(argb);
+            SpanRenderer spanRenderer = surface.DisableForm(argb);
             // Set only for this render and reset afterwards, so the shared renderParams does not
             // carry it into later calls.
             renderParams.nodePosition = renderFlag;
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 renderParams.sessionCollection = null;
             }
 
-            AssemblyDesigner renderer = new AssemblyDesigner();
+            ScanlineSweeper renderer = new ScanlineSweeper();
             renderer.UpdateRegistry(rasterizer, renderParams, spanRenderer, false);
             renderParams.nodePosition = false;
         }
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             SolutionHelper currentFOPS = stateStack.Peek();
-            TreeNodeStream rasterizer = new TreeNodeStream(scanBuffer);
+            PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
             // When the state's flag is set and clipFlag is true, rasterisation uses an effectively
             // unbounded window, and the result is not cut to the current clip rectangle.
             if (currentFOPS.valuesPosition.categoryDisposed && clipFlag)
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (bounds.X2 > bounds.X1 && bounds.Y2 > bounds.Y1)
             {
                 maskSurface = surface.CloseActivator(bounds.X1, bounds.Y1, bounds.Width, bounds.Height);
-                BitmapLayout spanRenderer = (maskSurface.GetMaskRenderer() as BitmapLayout);
+                SpanRenderer spanRenderer = (maskSurface.GetMaskRenderer() as SpanRenderer);
 
                 // This case is rendered without the old mask because CopyStream below is given the
                 // old mask to combine with.
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                 }
 
-                AssemblyDesigner renderer = new AssemblyDesigner();
+                ScanlineSweeper renderer = new ScanlineSweeper();
                 renderer.UpdateRegistry(rasterizer, renderParams, spanRenderer, false);
             }
 
@@ -452,15 +452,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             SolutionHelper currentFOPS = stateStack.Peek();
 
-            TreeNodeStream lrs = new TreeNodeStream(scanBuffer);
+            PolygonRasterizer lrs = new PolygonRasterizer(scanBuffer);
             lrs.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);
             lrs.CloseActivator(clippingPath, 0);
 
-            AssemblyDesigner lr;
+            ScanlineSweeper lr;
 
             // Colour 0 is only a placeholder, because pixel values come from the image source
             // passed to BuildBuilder.
-            BitmapLayout pi = surface.DisableForm(0);
+            SpanRenderer pi = surface.DisableForm(0);
             pi.parentColor = blendRenderers[(int)currentFOPS.variableCache];
 
             if (currentFOPS.valuesPosition.valuesPosition != null)
@@ -473,7 +473,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 renderParams.sessionCollection = null;
             }
 
-            lr = new AssemblyDesigner();
+            lr = new ScanlineSweeper();
             renderParams.nodePosition = renderFlag;
             lr.BuildBuilder(lrs, renderParams, pi, image);
             renderParams.nodePosition = false;
@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal void DisableForm(PdfRenderingSurface source, int srcX, int srcY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskMode)
         {
-            BitmapLayout spanRenderer = surface.DisableForm(0);
+            SpanRenderer spanRenderer = surface.DisableForm(0);
 
             SolutionHelper currentFOPS = stateStack.Peek();
 

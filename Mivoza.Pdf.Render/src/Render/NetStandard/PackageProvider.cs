@@ -40,7 +40,7 @@ internal class PackageProvider : PdfStripRenderingSurface<byte>
         // Set after allocation, so this surface always reports an alpha channel.
         hasAlphaChannel = true;
         channelCount = 1;
-        categoryDisposed = new QueueInvoker(this);
+        categoryDisposed = new GrayAlphaStripSpanRenderer(this);
     }
 
     internal override void DisconnectServer(int x, int y, int width, int height)

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal class SolutionHelper
     {
         internal PdfBlendMode variableCache;
-        internal DeviceSet valuesPosition;
+        internal ClipRegion valuesPosition;
         internal string lastVariable;
 
         internal SolutionHelper()
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal SolutionHelper(SolutionHelper lastVariable)
         {
-            valuesPosition = new DeviceSet(lastVariable.valuesPosition);
+            valuesPosition = new ClipRegion(lastVariable.valuesPosition);
             variableCache = lastVariable.variableCache;
         }
     }

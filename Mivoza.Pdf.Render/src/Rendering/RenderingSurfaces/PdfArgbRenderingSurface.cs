@@ -7,7 +7,7 @@ using Mivoza.Pdf.Core.Filters;
 using Mivoza.Pdf.Core.Objects;
 using Mivoza.Pdf.Rendering.Core;
 using Mivoza.Pdf.Graphics;
-using PackageLayout = Mivoza.Pdf.Render.NetStandard.PackageLayout;
+using PackageLayout = Mivoza.Pdf.Render.NetStandard.RgbSpanRenderer;
 using ActivityService = Mivoza.Pdf.Render.NetStandard.ArgbByteRenderingSurface;
 using AssistantToken = Mivoza.Pdf.Render.NetStandard.AssistantToken;
 using MenuTree = Mivoza.Pdf.Render.NetStandard.MenuTree;

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			if (typeof(T) == typeof(byte))
 			{
-				this.categoryDisposed = new DeviceCollection(this as PdfStripRenderingSurface<byte>);
+				this.categoryDisposed = new RgbaStripSpanRenderer(this as PdfStripRenderingSurface<byte>);
 				this.type = PdfRenderingSurfaceType.ArgbByte;
 				// pixelSize counts array elements per pixel: four bytes per pixel for byte strips,
 				// one packed int per pixel for int strips.
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 			else
 			{
-				categoryDisposed = new ConfigManager(this as PdfStripRenderingSurface<int>);
+				categoryDisposed = new IntStripSpanRenderer(this as PdfStripRenderingSurface<int>);
 				this.type = PdfRenderingSurfaceType.ArgbInt;
 				this.pixelSize = 1;
 			}

@@ -6,7 +6,7 @@ using Mivoza.Pdf.Core.Objects;
 using Mivoza.Pdf.Rendering.Core;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using PackageLayout = Mivoza.Pdf.Render.NetStandard.PackageLayout;
+using RgbSpanRenderer = Mivoza.Pdf.Render.NetStandard.RgbSpanRenderer;
 using PdfGrayColorSpace = Mivoza.Pdf.Graphics.PdfGrayColorSpace;
 using PdfRgbColorSpace = Mivoza.Pdf.Graphics.PdfRgbColorSpace;
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
             Bounds = new BoundingBox(lastVariable, valuesPosition, lastVariable + parentColor, valuesPosition + nodePosition);
 
-            categoryDisposed = new PackageLayout(this);
+            categoryDisposed = new RgbSpanRenderer(this);
         }
 
         internal override PdfRenderingSurface SearchOutline()

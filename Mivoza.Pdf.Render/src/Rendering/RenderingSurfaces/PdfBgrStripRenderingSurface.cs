@@ -41,7 +41,7 @@ public class PdfBgrStripRenderingSurface : PdfStripRenderingSurface<byte>
 		}
 		hasAlphaChannel = false;
 		channelCount = 3;
-		categoryDisposed=new Mivoza.Pdf.Render.NetStandard.LineDictionary(this);
+		categoryDisposed=new Mivoza.Pdf.Render.NetStandard.RgbStripSpanRenderer(this);
 	}
 
 	internal override void DisconnectServer(int x, int y, int width, int height)

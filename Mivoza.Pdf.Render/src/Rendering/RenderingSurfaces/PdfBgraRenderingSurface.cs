@@ -7,7 +7,7 @@ using Mivoza.Pdf.Rendering.Core;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Mivoza.Pdf.Imaging.Tiff;
-using PackageLayout = Mivoza.Pdf.Render.NetStandard.PackageLayout;
+using PackageLayout = Mivoza.Pdf.Render.NetStandard.RgbSpanRenderer;
 using AssistantToken = Mivoza.Pdf.Render.NetStandard.AssistantToken;
 using MenuTree = Mivoza.Pdf.Render.NetStandard.MenuTree;
 

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             if (typeof(T) == typeof(byte))
             {
-                this.categoryDisposed = new DeviceCollection(this as PdfStripRenderingSurface<byte>);
+                this.categoryDisposed = new RgbaStripSpanRenderer(this as PdfStripRenderingSurface<byte>);
                 // Uses the same surface type values as the ARGB surface; only the channel order
                 // differs in the conversion code below.
                 this.type = PdfRenderingSurfaceType.ArgbByte;
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
             else
             {
-                categoryDisposed = new ConfigManager(this as PdfStripRenderingSurface<int>);
+                categoryDisposed = new IntStripSpanRenderer(this as PdfStripRenderingSurface<int>);
                 this.type = PdfRenderingSurfaceType.ArgbInt;
                 this.pixelSize = 1;
             }

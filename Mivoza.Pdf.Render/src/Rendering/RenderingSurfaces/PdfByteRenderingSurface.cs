@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		internal PdfByteRenderingSurface()
 		{
-			categoryDisposed = new OptionsManager(this);
+			categoryDisposed = new RgbaSpanRenderer(this);
 		}
 
 		public byte[] Bitmap

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			// Bounds are absolute, so pixel (x, y) is stored at (y - Bounds.Y1) * width + (x -
 			// Bounds.X1).
 			this.Bounds = new BoundingBox(x, y, x + this.parentColor, y + this.nodePosition);
-			this.categoryDisposed = new ProcessList(this);
+			this.categoryDisposed = new GraySpanRenderer(this);
 		}
 
 		/// <summary>
@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// <returns></returns>
 		public object GetMaskRenderer()
 		{
-			return new ConditionDictionary(this);
+			return new MaskSpanRenderer(this);
 		}
 
 		#endregion IMaskRenderingSurface Members

@@ -44,7 +44,7 @@ public class PdfGray8StripRenderingSurface : PdfStripRenderingSurface<byte>, IMa
 		}
 		hasAlphaChannel = false;
 		channelCount = 1;
-		categoryDisposed = new Mivoza.Pdf.Render.NetStandard.MenuItemSettings(this);
+		categoryDisposed = new Mivoza.Pdf.Render.NetStandard.GrayStripSpanRenderer(this);
 	}
 
 	internal override void DisconnectServer(int x, int y, int width, int height)
@@ -341,7 +341,7 @@ public class PdfGray8StripRenderingSurface : PdfStripRenderingSurface<byte>, IMa
 
 	public object GetMaskRenderer()
 	{
-		return new Mivoza.Pdf.Render.NetStandard.BookmarkProvider(this);
+		return new Mivoza.Pdf.Render.NetStandard.MaskStripSpanRenderer(this);
 	}
 
 	internal override void SplitSelection(Stream outputStream, int[] stripsOffset, int[] stripByteCounts)

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		internal PdfIntRenderingSurface()
 		{
-			categoryDisposed = new ProjectDesigner(this);
+			categoryDisposed = new IntSpanRenderer(this);
 		}
 
 		public int[] Bitmap

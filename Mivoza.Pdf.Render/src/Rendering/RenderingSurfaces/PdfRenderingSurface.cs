@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <exclude/>
         protected PdfRenderingSurfaceType type;
 
-        internal BitmapLayout categoryDisposed;
+        internal SpanRenderer categoryDisposed;
 
         /// <summary>
         /// The surface a wrapper surface draws into; null for a surface that holds its own pixels.
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <summary>
         /// Hands the span renderer of this surface, set to draw with the given ARGB colour.
         /// </summary>
-        internal BitmapLayout DisableForm(int argb)
+        internal SpanRenderer DisableForm(int argb)
         {
             categoryDisposed.PublishServer(argb);
             return categoryDisposed;

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			this.colorSpace = new PdfRgbColorSpace();
 			this.type = PdfRenderingSurfaceType.RgbByte;
 			this.Bounds = new BoundingBox(x, y, x + this.parentColor, y + this.nodePosition);
-			this.categoryDisposed = new PackageLayout(this);
+			this.categoryDisposed = new RgbSpanRenderer(this);
 		}
 
 		internal override PdfRenderingSurface SearchOutline()

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
             hasAlphaChannel = false;
             channelCount = 3;
-            categoryDisposed = new LineDictionary(this);
+            categoryDisposed = new RgbStripSpanRenderer(this);
         }
 
         internal override void DisconnectServer(int x, int y, int width, int height)

@@ -45,13 +45,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             if (typeof(T) == typeof(byte))
             {
-                categoryDisposed = new DeviceCollection((object)this as PdfStripRenderingSurface<byte>);
+                categoryDisposed = new RgbaStripSpanRenderer((object)this as PdfStripRenderingSurface<byte>);
                 type = PdfRenderingSurfaceType.RgbaByte;
                 pixelSize = 4;
             }
             else
             {
-                categoryDisposed = new ConfigManager((object)this as PdfStripRenderingSurface<int>);
+                categoryDisposed = new IntStripSpanRenderer((object)this as PdfStripRenderingSurface<int>);
                 type = PdfRenderingSurfaceType.RgbaInt;
                 pixelSize = 1;
             }

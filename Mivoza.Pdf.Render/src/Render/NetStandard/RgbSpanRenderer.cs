@@ -5,27 +5,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// The destination holds three bytes per pixel and source lines hold four (red, green, blue,
 	/// alpha), so destination offsets are tripled and source offsets quadrupled.
 	/// </summary>
-	internal class PackageLayout : BitmapLayout
+	internal class RgbSpanRenderer : SpanRenderer
 	{
 		private Mivoza.Pdf.Rendering.RenderingSurfaces.PdfByteRenderingSurface surface;
 		private byte[] lineBuffer;
 		private const int MaxLineLength = 16384;
 
-		internal PackageLayout(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfByteRenderingSurface surface)
+		internal RgbSpanRenderer(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfByteRenderingSurface surface)
 		{
 			this.surface = surface;
 			this.lineBuffer = new byte[16384 * 4];
 		}
 
 		//Paints a clipped polygon with a solid color
-		internal override void SplitControl(ActivityProvider scanline)
+		internal override void SplitControl(Scanline scanline)
 		{
 			//Index in destiation
 			int ts_i = scanline.SearchOutline;
 			int n = scanline.AllocateAspect();
 			for (int i = 1; i <= n; i++)
 			{
-				AddinSerializer gss = scanline.timerAvailable[i];
+				ScanlineSpan gss = scanline.timerAvailable[i];
 				// The packed colour in nodePosition is passed as is, with no gray conversion.
 				this.parentColor.SearchPlugin(this.surface.Bitmap, ((ts_i - this.surface.Bounds.Y1) * this.surface.parentColor + gss.lastVariable - this.surface.Bounds.X1) * 3, gss.valuesPosition, this.nodePosition, scanline.activeOptions, gss.variableCache);
 			}

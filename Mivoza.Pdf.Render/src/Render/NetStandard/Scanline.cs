@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// surface. parentColor is the blend renderer the pixels are composited with and nodePosition
 	/// the solid ARGB colour spans are filled with.
 	/// </summary>
-	internal abstract class BitmapLayout
+	internal abstract class SpanRenderer
 	{
 		internal BlendCompositor parentColor;
 		internal int nodePosition;
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Fills the spans of the scanline with the solid colour, weighted by their covers.
 		/// </summary>
-		internal abstract void SplitControl(ActivityProvider scanline);
+		internal abstract void SplitControl(Scanline scanline);
 
 		/// <summary>
 		/// Composites count ARGB pixels from colors[sx] on at x, y, weighted by mask from maskIndex.
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// One span of a scanline: lastVariable is its x, valuesPosition its length and variableCache the
 	/// offset of its covers in the scanline's cover array.
 	/// </summary>
-	internal class AddinSerializer
+	internal class ScanlineSpan
 	{
 		internal int lastVariable;
 		internal int valuesPosition;
@@ -64,12 +64,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// and activeOptions the covers (0..255) they point into. sessionCollection, when set, is the soft
 	/// mask applied to the covers; nodePosition asks for aliased (0 or 255) covers.
 	/// </summary>
-	internal class ActivityProvider
+	internal class Scanline
 	{
 		internal int SearchOutline;
-		internal AddinSerializer[] timerAvailable = new AddinSerializer[1];
+		internal ScanlineSpan[] timerAvailable = new ScanlineSpan[1];
 		internal byte[] activeOptions = new byte[0];
-		internal ConfigHelper sessionCollection;
+		internal ScanlineMask sessionCollection;
 		internal bool nodePosition;
 		private int spanCount;
 
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (activeOptions.Length < length)
 			{
 				activeOptions = new byte[length];
-				timerAvailable = new AddinSerializer[length + 1];
+				timerAvailable = new ScanlineSpan[length + 1];
 			}
 		}
 
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				activeOptions[coverOffset + i] = (byte)cover;
 			}
-			AddinSerializer last = spanCount > 0 ? timerAvailable[spanCount] : null;
+			ScanlineSpan last = spanCount > 0 ? timerAvailable[spanCount] : null;
 			if (last != null && last.lastVariable + last.valuesPosition == x && last.variableCache + last.valuesPosition == coverOffset)
 			{
 				last.valuesPosition += count;
@@ -114,9 +114,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			spanCount++;
 			if (timerAvailable[spanCount] == null)
 			{
-				timerAvailable[spanCount] = new AddinSerializer();
+				timerAvailable[spanCount] = new ScanlineSpan();
 			}
-			AddinSerializer span = timerAvailable[spanCount];
+			ScanlineSpan span = timerAvailable[spanCount];
 			span.lastVariable = x;
 			span.valuesPosition = count;
 			span.variableCache = coverOffset;

@@ -5,13 +5,13 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// running cover of each cell plus its partial area) and hands each scanline to a span
     /// renderer: as a solid fill, or with the colours of an image source.
     /// </summary>
-    internal class AssemblyDesigner
+    internal class ScanlineSweeper
     {
         /// <summary>
         /// Fills the rasterized shape with the renderer's solid colour; evenOdd forces the even-odd
         /// rule whatever the rasterizer was set to.
         /// </summary>
-        internal void UpdateRegistry(TreeNodeStream rasterizer, ActivityProvider scanline, BitmapLayout renderer, bool evenOdd)
+        internal void UpdateRegistry(PolygonRasterizer rasterizer, Scanline scanline, SpanRenderer renderer, bool evenOdd)
         {
             Sweep(rasterizer, scanline, renderer, null, evenOdd || rasterizer.EvenOdd);
         }
@@ -19,14 +19,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Fills the rasterized shape with the colours of an image source.
         /// </summary>
-        internal void BuildBuilder(TreeNodeStream rasterizer, ActivityProvider scanline, BitmapLayout renderer, DeploymentType image)
+        internal void BuildBuilder(PolygonRasterizer rasterizer, Scanline scanline, SpanRenderer renderer, DeploymentType image)
         {
             Sweep(rasterizer, scanline, renderer, image, rasterizer.EvenOdd);
         }
 
-        private static void Sweep(TreeNodeStream rasterizer, ActivityProvider scanline, BitmapLayout renderer, DeploymentType image, bool evenOdd)
+        private static void Sweep(PolygonRasterizer rasterizer, Scanline scanline, SpanRenderer renderer, DeploymentType image, bool evenOdd)
         {
-            PackageStream cells = rasterizer.filterInitialized;
+            CellRasterizer cells = rasterizer.filterInitialized;
             cells.SplitSelection();
             if (!cells.JoinSymbol || !cells.ChangePlugin)
             {
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 scanline.Reset(y, minX, maxX);
                 int cover = 0;
-                StoreSettings cell = cells.UnregisterPartition((uint)y);
+                CoverageCell cell = cells.UnregisterPartition((uint)y);
                 while (cell != null)
                 {
                     int x = cell.lastVariable;
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
                 for (int i = 1; i <= spans; i++)
                 {
-                    AddinSerializer span = scanline.timerAvailable[i];
+                    ScanlineSpan span = scanline.timerAvailable[i];
                     if (scanline.nodePosition)
                     {
                         // Aliased drawing: a pixel is in or out.
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
                 for (int i = 1; i <= spans; i++)
                 {
-                    AddinSerializer span = scanline.timerAvailable[i];
+                    ScanlineSpan span = scanline.timerAvailable[i];
                     image.Generate(span.lastVariable, y, span.valuesPosition, colors);
                     renderer.QuoteResource(span.lastVariable, y, span.valuesPosition, colors, 0, scanline.activeOptions, span.variableCache);
                 }

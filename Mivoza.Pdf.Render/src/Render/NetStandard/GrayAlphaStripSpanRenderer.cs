@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 	/// <summary>
 	/// Writes into a two-byte-per-pixel surface holding luminosity followed by alpha.
 	/// </summary>
-	internal class QueueInvoker : BitmapLayout
+	internal class GrayAlphaStripSpanRenderer : SpanRenderer
 	{
 		private const int MaxLineLength = 65536;
 
@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 		private byte[] tempLine;
 		private PackageProvider provider;
 
-		internal QueueInvoker(PackageProvider provider)
+		internal GrayAlphaStripSpanRenderer(PackageProvider provider)
 		{
 			this.provider = provider;
 			// Scratch line with two bytes per pixel, so a span is capped at 65536 pixels.
@@ -38,12 +38,12 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.len = (a << 8) | l;
 		}
 
-		internal override void SplitControl(ActivityProvider activity)
+		internal override void SplitControl(Scanline activity)
 		{
 			int y1 = activity.SearchOutline;
 
 			int scanlineCount = activity.AllocateAspect();
-			AddinSerializer span;
+			ScanlineSpan span;
 			byte[][] baseBitmap = this.provider.Bitmap;
 			for (int j = 1; j <= scanlineCount; ++j)
 			{

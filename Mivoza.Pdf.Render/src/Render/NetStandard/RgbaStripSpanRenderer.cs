@@ -6,14 +6,14 @@ namespace Mivoza.Pdf.Render.NetStandard{
 	/// <summary>
 	/// Writes spans into a byte strip surface with four bytes per pixel, one byte array per row.
 	/// </summary>
-	internal class DeviceCollection : BitmapLayout
+	internal class RgbaStripSpanRenderer : SpanRenderer
 	{
 		private const int MaxLineLength = 65536;
 
 		private byte[] collectionNode;
 		private PdfStripRenderingSurface<byte> provider;
 
-		internal DeviceCollection(PdfStripRenderingSurface<byte> provider)
+		internal RgbaStripSpanRenderer(PdfStripRenderingSurface<byte> provider)
 		{
 			this.provider = provider;
 			// Scratch line for QuoteResource, four bytes per pixel, so a span must not exceed
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.collectionNode = new byte[4 * MaxLineLength];
 		}
 
-		internal override void SplitControl(ActivityProvider activity)
+		internal override void SplitControl(Scanline activity)
 		{
 			int y1 = activity.SearchOutline;
 
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			// returns.
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				AddinSerializer span = activity.timerAvailable[j];
+				ScanlineSpan span = activity.timerAvailable[j];
 				int x = span.lastVariable;
 				// Destination offset is in bytes: a span starting 10 pixels right of Bounds.X1
 				// begins at byte 40.

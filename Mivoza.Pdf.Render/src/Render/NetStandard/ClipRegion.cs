@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// while clip paths are being collected (text clipping): the next ones are added to the mask
     /// instead of cutting it further.
     /// </summary>
-    internal class DeviceSet
+    internal class ClipRegion
     {
         internal BoundingBox lastVariable;
         internal BoundingBox variableLength;
@@ -19,11 +19,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal IMaskRenderingSurface variableCache;
         internal bool categoryDisposed;
 
-        internal DeviceSet()
+        internal ClipRegion()
         {
         }
 
-        internal DeviceSet(DeviceSet source)
+        internal ClipRegion(ClipRegion source)
         {
             lastVariable = new BoundingBox(source.lastVariable);
             variableLength = new BoundingBox(source.variableLength);
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Soft mask applied to the covers of a scanline: the mask surface and the rectangle (origin
     /// and width) its pixels are laid out over.
     /// </summary>
-    internal class ConfigHelper
+    internal class ScanlineMask
     {
         private IMaskRenderingSurface mask;
         private int x;
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private int width;
         private int height;
 
-        internal ConfigHelper()
+        internal ScanlineMask()
         {
         }
 

@@ -6,14 +6,14 @@ namespace Mivoza.Pdf.Render.NetStandard{
 	/// <summary>
 	/// Writes into a three-byte-per-pixel surface from a four-byte-per-pixel source.
 	/// </summary>
-	internal class LineDictionary : BitmapLayout
+	internal class RgbStripSpanRenderer : SpanRenderer
 	{
 		private const int MaxLineLength = 65536;
 
 		private byte[] line;
 		private PdfStripRenderingSurface<byte> renderCompletion;
 
-		internal LineDictionary(PdfStripRenderingSurface<byte> renderCompletion)
+		internal RgbStripSpanRenderer(PdfStripRenderingSurface<byte> renderCompletion)
 		{
 			this.renderCompletion = renderCompletion;
 			// The scratch line keeps four bytes per pixel even though the destination uses three,
@@ -21,14 +21,14 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.line = new byte[4 * MaxLineLength];
 		}
 
-		internal override void SplitControl(ActivityProvider activity)
+		internal override void SplitControl(Scanline activity)
 		{
 			int y1 = activity.SearchOutline;
 
 			int scanlineCount = activity.AllocateAspect();
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				AddinSerializer span = activity.timerAvailable[j];
+				ScanlineSpan span = activity.timerAvailable[j];
 				int x = span.lastVariable;
 				// Destination offset uses three bytes per pixel: 10 pixels right of Bounds.X1 is
 				// byte 30.

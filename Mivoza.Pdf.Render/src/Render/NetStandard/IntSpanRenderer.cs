@@ -5,11 +5,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Span renderer of int surfaces: one packed ARGB int per pixel, so offsets count pixels.
 	/// </summary>
-	internal class ProjectDesigner : BitmapLayout
+	internal class IntSpanRenderer : SpanRenderer
 	{
 		private PdfIntRenderingSurface renderImage;
 
-		internal ProjectDesigner(PdfIntRenderingSurface renderImage)
+		internal IntSpanRenderer(PdfIntRenderingSurface renderImage)
 		{
 			this.renderImage = renderImage;
 		}
@@ -19,12 +19,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return (y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + x - this.renderImage.Bounds.X1;
 		}
 
-		internal override void SplitControl(ActivityProvider activity)
+		internal override void SplitControl(Scanline activity)
 		{
 			int scanlineCount = activity.AllocateAspect();
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				AddinSerializer span = activity.timerAvailable[j];
+				ScanlineSpan span = activity.timerAvailable[j];
 				this.parentColor.BlendRgba(this.renderImage.Bitmap, Offset(span.lastVariable, activity.SearchOutline), span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
 			}
 		}

@@ -11,9 +11,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// by SearchOutline; strokes are turned into polygons (segments, joins, caps, dashes) and
     /// filled with the nonzero rule.
     /// </summary>
-    internal class TreeNodeStream
+    internal class PolygonRasterizer
     {
-        internal PackageStream filterInitialized;
+        internal CellRasterizer filterInitialized;
         internal bool EvenOdd;
 
         private double clipX1 = -999999;
@@ -21,9 +21,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         private double clipX2 = 999999;
         private double clipY2 = 999999;
 
-        internal TreeNodeStream(WindowOptions cells)
+        internal PolygonRasterizer(CellPool cells)
         {
-            filterInitialized = new PackageStream(cells);
+            filterInitialized = new CellRasterizer(cells);
         }
 
         /// <summary>
@@ -230,13 +230,13 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         private class Stroker
         {
-            private TreeNodeStream rasterizer;
+            private PolygonRasterizer rasterizer;
             private StrokeContext stroke;
             private PdfMatrix matrix;
             private double w;
             private double expansion;
 
-            internal Stroker(TreeNodeStream rasterizer, StrokeContext stroke, PdfMatrix matrix, double halfWidth, double expansion)
+            internal Stroker(PolygonRasterizer rasterizer, StrokeContext stroke, PdfMatrix matrix, double halfWidth, double expansion)
             {
                 this.rasterizer = rasterizer;
                 this.stroke = stroke;

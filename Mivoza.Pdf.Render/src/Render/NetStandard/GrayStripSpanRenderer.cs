@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 	/// <summary>
 	/// Writes into an 8-bit grey strip surface, using luminosity-and-alpha pairs as the source.
 	/// </summary>
-	internal class MenuItemSettings : BitmapLayout
+	internal class GrayStripSpanRenderer : SpanRenderer
 	{
 		private const int MaxLineLength = 65536;
 
@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 		private byte[] color;
 		private PdfGray8StripRenderingSurface surface;
 
-		internal MenuItemSettings(PdfGray8StripRenderingSurface surface)
+		internal GrayStripSpanRenderer(PdfGray8StripRenderingSurface surface)
 		{
 			this.surface = surface;
 			// Scratch line of luminosity-and-alpha pairs, two bytes per pixel, with at most 65536
@@ -38,12 +38,12 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.len = (a << 8) | l;
 		}
 
-		internal override void SplitControl(ActivityProvider activity)
+		internal override void SplitControl(Scanline activity)
 		{
 			int y1 = activity.SearchOutline;
 
 			int scanlineCount = activity.AllocateAspect();
-			AddinSerializer span;
+			ScanlineSpan span;
 			byte[][] baseBitmap = this.surface.Bitmap;
 			for (int j = 1; j <= scanlineCount; ++j)
 			{

@@ -6,14 +6,14 @@ namespace Mivoza.Pdf.Render.NetStandard{
 	/// <summary>
 	/// Writes into a single flat byte array, not one array per row, at four bytes per pixel.
 	/// </summary>
-	internal class OptionsManager : BitmapLayout
+	internal class RgbaSpanRenderer : SpanRenderer
 	{
 		private const int MaxLineLength = 32768;
 
 		private PdfByteRenderingSurface renderImage;
 		private byte[] color;
 
-		internal OptionsManager(PdfByteRenderingSurface renderImage)
+		internal RgbaSpanRenderer(PdfByteRenderingSurface renderImage)
 		{
 			this.renderImage = renderImage;
 			// Scratch line of four bytes per pixel with a 32768-pixel cap, half that of the strip
@@ -21,14 +21,14 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.color = new byte[4 * MaxLineLength];
 		}
 
-		internal override void SplitControl(ActivityProvider activity)
+		internal override void SplitControl(Scanline activity)
 		{
 			int y1 = activity.SearchOutline;
 
 			int scanlineCount = activity.AllocateAspect();
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				AddinSerializer span = activity.timerAvailable[j];
+				ScanlineSpan span = activity.timerAvailable[j];
 				int x = span.lastVariable;
 				// The flat offset is (row * width + column) * 4. For example, row 2 and column 3
 				// at width 100 give byte 812.

@@ -7,11 +7,11 @@ namespace Mivoza.Pdf.Render.NetStandard{
 	/// <summary>
 	/// Writes span coverage straight into an 8-bit grey surface and exposes that surface as a mask.
 	/// </summary>
-	internal class BookmarkProvider : BitmapLayout
+	internal class MaskStripSpanRenderer : SpanRenderer
 	{
 		private PdfGray8StripRenderingSurface gray8BitmapImage;
 
-		internal BookmarkProvider(PdfGray8StripRenderingSurface gray8BitmapImage)
+		internal MaskStripSpanRenderer(PdfGray8StripRenderingSurface gray8BitmapImage)
 		{
 			this.gray8BitmapImage = gray8BitmapImage;
 		}
@@ -21,14 +21,14 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			return this.gray8BitmapImage;
 		}
 
-		internal override void SplitControl(ActivityProvider activity)
+		internal override void SplitControl(Scanline activity)
 		{
 			int y1 = activity.SearchOutline;
 
 			int scanlineCount = activity.AllocateAspect();
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				AddinSerializer span = activity.timerAvailable[j];
+				ScanlineSpan span = activity.timerAvailable[j];
 				int x = span.lastVariable;
 				// Copies raw coverage bytes with no blending, so whatever was already in the span
 				// is overwritten.

@@ -7,23 +7,23 @@ namespace Mivoza.Pdf.Render.NetStandard{
 	/// Writes into an int surface where each element is one packed pixel, so offsets are in pixels,
 	/// not bytes.
 	/// </summary>
-	internal class ConfigManager : BitmapLayout
+	internal class IntStripSpanRenderer : SpanRenderer
 	{
 		private PdfStripRenderingSurface<int> renderingImage;
 
-		internal ConfigManager(PdfStripRenderingSurface<int> renderingImage)
+		internal IntStripSpanRenderer(PdfStripRenderingSurface<int> renderingImage)
 		{
 			this.renderingImage = renderingImage;
 		}
 
-		internal override void SplitControl(ActivityProvider activity)
+		internal override void SplitControl(Scanline activity)
 		{
 			int y1 = activity.SearchOutline;
 
 			int scanlineCount = activity.AllocateAspect();
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				AddinSerializer span = activity.timerAvailable[j];
+				ScanlineSpan span = activity.timerAvailable[j];
 				int x = span.lastVariable;
 				int[][] baseBitmap = this.renderingImage.Bitmap;
 				this.parentColor.BlendRgba(baseBitmap[y1 - this.renderingImage.Bounds.Y1], x - this.renderingImage.Bounds.X1, span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
