@@ -416,12 +416,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// device pixels back to image pixels. For example, with a 200x100 image, scaling by 1/200
         /// and 1/100 maps the image onto the unit square before inverting.
         /// </summary>
-        internal void DeployClient(DeploymentType image, DeploymentType mask, Boolean renderFlag)
+        internal void DeployClient(ImageSpanSource image, ImageSpanSource mask, Boolean renderFlag)
         {
             PdfMatrix imageMatrix = new PdfMatrix(currentMatrix);
             imageMatrix.Multiply(PdfMatrix.ScaledMatrix(1.0 / image.RemovePlugin.Width, 1.0 / image.RemovePlugin.Height));
             imageMatrix.Invert();
-            image.DisableForm = new PaneInvoker(imageMatrix);
+            image.DisableForm = new ImageInterpolator(imageMatrix);
 
             if (mask != null)
             {
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 maskMatrix.Multiply(PdfMatrix.ScaledMatrix(1.0 / mask.RemovePlugin.Width, 1.0 / mask.RemovePlugin.Height));
                 maskMatrix.Invert();
 
-                mask.DisableForm = new PaneInvoker(maskMatrix);
+                mask.DisableForm = new ImageInterpolator(maskMatrix);
 
                 mask.SelectConfig();
             }
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             FormatDrive(out pixelWidth, out pixelHeight);
 
-            DeploymentType source;
+            ImageSpanSource source;
 
             
             // The first source type is used when the image is downscaled, not enlarged, or when
@@ -511,11 +511,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (pixelWidth <= image.Width && pixelHeight <= image.Height || image.Interpolate)
             {
                 // Opacity from 0 to 1 becomes a byte, rounded. For example, 0.5 gives 128.
-                source = new PartitionEventArgs(image, null, (Byte)(opacity * 255 + 0.5));
+                source = new FilteredColorImageSource(image, null, (Byte)(opacity * 255 + 0.5));
             }
             else
             {
-                source = new PaneManager(image, null, (Byte)(opacity * 255 + 0.5));
+                source = new NearestColorImageSource(image, null, (Byte)(opacity * 255 + 0.5));
             }
 
             DeployClient(source, null, renderFlag);
@@ -528,8 +528,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             FormatDrive(out pixelWidth, out pixelHeight);
 
-            DeploymentType source;
-            DeploymentType maskSource = null;
+            ImageSpanSource source;
+            ImageSpanSource maskSource = null;
 
             // Only 1-bit and 8-bit masks are handled. Any other depth leaves maskSource null, so
             // the image draws unmasked.
@@ -544,13 +544,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                             if (pixelWidth <= image.Mask.Width && pixelHeight <= image.Mask.Height || image.Mask.Interpolate)
                             {
-                                ImageEditor editor = new ImageEditor();
-                                editor.SortConnection(new ActionLoader(), true);
-                                maskSource = new ConditionLayout(image.Mask, null, editor, decode, (Byte)(opacity * 255 + 0.5));
+                                ImageFilter editor = new ImageFilter();
+                                editor.SortConnection(new BilinearFilterKernel(), true);
+                                maskSource = new FilteredPaletteImageSource(image.Mask, null, editor, decode, (Byte)(opacity * 255 + 0.5));
                             }
                             else
                             {
-                                maskSource = new OptionsLayout(image.Mask, null, decode, (Byte)(opacity * 255 + 0.5));
+                                maskSource = new NearestPaletteImageSource(image.Mask, null, decode, (Byte)(opacity * 255 + 0.5));
                             }
                         }
                         break;
@@ -559,13 +559,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                         {
                             if (pixelWidth <= image.Mask.Width && pixelHeight <= image.Mask.Height || image.Mask.Interpolate)
                             {
-                                ImageEditor editor = new ImageEditor();
-                                editor.SortConnection(new ActionLoader(), true);
-                                maskSource = new OptionsCollection(image.Mask, null, editor, (Byte)(opacity * 255 + 0.5));
+                                ImageFilter editor = new ImageFilter();
+                                editor.SortConnection(new BilinearFilterKernel(), true);
+                                maskSource = new Filtered8BitImageSource(image.Mask, null, editor, (Byte)(opacity * 255 + 0.5));
                             }
                             else
                             {
-                                maskSource = new MenuItemOptions(image.Mask, null, (Byte)(opacity * 255 + 0.5));
+                                maskSource = new Nearest8BitImageSource(image.Mask, null, (Byte)(opacity * 255 + 0.5));
                             }
                         }
                         break;
@@ -574,7 +574,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // The mask is passed both inside the image source and to DeployClient, so it gets its
             // own inverse matrix there.
-            source = new ActivityEventArgs(image, null, (Byte)(opacity * 255 + 0.5), maskSource);
+            source = new FilteredRgbaImageSource(image, null, (Byte)(opacity * 255 + 0.5), maskSource);
 
             DeployClient(source, maskSource, renderFlag);
         }
@@ -586,17 +586,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             FormatDrive(out pixelWidth, out pixelHeight);
 
-            DeploymentType source;
+            ImageSpanSource source;
 
             if (pixelWidth <= image.Width && pixelHeight <= image.Height || image.Interpolate)
             {
-                ImageEditor editor = new ImageEditor();
-                editor.SortConnection(new ActionLoader(), true);
-                source = new OptionsCollection(image, null, editor, (Byte)(opacity * 255 + 0.5));
+                ImageFilter editor = new ImageFilter();
+                editor.SortConnection(new BilinearFilterKernel(), true);
+                source = new Filtered8BitImageSource(image, null, editor, (Byte)(opacity * 255 + 0.5));
             }
             else
             {
-                source = new MenuItemOptions(image, null, (Byte)(opacity * 255 + 0.5));
+                source = new Nearest8BitImageSource(image, null, (Byte)(opacity * 255 + 0.5));
             }
 
             DeployClient(source, null, renderFlag);
@@ -609,17 +609,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             FormatDrive(out pixelWidth, out pixelHeight);
 
-            DeploymentType source;
+            ImageSpanSource source;
 
             if (pixelWidth <= image.Width && pixelHeight <= image.Height || image.Interpolate)
             {
-                ImageEditor editor = new ImageEditor();
-                editor.SortConnection(new ActionLoader(), true);
-                source = new ConditionLayout(image, null, editor, decode, (Byte)(opacity * 255 + 0.5));
+                ImageFilter editor = new ImageFilter();
+                editor.SortConnection(new BilinearFilterKernel(), true);
+                source = new FilteredPaletteImageSource(image, null, editor, decode, (Byte)(opacity * 255 + 0.5));
             }
             else
             {
-                source = new OptionsLayout(image, null, decode, (Byte)(opacity * 255 + 0.5));
+                source = new NearestPaletteImageSource(image, null, decode, (Byte)(opacity * 255 + 0.5));
             }
 
             DeployClient(source, null, renderFlag);
@@ -632,17 +632,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             FormatDrive(out pixelWidth, out pixelHeight);
 
-            DeploymentType source;
+            ImageSpanSource source;
 
             if (pixelWidth <= image.Width && pixelHeight <= image.Height || image.Interpolate)
             {
-                ImageEditor editor = new ImageEditor();
-                editor.SortConnection(new ActionLoader(), true);
-                source = new DomainSerializer(image, null, editor, decode, (Byte)(opacity * 255 + 0.5));
+                ImageFilter editor = new ImageFilter();
+                editor.SortConnection(new BilinearFilterKernel(), true);
+                source = new FilteredBilevelImageSource(image, null, editor, decode, (Byte)(opacity * 255 + 0.5));
             }
             else
             {
-                source = new OptionsLayout(image, null, decode, (Byte)(opacity * 255 + 0.5));
+                source = new NearestPaletteImageSource(image, null, decode, (Byte)(opacity * 255 + 0.5));
             }
 
             DeployClient(source, null, renderFlag);

@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.Render.NetStandard{
 
 		private int len;
 		private byte[] tempLine;
-		private PackageProvider provider;
+		private GrayAlphaStripRenderingSurface provider;
 
-		internal GrayAlphaStripSpanRenderer(PackageProvider provider)
+		internal GrayAlphaStripSpanRenderer(GrayAlphaStripRenderingSurface provider)
 		{
 			this.provider = provider;
 			// Scratch line with two bytes per pixel, so a span is capped at 65536 pixels.
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 
 		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
 		{
-			byte[][] baseBitmap = (surface as PackageProvider).Bitmap;
+			byte[][] baseBitmap = (surface as GrayAlphaStripRenderingSurface).Bitmap;
 			int maskDev = sourceX;
 			int mEachPix = 0;
 			byte[][] maskCoverage;

@@ -77,9 +77,9 @@ namespace Mivoza.Pdf.Render.NetStandard{
 
 		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
 		{
-			// The source must be a PackageProvider holding two bytes per pixel, which is why
+			// The source must be a GrayAlphaStripRenderingSurface holding two bytes per pixel, which is why
 			// sourceX is doubled.
-			byte[][] baseBitmap = (surface as PackageProvider).Bitmap;
+			byte[][] baseBitmap = (surface as GrayAlphaStripRenderingSurface).Bitmap;
 			int maskDev = sourceX;
 			int mEachPix = 0;
 			byte[][] maskCoverage;

@@ -19,12 +19,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Fills the rasterized shape with the colours of an image source.
         /// </summary>
-        internal void BuildBuilder(PolygonRasterizer rasterizer, Scanline scanline, SpanRenderer renderer, DeploymentType image)
+        internal void BuildBuilder(PolygonRasterizer rasterizer, Scanline scanline, SpanRenderer renderer, ImageSpanSource image)
         {
             Sweep(rasterizer, scanline, renderer, image, rasterizer.EvenOdd);
         }
 
-        private static void Sweep(PolygonRasterizer rasterizer, Scanline scanline, SpanRenderer renderer, DeploymentType image, bool evenOdd)
+        private static void Sweep(PolygonRasterizer rasterizer, Scanline scanline, SpanRenderer renderer, ImageSpanSource image, bool evenOdd)
         {
             CellRasterizer cells = rasterizer.filterInitialized;
             cells.SplitSelection();

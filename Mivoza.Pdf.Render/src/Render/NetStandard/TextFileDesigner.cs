@@ -328,12 +328,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Gray and byte-based targets get an RGBA byte work surface, which is converted back
 			// with GenerateDomain after painting. Any other target gets a surface compatible with
 			// itself.
-			if (parentColor is PdfGray8StripRenderingSurface || parentColor is PackageProvider)
+			if (parentColor is PdfGray8StripRenderingSurface || parentColor is GrayAlphaStripRenderingSurface)
 			{
 				be8Bit = true;
 				portioner = new PdfRgbaStripRenderingSurface<byte>(0, 0, drawbox.Width, drawbox.Height);
 			}
-			else if (parentColor is PdfGray8RenderingSurface || parentColor is BuilderLoader)
+			else if (parentColor is PdfGray8RenderingSurface || parentColor is GrayAlphaRenderingSurface)
 			{
 				be8Bit = true;
 				portioner = new PdfRgbaByteRenderingSurface(0, 0, drawbox.Width, drawbox.Height);

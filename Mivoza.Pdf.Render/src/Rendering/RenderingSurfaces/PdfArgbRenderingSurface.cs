@@ -9,7 +9,7 @@ using Mivoza.Pdf.Rendering.Core;
 using Mivoza.Pdf.Graphics;
 using PackageLayout = Mivoza.Pdf.Render.NetStandard.RgbSpanRenderer;
 using ActivityService = Mivoza.Pdf.Render.NetStandard.ArgbByteRenderingSurface;
-using AssistantToken = Mivoza.Pdf.Render.NetStandard.AssistantToken;
+using AssistantToken = Mivoza.Pdf.Render.NetStandard.ArgbIntRenderingSurface;
 using MenuTree = Mivoza.Pdf.Render.NetStandard.MenuTree;
 using MenuItemInfo = Mivoza.Pdf.Render.NetStandard.MenuItemInfo;
 

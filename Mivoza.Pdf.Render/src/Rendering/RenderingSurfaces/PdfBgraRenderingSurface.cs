@@ -8,7 +8,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Mivoza.Pdf.Imaging.Tiff;
 using PackageLayout = Mivoza.Pdf.Render.NetStandard.RgbSpanRenderer;
-using AssistantToken = Mivoza.Pdf.Render.NetStandard.AssistantToken;
+using ArgbIntRenderingSurface = Mivoza.Pdf.Render.NetStandard.ArgbIntRenderingSurface;
 using MenuTree = Mivoza.Pdf.Render.NetStandard.MenuTree;
 
 namespace Mivoza.Pdf.Rendering.RenderingSurfaces
@@ -64,9 +64,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             {
                 int[] b = bitmap as int[];
 
-                baseSurface = new AssistantToken(b, x, y, width, height);
+                baseSurface = new ArgbIntRenderingSurface(b, x, y, width, height);
 
-                this.variableLength = (baseSurface as AssistantToken).Bitmap;
+                this.variableLength = (baseSurface as ArgbIntRenderingSurface).Bitmap;
             }
             else
             {
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
             else if (typeof(T) == typeof(int))
             {
-                this.variableLength = (baseSurface as AssistantToken).Bitmap;
+                this.variableLength = (baseSurface as ArgbIntRenderingSurface).Bitmap;
             }
 
         }

@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// The copy is a gray-plus-alpha surface with two bytes per pixel, not another Gray8
 			// surface.
-			BuilderLoader surface = new BuilderLoader(x, y, width, height);
+			GrayAlphaRenderingSurface surface = new GrayAlphaRenderingSurface(x, y, width, height);
 
 			if (copyData)
 			{

@@ -92,7 +92,7 @@ public class PdfGray8StripRenderingSurface : PdfStripRenderingSurface<byte>, IMa
 	public override PdfRenderingSurface CreateCompatibleSurface(int x, int y, int width, int height, bool copyData)
 	{
 		// The copy is the two-byte gray-plus-alpha surface, with every pixel set opaque.
-		Mivoza.Pdf.Render.NetStandard.PackageProvider pdfRavenStripRenderingSurface = new Mivoza.Pdf.Render.NetStandard.PackageProvider(x, y, width, height);
+		Mivoza.Pdf.Render.NetStandard.GrayAlphaStripRenderingSurface pdfRavenStripRenderingSurface = new Mivoza.Pdf.Render.NetStandard.GrayAlphaStripRenderingSurface(x, y, width, height);
 		if (copyData)
 		{
 			byte[][] array = Bitmap;

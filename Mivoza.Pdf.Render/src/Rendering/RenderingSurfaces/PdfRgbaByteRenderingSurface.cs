@@ -105,9 +105,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <summary>
         /// Gray and alpha copy of the surface, for gray targets; gray is the luma of R, G and B.
         /// </summary>
-        internal BuilderLoader GenerateDomain()
+        internal GrayAlphaRenderingSurface GenerateDomain()
         {
-            BuilderLoader gray = new BuilderLoader(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
+            GrayAlphaRenderingSurface gray = new GrayAlphaRenderingSurface(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
             byte[] g = gray.Bitmap;
             for (int i = 0, j = 0; i < parentColor * nodePosition; i++, j += 4)
             {

@@ -234,9 +234,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return mysbmp;
         }
 
-        internal PackageProvider GenerateDomain()
+        internal GrayAlphaStripRenderingSurface GenerateDomain()
         {
-            PackageProvider gray = new PackageProvider(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
+            GrayAlphaStripRenderingSurface gray = new GrayAlphaStripRenderingSurface(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
             // It's important to sure that pixel size of this is RgbaByte!
             byte[][] bt = (byte[][])(object)Bitmap;
             byte[][] g = gray.Bitmap;

@@ -100,26 +100,26 @@ namespace Mivoza.Pdf.Rendering.Core.PixelProviders
             {
                 case PdfColorSpaceType.DeviceRgb:
                 case PdfColorSpaceType.CalRgb:
-                    pixelProvider = new DeviceFactory(image);
+                    pixelProvider = new RgbPixelProvider(image);
                     break;
                 case PdfColorSpaceType.DeviceCmyk:
-                    pixelProvider = new ResourceDesigner(image);
+                    pixelProvider = new CmykPixelProvider(image);
                     break;
                 case PdfColorSpaceType.DeviceGray:
                 case PdfColorSpaceType.CalGray:
-                    pixelProvider = new ConnectionTable(image, IsMask);
+                    pixelProvider = new GrayPixelProvider(image, IsMask);
                     break;
                 case PdfColorSpaceType.Indexed:
-                    pixelProvider = new ConditionSite(image);
+                    pixelProvider = new IndexedPixelProvider(image);
                     break;
                 case PdfColorSpaceType.Separation:
-                    pixelProvider = new AddinProvider(image);
+                    pixelProvider = new SeparationPixelProvider(image);
                     break;
                 case PdfColorSpaceType.DeviceN:
-                    pixelProvider = new MemoryResolver(image);
+                    pixelProvider = new DeviceNPixelProvider(image);
                     break;
                 case PdfColorSpaceType.Lab:
-                    pixelProvider = new DeviceFactory(image);
+                    pixelProvider = new RgbPixelProvider(image);
                     break;
                 case PdfColorSpaceType.Icc:
                     break;

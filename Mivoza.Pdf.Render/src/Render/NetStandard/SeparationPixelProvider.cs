@@ -6,12 +6,12 @@ using Mivoza.Pdf.Content;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class AddinProvider : PixelProvider
+    class SeparationPixelProvider : PixelProvider
     {
         Dictionary<byte, int> dictionary;
         double[] components;
 
-        internal AddinProvider(PdfVisualImage image)
+        internal SeparationPixelProvider(PdfVisualImage image)
             : base(image)
         {
             dictionary = new Dictionary<byte, int>();

@@ -8,27 +8,27 @@ namespace Mivoza.Pdf.Render.NetStandard;
 /// Gray surface with alpha: two bytes per pixel, gray then alpha, though the type is reported as
 /// Gray8.
 /// </summary>
-internal class PackageProvider : PdfStripRenderingSurface<byte>
+internal class GrayAlphaStripRenderingSurface : PdfStripRenderingSurface<byte>
 {
-    internal PackageProvider(int width, int height)
+    internal GrayAlphaStripRenderingSurface(int width, int height)
         : this(0, 0, width, height)
     {
     
     }
 
-    internal PackageProvider()
+    internal GrayAlphaStripRenderingSurface()
         : this(0, 0, 0, 0)
     {
     
     }
 
-    internal PackageProvider(int x, int y, int width, int height)
+    internal GrayAlphaStripRenderingSurface(int x, int y, int width, int height)
         : this((byte[][])null, x, y, width, height)
     {
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal PackageProvider(byte[][] bitmap, int x, int y, int width, int height)
+    internal GrayAlphaStripRenderingSurface(byte[][] bitmap, int x, int y, int width, int height)
         : base(bitmap, x, y, width, height)
     {
         type = PdfRenderingSurfaceType.Gray8;
@@ -106,7 +106,7 @@ internal class PackageProvider : PdfStripRenderingSurface<byte>
     [EditorBrowsable(EditorBrowsableState.Never)]
     public override PdfRenderingSurface CreateCompatibleSurface(int x, int y, int width, int height, bool copyData)
     {
-        PackageProvider pdfRavenStripRenderingSurface = new PackageProvider(x, y,
+        GrayAlphaStripRenderingSurface pdfRavenStripRenderingSurface = new GrayAlphaStripRenderingSurface(x, y,
             width, height);        
         if (copyData)
         {

@@ -11,24 +11,24 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Holds one int per pixel packed as A in the top byte, then R, G, B, so the backing array
 	/// length is width * height.
 	/// </summary>
-	internal class AssistantToken : PdfIntRenderingSurface
+	internal class ArgbIntRenderingSurface : PdfIntRenderingSurface
 	{
-		internal AssistantToken(int width, int height)
+		internal ArgbIntRenderingSurface(int width, int height)
 			: this(0, 0, width, height)
 		{
 		}
 
-		internal AssistantToken()
+		internal ArgbIntRenderingSurface()
 		{
 			DisconnectServer(0, 0, 0, 0);
 		}
 
-		internal AssistantToken(int x, int y, int width, int height)
+		internal ArgbIntRenderingSurface(int x, int y, int width, int height)
 		{
 			DisconnectServer(x, y, width, height);
 		}
 
-		internal AssistantToken(int[] data, int x, int y, int width, int height)
+		internal ArgbIntRenderingSurface(int[] data, int x, int y, int width, int height)
 		{
 			PrintLine(data, x, y, width, height);
 		}
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// The returned surface shares this bitmap array, so writes through either surface are
 			// seen by both.
-			return new AssistantToken(parentColor, nodePosition)
+			return new ArgbIntRenderingSurface(parentColor, nodePosition)
 			{
 				bitmap = bitmap,
 				Bounds = Bounds
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override PdfRenderingSurface CreateCompatibleSurface(int x, int y, int width, int height, bool copyData)
 		{
-			AssistantToken s = new AssistantToken(x, y, width, height);
+			ArgbIntRenderingSurface s = new ArgbIntRenderingSurface(x, y, width, height);
 			if (copyData)
 			{
 				for (int j = 0; j < height; j++)

@@ -3,12 +3,12 @@ using Mivoza.Pdf.Content;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class ConditionSite : PixelProvider
+    class IndexedPixelProvider : PixelProvider
     {
         int bytesPerRow;
         int streamPosition;
 
-        internal ConditionSite(PdfVisualImage image)
+        internal IndexedPixelProvider(PdfVisualImage image)
             : base(image)
         {
             switch (image.BitsPerComponent)

@@ -3,12 +3,12 @@ using Mivoza.Pdf.Content;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class ConnectionTable : PixelProvider
+    class GrayPixelProvider : PixelProvider
     {
         int bytesPerRow;
         int streamPosition;
 
-        internal ConnectionTable(PdfVisualImage image, bool IsMask) :
+        internal GrayPixelProvider(PdfVisualImage image, bool IsMask) :
             base(image)
         {
             // Calculate how many bytes per row there are in the decoded stream

@@ -5,13 +5,13 @@ using Mivoza.Pdf.Content;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class MemoryResolver : PixelProvider
+    class DeviceNPixelProvider : PixelProvider
     {
         Dictionary<byte, int> cache;
         double[] components;
         int componentCount;
 
-        internal MemoryResolver(PdfVisualImage image)
+        internal DeviceNPixelProvider(PdfVisualImage image)
             : base(image)
         {
             cache = new Dictionary<byte, int>();

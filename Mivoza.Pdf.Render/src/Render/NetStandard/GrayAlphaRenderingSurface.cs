@@ -10,16 +10,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Represents an gray 8bits (+ 8bits alpha channel) rendering surface.
 	/// </summary>
-	internal class BuilderLoader : PdfByteRenderingSurface
+	internal class GrayAlphaRenderingSurface : PdfByteRenderingSurface
 	{
 		#region Constructor
 
 		/// <summary>
-		/// Initializes a new instance of the <see cref="BuilderLoader"/> class.
+		/// Initializes a new instance of the <see cref="GrayAlphaRenderingSurface"/> class.
 		/// </summary>
 		/// <param name="width">The width in pixels.</param>
 		/// <param name="height">The height in pixels.</param>
-		internal BuilderLoader(int width, int height)
+		internal GrayAlphaRenderingSurface(int width, int height)
 			: this(0, 0, width, height)
 		{
 			// Starts as an empty surface with zero width and height.
@@ -27,21 +27,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the <see cref="BuilderLoader"/> class.
+		/// Initializes a new instance of the <see cref="GrayAlphaRenderingSurface"/> class.
 		/// </summary>
-		internal BuilderLoader()
+		internal GrayAlphaRenderingSurface()
 		{
 			DisconnectServer(0, 0, 0, 0);
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the <see cref="BuilderLoader"/> class.
+		/// Initializes a new instance of the <see cref="GrayAlphaRenderingSurface"/> class.
 		/// </summary>
 		/// <param name="x">The x position.</param>
 		/// <param name="y">The y position.</param>
 		/// <param name="width">The width in pixels.</param>
 		/// <param name="height">The height in pixels.</param>
-		internal BuilderLoader(int x, int y, int width, int height)
+		internal GrayAlphaRenderingSurface(int x, int y, int width, int height)
 		{
 			DisconnectServer(x, y, width, height);
 		}
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override PdfRenderingSurface CreateCompatibleSurface(int x, int y, int width, int height, bool copyData)
 		{
-			BuilderLoader surface = new BuilderLoader(x, y, width, height);
+			GrayAlphaRenderingSurface surface = new GrayAlphaRenderingSurface(x, y, width, height);
 
 			if (copyData)
 			{
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override PdfRenderingSurface SearchOutline()
 		{
 			// The new surface shares this bitmap array rather than copying it.
-			return new BuilderLoader(this.parentColor, this.nodePosition) { bitmap = this.bitmap, Bounds = this.Bounds };
+			return new GrayAlphaRenderingSurface(this.parentColor, this.nodePosition) { bitmap = this.bitmap, Bounds = this.Bounds };
 		}
 
 		/// <summary>

@@ -3,9 +3,9 @@ using Mivoza.Pdf.Content;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class DeviceFactory : PixelProvider
+    class RgbPixelProvider : PixelProvider
     {
-        internal DeviceFactory(PdfVisualImage image)
+        internal RgbPixelProvider(PdfVisualImage image)
             : base(image)
         {
 

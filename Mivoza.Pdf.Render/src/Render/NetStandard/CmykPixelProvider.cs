@@ -3,9 +3,9 @@ using Mivoza.Pdf.Content;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class ResourceDesigner : PixelProvider
+    class CmykPixelProvider : PixelProvider
     {
-        internal ResourceDesigner(PdfVisualImage image)
+        internal CmykPixelProvider(PdfVisualImage image)
             : base(image)
         {
 

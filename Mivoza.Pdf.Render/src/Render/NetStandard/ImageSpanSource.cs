@@ -10,11 +10,11 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Maps device pixels back to image pixels through the inverse of the image matrix; image y
     /// runs upwards, so row 0 of the data is at the top of the unit square.
     /// </summary>
-    internal class PaneInvoker
+    internal class ImageInterpolator
     {
         private PdfMatrix inverse;
 
-        internal PaneInvoker(PdfMatrix inverse)
+        internal ImageInterpolator(PdfMatrix inverse)
         {
             this.inverse = inverse;
         }
@@ -28,14 +28,14 @@ namespace Mivoza.Pdf.Render.NetStandard
     }
 
     /// <summary>
-    /// Reconstruction filter of a filtered image source; one ActionLoader kernel.
+    /// Reconstruction filter of a filtered image source; one BilinearFilterKernel kernel.
     /// </summary>
-    internal class ImageEditor
+    internal class ImageFilter
     {
-        internal ActionLoader Filter;
+        internal BilinearFilterKernel Filter;
         internal bool Normalize;
 
-        internal void SortConnection(ActionLoader filter, bool normalize)
+        internal void SortConnection(BilinearFilterKernel filter, bool normalize)
         {
             Filter = filter;
             Normalize = normalize;
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Bilinear (tent) kernel of radius 1.
     /// </summary>
-    internal class ActionLoader
+    internal class BilinearFilterKernel
     {
         internal double Weight(double distance)
         {
@@ -56,29 +56,29 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     /// <summary>
     /// Image source of the image rasterizer: gives the ARGB colour of device pixels of a span. The
-    /// source samples its image through the PaneInvoker in DisableForm, with the ImageEditor
+    /// source samples its image through the ImageInterpolator in DisableForm, with the ImageFilter
     /// filter when it has one (downscaled or interpolated images), else the nearest pixel. Colours
     /// come from the pixel provider of the image, from a palette (decode: RGBA per index), or from
     /// 32-bit RGBA data; alpha is scaled by the constant alpha and, when a mask source is set, by
     /// the mask. A source made a mask (SelectConfig) gives the gray value as alpha.
     /// </summary>
-    internal abstract class DeploymentType
+    internal abstract class ImageSpanSource
     {
         protected PdfVisualImage image;
         protected byte alpha;
-        private ImageEditor editor;
+        private ImageFilter editor;
         private byte[] palette;
         private bool rgba;
-        private DeploymentType maskSource;
+        private ImageSpanSource maskSource;
         private bool isMask;
         private PixelProvider provider;
         private byte[] data;
         private byte[] sample = new byte[8];
         private byte[] pixel = new byte[4];
 
-        internal PaneInvoker DisableForm;
+        internal ImageInterpolator DisableForm;
 
-        protected DeploymentType(PdfVisualImage image, PaneInvoker interpolator, ImageEditor editor, byte[] palette, bool rgba, byte alpha, DeploymentType maskSource)
+        protected ImageSpanSource(PdfVisualImage image, ImageInterpolator interpolator, ImageFilter editor, byte[] palette, bool rgba, byte alpha, ImageSpanSource maskSource)
         {
             this.image = image;
             this.DisableForm = interpolator;
@@ -218,79 +218,79 @@ namespace Mivoza.Pdf.Render.NetStandard
     }
 
     /// <summary>Colour image, filtered.</summary>
-    internal class PartitionEventArgs : DeploymentType
+    internal class FilteredColorImageSource : ImageSpanSource
     {
-        internal PartitionEventArgs(PdfVisualImage image, PaneInvoker interpolator, byte alpha)
+        internal FilteredColorImageSource(PdfVisualImage image, ImageInterpolator interpolator, byte alpha)
             : base(image, interpolator, FilterOf(), null, false, alpha, null)
         {
         }
 
-        internal static ImageEditor FilterOf()
+        internal static ImageFilter FilterOf()
         {
-            ImageEditor editor = new ImageEditor();
-            editor.SortConnection(new ActionLoader(), true);
+            ImageFilter editor = new ImageFilter();
+            editor.SortConnection(new BilinearFilterKernel(), true);
             return editor;
         }
     }
 
     /// <summary>Colour image, nearest pixel.</summary>
-    internal class PaneManager : DeploymentType
+    internal class NearestColorImageSource : ImageSpanSource
     {
-        internal PaneManager(PdfVisualImage image, PaneInvoker interpolator, byte alpha)
+        internal NearestColorImageSource(PdfVisualImage image, ImageInterpolator interpolator, byte alpha)
             : base(image, interpolator, null, null, false, alpha, null)
         {
         }
     }
 
     /// <summary>Image with a palette of 1, 2 or 4 bits per index, filtered.</summary>
-    internal class ConditionLayout : DeploymentType
+    internal class FilteredPaletteImageSource : ImageSpanSource
     {
-        internal ConditionLayout(PdfVisualImage image, PaneInvoker interpolator, ImageEditor editor, byte[] decode, byte alpha)
+        internal FilteredPaletteImageSource(PdfVisualImage image, ImageInterpolator interpolator, ImageFilter editor, byte[] decode, byte alpha)
             : base(image, interpolator, editor, decode, false, alpha, null)
         {
         }
     }
 
     /// <summary>Image with a palette, nearest pixel.</summary>
-    internal class OptionsLayout : DeploymentType
+    internal class NearestPaletteImageSource : ImageSpanSource
     {
-        internal OptionsLayout(PdfVisualImage image, PaneInvoker interpolator, byte[] decode, byte alpha)
+        internal NearestPaletteImageSource(PdfVisualImage image, ImageInterpolator interpolator, byte[] decode, byte alpha)
             : base(image, interpolator, null, decode, false, alpha, null)
         {
         }
     }
 
     /// <summary>8-bit image (palette or gray), filtered.</summary>
-    internal class OptionsCollection : DeploymentType
+    internal class Filtered8BitImageSource : ImageSpanSource
     {
-        internal OptionsCollection(PdfVisualImage image, PaneInvoker interpolator, ImageEditor editor, byte alpha)
+        internal Filtered8BitImageSource(PdfVisualImage image, ImageInterpolator interpolator, ImageFilter editor, byte alpha)
             : base(image, interpolator, editor, image.Palette, false, alpha, null)
         {
         }
     }
 
     /// <summary>8-bit image (palette or gray), nearest pixel.</summary>
-    internal class MenuItemOptions : DeploymentType
+    internal class Nearest8BitImageSource : ImageSpanSource
     {
-        internal MenuItemOptions(PdfVisualImage image, PaneInvoker interpolator, byte alpha)
+        internal Nearest8BitImageSource(PdfVisualImage image, ImageInterpolator interpolator, byte alpha)
             : base(image, interpolator, null, image.Palette, false, alpha, null)
         {
         }
     }
 
     /// <summary>32-bit RGBA image with an optional mask source, filtered.</summary>
-    internal class ActivityEventArgs : DeploymentType
+    internal class FilteredRgbaImageSource : ImageSpanSource
     {
-        internal ActivityEventArgs(PdfVisualImage image, PaneInvoker interpolator, byte alpha, DeploymentType maskSource)
-            : base(image, interpolator, PartitionEventArgs.FilterOf(), null, true, alpha, maskSource)
+        internal FilteredRgbaImageSource(PdfVisualImage image, ImageInterpolator interpolator, byte alpha, ImageSpanSource maskSource)
+            : base(image, interpolator, FilteredColorImageSource.FilterOf(), null, true, alpha, maskSource)
         {
         }
     }
 
     /// <summary>Bilevel image with a black and white palette, filtered.</summary>
-    internal class DomainSerializer : DeploymentType
+    internal class FilteredBilevelImageSource : ImageSpanSource
     {
-        internal DomainSerializer(PdfVisualImage image, PaneInvoker interpolator, ImageEditor editor, byte[] decode, byte alpha)
+        internal FilteredBilevelImageSource(PdfVisualImage image, ImageInterpolator interpolator, ImageFilter editor, byte[] decode, byte alpha)
             : base(image, interpolator, editor, decode, false, alpha, null)
         {
         }
