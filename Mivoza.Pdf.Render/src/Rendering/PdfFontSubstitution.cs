@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Fonts already loaded from the mappings, by mapping key, so each program is read once.
 		/// </summary>
-		internal Dictionary<string, ReferenceHelper> BuildBuilder = new Dictionary<string, ReferenceHelper>();
+		internal Dictionary<string, PageFont> BuildBuilder = new Dictionary<string, PageFont>();
 
 		/// <summary>
 		/// Gets the font name to font program mappings.

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Rendering
 
 		int _clippingToken;
 
-		ReferenceHelper _referenceHelper;
+		PageFont _referenceHelper;
 
 		List<GlyphDisplayContext> _glyphContexts;
 
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Gets a reference to the reference helper used to register rendered text.
 		/// </summary>
-		internal ReferenceHelper ReferenceHelper
+		internal PageFont ReferenceHelper
 		{
 			get
 			{

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             CMap autoData0 = new CMap();
             autoData0.CopyStream = "UniGB-UCS2-V";
             autoData0.SplitControl = true;
-            autoData0.QuoteResource.Add(new ToolboxSite(0, 0, 0));
+            autoData0.QuoteResource.Add(new CMapCodespaceRange(0, 0, 0));
             // Each row holds three columns: a code, a packed value and a third ushort. The rows
             // are added to SplitQueue in this listed order.
             var wireFrame0 = new ushort[,]{
@@ -46,10 +46,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 for(;autoIndex0 < autoLimit0;)
                 {
                     // The middle column packs two fields: bits above the lowest two become the
-                    // first ushort, and the lowest two bits become the ConfigSerializer value. For
+                    // first ushort, and the lowest two bits become the CMapRangeKind value. For
                     // example, 29 gives 7 and 1, 5 gives 1 and 1, 6 gives 1 and 2, and 0 gives 0
                     // and 0.
-                    autoData0.SplitQueue.Add(new XmlFileOptions(wireFrame0[autoIndex0, 0], (ushort)(wireFrame0[autoIndex0, 1] >> 2 & 65535), (ConfigSerializer)(wireFrame0[autoIndex0, 1] & 3), wireFrame0[autoIndex0, 2]));
+                    autoData0.SplitQueue.Add(new CMapRange(wireFrame0[autoIndex0, 0], (ushort)(wireFrame0[autoIndex0, 1] >> 2 & 65535), (CMapRangeKind)(wireFrame0[autoIndex0, 1] & 3), wireFrame0[autoIndex0, 2]));
                     autoIndex0++;
                 }
             }

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			CMap manager = new CMap();
 			manager.CopyStream = "UniJIS-UCS2-HW-H";
 			manager.SplitControl = true;
-			manager.QuoteResource.Add(new ToolboxSite(0, 0, 0));
+			manager.QuoteResource.Add(new CMapCodespaceRange(0, 0, 0));
 			
 			UInt16[,] namespaceSplitter2 = new UInt16[,]
 			{
@@ -24,11 +24,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			for(Int32 i = 0; i < len; i++)
             {
 				// Column 1 packs two fields: bits above the lowest two give the UInt16 value, and
-				// the low two bits give the ConfigSerializer; for example, 237 becomes 59 and 1,
+				// the low two bits give the CMapRangeKind; for example, 237 becomes 59 and 1,
 				// and 0 becomes 0 and 0.
-				manager.SplitQueue.Add(new XmlFileOptions(namespaceSplitter2[i, 0],
+				manager.SplitQueue.Add(new CMapRange(namespaceSplitter2[i, 0],
 						(UInt16)(namespaceSplitter2[i, 1] >> 2 & 0xffff),
-						(ConfigSerializer)(namespaceSplitter2[i, 1] & 3),
+						(CMapRangeKind)(namespaceSplitter2[i, 1] & 3),
 						namespaceSplitter2[i, 2]));
 			}
 

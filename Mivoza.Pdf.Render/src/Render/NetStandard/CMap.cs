@@ -8,14 +8,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         string cmapName;
         CMap baseCMap;
         bool horizontal;
-        List<ToolboxSite> codespaceRanges;
-        List<XmlFileOptions> mappingRanges;
+        List<CMapCodespaceRange> codespaceRanges;
+        List<CMapRange> mappingRanges;
         List<ushort> mappedValues;
 
         internal CMap()
         {
-            codespaceRanges = new List<ToolboxSite>();
-            mappingRanges = new List<XmlFileOptions>();
+            codespaceRanges = new List<CMapCodespaceRange>();
+            mappingRanges = new List<CMapRange>();
             mappedValues = new List<ushort>();
         }
 
@@ -38,12 +38,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             set { this.horizontal = value; }
         }
 
-        internal List<ToolboxSite> QuoteResource
+        internal List<CMapCodespaceRange> QuoteResource
         {
             get { return this.codespaceRanges; }
         }
 
-        internal List<XmlFileOptions> SplitQueue
+        internal List<CMapRange> SplitQueue
         {
             get { return this.mappingRanges; }
         }
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return true;
         }
 
-        internal void JoinSymbol(ushort par_SymbolRefTo, ushort par_SymbolRefToMax, ConfigSerializer par_ConfigSerializer, ushort par_MinValuesChanged)
+        internal void JoinSymbol(ushort par_SymbolRefTo, ushort par_SymbolRefToMax, CMapRangeKind par_ConfigSerializer, ushort par_MinValuesChanged)
         {
             if (par_SymbolRefTo > par_SymbolRefToMax)
             {
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                XmlFileOptions cmap_section = new XmlFileOptions();
+                CMapRange cmap_section = new CMapRange();
                 cmap_section.SearchPartition = par_SymbolRefTo;
                 cmap_section.UpdateAspect = (ushort)(par_SymbolRefToMax - par_SymbolRefTo);
                 cmap_section.CopyAction = par_ConfigSerializer;
@@ -91,10 +91,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal void SortConnection(ushort par_SymbolRefTo, ushort par_SymbolRefToMax, ushort par_MinValuesChanged)
         {
-            ConfigSerializer rangeType = ConfigSerializer.lastVariable;
+            CMapRangeKind rangeType = CMapRangeKind.lastVariable;
             if (par_SymbolRefToMax - par_SymbolRefTo != 0)
             {
-                rangeType = ConfigSerializer.valuesPosition;
+                rangeType = CMapRangeKind.valuesPosition;
             }
 
             JoinSymbol(par_SymbolRefTo, par_SymbolRefToMax, rangeType, par_MinValuesChanged);
@@ -107,15 +107,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                 return;
             }
 
-            mappingRanges.Sort(XmlFileOptions.QuoteResource);
+            mappingRanges.Sort(CMapRange.QuoteResource);
 
             int i = 0;
 
             int j = 1;
-            XmlFileOptions compareRange = mappingRanges[j];
+            CMapRange compareRange = mappingRanges[j];
             for (; j < mappingRanges.Count; j++)
             {
-                if (mappingRanges[j].CopyAction == ConfigSerializer.variableLength)
+                if (mappingRanges[j].CopyAction == CMapRangeKind.variableLength)
                 {
                     mappingRanges[++i] = mappingRanges[j];
                 }
@@ -123,19 +123,19 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (mappingRanges[i].CopyStream - mappingRanges[i].SearchPartition + mappingRanges[i].SplitControl + 1 == mappingRanges[j].SplitControl)
                     {
-                        if (mappingRanges[i].CopyAction == ConfigSerializer.lastVariable || mappingRanges[i].CopyAction == ConfigSerializer.valuesPosition)
+                        if (mappingRanges[i].CopyAction == CMapRangeKind.lastVariable || mappingRanges[i].CopyAction == CMapRangeKind.valuesPosition)
                         {
                             if (mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition <= 16383)
                             {
-                                mappingRanges[i].CopyAction = ConfigSerializer.valuesPosition;
+                                mappingRanges[i].CopyAction = CMapRangeKind.valuesPosition;
                                 mappingRanges[i].UpdateAspect = (ushort)(mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition);
                                 continue;
                             }
                         }
 
-                        if (mappingRanges[i].CopyAction == ConfigSerializer.variableCache)
+                        if (mappingRanges[i].CopyAction == CMapRangeKind.variableCache)
                         {
-                            if (mappingRanges[j].CopyAction == ConfigSerializer.lastVariable)
+                            if (mappingRanges[j].CopyAction == CMapRangeKind.lastVariable)
                             {
                                 if (mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition <= 16383)
                                 {
@@ -153,9 +153,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                             }
                         }
 
-                        if (mappingRanges[i].CopyAction == ConfigSerializer.variableCache)
+                        if (mappingRanges[i].CopyAction == CMapRangeKind.variableCache)
                         {
-                            if (mappingRanges[j].CopyAction == ConfigSerializer.valuesPosition)
+                            if (mappingRanges[j].CopyAction == CMapRangeKind.valuesPosition)
                             {
                                 mappingRanges[++i] = mappingRanges[j];
                                 continue;
@@ -167,9 +167,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
 
 
-                    if (mappingRanges[i].CopyAction == ConfigSerializer.lastVariable)
+                    if (mappingRanges[i].CopyAction == CMapRangeKind.lastVariable)
                     {
-                        if (mappingRanges[j].CopyAction == ConfigSerializer.lastVariable)
+                        if (mappingRanges[j].CopyAction == CMapRangeKind.lastVariable)
                         {
                             bool failedMarker = false;
                             failedMarker |= !AddValue(mappingRanges[i].SplitControl);
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                             if (failedMarker == false)
                             {
-                                mappingRanges[i].CopyAction = ConfigSerializer.variableCache;
+                                mappingRanges[i].CopyAction = CMapRangeKind.variableCache;
                                 mappingRanges[i].UpdateAspect = (ushort)(mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition);
                                 mappingRanges[i].SplitControl = (ushort)(mappedValues.Count - 2);
                             }
@@ -189,9 +189,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                     }
 
-                    if (mappingRanges[i].CopyAction == ConfigSerializer.variableCache)
+                    if (mappingRanges[i].CopyAction == CMapRangeKind.variableCache)
                     {
-                        if (mappingRanges[j].CopyAction == ConfigSerializer.lastVariable)
+                        if (mappingRanges[j].CopyAction == CMapRangeKind.lastVariable)
                         {
                             if (mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition <= 16383)
                             {
@@ -267,11 +267,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     int result = c - mappingRanges[mid].SearchPartition + mappingRanges[mid].SplitControl;
 
-                    if (mappingRanges[mid].CopyAction == ConfigSerializer.variableCache)
+                    if (mappingRanges[mid].CopyAction == CMapRangeKind.variableCache)
                     {
                         return mappedValues[result];
                     }
-                    else if (mappingRanges[mid].CopyAction == ConfigSerializer.variableLength)
+                    else if (mappingRanges[mid].CopyAction == CMapRangeKind.variableLength)
                     {
                         return -1;
                     }
@@ -313,12 +313,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     offset = c - mappingRanges[mid].SearchPartition + mappingRanges[mid].SplitControl;
 
-                    if (mappingRanges[mid].CopyAction == ConfigSerializer.variableCache)
+                    if (mappingRanges[mid].CopyAction == CMapRangeKind.variableCache)
                     {
                         values[0] = mappedValues[offset];
                         return 1;
                     }
-                    else if (mappingRanges[mid].CopyAction == ConfigSerializer.variableLength)
+                    else if (mappingRanges[mid].CopyAction == CMapRangeKind.variableLength)
                     {
                         ushort start = (ushort)mappingRanges[mid].SplitControl;
 
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             ret.CopyStream = "Identity-" + (par_Horizontal == false ? "V" : "H");
             ret.SplitControl = par_Horizontal;
 
-            ret.QuoteResource.Add(new ToolboxSite((ushort)par_Ordering, 0, 0xFFFF));
+            ret.QuoteResource.Add(new CMapCodespaceRange((ushort)par_Ordering, 0, 0xFFFF));
             ret.SortConnection(0, 65535, 0);
             ret.DisconnectServer();
 
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (index == 4)
                     {
-                        ret.QuoteResource.Add(new ToolboxSite(values[1], values[0], values[2]));
+                        ret.QuoteResource.Add(new CMapCodespaceRange(values[1], values[0], values[2]));
                         index = 0;
                     }
                 }
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (isCIDChar == true)
                         {
-                            ret.JoinSymbol(values[0], values[0], ConfigSerializer.lastVariable, values[2]);
+                            ret.JoinSymbol(values[0], values[0], CMapRangeKind.lastVariable, values[2]);
                             index = 0;
                         }
                         else if (isCIDRange == false)
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (isCIDRange == true)
                         {
-                            ret.JoinSymbol(values[0], values[2], ConfigSerializer.valuesPosition, values[4]);
+                            ret.JoinSymbol(values[0], values[2], CMapRangeKind.valuesPosition, values[4]);
                         }
                         index = 0;
                     }

@@ -1063,7 +1063,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Type 3 style glyphs are drawn as form content; every other glyph outline is gathered
 			// into a single path placed at each glyph's position.
-			if (lastVariable.ReferenceHelper.SortPciture.SplitControl.FindOutline == DomainScope.userDataID)
+			if (lastVariable.ReferenceHelper.SortPciture.SplitControl.FindOutline == FontProgramKind.userDataID)
 			{
 				DisconnectOptions(lastVariable);
 			}
@@ -1159,7 +1159,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
 			PdfMatrix tempMatrix = null;
-			ClientScope clientScope = lastVariable.ReferenceHelper.SortPciture.SplitControl as ClientScope;
+			Type3FontProgram clientScope = lastVariable.ReferenceHelper.SortPciture.SplitControl as Type3FontProgram;
 			// A glyph without its own resources takes the page resources.
 			if (lastVariable.FontDictionary[PdfNames.Resources] == null)
 			{

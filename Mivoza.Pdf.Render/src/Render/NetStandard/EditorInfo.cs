@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 case "/MacRomanEncoding":
                     return Table(MacRomanHigh);
                 case "/StandardEncoding":
-                    return (string[])new AssemblyResolver().ShowEditor.Clone();
+                    return (string[])new Type1FontProgram().ShowEditor.Clone();
                 // The built-in encodings of the two symbolic standard fonts are those of the served
                 // fonts that draw them.
                 case "/Symbol":

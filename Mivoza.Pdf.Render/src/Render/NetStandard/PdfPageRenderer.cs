@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     internal delegate void ConditionTable(GraphicImage img, PdfRenderingGraphicsState gs);
 
-    internal enum ConfigSerializer { lastVariable, valuesPosition, variableCache, variableLength }
+    internal enum CMapRangeKind { lastVariable, valuesPosition, variableCache, variableLength }
 
     internal delegate void ConnectionStream(PdfRenderingGraphicsState gs);
 
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     internal enum DomainEditor { lastVariable, valuesPosition, variableCache }
 
-    internal enum DomainScope { lastVariable, valuesPosition, variableCache, variableLength, userDataID }
+    internal enum FontProgramKind { lastVariable, valuesPosition, variableCache, variableLength, userDataID }
 
     internal delegate void FormEditor(PdfRenderingGraphicsState gs);
 

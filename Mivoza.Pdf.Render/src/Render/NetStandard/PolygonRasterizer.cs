@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Adds the polylines of path from index first on as closed polygons (already in device
         /// space).
         /// </summary>
-        internal void CloseActivator(NetworkHelper path, int first)
+        internal void CloseActivator(FlattenedPath path, int first)
         {
             for (int i = first; i < path.Polylines.Count; i++)
             {
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// The line width is scaled by lineScale; a width thinner than one device pixel is drawn
         /// one pixel wide. With closeOpen set, open subpaths are stroked as closed ones.
         /// </summary>
-        internal void DisableForm(NetworkHelper path, StrokeContext stroke, PdfMatrix matrix, double lineScale, bool closeOpen, bool aliased)
+        internal void DisableForm(FlattenedPath path, StrokeContext stroke, PdfMatrix matrix, double lineScale, bool closeOpen, bool aliased)
         {
             EvenOdd = false;
             double expansion = Math.Max(matrix.Expansion, 1e-9);

@@ -1179,9 +1179,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return graphicShading;
 		}
 
-		private ReferenceHelper LoadFont(PdfGraphicsState state, PdfCosName fontName)
+		private PageFont LoadFont(PdfGraphicsState state, PdfCosName fontName)
 		{
-			ReferenceHelper referenceHelper = null;
+			PageFont referenceHelper = null;
 			// The per-parser cache key is the resource name. The same name in another resource
 			// dictionary of this parser hits this cache entry.
 			string text = "F:" + fontName.Value;
@@ -1228,7 +1228,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			state.FontDictionary = fontResource;
 			if (this.fontCache.ContainsKey(text))
 			{
-				referenceHelper = (ReferenceHelper)this.fontCache[text];
+				referenceHelper = (PageFont)this.fontCache[text];
 			}
 			else
 			{
@@ -1236,7 +1236,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// no indirect object, and such fonts are cached only for this parser.
 				if (objectNumber != 0L && this.sharedFontCache.ContainsKey(objectNumber))
 				{
-					referenceHelper = (ReferenceHelper)this.sharedFontCache[objectNumber];
+					referenceHelper = (PageFont)this.sharedFontCache[objectNumber];
 				}
 				else
 				{
@@ -1247,40 +1247,40 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						if (subtype.Value == "/Type0")
 						{
-							referenceHelper = DatabaseScope.UpdateRegistry(fontResource, this.currentOptions);
+							referenceHelper = PageFontLoader.UpdateRegistry(fontResource, this.currentOptions);
 						}
 						else if (subtype.Value == "/Type1")
 						{
-							referenceHelper = DatabaseScope.RebuildControl(fontResource, this.currentOptions);
+							referenceHelper = PageFontLoader.RebuildControl(fontResource, this.currentOptions);
 						}
 						else if (subtype.Value == "/MMType1")
 						{
-							referenceHelper = DatabaseScope.RebuildControl(fontResource, this.currentOptions);
+							referenceHelper = PageFontLoader.RebuildControl(fontResource, this.currentOptions);
 						}
 						else if (subtype.Value == "/TrueType")
 						{
-							referenceHelper = DatabaseScope.RebuildControl(fontResource, this.currentOptions);
+							referenceHelper = PageFontLoader.RebuildControl(fontResource, this.currentOptions);
 						}
 						else if (subtype.Value == "/Type3")
 						{
-							referenceHelper = DatabaseScope.QuoteResource(fontResource);
+							referenceHelper = PageFontLoader.QuoteResource(fontResource);
 						}
 						else
 						{
-							referenceHelper = DatabaseScope.RebuildControl(fontResource, this.currentOptions);
+							referenceHelper = PageFontLoader.RebuildControl(fontResource, this.currentOptions);
 						}
 					}
 					else if (charProcs != null)
 					{
-						referenceHelper = DatabaseScope.QuoteResource(fontResource);
+						referenceHelper = PageFontLoader.QuoteResource(fontResource);
 					}
 					else if (descendantFonts != null)
 					{
-						referenceHelper = DatabaseScope.UpdateRegistry(fontResource, this.currentOptions);
+						referenceHelper = PageFontLoader.UpdateRegistry(fontResource, this.currentOptions);
 					}
 					else
 					{
-						referenceHelper = DatabaseScope.RebuildControl(fontResource, this.currentOptions);
+						referenceHelper = PageFontLoader.RebuildControl(fontResource, this.currentOptions);
 					}
 					// A null result is not cached, so the same font is loaded again on the next
 					// Tf.
@@ -1405,10 +1405,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			glyphDisplayContext.X = glyphMatrix.TX;
 			glyphDisplayContext.Y = glyphMatrix.TY;
 			textState.GlyphContexts.Add(glyphDisplayContext);
-			// The outline is skipped when the font's outline type equals DomainScope.userDataID.
+			// The outline is skipped when the font's outline type equals FontProgramKind.userDataID.
 			// It is also skipped for a space that maps to glyph 0 under WinAnsiEncoding, whose
 			// position is still recorded.
-			if (textState.ReferenceHelper.SortPciture.SplitControl.FindOutline != DomainScope.userDataID && (glyphCode != 32 || glyphIndex != 0 || !(textState.ReferenceHelper.FormatDrive.CopyStream == "/WinAnsiEncoding")))
+			if (textState.ReferenceHelper.SortPciture.SplitControl.FindOutline != FontProgramKind.userDataID && (glyphCode != 32 || glyphIndex != 0 || !(textState.ReferenceHelper.FormatDrive.CopyStream == "/WinAnsiEncoding")))
 			{
 				GlyphDefinition glyphDefinition = textState.ReferenceHelper.SortPciture.SplitControl.NavigatePane(glyphIndex, textState.ReferenceHelper);
 				glyphDisplayContext.VectorGlyph = glyphDefinition;

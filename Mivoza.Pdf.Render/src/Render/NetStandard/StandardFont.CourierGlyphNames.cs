@@ -1,7 +1,7 @@
 using System.Collections.Generic; using System;
 namespace Mivoza.Pdf.Render.NetStandard
 {
-internal partial class StandardFont:ToolboxEventArgs
+internal partial class StandardFont:FontProgram
 {
 /// <summary>
 /// Sets the starting values every new StandardFont begins with. The glyph tables are static and are

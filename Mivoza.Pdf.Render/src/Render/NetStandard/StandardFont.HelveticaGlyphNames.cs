@@ -3,11 +3,11 @@ using System.Collections.Generic;
 namespace Mivoza.Pdf.Render.NetStandard {
     /// <summary>
     /// Class StandardFont.
-    /// Implements the <see cref="Mivoza.Pdf.Render.NetStandard.ToolboxEventArgs" />
+    /// Implements the <see cref="Mivoza.Pdf.Render.NetStandard.FontProgram" />
     /// </summary>
-    /// <seealso cref="Mivoza.Pdf.Render.NetStandard.ToolboxEventArgs" />
+    /// <seealso cref="Mivoza.Pdf.Render.NetStandard.FontProgram" />
     
-    internal partial class StandardFont : ToolboxEventArgs {
+    internal partial class StandardFont : FontProgram {
         /// <summary>
         /// Fills helveticaBoldNames with glyph names keyed to slot numbers 0 to 222, one assignment per
         /// slot. The indexer replaces an existing key instead of throwing, so a name written more

@@ -6,7 +6,7 @@ using Mivoza.Pdf.Rendering.Core;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal partial class StandardFont : ToolboxEventArgs
+    internal partial class StandardFont : FontProgram
     {
         /// <summary>
         /// Units per em of the built-in outlines; every StandardFont reports it as its ExitPciture.
@@ -87,9 +87,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// The Type 1 program of a served font; its ShowEditor is the font's own encoding.
         /// </summary>
-        internal static AssemblyResolver LoadServed(string fontName)
+        internal static Type1FontProgram LoadServed(string fontName)
         {
-            AssemblyResolver program = new AssemblyResolver();
+            Type1FontProgram program = new Type1FontProgram();
             using (FileStream file = File.OpenRead(ServedFile(fontName, ".t1")))
                 program.ParsePrivateDictionary(file);
             return program;
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             // The program draws the glyph of each place when its codes are the places.
-            AssemblyResolver program = LoadServed(fontName);
+            Type1FontProgram program = LoadServed(fontName);
             program.ShowEditor = glyphNames;
             for (int i = 0; i < count; i++)
             {

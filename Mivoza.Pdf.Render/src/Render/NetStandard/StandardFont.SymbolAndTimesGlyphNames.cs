@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	partial class StandardFont : ToolboxEventArgs
+	partial class StandardFont : FontProgram
 	{
 		/// <summary>
 		/// Fills parentTimer for the symbol font. Most codes get two names: the symbol glyph name

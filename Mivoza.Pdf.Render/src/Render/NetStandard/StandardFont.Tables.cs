@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal partial class StandardFont : ToolboxEventArgs
+    internal partial class StandardFont : FontProgram
     {
         /// <summary>
         /// Static fields are shared by every StandardFont in the process, so writing one after setup

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal partial class StandardFont : ToolboxEventArgs
+    internal partial class StandardFont : FontProgram
     {
         /// <summary>
         /// Rebuilds the static name-to-code table from scratch on every call and replaces any

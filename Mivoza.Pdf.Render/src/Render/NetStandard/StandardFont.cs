@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     using Mivoza.Pdf.Rendering.Core;
     using Mivoza.Pdf.Rendering.Core.Fonts;
 
-    internal partial class StandardFont : ToolboxEventArgs
+    internal partial class StandardFont : FontProgram
     {
         internal override int DeleteAssembly(int lastVariable)
         {

@@ -23,11 +23,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private PdfStandardRectangle userDataID;
 
-		private FileOptions categoryDisposed;
+		private SurfaceCanvas categoryDisposed;
 
 		private PdfRenderingSurface parentColor;
 
-		private Stack<FileOptions> nodePosition;
+		private Stack<SurfaceCanvas> nodePosition;
 
 		private Stack<PdfRenderingSurface> sessionCollection;
 
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			m_Capabilities = new Dictionary<string, string>();
 			m_Capabilities["Quadrifoglio"] = "true";
-			nodePosition = new Stack<FileOptions>();
+			nodePosition = new Stack<SurfaceCanvas>();
 			sessionCollection = new Stack<PdfRenderingSurface>();
 			this.lastVariable = lastVariable;
 		}
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		public void Init(PdfRenderingSurface renderingSurface, PdfMatrix renderingMatrix, BoundingBox pageImageBounds, PdfStandardRectangle pageBox, int rotation, double sx, double sy, bool snapRectanglesToGrid)
 		{
 			parentColor = renderingSurface;
-			categoryDisposed = new FileOptions(renderingSurface);
+			categoryDisposed = new SurfaceCanvas(renderingSurface);
 			// The initial clip is the whole target surface.
 			categoryDisposed.SortPciture(renderingSurface.Bounds.X1, renderingSurface.Bounds.Y1, renderingSurface.Bounds.Width, renderingSurface.Bounds.Height);
 			activeOptions = new PdfMatrix(renderingMatrix);
@@ -362,51 +362,51 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						// Alpha is rounded to 0 to 255 here. An Alpha of 0.5, for example, gives
 						// 128.
-						DialogTable.SearchPlugin(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.SearchPlugin(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					else
 					{
-						DialogTable.SearchPlugin(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.SearchPlugin(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					break;
 				case 2:
 					if (portioner is PdfStripRenderingSurface<int>)
 					{
-						DialogTable.SearchPartition(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.SearchPartition(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					else
 					{
-						DialogTable.SearchPartition(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.SearchPartition(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					break;
 				case 3:
 					if (portioner is PdfStripRenderingSurface<int>)
 					{
-						DialogTable.UpdateAspect(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.UpdateAspect(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					else
 					{
-						DialogTable.UpdateAspect(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.UpdateAspect(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					break;
 				case 4:
 					if (portioner is PdfStripRenderingSurface<int>)
 					{
-						DialogTable.CopyStream(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.CopyStream(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					else
 					{
-						DialogTable.CopyStream(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.CopyStream(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					break;
 				case 5:
 					if (portioner is PdfStripRenderingSurface<int>)
 					{
-						DialogTable.CopyAction(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.CopyAction(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					else
 					{
-						DialogTable.CopyAction(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.CopyAction(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					break;
 				case 6:
@@ -419,19 +419,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 				switch (shadingType)
 				{
 				case 1:
-					DialogTable.SearchPlugin(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+					ShadingRenderer.SearchPlugin(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					break;
 				case 2:
-					DialogTable.SearchPartition(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+					ShadingRenderer.SearchPartition(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					break;
 				case 3:
-					DialogTable.UpdateAspect(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+					ShadingRenderer.UpdateAspect(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					break;
 				case 4:
-					DialogTable.CopyStream(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+					ShadingRenderer.CopyStream(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					break;
 				case 5:
-					DialogTable.CopyAction(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+					ShadingRenderer.CopyAction(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					break;
 				case 6:
 				case 7:
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int x = (int)(bbox[2] - bbox[0] + 0.5);
 			int y = (int)(bbox[3] - bbox[1] + 0.5);
 			parentColor = parentColor.CreateCompatibleSurface(0, 0, x, y);
-			categoryDisposed = new FileOptions(parentColor);
+			categoryDisposed = new SurfaceCanvas(parentColor);
 			categoryDisposed.SortPciture(0, 0, x, y);
 			categoryDisposed.SearchOutline(timerAvailable);
 			categoryDisposed.DisconnectServer(matrix);
@@ -702,12 +702,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// An empty intersection gets a zero-size surface. The mask is then not recorded,
 				// and EndSoftMask finds no surface to convert.
 				parentColor = parentColor.CreateCompatibleSurface(0, 0, 0, 0);
-				categoryDisposed = new FileOptions(parentColor);
+				categoryDisposed = new SurfaceCanvas(parentColor);
 			}
 			else
 			{
 				parentColor = parentColor.DeployClient(0, 0, boundingBox.Width, boundingBox.Height);
-				categoryDisposed = new FileOptions(parentColor);
+				categoryDisposed = new SurfaceCanvas(parentColor);
 				activeOptions.TX -= boundingBox.X1;
 				activeOptions.TY -= boundingBox.Y1;
 				categoryDisposed.DisconnectServer(activeOptions);
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		public void EndSoftMask(PdfRenderNode node)
 		{
 			GraphicSoftMask mask = node.DisplayItem as GraphicSoftMask;
-			FileOptions oldClient = nodePosition.Pop();
+			SurfaceCanvas oldClient = nodePosition.Pop();
 			PdfRenderingSurface surface = sessionCollection.Pop();
 			PdfRenderingSurface maskSurface = null;
 			BoundingBox boundingBox = null;
@@ -876,7 +876,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (boundingBox.Width <= 0 || boundingBox.Height <= 0)
 			{
 				parentColor = parentColor.CreateCompatibleSurface(0, 0, 0, 0);
-				categoryDisposed = new FileOptions(parentColor);
+				categoryDisposed = new SurfaceCanvas(parentColor);
 			}
 			else
 			{
@@ -887,7 +887,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// The surface is created at its page position to capture the backdrop and then
 				// re-anchored at 0,0 for drawing. The position is kept in SplitQueue.
 				parentColor.SetLocation(0, 0);
-				categoryDisposed = new FileOptions(parentColor);
+				categoryDisposed = new SurfaceCanvas(parentColor);
 				activeOptions.TX -= boundingBox.X1;
 				activeOptions.TY -= boundingBox.Y1;
 				categoryDisposed.DisconnectServer(activeOptions);
@@ -903,7 +903,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The group's page bounds are read before the state is popped, because they live on
 			// the inner state.
 			BoundingBox bbox = categoryDisposed.SplitQueue as BoundingBox;
-			FileOptions oldClient = nodePosition.Pop();
+			SurfaceCanvas oldClient = nodePosition.Pop();
 			PdfRenderingSurface surface = sessionCollection.Pop();
 			IMaskRenderingSurface mask = null;
 			IMaskRenderingSurface sm = oldClient.JoinSymbol();

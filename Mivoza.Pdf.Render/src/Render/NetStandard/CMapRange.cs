@@ -7,23 +7,23 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// UpdateAspect) map to SplitControl onwards; CopyAction tells how (single code, range, table
     /// entry, several values).
     /// </summary>
-    internal class XmlFileOptions
+    internal class CMapRange
     {
         internal ushort SearchPartition;
         internal ushort UpdateAspect;
-        internal ConfigSerializer CopyAction;
+        internal CMapRangeKind CopyAction;
         internal ushort SplitControl;
 
         /// <summary>
         /// Orders ranges by their first code, for the binary searches of CMap.
         /// </summary>
-        internal static readonly Comparison<XmlFileOptions> QuoteResource = (a, b) => a.SearchPartition.CompareTo(b.SearchPartition);
+        internal static readonly Comparison<CMapRange> QuoteResource = (a, b) => a.SearchPartition.CompareTo(b.SearchPartition);
 
-        internal XmlFileOptions()
+        internal CMapRange()
         {
         }
 
-        internal XmlFileOptions(ushort start, ushort length, ConfigSerializer type, ushort value)
+        internal CMapRange(ushort start, ushort length, CMapRangeKind type, ushort value)
         {
             SearchPartition = start;
             UpdateAspect = length;
@@ -44,13 +44,13 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// One codespace range of a CMap: codes of SearchPlugin bytes from SearchPartition to
     /// UpdateAspect.
     /// </summary>
-    internal class ToolboxSite
+    internal class CMapCodespaceRange
     {
         internal ushort SearchPlugin;
         internal ushort SearchPartition;
         internal ushort UpdateAspect;
 
-        internal ToolboxSite(ushort byteCount, ushort low, ushort high)
+        internal CMapCodespaceRange(ushort byteCount, ushort low, ushort high)
         {
             SearchPlugin = byteCount;
             SearchPartition = low;

@@ -13,7 +13,7 @@ using Mivoza.Pdf.Services;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal class MenuScope : ToolboxEventArgs
+    internal class CffFontProgram : FontProgram
     {
         private byte[] lastVariable;
         private List<byte[]> valuesPosition;
@@ -25,32 +25,32 @@ namespace Mivoza.Pdf.Render.NetStandard
         private List<List<byte[]>> nodePosition;
         private List<byte[]> sessionCollection;
         private int[] activeOptions;
-        private RegistryInfo timerAvailable;
-        private List<RegistryInfo> activeTimer;
-        private DeviceStream uriMap;
-        private List<DeviceStream> firstCategory;
+        private CffTopDict timerAvailable;
+        private List<CffTopDict> activeTimer;
+        private CffPrivateDict uriMap;
+        private List<CffPrivateDict> firstCategory;
         private ClientAttribute fontHeader;
-        private ServerScope filterInitialized;
+        private CffEncoding filterInitialized;
         private OtfEncodingRecordTable[] currentId;
 
-        internal MenuScope()
+        internal CffFontProgram()
         {
             this.lastVariable = new byte[1024];
-            this.messageAvailable = DomainScope.variableCache;
-            this.timerAvailable = new RegistryInfo();
-            this.uriMap = new DeviceStream();
-            this.activeTimer = new List<RegistryInfo>();
-            this.firstCategory = new List<DeviceStream>();
+            this.messageAvailable = FontProgramKind.variableCache;
+            this.timerAvailable = new CffTopDict();
+            this.uriMap = new CffPrivateDict();
+            this.activeTimer = new List<CffTopDict>();
+            this.firstCategory = new List<CffPrivateDict>();
             this.nodePosition = new List<List<byte[]>>();
         }
 
-        internal RegistryInfo EnableActivator { get { return this.timerAvailable; } set { this.timerAvailable = value; } }
+        internal CffTopDict EnableActivator { get { return this.timerAvailable; } set { this.timerAvailable = value; } }
 
-        internal List<RegistryInfo> DisconnectReference { get { return this.activeTimer; } }
+        internal List<CffTopDict> DisconnectReference { get { return this.activeTimer; } }
 
         internal ClientAttribute SplitAspect { get { return this.fontHeader; } set { this.fontHeader = value; } }
 
-        internal ServerScope SortDrive { get { return this.filterInitialized; } set { this.filterInitialized = value; } }
+        internal CffEncoding SortDrive { get { return this.filterInitialized; } set { this.filterInitialized = value; } }
 
         internal Int32 FreeSelection { get { return this.variableLength.Count; } }
 
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 for (int i = 0; i < parentColor.Count; i++)
                 {
-                    RegistryInfo cbData = new RegistryInfo();
+                    CffTopDict cbData = new CffTopDict();
 
                     this.IncreaseServer(cbData, parentColor[i], false);
                     activeTimer.Add(cbData);
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         Byte[] cbResponseText = new Byte[LimitToStream(lastVariable, cbData.logHeader)];
                         lastVariable.Read(cbResponseText, 0, cbResponseText.Length);
 
-                        DeviceStream sdcSet = new DeviceStream();
+                        CffPrivateDict sdcSet = new CffPrivateDict();
                         this.IncreaseServer(sdcSet, cbResponseText, true);
 
                         if (sdcSet.rootQuery > 0)
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 Byte[] sequenceAvailable = new Byte[LimitToStream(lastVariable, timerAvailable.logHeader)];
                 Int32 variableCollection = lastVariable.Read(sequenceAvailable, 0, sequenceAvailable.Length);
 
-                DeviceStream cdcLevel = new DeviceStream();
+                CffPrivateDict cdcLevel = new CffPrivateDict();
                 this.IncreaseServer(cdcLevel, sequenceAvailable, true);
 
                 if (cdcLevel.rootQuery > 0)
@@ -343,11 +343,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (variableCache)
                     {
-                        this.PublishActivity(lastVariable as DeviceStream, thumbnailAspect, tableEmulator, generatorReference);
+                        this.PublishActivity(lastVariable as CffPrivateDict, thumbnailAspect, tableEmulator, generatorReference);
                     }
                     else
                     {
-                        this.IncreasePane(lastVariable as RegistryInfo, thumbnailAspect, tableEmulator, generatorReference);
+                        this.IncreasePane(lastVariable as CffTopDict, thumbnailAspect, tableEmulator, generatorReference);
                     }
 
                     if (tableEmulator == 12)
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void IncreasePane(RegistryInfo lastVariable, Stack<Double> valuesPosition, Int32 variableCache, Int32 variableLength)
+        private void IncreasePane(CffTopDict lastVariable, Stack<Double> valuesPosition, Int32 variableCache, Int32 variableLength)
         {
             switch (variableCache)
             {
@@ -592,7 +592,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void PublishActivity(DeviceStream lastVariable, Stack<Double> valuesPosition, Int32 variableCache, Int32 variableLength)
+        private void PublishActivity(CffPrivateDict lastVariable, Stack<Double> valuesPosition, Int32 variableCache, Int32 variableLength)
         {
             switch (variableCache)
             {
@@ -790,15 +790,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 if (valuesPosition == 0)
                 {
-                    Array.Copy(RegistryLoader.lastVariable, 0, this.fontHeader.lengths, 0, Math.Min(AllocateDatabase, RegistryLoader.lastVariable.Length));
+                    Array.Copy(CffStandardData.lastVariable, 0, this.fontHeader.lengths, 0, Math.Min(AllocateDatabase, CffStandardData.lastVariable.Length));
                 }
                 else if (valuesPosition == 1)
                 {
-                    Array.Copy(RegistryLoader.valuesPosition, 0, this.fontHeader.lengths, 0, Math.Min(AllocateDatabase, RegistryLoader.valuesPosition.Length));
+                    Array.Copy(CffStandardData.valuesPosition, 0, this.fontHeader.lengths, 0, Math.Min(AllocateDatabase, CffStandardData.valuesPosition.Length));
                 }
                 else if (valuesPosition == 2)
                 {
-                    Array.Copy(RegistryLoader.variableCache, 0, this.fontHeader.lengths, 0, Math.Min(AllocateDatabase, RegistryLoader.variableCache.Length));
+                    Array.Copy(CffStandardData.variableCache, 0, this.fontHeader.lengths, 0, Math.Min(AllocateDatabase, CffStandardData.variableCache.Length));
                 }
             }
 
@@ -833,7 +833,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private void ClosePlugin(Stream lastVariable, Int32 valuesPosition)
         {
             Int32 status = 0;
-            this.filterInitialized = new ServerScope();
+            this.filterInitialized = new CffEncoding();
             this.filterInitialized.valuesPosition = valuesPosition;
 
             if (valuesPosition > 1)
@@ -939,11 +939,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 if (valuesPosition == 0)
                 {
-                    Array.Copy(RegistryLoader.variableLength, 0, this.filterInitialized.variableLength, 0, 256);
+                    Array.Copy(CffStandardData.variableLength, 0, this.filterInitialized.variableLength, 0, 256);
                 }
                 else if (valuesPosition == 1)
                 {
-                    Array.Copy(RegistryLoader.userDataID, 0, this.filterInitialized.variableLength, 0, 256);
+                    Array.Copy(CffStandardData.userDataID, 0, this.filterInitialized.variableLength, 0, 256);
                 }
 
                 this.filterInitialized.variableCache = 0;
@@ -977,7 +977,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         protected override GlyphDefinition CleanDrive(Int32 lastVariable)
         {
-            BitmapSet bitmap = new BitmapSet(this);
+            CffCharstringInterpreter bitmap = new CffCharstringInterpreter(this);
             return bitmap.SearchPlugin(lastVariable);
         }
 
@@ -1132,7 +1132,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                xonBuffer = RegistryLoader.categoryDisposed[outputAspect];
+                xonBuffer = CffStandardData.categoryDisposed[outputAspect];
             }
 
             return xonBuffer;
@@ -1169,7 +1169,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (lastVariable <= 255)
                 {
-                    Int32 unicode = RegistryLoader.variableLength[lastVariable];
+                    Int32 unicode = CffStandardData.variableLength[lastVariable];
 
                     for (int i = 0; i < AllocateDatabase; i++)
                     {

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// and ExpertSubset charsets (glyph index to string id); variableLength and userDataID are the
     /// Standard and Expert encodings (code to string id).
     /// </summary>
-    internal static class RegistryLoader
+    internal static class CffStandardData
     {
         internal static readonly string[] categoryDisposed = (
             ".notdef space exclam quotedbl numbersign dollar percent ampersand quoteright parenleft parenright asterisk plus comma hyphen period slash " +
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal static readonly ushort[] lastVariable = Range(229);
         internal static readonly ushort[] valuesPosition = Charset(ExpertNames);
         internal static readonly ushort[] variableCache = Charset(ExpertSubsetNames);
-        internal static readonly ushort[] variableLength = Encoding(new AssemblyResolver().ShowEditor);
+        internal static readonly ushort[] variableLength = Encoding(new Type1FontProgram().ShowEditor);
         internal static readonly ushort[] userDataID = Encoding(Codes(ExpertEncoding));
 
         private static Dictionary<string, ushort> Ids()

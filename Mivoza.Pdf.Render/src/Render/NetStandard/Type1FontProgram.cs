@@ -11,7 +11,7 @@ using Mivoza.Pdf.Rendering.Core.Fonts;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal class AssemblyResolver : FontConverter
+    internal class Type1FontProgram : FontFileProgram
     {
         private bool _isStandardEncoding = false;
         private PdfMatrix _fontMatrix = new PdfMatrix();
@@ -24,10 +24,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         private Dictionary<string, byte[]> _charStrings = new Dictionary<string, byte[]>();
         private OtfEncodingRecordTable[] _encodingTables = null;
 
-        internal AssemblyResolver()
+        internal Type1FontProgram()
             : base()
         {
-            _fontType = DomainScope.valuesPosition;
+            _fontType = FontProgramKind.valuesPosition;
             Reset();
             InitializeStandardGlyphNames();
         }
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         protected override GlyphDefinition CleanDrive(int characterCode)
         {
-            ImageFactory charStringInterpreter = new ImageFactory(this);
+            Type1CharstringInterpreter charStringInterpreter = new Type1CharstringInterpreter(this);
             return charStringInterpreter.SplitControl(characterCode);
         }
 

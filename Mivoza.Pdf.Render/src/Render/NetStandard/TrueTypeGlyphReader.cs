@@ -2,13 +2,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     using System.IO;
 
-    internal class StreamCollection
+    internal class TrueTypeGlyphReader
     {
         private byte[] lastVariable;
 
-        private ImageInfo valuesPosition;
+        private TrueTypeFontProgram valuesPosition;
 
-        internal StreamCollection(ImageInfo lastVariable)
+        internal TrueTypeGlyphReader(TrueTypeFontProgram lastVariable)
         {
             this.valuesPosition = lastVariable;
             this.lastVariable = new byte[32];

@@ -8,9 +8,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// OpenType; without a program, Type 3 fonts get their CharProcs font and every other font the
     /// built-in outlines of the standard font its name maps to.
     /// </summary>
-    internal class TemplateDictionary
+    internal class FontProgramLoader
     {
-        internal ToolboxEventArgs SplitControl;
+        internal FontProgram SplitControl;
 
         /// <param name="data">The font program, or null.</param>
         /// <param name="subtype">The program or font subtype ("/Type1C", "/TrueType", ...).</param>
@@ -19,14 +19,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="outlines">Whether glyph outlines are drawn from the program (false for Type 3).</param>
         /// <param name="isCidFont">Whether the program is that of a CID font.</param>
         /// <param name="useBuiltInEncoding">Whether a standard font keeps its built-in encoding.</param>
-        internal static TemplateDictionary AllocateAspect(Stream data, string subtype, string fontName, int index, bool outlines, bool isCidFont, bool useBuiltInEncoding)
+        internal static FontProgramLoader AllocateAspect(Stream data, string subtype, string fontName, int index, bool outlines, bool isCidFont, bool useBuiltInEncoding)
         {
-            TemplateDictionary program = new TemplateDictionary();
+            FontProgramLoader program = new FontProgramLoader();
             if (data == null)
             {
                 if (!outlines || subtype == "/Type3")
                 {
-                    program.SplitControl = new ClientScope();
+                    program.SplitControl = new Type3FontProgram();
                 }
                 else if (subtype == "" || useBuiltInEncoding)
                 {
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
                 else
                 {
-                    StreamEventArgs systemFont = new StreamEventArgs();
+                    StandardFontProgram systemFont = new StandardFontProgram();
                     systemFont.TestActivity(fontName == "" ? "/Helvetica" : fontName);
                     program.SplitControl = systemFont;
                 }
@@ -48,26 +48,26 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 program.SplitControl = LoadCff(data, isCidFont);
             }
-            else if (AssemblyResolver.IsType1Font(data))
+            else if (Type1FontProgram.IsType1Font(data))
             {
                 data.Position = start;
-                AssemblyResolver type1Font = new AssemblyResolver();
+                Type1FontProgram type1Font = new Type1FontProgram();
                 type1Font.ParsePrivateDictionary(data);
                 program.SplitControl = type1Font;
             }
             else
             {
                 data.Position = start;
-                ImageInfo trueTypeFont = new ImageInfo();
+                TrueTypeFontProgram trueTypeFont = new TrueTypeFontProgram();
                 byte[] cff = trueTypeFont.TestActivity(data, index);
                 program.SplitControl = cff != null ? LoadCff(new MemoryStream(cff), isCidFont) : trueTypeFont;
             }
             return program;
         }
 
-        private static ToolboxEventArgs LoadCff(Stream data, bool isCidFont)
+        private static FontProgram LoadCff(Stream data, bool isCidFont)
         {
-            MenuScope cffFont = new MenuScope();
+            CffFontProgram cffFont = new CffFontProgram();
             cffFont.TestActivity(data, isCidFont);
             return cffFont;
         }

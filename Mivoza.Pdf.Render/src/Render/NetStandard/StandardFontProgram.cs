@@ -1,10 +1,10 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class StreamEventArgs : ToolboxEventArgs
+    class StandardFontProgram : FontProgram
     {
         private StandardFont lastNames;
 
-        public StreamEventArgs() { }
+        public StandardFontProgram() { }
 
         internal override Mivoza.Pdf.Graphics.Fonts.Otf.OtfEncodingRecordTable[] AttachDrive
         {
@@ -40,9 +40,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             managerSet = lastNames.ProcessView;
         }
 
-        internal DomainScope ChangeMenu
+        internal FontProgramKind ChangeMenu
         {
-            get { return DomainScope.valuesPosition; }
+            get { return FontProgramKind.valuesPosition; }
         }
 
         internal override int ProcessDrive(string lastVariable)

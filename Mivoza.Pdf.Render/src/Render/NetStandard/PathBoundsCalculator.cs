@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.NetStandard
   /// <summary>
   /// Works out the device-space bounding box of a path as [minX, minY, maxX, maxY].
   /// </summary>
-  internal class ClientDictionary
+  internal class PathBoundsCalculator
   {
     internal static double[] RebuildControl(GraphicPathItem item, PdfGraphicsState state, bool expand)
     {

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// scale (expansion) they are drawn at. Each polyline holds x, y pairs; Closed tells whether
     /// its subpath was closed.
     /// </summary>
-    internal class NetworkHelper
+    internal class FlattenedPath
     {
         internal List<double[]> Polylines = new List<double[]>();
         internal List<bool> Closed = new List<bool>();
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private double lastX;
         private double lastY;
 
-        internal NetworkHelper(double expansion)
+        internal FlattenedPath(double expansion)
         {
             scale = expansion;
         }

@@ -11,13 +11,13 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Canvas that draws onto one pixel surface, keeping a stack of drawing states. The bottom
     /// state always stays on the stack, so Peek never fails.
     /// </summary>
-    internal class FileOptions
+    internal class SurfaceCanvas
     {
         /// <summary>
         /// Each entry holds a blend mode, a clip region with optional soft mask, and an optional
         /// name used by SplitSelection.
         /// </summary>
-        private Stack<SolutionHelper> stateStack;
+        private Stack<CanvasState> stateStack;
 
         private Scanline renderParams;
         private ScanlineMask maskParams;
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// The root state's clip starts as the full surface bounds, and has no soft mask yet.
         /// </summary>
-        internal FileOptions(PdfRenderingSurface targetSurface)
+        internal SurfaceCanvas(PdfRenderingSurface targetSurface)
         {
             surface = targetSurface;
 
@@ -64,13 +64,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             scanBuffer = new CellPool();
             maskParams = new ScanlineMask();
 
-            stateStack = new Stack<SolutionHelper>();
+            stateStack = new Stack<CanvasState>();
             // Both clip rectangles start equal to the surface bounds. lastVariable is the one
             // every draw call reads as its limits.
             ClipRegion clipState = new ClipRegion();
             clipState.variableLength = new BoundingBox(targetSurface.Bounds);
             clipState.lastVariable = new BoundingBox(targetSurface.Bounds);
-            SolutionHelper rootState = new SolutionHelper();
+            CanvasState rootState = new CanvasState();
             rootState.valuesPosition = clipState;
             stateStack.Push(rootState);
 
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal void AllocateAspect(ref int x, ref int y, ref int width, ref int height)
         {
-            SolutionHelper currentFOPS = stateStack.Peek();
+            CanvasState currentFOPS = stateStack.Peek();
             x = currentFOPS.valuesPosition.lastVariable.X1;
             y = currentFOPS.valuesPosition.lastVariable.Y1;
             width = currentFOPS.valuesPosition.lastVariable.Width;
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal void CopyCondition(string name)
         {
-            SolutionHelper state = new SolutionHelper(stateStack.Peek());
+            CanvasState state = new CanvasState(stateStack.Peek());
             state.lastVariable = name;
             stateStack.Push(state);
         }
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             if(stateStack.Count > 1)
             {
-                SolutionHelper currentFOPS;
+                CanvasState currentFOPS;
 
                 if(name != null)
                 {
@@ -208,10 +208,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 expansion = 1;
             }
 
-            NetworkHelper clippingPath = new NetworkHelper(expansion);
+            FlattenedPath clippingPath = new FlattenedPath(expansion);
             clippingPath.DeployMenuItem(path.Start, new PdfMatrix(), false);
 
-            SolutionHelper currentFOPS = stateStack.Peek();
+            CanvasState currentFOPS = stateStack.Peek();
             PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
             rasterizer.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);          
             rasterizer.DisableForm(clippingPath, stroke, currentMatrix, 1.0f, false, renderFlag);
@@ -249,10 +249,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             scanBuffer.SearchPlugin();
 
-            NetworkHelper clippingPath = new NetworkHelper(1);
+            FlattenedPath clippingPath = new FlattenedPath(1);
             clippingPath.DeployMenuItem(path.Start, currentMatrix, true);
 
-            SolutionHelper currentFOPS = stateStack.Peek();
+            CanvasState currentFOPS = stateStack.Peek();
             PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
             rasterizer.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);
             rasterizer.CloseActivator(clippingPath, 0);
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             scanBuffer.SearchPlugin();
 
-            NetworkHelper clippingPath = new NetworkHelper(1);
+            FlattenedPath clippingPath = new FlattenedPath(1);
             if (stroke != null)
             {
                 clippingPath.DeployMenuItem(path.Start, new PdfMatrix(), false);
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 clippingPath.DeployMenuItem(path.Start, currentMatrix, true);
             }
 
-            SolutionHelper currentFOPS = stateStack.Peek();
+            CanvasState currentFOPS = stateStack.Peek();
             PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
             // When the state's flag is set and clipFlag is true, rasterisation uses an effectively
             // unbounded window, and the result is not cut to the current clip rectangle.
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal void SortPciture(int x, int y, int width, int height)
         {
-            SolutionHelper currentFOPS = stateStack.Peek();
+            CanvasState currentFOPS = stateStack.Peek();
 
             BoundingBox clipBounds = new BoundingBox(x, y, x + width, y + height);
             clipBounds = BoundingBox.Intersect(clipBounds, currentFOPS.valuesPosition.lastVariable);
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal void CloseActivator(IMaskRenderingSurface mask)
         {
-            SolutionHelper currentFOPS = stateStack.Peek();
+            CanvasState currentFOPS = stateStack.Peek();
             currentFOPS.valuesPosition.CopyAction(mask);    
         }
 
@@ -447,10 +447,10 @@ namespace Mivoza.Pdf.Render.NetStandard
             unitSquare.ShowServer(0, 1);
             unitSquare.JoinSymbol();
 
-            NetworkHelper clippingPath = new NetworkHelper(1.0f);
+            FlattenedPath clippingPath = new FlattenedPath(1.0f);
             clippingPath.DeployMenuItem(unitSquare.Start, currentMatrix, true);
 
-            SolutionHelper currentFOPS = stateStack.Peek();
+            CanvasState currentFOPS = stateStack.Peek();
 
             PolygonRasterizer lrs = new PolygonRasterizer(scanBuffer);
             lrs.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);
@@ -665,7 +665,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             SpanRenderer spanRenderer = surface.DisableForm(0);
 
-            SolutionHelper currentFOPS = stateStack.Peek();
+            CanvasState currentFOPS = stateStack.Peek();
 
             spanRenderer.parentColor = blendRenderers[(int)currentFOPS.variableCache];
             spanRenderer.SplitQueue(source, srcX, srcY, width, height, destX, destY, mask, maskMode);
@@ -678,7 +678,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal void RemovePlugin(GraphicPattern pattern, Double opacity)
         {
-            SolutionHelper currentFOPS = stateStack.Peek();
+            CanvasState currentFOPS = stateStack.Peek();
             // An empty clip draws nothing. This check also keeps the scratch surface from having
             // zero size.
             if (currentFOPS.valuesPosition.lastVariable.Width == 0 || currentFOPS.valuesPosition.lastVariable.Height == 0)
@@ -788,7 +788,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfRenderingSurface vimi1 = surface.CreateCompatibleSurface(0, 0, vcbs1.Width, vcbs1.Height);
             // A separate canvas on the scratch surface. Its state stack is fresh, so tiles are
             // copied with Normal blending and no clip mask.
-            FileOptions view = new FileOptions(vimi1);
+            SurfaceCanvas view = new SurfaceCanvas(vimi1);
 
             // A nonzero ArgbFill recolours the tile's opaque pixels, as for an uncoloured pattern.
             // This changes pattern.Tile itself.

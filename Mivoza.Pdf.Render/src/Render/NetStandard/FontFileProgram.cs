@@ -6,11 +6,11 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Base of the font programs that are parsed from a font file: the file's units per em,
     /// bounding box, glyph count, active cmap record and program kind are the font values of
-    /// ToolboxEventArgs.
+    /// FontProgram.
     /// </summary>
-    internal abstract class FontConverter : ToolboxEventArgs
+    internal abstract class FontFileProgram : FontProgram
     {
-        protected DomainScope _fontType
+        protected FontProgramKind _fontType
         {
             get { return messageAvailable; }
             set { messageAvailable = value; }

@@ -8,7 +8,7 @@ using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal class DialogTable
+    internal class ShadingRenderer
     {
         internal const int lastVariable = 256;
 

@@ -7,9 +7,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// with SelectConfig the default triple; vertical metrics are quintuples [first, last, w1y, vx,
     /// vy] in DisconnectOptions. All metrics are in thousandths of text space.
     /// </summary>
-    internal class ReferenceHelper
+    internal class PageFont
     {
-        internal TemplateDictionary SortPciture;
+        internal FontProgramLoader SortPciture;
         internal bool CloseActivator;
         internal CMap FormatDrive;
         internal CMap ViewSymbol;
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal double UnregisterPartition;
         internal double UnregisterToolbar;
 
-        internal ReferenceHelper()
+        internal PageFont()
         {
         }
 

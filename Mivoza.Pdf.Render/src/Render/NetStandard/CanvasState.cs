@@ -6,13 +6,13 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// One drawing state: blend mode, clip region with soft mask, and an optional name for popping
     /// back to it.
     /// </summary>
-    internal class SolutionHelper
+    internal class CanvasState
     {
         internal PdfBlendMode variableCache;
         internal ClipRegion valuesPosition;
         internal string lastVariable;
 
-        internal SolutionHelper()
+        internal CanvasState()
         {
             variableCache = PdfBlendMode.Normal;
         }
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Copies the clip region and blend mode, but not the name, which CopyCondition sets.
         /// </summary>
-        internal SolutionHelper(SolutionHelper lastVariable)
+        internal CanvasState(CanvasState lastVariable)
         {
             valuesPosition = new ClipRegion(lastVariable.valuesPosition);
             variableCache = lastVariable.variableCache;

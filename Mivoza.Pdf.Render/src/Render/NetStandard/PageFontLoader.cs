@@ -12,16 +12,16 @@ using Mivoza.Pdf.Services;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal class DatabaseScope
+    internal class PageFontLoader
     {
-        internal static ReferenceHelper RebuildControl(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
+        internal static PageFont RebuildControl(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
         {
             string fontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
             string subtype = fontDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
             // True when Encoding is absent or is a name. Only a dictionary encoding, which may
             // carry Differences, turns the built-in encoding off.
             bool encoding = !(fontDictionary[PdfNames.Encoding] is PdfCosDictionary);
-            ReferenceHelper fontInfo = new ReferenceHelper();
+            PageFont fontInfo = new PageFont();
 
             var fontDescriptor = fontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (fontDescriptor != null)
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return fontInfo;
         }
 
-        internal static ReferenceHelper UpdateRegistry(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
+        internal static PageFont UpdateRegistry(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
         {
             var descendantFonts = fontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
             if (descendantFonts == null || descendantFonts.Length == 0)
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return LoadCidFont(descendantFont, encoding, toUnicode, substitution);
         }
 
-        private static void LoadDescriptor(ReferenceHelper fontInfo, PdfCosDictionary descriptor, string baseFont, string subtype, bool isCidFont, PdfFontSubstitution substitution)
+        private static void LoadDescriptor(PageFont fontInfo, PdfCosDictionary descriptor, string baseFont, string subtype, bool isCidFont, PdfFontSubstitution substitution)
         {
             string fontName = baseFont;
             if (fontName == "")
@@ -186,28 +186,28 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private static void LoadStandardFont(ReferenceHelper fontInfo, string fontName, bool substituted, bool useBuiltInEncoding)
+        private static void LoadStandardFont(PageFont fontInfo, string fontName, bool substituted, bool useBuiltInEncoding)
         {
             fontInfo.CloseActivator = false;
-            fontInfo.SortPciture = TemplateDictionary.AllocateAspect(null, "", fontName, 0, true, false, useBuiltInEncoding);
+            fontInfo.SortPciture = FontProgramLoader.AllocateAspect(null, "", fontName, 0, true, false, useBuiltInEncoding);
             if (fontInfo.SortPciture.SplitControl != null)
                 fontInfo.CopyCondition = fontInfo.SortPciture.SplitControl.AddToolbox;
         }
 
-        private static void LoadSystemFont(ReferenceHelper fontInfo, string fontName, string subtype, bool substituted, bool isCidFont)
+        private static void LoadSystemFont(PageFont fontInfo, string fontName, string subtype, bool substituted, bool isCidFont)
         {
             fontInfo.CloseActivator = false;
-            fontInfo.SortPciture = TemplateDictionary.AllocateAspect(null, subtype, fontName, 0, true, isCidFont, false);
+            fontInfo.SortPciture = FontProgramLoader.AllocateAspect(null, subtype, fontName, 0, true, isCidFont, false);
         }
 
-        private static bool LoadFontProgram(ReferenceHelper fontInfo, string fontName, string subtype, PdfCosStream fontFile, bool isCidFont)
+        private static bool LoadFontProgram(PageFont fontInfo, string fontName, string subtype, PdfCosStream fontFile, bool isCidFont)
         {
             subtype = fontFile.GetKeyValueAsString(PdfNames.Subtype, subtype);
             Stream font = fontFile.DecodedStream;
             return LoadFontProgram(fontInfo, fontName, subtype, font, true, isCidFont);
         }
 
-        private static bool LoadFontProgram(ReferenceHelper fontInfo, string fontName, string subtype, Stream fontData, bool embedded, bool isCidFont)
+        private static bool LoadFontProgram(PageFont fontInfo, string fontName, string subtype, Stream fontData, bool embedded, bool isCidFont)
         {
             // The position is restored after the program is read. A stream taken from the
             // substitution mappings is reused for every font mapped to it and must start at the
@@ -215,14 +215,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             long position = fontData.Position;
             fontInfo.CloseActivator = embedded;
 
-            fontInfo.SortPciture = TemplateDictionary.AllocateAspect(fontData, subtype, fontName, 0, true, isCidFont, false);
+            fontInfo.SortPciture = FontProgramLoader.AllocateAspect(fontData, subtype, fontName, 0, true, isCidFont, false);
             fontData.Position = position;
             return fontInfo.SortPciture != null;
         }
 
-        private static void LoadEncoding(ReferenceHelper fontInfo, PdfCosDictionary fontDictionary)
+        private static void LoadEncoding(PageFont fontInfo, PdfCosDictionary fontDictionary)
         {
-            ToolboxEventArgs font = fontInfo.SortPciture.SplitControl;
+            FontProgram font = fontInfo.SortPciture.SplitControl;
             int i = 0;
             // Flags value 4 is the Symbolic bit of the font descriptor. It changes which cmap
             // subtable is preferred and whether StandardEncoding is assumed.
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     cmap = font.AttachDrive[0];
             }
 
-            DomainScope fontCMapType = font.FindOutline;
+            FontProgramKind fontCMapType = font.FindOutline;
             if (font.AttachDrive != null)
             {
                 // Every subtable is visited and each match overwrites the earlier one, so the last
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 for (i = 0; i < font.AttachDrive.Length; i++)
                 {
                     OtfEncodingRecordTable table = font.AttachDrive[i];
-                    if (fontCMapType == DomainScope.valuesPosition)
+                    if (fontCMapType == FontProgramKind.valuesPosition)
                     {
                         if (table.PlatformID == 7)
                         {
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             }
                         }
                     }
-                    else if (fontCMapType == DomainScope.lastVariable)
+                    else if (fontCMapType == FontProgramKind.lastVariable)
                     {
                         if (table.PlatformID == 1)
                         {
@@ -367,9 +367,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     // An embedded font of this outline kind keeps its own built-in encoding when
                     // the dictionary gives none.
-                    if (fontInfo.CloseActivator && fontInfo.SortPciture.SplitControl.FindOutline == DomainScope.valuesPosition)
+                    if (fontInfo.CloseActivator && fontInfo.SortPciture.SplitControl.FindOutline == FontProgramKind.valuesPosition)
                     {
-                        povEncoding = (fontInfo.SortPciture.SplitControl as AssemblyResolver).ShowEditor;
+                        povEncoding = (fontInfo.SortPciture.SplitControl as Type1FontProgram).ShowEditor;
                     }
                     else if (!fontInfo.CloseActivator && !symbolic)
                     {
@@ -406,54 +406,54 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 case "/Type1":
                     {
-                        fontCMapType = DomainScope.valuesPosition;
-                        if (font is StreamEventArgs)
+                        fontCMapType = FontProgramKind.valuesPosition;
+                        if (font is StandardFontProgram)
                         {
-                            fontCMapType = ((StreamEventArgs)font).ChangeMenu;
+                            fontCMapType = ((StandardFontProgram)font).ChangeMenu;
                         }
-                        if (font is ImageInfo)
+                        if (font is TrueTypeFontProgram)
                         {
-                            fontCMapType = DomainScope.lastVariable;
+                            fontCMapType = FontProgramKind.lastVariable;
                         }
                     }
                     break;
 
                 case "/MMType1":
                     {
-                        fontCMapType = DomainScope.valuesPosition;
-                        if (font is StreamEventArgs)
+                        fontCMapType = FontProgramKind.valuesPosition;
+                        if (font is StandardFontProgram)
                         {
-                            fontCMapType = ((StreamEventArgs)font).ChangeMenu;
+                            fontCMapType = ((StandardFontProgram)font).ChangeMenu;
                         }
-                        if (font is ImageInfo)
+                        if (font is TrueTypeFontProgram)
                         {
-                            fontCMapType = DomainScope.lastVariable;
+                            fontCMapType = FontProgramKind.lastVariable;
                         }
                     }
                     break;
 
                 case "/TrueType":
                     {
-                        if (font is StandardFont || font is MenuScope)
-                            fontCMapType = DomainScope.valuesPosition;
-                        else if (font is StreamEventArgs)
-                            fontCMapType = ((StreamEventArgs)font).ChangeMenu;
+                        if (font is StandardFont || font is CffFontProgram)
+                            fontCMapType = FontProgramKind.valuesPosition;
+                        else if (font is StandardFontProgram)
+                            fontCMapType = ((StandardFontProgram)font).ChangeMenu;
                         else
-                            fontCMapType = DomainScope.lastVariable;
+                            fontCMapType = FontProgramKind.lastVariable;
                     }
                     break;
 
                 case "/CIDFontType0":
-                    fontCMapType = DomainScope.valuesPosition;
+                    fontCMapType = FontProgramKind.valuesPosition;
                     break;
 
                 case "/CIDFontType2":
-                    fontCMapType = DomainScope.lastVariable;
+                    fontCMapType = FontProgramKind.lastVariable;
                     break;
             }
 
             // Glyphs are looked up by glyph name for codes that have a name.
-            if (fontCMapType == DomainScope.valuesPosition)
+            if (fontCMapType == FontProgramKind.valuesPosition)
             {
                 for (i = 0; i < 256; i++)
                 {
@@ -463,7 +463,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                 }
             }
-            else if (fontCMapType == DomainScope.lastVariable)
+            else if (fontCMapType == FontProgramKind.lastVariable)
             {
                 // With a (3,x) subtable, each name is turned into a Unicode value through the
                 // glyph list, and the cmap is then looked up with that value.
@@ -560,12 +560,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private static void LoadWidths(ReferenceHelper fontInfo, PdfCosDictionary fontDictionary)
+        private static void LoadWidths(PageFont fontInfo, PdfCosDictionary fontDictionary)
         {
             LoadWidths(fontInfo, fontDictionary, 1);
         }
 
-        private static void LoadWidths(ReferenceHelper fontInfo, PdfCosDictionary fontDictionary, double scale)
+        private static void LoadWidths(PageFont fontInfo, PdfCosDictionary fontDictionary, double scale)
         {
             // MissingWidth is stored as the default width in the existing range triple. The branch
             // without Widths replaces that triple entirely.
@@ -625,9 +625,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private static ReferenceHelper LoadCidFont(PdfCosDictionary cidFont, PdfCosObject encoding, PdfCosStream toUnicode, PdfFontSubstitution substitution)
+        private static PageFont LoadCidFont(PdfCosDictionary cidFont, PdfCosObject encoding, PdfCosStream toUnicode, PdfFontSubstitution substitution)
         {
-            ReferenceHelper fontInfo = new ReferenceHelper();
+            PageFont fontInfo = new PageFont();
 
             PdfCosDictionary fontDescriptor = cidFont[PdfNames.FontDescriptor] as PdfCosDictionary;
 
@@ -689,11 +689,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             string subtype = cidFont.GetKeyValueAsString(PdfNames.Subtype, "");
 
             LoadDescriptor(fontInfo, fontDescriptor, cidFont.GetKeyValueAsString(PdfNames.BaseFont, ""), subtype, true, substitution);
-            ToolboxEventArgs font = fontInfo.SortPciture != null ? fontInfo.SortPciture.SplitControl : null;
+            FontProgram font = fontInfo.SortPciture != null ? fontInfo.SortPciture.SplitControl : null;
             if (font == null)
                 return null;
 
-            DomainScope fontCMapType = font.FindOutline;
+            FontProgramKind fontCMapType = font.FindOutline;
 
             PdfCosStream cidToGidMap = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
             if (cidToGidMap != null)
@@ -736,7 +736,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // For these outline kinds the map is read a second time through PdfNumberReader,
             // replacing the array filled above.
-            if (fontCMapType == DomainScope.lastVariable || fontCMapType == DomainScope.variableCache)
+            if (fontCMapType == FontProgramKind.lastVariable || fontCMapType == FontProgramKind.variableCache)
             {
                 var cidToGidMap2 = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
 
@@ -944,14 +944,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Type 3 fonts have no font program. Glyphs come from CharProcs, and metrics come from
         /// FontMatrix and FontBBox.
         /// </summary>
-        internal static ReferenceHelper QuoteResource(PdfCosDictionary fontDictionary)
+        internal static PageFont QuoteResource(PdfCosDictionary fontDictionary)
         {
             string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
-            ReferenceHelper fontInfo = new ReferenceHelper();
-            fontInfo.SortPciture = TemplateDictionary.AllocateAspect(null, "/Type3", "", 0, false, false, false);
+            PageFont fontInfo = new PageFont();
+            fontInfo.SortPciture = FontProgramLoader.AllocateAspect(null, "/Type3", "", 0, false, false, false);
 
-            ClientScope type3Font = fontInfo.SortPciture.SplitControl as ClientScope;
+            Type3FontProgram type3Font = fontInfo.SortPciture.SplitControl as Type3FontProgram;
 
             PdfCosArray fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;
             if (fontMatrix != null)

@@ -7,13 +7,13 @@ using Mivoza.Pdf.Rendering.Core.Fonts;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class ImageFactory
+    class Type1CharstringInterpreter
     {
         #region Fields
         Dictionary<int, int> val_check;
         int valuesPosition;
         byte[] variableCache;
-        AssemblyResolver variableLength;
+        Type1FontProgram variableLength;
         double[] userDataID;
         bool categoryDisposed;
         PdfPoint[] parentColor;
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         #endregion
 
         #region Constructors
-        internal ImageFactory(AssemblyResolver lastVariable)
+        internal Type1CharstringInterpreter(Type1FontProgram lastVariable)
         {
             variableLength = lastVariable;
 

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// 17 CharStrings (activeColor), 18 Private offset (nextFilter) and size (logHeader). Defaults
     /// are those of the CFF specification; fontHeader is the units per em worked out from FontMatrix.
     /// </summary>
-    internal class RegistryInfo
+    internal class CffTopDict
     {
         internal UInt32 lastVariable;
         internal UInt32 valuesPosition;
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// 19 Subrs offset (rootQuery, from the start of the Private DICT); 20 defaultWidthX
     /// (messageAvailable); 21 nominalWidthX (previousMessage).
     /// </summary>
-    internal class DeviceStream
+    internal class CffPrivateDict
     {
         internal Double[] lastVariable;
         internal Double[] valuesPosition;
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// valuesPosition the encoding offset (0 standard, 1 expert), variableCache the number of codes,
     /// userDataID the glyph index and variableLength the glyph name id of each code.
     /// </summary>
-    internal class ServerScope
+    internal class CffEncoding
     {
         internal Int16 lastVariable;
         internal Int32 valuesPosition;

@@ -5,13 +5,13 @@ using Mivoza.Pdf.Rendering.Core;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class ImageInfo : ToolboxEventArgs
+    class TrueTypeFontProgram : FontProgram
     {
         private OtfFont idCollection;
 
-        internal ImageInfo()
+        internal TrueTypeFontProgram()
         {
-            messageAvailable = DomainScope.lastVariable;
+            messageAvailable = FontProgramKind.lastVariable;
         }
 
         internal OtfFont CleanImage
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         protected override Rendering.Core.Fonts.GlyphDefinition CleanDrive(int lastVariable)
         {
-            StreamCollection builder = new StreamCollection(this);
+            TrueTypeGlyphReader builder = new TrueTypeGlyphReader(this);
             // Glyph 0 is requested as -1 unless the 4 flag of CopyCondition is set or
             // CloseActivator is true. Every other index passes through unchanged.
             if (!((SelectCommand.CopyCondition & 4) == 4) && lastVariable == 0)

@@ -10,17 +10,17 @@ using Mivoza.Pdf.Rendering.Core.Fonts;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class ClientScope:ToolboxEventArgs
+    class Type3FontProgram:FontProgram
     {
         Dictionary<int, PdfStream> reasonHandle;
         PdfMatrix messageMap;
         double[] nextWindow;
         OtfEncodingRecordTable[] currentId;
         #region Constructors
-        internal ClientScope()
+        internal Type3FontProgram()
         {
             // Starts from a fixed shared character mapping rather than one read from the font.
-            messageAvailable = DomainScope.userDataID;
+            messageAvailable = FontProgramKind.userDataID;
 
             messageMap = new PdfMatrix();
             // Default bounds are the unit square as left, bottom, right, top.

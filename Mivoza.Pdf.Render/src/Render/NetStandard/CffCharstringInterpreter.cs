@@ -9,9 +9,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Glyph outlines of a CFF font program, built from its Type 2 charstrings and scaled from
     /// font units to the unit em by the units per em of the font.
     /// </summary>
-    internal class BitmapSet
+    internal class CffCharstringInterpreter
     {
-        private MenuScope cffFont;
+        private CffFontProgram cffFont;
         private double[] stack = new double[48];
         private int count;
         private double[] storage = new double[32];
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private bool widthRead;
         private int fontDictionary;
 
-        internal BitmapSet(MenuScope font)
+        internal CffCharstringInterpreter(CffFontProgram font)
         {
             cffFont = font;
         }

@@ -11,14 +11,14 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// looked up in, ShowEditor the built-in encoding (glyph name per code) and FindOutline the kind
     /// of cmap lookup the program needs.
     /// </summary>
-    internal abstract class ToolboxEventArgs
+    internal abstract class FontProgram
     {
         private Dictionary<int, GlyphDefinition> glyphCache = new Dictionary<int, GlyphDefinition>();
 
         /// <summary>
         /// Kind of lookup: TrueType cmap, CFF, Type 3 (no outlines) and so on.
         /// </summary>
-        internal DomainScope messageAvailable;
+        internal FontProgramKind messageAvailable;
 
         /// <summary>
         /// Built-in encoding: glyph name of each code.
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// The page font whose glyph is being built.
         /// </summary>
-        internal ReferenceHelper SelectCommand;
+        internal PageFont SelectCommand;
 
         internal OtfEncodingRecordTable ReplaceDisk
         {
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             set { wrapperInitialized = value; }
         }
 
-        internal DomainScope FindOutline
+        internal FontProgramKind FindOutline
         {
             get { return messageAvailable; }
         }
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Outline of a glyph, built once per glyph index and then reused.
         /// </summary>
-        internal GlyphDefinition NavigatePane(int glyphIndex, ReferenceHelper fontInfo)
+        internal GlyphDefinition NavigatePane(int glyphIndex, PageFont fontInfo)
         {
             GlyphDefinition glyph;
             if (!glyphCache.TryGetValue(glyphIndex, out glyph))
