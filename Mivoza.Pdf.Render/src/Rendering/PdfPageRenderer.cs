@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Rendering
 		/// </summary>
 		PdfMatrix _kMatrix;
 
-		DriveSettings _pipelineSettings;
+		PageRenderPipeline _pipelineSettings;
 
 		/// <summary>
 		/// Volatile because StopPageToRenderListConversion may set it from another thread while a
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Rendering
 				pageNumber = _page.Document.Pages.IndexOf(_page);
 			}
 
-			_pipelineSettings = new DriveSettings(_page, pageNumber, renderingErrors);
+			_pipelineSettings = new PageRenderPipeline(_page, pageNumber, renderingErrors);
 
 			// With no graphic renderer, a default capability set is used in which only the
 			// Quadrifoglio key is set.
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Rendering
 				pageNumber = _page.Document.Pages.IndexOf(_page);
 			}
 
-			_pipelineSettings = new DriveSettings(_page, pageNumber, renderingErrors);
+			_pipelineSettings = new PageRenderPipeline(_page, pageNumber, renderingErrors);
 
 			// A stop request made before or during setup returns null here instead of a render
 			// list, and the flag is cleared so later conversions run normally.
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Rendering
 
 						stream = blackWhiteSurface.DeployMenuItem();
 
-						((DomainDictionary)stream).ProcessXmlFile = (surface.parentColor + 7) / 8;
+						((BlackWhiteStripBitmapStream)stream).ProcessXmlFile = (surface.parentColor + 7) / 8;
 
 						surface = blackWhiteSurface;
 					}

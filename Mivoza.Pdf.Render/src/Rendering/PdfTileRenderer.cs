@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Rendering
 			{
 				renderingSurface = new PdfArgbIntRenderingSurface(tileSurface, x, y, width, height);
 
-				_graphicRenderer = new Mivoza.Pdf.Render.NetStandard.TextFileDesigner(new Dictionary<object, object>());
+				_graphicRenderer = new Mivoza.Pdf.Render.NetStandard.SurfaceGraphicRenderer(new Dictionary<object, object>());
 				_defaultTileRenderer = true;
 			}
 			else
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Rendering
 
 			if (_graphicRenderer == null)
 			{
-				_graphicRenderer = new Mivoza.Pdf.Render.NetStandard.TextFileDesigner(new Dictionary<object, object>());
+				_graphicRenderer = new Mivoza.Pdf.Render.NetStandard.SurfaceGraphicRenderer(new Dictionary<object, object>());
 			}
 
 			var rendererMatrix = _graphicRenderer.GetRenderingMatrix(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, pageRotation);

@@ -373,7 +373,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             bool eof = false;
             int dataRead = 0;
-            DiskEditor tt = DiskEditor.fontHeader;
+            PdfTokenKind tt = PdfTokenKind.fontHeader;
 
             int index = 0;
             ushort[] values = new ushort[128];
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 dataRead = cmapReader.ReadToken(token, out tt);
 
-                if (dataRead < 0 || tt == DiskEditor.fontHeader)
+                if (dataRead < 0 || tt == PdfTokenKind.fontHeader)
                 {
                     eof = true;
                     break;
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
                 else if (isCIDChar == true || isCIDRange == true)
                 {
-                    if (tt == DiskEditor.logHeader)
+                    if (tt == PdfTokenKind.logHeader)
                     {
                         values[index++] = ReadCode(token, dataRead);
                     }

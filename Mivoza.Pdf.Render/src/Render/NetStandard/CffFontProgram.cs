@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private List<CffTopDict> activeTimer;
         private CffPrivateDict uriMap;
         private List<CffPrivateDict> firstCategory;
-        private ClientAttribute fontHeader;
+        private CffCharset fontHeader;
         private CffEncoding filterInitialized;
         private OtfEncodingRecordTable[] currentId;
 
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal List<CffTopDict> DisconnectReference { get { return this.activeTimer; } }
 
-        internal ClientAttribute SplitAspect { get { return this.fontHeader; } set { this.fontHeader = value; } }
+        internal CffCharset SplitAspect { get { return this.fontHeader; } set { this.fontHeader = value; } }
 
         internal CffEncoding SortDrive { get { return this.filterInitialized; } set { this.filterInitialized = value; } }
 
@@ -728,7 +728,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private void ReduceDrive(Stream lastVariable, Int32 valuesPosition, Boolean variableCache)
         {
             Int32 textConfig = 0;
-            this.fontHeader = new ClientAttribute();
+            this.fontHeader = new CffCharset();
 
             if (valuesPosition > 2)
             {
@@ -784,7 +784,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                this.fontHeader = new ClientAttribute();
+                this.fontHeader = new CffCharset();
                 this.fontHeader.startIndex = (UInt32)valuesPosition;
                 this.fontHeader.lengths = new UInt16[AllocateDatabase];
 
@@ -808,7 +808,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void HideDevice(ClientAttribute lastVariable)
+        private void HideDevice(CffCharset lastVariable)
         {
             UInt16 messageComponent = 0;
 

@@ -11,9 +11,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Bitmap Stream
     /// </summary>
-    internal class MenuItemInfo : BitmapTable
+    internal class BlackWhiteBitmapStream : BitmapTable
     {
-        internal MenuItemInfo(PdfBlackWhiteRenderingSurface group)
+        internal BlackWhiteBitmapStream(PdfBlackWhiteRenderingSurface group)
             : base(group)
         {
             _length = (((group.parentColor + 7) / 8) * group.nodePosition);
@@ -34,11 +34,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
     }
 
-    internal class DomainDictionary : BitmapTable
+    internal class BlackWhiteStripBitmapStream : BitmapTable
     {
         private int input;
 
-        internal DomainDictionary(PdfBlackWhiteStripRenderingSurface group)
+        internal BlackWhiteStripBitmapStream(PdfBlackWhiteStripRenderingSurface group)
             : base(group)
         {
             _length = ((group.parentColor + 7) / 8) * group.nodePosition;

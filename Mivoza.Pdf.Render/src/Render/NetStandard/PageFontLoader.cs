@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // A named encoding replaces the whole 256-entry table. Codes the encoding leaves
                 // undefined stay null.
-                povEncoding = EditorInfo.CopyAction(encodingName.Value);
+                povEncoding = SimpleFontEncodings.CopyAction(encodingName.Value);
             }
             else
             {
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     PdfCosName baseEncoding = encodingDict[PdfNames.BaseEncoding] as PdfCosName;
                     if (baseEncoding != null)
                     {
-                        povEncoding = EditorInfo.CopyAction(baseEncoding.Value);
+                        povEncoding = SimpleFontEncodings.CopyAction(baseEncoding.Value);
                     }
                     else
                     {
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // is not embedded and not symbolic. Otherwise the table starts all null
                         // and only Differences fill it.
                         if (!fontInfo.CloseActivator && !symbolic)
-                            povEncoding = EditorInfo.CopyAction("/StandardEncoding");
+                            povEncoding = SimpleFontEncodings.CopyAction("/StandardEncoding");
                     }
 
                     PdfCosArray differences = encodingDict[PdfNames.Differences] as PdfCosArray;
@@ -373,15 +373,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     else if (!fontInfo.CloseActivator && !symbolic)
                     {
-                        povEncoding = EditorInfo.CopyAction("/StandardEncoding");
+                        povEncoding = SimpleFontEncodings.CopyAction("/StandardEncoding");
                     }
                     else if (fontInfo.SortPciture.SplitControl.JoinServer == "Symbol")
                     {
-                        povEncoding = EditorInfo.CopyAction("/Symbol");
+                        povEncoding = SimpleFontEncodings.CopyAction("/Symbol");
                     }
                     else if (fontInfo.SortPciture.SplitControl.JoinServer == "ZapfDingbats")
                     {
-                        povEncoding = EditorInfo.CopyAction("/ZapfDingbats");
+                        povEncoding = SimpleFontEncodings.CopyAction("/ZapfDingbats");
                     }
                 }
             }
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             // With a (1,x) subtable, a name's position in variableCache is used as
                             // the code. IndexOf gives -1 for an unknown name, and both -1 and
                             // index 0 fall back to lookup by name.
-                            diffValue = Array.IndexOf(EditorInfo.variableCache, povEncoding[i]);
+                            diffValue = Array.IndexOf(SimpleFontEncodings.variableCache, povEncoding[i]);
                             if (diffValue <= 0)
                             {
                                 glyphs[i] = (ushort)font.ProcessDrive(povEncoding[i]);
@@ -541,7 +541,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     else
                     {
-                       povEncoding[i] = EditorInfo.userDataID[i];
+                       povEncoding[i] = SimpleFontEncodings.userDataID[i];
                     }
                 }
             }
@@ -961,7 +961,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 if (fontMatrix.Length == 6)
                 {
 
-                    double[] vals = DatabaseType.ChangeTemplate(fontMatrix);
+                    double[] vals = CosArrayReader.ChangeTemplate(fontMatrix);
 
                     type3Font.EnableDeployment = new PdfMatrix(vals[0], vals[1], vals[2], vals[3], vals[4], vals[5]);
                 }
@@ -972,7 +972,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (fontBBox.Length == 4)
                 {
-                    type3Font.FindPartition = DatabaseType.ChangeTemplate(fontBBox);
+                    type3Font.FindPartition = CosArrayReader.ChangeTemplate(fontBBox);
                 }
             }
 

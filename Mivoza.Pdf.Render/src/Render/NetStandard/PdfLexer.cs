@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Maps the keyword bytes read by ReadName to a token kind; anything unrecognised,
 		/// including an empty buffer, returns firstCategory.
 		/// </summary>
-		internal static DiskEditor GetKeyword(byte[] buffer, int length)
+		internal static PdfTokenKind GetKeyword(byte[] buffer, int length)
 		{
 			if (length > 0)
 			{
@@ -53,21 +53,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 					case 82:
 						if (length == 1 && buffer[0] == 82)
 						{
-							return DiskEditor.variableCache;
+							return PdfTokenKind.variableCache;
 						}
 						break;
 					case 116:
 						if (length == 4 &&
 							buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 117 && buffer[3] == 101)
 						{
-							return DiskEditor.variableLength;
+							return PdfTokenKind.variableLength;
 						}
 						else if (length == 7 &&
 							buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 97 &&
 							buffer[3] == 105 && buffer[4] == 108 &&
 							buffer[5] == 101 && buffer[6] == 114)
 						{
-							return DiskEditor.categoryDisposed;
+							return PdfTokenKind.categoryDisposed;
 						}
 						break;
 					case 102:
@@ -75,21 +75,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 							buffer[0] == 102 && buffer[1] == 97 && buffer[2] == 108 && buffer[3] == 115 &&
 							buffer[4] == 101)
 						{
-							return DiskEditor.userDataID;
+							return PdfTokenKind.userDataID;
 						}
 						break;
 					case 110:
 						if (length == 4 &&
 							buffer[0] == 110 && buffer[1] == 117 && buffer[2] == 108 && buffer[3] == 108)
 						{
-							return DiskEditor.sessionCollection;
+							return PdfTokenKind.sessionCollection;
 						}
 						break;
 					case 111:
 						if (length == 3 &&
 							buffer[0] == 111 && buffer[1] == 98 && buffer[2] == 106)
 						{
-							return DiskEditor.parentColor;
+							return PdfTokenKind.parentColor;
 						}
 						break;
 					case 101:
@@ -97,14 +97,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 							buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 &&
 							buffer[3] == 111 && buffer[4] == 98 && buffer[5] == 106)
 						{
-							return DiskEditor.nodePosition;
+							return PdfTokenKind.nodePosition;
 						}
 						else if (length == 9 &&
 							buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 &&
 							buffer[3] == 115 && buffer[4] == 116 && buffer[5] == 114 &&
 							buffer[6] == 101 && buffer[7] == 97 && buffer[8] == 109)
 						{
-							return DiskEditor.timerAvailable;
+							return PdfTokenKind.timerAvailable;
 						}
 						break;
 					case 115:
@@ -112,14 +112,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 							buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 114 &&
 							buffer[3] == 101 && buffer[4] == 97 && buffer[5] == 109)
 						{
-							return DiskEditor.activeOptions;
+							return PdfTokenKind.activeOptions;
 						}
 						else if (length == 9 &&
 							buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 97 &&
 							buffer[3] == 114 && buffer[4] == 116 && buffer[5] == 120 &&
 							buffer[6] == 114 && buffer[7] == 101 && buffer[8] == 102)
 						{
-							return DiskEditor.activeTimer;
+							return PdfTokenKind.activeTimer;
 						}
 						break;
 					case 120:
@@ -127,12 +127,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 							buffer[0] == 120 && buffer[1] == 114 && buffer[2] == 101 &&
 							buffer[3] == 102)
 						{
-							return DiskEditor.uriMap;
+							return PdfTokenKind.uriMap;
 						}
 						break;
 				}
 			}
-			return DiskEditor.firstCategory;
+			return PdfTokenKind.firstCategory;
 		}
 
 		/// <summary>
@@ -176,10 +176,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// lastVariable and switches to valuesPosition once a '.' is seen; a byte that cannot start
 		/// a number is pushed back and 0 is returned.
 		/// </summary>
-		internal int ReadNumber(byte[] buffer, out DiskEditor token)
+		internal int ReadNumber(byte[] buffer, out PdfTokenKind token)
 		{
 			int bufferIndex = 0;
-			token = DiskEditor.lastVariable;
+			token = PdfTokenKind.lastVariable;
 
 			bool isReal = false;
 			bool isNumber = false;
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					case '.':
 						buffer[bufferIndex++] = (byte)charIndex;
-						token = DiskEditor.valuesPosition;
+						token = PdfTokenKind.valuesPosition;
 						isReal = true;
 						break;
 					case '+':
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						{
 							case '.':
 								buffer[bufferIndex++] = (byte)charIndex;
-								token = DiskEditor.valuesPosition;
+								token = PdfTokenKind.valuesPosition;
 								isReal = true;
 								done = true;
 								break;
@@ -656,7 +656,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Skips whitespace and comments, then reads one token into buffer and reports its kind;
 		/// the return value is the number of bytes stored.
 		/// </summary>
-		internal int ReadToken(byte[] buffer, out DiskEditor token)
+		internal int ReadToken(byte[] buffer, out PdfTokenKind token)
 		{
 			int foundIndex = 0;
 			int charIndex = 0;
@@ -667,7 +667,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				switch (charIndex)
 				{
 					case  -1:
-						token = DiskEditor.fontHeader;
+						token = PdfTokenKind.fontHeader;
 						return foundIndex;
 					case 0x00:
 					case 0x09:
@@ -682,14 +682,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 						continue;
 					case '/':
 						foundIndex = ReadName(buffer);
-						token = DiskEditor.nextFilter;
+						token = PdfTokenKind.nextFilter;
 						return foundIndex;
 					case '(':
 						foundIndex = ReadString(buffer);
-						token = DiskEditor.logHeader;
+						token = PdfTokenKind.logHeader;
 						return foundIndex;
 					case ')':
-						token = DiskEditor.filterInitialized;
+						token = PdfTokenKind.filterInitialized;
 						condition = false;
 						continue;
 					// "<<" opens a dictionary; any other byte is pushed back and begins a hex
@@ -699,12 +699,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 						switch (charIndex)
 						{
 							case '<':
-								token = DiskEditor.currentId;
+								token = PdfTokenKind.currentId;
 								return foundIndex;
 							default:
 								this.stream.Seek(-1, SeekOrigin.Current);
 								foundIndex = ReadHexString(buffer);
-								token = DiskEditor.logHeader;
+								token = PdfTokenKind.logHeader;
 								return foundIndex;
 						}
 					case '>':
@@ -713,26 +713,26 @@ namespace Mivoza.Pdf.Render.NetStandard
 						switch (charIndex)
 						{
 							case '>':
-								token = DiskEditor.rootQuery;
+								token = PdfTokenKind.rootQuery;
 								return foundIndex;
 							// A single '>' outside a hex string, like a stray ')', ends the loop
 							// with filterInitialized and -1.
 							default:
-								token = DiskEditor.filterInitialized;
+								token = PdfTokenKind.filterInitialized;
 								condition = false;
 								continue;
 						}
                     case '[':
-                        token = DiskEditor.messageAvailable;
+                        token = PdfTokenKind.messageAvailable;
                         return foundIndex;
                     case ']':
-                        token = DiskEditor.previousMessage;
+                        token = PdfTokenKind.previousMessage;
                         return foundIndex;
                     case '{':
-                        token = DiskEditor.rootData;
+                        token = PdfTokenKind.rootData;
                         return foundIndex;
                     case '}':
-                        token = DiskEditor.activeColor;
+                        token = PdfTokenKind.activeColor;
                         return foundIndex;
                     case '+':
 					case '-':
@@ -758,7 +758,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						return foundIndex;
 				}
 			}
-			token = DiskEditor.filterInitialized;
+			token = PdfTokenKind.filterInitialized;
 			return -1;
 		}
 	}

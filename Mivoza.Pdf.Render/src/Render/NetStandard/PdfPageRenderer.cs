@@ -11,59 +11,59 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Parameterless callback; it carries no graphics state, so any state it needs has to be
     /// captured by the delegate target.
     /// </summary>
-    internal delegate void ActionToken();
+    internal delegate void PopClipHandler();
 
-    internal delegate void ConditionTable(GraphicImage img, PdfRenderingGraphicsState gs);
+    internal delegate void ImageHandler(GraphicImage img, PdfRenderingGraphicsState gs);
 
     internal enum CMapRangeKind { lastVariable, valuesPosition, variableCache, variableLength }
 
-    internal delegate void ConnectionStream(PdfRenderingGraphicsState gs);
+    internal delegate void SaveStateHandler(PdfRenderingGraphicsState gs);
 
     /// <summary>
     /// Path callbacks take the graphics state at the time of the operator; isTextPath marks glyph
     /// outlines built from text rather than path operators.
     /// </summary>
-    internal delegate void ContextSerializer(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
+    internal delegate void FillStrokePathHandler(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
 
     /// <summary>
     /// Same shape as the fill callbacks but without a fill mode, so the winding rule cannot be
     /// chosen through this delegate.
     /// </summary>
-    internal delegate void DatabaseFactory(GraphicPath path, PdfRenderingGraphicsState gs, bool isTextPath);
+    internal delegate void StrokePathHandler(GraphicPath path, PdfRenderingGraphicsState gs, bool isTextPath);
 
     /// <summary>
     /// Member order fixes each underlying integer value, starting at zero, so reordering or
     /// inserting changes any stored or compared values.
     /// </summary>
-    internal enum DiskEditor { lastVariable, valuesPosition, variableCache, variableLength, userDataID, categoryDisposed, parentColor, nodePosition, sessionCollection, activeOptions, timerAvailable, activeTimer, uriMap, firstCategory, fontHeader, filterInitialized, currentId, rootQuery, messageAvailable, previousMessage, rootData, activeColor, nextFilter, logHeader }
+    internal enum PdfTokenKind { lastVariable, valuesPosition, variableCache, variableLength, userDataID, categoryDisposed, parentColor, nodePosition, sessionCollection, activeOptions, timerAvailable, activeTimer, uriMap, firstCategory, fontHeader, filterInitialized, currentId, rootQuery, messageAvailable, previousMessage, rootData, activeColor, nextFilter, logHeader }
 
     internal enum DomainEditor { lastVariable, valuesPosition, variableCache }
 
     internal enum FontProgramKind { lastVariable, valuesPosition, variableCache, variableLength, userDataID }
 
-    internal delegate void FormEditor(PdfRenderingGraphicsState gs);
+    internal delegate void BlendModeHandler(PdfRenderingGraphicsState gs);
 
-    internal delegate void GroupFactory(PdfRenderingGraphicsState gs);
+    internal delegate void RestoreStateHandler(PdfRenderingGraphicsState gs);
 
-    internal delegate void GroupToken(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
+    internal delegate void ClipPathHandler(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
 
-    internal delegate void IconSet(PdfRenderingGraphicsState gs);
+    internal delegate void ShowTextHandler(PdfRenderingGraphicsState gs);
 
     /// <summary>
     /// The pattern arrives as a raw COS dictionary; isStroke selects whether it paints the stroke
     /// or the fill.
     /// </summary>
-    internal delegate void PageTable(PdfCosDictionary cosPattern, PdfRenderingGraphicsState gs, bool isStroke);
+    internal delegate void PatternHandler(PdfCosDictionary cosPattern, PdfRenderingGraphicsState gs, bool isStroke);
 
-    internal delegate void PluginStream(GraphicShading sh, PdfRenderingGraphicsState gs);
+    internal delegate void ShadingHandler(GraphicShading sh, PdfRenderingGraphicsState gs);
 
     /// <summary>
     /// isType3Glyph separates a form XObject drawn as a Type 3 glyph body from an ordinary form
     /// XObject.
     /// </summary>
-    internal delegate void ServerResolver(PdfCosStream formXObject, PdfRenderingGraphicsState gs, bool isType3Glyph);
+    internal delegate void FormXObjectHandler(PdfCosStream formXObject, PdfRenderingGraphicsState gs, bool isType3Glyph);
 
-    internal delegate void SymbolEventArgs(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
+    internal delegate void FillPathHandler(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
 
-    internal delegate void WindowSerializer(PdfRenderingGraphicsState gs);
+    internal delegate void SoftMaskHandler(PdfRenderingGraphicsState gs);
 }

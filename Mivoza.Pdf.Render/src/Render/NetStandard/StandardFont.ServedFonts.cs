@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         /// <summary>
         /// Widths (from the font's metrics, in thousandths of an em) and outlines (m/l/c/h records in
-        /// OutlineUnits, as AssemblyInvoker reads them) at the places the name map gives. Where
+        /// OutlineUnits, as BuiltInGlyphDecoder reads them) at the places the name map gives. Where
         /// several names share a place, the first the font has draws it.
         /// </summary>
         private static void FillTables(string fontName, Dictionary<string, int> names, out int[] widths, out byte[][] outlines)

@@ -50,12 +50,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// A new AssemblyInvoker wrapping this context is created on every call. Nothing is cached
+        /// A new BuiltInGlyphDecoder wrapping this context is created on every call. Nothing is cached
         /// between glyph requests.
         /// </summary>
         protected override GlyphDefinition CleanDrive(int lastVariable)
         {
-            AssemblyInvoker runner = new AssemblyInvoker(this);
+            BuiltInGlyphDecoder runner = new BuiltInGlyphDecoder(this);
             return runner.UpdateRegistry(lastVariable);
         }
 

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         protected override Rendering.Core.Fonts.GlyphDefinition CleanDrive(int lastVariable)
         {
-            AssemblyInvoker invoker = new AssemblyInvoker(lastNames);
+            BuiltInGlyphDecoder invoker = new BuiltInGlyphDecoder(lastNames);
             return invoker.UpdateRegistry(lastVariable);
         }
     }

@@ -67,8 +67,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 GraphicPath graphicPath = new GraphicPath(graphicPathItem);
 
-                ConditionSet arg_Stack = new ConditionSet();
-                ConditionSet var_Stack = new ConditionSet();
+                CharstringStack arg_Stack = new CharstringStack();
+                CharstringStack var_Stack = new CharstringStack();
 
                 QuoteResource(restlet, 0, arg_Stack, var_Stack, graphicPath, val_check);
 
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// dispatching operators that add segments to the path; called recursively for subroutines
         /// and accent composition with the same stacks and path.
         /// </summary>
-        private void QuoteResource(byte[] lastVariable, int valuesPosition, ConditionSet variableCache, ConditionSet variableLength, GraphicPath userDataID, Dictionary<int, int> categoryDisposed)
+        private void QuoteResource(byte[] lastVariable, int valuesPosition, CharstringStack variableCache, CharstringStack variableLength, GraphicPath userDataID, Dictionary<int, int> categoryDisposed)
         {
             bool seen_w = true;
             int v = 0;
@@ -322,14 +322,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Stem hints only affect hinting, so their operands are consumed and dropped and the stack
         /// cleared.
         /// </summary>
-        private void SplitQueue(ConditionSet lastVariable)
+        private void SplitQueue(CharstringStack lastVariable)
         {
             double l_1 = lastVariable.CopyAction();
             double l_3 = lastVariable.CopyAction();
             lastVariable.QuoteResource();
         }
 
-        private void PublishServer(ConditionSet lastVariable)
+        private void PublishServer(CharstringStack lastVariable)
         {
             double l_1 = lastVariable.CopyAction();
             double l_2 = lastVariable.CopyAction();
@@ -340,14 +340,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void ChangePlugin(ConditionSet lastVariable)
+        private void ChangePlugin(CharstringStack lastVariable)
         {
             double l_1 = lastVariable.CopyAction();
             double l_2 = lastVariable.CopyAction();
             lastVariable.QuoteResource();
         }
 
-        private void JoinSymbol(ConditionSet lastVariable)
+        private void JoinSymbol(CharstringStack lastVariable)
         {
             double dx1 = lastVariable.CopyAction();
             double dx2 = lastVariable.CopyAction();
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Returns how many hint-mask bytes follow: one per 8 hints, e.g. 9 hints give (9-1)/8+1 =
         /// 2.
         /// </summary>
-        private int SortConnection(ConditionSet lastVariable, ref int valuesPosition, ref bool variableCache)
+        private int SortConnection(CharstringStack lastVariable, ref int valuesPosition, ref bool variableCache)
         {
             int lastVariableCount = 0;
 
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return lastVariableCount;
         }
 
-        private int DisconnectServer(ConditionSet lastVariable, ref int valuesPosition, ref bool variableCache)
+        private int DisconnectServer(CharstringStack lastVariable, ref int valuesPosition, ref bool variableCache)
         {
             int lastVariableCount = 0;
 
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return lastVariableCount;
         }
 
-        private void SearchOutline(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void SearchOutline(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double x = lastVariable.CopyAction();
             double y = lastVariable.CopyAction();
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Only the side bearing x is applied, as a starting move; the width operand is read and
         /// discarded.
         /// </summary>
-        private void AllocateAspect(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void AllocateAspect(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double variableLength = lastVariable.CopyAction();
             double v1 = lastVariable.CopyAction();
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Operands are taken from the top, so the fourth popped value is the first pushed, the
         /// horizontal side bearing.
         /// </summary>
-        private void ShowServer(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void ShowServer(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double l_1 = lastVariable.CopyAction();
             double l_2 = lastVariable.CopyAction();
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void CopyCondition(ConditionSet lastVariable, GraphicPath valuesPosition, ref bool variableCache)
+        private void CopyCondition(CharstringStack lastVariable, GraphicPath valuesPosition, ref bool variableCache)
         {
             // Values are popped in reverse, so dy comes off the stack before dx.
             double dy1 = lastVariable.CopyAction();
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void TestStream(ConditionSet lastVariable, GraphicPath valuesPosition, ref bool variableCache)
+        private void TestStream(CharstringStack lastVariable, GraphicPath valuesPosition, ref bool variableCache)
         {
             double dx = lastVariable.CopyAction();
 
@@ -476,7 +476,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void DeployMenuItem(ConditionSet lastVariable, GraphicPath valuesPosition, ref bool variableCache)
+        private void DeployMenuItem(CharstringStack lastVariable, GraphicPath valuesPosition, ref bool variableCache)
         {
             double dy = lastVariable.CopyAction();
 
@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void SplitSelection(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void SplitSelection(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dy = lastVariable.CopyAction();
             double dx = lastVariable.CopyAction();
@@ -504,7 +504,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void SelectAssembly(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void SelectAssembly(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dx = lastVariable.CopyAction();
 
@@ -513,7 +513,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void UnregisterPartition(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void UnregisterPartition(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             // Unlike the other line operators this one leaves the stack as is.
             double dy = lastVariable.CopyAction();
@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             valuesPosition.CopyCondition(0, dy);
         }
 
-        private void UnregisterToolbar(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void UnregisterToolbar(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             // The six curve operands come off in reverse push order, so the last pushed delta is
             // popped first.
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void SortPciture(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void SortPciture(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             // Each pass consumes six values from the bottom, while the guard demands at least
             // eight so that the final two remain for the closing line.
@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void CloseActivator(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void CloseActivator(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             while (lastVariable.SearchPartition >= 8)
             {
@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void DeployClient(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void DeployClient(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double v1 = 0;
 
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void FormatDrive(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void FormatDrive(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dy1 = 0;
 
@@ -630,7 +630,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void PrintLine(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void PrintLine(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dx3 = lastVariable.CopyAction();
             double dy2 = lastVariable.CopyAction();
@@ -642,7 +642,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void ViewSymbol(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void ViewSymbol(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dy3 = lastVariable.CopyAction();
             double dy2 = lastVariable.CopyAction();
@@ -654,7 +654,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void FreeConfig(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void FreeConfig(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dx1 = lastVariable.SplitControl();
             double dy1 = lastVariable.SplitControl();
@@ -677,7 +677,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void GenerateDomain(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void GenerateDomain(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
 
             double dx1 = lastVariable.SplitControl();
@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void SelectConfig(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void SelectConfig(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dx1 = lastVariable.SplitControl();
             double dy1 = lastVariable.SplitControl();
@@ -728,7 +728,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void DisableForm(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void DisableForm(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dx1 = lastVariable.SplitControl();
             double dy1 = lastVariable.SplitControl();
@@ -746,17 +746,17 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.QuoteResource();
         }
 
-        private void RemovePlugin(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void RemovePlugin(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             valuesPosition.JoinSymbol();
         }
 
-        private void DisconnectOptions(ConditionSet lastVariable, GraphicPath valuesPosition)
+        private void DisconnectOptions(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             valuesPosition.JoinSymbol();
         }
 
-        private void DeployReference(ConditionSet lastVariable, ConditionSet valuesPosition, GraphicPath variableCache, Dictionary<int, int> variableLength)
+        private void DeployReference(CharstringStack lastVariable, CharstringStack valuesPosition, GraphicPath variableCache, Dictionary<int, int> variableLength)
         {
             // Composition depth is capped at eight to stop accents that refer to themselves from
             // recursing without end.
@@ -795,7 +795,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.valuesPosition--;
         }
 
-        private void ProcessXmlFile(ConditionSet lastVariable, out byte[] valuesPosition, out byte[] variableCache, out double variableLength, out double userDataID)
+        private void ProcessXmlFile(CharstringStack lastVariable, out byte[] valuesPosition, out byte[] variableCache, out double variableLength, out double userDataID)
         {
             int index = 0;
             int base_index = 0;
@@ -832,8 +832,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private void ViewAssistant(
             int lastVariable,
-            ConditionSet valuesPosition,
-            ConditionSet variableCache,
+            CharstringStack valuesPosition,
+            CharstringStack variableCache,
             GraphicPath variableLength,
             Dictionary<int, int> userDataID)
         {
@@ -861,7 +861,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         private void AttachTreeNode(
-            ConditionSet lastVariable, ConditionSet valuesPosition, GraphicPath variableCache)
+            CharstringStack lastVariable, CharstringStack valuesPosition, GraphicPath variableCache)
         {
             // The first popped value selects the helper routine and the second is its argument
             // count.
@@ -929,7 +929,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         private void PublishDirectory(
-            ConditionSet lastVariable, ConditionSet valuesPosition)
+            CharstringStack lastVariable, CharstringStack valuesPosition)
         {
             // Pop takes values returned by helper routines from the second stack, or pushes 0 when
             // it is empty.
@@ -945,7 +945,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void ToggleSelection(ConditionSet lastVariable)
+        private void ToggleSelection(CharstringStack lastVariable)
         {
             double v1 = lastVariable.CopyAction();
             double v2 = lastVariable.CopyAction();
@@ -961,7 +961,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void ExtractDeployment(ConditionSet lastVariable)
+        private void ExtractDeployment(CharstringStack lastVariable)
         {
             double v1 = lastVariable.CopyAction();
             double v2 = lastVariable.CopyAction();
@@ -976,7 +976,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void ListResource(ConditionSet lastVariable)
+        private void ListResource(CharstringStack lastVariable)
         {
             double v1 = lastVariable.CopyAction();
 
@@ -990,7 +990,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void AttachPath(ConditionSet lastVariable)
+        private void AttachPath(CharstringStack lastVariable)
         {
             double v1 = lastVariable.CopyAction();
             double v2 = lastVariable.CopyAction();
@@ -1005,7 +1005,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void HideActivator(ConditionSet lastVariable)
+        private void HideActivator(CharstringStack lastVariable)
         {
             double v1 = lastVariable.CopyAction();
             double v2 = lastVariable.CopyAction();
@@ -1024,7 +1024,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void SaveOptions(ConditionSet lastVariable)
+        private void SaveOptions(CharstringStack lastVariable)
         {
             int index = (int)lastVariable.CopyAction();
             double val = lastVariable.CopyAction();
@@ -1036,7 +1036,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void SortPath(ConditionSet lastVariable)
+        private void SortPath(CharstringStack lastVariable)
         {
             int index = (int)lastVariable.CopyAction();
 
@@ -1046,14 +1046,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void SortActivator(ConditionSet lastVariable)
+        private void SortActivator(CharstringStack lastVariable)
         {
             double val = lastVariable.CopyAction();
 
             lastVariable.UpdateAspect(Math.Abs(val));
         }
 
-        private void SplitStore(ConditionSet lastVariable)
+        private void SplitStore(CharstringStack lastVariable)
         {
             double v2 = lastVariable.CopyAction();
             double v1 = lastVariable.CopyAction();
@@ -1061,7 +1061,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.UpdateAspect(v1 + v2);
         }
 
-        private void SaveEditor(ConditionSet lastVariable)
+        private void SaveEditor(CharstringStack lastVariable)
         {
             double v2 = lastVariable.CopyAction();
             double v1 = lastVariable.CopyAction();
@@ -1069,7 +1069,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.UpdateAspect(v1 - v2);
         }
 
-        private void ReplaceContext(ConditionSet lastVariable)
+        private void ReplaceContext(CharstringStack lastVariable)
         {
             double v2 = lastVariable.CopyAction();
             double v1 = lastVariable.CopyAction();
@@ -1085,14 +1085,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void InsertAction(ConditionSet lastVariable)
+        private void InsertAction(CharstringStack lastVariable)
         {
             double v1 = lastVariable.CopyAction();
 
             lastVariable.UpdateAspect(-v1);
         }
 
-        private void DeleteDisk(ConditionSet lastVariable)
+        private void DeleteDisk(CharstringStack lastVariable)
         {
             var random = new Random();
             float val = (float)random.NextDouble();
@@ -1106,7 +1106,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.UpdateAspect(val);
         }
 
-        private void NavigateCondition(ConditionSet lastVariable)
+        private void NavigateCondition(CharstringStack lastVariable)
         {
             double v1 = lastVariable.CopyAction();
             double v2 = lastVariable.CopyAction();
@@ -1114,7 +1114,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.UpdateAspect(v2 * v1);
         }
 
-        private void UncheckProcess(ConditionSet lastVariable)
+        private void UncheckProcess(CharstringStack lastVariable)
         {
             double v1 = lastVariable.CopyAction();
 
@@ -1127,12 +1127,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.UpdateAspect((float)Math.Sqrt(v1));
         }
 
-        private void QuoteEmulator(ConditionSet lastVariable)
+        private void QuoteEmulator(CharstringStack lastVariable)
         {
             lastVariable.CopyAction();
         }
 
-        private void DisablePackage(ConditionSet lastVariable)
+        private void DisablePackage(CharstringStack lastVariable)
         {
             double v1 = lastVariable.CopyAction();
             double v2 = lastVariable.CopyAction();
@@ -1141,7 +1141,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.UpdateAspect(v2);
         }
 
-        private void ListCommand(ConditionSet lastVariable)
+        private void ListCommand(CharstringStack lastVariable)
         {
             int index = (int)lastVariable.CopyAction();
 
@@ -1154,7 +1154,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.UpdateAspect(lastVariable[lastVariable.SearchPartition - index - 1]);
         }
 
-        private void SelectResource(ConditionSet lastVariable)
+        private void SelectResource(CharstringStack lastVariable)
         {
             int index1 = (int)lastVariable.CopyAction();
             int index2 = (int)lastVariable.CopyAction();
@@ -1167,7 +1167,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void DeployNode(ConditionSet lastVariable)
+        private void DeployNode(CharstringStack lastVariable)
         {
             lastVariable.UpdateAspect(lastVariable.CopyStream());
         }

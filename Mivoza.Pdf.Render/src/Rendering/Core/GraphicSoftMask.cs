@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				if (bc != null)
 				{
-					result.BackdropColor = DatabaseType.ChangeTemplate(bc);
+					result.BackdropColor = CosArrayReader.ChangeTemplate(bc);
 				}
 				else
 				{

@@ -11,7 +11,7 @@ using PackageLayout = Mivoza.Pdf.Render.NetStandard.RgbSpanRenderer;
 using ActivityService = Mivoza.Pdf.Render.NetStandard.ArgbByteRenderingSurface;
 using AssistantToken = Mivoza.Pdf.Render.NetStandard.ArgbIntRenderingSurface;
 using MenuTree = Mivoza.Pdf.Render.NetStandard.MenuTree;
-using MenuItemInfo = Mivoza.Pdf.Render.NetStandard.MenuItemInfo;
+using MenuItemInfo = Mivoza.Pdf.Render.NetStandard.BlackWhiteBitmapStream;
 
 namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 {

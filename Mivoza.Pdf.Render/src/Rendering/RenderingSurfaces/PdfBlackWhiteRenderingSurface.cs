@@ -10,7 +10,7 @@ using Mivoza.Pdf.Rendering.Core;
 using PdfBinarizationFilter = Mivoza.Pdf.Rendering.Imaging.PdfBinarizationFilter;
 using PdfFloydSteinbergDitheringFilter = Mivoza.Pdf.Rendering.Imaging.PdfFloydSteinbergDitheringFilter;
 using MenuTree = Mivoza.Pdf.Render.NetStandard.MenuTree;
-using MenuItemInfo = Mivoza.Pdf.Render.NetStandard.MenuItemInfo;
+using BlackWhiteBitmapStream = Mivoza.Pdf.Render.NetStandard.BlackWhiteBitmapStream;
 using PdfRgbColorSpace = Mivoza.Pdf.Graphics.PdfRgbColorSpace;
 using PdfGrayColorSpace = Mivoza.Pdf.Graphics.PdfGrayColorSpace;
 
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal override MenuTree DeployMenuItem()
         {
-            return new MenuItemInfo(this);
+            return new BlackWhiteBitmapStream(this);
         }
 
         internal override bool ShowServer(int lastVariable, int valuesPosition)

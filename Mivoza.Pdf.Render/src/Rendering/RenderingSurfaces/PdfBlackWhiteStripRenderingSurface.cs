@@ -138,7 +138,7 @@ public class PdfBlackWhiteStripRenderingSurface : PdfStripRenderingSurface<byte>
 
 	internal override MenuTree DeployMenuItem()
 	{
-		return new DomainDictionary(this);
+		return new BlackWhiteStripBitmapStream(this);
 	}
 
 	internal override void SplitSelection(Stream outputStream, int[] stripsOffset, int[] stripByteCounts)

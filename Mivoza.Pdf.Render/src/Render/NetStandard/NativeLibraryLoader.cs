@@ -8,10 +8,10 @@ using Mivoza.Pdf.Rendering.RenderingSurfaces;
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Loads native libraries and resolves their symbols, branching on PartitionType to call the
+    /// Loads native libraries and resolves their symbols, branching on PlatformInfo to call the
     /// matching Windows or dl* API.
     /// </summary>
-    internal static class DialogToken
+    internal static class NativeLibraryLoader
     {
         private static readonly string _extension;
 
@@ -19,13 +19,13 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// The extension is chosen once per process from the platform flags. .so is used when
         /// neither Windows nor Mac is reported.
         /// </summary>
-        static DialogToken()
+        static NativeLibraryLoader()
         {
-            if (PartitionType.IsWindows)
+            if (PlatformInfo.IsWindows)
             {
                 _extension = ".dll";
             }
-            else if (PartitionType.IsMac)
+            else if (PlatformInfo.IsMac)
             {
                 _extension = ".dylib";
             }
@@ -68,15 +68,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             IntPtr handle;
-            if (PartitionType.IsWindows)
+            if (PlatformInfo.IsWindows)
             {
                 handle = WindowsNative.LoadLibrary(libraryName);
             }
-            else if (PartitionType.IsLinux)
+            else if (PlatformInfo.IsLinux)
             {
                 handle = LinuxNative.Open(libraryName);
             }
-            else if (PartitionType.IsMac)
+            else if (PlatformInfo.IsMac)
             {
                 handle = MacNative.Open(libraryName);
             }
@@ -100,15 +100,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             IntPtr symbol = IntPtr.Zero;
-            if (PartitionType.IsWindows)
+            if (PlatformInfo.IsWindows)
             {
                 symbol = WindowsNative.GetProcAddress(handle, symbolName);
             }
-            else if (PartitionType.IsLinux)
+            else if (PlatformInfo.IsLinux)
             {
                 symbol = LinuxNative.GetSymbol(handle, symbolName);
             }
-            else if (PartitionType.IsMac)
+            else if (PlatformInfo.IsMac)
             {
                 symbol = MacNative.GetSymbol(handle, symbolName);
             }
@@ -126,15 +126,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                 return;
             }
 
-            if (PartitionType.IsWindows)
+            if (PlatformInfo.IsWindows)
             {
                 WindowsNative.FreeLibrary(handle);
             }
-            else if (PartitionType.IsLinux)
+            else if (PlatformInfo.IsLinux)
             {
                 LinuxNative.Close(handle);
             }
-            else if (PartitionType.IsMac)
+            else if (PlatformInfo.IsMac)
             {
                 MacNative.Close(handle);
             }

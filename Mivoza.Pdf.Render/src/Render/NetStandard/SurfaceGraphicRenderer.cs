@@ -7,7 +7,7 @@ using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal class TextFileDesigner : IGraphicRenderer
+	internal class SurfaceGraphicRenderer : IGraphicRenderer
 	{
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public Dictionary<string, string> Capabilities =>
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private Dictionary<string, string> m_Capabilities;
 
-		internal TextFileDesigner(Dictionary<object, object> lastVariable)
+		internal SurfaceGraphicRenderer(Dictionary<object, object> lastVariable)
 		{
 			m_Capabilities = new Dictionary<string, string>();
 			m_Capabilities["Quadrifoglio"] = "true";

@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// variableLength to the tile renderer and resets variableLength to variableCache, so each
     /// step's output reaches the tile renderer once.
     /// </summary>
-    internal class FormOptions : ComponentProvider
+    internal class TileForwardingNodeRecorder : RenderNodeRecorder
     {
         private PdfRendererSettings settings;
         private PdfTileRenderer tileRenderer;
 
-    internal FormOptions(PdfTileRenderer tileRenderer, PdfRendererSettings settings)
+    internal TileForwardingNodeRecorder(PdfTileRenderer tileRenderer, PdfRendererSettings settings)
     {
       this.tileRenderer = tileRenderer;
       this.settings = settings; 

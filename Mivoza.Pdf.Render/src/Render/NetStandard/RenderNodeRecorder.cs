@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Collects render commands as a singly linked list: a head sentinel plus a tail pointer, so
 	/// every append is constant time and order matches call order.
 	/// </summary>
-	internal class ComponentProvider
+	internal class RenderNodeRecorder
 	{
 		#region field(s)
 
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		protected PdfRenderNode variableLength;
 		#endregion //glb/ptns
 		#endregion //field(s)
-		internal ComponentProvider()
+		internal RenderNodeRecorder()
 		{
 			// The head is a None command that is never drawn as a step; real commands start at its
 			// Next.

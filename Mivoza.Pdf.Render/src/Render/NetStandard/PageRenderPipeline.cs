@@ -15,11 +15,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
 	/// Draws one page. It builds a page-to-device matrix, then parses the page content, annotations
-	/// and form fields, and sends each drawing event to a ComponentProvider with the current matrix
+	/// and form fields, and sends each drawing event to a RenderNodeRecorder with the current matrix
 	/// combined with that page matrix. JoinSymbol may be called from elsewhere to cancel a render
 	/// in progress.
 	/// </summary>
-	internal class DriveSettings
+	internal class PageRenderPipeline
 	{
 		private bool lastVariable;
 		private PdfPage valuesPosition;
@@ -27,8 +27,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private List<PdfRenderingError> variableLength;
 		private PdfRenderingErrorHandling userDataID;
 		private PdfMatrix categoryDisposed;
-		private ComponentProvider parentColor;
-		private List<QueueLayout> nodePosition;
+		private RenderNodeRecorder parentColor;
+		private List<RenderingContentParser> nodePosition;
 		private PdfImageDecoderContext sessionCollection;
 		private PdfFontSubstitution activeOptions;
 		private Dictionary<long, object> timerAvailable;
@@ -39,10 +39,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// valuesPosition, the page index into variableCache, and the shared error list into
 		/// variableLength.
 		/// </summary>
-		internal DriveSettings ( PdfPage lastVariable, int valuesPosition, List<PdfRenderingError> variableCache )
+		internal PageRenderPipeline ( PdfPage lastVariable, int valuesPosition, List<PdfRenderingError> variableCache )
 		{
 			this.valuesPosition = lastVariable;
-			nodePosition = new List<QueueLayout>();
+			nodePosition = new List<RenderingContentParser>();
 
 			activeTimer = false;
 			this.lastVariable = false;
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// A tile renderer selects the FormOptions output path and also turns on buffered image
+		/// A tile renderer selects the TileForwardingNodeRecorder output path and also turns on buffered image
 		/// decoding for the image context built later.
 		/// </summary>
 		private PdfRenderNode SortConnection ( PdfTileRenderer lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
@@ -135,11 +135,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (lastVariable != null)
 			{
 				userDataID["UseBuffer"] = "true";
-				parentColor = new FormOptions(lastVariable, variableLength);
+				parentColor = new TileForwardingNodeRecorder(lastVariable, variableLength);
 			}
 			else 
 			{
-				parentColor = new ComponentProvider();
+				parentColor = new RenderNodeRecorder();
 			}
 
 			return SortConnection(parentColor, valuesPosition, variableCache, variableLength, userDataID);
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Returns the output provider's FormatDrive result. That result is also returned on
 		/// cancellation, so a caller may receive a partly drawn page.
 		/// </summary>
-		private PdfRenderNode SortConnection ( ComponentProvider lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
+		private PdfRenderNode SortConnection ( RenderNodeRecorder lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
 		{
 			activeOptions = variableLength.FontSubstitution;
 			timerAvailable = variableLength.Settings;
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// the document and may have been read before.
 					contentStream.Position = 0;
 
-					QueueLayout pagesourceManager = new QueueLayout(timerAvailable, this.variableCache, this.variableLength);
+					RenderingContentParser pagesourceManager = new RenderingContentParser(timerAvailable, this.variableCache, this.variableLength);
 
 					pagesourceManager.currentOptions = activeOptions;
 					pagesourceManager.IncreasePane = sessionCollection;
@@ -453,44 +453,44 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// The same sixteen handlers must be detached in AllocateAspect. Both methods must be kept
 		/// in step, or parsers keep calling into this instance.
 		/// </summary>
-		private void SearchOutline ( QueueLayout lastVariable )
+		private void SearchOutline ( RenderingContentParser lastVariable )
 		{
-			lastVariable.propStoreInstance += new ConnectionStream(ShowServer);
-			lastVariable.lineCache += new GroupFactory(CopyCondition);
-			lastVariable.dataDisposed += new FormEditor(TestStream);
-			lastVariable.generatorInstance += new DatabaseFactory(DeployMenuItem);
-			lastVariable.idHandle += new SymbolEventArgs(SplitSelection);
-			lastVariable.previousFilter += new ContextSerializer(SelectAssembly);
-			lastVariable.lastContainer += new GroupToken(UnregisterPartition);
-			lastVariable.rootFilter += new ActionToken(UnregisterToolbar);
-			lastVariable.urlMap += new PluginStream(SortPciture);
-			lastVariable.firstUri += new WindowSerializer(ViewSymbol);
-			lastVariable.dataHandle += new ConditionTable(CloseActivator);
-			lastVariable.managerID += new ConditionTable(DeployClient);
-			lastVariable.activeManager += new ConditionTable(FormatDrive);
-			lastVariable.lastManager += new ServerResolver(PrintLine);
-			lastVariable.rootLock += new PageTable(DisableForm);
-			lastVariable.parentTimer += new IconSet(RemovePlugin);
+			lastVariable.propStoreInstance += new SaveStateHandler(ShowServer);
+			lastVariable.lineCache += new RestoreStateHandler(CopyCondition);
+			lastVariable.dataDisposed += new BlendModeHandler(TestStream);
+			lastVariable.generatorInstance += new StrokePathHandler(DeployMenuItem);
+			lastVariable.idHandle += new FillPathHandler(SplitSelection);
+			lastVariable.previousFilter += new FillStrokePathHandler(SelectAssembly);
+			lastVariable.lastContainer += new ClipPathHandler(UnregisterPartition);
+			lastVariable.rootFilter += new PopClipHandler(UnregisterToolbar);
+			lastVariable.urlMap += new ShadingHandler(SortPciture);
+			lastVariable.firstUri += new SoftMaskHandler(ViewSymbol);
+			lastVariable.dataHandle += new ImageHandler(CloseActivator);
+			lastVariable.managerID += new ImageHandler(DeployClient);
+			lastVariable.activeManager += new ImageHandler(FormatDrive);
+			lastVariable.lastManager += new FormXObjectHandler(PrintLine);
+			lastVariable.rootLock += new PatternHandler(DisableForm);
+			lastVariable.parentTimer += new ShowTextHandler(RemovePlugin);
 		}
 
-		private void AllocateAspect ( QueueLayout lastVariable )
+		private void AllocateAspect ( RenderingContentParser lastVariable )
 		{
-			lastVariable.propStoreInstance -= new ConnectionStream(ShowServer);
-			lastVariable.lineCache -= new GroupFactory(CopyCondition);
-			lastVariable.dataDisposed -= new FormEditor(TestStream);
-			lastVariable.generatorInstance -= new DatabaseFactory(DeployMenuItem);
-			lastVariable.idHandle -= new SymbolEventArgs(SplitSelection);
-			lastVariable.previousFilter -= new ContextSerializer(SelectAssembly);
-			lastVariable.lastContainer -= new GroupToken(UnregisterPartition);
-			lastVariable.rootFilter -= new ActionToken(UnregisterToolbar);
-			lastVariable.urlMap -= new PluginStream(SortPciture);
-			lastVariable.firstUri -= new WindowSerializer(ViewSymbol);
-			lastVariable.dataHandle -= new ConditionTable(CloseActivator);
-			lastVariable.managerID -= new ConditionTable(DeployClient);
-			lastVariable.activeManager -= new ConditionTable(FormatDrive);
-			lastVariable.lastManager -= new ServerResolver(PrintLine);
-			lastVariable.rootLock -= new PageTable(DisableForm);
-			lastVariable.parentTimer -= new IconSet(RemovePlugin);
+			lastVariable.propStoreInstance -= new SaveStateHandler(ShowServer);
+			lastVariable.lineCache -= new RestoreStateHandler(CopyCondition);
+			lastVariable.dataDisposed -= new BlendModeHandler(TestStream);
+			lastVariable.generatorInstance -= new StrokePathHandler(DeployMenuItem);
+			lastVariable.idHandle -= new FillPathHandler(SplitSelection);
+			lastVariable.previousFilter -= new FillStrokePathHandler(SelectAssembly);
+			lastVariable.lastContainer -= new ClipPathHandler(UnregisterPartition);
+			lastVariable.rootFilter -= new PopClipHandler(UnregisterToolbar);
+			lastVariable.urlMap -= new ShadingHandler(SortPciture);
+			lastVariable.firstUri -= new SoftMaskHandler(ViewSymbol);
+			lastVariable.dataHandle -= new ImageHandler(CloseActivator);
+			lastVariable.managerID -= new ImageHandler(DeployClient);
+			lastVariable.activeManager -= new ImageHandler(FormatDrive);
+			lastVariable.lastManager -= new FormXObjectHandler(PrintLine);
+			lastVariable.rootLock -= new PatternHandler(DisableForm);
+			lastVariable.parentTimer -= new ShowTextHandler(RemovePlugin);
 		}
 
 		private void ShowServer ( PdfRenderingGraphicsState lastVariable )
@@ -736,7 +736,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			if (bboxArray != null)
 			{
-				double[] bbox = DatabaseType.ChangeTemplate(bboxArray);
+				double[] bbox = CosArrayReader.ChangeTemplate(bboxArray);
 
 				// A box of 32768, 32768, -32768, -32768 is inverted on both axes and is treated as
 				// having nothing to draw.
@@ -780,7 +780,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// UnregisterToolbar restores after parsing.
 					UnregisterPartition(clip, gs, PdfFillMode.Clip, false);
 
-					QueueLayout form = new QueueLayout(gs, timerAvailable, this.variableCache, variableLength);
+					RenderingContentParser form = new RenderingContentParser(gs, timerAvailable, this.variableCache, variableLength);
 
 					form.PublishActivity = userDataID;
 					form.currentOptions = activeOptions;
@@ -836,7 +836,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			if (lastVariable.SoftMask != null)
 			{
-				double[] bbox = DatabaseType.ChangeTemplate(lastVariable.SoftMask.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
+				double[] bbox = CosArrayReader.ChangeTemplate(lastVariable.SoftMask.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
 				PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
 				PdfMatrix savedCTM = lastVariable.CTM;
@@ -962,7 +962,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (matrix != null)
 				{
-					values = DatabaseType.ChangeTemplate(matrix);
+					values = CosArrayReader.ChangeTemplate(matrix);
 				}
 
 				pattern.Matrix = new PdfMatrix(values[0], values[1], values[2], values[3], values[4], values[5]);
@@ -974,14 +974,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (bbox != null)
 				{
-					double[] rectangle = DatabaseType.ChangeTemplate(bbox);
+					double[] rectangle = CosArrayReader.ChangeTemplate(bbox);
 
 					if (rectangle.Length >= 4)
 					{
 						pattern.Bbox = rectangle;
 						GenerateDomain(pattern, gs);
 
-						QueueLayout tpl = new QueueLayout(gs, timerAvailable, this.variableCache, variableLength);
+						RenderingContentParser tpl = new RenderingContentParser(gs, timerAvailable, this.variableCache, variableLength);
 
 						tpl.Context = tiling.PatternContainer;
 						tpl.IncreasePane = sessionCollection;

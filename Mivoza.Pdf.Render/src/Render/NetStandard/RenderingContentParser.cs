@@ -15,7 +15,7 @@ using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal partial class QueueLayout : PdfContentParser
+	internal partial class RenderingContentParser : PdfContentParser
 	{
 		internal int HideComponent
 		{
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// The base parser pushes its own initial state. That state is popped and replaced with a
 		/// rendering state, so every Peek() in this class can be cast to PdfRenderingGraphicsState.
 		/// </summary>
-		internal QueueLayout(Dictionary<long, object> sharedFonts, int pageIndex, List<PdfRenderingError> errors) : base(null)
+		internal RenderingContentParser(Dictionary<long, object> sharedFonts, int pageIndex, List<PdfRenderingError> errors) : base(null)
 		{
 			this.parserId = Guid.NewGuid().ToString();
 			this.graphicsState.Pop();
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// text-object count. Clips opened below the inherited depth are left for the outer parser
 		/// to pop at its own end.
 		/// </summary>
-		internal QueueLayout(PdfRenderingGraphicsState initialState, Dictionary<long, object> sharedFonts, int pageIndex, List<PdfRenderingError> errors) : base(null, initialState)
+		internal RenderingContentParser(PdfRenderingGraphicsState initialState, Dictionary<long, object> sharedFonts, int pageIndex, List<PdfRenderingError> errors) : base(null, initialState)
 		{
 			this.parserId = Guid.NewGuid().ToString();
 			this.graphicsState.Pop();
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				PdfGraphicsState state = this.graphicsState.Peek();
 				state.DashPhase = doubleOperands[1];
-				state.DashPattern = DatabaseType.ChangeTemplate(objectOperands[0] as PdfCosArray);
+				state.DashPattern = CosArrayReader.ChangeTemplate(objectOperands[0] as PdfCosArray);
 			}
 			else if (op == PdfContentStreamOperatorType.S)
 			{
@@ -1151,7 +1151,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					PdfCosArray matrixArray = shadingDictionary[PdfNames.Matrix] as PdfCosArray;
 					if (matrixArray != null)
 					{
-						double[] values = DatabaseType.ChangeTemplate(matrixArray);
+						double[] values = CosArrayReader.ChangeTemplate(matrixArray);
 						pdfMatrix = new PdfMatrix(values[0], values[1], values[2], values[3], values[4], values[5]);
 					}
 					shadingDictionary = (shadingDictionary[PdfNames.Shading] as PdfCosDictionary);
@@ -1441,35 +1441,35 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal PdfFontSubstitution currentOptions;
 
-		internal DatabaseFactory generatorInstance;
+		internal StrokePathHandler generatorInstance;
 
-		internal SymbolEventArgs idHandle;
+		internal FillPathHandler idHandle;
 
-		internal ContextSerializer previousFilter;
+		internal FillStrokePathHandler previousFilter;
 
-		internal GroupToken lastContainer;
+		internal ClipPathHandler lastContainer;
 
-		internal ActionToken rootFilter;
+		internal PopClipHandler rootFilter;
 
-		internal ConnectionStream propStoreInstance;
+		internal SaveStateHandler propStoreInstance;
 
-		internal GroupFactory lineCache;
+		internal RestoreStateHandler lineCache;
 
-		internal PluginStream urlMap;
+		internal ShadingHandler urlMap;
 
-		internal WindowSerializer firstUri;
+		internal SoftMaskHandler firstUri;
 
-		internal FormEditor dataDisposed;
+		internal BlendModeHandler dataDisposed;
 
-		internal ConditionTable dataHandle;
+		internal ImageHandler dataHandle;
 
-		internal ConditionTable managerID;
+		internal ImageHandler managerID;
 
-		internal ConditionTable activeManager;
+		internal ImageHandler activeManager;
 
-		internal ServerResolver lastManager;
+		internal FormXObjectHandler lastManager;
 
-		internal PageTable rootLock;
+		internal PatternHandler rootLock;
 
 		private int initialClipDepth;
 
@@ -1479,7 +1479,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private readonly Dictionary<long, object> sharedFontCache;
 
-		internal IconSet parentTimer;
+		internal ShowTextHandler parentTimer;
 
 		private readonly double[] glyphMetrics;
 

@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class ClientAttribute
+    class CffCharset
     {
         internal uint startIndex;
 
@@ -11,9 +11,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal uint maxCode;
 
         /// <summary>
-        /// Initializes an instance of ClientAttribute class
+        /// Initializes an instance of CffCharset class
         /// </summary>
-        public ClientAttribute()
+        public CffCharset()
         {
         }
 

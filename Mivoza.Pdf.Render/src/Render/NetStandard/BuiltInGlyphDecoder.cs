@@ -4,11 +4,11 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Turns the outline bytes that a StandardFont holds for one character code into a single scaled
     /// glyph path.
     /// </summary>
-    class AssemblyInvoker
+    class BuiltInGlyphDecoder
     {
         private StandardFont lastVariable;
 
-        internal AssemblyInvoker(StandardFont lastVariable)
+        internal BuiltInGlyphDecoder(StandardFont lastVariable)
         {
             this.lastVariable = lastVariable;
         }

@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
 	using System;
 
-	internal class StubList
+	internal class BlendMath
 	{
 		/// <summary>
 		/// Maps 0..255 onto 0..256, so that a later shift right by 8 treats 255 as full weight. For

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// userDataID the names taken for codes a font leaves unnamed (WinAnsiEncoding). Encodings
     /// not known here give a table with no names, so codes are looked up as they are.
     /// </summary>
-    internal static class EditorInfo
+    internal static class SimpleFontEncodings
     {
         private const string Ascii =
             "space exclam quotedbl numbersign dollar percent ampersand quotesingle parenleft parenright asterisk plus comma hyphen period slash " +

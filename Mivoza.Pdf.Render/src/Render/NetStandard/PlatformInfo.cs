@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Platform facts read once in the static constructor and exposed as read-only flags.
     /// </summary>
-    static class PartitionType
+    static class PlatformInfo
     {
         private static readonly bool _isUnix;
 
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// The flags other than _is64Bit are not assigned here, so they keep their default value of
         /// false.
         /// </summary>
-        static PartitionType()
+        static PlatformInfo()
         {
             // Pointer size is 8 bytes in a 64-bit process and 4 in a 32-bit one.
             _is64Bit = IntPtr.Size == 8;

@@ -2,19 +2,19 @@ using System;
 using System.Runtime.CompilerServices;
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal class ConditionSet
+	internal class CharstringStack
 	{
 		private bool flag;
 		private double[] values;
 		private int topIndex;
 		private int bottomIndex;
-		internal ConditionSet() : this(128)
+		internal CharstringStack() : this(128)
 		{
 		}
-		internal ConditionSet(int capacity) : this(capacity, false)
+		internal CharstringStack(int capacity) : this(capacity, false)
 		{
 		}
-		internal ConditionSet(int capacity, bool flag)
+		internal CharstringStack(int capacity, bool flag)
 		{
 			this.values = new double[capacity];
 			topIndex = -1;

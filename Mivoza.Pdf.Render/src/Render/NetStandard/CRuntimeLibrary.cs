@@ -8,30 +8,30 @@ using System.Security;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal class DeploymentOptions
+    internal class CRuntimeLibrary
     {
         private static readonly Lazy<IntPtr> _handle;
 
-        internal static GroupInvoker.ContextStack valuesPosition;
+        internal static NativeDelegates.MemsetDelegate valuesPosition;
 
         /// <summary>
         /// The handle is lazy, but resolving "memset" here forces the library to load when the type
         /// is initialised.
         /// </summary>
-        static DeploymentOptions()
+        static CRuntimeLibrary()
         {
-            _handle = new Lazy<IntPtr>(() => DialogToken.UpdateRegistry<DeploymentOptions>(SearchPlugin));
+            _handle = new Lazy<IntPtr>(() => NativeLibraryLoader.UpdateRegistry<CRuntimeLibrary>(SearchPlugin));
 
-            valuesPosition = BuildBuilder<GroupInvoker.ContextStack>("memset");
+            valuesPosition = BuildBuilder<NativeDelegates.MemsetDelegate>("memset");
         }
 
-        public DeploymentOptions()
+        public CRuntimeLibrary()
         {
         }
 
         static T BuildBuilder<T>(string symbolName) where T : Delegate
         {
-            return DialogToken.BuildBuilder<T>(_handle.Value, symbolName);
+            return NativeLibraryLoader.BuildBuilder<T>(_handle.Value, symbolName);
         }
 
         private static string SearchPlugin
@@ -47,9 +47,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             return valuesPosition(dest, c, byteCount);
         }
 
-        internal class GroupInvoker
+        internal class NativeDelegates
         {
-            public GroupInvoker()
+            public NativeDelegates()
             {
             }
 
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             /// Cdecl matches the C calling convention of the resolved native export.
             /// </summary>
             [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-            internal delegate IntPtr ContextStack(IntPtr dest, int c, int byteCount);
+            internal delegate IntPtr MemsetDelegate(IntPtr dest, int c, int byteCount);
         }
     }
 }

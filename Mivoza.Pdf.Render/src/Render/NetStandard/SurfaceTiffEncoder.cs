@@ -6,11 +6,11 @@ using Mivoza.Pdf.Core;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal class DirectoryScope : Imaging.Tiff.TiffEncoder
+    internal class SurfaceTiffEncoder : Imaging.Tiff.TiffEncoder
     {
         Rendering.RenderingSurfaces.PdfRenderingSurface group;
 
-        internal DirectoryScope(Rendering.RenderingSurfaces.PdfRenderingSurface _group)
+        internal SurfaceTiffEncoder(Rendering.RenderingSurfaces.PdfRenderingSurface _group)
             : base(_group.parentColor, _group.nodePosition, (PdfStream)null)
         {
             group = _group;

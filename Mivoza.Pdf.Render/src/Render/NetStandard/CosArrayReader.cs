@@ -1,7 +1,7 @@
 using Mivoza.Pdf.Core.Cos;
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal class DatabaseType
+    internal class CosArrayReader
     {
         #region LoadMenu
 
