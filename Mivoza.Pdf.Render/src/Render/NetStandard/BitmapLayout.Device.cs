@@ -24,9 +24,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.lineBuffer = new byte[32768];
 		}
 
-		internal override void PublishServer(int color)
+		internal override void SetColor(int color)
 		{
-			nodePosition = color;
+			fillColor = color;
 			byte alpha = (byte) ((color >> 24) & 0xff);
 			byte red = (byte) ((color >> 16) & 0xff);
 			byte green = (byte) ((color >> 8) & 0xff);
@@ -37,20 +37,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.solidColor = alpha << 8 | luma;
 		}
 
-		internal override void SplitControl(Scanline scanline)
+		internal override void RenderSpans(Scanline scanline)
 		{
 			//Index in destiation
-			int ts_i = scanline.SearchOutline;
-			int n = scanline.AllocateAspect();
+			int ts_i = scanline.Y;
+			int n = scanline.GetSpanCount();
 			// Spans are read from index 1 through n inclusive.
 			for (int i = 1; i <= n; i++)
 			{
-				ScanlineSpan gss = scanline.timerAvailable[i];
-				this.parentColor.BuildBuilder(this.surface.Bitmap, ((ts_i - this.surface.Bounds.Y1) * this.surface.parentColor + gss.lastVariable - this.surface.Bounds.X1) * 2, gss.valuesPosition, this.solidColor, scanline.activeOptions, gss.variableCache);
+				ScanlineSpan gss = scanline.spans[i];
+				this.compositor.BlendGrayAlpha(this.surface.Bitmap, ((ts_i - this.surface.Bounds.Y1) * this.surface.parentColor + gss.x - this.surface.Bounds.X1) * 2, gss.length, this.solidColor, scanline.covers, gss.coverOffset);
 			}
 		}
 
-		internal override void QuoteResource(int x, int y, int sEnd, int[] colors, int sx, byte[] mask, int maskIndex)
+		internal override void BlendColors(int x, int y, int sEnd, int[] colors, int sx, byte[] mask, int maskIndex)
 		{
 			//fill
 			byte red, green, blue, alpha;
@@ -66,10 +66,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.lineBuffer[2 * i + 1] = alpha; //A
 			}
 
-			this.parentColor.BuildBuilder(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.parentColor + x - this.surface.Bounds.X1) * 2, sEnd, this.lineBuffer, 0, mask, maskIndex);
+			this.compositor.BlendGrayAlpha(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.parentColor + x - this.surface.Bounds.X1) * 2, sEnd, this.lineBuffer, 0, mask, maskIndex);
 		}
 
-		internal override void SplitQueue(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface source, int sx, int sy, int width, int height, int dx, int dy, Mivoza.Pdf.Rendering.RenderingSurfaces.IMaskRenderingSurface mask, int maskIndex)
+		internal override void BlendSurface(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface source, int sx, int sy, int width, int height, int dx, int dy, Mivoza.Pdf.Rendering.RenderingSurfaces.IMaskRenderingSurface mask, int maskIndex)
 		{
 			byte[] bitmap = ((Mivoza.Pdf.Rendering.RenderingSurfaces.PdfByteRenderingSurface) source).Bitmap;
 			int i_ptr_start = sx;
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			for (int i = 0; i < height; i++)
 			{
-				this.parentColor.BuildBuilder(this.surface.Bitmap, (((i + dy) - this.surface.Bounds.Y1) * this.surface.parentColor + dx - this.surface.Bounds.X1) * 2, width, bitmap, (((i + sy) - source.Bounds.Y1) * source.parentColor + sx) * 2, maskBitmap, i * i_ptr_add + i_ptr_start);
+				this.compositor.BlendGrayAlpha(this.surface.Bitmap, (((i + dy) - this.surface.Bounds.Y1) * this.surface.parentColor + dx - this.surface.Bounds.X1) * 2, width, bitmap, (((i + sy) - source.Bounds.Y1) * source.parentColor + sx) * 2, maskBitmap, i * i_ptr_add + i_ptr_start);
 			}
 		}
 		#endregion

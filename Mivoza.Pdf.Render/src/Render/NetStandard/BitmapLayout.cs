@@ -24,40 +24,40 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal CellPool()
 		{
-			this.SearchPartition();
+			this.Initialize();
 		}
 
-		internal CoverageCell BuildBuilder(int x, int y, int cover, int area)
+		internal CoverageCell NextCell(int x, int y, int cover, int area)
 		{
 			// Takes the cell after the current one and allocates and appends only when the chain
 			// runs out.
-			CoverageCell gssRcycled = this.currentCell.categoryDisposed;
+			CoverageCell gssRcycled = this.currentCell.nextInPool;
 			if(gssRcycled == null)
 			{
 				gssRcycled = new CoverageCell(x, y, cover, area);
-				this.currentCell.categoryDisposed = gssRcycled;
+				this.currentCell.nextInPool = gssRcycled;
 			}
 			else
 			{
-				gssRcycled.lastVariable = x;
-				gssRcycled.valuesPosition = y;
-				gssRcycled.variableCache = cover;
-				gssRcycled.variableLength = area;
+				gssRcycled.x = x;
+				gssRcycled.y = y;
+				gssRcycled.cover = cover;
+				gssRcycled.area = area;
 				// Clears both list links, or a reused cell would pull stale cells into new lists.
-				gssRcycled.userDataID = null;
-				gssRcycled.parentColor = null;
+				gssRcycled.nextInRow = null;
+				gssRcycled.nextAdded = null;
 			}
-			this.currentCell = this.currentCell.categoryDisposed;
+			this.currentCell = this.currentCell.nextInPool;
 			return(gssRcycled);
 		}
 
-		internal void SearchPlugin()
+		internal void Rewind()
 		{
 			//First give back dynamically allocated GSS objects
 			this.currentCell = this.firstCell;
 		}
 
-		internal void SearchPartition()
+		internal void Initialize()
 		{
 			this.firstCell = this.currentCell = new CoverageCell(CellRasterizer.MaxScanlineX, CellRasterizer.MaxScanlineX, 0, 0);
 		}
@@ -76,46 +76,46 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		#region Variables
 
-		internal int lastVariable;
-		internal int valuesPosition;
-		internal int variableCache;
-		internal int variableLength;
-		internal CoverageCell userDataID;
-		internal CoverageCell categoryDisposed;
-		internal CoverageCell parentColor;
+		internal int x;
+		internal int y;
+		internal int cover;
+		internal int area;
+		internal CoverageCell nextInRow;
+		internal CoverageCell nextInPool;
+		internal CoverageCell nextAdded;
 
 		internal CoverageCell(int x, int y, int cover, int area)
 		{
-			this.lastVariable = x;
-			this.valuesPosition = y;
-			this.variableLength = area;
-			this.variableCache = cover;
+			this.x = x;
+			this.y = y;
+			this.area = area;
+			this.cover = cover;
 		}
 
-		internal void CopyAction(int x, int y, int cover, int area)
+		internal void Set(int x, int y, int cover, int area)
 		{
-			this.lastVariable = x;
-			this.valuesPosition = y;
-			this.variableLength = area;
-			this.variableCache = cover;
+			this.x = x;
+			this.y = y;
+			this.area = area;
+			this.cover = cover;
 		}
 
-		internal void SplitControl(int x, int y)
+		internal void SetPosition(int x, int y)
 		{
-			this.lastVariable = x;
-			this.valuesPosition = y;
+			this.x = x;
+			this.y = y;
 		}
 
-		internal void QuoteResource(int cover, int area)
+		internal void SetCoverage(int cover, int area)
 		{
-			this.variableLength = area;
-			this.variableCache = cover;
+			this.area = area;
+			this.cover = cover;
 		}
 
-		internal void SplitQueue(int cover, int area)
+		internal void AddCoverage(int cover, int area)
 		{
-			this.variableLength += area;
-			this.variableCache += cover;
+			this.area += area;
+			this.cover += cover;
 		}
 
 		#endregion
@@ -134,22 +134,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.maskSurface = surface;
 		}
 
-		internal override Mivoza.Pdf.Rendering.RenderingSurfaces.IMaskRenderingSurface ChangePlugin()
+		internal override Mivoza.Pdf.Rendering.RenderingSurfaces.IMaskRenderingSurface GetMaskSurface()
 		{
 			return this.maskSurface;
 		}
 
 		//Paints a clipped polygon with a solid color
 		//and no AntiAliasing
-		internal override void SplitControl(Scanline scanline)
+		internal override void RenderSpans(Scanline scanline)
 		{
 			//Index in destiation
-			int ts_i = scanline.SearchOutline;
-			int n = scanline.AllocateAspect();
+			int ts_i = scanline.Y;
+			int n = scanline.GetSpanCount();
 			for (int i = 1; i <= n; i++)
 			{
-				ScanlineSpan gss = scanline.timerAvailable[i];
-				System.Buffer.BlockCopy(scanline.activeOptions, gss.variableCache, this.maskSurface.Bitmap, (ts_i - this.maskSurface.Bounds.Y1) * this.maskSurface.parentColor + gss.lastVariable - this.maskSurface.Bounds.X1, gss.valuesPosition);
+				ScanlineSpan gss = scanline.spans[i];
+				System.Buffer.BlockCopy(scanline.covers, gss.coverOffset, this.maskSurface.Bitmap, (ts_i - this.maskSurface.Bounds.Y1) * this.maskSurface.parentColor + gss.x - this.maskSurface.Bounds.X1, gss.length);
 			}
 		}
 	}
@@ -171,10 +171,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 		//Internal clipping info
 		private int lastX;
 		private int lastY;
-		internal int userDataID;
-		internal int categoryDisposed;
-		internal int parentColor;
-		internal int nodePosition;
+		internal int minX;
+		internal int minY;
+		internal int maxX;
+		internal int maxY;
 		private bool sorted;
 
 		//For AA Property
@@ -197,15 +197,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// The start cell sits at MaxScanlineX, so the first TestStream always opens a new
 			// cell; this cell has no coverage and is never linked.
-			this.currentCell = cellPool.BuildBuilder(MaxScanlineX, MaxScanlineX, 0, 0);
+			this.currentCell = cellPool.NextCell(MaxScanlineX, MaxScanlineX, 0, 0);
 			this.lastX = 0;
 			this.lastY = 0;
 			// Bounds start inverted so that the first SetCell sets all four; JoinSymbol relies on
 			// this.
-			this.userDataID = Int32.MaxValue;
-			this.categoryDisposed = Int32.MaxValue;
-			this.parentColor = Int32.MinValue;
-			this.nodePosition = Int32.MinValue;
+			this.minX = Int32.MaxValue;
+			this.minY = Int32.MaxValue;
+			this.maxX = Int32.MinValue;
+			this.maxY = Int32.MinValue;
 			this.sorted = false;
 		}
 
@@ -217,20 +217,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		#region Properties
 
-		internal bool ChangePlugin
+		internal bool IsSorted
 		{
 			get {return (this.sorted);}
 		}
 
 		/// Clipping Extents
-		internal bool JoinSymbol
+		internal bool HasCells
 		{
-			get {return (this.userDataID != Int32.MaxValue);}
+			get {return (this.minX != Int32.MaxValue);}
 		}
 
-		internal CoverageCell SortConnection
+		internal CoverageCell FirstAddedCell
 		{
-			get {return(this.firstCell.parentColor);}
+			get {return(this.firstCell.nextAdded);}
 		}
 
 		#endregion
@@ -256,32 +256,32 @@ namespace Mivoza.Pdf.Render.NetStandard
 			//MaxValues + MinValue allow for a first time call to behave differently (e.g if has
 			//not been intialized with a minvalue). Otherwise can not tell if a gss has been
 			//initalized 
-			if(this.currentCell.lastVariable != x || this.currentCell.valuesPosition != y)
+			if(this.currentCell.x != x || this.currentCell.y != y)
 			{
 				// The cell is flushed before being replaced, or its coverage is lost. Bounds grow
 				// even for cells that end up empty.
 				this.AddCurrentCell();
-				this.currentCell = this.cellPool.BuildBuilder(x, y, 0, 0);
+				this.currentCell = this.cellPool.NextCell(x, y, 0, 0);
 
 				//YMax will be yth bit point at all times
-				if(x < this.userDataID)
+				if(x < this.minX)
 				{
-					this.userDataID = x;
+					this.minX = x;
 				}
 
-				if(x > this.parentColor)
+				if(x > this.maxX)
 				{
-					this.parentColor = x;
+					this.maxX = x;
 				}
 
-				if(y < this.categoryDisposed)
+				if(y < this.minY)
 				{
-					this.categoryDisposed = y;
+					this.minY = y;
 				}
 
-				if(y > this.nodePosition)
+				if(y > this.maxY)
 				{
-					this.nodePosition = y;
+					this.maxY = y;
 				}
 			}
 		}
@@ -292,9 +292,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private void AddCurrentCell()
 		{
 			// Empty cells are not linked, but their pool slot is still used.
-			if((this.currentCell.variableLength != 0 || this.currentCell.variableCache != 0) && this.lastCell != this.currentCell)
+			if((this.currentCell.area != 0 || this.currentCell.cover != 0) && this.lastCell != this.currentCell)
 			{
-				this.lastCell.parentColor = this.currentCell;
+				this.lastCell.nextAdded = this.currentCell;
 				this.lastCell = this.currentCell;
 			}
 		}
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if(ey1 == ey2)
 			{
 				int len = y2 - y1;
-				this.currentCell.SplitQueue(len, (ey1_ModPSize + ey2_ModPSize) * len); //(y1_ModPSize + y2_ModPSize)/2 * height * 2 
+				this.currentCell.AddCoverage(len, (ey1_ModPSize + ey2_ModPSize) * len); //(y1_ModPSize + y2_ModPSize)/2 * height * 2 
 
 				return;
 			}
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					mod += delta_i;
 				}
 
-				this.currentCell.SplitQueue(len, (ey1_ModPSize + y1_View) * len); //(y1_ModPSize + MID)/2 * (RasterModifier - ey1_ModPSize) * height * 2 
+				this.currentCell.AddCoverage(len, (ey1_ModPSize + y1_View) * len); //(y1_ModPSize + MID)/2 * (RasterModifier - ey1_ModPSize) * height * 2 
 
 				ey1 += delta_sign;
 				//Add in top cap - does not font-hint horizontally with this call
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 						//NOTE: No need to have top & bottom cap since the pixel is filled completely
 						//no width modifer - just height from 0..1
-						this.currentCell.SplitQueue(len, RasterModifier * len); //RasterModifier / 2 * RasterModifier * len * 2
+						this.currentCell.AddCoverage(len, RasterModifier * len); //RasterModifier / 2 * RasterModifier * len * 2
 
 						y1 += len;
 
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				//top cap
 				len = y2 - y1;
-				this.currentCell.SplitQueue(len, (ey2_ModPSize + RasterModifier - y1_View) * len); //(y2_ModPSize + MID) /2*(y2_ModPSize ) * height * 2 
+				this.currentCell.AddCoverage(len, (ey2_ModPSize + RasterModifier - y1_View) * len); //(y2_ModPSize + MID) /2*(y2_ModPSize ) * height * 2 
 			}
 		}
 
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				//			V				V
 				deltaWidth = view_x - ey1_ModPSize;
 				// Going down, the first piece is 256 - fy1 and positive; going up, it is -fy1.
-				this.currentCell.SplitQueue(deltaWidth, width * deltaWidth);
+				this.currentCell.AddCoverage(deltaWidth, width * deltaWidth);
 
 				//Up
 				ey1 += delta_sign;
@@ -515,7 +515,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				while(ey1 != ey2)
 				{
 					// Each row's cell comes fresh from SetCell, so assigning equals adding.
-					this.currentCell.QuoteResource(deltaWidth, area_out);
+					this.currentCell.SetCoverage(deltaWidth, area_out);
 
 					//We now have deltaWidth = ey1_ModPSize + ey2_ModPSize
 					ey1 += delta_sign;
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				deltaWidth = ey2_ModPSize - RasterModifier + view_x;
 				// Last piece: fy2 going down, fy2 - 256 going up.
-				this.currentCell.SplitQueue(deltaWidth, width * deltaWidth); //*0.5 folded into width = *2
+				this.currentCell.AddCoverage(deltaWidth, width * deltaWidth); //*0.5 folded into width = *2
 
 				return;
 			}
@@ -625,35 +625,35 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Resets cells and bounds; the pool itself is not rewound here.
 		/// </summary>
-		internal void CopyCondition()
+		internal void Reset()
 		{
-			this.firstCell.parentColor = null;
+			this.firstCell.nextAdded = null;
 			this.lastCell = this.firstCell;
 			this.sortedRows = null;
 
-			this.currentCell = this.cellPool.BuildBuilder(MaxScanlineX, MaxScanlineX, 0, 0);
+			this.currentCell = this.cellPool.NextCell(MaxScanlineX, MaxScanlineX, 0, 0);
 			this.lastX = 0;
 			this.lastY = 0;
-			this.userDataID = Int32.MaxValue;
-			this.categoryDisposed = Int32.MaxValue;
-			this.parentColor = Int32.MinValue + 1;
-			this.nodePosition = Int32.MinValue + 1;
+			this.minX = Int32.MaxValue;
+			this.minY = Int32.MaxValue;
+			this.maxX = Int32.MinValue + 1;
+			this.maxY = Int32.MinValue + 1;
 			this.sorted = false;
 		}
 
-		internal void TestStream(int x, int y)
+		internal void MoveTo(int x, int y)
 		{
 			// A new start after sorting discards the sorted outline.
 			if(this.sorted)
 			{
-				this.CopyCondition();
+				this.Reset();
 			}
 			this.SetCell(x >> RasterShift, y >> RasterShift);
 			this.lastX = x;
 			this.lastY = y;
 		}
 
-		internal void DeployMenuItem(int x, int y)
+		internal void LineTo(int x, int y)
 		{
 			this.RenderLine(this.lastX, this.lastY, x, y);
 			this.lastX = x;
@@ -662,7 +662,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.sorted = false;
 		}
 
-		internal void SplitSelection()
+		internal void SortCells()
 		{
 			// Sorting runs once per outline; the open cell is flushed first so its coverage is
 			// included.
@@ -675,61 +675,61 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.AddCurrentCell();
 
 			// With nothing to sort, sortedRows stays null.
-			if(this.firstCell.parentColor == null)
+			if(this.firstCell.nextAdded == null)
 			{
 				//there is nothing for the gss ... e.g _| is clipped out (nohting in the scanline array yet)!
 				return;
 			}
-			if(this.nodePosition > 0 && this.categoryDisposed < 0)
+			if(this.maxY > 0 && this.minY < 0)
 			{
 				//no nodes at all
 				return;
 			}
 
 			// One slot per row from min y to max y; the slot index is y - categoryDisposed.
-			int nsize = this.nodePosition - this.categoryDisposed + 1;
+			int nsize = this.maxY - this.minY + 1;
 			this.sortedRows = new CoverageCell[nsize];
 
 			CoverageCell xgss, ggssCur, ggssPrev;
-			xgss = this.firstCell.parentColor;
+			xgss = this.firstCell.nextAdded;
 			while(xgss != null)
 			{
-				if(this.sortedRows[xgss.valuesPosition - this.categoryDisposed] == null)
+				if(this.sortedRows[xgss.y - this.minY] == null)
 				{
 					//YGSS -> Method now of inserting into list since XGss are not necessarily ordered!
-					xgss.userDataID = null;
-					this.sortedRows[xgss.valuesPosition - this.categoryDisposed] = xgss;
+					xgss.nextInRow = null;
+					this.sortedRows[xgss.y - this.minY] = xgss;
 				}
 				else
 				{
-					ggssCur = this.sortedRows[xgss.valuesPosition - this.categoryDisposed];
+					ggssCur = this.sortedRows[xgss.y - this.minY];
 					ggssPrev = null;
 					// Inserts before the first cell whose x is not smaller. Cells with equal x and
 					// y stay separate entries, the later one first, so readers must sum them.
 					while(ggssCur != null)
 					{
-						if(ggssCur.lastVariable >= xgss.lastVariable)
+						if(ggssCur.x >= xgss.x)
 						{
 							break;
 						}
 
 						ggssPrev = ggssCur;
-						ggssCur = ggssCur.userDataID;
+						ggssCur = ggssCur.nextInRow;
 					}
 
 					if(ggssPrev == null)
 					{
-						xgss.userDataID = ggssCur;
-						this.sortedRows[xgss.valuesPosition - this.categoryDisposed] = xgss;
+						xgss.nextInRow = ggssCur;
+						this.sortedRows[xgss.y - this.minY] = xgss;
 					}
 					else
 					{
-						ggssPrev.userDataID = xgss;
-						xgss.userDataID = ggssCur;
+						ggssPrev.nextInRow = xgss;
+						xgss.nextInRow = ggssCur;
 					}
 				}
 
-				xgss = xgss.parentColor;
+				xgss = xgss.nextAdded;
 			} //While
 
 			this.sorted = true;
@@ -740,11 +740,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return 0;
 		}
 
-		internal CoverageCell UnregisterPartition(uint y)
+		internal CoverageCell GetRowCells(uint y)
 		{
 			// Needs SplitSelection to have built the rows and y within min..max y; the long cast
 			// keeps the subtraction from wrapping. A row with no cells yields null.
-			return this.sortedRows[(int) ((long) y - this.categoryDisposed)];
+			return this.sortedRows[(int) ((long) y - this.minY)];
 		}
 		#endregion
 	}

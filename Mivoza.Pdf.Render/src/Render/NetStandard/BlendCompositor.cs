@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="userDataID">Offset of the first source pixel in the buffer.</param>
         /// <param name="categoryDisposed">Coverage mask.</param>
         /// <param name="parentColor">Offset of the first mask value.</param>
-        internal virtual void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal virtual void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             // The gray overloads of the base class throw like the others, so a subclass that
             // supports no gray target cannot be called silently.
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableLength">Source color.</param>
         /// <param name="userDataID">Coverage mask.</param>
         /// <param name="categoryDisposed">Offset of the first mask value.</param>
-        internal virtual void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal virtual void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             throw new NotSupportedException();
         }
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="userDataID">Offset of the first source pixel in the buffer.</param>
         /// <param name="categoryDisposed">Coverage mask.</param>
         /// <param name="parentColor">Offset of the first mask value.</param>
-        internal virtual void BuildBuilder(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal virtual void BlendGrayAlpha(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             throw new NotSupportedException();
         }
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableLength">Source color.</param>
         /// <param name="userDataID">Coverage mask.</param>
         /// <param name="categoryDisposed">Offset of the first mask value.</param>
-        internal virtual void BuildBuilder(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal virtual void BlendGrayAlpha(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             throw new NotSupportedException();
         }
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="userDataID">Offset of the first source pixel in the buffer.</param>
         /// <param name="categoryDisposed">Coverage mask.</param>
         /// <param name="parentColor">Offset of the first mask value.</param>
-        internal virtual void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal virtual void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             throw new NotSupportedException();
         }
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableLength">Source color.</param>
         /// <param name="userDataID">Coverage mask.</param>
         /// <param name="categoryDisposed">Offset of the first mask value.</param>
-        internal virtual void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal virtual void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
         }
     }

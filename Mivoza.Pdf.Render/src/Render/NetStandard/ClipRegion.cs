@@ -13,11 +13,11 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class ClipRegion
     {
-        internal BoundingBox lastVariable;
-        internal BoundingBox variableLength;
-        internal IMaskRenderingSurface valuesPosition;
-        internal IMaskRenderingSurface variableCache;
-        internal bool categoryDisposed;
+        internal BoundingBox bounds;
+        internal BoundingBox initialBounds;
+        internal IMaskRenderingSurface mask;
+        internal IMaskRenderingSurface softMask;
+        internal bool collecting;
 
         internal ClipRegion()
         {
@@ -25,11 +25,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal ClipRegion(ClipRegion source)
         {
-            lastVariable = new BoundingBox(source.lastVariable);
-            variableLength = new BoundingBox(source.variableLength);
-            valuesPosition = source.valuesPosition;
-            variableCache = source.variableCache;
-            categoryDisposed = source.categoryDisposed;
+            bounds = new BoundingBox(source.bounds);
+            initialBounds = new BoundingBox(source.initialBounds);
+            mask = source.mask;
+            softMask = source.softMask;
+            collecting = source.collecting;
         }
 
         /// <summary>
@@ -37,34 +37,34 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// replaces it; while collecting (collect and categoryDisposed both set) it is added to the
         /// mask collected so far.
         /// </summary>
-        internal void CopyStream(IMaskRenderingSurface mask, BoundingBox bounds, bool collect)
+        internal void SetClip(IMaskRenderingSurface mask, BoundingBox bounds, bool collect)
         {
-            if (collect && categoryDisposed && valuesPosition != null)
+            if (collect && collecting && this.mask != null)
             {
                 if (mask != null)
                 {
-                    valuesPosition = valuesPosition.Union(valuesPosition, mask);
-                    lastVariable = BoundingBox.Union(lastVariable, bounds);
+                    this.mask = this.mask.Union(this.mask, mask);
+                    this.bounds = BoundingBox.Union(this.bounds, bounds);
                 }
                 return;
             }
-            lastVariable = bounds;
-            valuesPosition = mask;
-            categoryDisposed = collect;
+            this.bounds = bounds;
+            this.mask = mask;
+            collecting = collect;
         }
 
         /// <summary>
         /// Applies a soft mask: it is cut to the clip rectangle and combined with the clip mask.
         /// </summary>
-        internal void CopyAction(IMaskRenderingSurface mask)
+        internal void ApplySoftMask(IMaskRenderingSurface mask)
         {
-            variableCache = mask;
+            this.softMask = mask;
             if (mask == null)
             {
                 return;
             }
-            IMaskRenderingSurface softMask = mask.Extract(lastVariable);
-            valuesPosition = valuesPosition == null ? softMask : valuesPosition.Merge(softMask, lastVariable);
+            IMaskRenderingSurface softMask = mask.Extract(bounds);
+            this.mask = this.mask == null ? softMask : this.mask.Merge(softMask, bounds);
         }
     }
 
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
         }
 
-        internal void CopyAction(IMaskRenderingSurface mask, int x, int y, int width, int height)
+        internal void Set(IMaskRenderingSurface mask, int x, int y, int width, int height)
         {
             this.mask = mask;
             this.x = x;

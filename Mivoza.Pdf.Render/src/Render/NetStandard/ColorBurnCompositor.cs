@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="userDataID">Offset of the first source pixel in the buffer.</param>
         /// <param name="categoryDisposed">Coverage mask.</param>
         /// <param name="parentColor">Offset of the first mask value.</param>
-        internal override void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             // A 3-byte destination has no alpha and is treated as opaque: normTop stands for
             // destination alpha 255, which makes normTop2 zero.
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableLength">Source color.</param>
         /// <param name="userDataID">Coverage mask.</param>
         /// <param name="categoryDisposed">Offset of the first mask value.</param>
-        internal override void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte normTop = 0XFF;
             byte authenticated, bitmap, saved, camera;
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="userDataID">Offset of the first source pixel in the buffer.</param>
         /// <param name="categoryDisposed">Coverage mask.</param>
         /// <param name="parentColor">Offset of the first mask value.</param>
-        internal override void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             // The gray destination has no alpha and is treated as opaque at 255, as in the 3-byte
             // overloads.
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableLength">Source color.</param>
         /// <param name="userDataID">Coverage mask.</param>
         /// <param name="categoryDisposed">Offset of the first mask value.</param>
-        internal override void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte normTop = 0XFF;
             byte authenticated, asset;
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="userDataID">Offset of the first source pixel in the buffer.</param>
         /// <param name="categoryDisposed">Coverage mask.</param>
         /// <param name="parentColor">Offset of the first mask value.</param>
-        internal override void BuildBuilder(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendGrayAlpha(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             unchecked
             {
@@ -585,7 +585,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableLength">Source color.</param>
         /// <param name="userDataID">Coverage mask.</param>
         /// <param name="categoryDisposed">Offset of the first mask value.</param>
-        internal override void BuildBuilder(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendGrayAlpha(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte asset, authenticated, summary;
             byte pane = (byte)(variableLength & 0xFF);

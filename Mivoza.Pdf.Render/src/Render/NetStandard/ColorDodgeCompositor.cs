@@ -297,7 +297,7 @@ internal class ColorDodgeCompositor : BlendCompositor
 	/// A 4-byte source onto a 3-byte destination with no alpha. The destination is treated as fully
 	/// opaque, which is why a is the constant 0xFF.
 	/// </summary>
-	internal override void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+	internal override void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
 	{
 		// With a fixed at 0xFF, n is 0, so the source colour's (1 - Da) term drops out. Only the
 		// source alpha and the dodge term change the result.
@@ -362,7 +362,7 @@ internal class ColorDodgeCompositor : BlendCompositor
 	/// A single packed int source colour (alpha in bits 24-31) dodged onto a 3-byte, fully opaque
 	/// destination.
 	/// </summary>
-	internal override void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+	internal override void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
 	{
 		const byte a = 0xFF;
 
@@ -423,7 +423,7 @@ internal class ColorDodgeCompositor : BlendCompositor
 	/// Grey-with-alpha source, 2 bytes per pixel: grey, then alpha. It is dodged onto a
 	/// one-byte-per-pixel grey destination that is treated as opaque.
 	/// </summary>
-	internal override void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+	internal override void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
 	{
 		const byte a = 0xFF;
 
@@ -468,7 +468,7 @@ internal class ColorDodgeCompositor : BlendCompositor
 	/// A single grey-with-alpha source given as an int: grey in bits 0-7, alpha in bits 8-15.
 	/// Higher bits are ignored.
 	/// </summary>
-	internal override void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+	internal override void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
 	{
 		const byte a = 0xFF;
 

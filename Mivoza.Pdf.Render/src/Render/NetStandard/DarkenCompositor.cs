@@ -225,7 +225,7 @@ internal class DarkenCompositor : BlendCompositor
 	/// A 4-byte source onto a 3-byte destination. Destination alpha is taken as 0xFF, so k is 0 and
 	/// the source's (1 - Da) term vanishes.
 	/// </summary>
-	internal override void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+	internal override void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
 	{
 		byte b;
 		byte c;
@@ -275,7 +275,7 @@ internal class DarkenCompositor : BlendCompositor
 	/// <summary>
 	/// A single packed int source colour darkened onto a 3-byte, opaque destination.
 	/// </summary>
-	internal override void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+	internal override void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
 	{
 		byte b;
 		byte c;
@@ -325,7 +325,7 @@ internal class DarkenCompositor : BlendCompositor
 	/// A 2-byte grey-then-alpha source darkened onto a one-byte grey destination treated as opaque.
 	/// Only the alpha is scaled by the mask, not the grey.
 	/// </summary>
-	internal override void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+	internal override void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
 	{
 		const byte a = 0xFF;
 
@@ -362,7 +362,7 @@ internal class DarkenCompositor : BlendCompositor
 	/// A single grey source: grey in bits 0-7, alpha in bits 8-15 of the int. Higher bits are
 	/// ignored.
 	/// </summary>
-	internal override void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+	internal override void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
 	{
 		const byte a = 0xFF;
 

@@ -21,9 +21,9 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.tempLine = new byte[2 * MaxLineLength];
 		}
 
-		internal override void PublishServer(int color)
+		internal override void SetColor(int color)
 		{
-			this.nodePosition = color;
+			this.fillColor = color;
 
 			byte a = (byte)((color >> 24) & 0xFF);
 			byte r = (byte)((color >> 16) & 0xFF);
@@ -38,23 +38,23 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.len = (a << 8) | l;
 		}
 
-		internal override void SplitControl(Scanline activity)
+		internal override void RenderSpans(Scanline activity)
 		{
-			int y1 = activity.SearchOutline;
+			int y1 = activity.Y;
 
-			int scanlineCount = activity.AllocateAspect();
+			int scanlineCount = activity.GetSpanCount();
 			ScanlineSpan span;
 			byte[][] baseBitmap = this.provider.Bitmap;
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				span = activity.timerAvailable[j];
-				int x = span.lastVariable;
+				span = activity.spans[j];
+				int x = span.x;
 				// Offsets are in bytes, two per pixel, measured from Bounds.X1.
-				this.parentColor.BuildBuilder(baseBitmap[y1 - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 2, span.valuesPosition, this.len, activity.activeOptions, span.variableCache);
+				this.compositor.BlendGrayAlpha(baseBitmap[y1 - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 2, span.length, this.len, activity.covers, span.coverOffset);
 			}
 		}
 
-		internal override void QuoteResource(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
+		internal override void BlendColors(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
 		{
 			for (int i = 0; i < pixelCount; ++i)
 			{
@@ -73,10 +73,10 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			}
 
 			byte[][] baseBitmap = this.provider.Bitmap;
-			this.parentColor.BuildBuilder(baseBitmap[y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 2, pixelCount, this.tempLine, 0, pixelCoverage, pixelCoverageOffset);
+			this.compositor.BlendGrayAlpha(baseBitmap[y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 2, pixelCount, this.tempLine, 0, pixelCoverage, pixelCoverageOffset);
 		}
 
-		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
+		internal override void BlendSurface(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
 		{
 			byte[][] baseBitmap = (surface as GrayAlphaStripRenderingSurface).Bitmap;
 			int maskDev = sourceX;
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			int bounds = surface.Bounds.Y1;
 			for (int k = 0; k < rowCount; ++k)
 			{
-				this.parentColor.BuildBuilder(bitmap[k + y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 2, pixelCount, baseBitmap[k + sourceY - bounds], sourceX * 2, maskCoverage[k * mEachPix], maskDev);
+				this.compositor.BlendGrayAlpha(bitmap[k + y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 2, pixelCount, baseBitmap[k + sourceY - bounds], sourceX * 2, maskCoverage[k * mEachPix], maskDev);
 			}
 		}
 	}

@@ -22,9 +22,9 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.color = new byte[2 * MaxLineLength];
 		}
 
-		internal override void PublishServer(int color)
+		internal override void SetColor(int color)
 		{
-			this.nodePosition = color;
+			this.fillColor = color;
 			byte a = (byte)((color >> 24) & 0xFF);
 			byte r = (byte)((color >> 16) & 0xFF);
 			byte g = (byte)((color >> 8) & 0xFF);
@@ -38,24 +38,24 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.len = (a << 8) | l;
 		}
 
-		internal override void SplitControl(Scanline activity)
+		internal override void RenderSpans(Scanline activity)
 		{
-			int y1 = activity.SearchOutline;
+			int y1 = activity.Y;
 
-			int scanlineCount = activity.AllocateAspect();
+			int scanlineCount = activity.GetSpanCount();
 			ScanlineSpan span;
 			byte[][] baseBitmap = this.surface.Bitmap;
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				span = activity.timerAvailable[j];
-				int x = span.lastVariable;
+				span = activity.spans[j];
+				int x = span.x;
 				// The destination offset is in pixels, one byte each, while the source offsets
 				// below count two bytes per pixel.
-				this.parentColor.UpdateRegistry(baseBitmap[y1 - this.surface.Bounds.Y1], x - this.surface.Bounds.X1, span.valuesPosition, this.len, activity.activeOptions, span.variableCache);
+				this.compositor.BlendGray(baseBitmap[y1 - this.surface.Bounds.Y1], x - this.surface.Bounds.X1, span.length, this.len, activity.covers, span.coverOffset);
 			}
 		}
 
-		internal override void QuoteResource(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
+		internal override void BlendColors(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
 		{
 			for (int i = 0; i < pixelCount; ++i)
 			{
@@ -72,10 +72,10 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			}
 
 			byte[][] baseBitmap = this.surface.Bitmap;
-			this.parentColor.UpdateRegistry(baseBitmap[y - this.surface.Bounds.Y1], x - this.surface.Bounds.X1, pixelCount, this.color, 0, pixelCoverage, pixelCoverageOffset);
+			this.compositor.BlendGray(baseBitmap[y - this.surface.Bounds.Y1], x - this.surface.Bounds.X1, pixelCount, this.color, 0, pixelCoverage, pixelCoverageOffset);
 		}
 
-		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
+		internal override void BlendSurface(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
 		{
 			// The source must be a GrayAlphaStripRenderingSurface holding two bytes per pixel, which is why
 			// sourceX is doubled.
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			byte[][] bitmap = this.surface.Bitmap;
 			for (int k = 0; k < rowCount; ++k)
 			{
-				this.parentColor.UpdateRegistry(bitmap[k + y - this.surface.Bounds.Y1], x - this.surface.Bounds.X1, pixelCount, baseBitmap[k + sourceY - surface.Bounds.Y1], sourceX * 2, maskCoverage[k * mEachPix], maskDev);
+				this.compositor.BlendGray(bitmap[k + y - this.surface.Bounds.Y1], x - this.surface.Bounds.X1, pixelCount, baseBitmap[k + sourceY - surface.Bounds.Y1], sourceX * 2, maskCoverage[k * mEachPix], maskDev);
 			}
 		}
 	}

@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// The destination is 3-byte RGB with no alpha channel, so it is treated as opaque, and no
 		/// alpha is written back.
 		/// </summary>
-		internal override void SearchPlugin(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendRgb(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			// With dstAlpha fixed at 255, invDstAlpha is always 0, and the source's uncovered term
 			// drops out of every channel.
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Solid ARGB colour into an opaque 3-byte RGB destination.
 		/// </summary>
-		internal override void SearchPlugin(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendRgb(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			byte dstAlpha = 255;
 			for (int i = 0; i < count; i++)
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Grey variant. The source is 2 bytes per pixel, grey then alpha, and the destination is
 		/// one grey byte per pixel, treated as opaque.
 		/// </summary>
-		internal override void UpdateRegistry(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			byte dstAlpha = 255;
 			for (int i = 0; i < count; i++)
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Solid grey colour. Alpha sits in bits 8-15 and grey in the low byte, and any higher bits
 		/// are ignored.
 		/// </summary>
-		internal override void UpdateRegistry(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendGray(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			byte dstAlpha = 255;
 			for (int i = 0; i < count; i++)

@@ -19,25 +19,25 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return (y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + x - this.renderImage.Bounds.X1;
 		}
 
-		internal override void SplitControl(Scanline activity)
+		internal override void RenderSpans(Scanline activity)
 		{
-			int scanlineCount = activity.AllocateAspect();
+			int scanlineCount = activity.GetSpanCount();
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				ScanlineSpan span = activity.timerAvailable[j];
-				this.parentColor.BlendRgba(this.renderImage.Bitmap, Offset(span.lastVariable, activity.SearchOutline), span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
+				ScanlineSpan span = activity.spans[j];
+				this.compositor.BlendRgba(this.renderImage.Bitmap, Offset(span.x, activity.Y), span.length, this.fillColor, activity.covers, span.coverOffset);
 			}
 		}
 
-		internal override void QuoteResource(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
+		internal override void BlendColors(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
 		{
-			this.parentColor.BlendRgba(this.renderImage.Bitmap, Offset(x, y), pixelCount, buffer, aX, pixelCoverage, pixelCoverageOffset);
+			this.compositor.BlendRgba(this.renderImage.Bitmap, Offset(x, y), pixelCount, buffer, aX, pixelCoverage, pixelCoverageOffset);
 		}
 
 		/// <summary>
 		/// The source must be an int surface too; without a mask every row reads one row of 255s.
 		/// </summary>
-		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
+		internal override void BlendSurface(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
 		{
 			int[] source = (surface as PdfIntRenderingSurface).Bitmap;
 			byte[] maskCoverage;
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			for (int k = 0; k < rowCount; ++k)
 			{
-				this.parentColor.BlendRgba(this.renderImage.Bitmap, Offset(x, k + y), pixelCount, source, (k + sourceY - surface.Bounds.Y1) * surface.parentColor + sourceX, maskCoverage, k * rowStep + maskOffset);
+				this.compositor.BlendRgba(this.renderImage.Bitmap, Offset(x, k + y), pixelCount, source, (k + sourceY - surface.Bounds.Y1) * surface.parentColor + sourceX, maskCoverage, k * rowStep + maskOffset);
 			}
 		}
 	}

@@ -16,28 +16,28 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.renderingImage = renderingImage;
 		}
 
-		internal override void SplitControl(Scanline activity)
+		internal override void RenderSpans(Scanline activity)
 		{
-			int y1 = activity.SearchOutline;
+			int y1 = activity.Y;
 
-			int scanlineCount = activity.AllocateAspect();
+			int scanlineCount = activity.GetSpanCount();
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				ScanlineSpan span = activity.timerAvailable[j];
-				int x = span.lastVariable;
+				ScanlineSpan span = activity.spans[j];
+				int x = span.x;
 				int[][] baseBitmap = this.renderingImage.Bitmap;
-				this.parentColor.BlendRgba(baseBitmap[y1 - this.renderingImage.Bounds.Y1], x - this.renderingImage.Bounds.X1, span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
+				this.compositor.BlendRgba(baseBitmap[y1 - this.renderingImage.Bounds.Y1], x - this.renderingImage.Bounds.X1, span.length, this.fillColor, activity.covers, span.coverOffset);
 			}
 		}
 
-		internal override void QuoteResource(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
+		internal override void BlendColors(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
 		{
 			// No repacking is needed because the source buffer already holds packed ints in the
 			// destination format.
-			this.parentColor.BlendRgba(this.renderingImage.Bitmap[y - this.renderingImage.Bounds.Y1], x - this.renderingImage.Bounds.X1, pixelCount, buffer, aX, pixelCoverage, pixelCoverageOffset);
+			this.compositor.BlendRgba(this.renderingImage.Bitmap[y - this.renderingImage.Bounds.Y1], x - this.renderingImage.Bounds.X1, pixelCount, buffer, aX, pixelCoverage, pixelCoverageOffset);
 		}
 
-		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
+		internal override void BlendSurface(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
 		{
 			// The source must also be an int strip surface, or the null from the cast throws on
 			// Bitmap.
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 
 			for (int k = 0; k < rowCount; ++k)
 			{
-				this.parentColor.BlendRgba(this.renderingImage.Bitmap[k + y - this.renderingImage.Bounds.Y1], x - this.renderingImage.Bounds.X1, pixelCount, baseBitmap[k + sourceY - bmImage.Bounds.Y1], sourceX, maskCoverage[k * mEachPix], maskDev);
+				this.compositor.BlendRgba(this.renderingImage.Bitmap[k + y - this.renderingImage.Bounds.Y1], x - this.renderingImage.Bounds.X1, pixelCount, baseBitmap[k + sourceY - bmImage.Bounds.Y1], sourceX, maskCoverage[k * mEachPix], maskDev);
 			}
 		}
 	}

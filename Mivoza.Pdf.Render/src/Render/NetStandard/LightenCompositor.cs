@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// ia is fixed at 255, which makes the Cs*(1-Ab) term zero and leaves the result as
         /// max(Cs*255, Cb*As) + Cb*(1-As). No alpha is written back.
         /// </summary>
-        override internal void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        override internal void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
 
 
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid colour onto a three-byte buffer; the destination is opaque as in the per-pixel
         /// form.
         /// </summary>
-        override internal void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        override internal void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
 
             byte ia = 255;
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// One gray byte per destination pixel, source is gray plus alpha at two bytes per pixel.
         /// The destination is opaque, so ia is fixed at 255 and multiplying by it only rounds.
         /// </summary>
-        override internal void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        override internal void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
 
 
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid gray colour: the low byte is the gray level and the next byte its alpha, unlike
         /// the colour overloads where alpha is in the top byte.
         /// </summary>
-        override internal void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        override internal void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
 
 
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Gray with alpha on both sides: two bytes per pixel, gray first, then alpha, and the
         /// alpha is written back as the union of both.
         /// </summary>
-        override internal void BuildBuilder(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        override internal void BlendGrayAlpha(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
 
 
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid gray-with-alpha colour onto a two-byte-per-pixel buffer; gray is the low byte and
         /// alpha the next.
         /// </summary>
-        override internal void BuildBuilder(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        override internal void BlendGrayAlpha(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
 
             byte ia, im, im2, ia2;

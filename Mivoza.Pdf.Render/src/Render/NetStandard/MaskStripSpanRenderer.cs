@@ -16,23 +16,23 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.gray8BitmapImage = gray8BitmapImage;
 		}
 
-		internal override IMaskRenderingSurface ChangePlugin()
+		internal override IMaskRenderingSurface GetMaskSurface()
 		{
 			return this.gray8BitmapImage;
 		}
 
-		internal override void SplitControl(Scanline activity)
+		internal override void RenderSpans(Scanline activity)
 		{
-			int y1 = activity.SearchOutline;
+			int y1 = activity.Y;
 
-			int scanlineCount = activity.AllocateAspect();
+			int scanlineCount = activity.GetSpanCount();
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				ScanlineSpan span = activity.timerAvailable[j];
-				int x = span.lastVariable;
+				ScanlineSpan span = activity.spans[j];
+				int x = span.x;
 				// Copies raw coverage bytes with no blending, so whatever was already in the span
 				// is overwritten.
-				Buffer.BlockCopy(activity.activeOptions, span.variableCache, this.gray8BitmapImage.Bitmap[y1 - this.gray8BitmapImage.Bounds.Y1], x - this.gray8BitmapImage.Bounds.X1, span.valuesPosition);
+				Buffer.BlockCopy(activity.covers, span.coverOffset, this.gray8BitmapImage.Bitmap[y1 - this.gray8BitmapImage.Bounds.Y1], x - this.gray8BitmapImage.Bounds.X1, span.length);
 			}
 		}
 	}

@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// colour already counts as premultiplied and invAOut is zero. The source still uses four
 		/// bytes per pixel, so the two buffers use different strides (i&lt;&lt;2 against i*3).
 		/// </summary>
-		internal override void SearchPlugin(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendRgb(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			const byte aOut = 0xff;
 
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Solid colour into an opaque three-byte buffer; the top byte of color is the alpha.
 		/// </summary>
-		internal override void SearchPlugin(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendRgb(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			const byte aOut = 0xff;
 			byte c1In = (byte)((color >> 16) & 0xff);
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Opaque one-byte gray destination; the source is gray and alpha pairs, two bytes per
 		/// pixel.
 		/// </summary>
-		internal override void UpdateRegistry(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			const byte aOut = 0xff;
 
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// The gray colour's value is in the low byte and its alpha in the second byte, not in the
 		/// top byte as in the colour paths.
 		/// </summary>
-		internal override void UpdateRegistry(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendGray(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			const byte aOut = 0xff;
 			byte grayIn = (byte)(color & 0xff);
@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// premultiplied without multiplying by aOut, which differs from the colour-with-alpha
 		/// paths.
 		/// </summary>
-		internal override void BuildBuilder(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			int i = 0;
 			while (i < count)
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Solid gray colour into a gray-with-alpha buffer, laid out as value then alpha.
 		/// </summary>
-		internal override void BuildBuilder(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			byte grayIn = (byte)(color & 0xff);
 

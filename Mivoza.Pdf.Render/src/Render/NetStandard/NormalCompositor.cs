@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="userDataID">Offset of the first source pixel in the buffer.</param>
         /// <param name="categoryDisposed">Coverage mask.</param>
         /// <param name="parentColor">Offset of the first mask value.</param>
-        internal override void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             unchecked
             {
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableLength">Source color.</param>
         /// <param name="userDataID">Coverage mask.</param>
         /// <param name="categoryDisposed">Offset of the first mask value.</param>
-        internal override void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte fileTree;
             // The packed color holds alpha in bits 8..15 and gray in bits 0..7.
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="userDataID">Offset of the first source pixel in the buffer.</param>
         /// <param name="categoryDisposed">Coverage mask.</param>
         /// <param name="parentColor">Offset of the first mask value.</param>
-        internal override void BuildBuilder(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendGrayAlpha(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             unchecked
             {
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableLength">Source color.</param>
         /// <param name="userDataID">Coverage mask.</param>
         /// <param name="categoryDisposed">Offset of the first mask value.</param>
-        internal override void BuildBuilder(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendGrayAlpha(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte fileTree, image;
             byte plugin = (byte)((variableLength >> 8) & 0xFF);
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="userDataID">Offset of the first source pixel in the buffer.</param>
         /// <param name="categoryDisposed">Coverage mask.</param>
         /// <param name="parentColor">Offset of the first mask value.</param>
-        internal override void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             unchecked
             {
@@ -566,7 +566,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableLength">Source color.</param>
         /// <param name="userDataID">Coverage mask.</param>
         /// <param name="categoryDisposed">Offset of the first mask value.</param>
-        internal override void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte fileTree, image, summary;
             // The alpha is taken once outside the loop, and the loop test on it skips every pixel

@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Opaque three-byte destination. Unlike the colour-with-alpha paths, source colour is not
 		/// premultiplied by its alpha; only the mask scales it, together with alpha.
 		/// </summary>
-		internal override void SearchPlugin(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendRgb(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			const byte aOut = 0xff;
 
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Solid colour overlay into an opaque three-byte buffer; the colour is taken as given, not
 		/// premultiplied.
 		/// </summary>
-		internal override void SearchPlugin(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendRgb(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			const byte aOut = 0xff;
 
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Opaque gray overlay; the source holds gray then alpha, and gray is scaled only by the
 		/// mask.
 		/// </summary>
-		internal override void UpdateRegistry(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
+		internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			const byte aOut = 0xff;
 
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Solid gray overlay; value in the low byte and alpha in the next byte of color.
 		/// </summary>
-		internal override void UpdateRegistry(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
+		internal override void BlendGray(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
 			const byte aOut = 0xff;
 

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class PolygonRasterizer
     {
-        internal CellRasterizer filterInitialized;
+        internal CellRasterizer cells;
         internal bool EvenOdd;
 
         private double clipX1 = -999999;
@@ -23,13 +23,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal PolygonRasterizer(CellPool cells)
         {
-            filterInitialized = new CellRasterizer(cells);
+            this.cells = new CellRasterizer(cells);
         }
 
         /// <summary>
         /// Sets the clip box in device pixels.
         /// </summary>
-        internal void ShowServer(double x1, double y1, double x2, double y2)
+        internal void SetClipBox(double x1, double y1, double x2, double y2)
         {
             clipX1 = x1;
             clipY1 = y1;
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             clipY2 = y2;
         }
 
-        internal void SearchOutline(PdfFillMode fillMode)
+        internal void SetFillMode(PdfFillMode fillMode)
         {
             EvenOdd = fillMode == PdfFillMode.EvenOdd;
         }
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Adds the polylines of path from index first on as closed polygons (already in device
         /// space).
         /// </summary>
-        internal void CloseActivator(FlattenedPath path, int first)
+        internal void AddPolylines(FlattenedPath path, int first)
         {
             for (int i = first; i < path.Polylines.Count; i++)
             {
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// The line width is scaled by lineScale; a width thinner than one device pixel is drawn
         /// one pixel wide. With closeOpen set, open subpaths are stroked as closed ones.
         /// </summary>
-        internal void DisableForm(FlattenedPath path, StrokeContext stroke, PdfMatrix matrix, double lineScale, bool closeOpen, bool aliased)
+        internal void AddStroke(FlattenedPath path, StrokeContext stroke, PdfMatrix matrix, double lineScale, bool closeOpen, bool aliased)
         {
             EvenOdd = false;
             double expansion = Math.Max(matrix.Expansion, 1e-9);
@@ -180,12 +180,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             int startX = Fixed(polygon[0]);
             int startY = Fixed(polygon[1]);
-            filterInitialized.TestStream(startX, startY);
+            cells.MoveTo(startX, startY);
             for (int i = 2; i + 1 < polygon.Count; i += 2)
             {
-                filterInitialized.DeployMenuItem(Fixed(polygon[i]), Fixed(polygon[i + 1]));
+                cells.LineTo(Fixed(polygon[i]), Fixed(polygon[i + 1]));
             }
-            filterInitialized.DeployMenuItem(startX, startY);
+            cells.LineTo(startX, startY);
         }
 
         private static int Fixed(double value)

@@ -18,20 +18,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		//Paints a clipped polygon with a solid color
-		internal override void SplitControl(Scanline scanline)
+		internal override void RenderSpans(Scanline scanline)
 		{
 			//Index in destiation
-			int ts_i = scanline.SearchOutline;
-			int n = scanline.AllocateAspect();
+			int ts_i = scanline.Y;
+			int n = scanline.GetSpanCount();
 			for (int i = 1; i <= n; i++)
 			{
-				ScanlineSpan gss = scanline.timerAvailable[i];
+				ScanlineSpan gss = scanline.spans[i];
 				// The packed colour in nodePosition is passed as is, with no gray conversion.
-				this.parentColor.SearchPlugin(this.surface.Bitmap, ((ts_i - this.surface.Bounds.Y1) * this.surface.parentColor + gss.lastVariable - this.surface.Bounds.X1) * 3, gss.valuesPosition, this.nodePosition, scanline.activeOptions, gss.variableCache);
+				this.compositor.BlendRgb(this.surface.Bitmap, ((ts_i - this.surface.Bounds.Y1) * this.surface.parentColor + gss.x - this.surface.Bounds.X1) * 3, gss.length, this.fillColor, scanline.covers, gss.coverOffset);
 			}
 		}
 
-		internal override void QuoteResource(int x, int y, int sEnd, int[] colors, int sx, byte[] mask, int maskIndex)
+		internal override void BlendColors(int x, int y, int sEnd, int[] colors, int sx, byte[] mask, int maskIndex)
 		{
 			//fill
 			for (int i = 0; i < sEnd; i++)
@@ -46,10 +46,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			//composite
 
-			this.parentColor.SearchPlugin(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.parentColor + x - this.surface.Bounds.X1) * 3, sEnd, this.lineBuffer, 0, mask, maskIndex);
+			this.compositor.BlendRgb(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.parentColor + x - this.surface.Bounds.X1) * 3, sEnd, this.lineBuffer, 0, mask, maskIndex);
 		}
 
-		internal override void SplitQueue(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface source, int sx, int sy, int width, int height, int dx, int dy, Mivoza.Pdf.Rendering.RenderingSurfaces.IMaskRenderingSurface mask, int maskIndex)
+		internal override void BlendSurface(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface source, int sx, int sy, int width, int height, int dx, int dy, Mivoza.Pdf.Rendering.RenderingSurfaces.IMaskRenderingSurface mask, int maskIndex)
 		{
 			byte[] bitmap = ((Mivoza.Pdf.Rendering.RenderingSurfaces.PdfByteRenderingSurface) source).Bitmap;
 			int i_ptr_start = sx;
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			for (int i = 0; i < height; i++)
 			{
-				this.parentColor.SearchPlugin(this.surface.Bitmap, (((i + dy) - this.surface.Bounds.Y1) * this.surface.parentColor + dx - this.surface.Bounds.X1) * 3, width, bitmap, (((i + sy) - source.Bounds.Y1) * source.parentColor + sx) * 4, maskBitmap, i * i_ptr_add + i_ptr_start);
+				this.compositor.BlendRgb(this.surface.Bitmap, (((i + dy) - this.surface.Bounds.Y1) * this.surface.parentColor + dx - this.surface.Bounds.X1) * 3, width, bitmap, (((i + sy) - source.Bounds.Y1) * source.parentColor + sx) * 4, maskBitmap, i * i_ptr_add + i_ptr_start);
 			}
 		}
 	}

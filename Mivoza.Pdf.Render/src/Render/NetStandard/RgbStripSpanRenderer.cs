@@ -21,22 +21,22 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.line = new byte[4 * MaxLineLength];
 		}
 
-		internal override void SplitControl(Scanline activity)
+		internal override void RenderSpans(Scanline activity)
 		{
-			int y1 = activity.SearchOutline;
+			int y1 = activity.Y;
 
-			int scanlineCount = activity.AllocateAspect();
+			int scanlineCount = activity.GetSpanCount();
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				ScanlineSpan span = activity.timerAvailable[j];
-				int x = span.lastVariable;
+				ScanlineSpan span = activity.spans[j];
+				int x = span.x;
 				// Destination offset uses three bytes per pixel: 10 pixels right of Bounds.X1 is
 				// byte 30.
-				this.parentColor.SearchPlugin(this.renderCompletion.Bitmap[y1 - this.renderCompletion.Bounds.Y1], (x - this.renderCompletion.Bounds.X1) * 3, span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
+				this.compositor.BlendRgb(this.renderCompletion.Bitmap[y1 - this.renderCompletion.Bounds.Y1], (x - this.renderCompletion.Bounds.X1) * 3, span.length, this.fillColor, activity.covers, span.coverOffset);
 			}
 		}
 
-		internal override void QuoteResource(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
+		internal override void BlendColors(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
 		{
 			for (int i = 0; i < pixelCount; ++i)
 			{
@@ -46,10 +46,10 @@ namespace Mivoza.Pdf.Render.NetStandard{
 				this.line[4 * i + 2] = (byte)((buffer[aX + i] >> 0) & 0xFF);
 			}
 
-			this.parentColor.SearchPlugin(this.renderCompletion.Bitmap[y - this.renderCompletion.Bounds.Y1], (x - this.renderCompletion.Bounds.X1) * 3, pixelCount, this.line, 0, pixelCoverage, pixelCoverageOffset);
+			this.compositor.BlendRgb(this.renderCompletion.Bitmap[y - this.renderCompletion.Bounds.Y1], (x - this.renderCompletion.Bounds.X1) * 3, pixelCount, this.line, 0, pixelCoverage, pixelCoverageOffset);
 		}
 
-		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
+		internal override void BlendSurface(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
 		{
 			byte[][] baseBitmap = (surface as PdfStripRenderingSurface<byte>).Bitmap;
 			int maskDev = sourceX;
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			{
 				// Source rows are four bytes per pixel and destination rows three, so the two
 				// offsets use different multipliers.
-				this.parentColor.SearchPlugin(this.renderCompletion.Bitmap[k + y - this.renderCompletion.Bounds.Y1], (x - this.renderCompletion.Bounds.X1) * 3, pixelCount, baseBitmap[k + sourceY - surface.Bounds.Y1], sourceX * 4, maskCoverage[k * mEachPix], maskDev);
+				this.compositor.BlendRgb(this.renderCompletion.Bitmap[k + y - this.renderCompletion.Bounds.Y1], (x - this.renderCompletion.Bounds.X1) * 3, pixelCount, baseBitmap[k + sourceY - surface.Bounds.Y1], sourceX * 4, maskCoverage[k * mEachPix], maskDev);
 			}
 		}
 	}

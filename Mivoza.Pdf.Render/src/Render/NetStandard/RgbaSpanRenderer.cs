@@ -21,22 +21,22 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.color = new byte[4 * MaxLineLength];
 		}
 
-		internal override void SplitControl(Scanline activity)
+		internal override void RenderSpans(Scanline activity)
 		{
-			int y1 = activity.SearchOutline;
+			int y1 = activity.Y;
 
-			int scanlineCount = activity.AllocateAspect();
+			int scanlineCount = activity.GetSpanCount();
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				ScanlineSpan span = activity.timerAvailable[j];
-				int x = span.lastVariable;
+				ScanlineSpan span = activity.spans[j];
+				int x = span.x;
 				// The flat offset is (row * width + column) * 4. For example, row 2 and column 3
 				// at width 100 give byte 812.
-				this.parentColor.BlendRgba(this.renderImage.Bitmap, ((y1 - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
+				this.compositor.BlendRgba(this.renderImage.Bitmap, ((y1 - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, span.length, this.fillColor, activity.covers, span.coverOffset);
 			}
 		}
 
-		internal override void QuoteResource(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
+		internal override void BlendColors(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
 		{
 			for (int i = 0; i < pixelCount; ++i)
 			{
@@ -46,10 +46,10 @@ namespace Mivoza.Pdf.Render.NetStandard{
 				this.color[4 * i + 2] = (byte)((buffer[aX + i] >> 0) & 0xFF);
 			}
 
-			this.parentColor.BlendRgba(this.renderImage.Bitmap, ((y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, pixelCount, this.color, 0, pixelCoverage, pixelCoverageOffset);
+			this.compositor.BlendRgba(this.renderImage.Bitmap, ((y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, pixelCount, this.color, 0, pixelCoverage, pixelCoverageOffset);
 		}
 
-		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
+		internal override void BlendSurface(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
 		{
 			byte[] baseBitmap = (surface as PdfByteRenderingSurface).Bitmap;
 			int mWidth;
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 
 			for (int k = 0; k < rowCount; ++k)
 			{
-				this.parentColor.BlendRgba(this.renderImage.Bitmap, ((k + y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, pixelCount, baseBitmap, ((k + sourceY - surface.Bounds.Y1) * surface.parentColor + sourceX) * 4, maskCoverage, k * mWidth + maskDev);
+				this.compositor.BlendRgba(this.renderImage.Bitmap, ((k + y - this.renderImage.Bounds.Y1) * this.renderImage.parentColor + (x - this.renderImage.Bounds.X1)) * 4, pixelCount, baseBitmap, ((k + sourceY - surface.Bounds.Y1) * surface.parentColor + sourceX) * 4, maskCoverage, k * mWidth + maskDev);
 			}
 		}
 	}

@@ -21,24 +21,24 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.collectionNode = new byte[4 * MaxLineLength];
 		}
 
-		internal override void SplitControl(Scanline activity)
+		internal override void RenderSpans(Scanline activity)
 		{
-			int y1 = activity.SearchOutline;
+			int y1 = activity.Y;
 
-			int scanlineCount = activity.AllocateAspect();
+			int scanlineCount = activity.GetSpanCount();
 			// Spans are read from index 1 up to and including the count that AllocateAspect
 			// returns.
 			for (int j = 1; j <= scanlineCount; ++j)
 			{
-				ScanlineSpan span = activity.timerAvailable[j];
-				int x = span.lastVariable;
+				ScanlineSpan span = activity.spans[j];
+				int x = span.x;
 				// Destination offset is in bytes: a span starting 10 pixels right of Bounds.X1
 				// begins at byte 40.
-				this.parentColor.BlendRgba(this.provider.Bitmap[y1 - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, span.valuesPosition, this.nodePosition, activity.activeOptions, span.variableCache);
+				this.compositor.BlendRgba(this.provider.Bitmap[y1 - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, span.length, this.fillColor, activity.covers, span.coverOffset);
 			}
 		}
 
-		internal override void QuoteResource(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
+		internal override void BlendColors(int x, int y, int pixelCount, int[] buffer, int aX, byte[] pixelCoverage, int pixelCoverageOffset)
 		{
 			for (int i = 0; i < pixelCount; ++i)
 			{
@@ -50,10 +50,10 @@ namespace Mivoza.Pdf.Render.NetStandard{
 				this.collectionNode[4 * i + 2] = (byte)((buffer[aX + i] >> 0) & 0xFF);
 			}
 
-			this.parentColor.BlendRgba(this.provider.Bitmap[y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, this.collectionNode, 0, pixelCoverage, pixelCoverageOffset);
+			this.compositor.BlendRgba(this.provider.Bitmap[y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, this.collectionNode, 0, pixelCoverage, pixelCoverageOffset);
 		}
 
-		internal override void SplitQueue(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
+		internal override void BlendSurface(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)
 		{
 			byte[][] baseBitmap = (surface as PdfStripRenderingSurface<byte>).Bitmap;
 			int maskDev = sourceX;
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 
 			for (int k = 0; k < rowCount; ++k)
 			{
-				this.parentColor.BlendRgba(this.provider.Bitmap[k + y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, baseBitmap[k + sourceY - surface.Bounds.Y1], sourceX * 4, maskCoverage[k * mEachPix], maskDev);
+				this.compositor.BlendRgba(this.provider.Bitmap[k + y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, baseBitmap[k + sourceY - surface.Bounds.Y1], sourceX * 4, maskCoverage[k * mEachPix], maskDev);
 			}
 		}
 	}

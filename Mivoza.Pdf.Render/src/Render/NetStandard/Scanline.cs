@@ -9,40 +9,40 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// </summary>
 	internal abstract class SpanRenderer
 	{
-		internal BlendCompositor parentColor;
-		internal int nodePosition;
+		internal BlendCompositor compositor;
+		internal int fillColor;
 
 		/// <summary>
 		/// Sets the solid ARGB colour of the following spans.
 		/// </summary>
-		internal virtual void PublishServer(int color)
+		internal virtual void SetColor(int color)
 		{
-			nodePosition = color;
+			fillColor = color;
 		}
 
 		/// <summary>
 		/// Fills the spans of the scanline with the solid colour, weighted by their covers.
 		/// </summary>
-		internal abstract void SplitControl(Scanline scanline);
+		internal abstract void RenderSpans(Scanline scanline);
 
 		/// <summary>
 		/// Composites count ARGB pixels from colors[sx] on at x, y, weighted by mask from maskIndex.
 		/// </summary>
-		internal virtual void QuoteResource(int x, int y, int count, int[] colors, int sx, byte[] mask, int maskIndex)
+		internal virtual void BlendColors(int x, int y, int count, int[] colors, int sx, byte[] mask, int maskIndex)
 		{
 		}
 
 		/// <summary>
 		/// Composites a width x height block of source from sx, sy at dx, dy, through an optional mask.
 		/// </summary>
-		internal virtual void SplitQueue(PdfRenderingSurface source, int sx, int sy, int width, int height, int dx, int dy, IMaskRenderingSurface mask, int maskIndex)
+		internal virtual void BlendSurface(PdfRenderingSurface source, int sx, int sy, int width, int height, int dx, int dy, IMaskRenderingSurface mask, int maskIndex)
 		{
 		}
 
 		/// <summary>
 		/// The mask surface a mask renderer draws into; null for colour renderers.
 		/// </summary>
-		internal virtual IMaskRenderingSurface ChangePlugin()
+		internal virtual IMaskRenderingSurface GetMaskSurface()
 		{
 			return null;
 		}
@@ -54,9 +54,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// </summary>
 	internal class ScanlineSpan
 	{
-		internal int lastVariable;
-		internal int valuesPosition;
-		internal int variableCache;
+		internal int x;
+		internal int length;
+		internal int coverOffset;
 	}
 
 	/// <summary>
@@ -66,17 +66,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// </summary>
 	internal class Scanline
 	{
-		internal int SearchOutline;
-		internal ScanlineSpan[] timerAvailable = new ScanlineSpan[1];
-		internal byte[] activeOptions = new byte[0];
-		internal ScanlineMask sessionCollection;
-		internal bool nodePosition;
+		internal int Y;
+		internal ScanlineSpan[] spans = new ScanlineSpan[1];
+		internal byte[] covers = new byte[0];
+		internal ScanlineMask mask;
+		internal bool aliased;
 		private int spanCount;
 
 		/// <summary>
 		/// Number of spans of the scanline.
 		/// </summary>
-		internal int AllocateAspect()
+		internal int GetSpanCount()
 		{
 			return spanCount;
 		}
@@ -86,13 +86,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void Reset(int y, int minX, int maxX)
 		{
-			SearchOutline = y;
+			Y = y;
 			spanCount = 0;
 			int length = maxX - minX + 2;
-			if (activeOptions.Length < length)
+			if (covers.Length < length)
 			{
-				activeOptions = new byte[length];
-				timerAvailable = new ScanlineSpan[length + 1];
+				covers = new byte[length];
+				spans = new ScanlineSpan[length + 1];
 			}
 		}
 
@@ -103,23 +103,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			for (int i = 0; i < count; i++)
 			{
-				activeOptions[coverOffset + i] = (byte)cover;
+				covers[coverOffset + i] = (byte)cover;
 			}
-			ScanlineSpan last = spanCount > 0 ? timerAvailable[spanCount] : null;
-			if (last != null && last.lastVariable + last.valuesPosition == x && last.variableCache + last.valuesPosition == coverOffset)
+			ScanlineSpan last = spanCount > 0 ? spans[spanCount] : null;
+			if (last != null && last.x + last.length == x && last.coverOffset + last.length == coverOffset)
 			{
-				last.valuesPosition += count;
+				last.length += count;
 				return;
 			}
 			spanCount++;
-			if (timerAvailable[spanCount] == null)
+			if (spans[spanCount] == null)
 			{
-				timerAvailable[spanCount] = new ScanlineSpan();
+				spans[spanCount] = new ScanlineSpan();
 			}
-			ScanlineSpan span = timerAvailable[spanCount];
-			span.lastVariable = x;
-			span.valuesPosition = count;
-			span.variableCache = coverOffset;
+			ScanlineSpan span = spans[spanCount];
+			span.x = x;
+			span.length = count;
+			span.coverOffset = coverOffset;
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Fills the rasterized shape with the renderer's solid colour; evenOdd forces the even-odd
         /// rule whatever the rasterizer was set to.
         /// </summary>
-        internal void UpdateRegistry(PolygonRasterizer rasterizer, Scanline scanline, SpanRenderer renderer, bool evenOdd)
+        internal void RenderSolid(PolygonRasterizer rasterizer, Scanline scanline, SpanRenderer renderer, bool evenOdd)
         {
             Sweep(rasterizer, scanline, renderer, null, evenOdd || rasterizer.EvenOdd);
         }
@@ -19,39 +19,39 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Fills the rasterized shape with the colours of an image source.
         /// </summary>
-        internal void BuildBuilder(PolygonRasterizer rasterizer, Scanline scanline, SpanRenderer renderer, ImageSpanSource image)
+        internal void RenderImage(PolygonRasterizer rasterizer, Scanline scanline, SpanRenderer renderer, ImageSpanSource image)
         {
             Sweep(rasterizer, scanline, renderer, image, rasterizer.EvenOdd);
         }
 
         private static void Sweep(PolygonRasterizer rasterizer, Scanline scanline, SpanRenderer renderer, ImageSpanSource image, bool evenOdd)
         {
-            CellRasterizer cells = rasterizer.filterInitialized;
-            cells.SplitSelection();
-            if (!cells.JoinSymbol || !cells.ChangePlugin)
+            CellRasterizer cells = rasterizer.cells;
+            cells.SortCells();
+            if (!cells.HasCells || !cells.IsSorted)
             {
                 return;
             }
-            int minX = cells.userDataID;
-            int maxX = cells.parentColor;
+            int minX = cells.minX;
+            int maxX = cells.maxX;
             int[] colors = image != null ? new int[maxX - minX + 2] : null;
-            for (int y = System.Math.Max(cells.categoryDisposed, 0); y <= cells.nodePosition; y++)
+            for (int y = System.Math.Max(cells.minY, 0); y <= cells.maxY; y++)
             {
                 scanline.Reset(y, minX, maxX);
                 int cover = 0;
-                CoverageCell cell = cells.UnregisterPartition((uint)y);
+                CoverageCell cell = cells.GetRowCells((uint)y);
                 while (cell != null)
                 {
-                    int x = cell.lastVariable;
-                    int area = cell.variableLength;
-                    cover += cell.variableCache;
-                    cell = cell.userDataID;
+                    int x = cell.x;
+                    int area = cell.area;
+                    cover += cell.cover;
+                    cell = cell.nextInRow;
                     // Cells of the same pixel are summed.
-                    while (cell != null && cell.lastVariable == x)
+                    while (cell != null && cell.x == x)
                     {
-                        area += cell.variableLength;
-                        cover += cell.variableCache;
-                        cell = cell.userDataID;
+                        area += cell.area;
+                        cover += cell.cover;
+                        cell = cell.nextInRow;
                     }
                     if (area != 0)
                     {
@@ -62,46 +62,46 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                         x++;
                     }
-                    if (cell != null && cell.lastVariable > x)
+                    if (cell != null && cell.x > x)
                     {
                         int alpha = Alpha(cover << 9, evenOdd);
                         if (alpha > 0)
                         {
-                            scanline.AddSpan(x, cell.lastVariable - x, alpha, x - minX);
+                            scanline.AddSpan(x, cell.x - x, alpha, x - minX);
                         }
                     }
                 }
-                int spans = scanline.AllocateAspect();
+                int spans = scanline.GetSpanCount();
                 if (spans == 0)
                 {
                     continue;
                 }
                 for (int i = 1; i <= spans; i++)
                 {
-                    ScanlineSpan span = scanline.timerAvailable[i];
-                    if (scanline.nodePosition)
+                    ScanlineSpan span = scanline.spans[i];
+                    if (scanline.aliased)
                     {
                         // Aliased drawing: a pixel is in or out.
-                        for (int k = 0; k < span.valuesPosition; k++)
+                        for (int k = 0; k < span.length; k++)
                         {
-                            scanline.activeOptions[span.variableCache + k] = (byte)(scanline.activeOptions[span.variableCache + k] >= 128 ? 255 : 0);
+                            scanline.covers[span.coverOffset + k] = (byte)(scanline.covers[span.coverOffset + k] >= 128 ? 255 : 0);
                         }
                     }
-                    if (scanline.sessionCollection != null)
+                    if (scanline.mask != null)
                     {
-                        scanline.sessionCollection.Apply(span.lastVariable, y, scanline.activeOptions, span.variableCache, span.valuesPosition);
+                        scanline.mask.Apply(span.x, y, scanline.covers, span.coverOffset, span.length);
                     }
                 }
                 if (image == null)
                 {
-                    renderer.SplitControl(scanline);
+                    renderer.RenderSpans(scanline);
                     continue;
                 }
                 for (int i = 1; i <= spans; i++)
                 {
-                    ScanlineSpan span = scanline.timerAvailable[i];
-                    image.Generate(span.lastVariable, y, span.valuesPosition, colors);
-                    renderer.QuoteResource(span.lastVariable, y, span.valuesPosition, colors, 0, scanline.activeOptions, span.variableCache);
+                    ScanlineSpan span = scanline.spans[i];
+                    image.Generate(span.x, y, span.length, colors);
+                    renderer.BlendColors(span.x, y, span.length, colors, 0, scanline.covers, span.coverOffset);
                 }
             }
         }

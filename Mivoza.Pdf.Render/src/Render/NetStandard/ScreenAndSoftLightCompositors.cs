@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Screen into three-byte R, G, B pixels with no alpha channel. The destination counts as
         /// opaque, so no destination alpha is written back.
         /// </summary>
-        internal override void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             // The destination is treated as fully opaque. Premultiplying by 255 here leaves each
             // byte unchanged: (d * 255 + 255) >> 8 = d for all d from 0 to 255. For example, 128
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Solid packed colour variant of the three-byte screen blend.
         /// </summary>
-        internal override void SearchPlugin(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendRgb(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte destA = 255;
             byte a, r, g, b, dR, dG, dB, cA, cR, cG, cB;
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// One-byte destination pixels, each holding a single value. The source is two bytes per
         /// pixel: a grey value followed by its alpha.
         /// </summary>
-        internal override void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
+        internal override void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, byte[] variableLength, int userDataID, byte[] categoryDisposed, int parentColor)
         {
             byte destA = 255;
             byte a, cA, cR, cG, cB;
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid-colour form of the grey blend. The low byte of variableLength is the grey value
         /// and the next byte is its alpha. The two upper bytes are ignored.
         /// </summary>
-        internal override void UpdateRegistry(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
+        internal override void BlendGray(byte[] lastVariable, int valuesPosition, int variableCache, int variableLength, byte[] userDataID, int categoryDisposed)
         {
             byte destA = 255;
             byte a, cA, cR, cG, cB;

@@ -68,8 +68,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             // Both clip rectangles start equal to the surface bounds. lastVariable is the one
             // every draw call reads as its limits.
             ClipRegion clipState = new ClipRegion();
-            clipState.variableLength = new BoundingBox(targetSurface.Bounds);
-            clipState.lastVariable = new BoundingBox(targetSurface.Bounds);
+            clipState.initialBounds = new BoundingBox(targetSurface.Bounds);
+            clipState.bounds = new BoundingBox(targetSurface.Bounds);
             CanvasState rootState = new CanvasState();
             rootState.valuesPosition = clipState;
             stateStack.Push(rootState);
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal IMaskRenderingSurface JoinSymbol()
         {
-            return stateStack.Peek().valuesPosition.valuesPosition;
+            return stateStack.Peek().valuesPosition.mask;
         }
 
         /// <summary>
@@ -127,10 +127,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal void AllocateAspect(ref int x, ref int y, ref int width, ref int height)
         {
             CanvasState currentFOPS = stateStack.Peek();
-            x = currentFOPS.valuesPosition.lastVariable.X1;
-            y = currentFOPS.valuesPosition.lastVariable.Y1;
-            width = currentFOPS.valuesPosition.lastVariable.Width;
-            height = currentFOPS.valuesPosition.lastVariable.Height;
+            x = currentFOPS.valuesPosition.bounds.X1;
+            y = currentFOPS.valuesPosition.bounds.Y1;
+            width = currentFOPS.valuesPosition.bounds.Width;
+            height = currentFOPS.valuesPosition.bounds.Height;
         }
 
         internal void ShowServer(byte channel0, byte channel1, byte channel2, byte channel3)
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // Resets the shared scan buffer before each rasterisation, because the same buffer is
             // reused by every draw call.
-            scanBuffer.SearchPlugin();
+            scanBuffer.Rewind();
 
             // The path is flattened untransformed and currentMatrix is applied during stroking, so
             // the flattening tolerance follows the matrix expansion.
@@ -213,8 +213,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             CanvasState currentFOPS = stateStack.Peek();
             PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
-            rasterizer.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);          
-            rasterizer.DisableForm(clippingPath, stroke, currentMatrix, 1.0f, false, renderFlag);
+            rasterizer.SetClipBox(currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.X2, currentFOPS.valuesPosition.bounds.Y2);          
+            rasterizer.AddStroke(clippingPath, stroke, currentMatrix, 1.0f, false, renderFlag);
 
             // Packs R, G, B, A into ARGB. For example (255, 0, 0, 128) gives 0x80FF0000. An alpha
             // of 128 or more sets the sign bit, which is harmless here because only the bits
@@ -222,23 +222,23 @@ namespace Mivoza.Pdf.Render.NetStandard
             int argb = (color[3] << 24) + (color[0] << 16) + (color[1] << 8) + color[2];
 
             SpanRenderer spanRenderer = surface.DisableForm(argb);
-            spanRenderer.parentColor = blendRenderers[(int)currentFOPS.variableCache];
+            spanRenderer.compositor = blendRenderers[(int)currentFOPS.variableCache];
 
             // When the state has a soft mask, maskParams is reused and aligned to the clip
             // rectangle's origin and size. Otherwise the mask field is cleared so a mask from a
             // previous call is not applied.
-            if (currentFOPS.valuesPosition.valuesPosition != null)
+            if (currentFOPS.valuesPosition.mask != null)
             {
-                maskParams.CopyAction(currentFOPS.valuesPosition.valuesPosition, currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.Width, currentFOPS.valuesPosition.lastVariable.Height);
-                renderParams.sessionCollection = maskParams;
+                maskParams.Set(currentFOPS.valuesPosition.mask, currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.Width, currentFOPS.valuesPosition.bounds.Height);
+                renderParams.mask = maskParams;
             }
             else
             {
-                renderParams.sessionCollection = null;
+                renderParams.mask = null;
             }
 
             ScanlineSweeper renderer = new ScanlineSweeper();
-            renderer.UpdateRegistry(rasterizer, renderParams, spanRenderer, false);
+            renderer.RenderSolid(rasterizer, renderParams, spanRenderer, false);
         }
 
         /// <summary>
@@ -247,37 +247,37 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal void UnregisterPartition(GraphicPath path, PdfFillMode fillMode, Boolean renderFlag, Byte[] color)
         {
-            scanBuffer.SearchPlugin();
+            scanBuffer.Rewind();
 
             FlattenedPath clippingPath = new FlattenedPath(1);
             clippingPath.DeployMenuItem(path.Start, currentMatrix, true);
 
             CanvasState currentFOPS = stateStack.Peek();
             PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
-            rasterizer.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);
-            rasterizer.CloseActivator(clippingPath, 0);
-            rasterizer.SearchOutline(fillMode);
+            rasterizer.SetClipBox(currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.X2, currentFOPS.valuesPosition.bounds.Y2);
+            rasterizer.AddPolylines(clippingPath, 0);
+            rasterizer.SetFillMode(fillMode);
 
             Int32 argb = (color[3] << 24) + (color[0] << 16) + (color[1] << 8) + color[2];
             SpanRenderer spanRenderer = surface.DisableForm(argb);
             // Set only for this render and reset afterwards, so the shared renderParams does not
             // carry it into later calls.
-            renderParams.nodePosition = renderFlag;
-            spanRenderer.parentColor = blendRenderers[(int)currentFOPS.variableCache];
+            renderParams.aliased = renderFlag;
+            spanRenderer.compositor = blendRenderers[(int)currentFOPS.variableCache];
 
-            if (currentFOPS.valuesPosition.valuesPosition != null)
+            if (currentFOPS.valuesPosition.mask != null)
             {
-                maskParams.CopyAction(currentFOPS.valuesPosition.valuesPosition, currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.Width, currentFOPS.valuesPosition.lastVariable.Height);
-                renderParams.sessionCollection = maskParams;
+                maskParams.Set(currentFOPS.valuesPosition.mask, currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.Width, currentFOPS.valuesPosition.bounds.Height);
+                renderParams.mask = maskParams;
             }
             else
             {
-                renderParams.sessionCollection = null;
+                renderParams.mask = null;
             }
 
             ScanlineSweeper renderer = new ScanlineSweeper();
-            renderer.UpdateRegistry(rasterizer, renderParams, spanRenderer, false);
-            renderParams.nodePosition = false;
+            renderer.RenderSolid(rasterizer, renderParams, spanRenderer, false);
+            renderParams.aliased = false;
         }
 
         /// <summary>
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal void UnregisterToolbar(GraphicPath path, StrokeContext stroke, PdfFillMode fillMode, Boolean clipFlag)
         {
-            scanBuffer.SearchPlugin();
+            scanBuffer.Rewind();
 
             FlattenedPath clippingPath = new FlattenedPath(1);
             if (stroke != null)
@@ -302,13 +302,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
             // When the state's flag is set and clipFlag is true, rasterisation uses an effectively
             // unbounded window, and the result is not cut to the current clip rectangle.
-            if (currentFOPS.valuesPosition.categoryDisposed && clipFlag)
+            if (currentFOPS.valuesPosition.collecting && clipFlag)
             {
-                rasterizer.ShowServer(-999999.0f, -999999.0f, 999999.0f, 999999.0f);
+                rasterizer.SetClipBox(-999999.0f, -999999.0f, 999999.0f, 999999.0f);
             }
             else
             {
-                rasterizer.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);
+                rasterizer.SetClipBox(currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.X2, currentFOPS.valuesPosition.bounds.Y2);
             }
 
             IMaskRenderingSurface maskSurface;
@@ -323,29 +323,29 @@ namespace Mivoza.Pdf.Render.NetStandard
                     lineScale = Math.Abs(currentMatrix.M12);
                 }
 
-                rasterizer.DisableForm(clippingPath, stroke, currentMatrix, lineScale, false, false);
+                rasterizer.AddStroke(clippingPath, stroke, currentMatrix, lineScale, false, false);
             }
             else
             {
-                rasterizer.CloseActivator(clippingPath, 0);
-                rasterizer.SearchOutline(fillMode);
+                rasterizer.AddPolylines(clippingPath, 0);
+                rasterizer.SetFillMode(fillMode);
             }
 
             maskSurface = null;
             // Bounds come from the rasterizer's coverage extents, with max + 1 making them
             // exclusive. If nothing was covered, an empty box is used.
-            BoundingBox bounds = rasterizer.filterInitialized.JoinSymbol ? new BoundingBox(rasterizer.filterInitialized.userDataID, rasterizer.filterInitialized.categoryDisposed, rasterizer.filterInitialized.parentColor + 1, rasterizer.filterInitialized.nodePosition + 1) : new BoundingBox();
+            BoundingBox bounds = rasterizer.cells.HasCells ? new BoundingBox(rasterizer.cells.minX, rasterizer.cells.minY, rasterizer.cells.maxX + 1, rasterizer.cells.maxY + 1) : new BoundingBox();
 
-            if (!(currentFOPS.valuesPosition.categoryDisposed && clipFlag))
+            if (!(currentFOPS.valuesPosition.collecting && clipFlag))
             {
-                if (bounds.X2 > currentFOPS.valuesPosition.lastVariable.X2)
+                if (bounds.X2 > currentFOPS.valuesPosition.bounds.X2)
                 {
-                    bounds.X2 = currentFOPS.valuesPosition.lastVariable.X2;
+                    bounds.X2 = currentFOPS.valuesPosition.bounds.X2;
                 }
 
-                if (bounds.Y2 > currentFOPS.valuesPosition.lastVariable.Y2)
+                if (bounds.Y2 > currentFOPS.valuesPosition.bounds.Y2)
                 {
-                    bounds.Y2 = currentFOPS.valuesPosition.lastVariable.Y2;
+                    bounds.Y2 = currentFOPS.valuesPosition.bounds.Y2;
                 }
             }
 
@@ -358,28 +358,28 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 // This case is rendered without the old mask because CopyStream below is given the
                 // old mask to combine with.
-                if(currentFOPS.valuesPosition.valuesPosition != null && currentFOPS.valuesPosition.categoryDisposed && clipFlag)
+                if(currentFOPS.valuesPosition.mask != null && currentFOPS.valuesPosition.collecting && clipFlag)
                 {
-                    renderParams.sessionCollection = null;
+                    renderParams.mask = null;
                 }
                 else
                 {
-                    if (currentFOPS.valuesPosition.valuesPosition != null)
+                    if (currentFOPS.valuesPosition.mask != null)
                     {
-                        maskParams.CopyAction(currentFOPS.valuesPosition.valuesPosition, currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.Width, currentFOPS.valuesPosition.lastVariable.Height);
-                        renderParams.sessionCollection = maskParams;
+                        maskParams.Set(currentFOPS.valuesPosition.mask, currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.Width, currentFOPS.valuesPosition.bounds.Height);
+                        renderParams.mask = maskParams;
                     }
                     else
                     {
-                        renderParams.sessionCollection = null;
+                        renderParams.mask = null;
                     }
                 }
 
                 ScanlineSweeper renderer = new ScanlineSweeper();
-                renderer.UpdateRegistry(rasterizer, renderParams, spanRenderer, false);
+                renderer.RenderSolid(rasterizer, renderParams, spanRenderer, false);
             }
 
-            currentFOPS.valuesPosition.CopyStream(maskSurface, bounds, clipFlag);
+            currentFOPS.valuesPosition.SetClip(maskSurface, bounds, clipFlag);
         }
 
         /// <summary>
@@ -391,15 +391,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             CanvasState currentFOPS = stateStack.Peek();
 
             BoundingBox clipBounds = new BoundingBox(x, y, x + width, y + height);
-            clipBounds = BoundingBox.Intersect(clipBounds, currentFOPS.valuesPosition.lastVariable);
+            clipBounds = BoundingBox.Intersect(clipBounds, currentFOPS.valuesPosition.bounds);
 
             IMaskRenderingSurface mask = null;
-            if(currentFOPS.valuesPosition.variableCache != null)
+            if(currentFOPS.valuesPosition.softMask != null)
             {
-                mask = currentFOPS.valuesPosition.variableCache.Extract(clipBounds);
+                mask = currentFOPS.valuesPosition.softMask.Extract(clipBounds);
             }
 
-            currentFOPS.valuesPosition.CopyStream(mask, clipBounds, false);
+            currentFOPS.valuesPosition.SetClip(mask, clipBounds, false);
         }
 
         /// <summary>
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal void CloseActivator(IMaskRenderingSurface mask)
         {
             CanvasState currentFOPS = stateStack.Peek();
-            currentFOPS.valuesPosition.CopyAction(mask);    
+            currentFOPS.valuesPosition.ApplySoftMask(mask);    
         }
 
         /// <summary>
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 mask.SelectConfig();
             }
 
-            scanBuffer.SearchPlugin();
+            scanBuffer.Rewind();
 
             // create transformed clipping path
 
@@ -453,30 +453,30 @@ namespace Mivoza.Pdf.Render.NetStandard
             CanvasState currentFOPS = stateStack.Peek();
 
             PolygonRasterizer lrs = new PolygonRasterizer(scanBuffer);
-            lrs.ShowServer(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);
-            lrs.CloseActivator(clippingPath, 0);
+            lrs.SetClipBox(currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.X2, currentFOPS.valuesPosition.bounds.Y2);
+            lrs.AddPolylines(clippingPath, 0);
 
             ScanlineSweeper lr;
 
             // Colour 0 is only a placeholder, because pixel values come from the image source
             // passed to BuildBuilder.
             SpanRenderer pi = surface.DisableForm(0);
-            pi.parentColor = blendRenderers[(int)currentFOPS.variableCache];
+            pi.compositor = blendRenderers[(int)currentFOPS.variableCache];
 
-            if (currentFOPS.valuesPosition.valuesPosition != null)
+            if (currentFOPS.valuesPosition.mask != null)
             {
-                maskParams.CopyAction(currentFOPS.valuesPosition.valuesPosition, currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.Width, currentFOPS.valuesPosition.lastVariable.Height);
-                renderParams.sessionCollection = maskParams;
+                maskParams.Set(currentFOPS.valuesPosition.mask, currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.Width, currentFOPS.valuesPosition.bounds.Height);
+                renderParams.mask = maskParams;
             }
             else
             {
-                renderParams.sessionCollection = null;
+                renderParams.mask = null;
             }
 
             lr = new ScanlineSweeper();
-            renderParams.nodePosition = renderFlag;
-            lr.BuildBuilder(lrs, renderParams, pi, image);
-            renderParams.nodePosition = false;
+            renderParams.aliased = renderFlag;
+            lr.RenderImage(lrs, renderParams, pi, image);
+            renderParams.aliased = false;
         }
 
         /// <summary>
@@ -667,8 +667,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             CanvasState currentFOPS = stateStack.Peek();
 
-            spanRenderer.parentColor = blendRenderers[(int)currentFOPS.variableCache];
-            spanRenderer.SplitQueue(source, srcX, srcY, width, height, destX, destY, mask, maskMode);
+            spanRenderer.compositor = blendRenderers[(int)currentFOPS.variableCache];
+            spanRenderer.BlendSurface(source, srcX, srcY, width, height, destX, destY, mask, maskMode);
         }
 
         /// <summary>
@@ -681,12 +681,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             CanvasState currentFOPS = stateStack.Peek();
             // An empty clip draws nothing. This check also keeps the scratch surface from having
             // zero size.
-            if (currentFOPS.valuesPosition.lastVariable.Width == 0 || currentFOPS.valuesPosition.lastVariable.Height == 0)
+            if (currentFOPS.valuesPosition.bounds.Width == 0 || currentFOPS.valuesPosition.bounds.Height == 0)
             {
                 return;
             }
 
-            BoundingBox vcbs1 = currentFOPS.valuesPosition.lastVariable;
+            BoundingBox vcbs1 = currentFOPS.valuesPosition.bounds;
             PdfRenderingSurface vr1 = pattern.Tile;
 
             PdfMatrix vpom1 = new PdfMatrix(patternMatrix);
@@ -721,7 +721,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // The clip rectangle is mapped into pattern space to find the range of tile indices
             // that can touch it. The range is widened by the bbox so partly visible tiles are
             // included.
-            Double[] vtrr2 = vpom2.TransformRectangle(currentFOPS.valuesPosition.lastVariable.X1, currentFOPS.valuesPosition.lastVariable.Y1, currentFOPS.valuesPosition.lastVariable.X2, currentFOPS.valuesPosition.lastVariable.Y2);
+            Double[] vtrr2 = vpom2.TransformRectangle(currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.X2, currentFOPS.valuesPosition.bounds.Y2);
             Int32 vi1 = (Int32)Math.Floor((vtrr2[0] - pattern.Bbox[2]) / pattern.XStep);
             Int32 vi2 = (Int32)Math.Ceiling((vtrr2[2] - pattern.Bbox[0]) / pattern.XStep);
             Int32 vj1 = (Int32)Math.Floor((vtrr2[1] - pattern.Bbox[3]) / pattern.YStep);
@@ -964,7 +964,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // Opacity is applied by adjusting the state's soft mask. This alters that mask for
             // later draws too. Without a mask, opacity has no effect here.
-            IMaskRenderingSurface vmmi1 = currentFOPS.valuesPosition.valuesPosition;
+            IMaskRenderingSurface vmmi1 = currentFOPS.valuesPosition.mask;
             if (vmmi1 != null)
             {
                 vmmi1.Adjust((Byte)(255.0f * opacity + 0.5));

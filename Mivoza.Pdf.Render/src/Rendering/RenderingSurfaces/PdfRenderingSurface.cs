@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// </summary>
         internal SpanRenderer DisableForm(int argb)
         {
-            categoryDisposed.PublishServer(argb);
+            categoryDisposed.SetColor(argb);
             return categoryDisposed;
         }
 
