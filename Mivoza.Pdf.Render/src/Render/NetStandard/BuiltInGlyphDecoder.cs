@@ -6,20 +6,20 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     class BuiltInGlyphDecoder
     {
-        private StandardFont lastVariable;
+        private StandardFont font;
 
         internal BuiltInGlyphDecoder(StandardFont lastVariable)
         {
-            this.lastVariable = lastVariable;
+            this.font = lastVariable;
         }
 
-        internal Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition UpdateRegistry(int lastVariable)
+        internal Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition GetGlyph(int lastVariable)
         {
             Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition glyph = new Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition();
             // Only codes below 256 are looked up. Larger codes yield an empty glyph rather than an
             // error.
             if (lastVariable >= 256) return glyph;
-            byte[] outlineData = this.lastVariable.GetOutline(lastVariable);
+            byte[] outlineData = this.font.GetOutline(lastVariable);
             // Outline data that is null or empty also gives an empty glyph with no path added.
             if (outlineData == null || outlineData.Length == 0) return glyph;
             // The path is seeded with a command-1 item holding two zero coordinates before any
@@ -28,13 +28,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             startItem.ItemCommand = 1;
             startItem.Points = new double[2];
             Mivoza.Pdf.Rendering.Core.GraphicPath path = new Mivoza.Pdf.Rendering.Core.GraphicPath(startItem);
-            BuildBuilder(outlineData, path);
+            DecodeOutline(outlineData, path);
             path.PublishServer();
             // Outline coordinates are divided by ExitPciture, so with 1000 a coordinate of 500
             // becomes 0.5.
             Mivoza.Pdf.Graphics.PdfMatrix scaleMatrix = new Mivoza.Pdf.Graphics.PdfMatrix(
-                1d / this.lastVariable.ExitPciture, 0d,
-                0d, 1d / this.lastVariable.ExitPciture,
+                1d / this.font.ExitPciture, 0d,
+                0d, 1d / this.font.ExitPciture,
                 0d, 0d);
             path.SelectAssembly(scaleMatrix);
             glyph.UpdateRegistry.Add(path);
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// is a big-endian signed 16-bit value: bytes 0xFF 0x38 give 65336, which the short cast
         /// turns into -56.
         /// </summary>
-        private void BuildBuilder(byte[] lastVariable, Mivoza.Pdf.Rendering.Core.GraphicPath valuesPosition)
+        private void DecodeOutline(byte[] lastVariable, Mivoza.Pdf.Rendering.Core.GraphicPath valuesPosition)
         {
             int variableHandler = 0;
             while (variableHandler < lastVariable.Length)

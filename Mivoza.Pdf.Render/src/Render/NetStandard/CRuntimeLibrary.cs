@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
         private static readonly Lazy<IntPtr> _handle;
 
-        internal static NativeDelegates.MemsetDelegate valuesPosition;
+        internal static NativeDelegates.MemsetDelegate memset;
 
         /// <summary>
         /// The handle is lazy, but resolving "memset" here forces the library to load when the type
@@ -20,21 +20,21 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         static CRuntimeLibrary()
         {
-            _handle = new Lazy<IntPtr>(() => NativeLibraryLoader.UpdateRegistry<CRuntimeLibrary>(SearchPlugin));
+            _handle = new Lazy<IntPtr>(() => NativeLibraryLoader.Load<CRuntimeLibrary>(LibraryName));
 
-            valuesPosition = BuildBuilder<NativeDelegates.MemsetDelegate>("memset");
+            memset = GetFunction<NativeDelegates.MemsetDelegate>("memset");
         }
 
         public CRuntimeLibrary()
         {
         }
 
-        static T BuildBuilder<T>(string symbolName) where T : Delegate
+        static T GetFunction<T>(string symbolName) where T : Delegate
         {
-            return NativeLibraryLoader.BuildBuilder<T>(_handle.Value, symbolName);
+            return NativeLibraryLoader.GetFunction<T>(_handle.Value, symbolName);
         }
 
-        private static string SearchPlugin
+        private static string LibraryName
         {
             get { return "msvcrt"; }
         }
@@ -42,9 +42,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Arguments are passed as-is to the cdecl function bound at type initialisation.
         /// </summary>
-        internal static IntPtr SearchPartition(IntPtr dest, int c, int byteCount)
+        internal static IntPtr Memset(IntPtr dest, int c, int byteCount)
         {
-            return valuesPosition(dest, c, byteCount);
+            return memset(dest, c, byteCount);
         }
 
         internal class NativeDelegates

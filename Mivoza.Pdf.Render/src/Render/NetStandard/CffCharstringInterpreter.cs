@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Outline of a glyph by glyph index.
         /// </summary>
-        internal GlyphDefinition SearchPlugin(int glyphIndex)
+        internal GlyphDefinition BuildGlyph(int glyphIndex)
         {
             return Build(cffFont.InsertDatabase(glyphIndex), cffFont.PrintTemplate(glyphIndex));
         }

@@ -978,7 +978,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         protected override GlyphDefinition CleanDrive(Int32 lastVariable)
         {
             CffCharstringInterpreter bitmap = new CffCharstringInterpreter(this);
-            return bitmap.SearchPlugin(lastVariable);
+            return bitmap.BuildGlyph(lastVariable);
         }
 
         internal Int32 PrintTemplate(Int32 lastVariable)

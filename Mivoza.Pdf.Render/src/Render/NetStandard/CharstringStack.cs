@@ -21,14 +21,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			bottomIndex = 0;
 			this.flag = flag;
 		}
-		internal int SearchPartition
+		internal int Count
 		{
 			get
 			{
 				return topIndex - bottomIndex + 1;
 			}
 		}
-		internal void UpdateAspect(double value)
+		internal void Push(double value)
 		{
 			if (topIndex + 1 >= values.Length)
 			{
@@ -39,45 +39,45 @@ namespace Mivoza.Pdf.Render.NetStandard
 			topIndex++;
 			values[topIndex] = value;
 		}
-		internal double CopyStream()
+		internal double Peek()
 		{
-			if (SearchPartition == 0)
+			if (Count == 0)
 			{
 				return 0.0;
 			}
 			double num = values[topIndex];
 			return num;
 		}
-		internal double CopyAction()
+		internal double Pop()
 		{
-			if (SearchPartition == 0)
+			if (Count == 0)
 			{
 				return 0.0;
 			}
 			double num = values[topIndex];
 			topIndex--;
 			// Resetting both indices once empty lets slots skipped by SplitControl be reused.
-			if (SearchPartition == 0)
+			if (Count == 0)
 			{
-				QuoteResource();
+				Clear();
 			}
 			return num;
 		}
-		internal double SplitControl()
+		internal double PopBottom()
 		{
-			if (SearchPartition == 0)
+			if (Count == 0)
 			{
 				return 0.0;
 			}
 			double result = values[bottomIndex];
 			bottomIndex++;
-			if (SearchPartition == 0)
+			if (Count == 0)
 			{
-				QuoteResource();
+				Clear();
 			}
 			return result;
 		}
-		internal void QuoteResource()
+		internal void Clear()
 		{
 			topIndex = -1;
 			bottomIndex = 0;
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				return values[index + bottomIndex];
 			}
 		}
-		internal void PublishServer(int count, int shift)
+		internal void Roll(int count, int shift)
 		{
 			if (count == 0)
 			{

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Every element must be a number: a non-number becomes null through the as cast and
         /// throws, and a null array throws too.
         /// </summary>
-        internal static int[] LoadMenu(PdfCosArray idLength)
+        internal static int[] ToIntArray(PdfCosArray idLength)
         {
             var bitmap = new int[idLength.Length];
 
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         #region ChangeTemplate
 
-        internal static double[] ChangeTemplate(PdfCosArray idLength)
+        internal static double[] ToDoubleArray(PdfCosArray idLength)
         {
             // A null array yields an empty result instead of throwing, unlike LoadMenu.
             if (idLength != null)

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class FontProgramLoader
     {
-        internal FontProgram SplitControl;
+        internal FontProgram Program;
 
         /// <param name="data">The font program, or null.</param>
         /// <param name="subtype">The program or font subtype ("/Type1C", "/TrueType", ...).</param>
@@ -19,26 +19,26 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="outlines">Whether glyph outlines are drawn from the program (false for Type 3).</param>
         /// <param name="isCidFont">Whether the program is that of a CID font.</param>
         /// <param name="useBuiltInEncoding">Whether a standard font keeps its built-in encoding.</param>
-        internal static FontProgramLoader AllocateAspect(Stream data, string subtype, string fontName, int index, bool outlines, bool isCidFont, bool useBuiltInEncoding)
+        internal static FontProgramLoader Load(Stream data, string subtype, string fontName, int index, bool outlines, bool isCidFont, bool useBuiltInEncoding)
         {
             FontProgramLoader program = new FontProgramLoader();
             if (data == null)
             {
                 if (!outlines || subtype == "/Type3")
                 {
-                    program.SplitControl = new Type3FontProgram();
+                    program.Program = new Type3FontProgram();
                 }
                 else if (subtype == "" || useBuiltInEncoding)
                 {
                     StandardFont standardFont = new StandardFont();
                     standardFont.SelectFont(fontName == "" ? "/Helvetica" : fontName);
-                    program.SplitControl = standardFont;
+                    program.Program = standardFont;
                 }
                 else
                 {
                     StandardFontProgram systemFont = new StandardFontProgram();
                     systemFont.TestActivity(fontName == "" ? "/Helvetica" : fontName);
-                    program.SplitControl = systemFont;
+                    program.Program = systemFont;
                 }
                 return program;
             }
@@ -46,21 +46,21 @@ namespace Mivoza.Pdf.Render.NetStandard
             long start = data.Position;
             if (subtype == "/Type1C" || subtype == "/CIDFontType0C")
             {
-                program.SplitControl = LoadCff(data, isCidFont);
+                program.Program = LoadCff(data, isCidFont);
             }
             else if (Type1FontProgram.IsType1Font(data))
             {
                 data.Position = start;
                 Type1FontProgram type1Font = new Type1FontProgram();
                 type1Font.ParsePrivateDictionary(data);
-                program.SplitControl = type1Font;
+                program.Program = type1Font;
             }
             else
             {
                 data.Position = start;
                 TrueTypeFontProgram trueTypeFont = new TrueTypeFontProgram();
                 byte[] cff = trueTypeFont.TestActivity(data, index);
-                program.SplitControl = cff != null ? LoadCff(new MemoryStream(cff), isCidFont) : trueTypeFont;
+                program.Program = cff != null ? LoadCff(new MemoryStream(cff), isCidFont) : trueTypeFont;
             }
             return program;
         }

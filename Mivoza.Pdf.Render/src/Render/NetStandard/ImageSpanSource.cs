@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal BilinearFilterKernel Filter;
         internal bool Normalize;
 
-        internal void SortConnection(BilinearFilterKernel filter, bool normalize)
+        internal void Set(BilinearFilterKernel filter, bool normalize)
         {
             Filter = filter;
             Normalize = normalize;
@@ -76,12 +76,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         private byte[] sample = new byte[8];
         private byte[] pixel = new byte[4];
 
-        internal ImageInterpolator DisableForm;
+        internal ImageInterpolator Interpolator;
 
         protected ImageSpanSource(PdfVisualImage image, ImageInterpolator interpolator, ImageFilter editor, byte[] palette, bool rgba, byte alpha, ImageSpanSource maskSource)
         {
             this.image = image;
-            this.DisableForm = interpolator;
+            this.Interpolator = interpolator;
             this.editor = editor;
             this.palette = palette;
             this.rgba = rgba;
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal PdfVisualImage RemovePlugin
+        internal PdfVisualImage Image
         {
             get { return image; }
         }
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Makes this source a mask: its gray value becomes the alpha of the pixels.
         /// </summary>
-        internal void SelectConfig()
+        internal void MakeMask()
         {
             isMask = true;
         }
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             double column;
             double row;
-            DisableForm.Map(x, y, out column, out row, image.Height);
+            Interpolator.Map(x, y, out column, out row, image.Height);
             int color;
             if (editor == null)
             {
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal static ImageFilter FilterOf()
         {
             ImageFilter editor = new ImageFilter();
-            editor.SortConnection(new BilinearFilterKernel(), true);
+            editor.Set(new BilinearFilterKernel(), true);
             return editor;
         }
     }

@@ -43,15 +43,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        public static IntPtr UpdateRegistry<T>(string libraryName)
+        public static IntPtr Load<T>(string libraryName)
         {
-            return SearchPlugin(libraryName);
+            return LoadLibrary(libraryName);
         }
 
-        internal static T BuildBuilder<T>(IntPtr handle, string symbolName) where T : Delegate
+        internal static T GetFunction<T>(IntPtr handle, string symbolName) where T : Delegate
         {
             // The result of this lookup does not affect the return value.
-            bool symbolMissing = SearchPartition(handle, symbolName) == IntPtr.Zero;
+            bool symbolMissing = GetSymbol(handle, symbolName) == IntPtr.Zero;
 
             return default(T);
         }
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Throws on a null or empty name, and throws PlatformNotSupportedException when no
         /// platform flag is set. A failed load returns IntPtr.Zero from the native call.
         /// </summary>
-        internal static IntPtr SearchPlugin(string libraryName)
+        internal static IntPtr LoadLibrary(string libraryName)
         {
             if (string.IsNullOrEmpty(libraryName))
             {
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Returns IntPtr.Zero when the symbol is absent or no platform flag is set. Unlike
         /// loading, this does not throw.
         /// </summary>
-        internal static IntPtr SearchPartition(IntPtr handle, string symbolName)
+        internal static IntPtr GetSymbol(IntPtr handle, string symbolName)
         {
             if (string.IsNullOrEmpty(symbolName))
             {
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// A zero handle is ignored, so a failed load can be passed in without harm.
         /// </summary>
-        internal static void UpdateAspect(IntPtr handle)
+        internal static void FreeLibrary(IntPtr handle)
         {
             if (handle == IntPtr.Zero)
             {

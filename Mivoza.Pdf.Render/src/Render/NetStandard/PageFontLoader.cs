@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     internal class PageFontLoader
     {
-        internal static PageFont RebuildControl(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
+        internal static PageFont LoadSimpleFont(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
         {
             string fontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
             string subtype = fontDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // Without a usable program nothing can be drawn, so the caller gets null, and encoding
             // and widths are never loaded.
-            if (fontInfo.SortPciture.SplitControl == null)
+            if (fontInfo.SortPciture.Program == null)
             {
                 return null;
             }
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return fontInfo;
         }
 
-        internal static PageFont UpdateRegistry(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
+        internal static PageFont LoadType0Font(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
         {
             var descendantFonts = fontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
             if (descendantFonts == null || descendantFonts.Length == 0)
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // A font that still has no program falls back to /CourierNew only when it is a simple
             // font. A CID font stays empty here, and LoadCidFont then returns null.
-            if (fontInfo.SortPciture == null || fontInfo.SortPciture.SplitControl == null)
+            if (fontInfo.SortPciture == null || fontInfo.SortPciture.Program == null)
             {
                 if (!isCidFont)
                 {
@@ -189,15 +189,15 @@ namespace Mivoza.Pdf.Render.NetStandard
         private static void LoadStandardFont(PageFont fontInfo, string fontName, bool substituted, bool useBuiltInEncoding)
         {
             fontInfo.CloseActivator = false;
-            fontInfo.SortPciture = FontProgramLoader.AllocateAspect(null, "", fontName, 0, true, false, useBuiltInEncoding);
-            if (fontInfo.SortPciture.SplitControl != null)
-                fontInfo.CopyCondition = fontInfo.SortPciture.SplitControl.AddToolbox;
+            fontInfo.SortPciture = FontProgramLoader.Load(null, "", fontName, 0, true, false, useBuiltInEncoding);
+            if (fontInfo.SortPciture.Program != null)
+                fontInfo.CopyCondition = fontInfo.SortPciture.Program.AddToolbox;
         }
 
         private static void LoadSystemFont(PageFont fontInfo, string fontName, string subtype, bool substituted, bool isCidFont)
         {
             fontInfo.CloseActivator = false;
-            fontInfo.SortPciture = FontProgramLoader.AllocateAspect(null, subtype, fontName, 0, true, isCidFont, false);
+            fontInfo.SortPciture = FontProgramLoader.Load(null, subtype, fontName, 0, true, isCidFont, false);
         }
 
         private static bool LoadFontProgram(PageFont fontInfo, string fontName, string subtype, PdfCosStream fontFile, bool isCidFont)
@@ -215,14 +215,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             long position = fontData.Position;
             fontInfo.CloseActivator = embedded;
 
-            fontInfo.SortPciture = FontProgramLoader.AllocateAspect(fontData, subtype, fontName, 0, true, isCidFont, false);
+            fontInfo.SortPciture = FontProgramLoader.Load(fontData, subtype, fontName, 0, true, isCidFont, false);
             fontData.Position = position;
             return fontInfo.SortPciture != null;
         }
 
         private static void LoadEncoding(PageFont fontInfo, PdfCosDictionary fontDictionary)
         {
-            FontProgram font = fontInfo.SortPciture.SplitControl;
+            FontProgram font = fontInfo.SortPciture.Program;
             int i = 0;
             // Flags value 4 is the Symbolic bit of the font descriptor. It changes which cmap
             // subtable is preferred and whether StandardEncoding is assumed.
@@ -367,19 +367,19 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     // An embedded font of this outline kind keeps its own built-in encoding when
                     // the dictionary gives none.
-                    if (fontInfo.CloseActivator && fontInfo.SortPciture.SplitControl.FindOutline == FontProgramKind.valuesPosition)
+                    if (fontInfo.CloseActivator && fontInfo.SortPciture.Program.FindOutline == FontProgramKind.valuesPosition)
                     {
-                        povEncoding = (fontInfo.SortPciture.SplitControl as Type1FontProgram).ShowEditor;
+                        povEncoding = (fontInfo.SortPciture.Program as Type1FontProgram).ShowEditor;
                     }
                     else if (!fontInfo.CloseActivator && !symbolic)
                     {
                         povEncoding = SimpleFontEncodings.CopyAction("/StandardEncoding");
                     }
-                    else if (fontInfo.SortPciture.SplitControl.JoinServer == "Symbol")
+                    else if (fontInfo.SortPciture.Program.JoinServer == "Symbol")
                     {
                         povEncoding = SimpleFontEncodings.CopyAction("/Symbol");
                     }
-                    else if (fontInfo.SortPciture.SplitControl.JoinServer == "ZapfDingbats")
+                    else if (fontInfo.SortPciture.Program.JoinServer == "ZapfDingbats")
                     {
                         povEncoding = SimpleFontEncodings.CopyAction("/ZapfDingbats");
                     }
@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 string fontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
                 if (fontName == "")
                     fontName = "/Helvetica";
-                fontInfo.DisableForm = StandardFont.GetWidths(fontName, fontInfo.SortPciture.SplitControl.ShowEditor);
+                fontInfo.DisableForm = StandardFont.GetWidths(fontName, fontInfo.SortPciture.Program.ShowEditor);
             }
         }
 
@@ -689,7 +689,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             string subtype = cidFont.GetKeyValueAsString(PdfNames.Subtype, "");
 
             LoadDescriptor(fontInfo, fontDescriptor, cidFont.GetKeyValueAsString(PdfNames.BaseFont, ""), subtype, true, substitution);
-            FontProgram font = fontInfo.SortPciture != null ? fontInfo.SortPciture.SplitControl : null;
+            FontProgram font = fontInfo.SortPciture != null ? fontInfo.SortPciture.Program : null;
             if (font == null)
                 return null;
 
@@ -944,14 +944,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Type 3 fonts have no font program. Glyphs come from CharProcs, and metrics come from
         /// FontMatrix and FontBBox.
         /// </summary>
-        internal static PageFont QuoteResource(PdfCosDictionary fontDictionary)
+        internal static PageFont LoadType3Font(PdfCosDictionary fontDictionary)
         {
             string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
             PageFont fontInfo = new PageFont();
-            fontInfo.SortPciture = FontProgramLoader.AllocateAspect(null, "/Type3", "", 0, false, false, false);
+            fontInfo.SortPciture = FontProgramLoader.Load(null, "/Type3", "", 0, false, false, false);
 
-            Type3FontProgram type3Font = fontInfo.SortPciture.SplitControl as Type3FontProgram;
+            Type3FontProgram type3Font = fontInfo.SortPciture.Program as Type3FontProgram;
 
             PdfCosArray fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;
             if (fontMatrix != null)
@@ -961,7 +961,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 if (fontMatrix.Length == 6)
                 {
 
-                    double[] vals = CosArrayReader.ChangeTemplate(fontMatrix);
+                    double[] vals = CosArrayReader.ToDoubleArray(fontMatrix);
 
                     type3Font.EnableDeployment = new PdfMatrix(vals[0], vals[1], vals[2], vals[3], vals[4], vals[5]);
                 }
@@ -972,7 +972,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (fontBBox.Length == 4)
                 {
-                    type3Font.FindPartition = CosArrayReader.ChangeTemplate(fontBBox);
+                    type3Font.FindPartition = CosArrayReader.ToDoubleArray(fontBBox);
                 }
             }
 

@@ -736,7 +736,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			if (bboxArray != null)
 			{
-				double[] bbox = CosArrayReader.ChangeTemplate(bboxArray);
+				double[] bbox = CosArrayReader.ToDoubleArray(bboxArray);
 
 				// A box of 32768, 32768, -32768, -32768 is inverted on both axes and is treated as
 				// having nothing to draw.
@@ -836,7 +836,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			if (lastVariable.SoftMask != null)
 			{
-				double[] bbox = CosArrayReader.ChangeTemplate(lastVariable.SoftMask.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
+				double[] bbox = CosArrayReader.ToDoubleArray(lastVariable.SoftMask.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
 				PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
 				PdfMatrix savedCTM = lastVariable.CTM;
@@ -962,7 +962,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (matrix != null)
 				{
-					values = CosArrayReader.ChangeTemplate(matrix);
+					values = CosArrayReader.ToDoubleArray(matrix);
 				}
 
 				pattern.Matrix = new PdfMatrix(values[0], values[1], values[2], values[3], values[4], values[5]);
@@ -974,7 +974,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (bbox != null)
 				{
-					double[] rectangle = CosArrayReader.ChangeTemplate(bbox);
+					double[] rectangle = CosArrayReader.ToDoubleArray(bbox);
 
 					if (rectangle.Length >= 4)
 					{
@@ -1063,7 +1063,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Type 3 style glyphs are drawn as form content; every other glyph outline is gathered
 			// into a single path placed at each glyph's position.
-			if (lastVariable.ReferenceHelper.SortPciture.SplitControl.FindOutline == FontProgramKind.userDataID)
+			if (lastVariable.ReferenceHelper.SortPciture.Program.FindOutline == FontProgramKind.userDataID)
 			{
 				DisconnectOptions(lastVariable);
 			}
@@ -1159,7 +1159,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
 			PdfMatrix tempMatrix = null;
-			Type3FontProgram clientScope = lastVariable.ReferenceHelper.SortPciture.SplitControl as Type3FontProgram;
+			Type3FontProgram clientScope = lastVariable.ReferenceHelper.SortPciture.Program as Type3FontProgram;
 			// A glyph without its own resources takes the page resources.
 			if (lastVariable.FontDictionary[PdfNames.Resources] == null)
 			{

@@ -8,12 +8,12 @@ namespace Mivoza.Pdf.Render.NetStandard
   /// </summary>
   internal class PathBoundsCalculator
   {
-    internal static double[] RebuildControl(GraphicPathItem item, PdfGraphicsState state, bool expand)
+    internal static double[] GetDeviceBounds(GraphicPathItem item, PdfGraphicsState state, bool expand)
     {
-      return RebuildControl(item, state.CTM, state.LineWidth, state.MiterLimit, expand, false); 
+      return GetDeviceBounds(item, state.CTM, state.LineWidth, state.MiterLimit, expand, false); 
     } 
 
-    internal static double[] RebuildControl(GraphicPathItem item, PdfMatrix matrix, double lineWidth, double miterLimit, bool expand, bool includeOrigin)
+    internal static double[] GetDeviceBounds(GraphicPathItem item, PdfMatrix matrix, double lineWidth, double miterLimit, bool expand, bool includeOrigin)
     {
       double[] bounds = new double[4];
       PdfPoint point = new PdfPoint();

@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				PdfGraphicsState state = this.graphicsState.Peek();
 				state.DashPhase = doubleOperands[1];
-				state.DashPattern = CosArrayReader.ChangeTemplate(objectOperands[0] as PdfCosArray);
+				state.DashPattern = CosArrayReader.ToDoubleArray(objectOperands[0] as PdfCosArray);
 			}
 			else if (op == PdfContentStreamOperatorType.S)
 			{
@@ -1151,7 +1151,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					PdfCosArray matrixArray = shadingDictionary[PdfNames.Matrix] as PdfCosArray;
 					if (matrixArray != null)
 					{
-						double[] values = CosArrayReader.ChangeTemplate(matrixArray);
+						double[] values = CosArrayReader.ToDoubleArray(matrixArray);
 						pdfMatrix = new PdfMatrix(values[0], values[1], values[2], values[3], values[4], values[5]);
 					}
 					shadingDictionary = (shadingDictionary[PdfNames.Shading] as PdfCosDictionary);
@@ -1247,40 +1247,40 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						if (subtype.Value == "/Type0")
 						{
-							referenceHelper = PageFontLoader.UpdateRegistry(fontResource, this.currentOptions);
+							referenceHelper = PageFontLoader.LoadType0Font(fontResource, this.currentOptions);
 						}
 						else if (subtype.Value == "/Type1")
 						{
-							referenceHelper = PageFontLoader.RebuildControl(fontResource, this.currentOptions);
+							referenceHelper = PageFontLoader.LoadSimpleFont(fontResource, this.currentOptions);
 						}
 						else if (subtype.Value == "/MMType1")
 						{
-							referenceHelper = PageFontLoader.RebuildControl(fontResource, this.currentOptions);
+							referenceHelper = PageFontLoader.LoadSimpleFont(fontResource, this.currentOptions);
 						}
 						else if (subtype.Value == "/TrueType")
 						{
-							referenceHelper = PageFontLoader.RebuildControl(fontResource, this.currentOptions);
+							referenceHelper = PageFontLoader.LoadSimpleFont(fontResource, this.currentOptions);
 						}
 						else if (subtype.Value == "/Type3")
 						{
-							referenceHelper = PageFontLoader.QuoteResource(fontResource);
+							referenceHelper = PageFontLoader.LoadType3Font(fontResource);
 						}
 						else
 						{
-							referenceHelper = PageFontLoader.RebuildControl(fontResource, this.currentOptions);
+							referenceHelper = PageFontLoader.LoadSimpleFont(fontResource, this.currentOptions);
 						}
 					}
 					else if (charProcs != null)
 					{
-						referenceHelper = PageFontLoader.QuoteResource(fontResource);
+						referenceHelper = PageFontLoader.LoadType3Font(fontResource);
 					}
 					else if (descendantFonts != null)
 					{
-						referenceHelper = PageFontLoader.UpdateRegistry(fontResource, this.currentOptions);
+						referenceHelper = PageFontLoader.LoadType0Font(fontResource, this.currentOptions);
 					}
 					else
 					{
-						referenceHelper = PageFontLoader.RebuildControl(fontResource, this.currentOptions);
+						referenceHelper = PageFontLoader.LoadSimpleFont(fontResource, this.currentOptions);
 					}
 					// A null result is not cached, so the same font is loaded again on the next
 					// Tf.
@@ -1408,9 +1408,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The outline is skipped when the font's outline type equals FontProgramKind.userDataID.
 			// It is also skipped for a space that maps to glyph 0 under WinAnsiEncoding, whose
 			// position is still recorded.
-			if (textState.ReferenceHelper.SortPciture.SplitControl.FindOutline != FontProgramKind.userDataID && (glyphCode != 32 || glyphIndex != 0 || !(textState.ReferenceHelper.FormatDrive.CopyStream == "/WinAnsiEncoding")))
+			if (textState.ReferenceHelper.SortPciture.Program.FindOutline != FontProgramKind.userDataID && (glyphCode != 32 || glyphIndex != 0 || !(textState.ReferenceHelper.FormatDrive.CopyStream == "/WinAnsiEncoding")))
 			{
-				GlyphDefinition glyphDefinition = textState.ReferenceHelper.SortPciture.SplitControl.NavigatePane(glyphIndex, textState.ReferenceHelper);
+				GlyphDefinition glyphDefinition = textState.ReferenceHelper.SortPciture.Program.NavigatePane(glyphIndex, textState.ReferenceHelper);
 				glyphDisplayContext.VectorGlyph = glyphDefinition;
 			}
 			if (textState.ReferenceHelper.DeployClient)

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return true;
         }
 
-        internal static void SearchPlugin(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderFunctionShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             Mivoza.Pdf.Graphics.PdfMatrix inverseMatrix = GetDeviceToShadingMatrix(shading, matrix);
 
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void SearchPlugin(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderFunctionShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             Mivoza.Pdf.Graphics.PdfMatrix inverseMatrix = GetDeviceToShadingMatrix(shading, matrix);
 
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void SearchPartition(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderAxialShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             Mivoza.Pdf.Core.Cos.PdfCosArray coords = shading.CosShading[Mivoza.Pdf.Core.PdfNames.Coords] as
                 Mivoza.Pdf.Core.Cos.PdfCosArray;
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void SearchPartition(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderAxialShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             Mivoza.Pdf.Core.Cos.PdfCosArray coords = shading.CosShading[Mivoza.Pdf.Core.PdfNames.Coords] as
                 Mivoza.Pdf.Core.Cos.PdfCosArray;
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void UpdateAspect(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderRadialShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             Mivoza.Pdf.Core.Cos.PdfCosArray coords = shading.CosShading[Mivoza.Pdf.Core.PdfNames.Coords] as
                 Mivoza.Pdf.Core.Cos.PdfCosArray;
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void UpdateAspect(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderRadialShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             Mivoza.Pdf.Core.Cos.PdfCosArray coords = shading.CosShading[Mivoza.Pdf.Core.PdfNames.Coords] as
                 Mivoza.Pdf.Core.Cos.PdfCosArray;
@@ -673,7 +673,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void CopyStream(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderFreeFormMeshShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             MeshShadingReader reader = new MeshShadingReader();
             if (!reader.SearchOutline(shading))
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void CopyStream(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderFreeFormMeshShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             MeshShadingReader reader = new MeshShadingReader();
             if (!reader.SearchOutline(shading))
@@ -747,7 +747,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void CopyAction(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderLatticeMeshShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             double verticesPerRowValue = (double)shading.CosShading.GetKeyValueAsNumber(Mivoza.Pdf.Core.PdfNames.VerticesPerRow, 0);
             if (!(verticesPerRowValue >= 2) || verticesPerRowValue > int.MaxValue / 2)
@@ -803,7 +803,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void CopyAction(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderLatticeMeshShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             double verticesPerRowValue = (double)shading.CosShading.GetKeyValueAsNumber(Mivoza.Pdf.Core.PdfNames.VerticesPerRow, 0);
             if (!(verticesPerRowValue >= 2) || verticesPerRowValue > int.MaxValue / 2)
@@ -1107,7 +1107,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void SearchPlugin(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderFunctionShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             Mivoza.Pdf.Graphics.PdfMatrix inverseMatrix = GetDeviceToShadingMatrix(shading, matrix);
 
@@ -1190,7 +1190,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void SearchPartition(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderAxialShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             Mivoza.Pdf.Core.Cos.PdfCosArray coords = shading.CosShading[Mivoza.Pdf.Core.PdfNames.Coords] as
                 Mivoza.Pdf.Core.Cos.PdfCosArray;
@@ -1311,7 +1311,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void UpdateAspect(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderRadialShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             Mivoza.Pdf.Core.Cos.PdfCosArray coords = shading.CosShading[Mivoza.Pdf.Core.PdfNames.Coords] as
                 Mivoza.Pdf.Core.Cos.PdfCosArray;
@@ -1501,7 +1501,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void CopyStream(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderFreeFormMeshShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             MeshShadingReader reader = new MeshShadingReader();
             if (!reader.SearchOutline(shading))
@@ -1538,7 +1538,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void CopyAction(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
+        internal static void RenderLatticeMeshShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             double verticesPerRowValue = (double)shading.CosShading.GetKeyValueAsNumber(Mivoza.Pdf.Core.PdfNames.VerticesPerRow, 0);
             if (!(verticesPerRowValue >= 2) || verticesPerRowValue > int.MaxValue / 2)

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         protected override GlyphDefinition CleanDrive(int lastVariable)
         {
             BuiltInGlyphDecoder runner = new BuiltInGlyphDecoder(this);
-            return runner.UpdateRegistry(lastVariable);
+            return runner.GetGlyph(lastVariable);
         }
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         protected override Rendering.Core.Fonts.GlyphDefinition CleanDrive(int lastVariable)
         {
             BuiltInGlyphDecoder invoker = new BuiltInGlyphDecoder(lastNames);
-            return invoker.UpdateRegistry(lastVariable);
+            return invoker.GetGlyph(lastVariable);
         }
     }
 }

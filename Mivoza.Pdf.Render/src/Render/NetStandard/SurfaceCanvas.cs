@@ -419,19 +419,19 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal void DeployClient(ImageSpanSource image, ImageSpanSource mask, Boolean renderFlag)
         {
             PdfMatrix imageMatrix = new PdfMatrix(currentMatrix);
-            imageMatrix.Multiply(PdfMatrix.ScaledMatrix(1.0 / image.RemovePlugin.Width, 1.0 / image.RemovePlugin.Height));
+            imageMatrix.Multiply(PdfMatrix.ScaledMatrix(1.0 / image.Image.Width, 1.0 / image.Image.Height));
             imageMatrix.Invert();
-            image.DisableForm = new ImageInterpolator(imageMatrix);
+            image.Interpolator = new ImageInterpolator(imageMatrix);
 
             if (mask != null)
             {
                 PdfMatrix maskMatrix = new PdfMatrix(currentMatrix);
-                maskMatrix.Multiply(PdfMatrix.ScaledMatrix(1.0 / mask.RemovePlugin.Width, 1.0 / mask.RemovePlugin.Height));
+                maskMatrix.Multiply(PdfMatrix.ScaledMatrix(1.0 / mask.Image.Width, 1.0 / mask.Image.Height));
                 maskMatrix.Invert();
 
-                mask.DisableForm = new ImageInterpolator(maskMatrix);
+                mask.Interpolator = new ImageInterpolator(maskMatrix);
 
-                mask.SelectConfig();
+                mask.MakeMask();
             }
 
             scanBuffer.Rewind();
@@ -545,7 +545,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             if (pixelWidth <= image.Mask.Width && pixelHeight <= image.Mask.Height || image.Mask.Interpolate)
                             {
                                 ImageFilter editor = new ImageFilter();
-                                editor.SortConnection(new BilinearFilterKernel(), true);
+                                editor.Set(new BilinearFilterKernel(), true);
                                 maskSource = new FilteredPaletteImageSource(image.Mask, null, editor, decode, (Byte)(opacity * 255 + 0.5));
                             }
                             else
@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             if (pixelWidth <= image.Mask.Width && pixelHeight <= image.Mask.Height || image.Mask.Interpolate)
                             {
                                 ImageFilter editor = new ImageFilter();
-                                editor.SortConnection(new BilinearFilterKernel(), true);
+                                editor.Set(new BilinearFilterKernel(), true);
                                 maskSource = new Filtered8BitImageSource(image.Mask, null, editor, (Byte)(opacity * 255 + 0.5));
                             }
                             else
@@ -591,7 +591,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (pixelWidth <= image.Width && pixelHeight <= image.Height || image.Interpolate)
             {
                 ImageFilter editor = new ImageFilter();
-                editor.SortConnection(new BilinearFilterKernel(), true);
+                editor.Set(new BilinearFilterKernel(), true);
                 source = new Filtered8BitImageSource(image, null, editor, (Byte)(opacity * 255 + 0.5));
             }
             else
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (pixelWidth <= image.Width && pixelHeight <= image.Height || image.Interpolate)
             {
                 ImageFilter editor = new ImageFilter();
-                editor.SortConnection(new BilinearFilterKernel(), true);
+                editor.Set(new BilinearFilterKernel(), true);
                 source = new FilteredPaletteImageSource(image, null, editor, decode, (Byte)(opacity * 255 + 0.5));
             }
             else
@@ -637,7 +637,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (pixelWidth <= image.Width && pixelHeight <= image.Height || image.Interpolate)
             {
                 ImageFilter editor = new ImageFilter();
-                editor.SortConnection(new BilinearFilterKernel(), true);
+                editor.Set(new BilinearFilterKernel(), true);
                 source = new FilteredBilevelImageSource(image, null, editor, decode, (Byte)(opacity * 255 + 0.5));
             }
             else

@@ -362,51 +362,51 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						// Alpha is rounded to 0 to 255 here. An Alpha of 0.5, for example, gives
 						// 128.
-						ShadingRenderer.SearchPlugin(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.RenderFunctionShading(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					else
 					{
-						ShadingRenderer.SearchPlugin(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.RenderFunctionShading(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					break;
 				case 2:
 					if (portioner is PdfStripRenderingSurface<int>)
 					{
-						ShadingRenderer.SearchPartition(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.RenderAxialShading(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					else
 					{
-						ShadingRenderer.SearchPartition(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.RenderAxialShading(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					break;
 				case 3:
 					if (portioner is PdfStripRenderingSurface<int>)
 					{
-						ShadingRenderer.UpdateAspect(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.RenderRadialShading(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					else
 					{
-						ShadingRenderer.UpdateAspect(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.RenderRadialShading(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					break;
 				case 4:
 					if (portioner is PdfStripRenderingSurface<int>)
 					{
-						ShadingRenderer.CopyStream(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.RenderFreeFormMeshShading(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					else
 					{
-						ShadingRenderer.CopyStream(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.RenderFreeFormMeshShading(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					break;
 				case 5:
 					if (portioner is PdfStripRenderingSurface<int>)
 					{
-						ShadingRenderer.CopyAction(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.RenderLatticeMeshShading(shading, portioner as PdfStripRenderingSurface<int>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					else
 					{
-						ShadingRenderer.CopyAction(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+						ShadingRenderer.RenderLatticeMeshShading(shading, portioner as PdfStripRenderingSurface<byte>, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					}
 					break;
 				case 6:
@@ -419,19 +419,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 				switch (shadingType)
 				{
 				case 1:
-					ShadingRenderer.SearchPlugin(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+					ShadingRenderer.RenderFunctionShading(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					break;
 				case 2:
-					ShadingRenderer.SearchPartition(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+					ShadingRenderer.RenderAxialShading(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					break;
 				case 3:
-					ShadingRenderer.UpdateAspect(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+					ShadingRenderer.RenderRadialShading(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					break;
 				case 4:
-					ShadingRenderer.CopyStream(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+					ShadingRenderer.RenderFreeFormMeshShading(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					break;
 				case 5:
-					ShadingRenderer.CopyAction(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
+					ShadingRenderer.RenderLatticeMeshShading(shading, portioner, translateMatrix, (int)(node.Alpha * 255.0 + 0.5));
 					break;
 				case 6:
 				case 7:

@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     lastVariable = -1;
                 }
             }
-            return builder.BuildBuilder(lastVariable);
+            return builder.ReadGlyph(lastVariable);
         }
 
         /// <summary>

@@ -4,40 +4,40 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     internal class TrueTypeGlyphReader
     {
-        private byte[] lastVariable;
+        private byte[] buffer;
 
-        private TrueTypeFontProgram valuesPosition;
+        private TrueTypeFontProgram font;
 
         internal TrueTypeGlyphReader(TrueTypeFontProgram lastVariable)
         {
-            this.valuesPosition = lastVariable;
-            this.lastVariable = new byte[32];
+            this.font = lastVariable;
+            this.buffer = new byte[32];
         }
 
         /// <summary>
         /// Outline of a glyph by index, from the glyf and loca tables of the font, scaled to the
         /// unit em. Composite glyphs are assembled from their components.
         /// </summary>
-        internal Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition BuildBuilder(int glyphIndex)
+        internal Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition ReadGlyph(int glyphIndex)
         {
             Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition glyph = new Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition();
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfLocaTable loca = this.valuesPosition.CleanImage.GetFontTable(0x6C6F6361) as Mivoza.Pdf.Graphics.Fonts.Otf.OtfLocaTable;
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable glyf = this.valuesPosition.CleanImage.GetFontTable(0x676C7966);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfLocaTable loca = this.font.CleanImage.GetFontTable(0x6C6F6361) as Mivoza.Pdf.Graphics.Fonts.Otf.OtfLocaTable;
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable glyf = this.font.CleanImage.GetFontTable(0x676C7966);
             if (loca == null || glyf == null || glyphIndex < 0 || glyphIndex + 1 >= loca.Offsets.Length || loca.Offsets[glyphIndex] == loca.Offsets[glyphIndex + 1])
             {
                 return glyph;
             }
             System.IO.MemoryStream stream = new System.IO.MemoryStream(glyf.TableData);
             stream.Seek(loca.Offsets[glyphIndex], System.IO.SeekOrigin.Begin);
-            if (Mivoza.Pdf.Services.PdfNumberReader.ReadShort(stream, this.lastVariable) < 0)
+            if (Mivoza.Pdf.Services.PdfNumberReader.ReadShort(stream, this.buffer) < 0)
             {
-                this.SearchPartition(stream, loca.Offsets, glyph);
+                this.ReadCompositeGlyph(stream, loca.Offsets, glyph);
             }
             else
             {
-                this.SearchPlugin(stream, loca.Offsets, glyphIndex, glyph, null);
+                this.ReadSimpleGlyph(stream, loca.Offsets, glyphIndex, glyph, null);
             }
-            double scale = 1.0 / this.valuesPosition.ExitPciture;
+            double scale = 1.0 / this.font.ExitPciture;
             foreach (Mivoza.Pdf.Rendering.Core.GraphicPath path in glyph.UpdateRegistry)
             {
                 if (path != null)
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return glyph;
         }
 
-        private void SearchPlugin(System.IO.Stream lastVariable, uint[] valuesPosition, int variableCache, Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition variableLength, Mivoza.Pdf.Graphics.PdfMatrix userDataID)
+        private void ReadSimpleGlyph(System.IO.Stream lastVariable, uint[] valuesPosition, int variableCache, Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition variableLength, Mivoza.Pdf.Graphics.PdfMatrix userDataID)
         {
             if (variableCache < 0 || variableCache >= valuesPosition.Length)
             {
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             lastVariable.Seek((long)valuesPosition[variableCache], System.IO.SeekOrigin.Begin);
 
-            short num = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.lastVariable);
+            short num = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.buffer);
             // A non-positive contour count marks a composite or empty glyph, which this reader
             // does not handle. Counts above 128 are rejected to bound the allocations that follow.
             if (num <= 0 || num > 128)
@@ -67,10 +67,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // These four shorts are the bounding box. They are read only to move the stream past
             // them.
-            short num2 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.lastVariable);
-            short num3 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.lastVariable);
-            short num4 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.lastVariable);
-            short num5 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.lastVariable);
+            short num2 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.buffer);
+            short num3 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.buffer);
+            short num4 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.buffer);
+            short num5 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.buffer);
 
             Mivoza.Pdf.Graphics.PdfPoint[] array = new Mivoza.Pdf.Graphics.PdfPoint[] { new Mivoza.Pdf.Graphics.PdfPoint(), new Mivoza.Pdf.Graphics.PdfPoint(), new Mivoza.Pdf.Graphics.PdfPoint(), new Mivoza.Pdf.Graphics.PdfPoint() };
 
@@ -78,10 +78,10 @@ namespace Mivoza.Pdf.Render.NetStandard
             ushort[] array2 = new ushort[(int)num];
             for (i = 0; i < num; i++)
             {
-                array2[i] = Mivoza.Pdf.Services.PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                array2[i] = Mivoza.Pdf.Services.PdfNumberReader.ReadUShort(lastVariable, this.buffer);
             }
 
-            int num6 = Mivoza.Pdf.Services.PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+            int num6 = Mivoza.Pdf.Services.PdfNumberReader.ReadUShort(lastVariable, this.buffer);
 
             // The ushort just read is the instruction length; those hinting bytes are skipped
             // because outlines are drawn without hinting.
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
                 else if ((array4[i] & 16) == 0)
                 {
-                    num8 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.lastVariable);
+                    num8 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.buffer);
                 }
 
                 // Coordinates are deltas from the previous point, so they are summed. For example,
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
                 else if ((array4[i] & 0x20) == 0)
                 {
-                    num8 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.lastVariable);
+                    num8 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.buffer);
                 }
 
                 num9 += num8;
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // here.
             try
             {
-                Mivoza.Pdf.Rendering.Core.GraphicPath item = this.UpdateAspect(array2, array3, array4);
+                Mivoza.Pdf.Rendering.Core.GraphicPath item = this.BuildContours(array2, array3, array4);
                 variableLength.UpdateRegistry.Add(item);
             }
             catch
@@ -222,16 +222,16 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Reads the components of a composite glyph. The stream is expected to sit just after the
         /// contour count, with the bounding box next.
         /// </summary>
-        private void SearchPartition(System.IO.Stream lastVariable, uint[] valuesPosition, Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition variableCache)
+        private void ReadCompositeGlyph(System.IO.Stream lastVariable, uint[] valuesPosition, Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition variableCache)
         {
             Mivoza.Pdf.Graphics.Fonts.Otf.OtfCompositeGlyph otfCompositeGlyph = null;
 
             System.Collections.Generic.List<Mivoza.Pdf.Graphics.Fonts.Otf.OtfCompositeGlyph> list = new System.Collections.Generic.List<Mivoza.Pdf.Graphics.Fonts.Otf.OtfCompositeGlyph>();
             ushort num = 0;
-            short num2 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.lastVariable);
-            short num3 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.lastVariable);
-            short num4 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.lastVariable);
-            short num5 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.lastVariable);
+            short num2 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.buffer);
+            short num3 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.buffer);
+            short num4 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.buffer);
+            short num5 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.buffer);
 
             // Each record holds flags, a glyph index, two offsets and an optional scale. Bit 32
             // means another record follows. Bit 1 selects short arguments over signed byte
@@ -241,16 +241,16 @@ namespace Mivoza.Pdf.Render.NetStandard
                 otfCompositeGlyph = new Mivoza.Pdf.Graphics.Fonts.Otf.OtfCompositeGlyph();
                 list.Add(otfCompositeGlyph);
 
-                num = Mivoza.Pdf.Services.PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                num = Mivoza.Pdf.Services.PdfNumberReader.ReadUShort(lastVariable, this.buffer);
                 otfCompositeGlyph.Flags = num;
-                otfCompositeGlyph.GlyphIndex = Mivoza.Pdf.Services.PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                otfCompositeGlyph.GlyphIndex = Mivoza.Pdf.Services.PdfNumberReader.ReadUShort(lastVariable, this.buffer);
                 otfCompositeGlyph.XScale = 1d;
                 otfCompositeGlyph.YScale = 1d;
 
                 if ((num & 1) == 1)
                 {
-                    otfCompositeGlyph.Argument1 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.lastVariable);
-                    otfCompositeGlyph.Argument2 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.lastVariable);
+                    otfCompositeGlyph.Argument1 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.buffer);
+                    otfCompositeGlyph.Argument2 = Mivoza.Pdf.Services.PdfNumberReader.ReadShort(lastVariable, this.buffer);
                 }
                 else
                 {
@@ -263,20 +263,20 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // value 4367 is also treated as the 2x2 case.
                 if ((num & 8) == 8)
                 {
-                    otfCompositeGlyph.XScale = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.lastVariable);
+                    otfCompositeGlyph.XScale = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.buffer);
                     otfCompositeGlyph.YScale = otfCompositeGlyph.XScale;
                 }
                 else if ((num & 64) == 64)
                 {
-                    otfCompositeGlyph.XScale = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.lastVariable);
-                    otfCompositeGlyph.YScale = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.lastVariable);
+                    otfCompositeGlyph.XScale = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.buffer);
+                    otfCompositeGlyph.YScale = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.buffer);
                 }
                 else if ((num & 128) == 128 || num == 4367)
                 {
-                    otfCompositeGlyph.XScale = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.lastVariable);
-                    otfCompositeGlyph.Scale01 = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.lastVariable);
-                    otfCompositeGlyph.Scale10 = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.lastVariable);
-                    otfCompositeGlyph.YScale = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.lastVariable);
+                    otfCompositeGlyph.XScale = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.buffer);
+                    otfCompositeGlyph.Scale01 = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.buffer);
+                    otfCompositeGlyph.Scale10 = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.buffer);
+                    otfCompositeGlyph.YScale = Mivoza.Pdf.Services.PdfNumberReader.ReadF2Dot14(lastVariable, this.buffer);
                 }
             }
             while ((num & 32) != 0);
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // Each component reuses the simple-glyph reader. That reader seeks through
                 // valuesPosition, so the stream position left by the composite parse does not
                 // matter afterwards.
-                this.SearchPlugin(lastVariable, valuesPosition, otfCompositeGlyph.GlyphIndex, variableCache, userDataID);
+                this.ReadSimpleGlyph(lastVariable, valuesPosition, otfCompositeGlyph.GlyphIndex, variableCache, userDataID);
             }
         }
 
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Flag bits 0 and 1 are read as a 2-bit class: 1 means on-curve, 0 means quadratic
         /// off-curve, and 2 means a cubic control point that must come in pairs.
         /// </summary>
-        private Mivoza.Pdf.Rendering.Core.GraphicPath UpdateAspect(ushort[] lastVariable, Mivoza.Pdf.Graphics.PdfPoint[] valuesPosition, byte[] variableCache)
+        private Mivoza.Pdf.Rendering.Core.GraphicPath BuildContours(ushort[] lastVariable, Mivoza.Pdf.Graphics.PdfPoint[] valuesPosition, byte[] variableCache)
         {
             Mivoza.Pdf.Rendering.Core.GraphicPath result = new Mivoza.Pdf.Rendering.Core.GraphicPath(new Mivoza.Pdf.Rendering.Core.GraphicPathItem()
             {

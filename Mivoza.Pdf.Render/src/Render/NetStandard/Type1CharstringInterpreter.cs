@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         Dictionary<int, int> val_check;
         int valuesPosition;
         byte[] variableCache;
-        Type1FontProgram variableLength;
+        Type1FontProgram font;
         double[] userDataID;
         bool categoryDisposed;
         PdfPoint[] parentColor;
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         #region Constructors
         internal Type1CharstringInterpreter(Type1FontProgram lastVariable)
         {
-            variableLength = lastVariable;
+            font = lastVariable;
 
             variableCache = new byte[32];
             userDataID = new double[64];
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         #endregion
 
         #region Default Methods
-        internal GlyphDefinition SplitControl(int lastVariable)
+        internal GlyphDefinition BuildGlyph(int lastVariable)
         {
             // An empty definition is returned for codes of 256 or more and for codes with no
             // stored outline.
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 return glyphDefinition;
             }
 
-            byte[] restlet = variableLength.GetCharString(lastVariable);
+            byte[] restlet = font.GetCharString(lastVariable);
 
             if (restlet != null)
             {
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 // Outline coordinates are scaled down by ExitPciture, e.g. with a value of 1000 a
                 // point at 500 units becomes 0.5.
-                PdfMatrix translateMatrix = new PdfMatrix(1d/variableLength.ExitPciture, 0, 0, 1d/ variableLength.ExitPciture, 0, 0);
+                PdfMatrix translateMatrix = new PdfMatrix(1d/font.ExitPciture, 0, 0, 1d/ font.ExitPciture, 0, 0);
                 graphicPath.SelectAssembly(translateMatrix);
                 glyphDefinition.UpdateRegistry.Add(graphicPath);
             }
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // Single-byte operand: bytes 32..246 map to -107..107, e.g. byte 139 pushes 0
                     // and byte 32 pushes -107.
                     aN = (v - 139);
-                    variableCache.UpdateAspect(aN);
+                    variableCache.Push(aN);
                 }
                 else if ((v >= 247) && (v <= 250))
                 {
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // Two-byte positive operand in the range 108..1131, e.g. bytes 247,0 give
                         // 108 and 250,255 give 3*256+255+108 = 1131.
                         aN = (v - 247) * 256 + w + 108;
-                        variableCache.UpdateAspect(aN);
+                        variableCache.Push(aN);
 
                         index++;
 
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     else
                     {
-                        variableCache.QuoteResource();
+                        variableCache.Clear();
                         return;
                     }
                 }
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // Two-byte negative operand in the range -108..-1131, e.g. bytes 251,0
                         // give -108 and 254,255 give -1131.
                         aN = -(v - 251) * 256 - w - 108;
-                        variableCache.UpdateAspect(aN);
+                        variableCache.Push(aN);
 
                         index++;
 
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     else
                     {
-                        variableCache.QuoteResource();
+                        variableCache.Clear();
                         return;
                     }
                 }
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                         else
                         {
-                            variableCache.QuoteResource();
+                            variableCache.Clear();
                             return;
                         }
 
@@ -275,13 +275,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                             // The cast to short sign-extends the 16-bit big-endian value, so bytes
                             // 0xFF,0xFE push -2 rather than 65534.
                             aN = (short)((lastVariable[index + 1] << 8) + lastVariable[index + 2]);
-                            variableCache.UpdateAspect(aN);
+                            variableCache.Push(aN);
 
                             index += 2;
                             continue;
                         }
 
-                        variableCache.QuoteResource();
+                        variableCache.Clear();
                         break;
 
                     case 30:  // vhcurveto 
@@ -303,11 +303,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                         else
                         {
-                            variableCache.QuoteResource();
+                            variableCache.Clear();
                             continue;
                         }
 
-                        variableCache.UpdateAspect(aN);
+                        variableCache.Push(aN);
 
                         index += 4;
                         continue;
@@ -324,38 +324,38 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         private void SplitQueue(CharstringStack lastVariable)
         {
-            double l_1 = lastVariable.CopyAction();
-            double l_3 = lastVariable.CopyAction();
-            lastVariable.QuoteResource();
+            double l_1 = lastVariable.Pop();
+            double l_3 = lastVariable.Pop();
+            lastVariable.Clear();
         }
 
         private void PublishServer(CharstringStack lastVariable)
         {
-            double l_1 = lastVariable.CopyAction();
-            double l_2 = lastVariable.CopyAction();
-            double l_3 = lastVariable.CopyAction();
-            double l_4 = lastVariable.CopyAction();
-            double l_5 = lastVariable.CopyAction();
-            double l_6 = lastVariable.CopyAction();
-            lastVariable.QuoteResource();
+            double l_1 = lastVariable.Pop();
+            double l_2 = lastVariable.Pop();
+            double l_3 = lastVariable.Pop();
+            double l_4 = lastVariable.Pop();
+            double l_5 = lastVariable.Pop();
+            double l_6 = lastVariable.Pop();
+            lastVariable.Clear();
         }
 
         private void ChangePlugin(CharstringStack lastVariable)
         {
-            double l_1 = lastVariable.CopyAction();
-            double l_2 = lastVariable.CopyAction();
-            lastVariable.QuoteResource();
+            double l_1 = lastVariable.Pop();
+            double l_2 = lastVariable.Pop();
+            lastVariable.Clear();
         }
 
         private void JoinSymbol(CharstringStack lastVariable)
         {
-            double dx1 = lastVariable.CopyAction();
-            double dx2 = lastVariable.CopyAction();
-            double dy2 = lastVariable.CopyAction();
-            double dx3 = lastVariable.CopyAction();
-            double dy3 = lastVariable.CopyAction();
-            double d4 = lastVariable.CopyAction();
-            lastVariable.QuoteResource();
+            double dx1 = lastVariable.Pop();
+            double dx2 = lastVariable.Pop();
+            double dy2 = lastVariable.Pop();
+            double dx3 = lastVariable.Pop();
+            double dy3 = lastVariable.Pop();
+            double d4 = lastVariable.Pop();
+            lastVariable.Clear();
         }
 
         /// <summary>
@@ -366,7 +366,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             int lastVariableCount = 0;
 
-            if (lastVariable.SearchPartition > 0)
+            if (lastVariable.Count > 0)
             {
                 ChangePlugin(lastVariable);
             }
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 lastVariableCount = (valuesPosition - 1) / 8 + 1;
             }
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
 
             return lastVariableCount;
         }
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             int lastVariableCount = 0;
 
-            if (lastVariable.SearchPartition > 0)
+            if (lastVariable.Count > 0)
             {
                 ChangePlugin(lastVariable);
             }
@@ -395,17 +395,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                 lastVariableCount = (valuesPosition - 1) / 8 + 1;
             }
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
 
             return lastVariableCount;
         }
 
         private void SearchOutline(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
-            double x = lastVariable.CopyAction();
-            double y = lastVariable.CopyAction();
+            double x = lastVariable.Pop();
+            double y = lastVariable.Pop();
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         /// <summary>
@@ -414,11 +414,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         private void AllocateAspect(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
-            double variableLength = lastVariable.CopyAction();
-            double v1 = lastVariable.CopyAction();
+            double variableLength = lastVariable.Pop();
+            double v1 = lastVariable.Pop();
             sideBearing = v1;
             valuesPosition.DisconnectServer(v1, 0);
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         /// <summary>
@@ -427,20 +427,20 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         private void ShowServer(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
-            double l_1 = lastVariable.CopyAction();
-            double l_2 = lastVariable.CopyAction();
-            double l_3 = lastVariable.CopyAction();
-            double l_4 = lastVariable.CopyAction();
+            double l_1 = lastVariable.Pop();
+            double l_2 = lastVariable.Pop();
+            double l_3 = lastVariable.Pop();
+            double l_4 = lastVariable.Pop();
             sideBearing = l_4;
             valuesPosition.DisconnectServer(l_4, l_3);
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void CopyCondition(CharstringStack lastVariable, GraphicPath valuesPosition, ref bool variableCache)
         {
             // Values are popped in reverse, so dy comes off the stack before dx.
-            double dy1 = lastVariable.CopyAction();
-            double dx1 = lastVariable.CopyAction();
+            double dy1 = lastVariable.Pop();
+            double dx1 = lastVariable.Pop();
 
             // Inside a flex sequence moves are recorded as flex points instead of drawn; only
             // seven slots exist, so any further points are drawn as ordinary moves.
@@ -455,12 +455,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                 valuesPosition.AllocateAspect(dx1, dy1);
             }
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void TestStream(CharstringStack lastVariable, GraphicPath valuesPosition, ref bool variableCache)
         {
-            double dx = lastVariable.CopyAction();
+            double dx = lastVariable.Pop();
 
             if (categoryDisposed && nodePosition >= 0 && nodePosition < 7)
             {
@@ -473,12 +473,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                 valuesPosition.AllocateAspect(dx, 0);
             }
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void DeployMenuItem(CharstringStack lastVariable, GraphicPath valuesPosition, ref bool variableCache)
         {
-            double dy = lastVariable.CopyAction();
+            double dy = lastVariable.Pop();
 
             if (categoryDisposed && nodePosition >= 0 && nodePosition < 7)
             {
@@ -491,32 +491,32 @@ namespace Mivoza.Pdf.Render.NetStandard
                 valuesPosition.AllocateAspect(0, dy);
             }
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void SplitSelection(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
-            double dy = lastVariable.CopyAction();
-            double dx = lastVariable.CopyAction();
+            double dy = lastVariable.Pop();
+            double dx = lastVariable.Pop();
 
             valuesPosition.CopyCondition(dx, dy);
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void SelectAssembly(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
-            double dx = lastVariable.CopyAction();
+            double dx = lastVariable.Pop();
 
             valuesPosition.CopyCondition(dx, 0);
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void UnregisterPartition(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             // Unlike the other line operators this one leaves the stack as is.
-            double dy = lastVariable.CopyAction();
+            double dy = lastVariable.Pop();
 
             valuesPosition.CopyCondition(0, dy);
         }
@@ -525,61 +525,61 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // The six curve operands come off in reverse push order, so the last pushed delta is
             // popped first.
-            double dy3 = lastVariable.CopyAction();
-            double dx3 = lastVariable.CopyAction();
-            double dy2 = lastVariable.CopyAction();
-            double dx2 = lastVariable.CopyAction();
-            double dy1 = lastVariable.CopyAction();
-            double dx1 = lastVariable.CopyAction();
+            double dy3 = lastVariable.Pop();
+            double dx3 = lastVariable.Pop();
+            double dy2 = lastVariable.Pop();
+            double dx2 = lastVariable.Pop();
+            double dy1 = lastVariable.Pop();
+            double dx1 = lastVariable.Pop();
 
             valuesPosition.DeployMenuItem(dx1, dy1, dx2, dy2, dx3, dy3);
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void SortPciture(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             // Each pass consumes six values from the bottom, while the guard demands at least
             // eight so that the final two remain for the closing line.
-            while (lastVariable.SearchPartition >= 8)
+            while (lastVariable.Count >= 8)
             {
-                double dx1 = lastVariable.SplitControl();
-                double dx2 = lastVariable.SplitControl();
-                double dy2 = lastVariable.SplitControl();
-                double dx3 = lastVariable.SplitControl();
-                double dy3 = lastVariable.SplitControl();
-                double dy4 = lastVariable.SplitControl();
+                double dx1 = lastVariable.PopBottom();
+                double dx2 = lastVariable.PopBottom();
+                double dy2 = lastVariable.PopBottom();
+                double dx3 = lastVariable.PopBottom();
+                double dy3 = lastVariable.PopBottom();
+                double dy4 = lastVariable.PopBottom();
                 valuesPosition.DeployMenuItem(dx1, dx2, dy2, dx3, dy3, dy4);
             }
 
-            double dx = lastVariable.SplitControl();
-            double dy = lastVariable.SplitControl();
+            double dx = lastVariable.PopBottom();
+            double dy = lastVariable.PopBottom();
 
             valuesPosition.CopyCondition(dx, dy);
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void CloseActivator(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
-            while (lastVariable.SearchPartition >= 8)
+            while (lastVariable.Count >= 8)
             {
-                double dx1 = lastVariable.SplitControl();
-                double dy1 = lastVariable.SplitControl();
+                double dx1 = lastVariable.PopBottom();
+                double dy1 = lastVariable.PopBottom();
 
                 valuesPosition.CopyCondition(dx1, dy1);
             }
 
-            double dx1_2 = lastVariable.SplitControl();
-            double dy1_2 = lastVariable.SplitControl();
-            double dx2 = lastVariable.SplitControl();
-            double dy2 = lastVariable.SplitControl();
-            double dx3 = lastVariable.SplitControl();
-            double dy3 = lastVariable.SplitControl();
+            double dx1_2 = lastVariable.PopBottom();
+            double dy1_2 = lastVariable.PopBottom();
+            double dx2 = lastVariable.PopBottom();
+            double dy2 = lastVariable.PopBottom();
+            double dx3 = lastVariable.PopBottom();
+            double dy3 = lastVariable.PopBottom();
 
             valuesPosition.DeployMenuItem(dx1_2, dy1_2, dx2, dy2, dx3, dy3);
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void DeployClient(CharstringStack lastVariable, GraphicPath valuesPosition)
@@ -588,129 +588,129 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // An odd count means one leading extra value, applied only to the first curve and then
             // reset.
-            if (lastVariable.SearchPartition % 2 == 1)
+            if (lastVariable.Count % 2 == 1)
             {
-                v1 = lastVariable.SplitControl();
+                v1 = lastVariable.PopBottom();
             }
 
-            while (lastVariable.SearchPartition >= 4)
+            while (lastVariable.Count >= 4)
             {
-                double dy1 = lastVariable.SplitControl();
-                double dx2 = lastVariable.SplitControl();
-                double dy2 = lastVariable.SplitControl();
-                double dy3 = lastVariable.SplitControl();
+                double dy1 = lastVariable.PopBottom();
+                double dx2 = lastVariable.PopBottom();
+                double dy2 = lastVariable.PopBottom();
+                double dy3 = lastVariable.PopBottom();
 
                 valuesPosition.DeployMenuItem(v1, dy1, dx2, dy2, 0, dy3);
 
                 v1 = 0;
             }
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void FormatDrive(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dy1 = 0;
 
-            if (lastVariable.SearchPartition % 2 == 1)
+            if (lastVariable.Count % 2 == 1)
             {
-                dy1 = lastVariable.SplitControl();
+                dy1 = lastVariable.PopBottom();
             }
 
-            while (lastVariable.SearchPartition >= 4)
+            while (lastVariable.Count >= 4)
             {
-                double dx1 = lastVariable.SplitControl();
-                double dx2 = lastVariable.SplitControl();
-                double dy2 = lastVariable.SplitControl();
-                double dx3 = lastVariable.SplitControl();
+                double dx1 = lastVariable.PopBottom();
+                double dx2 = lastVariable.PopBottom();
+                double dy2 = lastVariable.PopBottom();
+                double dx3 = lastVariable.PopBottom();
 
                 valuesPosition.DeployMenuItem(dx1, dy1, dx2, dy2, dx3, 0);
 
                 dy1 = 0;
             }
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void PrintLine(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
-            double dx3 = lastVariable.CopyAction();
-            double dy2 = lastVariable.CopyAction();
-            double dx2 = lastVariable.CopyAction();
-            double dy1 = lastVariable.CopyAction();
+            double dx3 = lastVariable.Pop();
+            double dy2 = lastVariable.Pop();
+            double dx2 = lastVariable.Pop();
+            double dy1 = lastVariable.Pop();
 
             valuesPosition.DeployMenuItem(0, dy1, dx2, dy2, dx3, 0);
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void ViewSymbol(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
-            double dy3 = lastVariable.CopyAction();
-            double dy2 = lastVariable.CopyAction();
-            double dx2 = lastVariable.CopyAction();
-            double dx1 = lastVariable.CopyAction();
+            double dy3 = lastVariable.Pop();
+            double dy2 = lastVariable.Pop();
+            double dx2 = lastVariable.Pop();
+            double dx1 = lastVariable.Pop();
 
             valuesPosition.DeployMenuItem(dx1, 0, dx2, dy2, 0, dy3);
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void FreeConfig(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
-            double dx1 = lastVariable.SplitControl();
-            double dy1 = lastVariable.SplitControl();
-            double dx2 = lastVariable.SplitControl();
-            double dy2 = lastVariable.SplitControl();
-            double dx3 = lastVariable.SplitControl();
-            double dy3 = lastVariable.SplitControl();
+            double dx1 = lastVariable.PopBottom();
+            double dy1 = lastVariable.PopBottom();
+            double dx2 = lastVariable.PopBottom();
+            double dy2 = lastVariable.PopBottom();
+            double dx3 = lastVariable.PopBottom();
+            double dy3 = lastVariable.PopBottom();
 
             valuesPosition.DeployMenuItem(dx1, dy1, dx2, dy2, dx3, dy3);
 
-            dx1 = lastVariable.SplitControl();
-            dy1 = lastVariable.SplitControl();
-            dx2 = lastVariable.SplitControl();
-            dy2 = lastVariable.SplitControl();
-            dx3 = lastVariable.SplitControl();
-            dy3 = lastVariable.SplitControl();
+            dx1 = lastVariable.PopBottom();
+            dy1 = lastVariable.PopBottom();
+            dx2 = lastVariable.PopBottom();
+            dy2 = lastVariable.PopBottom();
+            dx3 = lastVariable.PopBottom();
+            dy3 = lastVariable.PopBottom();
 
             valuesPosition.DeployMenuItem(dx1, dy1, dx2, dy2, dx3, dy3);
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void GenerateDomain(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
 
-            double dx1 = lastVariable.SplitControl();
-            double dx2 = lastVariable.SplitControl();
-            double dx3 = lastVariable.SplitControl();
-            double dx4 = lastVariable.SplitControl();
-            double dx5 = lastVariable.SplitControl();
-            double dx6 = lastVariable.SplitControl();
-            double dy6 = lastVariable.SplitControl();
+            double dx1 = lastVariable.PopBottom();
+            double dx2 = lastVariable.PopBottom();
+            double dx3 = lastVariable.PopBottom();
+            double dx4 = lastVariable.PopBottom();
+            double dx5 = lastVariable.PopBottom();
+            double dx6 = lastVariable.PopBottom();
+            double dy6 = lastVariable.PopBottom();
 
             valuesPosition.DeployMenuItem(dx1, 0, dx2, dx3, dx4, 0);
             valuesPosition.DeployMenuItem(dx5, 0, dx6, 0, dy6, 0);
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void SelectConfig(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
-            double dx1 = lastVariable.SplitControl();
-            double dy1 = lastVariable.SplitControl();
-            double dx2 = lastVariable.SplitControl();
-            double dy2 = lastVariable.SplitControl();
-            double dx3 = lastVariable.SplitControl();
-            double dy3 = lastVariable.SplitControl();
-            double dx4 = lastVariable.SplitControl();
-            double dy4 = lastVariable.SplitControl();
-            double dx5 = lastVariable.SplitControl();
-            double dy5 = lastVariable.SplitControl();
+            double dx1 = lastVariable.PopBottom();
+            double dy1 = lastVariable.PopBottom();
+            double dx2 = lastVariable.PopBottom();
+            double dy2 = lastVariable.PopBottom();
+            double dx3 = lastVariable.PopBottom();
+            double dy3 = lastVariable.PopBottom();
+            double dx4 = lastVariable.PopBottom();
+            double dy4 = lastVariable.PopBottom();
+            double dx5 = lastVariable.PopBottom();
+            double dy5 = lastVariable.PopBottom();
             // The last curve ends along the axis with the larger total travel of the first five
             // deltas, e.g. totals dx 40 and dy 10 put the final value on x.
             double v1 = dx1 + dx2 + dx3 + dx4 + dx5;
             double v2 = dy1 + dy2 + dy3 + dy4 + dy5;
-            double dF = lastVariable.SplitControl();
+            double dF = lastVariable.PopBottom();
             double finalDx = 0;
             double finalDy = 0;
             if (Math.Abs(v1) > Math.Abs(v2))
@@ -725,25 +725,25 @@ namespace Mivoza.Pdf.Render.NetStandard
             valuesPosition.DeployMenuItem(dx1, dy1, dx2, dy2, dx3, dy3);
             valuesPosition.DeployMenuItem(dx4, dy4, dx5, dy5, finalDx, finalDy);
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void DisableForm(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
-            double dx1 = lastVariable.SplitControl();
-            double dy1 = lastVariable.SplitControl();
-            double dx2 = lastVariable.SplitControl();
-            double dy2 = lastVariable.SplitControl();
-            double dx3 = lastVariable.SplitControl();
-            double dx4 = lastVariable.SplitControl();
-            double dx5 = lastVariable.SplitControl();
-            double dy5 = lastVariable.SplitControl();
-            double dx6 = lastVariable.SplitControl();
+            double dx1 = lastVariable.PopBottom();
+            double dy1 = lastVariable.PopBottom();
+            double dx2 = lastVariable.PopBottom();
+            double dy2 = lastVariable.PopBottom();
+            double dx3 = lastVariable.PopBottom();
+            double dx4 = lastVariable.PopBottom();
+            double dx5 = lastVariable.PopBottom();
+            double dy5 = lastVariable.PopBottom();
+            double dx6 = lastVariable.PopBottom();
 
             valuesPosition.DeployMenuItem(dx1, dy1, dx2, dy2, dx3, 0);
             valuesPosition.DeployMenuItem(dx4, 0, dx5, dy5, dx6, 0);
 
-            lastVariable.QuoteResource();
+            lastVariable.Clear();
         }
 
         private void RemovePlugin(CharstringStack lastVariable, GraphicPath valuesPosition)
@@ -803,25 +803,25 @@ namespace Mivoza.Pdf.Render.NetStandard
             valuesPosition = variableCache = null;
             variableLength = userDataID = 0;
 
-            if (lastVariable.SearchPartition >= 4)
+            if (lastVariable.Count >= 4)
             {
                 // Extra leading operands are dropped so that the last four remain in the order
                 // offset x, offset y, base code, accent code; the last dropped value is the accent
                 // side bearing. The accent origin is offset x plus this glyph's side bearing less
                 // the accent side bearing, as the accent's own side bearing is applied again.
                 double v = 0;
-                while (lastVariable.SearchPartition >= 5)
+                while (lastVariable.Count >= 5)
                 {
-                    v = lastVariable.SplitControl();
+                    v = lastVariable.PopBottom();
                 }
 
-                variableLength = lastVariable.SplitControl() - v + sideBearing;
-                userDataID = lastVariable.SplitControl();
-                base_index = (int)lastVariable.SplitControl();
-                index = (int)lastVariable.SplitControl();
+                variableLength = lastVariable.PopBottom() - v + sideBearing;
+                userDataID = lastVariable.PopBottom();
+                base_index = (int)lastVariable.PopBottom();
+                index = (int)lastVariable.PopBottom();
 
-                variableCache = this.variableLength.GetStandardCharString(base_index);
-                valuesPosition = this.variableLength.GetStandardCharString(index);
+                variableCache = this.font.GetStandardCharString(base_index);
+                valuesPosition = this.font.GetStandardCharString(index);
             }
         }
 
@@ -837,7 +837,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             GraphicPath variableLength,
             Dictionary<int, int> userDataID)
         {
-            int subr_index = (int)valuesPosition.CopyAction();
+            int subr_index = (int)valuesPosition.Pop();
 
             // A subroutine already on the call chain is skipped to prevent endless recursion; the
             // entry is removed after the call, so the same subroutine may still be called again
@@ -849,7 +849,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             userDataID[subr_index] = subr_index;
 
-            byte[] stream = this.variableLength.GetSubRoutine(subr_index);
+            byte[] stream = this.font.GetSubRoutine(subr_index);
 
             if (stream != null)
             {
@@ -865,8 +865,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // The first popped value selects the helper routine and the second is its argument
             // count.
-            int v3 = (int)lastVariable.CopyAction();
-            int v2 = (int)lastVariable.CopyAction();
+            int v3 = (int)lastVariable.Pop();
+            int v2 = (int)lastVariable.Pop();
 
             switch (v3)
             {
@@ -875,10 +875,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 case 0:
                     {
-                        int count_v0 = (int)lastVariable.CopyAction();
-                        int count_v1 = (int)lastVariable.CopyAction();
+                        int count_v0 = (int)lastVariable.Pop();
+                        int count_v1 = (int)lastVariable.Pop();
 
-                        double fa = lastVariable.CopyAction();
+                        double fa = lastVariable.Pop();
 
                         // Routine 0 ends a flex: with all seven points collected, the reference
                         // point plus the first offset gives the first control point, and points
@@ -907,8 +907,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                         nodePosition = 0;
                         // The two end coordinates are pushed back so the following pop operators
                         // can retrieve them.
-                        valuesPosition.UpdateAspect(count_v0);
-                        valuesPosition.UpdateAspect(count_v1);
+                        valuesPosition.Push(count_v0);
+                        valuesPosition.Push(count_v1);
                     }
                     break;
 
@@ -923,7 +923,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     break;
 
                 case 3:
-                    valuesPosition.UpdateAspect(3);
+                    valuesPosition.Push(3);
                     break;
             }
         }
@@ -933,101 +933,101 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // Pop takes values returned by helper routines from the second stack, or pushes 0 when
             // it is empty.
-            if (valuesPosition.SearchPartition > 0)
+            if (valuesPosition.Count > 0)
             {
-                double val = valuesPosition.CopyAction();
+                double val = valuesPosition.Pop();
 
-                lastVariable.UpdateAspect(val);
+                lastVariable.Push(val);
             }
             else
             {
-                lastVariable.UpdateAspect(0);
+                lastVariable.Push(0);
             }
         }
 
         private void ToggleSelection(CharstringStack lastVariable)
         {
-            double v1 = lastVariable.CopyAction();
-            double v2 = lastVariable.CopyAction();
+            double v1 = lastVariable.Pop();
+            double v2 = lastVariable.Pop();
 
             // Logical AND pushes 1 only when both values are non-zero.
             if (v2 == 0 || v1 == 0)
             {
-                lastVariable.UpdateAspect(0);
+                lastVariable.Push(0);
             }
             else
             {
-                lastVariable.UpdateAspect(1);
+                lastVariable.Push(1);
             }
         }
 
         private void ExtractDeployment(CharstringStack lastVariable)
         {
-            double v1 = lastVariable.CopyAction();
-            double v2 = lastVariable.CopyAction();
+            double v1 = lastVariable.Pop();
+            double v2 = lastVariable.Pop();
 
             if (v2 != 0 || v1 != 0)
             {
-                lastVariable.UpdateAspect(1);
+                lastVariable.Push(1);
             }
             else
             {
-                lastVariable.UpdateAspect(0);
+                lastVariable.Push(0);
             }
         }
 
         private void ListResource(CharstringStack lastVariable)
         {
-            double v1 = lastVariable.CopyAction();
+            double v1 = lastVariable.Pop();
 
             if (v1 != 0)
             {
-                lastVariable.UpdateAspect(0);
+                lastVariable.Push(0);
             }
             else
             {
-                lastVariable.UpdateAspect(1);
+                lastVariable.Push(1);
             }
         }
 
         private void AttachPath(CharstringStack lastVariable)
         {
-            double v1 = lastVariable.CopyAction();
-            double v2 = lastVariable.CopyAction();
+            double v1 = lastVariable.Pop();
+            double v2 = lastVariable.Pop();
 
             if (v2 == v1)
             {
-                lastVariable.UpdateAspect(1);
+                lastVariable.Push(1);
             }
             else
             {
-                lastVariable.UpdateAspect(0);
+                lastVariable.Push(0);
             }
         }
 
         private void HideActivator(CharstringStack lastVariable)
         {
-            double v1 = lastVariable.CopyAction();
-            double v2 = lastVariable.CopyAction();
-            double v3 = lastVariable.CopyAction();
-            double v4 = lastVariable.CopyAction();
+            double v1 = lastVariable.Pop();
+            double v2 = lastVariable.Pop();
+            double v3 = lastVariable.Pop();
+            double v4 = lastVariable.Pop();
 
             // Chooses the fourth-popped value when the second-popped does not exceed the first,
             // otherwise the third.
             if (v2 <= v1)
             {
-                lastVariable.UpdateAspect(v4);
+                lastVariable.Push(v4);
             }
             else
             {
-                lastVariable.UpdateAspect(v3);
+                lastVariable.Push(v3);
             }
         }
 
         private void SaveOptions(CharstringStack lastVariable)
         {
-            int index = (int)lastVariable.CopyAction();
-            double val = lastVariable.CopyAction();
+            int index = (int)lastVariable.Pop();
+            double val = lastVariable.Pop();
 
             // Storage indices outside the 64-slot array are ignored silently.
             if (index >= 0 && index < userDataID.Length)
@@ -1038,58 +1038,58 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private void SortPath(CharstringStack lastVariable)
         {
-            int index = (int)lastVariable.CopyAction();
+            int index = (int)lastVariable.Pop();
 
             if (index >= 0 && index < userDataID.Length)
             {
-                lastVariable.UpdateAspect(userDataID[index]);
+                lastVariable.Push(userDataID[index]);
             }
         }
 
         private void SortActivator(CharstringStack lastVariable)
         {
-            double val = lastVariable.CopyAction();
+            double val = lastVariable.Pop();
 
-            lastVariable.UpdateAspect(Math.Abs(val));
+            lastVariable.Push(Math.Abs(val));
         }
 
         private void SplitStore(CharstringStack lastVariable)
         {
-            double v2 = lastVariable.CopyAction();
-            double v1 = lastVariable.CopyAction();
+            double v2 = lastVariable.Pop();
+            double v1 = lastVariable.Pop();
 
-            lastVariable.UpdateAspect(v1 + v2);
+            lastVariable.Push(v1 + v2);
         }
 
         private void SaveEditor(CharstringStack lastVariable)
         {
-            double v2 = lastVariable.CopyAction();
-            double v1 = lastVariable.CopyAction();
+            double v2 = lastVariable.Pop();
+            double v1 = lastVariable.Pop();
 
-            lastVariable.UpdateAspect(v1 - v2);
+            lastVariable.Push(v1 - v2);
         }
 
         private void ReplaceContext(CharstringStack lastVariable)
         {
-            double v2 = lastVariable.CopyAction();
-            double v1 = lastVariable.CopyAction();
+            double v2 = lastVariable.Pop();
+            double v1 = lastVariable.Pop();
 
             // Division by zero pushes 0 instead of failing.
             if (v2 == 0)
             {
-                lastVariable.UpdateAspect(0);
+                lastVariable.Push(0);
             }
             else
             {
-                lastVariable.UpdateAspect(v1 / (double)v2);
+                lastVariable.Push(v1 / (double)v2);
             }
         }
 
         private void InsertAction(CharstringStack lastVariable)
         {
-            double v1 = lastVariable.CopyAction();
+            double v1 = lastVariable.Pop();
 
-            lastVariable.UpdateAspect(-v1);
+            lastVariable.Push(-v1);
         }
 
         private void DeleteDisk(CharstringStack lastVariable)
@@ -1103,20 +1103,20 @@ namespace Mivoza.Pdf.Render.NetStandard
                 val = 1;
             }
 
-            lastVariable.UpdateAspect(val);
+            lastVariable.Push(val);
         }
 
         private void NavigateCondition(CharstringStack lastVariable)
         {
-            double v1 = lastVariable.CopyAction();
-            double v2 = lastVariable.CopyAction();
+            double v1 = lastVariable.Pop();
+            double v2 = lastVariable.Pop();
 
-            lastVariable.UpdateAspect(v2 * v1);
+            lastVariable.Push(v2 * v1);
         }
 
         private void UncheckProcess(CharstringStack lastVariable)
         {
-            double v1 = lastVariable.CopyAction();
+            double v1 = lastVariable.Pop();
 
             // Negative input is clamped to 0 so the square root is always defined.
             if (v1 < 0)
@@ -1124,52 +1124,52 @@ namespace Mivoza.Pdf.Render.NetStandard
                 v1 = 0;
             }
 
-            lastVariable.UpdateAspect((float)Math.Sqrt(v1));
+            lastVariable.Push((float)Math.Sqrt(v1));
         }
 
         private void QuoteEmulator(CharstringStack lastVariable)
         {
-            lastVariable.CopyAction();
+            lastVariable.Pop();
         }
 
         private void DisablePackage(CharstringStack lastVariable)
         {
-            double v1 = lastVariable.CopyAction();
-            double v2 = lastVariable.CopyAction();
+            double v1 = lastVariable.Pop();
+            double v2 = lastVariable.Pop();
 
-            lastVariable.UpdateAspect(v1);
-            lastVariable.UpdateAspect(v2);
+            lastVariable.Push(v1);
+            lastVariable.Push(v2);
         }
 
         private void ListCommand(CharstringStack lastVariable)
         {
-            int index = (int)lastVariable.CopyAction();
+            int index = (int)lastVariable.Pop();
 
             // An out-of-range index falls back to 0, which copies the top element.
-            if (index < 0 || index >= lastVariable.SearchPartition)
+            if (index < 0 || index >= lastVariable.Count)
             {
                 index = 0;
             }
 
-            lastVariable.UpdateAspect(lastVariable[lastVariable.SearchPartition - index - 1]);
+            lastVariable.Push(lastVariable[lastVariable.Count - index - 1]);
         }
 
         private void SelectResource(CharstringStack lastVariable)
         {
-            int index1 = (int)lastVariable.CopyAction();
-            int index2 = (int)lastVariable.CopyAction();
+            int index1 = (int)lastVariable.Pop();
+            int index2 = (int)lastVariable.Pop();
 
             // Rolling is done only for a positive count; other counts leave the popped values
             // consumed and the stack unchanged.
             if (index2 > 0)
             {
-                lastVariable.PublishServer(index2, index1);
+                lastVariable.Roll(index2, index1);
             }
         }
 
         private void DeployNode(CharstringStack lastVariable)
         {
-            lastVariable.UpdateAspect(lastVariable.CopyStream());
+            lastVariable.Push(lastVariable.Peek());
         }
         #endregion
     }

@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         protected override GlyphDefinition CleanDrive(int characterCode)
         {
             Type1CharstringInterpreter charStringInterpreter = new Type1CharstringInterpreter(this);
-            return charStringInterpreter.SplitControl(characterCode);
+            return charStringInterpreter.BuildGlyph(characterCode);
         }
 
         internal override int ProcessDrive(string glyphName)

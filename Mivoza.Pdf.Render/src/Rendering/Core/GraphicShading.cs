@@ -302,14 +302,14 @@ namespace Mivoza.Pdf.Rendering.Core
 			if (cosArr != null)
 			{
 				retVal.UseBackground = true;
-				retVal.Background = CosArrayReader.ChangeTemplate(cosArr);
+				retVal.Background = CosArrayReader.ToDoubleArray(cosArr);
 			}
 
 			cosArr = cosShading[PdfNames.BBox] as PdfCosArray;
 
 			if (cosArr != null)
 			{
-				retVal.Bbox = CosArrayReader.ChangeTemplate(cosArr);
+				retVal.Bbox = CosArrayReader.ToDoubleArray(cosArr);
 			}
 
 			PdfCosDictionary cosDict = cosShading[PdfNames.Function] as PdfCosDictionary;
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (cosArr.Length == 4)
 				{
-					double[] dbl = CosArrayReader.ChangeTemplate(cosArr);
+					double[] dbl = CosArrayReader.ToDoubleArray(cosArr);
 					xMin = dbl[0];
 					xMax = dbl[1];
 					yMin = dbl[2];
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (cosMat.Length == 6)
 				{
-					double[] mtrx = CosArrayReader.ChangeTemplate(cosMat);
+					double[] mtrx = CosArrayReader.ToDoubleArray(cosMat);
 					mat = new PdfMatrix(mtrx[0], mtrx[1], mtrx[2], mtrx[3], mtrx[4], mtrx[5]);
 				}
 			}
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (cosArr.Length == 4)
 				{
-					double[] dbl = CosArrayReader.ChangeTemplate(cosArr);
+					double[] dbl = CosArrayReader.ToDoubleArray(cosArr);
 					startX = dbl[0];
 					startY = dbl[1];
 					endX = dbl[2];
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (cosArr.Length == 2)
 				{
-					double[] dbl = CosArrayReader.ChangeTemplate(cosArr);
+					double[] dbl = CosArrayReader.ToDoubleArray(cosArr);
 					xMin = dbl[0];
 					xMax = dbl[1];
 				}
@@ -555,7 +555,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (cosArr.Length == 6)
 				{
-					double[] dbl = CosArrayReader.ChangeTemplate(cosArr);
+					double[] dbl = CosArrayReader.ToDoubleArray(cosArr);
 					startX = dbl[0];
 					startY = dbl[1];
 					radiusStart = dbl[2];
@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (cosArr.Length == 2)
 				{
-					double[] dbl = CosArrayReader.ChangeTemplate(cosArr);
+					double[] dbl = CosArrayReader.ToDoubleArray(cosArr);
 					xMin = dbl[0];
 					xMax = dbl[1];
 				}
@@ -868,7 +868,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (cosArr.Length == 6)
 				{
-					double[] dbl = CosArrayReader.ChangeTemplate(cosArr);
+					double[] dbl = CosArrayReader.ToDoubleArray(cosArr);
 					nComps = (dbl.Length - 4) / 2;
 
 					dec.userDataID = dbl[0];

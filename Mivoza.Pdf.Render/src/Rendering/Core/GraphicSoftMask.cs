@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				if (bc != null)
 				{
-					result.BackdropColor = CosArrayReader.ChangeTemplate(bc);
+					result.BackdropColor = CosArrayReader.ToDoubleArray(bc);
 				}
 				else
 				{
