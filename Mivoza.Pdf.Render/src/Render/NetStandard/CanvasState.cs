@@ -8,13 +8,13 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class CanvasState
     {
-        internal PdfBlendMode variableCache;
-        internal ClipRegion valuesPosition;
-        internal string lastVariable;
+        internal PdfBlendMode blendMode;
+        internal ClipRegion clip;
+        internal string name;
 
         internal CanvasState()
         {
-            variableCache = PdfBlendMode.Normal;
+            blendMode = PdfBlendMode.Normal;
         }
 
         /// <summary>
@@ -22,8 +22,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal CanvasState(CanvasState lastVariable)
         {
-            valuesPosition = new ClipRegion(lastVariable.valuesPosition);
-            variableCache = lastVariable.variableCache;
+            clip = new ClipRegion(lastVariable.clip);
+            blendMode = lastVariable.blendMode;
         }
     }
 }

@@ -44,10 +44,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         private PdfMatrix currentMatrix;
         private PdfMatrix baseMatrix;
-        internal PdfMatrix PublishServer { get { return baseMatrix; } }
+        internal PdfMatrix BaseMatrix { get { return baseMatrix; } }
 
         private PdfRenderingSurface surface;
-        internal PdfRenderingSurface ChangePlugin { get { return surface; } }
+        internal PdfRenderingSurface Surface { get { return surface; } }
 
         /// <summary>
         /// The root state's clip starts as the full surface bounds, and has no soft mask yet.
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             clipState.initialBounds = new BoundingBox(targetSurface.Bounds);
             clipState.bounds = new BoundingBox(targetSurface.Bounds);
             CanvasState rootState = new CanvasState();
-            rootState.valuesPosition = clipState;
+            rootState.clip = clipState;
             stateStack.Push(rootState);
 
             blendRenderers = new BlendCompositor[16];
@@ -96,27 +96,27 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Returns the soft mask of the top state, or null when none is set.
         /// </summary>
-        internal IMaskRenderingSurface JoinSymbol()
+        internal IMaskRenderingSurface GetSoftMask()
         {
-            return stateStack.Peek().valuesPosition.mask;
+            return stateStack.Peek().clip.mask;
         }
 
         /// <summary>
         /// Start from a copy of baseMatrix so the caller's matrix is never changed. Repeated calls
         /// replace currentMatrix rather than accumulate onto it.
         /// </summary>
-        internal void SortConnection(PdfMatrix matrix)
+        internal void SetMatrix(PdfMatrix matrix)
         {
             currentMatrix = new PdfMatrix(baseMatrix);
             currentMatrix.Multiply(matrix);
         }
 
-        internal void DisconnectServer(PdfMatrix matrix)
+        internal void SetBaseMatrix(PdfMatrix matrix)
         {
             baseMatrix = new PdfMatrix(matrix);    
         }
 
-        internal void SearchOutline(PdfMatrix matrix)
+        internal void SetPatternMatrix(PdfMatrix matrix)
         {
             patternMatrix = new PdfMatrix(matrix);
         }
@@ -124,16 +124,16 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Reports the top state's clip rectangle through the ref parameters.
         /// </summary>
-        internal void AllocateAspect(ref int x, ref int y, ref int width, ref int height)
+        internal void GetClipBounds(ref int x, ref int y, ref int width, ref int height)
         {
             CanvasState currentFOPS = stateStack.Peek();
-            x = currentFOPS.valuesPosition.bounds.X1;
-            y = currentFOPS.valuesPosition.bounds.Y1;
-            width = currentFOPS.valuesPosition.bounds.Width;
-            height = currentFOPS.valuesPosition.bounds.Height;
+            x = currentFOPS.clip.bounds.X1;
+            y = currentFOPS.clip.bounds.Y1;
+            width = currentFOPS.clip.bounds.Width;
+            height = currentFOPS.clip.bounds.Height;
         }
 
-        internal void ShowServer(byte channel0, byte channel1, byte channel2, byte channel3)
+        internal void Clear(byte channel0, byte channel1, byte channel2, byte channel3)
         {
             surface.Clear(channel0, channel1, channel2, channel3);
         }
@@ -142,21 +142,21 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Pushes a copy of the top state tagged with name. The clip region is copied, so later
         /// clipping does not change the state below.
         /// </summary>
-        internal void CopyCondition(string name)
+        internal void SaveState(string name)
         {
             CanvasState state = new CanvasState(stateStack.Peek());
-            state.lastVariable = name;
+            state.name = name;
             stateStack.Push(state);
         }
 
-        internal void TestStream(PdfBlendMode blendMode)
+        internal void SetBlendMode(PdfBlendMode blendMode)
         {
-            stateStack.Peek().variableCache = blendMode;    
+            stateStack.Peek().blendMode = blendMode;    
         }
 
-        internal PdfBlendMode DeployMenuItem()
+        internal PdfBlendMode GetBlendMode()
         {
-            return stateStack.Peek().variableCache;    
+            return stateStack.Peek().blendMode;    
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// only the top state. The root state is never popped. If name is not found, popping stops
         /// once only the root is left.
         /// </summary>
-        internal void SplitSelection(String name)
+        internal void RestoreState(String name)
         {
             if(stateStack.Count > 1)
             {
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 if(name != null)
                 {
                     currentFOPS = stateStack.Pop();
-                    for (; currentFOPS.lastVariable != name;)
+                    for (; currentFOPS.name != name;)
                     {
                         if(stateStack.Count <= 1)
                         {
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Strokes a path with the top state's clip, blend mode and soft mask. color is in R, G, B,
         /// A order.
         /// </summary>
-        internal void SelectAssembly(GraphicPath path, StrokeContext stroke, Boolean renderFlag, Byte[] color)
+        internal void StrokePath(GraphicPath path, StrokeContext stroke, Boolean renderFlag, Byte[] color)
         {
             // Resets the shared scan buffer before each rasterisation, because the same buffer is
             // reused by every draw call.
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             CanvasState currentFOPS = stateStack.Peek();
             PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
-            rasterizer.SetClipBox(currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.X2, currentFOPS.valuesPosition.bounds.Y2);          
+            rasterizer.SetClipBox(currentFOPS.clip.bounds.X1, currentFOPS.clip.bounds.Y1, currentFOPS.clip.bounds.X2, currentFOPS.clip.bounds.Y2);          
             rasterizer.AddStroke(clippingPath, stroke, currentMatrix, 1.0f, false, renderFlag);
 
             // Packs R, G, B, A into ARGB. For example (255, 0, 0, 128) gives 0x80FF0000. An alpha
@@ -222,14 +222,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             int argb = (color[3] << 24) + (color[0] << 16) + (color[1] << 8) + color[2];
 
             SpanRenderer spanRenderer = surface.DisableForm(argb);
-            spanRenderer.compositor = blendRenderers[(int)currentFOPS.variableCache];
+            spanRenderer.compositor = blendRenderers[(int)currentFOPS.blendMode];
 
             // When the state has a soft mask, maskParams is reused and aligned to the clip
             // rectangle's origin and size. Otherwise the mask field is cleared so a mask from a
             // previous call is not applied.
-            if (currentFOPS.valuesPosition.mask != null)
+            if (currentFOPS.clip.mask != null)
             {
-                maskParams.Set(currentFOPS.valuesPosition.mask, currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.Width, currentFOPS.valuesPosition.bounds.Height);
+                maskParams.Set(currentFOPS.clip.mask, currentFOPS.clip.bounds.X1, currentFOPS.clip.bounds.Y1, currentFOPS.clip.bounds.Width, currentFOPS.clip.bounds.Height);
                 renderParams.mask = maskParams;
             }
             else
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Fills a path. Unlike stroking, the path is flattened already transformed by
         /// currentMatrix.
         /// </summary>
-        internal void UnregisterPartition(GraphicPath path, PdfFillMode fillMode, Boolean renderFlag, Byte[] color)
+        internal void FillPath(GraphicPath path, PdfFillMode fillMode, Boolean renderFlag, Byte[] color)
         {
             scanBuffer.Rewind();
 
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             CanvasState currentFOPS = stateStack.Peek();
             PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
-            rasterizer.SetClipBox(currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.X2, currentFOPS.valuesPosition.bounds.Y2);
+            rasterizer.SetClipBox(currentFOPS.clip.bounds.X1, currentFOPS.clip.bounds.Y1, currentFOPS.clip.bounds.X2, currentFOPS.clip.bounds.Y2);
             rasterizer.AddPolylines(clippingPath, 0);
             rasterizer.SetFillMode(fillMode);
 
@@ -263,11 +263,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             // Set only for this render and reset afterwards, so the shared renderParams does not
             // carry it into later calls.
             renderParams.aliased = renderFlag;
-            spanRenderer.compositor = blendRenderers[(int)currentFOPS.variableCache];
+            spanRenderer.compositor = blendRenderers[(int)currentFOPS.blendMode];
 
-            if (currentFOPS.valuesPosition.mask != null)
+            if (currentFOPS.clip.mask != null)
             {
-                maskParams.Set(currentFOPS.valuesPosition.mask, currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.Width, currentFOPS.valuesPosition.bounds.Height);
+                maskParams.Set(currentFOPS.clip.mask, currentFOPS.clip.bounds.X1, currentFOPS.clip.bounds.Y1, currentFOPS.clip.bounds.Width, currentFOPS.clip.bounds.Height);
                 renderParams.mask = maskParams;
             }
             else
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Intersects the top state's clip with a path, filled or stroked. The result is rasterised
         /// into a new mask surface covering only the covered bounds.
         /// </summary>
-        internal void UnregisterToolbar(GraphicPath path, StrokeContext stroke, PdfFillMode fillMode, Boolean clipFlag)
+        internal void ClipPath(GraphicPath path, StrokeContext stroke, PdfFillMode fillMode, Boolean clipFlag)
         {
             scanBuffer.Rewind();
 
@@ -302,13 +302,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
             // When the state's flag is set and clipFlag is true, rasterisation uses an effectively
             // unbounded window, and the result is not cut to the current clip rectangle.
-            if (currentFOPS.valuesPosition.collecting && clipFlag)
+            if (currentFOPS.clip.collecting && clipFlag)
             {
                 rasterizer.SetClipBox(-999999.0f, -999999.0f, 999999.0f, 999999.0f);
             }
             else
             {
-                rasterizer.SetClipBox(currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.X2, currentFOPS.valuesPosition.bounds.Y2);
+                rasterizer.SetClipBox(currentFOPS.clip.bounds.X1, currentFOPS.clip.bounds.Y1, currentFOPS.clip.bounds.X2, currentFOPS.clip.bounds.Y2);
             }
 
             IMaskRenderingSurface maskSurface;
@@ -336,16 +336,16 @@ namespace Mivoza.Pdf.Render.NetStandard
             // exclusive. If nothing was covered, an empty box is used.
             BoundingBox bounds = rasterizer.cells.HasCells ? new BoundingBox(rasterizer.cells.minX, rasterizer.cells.minY, rasterizer.cells.maxX + 1, rasterizer.cells.maxY + 1) : new BoundingBox();
 
-            if (!(currentFOPS.valuesPosition.collecting && clipFlag))
+            if (!(currentFOPS.clip.collecting && clipFlag))
             {
-                if (bounds.X2 > currentFOPS.valuesPosition.bounds.X2)
+                if (bounds.X2 > currentFOPS.clip.bounds.X2)
                 {
-                    bounds.X2 = currentFOPS.valuesPosition.bounds.X2;
+                    bounds.X2 = currentFOPS.clip.bounds.X2;
                 }
 
-                if (bounds.Y2 > currentFOPS.valuesPosition.bounds.Y2)
+                if (bounds.Y2 > currentFOPS.clip.bounds.Y2)
                 {
-                    bounds.Y2 = currentFOPS.valuesPosition.bounds.Y2;
+                    bounds.Y2 = currentFOPS.clip.bounds.Y2;
                 }
             }
 
@@ -358,15 +358,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 // This case is rendered without the old mask because CopyStream below is given the
                 // old mask to combine with.
-                if(currentFOPS.valuesPosition.mask != null && currentFOPS.valuesPosition.collecting && clipFlag)
+                if(currentFOPS.clip.mask != null && currentFOPS.clip.collecting && clipFlag)
                 {
                     renderParams.mask = null;
                 }
                 else
                 {
-                    if (currentFOPS.valuesPosition.mask != null)
+                    if (currentFOPS.clip.mask != null)
                     {
-                        maskParams.Set(currentFOPS.valuesPosition.mask, currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.Width, currentFOPS.valuesPosition.bounds.Height);
+                        maskParams.Set(currentFOPS.clip.mask, currentFOPS.clip.bounds.X1, currentFOPS.clip.bounds.Y1, currentFOPS.clip.bounds.Width, currentFOPS.clip.bounds.Height);
                         renderParams.mask = maskParams;
                     }
                     else
@@ -379,36 +379,36 @@ namespace Mivoza.Pdf.Render.NetStandard
                 renderer.RenderSolid(rasterizer, renderParams, spanRenderer, false);
             }
 
-            currentFOPS.valuesPosition.SetClip(maskSurface, bounds, clipFlag);
+            currentFOPS.clip.SetClip(maskSurface, bounds, clipFlag);
         }
 
         /// <summary>
         /// Sets the clip to a device rectangle intersected with the current clip. When the state
         /// keeps a source mask, the mask is cut out of that source for the new bounds.
         /// </summary>
-        internal void SortPciture(int x, int y, int width, int height)
+        internal void ClipRect(int x, int y, int width, int height)
         {
             CanvasState currentFOPS = stateStack.Peek();
 
             BoundingBox clipBounds = new BoundingBox(x, y, x + width, y + height);
-            clipBounds = BoundingBox.Intersect(clipBounds, currentFOPS.valuesPosition.bounds);
+            clipBounds = BoundingBox.Intersect(clipBounds, currentFOPS.clip.bounds);
 
             IMaskRenderingSurface mask = null;
-            if(currentFOPS.valuesPosition.softMask != null)
+            if(currentFOPS.clip.softMask != null)
             {
-                mask = currentFOPS.valuesPosition.softMask.Extract(clipBounds);
+                mask = currentFOPS.clip.softMask.Extract(clipBounds);
             }
 
-            currentFOPS.valuesPosition.SetClip(mask, clipBounds, false);
+            currentFOPS.clip.SetClip(mask, clipBounds, false);
         }
 
         /// <summary>
         /// Hands a soft mask to the top state's clip region.
         /// </summary>
-        internal void CloseActivator(IMaskRenderingSurface mask)
+        internal void SetSoftMask(IMaskRenderingSurface mask)
         {
             CanvasState currentFOPS = stateStack.Peek();
-            currentFOPS.valuesPosition.ApplySoftMask(mask);    
+            currentFOPS.clip.ApplySoftMask(mask);    
         }
 
         /// <summary>
@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// device pixels back to image pixels. For example, with a 200x100 image, scaling by 1/200
         /// and 1/100 maps the image onto the unit square before inverting.
         /// </summary>
-        internal void DeployClient(ImageSpanSource image, ImageSpanSource mask, Boolean renderFlag)
+        internal void DrawImageSource(ImageSpanSource image, ImageSpanSource mask, Boolean renderFlag)
         {
             PdfMatrix imageMatrix = new PdfMatrix(currentMatrix);
             imageMatrix.Multiply(PdfMatrix.ScaledMatrix(1.0 / image.Image.Width, 1.0 / image.Image.Height));
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             CanvasState currentFOPS = stateStack.Peek();
 
             PolygonRasterizer lrs = new PolygonRasterizer(scanBuffer);
-            lrs.SetClipBox(currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.X2, currentFOPS.valuesPosition.bounds.Y2);
+            lrs.SetClipBox(currentFOPS.clip.bounds.X1, currentFOPS.clip.bounds.Y1, currentFOPS.clip.bounds.X2, currentFOPS.clip.bounds.Y2);
             lrs.AddPolylines(clippingPath, 0);
 
             ScanlineSweeper lr;
@@ -461,11 +461,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             // Colour 0 is only a placeholder, because pixel values come from the image source
             // passed to BuildBuilder.
             SpanRenderer pi = surface.DisableForm(0);
-            pi.compositor = blendRenderers[(int)currentFOPS.variableCache];
+            pi.compositor = blendRenderers[(int)currentFOPS.blendMode];
 
-            if (currentFOPS.valuesPosition.mask != null)
+            if (currentFOPS.clip.mask != null)
             {
-                maskParams.Set(currentFOPS.valuesPosition.mask, currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.Width, currentFOPS.valuesPosition.bounds.Height);
+                maskParams.Set(currentFOPS.clip.mask, currentFOPS.clip.bounds.X1, currentFOPS.clip.bounds.Y1, currentFOPS.clip.bounds.Width, currentFOPS.clip.bounds.Height);
                 renderParams.mask = maskParams;
             }
             else
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// rounded to the nearest pixel. For example, a scale of (150, 80) gives width 150 and
         /// height 80.
         /// </summary>
-        private void FormatDrive(out int width, out int height)
+        private void MeasureImageSize(out int width, out int height)
         {
             PdfPoint vpoh1 = currentMatrix.TransformPoint(0, 0);
             PdfPoint vpoh2 = currentMatrix.TransformPoint(1, 0);
@@ -495,12 +495,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             height = (Int32)(Math.Sqrt((vpov2.X - vpoh2.X) * (vpov2.X - vpoh2.X) + (vpov2.Y - vpoh2.Y) * (vpov2.Y - vpoh2.Y)) + 0.5);
         }
 
-        internal void PrintLine(PdfVisualImage image, Double opacity, Boolean renderFlag)
+        internal void DrawColorImage(PdfVisualImage image, Double opacity, Boolean renderFlag)
         {
             Int32 pixelWidth;
             Int32 pixelHeight;
 
-            FormatDrive(out pixelWidth, out pixelHeight);
+            MeasureImageSize(out pixelWidth, out pixelHeight);
 
             ImageSpanSource source;
 
@@ -518,15 +518,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                 source = new NearestColorImageSource(image, null, (Byte)(opacity * 255 + 0.5));
             }
 
-            DeployClient(source, null, renderFlag);
+            DrawImageSource(source, null, renderFlag);
         }
 
-        internal void ViewSymbol(PdfVisualImage image, Double opacity, Boolean renderFlag)
+        internal void DrawMaskedImage(PdfVisualImage image, Double opacity, Boolean renderFlag)
         {
             Int32 pixelWidth;
             Int32 pixelHeight;
 
-            FormatDrive(out pixelWidth, out pixelHeight);
+            MeasureImageSize(out pixelWidth, out pixelHeight);
 
             ImageSpanSource source;
             ImageSpanSource maskSource = null;
@@ -576,15 +576,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             // own inverse matrix there.
             source = new FilteredRgbaImageSource(image, null, (Byte)(opacity * 255 + 0.5), maskSource);
 
-            DeployClient(source, maskSource, renderFlag);
+            DrawImageSource(source, maskSource, renderFlag);
         }
 
-        internal void FreeConfig(PdfVisualImage image, Double opacity, Boolean renderFlag)
+        internal void Draw8BitImage(PdfVisualImage image, Double opacity, Boolean renderFlag)
         {
             Int32 pixelWidth;
             Int32 pixelHeight;
 
-            FormatDrive(out pixelWidth, out pixelHeight);
+            MeasureImageSize(out pixelWidth, out pixelHeight);
 
             ImageSpanSource source;
 
@@ -599,15 +599,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                 source = new Nearest8BitImageSource(image, null, (Byte)(opacity * 255 + 0.5));
             }
 
-            DeployClient(source, null, renderFlag);
+            DrawImageSource(source, null, renderFlag);
         }
 
-        internal void GenerateDomain(PdfVisualImage image, Byte[] decode, double opacity, bool renderFlag)
+        internal void DrawPaletteImage(PdfVisualImage image, Byte[] decode, double opacity, bool renderFlag)
         {
             Int32 pixelWidth;
             Int32 pixelHeight;
 
-            FormatDrive(out pixelWidth, out pixelHeight);
+            MeasureImageSize(out pixelWidth, out pixelHeight);
 
             ImageSpanSource source;
 
@@ -622,15 +622,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                 source = new NearestPaletteImageSource(image, null, decode, (Byte)(opacity * 255 + 0.5));
             }
 
-            DeployClient(source, null, renderFlag);
+            DrawImageSource(source, null, renderFlag);
         }
 
-        internal void SelectConfig(PdfVisualImage image, Byte[] decode, Double opacity, Boolean renderFlag)
+        internal void DrawBilevelImage(PdfVisualImage image, Byte[] decode, Double opacity, Boolean renderFlag)
         {
             Int32 pixelWidth;
             Int32 pixelHeight;
 
-            FormatDrive(out pixelWidth, out pixelHeight);
+            MeasureImageSize(out pixelWidth, out pixelHeight);
 
             ImageSpanSource source;
 
@@ -645,29 +645,29 @@ namespace Mivoza.Pdf.Render.NetStandard
                 source = new NearestPaletteImageSource(image, null, decode, (Byte)(opacity * 255 + 0.5));
             }
 
-            DeployClient(source, null, renderFlag);
+            DrawImageSource(source, null, renderFlag);
         }
 
         /// <summary>
         /// Copies the whole source surface. Its origin is taken from Bounds, and its size from the
         /// surface's own two size fields.
         /// </summary>
-        internal void DisableForm(PdfRenderingSurface source, int destX, int destY)
+        internal void DrawSurface(PdfRenderingSurface source, int destX, int destY)
         {
-            DisableForm(source, source.Bounds.X1, source.Bounds.Y1, source.parentColor, source.nodePosition, destX, destY, null, 0);
+            DrawSurface(source, source.Bounds.X1, source.Bounds.Y1, source.parentColor, source.nodePosition, destX, destY, null, 0);
         }
 
         /// <summary>
         /// Blends a source rectangle onto this surface at (destX, destY), using the top state's
         /// blend mode and an optional mask.
         /// </summary>
-        internal void DisableForm(PdfRenderingSurface source, int srcX, int srcY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskMode)
+        internal void DrawSurface(PdfRenderingSurface source, int srcX, int srcY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskMode)
         {
             SpanRenderer spanRenderer = surface.DisableForm(0);
 
             CanvasState currentFOPS = stateStack.Peek();
 
-            spanRenderer.compositor = blendRenderers[(int)currentFOPS.variableCache];
+            spanRenderer.compositor = blendRenderers[(int)currentFOPS.blendMode];
             spanRenderer.BlendSurface(source, srcX, srcY, width, height, destX, destY, mask, maskMode);
         }
 
@@ -676,17 +676,17 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// scratch surface the size of the clip, then that surface is blended onto this one through
         /// the clip's soft mask.
         /// </summary>
-        internal void RemovePlugin(GraphicPattern pattern, Double opacity)
+        internal void FillPattern(GraphicPattern pattern, Double opacity)
         {
             CanvasState currentFOPS = stateStack.Peek();
             // An empty clip draws nothing. This check also keeps the scratch surface from having
             // zero size.
-            if (currentFOPS.valuesPosition.bounds.Width == 0 || currentFOPS.valuesPosition.bounds.Height == 0)
+            if (currentFOPS.clip.bounds.Width == 0 || currentFOPS.clip.bounds.Height == 0)
             {
                 return;
             }
 
-            BoundingBox vcbs1 = currentFOPS.valuesPosition.bounds;
+            BoundingBox vcbs1 = currentFOPS.clip.bounds;
             PdfRenderingSurface vr1 = pattern.Tile;
 
             PdfMatrix vpom1 = new PdfMatrix(patternMatrix);
@@ -721,7 +721,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // The clip rectangle is mapped into pattern space to find the range of tile indices
             // that can touch it. The range is widened by the bbox so partly visible tiles are
             // included.
-            Double[] vtrr2 = vpom2.TransformRectangle(currentFOPS.valuesPosition.bounds.X1, currentFOPS.valuesPosition.bounds.Y1, currentFOPS.valuesPosition.bounds.X2, currentFOPS.valuesPosition.bounds.Y2);
+            Double[] vtrr2 = vpom2.TransformRectangle(currentFOPS.clip.bounds.X1, currentFOPS.clip.bounds.Y1, currentFOPS.clip.bounds.X2, currentFOPS.clip.bounds.Y2);
             Int32 vi1 = (Int32)Math.Floor((vtrr2[0] - pattern.Bbox[2]) / pattern.XStep);
             Int32 vi2 = (Int32)Math.Ceiling((vtrr2[2] - pattern.Bbox[0]) / pattern.XStep);
             Int32 vj1 = (Int32)Math.Floor((vtrr2[1] - pattern.Bbox[3]) / pattern.YStep);
@@ -883,7 +883,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             vphg1 = vcbs1.Height - vypy2;
                         }
 
-                        view.DisableForm(vr1, vxpx2, vypy1, vpwd1, vphg1, vxpx1, vypy2, null, 0);
+                        view.DrawSurface(vr1, vxpx2, vypy1, vpwd1, vphg1, vxpx1, vypy2, null, 0);
                     }
                 }
             }
@@ -957,20 +957,20 @@ namespace Mivoza.Pdf.Render.NetStandard
                             vphg1 = vcbs1.Height - vypy2;
                         }
 
-                        view.DisableForm(vr1, vxpx2, vypy1, vpwd1, vphg1, vxpx1, vypy2, null, 0);
+                        view.DrawSurface(vr1, vxpx2, vypy1, vpwd1, vphg1, vxpx1, vypy2, null, 0);
                     }
                 }
             }
 
             // Opacity is applied by adjusting the state's soft mask. This alters that mask for
             // later draws too. Without a mask, opacity has no effect here.
-            IMaskRenderingSurface vmmi1 = currentFOPS.valuesPosition.mask;
+            IMaskRenderingSurface vmmi1 = currentFOPS.clip.mask;
             if (vmmi1 != null)
             {
                 vmmi1.Adjust((Byte)(255.0f * opacity + 0.5));
             }
 
-            DisableForm(vimi1, 0, 0, vimi1.parentColor, vimi1.nodePosition, vcbs1.X1, vcbs1.Y1, vmmi1, 0);
+            DrawSurface(vimi1, 0, 0, vimi1.parentColor, vimi1.nodePosition, vcbs1.X1, vcbs1.Y1, vmmi1, 0);
         }
     }
 }

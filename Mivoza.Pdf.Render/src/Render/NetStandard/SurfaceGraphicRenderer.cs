@@ -110,15 +110,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 			parentColor = renderingSurface;
 			categoryDisposed = new SurfaceCanvas(renderingSurface);
 			// The initial clip is the whole target surface.
-			categoryDisposed.SortPciture(renderingSurface.Bounds.X1, renderingSurface.Bounds.Y1, renderingSurface.Bounds.Width, renderingSurface.Bounds.Height);
+			categoryDisposed.ClipRect(renderingSurface.Bounds.X1, renderingSurface.Bounds.Y1, renderingSurface.Bounds.Width, renderingSurface.Bounds.Height);
 			activeOptions = new PdfMatrix(renderingMatrix);
 			// The device matrix is the caller's rendering matrix followed by the sx, sy scale.
 			activeOptions.Multiply(PdfMatrix.ScaledMatrix(sx, sy), true);
 			// Keep an unchanged copy of the base matrix. Pattern tiles and transparency groups
 			// reuse it while activeOptions is replaced for nested surfaces.
 			timerAvailable = new PdfMatrix(activeOptions);
-			categoryDisposed.DisconnectServer(activeOptions);
-			categoryDisposed.SearchOutline(timerAvailable);
+			categoryDisposed.SetBaseMatrix(activeOptions);
+			categoryDisposed.SetPatternMatrix(timerAvailable);
 			uriMap = snapRectanglesToGrid;
 			valuesPosition = rotation;
 			userDataID = pageBox;
@@ -139,19 +139,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void SaveGraphicsState(PdfRenderNode node, PdfMatrix renderingMatrix)
 		{
-			categoryDisposed.CopyCondition(node.DisplayItem as string);
+			categoryDisposed.SaveState(node.DisplayItem as string);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void RestoreGraphicsState(PdfRenderNode node, PdfMatrix renderingMatrix)
 		{
-			categoryDisposed.SplitSelection(node.DisplayItem as string);
+			categoryDisposed.RestoreState(node.DisplayItem as string);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void SetBlendMode(PdfRenderNode node)
 		{
-			categoryDisposed.TestStream(node.BlendMode);
+			categoryDisposed.SetBlendMode(node.BlendMode);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -166,16 +166,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.ColorSpace.ConvertToRgb(node.Color, 0, activeTimer, 0);
 			// Alpha is truncated, not rounded. An Alpha of 0.5, for example, gives 127.
 			activeTimer[3] = (byte)(node.Alpha * 255.0);
-			categoryDisposed.SortConnection(node.CTM);
+			categoryDisposed.SetMatrix(node.CTM);
 			// Bit 1 of Flags is passed as a boolean to the stroke call.
-			categoryDisposed.SelectAssembly(node.DisplayItem as GraphicPath, node.StrokeCtx, (node.Flags & 1) == 1, activeTimer);
+			categoryDisposed.StrokePath(node.DisplayItem as GraphicPath, node.StrokeCtx, (node.Flags & 1) == 1, activeTimer);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void ClipStrokePath(PdfRenderNode node, PdfMatrix renderingMatrix)
 		{
-			categoryDisposed.SortConnection(node.CTM);
-			categoryDisposed.UnregisterToolbar(node.DisplayItem as GraphicPath, node.StrokeCtx, PdfFillMode.Nonzero, false);
+			categoryDisposed.SetMatrix(node.CTM);
+			categoryDisposed.ClipPath(node.DisplayItem as GraphicPath, node.StrokeCtx, PdfFillMode.Nonzero, false);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -205,9 +205,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					v = (p1.Y == p2.Y && p2.X == p3.X) || (p1.X == p2.X && p2.Y == p3.Y);
 				}
 			}
-			categoryDisposed.SortConnection(node.CTM);
+			categoryDisposed.SetMatrix(node.CTM);
 			// Bit 2 of Flags selects even-odd filling; otherwise nonzero winding is used.
-			categoryDisposed.UnregisterPartition(node.DisplayItem as GraphicPath, ((node.Flags & 2) == 2) ? PdfFillMode.EvenOdd : PdfFillMode.Nonzero, v, activeTimer);
+			categoryDisposed.FillPath(node.DisplayItem as GraphicPath, ((node.Flags & 2) == 2) ? PdfFillMode.EvenOdd : PdfFillMode.Nonzero, v, activeTimer);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -262,12 +262,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				// A device-aligned rectangle clip is applied as a plain pixel rectangle instead of
 				// rasterising the path.
-				categoryDisposed.SortPciture((int)(minX + 0.5), (int)(minY + 0.5), x, y);
+				categoryDisposed.ClipRect((int)(minX + 0.5), (int)(minY + 0.5), x, y);
 			}
 			else
 			{
-				categoryDisposed.SortConnection(node.CTM);
-				categoryDisposed.UnregisterToolbar(node.DisplayItem as GraphicPath, null, ((node.Flags & 2) == 2) ? PdfFillMode.EvenOdd : PdfFillMode.Nonzero, evenOdd != 0);
+				categoryDisposed.SetMatrix(node.CTM);
+				categoryDisposed.ClipPath(node.DisplayItem as GraphicPath, null, ((node.Flags & 2) == 2) ? PdfFillMode.EvenOdd : PdfFillMode.Nonzero, evenOdd != 0);
 			}
 		}
 
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int y = 0;
 			// Fetch the current clip rectangle. If it has zero width or height, nothing can be
 			// painted.
-			categoryDisposed.AllocateAspect(ref ax, ref ay, ref x, ref y);
+			categoryDisposed.GetClipBounds(ref ax, ref ay, ref x, ref y);
 			if (x == 0 || y == 0)
 			{
 				return;
@@ -450,8 +450,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 			// Composite through whatever soft mask is currently active. It may be null.
-			IMaskRenderingSurface softMask = categoryDisposed.JoinSymbol();
-			categoryDisposed.DisableForm(portioner, 0, 0, portioner.parentColor, portioner.nodePosition, pageImageBounds.X1, pageImageBounds.Y1, softMask, 0);
+			IMaskRenderingSurface softMask = categoryDisposed.GetSoftMask();
+			categoryDisposed.DrawSurface(portioner, 0, 0, portioner.parentColor, portioner.nodePosition, pageImageBounds.X1, pageImageBounds.Y1, softMask, 0);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -466,20 +466,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 			bool fillMask = true;
 			ImageRenderingSurface isg = img.Image as ImageRenderingSurface;
 			PdfImageStream image = isg.PixelProvider.Image.ImageStream as PdfImageStream;
-			categoryDisposed.SortConnection(node.CTM);
+			categoryDisposed.SetMatrix(node.CTM);
 			// Four bytes per pixel in the first strip marks already-expanded 32-bit pixel data,
 			// which takes the direct path.
 			if (image.Strips[0].Length == isg.Width * isg.Height * 4)
 			{
-				categoryDisposed.ViewSymbol(isg.PixelProvider.Image, node.Alpha, fillMask);
+				categoryDisposed.DrawMaskedImage(isg.PixelProvider.Image, node.Alpha, fillMask);
 			}
 			else if (isg.PixelProvider.Image.Palette == null)
 			{
-				categoryDisposed.PrintLine(isg.PixelProvider.Image, node.Alpha, fillMask);
+				categoryDisposed.DrawColorImage(isg.PixelProvider.Image, node.Alpha, fillMask);
 			}
 			else if (isg.PixelProvider.Image.BitsPerComponent == 8)
 			{
-				categoryDisposed.FreeConfig(isg.PixelProvider.Image, node.Alpha, fillMask);
+				categoryDisposed.Draw8BitImage(isg.PixelProvider.Image, node.Alpha, fillMask);
 			}
 			else
 			{
@@ -488,7 +488,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 				case 4:
 				case 2:
-					categoryDisposed.GenerateDomain(isg.PixelProvider.Image, isg.PixelProvider.Image.Palette, node.Alpha, false);
+					categoryDisposed.DrawPaletteImage(isg.PixelProvider.Image, isg.PixelProvider.Image.Palette, node.Alpha, false);
 					break;
 				case 1:
 					// A 1-bit palette whose entries are black then white, each followed by 255,
@@ -496,11 +496,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// general indexed path. Bit depths other than 1, 2, 4 and 8 draw nothing.
 					if (palette[0] == 0 && palette[1] == 0 && palette[2] == 0 && palette[3] == byte.MaxValue && palette[4] == byte.MaxValue && palette[5] == byte.MaxValue && palette[6] == byte.MaxValue && palette[7] == byte.MaxValue)
 					{
-						categoryDisposed.SelectConfig(isg.PixelProvider.Image, isg.PixelProvider.Image.Palette, node.Alpha, false);
+						categoryDisposed.DrawBilevelImage(isg.PixelProvider.Image, isg.PixelProvider.Image.Palette, node.Alpha, false);
 					}
 					else
 					{
-						categoryDisposed.GenerateDomain(isg.PixelProvider.Image, isg.PixelProvider.Image.Palette, node.Alpha, false);
+						categoryDisposed.DrawPaletteImage(isg.PixelProvider.Image, isg.PixelProvider.Image.Palette, node.Alpha, false);
 					}
 					break;
 				}
@@ -546,9 +546,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 				activeTimer[2],
 				byte.MaxValue
 			};
-			categoryDisposed.SortConnection(node.CTM);
+			categoryDisposed.SetMatrix(node.CTM);
 			ImageRenderingSurface isg = img.Image as ImageRenderingSurface;
-			categoryDisposed.GenerateDomain(isg.PixelProvider.Image, palette, node.Alpha, false);
+			categoryDisposed.DrawPaletteImage(isg.PixelProvider.Image, palette, node.Alpha, false);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -596,11 +596,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int y = (int)(bbox[3] - bbox[1] + 0.5);
 			parentColor = parentColor.CreateCompatibleSurface(0, 0, x, y);
 			categoryDisposed = new SurfaceCanvas(parentColor);
-			categoryDisposed.SortPciture(0, 0, x, y);
-			categoryDisposed.SearchOutline(timerAvailable);
-			categoryDisposed.DisconnectServer(matrix);
+			categoryDisposed.ClipRect(0, 0, x, y);
+			categoryDisposed.SetPatternMatrix(timerAvailable);
+			categoryDisposed.SetBaseMatrix(matrix);
 			// The tile starts fully transparent.
-			categoryDisposed.ShowServer(byte.MaxValue, byte.MaxValue, byte.MaxValue, 0);
+			categoryDisposed.Clear(byte.MaxValue, byte.MaxValue, byte.MaxValue, 0);
 			activeOptions = matrix;
 		}
 
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			parentColor = sessionCollection.Pop();
 			categoryDisposed = nodePosition.Pop();
 			// Restore the device matrix stored with the outer state, undoing the tile's matrix.
-			activeOptions = categoryDisposed.PublishServer;
+			activeOptions = categoryDisposed.BaseMatrix;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -652,7 +652,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				return;
 			}
-			categoryDisposed.RemovePlugin(pattern, node.Alpha);
+			categoryDisposed.FillPattern(pattern, node.Alpha);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -690,7 +690,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			BoundingBox aBox = new BoundingBox();
 			// The clip arrives as X, Y, width and height and is turned into corners before the
 			// intersection.
-			categoryDisposed.AllocateAspect(ref aBox.X1, ref aBox.Y1, ref aBox.X2, ref aBox.Y2);
+			categoryDisposed.GetClipBounds(ref aBox.X1, ref aBox.Y1, ref aBox.X2, ref aBox.Y2);
 			aBox.X2 += aBox.X1;
 			aBox.Y2 += aBox.Y1;
 			boundingBox = BoundingBox.Intersect(boundingBox, aBox);
@@ -710,9 +710,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 				categoryDisposed = new SurfaceCanvas(parentColor);
 				activeOptions.TX -= boundingBox.X1;
 				activeOptions.TY -= boundingBox.Y1;
-				categoryDisposed.DisconnectServer(activeOptions);
-				categoryDisposed.SearchOutline(activeOptions);
-				categoryDisposed.SortPciture(0, 0, boundingBox.Width, boundingBox.Height);
+				categoryDisposed.SetBaseMatrix(activeOptions);
+				categoryDisposed.SetPatternMatrix(activeOptions);
+				categoryDisposed.ClipRect(0, 0, boundingBox.Width, boundingBox.Height);
 				mask.SoftMaskSurface = parentColor;
 				mask.SoftMaskBounds = boundingBox;
 				// If a cache dictionary was supplied, the surface and bounds are also stored there
@@ -738,7 +738,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				byte[] bc = new byte[3];
 				csb.ConvertToRgb(mask.BackdropColor, 0, bc, 0);
-				categoryDisposed.ShowServer(bc[0], bc[1], bc[2], byte.MaxValue);
+				categoryDisposed.Clear(bc[0], bc[1], bc[2], byte.MaxValue);
 			}
 		}
 
@@ -773,7 +773,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (mask.TransferFunction != null)
 				{
 					BoundingBox box = new BoundingBox();
-					oldClient.AllocateAspect(ref box.X1, ref box.Y1, ref box.X2, ref box.Y2);
+					oldClient.GetClipBounds(ref box.X1, ref box.Y1, ref box.X2, ref box.Y2);
 					box.X2 += box.X1;
 					box.Y2 += box.Y1;
 					// Before the transfer function runs, the mask is expanded to the whole outer
@@ -789,7 +789,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			categoryDisposed = oldClient;
 			parentColor = surface;
-			activeOptions = categoryDisposed.PublishServer;
+			activeOptions = categoryDisposed.BaseMatrix;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -812,7 +812,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 			// A null mask is passed through when nothing was found.
-			categoryDisposed.CloseActivator(mask);
+			categoryDisposed.SetSoftMask(mask);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -868,7 +868,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double y1 = System.Math.Max(System.Math.Max(p1.Y, p2.Y), System.Math.Max(p3.Y, p4.Y));
 			BoundingBox boundingBox = new BoundingBox(P, x1, x2, y1);
 			BoundingBox aBox = new BoundingBox();
-			categoryDisposed.AllocateAspect(ref aBox.X1, ref aBox.Y1, ref aBox.X2, ref aBox.Y2);
+			categoryDisposed.GetClipBounds(ref aBox.X1, ref aBox.Y1, ref aBox.X2, ref aBox.Y2);
 			aBox.X2 += aBox.X1;
 			aBox.Y2 += aBox.Y1;
 			boundingBox = BoundingBox.Intersect(boundingBox, aBox);
@@ -882,7 +882,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// A backdrop copy is requested only for non-isolated groups, and only when
 				// DeployMenuItem on the outer state returns 0.
-				bool needBackdrop = !group.Isolated && categoryDisposed.DeployMenuItem() == 0;
+				bool needBackdrop = !group.Isolated && categoryDisposed.GetBlendMode() == 0;
 				parentColor = parentColor.CreateCompatibleSurface(boundingBox.X1, boundingBox.Y1, boundingBox.Width, boundingBox.Height, needBackdrop);
 				// The surface is created at its page position to capture the backdrop and then
 				// re-anchored at 0,0 for drawing. The position is kept in SplitQueue.
@@ -890,9 +890,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 				categoryDisposed = new SurfaceCanvas(parentColor);
 				activeOptions.TX -= boundingBox.X1;
 				activeOptions.TY -= boundingBox.Y1;
-				categoryDisposed.DisconnectServer(activeOptions);
-				categoryDisposed.SearchOutline(timerAvailable);
-				categoryDisposed.SortPciture(0, 0, boundingBox.Width, boundingBox.Height);
+				categoryDisposed.SetBaseMatrix(activeOptions);
+				categoryDisposed.SetPatternMatrix(timerAvailable);
+				categoryDisposed.ClipRect(0, 0, boundingBox.Width, boundingBox.Height);
 			}
 			categoryDisposed.SplitQueue = boundingBox;
 		}
@@ -906,7 +906,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			SurfaceCanvas oldClient = nodePosition.Pop();
 			PdfRenderingSurface surface = sessionCollection.Pop();
 			IMaskRenderingSurface mask = null;
-			IMaskRenderingSurface sm = oldClient.JoinSymbol();
+			IMaskRenderingSurface sm = oldClient.GetSoftMask();
 			if (sm != null)
 			{
 				// The outer soft mask is cut to the group's bounds so it lines up with the group
@@ -919,10 +919,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// inside it.
 				parentColor.AdjustAlpha((byte)(node.Alpha * 255.0 + 0.5));
 			}
-			oldClient.DisableForm(parentColor, 0, 0, parentColor.parentColor, parentColor.nodePosition, bbox.X1, bbox.Y1, mask, 0);
+			oldClient.DrawSurface(parentColor, 0, 0, parentColor.parentColor, parentColor.nodePosition, bbox.X1, bbox.Y1, mask, 0);
 			categoryDisposed = oldClient;
 			parentColor = surface;
-			activeOptions = categoryDisposed.PublishServer;
+			activeOptions = categoryDisposed.BaseMatrix;
 		}
 
 		public void RenderType3Text(PdfRenderNode node, PdfMatrix renderingMatrix)
