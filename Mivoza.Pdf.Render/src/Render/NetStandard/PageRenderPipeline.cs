@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (activeTimer)
 					{
-						return lastVariable.FormatDrive;
+						return lastVariable.Head;
 					}
 
 					PdfCosStream stream = contentArray[i] as PdfCosStream;
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			if (activeTimer)
 			{
-				return lastVariable.FormatDrive;
+				return lastVariable.Head;
 			}
 
 			try
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (activeTimer)
 					{
-						return lastVariable.FormatDrive;
+						return lastVariable.Head;
 					}
 
 					if (this.valuesPosition.Annotations[i].Type == PdfAnnotationType.FormField)
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.variableLength.Add(error);
 			}
 
-			return lastVariable.FormatDrive;
+			return lastVariable.Head;
 		}
 
 		/// <summary>
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			matrix.Multiply(categoryDisposed, true);
 
-			parentColor.UpdateAspect(lastVariable, matrix);
+			parentColor.SaveGraphicsState(lastVariable, matrix);
 		}
 
 		private void CopyCondition ( PdfRenderingGraphicsState lastVariable )
@@ -508,12 +508,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			matrix.Multiply(categoryDisposed, true);
 
-			parentColor.CopyStream(lastVariable, matrix);
+			parentColor.RestoreGraphicsState(lastVariable, matrix);
 		}
 
 		private void TestStream ( PdfRenderingGraphicsState lastVariable )
 		{
-			parentColor.CopyAction(lastVariable);
+			parentColor.SetBlendMode(lastVariable);
 		}
 
 		private void DeployMenuItem ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, bool variableCache )
@@ -531,33 +531,33 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (valuesPosition.StrokePattern.Shading != null)
 					{
-						parentColor.UpdateAspect(valuesPosition, matrix);
-						parentColor.PublishServer(lastVariable, valuesPosition, matrix);
-						parentColor.JoinSymbol(valuesPosition.StrokePattern.Shading, valuesPosition, categoryDisposed, false, true);
+						parentColor.SaveGraphicsState(valuesPosition, matrix);
+						parentColor.ClipStrokePath(lastVariable, valuesPosition, matrix);
+						parentColor.FillShading(valuesPosition.StrokePattern.Shading, valuesPosition, categoryDisposed, false, true);
 
-						parentColor.ChangePlugin();
+						parentColor.EndClip();
 
 						valuesPosition.ClipDepth -= 1;
 
-						parentColor.CopyStream(valuesPosition, matrix);
+						parentColor.RestoreGraphicsState(valuesPosition, matrix);
 
 						return;
 					}
 
-					parentColor.UpdateAspect(valuesPosition, matrix);
-					parentColor.PublishServer(lastVariable, valuesPosition, matrix);
-					parentColor.TestStream(lastVariable, valuesPosition, categoryDisposed, true);
+					parentColor.SaveGraphicsState(valuesPosition, matrix);
+					parentColor.ClipStrokePath(lastVariable, valuesPosition, matrix);
+					parentColor.RenderPattern(lastVariable, valuesPosition, categoryDisposed, true);
 
-					parentColor.ChangePlugin();
+					parentColor.EndClip();
 
 					valuesPosition.ClipDepth -= 1;
 
-					parentColor.CopyStream(valuesPosition, matrix);
+					parentColor.RestoreGraphicsState(valuesPosition, matrix);
 
 					return;
 				}
 
-				parentColor.SplitControl(lastVariable, valuesPosition, matrix, variableCache);
+				parentColor.StrokePath(lastVariable, valuesPosition, matrix, variableCache);
 			}
 		}
 
@@ -573,33 +573,33 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (valuesPosition.FillPattern.Shading != null)
 					{
-						parentColor.UpdateAspect(valuesPosition, matrix);
-						parentColor.SplitQueue(lastVariable, valuesPosition, matrix, variableCache, variableLength);
-						parentColor.JoinSymbol(valuesPosition.FillPattern.Shading, valuesPosition, categoryDisposed, variableLength, false);
+						parentColor.SaveGraphicsState(valuesPosition, matrix);
+						parentColor.ClipPath(lastVariable, valuesPosition, matrix, variableCache, variableLength);
+						parentColor.FillShading(valuesPosition.FillPattern.Shading, valuesPosition, categoryDisposed, variableLength, false);
 
-						parentColor.ChangePlugin();
+						parentColor.EndClip();
 
 						valuesPosition.ClipDepth -= 1;
 
-						parentColor.CopyStream(valuesPosition, matrix);
+						parentColor.RestoreGraphicsState(valuesPosition, matrix);
 
 						return;
 					}
 
-					parentColor.UpdateAspect(valuesPosition, matrix);
-					parentColor.SplitQueue(lastVariable, valuesPosition, matrix, variableCache, variableLength);
-					parentColor.TestStream(lastVariable, valuesPosition, categoryDisposed, variableLength);
+					parentColor.SaveGraphicsState(valuesPosition, matrix);
+					parentColor.ClipPath(lastVariable, valuesPosition, matrix, variableCache, variableLength);
+					parentColor.RenderPattern(lastVariable, valuesPosition, categoryDisposed, variableLength);
 
-					parentColor.ChangePlugin();
+					parentColor.EndClip();
 
 					valuesPosition.ClipDepth -= 1;
 
-					parentColor.CopyStream(valuesPosition, matrix);
+					parentColor.RestoreGraphicsState(valuesPosition, matrix);
 
 					return;
 				}
 
-				parentColor.QuoteResource(lastVariable, valuesPosition, matrix, variableCache, variableLength);
+				parentColor.FillPath(lastVariable, valuesPosition, matrix, variableCache, variableLength);
 			}
 		}
 
@@ -621,12 +621,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			lastVariable.JoinSymbol();
 
-			parentColor.SplitQueue(lastVariable, valuesPosition, matrix, variableCache, variableLength);
+			parentColor.ClipPath(lastVariable, valuesPosition, matrix, variableCache, variableLength);
 		}
 
 		private void UnregisterToolbar ()
 		{
-			parentColor.ChangePlugin();
+			parentColor.EndClip();
 		}
 
 		private void SortPciture ( GraphicShading lastVariable, PdfRenderingGraphicsState valuesPosition )
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			matrix.Multiply(categoryDisposed, true);
 
-			parentColor.JoinSymbol(lastVariable, valuesPosition, matrix, true, false);
+			parentColor.FillShading(lastVariable, valuesPosition, matrix, true, false);
 		}
 
 		/// <summary>
@@ -656,7 +656,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The unmodified CTM copy in matrix is what gets passed, while the state passed
 			// alongside it holds the device CTM.
 			valuesPosition.CTM.Multiply(categoryDisposed, true);
-			parentColor.SortConnection(lastVariable, valuesPosition, matrix);
+			parentColor.FillImage(lastVariable, valuesPosition, matrix);
 
 			valuesPosition.CTM.M11 = a;
 			valuesPosition.CTM.M12 = b;
@@ -678,7 +678,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double f = valuesPosition.CTM.TY;
 
 			valuesPosition.CTM.Multiply(categoryDisposed, true);
-			parentColor.SearchOutline(lastVariable, valuesPosition, matrix);
+			parentColor.FillImageWithMask(lastVariable, valuesPosition, matrix);
 
 			valuesPosition.CTM.M11 = a;
 			valuesPosition.CTM.M12 = b;
@@ -700,7 +700,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double f = valuesPosition.CTM.TY;
 
 			valuesPosition.CTM.Multiply(categoryDisposed, true);
-			parentColor.AllocateAspect(lastVariable, valuesPosition, matrix);
+			parentColor.FillImageMask(lastVariable, valuesPosition, matrix);
 
 			valuesPosition.CTM.M11 = a;
 			valuesPosition.CTM.M12 = b;
@@ -856,7 +856,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					lastVariable.CTM = matrix;
 				}
 
-				parentColor.DeployMenuItem(bbox, lastVariable);
+				parentColor.BeginSoftMask(bbox, lastVariable);
 				// The saved CTM is put back right after the mask target is set up, because the
 				// flagged engine path replaced it.
 				lastVariable.CTM = savedCTM;
@@ -874,10 +874,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PrintLine(lastVariable.SoftMask.Mask.CosDictionary as PdfCosStream, gs, false);
 				lastVariable.SoftMask.Mask.TransparencyGroup = group;
 
-				parentColor.SplitSelection(lastVariable);
+				parentColor.EndSoftMask(lastVariable);
 			}
 
-			parentColor.SelectAssembly(lastVariable);
+			parentColor.SetSoftMask(lastVariable);
 		}
 
 		/// <summary>
@@ -920,12 +920,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
 			matrix.Multiply(categoryDisposed, true);
-			parentColor.ShowServer(lastVariable, valuesPosition, matrix);
+			parentColor.BeginPatternTile(lastVariable, valuesPosition, matrix);
 		}
 
 		private void SelectConfig ( GraphicPattern lastVariable )
 		{
-			parentColor.CopyCondition(lastVariable);
+			parentColor.EndPatternTile(lastVariable);
 		}
 
 		/// <summary>
@@ -1246,12 +1246,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			MatrixHelper.TransformRectangle(categoryDisposed, pdfBbox);
 
-			parentColor.SortPciture(lastVariable, pdfBbox, valuesPosition, matrix, variableCache);
+			parentColor.BeginTransparencyGroup(lastVariable, pdfBbox, valuesPosition, matrix, variableCache);
 		}
 
 		private void ProcessXmlFile ( PdfRenderingGraphicsState lastVariable, PdfTransparencyGroup valuesPosition )
 		{
-			parentColor.CloseActivator(lastVariable, valuesPosition);
+			parentColor.EndTransparencyGroup(lastVariable, valuesPosition);
 		}
 
 		private void UnregisterDeployment ( double[] lastVariable, PdfRenderingGraphicsState valuesPosition )
@@ -1261,12 +1261,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			MatrixHelper.TransformRectangle(categoryDisposed, pdfBboxCopy);
 
-			parentColor.UnregisterPartition(pdfBboxCopy, valuesPosition);
+			parentColor.BeginGroup(pdfBboxCopy, valuesPosition);
 		}
 
 		private void ViewAssistant ( PdfRenderingGraphicsState lastVariable )
 		{
-			parentColor.UnregisterToolbar(lastVariable);
+			parentColor.EndGroup(lastVariable);
 		}
 	}
 }

@@ -15,19 +15,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		#region glb/ptns
 
-		protected PdfRenderNode variableCache;
-		protected PdfRenderNode variableLength;
+		protected PdfRenderNode head;
+		protected PdfRenderNode tail;
 		#endregion //glb/ptns
 		#endregion //field(s)
 		internal RenderNodeRecorder()
 		{
 			// The head is a None command that is never drawn as a step; real commands start at its
 			// Next.
-			variableCache = new PdfRenderNode(PdfRenderCommand.None);
-			variableCache.RenderingMatrix = new PdfMatrix();
+			head = new PdfRenderNode(PdfRenderCommand.None);
+			head.RenderingMatrix = new PdfMatrix();
 			// Head and tail start as the same node, so an empty list is one where both properties
 			// return the sentinel.
-			variableLength = variableCache;
+			tail = head;
 			userDataID = false;
 		}
 		#region properties(internal)
@@ -35,17 +35,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Returns the sentinel head; walk from its Next to read the commands in order.
 		/// </summary>
-		internal PdfRenderNode FormatDrive
+		internal PdfRenderNode Head
 		{
-			get { return variableCache; }
+			get { return head; }
 		}
 
 		/// <summary>
 		/// Returns the most recently appended node, or the head when nothing has been appended.
 		/// </summary>
-		internal PdfRenderNode PrintLine
+		internal PdfRenderNode Tail
 		{
-			get { return variableLength; }
+			get { return tail; }
 		}
 
 		#region glb/ptns
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		#region methods(internal)
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void UpdateAspect(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
+		internal virtual void SaveGraphicsState(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
 		{
 			// Records a save step with the stroke-side colour state; the CTM is copied so later
 			// changes to the state's matrix do not alter this node.
@@ -73,12 +73,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.BlendMode = state.BlendMode;
 			node.SoftMask = state.SoftMask;
 
-			variableLength.Next = node;
-			variableLength = node;
+			tail.Next = node;
+			tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void CopyStream(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
+		internal virtual void RestoreGraphicsState(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
 		{
 			// Same fields as the save step, taken from the state as it stands when the restore is
 			// issued.
@@ -94,12 +94,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.BlendMode = state.BlendMode;
 			node.SoftMask = state.SoftMask;
 
-			variableLength.Next = node;
-			variableLength = node;
+			tail.Next = node;
+			tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void CopyAction(PdfRenderingGraphicsState state)
+		internal virtual void SetBlendMode(PdfRenderingGraphicsState state)
 		{
 			// Carries only the CTM and blend mode; colour, alpha and soft mask stay unset on this
 			// node.
@@ -109,12 +109,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			node.BlendMode = state.BlendMode;
 
-			variableLength.Next = node;
-			variableLength = node;
+			tail.Next = node;
+			tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SplitControl(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool flagged)
+		internal virtual void StrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool flagged)
 		{
 			var node = new PdfRenderNode(PdfRenderCommand.StrokePath);
 
@@ -171,12 +171,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.BlendMode = state.BlendMode;
 
 			node.SoftMask = state.SoftMask;
-			this.variableLength.Next = node;
-			this.variableLength = node;
+			this.tail.Next = node;
+			this.tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void QuoteResource(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool flagged)
+		internal virtual void FillPath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool flagged)
 		{
 			var node = new PdfRenderNode(PdfRenderCommand.FillPath);
 
@@ -219,8 +219,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 				node.Flags = node.Flags + 2;
 			}
 
-			this.variableLength.Next = node;
-			this.variableLength = node;
+			this.tail.Next = node;
+			this.tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SplitQueue(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool flagged)
+		internal virtual void ClipPath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool flagged)
 		{
 			// Each clip raises the state's clip depth by one; the depth is not lowered in this
 			// class.
@@ -266,12 +266,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 				node.Flags = node.Flags + (lowByte << 24);
 			}
 
-			this.variableLength.Next = node;
-			this.variableLength = node;
+			this.tail.Next = node;
+			this.tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void PublishServer(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
+		internal virtual void ClipStrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
 		{
 			// Also raises the clip depth, like the fill clip.
 			state.ClipDepth = state.ClipDepth + 1;
@@ -305,23 +305,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			node.SoftMask = state.SoftMask;
 
-			variableLength.Next = node;
-			variableLength = node;
+			tail.Next = node;
+			tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void ChangePlugin()
+		internal virtual void EndClip()
 		{
 			var node = new PdfRenderNode(PdfRenderCommand.EndClip);
 			// An identity matrix is set so the node always has a rendering matrix even without
 			// state.
 			node.RenderingMatrix = new PdfMatrix();
-			variableLength.Next = node;
-			variableLength = node;
+			tail.Next = node;
+			tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void JoinSymbol(GraphicShading shading, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool flagged, bool useStrokeAlpha)
+		internal virtual void FillShading(GraphicShading shading, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool flagged, bool useStrokeAlpha)
 		{
 			// Alpha comes from the stroke or the fill side as the caller chooses; flagged adds bit
 			// 4 to any flags already set.
@@ -339,12 +339,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 				node.Flags += 0x4;
 			}
 
-			this.variableLength.Next = node;
-			this.variableLength = node;
+			this.tail.Next = node;
+			this.tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SortConnection(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
+		internal virtual void FillImage(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
 		{
 			var node = new PdfRenderNode(PdfRenderCommand.FillImage);
 
@@ -370,12 +370,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Bit 0x10 marks a filled image node.
 			node.Flags |= 0x0010;
 
-			variableLength.Next = node;
-			variableLength = node;
+			tail.Next = node;
+			tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void DisconnectServer(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
+		internal virtual void ClipImageMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
 		{
 			var node = new PdfRenderNode(PdfRenderCommand.ClipImageMask);
 
@@ -386,12 +386,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.BlendMode = state.BlendMode;
 			node.SoftMask = state.SoftMask;
 
-			variableLength.Next = node;
-			variableLength = node;
+			tail.Next = node;
+			tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SearchOutline(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
+		internal virtual void FillImageWithMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
 		{
 			// Builds a second image from the source surface's mask; this assumes the image's
 			// surface is an ImageRenderingSurface, or the cast yields null and the access throws.
@@ -409,12 +409,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.SoftMask = state.SoftMask;
 
 
-			variableLength.Next = node;
-			variableLength = node;
+			tail.Next = node;
+			tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void AllocateAspect(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
+		internal virtual void FillImageMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
 		{
 			var node = new PdfRenderNode(PdfRenderCommand.FillImageMask);
 
@@ -431,12 +431,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			node.SoftMask = state.SoftMask;
 
-			variableLength.Next = node;
-			variableLength = node;
+			tail.Next = node;
+			tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void ShowServer(GraphicPattern pattern, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
+		internal virtual void BeginPatternTile(GraphicPattern pattern, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
 		{
 			var node = new PdfRenderNode(PdfRenderCommand.BeginPatternTile);
 
@@ -445,12 +445,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.RenderingMatrix = renderingMatrix;
 			node.SoftMask = state.SoftMask;
 
-			variableLength.Next = node;
-			variableLength = node;
+			tail.Next = node;
+			tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void CopyCondition(GraphicPattern pattern)
+		internal virtual void EndPatternTile(GraphicPattern pattern)
 		{
 			var node = new PdfRenderNode(PdfRenderCommand.EndPatternTile);
 
@@ -459,12 +459,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.RenderingMatrix = new PdfMatrix();
 			node.DisplayItem = pattern;
 			node.CTM = new PdfMatrix();
-			variableLength.Next = node;
-			variableLength = node;
+			tail.Next = node;
+			tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void TestStream(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool stroke)
+		internal virtual void RenderPattern(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool stroke)
 		{
 			var node = new PdfRenderNode(PdfRenderCommand.RenderPattern);
 
@@ -481,12 +481,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.Alpha = stroke ? state.StrokeAlpha : state.FillAlpha;
 			node.SoftMask = state.SoftMask;
 
-			this.variableLength.Next = node;
-			this.variableLength = node;
+			this.tail.Next = node;
+			this.tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void DeployMenuItem(double[] values, PdfRenderingGraphicsState state)
+		internal virtual void BeginSoftMask(double[] values, PdfRenderingGraphicsState state)
 		{
 			// Nothing is appended without a soft mask, so begin and end soft-mask steps must see
 			// the same mask to stay paired.
@@ -498,13 +498,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 				node.DisplayItem = new object[] { state.SoftMask, values };
 				node.SoftMask = state.SoftMask;
 				node.CTM = new PdfMatrix(state.CTM);
-				variableLength.Next = node;
-				variableLength = node;
+				tail.Next = node;
+				tail = node;
 			}
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SplitSelection(PdfRenderingGraphicsState state)
+		internal virtual void EndSoftMask(PdfRenderingGraphicsState state)
 		{
 			if (state.SoftMask != null)
 			{
@@ -514,13 +514,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 				node.DisplayItem = state.SoftMask;
 				node.SoftMask = state.SoftMask;
 				node.CTM = new PdfMatrix(state.CTM);
-				variableLength.Next = node;
-				variableLength = node;
+				tail.Next = node;
+				tail = node;
 			}
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SelectAssembly(PdfRenderingGraphicsState state)
+		internal virtual void SetSoftMask(PdfRenderingGraphicsState state)
 		{
 			var node = new PdfRenderNode(PdfRenderCommand.SetSoftMask);
 
@@ -528,12 +528,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.DisplayItem = state.SoftMask;
 			node.SoftMask = state.SoftMask;
 			node.CTM = new PdfMatrix(state.CTM);
-			variableLength.Next = node;
-			variableLength = node;
+			tail.Next = node;
+			tail = node;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void UnregisterPartition(double[] values, PdfRenderingGraphicsState state)
+		internal virtual void BeginGroup(double[] values, PdfRenderingGraphicsState state)
 		{
 			bool needed = false;
 
@@ -563,13 +563,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			if (needed == true)
 			{
-				variableLength.Next = node;
-				variableLength = node;
+				tail.Next = node;
+				tail = node;
 			}
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void UnregisterToolbar(PdfRenderingGraphicsState state)
+		internal virtual void EndGroup(PdfRenderingGraphicsState state)
 		{
 			bool needed = false;
 
@@ -595,13 +595,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			if (needed == true)
 			{
-				variableLength.Next = node;
-				variableLength = node;
+				tail.Next = node;
+				tail = node;
 			}
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SortPciture(double[] firstValues, double[] secondValues, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfTransparencyGroup group)
+		internal virtual void BeginTransparencyGroup(double[] firstValues, double[] secondValues, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfTransparencyGroup group)
 		{
 			var node = new PdfRenderNode(PdfRenderCommand.BeginTransparencyGroup);
 
@@ -615,8 +615,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.BlendMode = state.BlendMode;
 			node.SoftMask = state.SoftMask;
 
-			this.variableLength.Next = node;
-			this.variableLength = node;
+			this.tail.Next = node;
+			this.tail = node;
 
 			// After the begin node captures them, alpha, blend mode and soft mask are reset on the
 			// state so content inside the group is drawn without them; the caller must restore
@@ -628,7 +628,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void CloseActivator(PdfRenderingGraphicsState state, PdfTransparencyGroup group)
+		internal virtual void EndTransparencyGroup(PdfRenderingGraphicsState state, PdfTransparencyGroup group)
 		{
 			var node = new PdfRenderNode(PdfRenderCommand.EndTransparencyGroup);
 
@@ -639,8 +639,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			node.BlendMode = state.BlendMode;
 			node.SoftMask = state.SoftMask;
 
-			variableLength.Next = node;
-			variableLength = node;
+			tail.Next = node;
+			tail = node;
 		}
 
 		#endregion //methods(internal)

@@ -22,209 +22,209 @@ namespace Mivoza.Pdf.Render.NetStandard
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void UpdateAspect(PdfRenderingGraphicsState state, PdfMatrix matrix)
+    internal override void SaveGraphicsState(PdfRenderingGraphicsState state, PdfMatrix matrix)
     {
       // The base call must run first; it produces the work that the tile renderer receives on the
       // next line.
-      base.UpdateAspect(state, matrix);
-      tileRenderer.SplitControl(variableLength, settings);
+      base.SaveGraphicsState(state, matrix);
+      tileRenderer.SplitControl(tail, settings);
       // Resetting after the hand-off keeps the same work from being sent again on the next step.
-      variableLength = variableCache; 
+      tail = head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void CopyStream(PdfRenderingGraphicsState state, PdfMatrix matrix)
+    internal override void RestoreGraphicsState(PdfRenderingGraphicsState state, PdfMatrix matrix)
     {
-      base.CopyStream(state, matrix);
-      tileRenderer.SplitControl(variableLength, settings);
-      variableLength = variableCache; 
+      base.RestoreGraphicsState(state, matrix);
+      tileRenderer.SplitControl(tail, settings);
+      tail = head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void CopyAction(PdfRenderingGraphicsState state)
+    internal override void SetBlendMode(PdfRenderingGraphicsState state)
     {
-      base.CopyAction(state); 
-      tileRenderer.SplitControl(variableLength, settings);
-      variableLength = variableCache; 
+      base.SetBlendMode(state); 
+      tileRenderer.SplitControl(tail, settings);
+      tail = head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void SplitControl(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, bool flag)
+    internal override void StrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, bool flag)
     {
-      base.SplitControl(path, state, matrix, flag);
-      tileRenderer.SplitControl(this.variableLength, settings);
-      this.variableLength = this.variableCache; 
+      base.StrokePath(path, state, matrix, flag);
+      tileRenderer.SplitControl(this.tail, settings);
+      this.tail = this.head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void QuoteResource(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool flag)
+    internal override void FillPath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool flag)
     {
-      base.QuoteResource(path, state, matrix, fillMode, flag);
-      tileRenderer.SplitControl(this.variableLength, settings);
-      this.variableLength = this.variableCache; 
+      base.FillPath(path, state, matrix, fillMode, flag);
+      tileRenderer.SplitControl(this.tail, settings);
+      this.tail = this.head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void SplitQueue(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool flag)
+    internal override void ClipPath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool flag)
     {
-      base.SplitQueue(path, state, matrix, fillMode, flag);
-      tileRenderer.SplitControl(this.variableLength, settings);
-      this.variableLength = this.variableCache; 
+      base.ClipPath(path, state, matrix, fillMode, flag);
+      tileRenderer.SplitControl(this.tail, settings);
+      this.tail = this.head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void PublishServer(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix)
+    internal override void ClipStrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix)
     {
-      base.PublishServer(path, state, matrix);
-      tileRenderer.SplitControl(variableLength, settings);
-      variableLength = this.variableCache; 
+      base.ClipStrokePath(path, state, matrix);
+      tileRenderer.SplitControl(tail, settings);
+      tail = this.head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void ChangePlugin()
+    internal override void EndClip()
     {
-      base.ChangePlugin(); 
-      tileRenderer.SplitControl(variableLength, settings);
-      variableLength = variableCache; 
+      base.EndClip(); 
+      tileRenderer.SplitControl(tail, settings);
+      tail = head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void JoinSymbol(GraphicShading shading, PdfRenderingGraphicsState state, PdfMatrix matrix, bool firstFlag, bool secondFlag)
+    internal override void FillShading(GraphicShading shading, PdfRenderingGraphicsState state, PdfMatrix matrix, bool firstFlag, bool secondFlag)
     {
-      base.JoinSymbol(shading, state, matrix, firstFlag, secondFlag);
-      tileRenderer.SplitControl(this.variableLength, settings);
-      this.variableLength = this.variableCache; 
+      base.FillShading(shading, state, matrix, firstFlag, secondFlag);
+      tileRenderer.SplitControl(this.tail, settings);
+      this.tail = this.head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void SortConnection(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
+    internal override void FillImage(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
     {
-      base.SortConnection(image, state, matrix);
-      tileRenderer.SplitControl(variableLength, settings);
-      variableLength = this.variableCache; 
+      base.FillImage(image, state, matrix);
+      tileRenderer.SplitControl(tail, settings);
+      tail = this.head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void DisconnectServer(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
+    internal override void ClipImageMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
     {
-      base.DisconnectServer(image, state, matrix);
-      tileRenderer.SplitControl(variableLength, settings);
-      variableLength = this.variableCache; 
+      base.ClipImageMask(image, state, matrix);
+      tileRenderer.SplitControl(tail, settings);
+      tail = this.head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void SearchOutline(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
+    internal override void FillImageWithMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
     {
-      base.SearchOutline(image, state, matrix);
-      tileRenderer.SplitControl(variableLength, settings);
-      variableLength = this.variableCache; 
+      base.FillImageWithMask(image, state, matrix);
+      tileRenderer.SplitControl(tail, settings);
+      tail = this.head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void AllocateAspect(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
+    internal override void FillImageMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
     {
-      base.AllocateAspect(image, state, matrix);
-      tileRenderer.SplitControl(variableLength, settings);
-      variableLength = this.variableCache; 
+      base.FillImageMask(image, state, matrix);
+      tileRenderer.SplitControl(tail, settings);
+      tail = this.head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void ShowServer(GraphicPattern pattern, PdfRenderingGraphicsState state, PdfMatrix matrix)
+    internal override void BeginPatternTile(GraphicPattern pattern, PdfRenderingGraphicsState state, PdfMatrix matrix)
     {
-      base.ShowServer(pattern, state, matrix);
-      tileRenderer.SplitControl(variableLength, settings);
-      variableLength = this.variableCache; 
+      base.BeginPatternTile(pattern, state, matrix);
+      tileRenderer.SplitControl(tail, settings);
+      tail = this.head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void CopyCondition(GraphicPattern pattern)
+    internal override void EndPatternTile(GraphicPattern pattern)
     {
-      base.CopyCondition(pattern);
-      tileRenderer.SplitControl(variableLength, settings);
-      variableLength = variableCache; 
+      base.EndPatternTile(pattern);
+      tileRenderer.SplitControl(tail, settings);
+      tail = head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void TestStream(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, bool flag)
+    internal override void RenderPattern(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, bool flag)
     {
-      base.TestStream(path, state, matrix, flag);
-      tileRenderer.SplitControl(this.variableLength, settings);
-      this.variableLength = this.variableCache; 
+      base.RenderPattern(path, state, matrix, flag);
+      tileRenderer.SplitControl(this.tail, settings);
+      this.tail = this.head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void DeployMenuItem(double[] values, PdfRenderingGraphicsState state)
+    internal override void BeginSoftMask(double[] values, PdfRenderingGraphicsState state)
     {
       // With no SaveOptions on the state, the base step is skipped and nothing is sent to the tile
       // renderer.
       if (state.SoftMask != null)
       {
-        base.DeployMenuItem(values, state);
-        tileRenderer.SplitControl(variableLength, settings);
-        variableLength = variableCache;
+        base.BeginSoftMask(values, state);
+        tileRenderer.SplitControl(tail, settings);
+        tail = head;
       } 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void SplitSelection(PdfRenderingGraphicsState state)
+    internal override void EndSoftMask(PdfRenderingGraphicsState state)
     {
       // Same rule as DeployMenuItem: a null SaveOptions skips both the base step and the hand-off.
       if (state.SoftMask != null)
       {
-        base.SplitSelection(state); 
-        tileRenderer.SplitControl(variableLength, settings); 
-        variableLength = variableCache; 
+        base.EndSoftMask(state); 
+        tileRenderer.SplitControl(tail, settings); 
+        tail = head; 
       } 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void SelectAssembly(PdfRenderingGraphicsState state)
+    internal override void SetSoftMask(PdfRenderingGraphicsState state)
     {
-      base.SelectAssembly(state);
-      tileRenderer.SplitControl(variableLength, settings);
-      variableLength = variableCache; 
+      base.SetSoftMask(state);
+      tileRenderer.SplitControl(tail, settings);
+      tail = head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void UnregisterPartition(double[] values, PdfRenderingGraphicsState state)
+    internal override void BeginGroup(double[] values, PdfRenderingGraphicsState state)
     {
-      base.UnregisterPartition(values, state); 
+      base.BeginGroup(values, state); 
       // Only sends when variableLength differs from variableCache, so a step that left nothing new
       // does not call the tile renderer.
-      if (variableLength != variableCache)
+      if (tail != head)
       {
-        tileRenderer.SplitControl(variableLength, settings);
-        variableLength = variableCache; 
+        tileRenderer.SplitControl(tail, settings);
+        tail = head; 
       } 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void UnregisterToolbar(PdfRenderingGraphicsState state)
+    internal override void EndGroup(PdfRenderingGraphicsState state)
     {
-      base.UnregisterToolbar(state); 
+      base.EndGroup(state); 
       // Same guard as UnregisterPartition: no hand-off when variableLength still equals
       // variableCache.
-      if (variableLength != variableCache)
+      if (tail != head)
       {
-        tileRenderer.SplitControl(variableLength, settings);
-        variableLength = variableCache; 
+        tileRenderer.SplitControl(tail, settings);
+        tail = head; 
       } 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void SortPciture(double[] firstValues, double[] secondValues, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfTransparencyGroup group)
+    internal override void BeginTransparencyGroup(double[] firstValues, double[] secondValues, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfTransparencyGroup group)
     {
-      base.SortPciture(firstValues, secondValues, state, matrix, group);
-      tileRenderer.SplitControl(this.variableLength, settings);
-      this.variableLength = this.variableCache; 
+      base.BeginTransparencyGroup(firstValues, secondValues, state, matrix, group);
+      tileRenderer.SplitControl(this.tail, settings);
+      this.tail = this.head; 
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void CloseActivator(PdfRenderingGraphicsState state, PdfTransparencyGroup group)
+    internal override void EndTransparencyGroup(PdfRenderingGraphicsState state, PdfTransparencyGroup group)
     {
-      base.CloseActivator(state, group); 
-      tileRenderer.SplitControl(variableLength, settings);
-      variableLength = variableCache; 
+      base.EndTransparencyGroup(state, group); 
+      tileRenderer.SplitControl(tail, settings);
+      tail = head; 
     }
     }
 }
