@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Rendering
 				capabilities["Quadrifoglio"] = "true";
 			}
 
-			var nodes = this._pipelineSettings.ChangePlugin(pdfContentStreamProcessor, userUnit * settings.DpiX / 72.0, userUnit * settings.DpiY / 72.0, settings, capabilities);
+			var nodes = this._pipelineSettings.RenderPage(pdfContentStreamProcessor, userUnit * settings.DpiX / 72.0, userUnit * settings.DpiY / 72.0, settings, capabilities);
 
 			// The content must be completely drawn before the surface is encoded to the stream
 			// below.
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Rendering
 
 			// The render list is built without a target surface or scale, so it does not depend on
 			// any resolution.
-			var renderList = new PdfRenderList(_pipelineSettings.ChangePlugin(null, 0, 0, settings, capabilities));
+			var renderList = new PdfRenderList(_pipelineSettings.RenderPage(null, 0, 0, settings, capabilities));
 
 			_aborted = false;
 
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Rendering
 			if (_pipelineSettings != null)
 			{
 				// Also forwards the stop request to a conversion that is already running.
-				_pipelineSettings.JoinSymbol();
+				_pipelineSettings.Cancel();
 			}
 		}
 

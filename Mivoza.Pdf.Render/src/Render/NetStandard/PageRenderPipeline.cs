@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Renders a PDF Page to a PdfRenderingSurface
 		/// </summary>
 		/// <param name="variableLength">Renderer settings</param>
-		internal PdfRenderNode ChangePlugin ( PdfTileRenderer lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
+		internal PdfRenderNode RenderPage ( PdfTileRenderer lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
 		{
 			// CropBox takes precedence. MediaBox is used only when no crop box is present.
 			PdfStandardRectangle bbox = this.valuesPosition.CropBox;
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Requests cancellation. Content loops check this flag between steps, and every parser
 		/// still running is told to stop.
 		/// </summary>
-		internal void JoinSymbol ()
+		internal void Cancel ()
 		{
 			activeTimer = true;
 
@@ -237,11 +237,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					// Handlers are attached before parsing and detached right after, so a parser
 					// never calls back into this instance after its content is done.
-					SearchOutline(pagesourceManager);
+					AttachHandlers(pagesourceManager);
 
 					pagesourceManager.ParseContent(contentStream, true, true);
 
-					AllocateAspect(pagesourceManager);
+					DetachHandlers(pagesourceManager);
 
 					// Removing the parser makes a later JoinSymbol call stop only parsers that are
 					// still running.
@@ -274,12 +274,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 						// other annotations are skipped when marked hidden or invisible.
 						if (((this.valuesPosition.Annotations[i] as PdfFieldWidget).Visibility != PdfFieldWidgetVisibility.OnlyPrint) && variableLength.RenderFormFields)
 						{
-							DisconnectServer(this.valuesPosition.Annotations[i]);
+							DrawAnnotation(this.valuesPosition.Annotations[i]);
 						}
 					}
 					else if (variableLength.RenderAnnotations && !this.valuesPosition.Annotations[i].Hidden && !this.valuesPosition.Annotations[i].Invisible)
 					{
-						DisconnectServer(this.valuesPosition.Annotations[i]);
+						DrawAnnotation(this.valuesPosition.Annotations[i]);
 					}
 				}
 
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Draws one annotation from its normal appearance stream, scaled and shifted so that the
 		/// appearance bounding box fills the annotation rectangle.
 		/// </summary>
-		private void DisconnectServer ( PdfAnnotation lastVariable )
+		private void DrawAnnotation ( PdfAnnotation lastVariable )
 		{
 			PdfCosStream appStream = null;
 
@@ -443,7 +443,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						PdfRenderingGraphicsState gs = new PdfRenderingGraphicsState();
 						gs.CTM = new PdfMatrix(scaleX, 0, 0, scaleY, x, y);
 
-						PrintLine(appStream, gs, false);
+						DrawFormXObject(appStream, gs, false);
 					}
 				}
 			}
@@ -453,47 +453,47 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// The same sixteen handlers must be detached in AllocateAspect. Both methods must be kept
 		/// in step, or parsers keep calling into this instance.
 		/// </summary>
-		private void SearchOutline ( RenderingContentParser lastVariable )
+		private void AttachHandlers ( RenderingContentParser lastVariable )
 		{
-			lastVariable.propStoreInstance += new SaveStateHandler(ShowServer);
-			lastVariable.lineCache += new RestoreStateHandler(CopyCondition);
-			lastVariable.dataDisposed += new BlendModeHandler(TestStream);
-			lastVariable.generatorInstance += new StrokePathHandler(DeployMenuItem);
-			lastVariable.idHandle += new FillPathHandler(SplitSelection);
-			lastVariable.previousFilter += new FillStrokePathHandler(SelectAssembly);
-			lastVariable.lastContainer += new ClipPathHandler(UnregisterPartition);
-			lastVariable.rootFilter += new PopClipHandler(UnregisterToolbar);
-			lastVariable.urlMap += new ShadingHandler(SortPciture);
-			lastVariable.firstUri += new SoftMaskHandler(ViewSymbol);
-			lastVariable.dataHandle += new ImageHandler(CloseActivator);
-			lastVariable.managerID += new ImageHandler(DeployClient);
-			lastVariable.activeManager += new ImageHandler(FormatDrive);
-			lastVariable.lastManager += new FormXObjectHandler(PrintLine);
-			lastVariable.rootLock += new PatternHandler(DisableForm);
-			lastVariable.parentTimer += new ShowTextHandler(RemovePlugin);
+			lastVariable.saveStateHandler += new SaveStateHandler(SaveState);
+			lastVariable.restoreStateHandler += new RestoreStateHandler(RestoreState);
+			lastVariable.blendModeHandler += new BlendModeHandler(SetBlendMode);
+			lastVariable.strokePathHandler += new StrokePathHandler(StrokePath);
+			lastVariable.fillPathHandler += new FillPathHandler(FillPath);
+			lastVariable.fillStrokePathHandler += new FillStrokePathHandler(FillStrokePath);
+			lastVariable.clipPathHandler += new ClipPathHandler(ClipPath);
+			lastVariable.popClipHandler += new PopClipHandler(PopClip);
+			lastVariable.shadingHandler += new ShadingHandler(FillShading);
+			lastVariable.softMaskHandler += new SoftMaskHandler(SetSoftMask);
+			lastVariable.imageHandler += new ImageHandler(DrawImage);
+			lastVariable.imageWithMaskHandler += new ImageHandler(DrawImageWithMask);
+			lastVariable.imageMaskHandler += new ImageHandler(DrawImageMask);
+			lastVariable.formXObjectHandler += new FormXObjectHandler(DrawFormXObject);
+			lastVariable.patternHandler += new PatternHandler(DrawPattern);
+			lastVariable.showTextHandler += new ShowTextHandler(ShowText);
 		}
 
-		private void AllocateAspect ( RenderingContentParser lastVariable )
+		private void DetachHandlers ( RenderingContentParser lastVariable )
 		{
-			lastVariable.propStoreInstance -= new SaveStateHandler(ShowServer);
-			lastVariable.lineCache -= new RestoreStateHandler(CopyCondition);
-			lastVariable.dataDisposed -= new BlendModeHandler(TestStream);
-			lastVariable.generatorInstance -= new StrokePathHandler(DeployMenuItem);
-			lastVariable.idHandle -= new FillPathHandler(SplitSelection);
-			lastVariable.previousFilter -= new FillStrokePathHandler(SelectAssembly);
-			lastVariable.lastContainer -= new ClipPathHandler(UnregisterPartition);
-			lastVariable.rootFilter -= new PopClipHandler(UnregisterToolbar);
-			lastVariable.urlMap -= new ShadingHandler(SortPciture);
-			lastVariable.firstUri -= new SoftMaskHandler(ViewSymbol);
-			lastVariable.dataHandle -= new ImageHandler(CloseActivator);
-			lastVariable.managerID -= new ImageHandler(DeployClient);
-			lastVariable.activeManager -= new ImageHandler(FormatDrive);
-			lastVariable.lastManager -= new FormXObjectHandler(PrintLine);
-			lastVariable.rootLock -= new PatternHandler(DisableForm);
-			lastVariable.parentTimer -= new ShowTextHandler(RemovePlugin);
+			lastVariable.saveStateHandler -= new SaveStateHandler(SaveState);
+			lastVariable.restoreStateHandler -= new RestoreStateHandler(RestoreState);
+			lastVariable.blendModeHandler -= new BlendModeHandler(SetBlendMode);
+			lastVariable.strokePathHandler -= new StrokePathHandler(StrokePath);
+			lastVariable.fillPathHandler -= new FillPathHandler(FillPath);
+			lastVariable.fillStrokePathHandler -= new FillStrokePathHandler(FillStrokePath);
+			lastVariable.clipPathHandler -= new ClipPathHandler(ClipPath);
+			lastVariable.popClipHandler -= new PopClipHandler(PopClip);
+			lastVariable.shadingHandler -= new ShadingHandler(FillShading);
+			lastVariable.softMaskHandler -= new SoftMaskHandler(SetSoftMask);
+			lastVariable.imageHandler -= new ImageHandler(DrawImage);
+			lastVariable.imageWithMaskHandler -= new ImageHandler(DrawImageWithMask);
+			lastVariable.imageMaskHandler -= new ImageHandler(DrawImageMask);
+			lastVariable.formXObjectHandler -= new FormXObjectHandler(DrawFormXObject);
+			lastVariable.patternHandler -= new PatternHandler(DrawPattern);
+			lastVariable.showTextHandler -= new ShowTextHandler(ShowText);
 		}
 
-		private void ShowServer ( PdfRenderingGraphicsState lastVariable )
+		private void SaveState ( PdfRenderingGraphicsState lastVariable )
 		{
 			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			parentColor.SaveGraphicsState(lastVariable, matrix);
 		}
 
-		private void CopyCondition ( PdfRenderingGraphicsState lastVariable )
+		private void RestoreState ( PdfRenderingGraphicsState lastVariable )
 		{
 			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
@@ -511,12 +511,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			parentColor.RestoreGraphicsState(lastVariable, matrix);
 		}
 
-		private void TestStream ( PdfRenderingGraphicsState lastVariable )
+		private void SetBlendMode ( PdfRenderingGraphicsState lastVariable )
 		{
 			parentColor.SetBlendMode(lastVariable);
 		}
 
-		private void DeployMenuItem ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, bool variableCache )
+		private void StrokePath ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, bool variableCache )
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void SplitSelection ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, PdfFillMode variableCache, bool variableLength )
+		private void FillPath ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, PdfFillMode variableCache, bool variableLength )
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
@@ -607,13 +607,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// For fill and stroke combined, the fill is drawn first so that the stroke lies on top of
 		/// it.
 		/// </summary>
-		private void SelectAssembly ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, PdfFillMode variableCache, bool variableLength )
+		private void FillStrokePath ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, PdfFillMode variableCache, bool variableLength )
 		{
-			SplitSelection(lastVariable, valuesPosition, variableCache, variableLength);
-			DeployMenuItem(lastVariable, valuesPosition, variableLength);
+			FillPath(lastVariable, valuesPosition, variableCache, variableLength);
+			StrokePath(lastVariable, valuesPosition, variableLength);
 		}
 
-		private void UnregisterPartition ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, PdfFillMode variableCache, bool variableLength )
+		private void ClipPath ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, PdfFillMode variableCache, bool variableLength )
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
@@ -624,12 +624,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			parentColor.ClipPath(lastVariable, valuesPosition, matrix, variableCache, variableLength);
 		}
 
-		private void UnregisterToolbar ()
+		private void PopClip ()
 		{
 			parentColor.EndClip();
 		}
 
-		private void SortPciture ( GraphicShading lastVariable, PdfRenderingGraphicsState valuesPosition )
+		private void FillShading ( GraphicShading lastVariable, PdfRenderingGraphicsState valuesPosition )
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
@@ -642,7 +642,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// The image handlers change the CTM in place for the provider call and then write the six
 		/// saved values back, so the graphics state is unchanged for later operators.
 		/// </summary>
-		private void CloseActivator ( GraphicImage lastVariable, PdfRenderingGraphicsState valuesPosition )
+		private void DrawImage ( GraphicImage lastVariable, PdfRenderingGraphicsState valuesPosition )
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
@@ -666,7 +666,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			valuesPosition.CTM.TY = f;
 		}
 
-		private void DeployClient ( GraphicImage lastVariable, PdfRenderingGraphicsState valuesPosition )
+		private void DrawImageWithMask ( GraphicImage lastVariable, PdfRenderingGraphicsState valuesPosition )
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
@@ -688,7 +688,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			valuesPosition.CTM.TY = f;
 		}
 
-		private void FormatDrive ( GraphicImage lastVariable, PdfRenderingGraphicsState valuesPosition )
+		private void DrawImageMask ( GraphicImage lastVariable, PdfRenderingGraphicsState valuesPosition )
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
@@ -714,7 +714,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Draws a form XObject, which here may be an annotation appearance, a soft mask or a Type
 		/// 3 glyph, through a child parser that shares this instance's handlers.
 		/// </summary>
-		private void PrintLine ( PdfCosStream lastVariable, PdfRenderingGraphicsState valuesPosition, bool variableCache )
+		private void DrawFormXObject ( PdfCosStream lastVariable, PdfRenderingGraphicsState valuesPosition, bool variableCache )
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
@@ -747,7 +747,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (bbox.Length >= 4)
 				{
-					GraphicPath clip = FreeConfig(bbox);
+					GraphicPath clip = RectanglePath(bbox);
 
 					// A non-Normal blend mode or a soft mask opens a separate layer around the
 					// form, and that layer is closed by ViewAssistant after the content.
@@ -758,7 +758,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							MatrixHelper.TransformRectangle(matrix, bbox);
 						}
 
-						UnregisterDeployment(bbox, gs);
+						BeginGroup(bbox, gs);
 					}
 
 					PdfTransparencyGroup transparencyGroup = xObject.TransparencyGroup as PdfTransparencyGroup;
@@ -769,16 +769,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 						{
 							MatrixHelper.TransformRectangle(matrix, bbox);
 						}
-						DeployReference(bbox, gs, transparencyGroup);
+						BeginTransparencyGroup(bbox, gs, transparencyGroup);
 					}
 
-					ShowServer(gs);
+					SaveState(gs);
 
 					matrix = gs.CTM;
 
 					// The form's bounding box becomes a clip under its own saved state, which
 					// UnregisterToolbar restores after parsing.
-					UnregisterPartition(clip, gs, PdfFillMode.Clip, false);
+					ClipPath(clip, gs, PdfFillMode.Clip, false);
 
 					RenderingContentParser form = new RenderingContentParser(gs, timerAvailable, this.variableCache, variableLength);
 
@@ -790,7 +790,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					nodePosition.Add(form);
 
-					SearchOutline(form);
+					AttachHandlers(form);
 
 					try
 					{
@@ -806,22 +806,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					form.HandleEndParsing();
 
-					AllocateAspect(form);
+					DetachHandlers(form);
 
 					bool del = nodePosition.Remove(form);
 
-					UnregisterToolbar();
+					PopClip();
 
-					CopyCondition(gs);
+					RestoreState(gs);
 
 					if (transparencyGroup != null)
 					{
-						ProcessXmlFile(valuesPosition, transparencyGroup);
+						EndTransparencyGroup(valuesPosition, transparencyGroup);
 					}
 
 					if (!(valuesPosition.BlendMode == PdfBlendMode.Normal) || (valuesPosition.SoftMask != null))
 					{
-						ViewAssistant(valuesPosition);
+						EndGroup(valuesPosition);
 					}
 				}
 			}
@@ -832,7 +832,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// switching back. The mask group is removed for the duration of the call so that drawing
 		/// the mask does not start a second transparency group.
 		/// </summary>
-		private void ViewSymbol ( PdfRenderingGraphicsState lastVariable )
+		private void SetSoftMask ( PdfRenderingGraphicsState lastVariable )
 		{
 			if (lastVariable.SoftMask != null)
 			{
@@ -871,7 +871,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfGroupXObject group = lastVariable.SoftMask.Mask.TransparencyGroup;
 				lastVariable.SoftMask.Mask.TransparencyGroup = null;
 
-				PrintLine(lastVariable.SoftMask.Mask.CosDictionary as PdfCosStream, gs, false);
+				DrawFormXObject(lastVariable.SoftMask.Mask.CosDictionary as PdfCosStream, gs, false);
 				lastVariable.SoftMask.Mask.TransparencyGroup = group;
 
 				parentColor.EndSoftMask(lastVariable);
@@ -884,7 +884,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Builds a closed rectangle path from a bounding box: a move to the lower-left corner,
 		/// lines to the other three corners, then a close. Commands 1, 2 and 6 are used as written.
 		/// </summary>
-		private GraphicPath FreeConfig ( double[] lastVariable )
+		private GraphicPath RectanglePath ( double[] lastVariable )
 		{
 			GraphicPathItem item = new GraphicPathItem();
 			item.ItemCommand = 1;
@@ -915,7 +915,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return path;
 		}
 
-		private void GenerateDomain ( GraphicPattern lastVariable, PdfRenderingGraphicsState valuesPosition )
+		private void BeginPatternTile ( GraphicPattern lastVariable, PdfRenderingGraphicsState valuesPosition )
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
@@ -923,7 +923,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			parentColor.BeginPatternTile(lastVariable, valuesPosition, matrix);
 		}
 
-		private void SelectConfig ( GraphicPattern lastVariable )
+		private void EndPatternTile ( GraphicPattern lastVariable )
 		{
 			parentColor.EndPatternTile(lastVariable);
 		}
@@ -931,7 +931,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Only tiling patterns are handled here; other pattern types leave the state unchanged.
 		/// </summary>
-		private void DisableForm ( PdfCosDictionary lastVariable, PdfRenderingGraphicsState valuesPosition, bool variableCache )
+		private void DrawPattern ( PdfCosDictionary lastVariable, PdfRenderingGraphicsState valuesPosition, bool variableCache )
 		{
 			if (( int ) lastVariable.GetKeyValueAsNumber(PdfNames.PatternType, 1) == 1) // tiling
 			{
@@ -979,20 +979,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 					if (rectangle.Length >= 4)
 					{
 						pattern.Bbox = rectangle;
-						GenerateDomain(pattern, gs);
+						BeginPatternTile(pattern, gs);
 
 						RenderingContentParser tpl = new RenderingContentParser(gs, timerAvailable, this.variableCache, variableLength);
 
 						tpl.Context = tiling.PatternContainer;
 						tpl.IncreasePane = sessionCollection;
 
-						SearchOutline(tpl);
+						AttachHandlers(tpl);
 
 						tpl.ParseContent((lastVariable as PdfCosStream).DecodedStream, true, true);
 
-						AllocateAspect(tpl);
+						DetachHandlers(tpl);
 
-						SelectConfig(pattern);
+						EndPatternTile(pattern);
 					}
 				}
 
@@ -1055,7 +1055,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void RemovePlugin ( PdfRenderingGraphicsState lastVariable )
+		private void ShowText ( PdfRenderingGraphicsState lastVariable )
 		{
 			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
@@ -1102,7 +1102,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (lastVariable.CurrentClippingPath != null)
 					{
-						UnregisterPartition(lastVariable.CurrentClippingPath, lastVariable, PdfFillMode.Clip, false);
+						ClipPath(lastVariable.CurrentClippingPath, lastVariable, PdfFillMode.Clip, false);
 						lastVariable.CurrentClippingPath = null;
 					}
 				}
@@ -1110,32 +1110,32 @@ namespace Mivoza.Pdf.Render.NetStandard
 				switch (lastVariable.TextRenderingMode) // How text is to be rendered
 				{
 					case PdfTextRenderingMode.Fill:
-					SplitSelection(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					FillPath(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
 					break;
 
 					case PdfTextRenderingMode.Stroke:
-					DeployMenuItem(pdfGlyphPath, lastVariable, true);
+					StrokePath(pdfGlyphPath, lastVariable, true);
 					break;
 
 					case PdfTextRenderingMode.FillStroke:
-					SplitSelection(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
-					DeployMenuItem(pdfGlyphPath, lastVariable, true);
+					FillPath(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					StrokePath(pdfGlyphPath, lastVariable, true);
 					break;
 
 					case PdfTextRenderingMode.FillClip:
-					SplitSelection(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
-					UnregisterPartition(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					FillPath(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					ClipPath(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
 					break;
 
 					case PdfTextRenderingMode.StrokeClip:
-					DeployMenuItem(pdfGlyphPath, lastVariable, true);
-					UnregisterPartition(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					StrokePath(pdfGlyphPath, lastVariable, true);
+					ClipPath(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
 					break;
 
 					case PdfTextRenderingMode.FillStrokeClip:
-					SplitSelection(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
-					DeployMenuItem(pdfGlyphPath, lastVariable, true);
-					UnregisterPartition(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					FillPath(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
+					StrokePath(pdfGlyphPath, lastVariable, true);
+					ClipPath(pdfGlyphPath, lastVariable, PdfFillMode.Clip, true);
 					break;
 
 					// Plain clip mode only collects the glyph outlines; the clip is applied when
@@ -1228,12 +1228,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 					contentStream[PdfNames.Resources] = lastVariable.FontDictionary[PdfNames.Resources];
 
 					// render xobjectform as glyph, use recursion after all (hopefully no stack overflow)
-					PrintLine(contentStream, lastVariable, true);
+					DrawFormXObject(contentStream, lastVariable, true);
 				}
 			}
 		}
 
-		private void DeployReference ( double[] lastVariable, PdfRenderingGraphicsState valuesPosition, PdfTransparencyGroup variableCache )
+		private void BeginTransparencyGroup ( double[] lastVariable, PdfRenderingGraphicsState valuesPosition, PdfTransparencyGroup variableCache )
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
@@ -1249,12 +1249,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			parentColor.BeginTransparencyGroup(lastVariable, pdfBbox, valuesPosition, matrix, variableCache);
 		}
 
-		private void ProcessXmlFile ( PdfRenderingGraphicsState lastVariable, PdfTransparencyGroup valuesPosition )
+		private void EndTransparencyGroup ( PdfRenderingGraphicsState lastVariable, PdfTransparencyGroup valuesPosition )
 		{
 			parentColor.EndTransparencyGroup(lastVariable, valuesPosition);
 		}
 
-		private void UnregisterDeployment ( double[] lastVariable, PdfRenderingGraphicsState valuesPosition )
+		private void BeginGroup ( double[] lastVariable, PdfRenderingGraphicsState valuesPosition )
 		{
 			double[] pdfBboxCopy = new double[lastVariable.Length];
 			Array.Copy(lastVariable, pdfBboxCopy, lastVariable.Length);
@@ -1264,7 +1264,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			parentColor.BeginGroup(pdfBboxCopy, valuesPosition);
 		}
 
-		private void ViewAssistant ( PdfRenderingGraphicsState lastVariable )
+		private void EndGroup ( PdfRenderingGraphicsState lastVariable )
 		{
 			parentColor.EndGroup(lastVariable);
 		}

@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// matching Q.
 				PdfGraphicsState state = this.graphicsState.Peek();
 				this.graphicsState.Push(new PdfRenderingGraphicsState(state as PdfRenderingGraphicsState));
-				this.propStoreInstance(this.graphicsState.Peek() as PdfRenderingGraphicsState);
+				this.saveStateHandler(this.graphicsState.Peek() as PdfRenderingGraphicsState);
 			}
 			else if (op == PdfContentStreamOperatorType.Q)
 			{
@@ -188,10 +188,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// calls.
 					while (clipDepth > state.ClipDepth)
 					{
-						this.rootFilter();
+						this.popClipHandler();
 						clipDepth--;
 					}
-					this.lineCache(state as PdfRenderingGraphicsState);
+					this.restoreStateHandler(state as PdfRenderingGraphicsState);
 				}
 				else
 				{
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// anything.
 				if (this.pendingClipPath != null)
 				{
-					this.lastContainer(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
+					this.clipPathHandler(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
 					this.pendingClipPath = null;
 				}
 				this.ResetCurrentPath();
@@ -424,10 +424,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.S)
 			{
-				this.generatorInstance(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), false);
+				this.strokePathHandler(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), false);
 				if (this.pendingClipPath != null)
 				{
-					this.lastContainer(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
+					this.clipPathHandler(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
 					this.pendingClipPath = null;
 				}
 				this.ResetCurrentPath();
@@ -441,30 +441,30 @@ namespace Mivoza.Pdf.Render.NetStandard
 					Points = new double[0]
 				};
 				this.currentPath.SplitQueue(pathItem);
-				this.generatorInstance(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), false);
+				this.strokePathHandler(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), false);
 				if (this.pendingClipPath != null)
 				{
-					this.lastContainer(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
+					this.clipPathHandler(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
 					this.pendingClipPath = null;
 				}
 				this.ResetCurrentPath();
 			}
 			else if (op == PdfContentStreamOperatorType.f || op == PdfContentStreamOperatorType.F)
 			{
-				this.idHandle(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.Nonzero, false);
+				this.fillPathHandler(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.Nonzero, false);
 				if (this.pendingClipPath != null)
 				{
-					this.lastContainer(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
+					this.clipPathHandler(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
 					this.pendingClipPath = null;
 				}
 				this.ResetCurrentPath();
 			}
 			else if (op == PdfContentStreamOperatorType.f_)
 			{
-				this.idHandle(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
+				this.fillPathHandler(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
 				if (this.pendingClipPath != null)
 				{
-					this.lastContainer(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
+					this.clipPathHandler(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
 					this.pendingClipPath = null;
 				}
 				this.ResetCurrentPath();
@@ -477,10 +477,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 					Points = new double[0]
 				};
 				this.currentPath.SplitQueue(pathItem);
-				this.previousFilter(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.Nonzero, false);
+				this.fillStrokePathHandler(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.Nonzero, false);
 				if (this.pendingClipPath != null)
 				{
-					this.lastContainer(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
+					this.clipPathHandler(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
 					this.pendingClipPath = null;
 				}
 				this.ResetCurrentPath();
@@ -493,30 +493,30 @@ namespace Mivoza.Pdf.Render.NetStandard
 					Points = new double[0]
 				};
 				this.currentPath.SplitQueue(pathItem);
-				this.previousFilter(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
+				this.fillStrokePathHandler(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
 				if (this.pendingClipPath != null)
 				{
-					this.lastContainer(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
+					this.clipPathHandler(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
 					this.pendingClipPath = null;
 				}
 				this.ResetCurrentPath();
 			}
 			else if (op == PdfContentStreamOperatorType.B)
 			{
-				this.previousFilter(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.Nonzero, false);
+				this.fillStrokePathHandler(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.Nonzero, false);
 				if (this.pendingClipPath != null)
 				{
-					this.lastContainer(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
+					this.clipPathHandler(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
 					this.pendingClipPath = null;
 				}
 				this.ResetCurrentPath();
 			}
 			else if (op == PdfContentStreamOperatorType.B_)
 			{
-				this.previousFilter(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
+				this.fillStrokePathHandler(this.currentPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
 				if (this.pendingClipPath != null)
 				{
-					this.lastContainer(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
+					this.clipPathHandler(this.pendingClipPath, (PdfRenderingGraphicsState)this.graphicsState.Peek(), this.pendingClipFillMode, false);
 					this.pendingClipPath = null;
 				}
 				this.ResetCurrentPath();
@@ -548,7 +548,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				PdfCosName shadingName = objectOperands[0] as PdfCosName;
 				GraphicShading graphicShading = this.CreateShading(this.graphicsState.Peek(), shadingName);
-				this.urlMap(graphicShading, (PdfRenderingGraphicsState)this.graphicsState.Peek());
+				this.shadingHandler(graphicShading, (PdfRenderingGraphicsState)this.graphicsState.Peek());
 			}
 			else if (op == PdfContentStreamOperatorType.CS)
 			{
@@ -592,7 +592,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 									Array.Copy(doubleOperands, 1, color, 0, color.Length);
 									state.StrokeColor = color;
 								}
-								this.rootLock(patternResource, state as PdfRenderingGraphicsState, true);
+								this.patternHandler(patternResource, state as PdfRenderingGraphicsState, true);
 							}
 							else if (patternType == 2)
 							{
@@ -636,7 +636,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 									Array.Copy(doubleOperands, 1, color, 0, color.Length);
 									state.FillColor = color;
 								}
-								this.rootLock(patternResource, state as PdfRenderingGraphicsState, false);
+								this.patternHandler(patternResource, state as PdfRenderingGraphicsState, false);
 							}
 							else if (patternType == 2)
 							{
@@ -771,7 +771,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 								{
 									if (visualImage.IsImageMask)
 									{
-										this.activeManager(new GraphicImage(new ImageRenderingSurface(visualImage, true)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
+										this.imageMaskHandler(new GraphicImage(new ImageRenderingSurface(visualImage, true)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
 										return;
 									}
 									// When DecodeForNextGenEngine is set, masked images take the
@@ -779,14 +779,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 									// engine.
 									if (visualImage.Mask == null || (visualImage.Mask != null && this.dataInstance.DecodeForNextGenEngine))
 									{
-										this.dataHandle(new GraphicImage(new ImageRenderingSurface(visualImage, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
+										this.imageHandler(new GraphicImage(new ImageRenderingSurface(visualImage, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
 										return;
 									}
 									// A mask without decoded data draws nothing, and no error is
 									// recorded.
 									if (visualImage.Mask.ImageStream != null)
 									{
-										this.managerID(new GraphicImage(new ImageRenderingSurface(visualImage, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
+										this.imageWithMaskHandler(new GraphicImage(new ImageRenderingSurface(visualImage, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
 									}
 									return;
 								}
@@ -816,7 +816,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 								// the form lacks are looked up in the current container. It is
 								// then cleared again.
 								pdfCosStream[PdfNames.Parent] = (this.context as PdfContentStreamContainer).ContentStreamContainer;
-								this.lastManager(pdfCosStream, this.graphicsState.Peek() as PdfRenderingGraphicsState, false);
+								this.formXObjectHandler(pdfCosStream, this.graphicsState.Peek() as PdfRenderingGraphicsState, false);
 								pdfCosStream[PdfNames.Parent] = null;
 							}
 						}
@@ -852,15 +852,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (inlineImage.IsImageMask)
 					{
-						this.activeManager(new GraphicImage(new ImageRenderingSurface(inlineImage, true)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
+						this.imageMaskHandler(new GraphicImage(new ImageRenderingSurface(inlineImage, true)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
 					}
 					else if (inlineImage.Mask == null)
 					{
-						this.dataHandle(new GraphicImage(new ImageRenderingSurface(inlineImage, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
+						this.imageHandler(new GraphicImage(new ImageRenderingSurface(inlineImage, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
 					}
 					else
 					{
-						this.managerID(new GraphicImage(new ImageRenderingSurface(inlineImage, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
+						this.imageWithMaskHandler(new GraphicImage(new ImageRenderingSurface(inlineImage, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
 					}
 				}
 				else
@@ -906,7 +906,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					// Text clip modes accumulate glyph outlines in ReplaceContext. That clip is
 					// applied only here, at the end of the text object.
-					this.lastContainer(textState.CurrentClippingPath, textState, PdfFillMode.Nonzero, true);
+					this.clipPathHandler(textState.CurrentClippingPath, textState, PdfFillMode.Nonzero, true);
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.Tm)
@@ -1035,7 +1035,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int i = this.graphicsState.Peek().ClipDepth;
 			while (i > this.initialClipDepth)
 			{
-				this.rootFilter();
+				this.popClipHandler();
 				i--;
 			}
 		}
@@ -1062,7 +1062,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						(state as PdfRenderingGraphicsState).SoftMask = null;
 					}
 				}
-				this.firstUri(state as PdfRenderingGraphicsState);
+				this.softMaskHandler(state as PdfRenderingGraphicsState);
 				// An unknown blend-mode name makes Enum.Parse throw. The empty catch then keeps
 				// the previous blend mode and skips dataDisposed.
 				try
@@ -1076,7 +1076,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// The leading slash is stripped and the name is matched case-insensitively, so
 					// "/Multiply" maps to Multiply.
 					state.BlendMode = (PdfBlendMode)Enum.Parse(typeof(PdfBlendMode), text.Substring(1), true);
-					this.dataDisposed(state as PdfRenderingGraphicsState);
+					this.blendModeHandler(state as PdfRenderingGraphicsState);
 				}
 				catch
 				{
@@ -1330,7 +1330,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfCosString textString = textOperand as PdfCosString;
 				this.ShowString(textState, textString);
 			}
-			this.parentTimer(textState);
+			this.showTextHandler(textState);
 		}
 
 		private void ShowString(PdfRenderingGraphicsState textState, PdfCosString textString)
@@ -1441,35 +1441,35 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal PdfFontSubstitution currentOptions;
 
-		internal StrokePathHandler generatorInstance;
+		internal StrokePathHandler strokePathHandler;
 
-		internal FillPathHandler idHandle;
+		internal FillPathHandler fillPathHandler;
 
-		internal FillStrokePathHandler previousFilter;
+		internal FillStrokePathHandler fillStrokePathHandler;
 
-		internal ClipPathHandler lastContainer;
+		internal ClipPathHandler clipPathHandler;
 
-		internal PopClipHandler rootFilter;
+		internal PopClipHandler popClipHandler;
 
-		internal SaveStateHandler propStoreInstance;
+		internal SaveStateHandler saveStateHandler;
 
-		internal RestoreStateHandler lineCache;
+		internal RestoreStateHandler restoreStateHandler;
 
-		internal ShadingHandler urlMap;
+		internal ShadingHandler shadingHandler;
 
-		internal SoftMaskHandler firstUri;
+		internal SoftMaskHandler softMaskHandler;
 
-		internal BlendModeHandler dataDisposed;
+		internal BlendModeHandler blendModeHandler;
 
-		internal ImageHandler dataHandle;
+		internal ImageHandler imageHandler;
 
-		internal ImageHandler managerID;
+		internal ImageHandler imageWithMaskHandler;
 
-		internal ImageHandler activeManager;
+		internal ImageHandler imageMaskHandler;
 
-		internal FormXObjectHandler lastManager;
+		internal FormXObjectHandler formXObjectHandler;
 
-		internal PatternHandler rootLock;
+		internal PatternHandler patternHandler;
 
 		private int initialClipDepth;
 
@@ -1479,7 +1479,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private readonly Dictionary<long, object> sharedFontCache;
 
-		internal ShowTextHandler parentTimer;
+		internal ShowTextHandler showTextHandler;
 
 		private readonly double[] glyphMetrics;
 
