@@ -33,8 +33,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             // Outline coordinates are divided by ExitPciture, so with 1000 a coordinate of 500
             // becomes 0.5.
             Mivoza.Pdf.Graphics.PdfMatrix scaleMatrix = new Mivoza.Pdf.Graphics.PdfMatrix(
-                1d / this.font.ExitPciture, 0d,
-                0d, 1d / this.font.ExitPciture,
+                1d / this.font.UnitsPerEm, 0d,
+                0d, 1d / this.font.UnitsPerEm,
                 0d, 0d);
             path.SelectAssembly(scaleMatrix);
             glyph.UpdateRegistry.Add(path);

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 path.JoinSymbol();
             }
             path.PublishServer();
-            double unitsPerEm = cffFont.ExitPciture;
+            double unitsPerEm = cffFont.UnitsPerEm;
             path.SelectAssembly(new PdfMatrix(1 / unitsPerEm, 0, 0, 1 / unitsPerEm, 0, 0));
             glyph.UpdateRegistry.Add(path);
             return glyph;

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal CffFontProgram()
         {
             this.lastVariable = new byte[1024];
-            this.messageAvailable = FontProgramKind.variableCache;
+            this.kind = FontProgramKind.variableCache;
             this.timerAvailable = new CffTopDict();
             this.uriMap = new CffPrivateDict();
             this.activeTimer = new List<CffTopDict>();
@@ -145,9 +145,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            AllocateDatabase = this.categoryDisposed.Count;
+            glyphCount = this.categoryDisposed.Count;
 
-            if (AllocateDatabase > 0)
+            if (glyphCount > 0)
             {
                 if (timerAvailable.previousMessage > 2)
                 {
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (timerAvailable.uriMap == null)
             {
-                timerAvailable.fontHeader = (UInt32)(valuesPosition ? 1000 : childColor);
+                timerAvailable.fontHeader = (UInt32)(valuesPosition ? 1000 : unitsPerEm);
 
                 timerAvailable.uriMap = new PdfMatrix(1.0 / timerAvailable.fontHeader, 0.0, 0.0, 1.0 / timerAvailable.fontHeader, 0.0, 0.0);
             }
@@ -181,18 +181,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (timerAvailable.activeVariable != UInt16.MaxValue)
             {
-                AllocateDatabase = (Int32)(this.fontHeader.maxCode + 1);
+                glyphCount = (Int32)(this.fontHeader.maxCode + 1);
             }
             else
             {
-                AllocateDatabase = categoryDisposed.Count;
+                glyphCount = categoryDisposed.Count;
             }
 
-            managerSet = new BoundingBox();
-            childColor = (UInt16)timerAvailable.fontHeader;
-            currentSyncObject = (Int16)managerSet.Y2;
-            wrapperInstance = (Int16)managerSet.Y1;
-            previousUserData = (Int16)(childColor * 12 / 10);
+            fontBBox = new BoundingBox();
+            unitsPerEm = (UInt16)timerAvailable.fontHeader;
+            currentSyncObject = (Int16)fontBBox.Y2;
+            wrapperInstance = (Int16)fontBBox.Y1;
+            previousUserData = (Int16)(unitsPerEm * 12 / 10);
 
             if (previousUserData < (currentSyncObject - wrapperInstance))
             {
@@ -215,9 +215,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             currentId[0] = encRecord;
 
-            if (wrapperInitialized == null)
+            if (activeEncodingRecord == null)
             {
-                wrapperInitialized = encRecord;
+                activeEncodingRecord = encRecord;
             }
 
             if (filterInitialized.variableCache > 0)
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 currentId[1] = encRecord;
             }
 
-            this.OrderEmulator();
+            this.SelectEncodingRecord();
         }
 
         private List<Byte[]> HideComponent(Stream lastVariable)
@@ -733,14 +733,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (valuesPosition > 2)
             {
                 this.fontHeader.startIndex = (UInt32)PdfNumberReader.ReadByte(lastVariable);
-                this.fontHeader.lengths = new UInt16[AllocateDatabase];
+                this.fontHeader.lengths = new UInt16[glyphCount];
                 this.fontHeader.lengths[0] = 0;
 
                 if (this.fontHeader.startIndex == 0)
                 {
                     textConfig = 1;
 
-                    while (textConfig < AllocateDatabase)
+                    while (textConfig < glyphCount)
                     {
                         this.fontHeader.lengths[textConfig] = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
                         textConfig++;
@@ -750,7 +750,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     textConfig = 1;
 
-                    while (textConfig < AllocateDatabase)
+                    while (textConfig < glyphCount)
                     {
                         UInt16 activeNode = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
                         Int32 textMode;
@@ -771,7 +771,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         Int32 lastGlyph = 0;
 
-                        while (textConfig < AllocateDatabase && lastGlyph <= textMode)
+                        while (textConfig < glyphCount && lastGlyph <= textMode)
                         {
                             this.fontHeader.lengths[textConfig] = activeNode;
 
@@ -786,19 +786,19 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 this.fontHeader = new CffCharset();
                 this.fontHeader.startIndex = (UInt32)valuesPosition;
-                this.fontHeader.lengths = new UInt16[AllocateDatabase];
+                this.fontHeader.lengths = new UInt16[glyphCount];
 
                 if (valuesPosition == 0)
                 {
-                    Array.Copy(CffStandardData.lastVariable, 0, this.fontHeader.lengths, 0, Math.Min(AllocateDatabase, CffStandardData.lastVariable.Length));
+                    Array.Copy(CffStandardData.lastVariable, 0, this.fontHeader.lengths, 0, Math.Min(glyphCount, CffStandardData.lastVariable.Length));
                 }
                 else if (valuesPosition == 1)
                 {
-                    Array.Copy(CffStandardData.valuesPosition, 0, this.fontHeader.lengths, 0, Math.Min(AllocateDatabase, CffStandardData.valuesPosition.Length));
+                    Array.Copy(CffStandardData.valuesPosition, 0, this.fontHeader.lengths, 0, Math.Min(glyphCount, CffStandardData.valuesPosition.Length));
                 }
                 else if (valuesPosition == 2)
                 {
-                    Array.Copy(CffStandardData.variableCache, 0, this.fontHeader.lengths, 0, Math.Min(AllocateDatabase, CffStandardData.variableCache.Length));
+                    Array.Copy(CffStandardData.variableCache, 0, this.fontHeader.lengths, 0, Math.Min(glyphCount, CffStandardData.variableCache.Length));
                 }
             }
 
@@ -812,7 +812,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             UInt16 messageComponent = 0;
 
-            for (int i = 0; i < AllocateDatabase; i++)
+            for (int i = 0; i < glyphCount; i++)
             {
                 if (lastVariable.lengths[i] > messageComponent)
                 {
@@ -822,7 +822,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             lastVariable.lookup = new UInt16[messageComponent + 1];
 
-            for (int i = AllocateDatabase - 1; i >= 0; i--)
+            for (int i = glyphCount - 1; i >= 0; i--)
             {
                 lastVariable.lookup[lastVariable.lengths[i]] = (UInt16)i;
             }
@@ -857,7 +857,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         textConfig = PdfNumberReader.ReadByte(lastVariable);
 
-                        if (status < AllocateDatabase)
+                        if (status < glyphCount)
                         {
                             this.filterInitialized.userDataID[textConfig] = (UInt16)status;
                             this.filterInitialized.variableLength[textConfig] = this.fontHeader.lengths[status];
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         while (maskCollection < lastGlyph + textMode)
                         {
-                            if (maskCollection < AllocateDatabase && textConfig < 256)
+                            if (maskCollection < glyphCount && textConfig < 256)
                             {
                                 this.filterInitialized.userDataID[textConfig] = (UInt16)maskCollection;
                                 this.filterInitialized.variableLength[textConfig] = this.fontHeader.lengths[maskCollection];
@@ -921,7 +921,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         this.filterInitialized.variableLength[textConfig] = activeBitmap;
 
-                        for (int i = 0; i < AllocateDatabase; i++)
+                        for (int i = 0; i < glyphCount; i++)
                         {
                             if (this.fontHeader.lengths[i] == activeBitmap)
                             {
@@ -1152,7 +1152,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal override Int32 ProcessDrive(String lastVariable)
         {
-            for (int i = 0; i < AllocateDatabase; i++)
+            for (int i = 0; i < glyphCount; i++)
             {
                 if (this.ChangeBookmark((UInt16)i) == lastVariable)
                 {
@@ -1171,7 +1171,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     Int32 unicode = CffStandardData.variableLength[lastVariable];
 
-                    for (int i = 0; i < AllocateDatabase; i++)
+                    for (int i = 0; i < glyphCount; i++)
                     {
                         if (this.fontHeader.lengths[i] == unicode)
                         {

@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal static readonly ushort[] lastVariable = Range(229);
         internal static readonly ushort[] valuesPosition = Charset(ExpertNames);
         internal static readonly ushort[] variableCache = Charset(ExpertSubsetNames);
-        internal static readonly ushort[] variableLength = Encoding(new Type1FontProgram().ShowEditor);
+        internal static readonly ushort[] variableLength = Encoding(new Type1FontProgram().GlyphNames);
         internal static readonly ushort[] userDataID = Encoding(Codes(ExpertEncoding));
 
         private static Dictionary<string, ushort> Ids()

@@ -12,32 +12,32 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
         protected FontProgramKind _fontType
         {
-            get { return messageAvailable; }
-            set { messageAvailable = value; }
+            get { return kind; }
+            set { kind = value; }
         }
 
         protected ushort _unitsPerEm
         {
-            get { return childColor; }
-            set { childColor = value; }
+            get { return unitsPerEm; }
+            set { unitsPerEm = value; }
         }
 
         protected BoundingBox _fontBBox
         {
-            get { return managerSet; }
-            set { managerSet = value; }
+            get { return fontBBox; }
+            set { fontBBox = value; }
         }
 
         protected int GlyphCount
         {
-            get { return AllocateDatabase; }
-            set { AllocateDatabase = value; }
+            get { return glyphCount; }
+            set { glyphCount = value; }
         }
 
         protected OtfEncodingRecordTable _activeEncodingRecord
         {
-            get { return wrapperInitialized; }
-            set { wrapperInitialized = value; }
+            get { return activeEncodingRecord; }
+            set { activeEncodingRecord = value; }
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         protected string[] _fontProgramGlyphNames
         {
-            get { return nameAvailable ?? ShowEditor; }
+            get { return glyphNames ?? GlyphNames; }
         }
     }
 }

@@ -18,29 +18,29 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Kind of lookup: TrueType cmap, CFF, Type 3 (no outlines) and so on.
         /// </summary>
-        internal FontProgramKind messageAvailable;
+        internal FontProgramKind kind;
 
         /// <summary>
         /// Built-in encoding: glyph name of each code.
         /// </summary>
-        internal string[] nameAvailable;
+        internal string[] glyphNames;
 
         /// <summary>
         /// The cmap subtable codes are looked up in.
         /// </summary>
-        internal OtfEncodingRecordTable wrapperInitialized;
+        internal OtfEncodingRecordTable activeEncodingRecord;
 
         /// <summary>
         /// Font units per em and font bounding box.
         /// </summary>
-        internal ushort childColor = 1000;
-        internal BoundingBox managerSet;
+        internal ushort unitsPerEm = 1000;
+        internal BoundingBox fontBBox;
 
         /// <summary>
         /// Glyph count, then the vertical metrics in font units: ascender, descender, line gap,
         /// line height, maximum advance, underline position and thickness.
         /// </summary>
-        internal int AllocateDatabase;
+        internal int glyphCount;
         internal int currentSyncObject;
         internal int wrapperInstance;
         internal int ShowView;
@@ -53,48 +53,48 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// The page font whose glyph is being built.
         /// </summary>
-        internal PageFont SelectCommand;
+        internal PageFont CurrentPageFont;
 
-        internal OtfEncodingRecordTable ReplaceDisk
+        internal OtfEncodingRecordTable ActiveEncodingRecord
         {
-            get { return wrapperInitialized; }
-            set { wrapperInitialized = value; }
+            get { return activeEncodingRecord; }
+            set { activeEncodingRecord = value; }
         }
 
-        internal FontProgramKind FindOutline
+        internal FontProgramKind Kind
         {
-            get { return messageAvailable; }
+            get { return kind; }
         }
 
-        internal ushort ExitPciture
+        internal ushort UnitsPerEm
         {
-            get { return childColor; }
+            get { return unitsPerEm; }
         }
 
-        internal BoundingBox ProcessView
+        internal BoundingBox FontBBox
         {
-            get { return managerSet; }
+            get { return fontBBox; }
         }
 
         /// <summary>
         /// Font flags the program reports for a standard font (4 = symbolic).
         /// </summary>
-        internal int AddToolbox;
+        internal int StandardFontFlags;
 
         /// <summary>
         /// Family of a symbolic standard font ("Symbol", "ZapfDingbats").
         /// </summary>
-        internal string JoinServer;
+        internal string SymbolicFamily;
 
         internal virtual OtfEncodingRecordTable[] AttachDrive
         {
             get { return null; }
         }
 
-        internal virtual string[] ShowEditor
+        internal virtual string[] GlyphNames
         {
-            get { return nameAvailable; }
-            set { nameAvailable = value; }
+            get { return glyphNames; }
+            set { glyphNames = value; }
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Picks the cmap subtable codes are looked up in: the Windows Unicode one (3, 1) when the
         /// program has it, else the Windows symbol one (3, 0), else the first.
         /// </summary>
-        internal void OrderEmulator()
+        internal void SelectEncodingRecord()
         {
             OtfEncodingRecordTable[] tables = AttachDrive;
             if (tables == null || tables.Length == 0)
@@ -134,17 +134,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                     chosen = table;
                 }
             }
-            ReplaceDisk = chosen ?? tables[0];
+            ActiveEncodingRecord = chosen ?? tables[0];
         }
 
         /// <summary>
         /// Glyph index of a character code through the chosen cmap subtable; 0 (.notdef) when the
         /// code is not mapped.
         /// </summary>
-        internal int NavigateNode(int code)
+        internal int GetGlyphIndex(int code)
         {
             int glyphIndex;
-            if (ReplaceDisk != null && ReplaceDisk.EncodingMap != null && ReplaceDisk.EncodingMap.TryGetValue(DeleteAssembly(code), out glyphIndex))
+            if (ActiveEncodingRecord != null && ActiveEncodingRecord.EncodingMap != null && ActiveEncodingRecord.EncodingMap.TryGetValue(DeleteAssembly(code), out glyphIndex))
             {
                 return glyphIndex;
             }
@@ -154,12 +154,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Outline of a glyph, built once per glyph index and then reused.
         /// </summary>
-        internal GlyphDefinition NavigatePane(int glyphIndex, PageFont fontInfo)
+        internal GlyphDefinition GetGlyph(int glyphIndex, PageFont fontInfo)
         {
             GlyphDefinition glyph;
             if (!glyphCache.TryGetValue(glyphIndex, out glyph))
             {
-                SelectCommand = fontInfo;
+                CurrentPageFont = fontInfo;
                 glyph = CleanDrive(glyphIndex);
                 glyphCache[glyphIndex] = glyph;
             }

@@ -9,23 +9,23 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class PageFont
     {
-        internal FontProgramLoader SortPciture;
-        internal bool CloseActivator;
-        internal CMap FormatDrive;
-        internal CMap ViewSymbol;
-        internal ushort[] FreeConfig;
-        internal int[] DisableForm;
-        internal int[] SelectConfig = new int[] { 0, 0xffff, 0 };
-        internal int[] DisconnectOptions;
-        internal bool DeployClient = true;
+        internal FontProgramLoader LoadedProgram;
+        internal bool IsEmbedded;
+        internal CMap EncodingCMap;
+        internal CMap ToUnicodeCMap;
+        internal ushort[] CodeToGlyph;
+        internal int[] Widths;
+        internal int[] DefaultWidth = new int[] { 0, 0xffff, 0 };
+        internal int[] VerticalMetrics;
+        internal bool IsHorizontal = true;
 
-        internal int CopyCondition;
-        internal double TestStream;
-        internal double DeployMenuItem;
-        internal double SplitSelection;
-        internal double SelectAssembly;
-        internal double UnregisterPartition;
-        internal double UnregisterToolbar;
+        internal int Flags;
+        internal double ItalicAngle;
+        internal double Ascent;
+        internal double Descent;
+        internal double CapHeight;
+        internal double XHeight;
+        internal double MissingWidth;
 
         internal PageFont()
         {
@@ -35,11 +35,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Glyph index of a code: through the code to glyph map when the font has one, else the
         /// code itself.
         /// </summary>
-        internal int ViewAssistant(int code)
+        internal int GetGlyphIndex(int code)
         {
-            if (FreeConfig != null)
+            if (CodeToGlyph != null)
             {
-                return code >= 0 && code < FreeConfig.Length ? FreeConfig[code] : 0;
+                return code >= 0 && code < CodeToGlyph.Length ? CodeToGlyph[code] : 0;
             }
             return code;
         }
@@ -47,16 +47,16 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Horizontal advance of a code into metrics[2].
         /// </summary>
-        internal void DeployReference(int code, double[] metrics)
+        internal void GetWidth(int code, double[] metrics)
         {
-            metrics[2] = SelectConfig[2];
-            if (DisableForm != null)
+            metrics[2] = DefaultWidth[2];
+            if (Widths != null)
             {
-                for (int i = 0; i + 2 < DisableForm.Length; i += 3)
+                for (int i = 0; i + 2 < Widths.Length; i += 3)
                 {
-                    if (code >= DisableForm[i] && code <= DisableForm[i + 1])
+                    if (code >= Widths[i] && code <= Widths[i + 1])
                     {
-                        metrics[2] = DisableForm[i + 2];
+                        metrics[2] = Widths[i + 2];
                         return;
                     }
                 }
@@ -68,22 +68,22 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// metrics[3] and metrics[4]. Codes W2 does not list get the defaults w1y -1000, vx half
         /// the width and vy 880.
         /// </summary>
-        internal void ProcessXmlFile(int code, double[] metrics)
+        internal void GetVerticalMetrics(int code, double[] metrics)
         {
-            if (DisconnectOptions != null)
+            if (VerticalMetrics != null)
             {
-                for (int i = 0; i + 4 < DisconnectOptions.Length; i += 5)
+                for (int i = 0; i + 4 < VerticalMetrics.Length; i += 5)
                 {
-                    if (code >= DisconnectOptions[i] && code <= DisconnectOptions[i + 1] && DisconnectOptions[i + 1] != 0)
+                    if (code >= VerticalMetrics[i] && code <= VerticalMetrics[i + 1] && VerticalMetrics[i + 1] != 0)
                     {
-                        metrics[2] = DisconnectOptions[i + 2];
-                        metrics[3] = DisconnectOptions[i + 3];
-                        metrics[4] = DisconnectOptions[i + 4];
+                        metrics[2] = VerticalMetrics[i + 2];
+                        metrics[3] = VerticalMetrics[i + 3];
+                        metrics[4] = VerticalMetrics[i + 4];
                         return;
                     }
                 }
             }
-            DeployReference(code, metrics);
+            GetWidth(code, metrics);
             metrics[3] = metrics[2] / 2;
             metrics[4] = 880;
             metrics[2] = -1000;

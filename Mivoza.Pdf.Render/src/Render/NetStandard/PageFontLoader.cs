@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // Without a usable program nothing can be drawn, so the caller gets null, and encoding
             // and widths are never loaded.
-            if (fontInfo.SortPciture.Program == null)
+            if (fontInfo.LoadedProgram.Program == null)
             {
                 return null;
             }
@@ -91,14 +91,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                 fontName = descriptor.GetKeyValueAsString(PdfNames.FontName, "");
             }
 
-            fontInfo.CopyCondition = (int)descriptor.GetKeyValueAsNumber(PdfNames.Flags, 0);
-            fontInfo.TestStream = descriptor.GetKeyValueAsNumber(PdfNames.ItalicAngle, 0);
-            fontInfo.DeployMenuItem = descriptor.GetKeyValueAsNumber(PdfNames.Ascent, 0);
-            fontInfo.SplitSelection = descriptor.GetKeyValueAsNumber(PdfNames.Descent, 0);
+            fontInfo.Flags = (int)descriptor.GetKeyValueAsNumber(PdfNames.Flags, 0);
+            fontInfo.ItalicAngle = descriptor.GetKeyValueAsNumber(PdfNames.ItalicAngle, 0);
+            fontInfo.Ascent = descriptor.GetKeyValueAsNumber(PdfNames.Ascent, 0);
+            fontInfo.Descent = descriptor.GetKeyValueAsNumber(PdfNames.Descent, 0);
 
-            fontInfo.SelectAssembly = descriptor.GetKeyValueAsNumber(PdfNames.CapHeight, 0);
-            fontInfo.UnregisterPartition = descriptor.GetKeyValueAsNumber(PdfNames.XHeight, 0);
-            fontInfo.UnregisterToolbar = descriptor.GetKeyValueAsNumber(PdfNames.MissingWidth, 0);
+            fontInfo.CapHeight = descriptor.GetKeyValueAsNumber(PdfNames.CapHeight, 0);
+            fontInfo.XHeight = descriptor.GetKeyValueAsNumber(PdfNames.XHeight, 0);
+            fontInfo.MissingWidth = descriptor.GetKeyValueAsNumber(PdfNames.MissingWidth, 0);
 
             PdfCosStream fontFile = descriptor[PdfNames.FontFile] as PdfCosStream;
             PdfCosStream fontFile2 = descriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // The embedded program is taken from FontFile first, then FontFile2, then FontFile3,
             // so only the first of these present is ever loaded.
             PdfCosStream fontFileStream = fontFile != null ? fontFile : fontFile2 != null ? fontFile2 : fontFile3;
-            fontInfo.CloseActivator = fontFileStream != null;
+            fontInfo.IsEmbedded = fontFileStream != null;
 
             // Substitution lookups run in a fixed order: forced default, forced per-font, embedded
             // program, per-font mapping, plain default. A forced substitution therefore wins over
@@ -126,8 +126,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 // Substituted programs are never marked as embedded, even when they were just
                 // loaded. Encoding selection in LoadEncoding depends on this flag.
-                fontInfo.SortPciture = substitution.BuildBuilder["/Default;forcesubstitution"].SortPciture;
-                fontInfo.CloseActivator = false;
+                fontInfo.LoadedProgram = substitution.BuildBuilder["/Default;forcesubstitution"].LoadedProgram;
+                fontInfo.IsEmbedded = false;
             }
             else if (substitution != null && substitution.Mappings.ContainsKey(baseFont + ";forcesubstitution"))
             {
@@ -137,8 +137,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                     substitution.BuildBuilder[baseFont + ";forcesubstitution"] = fontInfo;
                 }
 
-                fontInfo.SortPciture = substitution.BuildBuilder[baseFont + ";forcesubstitution"].SortPciture;
-                fontInfo.CloseActivator = false;
+                fontInfo.LoadedProgram = substitution.BuildBuilder[baseFont + ";forcesubstitution"].LoadedProgram;
+                fontInfo.IsEmbedded = false;
             }
             else if (fontFileStream != null)
                 {
@@ -152,8 +152,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                     substitution.BuildBuilder[baseFont] = fontInfo;
                 }
 
-                fontInfo.SortPciture = substitution.BuildBuilder[baseFont].SortPciture;
-                fontInfo.CloseActivator = false;
+                fontInfo.LoadedProgram = substitution.BuildBuilder[baseFont].LoadedProgram;
+                fontInfo.IsEmbedded = false;
             }
             else if (substitution != null && substitution.Mappings.ContainsKey("/Default"))
             {
@@ -163,8 +163,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                     substitution.BuildBuilder["/Default"] = fontInfo;
                 }
 
-                fontInfo.SortPciture = substitution.BuildBuilder["/Default"].SortPciture;
-                fontInfo.CloseActivator = false;
+                fontInfo.LoadedProgram = substitution.BuildBuilder["/Default"].LoadedProgram;
+                fontInfo.IsEmbedded = false;
             }
             else if (!isCidFont && StandardFont.IsStandardFontName(fontName) && subtype != "/TrueType")
             {
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // A font that still has no program falls back to /CourierNew only when it is a simple
             // font. A CID font stays empty here, and LoadCidFont then returns null.
-            if (fontInfo.SortPciture == null || fontInfo.SortPciture.Program == null)
+            if (fontInfo.LoadedProgram == null || fontInfo.LoadedProgram.Program == null)
             {
                 if (!isCidFont)
                 {
@@ -188,16 +188,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private static void LoadStandardFont(PageFont fontInfo, string fontName, bool substituted, bool useBuiltInEncoding)
         {
-            fontInfo.CloseActivator = false;
-            fontInfo.SortPciture = FontProgramLoader.Load(null, "", fontName, 0, true, false, useBuiltInEncoding);
-            if (fontInfo.SortPciture.Program != null)
-                fontInfo.CopyCondition = fontInfo.SortPciture.Program.AddToolbox;
+            fontInfo.IsEmbedded = false;
+            fontInfo.LoadedProgram = FontProgramLoader.Load(null, "", fontName, 0, true, false, useBuiltInEncoding);
+            if (fontInfo.LoadedProgram.Program != null)
+                fontInfo.Flags = fontInfo.LoadedProgram.Program.StandardFontFlags;
         }
 
         private static void LoadSystemFont(PageFont fontInfo, string fontName, string subtype, bool substituted, bool isCidFont)
         {
-            fontInfo.CloseActivator = false;
-            fontInfo.SortPciture = FontProgramLoader.Load(null, subtype, fontName, 0, true, isCidFont, false);
+            fontInfo.IsEmbedded = false;
+            fontInfo.LoadedProgram = FontProgramLoader.Load(null, subtype, fontName, 0, true, isCidFont, false);
         }
 
         private static bool LoadFontProgram(PageFont fontInfo, string fontName, string subtype, PdfCosStream fontFile, bool isCidFont)
@@ -213,20 +213,20 @@ namespace Mivoza.Pdf.Render.NetStandard
             // substitution mappings is reused for every font mapped to it and must start at the
             // same place each time.
             long position = fontData.Position;
-            fontInfo.CloseActivator = embedded;
+            fontInfo.IsEmbedded = embedded;
 
-            fontInfo.SortPciture = FontProgramLoader.Load(fontData, subtype, fontName, 0, true, isCidFont, false);
+            fontInfo.LoadedProgram = FontProgramLoader.Load(fontData, subtype, fontName, 0, true, isCidFont, false);
             fontData.Position = position;
-            return fontInfo.SortPciture != null;
+            return fontInfo.LoadedProgram != null;
         }
 
         private static void LoadEncoding(PageFont fontInfo, PdfCosDictionary fontDictionary)
         {
-            FontProgram font = fontInfo.SortPciture.Program;
+            FontProgram font = fontInfo.LoadedProgram.Program;
             int i = 0;
             // Flags value 4 is the Symbolic bit of the font descriptor. It changes which cmap
             // subtable is preferred and whether StandardEncoding is assumed.
-            bool symbolic = (fontInfo.CopyCondition & 4) == 4;
+            bool symbolic = (fontInfo.Flags & 4) == 4;
             OtfEncodingRecordTable cmap = null;
             // The first subtable is the default, so a font whose subtables match none of the rules
             // below still gets a cmap.
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     cmap = font.AttachDrive[0];
             }
 
-            FontProgramKind fontCMapType = font.FindOutline;
+            FontProgramKind fontCMapType = font.Kind;
             if (font.AttachDrive != null)
             {
                 // Every subtable is visited and each match overwrites the earlier one, so the last
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             if (cmap != null)
             {
-                font.ReplaceDisk = cmap;
+                font.ActiveEncodingRecord = cmap;
             }
 
             int diffValue = 0;
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // With no BaseEncoding, StandardEncoding is assumed only for a font that
                         // is not embedded and not symbolic. Otherwise the table starts all null
                         // and only Differences fill it.
-                        if (!fontInfo.CloseActivator && !symbolic)
+                        if (!fontInfo.IsEmbedded && !symbolic)
                             povEncoding = SimpleFontEncodings.CopyAction("/StandardEncoding");
                     }
 
@@ -367,19 +367,19 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     // An embedded font of this outline kind keeps its own built-in encoding when
                     // the dictionary gives none.
-                    if (fontInfo.CloseActivator && fontInfo.SortPciture.Program.FindOutline == FontProgramKind.valuesPosition)
+                    if (fontInfo.IsEmbedded && fontInfo.LoadedProgram.Program.Kind == FontProgramKind.valuesPosition)
                     {
-                        povEncoding = (fontInfo.SortPciture.Program as Type1FontProgram).ShowEditor;
+                        povEncoding = (fontInfo.LoadedProgram.Program as Type1FontProgram).GlyphNames;
                     }
-                    else if (!fontInfo.CloseActivator && !symbolic)
+                    else if (!fontInfo.IsEmbedded && !symbolic)
                     {
                         povEncoding = SimpleFontEncodings.CopyAction("/StandardEncoding");
                     }
-                    else if (fontInfo.SortPciture.Program.JoinServer == "Symbol")
+                    else if (fontInfo.LoadedProgram.Program.SymbolicFamily == "Symbol")
                     {
                         povEncoding = SimpleFontEncodings.CopyAction("/Symbol");
                     }
-                    else if (fontInfo.SortPciture.Program.JoinServer == "ZapfDingbats")
+                    else if (fontInfo.LoadedProgram.Program.SymbolicFamily == "ZapfDingbats")
                     {
                         povEncoding = SimpleFontEncodings.CopyAction("/ZapfDingbats");
                     }
@@ -388,13 +388,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // The table is attached before the code-to-glyph pass below, which reads it through
             // the font object.
-            font.ShowEditor = povEncoding;
+            font.GlyphNames = povEncoding;
 
             // Every code first gets the glyph its raw code maps to. The name-based passes below
             // overwrite only codes that have a name.
             for (i = 0; i < 256; i++)
             {
-                glyphs[i] = (ushort)font.NavigateNode(i);
+                glyphs[i] = (ushort)font.GetGlyphIndex(i);
             }
 
             string subtype = fontDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // With a (3,x) subtable, each name is turned into a Unicode value through the
                 // glyph list, and the cmap is then looked up with that value.
-                if (!symbolic && font.ReplaceDisk != null && font.ReplaceDisk.PlatformID == 3)
+                if (!symbolic && font.ActiveEncodingRecord != null && font.ActiveEncodingRecord.PlatformID == 3)
                 {
                     for (i = 0; i < 256; i++)
                     {
@@ -483,12 +483,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                             }
                             else
                             {
-                                glyphs[i] = (ushort)font.NavigateNode(code);
+                                glyphs[i] = (ushort)font.GetGlyphIndex(code);
                             }
                         }
                     }
                 }
-                else if (!symbolic && font.ReplaceDisk != null && font.ReplaceDisk.PlatformID == 1)
+                else if (!symbolic && font.ActiveEncodingRecord != null && font.ActiveEncodingRecord.PlatformID == 1)
                 {
                     for (i = 0; i < 256; i++)
                     {
@@ -504,12 +504,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                             }
                             else
                             {
-                                glyphs[i] = (ushort)font.NavigateNode(diffValue);
+                                glyphs[i] = (ushort)font.GetGlyphIndex(diffValue);
                             }
                         }
                     }
                 }
-                else if (font.ReplaceDisk == null || font.ReplaceDisk.Encoding != PdfFontEncoding.Custom)
+                else if (font.ActiveEncodingRecord == null || font.ActiveEncodingRecord.Encoding != PdfFontEncoding.Custom)
                 {
                     // Only non-custom encodings, or fonts with no chosen subtable, reach this
                     // pass. Symbolic fonts with a custom subtable keep the raw-code glyphs.
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             // tried so the character is not lost.
                             if (glyphs[i] == 0)
                             {
-                                glyphs[i] = (ushort)font.NavigateNode(i);
+                                glyphs[i] = (ushort)font.GetGlyphIndex(i);
                             }
                         }
                     }
@@ -535,9 +535,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (glyphs[i] != 0 && povEncoding[i] == null)
                 {
-                    if (font.ShowEditor != null && font.ShowEditor[i] != null)
+                    if (font.GlyphNames != null && font.GlyphNames[i] != null)
                     {
-                        povEncoding[i] = font.ShowEditor[i];
+                        povEncoding[i] = font.GlyphNames[i];
                     }
                     else
                     {
@@ -546,17 +546,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            font.ShowEditor = povEncoding;
-            fontInfo.FreeConfig = glyphs;
+            font.GlyphNames = povEncoding;
+            fontInfo.CodeToGlyph = glyphs;
 
             // Simple fonts always use a one-byte horizontal code mapping.
-            fontInfo.FormatDrive = CMap.CopyCondition(true, 1);
+            fontInfo.EncodingCMap = CMap.CopyCondition(true, 1);
 
             if (encodingName != null)
             {
                 // The encoding name is recorded only when Encoding was a name. Dictionary
                 // encodings leave CopyStream unset.
-                fontInfo.FormatDrive.CopyStream = encodingName.Value;
+                fontInfo.EncodingCMap.CopyStream = encodingName.Value;
             }
         }
 
@@ -569,7 +569,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // MissingWidth is stored as the default width in the existing range triple. The branch
             // without Widths replaces that triple entirely.
-            fontInfo.SelectConfig[2] = (ushort)fontInfo.UnregisterToolbar;
+            fontInfo.DefaultWidth[2] = (ushort)fontInfo.MissingWidth;
 
             var widths = fontDictionary[PdfNames.Widths] as PdfCosArray;
 
@@ -592,7 +592,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 // Widths are stored as triples [firstCode, lastCode, width], one per code. For
                 // example, FirstChar 32 and LastChar 34 give 9 ints: 32,32,w0, 33,33,w1, 34,34,w2.
-                fontInfo.DisableForm = new int[(rightVal - leftVal + 1) * 3];
+                fontInfo.Widths = new int[(rightVal - leftVal + 1) * 3];
 
                 int count = rightVal - leftVal + 1;
 
@@ -608,20 +608,20 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // The scale is 1 for ordinary fonts. Type 3 fonts pass M11 × 1000, which
                     // converts glyph-space widths to thousandths of text space.
                     tmp = (int)(widths.GetElementAsNumber(i) * scale);
-                    fontInfo.DisableForm[3 * i] = i + leftVal;
-                    fontInfo.DisableForm[3 * i + 1] = i + leftVal;
-                    fontInfo.DisableForm[3 * i + 2] = tmp;
+                    fontInfo.Widths[3 * i] = i + leftVal;
+                    fontInfo.Widths[3 * i + 1] = i + leftVal;
+                    fontInfo.Widths[3 * i + 2] = tmp;
                 }
             }
             else
             {
                 // Without Widths, every code defaults to 1000, and the widths come from
                 // StandardFont by base font name. Helvetica is used when BaseFont is missing.
-                fontInfo.SelectConfig = new int[] { 0, 0xffff, 1000 };
+                fontInfo.DefaultWidth = new int[] { 0, 0xffff, 1000 };
                 string fontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
                 if (fontName == "")
                     fontName = "/Helvetica";
-                fontInfo.DisableForm = StandardFont.GetWidths(fontName, fontInfo.SortPciture.Program.ShowEditor);
+                fontInfo.Widths = StandardFont.GetWidths(fontName, fontInfo.LoadedProgram.Program.GlyphNames);
             }
         }
 
@@ -650,15 +650,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (encodingName.Value == "/Identity-H")
                 {
-                    fontInfo.FormatDrive = CMap.CopyCondition(true, 2);
+                    fontInfo.EncodingCMap = CMap.CopyCondition(true, 2);
                 }
                 else if (encodingName.Value == "/Identity-V")
                 {
-                    fontInfo.FormatDrive = CMap.CopyCondition(false, 2);
+                    fontInfo.EncodingCMap = CMap.CopyCondition(false, 2);
                 }
                 else
                 {
-                    fontInfo.FormatDrive = CMap.UnregisterPartition(encodingName.Value);
+                    fontInfo.EncodingCMap = CMap.UnregisterPartition(encodingName.Value);
                 }
             }
             else if (encoding is PdfCosStream)
@@ -671,29 +671,29 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (encodingName2.Value == "/GB-EUC-H")
                     {
-                        fontInfo.FormatDrive = CMap.UnregisterPartition("/GBK-EUC-H");
+                        fontInfo.EncodingCMap = CMap.UnregisterPartition("/GBK-EUC-H");
                     }
                     else if (encodingName2.Value == "/DLIdent-H")
                     {
-                        fontInfo.FormatDrive = CMap.CopyCondition(true, 2);
+                        fontInfo.EncodingCMap = CMap.CopyCondition(true, 2);
                     }
                 }
 
                 // Any other CMap stream, or one with no CMapName, is parsed from its own contents.
-                if (fontInfo.FormatDrive == null)
+                if (fontInfo.EncodingCMap == null)
                 {
-                    fontInfo.FormatDrive = CMap.TestStream((PdfCosStream)encoding);
+                    fontInfo.EncodingCMap = CMap.TestStream((PdfCosStream)encoding);
                 }
             }
 
             string subtype = cidFont.GetKeyValueAsString(PdfNames.Subtype, "");
 
             LoadDescriptor(fontInfo, fontDescriptor, cidFont.GetKeyValueAsString(PdfNames.BaseFont, ""), subtype, true, substitution);
-            FontProgram font = fontInfo.SortPciture != null ? fontInfo.SortPciture.Program : null;
+            FontProgram font = fontInfo.LoadedProgram != null ? fontInfo.LoadedProgram.Program : null;
             if (font == null)
                 return null;
 
-            FontProgramKind fontCMapType = font.FindOutline;
+            FontProgramKind fontCMapType = font.Kind;
 
             PdfCosStream cidToGidMap = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
             if (cidToGidMap != null)
@@ -701,30 +701,30 @@ namespace Mivoza.Pdf.Render.NetStandard
                 PdfStream ids = cidToGidMap.DecodedStream;
                 // CIDToGIDMap holds one big-endian 16-bit glyph id per CID. Bytes 01 02 give 258,
                 // and an odd trailing byte is ignored.
-                fontInfo.FreeConfig = new ushort[ids.Length / 2];
-                for (int i = 0; i < fontInfo.FreeConfig.Length; i++)
+                fontInfo.CodeToGlyph = new ushort[ids.Length / 2];
+                for (int i = 0; i < fontInfo.CodeToGlyph.Length; i++)
                 {
-                    fontInfo.FreeConfig[i] = (ushort)((ids.ReadByte() << 8) + ids.ReadByte());
+                    fontInfo.CodeToGlyph[i] = (ushort)((ids.ReadByte() << 8) + ids.ReadByte());
                 }
             }
             else
             {
                 // A non-embedded CID font gets a Unicode CMap chosen by its Registry-Ordering
                 // pair. Orderings not listed here get none.
-                if (!fontInfo.CloseActivator)
+                if (!fontInfo.IsEmbedded)
                 {
-                    font.OrderEmulator();
+                    font.SelectEncodingRecord();
                     switch (registryOrdering)
                     {
-                        case "Adobe-CNS1": fontInfo.ViewSymbol = CMap.UnregisterPartition("/Adobe-CNS1-UCS2");
+                        case "Adobe-CNS1": fontInfo.ToUnicodeCMap = CMap.UnregisterPartition("/Adobe-CNS1-UCS2");
                             break;
-                        case "Adobe-GB1": fontInfo.ViewSymbol = CMap.UnregisterPartition("/Adobe-GB1-UCS2");
+                        case "Adobe-GB1": fontInfo.ToUnicodeCMap = CMap.UnregisterPartition("/Adobe-GB1-UCS2");
                             break;
-                        case "Adobe-Japan1": fontInfo.ViewSymbol = CMap.UnregisterPartition("/Adobe-Japan1-UCS2");
+                        case "Adobe-Japan1": fontInfo.ToUnicodeCMap = CMap.UnregisterPartition("/Adobe-Japan1-UCS2");
                             break;
-                        case "Adobe-Japan2": fontInfo.ViewSymbol = CMap.UnregisterPartition("/Adobe-Japan2-UCS2");
+                        case "Adobe-Japan2": fontInfo.ToUnicodeCMap = CMap.UnregisterPartition("/Adobe-Japan2-UCS2");
                             break;
-                        case "Adobe-Korea1": fontInfo.ViewSymbol = CMap.UnregisterPartition("/Adobe-Korea1-UCS2");
+                        case "Adobe-Korea1": fontInfo.ToUnicodeCMap = CMap.UnregisterPartition("/Adobe-Korea1-UCS2");
                             break;
                     }
                 }
@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // FormatDrive must be set by this point. It comes from the Encoding entry, so a CID
             // font with no usable Encoding reaches here with it null.
-            fontInfo.DeployClient = fontInfo.FormatDrive.SplitControl;
+            fontInfo.IsHorizontal = fontInfo.EncodingCMap.SplitControl;
 
             // For these outline kinds the map is read a second time through PdfNumberReader,
             // replacing the array filled above.
@@ -745,11 +745,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                     byte[] buffer = new byte[64];
                     PdfStream ids = cidToGidMap2.DecodedStream;
 
-                    fontInfo.FreeConfig = new ushort[ids.Length / 2];
+                    fontInfo.CodeToGlyph = new ushort[ids.Length / 2];
 
-                    for (int i = 0; i < fontInfo.FreeConfig.Length; i++)
+                    for (int i = 0; i < fontInfo.CodeToGlyph.Length; i++)
                     {
-                        fontInfo.FreeConfig[i] = PdfNumberReader.ReadUShort(ids, buffer);
+                        fontInfo.CodeToGlyph[i] = PdfNumberReader.ReadUShort(ids, buffer);
                     }
                 }
             }
@@ -758,7 +758,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // CID that default width.
             ushort defaultWidth = (ushort)cidFont.GetKeyValueAsNumber(PdfNames.DW, 1000);
 
-            fontInfo.SelectConfig = new int[] { 0, 0xffff, defaultWidth };
+            fontInfo.DefaultWidth = new int[] { 0, 0xffff, defaultWidth };
 
             var widths = cidFont[PdfNames.W] as PdfCosArray;
             if (widths != null)
@@ -841,7 +841,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                 }
 
-                fontInfo.DisableForm = list.ToArray();
+                fontInfo.Widths = list.ToArray();
             }
 
             PdfCosArray w2 = cidFont[PdfNames.W2] as PdfCosArray;
@@ -934,7 +934,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                 }
 
-                fontInfo.DisconnectOptions = list.ToArray();
+                fontInfo.VerticalMetrics = list.ToArray();
             }
 
             return fontInfo;
@@ -949,9 +949,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             string baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
             PageFont fontInfo = new PageFont();
-            fontInfo.SortPciture = FontProgramLoader.Load(null, "/Type3", "", 0, false, false, false);
+            fontInfo.LoadedProgram = FontProgramLoader.Load(null, "/Type3", "", 0, false, false, false);
 
-            Type3FontProgram type3Font = fontInfo.SortPciture.Program as Type3FontProgram;
+            Type3FontProgram type3Font = fontInfo.LoadedProgram.Program as Type3FontProgram;
 
             PdfCosArray fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;
             if (fontMatrix != null)

@@ -1063,7 +1063,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Type 3 style glyphs are drawn as form content; every other glyph outline is gathered
 			// into a single path placed at each glyph's position.
-			if (lastVariable.ReferenceHelper.SortPciture.Program.FindOutline == FontProgramKind.userDataID)
+			if (lastVariable.ReferenceHelper.LoadedProgram.Program.Kind == FontProgramKind.userDataID)
 			{
 				DisconnectOptions(lastVariable);
 			}
@@ -1159,7 +1159,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
 			PdfMatrix tempMatrix = null;
-			Type3FontProgram clientScope = lastVariable.ReferenceHelper.SortPciture.Program as Type3FontProgram;
+			Type3FontProgram clientScope = lastVariable.ReferenceHelper.LoadedProgram.Program as Type3FontProgram;
 			// A glyph without its own resources takes the page resources.
 			if (lastVariable.FontDictionary[PdfNames.Resources] == null)
 			{
@@ -1189,7 +1189,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (glyphStream != null)
 				{
-					lastVariable.ReferenceHelper.DeployReference(lastVariable.GlyphContexts[index].GlyphIndex, glyphRectangle);
+					lastVariable.ReferenceHelper.GetWidth(lastVariable.GlyphContexts[index].GlyphIndex, glyphRectangle);
 
 					// A glyph extent of 0 is replaced with 10, so the box becomes -100 to 100
 					// instead of collapsing to a point.

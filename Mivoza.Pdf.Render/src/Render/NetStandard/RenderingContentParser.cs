@@ -1344,8 +1344,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// byteCount is set by the encoding, so multi-byte codes advance by more than one
 				// byte.
-				charCode = textState.ReferenceHelper.FormatDrive.SearchOutline(binaryValue, position, out byteCount);
-				glyphCode = textState.ReferenceHelper.FormatDrive.AllocateAspect(charCode);
+				charCode = textState.ReferenceHelper.EncodingCMap.SearchOutline(binaryValue, position, out byteCount);
+				glyphCode = textState.ReferenceHelper.EncodingCMap.AllocateAspect(charCode);
 				if (glyphCode >= 0)
 				{
 					this.ShowGlyph(textState, glyphCode);
@@ -1362,7 +1362,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private void MoveTextPosition(PdfRenderingGraphicsState textState, double offset)
 		{
 			// DeployClient selects horizontal writing. Otherwise offsets move along y.
-			if (textState.ReferenceHelper.DeployClient)
+			if (textState.ReferenceHelper.IsHorizontal)
 			{
 				textState.ActiveMatrix.Translate(offset * textState.HorizontalScaling, 0.0);
 				return;
@@ -1374,14 +1374,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// For example, size 10 at 0.5 scaling with rise 2 gives the matrix [5 0 0 10 0 2].
 			PdfMatrix fontMatrix = new PdfMatrix(textState.FontSize * textState.HorizontalScaling, 0.0, 0.0, textState.FontSize, 0.0, textState.TextRise);
-			int glyphIndex = textState.ReferenceHelper.ViewAssistant(glyphCode);
+			int glyphIndex = textState.ReferenceHelper.GetGlyphIndex(glyphCode);
 			PdfMatrix savedTextMatrix = null;
-			if (!textState.ReferenceHelper.DeployClient)
+			if (!textState.ReferenceHelper.IsHorizontal)
 			{
 				// In vertical writing the glyph is drawn shifted by its origin vector. The matrix
 				// is saved so the advance is applied from the unshifted position.
 				savedTextMatrix = new PdfMatrix(textState.ActiveMatrix);
-				textState.ReferenceHelper.ProcessXmlFile(glyphCode, this.glyphMetrics);
+				textState.ReferenceHelper.GetVerticalMetrics(glyphCode, this.glyphMetrics);
 				double originX = this.glyphMetrics[3] * 0.001;
 				double originY = this.glyphMetrics[4] * 0.001;
 				// Metrics are in thousandths of a unit. For example, an origin x of 500 at size 12
@@ -1408,21 +1408,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The outline is skipped when the font's outline type equals FontProgramKind.userDataID.
 			// It is also skipped for a space that maps to glyph 0 under WinAnsiEncoding, whose
 			// position is still recorded.
-			if (textState.ReferenceHelper.SortPciture.Program.FindOutline != FontProgramKind.userDataID && (glyphCode != 32 || glyphIndex != 0 || !(textState.ReferenceHelper.FormatDrive.CopyStream == "/WinAnsiEncoding")))
+			if (textState.ReferenceHelper.LoadedProgram.Program.Kind != FontProgramKind.userDataID && (glyphCode != 32 || glyphIndex != 0 || !(textState.ReferenceHelper.EncodingCMap.CopyStream == "/WinAnsiEncoding")))
 			{
-				GlyphDefinition glyphDefinition = textState.ReferenceHelper.SortPciture.Program.NavigatePane(glyphIndex, textState.ReferenceHelper);
+				GlyphDefinition glyphDefinition = textState.ReferenceHelper.LoadedProgram.Program.GetGlyph(glyphIndex, textState.ReferenceHelper);
 				glyphDisplayContext.VectorGlyph = glyphDefinition;
 			}
-			if (textState.ReferenceHelper.DeployClient)
+			if (textState.ReferenceHelper.IsHorizontal)
 			{
-				textState.ReferenceHelper.DeployReference(glyphCode, this.glyphMetrics);
+				textState.ReferenceHelper.GetWidth(glyphCode, this.glyphMetrics);
 				// For example, a width of 600 at size 10, spacing 1 and scaling 1 gives an advance
 				// of 7. Word spacing is added separately in ShowString.
 				double advanceX = (this.glyphMetrics[2] * 0.001 * textState.FontSize + textState.CharacterSpacing) * textState.HorizontalScaling;
 				textState.ActiveMatrix.Translate(advanceX, 0.0);
 				return;
 			}
-			textState.ReferenceHelper.ProcessXmlFile(glyphCode, this.glyphMetrics);
+			textState.ReferenceHelper.GetVerticalMetrics(glyphCode, this.glyphMetrics);
 			// Vertical advance does not use horizontal scaling.
 			double advanceY = this.glyphMetrics[2] * 0.001 * textState.FontSize + textState.CharacterSpacing;
 			textState.ActiveMatrix = savedTextMatrix;

@@ -51,13 +51,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 case "/MacRomanEncoding":
                     return Table(MacRomanHigh);
                 case "/StandardEncoding":
-                    return (string[])new Type1FontProgram().ShowEditor.Clone();
+                    return (string[])new Type1FontProgram().GlyphNames.Clone();
                 // The built-in encodings of the two symbolic standard fonts are those of the served
                 // fonts that draw them.
                 case "/Symbol":
-                    return StandardFont.LoadServed("StandardSymbolsPS").ShowEditor;
+                    return StandardFont.LoadServed("StandardSymbolsPS").GlyphNames;
                 case "/ZapfDingbats":
-                    return StandardFont.LoadServed("D050000L").ShowEditor;
+                    return StandardFont.LoadServed("D050000L").GlyphNames;
                 default:
                     return new string[256];
             }

@@ -9,8 +9,8 @@ internal partial class StandardFont:FontProgram
 /// </summary>
 internal StandardFont()
 {
-childColor=OutlineUnits;
-AllocateDatabase=256;
+unitsPerEm=OutlineUnits;
+glyphCount=256;
 }
 /// <summary>
 /// Fills courierNames with glyph name to code position for the single-byte table. A name that is

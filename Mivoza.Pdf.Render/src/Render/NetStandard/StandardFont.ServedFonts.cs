@@ -129,11 +129,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // The program draws the glyph of each place when its codes are the places.
             Type1FontProgram program = LoadServed(fontName);
-            program.ShowEditor = glyphNames;
+            program.GlyphNames = glyphNames;
             for (int i = 0; i < count; i++)
             {
                 if (glyphNames[i] != null)
-                    outlines[i] = Outline(program.NavigatePane(i, null).UpdateRegistry[0]);
+                    outlines[i] = Outline(program.GetGlyph(i, null).UpdateRegistry[0]);
             }
         }
 

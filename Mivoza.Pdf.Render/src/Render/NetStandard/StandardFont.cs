@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte[] ret = null;
             if (lastVariable < 256)
             {
-                string name = nameAvailable[lastVariable];
+                string name = glyphNames[lastVariable];
                 if (name != null)
                 {
                     int index = 0;
@@ -92,11 +92,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal override int ProcessDrive(string lastVariable)
         {
             int ret = 0;
-            for (int i = 0; i < nameAvailable.Length; i++)
+            for (int i = 0; i < glyphNames.Length; i++)
             {
                 // nameAvailable may hold nulls. The == operator on strings handles them without
                 // throwing.
-                if (nameAvailable[i] == lastVariable)
+                if (glyphNames[i] == lastVariable)
                 {
                     ret = i;
                     break;
@@ -189,18 +189,18 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.currentOutlines = symbolOutlines;
                 // Only Symbol and ZapfDingbats set these two members. The other fonts keep
                 // whatever values the members already had.
-                this.AddToolbox = 4;
-                this.JoinServer = "Symbol";
+                this.StandardFontFlags = 4;
+                this.SymbolicFamily = "Symbol";
             }
             else if (lastVariable == "ZapfDingbats")
             {
                 this.currentNames = zapfDingbatsNames;
                 this.currentOutlines = zapfDingbatsOutlines;
-                this.AddToolbox = 4;
-                this.JoinServer = "ZapfDingbats";
+                this.StandardFontFlags = 4;
+                this.SymbolicFamily = "ZapfDingbats";
             }
 
-            this.managerSet = new BoundingBox(0, 0, 1, 1);
+            this.fontBBox = new BoundingBox(0, 0, 1, 1);
 
             // One encoding record only: platform 3, encoding 1, the Windows Unicode BMP cmap pair
             // in the OpenType standard.
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.encodingRecords[0] = ret;
             // The same instance is stored here and in the array, so a change made through one is
             // seen through the other.
-            this.wrapperInitialized = ret;
+            this.activeEncodingRecord = ret;
         }
 
         /// <summary>

@@ -11,10 +11,10 @@ namespace Mivoza.Pdf.Render.NetStandard
             get { return lastNames.AttachDrive; }
         }
 
-        internal override string[] ShowEditor
+        internal override string[] GlyphNames
         {
-            get { return lastNames.ShowEditor; }
-            set { lastNames.ShowEditor = value; }
+            get { return lastNames.GlyphNames; }
+            set { lastNames.GlyphNames = value; }
         }
 
         /// <summary>
@@ -35,9 +35,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                 lastNames.SelectFont(lastVariable);
             }
             // Resets the name table to 256 empty slots after loading, whatever the load put there.
-            lastNames.ShowEditor = new string[256];
-            childColor = lastNames.ExitPciture;
-            managerSet = lastNames.ProcessView;
+            lastNames.GlyphNames = new string[256];
+            unitsPerEm = lastNames.UnitsPerEm;
+            fontBBox = lastNames.FontBBox;
         }
 
         internal FontProgramKind ChangeMenu

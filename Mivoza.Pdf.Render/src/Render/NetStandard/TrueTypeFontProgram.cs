@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal TrueTypeFontProgram()
         {
-            messageAvailable = FontProgramKind.lastVariable;
+            kind = FontProgramKind.lastVariable;
         }
 
         internal OtfFont CleanImage
@@ -59,10 +59,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private void UnregisterFunction()
         {
-            AllocateDatabase = idCollection.MaxpTable.NumGlyphs;
+            glyphCount = idCollection.MaxpTable.NumGlyphs;
             OtfHeadTable head = idCollection.HeadTable;
-            managerSet = new BoundingBox((int)head.XMin, (int)head.YMin, (int)head.XMax, (int)head.YMax);
-            childColor = head.UnitsPerEm;
+            fontBBox = new BoundingBox((int)head.XMin, (int)head.YMin, (int)head.XMax, (int)head.YMax);
+            unitsPerEm = head.UnitsPerEm;
             OtfHheaTable hhea = idCollection.HheaTable;
             currentSyncObject = hhea.Ascender;
             wrapperInstance = hhea.Descender;
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 currentName = (short)(post.UnderlinePosition - (post.UnderlineThickness / 2));
                 lockToken = post.UnderlineThickness;
             }
-            OrderEmulator();
+            SelectEncodingRecord();
         }
 
         protected override Rendering.Core.Fonts.GlyphDefinition CleanDrive(int lastVariable)
@@ -114,9 +114,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             TrueTypeGlyphReader builder = new TrueTypeGlyphReader(this);
             // Glyph 0 is requested as -1 unless the 4 flag of CopyCondition is set or
             // CloseActivator is true. Every other index passes through unchanged.
-            if (!((SelectCommand.CopyCondition & 4) == 4) && lastVariable == 0)
+            if (!((CurrentPageFont.Flags & 4) == 4) && lastVariable == 0)
             {
-                if (!SelectCommand.CloseActivator)
+                if (!CurrentPageFont.IsEmbedded)
                 {
                     lastVariable = -1;
                 }
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     if (charCode != 0)
                     {
                         // The ushort cast wraps negative values, so a result of -1 becomes 65535.
-                        glyphIndex = (ushort)NavigateNode(charCode);
+                        glyphIndex = (ushort)GetGlyphIndex(charCode);
                     }
                 }
             }

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 this.ReadSimpleGlyph(stream, loca.Offsets, glyphIndex, glyph, null);
             }
-            double scale = 1.0 / this.font.ExitPciture;
+            double scale = 1.0 / this.font.UnitsPerEm;
             foreach (Mivoza.Pdf.Rendering.Core.GraphicPath path in glyph.UpdateRegistry)
             {
                 if (path != null)

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 // Outline coordinates are scaled down by ExitPciture, e.g. with a value of 1000 a
                 // point at 500 units becomes 0.5.
-                PdfMatrix translateMatrix = new PdfMatrix(1d/font.ExitPciture, 0, 0, 1d/ font.ExitPciture, 0, 0);
+                PdfMatrix translateMatrix = new PdfMatrix(1d/font.UnitsPerEm, 0, 0, 1d/ font.UnitsPerEm, 0, 0);
                 graphicPath.SelectAssembly(translateMatrix);
                 glyphDefinition.UpdateRegistry.Add(graphicPath);
             }

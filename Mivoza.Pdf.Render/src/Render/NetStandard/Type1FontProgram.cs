@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal override string[] ShowEditor
+        internal override string[] GlyphNames
         {
             get
             {

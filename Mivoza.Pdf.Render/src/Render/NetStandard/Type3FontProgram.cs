@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal Type3FontProgram()
         {
             // Starts from a fixed shared character mapping rather than one read from the font.
-            messageAvailable = FontProgramKind.userDataID;
+            kind = FontProgramKind.userDataID;
 
             messageMap = new PdfMatrix();
             // Default bounds are the unit square as left, bottom, right, top.
@@ -112,11 +112,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             // Each named entry is looked up with a leading slash, and its decoded stream is stored
             // under the entry's position; names missing from the dictionary or not streams are
             // skipped.
-            for (int variableLength = 0; variableLength < nameAvailable.Length; variableLength++)
+            for (int variableLength = 0; variableLength < glyphNames.Length; variableLength++)
             {
-                if (nameAvailable[variableLength] != null)
+                if (glyphNames[variableLength] != null)
                 {
-                    PdfCosStream variableCache = lastVariable["/" + nameAvailable[variableLength]] as PdfCosStream;
+                    PdfCosStream variableCache = lastVariable["/" + glyphNames[variableLength]] as PdfCosStream;
 
                     if (variableCache != null)
                     {
