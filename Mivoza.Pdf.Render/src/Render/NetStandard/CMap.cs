@@ -79,10 +79,10 @@ namespace Mivoza.Pdf.Render.NetStandard
             else
             {
                 CMapRange cmap_section = new CMapRange();
-                cmap_section.SearchPartition = par_SymbolRefTo;
-                cmap_section.UpdateAspect = (ushort)(par_SymbolRefToMax - par_SymbolRefTo);
-                cmap_section.CopyAction = par_ConfigSerializer;
-                cmap_section.SplitControl = par_MinValuesChanged;
+                cmap_section.Start = par_SymbolRefTo;
+                cmap_section.Length = (ushort)(par_SymbolRefToMax - par_SymbolRefTo);
+                cmap_section.Kind = par_ConfigSerializer;
+                cmap_section.Value = par_MinValuesChanged;
 
                 mappingRanges.Add(cmap_section);
             }
@@ -91,10 +91,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal void SortConnection(ushort par_SymbolRefTo, ushort par_SymbolRefToMax, ushort par_MinValuesChanged)
         {
-            CMapRangeKind rangeType = CMapRangeKind.lastVariable;
+            CMapRangeKind rangeType = CMapRangeKind.Single;
             if (par_SymbolRefToMax - par_SymbolRefTo != 0)
             {
-                rangeType = CMapRangeKind.valuesPosition;
+                rangeType = CMapRangeKind.Range;
             }
 
             JoinSymbol(par_SymbolRefTo, par_SymbolRefToMax, rangeType, par_MinValuesChanged);
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 return;
             }
 
-            mappingRanges.Sort(CMapRange.QuoteResource);
+            mappingRanges.Sort(CMapRange.ByStart);
 
             int i = 0;
 
@@ -115,33 +115,33 @@ namespace Mivoza.Pdf.Render.NetStandard
             CMapRange compareRange = mappingRanges[j];
             for (; j < mappingRanges.Count; j++)
             {
-                if (mappingRanges[j].CopyAction == CMapRangeKind.variableLength)
+                if (mappingRanges[j].Kind == CMapRangeKind.MultipleValues)
                 {
                     mappingRanges[++i] = mappingRanges[j];
                 }
-                else if (mappingRanges[i].CopyStream + 1 == mappingRanges[j].SearchPartition)
+                else if (mappingRanges[i].End + 1 == mappingRanges[j].Start)
                 {
-                    if (mappingRanges[i].CopyStream - mappingRanges[i].SearchPartition + mappingRanges[i].SplitControl + 1 == mappingRanges[j].SplitControl)
+                    if (mappingRanges[i].End - mappingRanges[i].Start + mappingRanges[i].Value + 1 == mappingRanges[j].Value)
                     {
-                        if (mappingRanges[i].CopyAction == CMapRangeKind.lastVariable || mappingRanges[i].CopyAction == CMapRangeKind.valuesPosition)
+                        if (mappingRanges[i].Kind == CMapRangeKind.Single || mappingRanges[i].Kind == CMapRangeKind.Range)
                         {
-                            if (mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition <= 16383)
+                            if (mappingRanges[j].End - mappingRanges[i].Start <= 16383)
                             {
-                                mappingRanges[i].CopyAction = CMapRangeKind.valuesPosition;
-                                mappingRanges[i].UpdateAspect = (ushort)(mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition);
+                                mappingRanges[i].Kind = CMapRangeKind.Range;
+                                mappingRanges[i].Length = (ushort)(mappingRanges[j].End - mappingRanges[i].Start);
                                 continue;
                             }
                         }
 
-                        if (mappingRanges[i].CopyAction == CMapRangeKind.variableCache)
+                        if (mappingRanges[i].Kind == CMapRangeKind.Table)
                         {
-                            if (mappingRanges[j].CopyAction == CMapRangeKind.lastVariable)
+                            if (mappingRanges[j].Kind == CMapRangeKind.Single)
                             {
-                                if (mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition <= 16383)
+                                if (mappingRanges[j].End - mappingRanges[i].Start <= 16383)
                                 {
-                                    if (AddValue(mappingRanges[j].SplitControl))
+                                    if (AddValue(mappingRanges[j].Value))
                                     {
-                                        mappingRanges[i].UpdateAspect = (ushort)(mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition);
+                                        mappingRanges[i].Length = (ushort)(mappingRanges[j].End - mappingRanges[i].Start);
                                     }
                                     else
                                     {
@@ -153,9 +153,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                             }
                         }
 
-                        if (mappingRanges[i].CopyAction == CMapRangeKind.variableCache)
+                        if (mappingRanges[i].Kind == CMapRangeKind.Table)
                         {
-                            if (mappingRanges[j].CopyAction == CMapRangeKind.valuesPosition)
+                            if (mappingRanges[j].Kind == CMapRangeKind.Range)
                             {
                                 mappingRanges[++i] = mappingRanges[j];
                                 continue;
@@ -167,19 +167,19 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
 
 
-                    if (mappingRanges[i].CopyAction == CMapRangeKind.lastVariable)
+                    if (mappingRanges[i].Kind == CMapRangeKind.Single)
                     {
-                        if (mappingRanges[j].CopyAction == CMapRangeKind.lastVariable)
+                        if (mappingRanges[j].Kind == CMapRangeKind.Single)
                         {
                             bool failedMarker = false;
-                            failedMarker |= !AddValue(mappingRanges[i].SplitControl);
-                            failedMarker |= !AddValue(mappingRanges[j].SplitControl);
+                            failedMarker |= !AddValue(mappingRanges[i].Value);
+                            failedMarker |= !AddValue(mappingRanges[j].Value);
 
                             if (failedMarker == false)
                             {
-                                mappingRanges[i].CopyAction = CMapRangeKind.variableCache;
-                                mappingRanges[i].UpdateAspect = (ushort)(mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition);
-                                mappingRanges[i].SplitControl = (ushort)(mappedValues.Count - 2);
+                                mappingRanges[i].Kind = CMapRangeKind.Table;
+                                mappingRanges[i].Length = (ushort)(mappingRanges[j].End - mappingRanges[i].Start);
+                                mappingRanges[i].Value = (ushort)(mappedValues.Count - 2);
                             }
                             else
                             {
@@ -189,19 +189,19 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                     }
 
-                    if (mappingRanges[i].CopyAction == CMapRangeKind.variableCache)
+                    if (mappingRanges[i].Kind == CMapRangeKind.Table)
                     {
-                        if (mappingRanges[j].CopyAction == CMapRangeKind.lastVariable)
+                        if (mappingRanges[j].Kind == CMapRangeKind.Single)
                         {
-                            if (mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition <= 16383)
+                            if (mappingRanges[j].End - mappingRanges[i].Start <= 16383)
                             {
-                                if (!AddValue(mappingRanges[j].SplitControl))
+                                if (!AddValue(mappingRanges[j].Value))
                                 {
                                     mappingRanges[++i] = mappingRanges[j];
                                 }
                                 else
                                 {
-                                    mappingRanges[i].UpdateAspect = (ushort)(mappingRanges[j].CopyStream - mappingRanges[i].SearchPartition);
+                                    mappingRanges[i].Length = (ushort)(mappingRanges[j].End - mappingRanges[i].Start);
                                 }
                                 continue;
                             }
@@ -227,11 +227,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 for (int j = codespaceRanges.Count - 1; j >= 0; j--)
                 {
-                    if (codespaceRanges[j].SearchPlugin == i + 1)
+                    if (codespaceRanges[j].ByteCount == i + 1)
                     {
-                        if (code >= codespaceRanges[j].SearchPartition)
+                        if (code >= codespaceRanges[j].Low)
                         {
-                            if (code <= codespaceRanges[j].UpdateAspect)
+                            if (code <= codespaceRanges[j].High)
                             {
                                 bytes = i + 1;
                                 return code;
@@ -255,23 +255,23 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 mid = (min + max) / 2;
 
-                if (c < mappingRanges[mid].SearchPartition)
+                if (c < mappingRanges[mid].Start)
                 {
                     max = mid - 1;
                 }
-                else if (c > mappingRanges[mid].CopyStream)
+                else if (c > mappingRanges[mid].End)
                 {
                     min = mid + 1;
                 }
                 else
                 {
-                    int result = c - mappingRanges[mid].SearchPartition + mappingRanges[mid].SplitControl;
+                    int result = c - mappingRanges[mid].Start + mappingRanges[mid].Value;
 
-                    if (mappingRanges[mid].CopyAction == CMapRangeKind.variableCache)
+                    if (mappingRanges[mid].Kind == CMapRangeKind.Table)
                     {
                         return mappedValues[result];
                     }
-                    else if (mappingRanges[mid].CopyAction == CMapRangeKind.variableLength)
+                    else if (mappingRanges[mid].Kind == CMapRangeKind.MultipleValues)
                     {
                         return -1;
                     }
@@ -301,26 +301,26 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 mid = (min + max) / 2;
 
-                if (c < mappingRanges[mid].SearchPartition)
+                if (c < mappingRanges[mid].Start)
                 {
                     max = mid - 1;
                 }
-                else if (c > mappingRanges[mid].CopyStream)
+                else if (c > mappingRanges[mid].End)
                 {
                     min = mid + 1;
                 }
                 else
                 {
-                    offset = c - mappingRanges[mid].SearchPartition + mappingRanges[mid].SplitControl;
+                    offset = c - mappingRanges[mid].Start + mappingRanges[mid].Value;
 
-                    if (mappingRanges[mid].CopyAction == CMapRangeKind.variableCache)
+                    if (mappingRanges[mid].Kind == CMapRangeKind.Table)
                     {
                         values[0] = mappedValues[offset];
                         return 1;
                     }
-                    else if (mappingRanges[mid].CopyAction == CMapRangeKind.variableLength)
+                    else if (mappingRanges[mid].Kind == CMapRangeKind.MultipleValues)
                     {
-                        ushort start = (ushort)mappingRanges[mid].SplitControl;
+                        ushort start = (ushort)mappingRanges[mid].Value;
 
                         for (int i = 0; i < mappedValues[start]; i++)
                         {
@@ -373,7 +373,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             bool eof = false;
             int dataRead = 0;
-            PdfTokenKind tt = PdfTokenKind.fontHeader;
+            PdfTokenKind tt = PdfTokenKind.EndOfFile;
 
             int index = 0;
             ushort[] values = new ushort[128];
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 dataRead = cmapReader.ReadToken(token, out tt);
 
-                if (dataRead < 0 || tt == PdfTokenKind.fontHeader)
+                if (dataRead < 0 || tt == PdfTokenKind.EndOfFile)
                 {
                     eof = true;
                     break;
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
                 else if (isCIDChar == true || isCIDRange == true)
                 {
-                    if (tt == PdfTokenKind.logHeader)
+                    if (tt == PdfTokenKind.String)
                     {
                         values[index++] = ReadCode(token, dataRead);
                     }
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (isCIDChar == true)
                         {
-                            ret.JoinSymbol(values[0], values[0], CMapRangeKind.lastVariable, values[2]);
+                            ret.JoinSymbol(values[0], values[0], CMapRangeKind.Single, values[2]);
                             index = 0;
                         }
                         else if (isCIDRange == false)
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (isCIDRange == true)
                         {
-                            ret.JoinSymbol(values[0], values[2], CMapRangeKind.valuesPosition, values[4]);
+                            ret.JoinSymbol(values[0], values[2], CMapRangeKind.Range, values[4]);
                         }
                         index = 0;
                     }

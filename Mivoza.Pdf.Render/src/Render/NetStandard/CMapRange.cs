@@ -9,15 +9,15 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class CMapRange
     {
-        internal ushort SearchPartition;
-        internal ushort UpdateAspect;
-        internal CMapRangeKind CopyAction;
-        internal ushort SplitControl;
+        internal ushort Start;
+        internal ushort Length;
+        internal CMapRangeKind Kind;
+        internal ushort Value;
 
         /// <summary>
         /// Orders ranges by their first code, for the binary searches of CMap.
         /// </summary>
-        internal static readonly Comparison<CMapRange> QuoteResource = (a, b) => a.SearchPartition.CompareTo(b.SearchPartition);
+        internal static readonly Comparison<CMapRange> ByStart = (a, b) => a.Start.CompareTo(b.Start);
 
         internal CMapRange()
         {
@@ -25,18 +25,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal CMapRange(ushort start, ushort length, CMapRangeKind type, ushort value)
         {
-            SearchPartition = start;
-            UpdateAspect = length;
-            CopyAction = type;
-            SplitControl = value;
+            Start = start;
+            Length = length;
+            Kind = type;
+            Value = value;
         }
 
         /// <summary>
         /// Last code of the range.
         /// </summary>
-        internal int CopyStream
+        internal int End
         {
-            get { return SearchPartition + UpdateAspect; }
+            get { return Start + Length; }
         }
     }
 
@@ -46,15 +46,15 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class CMapCodespaceRange
     {
-        internal ushort SearchPlugin;
-        internal ushort SearchPartition;
-        internal ushort UpdateAspect;
+        internal ushort ByteCount;
+        internal ushort Low;
+        internal ushort High;
 
         internal CMapCodespaceRange(ushort byteCount, ushort low, ushort high)
         {
-            SearchPlugin = byteCount;
-            SearchPartition = low;
-            UpdateAspect = high;
+            ByteCount = byteCount;
+            Low = low;
+            High = high;
         }
     }
 }

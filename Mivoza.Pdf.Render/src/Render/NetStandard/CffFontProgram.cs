@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal CffFontProgram()
         {
             this.lastVariable = new byte[1024];
-            this.kind = FontProgramKind.variableCache;
+            this.kind = FontProgramKind.Cff;
             this.timerAvailable = new CffTopDict();
             this.uriMap = new CffPrivateDict();
             this.activeTimer = new List<CffTopDict>();

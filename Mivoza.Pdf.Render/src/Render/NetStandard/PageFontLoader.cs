@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 for (i = 0; i < font.AttachDrive.Length; i++)
                 {
                     OtfEncodingRecordTable table = font.AttachDrive[i];
-                    if (fontCMapType == FontProgramKind.valuesPosition)
+                    if (fontCMapType == FontProgramKind.Type1)
                     {
                         if (table.PlatformID == 7)
                         {
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             }
                         }
                     }
-                    else if (fontCMapType == FontProgramKind.lastVariable)
+                    else if (fontCMapType == FontProgramKind.TrueType)
                     {
                         if (table.PlatformID == 1)
                         {
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     // An embedded font of this outline kind keeps its own built-in encoding when
                     // the dictionary gives none.
-                    if (fontInfo.IsEmbedded && fontInfo.LoadedProgram.Program.Kind == FontProgramKind.valuesPosition)
+                    if (fontInfo.IsEmbedded && fontInfo.LoadedProgram.Program.Kind == FontProgramKind.Type1)
                     {
                         povEncoding = (fontInfo.LoadedProgram.Program as Type1FontProgram).GlyphNames;
                     }
@@ -406,28 +406,28 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 case "/Type1":
                     {
-                        fontCMapType = FontProgramKind.valuesPosition;
+                        fontCMapType = FontProgramKind.Type1;
                         if (font is StandardFontProgram)
                         {
                             fontCMapType = ((StandardFontProgram)font).ChangeMenu;
                         }
                         if (font is TrueTypeFontProgram)
                         {
-                            fontCMapType = FontProgramKind.lastVariable;
+                            fontCMapType = FontProgramKind.TrueType;
                         }
                     }
                     break;
 
                 case "/MMType1":
                     {
-                        fontCMapType = FontProgramKind.valuesPosition;
+                        fontCMapType = FontProgramKind.Type1;
                         if (font is StandardFontProgram)
                         {
                             fontCMapType = ((StandardFontProgram)font).ChangeMenu;
                         }
                         if (font is TrueTypeFontProgram)
                         {
-                            fontCMapType = FontProgramKind.lastVariable;
+                            fontCMapType = FontProgramKind.TrueType;
                         }
                     }
                     break;
@@ -435,25 +435,25 @@ namespace Mivoza.Pdf.Render.NetStandard
                 case "/TrueType":
                     {
                         if (font is StandardFont || font is CffFontProgram)
-                            fontCMapType = FontProgramKind.valuesPosition;
+                            fontCMapType = FontProgramKind.Type1;
                         else if (font is StandardFontProgram)
                             fontCMapType = ((StandardFontProgram)font).ChangeMenu;
                         else
-                            fontCMapType = FontProgramKind.lastVariable;
+                            fontCMapType = FontProgramKind.TrueType;
                     }
                     break;
 
                 case "/CIDFontType0":
-                    fontCMapType = FontProgramKind.valuesPosition;
+                    fontCMapType = FontProgramKind.Type1;
                     break;
 
                 case "/CIDFontType2":
-                    fontCMapType = FontProgramKind.lastVariable;
+                    fontCMapType = FontProgramKind.TrueType;
                     break;
             }
 
             // Glyphs are looked up by glyph name for codes that have a name.
-            if (fontCMapType == FontProgramKind.valuesPosition)
+            if (fontCMapType == FontProgramKind.Type1)
             {
                 for (i = 0; i < 256; i++)
                 {
@@ -463,7 +463,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                 }
             }
-            else if (fontCMapType == FontProgramKind.lastVariable)
+            else if (fontCMapType == FontProgramKind.TrueType)
             {
                 // With a (3,x) subtable, each name is turned into a Unicode value through the
                 // glyph list, and the cmap is then looked up with that value.
@@ -736,7 +736,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // For these outline kinds the map is read a second time through PdfNumberReader,
             // replacing the array filled above.
-            if (fontCMapType == FontProgramKind.lastVariable || fontCMapType == FontProgramKind.variableCache)
+            if (fontCMapType == FontProgramKind.TrueType || fontCMapType == FontProgramKind.Cff)
             {
                 var cidToGidMap2 = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
 

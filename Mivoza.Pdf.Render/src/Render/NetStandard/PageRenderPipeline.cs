@@ -1063,7 +1063,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Type 3 style glyphs are drawn as form content; every other glyph outline is gathered
 			// into a single path placed at each glyph's position.
-			if (lastVariable.ReferenceHelper.LoadedProgram.Program.Kind == FontProgramKind.userDataID)
+			if (lastVariable.ReferenceHelper.LoadedProgram.Program.Kind == FontProgramKind.Type3)
 			{
 				DisconnectOptions(lastVariable);
 			}

@@ -53,21 +53,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 					case 82:
 						if (length == 1 && buffer[0] == 82)
 						{
-							return PdfTokenKind.variableCache;
+							return PdfTokenKind.Reference;
 						}
 						break;
 					case 116:
 						if (length == 4 &&
 							buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 117 && buffer[3] == 101)
 						{
-							return PdfTokenKind.variableLength;
+							return PdfTokenKind.True;
 						}
 						else if (length == 7 &&
 							buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 97 &&
 							buffer[3] == 105 && buffer[4] == 108 &&
 							buffer[5] == 101 && buffer[6] == 114)
 						{
-							return PdfTokenKind.categoryDisposed;
+							return PdfTokenKind.Trailer;
 						}
 						break;
 					case 102:
@@ -75,21 +75,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 							buffer[0] == 102 && buffer[1] == 97 && buffer[2] == 108 && buffer[3] == 115 &&
 							buffer[4] == 101)
 						{
-							return PdfTokenKind.userDataID;
+							return PdfTokenKind.False;
 						}
 						break;
 					case 110:
 						if (length == 4 &&
 							buffer[0] == 110 && buffer[1] == 117 && buffer[2] == 108 && buffer[3] == 108)
 						{
-							return PdfTokenKind.sessionCollection;
+							return PdfTokenKind.Null;
 						}
 						break;
 					case 111:
 						if (length == 3 &&
 							buffer[0] == 111 && buffer[1] == 98 && buffer[2] == 106)
 						{
-							return PdfTokenKind.parentColor;
+							return PdfTokenKind.Obj;
 						}
 						break;
 					case 101:
@@ -97,14 +97,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 							buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 &&
 							buffer[3] == 111 && buffer[4] == 98 && buffer[5] == 106)
 						{
-							return PdfTokenKind.nodePosition;
+							return PdfTokenKind.EndObj;
 						}
 						else if (length == 9 &&
 							buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 &&
 							buffer[3] == 115 && buffer[4] == 116 && buffer[5] == 114 &&
 							buffer[6] == 101 && buffer[7] == 97 && buffer[8] == 109)
 						{
-							return PdfTokenKind.timerAvailable;
+							return PdfTokenKind.EndStream;
 						}
 						break;
 					case 115:
@@ -112,14 +112,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 							buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 114 &&
 							buffer[3] == 101 && buffer[4] == 97 && buffer[5] == 109)
 						{
-							return PdfTokenKind.activeOptions;
+							return PdfTokenKind.Stream;
 						}
 						else if (length == 9 &&
 							buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 97 &&
 							buffer[3] == 114 && buffer[4] == 116 && buffer[5] == 120 &&
 							buffer[6] == 114 && buffer[7] == 101 && buffer[8] == 102)
 						{
-							return PdfTokenKind.activeTimer;
+							return PdfTokenKind.StartXref;
 						}
 						break;
 					case 120:
@@ -127,12 +127,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 							buffer[0] == 120 && buffer[1] == 114 && buffer[2] == 101 &&
 							buffer[3] == 102)
 						{
-							return PdfTokenKind.uriMap;
+							return PdfTokenKind.Xref;
 						}
 						break;
 				}
 			}
-			return PdfTokenKind.firstCategory;
+			return PdfTokenKind.Keyword;
 		}
 
 		/// <summary>
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal int ReadNumber(byte[] buffer, out PdfTokenKind token)
 		{
 			int bufferIndex = 0;
-			token = PdfTokenKind.lastVariable;
+			token = PdfTokenKind.Integer;
 
 			bool isReal = false;
 			bool isNumber = false;
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					case '.':
 						buffer[bufferIndex++] = (byte)charIndex;
-						token = PdfTokenKind.valuesPosition;
+						token = PdfTokenKind.Real;
 						isReal = true;
 						break;
 					case '+':
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						{
 							case '.':
 								buffer[bufferIndex++] = (byte)charIndex;
-								token = PdfTokenKind.valuesPosition;
+								token = PdfTokenKind.Real;
 								isReal = true;
 								done = true;
 								break;
@@ -667,7 +667,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				switch (charIndex)
 				{
 					case  -1:
-						token = PdfTokenKind.fontHeader;
+						token = PdfTokenKind.EndOfFile;
 						return foundIndex;
 					case 0x00:
 					case 0x09:
@@ -682,14 +682,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 						continue;
 					case '/':
 						foundIndex = ReadName(buffer);
-						token = PdfTokenKind.nextFilter;
+						token = PdfTokenKind.Name;
 						return foundIndex;
 					case '(':
 						foundIndex = ReadString(buffer);
-						token = PdfTokenKind.logHeader;
+						token = PdfTokenKind.String;
 						return foundIndex;
 					case ')':
-						token = PdfTokenKind.filterInitialized;
+						token = PdfTokenKind.Error;
 						condition = false;
 						continue;
 					// "<<" opens a dictionary; any other byte is pushed back and begins a hex
@@ -699,12 +699,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 						switch (charIndex)
 						{
 							case '<':
-								token = PdfTokenKind.currentId;
+								token = PdfTokenKind.DictionaryStart;
 								return foundIndex;
 							default:
 								this.stream.Seek(-1, SeekOrigin.Current);
 								foundIndex = ReadHexString(buffer);
-								token = PdfTokenKind.logHeader;
+								token = PdfTokenKind.String;
 								return foundIndex;
 						}
 					case '>':
@@ -713,26 +713,26 @@ namespace Mivoza.Pdf.Render.NetStandard
 						switch (charIndex)
 						{
 							case '>':
-								token = PdfTokenKind.rootQuery;
+								token = PdfTokenKind.DictionaryEnd;
 								return foundIndex;
 							// A single '>' outside a hex string, like a stray ')', ends the loop
 							// with filterInitialized and -1.
 							default:
-								token = PdfTokenKind.filterInitialized;
+								token = PdfTokenKind.Error;
 								condition = false;
 								continue;
 						}
                     case '[':
-                        token = PdfTokenKind.messageAvailable;
+                        token = PdfTokenKind.ArrayStart;
                         return foundIndex;
                     case ']':
-                        token = PdfTokenKind.previousMessage;
+                        token = PdfTokenKind.ArrayEnd;
                         return foundIndex;
                     case '{':
-                        token = PdfTokenKind.rootData;
+                        token = PdfTokenKind.ProcedureStart;
                         return foundIndex;
                     case '}':
-                        token = PdfTokenKind.activeColor;
+                        token = PdfTokenKind.ProcedureEnd;
                         return foundIndex;
                     case '+':
 					case '-':
@@ -758,7 +758,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						return foundIndex;
 				}
 			}
-			token = PdfTokenKind.filterInitialized;
+			token = PdfTokenKind.Error;
 			return -1;
 		}
 	}

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     internal delegate void ImageHandler(GraphicImage img, PdfRenderingGraphicsState gs);
 
-    internal enum CMapRangeKind { lastVariable, valuesPosition, variableCache, variableLength }
+    internal enum CMapRangeKind { Single, Range, Table, MultipleValues }
 
     internal delegate void SaveStateHandler(PdfRenderingGraphicsState gs);
 
@@ -35,11 +35,11 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Member order fixes each underlying integer value, starting at zero, so reordering or
     /// inserting changes any stored or compared values.
     /// </summary>
-    internal enum PdfTokenKind { lastVariable, valuesPosition, variableCache, variableLength, userDataID, categoryDisposed, parentColor, nodePosition, sessionCollection, activeOptions, timerAvailable, activeTimer, uriMap, firstCategory, fontHeader, filterInitialized, currentId, rootQuery, messageAvailable, previousMessage, rootData, activeColor, nextFilter, logHeader }
+    internal enum PdfTokenKind { Integer, Real, Reference, True, False, Trailer, Obj, EndObj, Null, Stream, EndStream, StartXref, Xref, Keyword, EndOfFile, Error, DictionaryStart, DictionaryEnd, ArrayStart, ArrayEnd, ProcedureStart, ProcedureEnd, Name, String }
 
     internal enum DomainEditor { lastVariable, valuesPosition, variableCache }
 
-    internal enum FontProgramKind { lastVariable, valuesPosition, variableCache, variableLength, userDataID }
+    internal enum FontProgramKind { TrueType, Type1, Cff, variableLength, Type3 }
 
     internal delegate void BlendModeHandler(PdfRenderingGraphicsState gs);
 

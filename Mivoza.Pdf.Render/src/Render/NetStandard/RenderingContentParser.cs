@@ -1408,7 +1408,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The outline is skipped when the font's outline type equals FontProgramKind.userDataID.
 			// It is also skipped for a space that maps to glyph 0 under WinAnsiEncoding, whose
 			// position is still recorded.
-			if (textState.ReferenceHelper.LoadedProgram.Program.Kind != FontProgramKind.userDataID && (glyphCode != 32 || glyphIndex != 0 || !(textState.ReferenceHelper.EncodingCMap.CopyStream == "/WinAnsiEncoding")))
+			if (textState.ReferenceHelper.LoadedProgram.Program.Kind != FontProgramKind.Type3 && (glyphCode != 32 || glyphIndex != 0 || !(textState.ReferenceHelper.EncodingCMap.CopyStream == "/WinAnsiEncoding")))
 			{
 				GlyphDefinition glyphDefinition = textState.ReferenceHelper.LoadedProgram.Program.GetGlyph(glyphIndex, textState.ReferenceHelper);
 				glyphDisplayContext.VectorGlyph = glyphDefinition;

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal FontProgramKind ChangeMenu
         {
-            get { return FontProgramKind.valuesPosition; }
+            get { return FontProgramKind.Type1; }
         }
 
         internal override int ProcessDrive(string lastVariable)

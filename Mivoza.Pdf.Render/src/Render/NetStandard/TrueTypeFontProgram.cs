@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal TrueTypeFontProgram()
         {
-            kind = FontProgramKind.lastVariable;
+            kind = FontProgramKind.TrueType;
         }
 
         internal OtfFont CleanImage

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal Type1FontProgram()
             : base()
         {
-            _fontType = FontProgramKind.valuesPosition;
+            _fontType = FontProgramKind.Type1;
             Reset();
             InitializeStandardGlyphNames();
         }

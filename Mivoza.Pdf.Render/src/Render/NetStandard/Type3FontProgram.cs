@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal Type3FontProgram()
         {
             // Starts from a fixed shared character mapping rather than one read from the font.
-            kind = FontProgramKind.userDataID;
+            kind = FontProgramKind.Type3;
 
             messageMap = new PdfMatrix();
             // Default bounds are the unit square as left, bottom, right, top.
