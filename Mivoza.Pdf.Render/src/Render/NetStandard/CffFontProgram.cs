@@ -75,23 +75,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             this.IncreaseServer(timerAvailable, variableCache[0], false);
 
-            if (timerAvailable.activeVariable == UInt16.MaxValue && timerAvailable.nextFilter != 0 && timerAvailable.logHeader != 0)
+            if (timerAvailable.registry == UInt16.MaxValue && timerAvailable.privateOffset != 0 && timerAvailable.privateSize != 0)
             {
-                Int64 currentNode = lastVariable.Seek(timerAvailable.nextFilter, SeekOrigin.Begin);
+                Int64 currentNode = lastVariable.Seek(timerAvailable.privateOffset, SeekOrigin.Begin);
 
-                Byte[] blockCollection = new Byte[LimitToStream(lastVariable, timerAvailable.logHeader)];
+                Byte[] blockCollection = new Byte[LimitToStream(lastVariable, timerAvailable.privateSize)];
                 Int32 blobDescriptor = lastVariable.Read(blockCollection, 0, blockCollection.Length);
 
                 this.IncreaseServer(uriMap, blockCollection, true);
             }
 
-            Int64 activeCommand = lastVariable.Seek(timerAvailable.activeColor, SeekOrigin.Begin);
+            Int64 activeCommand = lastVariable.Seek(timerAvailable.charStringsOffset, SeekOrigin.Begin);
 
             categoryDisposed = this.HideComponent(lastVariable);
 
-            if (timerAvailable.activeVariable != UInt16.MaxValue)
+            if (timerAvailable.registry != UInt16.MaxValue)
             {
-                Int64 parentConnection = lastVariable.Seek(timerAvailable.generatorCount, SeekOrigin.Begin);
+                Int64 parentConnection = lastVariable.Seek(timerAvailable.fdArrayOffset, SeekOrigin.Begin);
 
                 parentColor = this.HideComponent(lastVariable);
 
@@ -103,19 +103,19 @@ namespace Mivoza.Pdf.Render.NetStandard
                     activeTimer.Add(cbData);
                     List<Byte[]> childReference = null;
 
-                    if (cbData.nextFilter != 0 && cbData.logHeader != 0)
+                    if (cbData.privateOffset != 0 && cbData.privateSize != 0)
                     {
-                        Int64 currentProxy = lastVariable.Seek(cbData.nextFilter, SeekOrigin.Begin);
+                        Int64 currentProxy = lastVariable.Seek(cbData.privateOffset, SeekOrigin.Begin);
 
-                        Byte[] cbResponseText = new Byte[LimitToStream(lastVariable, cbData.logHeader)];
+                        Byte[] cbResponseText = new Byte[LimitToStream(lastVariable, cbData.privateSize)];
                         lastVariable.Read(cbResponseText, 0, cbResponseText.Length);
 
                         CffPrivateDict sdcSet = new CffPrivateDict();
                         this.IncreaseServer(sdcSet, cbResponseText, true);
 
-                        if (sdcSet.rootQuery > 0)
+                        if (sdcSet.subrsOffset > 0)
                         {
-                            Int64 countReference = lastVariable.Seek(cbData.nextFilter + sdcSet.rootQuery, SeekOrigin.Begin);
+                            Int64 countReference = lastVariable.Seek(cbData.privateOffset + sdcSet.subrsOffset, SeekOrigin.Begin);
                             childReference = this.HideComponent(lastVariable);
                         }
                     }
@@ -123,24 +123,24 @@ namespace Mivoza.Pdf.Render.NetStandard
                     nodePosition.Add(childReference);
                 }
 
-                Int64 currentColor = lastVariable.Seek(timerAvailable.timerCount, SeekOrigin.Begin);
+                Int64 currentColor = lastVariable.Seek(timerAvailable.fdSelectOffset, SeekOrigin.Begin);
                 this.LoadView(lastVariable);
 
             }
 
-            if (timerAvailable.nextFilter != 0 && timerAvailable.logHeader != 0)
+            if (timerAvailable.privateOffset != 0 && timerAvailable.privateSize != 0)
             {
-                Int64 activeTags = lastVariable.Seek(timerAvailable.nextFilter, SeekOrigin.Begin);
+                Int64 activeTags = lastVariable.Seek(timerAvailable.privateOffset, SeekOrigin.Begin);
 
-                Byte[] sequenceAvailable = new Byte[LimitToStream(lastVariable, timerAvailable.logHeader)];
+                Byte[] sequenceAvailable = new Byte[LimitToStream(lastVariable, timerAvailable.privateSize)];
                 Int32 variableCollection = lastVariable.Read(sequenceAvailable, 0, sequenceAvailable.Length);
 
                 CffPrivateDict cdcLevel = new CffPrivateDict();
                 this.IncreaseServer(cdcLevel, sequenceAvailable, true);
 
-                if (cdcLevel.rootQuery > 0)
+                if (cdcLevel.subrsOffset > 0)
                 {
-                    Int64 activeHandle = lastVariable.Seek(timerAvailable.nextFilter + cdcLevel.rootQuery, SeekOrigin.Begin);
+                    Int64 activeHandle = lastVariable.Seek(timerAvailable.privateOffset + cdcLevel.subrsOffset, SeekOrigin.Begin);
                     sessionCollection = this.HideComponent(lastVariable);
                 }
             }
@@ -149,37 +149,37 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (glyphCount > 0)
             {
-                if (timerAvailable.previousMessage > 2)
+                if (timerAvailable.charsetOffset > 2)
                 {
-                    Int64 lastFont = lastVariable.Seek(timerAvailable.previousMessage, SeekOrigin.Begin);
+                    Int64 lastFont = lastVariable.Seek(timerAvailable.charsetOffset, SeekOrigin.Begin);
                 }
 
-                Boolean vectorCommand = !(timerAvailable.activeVariable == UInt16.MaxValue) & valuesPosition;
-                this.ReduceDrive(lastVariable, (Int32)timerAvailable.previousMessage, vectorCommand);
+                Boolean vectorCommand = !(timerAvailable.registry == UInt16.MaxValue) & valuesPosition;
+                this.ReduceDrive(lastVariable, (Int32)timerAvailable.charsetOffset, vectorCommand);
 
-                if (timerAvailable.activeVariable == UInt16.MaxValue)
+                if (timerAvailable.registry == UInt16.MaxValue)
                 {
-                    if (timerAvailable.rootData > 1)
+                    if (timerAvailable.encodingOffset > 1)
                     {
-                        Int64 capturedThumbnail = lastVariable.Seek(timerAvailable.rootData, SeekOrigin.Begin);
+                        Int64 capturedThumbnail = lastVariable.Seek(timerAvailable.encodingOffset, SeekOrigin.Begin);
                     }
 
-                    this.ClosePlugin(lastVariable, (Int32)timerAvailable.rootData);
+                    this.ClosePlugin(lastVariable, (Int32)timerAvailable.encodingOffset);
                 }
             }
 
-            if (timerAvailable.uriMap == null)
+            if (timerAvailable.fontMatrix == null)
             {
-                timerAvailable.fontHeader = (UInt32)(valuesPosition ? 1000 : unitsPerEm);
+                timerAvailable.unitsPerEm = (UInt32)(valuesPosition ? 1000 : unitsPerEm);
 
-                timerAvailable.uriMap = new PdfMatrix(1.0 / timerAvailable.fontHeader, 0.0, 0.0, 1.0 / timerAvailable.fontHeader, 0.0, 0.0);
+                timerAvailable.fontMatrix = new PdfMatrix(1.0 / timerAvailable.unitsPerEm, 0.0, 0.0, 1.0 / timerAvailable.unitsPerEm, 0.0, 0.0);
             }
             else
             {
-                timerAvailable.fontHeader = (UInt32)((1.0 / timerAvailable.uriMap.M11) + 0.5);
+                timerAvailable.unitsPerEm = (UInt32)((1.0 / timerAvailable.fontMatrix.M11) + 0.5);
             }
 
-            if (timerAvailable.activeVariable != UInt16.MaxValue)
+            if (timerAvailable.registry != UInt16.MaxValue)
             {
                 glyphCount = (Int32)(this.fontHeader.maxCode + 1);
             }
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             fontBBox = new BoundingBox();
-            unitsPerEm = (UInt16)timerAvailable.fontHeader;
+            unitsPerEm = (UInt16)timerAvailable.unitsPerEm;
             currentSyncObject = (Int16)fontBBox.Y2;
             wrapperInstance = (Int16)fontBBox.Y1;
             previousUserData = (Int16)(unitsPerEm * 12 / 10);
@@ -199,9 +199,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                 previousUserData = (Int16)(currentSyncObject - wrapperInstance);
             }
 
-            currentName = (Int16)timerAvailable.sessionCollection;
-            lockToken = (Int16)timerAvailable.activeOptions;
-            if (valuesPosition && timerAvailable.activeVariable != UInt16.MaxValue)
+            currentName = (Int16)timerAvailable.underlinePosition;
+            lockToken = (Int16)timerAvailable.underlineThickness;
+            if (valuesPosition && timerAvailable.registry != UInt16.MaxValue)
             {
                 return;
             }
@@ -220,17 +220,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                 activeEncodingRecord = encRecord;
             }
 
-            if (filterInitialized.variableCache > 0)
+            if (filterInitialized.codeCount > 0)
             {
                 encRecord = new OtfEncodingRecordTable();
                 encRecord.PlatformID = 7;
 
-                if (filterInitialized.valuesPosition == 0)
+                if (filterInitialized.offset == 0)
                 {
                     encRecord.EncodingID = 0;
                     encRecord.Encoding = PdfFontEncoding.AdobeStandard;
                 }
-                else if (filterInitialized.valuesPosition == 1)
+                else if (filterInitialized.offset == 1)
                 {
                     encRecord.EncodingID = 1;
                     encRecord.Encoding = PdfFontEncoding.AdobeExpert;
@@ -443,76 +443,76 @@ namespace Mivoza.Pdf.Render.NetStandard
             switch (variableCache)
             {
                 case 0:
-                    lastVariable.lastVariable = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.version = (UInt32)this.AttachPartition(valuesPosition);
                     break;
 
                 case 1:
-                    lastVariable.valuesPosition = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.notice = (UInt32)this.AttachPartition(valuesPosition);
                     break;
 
                 case 2:
-                    lastVariable.variableLength = (UInt32)AttachPartition(valuesPosition);
+                    lastVariable.fullName = (UInt32)AttachPartition(valuesPosition);
                     break;
 
                 case 3:
-                    lastVariable.userDataID = (UInt32)AttachPartition(valuesPosition);
+                    lastVariable.familyName = (UInt32)AttachPartition(valuesPosition);
                     break;
 
                 case 4:
-                    lastVariable.categoryDisposed = (UInt32)AttachPartition(valuesPosition);
+                    lastVariable.weight = (UInt32)AttachPartition(valuesPosition);
                     break;
 
                 case 5:
-                    lastVariable.rootQuery = this.CloneBitmap(valuesPosition);
+                    lastVariable.fontBBox = this.CloneBitmap(valuesPosition);
                     break;
 
                 case 12:
                     switch (variableLength)
                     {
                         case 0:
-                            lastVariable.variableCache = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.copyright = (UInt32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 1:
-                            lastVariable.parentColor = (this.AttachPartition(valuesPosition) == 0) ? false : true;
+                            lastVariable.isFixedPitch = (this.AttachPartition(valuesPosition) == 0) ? false : true;
                             break;
 
                         case 2:
-                            lastVariable.nodePosition = this.AttachPartition(valuesPosition);
+                            lastVariable.italicAngle = this.AttachPartition(valuesPosition);
                             break;
 
                         case 3:
-                            lastVariable.sessionCollection = this.AttachPartition(valuesPosition);
+                            lastVariable.underlinePosition = this.AttachPartition(valuesPosition);
                             break;
 
                         case 4:
-                            lastVariable.activeOptions = this.AttachPartition(valuesPosition);
+                            lastVariable.underlineThickness = this.AttachPartition(valuesPosition);
                             break;
 
                         case 5:
-                            lastVariable.timerAvailable = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.paintType = (Int32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 6:
-                            lastVariable.activeTimer = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.charstringType = (Int32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 7:
                             Double[] uriMapData = this.CloneBitmap(valuesPosition);
-                            lastVariable.uriMap = new PdfMatrix(uriMapData[0], uriMapData[1], uriMapData[2], uriMapData[3], uriMapData[4], uriMapData[5]);
-                            lastVariable.firstCategory = true;
+                            lastVariable.fontMatrix = new PdfMatrix(uriMapData[0], uriMapData[1], uriMapData[2], uriMapData[3], uriMapData[4], uriMapData[5]);
+                            lastVariable.hasFontMatrix = true;
                             break;
 
                         case 8:
-                            lastVariable.messageAvailable = this.AttachPartition(valuesPosition);
+                            lastVariable.strokeWidth = this.AttachPartition(valuesPosition);
                             break;
 
                         case 20:
-                            lastVariable.containerHeader = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.syntheticBase = (Int32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 21:
-                            lastVariable.optionsHeader = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.postScript = (UInt32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 22:
@@ -525,25 +525,25 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 
                         case 30:
-                            lastVariable.nameAvailable = (Int32)this.AttachPartition(valuesPosition);
-                            lastVariable.wrapperInitialized = (UInt32)this.AttachPartition(valuesPosition);
-                            lastVariable.activeVariable = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.supplement = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.ordering = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.registry = (UInt32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 31:
-                            lastVariable.managerSet = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.cidFontVersion = (Int32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 32:
-                            lastVariable.childColor = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.cidFontRevision = (Int32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 33:
-                            lastVariable.currentSyncObject = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.cidFontType = (Int32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 34:
-                            lastVariable.wrapperInstance = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.cidCount = (UInt32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 35:
@@ -551,22 +551,22 @@ namespace Mivoza.Pdf.Render.NetStandard
                             break;
 
                         case 36:
-                            lastVariable.generatorCount = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.fdArrayOffset = (UInt32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 37:
-                            lastVariable.timerCount = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.fdSelectOffset = (UInt32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 38:
-                            lastVariable.currentName = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.fontName = (UInt32)this.AttachPartition(valuesPosition);
                             break;
                     }
 
                     break;
 
                 case 13:
-                    lastVariable.currentId = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.uniqueId = (UInt32)this.AttachPartition(valuesPosition);
                     break;
 
                 case 14:
@@ -574,20 +574,20 @@ namespace Mivoza.Pdf.Render.NetStandard
                     break;
 
                 case 15:
-                    lastVariable.previousMessage = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.charsetOffset = (UInt32)this.AttachPartition(valuesPosition);
                     break;
 
                 case 16:
-                    lastVariable.rootData = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.encodingOffset = (UInt32)this.AttachPartition(valuesPosition);
                     break;
 
                 case 17:
-                    lastVariable.activeColor = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.charStringsOffset = (UInt32)this.AttachPartition(valuesPosition);
                     break;
 
                 case 18:
-                    lastVariable.nextFilter = (UInt32)AttachPartition(valuesPosition);
-                    lastVariable.logHeader = (UInt32)AttachPartition(valuesPosition);
+                    lastVariable.privateOffset = (UInt32)AttachPartition(valuesPosition);
+                    lastVariable.privateSize = (UInt32)AttachPartition(valuesPosition);
                     break;
             }
         }
@@ -597,81 +597,81 @@ namespace Mivoza.Pdf.Render.NetStandard
             switch (variableCache)
             {
                 case 6:
-                    lastVariable.lastVariable = this.CloneBitmap(valuesPosition);
+                    lastVariable.blueValues = this.CloneBitmap(valuesPosition);
                     break;
 
                 case 7:
-                    lastVariable.valuesPosition = this.CloneBitmap(valuesPosition);
+                    lastVariable.otherBlues = this.CloneBitmap(valuesPosition);
                     break;
 
                 case 8:
-                    lastVariable.variableCache = this.CloneBitmap(valuesPosition);
+                    lastVariable.familyBlues = this.CloneBitmap(valuesPosition);
                     break;
 
                 case 9:
-                    lastVariable.variableLength = this.CloneBitmap(valuesPosition);
+                    lastVariable.familyOtherBlues = this.CloneBitmap(valuesPosition);
                     break;
 
                 case 10:
-                    lastVariable.nodePosition = (Int32)this.AttachPartition(valuesPosition);
+                    lastVariable.stdHW = (Int32)this.AttachPartition(valuesPosition);
                     break;
 
                 case 11:
-                    lastVariable.sessionCollection = (Int32)this.AttachPartition(valuesPosition);
+                    lastVariable.stdVW = (Int32)this.AttachPartition(valuesPosition);
                     break;
 
                 case 12:
                     switch (variableLength)
                     {
                         case 9:
-                            lastVariable.userDataID = this.AttachPartition(valuesPosition);
+                            lastVariable.blueScale = this.AttachPartition(valuesPosition);
                             break;
 
                         case 10:
-                            lastVariable.categoryDisposed = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.blueShift = (Int32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 11:
-                            lastVariable.parentColor = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.blueFuzz = (Int32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 12:
-                            lastVariable.activeOptions = this.CloneBitmap(valuesPosition);
+                            lastVariable.stemSnapH = this.CloneBitmap(valuesPosition);
                             break;
 
                         case 13:
-                            lastVariable.timerAvailable = this.CloneBitmap(valuesPosition);
+                            lastVariable.stemSnapV = this.CloneBitmap(valuesPosition);
                             break;
 
                         case 14:
-                            lastVariable.activeTimer = this.AttachPartition(valuesPosition);
+                            lastVariable.forceBold = this.AttachPartition(valuesPosition);
                             break;
 
                         case 17:
-                            lastVariable.fontHeader = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.languageGroup = (Int32)this.AttachPartition(valuesPosition);
                             break;
 
                         case 18:
-                            lastVariable.filterInitialized = this.AttachPartition(valuesPosition);
+                            lastVariable.expansionFactor = this.AttachPartition(valuesPosition);
                             break;
 
                         case 19:
-                            lastVariable.currentId = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.initialRandomSeed = (Int32)this.AttachPartition(valuesPosition);
                             break;
                     }
 
                     break;
 
                 case 19:
-                    lastVariable.rootQuery = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.subrsOffset = (UInt32)this.AttachPartition(valuesPosition);
                     break;
 
                 case 20:
-                    lastVariable.messageAvailable = (Int32)this.AttachPartition(valuesPosition);
+                    lastVariable.defaultWidthX = (Int32)this.AttachPartition(valuesPosition);
                     break;
 
                 case 21:
-                    lastVariable.previousMessage = (Int32)this.AttachPartition(valuesPosition);
+                    lastVariable.nominalWidthX = (Int32)this.AttachPartition(valuesPosition);
                     break;
             }
         }
@@ -790,15 +790,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 if (valuesPosition == 0)
                 {
-                    Array.Copy(CffStandardData.lastVariable, 0, this.fontHeader.lengths, 0, Math.Min(glyphCount, CffStandardData.lastVariable.Length));
+                    Array.Copy(CffStandardData.IsoAdobeCharset, 0, this.fontHeader.lengths, 0, Math.Min(glyphCount, CffStandardData.IsoAdobeCharset.Length));
                 }
                 else if (valuesPosition == 1)
                 {
-                    Array.Copy(CffStandardData.valuesPosition, 0, this.fontHeader.lengths, 0, Math.Min(glyphCount, CffStandardData.valuesPosition.Length));
+                    Array.Copy(CffStandardData.ExpertCharset, 0, this.fontHeader.lengths, 0, Math.Min(glyphCount, CffStandardData.ExpertCharset.Length));
                 }
                 else if (valuesPosition == 2)
                 {
-                    Array.Copy(CffStandardData.variableCache, 0, this.fontHeader.lengths, 0, Math.Min(glyphCount, CffStandardData.variableCache.Length));
+                    Array.Copy(CffStandardData.ExpertSubsetCharset, 0, this.fontHeader.lengths, 0, Math.Min(glyphCount, CffStandardData.ExpertSubsetCharset.Length));
                 }
             }
 
@@ -834,20 +834,20 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             Int32 status = 0;
             this.filterInitialized = new CffEncoding();
-            this.filterInitialized.valuesPosition = valuesPosition;
+            this.filterInitialized.offset = valuesPosition;
 
             if (valuesPosition > 1)
             {
                 Int32 textConfig = 0;
-                this.filterInitialized.lastVariable = (Int16)PdfNumberReader.ReadByte(lastVariable);
+                this.filterInitialized.format = (Int16)PdfNumberReader.ReadByte(lastVariable);
 
                 Int32 activeNode = PdfNumberReader.ReadByte(lastVariable);
-                this.filterInitialized.variableCache = activeNode + 1;
+                this.filterInitialized.codeCount = activeNode + 1;
 
-                this.filterInitialized.userDataID = new UInt16[256];
-                this.filterInitialized.variableLength = new UInt16[256];
+                this.filterInitialized.glyphIndexes = new UInt16[256];
+                this.filterInitialized.glyphSids = new UInt16[256];
 
-                Int32 charGroup = this.filterInitialized.lastVariable & 0x7F;
+                Int32 charGroup = this.filterInitialized.format & 0x7F;
 
                 if (charGroup == 0)
                 {
@@ -859,8 +859,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         if (status < glyphCount)
                         {
-                            this.filterInitialized.userDataID[textConfig] = (UInt16)status;
-                            this.filterInitialized.variableLength[textConfig] = this.fontHeader.lengths[status];
+                            this.filterInitialized.glyphIndexes[textConfig] = (UInt16)status;
+                            this.filterInitialized.glyphSids[textConfig] = this.fontHeader.lengths[status];
                         }
                     }
                 }
@@ -870,7 +870,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     Int32 textMode = 1;
                     Int32 maskCollection = 0;
 
-                    this.filterInitialized.variableCache = 0;
+                    this.filterInitialized.codeCount = 0;
 
                     status = 0;
 
@@ -881,9 +881,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         lastGlyph++;
 
-                        if (lastGlyph > this.filterInitialized.variableCache)
+                        if (lastGlyph > this.filterInitialized.codeCount)
                         {
-                            this.filterInitialized.variableCache = lastGlyph;
+                            this.filterInitialized.codeCount = lastGlyph;
                         }
 
                         maskCollection = textMode;
@@ -892,8 +892,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                         {
                             if (maskCollection < glyphCount && textConfig < 256)
                             {
-                                this.filterInitialized.userDataID[textConfig] = (UInt16)maskCollection;
-                                this.filterInitialized.variableLength[textConfig] = this.fontHeader.lengths[maskCollection];
+                                this.filterInitialized.glyphIndexes[textConfig] = (UInt16)maskCollection;
+                                this.filterInitialized.glyphSids[textConfig] = this.fontHeader.lengths[maskCollection];
                             }
 
                             maskCollection++;
@@ -904,13 +904,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                         textMode += lastGlyph;
                     }
 
-                    if (this.filterInitialized.variableCache > 256)
+                    if (this.filterInitialized.codeCount > 256)
                     {
-                        this.filterInitialized.variableCache = 256;
+                        this.filterInitialized.codeCount = 256;
                     }
                 }
 
-                if ((this.filterInitialized.lastVariable & 0x80) != 0)
+                if ((this.filterInitialized.format & 0x80) != 0)
                 {
                     activeNode = PdfNumberReader.ReadByte(lastVariable);
 
@@ -919,13 +919,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                         textConfig = PdfNumberReader.ReadByte(lastVariable);
                         UInt16 activeBitmap = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
 
-                        this.filterInitialized.variableLength[textConfig] = activeBitmap;
+                        this.filterInitialized.glyphSids[textConfig] = activeBitmap;
 
                         for (int i = 0; i < glyphCount; i++)
                         {
                             if (this.fontHeader.lengths[i] == activeBitmap)
                             {
-                                this.filterInitialized.userDataID[textConfig] = (UInt16)i;
+                                this.filterInitialized.glyphIndexes[textConfig] = (UInt16)i;
                                 break;
                             }
                         }
@@ -934,26 +934,26 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                this.filterInitialized.variableLength = new UInt16[256];
-                this.filterInitialized.userDataID = new UInt16[256];
+                this.filterInitialized.glyphSids = new UInt16[256];
+                this.filterInitialized.glyphIndexes = new UInt16[256];
 
                 if (valuesPosition == 0)
                 {
-                    Array.Copy(CffStandardData.variableLength, 0, this.filterInitialized.variableLength, 0, 256);
+                    Array.Copy(CffStandardData.StandardEncodingSids, 0, this.filterInitialized.glyphSids, 0, 256);
                 }
                 else if (valuesPosition == 1)
                 {
-                    Array.Copy(CffStandardData.userDataID, 0, this.filterInitialized.variableLength, 0, 256);
+                    Array.Copy(CffStandardData.ExpertEncodingSids, 0, this.filterInitialized.glyphSids, 0, 256);
                 }
 
-                this.filterInitialized.variableCache = 0;
+                this.filterInitialized.codeCount = 0;
 
                 this.HideDevice(this.fontHeader);
 
 
                 for (status = 0; status < 256; status++)
                 {
-                    UInt16 activeBitmap = this.filterInitialized.variableLength[status];
+                    UInt16 activeBitmap = this.filterInitialized.glyphSids[status];
                     UInt16 lastGlyph = 0;
 
                     if (activeBitmap != 0)
@@ -963,13 +963,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (lastGlyph != 0)
                     {
-                        this.filterInitialized.userDataID[status] = lastGlyph;
-                        this.filterInitialized.variableCache = status + 1;
+                        this.filterInitialized.glyphIndexes[status] = lastGlyph;
+                        this.filterInitialized.codeCount = status + 1;
                     }
                     else
                     {
-                        this.filterInitialized.userDataID[status] = 0;
-                        this.filterInitialized.variableLength[status] = 0;
+                        this.filterInitialized.glyphIndexes[status] = 0;
+                        this.filterInitialized.glyphSids[status] = 0;
                     }
                 }
             }
@@ -1132,7 +1132,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                xonBuffer = CffStandardData.categoryDisposed[outputAspect];
+                xonBuffer = CffStandardData.StandardStrings[outputAspect];
             }
 
             return xonBuffer;
@@ -1144,7 +1144,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (lastVariable < 256)
             {
-                status = this.filterInitialized.userDataID[lastVariable];
+                status = this.filterInitialized.glyphIndexes[lastVariable];
             }
 
             return status;
@@ -1169,7 +1169,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (lastVariable <= 255)
                 {
-                    Int32 unicode = CffStandardData.variableLength[lastVariable];
+                    Int32 unicode = CffStandardData.StandardEncodingSids[lastVariable];
 
                     for (int i = 0; i < glyphCount; i++)
                     {

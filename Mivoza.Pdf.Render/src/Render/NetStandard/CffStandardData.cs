@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal static class CffStandardData
     {
-        internal static readonly string[] categoryDisposed = (
+        internal static readonly string[] StandardStrings = (
             ".notdef space exclam quotedbl numbersign dollar percent ampersand quoteright parenleft parenright asterisk plus comma hyphen period slash " +
             "zero one two three four five six seven eight nine colon semicolon less equal greater question at " +
             "A B C D E F G H I J K L M N O P Q R S T U V W X Y Z bracketleft backslash bracketright asciicircum underscore quoteleft " +
@@ -86,18 +86,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private static readonly Dictionary<string, ushort> ids = Ids();
 
-        internal static readonly ushort[] lastVariable = Range(229);
-        internal static readonly ushort[] valuesPosition = Charset(ExpertNames);
-        internal static readonly ushort[] variableCache = Charset(ExpertSubsetNames);
-        internal static readonly ushort[] variableLength = Encoding(new Type1FontProgram().GlyphNames);
-        internal static readonly ushort[] userDataID = Encoding(Codes(ExpertEncoding));
+        internal static readonly ushort[] IsoAdobeCharset = Range(229);
+        internal static readonly ushort[] ExpertCharset = Charset(ExpertNames);
+        internal static readonly ushort[] ExpertSubsetCharset = Charset(ExpertSubsetNames);
+        internal static readonly ushort[] StandardEncodingSids = Encoding(new Type1FontProgram().GlyphNames);
+        internal static readonly ushort[] ExpertEncodingSids = Encoding(Codes(ExpertEncoding));
 
         private static Dictionary<string, ushort> Ids()
         {
             Dictionary<string, ushort> result = new Dictionary<string, ushort>();
-            for (int i = 0; i < categoryDisposed.Length; i++)
+            for (int i = 0; i < StandardStrings.Length; i++)
             {
-                result[categoryDisposed[i]] = (ushort)i;
+                result[StandardStrings[i]] = (ushort)i;
             }
             return result;
         }

@@ -16,41 +16,41 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class CffTopDict
     {
-        internal UInt32 lastVariable;
-        internal UInt32 valuesPosition;
-        internal UInt32 variableLength;
-        internal UInt32 userDataID;
-        internal UInt32 categoryDisposed;
-        internal Double[] rootQuery = new Double[4];
-        internal UInt32 variableCache;
-        internal Boolean parentColor;
-        internal Double nodePosition;
-        internal Double sessionCollection = -100;
-        internal Double activeOptions = 50;
-        internal Int32 timerAvailable;
-        internal Int32 activeTimer = 2;
-        internal PdfMatrix uriMap;
-        internal Boolean firstCategory;
-        internal Double messageAvailable;
-        internal Int32 containerHeader;
-        internal UInt32 optionsHeader;
-        internal Int32 nameAvailable;
-        internal UInt32 wrapperInitialized;
-        internal UInt32 activeVariable = UInt16.MaxValue;
-        internal Int32 managerSet;
-        internal Int32 childColor;
-        internal Int32 currentSyncObject;
-        internal UInt32 wrapperInstance = 8720;
-        internal UInt32 generatorCount;
-        internal UInt32 timerCount;
-        internal UInt32 currentName;
-        internal UInt32 currentId;
-        internal UInt32 previousMessage;
-        internal UInt32 rootData;
-        internal UInt32 activeColor;
-        internal UInt32 nextFilter;
-        internal UInt32 logHeader;
-        internal UInt32 fontHeader;
+        internal UInt32 version;
+        internal UInt32 notice;
+        internal UInt32 fullName;
+        internal UInt32 familyName;
+        internal UInt32 weight;
+        internal Double[] fontBBox = new Double[4];
+        internal UInt32 copyright;
+        internal Boolean isFixedPitch;
+        internal Double italicAngle;
+        internal Double underlinePosition = -100;
+        internal Double underlineThickness = 50;
+        internal Int32 paintType;
+        internal Int32 charstringType = 2;
+        internal PdfMatrix fontMatrix;
+        internal Boolean hasFontMatrix;
+        internal Double strokeWidth;
+        internal Int32 syntheticBase;
+        internal UInt32 postScript;
+        internal Int32 supplement;
+        internal UInt32 ordering;
+        internal UInt32 registry = UInt16.MaxValue;
+        internal Int32 cidFontVersion;
+        internal Int32 cidFontRevision;
+        internal Int32 cidFontType;
+        internal UInt32 cidCount = 8720;
+        internal UInt32 fdArrayOffset;
+        internal UInt32 fdSelectOffset;
+        internal UInt32 fontName;
+        internal UInt32 uniqueId;
+        internal UInt32 charsetOffset;
+        internal UInt32 encodingOffset;
+        internal UInt32 charStringsOffset;
+        internal UInt32 privateOffset;
+        internal UInt32 privateSize;
+        internal UInt32 unitsPerEm;
     }
 
     /// <summary>
@@ -62,24 +62,24 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class CffPrivateDict
     {
-        internal Double[] lastVariable;
-        internal Double[] valuesPosition;
-        internal Double[] variableCache;
-        internal Double[] variableLength;
-        internal Int32 nodePosition;
-        internal Int32 sessionCollection;
-        internal Double userDataID = 0.039625;
-        internal Int32 categoryDisposed = 7;
-        internal Int32 parentColor = 1;
-        internal Double[] activeOptions;
-        internal Double[] timerAvailable;
-        internal Double activeTimer;
-        internal Int32 fontHeader;
-        internal Double filterInitialized = 0.06;
-        internal Int32 currentId;
-        internal UInt32 rootQuery;
-        internal Int32 messageAvailable;
-        internal Int32 previousMessage;
+        internal Double[] blueValues;
+        internal Double[] otherBlues;
+        internal Double[] familyBlues;
+        internal Double[] familyOtherBlues;
+        internal Int32 stdHW;
+        internal Int32 stdVW;
+        internal Double blueScale = 0.039625;
+        internal Int32 blueShift = 7;
+        internal Int32 blueFuzz = 1;
+        internal Double[] stemSnapH;
+        internal Double[] stemSnapV;
+        internal Double forceBold;
+        internal Int32 languageGroup;
+        internal Double expansionFactor = 0.06;
+        internal Int32 initialRandomSeed;
+        internal UInt32 subrsOffset;
+        internal Int32 defaultWidthX;
+        internal Int32 nominalWidthX;
     }
 
     /// <summary>
@@ -89,10 +89,10 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class CffEncoding
     {
-        internal Int16 lastVariable;
-        internal Int32 valuesPosition;
-        internal Int32 variableCache;
-        internal UInt16[] userDataID;
-        internal UInt16[] variableLength;
+        internal Int16 format;
+        internal Int32 offset;
+        internal Int32 codeCount;
+        internal UInt16[] glyphIndexes;
+        internal UInt16[] glyphSids;
     }
 }
