@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 		private static void AddFunctionBasedData(PdfCosDictionary cosShading, GraphicShading shading, PdfFunction func)
 		{
-			ViewQueue[] arr = new ViewQueue[]{ new ViewQueue(), new ViewQueue(), new ViewQueue(), new ViewQueue()};
+			ShadingVertex[] arr = new ShadingVertex[]{ new ShadingVertex(), new ShadingVertex(), new ShadingVertex(), new ShadingVertex()};
 
 			double xMin = 0;
 			double yMin = 0;
@@ -442,26 +442,26 @@ namespace Mivoza.Pdf.Rendering.Core
 				{
 					double minX = xMin + (xMax - xMin) * x / 32.0;
 					double maxX = xMin + (xMax - xMin) * (x + 1) / 32.0;
-					arr[0].lastVariable = minX;
-					arr[0].valuesPosition = minY;
-					arr[1].lastVariable = maxX;
-					arr[1].valuesPosition = minY;
-					arr[2].lastVariable = maxX;
-					arr[2].valuesPosition = maxY;
-					arr[3].lastVariable = minX;
-					arr[3].valuesPosition = maxY;
+					arr[0].x = minX;
+					arr[0].y = minY;
+					arr[1].x = maxX;
+					arr[1].y = minY;
+					arr[2].x = maxX;
+					arr[2].y = maxY;
+					arr[3].x = minX;
+					arr[3].y = maxY;
 
 					for (int i = 0; i < 4; i++)
 					{
-						xyParameters[0] = arr[i].lastVariable;
-						xyParameters[1] = arr[i].valuesPosition;
+						xyParameters[0] = arr[i].x;
+						xyParameters[1] = arr[i].y;
 
-						arr[i].variableCache = func.Calculate(xyParameters);
-						dummyPt.X = arr[i].lastVariable;
-						dummyPt.Y = arr[i].valuesPosition;
+						arr[i].colors = func.Calculate(xyParameters);
+						dummyPt.X = arr[i].x;
+						dummyPt.Y = arr[i].y;
 						dummyPt = mat.TransformPoint(dummyPt.X, dummyPt.Y);
-						arr[i].lastVariable = dummyPt.X;
-						arr[i].valuesPosition = dummyPt.Y;
+						arr[i].x = dummyPt.X;
+						arr[i].y = dummyPt.Y;
 					}
 
 					AddTrianglesforShadingType1(shading, arr[0], arr[1], arr[2], arr[3]);
@@ -527,16 +527,16 @@ namespace Mivoza.Pdf.Rendering.Core
 			shading.Extend[1] = end;
 
 
-			ViewQueue vt1 = new ViewQueue();
-			vt1.lastVariable = startX;
-			vt1.valuesPosition = startY;
-			vt1.variableCache[0] = 0;
+			ShadingVertex vt1 = new ShadingVertex();
+			vt1.x = startX;
+			vt1.y = startY;
+			vt1.colors[0] = 0;
 			AddVertex(shading, vt1);
 
-			ViewQueue vt2 = new ViewQueue();
-			vt2.lastVariable = endX;
-			vt2.valuesPosition = endY;
-			vt2.variableCache[0] = 0;
+			ShadingVertex vt2 = new ShadingVertex();
+			vt2.x = endX;
+			vt2.y = endY;
+			vt2.colors[0] = 0;
 			AddVertex(shading, vt2);
 		}
 
@@ -602,75 +602,75 @@ namespace Mivoza.Pdf.Rendering.Core
 			shading.Extend[1] = end;
 
 
-			ViewQueue vt1 = new ViewQueue();
-			vt1.lastVariable = startX;
-			vt1.valuesPosition = startY;
-			vt1.variableCache[0] = radiusStart;
+			ShadingVertex vt1 = new ShadingVertex();
+			vt1.x = startX;
+			vt1.y = startY;
+			vt1.colors[0] = radiusStart;
 			AddVertex(shading, vt1);
 
-			ViewQueue vt2 = new ViewQueue();
-			vt2.lastVariable = endX;
-			vt2.valuesPosition = endY;
-			vt2.variableCache[0] = radiusEnd;
+			ShadingVertex vt2 = new ShadingVertex();
+			vt2.x = endX;
+			vt2.y = endY;
+			vt2.colors[0] = radiusEnd;
 			AddVertex(shading, vt2);
 		}
 
 		internal static void AddFreeFormGouraudData(PdfCosDictionary cosShading, GraphicShading shading, List<PdfFunction> lstFunctions, Stream stm)
 		{
 			int nColors = 0;
-			DeploymentSettings dec = ReadMeshSettings(cosShading);
+			MeshShadingSettings dec = ReadMeshSettings(cosShading);
 
 			if (lstFunctions.Count > 0)
 			{
 				nColors = 1;
-				BuildFunctionTable(shading, lstFunctions, dec.sessionCollection[0], dec.activeOptions[0]);
+				BuildFunctionTable(shading, lstFunctions, dec.colorMin[0], dec.colorMax[0]);
 			}
 			else
 			{
 				nColors = shading.ColorSpace.ColorComponentCount;
 			}
 
-			ViewQueue[] vertexBuffer = new ViewQueue[] { new ViewQueue(), new ViewQueue(), new ViewQueue() };
+			ShadingVertex[] vertexBuffer = new ShadingVertex[] { new ShadingVertex(), new ShadingVertex(), new ShadingVertex() };
 
-			ViewQueue currVertex;
+			ShadingVertex currVertex;
 
 			BitStreamReader reader = new BitStreamReader(stm);
 			while (reader.MoreData)
 			{
-				int flag = reader.ReadBits(dec.valuesPosition);
+				int flag = reader.ReadBits(dec.bitsPerFlag);
 
-				currVertex = new ViewQueue();
+				currVertex = new ShadingVertex();
 
-				currVertex.lastVariable = ReadValueScaled(reader, dec.variableCache, dec.userDataID, dec.categoryDisposed);
-				currVertex.valuesPosition = ReadValueScaled(reader, dec.variableCache, dec.parentColor, dec.nodePosition);
+				currVertex.x = ReadValueScaled(reader, dec.bitsPerCoordinate, dec.xMin, dec.xMax);
+				currVertex.y = ReadValueScaled(reader, dec.bitsPerCoordinate, dec.yMin, dec.yMax);
 
 				for (int nComp = 0; nComp < nColors; nComp++)
 				{
-					currVertex.variableCache[nComp] = ReadValueScaled(reader, dec.variableLength, dec.sessionCollection[nComp], dec.activeOptions[nComp]);
+					currVertex.colors[nComp] = ReadValueScaled(reader, dec.bitsPerComponent, dec.colorMin[nComp], dec.colorMax[nComp]);
 				}
 
 				if (flag == 0)
 				{
 					vertexBuffer[0] = currVertex;
 
-					reader.ReadBits(dec.valuesPosition);
+					reader.ReadBits(dec.bitsPerFlag);
 
-					vertexBuffer[1].lastVariable = ReadValueScaled(reader, dec.variableCache, dec.userDataID, dec.categoryDisposed);
-					vertexBuffer[1].valuesPosition = ReadValueScaled(reader, dec.variableCache, dec.parentColor, dec.nodePosition);
+					vertexBuffer[1].x = ReadValueScaled(reader, dec.bitsPerCoordinate, dec.xMin, dec.xMax);
+					vertexBuffer[1].y = ReadValueScaled(reader, dec.bitsPerCoordinate, dec.yMin, dec.yMax);
 
 					for (int nComp = 0; nComp < nColors; nComp++)
 					{
-						vertexBuffer[1].variableCache[nComp] = ReadValueScaled(reader, dec.variableLength, dec.sessionCollection[nComp], dec.activeOptions[nComp]);
+						vertexBuffer[1].colors[nComp] = ReadValueScaled(reader, dec.bitsPerComponent, dec.colorMin[nComp], dec.colorMax[nComp]);
 					}
 
-					reader.ReadBits(dec.valuesPosition);
+					reader.ReadBits(dec.bitsPerFlag);
 
-					vertexBuffer[2].lastVariable = ReadValueScaled(reader, dec.variableCache, dec.userDataID, dec.categoryDisposed);
-					vertexBuffer[2].valuesPosition = ReadValueScaled(reader, dec.variableCache, dec.parentColor, dec.nodePosition);
+					vertexBuffer[2].x = ReadValueScaled(reader, dec.bitsPerCoordinate, dec.xMin, dec.xMax);
+					vertexBuffer[2].y = ReadValueScaled(reader, dec.bitsPerCoordinate, dec.yMin, dec.yMax);
 
 					for (int nComp = 0; nComp < nColors; nComp++)
 					{
-						vertexBuffer[2].variableCache[nComp] = ReadValueScaled(reader, dec.variableLength, dec.sessionCollection[nComp], dec.activeOptions[nComp]);
+						vertexBuffer[2].colors[nComp] = ReadValueScaled(reader, dec.bitsPerComponent, dec.colorMin[nComp], dec.colorMax[nComp]);
 					}
 
 					AddTrianglesforShadingType4(shading, vertexBuffer[0], vertexBuffer[1], vertexBuffer[2]);
@@ -698,31 +698,31 @@ namespace Mivoza.Pdf.Rendering.Core
 		internal static void AddLatticeFormGouraudData(PdfCosDictionary cosShading, GraphicShading shading, List<PdfFunction> lstFunctions, Stream stm)
 		{
 			int nColors = 0;
-			DeploymentSettings dec = ReadMeshSettings(cosShading);
+			MeshShadingSettings dec = ReadMeshSettings(cosShading);
 
 			if (lstFunctions.Count > 0)
 			{
 				nColors = 1;
-				BuildFunctionTable(shading, lstFunctions, dec.sessionCollection[0], dec.activeOptions[0]);
+				BuildFunctionTable(shading, lstFunctions, dec.colorMin[0], dec.colorMax[0]);
 			}
 			else
 			{
 				nColors = shading.ColorSpace.ColorComponentCount;
 			}
 
-			long bitsPerVertex = 2L * dec.variableCache + (long)nColors * dec.variableLength;
-			if (stm != null && stm.CanSeek && (long)dec.lastVariable * bitsPerVertex > (stm.Length - stm.Position) * 8L)
+			long bitsPerVertex = 2L * dec.bitsPerCoordinate + (long)nColors * dec.bitsPerComponent;
+			if (stm != null && stm.CanSeek && (long)dec.verticesPerRow * bitsPerVertex > (stm.Length - stm.Position) * 8L)
 			{
 				return;
 			}
 
-			ViewQueue[] verticesPerRow = new ViewQueue[dec.lastVariable];
-			ViewQueue[] priorVertices = new ViewQueue[dec.lastVariable];
+			ShadingVertex[] verticesPerRow = new ShadingVertex[dec.verticesPerRow];
+			ShadingVertex[] priorVertices = new ShadingVertex[dec.verticesPerRow];
 
-			for (int i = 0; i < dec.lastVariable; i++)
+			for (int i = 0; i < dec.verticesPerRow; i++)
 			{
-				verticesPerRow[i] = new ViewQueue();
-				priorVertices[i] = new ViewQueue();
+				verticesPerRow[i] = new ShadingVertex();
+				priorVertices[i] = new ShadingVertex();
 			}
 
 			bool isFirstScanLine = true;
@@ -730,26 +730,26 @@ namespace Mivoza.Pdf.Rendering.Core
 			BitStreamReader reader = new BitStreamReader(stm);
 			while (reader.MoreData)
 			{
-				for (int i = 0; i < dec.lastVariable; i++)
+				for (int i = 0; i < dec.verticesPerRow; i++)
 				{
-					verticesPerRow[i].lastVariable = ReadValueScaled(reader, dec.variableCache, dec.userDataID, dec.categoryDisposed);
-					verticesPerRow[i].valuesPosition = ReadValueScaled(reader, dec.variableCache, dec.parentColor, dec.nodePosition);
+					verticesPerRow[i].x = ReadValueScaled(reader, dec.bitsPerCoordinate, dec.xMin, dec.xMax);
+					verticesPerRow[i].y = ReadValueScaled(reader, dec.bitsPerCoordinate, dec.yMin, dec.yMax);
 
 					for (int nComp = 0; nComp < nColors; nComp++)
 					{
-						verticesPerRow[i].variableCache[nComp] = ReadValueScaled(reader, dec.variableLength, dec.sessionCollection[nComp], dec.activeOptions[nComp]);
+						verticesPerRow[i].colors[nComp] = ReadValueScaled(reader, dec.bitsPerComponent, dec.colorMin[nComp], dec.colorMax[nComp]);
 					}
 				}
 
 				if (!isFirstScanLine)
 				{
-					for (int nColumn = 0; nColumn < dec.lastVariable - 1; nColumn++)
+					for (int nColumn = 0; nColumn < dec.verticesPerRow - 1; nColumn++)
 					{
 						AddTrianglesforShadingType1(shading, priorVertices[nColumn], priorVertices[nColumn + 1], verticesPerRow[nColumn + 1], verticesPerRow[nColumn]);
 					}
 				}
 
-				ViewQueue[] temp = priorVertices;
+				ShadingVertex[] temp = priorVertices;
 				priorVertices = verticesPerRow;
 				verticesPerRow = temp;
 
@@ -757,20 +757,20 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		private static void AddTrianglesforShadingType1(GraphicShading shading, ViewQueue vt1, ViewQueue vt2, ViewQueue vt3, ViewQueue vt4)
+		private static void AddTrianglesforShadingType1(GraphicShading shading, ShadingVertex vt1, ShadingVertex vt2, ShadingVertex vt3, ShadingVertex vt4)
 		{
 			AddTrianglesforShadingType4(shading, vt1, vt2, vt4);
 			AddTrianglesforShadingType4(shading, vt2, vt4, vt3);
 		}
 
-		private static void AddTrianglesforShadingType4(GraphicShading shading, ViewQueue vt1, ViewQueue vt2, ViewQueue vt3)
+		private static void AddTrianglesforShadingType4(GraphicShading shading, ShadingVertex vt1, ShadingVertex vt2, ShadingVertex vt3)
 		{
 			AddVertex(shading, vt1);
 			AddVertex(shading, vt2);
 			AddVertex(shading, vt3);
 		}
 
-		private static void AddVertex(GraphicShading shading, ViewQueue vt)
+		private static void AddVertex(GraphicShading shading, ShadingVertex vt)
 		{
 			int nColour = 0;
 
@@ -783,12 +783,12 @@ namespace Mivoza.Pdf.Rendering.Core
 				nColour = shading.ColorSpace.ColorComponentCount;
 			}
 
-			shading.Mesh.Add(vt.lastVariable);
-			shading.Mesh.Add(vt.valuesPosition);
+			shading.Mesh.Add(vt.x);
+			shading.Mesh.Add(vt.y);
 
 			for (int i = 0; i < nColour; i++)
 			{
-				shading.Mesh.Add(vt.variableCache[i]);
+				shading.Mesh.Add(vt.colors[i]);
 			}
 		}
 
@@ -840,27 +840,27 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static DeploymentSettings ReadMeshSettings(PdfCosDictionary cosShading)
+		internal static MeshShadingSettings ReadMeshSettings(PdfCosDictionary cosShading)
 		{
 
 			int i;
 			int nComps;
 
-			DeploymentSettings dec = new DeploymentSettings();
+			MeshShadingSettings dec = new MeshShadingSettings();
 
-			dec.userDataID = dec.parentColor = 0;
-			dec.categoryDisposed = dec.nodePosition = 1;
+			dec.xMin = dec.yMin = 0;
+			dec.xMax = dec.yMax = 1;
 
-			for (i = 0; i < dec.sessionCollection.Length; i++)
+			for (i = 0; i < dec.colorMin.Length; i++)
 			{
-				dec.sessionCollection[i] = 0;
-				dec.activeOptions[i] = 1;
+				dec.colorMin[i] = 0;
+				dec.colorMax[i] = 1;
 			}
 
-			dec.lastVariable = (int)cosShading.GetKeyValueAsNumber(PdfNames.VerticesPerRow, 0);
-			dec.valuesPosition = (int)cosShading.GetKeyValueAsNumber(PdfNames.BitsPerFlag, 0);
-			dec.variableCache = (int)cosShading.GetKeyValueAsNumber(PdfNames.BitsPerCoordinate, 0);
-			dec.variableLength = (int)cosShading.GetKeyValueAsNumber(PdfNames.BitsPerComponent, 0);
+			dec.verticesPerRow = (int)cosShading.GetKeyValueAsNumber(PdfNames.VerticesPerRow, 0);
+			dec.bitsPerFlag = (int)cosShading.GetKeyValueAsNumber(PdfNames.BitsPerFlag, 0);
+			dec.bitsPerCoordinate = (int)cosShading.GetKeyValueAsNumber(PdfNames.BitsPerCoordinate, 0);
+			dec.bitsPerComponent = (int)cosShading.GetKeyValueAsNumber(PdfNames.BitsPerComponent, 0);
 
 			PdfCosArray cosArr = cosShading[PdfNames.Decode] as PdfCosArray;
 
@@ -871,37 +871,37 @@ namespace Mivoza.Pdf.Rendering.Core
 					double[] dbl = CosArrayReader.ToDoubleArray(cosArr);
 					nComps = (dbl.Length - 4) / 2;
 
-					dec.userDataID = dbl[0];
-					dec.categoryDisposed = dbl[1];
-					dec.parentColor = dbl[2];
-					dec.nodePosition = dbl[3];
+					dec.xMin = dbl[0];
+					dec.xMax = dbl[1];
+					dec.yMin = dbl[2];
+					dec.yMax = dbl[3];
 
 					for (i = 0; i < nComps; i++)
 					{
-						dec.sessionCollection[i] = dbl[4 + i * 2];
-						dec.activeOptions[i] = dbl[5 + i * 2];
+						dec.colorMin[i] = dbl[4 + i * 2];
+						dec.colorMax[i] = dbl[5 + i * 2];
 					}
 				}
 			}
 
-			if (dec.lastVariable < 2)
+			if (dec.verticesPerRow < 2)
 			{
-				dec.lastVariable = 2;
+				dec.verticesPerRow = 2;
 			}
 
-			if (dec.valuesPosition != 2 && dec.valuesPosition != 4 && dec.valuesPosition != 8)
+			if (dec.bitsPerFlag != 2 && dec.bitsPerFlag != 4 && dec.bitsPerFlag != 8)
 			{
-				dec.valuesPosition = 8;
+				dec.bitsPerFlag = 8;
 			}
 
-			if (dec.variableCache != 1 && dec.variableCache != 2 && dec.variableCache != 4 && dec.variableCache != 8 && dec.variableCache != 12 && dec.variableCache != 16 && dec.variableCache != 24 && dec.variableCache != 32)
+			if (dec.bitsPerCoordinate != 1 && dec.bitsPerCoordinate != 2 && dec.bitsPerCoordinate != 4 && dec.bitsPerCoordinate != 8 && dec.bitsPerCoordinate != 12 && dec.bitsPerCoordinate != 16 && dec.bitsPerCoordinate != 24 && dec.bitsPerCoordinate != 32)
 			{
-				dec.variableCache = 8;
+				dec.bitsPerCoordinate = 8;
 			}
 
-			if (dec.variableLength != 1 && dec.variableLength != 2 && dec.variableLength != 4 && dec.variableLength != 8 && dec.variableLength != 12 && dec.variableLength != 16)
+			if (dec.bitsPerComponent != 1 && dec.bitsPerComponent != 2 && dec.bitsPerComponent != 4 && dec.bitsPerComponent != 8 && dec.bitsPerComponent != 12 && dec.bitsPerComponent != 16)
 			{
-				dec.variableLength = 8;
+				dec.bitsPerComponent = 8;
 			}
 
 			return dec;
@@ -913,76 +913,76 @@ namespace Mivoza.Pdf.Rendering.Core
 			return min + ((uint)reader.ReadBits(bitsPerValue) * (max - min) * maxValue);
 		}
 
-		internal static StreamDesigner DeployClient(int nParts, MethodAttribute[] ptData)
+		internal static TensorPatch DeployClient(int nParts, PatchPoint[] ptData)
 		{
-			StreamDesigner dep = new StreamDesigner();
+			TensorPatch dep = new TensorPatch();
 
 			if (nParts == 6)
 			{
-				dep.lastVariable[0][0] = ptData[0];
-				dep.lastVariable[0][1] = ptData[1];
-				dep.lastVariable[0][2] = ptData[2];
-				dep.lastVariable[0][3] = ptData[3];
-				dep.lastVariable[1][3] = ptData[4];
-				dep.lastVariable[2][3] = ptData[5];
-				dep.lastVariable[3][3] = ptData[6];
-				dep.lastVariable[3][2] = ptData[7];
-				dep.lastVariable[3][1] = ptData[8];
-				dep.lastVariable[3][0] = ptData[9];
-				dep.lastVariable[2][0] = ptData[10];
-				dep.lastVariable[1][0] = ptData[11];
+				dep.points[0][0] = ptData[0];
+				dep.points[0][1] = ptData[1];
+				dep.points[0][2] = ptData[2];
+				dep.points[0][3] = ptData[3];
+				dep.points[1][3] = ptData[4];
+				dep.points[2][3] = ptData[5];
+				dep.points[3][3] = ptData[6];
+				dep.points[3][2] = ptData[7];
+				dep.points[3][1] = ptData[8];
+				dep.points[3][0] = ptData[9];
+				dep.points[2][0] = ptData[10];
+				dep.points[1][0] = ptData[11];
 
-				dep.lastVariable[1][1] = ComputeInnerControlPoint(dep.lastVariable[0][0], dep.lastVariable[0][1], dep.lastVariable[1][0], dep.lastVariable[0][3], dep.lastVariable[3][0], dep.lastVariable[3][1], dep.lastVariable[1][3], dep.lastVariable[3][3]);
-				dep.lastVariable[1][2] = ComputeInnerControlPoint(dep.lastVariable[0][3], dep.lastVariable[0][2], dep.lastVariable[1][3], dep.lastVariable[0][0], dep.lastVariable[3][3], dep.lastVariable[3][2], dep.lastVariable[1][0], dep.lastVariable[3][0]);
-				dep.lastVariable[2][1] = ComputeInnerControlPoint(dep.lastVariable[3][0], dep.lastVariable[3][1], dep.lastVariable[2][0], dep.lastVariable[3][3], dep.lastVariable[0][0], dep.lastVariable[0][1], dep.lastVariable[2][3], dep.lastVariable[0][3]);
-				dep.lastVariable[2][2] = ComputeInnerControlPoint(dep.lastVariable[3][3], dep.lastVariable[3][2], dep.lastVariable[2][3], dep.lastVariable[3][0], dep.lastVariable[0][3], dep.lastVariable[0][2], dep.lastVariable[2][0], dep.lastVariable[0][0]);
+				dep.points[1][1] = ComputeInnerControlPoint(dep.points[0][0], dep.points[0][1], dep.points[1][0], dep.points[0][3], dep.points[3][0], dep.points[3][1], dep.points[1][3], dep.points[3][3]);
+				dep.points[1][2] = ComputeInnerControlPoint(dep.points[0][3], dep.points[0][2], dep.points[1][3], dep.points[0][0], dep.points[3][3], dep.points[3][2], dep.points[1][0], dep.points[3][0]);
+				dep.points[2][1] = ComputeInnerControlPoint(dep.points[3][0], dep.points[3][1], dep.points[2][0], dep.points[3][3], dep.points[0][0], dep.points[0][1], dep.points[2][3], dep.points[0][3]);
+				dep.points[2][2] = ComputeInnerControlPoint(dep.points[3][3], dep.points[3][2], dep.points[2][3], dep.points[3][0], dep.points[0][3], dep.points[0][2], dep.points[2][0], dep.points[0][0]);
 			}
 			else if (nParts == 7)
 			{
-				dep.lastVariable[0][0] = ptData[0];
-				dep.lastVariable[0][1] = ptData[1];
-				dep.lastVariable[0][2] = ptData[2];
-				dep.lastVariable[0][3] = ptData[3];
-				dep.lastVariable[1][3] = ptData[4];
-				dep.lastVariable[2][3] = ptData[5];
-				dep.lastVariable[3][3] = ptData[6];
-				dep.lastVariable[3][2] = ptData[7];
-				dep.lastVariable[3][1] = ptData[8];
-				dep.lastVariable[3][0] = ptData[9];
-				dep.lastVariable[2][0] = ptData[10];
-				dep.lastVariable[1][0] = ptData[11];
+				dep.points[0][0] = ptData[0];
+				dep.points[0][1] = ptData[1];
+				dep.points[0][2] = ptData[2];
+				dep.points[0][3] = ptData[3];
+				dep.points[1][3] = ptData[4];
+				dep.points[2][3] = ptData[5];
+				dep.points[3][3] = ptData[6];
+				dep.points[3][2] = ptData[7];
+				dep.points[3][1] = ptData[8];
+				dep.points[3][0] = ptData[9];
+				dep.points[2][0] = ptData[10];
+				dep.points[1][0] = ptData[11];
 
-				dep.lastVariable[1][1] = ptData[12];
-				dep.lastVariable[1][2] = ptData[13];
-				dep.lastVariable[2][2] = ptData[14];
-				dep.lastVariable[2][1] = ptData[15];
+				dep.points[1][1] = ptData[12];
+				dep.points[1][2] = ptData[13];
+				dep.points[2][2] = ptData[14];
+				dep.points[2][1] = ptData[15];
 			}
 
 			return dep;
 		}
 
-		internal static MethodAttribute ComputeInnerControlPoint(MethodAttribute pt1, MethodAttribute pt2, MethodAttribute pt3, MethodAttribute pt4, MethodAttribute pt5, MethodAttribute pt6, MethodAttribute pt7, MethodAttribute pt8)
+		internal static PatchPoint ComputeInnerControlPoint(PatchPoint pt1, PatchPoint pt2, PatchPoint pt3, PatchPoint pt4, PatchPoint pt5, PatchPoint pt6, PatchPoint pt7, PatchPoint pt8)
 		{
-			MethodAttribute pt = new MethodAttribute();
-			pt.BuildBuilder = -4 * pt1.BuildBuilder; 
-			pt.BuildBuilder += 6 * (pt2.BuildBuilder + pt3.BuildBuilder);
-			pt.BuildBuilder += -2 * (pt4.BuildBuilder + pt5.BuildBuilder);
-			pt.BuildBuilder += 3 * (pt6.BuildBuilder + pt7.BuildBuilder);
-			pt.BuildBuilder += -1 * pt8.BuildBuilder;
-			pt.BuildBuilder /= 9;
-			pt.SearchPlugin = -4 * pt1.SearchPlugin; 
-			pt.SearchPlugin += 6 * (pt2.SearchPlugin + pt3.SearchPlugin);
-			pt.SearchPlugin += -2 * (pt4.SearchPlugin + pt5.SearchPlugin);
-			pt.SearchPlugin += 3 * (pt6.SearchPlugin + pt7.SearchPlugin);
-			pt.SearchPlugin += -1 * pt8.SearchPlugin;
-			pt.SearchPlugin /= 9;
+			PatchPoint pt = new PatchPoint();
+			pt.X = -4 * pt1.X; 
+			pt.X += 6 * (pt2.X + pt3.X);
+			pt.X += -2 * (pt4.X + pt5.X);
+			pt.X += 3 * (pt6.X + pt7.X);
+			pt.X += -1 * pt8.X;
+			pt.X /= 9;
+			pt.Y = -4 * pt1.Y; 
+			pt.Y += 6 * (pt2.Y + pt3.Y);
+			pt.Y += -2 * (pt4.Y + pt5.Y);
+			pt.Y += 3 * (pt6.Y + pt7.Y);
+			pt.Y += -1 * pt8.Y;
+			pt.Y /= 9;
 
 			return pt;
 		}
-		internal static void PrintLine(GraphicShading shading, StreamDesigner dep, int currLevel, int maxLevel)
+		internal static void PrintLine(GraphicShading shading, TensorPatch dep, int currLevel, int maxLevel)
 		{
-			StreamDesigner d1 = new StreamDesigner();
-			StreamDesigner d2 = new StreamDesigner();
+			TensorPatch d1 = new TensorPatch();
+			TensorPatch d2 = new TensorPatch();
 
 			SplitPatchHorizontal(dep, d1, d2);
 
@@ -999,31 +999,31 @@ namespace Mivoza.Pdf.Rendering.Core
 			PrintLine(shading, d2, currLevel, maxLevel);
 		}
 
-		internal static void SplitPatchHorizontal(StreamDesigner dep, StreamDesigner dest1, StreamDesigner dest2)
+		internal static void SplitPatchHorizontal(TensorPatch dep, TensorPatch dest1, TensorPatch dest2)
 		{
-			SplitCurve(dep.lastVariable[0], dest1.lastVariable[0], dest2.lastVariable[0], 1);
+			SplitCurve(dep.points[0], dest1.points[0], dest2.points[0], 1);
 
-			SplitCurve(dep.lastVariable[1], dest1.lastVariable[1], dest2.lastVariable[1], 1);
+			SplitCurve(dep.points[1], dest1.points[1], dest2.points[1], 1);
 
-			SplitCurve(dep.lastVariable[2], dest1.lastVariable[2], dest2.lastVariable[2], 1);
+			SplitCurve(dep.points[2], dest1.points[2], dest2.points[2], 1);
 
-			SplitCurve(dep.lastVariable[3], dest1.lastVariable[3], dest2.lastVariable[3], 1);
+			SplitCurve(dep.points[3], dest1.points[3], dest2.points[3], 1);
 
-			Array.Copy(dep.valuesPosition[0], dest1.valuesPosition[0], dep.valuesPosition[0].Length);
+			Array.Copy(dep.cornerColors[0], dest1.cornerColors[0], dep.cornerColors[0].Length);
 
-			AverageColors(dest1.valuesPosition[1], dep.valuesPosition[0], dep.valuesPosition[1]);
+			AverageColors(dest1.cornerColors[1], dep.cornerColors[0], dep.cornerColors[1]);
 
-			AverageColors(dest1.valuesPosition[2], dep.valuesPosition[2], dep.valuesPosition[3]);
+			AverageColors(dest1.cornerColors[2], dep.cornerColors[2], dep.cornerColors[3]);
 
-			Array.Copy(dep.valuesPosition[3], dest1.valuesPosition[3], dep.valuesPosition[3].Length);
+			Array.Copy(dep.cornerColors[3], dest1.cornerColors[3], dep.cornerColors[3].Length);
 
-			Array.Copy(dest1.valuesPosition[1], dest2.valuesPosition[0], dest1.valuesPosition[1].Length);
+			Array.Copy(dest1.cornerColors[1], dest2.cornerColors[0], dest1.cornerColors[1].Length);
 
-			Array.Copy(dep.valuesPosition[1], dest2.valuesPosition[1], dep.valuesPosition[1].Length);
+			Array.Copy(dep.cornerColors[1], dest2.cornerColors[1], dep.cornerColors[1].Length);
 
-			Array.Copy(dep.valuesPosition[2], dest2.valuesPosition[2], dep.valuesPosition[2].Length);
+			Array.Copy(dep.cornerColors[2], dest2.cornerColors[2], dep.cornerColors[2].Length);
 
-			Array.Copy(dest1.valuesPosition[2], dest2.valuesPosition[3], dest1.valuesPosition[2].Length);
+			Array.Copy(dest1.cornerColors[2], dest2.cornerColors[3], dest1.cornerColors[2].Length);
 		}
 
 		internal static void AverageColors(double[] dest, double[] src1, double[] src2)
@@ -1034,40 +1034,40 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void SplitCurve(MethodAttribute[] src, MethodAttribute[] dest1, MethodAttribute[] dest2, int nIndex)
+		internal static void SplitCurve(PatchPoint[] src, PatchPoint[] dest1, PatchPoint[] dest2, int nIndex)
 		{
-			double midPointX = (src[nIndex].BuildBuilder + src[2 * nIndex].BuildBuilder) * 0.5;
-			double midPointY = (src[nIndex].SearchPlugin + src[2 * nIndex].SearchPlugin) * 0.5;
+			double midPointX = (src[nIndex].X + src[2 * nIndex].X) * 0.5;
+			double midPointY = (src[nIndex].Y + src[2 * nIndex].Y) * 0.5;
 
-			dest1[nIndex].BuildBuilder = (src[0].BuildBuilder + src[nIndex].BuildBuilder) * 0.5;
-			dest1[nIndex].SearchPlugin = (src[0].SearchPlugin + src[nIndex].SearchPlugin) * 0.5;
+			dest1[nIndex].X = (src[0].X + src[nIndex].X) * 0.5;
+			dest1[nIndex].Y = (src[0].Y + src[nIndex].Y) * 0.5;
 
-			dest2[2 * nIndex].BuildBuilder = (src[2 * nIndex].BuildBuilder + src[3 * nIndex].BuildBuilder) * 0.5;
-			dest2[2 * nIndex].SearchPlugin = (src[2 * nIndex].SearchPlugin + src[3 * nIndex].SearchPlugin) * 0.5;
+			dest2[2 * nIndex].X = (src[2 * nIndex].X + src[3 * nIndex].X) * 0.5;
+			dest2[2 * nIndex].Y = (src[2 * nIndex].Y + src[3 * nIndex].Y) * 0.5;
 
-			dest1[2 * nIndex].BuildBuilder = (dest1[nIndex].BuildBuilder + midPointX) * 0.5;
-			dest1[2 * nIndex].SearchPlugin = (dest1[nIndex].SearchPlugin + midPointY) * 0.5;
+			dest1[2 * nIndex].X = (dest1[nIndex].X + midPointX) * 0.5;
+			dest1[2 * nIndex].Y = (dest1[nIndex].Y + midPointY) * 0.5;
 
-			dest2[nIndex].BuildBuilder = (midPointX + dest2[2 * nIndex].BuildBuilder) * 0.5;
-			dest2[nIndex].SearchPlugin = (midPointY + dest2[2 * nIndex].SearchPlugin) * 0.5;
+			dest2[nIndex].X = (midPointX + dest2[2 * nIndex].X) * 0.5;
+			dest2[nIndex].Y = (midPointY + dest2[2 * nIndex].Y) * 0.5;
 
-			dest1[3 * nIndex].BuildBuilder = (dest1[2 * nIndex].BuildBuilder + dest2[nIndex].BuildBuilder) * 0.5;
-			dest1[3 * nIndex].SearchPlugin = (dest1[2 * nIndex].SearchPlugin + dest2[nIndex].SearchPlugin) * 0.5;
+			dest1[3 * nIndex].X = (dest1[2 * nIndex].X + dest2[nIndex].X) * 0.5;
+			dest1[3 * nIndex].Y = (dest1[2 * nIndex].Y + dest2[nIndex].Y) * 0.5;
 
-			dest2[0].BuildBuilder = (dest1[2 * nIndex].BuildBuilder + dest2[nIndex].BuildBuilder) * 0.5;
-			dest2[0].SearchPlugin = (dest1[2 * nIndex].SearchPlugin + dest2[nIndex].SearchPlugin) * 0.5;
+			dest2[0].X = (dest1[2 * nIndex].X + dest2[nIndex].X) * 0.5;
+			dest2[0].Y = (dest1[2 * nIndex].Y + dest2[nIndex].Y) * 0.5;
 
-			dest1[0].BuildBuilder = src[0].BuildBuilder;
-			dest1[0].SearchPlugin = src[0].SearchPlugin;
+			dest1[0].X = src[0].X;
+			dest1[0].Y = src[0].Y;
 
-			dest2[3 * nIndex].BuildBuilder = src[3 * nIndex].BuildBuilder;
-			dest2[3 * nIndex].SearchPlugin = src[3 * nIndex].SearchPlugin;
+			dest2[3 * nIndex].X = src[3 * nIndex].X;
+			dest2[3 * nIndex].Y = src[3 * nIndex].Y;
 		}
 
-		internal static void SubdividePatchVertical(StreamDesigner dep, GraphicShading shading, int currLevel)
+		internal static void SubdividePatchVertical(TensorPatch dep, GraphicShading shading, int currLevel)
 		{
-			StreamDesigner d1 = new StreamDesigner();
-			StreamDesigner d2 = new StreamDesigner();
+			TensorPatch d1 = new TensorPatch();
+			TensorPatch d2 = new TensorPatch();
 
 			SplitPatchVertical(dep, d1, d2);
 
@@ -1084,56 +1084,56 @@ namespace Mivoza.Pdf.Rendering.Core
 			SubdividePatchVertical(d2, shading, currLevel);
 		}
 
-		internal static void SplitPatchVertical(StreamDesigner dep, StreamDesigner dest1, StreamDesigner dest2)
+		internal static void SplitPatchVertical(TensorPatch dep, TensorPatch dest1, TensorPatch dest2)
 		{
-			SplitCurve(dep.lastVariable[0], dest1.lastVariable[0], dest2.lastVariable[0], 4);
+			SplitCurve(dep.points[0], dest1.points[0], dest2.points[0], 4);
 
-			SplitCurve(dep.lastVariable[0], dest1.lastVariable[0], dest2.lastVariable[0], 4);
+			SplitCurve(dep.points[0], dest1.points[0], dest2.points[0], 4);
 
-			SplitCurve(dep.lastVariable[0], dest1.lastVariable[0], dest2.lastVariable[0], 4);
+			SplitCurve(dep.points[0], dest1.points[0], dest2.points[0], 4);
 
-			SplitCurve(dep.lastVariable[0], dest1.lastVariable[0], dest2.lastVariable[0], 4);
+			SplitCurve(dep.points[0], dest1.points[0], dest2.points[0], 4);
 
-			Array.Copy(dep.valuesPosition[0], dest1.valuesPosition[0], dep.valuesPosition[0].Length);
+			Array.Copy(dep.cornerColors[0], dest1.cornerColors[0], dep.cornerColors[0].Length);
 
-			Array.Copy(dep.valuesPosition[1], dest1.valuesPosition[1], dep.valuesPosition[1].Length);
+			Array.Copy(dep.cornerColors[1], dest1.cornerColors[1], dep.cornerColors[1].Length);
 
-			AverageColors(dest1.valuesPosition[2], dep.valuesPosition[1], dep.valuesPosition[2]);
+			AverageColors(dest1.cornerColors[2], dep.cornerColors[1], dep.cornerColors[2]);
 
-			AverageColors(dest1.valuesPosition[3], dep.valuesPosition[0], dep.valuesPosition[3]);
+			AverageColors(dest1.cornerColors[3], dep.cornerColors[0], dep.cornerColors[3]);
 
-			Array.Copy(dest1.valuesPosition[3], dest2.valuesPosition[0], dest1.valuesPosition[3].Length);
+			Array.Copy(dest1.cornerColors[3], dest2.cornerColors[0], dest1.cornerColors[3].Length);
 
-			Array.Copy(dest1.valuesPosition[2], dest2.valuesPosition[1], dest1.valuesPosition[2].Length);
+			Array.Copy(dest1.cornerColors[2], dest2.cornerColors[1], dest1.cornerColors[2].Length);
 
-			Array.Copy(dep.valuesPosition[2], dest2.valuesPosition[2], dep.valuesPosition[2].Length);
+			Array.Copy(dep.cornerColors[2], dest2.cornerColors[2], dep.cornerColors[2].Length);
 
-			Array.Copy(dep.valuesPosition[3], dest2.valuesPosition[3], dep.valuesPosition[3].Length);
+			Array.Copy(dep.cornerColors[3], dest2.cornerColors[3], dep.cornerColors[3].Length);
 
 		}
 
-		internal static void AddPatchTriangles(StreamDesigner dep, GraphicShading shading)
+		internal static void AddPatchTriangles(TensorPatch dep, GraphicShading shading)
 		{
-			ViewQueue vt1 = new ViewQueue();
-			ViewQueue vt2 = new ViewQueue();
-			ViewQueue vt3 = new ViewQueue();
-			ViewQueue vt4 = new ViewQueue();
+			ShadingVertex vt1 = new ShadingVertex();
+			ShadingVertex vt2 = new ShadingVertex();
+			ShadingVertex vt3 = new ShadingVertex();
+			ShadingVertex vt4 = new ShadingVertex();
 
-			vt1.lastVariable = dep.lastVariable[0][0].BuildBuilder;
-			vt1.valuesPosition = dep.lastVariable[0][0].SearchPlugin;
-			Array.Copy(dep.valuesPosition[0], vt1.variableCache, vt1.variableCache.Length);
+			vt1.x = dep.points[0][0].X;
+			vt1.y = dep.points[0][0].Y;
+			Array.Copy(dep.cornerColors[0], vt1.colors, vt1.colors.Length);
 
-			vt2.lastVariable = dep.lastVariable[0][3].BuildBuilder;
-			vt2.valuesPosition = dep.lastVariable[0][3].SearchPlugin;
-			Array.Copy(dep.valuesPosition[1], vt2.variableCache, vt2.variableCache.Length);
+			vt2.x = dep.points[0][3].X;
+			vt2.y = dep.points[0][3].Y;
+			Array.Copy(dep.cornerColors[1], vt2.colors, vt2.colors.Length);
 
-			vt3.lastVariable = dep.lastVariable[3][3].BuildBuilder;
-			vt3.valuesPosition = dep.lastVariable[3][3].SearchPlugin;
-			Array.Copy(dep.valuesPosition[2], vt3.variableCache, vt3.variableCache.Length);
+			vt3.x = dep.points[3][3].X;
+			vt3.y = dep.points[3][3].Y;
+			Array.Copy(dep.cornerColors[2], vt3.colors, vt3.colors.Length);
 
-			vt4.lastVariable = dep.lastVariable[3][0].BuildBuilder;
-			vt4.valuesPosition = dep.lastVariable[3][0].SearchPlugin;
-			Array.Copy(dep.valuesPosition[3], vt4.variableCache, vt4.variableCache.Length);
+			vt4.x = dep.points[3][0].X;
+			vt4.y = dep.points[3][0].Y;
+			Array.Copy(dep.cornerColors[3], vt4.colors, vt4.colors.Length);
 
 			AddTrianglesforShadingType1(shading, vt1, vt2, vt3, vt4);
 		}

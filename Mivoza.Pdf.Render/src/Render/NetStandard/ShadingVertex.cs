@@ -3,22 +3,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Holds numeric working data with a fixed 32-entry buffer.
 	/// </summary>
-	internal class ViewQueue
+	internal class ShadingVertex
 	{
 		#region Internal Members
 
 		#region glb/ptns
-		internal double lastVariable;
-		internal double valuesPosition;
-		internal double[] variableCache;
+		internal double x;
+		internal double y;
+		internal double[] colors;
 		#endregion //glb/ptns
 		#endregion //Internal Members
 
 		#region Constructors
 
-		internal ViewQueue()
+		internal ShadingVertex()
 		{
-			variableCache = new double[32];
+			colors = new double[32];
 		}
 
 		#endregion // Constructors

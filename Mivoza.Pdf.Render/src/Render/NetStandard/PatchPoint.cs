@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Holds a pair of doubles. BuildBuilder reads and writes the first value and SearchPlugin the
 	/// second.
 	/// </summary>
-	internal class MethodAttribute
+	internal class PatchPoint
 	{
 		private double first;
 
@@ -17,24 +17,24 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Both values stay zero until they are set.
 		/// </summary>
-		internal MethodAttribute()
+		internal PatchPoint()
 		{
 
 		}
 
-		internal MethodAttribute(double first, double second)
+		internal PatchPoint(double first, double second)
 		{
 			this.first = first;
 			this.second = second;
 		}
 
-		internal double BuildBuilder
+		internal double X
 		{
 			get { return first; }
 			set { first = value; }
 		}
 
-		internal double SearchPlugin
+		internal double Y
 		{
 			get { return second; }
 			set { second = value; }
