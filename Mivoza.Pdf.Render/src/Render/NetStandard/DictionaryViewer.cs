@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Bitmap Stream
     /// </summary>
-    internal class BlackWhiteBitmapStream : BitmapTable
+    internal class BlackWhiteBitmapStream : SurfaceBitmapStream
     {
         internal BlackWhiteBitmapStream(PdfBlackWhiteRenderingSurface group)
             : base(group)
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
     }
 
-    internal class BlackWhiteStripBitmapStream : BitmapTable
+    internal class BlackWhiteStripBitmapStream : SurfaceBitmapStream
     {
         private int input;
 
@@ -76,9 +76,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
     }
 
-    internal abstract class BitmapTable : MenuTree
+    internal abstract class SurfaceBitmapStream : MenuTree
     {
-        internal BitmapTable(PdfRenderingSurface group)
+        internal SurfaceBitmapStream(PdfRenderingSurface group)
             : base(group)
         {
 

@@ -13,31 +13,31 @@ namespace Mivoza.Pdf.Render.NetStandard
 		public Dictionary<string, string> Capabilities =>
 			m_Capabilities;
 
-		private Dictionary<object, object> lastVariable;
+		private Dictionary<object, object> options;
 
-		private int valuesPosition;
+		private int rotation;
 
-		private double variableCache;
+		private double scaleX;
 
-		private double variableLength;
+		private double scaleY;
 
-		private PdfStandardRectangle userDataID;
+		private PdfStandardRectangle pageBox;
 
-		private SurfaceCanvas categoryDisposed;
+		private SurfaceCanvas canvas;
 
-		private PdfRenderingSurface parentColor;
+		private PdfRenderingSurface surface;
 
-		private Stack<SurfaceCanvas> nodePosition;
+		private Stack<SurfaceCanvas> canvasStack;
 
-		private Stack<PdfRenderingSurface> sessionCollection;
+		private Stack<PdfRenderingSurface> surfaceStack;
 
-		private PdfMatrix activeOptions;
+		private PdfMatrix deviceMatrix;
 
-		private PdfMatrix timerAvailable;
+		private PdfMatrix baseDeviceMatrix;
 
-		private byte[] activeTimer;
+		private byte[] colorBuffer;
 
-		private bool uriMap;
+		private bool snapRectanglesToGrid;
 
 		private Dictionary<string, string> m_Capabilities;
 
@@ -45,9 +45,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			m_Capabilities = new Dictionary<string, string>();
 			m_Capabilities["Quadrifoglio"] = "true";
-			nodePosition = new Stack<SurfaceCanvas>();
-			sessionCollection = new Stack<PdfRenderingSurface>();
-			this.lastVariable = lastVariable;
+			canvasStack = new Stack<SurfaceCanvas>();
+			surfaceStack = new Stack<PdfRenderingSurface>();
+			this.options = lastVariable;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -107,51 +107,51 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Init(PdfRenderingSurface renderingSurface, PdfMatrix renderingMatrix, BoundingBox pageImageBounds, PdfStandardRectangle pageBox, int rotation, double sx, double sy, bool snapRectanglesToGrid)
 		{
-			parentColor = renderingSurface;
-			categoryDisposed = new SurfaceCanvas(renderingSurface);
+			surface = renderingSurface;
+			canvas = new SurfaceCanvas(renderingSurface);
 			// The initial clip is the whole target surface.
-			categoryDisposed.ClipRect(renderingSurface.Bounds.X1, renderingSurface.Bounds.Y1, renderingSurface.Bounds.Width, renderingSurface.Bounds.Height);
-			activeOptions = new PdfMatrix(renderingMatrix);
+			canvas.ClipRect(renderingSurface.Bounds.X1, renderingSurface.Bounds.Y1, renderingSurface.Bounds.Width, renderingSurface.Bounds.Height);
+			deviceMatrix = new PdfMatrix(renderingMatrix);
 			// The device matrix is the caller's rendering matrix followed by the sx, sy scale.
-			activeOptions.Multiply(PdfMatrix.ScaledMatrix(sx, sy), true);
+			deviceMatrix.Multiply(PdfMatrix.ScaledMatrix(sx, sy), true);
 			// Keep an unchanged copy of the base matrix. Pattern tiles and transparency groups
 			// reuse it while activeOptions is replaced for nested surfaces.
-			timerAvailable = new PdfMatrix(activeOptions);
-			categoryDisposed.SetBaseMatrix(activeOptions);
-			categoryDisposed.SetPatternMatrix(timerAvailable);
-			uriMap = snapRectanglesToGrid;
-			valuesPosition = rotation;
-			userDataID = pageBox;
-			variableCache = sx;
-			variableLength = sy;
+			baseDeviceMatrix = new PdfMatrix(deviceMatrix);
+			canvas.SetBaseMatrix(deviceMatrix);
+			canvas.SetPatternMatrix(baseDeviceMatrix);
+			this.snapRectanglesToGrid = snapRectanglesToGrid;
+			this.rotation = rotation;
+			this.pageBox = pageBox;
+			scaleX = sx;
+			scaleY = sy;
 			// Scratch buffer for colour conversion. StrokePath, FillPath and RenderImageMask write
 			// RGB into bytes 0 to 2 and, where they set it, alpha into byte 3, so it is
 			// overwritten on every draw.
-			activeTimer = new byte[65536];
+			colorBuffer = new byte[65536];
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Release()
 		{
-			parentColor.ChangePlugin();
+			surface.ChangePlugin();
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void SaveGraphicsState(PdfRenderNode node, PdfMatrix renderingMatrix)
 		{
-			categoryDisposed.SaveState(node.DisplayItem as string);
+			canvas.SaveState(node.DisplayItem as string);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void RestoreGraphicsState(PdfRenderNode node, PdfMatrix renderingMatrix)
 		{
-			categoryDisposed.RestoreState(node.DisplayItem as string);
+			canvas.RestoreState(node.DisplayItem as string);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void SetBlendMode(PdfRenderNode node)
 		{
-			categoryDisposed.SetBlendMode(node.BlendMode);
+			canvas.SetBlendMode(node.BlendMode);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -163,28 +163,28 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void StrokePath(PdfRenderNode node, PdfMatrix renderingMatrix)
 		{
-			node.ColorSpace.ConvertToRgb(node.Color, 0, activeTimer, 0);
+			node.ColorSpace.ConvertToRgb(node.Color, 0, colorBuffer, 0);
 			// Alpha is truncated, not rounded. An Alpha of 0.5, for example, gives 127.
-			activeTimer[3] = (byte)(node.Alpha * 255.0);
-			categoryDisposed.SetMatrix(node.CTM);
+			colorBuffer[3] = (byte)(node.Alpha * 255.0);
+			canvas.SetMatrix(node.CTM);
 			// Bit 1 of Flags is passed as a boolean to the stroke call.
-			categoryDisposed.StrokePath(node.DisplayItem as GraphicPath, node.StrokeCtx, (node.Flags & 1) == 1, activeTimer);
+			canvas.StrokePath(node.DisplayItem as GraphicPath, node.StrokeCtx, (node.Flags & 1) == 1, colorBuffer);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void ClipStrokePath(PdfRenderNode node, PdfMatrix renderingMatrix)
 		{
-			categoryDisposed.SetMatrix(node.CTM);
-			categoryDisposed.ClipPath(node.DisplayItem as GraphicPath, node.StrokeCtx, PdfFillMode.Nonzero, false);
+			canvas.SetMatrix(node.CTM);
+			canvas.ClipPath(node.DisplayItem as GraphicPath, node.StrokeCtx, PdfFillMode.Nonzero, false);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void FillPath(PdfRenderNode node, PdfMatrix renderingMatrix)
 		{
-			node.ColorSpace.ConvertToRgb(node.Color, 0, activeTimer, 0);
-			activeTimer[3] = (byte)(node.Alpha * 255.0);
+			node.ColorSpace.ConvertToRgb(node.Color, 0, colorBuffer, 0);
+			colorBuffer[3] = (byte)(node.Alpha * 255.0);
 			bool v = false;
-			if (uriMap)
+			if (snapRectanglesToGrid)
 			{
 				double minX = 0.0;
 				double minY = 0.0;
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				v = SearchOutline(node.DisplayItem as GraphicPath, out minX, out minY, out maxX, out maxY);
 				if (v)
 				{
-					renderingMatrix = new PdfMatrix(activeOptions);
+					renderingMatrix = new PdfMatrix(deviceMatrix);
 					renderingMatrix.Multiply(node.CTM);
 					PdfPoint p1 = renderingMatrix.TransformPoint(minX, minY);
 					PdfPoint p2 = renderingMatrix.TransformPoint(minX, maxY);
@@ -205,9 +205,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					v = (p1.Y == p2.Y && p2.X == p3.X) || (p1.X == p2.X && p2.Y == p3.Y);
 				}
 			}
-			categoryDisposed.SetMatrix(node.CTM);
+			canvas.SetMatrix(node.CTM);
 			// Bit 2 of Flags selects even-odd filling; otherwise nonzero winding is used.
-			categoryDisposed.FillPath(node.DisplayItem as GraphicPath, ((node.Flags & 2) == 2) ? PdfFillMode.EvenOdd : PdfFillMode.Nonzero, v, activeTimer);
+			canvas.FillPath(node.DisplayItem as GraphicPath, ((node.Flags & 2) == 2) ? PdfFillMode.EvenOdd : PdfFillMode.Nonzero, v, colorBuffer);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			if (v)
 			{
-				renderingMatrix = new PdfMatrix(activeOptions);
+				renderingMatrix = new PdfMatrix(deviceMatrix);
 				renderingMatrix.Multiply(node.CTM);
 				PdfPoint p1 = renderingMatrix.TransformPoint(minX, minY);
 				PdfPoint p2 = renderingMatrix.TransformPoint(minX, maxY);
@@ -262,12 +262,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				// A device-aligned rectangle clip is applied as a plain pixel rectangle instead of
 				// rasterising the path.
-				categoryDisposed.ClipRect((int)(minX + 0.5), (int)(minY + 0.5), x, y);
+				canvas.ClipRect((int)(minX + 0.5), (int)(minY + 0.5), x, y);
 			}
 			else
 			{
-				categoryDisposed.SetMatrix(node.CTM);
-				categoryDisposed.ClipPath(node.DisplayItem as GraphicPath, null, ((node.Flags & 2) == 2) ? PdfFillMode.EvenOdd : PdfFillMode.Nonzero, evenOdd != 0);
+				canvas.SetMatrix(node.CTM);
+				canvas.ClipPath(node.DisplayItem as GraphicPath, null, ((node.Flags & 2) == 2) ? PdfFillMode.EvenOdd : PdfFillMode.Nonzero, evenOdd != 0);
 			}
 		}
 
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				return;
 			}
-			PdfMatrix shadingMatrix = new PdfMatrix(activeOptions);
+			PdfMatrix shadingMatrix = new PdfMatrix(deviceMatrix);
 			shadingMatrix.Multiply(shading.CTM);
 			int ax = 0;
 			int ay = 0;
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int y = 0;
 			// Fetch the current clip rectangle. If it has zero width or height, nothing can be
 			// painted.
-			categoryDisposed.GetClipBounds(ref ax, ref ay, ref x, ref y);
+			canvas.GetClipBounds(ref ax, ref ay, ref x, ref y);
 			if (x == 0 || y == 0)
 			{
 				return;
@@ -328,19 +328,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Gray and byte-based targets get an RGBA byte work surface, which is converted back
 			// with GenerateDomain after painting. Any other target gets a surface compatible with
 			// itself.
-			if (parentColor is PdfGray8StripRenderingSurface || parentColor is GrayAlphaStripRenderingSurface)
+			if (surface is PdfGray8StripRenderingSurface || surface is GrayAlphaStripRenderingSurface)
 			{
 				be8Bit = true;
 				portioner = new PdfRgbaStripRenderingSurface<byte>(0, 0, drawbox.Width, drawbox.Height);
 			}
-			else if (parentColor is PdfGray8RenderingSurface || parentColor is GrayAlphaRenderingSurface)
+			else if (surface is PdfGray8RenderingSurface || surface is GrayAlphaRenderingSurface)
 			{
 				be8Bit = true;
 				portioner = new PdfRgbaByteRenderingSurface(0, 0, drawbox.Width, drawbox.Height);
 			}
 			else
 			{
-				portioner = parentColor.CreateCompatibleSurface(0, 0, drawbox.Width, drawbox.Height);
+				portioner = surface.CreateCompatibleSurface(0, 0, drawbox.Width, drawbox.Height);
 			}
 			translateMatrix.Multiply(shadingMatrix);
 			if (background != null)
@@ -450,8 +450,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 			// Composite through whatever soft mask is currently active. It may be null.
-			IMaskRenderingSurface softMask = categoryDisposed.GetSoftMask();
-			categoryDisposed.DrawSurface(portioner, 0, 0, portioner.parentColor, portioner.nodePosition, pageImageBounds.X1, pageImageBounds.Y1, softMask, 0);
+			IMaskRenderingSurface softMask = canvas.GetSoftMask();
+			canvas.DrawSurface(portioner, 0, 0, portioner.parentColor, portioner.nodePosition, pageImageBounds.X1, pageImageBounds.Y1, softMask, 0);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -466,20 +466,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 			bool fillMask = true;
 			ImageRenderingSurface isg = img.Image as ImageRenderingSurface;
 			PdfImageStream image = isg.PixelProvider.Image.ImageStream as PdfImageStream;
-			categoryDisposed.SetMatrix(node.CTM);
+			canvas.SetMatrix(node.CTM);
 			// Four bytes per pixel in the first strip marks already-expanded 32-bit pixel data,
 			// which takes the direct path.
 			if (image.Strips[0].Length == isg.Width * isg.Height * 4)
 			{
-				categoryDisposed.DrawMaskedImage(isg.PixelProvider.Image, node.Alpha, fillMask);
+				canvas.DrawMaskedImage(isg.PixelProvider.Image, node.Alpha, fillMask);
 			}
 			else if (isg.PixelProvider.Image.Palette == null)
 			{
-				categoryDisposed.DrawColorImage(isg.PixelProvider.Image, node.Alpha, fillMask);
+				canvas.DrawColorImage(isg.PixelProvider.Image, node.Alpha, fillMask);
 			}
 			else if (isg.PixelProvider.Image.BitsPerComponent == 8)
 			{
-				categoryDisposed.Draw8BitImage(isg.PixelProvider.Image, node.Alpha, fillMask);
+				canvas.Draw8BitImage(isg.PixelProvider.Image, node.Alpha, fillMask);
 			}
 			else
 			{
@@ -488,7 +488,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 				case 4:
 				case 2:
-					categoryDisposed.DrawPaletteImage(isg.PixelProvider.Image, isg.PixelProvider.Image.Palette, node.Alpha, false);
+					canvas.DrawPaletteImage(isg.PixelProvider.Image, isg.PixelProvider.Image.Palette, node.Alpha, false);
 					break;
 				case 1:
 					// A 1-bit palette whose entries are black then white, each followed by 255,
@@ -496,11 +496,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// general indexed path. Bit depths other than 1, 2, 4 and 8 draw nothing.
 					if (palette[0] == 0 && palette[1] == 0 && palette[2] == 0 && palette[3] == byte.MaxValue && palette[4] == byte.MaxValue && palette[5] == byte.MaxValue && palette[6] == byte.MaxValue && palette[7] == byte.MaxValue)
 					{
-						categoryDisposed.DrawBilevelImage(isg.PixelProvider.Image, isg.PixelProvider.Image.Palette, node.Alpha, false);
+						canvas.DrawBilevelImage(isg.PixelProvider.Image, isg.PixelProvider.Image.Palette, node.Alpha, false);
 					}
 					else
 					{
-						categoryDisposed.DrawPaletteImage(isg.PixelProvider.Image, isg.PixelProvider.Image.Palette, node.Alpha, false);
+						canvas.DrawPaletteImage(isg.PixelProvider.Image, isg.PixelProvider.Image.Palette, node.Alpha, false);
 					}
 					break;
 				}
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void RenderImageMask(PdfRenderNode node, GraphicImage img, PdfMatrix renderingMatrix, PdfMatrix imageMatrix)
 		{
-			node.ColorSpace.ConvertToRgb(node.Color, 0, activeTimer, 0);
+			node.ColorSpace.ConvertToRgb(node.Color, 0, colorBuffer, 0);
 			// Two-entry palette for the mask bits: index 0 is transparent white and index 1 is the
 			// fill colour, fully opaque.
 			byte[] palette = new byte[8]
@@ -541,14 +541,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				255,
 				255,
 				0,
-				activeTimer[0],
-				activeTimer[1],
-				activeTimer[2],
+				colorBuffer[0],
+				colorBuffer[1],
+				colorBuffer[2],
 				byte.MaxValue
 			};
-			categoryDisposed.SetMatrix(node.CTM);
+			canvas.SetMatrix(node.CTM);
 			ImageRenderingSurface isg = img.Image as ImageRenderingSurface;
-			categoryDisposed.DrawPaletteImage(isg.PixelProvider.Image, palette, node.Alpha, false);
+			canvas.DrawPaletteImage(isg.PixelProvider.Image, palette, node.Alpha, false);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -561,27 +561,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// Save the current surface and its state. EndPatternTile pops both stacks in the
 			// reverse order, so every Begin needs a matching End.
-			nodePosition.Push(categoryDisposed);
-			sessionCollection.Push(parentColor);
+			canvasStack.Push(canvas);
+			surfaceStack.Push(surface);
 			GraphicPattern pattern = node.DisplayItem as GraphicPattern;
 			bool allocJobSummary = false;
 			double[] bbroxOG = pattern.Bbox;
 			bbroxOG = pattern.Matrix.TransformRectangle(bbroxOG[0], bbroxOG[1], bbroxOG[2], bbroxOG[3]);
 			// A tile that reaches past the page's upper-right corner is clipped to the page first,
 			// so the offscreen surface is not larger than the page.
-			if (bbroxOG[2] > userDataID.URX || bbroxOG[3] > userDataID.URY)
+			if (bbroxOG[2] > pageBox.URX || bbroxOG[3] > pageBox.URY)
 			{
-				bbroxOG = pattern.GetBboxClippedByPage(userDataID);
+				bbroxOG = pattern.GetBboxClippedByPage(pageBox);
 				bbroxOG = pattern.Matrix.TransformRectangle(bbroxOG[0], bbroxOG[1], bbroxOG[2], bbroxOG[3]);
 				allocJobSummary = true;
 			}
-			bbroxOG = activeOptions.TransformRectangle(bbroxOG[0], bbroxOG[1], bbroxOG[2], bbroxOG[3]);
-			PdfMatrix ctmOG = new PdfMatrix(activeOptions);
+			bbroxOG = deviceMatrix.TransformRectangle(bbroxOG[0], bbroxOG[1], bbroxOG[2], bbroxOG[3]);
+			PdfMatrix ctmOG = new PdfMatrix(deviceMatrix);
 			ctmOG.Multiply(pattern.Matrix);
 			double[] mbbroxTC = pattern.Bbox;
 			if (allocJobSummary)
 			{
-				mbbroxTC = pattern.GetBboxClippedByPage(userDataID);
+				mbbroxTC = pattern.GetBboxClippedByPage(pageBox);
 			}
 			double[] bbox = ctmOG.TransformRectangle(mbbroxTC[0], mbbroxTC[1], mbbroxTC[2], mbbroxTC[3]);
 			// Move the device-space tile box to the origin, so the tile surface is exactly width
@@ -591,17 +591,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			bbox[3] -= bbox[1];
 			bbox[1] = 0.0;
 			PdfMatrix matrix = DisconnectServer(bbroxOG, bbox);
-			matrix.Multiply(activeOptions);
+			matrix.Multiply(deviceMatrix);
 			int x = (int)(bbox[2] - bbox[0] + 0.5);
 			int y = (int)(bbox[3] - bbox[1] + 0.5);
-			parentColor = parentColor.CreateCompatibleSurface(0, 0, x, y);
-			categoryDisposed = new SurfaceCanvas(parentColor);
-			categoryDisposed.ClipRect(0, 0, x, y);
-			categoryDisposed.SetPatternMatrix(timerAvailable);
-			categoryDisposed.SetBaseMatrix(matrix);
+			surface = surface.CreateCompatibleSurface(0, 0, x, y);
+			canvas = new SurfaceCanvas(surface);
+			canvas.ClipRect(0, 0, x, y);
+			canvas.SetPatternMatrix(baseDeviceMatrix);
+			canvas.SetBaseMatrix(matrix);
 			// The tile starts fully transparent.
-			categoryDisposed.Clear(byte.MaxValue, byte.MaxValue, byte.MaxValue, 0);
-			activeOptions = matrix;
+			canvas.Clear(byte.MaxValue, byte.MaxValue, byte.MaxValue, 0);
+			deviceMatrix = matrix;
 		}
 
 		/// <summary>
@@ -634,12 +634,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			GraphicPattern pattern = node.DisplayItem as GraphicPattern;
 			// The finished tile is stored on the pattern and in the cache, so RenderPattern can
 			// find it and later uses can reuse it.
-			pattern.Tile = parentColor;
-			renderingCache[pattern] = parentColor;
-			parentColor = sessionCollection.Pop();
-			categoryDisposed = nodePosition.Pop();
+			pattern.Tile = surface;
+			renderingCache[pattern] = surface;
+			surface = surfaceStack.Pop();
+			canvas = canvasStack.Pop();
 			// Restore the device matrix stored with the outer state, undoing the tile's matrix.
-			activeOptions = categoryDisposed.BaseMatrix;
+			deviceMatrix = canvas.BaseMatrix;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -652,7 +652,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				return;
 			}
-			categoryDisposed.FillPattern(pattern, node.Alpha);
+			canvas.FillPattern(pattern, node.Alpha);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -660,8 +660,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// The push order here is the reverse of BeginTransparencyGroup, but pops pair by
 			// stack, so only the counts need to match.
-			sessionCollection.Push(parentColor);
-			nodePosition.Push(categoryDisposed);
+			surfaceStack.Push(surface);
+			canvasStack.Push(canvas);
 			object[] parameters = node.DisplayItem as object[];
 			GraphicSoftMask mask = parameters[0] as GraphicSoftMask;
 			double[] bbox = parameters[1] as double[];
@@ -677,10 +677,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			p2 = node.CTM.TransformPoint(p2);
 			p3 = node.CTM.TransformPoint(p3);
 			p4 = node.CTM.TransformPoint(p4);
-			p1 = activeOptions.TransformPoint(p1);
-			p2 = activeOptions.TransformPoint(p2);
-			p3 = activeOptions.TransformPoint(p3);
-			p4 = activeOptions.TransformPoint(p4);
+			p1 = deviceMatrix.TransformPoint(p1);
+			p2 = deviceMatrix.TransformPoint(p2);
+			p3 = deviceMatrix.TransformPoint(p3);
+			p4 = deviceMatrix.TransformPoint(p4);
 			double optimizeSg = System.Math.Min(System.Math.Min(p1.X, p2.X), System.Math.Min(p3.X, p4.X));
 			double y = System.Math.Min(System.Math.Min(p1.Y, p2.Y), System.Math.Min(p3.Y, p4.Y));
 			double width = System.Math.Max(System.Math.Max(p1.X, p2.X), System.Math.Max(p3.X, p4.X));
@@ -690,39 +690,39 @@ namespace Mivoza.Pdf.Render.NetStandard
 			BoundingBox aBox = new BoundingBox();
 			// The clip arrives as X, Y, width and height and is turned into corners before the
 			// intersection.
-			categoryDisposed.GetClipBounds(ref aBox.X1, ref aBox.Y1, ref aBox.X2, ref aBox.Y2);
+			canvas.GetClipBounds(ref aBox.X1, ref aBox.Y1, ref aBox.X2, ref aBox.Y2);
 			aBox.X2 += aBox.X1;
 			aBox.Y2 += aBox.Y1;
 			boundingBox = BoundingBox.Intersect(boundingBox, aBox);
 			// Copy the matrix before shifting it. The outer state keeps its own instance, which
 			// End restores through PublishServer.
-			activeOptions = new PdfMatrix(activeOptions);
+			deviceMatrix = new PdfMatrix(deviceMatrix);
 			if (boundingBox.Width <= 0 || boundingBox.Height <= 0)
 			{
 				// An empty intersection gets a zero-size surface. The mask is then not recorded,
 				// and EndSoftMask finds no surface to convert.
-				parentColor = parentColor.CreateCompatibleSurface(0, 0, 0, 0);
-				categoryDisposed = new SurfaceCanvas(parentColor);
+				surface = surface.CreateCompatibleSurface(0, 0, 0, 0);
+				canvas = new SurfaceCanvas(surface);
 			}
 			else
 			{
-				parentColor = parentColor.DeployClient(0, 0, boundingBox.Width, boundingBox.Height);
-				categoryDisposed = new SurfaceCanvas(parentColor);
-				activeOptions.TX -= boundingBox.X1;
-				activeOptions.TY -= boundingBox.Y1;
-				categoryDisposed.SetBaseMatrix(activeOptions);
-				categoryDisposed.SetPatternMatrix(activeOptions);
-				categoryDisposed.ClipRect(0, 0, boundingBox.Width, boundingBox.Height);
-				mask.SoftMaskSurface = parentColor;
+				surface = surface.DeployClient(0, 0, boundingBox.Width, boundingBox.Height);
+				canvas = new SurfaceCanvas(surface);
+				deviceMatrix.TX -= boundingBox.X1;
+				deviceMatrix.TY -= boundingBox.Y1;
+				canvas.SetBaseMatrix(deviceMatrix);
+				canvas.SetPatternMatrix(deviceMatrix);
+				canvas.ClipRect(0, 0, boundingBox.Width, boundingBox.Height);
+				mask.SoftMaskSurface = surface;
 				mask.SoftMaskBounds = boundingBox;
 				// If a cache dictionary was supplied, the surface and bounds are also stored there
 				// under the mask. End and Set then read them from the cache instead of from the
 				// mask.
-				if (lastVariable != null)
+				if (options != null)
 				{
-					lastVariable[mask] = new object[2]
+					options[mask] = new object[2]
 					{
-						parentColor,
+						surface,
 						boundingBox
 					};
 				}
@@ -738,7 +738,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				byte[] bc = new byte[3];
 				csb.ConvertToRgb(mask.BackdropColor, 0, bc, 0);
-				categoryDisposed.Clear(bc[0], bc[1], bc[2], byte.MaxValue);
+				canvas.Clear(bc[0], bc[1], bc[2], byte.MaxValue);
 			}
 		}
 
@@ -746,15 +746,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 		public void EndSoftMask(PdfRenderNode node)
 		{
 			GraphicSoftMask mask = node.DisplayItem as GraphicSoftMask;
-			SurfaceCanvas oldClient = nodePosition.Pop();
-			PdfRenderingSurface surface = sessionCollection.Pop();
+			SurfaceCanvas oldClient = canvasStack.Pop();
+			PdfRenderingSurface surface = surfaceStack.Pop();
 			PdfRenderingSurface maskSurface = null;
 			BoundingBox boundingBox = null;
-			if (lastVariable != null)
+			if (options != null)
 			{
-				if (lastVariable.ContainsKey(mask) && lastVariable[mask] is object[])
+				if (options.ContainsKey(mask) && options[mask] is object[])
 				{
-					object[] obj = lastVariable[mask] as object[];
+					object[] obj = options[mask] as object[];
 					maskSurface = (obj[0] as PdfRenderingSurface);
 					boundingBox = (obj[1] as BoundingBox);
 				}
@@ -781,15 +781,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 					sm = sm.Expand(box);
 					sm.ApplyTransferFunction(mask.TransferFunction);
 				}
-				if (lastVariable != null)
+				if (options != null)
 				{
-					lastVariable[mask] = sm;
+					options[mask] = sm;
 				}
 				mask.SoftMaskSurface = (sm as PdfRenderingSurface);
 			}
-			categoryDisposed = oldClient;
-			parentColor = surface;
-			activeOptions = categoryDisposed.BaseMatrix;
+			canvas = oldClient;
+			this.surface = surface;
+			deviceMatrix = canvas.BaseMatrix;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -799,11 +799,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			GraphicSoftMask t3Mask = node.DisplayItem as GraphicSoftMask;
 			if (t3Mask != null)
 			{
-				if (lastVariable != null)
+				if (options != null)
 				{
-					if (lastVariable.ContainsKey(t3Mask))
+					if (options.ContainsKey(t3Mask))
 					{
-						mask = (lastVariable[t3Mask] as IMaskRenderingSurface);
+						mask = (options[t3Mask] as IMaskRenderingSurface);
 					}
 				}
 				else
@@ -812,7 +812,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 			// A null mask is passed through when nothing was found.
-			categoryDisposed.SetSoftMask(mask);
+			canvas.SetSoftMask(mask);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -841,8 +841,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void BeginTransparencyGroup(PdfRenderNode node, double sx, double sy)
 		{
-			sessionCollection.Push(parentColor);
-			nodePosition.Push(categoryDisposed);
+			surfaceStack.Push(surface);
+			canvasStack.Push(canvas);
 			object[] parameters = node.DisplayItem as object[];
 			PdfTransparencyGroup group = parameters[0] as PdfTransparencyGroup;
 			double[] bbox = parameters[2] as double[];
@@ -858,43 +858,43 @@ namespace Mivoza.Pdf.Render.NetStandard
 			p2 = node.CTM.TransformPoint(p2);
 			p3 = node.CTM.TransformPoint(p3);
 			p4 = node.CTM.TransformPoint(p4);
-			p1 = activeOptions.TransformPoint(p1);
-			p2 = activeOptions.TransformPoint(p2);
-			p3 = activeOptions.TransformPoint(p3);
-			p4 = activeOptions.TransformPoint(p4);
+			p1 = deviceMatrix.TransformPoint(p1);
+			p2 = deviceMatrix.TransformPoint(p2);
+			p3 = deviceMatrix.TransformPoint(p3);
+			p4 = deviceMatrix.TransformPoint(p4);
 			double P = System.Math.Min(System.Math.Min(p1.X, p2.X), System.Math.Min(p3.X, p4.X));
 			double x1 = System.Math.Min(System.Math.Min(p1.Y, p2.Y), System.Math.Min(p3.Y, p4.Y));
 			double x2 = System.Math.Max(System.Math.Max(p1.X, p2.X), System.Math.Max(p3.X, p4.X));
 			double y1 = System.Math.Max(System.Math.Max(p1.Y, p2.Y), System.Math.Max(p3.Y, p4.Y));
 			BoundingBox boundingBox = new BoundingBox(P, x1, x2, y1);
 			BoundingBox aBox = new BoundingBox();
-			categoryDisposed.GetClipBounds(ref aBox.X1, ref aBox.Y1, ref aBox.X2, ref aBox.Y2);
+			canvas.GetClipBounds(ref aBox.X1, ref aBox.Y1, ref aBox.X2, ref aBox.Y2);
 			aBox.X2 += aBox.X1;
 			aBox.Y2 += aBox.Y1;
 			boundingBox = BoundingBox.Intersect(boundingBox, aBox);
-			activeOptions = new PdfMatrix(activeOptions);
+			deviceMatrix = new PdfMatrix(deviceMatrix);
 			if (boundingBox.Width <= 0 || boundingBox.Height <= 0)
 			{
-				parentColor = parentColor.CreateCompatibleSurface(0, 0, 0, 0);
-				categoryDisposed = new SurfaceCanvas(parentColor);
+				surface = surface.CreateCompatibleSurface(0, 0, 0, 0);
+				canvas = new SurfaceCanvas(surface);
 			}
 			else
 			{
 				// A backdrop copy is requested only for non-isolated groups, and only when
 				// DeployMenuItem on the outer state returns 0.
-				bool needBackdrop = !group.Isolated && categoryDisposed.GetBlendMode() == 0;
-				parentColor = parentColor.CreateCompatibleSurface(boundingBox.X1, boundingBox.Y1, boundingBox.Width, boundingBox.Height, needBackdrop);
+				bool needBackdrop = !group.Isolated && canvas.GetBlendMode() == 0;
+				surface = surface.CreateCompatibleSurface(boundingBox.X1, boundingBox.Y1, boundingBox.Width, boundingBox.Height, needBackdrop);
 				// The surface is created at its page position to capture the backdrop and then
 				// re-anchored at 0,0 for drawing. The position is kept in SplitQueue.
-				parentColor.SetLocation(0, 0);
-				categoryDisposed = new SurfaceCanvas(parentColor);
-				activeOptions.TX -= boundingBox.X1;
-				activeOptions.TY -= boundingBox.Y1;
-				categoryDisposed.SetBaseMatrix(activeOptions);
-				categoryDisposed.SetPatternMatrix(timerAvailable);
-				categoryDisposed.ClipRect(0, 0, boundingBox.Width, boundingBox.Height);
+				surface.SetLocation(0, 0);
+				canvas = new SurfaceCanvas(surface);
+				deviceMatrix.TX -= boundingBox.X1;
+				deviceMatrix.TY -= boundingBox.Y1;
+				canvas.SetBaseMatrix(deviceMatrix);
+				canvas.SetPatternMatrix(baseDeviceMatrix);
+				canvas.ClipRect(0, 0, boundingBox.Width, boundingBox.Height);
 			}
-			categoryDisposed.SplitQueue = boundingBox;
+			canvas.SplitQueue = boundingBox;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -902,9 +902,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// The group's page bounds are read before the state is popped, because they live on
 			// the inner state.
-			BoundingBox bbox = categoryDisposed.SplitQueue as BoundingBox;
-			SurfaceCanvas oldClient = nodePosition.Pop();
-			PdfRenderingSurface surface = sessionCollection.Pop();
+			BoundingBox bbox = canvas.SplitQueue as BoundingBox;
+			SurfaceCanvas oldClient = canvasStack.Pop();
+			PdfRenderingSurface surface = surfaceStack.Pop();
 			IMaskRenderingSurface mask = null;
 			IMaskRenderingSurface sm = oldClient.GetSoftMask();
 			if (sm != null)
@@ -917,12 +917,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// Group opacity is applied to the whole surface once, rather than per object
 				// inside it.
-				parentColor.AdjustAlpha((byte)(node.Alpha * 255.0 + 0.5));
+				this.surface.AdjustAlpha((byte)(node.Alpha * 255.0 + 0.5));
 			}
-			oldClient.DrawSurface(parentColor, 0, 0, parentColor.parentColor, parentColor.nodePosition, bbox.X1, bbox.Y1, mask, 0);
-			categoryDisposed = oldClient;
-			parentColor = surface;
-			activeOptions = categoryDisposed.BaseMatrix;
+			oldClient.DrawSurface(this.surface, 0, 0, this.surface.parentColor, this.surface.nodePosition, bbox.X1, bbox.Y1, mask, 0);
+			canvas = oldClient;
+			this.surface = surface;
+			deviceMatrix = canvas.BaseMatrix;
 		}
 
 		public void RenderType3Text(PdfRenderNode node, PdfMatrix renderingMatrix)
