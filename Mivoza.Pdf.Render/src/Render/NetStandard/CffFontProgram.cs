@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal override OtfEncodingRecordTable[] AttachDrive { get { return this.currentId; } }
 
-        internal void TestActivity(Stream lastVariable, Boolean valuesPosition)
+        internal void Load(Stream lastVariable, Boolean valuesPosition)
         {
             Int32 timerCount = lastVariable.ReadByte();
             lastVariable.ReadByte();
@@ -190,17 +190,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             fontBBox = new BoundingBox();
             unitsPerEm = (UInt16)timerAvailable.unitsPerEm;
-            currentSyncObject = (Int16)fontBBox.Y2;
-            wrapperInstance = (Int16)fontBBox.Y1;
-            previousUserData = (Int16)(unitsPerEm * 12 / 10);
+            ascender = (Int16)fontBBox.Y2;
+            descender = (Int16)fontBBox.Y1;
+            lineHeight = (Int16)(unitsPerEm * 12 / 10);
 
-            if (previousUserData < (currentSyncObject - wrapperInstance))
+            if (lineHeight < (ascender - descender))
             {
-                previousUserData = (Int16)(currentSyncObject - wrapperInstance);
+                lineHeight = (Int16)(ascender - descender);
             }
 
-            currentName = (Int16)timerAvailable.underlinePosition;
-            lockToken = (Int16)timerAvailable.underlineThickness;
+            underlinePosition = (Int16)timerAvailable.underlinePosition;
+            underlineThickness = (Int16)timerAvailable.underlineThickness;
             if (valuesPosition && timerAvailable.registry != UInt16.MaxValue)
             {
                 return;

@@ -41,14 +41,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// line height, maximum advance, underline position and thickness.
         /// </summary>
         internal int glyphCount;
-        internal int currentSyncObject;
-        internal int wrapperInstance;
+        internal int ascender;
+        internal int descender;
         internal int ShowView;
-        internal int previousUserData;
+        internal int lineHeight;
         internal int timerCount;
-        internal int generatorCount;
-        internal int currentName;
-        internal int lockToken;
+        internal int maxAdvance;
+        internal int underlinePosition;
+        internal int underlineThickness;
 
         /// <summary>
         /// The page font whose glyph is being built.

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 else
                 {
                     StandardFontProgram systemFont = new StandardFontProgram();
-                    systemFont.TestActivity(fontName == "" ? "/Helvetica" : fontName);
+                    systemFont.Load(fontName == "" ? "/Helvetica" : fontName);
                     program.Program = systemFont;
                 }
                 return program;
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 data.Position = start;
                 TrueTypeFontProgram trueTypeFont = new TrueTypeFontProgram();
-                byte[] cff = trueTypeFont.TestActivity(data, index);
+                byte[] cff = trueTypeFont.Load(data, index);
                 program.Program = cff != null ? LoadCff(new MemoryStream(cff), isCidFont) : trueTypeFont;
             }
             return program;
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private static FontProgram LoadCff(Stream data, bool isCidFont)
         {
             CffFontProgram cffFont = new CffFontProgram();
-            cffFont.TestActivity(data, isCidFont);
+            cffFont.Load(data, isCidFont);
             return cffFont;
         }
     }

@@ -963,7 +963,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     double[] vals = CosArrayReader.ToDoubleArray(fontMatrix);
 
-                    type3Font.EnableDeployment = new PdfMatrix(vals[0], vals[1], vals[2], vals[3], vals[4], vals[5]);
+                    type3Font.FontMatrix = new PdfMatrix(vals[0], vals[1], vals[2], vals[3], vals[4], vals[5]);
                 }
             }
 
@@ -972,25 +972,25 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (fontBBox.Length == 4)
                 {
-                    type3Font.FindPartition = CosArrayReader.ToDoubleArray(fontBBox);
+                    type3Font.Bounds = CosArrayReader.ToDoubleArray(fontBBox);
                 }
             }
 
             // The bounding box is moved from glyph space into text space through the font matrix.
             // With a 0.001 matrix, a box of 0 0 1000 1000 becomes 0 0 1 1.
-            type3Font.FindPartition = type3Font.EnableDeployment.TransformRectangle(type3Font.FindPartition[0], type3Font.FindPartition[1], type3Font.FindPartition[2], type3Font.FindPartition[3]);
+            type3Font.Bounds = type3Font.FontMatrix.TransformRectangle(type3Font.Bounds[0], type3Font.Bounds[1], type3Font.Bounds[2], type3Font.Bounds[3]);
 
             LoadEncoding(fontInfo, fontDictionary);
             // Encoding is loaded before widths. Widths are scaled by M11 × 1000, so a width of
             // 1000 with M11 = 0.001 stays 1000.
-            LoadWidths(fontInfo, fontDictionary, type3Font.EnableDeployment.M11 * 1000);
+            LoadWidths(fontInfo, fontDictionary, type3Font.FontMatrix.M11 * 1000);
 
             PdfCosDictionary procs = fontDictionary[PdfNames.CharProcs] as PdfCosDictionary;
 
             if (procs != null)
             {
                 // Without CharProcs the font has no glyph procedures, and its codes draw nothing.
-                type3Font.ConnectDomain(procs);
+                type3Font.LoadCharProcs(procs);
             }
 
             return fontInfo;

@@ -1183,9 +1183,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 				lastVariable.CTM = new PdfMatrix(matrix);
 				lastVariable.CTM.Multiply(tempMatrix);
 
-				PdfMatrix fontMatrix = clientScope.EnableDeployment;
+				PdfMatrix fontMatrix = clientScope.FontMatrix;
 
-				PdfStream glyphStream = clientScope.OpenDatabase(lastVariable.GlyphContexts[index].GlyphIndex);
+				PdfStream glyphStream = clientScope.GetCharProc(lastVariable.GlyphContexts[index].GlyphIndex);
 
 				if (glyphStream != null)
 				{

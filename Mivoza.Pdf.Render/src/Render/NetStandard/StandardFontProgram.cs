@@ -2,42 +2,42 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     class StandardFontProgram : FontProgram
     {
-        private StandardFont lastNames;
+        private StandardFont standardFont;
 
         public StandardFontProgram() { }
 
         internal override Mivoza.Pdf.Graphics.Fonts.Otf.OtfEncodingRecordTable[] AttachDrive
         {
-            get { return lastNames.AttachDrive; }
+            get { return standardFont.AttachDrive; }
         }
 
         internal override string[] GlyphNames
         {
-            get { return lastNames.GlyphNames; }
-            set { lastNames.GlyphNames = value; }
+            get { return standardFont.GlyphNames; }
+            set { standardFont.GlyphNames = value; }
         }
 
         /// <summary>
         /// Loads metrics into a fresh StandardFont and replaces any earlier one. The forwarding
         /// members dereference it, so this must run before them.
         /// </summary>
-        internal void TestActivity(string lastVariable)
+        internal void Load(string lastVariable)
         {
-            lastNames = new StandardFont();
+            standardFont = new StandardFont();
             // This is an exact, case-sensitive match, and only this one name is redirected to
             // "/Courier".
             if (lastVariable == "/Lucida Console")
             {
-                lastNames.SelectFont("/Courier");
+                standardFont.SelectFont("/Courier");
             }
             else
             {
-                lastNames.SelectFont(lastVariable);
+                standardFont.SelectFont(lastVariable);
             }
             // Resets the name table to 256 empty slots after loading, whatever the load put there.
-            lastNames.GlyphNames = new string[256];
-            unitsPerEm = lastNames.UnitsPerEm;
-            fontBBox = lastNames.FontBBox;
+            standardFont.GlyphNames = new string[256];
+            unitsPerEm = standardFont.UnitsPerEm;
+            fontBBox = standardFont.FontBBox;
         }
 
         internal FontProgramKind ChangeMenu
@@ -47,12 +47,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal override int ProcessDrive(string lastVariable)
         {
-            return lastNames.ProcessDrive(lastVariable);
+            return standardFont.ProcessDrive(lastVariable);
         }
 
         internal override int DeleteAssembly(int lastVariable)
         {
-            return lastNames.DeleteAssembly(lastVariable);
+            return standardFont.DeleteAssembly(lastVariable);
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         protected override Rendering.Core.Fonts.GlyphDefinition CleanDrive(int lastVariable)
         {
-            BuiltInGlyphDecoder invoker = new BuiltInGlyphDecoder(lastNames);
+            BuiltInGlyphDecoder invoker = new BuiltInGlyphDecoder(standardFont);
             return invoker.GetGlyph(lastVariable);
         }
     }

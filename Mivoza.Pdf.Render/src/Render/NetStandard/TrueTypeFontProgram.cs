@@ -7,16 +7,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     class TrueTypeFontProgram : FontProgram
     {
-        private OtfFont idCollection;
+        private OtfFont otfFont;
 
         internal TrueTypeFontProgram()
         {
             kind = FontProgramKind.TrueType;
         }
 
-        internal OtfFont CleanImage
+        internal OtfFont OtfFont
         {
-            get { return idCollection; }
+            get { return otfFont; }
         }
 
         internal override OtfEncodingRecordTable[] AttachDrive
@@ -24,8 +24,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             get
             {
                 // Without a cmap table there are no encoding records, and null is returned.
-                if (idCollection.CmapTable == null) return null;
-                return idCollection.CmapTable.EncodingRecords;
+                if (otfFont.CmapTable == null) return null;
+                return otfFont.CmapTable.EncodingRecords;
             }
         }
 
@@ -33,78 +33,78 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Accepts only the six listed font-file signature values, including 0x00020000 on the last
         /// line. Any other leading value returns false.
         /// </summary>
-        internal static bool ClearTreeNode(System.IO.Stream lastVariable)
+        internal static bool HasSfntSignature(System.IO.Stream lastVariable)
         {
             long fontTag = Services.PdfNumberReader.ReadUInt(lastVariable, new byte[8]);
             if (fontTag == 65536 || fontTag == 0x74727565 || fontTag == 0x4F54544F || fontTag == 0x74746366 || fontTag == 0x74797031) return true;
             return (fontTag == 131072);
         }
 
-        internal byte[] TestActivity(Stream lastVariable, int valuesPosition)
+        internal byte[] Load(Stream lastVariable, int valuesPosition)
         {
             int[] tableTags = new int[] { 0x636D6170, 0x68656164, 0x68686561, 0x68746D78, 0x6D617870, 0x4F532F32, 0x6C6F6361, 0x706F7374, 0x68746D78, 0x676C7966, 0x43464620 };
             OtfStreamParser parser = new OtfStreamParser(lastVariable, valuesPosition, tableTags);
-            idCollection = parser.LoadFont();
+            otfFont = parser.LoadFont();
             // A CFF table short-circuits: its raw bytes are returned, and none of the metric
             // fields below are set.
-            OtfCffTable cffTable = idCollection.GetFontTable(0x43464620) as OtfCffTable;
+            OtfCffTable cffTable = otfFont.GetFontTable(0x43464620) as OtfCffTable;
             if (cffTable != null)
             {
                 return cffTable.TableData;
             }
             // Metric setup runs only for fonts without a CFF table.
-            UnregisterFunction();
+            LoadMetrics();
             return null;
         }
 
-        private void UnregisterFunction()
+        private void LoadMetrics()
         {
-            glyphCount = idCollection.MaxpTable.NumGlyphs;
-            OtfHeadTable head = idCollection.HeadTable;
+            glyphCount = otfFont.MaxpTable.NumGlyphs;
+            OtfHeadTable head = otfFont.HeadTable;
             fontBBox = new BoundingBox((int)head.XMin, (int)head.YMin, (int)head.XMax, (int)head.YMax);
             unitsPerEm = head.UnitsPerEm;
-            OtfHheaTable hhea = idCollection.HheaTable;
-            currentSyncObject = hhea.Ascender;
-            wrapperInstance = hhea.Descender;
+            OtfHheaTable hhea = otfFont.HheaTable;
+            ascender = hhea.Ascender;
+            descender = hhea.Descender;
             // Line height comes from hhea: ascender 800, descender -200 and line gap 100 give
             // 1100.
-            ShowView = (short)(currentSyncObject - wrapperInstance + hhea.LineGap);
-            previousUserData = ShowView;
-            OtfOS2Table os2 = idCollection.Os2Table;
+            ShowView = (short)(ascender - descender + hhea.LineGap);
+            lineHeight = ShowView;
+            OtfOS2Table os2 = otfFont.Os2Table;
             // OS/2 values are used only when hhea gives both ascender and descender as zero and an
             // OS/2 table exists.
-            if (currentSyncObject == 0)
+            if (ascender == 0)
             {
-                if (wrapperInstance == 0 && os2 != null)
+                if (descender == 0 && os2 != null)
                 {
                     // Typo metrics are used unless both are zero; then the win metrics apply with
                     // the descent negated. For example, UsWinAscent 900 and UsWinDescent 300 give
                     // 900, -300 and a height of 1200.
                     if (os2.STypoAscender != 0 || os2.STypoDescender != 0)
                     {
-                        currentSyncObject = os2.STypoAscender;
-                        wrapperInstance = os2.STypoDescender;
-                        previousUserData = (short)(currentSyncObject - wrapperInstance + os2.STypoLineGap);
+                        ascender = os2.STypoAscender;
+                        descender = os2.STypoDescender;
+                        lineHeight = (short)(ascender - descender + os2.STypoLineGap);
                     }
                     else
                     {
-                        currentSyncObject = (short)os2.UsWinAscent;
-                        wrapperInstance = (short)(-os2.UsWinDescent);
-                        previousUserData = (short)(currentSyncObject - wrapperInstance);
+                        ascender = (short)os2.UsWinAscent;
+                        descender = (short)(-os2.UsWinDescent);
+                        lineHeight = (short)(ascender - descender);
                     }
                 }
             }
-            generatorCount = (short)hhea.AdvanceWidthMax;
+            maxAdvance = (short)hhea.AdvanceWidthMax;
             // previousUserData holds the hhea line height unless the fallback branch above
             // replaced it with the OS/2 line height.
-            timerCount = previousUserData;
-            OtfPostTable post = idCollection.PostTable;
+            timerCount = lineHeight;
+            OtfPostTable post = otfFont.PostTable;
             if (post != null)
             {
                 // Moves the underline position down by half its thickness: position -100 with
                 // thickness 50 gives -125.
-                currentName = (short)(post.UnderlinePosition - (post.UnderlineThickness / 2));
-                lockToken = post.UnderlineThickness;
+                underlinePosition = (short)(post.UnderlinePosition - (post.UnderlineThickness / 2));
+                underlineThickness = post.UnderlineThickness;
             }
             SelectEncodingRecord();
         }
@@ -132,9 +132,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal override int ProcessDrive(string lastVariable)
         {
             int glyphIndex = 0;
-            if (idCollection.PostTable != null)
+            if (otfFont.PostTable != null)
             {
-                glyphIndex = System.Array.IndexOf(idCollection.PostTable.GlyphNames, lastVariable);
+                glyphIndex = System.Array.IndexOf(otfFont.PostTable.GlyphNames, lastVariable);
                 if (glyphIndex == -1)
                 {
                     glyphIndex = 0;

@@ -21,8 +21,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition ReadGlyph(int glyphIndex)
         {
             Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition glyph = new Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition();
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfLocaTable loca = this.font.CleanImage.GetFontTable(0x6C6F6361) as Mivoza.Pdf.Graphics.Fonts.Otf.OtfLocaTable;
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable glyf = this.font.CleanImage.GetFontTable(0x676C7966);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfLocaTable loca = this.font.OtfFont.GetFontTable(0x6C6F6361) as Mivoza.Pdf.Graphics.Fonts.Otf.OtfLocaTable;
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable glyf = this.font.OtfFont.GetFontTable(0x676C7966);
             if (loca == null || glyf == null || glyphIndex < 0 || glyphIndex + 1 >= loca.Offsets.Length || loca.Offsets[glyphIndex] == loca.Offsets[glyphIndex + 1])
             {
                 return glyph;

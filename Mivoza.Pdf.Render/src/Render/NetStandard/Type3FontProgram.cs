@@ -12,47 +12,47 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     class Type3FontProgram:FontProgram
     {
-        Dictionary<int, PdfStream> reasonHandle;
-        PdfMatrix messageMap;
-        double[] nextWindow;
-        OtfEncodingRecordTable[] currentId;
+        Dictionary<int, PdfStream> charProcs;
+        PdfMatrix fontMatrix;
+        double[] bounds;
+        OtfEncodingRecordTable[] encodingRecords;
         #region Constructors
         internal Type3FontProgram()
         {
             // Starts from a fixed shared character mapping rather than one read from the font.
             kind = FontProgramKind.Type3;
 
-            messageMap = new PdfMatrix();
+            fontMatrix = new PdfMatrix();
             // Default bounds are the unit square as left, bottom, right, top.
-            nextWindow = new double[] { 0, 0, 1, 1 };
+            bounds = new double[] { 0, 0, 1, 1 };
 
-            reasonHandle = new Dictionary<int, PdfStream>();
+            charProcs = new Dictionary<int, PdfStream>();
             // Holds a single encoding record slot.
-            currentId = new OtfEncodingRecordTable[1];
+            encodingRecords = new OtfEncodingRecordTable[1];
         }
         #endregion
         #region Friend Properties
-        internal PdfMatrix EnableDeployment
+        internal PdfMatrix FontMatrix
         {
             get
             {
-                return messageMap;
+                return fontMatrix;
             }
             set
             {
-                messageMap = value;
+                fontMatrix = value;
             }
         }
 
-        internal double[] FindPartition
+        internal double[] Bounds
         {
             get
             {
-                return nextWindow;
+                return bounds;
             }
             set
             {
-                nextWindow = value;
+                bounds = value;
             }
         }
         #endregion
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             get
             {
-                return currentId;
+                return encodingRecords;
             }
 
         }
@@ -69,13 +69,13 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Returns null for codes with no stored drawing stream.
         /// </summary>
-        internal PdfStream OpenDatabase(int lastVariable)
+        internal PdfStream GetCharProc(int lastVariable)
         {
             PdfStream datStream = null;
 
-            if (reasonHandle.ContainsKey(lastVariable))
+            if (charProcs.ContainsKey(lastVariable))
             {
-                datStream = reasonHandle[lastVariable];
+                datStream = charProcs[lastVariable];
             }
 
             return datStream;
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return -1;
         }
 
-        internal void ConnectDomain(PdfCosDictionary lastVariable)
+        internal void LoadCharProcs(PdfCosDictionary lastVariable)
         {
             // Each named entry is looked up with a leading slash, and its decoded stream is stored
             // under the entry's position; names missing from the dictionary or not streams are
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (variableCache != null)
                     {
-                        reasonHandle[variableLength] = variableCache.DecodedStream;
+                        charProcs[variableLength] = variableCache.DecodedStream;
                     }
                 }
             }
