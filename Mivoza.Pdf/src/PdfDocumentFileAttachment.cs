@@ -12,7 +12,7 @@ namespace Mivoza.Pdf
 		{
 			// Builds the full chain of file specification, embedded-file dictionary and embedded
 			// stream, so that the property setters below find every level already present.
-			ActivityContext activityContext = new ActivityContext();
+			EmbeddedFileStream activityContext = new EmbeddedFileStream();
 			DialogInvoker dialogInvoker = new DialogInvoker();
 			dialogInvoker.SearchPlugin = activityContext;
 			this._fileSpec = new FunctionLayout();
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf
 				}
 				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
 				{
-					this._fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
+					this._fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
 				}
 				this._fileSpec.EmbeddedFile.SearchPlugin.FileData = value;
 				this._fileSpec.EmbeddedFile.SearchPlugin.CreationDate = DateTime.Now;
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf
 				}
 				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
 				{
-					this._fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
+					this._fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
 				}
 				this._fileSpec.EmbeddedFile.SearchPlugin.MimeType = value;
 				this._fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = DateTime.Now;
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf
 				}
 				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
 				{
-					this._fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
+					this._fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
 				}
 				this._fileSpec.EmbeddedFile.SearchPlugin.CreationDate = value;
 			}
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf
 				}
 				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
 				{
-					this._fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
+					this._fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
 				}
 				this._fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = value;
 			}

@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.Annotations
 
 			PdfStringLayoutOptions options = new PdfStringLayoutOptions();
 			options.Width = width;
-			lines = ClientInvoker.SearchPartition(contents, font, options);
+			lines = TextLayoutHelper.SearchPartition(contents, font, options);
 
 			// The first baseline sits one font size below the top edge. If the box is shorter than
 			// the font, the baseline is set to 1 point so it stays inside the box.

@@ -34,10 +34,10 @@ namespace Mivoza.Pdf.Annotations
             this.m_motionButton.QuoteResource = this;
 
             this.m_motionButton.SplitControl = new PaneToken();
-            this.m_motionButton.SplitControl.SearchPartition = new ActionInvoker();
+            this.m_motionButton.SplitControl.SearchPartition = new MediaClipData();
             this.m_motionButton.SplitControl.SearchPartition.UpdateAspect = new FunctionLayout();
             this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile = new DialogInvoker();
-            this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.SearchPlugin = new ActivityContext();
+            this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
 
             // The action dictionary is attached at once, so later edits made through the chain
             // land in /A.

@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Annotations {
             // without null checks.
             this._settings = new Mivoza.Pdf.NetStandard.FunctionLayout();
             this._settings.EmbeddedFile = new Mivoza.Pdf.NetStandard.DialogInvoker();
-            this._settings.EmbeddedFile.SearchPlugin = new Mivoza.Pdf.NetStandard.ActivityContext();
+            this._settings.EmbeddedFile.SearchPlugin = new Mivoza.Pdf.NetStandard.EmbeddedFileStream();
         }
         
         public PdfRichMediaAsset(string assetName, byte[] assetData) : 

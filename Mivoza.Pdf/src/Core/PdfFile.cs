@@ -1882,7 +1882,7 @@ namespace Mivoza.Pdf.Core
 					var objStm = new PdfCosStream();
 					var refTableBytes = FunctionQueue.DeployMenuItem.SortConnection(offsetTable.ToString());
 					var streamMs = new PdfBlockStream();
-					var stream = new BitmapOptions(streamMs);
+					var stream = new FlateEncoder(streamMs);
 					stream.SearchPlugin(new MemoryStream(refTableBytes));
 					msObjStream.Position = 0;
 					stream.SearchPlugin(msObjStream);

@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             {
                 // The decoded ASN.1 tree has only its top-level objects kept, and the first of
                 // these is taken as the ContentInfo.
-                List<CommandAttribute> list = BerReader.FindDialog(signatureData, 999);
+                List<BerElement> list = BerReader.FindDialog(signatureData, 999);
                 List<Asn1Object> list2 = new List<Asn1Object>();
                 PaneList.SearchPlugin(list, list2);
                 asn1Objects = list2.ToArray();

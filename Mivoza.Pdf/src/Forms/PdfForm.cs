@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.Forms
 			// A format that matches none of these branches imports nothing and raises no error.
 			if (dataFormat == PdfFormDataFormat.FDF)
 			{
-				Connection fdfSyntaxReader = Connection.CopyAction(stream);
+				FdfFieldReader fdfSyntaxReader = FdfFieldReader.CopyAction(stream);
 				_importForm(fdfSyntaxReader);
 			}
 			if (dataFormat == PdfFormDataFormat.XFDF)
@@ -476,7 +476,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal void _importForm(Connection fdfSyntaxReader)
+		internal void _importForm(FdfFieldReader fdfSyntaxReader)
 		{
 			// FDF entries are matched to fields by full name. Names with no matching field are
 			// ignored, and values a field rejects are skipped.

@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Forms
 
                         options.ForceLongWordsWrap = true;
                         bool flag = false;
-                        lines = ClientInvoker.SearchPartition(newValue, mDPIFont, options);
+                        lines = TextLayoutHelper.SearchPartition(newValue, mDPIFont, options);
 
                         // The text is shrunk by 0.25 until the wrapped lines fit at 1.2 spacing,
                         // never below 4. For example, 3 lines at size 10 need 36 points. In a box
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Forms
                                 flag = true;
                             }
 
-                            lines = ClientInvoker.SearchPartition(newValue, mDPIFont, options);
+                            lines = TextLayoutHelper.SearchPartition(newValue, mDPIFont, options);
                         }
                     }
                     else
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Forms
                 }
 
                 options.ForceLongWordsWrap = true;
-                lines = ClientInvoker.SearchPartition(newValue, mDPIFont, options);
+                lines = TextLayoutHelper.SearchPartition(newValue, mDPIFont, options);
 
                 // && binds tighter than ||. With no form the padded position is always used; with
                 // a form it also needs padding enabled and a fixed size. For a box 50 high at size

@@ -339,14 +339,14 @@ public class PdfType3Font : PdfFont
                 else if (this.trueTypeFont.ProcessXmlFile.TableTags.ContainsKey(CblcTableTag) && this.trueTypeFont.ProcessXmlFile.TableTags.ContainsKey(CbdtTableTag))
                 {
                     var bitmapLocations = this.trueTypeFont.ProcessXmlFile.TableTags[CblcTableTag] as OtfCblcTable;
-                    var bitmapData = this.trueTypeFont.ProcessXmlFile.TableTags[CbdtTableTag] as AspectTree;
+                    var bitmapData = this.trueTypeFont.ProcessXmlFile.TableTags[CbdtTableTag] as OtfCbdtTable;
                     uint key;
                     ushort subKey;
                     bitmapLocations.FindGlyphImage((ushort)glyphIndex, out key, out subKey);
 
                     NodeLoader bmp1;
-                    BookmarkSite bmp2;
-                    var data = bitmapData.UncheckLine(key, subKey, out bmp1, out bmp2);
+                    OtfBigGlyphMetrics bmp2;
+                    var data = bitmapData.GetGlyphImage(key, subKey, out bmp1, out bmp2);
 
                     if (data != null)
                     {
@@ -361,11 +361,11 @@ public class PdfType3Font : PdfFont
                         }
                         else if (bmp2 != null)
                         {
-                            px = bmp2.JoinActivity;
-                            py = bmp2.ExtractVector;
-                            pw = bmp2.QuoteNetwork;
-                            ph = bmp2.JoinForm;
-                            vx = bmp2.QuoteReference;
+                            px = bmp2.HoriAdvance;
+                            py = bmp2.Width;
+                            pw = bmp2.Height;
+                            ph = bmp2.HoriBearingX;
+                            vx = bmp2.HoriBearingY;
                         }
 
                         var image = new PdfPngImage(new MemoryStream(data));
@@ -396,8 +396,8 @@ public class PdfType3Font : PdfFont
                 else if (this.trueTypeFont.ProcessXmlFile.TableTags.ContainsKey(SvgTableTag))
                 {
                     // svg
-                    var svg = this.trueTypeFont.ProcessXmlFile.TableTags[SvgTableTag] as AssistantDesigner;
-                    var data = svg.SearchStream((ushort)glyphIndex);
+                    var svg = this.trueTypeFont.ProcessXmlFile.TableTags[SvgTableTag] as OtfSvgTable;
+                    var data = svg.GetSvgDocument((ushort)glyphIndex);
                     if (data != null)
                     {
                         t3Glyph.Graphics.ScaleTransform(1, -1); // fit, flip from screen to pdf typing

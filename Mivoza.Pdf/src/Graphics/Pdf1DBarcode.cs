@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Graphics
 		protected char stopSymbol;
 		protected double intercharacterGapSize;
 		protected string allowedSymbols;
-		internal Dictionary<char, ClientResolver> managerCount;
+		internal Dictionary<char, BarcodeCharacter> managerCount;
 
 		/// <summary>
 		/// Constructs new linear barcode render surface.
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics
 			startSymbol = '\0';
 			stopSymbol = '\0';
 			allowedSymbols = "";
-			managerCount = new Dictionary<char, ClientResolver>();
+			managerCount = new Dictionary<char, BarcodeCharacter>();
 			barWidthReduction = 0;
 			// Called last so the subclass override can fill the pattern table and replace the
 			// defaults above. It runs before the subclass constructor body.
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
 		internal char parentColor { get { return stopSymbol; } set { stopSymbol = value; } }
 		internal double EnableActivator { get { return intercharacterGapSize; } set { intercharacterGapSize = value; } }
 		internal string DisconnectReference { get { return allowedSymbols; } set { allowedSymbols = value; } }
-		internal Dictionary<char, ClientResolver> SplitAspect { get { return managerCount; } set { managerCount = value; } }
+		internal Dictionary<char, BarcodeCharacter> SplitAspect { get { return managerCount; } set { managerCount = value; } }
 
 		protected override void Initialize() { }
 
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		internal override double ReplaceContext(char symbol, double position, double top, double barHeight, double barWidth)
 		{
-			ClientResolver pattern = managerCount[symbol];
+			BarcodeCharacter pattern = managerCount[symbol];
 			double start = position;
 			position += left;
 			if (pattern != null)
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		protected char GetSymbolByValue(int checkValue)
 		{
-			foreach (KeyValuePair<char, ClientResolver> pair in managerCount)
+			foreach (KeyValuePair<char, BarcodeCharacter> pair in managerCount)
 			{
 				if (pair.Value.UpdateAspect == checkValue)
 				{

@@ -33,18 +33,18 @@ namespace Mivoza.Pdf.Graphics
 			enableCheckSum = true;
 			// Five elements, three bars and two spaces. Values 0 to 10 feed the mod-11 check
 			// digits, where '-' stands for 10.
-			managerCount['0'] = new ClientResolver('0', 0  , new byte[] { 1, 1, 1, 1, 2 });
-			managerCount['1'] = new ClientResolver('1', 1  , new byte[] { 2, 1, 1, 1, 2 });
-			managerCount['2'] = new ClientResolver('2', 2  , new byte[] { 1, 2, 1, 1, 2 });
-			managerCount['3'] = new ClientResolver('3', 3  , new byte[] { 2, 2, 1, 1, 1 });
-			managerCount['4'] = new ClientResolver('4', 4 , new byte[] { 1, 1, 2, 1, 2 });
-			managerCount['5'] = new ClientResolver('5', 5 , new byte[] { 2, 1, 2, 1, 1 });
-			managerCount['6'] = new ClientResolver('6', 6 , new byte[] { 1, 2, 2, 1, 1 });
-			managerCount['7'] = new ClientResolver('7', 7 , new byte[] { 1, 1, 1, 2, 2 });
-			managerCount['8'] = new ClientResolver('8', 8 , new byte[] { 2, 1, 1, 2, 1 });
-			managerCount['9'] = new ClientResolver('9', 9 , new byte[] { 2, 1, 1, 1, 1 });
-			managerCount['-'] = new ClientResolver('-', 10, new byte[] { 1, 1, 2, 1, 1 });
-			managerCount['*'] = new ClientResolver('*', 0, new byte[] { 1, 1, 2, 2, 1 });
+			managerCount['0'] = new BarcodeCharacter('0', 0  , new byte[] { 1, 1, 1, 1, 2 });
+			managerCount['1'] = new BarcodeCharacter('1', 1  , new byte[] { 2, 1, 1, 1, 2 });
+			managerCount['2'] = new BarcodeCharacter('2', 2  , new byte[] { 1, 2, 1, 1, 2 });
+			managerCount['3'] = new BarcodeCharacter('3', 3  , new byte[] { 2, 2, 1, 1, 1 });
+			managerCount['4'] = new BarcodeCharacter('4', 4 , new byte[] { 1, 1, 2, 1, 2 });
+			managerCount['5'] = new BarcodeCharacter('5', 5 , new byte[] { 2, 1, 2, 1, 1 });
+			managerCount['6'] = new BarcodeCharacter('6', 6 , new byte[] { 1, 2, 2, 1, 1 });
+			managerCount['7'] = new BarcodeCharacter('7', 7 , new byte[] { 1, 1, 1, 2, 2 });
+			managerCount['8'] = new BarcodeCharacter('8', 8 , new byte[] { 2, 1, 1, 2, 1 });
+			managerCount['9'] = new BarcodeCharacter('9', 9 , new byte[] { 2, 1, 1, 1, 1 });
+			managerCount['-'] = new BarcodeCharacter('-', 10, new byte[] { 1, 1, 2, 1, 1 });
+			managerCount['*'] = new BarcodeCharacter('*', 0, new byte[] { 1, 1, 2, 2, 1 });
 		}
          
 		/// <summary>
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
 					if (weight == 0)
 						weight = 10;
 					// Only validated data reaches here; a character without a pattern would throw.
-					ClientResolver pattern = managerCount[str[i]];
+					BarcodeCharacter pattern = managerCount[str[i]];
 					if (pattern != null)
 						checkValue += pattern.UpdateAspect * weight;
 				}
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics
 						int weight2 = (length - j) % 9;
 						if (weight2 == 0)
 							weight2 = 9;
-						ClientResolver pattern2 = managerCount[str[j]];
+						BarcodeCharacter pattern2 = managerCount[str[j]];
 						if (pattern2 != null)
 							checkValue += pattern2.UpdateAspect * weight2;
 					}

@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The indexer overwrites any earlier entry. Adding the same character twice keeps the
             // last value and pattern without raising an error.
-            managerCount[symbol] = new ClientResolver(symbol, value, pattern);
+            managerCount[symbol] = new BarcodeCharacter(symbol, value, pattern);
         }
 
         protected override string GetDataToEncode(string originalData)

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			int value = 0;
 
-			ClientResolver pattern = null;
+			BarcodeCharacter pattern = null;
 
 			PdfCode128ABarcode codeA = new PdfCode128ABarcode();
 			PdfCode128BBarcode codeB = new PdfCode128BBarcode();

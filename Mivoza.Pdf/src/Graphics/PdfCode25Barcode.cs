@@ -34,19 +34,19 @@ namespace Mivoza.Pdf.Graphics
             // This default is used by both InsertAction and ReplaceContext. Changing it widens
             // every wide element.
             wideToNarrowRatio = 3.0;
-            managerCount['0'] = new Mivoza.Pdf.NetStandard.ClientResolver('0', 0, new byte[9] { 1, 1, 1, 1, 3, 1, 3, 1, 1 });
-            managerCount['1'] = new Mivoza.Pdf.NetStandard.ClientResolver('1', 1, new byte[9] { 3, 1, 1, 1, 1, 1, 1, 1, 3 });
-            managerCount['2'] = new Mivoza.Pdf.NetStandard.ClientResolver('2', 2, new byte[9] { 1, 1, 3, 1, 1, 1, 1, 1, 3 });
-            managerCount['3'] = new Mivoza.Pdf.NetStandard.ClientResolver('3', 3, new byte[9] { 3, 1, 3, 1, 1, 1, 1, 1, 1 });
-            managerCount['4'] = new Mivoza.Pdf.NetStandard.ClientResolver('4', 4, new byte[9] { 1, 1, 1, 1, 3, 1, 1, 1, 3 });
-            managerCount['5'] = new Mivoza.Pdf.NetStandard.ClientResolver('5', 5, new byte[9] { 3, 1, 1, 1, 3, 1, 1, 1, 1 });
-            managerCount['6'] = new Mivoza.Pdf.NetStandard.ClientResolver('6', 6, new byte[9] { 1, 1, 3, 1, 3, 1, 1, 1, 1 });
-            managerCount['7'] = new Mivoza.Pdf.NetStandard.ClientResolver('7', 7, new byte[9] { 1, 1, 1, 1, 1, 1, 3, 1, 3 });
-            managerCount['8'] = new Mivoza.Pdf.NetStandard.ClientResolver('8', 8, new byte[9] { 3, 1, 1, 1, 1, 1, 3, 1, 1 });
-            managerCount['9'] = new Mivoza.Pdf.NetStandard.ClientResolver('9', 9, new byte[9] { 1, 1, 3, 1, 1, 1, 3, 1, 1 });
+            managerCount['0'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('0', 0, new byte[9] { 1, 1, 1, 1, 3, 1, 3, 1, 1 });
+            managerCount['1'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('1', 1, new byte[9] { 3, 1, 1, 1, 1, 1, 1, 1, 3 });
+            managerCount['2'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('2', 2, new byte[9] { 1, 1, 3, 1, 1, 1, 1, 1, 3 });
+            managerCount['3'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('3', 3, new byte[9] { 3, 1, 3, 1, 1, 1, 1, 1, 1 });
+            managerCount['4'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('4', 4, new byte[9] { 1, 1, 1, 1, 3, 1, 1, 1, 3 });
+            managerCount['5'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('5', 5, new byte[9] { 3, 1, 1, 1, 3, 1, 1, 1, 1 });
+            managerCount['6'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('6', 6, new byte[9] { 1, 1, 3, 1, 3, 1, 1, 1, 1 });
+            managerCount['7'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('7', 7, new byte[9] { 1, 1, 1, 1, 1, 1, 3, 1, 3 });
+            managerCount['8'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('8', 8, new byte[9] { 3, 1, 1, 1, 1, 1, 3, 1, 1 });
+            managerCount['9'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('9', 9, new byte[9] { 1, 1, 3, 1, 1, 1, 3, 1, 1 });
             // The start and stop patterns are five elements long. The digit patterns are nine.
-            managerCount['þ'] = new Mivoza.Pdf.NetStandard.ClientResolver('þ', 0, new byte[5] { 3, 1, 3, 1, 1 });
-            managerCount['ÿ'] = new Mivoza.Pdf.NetStandard.ClientResolver('ÿ', 0, new byte[5] { 3, 1, 1, 1, 3 });
+            managerCount['þ'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('þ', 0, new byte[5] { 3, 1, 3, 1, 1 });
+            managerCount['ÿ'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('ÿ', 0, new byte[5] { 3, 1, 1, 1, 3 });
         }
 
         protected internal override char[] GetCheckSumSymbols()
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal override double InsertAction(char symbol)
         {
-            Mivoza.Pdf.NetStandard.ClientResolver value = managerCount[symbol];
+            Mivoza.Pdf.NetStandard.BarcodeCharacter value = managerCount[symbol];
             // A symbol with no entry has zero width, and ReplaceContext draws nothing for it.
             if (value == null)
             {
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal override double ReplaceContext(char symbol, double x, double y, double height, double narrowBarWidth)
         {
-            Mivoza.Pdf.NetStandard.ClientResolver value = managerCount[symbol];
+            Mivoza.Pdf.NetStandard.BarcodeCharacter value = managerCount[symbol];
             double num = x;
             // Drawing happens at absolute positions (left + x). The return value is the width
             // used, without left or the starting x.

@@ -43,59 +43,59 @@ namespace Mivoza.Pdf.Graphics
             #region managerCount
             // Each entry holds the character, its check value from 0 to 46, and its run widths.
             // The widths alternate bar and space.
-            managerCount['0'] = new NetStandard.ClientResolver('0', 0, new byte[] { 1, 3, 1, 1, 1, 2 });
-            managerCount['1'] = new NetStandard.ClientResolver('1', 1, new byte[] { 1, 1, 1, 2, 1, 3 });
-            managerCount['2'] = new NetStandard.ClientResolver('2', 2, new byte[] { 1, 1, 1, 3, 1, 2 });
-            managerCount['3'] = new NetStandard.ClientResolver('3', 3, new byte[] { 1, 1, 1, 4, 1, 1 });
-            managerCount['4'] = new NetStandard.ClientResolver('4', 4, new byte[] { 1, 2, 1, 1, 1, 3 });
-            managerCount['5'] = new NetStandard.ClientResolver('5', 5, new byte[] { 1, 2, 1, 2, 1, 2 });
-            managerCount['6'] = new NetStandard.ClientResolver('6', 6, new byte[] { 1, 2, 1, 3, 1, 1 });
-            managerCount['7'] = new NetStandard.ClientResolver('7', 7, new byte[] { 1, 1, 1, 1, 1, 4 });
-            managerCount['8'] = new NetStandard.ClientResolver('8', 8, new byte[] { 1, 3, 1, 2, 1, 1 });
-            managerCount['9'] = new NetStandard.ClientResolver('9', 9, new byte[] { 1, 4, 1, 1, 1, 1 });
-            managerCount['A'] = new NetStandard.ClientResolver('A', 10, new byte[] { 2, 1, 1, 1, 1, 3 });
-            managerCount['B'] = new NetStandard.ClientResolver('B', 11, new byte[] { 2, 1, 1, 2, 1, 2 });
-            managerCount['C'] = new NetStandard.ClientResolver('C', 12, new byte[] { 2, 1, 1, 3, 1, 1 });
-            managerCount['D'] = new NetStandard.ClientResolver('D', 13, new byte[] { 2, 2, 1, 1, 1, 2 });
-            managerCount['E'] = new NetStandard.ClientResolver('E', 14, new byte[] { 2, 2, 1, 2, 1, 1 });
-            managerCount['F'] = new NetStandard.ClientResolver('F', 15, new byte[] { 2, 3, 1, 1, 1, 1 });
-            managerCount['G'] = new NetStandard.ClientResolver('G', 16, new byte[] { 1, 1, 2, 1, 1, 3 });
-            managerCount['H'] = new NetStandard.ClientResolver('H', 17, new byte[] { 1, 1, 2, 2, 1, 2 });
-            managerCount['I'] = new NetStandard.ClientResolver('I', 18, new byte[] { 1, 1, 2, 3, 1, 1 });
-            managerCount['J'] = new NetStandard.ClientResolver('J', 19, new byte[] { 1, 2, 2, 1, 1, 2 });
-            managerCount['K'] = new NetStandard.ClientResolver('K', 20, new byte[] { 1, 3, 2, 1, 1, 1 });
-            managerCount['L'] = new NetStandard.ClientResolver('L', 21, new byte[] { 1, 1, 1, 1, 2, 3 });
-            managerCount['M'] = new NetStandard.ClientResolver('M', 22, new byte[] { 1, 1, 1, 2, 2, 2 });
-            managerCount['N'] = new NetStandard.ClientResolver('N', 23, new byte[] { 1, 1, 1, 3, 2, 1 });
-            managerCount['O'] = new NetStandard.ClientResolver('O', 24, new byte[] { 1, 2, 1, 1, 2, 2 });
-            managerCount['P'] = new NetStandard.ClientResolver('P', 25, new byte[] { 1, 3, 1, 1, 2, 1 });
-            managerCount['Q'] = new NetStandard.ClientResolver('Q', 26, new byte[] { 2, 1, 2, 1, 1, 2 });
-            managerCount['R'] = new NetStandard.ClientResolver('R', 27, new byte[] { 2, 1, 2, 2, 1, 1 });
-            managerCount['S'] = new NetStandard.ClientResolver('S', 28, new byte[] { 2, 1, 1, 1, 2, 2 });
-            managerCount['T'] = new NetStandard.ClientResolver('T', 29, new byte[] { 2, 1, 1, 2, 2, 1 });
-            managerCount['U'] = new NetStandard.ClientResolver('U', 30, new byte[] { 2, 2, 1, 1, 2, 1 });
-            managerCount['V'] = new NetStandard.ClientResolver('V', 31, new byte[] { 2, 2, 2, 1, 1, 1 });
-            managerCount['W'] = new NetStandard.ClientResolver('W', 32, new byte[] { 1, 1, 2, 1, 2, 2 });
-            managerCount['X'] = new NetStandard.ClientResolver('X', 33, new byte[] { 1, 1, 2, 2, 2, 1 });
-            managerCount['Y'] = new NetStandard.ClientResolver('Y', 34, new byte[] { 1, 2, 2, 1, 2, 1 });
-            managerCount['Z'] = new NetStandard.ClientResolver('Z', 35, new byte[] { 1, 2, 3, 1, 1, 1 });
-            managerCount['-'] = new NetStandard.ClientResolver('-', 36, new byte[] { 1, 2, 1, 1, 3, 1 });
-            managerCount['.'] = new NetStandard.ClientResolver('.', 37, new byte[] { 3, 1, 1, 1, 1, 2 });
-            managerCount[' '] = new NetStandard.ClientResolver(' ', 38, new byte[] { 3, 1, 1, 2, 1, 1 });
-            managerCount['$'] = new NetStandard.ClientResolver('$', 39, new byte[] { 3, 2, 1, 1, 1, 1 });
-            managerCount['/'] = new NetStandard.ClientResolver('/', 40, new byte[] { 1, 1, 2, 1, 3, 1 });
-            managerCount['+'] = new NetStandard.ClientResolver('+', 41, new byte[] { 1, 1, 3, 1, 2, 1 });
-            managerCount['%'] = new NetStandard.ClientResolver('%', 42, new byte[] { 2, 1, 1, 1, 3, 1 });
+            managerCount['0'] = new NetStandard.BarcodeCharacter('0', 0, new byte[] { 1, 3, 1, 1, 1, 2 });
+            managerCount['1'] = new NetStandard.BarcodeCharacter('1', 1, new byte[] { 1, 1, 1, 2, 1, 3 });
+            managerCount['2'] = new NetStandard.BarcodeCharacter('2', 2, new byte[] { 1, 1, 1, 3, 1, 2 });
+            managerCount['3'] = new NetStandard.BarcodeCharacter('3', 3, new byte[] { 1, 1, 1, 4, 1, 1 });
+            managerCount['4'] = new NetStandard.BarcodeCharacter('4', 4, new byte[] { 1, 2, 1, 1, 1, 3 });
+            managerCount['5'] = new NetStandard.BarcodeCharacter('5', 5, new byte[] { 1, 2, 1, 2, 1, 2 });
+            managerCount['6'] = new NetStandard.BarcodeCharacter('6', 6, new byte[] { 1, 2, 1, 3, 1, 1 });
+            managerCount['7'] = new NetStandard.BarcodeCharacter('7', 7, new byte[] { 1, 1, 1, 1, 1, 4 });
+            managerCount['8'] = new NetStandard.BarcodeCharacter('8', 8, new byte[] { 1, 3, 1, 2, 1, 1 });
+            managerCount['9'] = new NetStandard.BarcodeCharacter('9', 9, new byte[] { 1, 4, 1, 1, 1, 1 });
+            managerCount['A'] = new NetStandard.BarcodeCharacter('A', 10, new byte[] { 2, 1, 1, 1, 1, 3 });
+            managerCount['B'] = new NetStandard.BarcodeCharacter('B', 11, new byte[] { 2, 1, 1, 2, 1, 2 });
+            managerCount['C'] = new NetStandard.BarcodeCharacter('C', 12, new byte[] { 2, 1, 1, 3, 1, 1 });
+            managerCount['D'] = new NetStandard.BarcodeCharacter('D', 13, new byte[] { 2, 2, 1, 1, 1, 2 });
+            managerCount['E'] = new NetStandard.BarcodeCharacter('E', 14, new byte[] { 2, 2, 1, 2, 1, 1 });
+            managerCount['F'] = new NetStandard.BarcodeCharacter('F', 15, new byte[] { 2, 3, 1, 1, 1, 1 });
+            managerCount['G'] = new NetStandard.BarcodeCharacter('G', 16, new byte[] { 1, 1, 2, 1, 1, 3 });
+            managerCount['H'] = new NetStandard.BarcodeCharacter('H', 17, new byte[] { 1, 1, 2, 2, 1, 2 });
+            managerCount['I'] = new NetStandard.BarcodeCharacter('I', 18, new byte[] { 1, 1, 2, 3, 1, 1 });
+            managerCount['J'] = new NetStandard.BarcodeCharacter('J', 19, new byte[] { 1, 2, 2, 1, 1, 2 });
+            managerCount['K'] = new NetStandard.BarcodeCharacter('K', 20, new byte[] { 1, 3, 2, 1, 1, 1 });
+            managerCount['L'] = new NetStandard.BarcodeCharacter('L', 21, new byte[] { 1, 1, 1, 1, 2, 3 });
+            managerCount['M'] = new NetStandard.BarcodeCharacter('M', 22, new byte[] { 1, 1, 1, 2, 2, 2 });
+            managerCount['N'] = new NetStandard.BarcodeCharacter('N', 23, new byte[] { 1, 1, 1, 3, 2, 1 });
+            managerCount['O'] = new NetStandard.BarcodeCharacter('O', 24, new byte[] { 1, 2, 1, 1, 2, 2 });
+            managerCount['P'] = new NetStandard.BarcodeCharacter('P', 25, new byte[] { 1, 3, 1, 1, 2, 1 });
+            managerCount['Q'] = new NetStandard.BarcodeCharacter('Q', 26, new byte[] { 2, 1, 2, 1, 1, 2 });
+            managerCount['R'] = new NetStandard.BarcodeCharacter('R', 27, new byte[] { 2, 1, 2, 2, 1, 1 });
+            managerCount['S'] = new NetStandard.BarcodeCharacter('S', 28, new byte[] { 2, 1, 1, 1, 2, 2 });
+            managerCount['T'] = new NetStandard.BarcodeCharacter('T', 29, new byte[] { 2, 1, 1, 2, 2, 1 });
+            managerCount['U'] = new NetStandard.BarcodeCharacter('U', 30, new byte[] { 2, 2, 1, 1, 2, 1 });
+            managerCount['V'] = new NetStandard.BarcodeCharacter('V', 31, new byte[] { 2, 2, 2, 1, 1, 1 });
+            managerCount['W'] = new NetStandard.BarcodeCharacter('W', 32, new byte[] { 1, 1, 2, 1, 2, 2 });
+            managerCount['X'] = new NetStandard.BarcodeCharacter('X', 33, new byte[] { 1, 1, 2, 2, 2, 1 });
+            managerCount['Y'] = new NetStandard.BarcodeCharacter('Y', 34, new byte[] { 1, 2, 2, 1, 2, 1 });
+            managerCount['Z'] = new NetStandard.BarcodeCharacter('Z', 35, new byte[] { 1, 2, 3, 1, 1, 1 });
+            managerCount['-'] = new NetStandard.BarcodeCharacter('-', 36, new byte[] { 1, 2, 1, 1, 3, 1 });
+            managerCount['.'] = new NetStandard.BarcodeCharacter('.', 37, new byte[] { 3, 1, 1, 1, 1, 2 });
+            managerCount[' '] = new NetStandard.BarcodeCharacter(' ', 38, new byte[] { 3, 1, 1, 2, 1, 1 });
+            managerCount['$'] = new NetStandard.BarcodeCharacter('$', 39, new byte[] { 3, 2, 1, 1, 1, 1 });
+            managerCount['/'] = new NetStandard.BarcodeCharacter('/', 40, new byte[] { 1, 1, 2, 1, 3, 1 });
+            managerCount['+'] = new NetStandard.BarcodeCharacter('+', 41, new byte[] { 1, 1, 3, 1, 2, 1 });
+            managerCount['%'] = new NetStandard.BarcodeCharacter('%', 42, new byte[] { 2, 1, 1, 1, 3, 1 });
             // The start and stop entries share value 0 and are kept apart only by their
             // characters. The stop entry holds one extra run, giving seven widths instead of six.
-            managerCount['*'] = new NetStandard.ClientResolver('*', 0, new byte[] { 1, 1, 1, 1, 4, 1 });
-            managerCount['ÿ'] = new NetStandard.ClientResolver('ÿ', 0, new byte[] { 1, 1, 1, 1, 4, 1, 1 });
+            managerCount['*'] = new NetStandard.BarcodeCharacter('*', 0, new byte[] { 1, 1, 1, 1, 4, 1 });
+            managerCount['ÿ'] = new NetStandard.BarcodeCharacter('ÿ', 0, new byte[] { 1, 1, 1, 1, 4, 1, 1 });
             // 'û' to 'þ' take the values 43 to 46. This lets a check total from 0 to 46 always be
             // found as a symbol.
-            managerCount['û'] = new NetStandard.ClientResolver('û', 43, new byte[] { 1, 2, 1, 2, 2, 1 });
-            managerCount['ü'] = new NetStandard.ClientResolver('ü', 44, new byte[] { 3, 1, 2, 1, 1, 1 });
-            managerCount['ý'] = new NetStandard.ClientResolver('ý', 45, new byte[] { 3, 1, 1, 1, 2, 1 });
-            managerCount['þ'] = new NetStandard.ClientResolver('þ', 46, new byte[] { 1, 2, 2, 2, 1, 1 });
+            managerCount['û'] = new NetStandard.BarcodeCharacter('û', 43, new byte[] { 1, 2, 1, 2, 2, 1 });
+            managerCount['ü'] = new NetStandard.BarcodeCharacter('ü', 44, new byte[] { 3, 1, 2, 1, 1, 1 });
+            managerCount['ý'] = new NetStandard.BarcodeCharacter('ý', 45, new byte[] { 3, 1, 1, 1, 2, 1 });
+            managerCount['þ'] = new NetStandard.BarcodeCharacter('þ', 46, new byte[] { 1, 2, 2, 2, 1, 1 });
             #endregion
         }
 

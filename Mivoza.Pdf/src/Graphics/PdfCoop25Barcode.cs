@@ -24,18 +24,18 @@ namespace Mivoza.Pdf.Graphics
             // A pattern value of 2 is drawn at twice the width of a value of 1.
             wideToNarrowRatio = 2d;
             // Each digit has five elements, while the start and stop entries have three.
-            managerCount['0'] = new global::Mivoza.Pdf.NetStandard.ClientResolver('0', 0, new byte[] { 2, 2, 1, 1, 1 });
-            managerCount['1'] = new global::Mivoza.Pdf.NetStandard.ClientResolver('1', 1, new byte[] { 1, 1, 1, 2, 2 });
-            managerCount['2'] = new global::Mivoza.Pdf.NetStandard.ClientResolver('2', 2, new byte[] { 1, 1, 2, 1, 2 });
-            managerCount['3'] = new global::Mivoza.Pdf.NetStandard.ClientResolver('3', 3, new byte[] { 1, 1, 2, 2, 1 });
-            managerCount['4'] = new global::Mivoza.Pdf.NetStandard.ClientResolver('4', 4, new byte[] { 1, 2, 1, 1, 2 });
-            managerCount['5'] = new global::Mivoza.Pdf.NetStandard.ClientResolver('5', 5, new byte[] { 1, 2, 1, 2, 1 });
-            managerCount['6'] = new global::Mivoza.Pdf.NetStandard.ClientResolver('6', 6, new byte[] { 1, 2, 2, 1, 1 });
-            managerCount['7'] = new global::Mivoza.Pdf.NetStandard.ClientResolver('7', 7, new byte[] { 2, 1, 1, 1, 2 });
-            managerCount['8'] = new global::Mivoza.Pdf.NetStandard.ClientResolver('8', 8, new byte[] { 2, 1, 1, 2, 1 });
-            managerCount['9'] = new global::Mivoza.Pdf.NetStandard.ClientResolver('9', 9, new byte[] { 2, 1, 2, 1, 1 });
-            managerCount['þ'] = new global::Mivoza.Pdf.NetStandard.ClientResolver('þ', 0, new byte[] { 2, 1, 2 });
-            managerCount['ÿ'] = new global::Mivoza.Pdf.NetStandard.ClientResolver('ÿ', 0, new byte[] { 1, 2, 2 });
+            managerCount['0'] = new global::Mivoza.Pdf.NetStandard.BarcodeCharacter('0', 0, new byte[] { 2, 2, 1, 1, 1 });
+            managerCount['1'] = new global::Mivoza.Pdf.NetStandard.BarcodeCharacter('1', 1, new byte[] { 1, 1, 1, 2, 2 });
+            managerCount['2'] = new global::Mivoza.Pdf.NetStandard.BarcodeCharacter('2', 2, new byte[] { 1, 1, 2, 1, 2 });
+            managerCount['3'] = new global::Mivoza.Pdf.NetStandard.BarcodeCharacter('3', 3, new byte[] { 1, 1, 2, 2, 1 });
+            managerCount['4'] = new global::Mivoza.Pdf.NetStandard.BarcodeCharacter('4', 4, new byte[] { 1, 2, 1, 1, 2 });
+            managerCount['5'] = new global::Mivoza.Pdf.NetStandard.BarcodeCharacter('5', 5, new byte[] { 1, 2, 1, 2, 1 });
+            managerCount['6'] = new global::Mivoza.Pdf.NetStandard.BarcodeCharacter('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+            managerCount['7'] = new global::Mivoza.Pdf.NetStandard.BarcodeCharacter('7', 7, new byte[] { 2, 1, 1, 1, 2 });
+            managerCount['8'] = new global::Mivoza.Pdf.NetStandard.BarcodeCharacter('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+            managerCount['9'] = new global::Mivoza.Pdf.NetStandard.BarcodeCharacter('9', 9, new byte[] { 2, 1, 2, 1, 1 });
+            managerCount['þ'] = new global::Mivoza.Pdf.NetStandard.BarcodeCharacter('þ', 0, new byte[] { 2, 1, 2 });
+            managerCount['ÿ'] = new global::Mivoza.Pdf.NetStandard.BarcodeCharacter('ÿ', 0, new byte[] { 1, 2, 2 });
         }
     }
 }

@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Graphics
 			byte[] padded = this.PadCodewords(data, symbolSize);
 			if (symbolSize.ShowServer == 1)
 			{
-                byte[] ecc = ContextScope.UpdateRegistry(padded, symbolSize.AllocateAspect, 256, FieldPolynomial);
+                byte[] ecc = DataMatrixReedSolomonEncoder.UpdateRegistry(padded, symbolSize.AllocateAspect, 256, FieldPolynomial);
 				result = new byte[padded.Length + ecc.Length - 1];
 				Array.Copy(padded, 0, result, 0, padded.Length);
 				// The last entry of the returned array is left out.
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						dataLength--;
 					}
-                    blockEcc[l] = ContextScope.UpdateRegistry(blocks[l], dataLength, eccPerBlock, 256, FieldPolynomial);
+                    blockEcc[l] = DataMatrixReedSolomonEncoder.UpdateRegistry(blocks[l], dataLength, eccPerBlock, 256, FieldPolynomial);
 				}
 				byte[] interleaved = new byte[symbolSize.AllocateAspect];
 				for (int m = 0; m < eccPerBlock; m++)

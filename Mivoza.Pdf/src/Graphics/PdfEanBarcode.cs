@@ -194,48 +194,48 @@ namespace Mivoza.Pdf.Graphics
 
 
 
-			managerCount['0'] = new Mivoza.Pdf.NetStandard.ClientResolver('0', 0, new byte[] { 3, 2, 1, 1 });
-			managerCount['1'] = new Mivoza.Pdf.NetStandard.ClientResolver('1', 1, new byte[] { 2, 2, 2, 1 });
-			managerCount['2'] = new Mivoza.Pdf.NetStandard.ClientResolver('2', 2, new byte[] { 2, 1, 2, 2 });
-			managerCount['3'] = new Mivoza.Pdf.NetStandard.ClientResolver('3', 3, new byte[] { 1, 4, 1, 1 });
-			managerCount['4'] = new Mivoza.Pdf.NetStandard.ClientResolver('4', 4, new byte[] { 1, 1, 3, 2 });
-			managerCount['5'] = new Mivoza.Pdf.NetStandard.ClientResolver('5', 5, new byte[] { 1, 2, 3, 1 });
-			managerCount['6'] = new Mivoza.Pdf.NetStandard.ClientResolver('6', 6, new byte[] { 1, 1, 1, 4 });
-			managerCount['7'] = new Mivoza.Pdf.NetStandard.ClientResolver('7', 7, new byte[] { 1, 3, 1, 2 });
-			managerCount['8'] = new Mivoza.Pdf.NetStandard.ClientResolver('8', 8, new byte[] { 1, 2, 1, 3 });
-			managerCount['9'] = new Mivoza.Pdf.NetStandard.ClientResolver('9', 9, new byte[] { 3, 1, 1, 2 });
+			managerCount['0'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('0', 0, new byte[] { 3, 2, 1, 1 });
+			managerCount['1'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('1', 1, new byte[] { 2, 2, 2, 1 });
+			managerCount['2'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('2', 2, new byte[] { 2, 1, 2, 2 });
+			managerCount['3'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('3', 3, new byte[] { 1, 4, 1, 1 });
+			managerCount['4'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('4', 4, new byte[] { 1, 1, 3, 2 });
+			managerCount['5'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('5', 5, new byte[] { 1, 2, 3, 1 });
+			managerCount['6'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('6', 6, new byte[] { 1, 1, 1, 4 });
+			managerCount['7'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('7', 7, new byte[] { 1, 3, 1, 2 });
+			managerCount['8'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('8', 8, new byte[] { 1, 2, 1, 3 });
+			managerCount['9'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('9', 9, new byte[] { 3, 1, 1, 2 });
 
-			managerCount['\u0000'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0000', 0, new byte[] { 0, 3, 2, 1, 1 });
-			managerCount['\u0001'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0001', 1, new byte[] { 0, 2, 2, 2, 1 });
-			managerCount['\u0002'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0002', 2, new byte[] { 0, 2, 1, 2, 2 });
-			managerCount['\u0003'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0003', 3, new byte[] { 0, 1, 4, 1, 1 });
-			managerCount['\u0004'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0004', 4, new byte[] { 0, 1, 1, 3, 2 });
-			managerCount['\u0005'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0005', 5, new byte[] { 0, 1, 2, 3, 1 });
-			managerCount['\u0006'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0006', 6, new byte[] { 0, 1, 1, 1, 4 });
-			managerCount['\u0007'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0007', 7, new byte[] { 0, 1, 3, 1, 2 });
-			managerCount['\u0008'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0008', 8, new byte[] { 0, 1, 2, 1, 3 });
-			managerCount['\u0009'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0009', 9, new byte[] { 0, 3, 1, 1, 2 });
+			managerCount['\u0000'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0000', 0, new byte[] { 0, 3, 2, 1, 1 });
+			managerCount['\u0001'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0001', 1, new byte[] { 0, 2, 2, 2, 1 });
+			managerCount['\u0002'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0002', 2, new byte[] { 0, 2, 1, 2, 2 });
+			managerCount['\u0003'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0003', 3, new byte[] { 0, 1, 4, 1, 1 });
+			managerCount['\u0004'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0004', 4, new byte[] { 0, 1, 1, 3, 2 });
+			managerCount['\u0005'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0005', 5, new byte[] { 0, 1, 2, 3, 1 });
+			managerCount['\u0006'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0006', 6, new byte[] { 0, 1, 1, 1, 4 });
+			managerCount['\u0007'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0007', 7, new byte[] { 0, 1, 3, 1, 2 });
+			managerCount['\u0008'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0008', 8, new byte[] { 0, 1, 2, 1, 3 });
+			managerCount['\u0009'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0009', 9, new byte[] { 0, 3, 1, 1, 2 });
 
-			managerCount['\u0010'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0010', 0, new byte[] { 0, 1, 1, 2, 3 });
-			managerCount['\u0011'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0011', 1, new byte[] { 0, 1, 2, 2, 2 });
-			managerCount['\u0012'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0012', 2, new byte[] { 0, 2, 2, 1, 2 });
-			managerCount['\u0013'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0013', 3, new byte[] { 0, 1, 1, 4, 1 });
-			managerCount['\u0014'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0014', 4, new byte[] { 0, 2, 3, 1, 1 });
-			managerCount['\u0015'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0015', 5, new byte[] { 0, 1, 3, 2, 1 });
-			managerCount['\u0016'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0016', 6, new byte[] { 0, 4, 1, 1, 1 });
-			managerCount['\u0017'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0017', 7, new byte[] { 0, 2, 1, 3, 1 });
-			managerCount['\u0018'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0018', 8, new byte[] { 0, 3, 1, 2, 1 });
-			managerCount['\u0019'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u0019', 9, new byte[] { 0, 2, 1, 1, 3 });
+			managerCount['\u0010'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0010', 0, new byte[] { 0, 1, 1, 2, 3 });
+			managerCount['\u0011'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0011', 1, new byte[] { 0, 1, 2, 2, 2 });
+			managerCount['\u0012'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0012', 2, new byte[] { 0, 2, 2, 1, 2 });
+			managerCount['\u0013'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0013', 3, new byte[] { 0, 1, 1, 4, 1 });
+			managerCount['\u0014'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0014', 4, new byte[] { 0, 2, 3, 1, 1 });
+			managerCount['\u0015'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0015', 5, new byte[] { 0, 1, 3, 2, 1 });
+			managerCount['\u0016'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0016', 6, new byte[] { 0, 4, 1, 1, 1 });
+			managerCount['\u0017'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0017', 7, new byte[] { 0, 2, 1, 3, 1 });
+			managerCount['\u0018'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0018', 8, new byte[] { 0, 3, 1, 2, 1 });
+			managerCount['\u0019'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u0019', 9, new byte[] { 0, 2, 1, 1, 3 });
 
-			managerCount['\u00FD'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u00FD', 0, new byte[] { 1, 1, 1 });
+			managerCount['\u00FD'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u00FD', 0, new byte[] { 1, 1, 1 });
 			// The middle guard starts with a zero-width bar, so it begins with a space and leaves
 			// the bar/space alternation of the halves intact.
-			managerCount['\u00FE'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u00FE', 0, new byte[] { 0, 1, 1, 1, 1, 1 });
+			managerCount['\u00FE'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u00FE', 0, new byte[] { 0, 1, 1, 1, 1, 1 });
 
-			managerCount['\u00FF'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u00FF', 0, new byte[] { 1, 1, 1 });
+			managerCount['\u00FF'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u00FF', 0, new byte[] { 1, 1, 1 });
 
-			managerCount['\u00F0'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u00F0', 0, new byte[] { 1, 1, 2 });
-			managerCount['\u00F1'] = new Mivoza.Pdf.NetStandard.ClientResolver('\u00F1', 1, new byte[] { 0, 1, 1 });
+			managerCount['\u00F0'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u00F0', 0, new byte[] { 1, 1, 2 });
+			managerCount['\u00F1'] = new Mivoza.Pdf.NetStandard.BarcodeCharacter('\u00F1', 1, new byte[] { 0, 1, 1 });
 
 		}
 
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Graphics
 
 					for (int i = 0; i < supplementBarcode.Length; i++)
 					{
-						Mivoza.Pdf.NetStandard.ClientResolver cblock = managerCount[supplementBarcode[i]];
+						Mivoza.Pdf.NetStandard.BarcodeCharacter cblock = managerCount[supplementBarcode[i]];
 						width = width + cblock.SearchPlugin(1) * xDimension;
 					}
 
@@ -677,7 +677,7 @@ namespace Mivoza.Pdf.Graphics
 					break;
 			}
 
-			Mivoza.Pdf.NetStandard.ClientResolver cblock = managerCount[symbol];
+			Mivoza.Pdf.NetStandard.BarcodeCharacter cblock = managerCount[symbol];
 			double startPos = symbolX;
 			symbolX = left + symbolX ;
 

@@ -38,19 +38,19 @@ namespace Mivoza.Pdf.Graphics
 
 			// Each pattern has five elements, 1 narrow and 2 wide, with exactly two wide per
 			// digit.
-			managerCount['0'] = new ClientResolver('0', 0, new byte[] { 1, 1, 2, 2, 1 });
-			managerCount['1'] = new ClientResolver('1', 1, new byte[] { 2, 1, 1, 1, 2 });
-			managerCount['2'] = new ClientResolver('2', 2, new byte[] { 1, 2, 1, 1, 2 });
-			managerCount['3'] = new ClientResolver('3', 3, new byte[] { 2, 2, 1, 1, 1 });
-			managerCount['4'] = new ClientResolver('4', 4, new byte[] { 1, 1, 2, 1, 2 });
-			managerCount['5'] = new ClientResolver('5', 5, new byte[] { 2, 1, 2, 1, 1 });
-			managerCount['6'] = new ClientResolver('6', 6, new byte[] { 1, 2, 2, 1, 1 });
-			managerCount['7'] = new ClientResolver('7', 7, new byte[] { 1, 1, 1, 2, 2 });
-			managerCount['8'] = new ClientResolver('8', 8, new byte[] { 2, 1, 1, 2, 1 });
-			managerCount['9'] = new ClientResolver('9', 9, new byte[] { 1, 2, 1, 2, 1 });
+			managerCount['0'] = new BarcodeCharacter('0', 0, new byte[] { 1, 1, 2, 2, 1 });
+			managerCount['1'] = new BarcodeCharacter('1', 1, new byte[] { 2, 1, 1, 1, 2 });
+			managerCount['2'] = new BarcodeCharacter('2', 2, new byte[] { 1, 2, 1, 1, 2 });
+			managerCount['3'] = new BarcodeCharacter('3', 3, new byte[] { 2, 2, 1, 1, 1 });
+			managerCount['4'] = new BarcodeCharacter('4', 4, new byte[] { 1, 1, 2, 1, 2 });
+			managerCount['5'] = new BarcodeCharacter('5', 5, new byte[] { 2, 1, 2, 1, 1 });
+			managerCount['6'] = new BarcodeCharacter('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+			managerCount['7'] = new BarcodeCharacter('7', 7, new byte[] { 1, 1, 1, 2, 2 });
+			managerCount['8'] = new BarcodeCharacter('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+			managerCount['9'] = new BarcodeCharacter('9', 9, new byte[] { 1, 2, 1, 2, 1 });
 
 			// Pattern for the shared start and stop marker; its value 0 is not a data digit.
-			managerCount[(char)255] = new ClientResolver((char)255, 0, new byte[] { 2, 1, 1, 1, 1 });
+			managerCount[(char)255] = new BarcodeCharacter((char)255, 0, new byte[] { 2, 1, 1, 1, 1 });
 		}
 	}
 }

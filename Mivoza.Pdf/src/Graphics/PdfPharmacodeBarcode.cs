@@ -81,8 +81,8 @@ namespace Mivoza.Pdf.Graphics
 
 			// Only '0' and '1' are drawn: '0' as a wide bar and '1' as a narrow bar. The encoded
 			// data uses only these two characters.
-			managerCount['0'] = new ClientResolver('0', 0, new byte[] { 3 });
-			managerCount['1'] = new ClientResolver('1', 1, new byte[] { 1});
+			managerCount['0'] = new BarcodeCharacter('0', 0, new byte[] { 3 });
+			managerCount['1'] = new BarcodeCharacter('1', 1, new byte[] { 1});
 		}
 
 		internal override double ReplaceContext(char symbol, double position, double y, double height, double barWidth)

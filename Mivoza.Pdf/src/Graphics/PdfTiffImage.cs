@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Graphics
         /// The reader stays alive so ActiveFrame can later switch to another frame without reading
         /// the file again.
         /// </summary>
-        DriveSettings tiffReader;
+        TiffReader tiffReader;
 
         int frameCount;
         int activeFrame;
@@ -74,8 +74,8 @@ namespace Mivoza.Pdf.Graphics
 
         void Initialize(Stream imageStream, int frameIndex)
         {
-            this.tiffReader = new DriveSettings();
-            this.tiffReader.CloseAspect(imageStream);
+            this.tiffReader = new TiffReader();
+            this.tiffReader.Read(imageStream);
 
             this.frameCount = this.tiffReader.ConnectPage.Count;
 
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Graphics
                         this.activeFrame = 0;
                     }
 
-                    ConditionStack tiffHeader = this.tiffReader.ConnectPage[this.activeFrame];
+                    TiffImageFrame tiffHeader = this.tiffReader.ConnectPage[this.activeFrame];
 
                     // The activeFrame field is already updated before this check, so if it throws,
                     // ActiveFrame reports a frame whose dictionary was never built.
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics
 
                     // Each switch builds a new dictionary and color space, which drops any earlier
                     // Width or Height changes.
-                    this.CosBase = tiffHeader.LoadNetwork(false);
+                    this.CosBase = tiffHeader.CreateImageStream(false);
                     this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(this.CosBase[PdfNames.ColorSpace]);
                 }
             }

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Graphics
         {
             this.Size = size;
 
-            ActivatorDictionary scope;
+            Type1FontMetrics scope;
 
             if (isAfm)
             {
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Graphics
             }
             else
             {
-                AssemblyLoader loader = new AssemblyLoader(string.Empty);
+                PfmReader loader = new PfmReader(string.Empty);
                 scope = loader.UpdateRegistry(metricsStream);
             }
 
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
             return new PdfType1Font(metricsStream, false, fontStream, size, embed);
         }
 
-        private PdfCosDictionaryContainer CreateFontDictionary(ActivatorDictionary scope, Stream fontStream)
+        private PdfCosDictionaryContainer CreateFontDictionary(Type1FontMetrics scope, Stream fontStream)
         {
             // collect the widths first...
             this.widths = new double[256];
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // has font program
                 int[] lengths;
-                PdfBlockStream basefont = BuilderStream.RebuildControl(fontStream, out lengths);
+                PdfBlockStream basefont = PfbStreamBuilder.RebuildControl(fontStream, out lengths);
                 PdfCosStream fontFile = new PdfCosStream();
                 fontFile.InternalStream = Filter.QuoteResource(basefont);
                 basefont.Dispose();

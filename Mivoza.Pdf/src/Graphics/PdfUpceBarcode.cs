@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Registers the extra symbol with its own pattern, separate from the inherited digit
             // symbols.
-            managerCount['ÿ'] = new ClientResolver('ÿ', 0, new byte[] { 0, 1, 1, 1, 1, 1, 1 });
+            managerCount['ÿ'] = new BarcodeCharacter('ÿ', 0, new byte[] { 0, 1, 1, 1, 1, 1, 1 });
         }
 
         /// <summary>

@@ -50,10 +50,10 @@ namespace Mivoza.Pdf.Graphics
 
             // Each letter maps to a fixed pattern of element widths; patterns differ in length, so
             // the four codes have different total widths.
-            managerCount['A'] = new ClientResolver('A', 0, new byte[] { 1, 1, 1, 5, 1, 5, 1, 1, 1 });
-            managerCount['B'] = new ClientResolver('B', 1, new byte[] { 1, 3, 1, 1, 1, 3, 1, 1, 1, 3, 1 });
-            managerCount['C'] = new ClientResolver('C', 2, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1, 1, 1 });
-            managerCount['D'] = new ClientResolver('D', 3, new byte[] { 1, 1, 1, 1, 1, 3, 1, 3, 1, 1, 1, 1, 1 });
+            managerCount['A'] = new BarcodeCharacter('A', 0, new byte[] { 1, 1, 1, 5, 1, 5, 1, 1, 1 });
+            managerCount['B'] = new BarcodeCharacter('B', 1, new byte[] { 1, 3, 1, 1, 1, 3, 1, 1, 1, 3, 1 });
+            managerCount['C'] = new BarcodeCharacter('C', 2, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1, 1, 1 });
+            managerCount['D'] = new BarcodeCharacter('D', 3, new byte[] { 1, 1, 1, 1, 1, 3, 1, 3, 1, 1, 1, 1, 1 });
         }
 
         #endregion

@@ -46,8 +46,8 @@ namespace Mivoza.Pdf.Graphics
             intercharacterGapSize = 0;
 
             // Each '1' yields one bar plus one gap; the stop symbol adds a single final bar.
-            managerCount['1'] = new ClientResolver('1', 1, new byte[] { 1, 1 });
-            managerCount['E'] = new ClientResolver('E', 1, new byte[] { 1 });
+            managerCount['1'] = new BarcodeCharacter('1', 1, new byte[] { 1, 1 });
+            managerCount['E'] = new BarcodeCharacter('E', 1, new byte[] { 1 });
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Graphics
         /// The reader is kept for the object's lifetime because the resolution getters read the
         /// active frame's header from it after construction.
         /// </summary>
-        DriveSettings tiffReader;
+        TiffReader tiffReader;
 
         int xlFrameCount;
         int activeFrame;
@@ -79,8 +79,8 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         void Initialize(Stream imageStream, int frameIndex, bool disposeStream)
         {
-            this.tiffReader = new DriveSettings();
-            this.tiffReader.CloseAspect(imageStream, 0, false, true);
+            this.tiffReader = new TiffReader();
+            this.tiffReader.Read(imageStream, 0, false, true);
 
             this.xlFrameCount = this.tiffReader.ConnectPage.Count;
 
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Graphics
 
             this.activeFrame = frameIndex;
 
-            ConditionStack tiffHeader = this.tiffReader.ConnectPage[frameIndex];
+            TiffImageFrame tiffHeader = this.tiffReader.ConnectPage[frameIndex];
 
             // JPEG and PackBits frames are refused before any image dictionary is built, so a
             // failed call leaves the previous dictionary in place.
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Graphics
                 throw new TiffDecodeException("Invalid TIFF image, width or height is zero.");
             }
 
-            this.CosBase = tiffHeader.LoadNetwork(force);
+            this.CosBase = tiffHeader.CreateImageStream(force);
             this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(this.CosBase[PdfNames.ColorSpace]);
         }
 

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
             // The packed middle value carries a number in its upper bits and a ProjectLoader in
             // its low two bits, so 0x00ED gives 59 and 1.
             for (int i = 0, count = ranges.GetLength(0); i < count; i++)
-                instance.Ranges.Add(new ConnectionService(ranges[i, 0], (ushort)(ranges[i, 1] >> 2), (ProjectLoader)(ranges[i, 1] & 0x3), ranges[i, 2]));
+                instance.Ranges.Add(new CMapCodeRange(ranges[i, 0], (ushort)(ranges[i, 1] >> 2), (ProjectLoader)(ranges[i, 1] & 0x3), ranges[i, 2]));
 
             ushort[] reserved = new ushort[] { 0 };
             instance.Values.AddRange(reserved);

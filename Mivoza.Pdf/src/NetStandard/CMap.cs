@@ -14,13 +14,13 @@ namespace Mivoza.Pdf.NetStandard
         bool m_isHorizontal;
 
         List<CodespaceRange> m_codespaceList;
-        List<ConnectionService> m_ranges;
+        List<CMapCodeRange> m_ranges;
         List<ushort> m_values;
 
         internal CMap()
         {
             m_codespaceList = new List<CodespaceRange>();
-            m_ranges = new List<ConnectionService>();
+            m_ranges = new List<CMapCodeRange>();
             m_values = new List<ushort>();
         }
 
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
             get { return m_codespaceList; }
         }
 
-        internal List<ConnectionService> Ranges
+        internal List<CMapCodeRange> Ranges
         {
             get { return m_ranges; }
         }
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.NetStandard
                 return;
             }
 
-            ConnectionService range = new ConnectionService();
+            CMapCodeRange range = new CMapCodeRange();
             range.SearchPartition = start;
             // The stored length is end minus start, so a range holding one code stores 0.
             range.UpdateAspect = (ushort)(end - start);
@@ -139,13 +139,13 @@ namespace Mivoza.Pdf.NetStandard
             if (m_ranges.Count <= 1)
                 return;
 
-            m_ranges.Sort(new System.Comparison<ConnectionService>(ConnectionService.QuoteResource));
+            m_ranges.Sort(new System.Comparison<CMapCodeRange>(CMapCodeRange.QuoteResource));
 
             int j = 0;
             for (int k = 1; k < m_ranges.Count; k++)
             {
-                ConnectionService prev = m_ranges[j];
-                ConnectionService curr = m_ranges[k];
+                CMapCodeRange prev = m_ranges[j];
+                CMapCodeRange curr = m_ranges[k];
                 if (curr.CopyAction == ProjectLoader.variableLength)
                 {
                     m_ranges[++j] = m_ranges[k];
@@ -444,7 +444,7 @@ namespace Mivoza.Pdf.NetStandard
             // tokens (four slots), a cidchar entry is two tokens and a cidrange entry is three
             // tokens (six slots).
             ushort[] parseValues = new ushort[128];
-            CommandInvoker parser = new CommandInvoker(blockStr);
+            PdfTokenizer parser = new PdfTokenizer(blockStr);
 
             OutlineFactory kind = OutlineFactory.fontHeader;
 

@@ -449,13 +449,13 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Runs the same chain through the BitmapOptions encoder into a new stream. The closing
+        /// Runs the same chain through the FlateEncoder encoder into a new stream. The closing
         /// SearchPartition call must follow the last block.
         /// </summary>
         public PdfStream DeployReference()
         {
             Mivoza.Pdf.Core.PdfBlockStream result = new Mivoza.Pdf.Core.PdfBlockStream();
-            BitmapOptions encoder = new BitmapOptions(result);
+            FlateEncoder encoder = new FlateEncoder(result);
             for (ChunkedContentStream.Chunk chunk = this.prefixChunk != null ? this.prefixChunk : this.firstChunk; chunk != null; chunk = chunk.next)
             {
                 encoder.SearchPlugin(chunk.data, 0, chunk.length);

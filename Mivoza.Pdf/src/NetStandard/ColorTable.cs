@@ -918,16 +918,16 @@ namespace Mivoza.Pdf.NetStandard
             rootId = 3
         }
     }
-    internal class DriveSettings
+    internal class TiffReader
     {
-        private List<ConditionStack> directories;
+        private List<TiffImageFrame> directories;
 
-        internal DriveSettings()
+        internal TiffReader()
         {
-            directories = new List<ConditionStack>();
+            directories = new List<TiffImageFrame>();
         }
 
-        internal List<ConditionStack> ConnectPage
+        internal List<TiffImageFrame> ConnectPage
         {
             get
             {
@@ -935,19 +935,19 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void CloseAspect(Stream stream)
+        internal void Read(Stream stream)
         {
-            CloseAspect(stream, 0L, true, true);
+            Read(stream, 0L, true, true);
         }
 
-        internal void CloseAspect(Stream stream, long baseOffset, bool checkEntries, bool allocate)
+        internal void Read(Stream stream, long baseOffset, bool checkEntries, bool allocate)
         {
             EditorTable editorTable = null;
             int first = stream.ReadByte();
             int second = stream.ReadByte();
             if (first == 73 && second == 73)
             {
-                editorTable = new BitmapAttribute(stream);
+                editorTable = new LittleEndianFontDataReader(stream);
             }
             else
             {
@@ -984,7 +984,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     break;
                 }
-                ConditionStack conditionStack = new ConditionStack(editorTable, !checkEntries);
+                TiffImageFrame conditionStack = new TiffImageFrame(editorTable, !checkEntries);
                 this.directories.Add(conditionStack);
                 for (; entryCount > 0; entryCount--)
                 {
@@ -998,24 +998,24 @@ namespace Mivoza.Pdf.NetStandard
             }
             for (int i = 0; i < this.directories.Count; i++)
             {
-                this.directories[i].NavigateAction();
+                this.directories[i].ReadBitsPerSample();
             }
             for (int i = 0; i < this.directories.Count; i++)
             {
-                this.directories[i].AddBookmark();
+                this.directories[i].ReadExtraSamples();
             }
             if (checkEntries)
             {
                 for (int i = 0; i < this.directories.Count; i++)
                 {
-                    this.directories[i].CheckTreeNode();
+                    this.directories[i].ReadImageData();
                 }
             }
             if (allocate)
             {
                 for (int i = 0; i < this.directories.Count; i++)
                 {
-                    this.directories[i].AllocatePlugin();
+                    this.directories[i].ReadColorMap();
                 }
             }
         }

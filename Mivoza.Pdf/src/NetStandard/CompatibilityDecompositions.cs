@@ -4,7 +4,7 @@ using System.Text;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Compatibility decompositions (NFKD) of the characters ContextManager lists, in the same
+	/// Compatibility decompositions (NFKD) of the characters CompatibilityDecompositionIndex lists, in the same
 	/// order; PartitionResolver appends them in place of the character. They are taken from the
 	/// normalization data of the runtime.
 	/// </summary>

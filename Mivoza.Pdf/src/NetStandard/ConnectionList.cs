@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal bool IncreaseAssembly(Stream stream)
         {
-            BitmapAttribute reader = new BitmapAttribute(stream);
+            LittleEndianFontDataReader reader = new LittleEndianFontDataReader(stream);
 
             this.left = reader.ProcessView();//left
             top = reader.ProcessView();//top

@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.NetStandard
 
             string retval = value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
 
-            TimeSpan utcOffset = AddinQueue.RebuildControl(value);
+            TimeSpan utcOffset = TimeZoneHelper.RebuildControl(value);
             string sign = (utcOffset.Ticks < 0) ? "-" : "+";
             int hours = (utcOffset.Hours < 0) ? -utcOffset.Hours : utcOffset.Hours;
             int minutes = (utcOffset.Minutes < 0) ? -utcOffset.Minutes : utcOffset.Minutes;
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.NetStandard
 
             string retval = "D:" + value.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
-            TimeSpan utcOffset = AddinQueue.RebuildControl(value);
+            TimeSpan utcOffset = TimeZoneHelper.RebuildControl(value);
             string sign = (utcOffset.Ticks < 0) ? "-" : "+";
             int hours = (utcOffset.Hours < 0) ? -utcOffset.Hours : utcOffset.Hours;
             int minutes = (utcOffset.Minutes < 0) ? -utcOffset.Minutes : utcOffset.Minutes;

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class DatabaseOptions
     {
-        private AssistantStream stream;
+        private TiffFieldTag stream;
 
         private ToolbarType type;
 
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal AssistantStream AddStore
+        internal TiffFieldTag AddStore
         {
             get { return stream; }
 

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		internal DerBoolean(bool lastNames)
 		{
-			childUrl = AssemblyCollection.childUrl;
+			childUrl = DerElementTag.childUrl;
 			byte[] array = new byte[3];
 			array[0] = (byte)childUrl;
 			array[1] = 1;

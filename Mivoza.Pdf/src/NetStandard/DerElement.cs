@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		protected bool lastNames;
 
-		protected AssemblyCollection childUrl;
+		protected DerElementTag childUrl;
 
 		protected byte[] queryToken;
 

@@ -7,20 +7,20 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		private uint dataDisposed;
 
-		private BookmarkSite dataHandle;
+		private OtfBigGlyphMetrics dataHandle;
 
 		internal DeviceEditor()
 		{
 		}
 
 		/// <summary>
-		/// One uint factor followed by an 8-byte BookmarkSite record.
+		/// One uint factor followed by an 8-byte OtfBigGlyphMetrics record.
 		/// </summary>
 		internal static DeviceEditor ListWindow(Stream lastVariable)
 		{
 			var result = new DeviceEditor();
 			result.dataDisposed = SortToolbox(lastVariable, ref result.isValid);
-			result.dataHandle = BookmarkSite.ListWindow(lastVariable, 0u);
+			result.dataHandle = OtfBigGlyphMetrics.Parse(lastVariable, 0u);
 			return result;
 		}
 

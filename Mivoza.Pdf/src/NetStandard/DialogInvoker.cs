@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 			Core.Cos.PdfCosStream pdfCosStream = dictionary[PdfNames.F] as Core.Cos.PdfCosStream;
 			if (pdfCosStream != null)
 			{
-				this._embeddedFile = new ActivityContext(pdfCosStream);
+				this._embeddedFile = new EmbeddedFileStream(pdfCosStream);
 			}
 		}
 
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal ActivityContext SearchPlugin
+		internal EmbeddedFileStream SearchPlugin
 		{
 			get
 			{
@@ -51,6 +51,6 @@ namespace Mivoza.Pdf.NetStandard
 
 		private Core.Cos.PdfCosDictionary _dictionary;
 
-		private ActivityContext _embeddedFile;
+		private EmbeddedFileStream _embeddedFile;
 	}
 }

@@ -60,9 +60,9 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        // Entries that are not dictionaries are kept only if they are AddinSite;
+                        // Entries that are not dictionaries are kept only if they are PdfCosObjectReference;
                         // any other entry is dropped from the new array.
-                        var dict2 = annotations[i] as AddinSite;
+                        var dict2 = annotations[i] as PdfCosObjectReference;
 
                         if (dict2 != null)
                             newAnnotations.Add(dict2);

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.NetStandard
         /// following glyphs equal its input values in order. The first match emits its run with
         /// the lookup records' substitutions, and unmatched glyphs are copied through.
         /// </summary>
-        internal override ushort[] BatchBuildOptions(params ushort[] glyphs)
+        internal override ushort[] GetSubstitutions(params ushort[] glyphs)
         {
             List<ushort> result = new List<ushort>(glyphs.Length);
 

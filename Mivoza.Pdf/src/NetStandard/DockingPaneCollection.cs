@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
 /// <summary>
 /// Reads integers little-endian: the first byte is least significant, so bytes 0x01 0x02 give 513.
 /// </summary>
-internal class DockingPaneCollection : CommandConverter
+internal class DockingPaneCollection : BinaryStreamReader
 {
 private byte[] lastVariable;
 internal DockingPaneCollection(Stream lastVariable)

@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        private BuilderInfo[] subtables;
+        private OtfSubstitutionSubtable[] subtables;
 
-        internal BuilderInfo[] FormatPlugin
+        internal OtfSubstitutionSubtable[] FormatPlugin
         {
             get
             {
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
 
             ReadHeader(lookup, stream);
 
-            lookup.subtables = new BuilderInfo[lookup.SubTableOffsets.Length];
+            lookup.subtables = new OtfSubstitutionSubtable[lookup.SubTableOffsets.Length];
 
             for (int index = 0; index < lookup.SubTableOffsets.Length; index++)
             {
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
                     case 8:
                         continue;
                     case 1:
-                        lookup.subtables[index] = CommandTree.Parse(stream);
+                        lookup.subtables[index] = OtfSingleSubstitution.Parse(stream);
                         continue;
                     case 2:
                         lookup.subtables[index] = OtfMultipleSubstitution.ListWindow(stream);
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
                         lookup.subtables[index] = GroupType.ListWindow(stream, table);
                         continue;
                     case 6:
-                        lookup.subtables[index] = AddinStream.ListWindow(stream, table);
+                        lookup.subtables[index] = OtfChainingContextSubstitution.Parse(stream, table);
                         continue;
                     // Only type 7 leaves the switch and is read as an extension subtable.
                     case 7:
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (subtables[index] != null)
                 {
-                    result = subtables[index].EditMenuItem(result);
+                    result = subtables[index].GetSubstitution(result);
                 }
             }
 
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (subtables[index] != null)
                 {
-                    result = subtables[index].BatchBuildOptions(result);
+                    result = subtables[index].GetSubstitutions(result);
                 }
             }
 

@@ -5,13 +5,13 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal class DomainContext : OtfTable
 	{
-		protected ActivatorSite urlMap;
+		protected OtfIndexSubHeader urlMap;
 
 		internal DomainContext()
 		{
 		}
 
-		internal ActivatorSite NavigateSolution => urlMap;
+		internal OtfIndexSubHeader NavigateSolution => urlMap;
 
 		/// <summary>
 		/// Reads the 8-byte header and then the body chosen by its first ushort; unknown values 0
@@ -20,8 +20,8 @@ namespace Mivoza.Pdf.NetStandard
 		internal static DomainContext ListWindow(Stream lastVariable, uint valuesPosition)
 		{
 			DomainContext domainContext = null;
-			ActivatorSite activatorSite = ActivatorSite.ListWindow(lastVariable, 0u);
-			switch (activatorSite.EditNetwork)
+			OtfIndexSubHeader activatorSite = OtfIndexSubHeader.Parse(lastVariable, 0u);
+			switch (activatorSite.IndexFormat)
 			{
 				case 1:
 					domainContext = DeviceContext.ListWindow(lastVariable, valuesPosition);

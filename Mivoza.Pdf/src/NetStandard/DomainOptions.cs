@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfFont ifont = iFont;
             if (!string.IsNullOrEmpty(outer))
             {
-                int amount = ClientInvoker.RebuildControl(outer);
+                int amount = TextLayoutHelper.RebuildControl(outer);
                 switch (amount)
                 {
                     case 0:

@@ -118,7 +118,7 @@ internal class BuilderAttribute
         ClientList clientList = MemorySet.FindDialog(BuilderTable.categoryInstance, this.globals);
         int num2 = MemorySet.ProcessView(clientList, array);
         int num3 = Jbig2PageReader.RemoveTextFile(clientList);
-        ControlEventArgs controlEventArgs = Jbig2PageReader.NavigateAspect(clientList);
+        Jbig2PageBitmap controlEventArgs = Jbig2PageReader.NavigateAspect(clientList);
         int i = 0;
         while (i < controlEventArgs.rootId.Length)
         {

@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class EmulatorScope : ClientResolver
+	internal class EmulatorScope : BarcodeCharacter
 	{
 		internal EmulatorScope() : base() { }
 		internal EmulatorScope(char symbol, int value, byte[] bars) : base(symbol, value, bars) { }

@@ -15,9 +15,9 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// mode categoryInstance compresses, fontEnabled decompresses; level is the zlib level.
         /// </summary>
-        internal FlateWriter(Stream output, PathProvider mode, BuilderSettings level)
+        internal FlateWriter(Stream output, PathProvider mode, FlateCompressionLevel level)
         {
-            flate = new ProcessOptions(output, mode == PathProvider.fontEnabled ? ZlibCodecMode.Decompress : ZlibCodecMode.Compress, (ComponentConverter)level);
+            flate = new ProcessOptions(output, mode == PathProvider.fontEnabled ? ZlibCodecMode.Decompress : ZlibCodecMode.Compress, (DeflateCompressionLevel)level);
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
             return lookup;
         }
 
-        internal override ushort[] BatchBuildOptions(params ushort[] glyphs)
+        internal override ushort[] GetSubstitutions(params ushort[] glyphs)
         {
             List<ushort> result = new List<ushort>(glyphs.Length);
 

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Base for contextual substitution subtables. It picks the format-specific subclass and keeps
     /// the table used to resolve nested lookup indices.
     /// </summary>
-    internal class GroupType : BuilderInfo
+    internal class GroupType : OtfSubstitutionSubtable
     {
         public GroupType()
         {
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
             return lookup;
         }
 
-        internal override ushort[] BatchBuildOptions(params ushort[] glyphs)
+        internal override ushort[] GetSubstitutions(params ushort[] glyphs)
         {
             return null;
         }

@@ -6,13 +6,13 @@ namespace Mivoza.Pdf.NetStandard
     /// Extension substitution: holds a 32-bit offset to a subtable of another lookup type and reads
     /// that subtable directly.
     /// </summary>
-    internal class IconList : BuilderInfo
+    internal class IconList : OtfSubstitutionSubtable
     {
         public IconList()
         {
         }
 
-        internal static BuilderInfo ListWindow(Stream stream, MenuSite table, out ushort lookupType)
+        internal static OtfSubstitutionSubtable ListWindow(Stream stream, MenuSite table, out ushort lookupType)
         {
             long start = stream.Position;
 
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
             switch (lookupType)
             {
                 case 1:
-                    return CommandTree.Parse(stream);
+                    return OtfSingleSubstitution.Parse(stream);
                 case 2:
                     return OtfMultipleSubstitution.ListWindow(stream);
                 case 3:
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
                 case 5:
                     return GroupType.ListWindow(stream, table);
                 case 6:
-                    return AddinStream.ListWindow(stream, table);
+                    return OtfChainingContextSubstitution.Parse(stream, table);
                 case 7:
                 case 8:
                 default:

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		private uint dataDisposed;
 
-		private BookmarkSite dataHandle;
+		private OtfBigGlyphMetrics dataHandle;
 
 		private ushort[] activeManager;
 
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			var imageEventArgs = new ImageEventArgs();
 			imageEventArgs.dataDisposed = SortToolbox(lastVariable, ref imageEventArgs.isValid);
-			imageEventArgs.dataHandle = BookmarkSite.ListWindow(lastVariable, 0u);
+			imageEventArgs.dataHandle = OtfBigGlyphMetrics.Parse(lastVariable, 0u);
 			// A uint count of ushort entries follows the factor and metrics record, clamped to the
 			// remaining bytes.
 			uint num = SortToolbox(lastVariable, ref imageEventArgs.isValid);

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.disposeStream = disposeStream;
 
 			//Add empty length value.
-			ClientToken lengthObject = new ClientToken(new PdfCosNumber());
+			PdfIndirectObject lengthObject = new PdfIndirectObject(new PdfCosNumber());
 
 			// Length is indirect because its value is known only after the data is written, which
 			// comes after the dictionary.
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.NetStandard
 					PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "\nendobj\n");
 
 					//set stream length.
-					(((this[PdfNames.Length] as ClientToken).DisconnectCondition) as PdfCosNumber).Value = (endPosition - startPosition);
+					(((this[PdfNames.Length] as PdfIndirectObject).ContainedObject) as PdfCosNumber).Value = (endPosition - startPosition);
 
 					// Disposes the source stream, so a second save cannot read it again.
 					if (this.disposeStream == true)

@@ -11,9 +11,9 @@ namespace Mivoza.Pdf.NetStandard
 			return OutlineDesigner.JoinSymbol(context);
 		}
 
-		internal static ControlEventArgs NavigateAspect(ClientList context)
+		internal static Jbig2PageBitmap NavigateAspect(ClientList context)
 		{
-			ControlEventArgs page = new ControlEventArgs();
+			Jbig2PageBitmap page = new Jbig2PageBitmap();
 			page.rootId = OutlineDesigner.SearchOutline(context).variableLength;
 			return page;
 		}

@@ -1836,7 +1836,7 @@ namespace Mivoza.Pdf.NetStandard
 
             long referencePosition = mem.Position;
 
-            CommandResolver resolver = new CommandResolver();
+            TiffDirectoryReader resolver = new TiffDirectoryReader();
 
             resolver.BuildBuilder(mem, referencePosition, false, false);
 

@@ -3,7 +3,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class LineFactory : BuilderInfo
+    internal class LineFactory : OtfSubstitutionSubtable
     {
         public LineFactory() { }
 
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class RegistryDesigner : OtfTable
     {
         private ushort reasonInstance;
-        private ActivatorScope timerDisposed;
+        private OtfAnchor timerDisposed;
 
         public RegistryDesigner() { }
 
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard
             if(anchorOffset != 0) {
                 long returnPosition = lastVariable.Position;
                 lastVariable.Seek(valuesPosition + anchorOffset, SeekOrigin.Begin);
-                record.timerDisposed = ActivatorScope.ListWindow(lastVariable);
+                record.timerDisposed = OtfAnchor.Parse(lastVariable);
                 lastVariable.Position = returnPosition;
             }
             return record;
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.NetStandard
         private FunctionHelper namesAvailable;
         private FunctionHelper previousFont;
         private RegistryDesigner[] optionsID;
-        private ActivatorScope[][] queryMap;
+        private OtfAnchor[][] queryMap;
 
         public IconSettings() { }
 
@@ -205,13 +205,13 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 ushort[] anchorOffsets = new ushort[baseCount * markClassCount];
                 OtfTable.DisableAssistant(lastVariable, anchorOffsets, ref table.isValid);
-                table.queryMap = new ActivatorScope[baseCount][];
+                table.queryMap = new OtfAnchor[baseCount][];
                 for(int i = 0; i < baseCount; i++) {
-                    table.queryMap[i] = new ActivatorScope[markClassCount];
+                    table.queryMap[i] = new OtfAnchor[markClassCount];
                     for(int k = 0; k < markClassCount; k++) {
                         if(anchorOffsets[i * markClassCount + k] != 0) {
                             lastVariable.Seek(tableStart + baseArrayOffset + anchorOffsets[i * markClassCount + k], SeekOrigin.Begin);
-                            table.queryMap[i][k] = ActivatorScope.ListWindow(lastVariable);
+                            table.queryMap[i][k] = OtfAnchor.Parse(lastVariable);
                         }
                     }
                 }
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.NetStandard
         private FunctionHelper namesAvailable;
         private FunctionHelper managerList;
         private RegistryDesigner[] optionsID;
-        private ActivatorScope[][][] optionsCount;
+        private OtfAnchor[][][] optionsCount;
 
         public WindowResolver() { }
 
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 ushort[] ligatureOffsets = new ushort[ligatureCount];
                 OtfTable.DisableAssistant(lastVariable, ligatureOffsets, ref table.isValid);
-                table.optionsCount = new ActivatorScope[ligatureCount][][];
+                table.optionsCount = new OtfAnchor[ligatureCount][][];
                 for(int i = 0; i < ligatureCount; i++) {
                     lastVariable.Seek(tableStart + ligatureArrayOffset + ligatureOffsets[i], SeekOrigin.Begin);
                     ushort componentCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
@@ -280,15 +280,15 @@ namespace Mivoza.Pdf.NetStandard
                         table.isValid = false;
                         return table;
                     }
-                    table.optionsCount[i] = new ActivatorScope[componentCount][];
+                    table.optionsCount[i] = new OtfAnchor[componentCount][];
                     ushort[] anchorOffsets = new ushort[componentCount * markClassCount];
                     OtfTable.DisableAssistant(lastVariable, anchorOffsets, ref table.isValid);
                     for(int m = 0; m < componentCount; m++) {
-                        table.optionsCount[i][m] = new ActivatorScope[markClassCount];
+                        table.optionsCount[i][m] = new OtfAnchor[markClassCount];
                         for(int n = 0; n < markClassCount; n++) {
                             if(anchorOffsets[m * markClassCount + n] != 0) {
                                 lastVariable.Seek(tableStart + ligatureArrayOffset + ligatureOffsets[i] + anchorOffsets[m * markClassCount + n], SeekOrigin.Begin);
-                                table.optionsCount[i][m][n] = ActivatorScope.ListWindow(lastVariable);
+                                table.optionsCount[i][m][n] = OtfAnchor.Parse(lastVariable);
                             }
                         }
                     }
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.NetStandard
         private FunctionHelper generatorList;
         private FunctionHelper cancelList;
         private RegistryDesigner[] logID;
-        private ActivatorScope[][] previousGenerator;
+        private OtfAnchor[][] previousGenerator;
 
         public DatabaseCollection() { }
 
@@ -350,13 +350,13 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 ushort[] anchorOffsets = new ushort[mark2Count * markClassCount];
                 OtfTable.DisableAssistant(lastVariable, anchorOffsets, ref table.isValid);
-                table.previousGenerator = new ActivatorScope[mark2Count][];
+                table.previousGenerator = new OtfAnchor[mark2Count][];
                 for(int i = 0; i < mark2Count; i++) {
-                    table.previousGenerator[i] = new ActivatorScope[markClassCount];
+                    table.previousGenerator[i] = new OtfAnchor[markClassCount];
                     for(int k = 0; k < markClassCount; k++) {
                         if(anchorOffsets[i * markClassCount + k] != 0) {
                             lastVariable.Seek(tableStart + mark2ArrayOffset + anchorOffsets[i * markClassCount + k], SeekOrigin.Begin);
-                            table.previousGenerator[i][k] = ActivatorScope.ListWindow(lastVariable);
+                            table.previousGenerator[i][k] = OtfAnchor.Parse(lastVariable);
                         }
                     }
                 }

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Ligature substitution: for each covered first glyph, a set of ligatures. Each ligature lists
     /// its remaining components.
     /// </summary>
-    internal class LineLoader : BuilderInfo
+    internal class LineLoader : OtfSubstitutionSubtable
     {
         public LineLoader()
         {
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
         /// font order decides between overlapping ligatures. A result is built only when coverage
         /// exists.
         /// </summary>
-        internal override ushort[] BatchBuildOptions(params ushort[] glyphs)
+        internal override ushort[] GetSubstitutions(params ushort[] glyphs)
         {
             List<ushort> result = new List<ushort>();
 

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		internal LineSet()
 		{
-			childUrl = AssemblyCollection.variableInitialized;
+			childUrl = DerElementTag.variableInitialized;
 			queryToken = new byte[2] { (byte)childUrl, 0 };
 			lastNames = true;
 		}

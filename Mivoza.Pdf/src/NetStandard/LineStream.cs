@@ -39,7 +39,7 @@ internal class LineStream
 		decodeParms[PdfNames.Predictor] = new PdfCosNumber(15.0);
 		PdfCosNumber colors = new PdfCosNumber(3.0);
 		decodeParms[PdfNames.Colors] = colors;
-		AssemblySerializer reader = new AssemblySerializer(input);
+		BigEndianReader reader = new BigEndianReader(input);
 		int count = buffer.Length;
 		int bytesRead = 0;
 		int interlaceMethod = 0;

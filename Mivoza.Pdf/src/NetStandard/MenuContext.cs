@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else if (flag)
 				{
-					num2 = ((num2 << 4) + CommandInvoker.BuildBuilder(lastVariable[i]));
+					num2 = ((num2 << 4) + PdfTokenizer.BuildBuilder(lastVariable[i]));
 					num3++;
 					if (num3 == 4 & flag2)
 					{
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else if (flag)
 				{
-					num2 = ((num2 << 4) + CommandInvoker.BuildBuilder(lastVariable[i]));
+					num2 = ((num2 << 4) + PdfTokenizer.BuildBuilder(lastVariable[i]));
 					num3++;
 					if (num3 == 4 & flag2)
 					{
@@ -678,7 +678,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else if (flag)
 				{
-					num2 = ((num2 << 4) + CommandInvoker.BuildBuilder(lastVariable[i]));
+					num2 = ((num2 << 4) + PdfTokenizer.BuildBuilder(lastVariable[i]));
 					num3++;
 					if (num3 == 4 & flag2)
 					{

@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class MenuService
     {
-        internal MenuService(ConfigConverter output, string mode)
+        internal MenuService(OutputBuffer output, string mode)
         {
             _output = output;
         }
@@ -684,7 +684,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private HashEntry[] m_Symbols;
 
-        private ConfigConverter _output;
+        private OutputBuffer _output;
         private bool _useLimit = true;
 
         private struct HashEntry

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal ClientSite DisconnectToolbar
+		internal OtfLookupList DisconnectToolbar
 		{
 			get
 			{
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.NetStandard
 			// The lookup list is read last and receives this table, so it can rely on the fields
 			// filled above.
 			long num3 = lastVariable.Seek(position + (long)((ulong)menuSite.messageMap), SeekOrigin.Begin);
-			menuSite.logInstance = ClientSite.Parse(lastVariable, 0, menuSite, null);
+			menuSite.logInstance = OtfLookupList.Parse(lastVariable, 0, menuSite, null);
 			return menuSite;
 		}
 
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private DriveResolver containerToken;
 
-		private ClientSite logInstance;
+		private OtfLookupList logInstance;
 
 		private List<int> messageList;
 

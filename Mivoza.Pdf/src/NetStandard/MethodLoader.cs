@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.NetStandard
             // The mask with the lowest penalty is kept; the first wins a tie.
             int bestMask = 0;
             int bestPenalty = int.MaxValue;
-            for (int mask = 0; mask < ContextTable.MaskPatternCount; mask++)
+            for (int mask = 0; mask < QrMaskPattern.MaskPatternCount; mask++)
             {
                 ApplyMask(mask);
                 DrawFormatBits(ecl, mask);

@@ -15,12 +15,12 @@ namespace Mivoza.Pdf.NetStandard
 	internal class MethodQueue
 	{
 		private PdfStream stream;
-		private CommandInvoker lexer;
+		private PdfTokenizer lexer;
 		private PdfSecurityHandler securityHandler;
 		internal MethodQueue(PdfStream stream)
 		{
 			this.stream = stream;
-			lexer = new CommandInvoker(stream);
+			lexer = new PdfTokenizer(stream);
 			// A default handler is installed so strings and streams always have a handler.
 			// UpdateAspect replaces it once the document's encryption is known.
 			securityHandler = new DomainResolver();
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
 				return stream;
 			}
 		}
-		internal CommandInvoker SearchPartition
+		internal PdfTokenizer SearchPartition
 		{
 			get
 			{

@@ -9,9 +9,9 @@ namespace Mivoza.Pdf.NetStandard {
     internal class OptionsInfo {
         private bool lastVariable;
         private TiffCompression valuesPosition;
-        private ActionCollection variableCache;
+        private TiffPhotometricMode variableCache;
         private int variableLength;
-        private CommandConverter userDataID;
+        private BinaryStreamReader userDataID;
         private Dictionary<DirectoryConverter, PathSet> categoryDisposed;
         private uint[] parentColor;
         private uint[] nodePosition;
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard {
         private uint[] activeTimer;
         private uint[] uriMap;
         private bool maskHasAlpha;
-        internal OptionsInfo(CommandConverter userDataID, bool lastVariable) {
+        internal OptionsInfo(BinaryStreamReader userDataID, bool lastVariable) {
             this.lastVariable = lastVariable;
             this.userDataID = userDataID;
             this.categoryDisposed = new Dictionary<DirectoryConverter, PathSet>();
@@ -299,12 +299,12 @@ namespace Mivoza.Pdf.NetStandard {
         }
         internal PdfCosStream FreeConfig(bool lastVariable) {
             PathSet colorspaceEntry = null;
-            variableCache = ActionCollection.lastVariable;
+            variableCache = TiffPhotometricMode.lastVariable;
             if (!categoryDisposed.ContainsKey(DirectoryConverter.parentColor)) {
                 throw new TiffDecodeException("Invalid TIFF frame, unknown colorspace.");
             }
             colorspaceEntry = categoryDisposed[DirectoryConverter.parentColor];
-            variableCache = (ActionCollection)(int)colorspaceEntry.CopyAction;
+            variableCache = (TiffPhotometricMode)(int)colorspaceEntry.CopyAction;
             valuesPosition = TiffCompression.Uncompressed;
             if (categoryDisposed.ContainsKey(DirectoryConverter.categoryDisposed)) {
                 PathSet compressionEntry = categoryDisposed[DirectoryConverter.categoryDisposed];
@@ -317,14 +317,14 @@ namespace Mivoza.Pdf.NetStandard {
             }
             PdfCosStream result = GenerateDomain(valuesPosition, variableLength, variableCache, lastVariable);
             switch (variableCache) {
-                case ActionCollection.lastVariable:
-                case ActionCollection.valuesPosition:
+                case TiffPhotometricMode.lastVariable:
+                case TiffPhotometricMode.valuesPosition:
                     result[PdfNames.ColorSpace] = PdfNames.DeviceGray;
                     break;
-                case ActionCollection.variableCache:
+                case TiffPhotometricMode.variableCache:
                     result[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
                     break;
-                case ActionCollection.variableLength:
+                case TiffPhotometricMode.variableLength:
                     if (timerAvailable != null) {
                         PdfCosStream paletteStream = new PdfCosStream();
                         paletteStream[PdfNames.Filter] = PdfNames.FlateDecode;
@@ -339,19 +339,19 @@ namespace Mivoza.Pdf.NetStandard {
                         result[PdfNames.ColorSpace] = PdfNames.DeviceGray;
                     }
                     break;
-                case ActionCollection.categoryDisposed:
+                case TiffPhotometricMode.categoryDisposed:
                     result[PdfNames.ColorSpace] = PdfNames.DeviceCMYK;
                     break;
             }
             return result;
         }
-        private PdfCosStream GenerateDomain(TiffCompression lastVariable, int valuesPosition, ActionCollection variableCache, bool variableLength) {
+        private PdfCosStream GenerateDomain(TiffCompression lastVariable, int valuesPosition, TiffPhotometricMode variableCache, bool variableLength) {
             PdfCosStream result = null;
             if (!this.lastVariable) {
                 result = new PdfCosStream();
             } else {
-                result = new ActivatorOptions(userDataID.CopyAction, (uriMap != null) ? false : variableLength);
-                ((ActivatorOptions)result).sessionCollection += DisableForm;
+                result = new DeferredLengthStream(userDataID.CopyAction, (uriMap != null) ? false : variableLength);
+                ((DeferredLengthStream)result).sessionCollection += DisableForm;
             }
             result[PdfNames.Subtype] = PdfNames.Image;
             result[PdfNames.Width] = new PdfCosNumber(CopyCondition);
@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.NetStandard {
                         }
                         imageData.Position = 0L;
                         if (activeTimer[0] == 1) {
-                            CcittEncoder ccittFilter = new CcittEncoder(CopyCondition, TestStream, imageData, variableCache == ActionCollection.lastVariable);
+                            CcittEncoder ccittFilter = new CcittEncoder(CopyCondition, TestStream, imageData, variableCache == TiffPhotometricMode.lastVariable);
                             result.InternalStream = ccittFilter.Encode();
                             PdfCosDictionary ccittParameters = new PdfCosDictionary();
                             ccittParameters[PdfNames.Columns] = new PdfCosNumber(CopyCondition);
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.NetStandard {
                         PdfCosDictionary ccittParameters = new PdfCosDictionary();
                         ccittParameters[PdfNames.Columns] = new PdfCosNumber(CopyCondition);
                         ccittParameters[PdfNames.K] = new PdfCosNumber((lastVariable == TiffCompression.Group3Fax) ? 0 : ((lastVariable == TiffCompression.CCITT1D) ? 1 : (-1)));
-                        if (variableCache == ActionCollection.lastVariable) {
+                        if (variableCache == TiffPhotometricMode.lastVariable) {
                             ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(true);
                         } else {
                             ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(false);
@@ -495,8 +495,8 @@ namespace Mivoza.Pdf.NetStandard {
             if (pixelMask16bit != null && pixelMask16bit.Length > 0L || (this.lastVariable && uriMap != null)) {
                 PdfCosStream sMask = null;
                 if (this.lastVariable) {
-                    sMask = new ActivatorOptions(userDataID.CopyAction, variableLength);
-                    ((ActivatorOptions)sMask).sessionCollection += RemovePlugin;
+                    sMask = new DeferredLengthStream(userDataID.CopyAction, variableLength);
+                    ((DeferredLengthStream)sMask).sessionCollection += RemovePlugin;
                 } else {
                     sMask = new PdfCosStream();
                 }
@@ -513,13 +513,13 @@ namespace Mivoza.Pdf.NetStandard {
             }
             return result;
         }
-        private PdfBlockStream SelectConfig(Stream lastVariable, ActionCollection valuesPosition, Stream variableCache) {
+        private PdfBlockStream SelectConfig(Stream lastVariable, TiffPhotometricMode valuesPosition, Stream variableCache) {
             PdfBlockStream result = new PdfBlockStream();
             int inputStride = 0;
             int outputStride = 0;
             int width = CopyCondition;
             bool hasAlpha = false;
-            if (valuesPosition == ActionCollection.variableCache) {
+            if (valuesPosition == TiffPhotometricMode.variableCache) {
                 inputStride = 4 * width;
                 outputStride = 3 * width;
             }
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.NetStandard {
             byte[] workingBuffer = new byte[bufSize];
             byte[] buffer3 = new byte[5242880];
             MemoryStream rgbStream = new MemoryStream(buffer3);
-            ProcessOptions tempWriter = new ProcessOptions(rgbStream, ZlibCodecMode.Compress, ComponentConverter.sessionCollection);
+            ProcessOptions tempWriter = new ProcessOptions(rgbStream, ZlibCodecMode.Compress, DeflateCompressionLevel.sessionCollection);
             int numBytesRead = 0;
             int mainWidth = 0;
             TiffCompression compression = this.valuesPosition;
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.NetStandard {
                         byte[] workingBuffer2 = null;
                         long numBytes = 0L;
                         PdfMemoryStream memoryStream = new PdfMemoryStream(1024 * 1024 * 8);
-                        ProcessOptions reader2 = new ProcessOptions(memoryStream, ZlibCodecMode.Decompress, ComponentConverter.sessionCollection);
+                        ProcessOptions reader2 = new ProcessOptions(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.sessionCollection);
                         valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
                         for (i = 0; i < parentColor.Length; i++) {
                             long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
@@ -673,10 +673,10 @@ namespace Mivoza.Pdf.NetStandard {
                         int sampleRow = 0;
                         int vows = 0;
                         int numSamplesPerPixel = 1;
-                        ActionCollection colorProfileColorSpace = this.variableCache;
-                        if (colorProfileColorSpace == ActionCollection.variableCache) {
+                        TiffPhotometricMode colorProfileColorSpace = this.variableCache;
+                        if (colorProfileColorSpace == TiffPhotometricMode.variableCache) {
                             numSamplesPerPixel = 3;
-                        } else if (colorProfileColorSpace == ActionCollection.categoryDisposed) {
+                        } else if (colorProfileColorSpace == TiffPhotometricMode.categoryDisposed) {
                             numSamplesPerPixel = 4;
                         }
                         if (uriMap != null) {
@@ -749,7 +749,7 @@ namespace Mivoza.Pdf.NetStandard {
                         PdfCosDictionary ccittParameters = new PdfCosDictionary();
                         ccittParameters[PdfNames.Columns] = new PdfCosNumber(CopyCondition);
                         ccittParameters[PdfNames.K] = new PdfCosNumber((this.valuesPosition == TiffCompression.CCITT1D) ? 1 : ((this.valuesPosition == TiffCompression.Group3Fax) ? 0 : (-1)));
-                        if (this.variableCache == ActionCollection.lastVariable) {
+                        if (this.variableCache == TiffPhotometricMode.lastVariable) {
                             ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(true);
                         } else {
                             ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(false);
@@ -818,7 +818,7 @@ namespace Mivoza.Pdf.NetStandard {
             int minWidth = 0;
             byte[] buffer3 = new byte[90000];
             MemoryStream alphaStream = new MemoryStream(buffer3);
-            ProcessOptions tempWriter = new ProcessOptions(alphaStream, ZlibCodecMode.Compress, ComponentConverter.sessionCollection);
+            ProcessOptions tempWriter = new ProcessOptions(alphaStream, ZlibCodecMode.Compress, DeflateCompressionLevel.sessionCollection);
             int numBytesRead = 0;
             TiffCompression compression = this.valuesPosition;
             int i;
@@ -851,7 +851,7 @@ namespace Mivoza.Pdf.NetStandard {
                         byte[] workingBuffer2 = null;
                         long numBytes = 0L;
                         PdfMemoryStream memoryStream = new PdfMemoryStream(1024 * 1024 * 8);
-                        ProcessOptions reader = new ProcessOptions(memoryStream, ZlibCodecMode.Decompress, ComponentConverter.sessionCollection);
+                        ProcessOptions reader = new ProcessOptions(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.sessionCollection);
                         valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
                         for (i = 0; i < parentColor.Length; i++) {
                             long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);

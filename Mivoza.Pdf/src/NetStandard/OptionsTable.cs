@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Alternate substitution subtable (GSUB lookup type 3): each covered glyph has a set of
     /// alternates, and the lookup, once its feature is on, puts the first alternate in its place.
     /// </summary>
-    internal class OptionsTable : BuilderInfo
+    internal class OptionsTable : OtfSubstitutionSubtable
     {
         private ushort format;
         private FunctionHelper coverage;
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// The first alternate of a covered glyph; any other glyph keeps its id.
         /// </summary>
-        internal override int EditMenuItem(int glyph)
+        internal override int GetSubstitution(int glyph)
         {
             if (coverage != null)
             {
@@ -61,12 +61,12 @@ namespace Mivoza.Pdf.NetStandard
             return glyph;
         }
 
-        internal override ushort[] BatchBuildOptions(params ushort[] glyphs)
+        internal override ushort[] GetSubstitutions(params ushort[] glyphs)
         {
             ushort[] result = new ushort[glyphs.Length];
             for (int index = 0; index < glyphs.Length; index++)
             {
-                result[index] = (ushort)EditMenuItem(glyphs[index]);
+                result[index] = (ushort)GetSubstitution(glyphs[index]);
             }
             return result;
         }

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private byte childOptions;
 
-		private BookmarkInfo[] variableEnabled;
+		private OtfIndexSubtableArray[] variableEnabled;
 
 		internal OtfBitmapSize()
 		{
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal ushort EndGlyphIndex => currentName;
 
-		internal BookmarkInfo[] IndexSubTableArrays => variableEnabled;
+		internal OtfIndexSubtableArray[] IndexSubTableArrays => variableEnabled;
 
 		/// <summary>
 		/// Reads one fixed-size record at the stream's current position, then seeks to
@@ -76,12 +76,12 @@ namespace Mivoza.Pdf.NetStandard
 				result.isValid = false;
 				bookmarkCount = available > 0 ? (uint)(available / 8) : 0u;
 			}
-			result.variableEnabled = new BookmarkInfo[bookmarkCount];
+			result.variableEnabled = new OtfIndexSubtableArray[bookmarkCount];
 			for (uint i = 0u; i < bookmarkCount; i++)
 			{
 				// Each record is 8 bytes, so record i starts at the array base plus i times 8.
 				long position3 = lastVariable.Seek((long)(variableCache + pActiveMap + i * 8u), SeekOrigin.Begin);
-				result.variableEnabled[i] = BookmarkInfo.ListWindow(lastVariable, 0u, variableCache + pActiveMap);
+				result.variableEnabled[i] = OtfIndexSubtableArray.Parse(lastVariable, 0u, variableCache + pActiveMap);
 			}
 			return result;
 		}

@@ -52,14 +52,14 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (glyphId <= vectors[i].EndGlyphIndex)
                     {
-                        foreach (BookmarkInfo subtableRecord in vectors[i].IndexSubTableArrays)
+                        foreach (OtfIndexSubtableArray subtableRecord in vectors[i].IndexSubTableArrays)
                         {
-                            if (subtableRecord.EditSolution <= glyphId)
+                            if (subtableRecord.FirstGlyphIndex <= glyphId)
                             {
-                                if (glyphId <= subtableRecord.AllocateQueue)
+                                if (glyphId <= subtableRecord.LastGlyphIndex)
                                 {
-                                    imageDataOffset = subtableRecord.CloneDockingPane.NavigateSolution.GenerateDrive + subtableRecord.CloneDockingPane.UnregisterTemplate(glyphId, subtableRecord.EditSolution);
-                                    imageFormat = subtableRecord.CloneDockingPane.NavigateSolution.DeployGroup;
+                                    imageDataOffset = subtableRecord.IndexSubtable.NavigateSolution.ImageDataOffset + subtableRecord.IndexSubtable.UnregisterTemplate(glyphId, subtableRecord.FirstGlyphIndex);
+                                    imageFormat = subtableRecord.IndexSubtable.NavigateSolution.ImageFormat;
                                     return;
                                 }
                             }

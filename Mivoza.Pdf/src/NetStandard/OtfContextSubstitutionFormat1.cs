@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
         /// emits its run with the lookup records' substitutions, and the run is skipped. Unmatched glyphs are copied
         /// through unchanged.
         /// </summary>
-        internal override ushort[] BatchBuildOptions(params ushort[] glyphs)
+        internal override ushort[] GetSubstitutions(params ushort[] glyphs)
         {
             List<ushort> result = new List<ushort>(glyphs.Length);
 

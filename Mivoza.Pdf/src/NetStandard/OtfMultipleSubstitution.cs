@@ -3,7 +3,7 @@ using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class OtfMultipleSubstitution : BuilderInfo
+    internal class OtfMultipleSubstitution : OtfSubstitutionSubtable
     {
         public OtfMultipleSubstitution()
         {
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
         /// the glyph. Uncovered glyphs are copied through, and without coverage the input is
         /// returned unchanged.
         /// </summary>
-        internal override ushort[] BatchBuildOptions(params ushort[] glyphs)
+        internal override ushort[] GetSubstitutions(params ushort[] glyphs)
         {
             if (coverage != null)
             {

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class OtfSinglePositioningFormat1 : OtfSinglePositioning
     {
-        private ActionContext outputHeader;
+        private OtfValueRecord outputHeader;
 
         internal OtfSinglePositioningFormat1()
         {
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
             textFileQueue.uri = OtfTable.DisposeBitmap(lastVariable, ref textFileQueue.isValid);
             // The shared value record is read before seeking to coverage, because it lies directly
             // after the header.
-            textFileQueue.outputHeader = ActionContext.ListWindow(lastVariable);
+            textFileQueue.outputHeader = OtfValueRecord.Parse(lastVariable);
             // With a zero coverage offset, no coverage table is read and optionsInstance stays
             // null.
             if (num2 > 0)

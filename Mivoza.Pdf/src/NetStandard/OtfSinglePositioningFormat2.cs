@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class OtfSinglePositioningFormat2 : OtfSinglePositioning
     {
-        private ActionContext[] handler;
+        private OtfValueRecord[] handler;
 
         internal OtfSinglePositioningFormat2()
         {
@@ -39,10 +39,10 @@ namespace Mivoza.Pdf.NetStandard
             storeDesigner.uri = OtfTable.DisposeBitmap(lastVariable, ref storeDesigner.isValid);
             ushort num3 = OtfTable.DisposeBitmap(lastVariable, ref storeDesigner.isValid);
             // A count of zero gives an empty array, not null.
-            storeDesigner.handler = new ActionContext[(int)num3];
+            storeDesigner.handler = new OtfValueRecord[(int)num3];
             for (int i = 0; i < num3; i++)
             {
-                storeDesigner.handler[i] = ActionContext.ListWindow(lastVariable);
+                storeDesigner.handler[i] = OtfValueRecord.Parse(lastVariable);
             }
             // Coverage is read last by seeking from the subtable start, so the stream ends inside
             // the coverage table.

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         /// <param name="afmStream">the AFM stream to load scope from</param>
         /// <returns>the loaded scope</returns>
-        internal static ActivatorDictionary RebuildControl(Stream afmStream)
+        internal static Type1FontMetrics RebuildControl(Stream afmStream)
         {
             StreamReader reader = new StreamReader(afmStream, Encoding.UTF8);
             string line = reader.ReadLine();
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
                 throw new Exception("The AFM Stream is not valid because it does not starts with StartFontMetrics tag.");
             }
 
-            var metrics = new ActivatorDictionary();
+            var metrics = new Type1FontMetrics();
 
             bool startFound = false;
             do

@@ -4,10 +4,10 @@ namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
 	/// Content parser of a page transform: each operator of the parsed content goes to the
-	/// transform (see ConnectionSite). The text converter is set up from the fonts the content
+	/// transform (see PageTransformParserBase). The text converter is set up from the fonts the content
 	/// selects, so callers pass none.
 	/// </summary>
-	internal class PageTransformParser : ConnectionSite
+	internal class PageTransformParser : PageTransformParserBase
 	{
 		internal PageTransformParser(MenuContext textConverter, PdfPageTransform transform)
 			: base(transform)

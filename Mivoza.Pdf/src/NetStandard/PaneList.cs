@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Typed objects: sequences, sets, context-specific constructed elements, integers,
         /// object identifiers, octet strings and nulls; any other element is kept as its bytes.
         /// </summary>
-        internal static void SearchPlugin(List<CommandAttribute> elements, List<Asn1Object> result)
+        internal static void SearchPlugin(List<BerElement> elements, List<Asn1Object> result)
         {
             for (int i = 0; i < elements.Count; i++)
             {
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private static Asn1Object ToObject(CommandAttribute element, bool typed)
+        private static Asn1Object ToObject(BerElement element, bool typed)
         {
             int identifier = element.Encoded[0];
             if (element.IsConstructed)

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         private PdfCosDictionaryContainer dictionary;
 
-        private ActionInvoker mediaClip;
+        private MediaClipData mediaClip;
         /// <summary>
         /// Creates PdfRenditionAction.
         /// </summary>
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
             this.dictionary[PdfNames.Type] = PdfNames.Rendition;
             this.dictionary[PdfNames.S] = PdfNames.MR;
 
-            this.SearchPartition = new ActionInvoker();
+            this.SearchPartition = new MediaClipData();
 
             // Written as false explicitly, but the setter writes nothing while the value read is
             // already false, so no P entry is created here.
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal ActionInvoker SearchPartition
+        internal MediaClipData SearchPartition
         {
             get
             {

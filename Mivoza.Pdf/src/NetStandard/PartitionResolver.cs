@@ -105,15 +105,15 @@ namespace Mivoza.Pdf.NetStandard
         private static int FindDecompositionIndex(char character)
         {
             var low = 0;
-            var high = ContextManager.lastVariable.Length / 2;
+            var high = CompatibilityDecompositionIndex.lastVariable.Length / 2;
             while (true)
             {
                 var middle = (low + high) / 2;
-                int key = ContextManager.lastVariable[middle * 2];
+                int key = CompatibilityDecompositionIndex.lastVariable[middle * 2];
 
                 if (character == key)
                 {
-                    return ContextManager.lastVariable[middle * 2 + 1];
+                    return CompatibilityDecompositionIndex.lastVariable[middle * 2 + 1];
                 }
                 if (middle == low)
                 {

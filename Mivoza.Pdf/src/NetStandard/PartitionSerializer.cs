@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Chaining context format 2: rules match glyph classes from three class definition tables.
     /// </summary>
-    internal class PartitionSerializer : AddinStream
+    internal class PartitionSerializer : OtfChainingContextSubstitution
     {
         private FunctionHelper optionsInstance;
 
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.NetStandard
         /// As in format 1, but glyphs are compared by class value instead of glyph id, and the
         /// first matching rule wins.
         /// </summary>
-        internal override ushort[] BatchBuildOptions(params ushort[] lastVariable)
+        internal override ushort[] GetSubstitutions(params ushort[] lastVariable)
         {
             List<ushort> list = new List<ushort>(lastVariable.Length);
             for (int i = 0; i < lastVariable.Length; i++)

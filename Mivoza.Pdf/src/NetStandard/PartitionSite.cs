@@ -1823,8 +1823,8 @@ namespace Mivoza.Pdf.NetStandard
 
             long tiffStart = appStream.Position;
 
-            DriveSettings settings = new DriveSettings();
-            settings.CloseAspect(appStream, tiffStart, false, false);
+            TiffReader settings = new TiffReader();
+            settings.Read(appStream, tiffStart, false, false);
             DockingPaneTree entry = null;
             if (settings.ConnectPage[0].RemoveTextFile.TryGetValue(TiffTagCode.addressSet, out entry))
             {

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					case PdfCosObjectType.CosContainer:
 
-						ClientToken indirectObject = obj as ClientToken;
+						PdfIndirectObject indirectObject = obj as PdfIndirectObject;
 
 						// Indirect objects are recorded but not entered; their contained object is
 						// not followed from here.
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case PdfCosObjectType.CosContainer:
 
-                        ClientToken indirectObject = obj as ClientToken;
+                        PdfIndirectObject indirectObject = obj as PdfIndirectObject;
 
                         if (containedIndirectObjects.ContainsKey(indirectObject) == false)
                         {

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal PcitureCollection(DateTime lastNames)
 		{
-			childUrl = AssemblyCollection.rootCancel;
+			childUrl = DerElementTag.rootCancel;
 			// The text is always 13 characters, for example "240105093000Z".
 			string s = lastNames.ToString("yyMMddHHmmss", CultureInfo.InvariantCulture) + "Z";
 			byte[] bytes = Encoding.ASCII.GetBytes(s);

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
         /// length must match, so a longer word with the same prefix is not a keyword. Anything
         /// unmatched, including an empty word, gives captionCount.
         /// </summary>
-        internal static ConfigManager ClearDialog(byte[] lastNames, int childUrl)
+        internal static PdfFileTokenKind ClearDialog(byte[] lastNames, int childUrl)
         {
             if (childUrl > 0)
             {
@@ -55,69 +55,69 @@ namespace Mivoza.Pdf.NetStandard
                     case 0x52:
                         {
                             if (childUrl == 1 && lastNames[0] == 0x52)
-                                return ConfigManager.queryToken;
+                                return PdfFileTokenKind.queryToken;
                         }
                         break;
                     case 0x74:
                         {
                             if (childUrl == 4 && lastNames[0] == 0x74 && lastNames[1] == 0x72 && lastNames[2] == 0x75 && lastNames[3] == 0x65)
-                                return ConfigManager.lineSet;
+                                return PdfFileTokenKind.lineSet;
                             if (childUrl == 7 && lastNames[0] == 0x74 && lastNames[1] == 0x72 && lastNames[2] == 0x61 && lastNames[3] == 0x69 && lastNames[4] == 0x6c && lastNames[5] == 0x65 && lastNames[6] == 0x72)
-                                return ConfigManager.variableInitialized;
+                                return PdfFileTokenKind.variableInitialized;
                         }
                         break;
                     case 0x66:
                         {
                             if (childUrl == 5 && lastNames[0] == 0x66 && lastNames[1] == 0x61 && lastNames[2] == 0x6c && lastNames[3] == 0x73 && lastNames[4] == 0x65)
-                                return ConfigManager.reasonDisposed;
+                                return PdfFileTokenKind.reasonDisposed;
                         }
                         break;
                     case 0x6e:
                         {
                             if (childUrl == 4 && lastNames[0] == 0x6e && lastNames[1] == 0x75 && lastNames[2] == 0x6c && lastNames[3] == 0x6c)
-                                return ConfigManager.fontCache;
+                                return PdfFileTokenKind.fontCache;
                         }
                         break;
                     case 0x6f:
                         {
                             if (childUrl == 3 && lastNames[0] == 0x6f && lastNames[1] == 0x62 && lastNames[2] == 0x6a)
-                                return ConfigManager.pathEnabled;
+                                return PdfFileTokenKind.pathEnabled;
                         }
                         break;
                     case 0x65:
                         {
                             if (childUrl == 6 && lastNames[0] == 0x65 && lastNames[1] == 0x6e && lastNames[2] == 0x64 && lastNames[3] == 0x6f && lastNames[4] == 0x62 && lastNames[5] == 0x6a)
-                                return ConfigManager.lockID;
+                                return PdfFileTokenKind.lockID;
                             if (childUrl == 9 && lastNames[0] == 0x65 && lastNames[1] == 0x6e && lastNames[2] == 0x64 && lastNames[3] == 0x73 && lastNames[4] == 0x74 && lastNames[5] == 0x72 && lastNames[6] == 0x65 && lastNames[7] == 0x61 && lastNames[8] == 0x6d)
-                                return ConfigManager.urlAvailable;
+                                return PdfFileTokenKind.urlAvailable;
                         }
                         break;
                     case 0x73:
                         {
                             if (childUrl == 6 && lastNames[0] == 0x73 && lastNames[1] == 0x74 && lastNames[2] == 0x72 && lastNames[3] == 0x65 && lastNames[4] == 0x61 && lastNames[5] == 0x6d)
-                                return ConfigManager.keywordsHandle;
+                                return PdfFileTokenKind.keywordsHandle;
                             if (childUrl == 9 && lastNames[0] == 0x73 && lastNames[1] == 0x74 && lastNames[2] == 0x61 && lastNames[3] == 0x72 && lastNames[4] == 0x74 && lastNames[5] == 0x78 && lastNames[6] == 0x72 && lastNames[7] == 0x65 && lastNames[8] == 0x66)
-                                return ConfigManager.logList;
+                                return PdfFileTokenKind.logList;
                         }
                         break;
                     case 0x78:
                         {
                             if (childUrl == 4 && lastNames[0] == 0x78 && lastNames[1] == 0x72 && lastNames[2] == 0x65 && lastNames[3] == 0x66)
-                                return ConfigManager.rootCancel;
+                                return PdfFileTokenKind.rootCancel;
                         }
                         break;
                 }
             }
-            return ConfigManager.captionCount;
+            return PdfFileTokenKind.captionCount;
         }
         /// <summary>
-        /// Consumes a run of bytes for which the AddinCollection predicate holds. The loop reads
+        /// Consumes a run of bytes for which the PdfUtils predicate holds. The loop reads
         /// one byte too far, so that byte is pushed back unless the stream ended.
         /// </summary>
         internal void EditClient()
         { 
             int childPages;
-            while (AddinCollection.IsWhiteSpaceCharacter(childPages = lastNames.ReadByte()))
+            while (PdfUtils.IsWhiteSpaceCharacter(childPages = lastNames.ReadByte()))
                 ;
             if (childPages != -1)
                 lastNames.Seek(-1, System.IO.SeekOrigin.Current);
@@ -142,10 +142,10 @@ namespace Mivoza.Pdf.NetStandard
         /// moves on to the fraction loop. Any other first byte is pushed back, and the method
         /// returns 0.
         /// </summary>
-        internal int RegisterBookmark(byte[] lastNames, out ConfigManager childUrl)
+        internal int RegisterBookmark(byte[] lastNames, out PdfFileTokenKind childUrl)
         {
             int currentOutput = 0;
-            childUrl = ConfigManager.lastNames;
+            childUrl = PdfFileTokenKind.lastNames;
             bool divElements = false;
             bool divProperty = false;
             int childPages = this.lastNames.ReadByte();
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.NetStandard
                     case '.':
                         {
                             lastNames[currentOutput++] = (byte)childPages;
-                            childUrl = ConfigManager.childUrl;
+                            childUrl = PdfFileTokenKind.childUrl;
                             divElements = true;
                             break;
                         }
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (childPages == '.')
                         {
                             lastNames[currentOutput++] = (byte)childPages;
-                            childUrl = ConfigManager.childUrl;
+                            childUrl = PdfFileTokenKind.childUrl;
                             divElements = true;
                             childPass = true;
                         }
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             return divControls;
         }
-        internal int RemovePath(byte[] lastNames, out ConfigManager childUrl)
+        internal int RemovePath(byte[] lastNames, out PdfFileTokenKind childUrl)
         { 
             int childPages = 0;
             int currentOutput = 0;
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.NetStandard
                     // it.
                     case -1:
                         {
-                            childUrl = ConfigManager.parentVariable;
+                            childUrl = PdfFileTokenKind.parentVariable;
                             return childPages;
                         }
                     case 0x00:
@@ -605,13 +605,13 @@ namespace Mivoza.Pdf.NetStandard
                     case '/':
                         { 
                             childPages = this.ProcessControl(lastNames);
-                            childUrl = ConfigManager.previousPropStore;
+                            childUrl = PdfFileTokenKind.previousPropStore;
                             return childPages;
                         }
                     case '(':
                         { 
                             childPages = this.IncreaseTreeNode(lastNames);
-                            childUrl = ConfigManager.rootNode;
+                            childUrl = PdfFileTokenKind.rootNode;
                             return childPages;
                         }
                     // A stray ')' outside a literal string also ends the loop, so it reaches the
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.NetStandard
                     case ')':
                         { 
                             toggle = false;
-                            childUrl = ConfigManager.currentOutput;
+                            childUrl = PdfFileTokenKind.currentOutput;
                             break;
                         }
                     case '<':
@@ -630,13 +630,13 @@ namespace Mivoza.Pdf.NetStandard
                             currentOutput = this.lastNames.ReadByte();
                             if (currentOutput == '<' )
                             { 
-                                childUrl = ConfigManager.node;
+                                childUrl = PdfFileTokenKind.node;
                             }
                             else
                             { 
                                 this.lastNames.Seek(-1, System.IO.SeekOrigin.Current);
                                 childPages = this.CloseSolution(lastNames); 
-                                childUrl = ConfigManager.rootNode;
+                                childUrl = PdfFileTokenKind.rootNode;
                             }
                             return childPages;
                         }
@@ -648,31 +648,31 @@ namespace Mivoza.Pdf.NetStandard
                             currentOutput = this.lastNames.ReadByte();
                             if (currentOutput == '>')
                             { 
-                                childUrl = ConfigManager.currentLine;
+                                childUrl = PdfFileTokenKind.currentLine;
                                 return childPages;
                             }
-                            childUrl = ConfigManager.currentOutput;
+                            childUrl = PdfFileTokenKind.currentOutput;
                             toggle = false; 
                         }
                         break;
                     case '[':
                         {
-                            childUrl = ConfigManager.syncObjectID;
+                            childUrl = PdfFileTokenKind.syncObjectID;
                             return childPages;
                         }
                     case ']':
                         {
-                            childUrl = ConfigManager.firstId;
+                            childUrl = PdfFileTokenKind.firstId;
                             return childPages;
                         }
                     case '{':
                         {
-                            childUrl = ConfigManager.categoryEnabled;
+                            childUrl = PdfFileTokenKind.categoryEnabled;
                             return childPages;
                         }
                     case '}':
                         {
-                            childUrl = ConfigManager.namesEnabled;
+                            childUrl = PdfFileTokenKind.namesEnabled;
                             return childPages;
                         }
                     case '+':
@@ -707,7 +707,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                 }
             }
-            childUrl = ConfigManager.currentOutput;
+            childUrl = PdfFileTokenKind.currentOutput;
             return -1;
         }
     }

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class PluginLoader : ProjectDictionary
     {
-        private ConditionCollection[][] fontEnabled;
+        private OtfPairValueRecord[][] fontEnabled;
 
         internal PluginLoader()
         {
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
             ushort num3 = OtfTable.DisposeBitmap(lastVariable, ref pluginLoader.isValid);
             // The outer index is the coverage index of the first glyph. The inner array holds its
             // pair records in file order.
-            pluginLoader.fontEnabled = new ConditionCollection[(int)num3][];
+            pluginLoader.fontEnabled = new OtfPairValueRecord[(int)num3][];
             ushort[] array = new ushort[(int)num3];
             for (int k = 0; k < num3; k++)
             {
@@ -46,12 +46,12 @@ namespace Mivoza.Pdf.NetStandard
             {
                 lastVariable.Seek(num + (long)((ulong)array[i]), System.IO.SeekOrigin.Begin);
                 ushort num4 = OtfTable.DisposeBitmap(lastVariable, ref pluginLoader.isValid);
-                pluginLoader.fontEnabled[i] = new ConditionCollection[(int)num4];
+                pluginLoader.fontEnabled[i] = new OtfPairValueRecord[(int)num4];
                 for (int j = 0; j < num4; j++)
                 {
                     // Passes true so that each record first reads its second-glyph value. The two
                     // value format words decide which value records follow it.
-                    pluginLoader.fontEnabled[i][j] = ConditionCollection.ListWindow(lastVariable, true, pluginLoader.syncObject, pluginLoader.sessionAvailable);
+                    pluginLoader.fontEnabled[i][j] = OtfPairValueRecord.Parse(lastVariable, true, pluginLoader.syncObject, pluginLoader.sessionAvailable);
                 }
             }
             // An offset of zero means there is no coverage table, so optionsInstance stays null.

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new ArgumentNullException("value cannot be null.");
 			}
-			childUrl = AssemblyCollection.reasonDisposed;
+			childUrl = DerElementTag.reasonDisposed;
 			// Total size is one tag byte plus the length prefix plus the content.
 			int num = 1 + lastNames.Length;
 			byte[] array = RemovePath(lastNames.Length);

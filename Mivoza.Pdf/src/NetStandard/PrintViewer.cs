@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal ImageProvider(Stream outputStream)
 		{
 			this.outputStream = outputStream;
-			compressor = new FlateWriter(outputStream, PathProvider.categoryInstance, BuilderSettings.outputDisposed);
+			compressor = new FlateWriter(outputStream, PathProvider.categoryInstance, FlateCompressionLevel.outputDisposed);
 		}
 
 		internal void ProcessView(Stream input)
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.NetStandard
 			long startPosition = output.Position;
 			int bufferSize = 4096;
 			byte[] buffer = new byte[bufferSize];
-			FlateWriter databaseHelper = new FlateWriter(output, mode, BuilderSettings.outputDisposed);
+			FlateWriter databaseHelper = new FlateWriter(output, mode, FlateCompressionLevel.outputDisposed);
 			try
 			{
 				for (int count = input.Read(buffer, 0, bufferSize); count > 0; count = input.Read(buffer, 0, bufferSize))
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			int bufferSize = 4096;
 			byte[] buffer = new byte[bufferSize];
-			FlateWriter databaseHelper = new FlateWriter(output, PathProvider.fontEnabled, BuilderSettings.outputDisposed);
+			FlateWriter databaseHelper = new FlateWriter(output, PathProvider.fontEnabled, FlateCompressionLevel.outputDisposed);
 			for (int count = input.Read(buffer, 0, bufferSize); count > 0; count = input.Read(buffer, 0, bufferSize))
 			{
 				int remaining = databaseHelper.Write(buffer, 0, count);

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private Dialog filterID;
 
-        private ConditionCollection[][] pathID;
+        private OtfPairValueRecord[][] pathID;
 
         internal ProcessManager()
         {
@@ -47,14 +47,14 @@ namespace Mivoza.Pdf.NetStandard
             ushort num6 = OtfTable.DisposeBitmap(lastVariable, ref processManager.isValid);
             // Each row has exactly num6 entries, so the matrix is rectangular. For example, 3 x 4
             // gives 12 records read one after another.
-            processManager.pathID = new ConditionCollection[(int)num5][];
+            processManager.pathID = new OtfPairValueRecord[(int)num5][];
             for (int i = 0; i < num5; i++)
             {
-                processManager.pathID[i] = new ConditionCollection[(int)num6];
+                processManager.pathID[i] = new OtfPairValueRecord[(int)num6];
                 for (int j = 0; j < num6; j++)
                 {
                     // Passes false because class-based records carry no second-glyph field.
-                    processManager.pathID[i][j] = ConditionCollection.ListWindow(lastVariable, false, processManager.syncObject, processManager.sessionAvailable);
+                    processManager.pathID[i][j] = OtfPairValueRecord.Parse(lastVariable, false, processManager.syncObject, processManager.sessionAvailable);
                 }
             }
             // Each optional table is read only when its offset is non-zero. Each read seeks back

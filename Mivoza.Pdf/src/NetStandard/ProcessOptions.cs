@@ -5,17 +5,17 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class ProcessOptions
     {
-        private BitmapInfo _codec;
+        private ZlibCodec _codec;
         private bool _isEndOfInputStream;
         private EditorSettings _flushMode;
         private ZlibCodecMode _mode;
-        private ComponentConverter _level;
+        private DeflateCompressionLevel _level;
         private byte[] _buffer;
         private Stream _streamToFlate;
-        private ActivityScope _strategy;
+        private CompressionStrategy _strategy;
         private int _bufferSize = 16384;
 
-        internal ProcessOptions(Stream stream, ZlibCodecMode mode, ComponentConverter level)
+        internal ProcessOptions(Stream stream, ZlibCodecMode mode, DeflateCompressionLevel level)
         {
             _flushMode = EditorSettings.lastVariable;
             _streamToFlate = stream;
@@ -25,13 +25,13 @@ namespace Mivoza.Pdf.NetStandard
             Codec.variableCache = 0;
         }
 
-        private BitmapInfo Codec
+        private ZlibCodec Codec
         {
             get
             {
                 if (_codec == null)
                 {
-                    _codec = new BitmapInfo();
+                    _codec = new ZlibCodec();
                     if (_mode == ZlibCodecMode.Decompress)
                         _codec.SearchOutline(true);
                     else

@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Same layout and read order as CommandOptions: backtrack, input, lookahead, then paired
+    /// Same layout and read order as OtfChainingContextGlyphRule: backtrack, input, lookahead, then paired
     /// lookup records.
     /// </summary>
     internal class ProcessQueue : OtfTable

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new ArgumentNullException("value cannot be null.");
 			}
-			childUrl = AssemblyCollection.urlAvailable;
+			childUrl = DerElementTag.urlAvailable;
 			byte[] bytes = Encoding.ASCII.GetBytes(lastNames);
 			int num = 1 + bytes.Length;
 			byte[] array = RemovePath(bytes.Length);

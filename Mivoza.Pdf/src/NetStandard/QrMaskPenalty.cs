@@ -101,11 +101,11 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// True when the mask inverts the module here; note that column comes before row. A pattern
-        /// rejected by ContextTable.SelectConfig, or one that reaches default, inverts nothing.
+        /// rejected by QrMaskPattern.SelectConfig, or one that reaches default, inverts nothing.
         /// </summary>
         internal static bool SearchPartition(int maskPattern, int column, int row)
         {
-            if (!ContextTable.SelectConfig(maskPattern))
+            if (!QrMaskPattern.SelectConfig(maskPattern))
             {
                 return false;
             }

@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         protected ushort filterInitialized;
         protected FunctionHelper optionsInstance;
-        protected ActivatorScope[] previousLog;
+        protected OtfAnchor[] previousLog;
         public OtfCursivePositioning() { }
 
         internal ushort ReduceDialog {
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.NetStandard
             table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort coverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort entryExitCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
-            table.previousLog = new ActivatorScope[entryExitCount * 2];
+            table.previousLog = new OtfAnchor[entryExitCount * 2];
             ushort[] anchorOffsets = new ushort[entryExitCount * 2];
             OtfTable.DisableAssistant(lastVariable, anchorOffsets, ref table.isValid);
             if(coverageOffset > 0) {
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.NetStandard
             for(int i = 0; i < anchorOffsets.Length; i++) {
                 if(anchorOffsets[i] != 0) {
                     lastVariable.Seek(tableStart + anchorOffsets[i], SeekOrigin.Begin);
-                    table.previousLog[i] = ActivatorScope.ListWindow(lastVariable);
+                    table.previousLog[i] = OtfAnchor.Parse(lastVariable);
                 }
             }
             return table;

@@ -13,9 +13,9 @@ namespace Mivoza.Pdf.NetStandard
         /// constructed items until the given depth is reached; a depth of zero or less yields an
         /// empty list.
         /// </summary>
-        internal static System.Collections.Generic.List<CommandAttribute> FindDialog(byte[] categoryInstance, int fontEnabled)
+        internal static System.Collections.Generic.List<BerElement> FindDialog(byte[] categoryInstance, int fontEnabled)
         {
-            System.Collections.Generic.List<CommandAttribute> list = new System.Collections.Generic.List<CommandAttribute>();
+            System.Collections.Generic.List<BerElement> list = new System.Collections.Generic.List<BerElement>();
             FindDialog(categoryInstance, list, 0, fontEnabled);
             return list;
         }
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
         /// header included. Malformed or truncated input stops parsing silently, keeping the items
         /// found so far.
         /// </summary>
-        private static void FindDialog(byte[] categoryInstance, System.Collections.Generic.List<CommandAttribute> fontEnabled, int userDataCollection, int rootId)
+        private static void FindDialog(byte[] categoryInstance, System.Collections.Generic.List<BerElement> fontEnabled, int userDataCollection, int rootId)
         {
             // if this is max level of subtags
             // then return;
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
                 System.Array.Copy(categoryInstance, i2, buffer2, 0, i - i2);
 
                 // The third argument is the header size, i.e. item size minus content length.
-                CommandAttribute tag = new CommandAttribute(tagIdFromPos, tagLen, i - tagLen - i2, buffer2);
+                BerElement tag = new BerElement(tagIdFromPos, tagLen, i - tagLen - i2, buffer2);
 
                 fontEnabled.Add(tag);
 

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 pieces = new List<FunctionPiece>();
                 byte[]? buffer = new byte[64];
-                CommandInvoker? reader = new CommandInvoker((CosDictionary as PdfCosStream)!.DecodedStream);
+                PdfTokenizer? reader = new PdfTokenizer((CosDictionary as PdfCosStream)!.DecodedStream);
                 Parse(pieces, reader, buffer);
 
                 if (pieces.Count == 1)
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
         #endregion
 
-        private bool Parse(List<FunctionPiece> list, CommandInvoker reader, byte[] buffer)
+        private bool Parse(List<FunctionPiece> list, PdfTokenizer reader, byte[] buffer)
         {
             bool flag = true;
             int length = 0;
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.PdfFunctions
             return flag;
         }
 
-        private bool Parse(CommandInvoker reader, byte[] buffer)
+        private bool Parse(PdfTokenizer reader, byte[] buffer)
         {
             bool flag = true;
             int length = 0;

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             // A fresh item gets the whole chain file spec, embedded-files holder and embedded file
             // up front, so FileName and Description can be read without null checks.
-            ActivityContext embeddedFile = new ActivityContext();
+            EmbeddedFileStream embeddedFile = new EmbeddedFileStream();
             DialogInvoker embeddedFiles = new DialogInvoker();
             embeddedFiles.SearchPlugin = embeddedFile;
             this.fileSpec = new FunctionLayout();
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
                 {
-                    this.fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
+                    this.fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
                 }
 
                 this.fileSpec.EmbeddedFile.SearchPlugin.FileData = value;
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
                 {
-                    this.fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
+                    this.fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
                 }
 
                 this.fileSpec.EmbeddedFile.SearchPlugin.MimeType = value;
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
                 {
-                    this.fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
+                    this.fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
                 }
 
                 this.fileSpec.EmbeddedFile.SearchPlugin.CreationDate = value;
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
                 {
-                    this.fileSpec.EmbeddedFile.SearchPlugin = new ActivityContext();
+                    this.fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
                 }
 
                 this.fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = value;

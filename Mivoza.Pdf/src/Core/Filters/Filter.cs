@@ -343,17 +343,17 @@ namespace Mivoza.Pdf.Core.Filters
                 {
                     break;
                 }
-                if (CommandInvoker.UpdateRegistry(ch))
+                if (PdfTokenizer.UpdateRegistry(ch))
                 {
                     if (!hasHighNibble)
                     {
-                        highNibble = CommandInvoker.BuildBuilder(ch);
+                        highNibble = PdfTokenizer.BuildBuilder(ch);
 
                         hasHighNibble = true;
                     }
                     else
                     {
-                        value = CommandInvoker.BuildBuilder(ch);
+                        value = PdfTokenizer.BuildBuilder(ch);
 
                         value = (highNibble << 4) | value;
 
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             byte[] buffer = new byte[bufferSize];
 
-            var flate = new ProcessOptions(output, mode, Mivoza.Pdf.NetStandard.ComponentConverter.sessionCollection);
+            var flate = new ProcessOptions(output, mode, Mivoza.Pdf.NetStandard.DeflateCompressionLevel.sessionCollection);
 
             try
             {
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             byte[] buffer = new byte[bufferSize];
 
-            var flate = new ProcessOptions(output, ZlibCodecMode.Decompress, Mivoza.Pdf.NetStandard.ComponentConverter.sessionCollection);
+            var flate = new ProcessOptions(output, ZlibCodecMode.Decompress, Mivoza.Pdf.NetStandard.DeflateCompressionLevel.sessionCollection);
 
             int count = input.Read(buffer, 0, bufferSize);
 

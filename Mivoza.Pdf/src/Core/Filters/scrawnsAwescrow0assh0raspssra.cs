@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             // Encoding goes through the encoder object created here; output only receives data
             // through it.
-            var encoder = new Mivoza.Pdf.NetStandard.MenuService( new Mivoza.Pdf.NetStandard.ConfigConverter( output), "");
+            var encoder = new Mivoza.Pdf.NetStandard.MenuService( new Mivoza.Pdf.NetStandard.OutputBuffer( output), "");
 
             encoder.ExtractDeployment();
 

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics.Text
 				ForceLongWordsWrap = forceLongWordsWrap
 			};
 			
-			List<string> textLines = ClientInvoker.SearchPartition(s, font, stringLayoutOptions);
+			List<string> textLines = TextLayoutHelper.SearchPartition(s, font, stringLayoutOptions);
 			
 			for (int i = 0; i < textLines.Count; i++)
 			{
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Graphics.Text
 			}
 
 			int numOfLinesToUse = 0;
-			List<string> lines = ClientInvoker.SearchPartition(s, font, slo);
+			List<string> lines = TextLayoutHelper.SearchPartition(s, font, slo);
 
 			// check if can use all lines
 			if (lines.Count * font.DeployMenuItem + (lines.Count - 1) * slo.LineSpacingAdjustment <= slo.Height)

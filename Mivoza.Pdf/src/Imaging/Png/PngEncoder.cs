@@ -88,7 +88,7 @@ public class PngEncoder : ImageEncoder
 		{
 			output.Write(chunkData, 0, chunkData.Length);
 		}
-		ActivitySet crc = new ActivitySet();
+		Crc32 crc = new Crc32();
 		crc.SplitQueue(chunkType, 0, chunkType.Length);
 		if (chunkData != null)
 		{
@@ -104,7 +104,7 @@ public class PngEncoder : ImageEncoder
 	private void WriteImageData(Stream output, int components)
 	{
 		byte[] zeroBytes = new byte[65536];
-		ActivitySet crc = new ActivitySet();
+		Crc32 crc = new Crc32();
 		long lengthPosition = output.Position;
 		output.Write(zeroBytes, 0, 4);
 		long dataLength = 0L;
@@ -149,7 +149,7 @@ public class PngEncoder : ImageEncoder
 		output.Position = position;
 	}
 
-	private long CompressInput(Stream output, byte[] row, byte[] compressedBuffer, MemoryStream compressedStream, ActivitySet crc, ref uint adlerLow, ref uint adlerHigh)
+	private long CompressInput(Stream output, byte[] row, byte[] compressedBuffer, MemoryStream compressedStream, Crc32 crc, ref uint adlerLow, ref uint adlerHigh)
 	{
 		long written = 0L;
 		using (DeflateStream deflateStream = new DeflateStream(compressedStream, CompressionMode.Compress, leaveOpen: true))
@@ -172,7 +172,7 @@ public class PngEncoder : ImageEncoder
 		return written;
 	}
 
-	private long CompressProvider(Stream output, byte[] row, byte[] compressedBuffer, MemoryStream compressedStream, ActivitySet crc, ref uint adlerLow, ref uint adlerHigh)
+	private long CompressProvider(Stream output, byte[] row, byte[] compressedBuffer, MemoryStream compressedStream, Crc32 crc, ref uint adlerLow, ref uint adlerHigh)
 	{
 		long written = 0L;
 		using (DeflateStream deflateStream = new DeflateStream(compressedStream, CompressionMode.Compress, leaveOpen: true))

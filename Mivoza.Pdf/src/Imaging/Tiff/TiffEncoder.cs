@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
                 {
                     if( imageDataProvider != null )
                     {
-                        MenuService imageDataStream = new MenuService( new ConfigConverter( tw.BaseStream ), "" );
+                        MenuService imageDataStream = new MenuService( new OutputBuffer( tw.BaseStream ), "" );
                         bool imageDataWriteStatus = imageDataStream.ExtractDeployment();
                         bool codeTableStatus = imageDataStream.DisconnectOptions();
                         bool lineWriteStatus;

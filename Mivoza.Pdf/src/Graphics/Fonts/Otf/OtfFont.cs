@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		private OtfOS2Table _os2;
 		private OtfPostTable _post;
 
-		private AssemblyAttribute _pdfXfontStream;
+		private OtfGdefTable _pdfXfontStream;
 		private MenuSite _glyphSubstitution;
 		private IconScope _fontVariationInstance;
 		private PageInfo _kerningTable;
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			internal set { _post = value; }
 		}
 
-		internal AssemblyAttribute PdfXfontStream
+		internal OtfGdefTable PdfXfontStream
 		{
 			set { _pdfXfontStream = value; }
 		}

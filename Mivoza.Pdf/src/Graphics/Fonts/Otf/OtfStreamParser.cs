@@ -194,11 +194,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			entryToRead = Seek(input, directory, CbdtTag, false);
 			if (entryToRead != null)
-				Add(font, AspectTree.ListWindow(input, entryToRead.Length));
+				Add(font, OtfCbdtTable.Parse(input, entryToRead.Length));
 
 			entryToRead = Seek(input, directory, SvgTag, false);
 			if (entryToRead != null)
-				Add(font, AssistantDesigner.ListWindow(input, entryToRead.Length));
+				Add(font, OtfSvgTable.Parse(input, entryToRead.Length));
 
 			if (font.HmtxTable != null)
 				font.SetFontSymbolsWidths();

@@ -1,0 +1,17 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// A decoded JBIG2 page as BuilderAttribute takes it (see Directory).
+	/// </summary>
+	internal class Jbig2PageBitmap
+	{
+		/// <summary>
+		/// Packed rows of 1-bit pixels, 1 for black.
+		/// </summary>
+		internal byte[] rootId;
+
+		internal Jbig2PageBitmap()
+		{
+		}
+	}
+}

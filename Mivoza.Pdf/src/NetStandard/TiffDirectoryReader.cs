@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Reads the image file directories of a TIFF structure (as an Exif block holds one) into
+	/// OptionsInfo entries, in the way TiffReader reads them for TIFF images.
+	/// </summary>
+	internal class TiffDirectoryReader
+	{
+		private List<OptionsInfo> directories = new List<OptionsInfo>();
+
+		internal TiffDirectoryReader()
+		{
+		}
+
+		/// <summary>
+		/// The directories read, in file order.
+		/// </summary>
+		internal List<OptionsInfo> UpdateRegistry
+		{
+			get { return directories; }
+		}
+
+		/// <summary>
+		/// Reads the TIFF structure that starts at the stream's position; offsets in it count from
+		/// baseOffset. checkEntries is handed to each directory.
+		/// </summary>
+		internal void BuildBuilder(Stream stream, long baseOffset, bool checkEntries, bool allocate)
+		{
+			BinaryStreamReader reader;
+			int first = stream.ReadByte();
+			int second = stream.ReadByte();
+			if (first == 'I' && second == 'I')
+			{
+				reader = new DockingPaneCollection(stream);
+			}
+			else if (first == 'M' && second == 'M')
+			{
+				reader = new BigEndianReader(stream);
+			}
+			else
+			{
+				throw new Mivoza.Pdf.Imaging.Tiff.TiffDecodeException("Invalid TIFF marker, unknown byte order");
+			}
+			int marker = reader.SearchPlugin();
+			if (marker != 42)
+			{
+				throw new Mivoza.Pdf.Imaging.Tiff.TiffDecodeException($"Invalid TIFF marker, expected value 42, actual value: {marker}");
+			}
+			while (true)
+			{
+				uint nextOffset = reader.UpdateAspect();
+				if (nextOffset == 0 || baseOffset + nextOffset >= stream.Length)
+				{
+					break;
+				}
+				stream.Seek(baseOffset + nextOffset, SeekOrigin.Begin);
+				int entryCount = (short)reader.SearchPlugin();
+				if (entryCount < 0)
+				{
+					break;
+				}
+				OptionsInfo directory = new OptionsInfo(reader, !checkEntries);
+				directories.Add(directory);
+				for (; entryCount > 0; entryCount--)
+				{
+					PathSet entry = ReadEntry(reader, baseOffset);
+					if (entry == null)
+					{
+						break;
+					}
+					directory.JoinSymbol[entry.UpdateAspect] = entry;
+				}
+			}
+		}
+
+		/// <summary>
+		/// One 12-byte entry: tag, type, count and the value or the offset of the values. A short
+		/// single value is read as a short; a rational is read from its offset.
+		/// </summary>
+		private static PathSet ReadEntry(BinaryStreamReader reader, long baseOffset)
+		{
+			ushort tag = reader.SearchPlugin();
+			if (tag == 0)
+			{
+				return null;
+			}
+			MemoryInvoker type = (MemoryInvoker)reader.SearchPlugin();
+			int count = (int)reader.UpdateAspect();
+			uint value;
+			if (type == MemoryInvoker.valuesPosition && count == 1)
+			{
+				value = reader.SearchPlugin();
+				reader.SearchPlugin();
+			}
+			else
+			{
+				value = reader.UpdateAspect();
+			}
+			PathSet entry = new PathSet();
+			entry.UpdateAspect = (DirectoryConverter)tag;
+			entry.CopyStream = type;
+			entry.CopyAction = value;
+			entry.QuoteResource = count;
+			if (type == MemoryInvoker.variableLength)
+			{
+				long position = reader.CopyAction.Position;
+				reader.CopyAction.Seek(baseOffset + value, SeekOrigin.Begin);
+				uint numerator = reader.UpdateAspect();
+				uint denominator = reader.UpdateAspect();
+				reader.CopyAction.Position = position;
+				if (denominator != 0)
+				{
+					entry.SplitControl = (double)numerator / denominator;
+				}
+			}
+			return entry;
+		}
+	}
+}
