@@ -13,9 +13,9 @@ namespace Mivoza.Pdf
 			// Builds the full chain of file specification, embedded-file dictionary and embedded
 			// stream, so that the property setters below find every level already present.
 			EmbeddedFileStream activityContext = new EmbeddedFileStream();
-			DialogInvoker dialogInvoker = new DialogInvoker();
+			EmbeddedFileDictionary dialogInvoker = new EmbeddedFileDictionary();
 			dialogInvoker.SearchPlugin = activityContext;
-			this._fileSpec = new FunctionLayout();
+			this._fileSpec = new FileSpecification();
 			this._fileSpec.EmbeddedFile = dialogInvoker;
 			this.RelationshipToOwner = PdfFileAttachmentRelationship.Unspecified;
 			this._name = new Core.Cos.PdfCosString();
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf
 		internal PdfDocumentFileAttachment(Core.Cos.PdfCosDictionary dictionary)
 		{
 			this._name = new Core.Cos.PdfCosString();
-			this._fileSpec = new FunctionLayout(dictionary);
+			this._fileSpec = new FileSpecification(dictionary);
 		}
 
 		public PdfDocumentFileAttachment(byte[] fileData) : this()
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf
 			this.Payload = fileData;
 		}
 
-		internal FunctionLayout BuildBuilder
+		internal FileSpecification BuildBuilder
 		{
 			get
 			{
@@ -118,11 +118,11 @@ namespace Mivoza.Pdf
 				}
 				if (this._fileSpec == null)
 				{
-					this._fileSpec = new FunctionLayout();
+					this._fileSpec = new FileSpecification();
 				}
 				if (this._fileSpec.EmbeddedFile == null)
 				{
-					this._fileSpec.EmbeddedFile = new DialogInvoker();
+					this._fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
 				}
 				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
 				{
@@ -167,11 +167,11 @@ namespace Mivoza.Pdf
 			{
 				if (this._fileSpec == null)
 				{
-					this._fileSpec = new FunctionLayout();
+					this._fileSpec = new FileSpecification();
 				}
 				if (this._fileSpec.EmbeddedFile == null)
 				{
-					this._fileSpec.EmbeddedFile = new DialogInvoker();
+					this._fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
 				}
 				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
 				{
@@ -210,11 +210,11 @@ namespace Mivoza.Pdf
 			{
 				if (this._fileSpec == null)
 				{
-					this._fileSpec = new FunctionLayout();
+					this._fileSpec = new FileSpecification();
 				}
 				if (this._fileSpec.EmbeddedFile == null)
 				{
-					this._fileSpec.EmbeddedFile = new DialogInvoker();
+					this._fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
 				}
 				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
 				{
@@ -239,11 +239,11 @@ namespace Mivoza.Pdf
 			{
 				if (this._fileSpec == null)
 				{
-					this._fileSpec = new FunctionLayout();
+					this._fileSpec = new FileSpecification();
 				}
 				if (this._fileSpec.EmbeddedFile == null)
 				{
-					this._fileSpec.EmbeddedFile = new DialogInvoker();
+					this._fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
 				}
 				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
 				{
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		private FunctionLayout _fileSpec;
+		private FileSpecification _fileSpec;
 
 		private Core.Cos.PdfCosString _name;
 	}

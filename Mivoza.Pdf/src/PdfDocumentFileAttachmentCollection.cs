@@ -166,7 +166,7 @@ namespace Mivoza.Pdf
 		internal void UpdateAspect()
 		{
 			bool flag = false;
-			FunctionQueue deployMenuItem = FunctionQueue.DeployMenuItem;
+			WinAnsiEncoding deployMenuItem = WinAnsiEncoding.DeployMenuItem;
 			for (int i = 0; i < base.Count; i++)
 			{
 				base[i].SearchPlugin.Value = deployMenuItem.DisconnectServer(deployMenuItem.SortConnection(base[i].SearchPlugin.Value));

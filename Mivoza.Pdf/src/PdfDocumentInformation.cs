@@ -121,11 +121,11 @@ namespace Mivoza.Pdf
 				{
 					return DateTime.MinValue;
 				}
-				return DatabaseContext.CopyStream(text);
+				return PdfValueConverter.CopyStream(text);
 			}
 			set
 			{
-				string value2 = (value == DateTime.MinValue) ? null : DatabaseContext.UpdateAspect(value);
+				string value2 = (value == DateTime.MinValue) ? null : PdfValueConverter.UpdateAspect(value);
 				this.SetString(PdfNames.CreationDate, value2);
 			}
 		}
@@ -139,11 +139,11 @@ namespace Mivoza.Pdf
 				{
 					return DateTime.MinValue;
 				}
-				return DatabaseContext.CopyStream(text);
+				return PdfValueConverter.CopyStream(text);
 			}
 			set
 			{
-				string value2 = (value == DateTime.MinValue) ? null : DatabaseContext.UpdateAspect(value);
+				string value2 = (value == DateTime.MinValue) ? null : PdfValueConverter.UpdateAspect(value);
 				this.SetString(PdfNames.ModDate, value2);
 			}
 		}

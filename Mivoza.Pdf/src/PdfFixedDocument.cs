@@ -27,7 +27,7 @@ namespace Mivoza.Pdf
 		private PdfXmpMetadata xmpMetadata;
 		private PdfOptionalContentProperties optionalContentProperties;
 		private PdfStructureTree structureTree;
-		private DirectoryDictionary saveContext;
+		private PdfSaveContext saveContext;
 		private Dictionary<PdfCosDictionary, PdfStructureElement> structureElements;
 		private int preparedSession;
 
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf
 		/// The writer of a save started with BeginSave, which PdfPage.Save writes pages through;
 		/// null when no such save is running.
 		/// </summary>
-		internal DirectoryDictionary SaveOptions
+		internal PdfSaveContext SaveOptions
 		{
 			get { return saveContext; }
 		}
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf
 				byte[] value = signature.BuildBuilder(new MenuStack(stream, new long[] { fileStart, ranges[1], signature.QuoteResource, ranges[3] }));
 				byte[] contents = new byte[(signature.QuoteResource - signature.SplitControl - 2) / 2];
 				Array.Copy(value, contents, Math.Min(value.Length, contents.Length));
-				WriteAt(stream, signature.SplitControl, DatabaseContext.BuildBuilder(contents));
+				WriteAt(stream, signature.SplitControl, PdfValueConverter.BuildBuilder(contents));
 			}
 			stream.Position = fileEnd;
 		}

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf
             get
             {
                 var scriptData = ((def[PdfNames.JS] as PdfCosStream).DecodedStream as PdfBlockStream).ToArray();
-                return DatabaseContext.UpdateRegistry(scriptData, 0, scriptData.Length);
+                return PdfValueConverter.UpdateRegistry(scriptData, 0, scriptData.Length);
             }
             set
             {
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf
                     throw new System.ArgumentNullException("Script", "script cannot be null.");
                 }
 
-                var data = FunctionQueue.DeployMenuItem.SortConnection(value);
+                var data = WinAnsiEncoding.DeployMenuItem.SortConnection(value);
                 var scriptStream = new PdfBlockStream();
                 scriptStream.Write(data, 0, data.Length);
                 data = null;

@@ -588,7 +588,7 @@ namespace Mivoza.Pdf
                         annotation = fields.QuoteResource(annotationDictionary);
                         if (annotation == null)
                         {
-                            PdfField field = DomainOptions.CopyAction(annotationDictionary, false);
+                            PdfField field = AcroFormHelper.CopyAction(annotationDictionary, false);
                             if (field.Widgets.Count > 0)
                             {
                                 annotation = field.Widgets[0];
@@ -693,11 +693,11 @@ namespace Mivoza.Pdf
             {
                 if (annotations[i].DisposeToolbar.SelectSolution("/Subtype", "") == "/Widget")
                 {
-                    PdfCosDictionary fieldDictionary = DomainOptions.SearchPartition(annotations[i].DisposeToolbar);
+                    PdfCosDictionary fieldDictionary = AcroFormHelper.SearchPartition(annotations[i].DisposeToolbar);
                     if (fieldDictionary != null)
                     {
                         fieldDictionary[PdfNames.AcroForm] = acroForm;
-                        PdfField field = DomainOptions.CopyAction(fieldDictionary, true);
+                        PdfField field = AcroFormHelper.CopyAction(fieldDictionary, true);
                         annotations[i] = (PdfAnnotation)field.Widgets[0];
                         fields.Add(field);
                     }

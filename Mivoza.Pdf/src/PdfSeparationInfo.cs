@@ -113,7 +113,7 @@ public class PdfSeparationInfo
                 if (text[0] == '/')
                 {
                     text = text.Substring(1);
-                    text = FunctionResolver.CopyStream(text);
+                    text = PdfSyntaxHelper.CopyStream(text);
                 }
             }
             return text;

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Annotations
       this.rootQuery[PdfNames.F] = new PdfCosNumber(4);
       // The modification date and the creation date below are both taken from the local clock at
       // construction.
-      this.rootQuery[PdfNames.M] = new PdfCosString(DatabaseContext.UpdateAspect(DateTime.Now));
+      this.rootQuery[PdfNames.M] = new PdfCosString(PdfValueConverter.UpdateAspect(DateTime.Now));
       this.rootQuery[PdfNames.NM] = new PdfCosString(Guid.NewGuid().ToString("D"));
       this.rootQuery[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
       this.visualRectangle = new Graphics.PdfVisualRectangle(0, 0, 1, 1);
@@ -461,12 +461,12 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return DatabaseContext.CopyStream(this.rootQuery.SelectSolution("/CreationDate", ""));
+        return PdfValueConverter.CopyStream(this.rootQuery.SelectSolution("/CreationDate", ""));
       }
       set
       {
         if (value != CreationDate)
-          this.rootQuery[PdfNames.CreationDate] = new PdfCosString(DatabaseContext.UpdateAspect(value));
+          this.rootQuery[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.UpdateAspect(value));
       }
     }
 
@@ -480,12 +480,12 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return DatabaseContext.CopyStream(this.rootQuery.SelectSolution("/M", ""));
+        return PdfValueConverter.CopyStream(this.rootQuery.SelectSolution("/M", ""));
       }
       set
       {
         if (value != ModifiedDate)
-          this.rootQuery[PdfNames.M] = new PdfCosString(DatabaseContext.UpdateAspect(value));
+          this.rootQuery[PdfNames.M] = new PdfCosString(PdfValueConverter.UpdateAspect(value));
       }
     }
 
@@ -994,7 +994,7 @@ namespace Mivoza.Pdf.Annotations
 
     internal virtual PdfCosStream ClonePackage()
     {
-      return DomainOptions.SplitQueue(this, this.rootQuery);
+      return AcroFormHelper.SplitQueue(this, this.rootQuery);
     }
 
     internal virtual void DeployNode()
@@ -1097,7 +1097,7 @@ namespace Mivoza.Pdf.Annotations
 
     internal void EditImage(Stream sourceStream, bool mixedContent)
     {
-      DomainOptions.PublishServer(this, this.rootQuery, sourceStream, mixedContent);
+      AcroFormHelper.PublishServer(this, this.rootQuery, sourceStream, mixedContent);
     }
 
     internal void ResolveSelection(int unsafePath)

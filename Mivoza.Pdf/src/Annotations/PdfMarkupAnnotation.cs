@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         protected PdfMarkupAnnotation()
         {
-            DisposeToolbar[PdfNames.CreationDate] = new Cos.PdfCosString(DatabaseContext.UpdateAspect(DateTime.Now));
+            DisposeToolbar[PdfNames.CreationDate] = new Cos.PdfCosString(PdfValueConverter.UpdateAspect(DateTime.Now));
             Subject = this.GetType().Name;
         }
 

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The stored name carries a leading slash that Substring(1) drops; when /Name is
                 // missing, the fallback "/" gives an empty string.
-                return FunctionResolver.CopyStream(DisposeToolbar.SelectSolution("/Name", "/").Substring(1));
+                return PdfSyntaxHelper.CopyStream(DisposeToolbar.SelectSolution("/Name", "/").Substring(1));
             }
             set
             {
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
                     else
                     {
                         // Not a standard name.
-                        this.DisposeToolbar[PdfNames.Name] = PdfNames.GetMatchingName("/" + FunctionResolver.UpdateAspect(value));
+                        this.DisposeToolbar[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfSyntaxHelper.UpdateAspect(value));
                     }
                 }
             }

@@ -35,8 +35,8 @@ namespace Mivoza.Pdf.Annotations
 
             this.m_motionButton.SplitControl = new PaneToken();
             this.m_motionButton.SplitControl.SearchPartition = new MediaClipData();
-            this.m_motionButton.SplitControl.SearchPartition.UpdateAspect = new FunctionLayout();
-            this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile = new DialogInvoker();
+            this.m_motionButton.SplitControl.SearchPartition.UpdateAspect = new FileSpecification();
+            this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile = new EmbeddedFileDictionary();
             this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
 
             // The action dictionary is attached at once, so later edits made through the chain

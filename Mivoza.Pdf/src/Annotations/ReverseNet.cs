@@ -158,14 +158,14 @@ namespace Mivoza.Pdf.Annotations {
     public class PdfRichMediaAsset
     {
         
-        private Mivoza.Pdf.NetStandard.FunctionLayout _settings;
+        private Mivoza.Pdf.NetStandard.FileSpecification _settings;
         
         public PdfRichMediaAsset()
         {
             // The nested objects are built up front so that AssetData and MimeType can be set
             // without null checks.
-            this._settings = new Mivoza.Pdf.NetStandard.FunctionLayout();
-            this._settings.EmbeddedFile = new Mivoza.Pdf.NetStandard.DialogInvoker();
+            this._settings = new Mivoza.Pdf.NetStandard.FileSpecification();
+            this._settings.EmbeddedFile = new Mivoza.Pdf.NetStandard.EmbeddedFileDictionary();
             this._settings.EmbeddedFile.SearchPlugin = new Mivoza.Pdf.NetStandard.EmbeddedFileStream();
         }
         
@@ -182,11 +182,11 @@ namespace Mivoza.Pdf.Annotations {
         {
             // This constructor wraps an existing dictionary and sets only the name. Data and MIME
             // type come from that dictionary.
-            this._settings = new Mivoza.Pdf.NetStandard.FunctionLayout(registry);
+            this._settings = new Mivoza.Pdf.NetStandard.FileSpecification(registry);
             this.AssetName = assetName;
         }
         
-        internal Mivoza.Pdf.NetStandard.FunctionLayout UpdateRegistry
+        internal Mivoza.Pdf.NetStandard.FileSpecification UpdateRegistry
         {
             get
             {

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Content
 			}
 			PdfCosDictionary batesNumberDictionary = new PdfCosDictionary ();
 			customAttributes["/MIVOZA.PDF:BatesNumber"] = batesNumberDictionary;
-			batesNumberDictionary["/LastModified"] = new PdfCosString (Mivoza.Pdf.NetStandard.DatabaseContext.UpdateAspect (DateTime.Now));
+			batesNumberDictionary["/LastModified"] = new PdfCosString (Mivoza.Pdf.NetStandard.PdfValueConverter.UpdateAspect (DateTime.Now));
 			batesNumberDictionary["/Private"] = new PdfCosName ("/BatesN");
 			batesNumberDictionary["/DocSettings"] = new PdfCosString (documentIdentifierSettings);
 		}
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Content
 			PdfCosArray contents = page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
 			if (contents != null)
 			{
-				FunctionStream viewer = new FunctionStream (page);
+				BatesContentParser viewer = new BatesContentParser (page);
 				viewer.Context = page.ContentStreamContainer;
 				for (int i = 0; i < contents.Length; i++)
 				{
@@ -137,9 +137,9 @@ namespace Mivoza.Pdf.Content
 					}
 				}
 				viewer.HandleEndParsing ();
-				if (viewer.DisposeToolbar.Count > 0)
+				if (viewer.BatesNumbers.Count > 0)
 				{
-					batesNumber = viewer.DisposeToolbar[viewer.DisposeToolbar.Count - 1];
+					batesNumber = viewer.BatesNumbers[viewer.BatesNumbers.Count - 1];
 				}
 			}
 
@@ -171,9 +171,9 @@ namespace Mivoza.Pdf.Content
 			PdfCosArray contents = lastVariable.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
 			if (contents != null)
 			{
-				FunctionStream viewer = new FunctionStream (lastVariable);
+				BatesContentParser viewer = new BatesContentParser (lastVariable);
 				viewer.Context = lastVariable.ContentStreamContainer;
-				viewer.CopyPath = true;
+				viewer.CopyMode = true;
 				PdfBlockStream transferBlock = new PdfBlockStream ();
 				int index = 0;
 				int selectedIndex = -1;
@@ -199,12 +199,12 @@ namespace Mivoza.Pdf.Content
 							if (transferBlock.Position > 0)
 							{
 								transferBlock.Position = 0;
-								viewer.EnableReference = new PdfBlockStream ();
+								viewer.Output = new PdfBlockStream ();
 								viewer.ParseContent (transferBlock, true, true);
-								viewer.EnableReference.Position = 0;
+								viewer.Output.Position = 0;
 								contentStream = new PdfCosStream ();
 								contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-								contentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.QuoteResource (viewer.EnableReference);
+								contentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.QuoteResource (viewer.Output);
 								// Removing at the same index repeatedly deletes the whole run,
 								// because the later items shift down into it.
 								for (; countItems > 0; countItems--)
@@ -218,16 +218,16 @@ namespace Mivoza.Pdf.Content
 							}
 							else
 							{
-								viewer.EnableReference = new PdfBlockStream ();
+								viewer.Output = new PdfBlockStream ();
 								viewer.ParseContent (contentStream.DecodedStream, true, true);
-								viewer.EnableReference.Position = 0;
+								viewer.Output.Position = 0;
 								if (contentStream[PdfNames.Filter] != null)
 								{
-									contentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.QuoteResource (viewer.EnableReference);
+									contentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.QuoteResource (viewer.Output);
 								}
 								else
 								{
-									contentStream.InternalStream = viewer.EnableReference;
+									contentStream.InternalStream = viewer.Output;
 								}
 							}
 						}

@@ -207,8 +207,8 @@ namespace Mivoza.Pdf.Content
       PdfCosArray contentStreams = _page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
       if (contentStreams != null)
       {
-        EditorType imageExtractor = new EditorType(_page);
-        imageExtractor.EditImage = includeImageData;
+        ImageCollectingParser imageExtractor = new ImageCollectingParser(_page);
+        imageExtractor.IncludeImageData = includeImageData;
         imageExtractor.Context = _page.ContentStreamContainer;
 
         for (int i = 0; i < contentStreams.Length; i++)
@@ -222,15 +222,15 @@ namespace Mivoza.Pdf.Content
 
         imageExtractor.HandleEndParsing();
 
-        for (int i = 0; i < imageExtractor.ResolveSelection.Count; i++)
+        for (int i = 0; i < imageExtractor.Images.Count; i++)
         {
-          for (int j = 0; j < imageExtractor.ResolveSelection[i].ImageCorners.Length; j++)
+          for (int j = 0; j < imageExtractor.Images[i].ImageCorners.Length; j++)
           {
-            imageExtractor.ResolveSelection[i].ImageCorners[j] = MemoryCollection.RebuildControl(imageExtractor.ResolveSelection[i].ImageCorners[j], _page);
+            imageExtractor.Images[i].ImageCorners[j] = MemoryCollection.RebuildControl(imageExtractor.Images[i].ImageCorners[j], _page);
           }
         }
 
-        result = new PdfVisualImageCollection(imageExtractor.ResolveSelection);
+        result = new PdfVisualImageCollection(imageExtractor.Images);
       }
 
       return result;

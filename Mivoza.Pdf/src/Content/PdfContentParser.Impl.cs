@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Content
  
                                   case OutlineFactory.nextFilter:
                                          {
-                                                string str = @"/" + FunctionQueue.DeployMenuItem.DisconnectServer(workBuffer, 0, currentSectorSize);
+                                                string str = @"/" + WinAnsiEncoding.DeployMenuItem.DisconnectServer(workBuffer, 0, currentSectorSize);
                                                 operand = PdfNames.GetMatchingName(str);
  
                                                 this.operandObjects.Add(operand);
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Content
                                                 // operands and the values sit at indexes 1..count,
                                                 // so the third number of "1 0 0 1 50 700 cm" lands
                                                 // at index 3 and the count reaches 6.
-                                                numericOperands[(int)numericOperands[0]] = DatabaseContext.SearchPlugin(workBuffer, 0, currentSectorSize);
+                                                numericOperands[(int)numericOperands[0]] = PdfValueConverter.SearchPlugin(workBuffer, 0, currentSectorSize);
  
                                                 break;
                                          }
@@ -890,9 +890,9 @@ namespace Mivoza.Pdf.Content
                                 {
                                        int y = nameAvailable.SearchPlugin.Peek();
  
-                                       if (FunctionResolver.SearchPlugin(y) && y!=0)
+                                       if (PdfSyntaxHelper.SearchPlugin(y) && y!=0)
                                        {
-                                              if (FunctionResolver.SearchPlugin(lastSearchCode) || lastSearchCode == 62 || lastSearchCode == 126)
+                                              if (PdfSyntaxHelper.SearchPlugin(lastSearchCode) || lastSearchCode == 62 || lastSearchCode == 126)
                                               {
                                                      break;
                                               }

@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Core
 			{
 				// This handler type is the no-encryption handler, so the file is reported as
 				// unencrypted.
-				if (fileParser.PublishDirectory is DomainResolver)
+				if (fileParser.PublishDirectory is PassThroughSecurityHandler)
 				{
 					encryptionAlgorithm = PdfEncryptionAlgorithm.None;
 				}
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Core
 									if (annotation.GetKeyValueAsString(PdfNames.Subtype, "") != "/Widget" && (annotationFlags & 2) != 2 && (annotationFlags & 32) != 32)
 									{
 										annotation[PdfNames.P] = cropBox;
-										DomainOptions.PublishServer(null, annotation, annotationsGraphicsStream.InternalStream, false);
+										AcroFormHelper.PublishServer(null, annotation, annotationsGraphicsStream.InternalStream, false);
 										graphicsRendered = true;
 										// The index is not advanced after a removal because the
 										// next annotation shifts into this slot.
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.Core
 									if (annotation.GetKeyValueAsString(PdfNames.Subtype, "") == "/Widget" && (annotationFlags & 2) != 2 && (annotationFlags & 32) != 32)
 									{
 										annotation[PdfNames.P] = cropBox;
-										DomainOptions.PublishServer(null, annotation, annotationsGraphicsStream.InternalStream, false);
+										AcroFormHelper.PublishServer(null, annotation, annotationsGraphicsStream.InternalStream, false);
 										graphicsRendered = true;
 										annots.Remove(annotation);
 									}
@@ -1263,10 +1263,10 @@ namespace Mivoza.Pdf.Core
 			}
 		}
 
-		private DirectoryDictionary WriteAllObjects(Stream stream, PdfSecurityHandler encryptionHandler, bool useObjectStreams, int writerSeed)
+		private PdfSaveContext WriteAllObjects(Stream stream, PdfSecurityHandler encryptionHandler, bool useObjectStreams, int writerSeed)
 		{
-			var securityHandler = encryptionHandler ?? new DomainResolver();
-			var wa = new DirectoryDictionary(writerSeed, stream, securityHandler, false);
+			var securityHandler = encryptionHandler ?? new PassThroughSecurityHandler();
+			var wa = new PdfSaveContext(writerSeed, stream, securityHandler, false);
 			// Object numbers start at 1 because 0 is the free-list head. Info and the encryption
 			// dictionary are numbered first, followed by everything reachable from the catalog.
 			var nextObjectNumber = 1L;
@@ -1304,7 +1304,7 @@ namespace Mivoza.Pdf.Core
 				// strings must stay unencrypted for a reader to decrypt the file. The previous
 				// handler is restored afterwards for the remaining objects.
 				var oldSecurityHandler = wa.SplitQueue;
-				wa.SplitQueue = new DomainResolver();
+				wa.SplitQueue = new PassThroughSecurityHandler();
 				encryptDictionary.Save(wa, encryptDictionary.ExtractDeployment);
 				wa.SplitQueue = oldSecurityHandler;
 			}
@@ -1363,7 +1363,7 @@ namespace Mivoza.Pdf.Core
 			return wa;
 		}
 
-		private long WriteXrefTable(DirectoryDictionary writer)
+		private long WriteXrefTable(PdfSaveContext writer)
 		{
 			var xrefOffset = writer.QuoteResource.Position;
 			// Entry lines are fixed at 20 bytes: a 10-digit offset, a 5-digit generation, the type
@@ -1382,7 +1382,7 @@ namespace Mivoza.Pdf.Core
 			return xrefOffset;
 		}
 
-		private void WriteTrailer(DirectoryDictionary writer, long xrefOffset, long previousOffset, byte[] documentId, bool useXrefStream)
+		private void WriteTrailer(PdfSaveContext writer, long xrefOffset, long previousOffset, byte[] documentId, bool useXrefStream)
 		{
 			// The first 16 bytes of documentId become a hex string. The same value is used for
 			// both /ID entries, so documentId must hold at least 16 bytes.
@@ -1449,7 +1449,7 @@ namespace Mivoza.Pdf.Core
 				trailer[PdfNames.ID] = docId;
 				// The trailer or xref stream is saved with a plain handler so that its contents
 				// are not encrypted.
-				writer.SplitQueue = new DomainResolver();
+				writer.SplitQueue = new PassThroughSecurityHandler();
 				trailer.Save(writer, 0);
 			}
 
@@ -1468,7 +1468,7 @@ namespace Mivoza.Pdf.Core
 			PdfTokenWriter.ConnectPage(writer.QuoteResource, "\r\n%%EOF\r\n");
 		}
 
-		internal DirectoryDictionary PrintLine(Stream stream, PdfSecurityHandler encryptionHandler, long nextObjectNumber, int writerSeed)
+		internal PdfSaveContext PrintLine(Stream stream, PdfSecurityHandler encryptionHandler, long nextObjectNumber, int writerSeed)
 		{
 			var objNumber = true;
 
@@ -1486,11 +1486,11 @@ namespace Mivoza.Pdf.Core
 			}
 
 			var rand = new Random();
-			var securityHandler = encryptionHandler ?? new DomainResolver();
+			var securityHandler = encryptionHandler ?? new PassThroughSecurityHandler();
 
 			encryptionHandler = securityHandler;
 
-			var wa = new DirectoryDictionary(writerSeed, stream, encryptionHandler, objNumber);
+			var wa = new PdfSaveContext(writerSeed, stream, encryptionHandler, objNumber);
 
 			var pages = catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
 
@@ -1501,7 +1501,7 @@ namespace Mivoza.Pdf.Core
 			return wa;
 		}
 
-		private long AssignPageTreeNumbers(PdfCosDictionaryContainer node, DirectoryDictionary writer, long nextObjectNumber)
+		private long AssignPageTreeNumbers(PdfCosDictionaryContainer node, PdfSaveContext writer, long nextObjectNumber)
 		{
 			// Page tree nodes are numbered depth-first: each node first, then its kids in array
 			// order.
@@ -1523,7 +1523,7 @@ namespace Mivoza.Pdf.Core
 			return nextObjectNumber;
 		}
 
-		internal void FreeConfig(DirectoryDictionary writer, byte[] documentId)
+		internal void FreeConfig(PdfSaveContext writer, byte[] documentId)
 		{
 			var nextObjectNumber = writer.ChangePlugin;
 
@@ -1555,7 +1555,7 @@ namespace Mivoza.Pdf.Core
 				// The encryption dictionary is saved without encryption, and the writer's handler
 				// is restored afterwards.
 				var securityHandler = writer.SplitQueue;
-				writer.SplitQueue = new DomainResolver();
+				writer.SplitQueue = new PassThroughSecurityHandler();
 				encryptDictionary.Save(writer, encryptDictionary.ExtractDeployment);
 				writer.SplitQueue = securityHandler;
 			}
@@ -1597,12 +1597,12 @@ namespace Mivoza.Pdf.Core
 			WriteTrailer(hf, xrefOffset, previousXrefOffset, documentId, false);
 		}
 
-		private DirectoryDictionary WriteIncrementalObjects(Stream stream, PdfSecurityHandler encryptionHandler, long nextObjectNumber)
+		private PdfSaveContext WriteIncrementalObjects(Stream stream, PdfSecurityHandler encryptionHandler, long nextObjectNumber)
 		{
 			var rand = new Random();
-			encryptionHandler = encryptionHandler ?? new DomainResolver();
+			encryptionHandler = encryptionHandler ?? new PassThroughSecurityHandler();
 
-			var hf = new DirectoryDictionary(rand.Next(), stream, encryptionHandler, true);
+			var hf = new PdfSaveContext(rand.Next(), stream, encryptionHandler, true);
 
 			// Numbering continues after the objects that already exist in the file, so appended
 			// objects do not reuse old numbers.
@@ -1643,7 +1643,7 @@ namespace Mivoza.Pdf.Core
 			return hf;
 		}
 
-		private long WriteIncrementalXrefTable(DirectoryDictionary writer, bool useXrefStream)
+		private long WriteIncrementalXrefTable(PdfSaveContext writer, bool useXrefStream)
 		{
 			var xrefOffset = writer.QuoteResource.Position;
 
@@ -1709,7 +1709,7 @@ namespace Mivoza.Pdf.Core
 			}
 		}
 
-		private PdfCosStream CreateXrefStream(DirectoryDictionary writer, long xrefOffset)
+		private PdfCosStream CreateXrefStream(PdfSaveContext writer, long xrefOffset)
 		{
 			// The xref stream is written last, so its own offset goes into the final slot. It is
 			// the largest offset in the table and sets the byte width of the middle field.
@@ -1780,7 +1780,7 @@ namespace Mivoza.Pdf.Core
 			return xrefStream;
 		}
 
-		private PdfCosStream CreateIncrementalXrefStream(DirectoryDictionary writer)
+		private PdfCosStream CreateIncrementalXrefStream(PdfSaveContext writer)
 		{
 			// The second-to-last slot is used as the largest offset to size the middle field. In
 			// the incremental layout the final slot is the one reserved in
@@ -1852,13 +1852,13 @@ namespace Mivoza.Pdf.Core
 			return xrefStream;
 		}
 
-		private List<PdfCosStream> CreateObjectStreams(DirectoryDictionary writer, List<ProjectHelper> cosObjects, ref long nextObjectNumber)
+		private List<PdfCosStream> CreateObjectStreams(PdfSaveContext writer, List<ProjectHelper> cosObjects, ref long nextObjectNumber)
 		{
 			var objectStreamList = new List<PdfCosStream>();
 
 			var objectCount = 0;
 			var msObjStream = new PdfBlockStream();
-			var wadObjStream = new DirectoryDictionary(random.Next(), msObjStream, new DomainResolver(), false);
+			var wadObjStream = new PdfSaveContext(random.Next(), msObjStream, new PassThroughSecurityHandler(), false);
 			var offsetTable = new StringBuilder();
 			for (var i = 0; i < cosObjects.Count; i++)
 			{
@@ -1880,7 +1880,7 @@ namespace Mivoza.Pdf.Core
 				if (objectCount > 255 || i == cosObjects.Count - 1)
 				{
 					var objStm = new PdfCosStream();
-					var refTableBytes = FunctionQueue.DeployMenuItem.SortConnection(offsetTable.ToString());
+					var refTableBytes = WinAnsiEncoding.DeployMenuItem.SortConnection(offsetTable.ToString());
 					var streamMs = new PdfBlockStream();
 					var stream = new FlateEncoder(streamMs);
 					stream.SearchPlugin(new MemoryStream(refTableBytes));

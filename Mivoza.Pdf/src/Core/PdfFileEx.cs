@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Core
 								if (annot.GetKeyValueAsString(PdfNames.Subtype, "") == "/Widget")
 								{
 									annot[PdfNames.P] = page;
-									DomainOptions.PublishServer(null, annot, valuesStream.InternalStream, true);
+									AcroFormHelper.PublishServer(null, annot, valuesStream.InternalStream, true);
 
 									isCopyWidgets = true;
 									annots.Remove(annot);
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.Core
 
 					if (fields != null)
 					{
-						DomainOptions.UpdateAspect(fields, this.activeOptions.Fields);
+						AcroFormHelper.UpdateAspect(fields, this.activeOptions.Fields);
 					}
 				}
 			}

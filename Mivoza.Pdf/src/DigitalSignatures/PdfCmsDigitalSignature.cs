@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         {
             // The hash computer reads this signature's settings and handlers, including
             // OnComputeSignature, to produce the Contents bytes.
-            DiskScope hashComputer = new DiskScope(source);
+            CmsSignatureBuilder hashComputer = new CmsSignatureBuilder(source);
             hashComputer.SplitQueue(this);
 
             return hashComputer.ChangePlugin();

@@ -60,10 +60,10 @@ namespace Mivoza.Pdf.DigitalSignatures
             CopyStream[PdfNames.Filter] = new PdfCosName("/Adobe.PPKLite");
             CopyStream[PdfNames.SubFilter] = new PdfCosName("/adbe.pkcs7.detached");
             // Signing time is the local clock at construction, not at save time.
-            CopyStream[PdfNames.M] = new PdfCosString(DatabaseContext.UpdateAspect(DateTime.Now));
+            CopyStream[PdfNames.M] = new PdfCosString(PdfValueConverter.UpdateAspect(DateTime.Now));
             // Contents is reserved as contentsLength zero bytes so the signature can be written in
             // place later without shifting file offsets.
-            string encodedContents = DatabaseContext.BuildBuilder(new byte[contentsLength]);
+            string encodedContents = PdfValueConverter.BuildBuilder(new byte[contentsLength]);
             CopyStream[PdfNames.Contents] = new PdfCosRawString(encodedContents);
             digestAlgorithm = PdfDigitalSignatureDigestAlgorithm.Sha256;
             timeStampDigestAlgorithm = PdfDigitalSignatureDigestAlgorithm.Sha256;
@@ -409,12 +409,12 @@ namespace Mivoza.Pdf.DigitalSignatures
             algIdSequence.PublishServer.Add(certIdSequence);
 
             Asn1Sequence algorithmIdentifier = new Asn1Sequence();
-            algorithmIdentifier.PublishServer.Add(new Asn1ObjectIdentifier(DiskScope.SortConnection(ocspDigestAlgorithm)));
+            algorithmIdentifier.PublishServer.Add(new Asn1ObjectIdentifier(CmsSignatureBuilder.SortConnection(ocspDigestAlgorithm)));
             algorithmIdentifier.PublishServer.Add(new Asn1Null());
 
             certIdSequence.PublishServer.Add(algorithmIdentifier);
 
-            using (HashAlgorithm hashAlgo = DiskScope.UnregisterToolbar(ocspDigestAlgorithm))
+            using (HashAlgorithm hashAlgo = CmsSignatureBuilder.CreateHashAlgorithm(ocspDigestAlgorithm))
             {
                 byte[] hash = hashAlgo.ComputeHash(issuerCertificate.SubjectName.RawData);
 

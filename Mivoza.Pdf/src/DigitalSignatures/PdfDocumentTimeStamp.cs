@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
         internal override byte[] BuildBuilder(MenuStack source)
         {
-            DiskScope hashComputer = new DiskScope(source);
+            CmsSignatureBuilder hashComputer = new CmsSignatureBuilder(source);
             // The digest uses TimestampDigestAlgorithm, and the token comes from
             // OnSignatureTimestampNeeded.
             return hashComputer.PublishServer(timeStampDigestAlgorithm, OnSignatureTimestampNeeded);

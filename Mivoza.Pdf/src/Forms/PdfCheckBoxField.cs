@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
 
             // Snapshot of the dictionary as first built, taken before the widgets are split out of
             // it.
-            this.SearchOutline = DomainOptions.CopyStream(this.DisconnectServer);
+            this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
 
             // Widgets only exist after this call, so the font, colour and appearance setup below
             // must follow it.
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Forms
             {
                 this.name = fieldName;
 
-                this.SearchOutline = DomainOptions.CopyStream(this.DisconnectServer);
+                this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
             }
 
             this.SplitSelection();
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Forms
         }
 
         // internal methods
-        internal override void ChangePlugin(DomainHelper fieldData)
+        internal override void ChangePlugin(FdfFieldValues fieldData)
         {
             // Read-only is lifted only while the imported value is applied, then restored.
             var selectionChangable = this.ReadOnly;
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Forms
             base.ChangePlugin(fieldData);
         }
 
-        internal override void JoinSymbol(ServerOptions fieldData)
+        internal override void JoinSymbol(XfdfFieldData fieldData)
         {
             var selectionChangable = this.ReadOnly;
 

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Forms
 						{
 							// Any appearance key other than "/Off" is taken as the on-state name;
 							// the leading slash is stripped before the value is stored.
-							exportValue = FunctionResolver.CopyStream(key.Substring(1));
+							exportValue = PdfSyntaxHelper.CopyStream(key.Substring(1));
 							
 							// The option array is looked up on the widget first and then on its
 							// parent, so a widget inherits the field's export options.
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Forms
 				// on-state name; indexed widgets use the index, so option 2 gives "/2".
 				if (this.optionIndex == -1)
 				{
-					appearanceKey = "/" + FunctionResolver.UpdateAspect(this.ExportValue);
+					appearanceKey = "/" + PdfSyntaxHelper.UpdateAspect(this.ExportValue);
 				}
 				else
 				{
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// The old on-state key is computed before the value changes so the existing
 					// normal stream can be moved under the new key.
-					string oldAppearanceKey = "/" + FunctionResolver.UpdateAspect(this.exportValue);
+					string oldAppearanceKey = "/" + PdfSyntaxHelper.UpdateAspect(this.exportValue);
 
 					this.exportValue = value;
 
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Forms
 							PdfCosObject normalStreamPointer = normalAppearanceDictionary[oldAppearanceKey];
 
 							normalAppearanceDictionary.HideServer(oldAppearanceKey);
-							normalAppearanceDictionary["/" + FunctionResolver.UpdateAspect(this.exportValue)] = normalStreamPointer;
+							normalAppearanceDictionary["/" + PdfSyntaxHelper.UpdateAspect(this.exportValue)] = normalStreamPointer;
 						}
 					}
 				}
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Forms
 						// others are turned off, so the field holds at most one on-value.
 						if(checkWidget.ExportValue == this.ExportValue)
 						{
-							checkWidget.ProcessPackage = FunctionResolver.CopyStream(checkWidget.DisableProject);
+							checkWidget.ProcessPackage = PdfSyntaxHelper.CopyStream(checkWidget.DisableProject);
 							parent[PdfNames.V] = new PdfCosName(checkWidget.ProcessPackage);
 						}
 						else
@@ -533,7 +533,7 @@ namespace Mivoza.Pdf.Forms
 			// The key is normalised the same way as DisableProject: the slash is stripped, the
 			// name passed through UpdateAspect, and the slash put back.
 			appearanceKey = appearanceKey.Substring(1);
-			appearanceKey = FunctionResolver.UpdateAspect(appearanceKey);
+			appearanceKey = PdfSyntaxHelper.UpdateAspect(appearanceKey);
 			appearanceKey = "/" + appearanceKey;
 
 			if (stateAppearance != null)

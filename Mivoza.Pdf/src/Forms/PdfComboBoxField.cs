@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Forms
 
 			// The snapshot is taken after every initial key is written, so it records the complete
 			// starting state of the field.
-			this.SearchOutline = DomainOptions.CopyStream(this.DisconnectServer);
+			this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
 
 			// This must run after Subtype is set to Widget, because that is what makes it create
 			// exactly one widget from this dictionary, so Widgets[0] below always exists.
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Forms
 			if (notClone == true)
 			{
 				this.name = name;
-				this.SearchOutline = DomainOptions.CopyStream(this.DisconnectServer);
+				this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
 			}
 			
 			SplitSelection();
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-        internal override void ChangePlugin(DomainHelper dictionary)
+        internal override void ChangePlugin(FdfFieldValues dictionary)
 		{
 			// ReadOnly is cleared for the assignment below and then restored, so the assignment is
 			// not blocked on a read-only field.
@@ -174,14 +174,14 @@ namespace Mivoza.Pdf.Forms
                 this.CommitOnSelectionChange = (dictionary.SortConnection & (long)PdfFieldOptions.CommitOnSelectionChange) == ((long)PdfFieldOptions.CommitOnSelectionChange);
             }
 
-            if (dictionary.DisconnectServer != long.MaxValue)
+            if (dictionary.ClearFieldFlags != long.MaxValue)
             {
                 // In the third mask a set bit inverts the option, so a set Edit bit turns Editable
                 // off.
-                this.Editable = !((dictionary.DisconnectServer & (long)PdfFieldOptions.Edit) == ((long)PdfFieldOptions.Edit));
-                this.Sort = !((dictionary.DisconnectServer & (long)PdfFieldOptions.Sort) == ((long)PdfFieldOptions.Sort));
-                this.EnableSpellCheck = ((dictionary.DisconnectServer & (long)PdfFieldOptions.DoNotSpellCheck) == ((long)PdfFieldOptions.DoNotSpellCheck));
-                this.CommitOnSelectionChange = !((dictionary.DisconnectServer & (long)PdfFieldOptions.CommitOnSelectionChange) == ((long)PdfFieldOptions.CommitOnSelectionChange));
+                this.Editable = !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.Edit) == ((long)PdfFieldOptions.Edit));
+                this.Sort = !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.Sort) == ((long)PdfFieldOptions.Sort));
+                this.EnableSpellCheck = ((dictionary.ClearFieldFlags & (long)PdfFieldOptions.DoNotSpellCheck) == ((long)PdfFieldOptions.DoNotSpellCheck));
+                this.CommitOnSelectionChange = !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.CommitOnSelectionChange) == ((long)PdfFieldOptions.CommitOnSelectionChange));
             }
 		}
 	}

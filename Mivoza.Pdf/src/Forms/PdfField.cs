@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Forms
 				//update name of the contained cos object
 				this.DisconnectServer[PdfNames.T] = new PdfCosString(value);
 				// The snapshot is refreshed after T changes, so it matches the renamed dictionary.
-				this.valuesPosition = DomainOptions.CopyStream(this.dictionary);
+				this.valuesPosition = AcroFormHelper.CopyStream(this.dictionary);
 
 				if (this.Form != null)
 					this.Form.AddField(this, value);
@@ -523,7 +523,7 @@ namespace Mivoza.Pdf.Forms
 						index = this.widgets[0].Page.Annotations.IndexOf(this.widgets[0]);
 				}
 
-				PdfCosDictionary copy = DomainOptions.RebuildControl(this.dictionary);
+				PdfCosDictionary copy = AcroFormHelper.RebuildControl(this.dictionary);
 				if (copy != null)
 				{
 					this.Widgets[0].DisposeToolbar = copy;
@@ -686,7 +686,7 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Changes the field behavior according to flag given.
 		/// </summary>
-		internal virtual void ChangePlugin(DomainHelper dictionary)
+		internal virtual void ChangePlugin(FdfFieldValues dictionary)
 		{
 			if (dictionary.JoinSymbol != long.MaxValue)
 			{
@@ -704,15 +704,15 @@ namespace Mivoza.Pdf.Forms
 				this.Export = (dictionary.SortConnection & (long)NoExportFlag) != ((long)NoExportFlag);
 			}
 
-			if (dictionary.DisconnectServer != long.MaxValue)
+			if (dictionary.ClearFieldFlags != long.MaxValue)
 			{
-				this.ReadOnly = !((dictionary.DisconnectServer & (long)PdfFieldOptions.ReadOnly) == ((long)PdfFieldOptions.ReadOnly));
-				this.Required = !((dictionary.DisconnectServer & (long)PdfFieldOptions.Required) == ((long)PdfFieldOptions.Required));
-				this.Export = ((dictionary.DisconnectServer & (long)NoExportFlag) == ((long)NoExportFlag));
+				this.ReadOnly = !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.ReadOnly) == ((long)PdfFieldOptions.ReadOnly));
+				this.Required = !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.Required) == ((long)PdfFieldOptions.Required));
+				this.Export = ((dictionary.ClearFieldFlags & (long)NoExportFlag) == ((long)NoExportFlag));
 			}
 		}
 
-		internal virtual void JoinSymbol(ServerOptions expression)
+		internal virtual void JoinSymbol(XfdfFieldData expression)
 		{
 			this.Value = expression.UpdateAspect;
 		}

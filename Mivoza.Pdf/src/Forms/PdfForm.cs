@@ -187,8 +187,8 @@ namespace Mivoza.Pdf.Forms
 						// to the existing entry's Kids and reparented to it.
 						if (i + 1 == fieldObjectsDictionaries.Count)
 						{
-							DomainOptions.RebuildControl(parentDictionary);
-							DomainOptions.RebuildControl(fieldObjectsDictionaries[i]);
+							AcroFormHelper.RebuildControl(parentDictionary);
+							AcroFormHelper.RebuildControl(fieldObjectsDictionaries[i]);
 
 							var parentKids = parentDictionary[PdfNames.Kids] as PdfCosArray;
 							var fieldKids = fieldObjectsDictionaries[i][PdfNames.Kids] as PdfCosArray;
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Forms
 
 			if (fields != null)
 			{
-				DomainOptions.UpdateAspect(fields, _fields);
+				AcroFormHelper.UpdateAspect(fields, _fields);
 			}
 
 			for (int i = 0; i < _fields.Count; i++)
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			if (dataFormat == PdfFormDataFormat.XFDF)
 			{
-				DiskSerializer xfdfSyntaxReader = DiskSerializer.SplitControl(stream);
+				XfdfDocument xfdfSyntaxReader = XfdfDocument.SplitControl(stream);
 				_importForm(xfdfSyntaxReader);
 			}
 			if (dataFormat == PdfFormDataFormat.XML)
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal void _importForm(DiskSerializer xfdfSyntaxReader)
+		internal void _importForm(XfdfDocument xfdfSyntaxReader)
 		{
 			var xfdfDataFields = xfdfSyntaxReader.CopyStream;
 			if (xfdfDataFields != null)
@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			// The FDF output is a header, object 1 holding the /FDF dictionary, and a trailer
 			// whose Root points to object 1.
-			DirectoryDictionary fdfWriter = new DirectoryDictionary(1, stream, new DomainResolver(), false);
+			PdfSaveContext fdfWriter = new PdfSaveContext(1, stream, new PassThroughSecurityHandler(), false);
 			fdfWriter.PublishServer = new long[2];
 			PdfTokenWriter.ConnectPage(stream, "%FDF-1.2\n");
 			var rootContainer = new PdfCosDictionaryContainer();
@@ -671,7 +671,7 @@ namespace Mivoza.Pdf.Forms
 			PdfCosDictionary fdfDict = new PdfCosDictionary();
 			fdfDict[PdfNames.F] = new PdfCosString(pdfFileName);
 			PdfCosArray idArray = new PdfCosArray();
-			PdfCosRawString documentId = new PdfCosRawString(DatabaseContext.BuildBuilder(_document.ID));
+			PdfCosRawString documentId = new PdfCosRawString(PdfValueConverter.BuildBuilder(_document.ID));
 			// The document ID is written for both ID entries.
 			idArray.Add(documentId);
 			idArray.Add(documentId);
@@ -739,7 +739,7 @@ namespace Mivoza.Pdf.Forms
 			writer.WriteEndElement();
 
 			writer.WriteStartElement("ids");
-			string id = DatabaseContext.BuildBuilder(_document.ID);
+			string id = PdfValueConverter.BuildBuilder(_document.ID);
 			// The first and last characters of the ID string are dropped before it is written as
 			// an attribute.
 			id = id.Substring(1, id.Length - 2);
@@ -801,11 +801,11 @@ namespace Mivoza.Pdf.Forms
 				{
 					writer.WriteStartElement("value");
 					// A value starting with "/" is written without the slash, after passing
-					// through FunctionResolver.CopyStream.
+					// through PdfSyntaxHelper.CopyStream.
 					if (value.StartsWith("/"))
 					{
 						value = value.Substring(1);
-						value = FunctionResolver.CopyStream(value);
+						value = PdfSyntaxHelper.CopyStream(value);
 					}
 					writer.WriteString(value);
 					writer.WriteEndElement();
@@ -875,11 +875,11 @@ namespace Mivoza.Pdf.Forms
 				else if (value != "")
 				{
 					// A value starting with "/" is written without the slash, after passing
-					// through FunctionResolver.CopyStream.
+					// through PdfSyntaxHelper.CopyStream.
 					if (value.StartsWith("/"))
 					{
 						value = value.Substring(1);
-						value = FunctionResolver.CopyStream(value);
+						value = PdfSyntaxHelper.CopyStream(value);
 					}
 					writer.WriteString(value);
 				}

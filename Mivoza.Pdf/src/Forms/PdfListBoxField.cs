@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Forms
 
 			// Snapshot of the dictionary as first configured, taken before the widget is split
 			// off.
-			this.SearchOutline = DomainOptions.CopyStream(this.DisconnectServer);
+			this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
 
 			SplitSelection();
 
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Forms
 			if (variableCache)
 			{
 				this.name = name;
-				this.SearchOutline = DomainOptions.CopyStream(this.DisconnectServer);
+				this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
 			}
 
 			SplitSelection();
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void ChangePlugin(DomainHelper data)
+		internal override void ChangePlugin(FdfFieldValues data)
 		{
 			// ReadOnly is cleared so imported values are applied even to read-only fields, then
 			// restored.
@@ -164,10 +164,10 @@ namespace Mivoza.Pdf.Forms
 					this.CommitOnSelectionChange = this.CommitOnSelectionChange || (data.SortConnection & 0x4000000) == 0x4000000;
 				}
 
-				if (data.DisconnectServer != long.MaxValue)
+				if (data.ClearFieldFlags != long.MaxValue)
 				{
-					this.Sort = this.Sort && !((data.DisconnectServer & 0x80000) == 0x80000);
-					this.CommitOnSelectionChange = this.CommitOnSelectionChange && !((data.DisconnectServer & 0x4000000) == 0x4000000);
+					this.Sort = this.Sort && !((data.ClearFieldFlags & 0x80000) == 0x80000);
+					this.CommitOnSelectionChange = this.CommitOnSelectionChange && !((data.ClearFieldFlags & 0x4000000) == 0x4000000);
 				}
 			}
 		}

@@ -534,7 +534,7 @@ namespace Mivoza.Pdf.Forms
 			CloseActivator = value.ToString();
 		}
 
-		internal override void JoinSymbol(ServerOptions data)
+		internal override void JoinSymbol(XfdfFieldData data)
 		{
 			bool prevRadOnly = this.ReadOnly;
 

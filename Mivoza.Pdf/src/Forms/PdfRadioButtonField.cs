@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Forms
 			// Bit 16 of the field flags, 1 << 15, marks the button field as a radio group.
 			this.DisconnectServer[PdfNames.Ff] = new PdfCosNumber(1 << 15); // Radio button flag
 			// A copy of the freshly built dictionary is kept alongside the live one.
-			this.SearchOutline = DomainOptions.CopyStream(this.DisconnectServer);
+			this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
 		}
 
 		internal PdfRadioButtonField(string name, PdfCosDictionary dictionary, bool knownRootDictionary)
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
 			if (knownRootDictionary)
 			{
 				this.name = name;
-				this.SearchOutline = DomainOptions.CopyStream(this.DisconnectServer);
+				this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
 			}
 
 			SplitSelection();
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void ChangePlugin(DomainHelper info)
+		internal override void ChangePlugin(FdfFieldValues info)
 		{
 			bool readOnly = this.ReadOnly;
 
@@ -309,14 +309,14 @@ namespace Mivoza.Pdf.Forms
 				NoToggleToOff = ((info.SortConnection & (long)(1 << 14)) == (1 << 14));
 			}
 
-			if (info.DisconnectServer != long.MaxValue)
+			if (info.ClearFieldFlags != long.MaxValue)
 			{
-				NoToggleToOff = !((info.DisconnectServer & (long)(1 << 14)) == (1 << 14));
+				NoToggleToOff = !((info.ClearFieldFlags & (long)(1 << 14)) == (1 << 14));
 			}
 
 		}
 
-		internal override void JoinSymbol(ServerOptions info)
+		internal override void JoinSymbol(XfdfFieldData info)
 		{
 			bool readOnly = this.ReadOnly;
 			this.ReadOnly = false;

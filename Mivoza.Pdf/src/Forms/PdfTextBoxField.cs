@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
 			this.Scroll = true;
 			this.ReadOnly = false;
 
-			this.SearchOutline = DomainOptions.CopyStream(this.DisconnectServer);
+			this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
 
 			this.SplitSelection();
 
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Forms
 			if (preserveDisplayInformation)
 			{
 				this.name = name;
-				this.SearchOutline = DomainOptions.CopyStream(this.DisconnectServer);
+				this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
 				// The display snapshot takes the source AcroForm entry as its Parent.
 				this.SearchOutline[PdfNames.Parent] = dictionary[PdfNames.AcroForm];
 			}
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void ChangePlugin(DomainHelper data)
+		internal override void ChangePlugin(FdfFieldValues data)
 		{
 			// ReadOnly is lifted temporarily so the imported value can be written, then put back.
 			bool originalReadOnly = ReadOnly;
@@ -394,21 +394,21 @@ namespace Mivoza.Pdf.Forms
 				Comb = (data.SortConnection & CombFlag) == CombFlag;
 			}
 
-			if (data.DisconnectServer != long.MaxValue)
+			if (data.ClearFieldFlags != long.MaxValue)
 			{
-				Multiline = !((data.DisconnectServer & MultilineFlag) == MultilineFlag);
+				Multiline = !((data.ClearFieldFlags & MultilineFlag) == MultilineFlag);
 
-				Password = !((data.DisconnectServer & PasswordFlag) == PasswordFlag);
+				Password = !((data.ClearFieldFlags & PasswordFlag) == PasswordFlag);
 
-				SpellCheck = (data.DisconnectServer & DoNotSpellCheckFlag) == DoNotSpellCheckFlag;
+				SpellCheck = (data.ClearFieldFlags & DoNotSpellCheckFlag) == DoNotSpellCheckFlag;
 
-				Scroll = (data.DisconnectServer & DoNotScrollFlag) == DoNotScrollFlag;
+				Scroll = (data.ClearFieldFlags & DoNotScrollFlag) == DoNotScrollFlag;
 
-				Comb = !((data.DisconnectServer & CombFlag) == CombFlag);
+				Comb = !((data.ClearFieldFlags & CombFlag) == CombFlag);
 			}
 		}
 
-		internal override void JoinSymbol(ServerOptions data)
+		internal override void JoinSymbol(XfdfFieldData data)
 		{
 			bool originalReadOnly = ReadOnly;
 			ReadOnly = false;

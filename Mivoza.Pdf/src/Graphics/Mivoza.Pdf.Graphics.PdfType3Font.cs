@@ -247,7 +247,7 @@ public class PdfType3Font : PdfFont
     internal override byte[] SelectAssembly(string text, bool option)
     {
         text = "(" + SortPciture(text) + ")";
-        return FunctionQueue.DeployMenuItem.SortConnection(text);
+        return WinAnsiEncoding.DeployMenuItem.SortConnection(text);
     }
 
     public override double GetCharWidth(char charCode)

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (data != null)
 			{
-				return FunctionQueue.DeployMenuItem.SortConnection(data);
+				return WinAnsiEncoding.DeployMenuItem.SortConnection(data);
 			}
 
 			return null;

@@ -7,7 +7,7 @@ using Mivoza.Pdf.NetStandard;
 namespace Mivoza.Pdf.Graphics
 {
     /// <summary>
-    /// A PDF image loaded from a BMP file through DatabaseSerializer.
+    /// A PDF image loaded from a BMP file through BmpDecoder.
     /// </summary>
     public class PdfBmpImage : PdfImage
     {
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal void ReadImage(Stream stream)
         {
-            DatabaseSerializer decoder = new DatabaseSerializer();
+            BmpDecoder decoder = new BmpDecoder();
             decoder.CopyStream(stream);
 
             // The decoder's stream replaces the whole CosBase, so entries set earlier on this

@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Graphics
             // The tag and properties are saved through this wrapper around the content stream so
             // they are serialised in COS syntax, tag first, then properties, matching the operand
             // order BDC expects.
-            DirectoryDictionary dic = new DirectoryDictionary(0, this.graphics.SearchPlugin.InternalStream, new DomainResolver(), false);
+            PdfSaveContext dic = new PdfSaveContext(0, this.graphics.SearchPlugin.InternalStream, new PassThroughSecurityHandler(), false);
             tag.Save(dic, 0);
             properties.Save(dic, 0);
 
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Graphics
             string name = tag.Value;
             // The tag value is passed through this conversion before being written, so the text
             // emitted can differ from tag.Value.
-            name = FunctionResolver.UpdateAspect(name, true);
+            name = PdfSyntaxHelper.UpdateAspect(name, true);
             // Tag operand first, then the operator, as PDF's postfix syntax requires. Every BMC
             // needs a later EMC from EndMarkedContent.
             PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " BMC ");
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // The tag is saved before the properties, giving the operand order DP expects.
-            DirectoryDictionary dic = new DirectoryDictionary(0, this.graphics.SearchPlugin.InternalStream, new DomainResolver(), false);
+            PdfSaveContext dic = new PdfSaveContext(0, this.graphics.SearchPlugin.InternalStream, new PassThroughSecurityHandler(), false);
             tag.Save(dic, 0);
             properties.Save(dic, 0);
 
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.Graphics
 
             string name = tag.Value;
             // The same name conversion as in BeginMarkedContent is applied before writing.
-            name = FunctionResolver.UpdateAspect(name, true);
+            name = PdfSyntaxHelper.UpdateAspect(name, true);
             PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " MP ");
         }
 
@@ -916,7 +916,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // The string is saved in COS syntax so it is correctly delimited before the operator.
-            DirectoryDictionary dic = new DirectoryDictionary(0, this.graphics.SearchPlugin.InternalStream, new DomainResolver(), false);
+            PdfSaveContext dic = new PdfSaveContext(0, this.graphics.SearchPlugin.InternalStream, new PassThroughSecurityHandler(), false);
             text.Save(dic, 0);
             PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tj ");
         }
@@ -934,7 +934,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The array may mix strings and numeric adjustments; it is saved in COS syntax before
             // "TJ".
-            DirectoryDictionary dic = new DirectoryDictionary(0, this.graphics.SearchPlugin.InternalStream, new DomainResolver(), false);
+            PdfSaveContext dic = new PdfSaveContext(0, this.graphics.SearchPlugin.InternalStream, new PassThroughSecurityHandler(), false);
             textArray.Save(dic, 0);
             PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "TJ ");
         }

@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				else
 				{
-					selectedItem = new LineEventArgs();
+					selectedItem = new DataMatrixBase256Encoder();
 				}
 			}
 			else

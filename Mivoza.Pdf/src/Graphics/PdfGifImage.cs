@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
                         _frameIndex = 0;
                     }
 
-                    ImageSite frame = _gifData.CopyAction[_frameIndex];
+                    GifImageFrame frame = _gifData.CopyAction[_frameIndex];
                     int width = frame.SplitQueue; int height = frame.PublishServer;
                     // The product is zero when either side is zero, so an empty frame fails here
                     // before any stream is built.

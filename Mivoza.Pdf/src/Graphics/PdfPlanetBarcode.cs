@@ -40,18 +40,18 @@ namespace Mivoza.Pdf.Graphics
 
 
 			// Five bars per digit: 2 is a full bar and 1 a half bar, with two half bars per digit.
-			managerCount['0'] = new EmulatorScope('0', 0, new byte[] { 1, 1, 2, 2, 2 });
-			managerCount['1'] = new EmulatorScope('1', 1, new byte[] { 2, 2, 2, 1, 1 });
-			managerCount['2'] = new EmulatorScope('2', 2, new byte[] { 2, 2, 1, 2, 1 });
-			managerCount['3'] = new EmulatorScope('3', 3, new byte[] { 2, 2, 1, 1, 2 });
-			managerCount['4'] = new EmulatorScope('4', 4, new byte[] { 2, 1, 2, 2, 1 });
-			managerCount['5'] = new EmulatorScope('5', 5, new byte[] { 2, 1, 2, 1, 2 });
-			managerCount['6'] = new EmulatorScope('6', 6, new byte[] { 2, 1, 1, 2, 2 });
-			managerCount['7'] = new EmulatorScope('7', 7, new byte[] { 1, 2, 2, 2, 1 });
-			managerCount['8'] = new EmulatorScope('8', 8, new byte[] { 1, 2, 2, 1, 2 });
-			managerCount['9'] = new EmulatorScope('9', 9, new byte[] { 1, 2, 1, 2, 2 });
+			managerCount['0'] = new PostalBarcodeCharacter('0', 0, new byte[] { 1, 1, 2, 2, 2 });
+			managerCount['1'] = new PostalBarcodeCharacter('1', 1, new byte[] { 2, 2, 2, 1, 1 });
+			managerCount['2'] = new PostalBarcodeCharacter('2', 2, new byte[] { 2, 2, 1, 2, 1 });
+			managerCount['3'] = new PostalBarcodeCharacter('3', 3, new byte[] { 2, 2, 1, 1, 2 });
+			managerCount['4'] = new PostalBarcodeCharacter('4', 4, new byte[] { 2, 1, 2, 2, 1 });
+			managerCount['5'] = new PostalBarcodeCharacter('5', 5, new byte[] { 2, 1, 2, 1, 2 });
+			managerCount['6'] = new PostalBarcodeCharacter('6', 6, new byte[] { 2, 1, 1, 2, 2 });
+			managerCount['7'] = new PostalBarcodeCharacter('7', 7, new byte[] { 1, 2, 2, 2, 1 });
+			managerCount['8'] = new PostalBarcodeCharacter('8', 8, new byte[] { 1, 2, 2, 1, 2 });
+			managerCount['9'] = new PostalBarcodeCharacter('9', 9, new byte[] { 1, 2, 1, 2, 2 });
 
-			managerCount[(char)42] = new EmulatorScope((char)42, 0, new byte[] { 2 });
+			managerCount[(char)42] = new PostalBarcodeCharacter((char)42, 0, new byte[] { 2 });
 		}
 
 		/// <summary>

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics
 
         void Initialize(Stream imageStream)
         {
-            var decoder = new LineStream();
+            var decoder = new PngDecoder();
             decoder.CopyAction(imageStream);
 
             // The color space is built from the dictionary the decoder produced, so this
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Graphics
             var currentPosition = imageStream.Position;
 
             // If the probe throws, the position is not restored.
-            bool result = LineStream.SplitQueue(imageStream);
+            bool result = PngDecoder.SplitQueue(imageStream);
 
             imageStream.Position = currentPosition;
 

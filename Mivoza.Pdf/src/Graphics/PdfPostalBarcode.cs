@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		internal override double ReplaceContext(char symbol, double symbolX, double symbolY, double barHeight, double moduleWidth)
 		{
-			Mivoza.Pdf.NetStandard.EmulatorScope cblock = (Mivoza.Pdf.NetStandard.EmulatorScope)managerCount[symbol];
+			Mivoza.Pdf.NetStandard.PostalBarcodeCharacter cblock = (Mivoza.Pdf.NetStandard.PostalBarcodeCharacter)managerCount[symbol];
 			double startPos = symbolX;
 			symbolX = left + symbolX;
 

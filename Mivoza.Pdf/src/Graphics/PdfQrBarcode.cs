@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Graphics
         /// Holds the latest encoding. Every size query and Render re-encode and overwrite it, so it
         /// reflects the properties at the time of the call.
         /// </summary>
-        private IconSerializer symbol;
+        private ByteMatrix symbol;
         private PdfQrBarcodeErrorCorrectionLevel errorCorrectionLevel;
         private PdfQrBarcodeCharacterSet characterSet;
 

@@ -54,47 +54,47 @@ namespace Mivoza.Pdf.Graphics
 
 			// Each value packs two numbers, upper byte high and lower byte low. Example: 258 is 1
 			// and 2. Each pattern has four bars.
-			managerCount['0'] = new EmulatorScope('0', 257, new byte[] { 0, 0, 2, 2 });
-            managerCount['1'] = new EmulatorScope('1', 258, new byte[] { 0, 6, 3, 2 });
-            managerCount['2'] = new EmulatorScope('2', 259, new byte[] { 0, 6, 2, 3 });
-            managerCount['3'] = new EmulatorScope('3', 260, new byte[] { 6, 0, 3, 2 });
-            managerCount['4'] = new EmulatorScope('4', 261, new byte[] { 6, 0, 2, 3 });
-            managerCount['5'] = new EmulatorScope('5', 256, new byte[] { 6, 6, 3, 3 });
-            managerCount['6'] = new EmulatorScope('6', 513, new byte[] { 0, 3, 6, 2 });
-            managerCount['7'] = new EmulatorScope('7', 514, new byte[] { 0, 2, 0, 2 });
-            managerCount['8'] = new EmulatorScope('8', 515, new byte[] { 0, 2, 6, 3 });
-            managerCount['9'] = new EmulatorScope('9', 516, new byte[] { 6, 3, 0, 2 });
-            managerCount['A'] = new EmulatorScope('A', 517, new byte[] { 6, 3, 6, 3 });
-            managerCount['B'] = new EmulatorScope('B', 512, new byte[] { 6, 2, 0, 3 });
-            managerCount['C'] = new EmulatorScope('C', 769, new byte[] { 0, 3, 2, 6 });
-            managerCount['D'] = new EmulatorScope('D', 770, new byte[] { 0, 2, 3, 6 });
-            managerCount['E'] = new EmulatorScope('E', 771, new byte[] { 0, 2, 2, 0 });
-            managerCount['F'] = new EmulatorScope('F', 772, new byte[] { 6, 3, 3, 6 });
-            managerCount['G'] = new EmulatorScope('G', 773, new byte[] { 6, 3, 2, 0 });
-            managerCount['H'] = new EmulatorScope('H', 768, new byte[] { 6, 2, 3, 0 });
-            managerCount['I'] = new EmulatorScope('I', 1025, new byte[] { 3, 0, 6, 2 });
-            managerCount['J'] = new EmulatorScope('J', 1026, new byte[] { 3, 6, 0, 2 });
-            managerCount['K'] = new EmulatorScope('K', 1027, new byte[] { 3, 6, 6, 3 });
-            managerCount['L'] = new EmulatorScope('L', 1028, new byte[] { 2, 0, 0, 2 });
-            managerCount['M'] = new EmulatorScope('M', 1029, new byte[] { 2, 0, 6, 3 });
-            managerCount['N'] = new EmulatorScope('N', 1024, new byte[] { 2, 6, 0, 3 });
-            managerCount['O'] = new EmulatorScope('O', 1281, new byte[] { 3, 0, 2, 6 });
-            managerCount['P'] = new EmulatorScope('P', 1282, new byte[] { 3, 6, 3, 6 });
-            managerCount['Q'] = new EmulatorScope('Q', 1283, new byte[] { 3, 6, 2, 0 });
-            managerCount['R'] = new EmulatorScope('R', 1284, new byte[] { 2, 0, 3, 6 });
-            managerCount['S'] = new EmulatorScope('S', 1285, new byte[] { 2, 0, 2, 0 });
-            managerCount['T'] = new EmulatorScope('T', 1280, new byte[] { 2, 6, 3, 0 });
-            managerCount['U'] = new EmulatorScope('U', 1, new byte[] { 3, 3, 6, 6 });
-            managerCount['V'] = new EmulatorScope('V', 2, new byte[] { 3, 2, 0, 6 });
-            managerCount['W'] = new EmulatorScope('W', 3, new byte[] { 3, 2, 6, 0 });
-            managerCount['X'] = new EmulatorScope('X', 4, new byte[] { 2, 3, 0, 6 });
-            managerCount['Y'] = new EmulatorScope('Y', 5, new byte[] { 2, 3, 6, 0 });
-            managerCount['Z'] = new EmulatorScope('Z', 0, new byte[] { 2, 2, 0, 0 });
+			managerCount['0'] = new PostalBarcodeCharacter('0', 257, new byte[] { 0, 0, 2, 2 });
+            managerCount['1'] = new PostalBarcodeCharacter('1', 258, new byte[] { 0, 6, 3, 2 });
+            managerCount['2'] = new PostalBarcodeCharacter('2', 259, new byte[] { 0, 6, 2, 3 });
+            managerCount['3'] = new PostalBarcodeCharacter('3', 260, new byte[] { 6, 0, 3, 2 });
+            managerCount['4'] = new PostalBarcodeCharacter('4', 261, new byte[] { 6, 0, 2, 3 });
+            managerCount['5'] = new PostalBarcodeCharacter('5', 256, new byte[] { 6, 6, 3, 3 });
+            managerCount['6'] = new PostalBarcodeCharacter('6', 513, new byte[] { 0, 3, 6, 2 });
+            managerCount['7'] = new PostalBarcodeCharacter('7', 514, new byte[] { 0, 2, 0, 2 });
+            managerCount['8'] = new PostalBarcodeCharacter('8', 515, new byte[] { 0, 2, 6, 3 });
+            managerCount['9'] = new PostalBarcodeCharacter('9', 516, new byte[] { 6, 3, 0, 2 });
+            managerCount['A'] = new PostalBarcodeCharacter('A', 517, new byte[] { 6, 3, 6, 3 });
+            managerCount['B'] = new PostalBarcodeCharacter('B', 512, new byte[] { 6, 2, 0, 3 });
+            managerCount['C'] = new PostalBarcodeCharacter('C', 769, new byte[] { 0, 3, 2, 6 });
+            managerCount['D'] = new PostalBarcodeCharacter('D', 770, new byte[] { 0, 2, 3, 6 });
+            managerCount['E'] = new PostalBarcodeCharacter('E', 771, new byte[] { 0, 2, 2, 0 });
+            managerCount['F'] = new PostalBarcodeCharacter('F', 772, new byte[] { 6, 3, 3, 6 });
+            managerCount['G'] = new PostalBarcodeCharacter('G', 773, new byte[] { 6, 3, 2, 0 });
+            managerCount['H'] = new PostalBarcodeCharacter('H', 768, new byte[] { 6, 2, 3, 0 });
+            managerCount['I'] = new PostalBarcodeCharacter('I', 1025, new byte[] { 3, 0, 6, 2 });
+            managerCount['J'] = new PostalBarcodeCharacter('J', 1026, new byte[] { 3, 6, 0, 2 });
+            managerCount['K'] = new PostalBarcodeCharacter('K', 1027, new byte[] { 3, 6, 6, 3 });
+            managerCount['L'] = new PostalBarcodeCharacter('L', 1028, new byte[] { 2, 0, 0, 2 });
+            managerCount['M'] = new PostalBarcodeCharacter('M', 1029, new byte[] { 2, 0, 6, 3 });
+            managerCount['N'] = new PostalBarcodeCharacter('N', 1024, new byte[] { 2, 6, 0, 3 });
+            managerCount['O'] = new PostalBarcodeCharacter('O', 1281, new byte[] { 3, 0, 2, 6 });
+            managerCount['P'] = new PostalBarcodeCharacter('P', 1282, new byte[] { 3, 6, 3, 6 });
+            managerCount['Q'] = new PostalBarcodeCharacter('Q', 1283, new byte[] { 3, 6, 2, 0 });
+            managerCount['R'] = new PostalBarcodeCharacter('R', 1284, new byte[] { 2, 0, 3, 6 });
+            managerCount['S'] = new PostalBarcodeCharacter('S', 1285, new byte[] { 2, 0, 2, 0 });
+            managerCount['T'] = new PostalBarcodeCharacter('T', 1280, new byte[] { 2, 6, 3, 0 });
+            managerCount['U'] = new PostalBarcodeCharacter('U', 1, new byte[] { 3, 3, 6, 6 });
+            managerCount['V'] = new PostalBarcodeCharacter('V', 2, new byte[] { 3, 2, 0, 6 });
+            managerCount['W'] = new PostalBarcodeCharacter('W', 3, new byte[] { 3, 2, 6, 0 });
+            managerCount['X'] = new PostalBarcodeCharacter('X', 4, new byte[] { 2, 3, 0, 6 });
+            managerCount['Y'] = new PostalBarcodeCharacter('Y', 5, new byte[] { 2, 3, 6, 0 });
+            managerCount['Z'] = new PostalBarcodeCharacter('Z', 0, new byte[] { 2, 2, 0, 0 });
 
             // The start and stop markers have one bar each and are left out of the checksum, which
             // reads only the data.
-            managerCount['('] = new EmulatorScope('(', 0, new byte[] { 3 });
-            managerCount[')'] = new EmulatorScope(')', 0, new byte[] { 2 });
+            managerCount['('] = new PostalBarcodeCharacter('(', 0, new byte[] { 3 });
+            managerCount[')'] = new PostalBarcodeCharacter(')', 0, new byte[] { 2 });
         }
 
         /// <summary>
@@ -112,9 +112,9 @@ namespace Mivoza.Pdf.Graphics
 
                 for (int i = 0; i < data.Length; i++)
                 {
-                    // The cast throws if the table entry is not an EmulatorScope; all entries set
+                    // The cast throws if the table entry is not an PostalBarcodeCharacter; all entries set
                     // in Initialize are.
-                    var emulator = (EmulatorScope)managerCount[data[i]];
+                    var emulator = (PostalBarcodeCharacter)managerCount[data[i]];
                     // Sums the upper byte of every packed value.
                     checkSum1 += emulator.UpdateAspect >> 8;
                     checkSum2 += emulator.UpdateAspect & 255;

@@ -454,8 +454,8 @@ namespace Mivoza.Pdf.Graphics
         {
             if (embeddedFont == null)
             {
-                byte[] bytes = FunctionQueue.DeployMenuItem.SortConnection(charCode.ToString());
-                return DeviceType.filterInitialized[(int)fontFace][bytes[0]];
+                byte[] bytes = WinAnsiEncoding.DeployMenuItem.SortConnection(charCode.ToString());
+                return StandardFontMetrics.filterInitialized[(int)fontFace][bytes[0]];
             }
             else
             {
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // The table value is per 1000 text-space units, so it is scaled by the font
                     // size. For example, at Size 12 a table value of 718 gives 8.616.
-                    return Size * DeviceType.messageAvailable[(int)fontFace] / 1000;
+                    return Size * StandardFontMetrics.messageAvailable[(int)fontFace] / 1000;
                 }
                 else
                 {
@@ -531,8 +531,8 @@ namespace Mivoza.Pdf.Graphics
                 }
                 // The table entry already starts with the name slash. UpdateMetrics strips that
                 // slash to get the plain font name.
-                dictionary[PdfNames.BaseFont] = new PdfCosName(DeviceType.lastVariable[index]);
-                encoding = new FunctionQueue();
+                dictionary[PdfNames.BaseFont] = new PdfCosName(StandardFontMetrics.lastVariable[index]);
+                encoding = new WinAnsiEncoding();
             }
             else
             {
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Graphics
                 // If the embedded font's dictionary is not a PdfCosDictionaryContainer, the cast
                 // yields null, and this method returns null.
                 dictionary = embeddedFont.SelectConfig as PdfCosDictionaryContainer;
-                encoding = new MethodList(false);
+                encoding = new IdentityEncoding(false);
             }
             // Must run after embeddedFont is assigned above, because the metrics source depends on
             // it.
@@ -557,16 +557,16 @@ namespace Mivoza.Pdf.Graphics
             if (embeddedFont == null)
             {
                 int index = (int)fontFace;
-                string fontName = DeviceType.lastVariable[index].Substring(1);
-                double[] widths = DeviceType.activeColor[index];
-                double firstMetric = DeviceType.currentId[index];
-                double secondMetric = DeviceType.rootQuery[index];
+                string fontName = StandardFontMetrics.lastVariable[index].Substring(1);
+                double[] widths = StandardFontMetrics.activeColor[index];
+                double firstMetric = StandardFontMetrics.currentId[index];
+                double secondMetric = StandardFontMetrics.rootQuery[index];
                 double thirdMetric = 0;
-                double fourthMetric = DeviceType.messageAvailable[index];
-                double fifthMetric = DeviceType.previousMessage[index];
+                double fourthMetric = StandardFontMetrics.messageAvailable[index];
+                double fifthMetric = StandardFontMetrics.previousMessage[index];
                 double sixthMetric = 0;
                 double seventhMetric = 0;
-                double eighthMetric = DeviceType.rootData[index];
+                double eighthMetric = StandardFontMetrics.rootData[index];
                 double ninthMetric = 0;
                 fontMetrics = new PdfFontMetrics(fontName, firstMetric, secondMetric, thirdMetric, fourthMetric, fifthMetric, sixthMetric, seventhMetric, eighthMetric, ninthMetric, widths);
             }
@@ -585,7 +585,7 @@ namespace Mivoza.Pdf.Graphics
             if (embeddedFont == null)
             {
                 text = "(" + SortPciture(text) + ")";
-                return FunctionQueue.DeployMenuItem.SortConnection(text);
+                return WinAnsiEncoding.DeployMenuItem.SortConnection(text);
             }
             else
             {

@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.Graphics
 {
     /// <summary>
-    /// The standard 14 fonts. The values index the metric tables of DeviceType, in the order
+    /// The standard 14 fonts. The values index the metric tables of StandardFontMetrics, in the order
     /// Helvetica, Times, Courier (regular, bold, italic, bold italic), Symbol, ZapfDingbats.
     /// </summary>
     public enum PdfStandardFontFace

@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Graphics
 			// embed only shapes the dictionary built below.
 			this._embed = true;
 			enableTextCopy = true;
-			encoding = FunctionQueue.DeployMenuItem;
+			encoding = WinAnsiEncoding.DeployMenuItem;
 			fontName = ProcessXmlFile.DisplayName;
 			SelectConfig = ProcessXmlFile.GetFontResources(embed, vertical);
 			LoadFontMetrics();
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (fontDescriptor != null)
 			{
-				string fontName = FunctionResolver.CopyStream(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
+				string fontName = PdfSyntaxHelper.CopyStream(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
 				PdfCosArray fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (fontBBox == null)
 				{
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.Graphics
 			if (SplitSelection)
 			{
 				text = SortPciture(text);
-				buffer = FunctionQueue.DeployMenuItem.SortConnection(text);
+				buffer = WinAnsiEncoding.DeployMenuItem.SortConnection(text);
 			}
 			else
 			{
@@ -638,7 +638,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				stringBuilder.Append(">");
-				buffer = FunctionQueue.DeployMenuItem.SortConnection(stringBuilder.ToString());
+				buffer = WinAnsiEncoding.DeployMenuItem.SortConnection(stringBuilder.ToString());
 			}
 
 			return buffer;
@@ -722,7 +722,7 @@ namespace Mivoza.Pdf.Graphics
 
 				stringBuilder.Append(">");
 
-				buffer = FunctionQueue.DeployMenuItem.SortConnection(stringBuilder.ToString());
+				buffer = WinAnsiEncoding.DeployMenuItem.SortConnection(stringBuilder.ToString());
 			}
 
 			return buffer;

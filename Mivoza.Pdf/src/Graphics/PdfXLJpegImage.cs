@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
         /// Called during writing with the JPEG source stream, the save context and the object
         /// number. The source bytes go through the save's security handler into the file.
         /// </summary>
-        private void OnWriteData(Stream source, DirectoryDictionary entry, long objectNumber)
+        private void OnWriteData(Stream source, PdfSaveContext entry, long objectNumber)
         {
             entry.SplitQueue.CloseActivator((int)objectNumber, 0);
             byte[] buffer = new byte[65536];

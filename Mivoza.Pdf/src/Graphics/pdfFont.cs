@@ -377,7 +377,7 @@ namespace Mivoza.Pdf.Graphics
             // balanced sequence of literal strings.
             text = "(" + text + ")";
 
-            return FunctionQueue.DeployMenuItem.SortConnection(text);
+            return WinAnsiEncoding.DeployMenuItem.SortConnection(text);
         }
 
         internal virtual String SortPciture(String text)
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Graphics
                     if (fontDictionary[PdfNames.FontDescriptor] is PdfCosDictionary)
                     {
                         // standard 14 font without own widths
-                        if (Array.IndexOf(DeviceType.lastVariable, baseFont) != -1 && fontDictionary[PdfNames.Widths] == null)
+                        if (Array.IndexOf(StandardFontMetrics.lastVariable, baseFont) != -1 && fontDictionary[PdfNames.Widths] == null)
                         {
                             solution = new PdfStandardFont(fontDictionary);
                         }
@@ -706,11 +706,11 @@ namespace Mivoza.Pdf.Graphics
             // The CMap maps two-byte codes to Unicode. The Registry, Ordering and CMapName values
             // mark it as an Identity-to-UCS ToUnicode map.
             string cmapText = "/CIDInit /ProcSet findresource begin\n12 dict begin\nbegincmap\n/CIDSystemInfo << /Registry (Adobe)/Ordering (UCS)/Supplement 0>> def\n/CMapName /Adobe-Identity-UCS def\n/CMapType 2 def\n";
-            int ret = FunctionQueue.DeployMenuItem.SortConnection(cmapText, pBuffer, 0);
+            int ret = WinAnsiEncoding.DeployMenuItem.SortConnection(cmapText, pBuffer, 0);
             stmCIDToGID.Write(pBuffer, 0, ret);
 
             cmapText = "1 begincodespacerange\n<0000><FFFF>\nendcodespacerange\n";
-            ret = FunctionQueue.DeployMenuItem.SortConnection(cmapText, pBuffer, 0);
+            ret = WinAnsiEncoding.DeployMenuItem.SortConnection(cmapText, pBuffer, 0);
             stmCIDToGID.Write(pBuffer, 0, ret);
 
             int numberOfEntriesLeft = unicodeMap.Count;
@@ -723,7 +723,7 @@ namespace Mivoza.Pdf.Graphics
                 int countdown = toBeWritten;
 
                 cmapText = toBeWritten + " beginbfchar\n";
-                ret = FunctionQueue.DeployMenuItem.SortConnection(cmapText, pBuffer, 0);
+                ret = WinAnsiEncoding.DeployMenuItem.SortConnection(cmapText, pBuffer, 0);
                 stmCIDToGID.Write(pBuffer, 0, ret);
 
                 foreach (KeyValuePair<int, int[]> kvp in unicodeMap)
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.Graphics
 
                         cmapText += ">\n";
                     }
-                    ret = FunctionQueue.DeployMenuItem.SortConnection(cmapText, pBuffer, 0);
+                    ret = WinAnsiEncoding.DeployMenuItem.SortConnection(cmapText, pBuffer, 0);
                     stmCIDToGID.Write(pBuffer, 0, ret);
 
                     --countdown;
@@ -774,7 +774,7 @@ namespace Mivoza.Pdf.Graphics
                     // unicodeMap.Count.
                     if (countdown == 0)
                     {
-                        ret = FunctionQueue.DeployMenuItem.SortConnection("endbfchar\n", pBuffer, 0);
+                        ret = WinAnsiEncoding.DeployMenuItem.SortConnection("endbfchar\n", pBuffer, 0);
                         stmCIDToGID.Write(pBuffer, 0, ret);
 
                         numberOfEntriesLeft -= toBeWritten;
@@ -785,14 +785,14 @@ namespace Mivoza.Pdf.Graphics
                             countdown = toBeWritten;
 
                             cmapText = toBeWritten + " beginbfchar\n";
-                            ret = FunctionQueue.DeployMenuItem.SortConnection(cmapText, pBuffer, 0);
+                            ret = WinAnsiEncoding.DeployMenuItem.SortConnection(cmapText, pBuffer, 0);
                             stmCIDToGID.Write(pBuffer, 0, ret);
                         }
                     }
                 }
             }
             cmapText = "endcmap\nCMapName currentdict /CMap defineresource pop\nend end\n";
-            ret = FunctionQueue.DeployMenuItem.SortConnection(cmapText, pBuffer, 0);
+            ret = WinAnsiEncoding.DeployMenuItem.SortConnection(cmapText, pBuffer, 0);
             stmCIDToGID.Write(pBuffer, 0, ret);
 
             // The CMap text is compressed by QuoteResource, and the stream is marked as

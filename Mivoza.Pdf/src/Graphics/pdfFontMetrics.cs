@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Graphics
                 PackageTable ftm = new PackageTable(baseFont, descent, capHeight, 0, ascent, 0, 0, 0, 0, 0, new double[4]);
 
                 ftm.DeployMenuItem = new int[256];
-                int[] buffer = DeviceType.filterInitialized[8];
+                int[] buffer = StandardFontMetrics.filterInitialized[8];
                 PdfCosArray arrWidths = fontDictionary[PdfNames.Widths] as PdfCosArray;
                 if (arrWidths != null)
                 {
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Graphics
                     if (descriptor == null)
                     {
                         //no font description - standard 14 font
-                        int SelId = Array.IndexOf(DeviceType.lastVariable, baseFont);
+                        int SelId = Array.IndexOf(StandardFontMetrics.lastVariable, baseFont);
 
                         if (SelId == -1)
                         {
@@ -309,29 +309,29 @@ namespace Mivoza.Pdf.Graphics
                         if (SelId != -1)
                         {
                             PackageTable ftm = new PackageTable(baseFont,
-                                DeviceType.currentId[SelId],
-                                DeviceType.rootQuery[SelId],
+                                StandardFontMetrics.currentId[SelId],
+                                StandardFontMetrics.rootQuery[SelId],
                                 0,
-                                DeviceType.messageAvailable[SelId],
-                                DeviceType.previousMessage[SelId],
+                                StandardFontMetrics.messageAvailable[SelId],
+                                StandardFontMetrics.previousMessage[SelId],
                                 0, 0,
-                                DeviceType.rootData[SelId],
+                                StandardFontMetrics.rootData[SelId],
                                 0,
-                                DeviceType.activeColor[SelId]);
+                                StandardFontMetrics.activeColor[SelId]);
 
 
 
                             // The width table is assigned, not copied. The remap below therefore
                             // writes into the shared table, and every later font that uses this
                             // SelId sees the change.
-                            ftm.DeployMenuItem = DeviceType.filterInitialized[SelId];
+                            ftm.DeployMenuItem = StandardFontMetrics.filterInitialized[SelId];
 
                             // Indices 0 to 7 are remapped through the encoding. Each code takes
                             // the width of the character it decodes to. Indices 8 and up keep
                             // their table order.
                             if (SelId >= 0 && SelId < 8)
                             {
-                                Dictionary<char, int> dictionary = DeviceType.RemovePlugin(SelId);
+                                Dictionary<char, int> dictionary = StandardFontMetrics.RemovePlugin(SelId);
 
                                 for (int i = 0; i < 256; i++)
                                 {
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Graphics
                         ftm.DeployMenuItem = new int[256];
                         // With a descriptor but no /Widths, the widths of base index 0 are used as
                         // the fallback.
-                        int[] arrWidths = DeviceType.filterInitialized[0];
+                        int[] arrWidths = StandardFontMetrics.filterInitialized[0];
                         PdfCosArray arrCosWidths = fontDictionary[PdfNames.Widths] as PdfCosArray;
                         if (arrCosWidths != null)
                         {

@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 name = "/" + name;
             }
 
-            name = FunctionResolver.UpdateAspect(name, true);
+            name = PdfSyntaxHelper.UpdateAspect(name, true);
 
             pdfCosDictionary[name] = attribute.CosDictionary;
         }
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 name = "/" + name;
             }
 
-            name = FunctionResolver.UpdateAspect(name, true);
+            name = PdfSyntaxHelper.UpdateAspect(name, true);
 
             // The stored value may be a single attribute dictionary or an array, depending on what
             // the collection holds.
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 name = "/" + name;
             }
 
-            name = FunctionResolver.UpdateAspect(name, true);
+            name = PdfSyntaxHelper.UpdateAspect(name, true);
             // The key is normalised exactly as in CreateMapping so that removal finds the stored
             // entry.
             pdfCosDictionary.HideServer(name);

@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     stringRet = stringRet.Substring(1);
                 }
 
-                stringRet = FunctionResolver.CopyStream(stringRet);
+                stringRet = PdfSyntaxHelper.CopyStream(stringRet);
 
                 return stringRet;
             }
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     value = "/" + value; //prefix
                 }
 
-                value = FunctionResolver.UpdateAspect(value, true); //swap invalid charachters for their expanded form
+                value = PdfSyntaxHelper.UpdateAspect(value, true); //swap invalid charachters for their expanded form
 
                 cosDictionary[PdfNames.S] = new PdfCosName(value);
             }

@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
 	/// Reads numbers and bytes from a stream. The byte order of the multi-byte reads is the
-	/// subclass's: DockingPaneCollection reads little-endian, BigEndianReader big-endian.
+	/// subclass's: LittleEndianReader reads little-endian, BigEndianReader big-endian.
 	/// </summary>
 	internal abstract class BinaryStreamReader
 	{

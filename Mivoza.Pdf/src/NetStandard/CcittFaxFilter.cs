@@ -5,16 +5,16 @@ using Mivoza.Pdf.Core.Cos;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// The CCITTFaxDecode filter as TIFF strips and filter chains call it. DirectoryTable holds
+	/// The CCITTFaxDecode filter as TIFF strips and filter chains call it. CcittFaxDecoder holds
 	/// the same filter under other names; these members hand on to it.
 	/// </summary>
 	internal class CcittFaxFilter
 	{
-		private DirectoryTable filter;
+		private CcittFaxDecoder filter;
 
 		internal CcittFaxFilter(PdfCosDictionary parameters)
 		{
-			filter = new DirectoryTable(parameters);
+			filter = new CcittFaxDecoder(parameters);
 		}
 
 		/// <summary>

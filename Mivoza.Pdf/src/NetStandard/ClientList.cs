@@ -1,9 +1,9 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// A JBIG2 decoding context as BuilderAttribute holds it; FileLayout is that context.
+	/// A JBIG2 decoding context as Jbig2DecodeFilter holds it; Jbig2Context is that context.
 	/// </summary>
-	internal class ClientList : FileLayout
+	internal class ClientList : Jbig2Context
 	{
 		internal ClientList(int options, ClientList globals)
 			: base(options, globals)

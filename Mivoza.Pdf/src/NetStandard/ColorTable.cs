@@ -942,7 +942,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void Read(Stream stream, long baseOffset, bool checkEntries, bool allocate)
         {
-            EditorTable editorTable = null;
+            FontDataReader editorTable = null;
             int first = stream.ReadByte();
             int second = stream.ReadByte();
             if (first == 73 && second == 73)
@@ -955,9 +955,9 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     throw new Mivoza.Pdf.Imaging.Tiff.TiffDecodeException("Invalid TIFF marker, unknown byte order");
                 }
-                editorTable = new DockingPaneResolver(stream);
+                editorTable = new BigEndianFontDataReader(stream);
             }
-            second = editorTable.CloseAspect();
+            second = editorTable.ReadInt16();
             if (second != 42)
             {
                 throw new Mivoza.Pdf.Imaging.Tiff.TiffDecodeException($"Invalid TIFF marker, expected value 42, actual value: {second}");
@@ -979,7 +979,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 }
                 stream.Seek(baseOffset + nextOffset, SeekOrigin.Begin);
-                int entryCount = (short)editorTable.CloseAspect();
+                int entryCount = (short)editorTable.ReadInt16();
                 if (entryCount < 0)
                 {
                     break;
@@ -988,7 +988,7 @@ namespace Mivoza.Pdf.NetStandard
                 this.directories.Add(conditionStack);
                 for (; entryCount > 0; entryCount--)
                 {
-                    DockingPaneTree item = ReadDirectoryEntry(editorTable);
+                    TiffDirectoryEntry item = ReadDirectoryEntry(editorTable);
                     if (item == null)
                     {
                         break;
@@ -1020,30 +1020,30 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private DockingPaneTree ReadDirectoryEntry(EditorTable reader)
+        private TiffDirectoryEntry ReadDirectoryEntry(FontDataReader reader)
         {
-            ushort tag = reader.ProcessView();
+            ushort tag = reader.ReadUInt16();
             if (tag <= 0)
             {
                 return null;
             }
-            PartitionEventArgs partitionEventArgs = (PartitionEventArgs)reader.CloseAspect();
-            int count = reader.RebuildPath();
+            PartitionEventArgs partitionEventArgs = (PartitionEventArgs)reader.ReadInt16();
+            int count = reader.ReadInt32();
             uint value = 0u;
             if (partitionEventArgs == PartitionEventArgs.fontEnabled && count == 1)
             {
-                value = reader.ProcessView();
-                reader.CloseAspect();
+                value = reader.ReadUInt16();
+                reader.ReadInt16();
             }
             else
             {
                 value = reader.DisconnectBuilder();
             }
-            DockingPaneTree dockingPaneTree = new DockingPaneTree();
+            TiffDirectoryEntry dockingPaneTree = new TiffDirectoryEntry();
             dockingPaneTree.DisconnectBuilder = (TiffTagCode)tag;
             dockingPaneTree.CopyBuilder = partitionEventArgs;
             dockingPaneTree.CloneServer = value;
-            dockingPaneTree.DeployProject = count;
+            dockingPaneTree.Count = count;
             if (partitionEventArgs == PartitionEventArgs.rootId)
             {
                 long position = reader.CloneServer.Position;

@@ -90,9 +90,9 @@ namespace Mivoza.Pdf.NetStandard
                         curChar = nameAvailable.SearchPlugin.ReadByte();
                         if (curChar == 73)
                         {
-                            if (FunctionResolver.SearchPlugin(nameAvailable.SearchPlugin.Peek()))
+                            if (PdfSyntaxHelper.SearchPlugin(nameAvailable.SearchPlugin.Peek()))
                             {
-                                if (FunctionResolver.SearchPlugin(prevChar) || prevChar == 62 || prevChar == 126)
+                                if (PdfSyntaxHelper.SearchPlugin(prevChar) || prevChar == 62 || prevChar == 126)
                                 {
                                     return;
                                 }

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Depth-first walk from this dictionary that returns, in visit order, the containers whose
         /// ProcessObject accepts the context.
         /// </summary>
-        internal LinkedList<ProjectHelper> RebuildReference(DirectoryDictionary lastVariable)
+        internal LinkedList<ProjectHelper> RebuildReference(PdfSaveContext lastVariable)
         {
             Stack<PdfCosObject> stack = new Stack<PdfCosObject>();
             stack.Push(this);

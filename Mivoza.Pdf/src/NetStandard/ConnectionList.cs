@@ -51,10 +51,10 @@ namespace Mivoza.Pdf.NetStandard
         {
             LittleEndianFontDataReader reader = new LittleEndianFontDataReader(stream);
 
-            this.left = reader.ProcessView();//left
-            top = reader.ProcessView();//top
-            width = reader.ProcessView();//width
-            height = reader.ProcessView();//height
+            this.left = reader.ReadUInt16();//left
+            top = reader.ReadUInt16();//top
+            width = reader.ReadUInt16();//width
+            height = reader.ReadUInt16();//height
 
             byte packedFields = (byte)reader.CopyBuilder();//packed fields
 

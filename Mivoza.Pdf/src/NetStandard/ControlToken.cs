@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
             return "null";
         }
 
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             // The tag is never written; only the keyword null is.
             PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "null");

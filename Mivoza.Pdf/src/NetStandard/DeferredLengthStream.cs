@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", new object[] { this.ExtractDeployment, this.SequenceNumber, base.ToString() });
 		}
 
-		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			// Writes once per save pass, and only when the object applies or the context does not
 			// restrict output.
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void WriteNoCheck(object saveContextObj, long objectNumber)
 		{
-			DirectoryDictionary dictionary = saveContextObj as DirectoryDictionary;
+			PdfSaveContext dictionary = saveContextObj as PdfSaveContext;
 			this.saveContextID = dictionary.SplitControl;
 			dictionary.PublishServer[this.ExtractDeployment] = dictionary.QuoteResource.Position;
 			PdfTokenWriter.DisconnectBuilder(dictionary.QuoteResource, new long[] { this.ExtractDeployment });

@@ -26,10 +26,10 @@ internal interface DeploymentManager
   int UnregisterEmulator(int lastNames);
   void UpdatePage(int lastNames, int childUrl);
   void EnableRegistry();
-  LineEventArgs CopyServer(LineEventArgs lastNames);
+  DataMatrixBase256Encoder CopyServer(DataMatrixBase256Encoder lastNames);
   int DetachDisk(int lastNames);
   int CloneGroup(int lastNames);
-  LineEventArgs NavigateToolbar(LineEventArgs lastNames);
+  DataMatrixBase256Encoder NavigateToolbar(DataMatrixBase256Encoder lastNames);
   /// <summary>
   /// Overloads the name above by arity, as in the sibling interface.
   /// </summary>

@@ -1,8 +1,8 @@
 namespace Mivoza.Pdf.NetStandard;
 
-internal sealed class DiskEventArgs
+internal sealed class Adler32Checksum
 {
-    public DiskEventArgs()
+    public Adler32Checksum()
     {
     }
 
@@ -91,11 +91,11 @@ internal sealed class DiskEventArgs
 /// Decodes JBIG2 data, sharing segments from the JBIG2Globals stream when the decode parameters
 /// hold one; otherwise globals stay null.
 /// </summary>
-internal class BuilderAttribute
+internal class Jbig2DecodeFilter
 {
     private ClientList globals;
 
-    internal BuilderAttribute(Mivoza.Pdf.Core.Cos.PdfCosDictionary decodeParams)
+    internal Jbig2DecodeFilter(Mivoza.Pdf.Core.Cos.PdfCosDictionary decodeParams)
     {
         this.globals = null;
         if (decodeParams != null)

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class FdfFieldReader
 	{
-		private List<DomainHelper> fields = new List<DomainHelper>();
+		private List<FdfFieldValues> fields = new List<FdfFieldValues>();
 
 		private FdfFieldReader()
 		{
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The terminal fields of the file, with their full names.
 		/// </summary>
-		internal List<DomainHelper> SearchPartition
+		internal List<FdfFieldValues> SearchPartition
 		{
 			get { return fields; }
 		}
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
 			FdfDocument document = FdfDocument.Load(stream);
 			foreach (FdfFieldData data in document.Fields)
 			{
-				reader.fields.Add(new DomainHelper(data));
+				reader.fields.Add(new FdfFieldValues(data));
 			}
 			return reader;
 		}

@@ -7,11 +7,11 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal partial class FlateWriter
     {
-        internal static PdfCosName lastVariable = new FunctionEventArgs("/XFSPDF:StructureElements");
-        internal static PdfCosName valuesPosition = new FunctionEventArgs("/XFSPDF:Type");
-        internal static PdfCosName variableCache = new FunctionEventArgs("/XFSPDF:TrueTypeParser");
-        internal static PdfCosName variableLength = new FunctionEventArgs("/XFSPDF:SessionID");
-        internal static PdfCosName userDataID = new FunctionEventArgs("/AnnotationsLayer");
-        internal static PdfCosName categoryDisposed = new FunctionEventArgs("/FormFieldsLayer");
+        internal static PdfCosName lastVariable = new PdfCosRawName("/XFSPDF:StructureElements");
+        internal static PdfCosName valuesPosition = new PdfCosRawName("/XFSPDF:Type");
+        internal static PdfCosName variableCache = new PdfCosRawName("/XFSPDF:TrueTypeParser");
+        internal static PdfCosName variableLength = new PdfCosRawName("/XFSPDF:SessionID");
+        internal static PdfCosName userDataID = new PdfCosRawName("/AnnotationsLayer");
+        internal static PdfCosName categoryDisposed = new PdfCosRawName("/FormFieldsLayer");
     }
 }

@@ -8,11 +8,11 @@ namespace Mivoza.Pdf.NetStandard
 	/// Represents an object that handels text conversions.
 	/// </summary>
 	/// <remarks>Used to customize the conversion of input text to and from bytes.</remarks>
-	internal class MethodList : EditorResolver
+	internal class IdentityEncoding : EmptyEncoding
 	{
 		#region Constructors
 
-		internal MethodList(bool isVertical)
+		internal IdentityEncoding(bool isVertical)
 		{
             this.isVertical = isVertical;
 		}
@@ -23,9 +23,9 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// The two shared instances differ only in isVertical.
         /// </summary>
-        private static MethodList horizontalInstance = new MethodList(false);
+        private static IdentityEncoding horizontalInstance = new IdentityEncoding(false);
 
-        private static MethodList verticalInstance = new MethodList(true);
+        private static IdentityEncoding verticalInstance = new IdentityEncoding(true);
         #endregion Private Fields
 
         #region Internal Methods
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 		#endregion Internal Methods
 
-		internal static MethodList CopyCondition
+		internal static IdentityEncoding CopyCondition
 		{
 			get
 			{
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal static MethodList TestStream
+		internal static IdentityEncoding TestStream
 		{
 			get
 			{
@@ -106,18 +106,18 @@ namespace Mivoza.Pdf.NetStandard
 	/// Defines a font encoding known as "Identity-H". 
 	/// Used by uncommon-Latin text placed into a PDF file using a unicode encoding (i.e. Japanese). 
 	/// </summary>
-	internal class EditorDesigner : LineType
+	internal class AdobeJapan1Ucs2Encoding : CMapTableEncoding
 	{
 		#region Private Fields
 
 		private CMap cMap;
-		private static EditorDesigner instance;
+		private static AdobeJapan1Ucs2Encoding instance;
 
 		#endregion Private Fields
 
 		#region Constructors
 
-		internal EditorDesigner()
+		internal AdobeJapan1Ucs2Encoding()
 		{
 			// The map is loaded once, when the first instance is created.
 			this.cMap = CMap.LoadEmbeded("/Adobe-Japan1-UCS2");
@@ -127,12 +127,12 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Properties
 
-		internal static EditorDesigner DeployMenuItem
+		internal static AdobeJapan1Ucs2Encoding DeployMenuItem
 		{
 			get
 			{
 				if (instance == null)
-					instance = new EditorDesigner();
+					instance = new AdobeJapan1Ucs2Encoding();
 
 				return instance;
 			}

@@ -107,7 +107,7 @@ internal class FontGlyphDecoder
                 glyphs.Add(item);
             }
         }
-        else if (this.encodingD is LineType || this.encodingD is MethodList)
+        else if (this.encodingD is CMapTableEncoding || this.encodingD is IdentityEncoding)
         {
             // Codes are read as big-endian byte pairs. An odd trailing byte is dropped, so 5 bytes
             // give 2 glyphs.
@@ -218,7 +218,7 @@ internal class FontGlyphDecoder
             }
             else
             {
-                this.encodingD = FunctionQueue.DeployMenuItem;
+                this.encodingD = WinAnsiEncoding.DeployMenuItem;
             }
         }
         else if (encodingName.Value == "/PdfDocEncoding")
@@ -264,7 +264,7 @@ internal class FontGlyphDecoder
         {
             // All of these CMap names, in both horizontal and vertical forms, share the one
             // identity instance, which decodes fixed two-byte codes.
-            this.encodingD = MethodList.CopyCondition;
+            this.encodingD = IdentityEncoding.CopyCondition;
         }
     }
 
@@ -515,7 +515,7 @@ internal class FontGlyphDecoder
                     break;
                 case PdfTokenType.Keyword:
                     // Keywords are compared as text, with the bytes read through WinAnsi.
-                    string token = FunctionQueue.DeployMenuItem.DisconnectServer(buffer, 0, bytes);
+                    string token = WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, bytes);
                     if (token == "beginbfchar")
                     {
                         bfchar = true;

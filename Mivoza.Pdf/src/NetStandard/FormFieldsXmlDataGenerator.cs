@@ -10,14 +10,14 @@ namespace Mivoza.Pdf.NetStandard
     /// Holds one parsed field entry. A single value goes in one member and several values in the
     /// array. Children are held only before flattening.
     /// </summary>
-    internal class ServerOptions
+    internal class XfdfFieldData
     {
         private string fullName;
         private string value;
         private string[] values;
-        private IconAttribute children;
+        private XfdfFieldDataCollection children;
 
-        internal ServerOptions(string fullName, string stringValue, string[] stringArrayValue)
+        internal XfdfFieldData(string fullName, string stringValue, string[] stringArrayValue)
         {
             this.fullName = fullName;
             this.value = stringValue;
@@ -42,35 +42,35 @@ namespace Mivoza.Pdf.NetStandard
             set { values = value; }
         }
 
-        internal IconAttribute CopyAction
+        internal XfdfFieldDataCollection CopyAction
         {
             get { return children; }
             set { children = value; }
         }
     }
 
-    internal sealed class IconAttribute : List<ServerOptions>
+    internal sealed class XfdfFieldDataCollection : List<XfdfFieldData>
     {
-        internal IconAttribute(DiskSerializer outer)
+        internal XfdfFieldDataCollection(XfdfDocument outer)
         {
         }
     }
 
-    internal class DiskSerializer
+    internal class XfdfDocument
     {
         private string fileName;
         private string href;
-        private IconAttribute fields;
+        private XfdfFieldDataCollection fields;
 
         private bool disposed = true;
 
-        internal DiskSerializer()
+        internal XfdfDocument()
             : base()
         {
             this.fileName = "";
         }
 
-        internal DiskSerializer(Stream stream)
+        internal XfdfDocument(Stream stream)
             : base()
         {
             this.fileName = "";
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
             get { return href; }
         }
 
-        internal IconAttribute CopyStream
+        internal XfdfFieldDataCollection CopyStream
         {
             get { return fields; }
         }
@@ -97,13 +97,13 @@ namespace Mivoza.Pdf.NetStandard
         /// The file is opened read-only with shared read access and is disposed by SplitControl
         /// once parsing ends.
         /// </summary>
-        internal static DiskSerializer CopyAction(string filePath)
+        internal static XfdfDocument CopyAction(string filePath)
         {
             FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
             return SplitControl(filePath, fileStream);
         }
 
-        internal static DiskSerializer SplitControl(Stream stream)
+        internal static XfdfDocument SplitControl(Stream stream)
         {
             return SplitControl("", stream);
         }
@@ -112,9 +112,9 @@ namespace Mivoza.Pdf.NetStandard
         /// The stream is disposed in finally whenever settingsPath is non-null, which includes the
         /// "" overload. This happens even when parsing throws.
         /// </summary>
-        internal static DiskSerializer SplitControl(string settingsPath, Stream stream)
+        internal static XfdfDocument SplitControl(string settingsPath, Stream stream)
         {
-            DiskSerializer outer = new DiskSerializer();
+            XfdfDocument outer = new XfdfDocument();
 
             try
             {
@@ -161,25 +161,25 @@ namespace Mivoza.Pdf.NetStandard
             XmlDocument doc = new XmlDocument();
             doc.Load(stream);
 
-            PathSettings options = new PathSettings(doc);
+            XfdfParser options = new XfdfParser(doc);
             options.UpdateAspect();
             fields = options.SearchPlugin;
             href = options.SearchPartition;
         }
     }
 
-    internal class PathSettings
+    internal class XfdfParser
     {
         private XmlDocument document;
-        private IconAttribute fields;
+        private XfdfFieldDataCollection fields;
         private string href;
 
-        internal PathSettings(XmlDocument document)
+        internal XfdfParser(XmlDocument document)
         {
             this.document = document;
         }
 
-        internal IconAttribute SearchPlugin
+        internal XfdfFieldDataCollection SearchPlugin
         {
             get { return fields; }
         }
@@ -216,9 +216,9 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private IconAttribute ParseFields(List<XmlNode> xmlNodes)
+        private XfdfFieldDataCollection ParseFields(List<XmlNode> xmlNodes)
         {
-            IconAttribute rootOptions = ParseFieldNodes(xmlNodes);
+            XfdfFieldDataCollection rootOptions = ParseFieldNodes(xmlNodes);
             rootOptions = FlattenFields(rootOptions);
             return rootOptions;
         }
@@ -228,9 +228,9 @@ namespace Mivoza.Pdf.NetStandard
         /// "field" children takes only the children and ignores its own values. One "value" sets
         /// the single value; several fill the array and leave the single value as "".
         /// </summary>
-        private IconAttribute ParseFieldNodes(List<XmlNode> xmlNodes)
+        private XfdfFieldDataCollection ParseFieldNodes(List<XmlNode> xmlNodes)
         {
-            IconAttribute resultOptions = new IconAttribute(null);
+            XfdfFieldDataCollection resultOptions = new XfdfFieldDataCollection(null);
 
             XmlName nameAttrib = new XmlName("name");
 
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (inneerName.Length > 0)
                 {
-                    ServerOptions options = new ServerOptions(inneerName, innerValue, null);
+                    XfdfFieldData options = new XfdfFieldData(inneerName, innerValue, null);
                     resultOptions.Add(options);
 
                     // process childs
@@ -294,9 +294,9 @@ namespace Mivoza.Pdf.NetStandard
         /// "a.b.c", and a parent adds no entry of its own. Duplicate names are kept in document
         /// order.
         /// </summary>
-        private IconAttribute FlattenFields(IconAttribute sourceOptions)
+        private XfdfFieldDataCollection FlattenFields(XfdfFieldDataCollection sourceOptions)
         {
-            IconAttribute rootOptions = new IconAttribute(null);
+            XfdfFieldDataCollection rootOptions = new XfdfFieldDataCollection(null);
 
             for (int i = 0; i < sourceOptions.Count; i++)
             {
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Recursion depth equals the nesting depth of the fields.
         /// </summary>
-        private void FlattenField(IconAttribute resultOptions, string fullName, ServerOptions fieldOptions)
+        private void FlattenField(XfdfFieldDataCollection resultOptions, string fullName, XfdfFieldData fieldOptions)
         {
             if (fieldOptions.CopyAction != null && fieldOptions.CopyAction.Count > 0)
             {
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                ServerOptions timeOptions = new ServerOptions(fullName, fieldOptions.UpdateAspect, fieldOptions.CopyStream);
+                XfdfFieldData timeOptions = new XfdfFieldData(fullName, fieldOptions.UpdateAspect, fieldOptions.CopyStream);
                 resultOptions.Add(timeOptions);
             }
         }

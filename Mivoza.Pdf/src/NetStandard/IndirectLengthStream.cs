@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 
-		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			// Written when HideActivator is true or the context has JoinSymbol off.
 			if (HideActivator == true ||

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.lastVariable = lastVariable;
 		}
 
-		internal long PublishDirectory(DirectoryDictionary lastVariable, long valuesPosition)
+		internal long PublishDirectory(PdfSaveContext lastVariable, long valuesPosition)
 		{
 			if (lastVariable.SplitControl != this.variableLength)
 			{
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		public bool ProcessObject(object saveContext)
 		{
-			DirectoryDictionary context = saveContext as DirectoryDictionary;
+			PdfSaveContext context = saveContext as PdfSaveContext;
 			bool channelType = this.categoryDisposed != context.SplitControl;
 			this.categoryDisposed = context.SplitControl;
 			return channelType;
@@ -61,13 +61,13 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			return this.PublishDirectory(saveContext as DirectoryDictionary, objectNumber);
+			return this.PublishDirectory(saveContext as PdfSaveContext, objectNumber);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
 		{
-			this.variableLength = (saveContext as DirectoryDictionary).SplitControl;
+			this.variableLength = (saveContext as PdfSaveContext).SplitControl;
 			this.valuesPosition = objectNumber;
 			return ((objectNumber += 1L));
 		}
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Writes the object at most once per save pass. The start offset goes into the
 		/// cross-reference table before the header is written.
 		/// </summary>
-		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			if (saveContext.SplitControl != this.userDataID)
 			{
@@ -94,13 +94,13 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-			this.Save(saveContext as DirectoryDictionary, objectNumber);
+			this.Save(saveContext as PdfSaveContext, objectNumber);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void WriteNoCheck(object saveContext, long objectNumber)
 		{
-			this.Save(saveContext as DirectoryDictionary, objectNumber);
+			this.Save(saveContext as PdfSaveContext, objectNumber);
 		}
 
 		// Properties

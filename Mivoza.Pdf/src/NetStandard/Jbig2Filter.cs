@@ -14,8 +14,8 @@ namespace Mivoza.Pdf.NetStandard
                 if (jbig2Globals != null)
                 {
                     byte[] globalsStreamBuffer = (jbig2Globals.DecodedStream as Mivoza.Pdf.Core.PdfBlockStream).ToArray();
-                    _globalsDecoder = FunctionScope.RebuildControl(DatabaseSet.lastVariable, null);
-                    int processingResult = FunctionScope.SearchPlugin(_globalsDecoder, globalsStreamBuffer);
+                    _globalsDecoder = Jbig2Decoding.RebuildControl(Jbig2Options.lastVariable, null);
+                    int processingResult = Jbig2Decoding.SearchPlugin(_globalsDecoder, globalsStreamBuffer);
                 }
             }
         }
@@ -31,12 +31,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             byte[] buffer = new byte[stream.Length];
             int read = stream.Read(buffer, 0, buffer.Length);
-            FileLayout decoder = FunctionScope.RebuildControl(DatabaseSet.lastVariable, _globalsDecoder);
-            int processingResult = FunctionScope.SearchPlugin(decoder, buffer);
+            Jbig2Context decoder = Jbig2Decoding.RebuildControl(Jbig2Options.lastVariable, _globalsDecoder);
+            int processingResult = Jbig2Decoding.SearchPlugin(decoder, buffer);
 
             int itemsCount = OutlineDesigner.JoinSymbol(decoder);
 
-            Directory directByte = OutlineDesigner.SearchOutline(decoder);
+            Jbig2Page directByte = OutlineDesigner.SearchOutline(decoder);
             for (int i = 0; i < directByte.variableLength.Length; i++)
             {
                 directByte.variableLength[i] = (byte)(directByte.variableLength[i] ^ 0xFF);
@@ -45,6 +45,6 @@ namespace Mivoza.Pdf.NetStandard
             destinationStream.Position = 0;
         }
 
-        private FileLayout _globalsDecoder;
+        private Jbig2Context _globalsDecoder;
     }
 }

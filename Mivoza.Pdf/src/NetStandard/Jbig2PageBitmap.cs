@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// A decoded JBIG2 page as BuilderAttribute takes it (see Directory).
+	/// A decoded JBIG2 page as Jbig2DecodeFilter takes it (see Jbig2Page).
 	/// </summary>
 	internal class Jbig2PageBitmap
 	{

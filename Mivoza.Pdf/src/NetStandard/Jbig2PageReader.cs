@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Decodes the page of a JBIG2 context for BuilderAttribute. OutlineDesigner does the same
+	/// Decodes the page of a JBIG2 context for Jbig2DecodeFilter. OutlineDesigner does the same
 	/// under other names; these members hand on to it.
 	/// </summary>
 	internal static class Jbig2PageReader

@@ -1842,7 +1842,7 @@ namespace Mivoza.Pdf.NetStandard
 
             PathSet command = null;
 
-            if (resolver.UpdateRegistry[0].JoinSymbol.TryGetValue(DirectoryConverter.currentId, out command))
+            if (resolver.UpdateRegistry[0].JoinSymbol.TryGetValue(TiffTagNumber.currentId, out command))
             {
                 this.currentOptions = (int)(command.CopyAction);
             }

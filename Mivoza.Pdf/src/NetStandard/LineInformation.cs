@@ -3,11 +3,11 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class LineFactory : OtfSubstitutionSubtable
+    internal class OtfExtensionPositioning : OtfSubstitutionSubtable
     {
-        public LineFactory() { }
+        public OtfExtensionPositioning() { }
 
-        internal static StreamTree ListWindow(Stream lastVariable, IconScope valuesPosition, out ushort variableCache) {
+        internal static OtfPositioningSubtable Read(Stream lastVariable, OtfVariationInstance valuesPosition, out ushort variableCache) {
             long tableStart = lastVariable.Position;
             bool isValid = true;
             ushort format = OtfTable.DisposeBitmap(lastVariable, ref isValid);
@@ -22,15 +22,15 @@ namespace Mivoza.Pdf.NetStandard
                 case 3:
                 return OtfCursivePositioning.ListWindow(lastVariable);
                 case 4:
-                return IconSettings.ListWindow(lastVariable);
+                return OtfMarkToBasePositioning.Read(lastVariable);
                 case 5:
-                return WindowResolver.ListWindow(lastVariable);
+                return OtfMarkToLigaturePositioning.Read(lastVariable);
                 case 6:
-                return DatabaseCollection.ListWindow(lastVariable);
+                return OtfMarkToMarkPositioning.Read(lastVariable);
                 case 7:
                 return OtfContextPositioning.ListWindow(lastVariable, valuesPosition);
                 case 8:
-                return DomainList.ListWindow(lastVariable, valuesPosition);
+                return OtfChainingContextPositioning.Read(lastVariable, valuesPosition);
                 case 9:
                 default:
                 break;
@@ -42,30 +42,30 @@ namespace Mivoza.Pdf.NetStandard
             return "Extension positioning lookup";
         }
     }
-    internal class StreamTree : OtfTable
+    internal class OtfPositioningSubtable : OtfTable
     {
-        public StreamTree() { }
+        public OtfPositioningSubtable() { }
     }
-    internal class QueueResolver : DatabaseDesigner
+    internal class OtfPositioningLookup : OtfLookup
     {
-        private StreamTree[] keywordsInstance;
+        private OtfPositioningSubtable[] keywordsInstance;
 
-        internal QueueResolver() { }
+        internal OtfPositioningLookup() { }
 
-        internal StreamTree[] FormatPlugin {
+        internal OtfPositioningSubtable[] FormatPlugin {
             get {
                 return keywordsInstance;
             }
         }
 
-        internal static QueueResolver ListWindow(Stream lastVariable, int valuesPosition, IconScope variableCache) {
+        internal static OtfPositioningLookup Read(Stream lastVariable, int valuesPosition, OtfVariationInstance variableCache) {
             long listStart = lastVariable.Position;
-            QueueResolver lookup = new QueueResolver();
+            OtfPositioningLookup lookup = new OtfPositioningLookup();
             if(valuesPosition > 0) {
                 lookup.IsValid = listStart + valuesPosition <= lastVariable.Length;
             }
             ReadHeader(lookup, lastVariable);
-            lookup.keywordsInstance = new StreamTree[lookup.SubTableOffsets.Length];
+            lookup.keywordsInstance = new OtfPositioningSubtable[lookup.SubTableOffsets.Length];
             for(int i = 0; i < lookup.SubTableOffsets.Length; i++) {
                 lastVariable.Seek(listStart + lookup.SubTableOffsets[i], SeekOrigin.Begin);
                 ushort lookupType = lookup.LookupType;
@@ -80,23 +80,23 @@ namespace Mivoza.Pdf.NetStandard
                     lookup.keywordsInstance[i] = OtfCursivePositioning.ListWindow(lastVariable);
                     break;
                     case 4:
-                    lookup.keywordsInstance[i] = IconSettings.ListWindow(lastVariable);
+                    lookup.keywordsInstance[i] = OtfMarkToBasePositioning.Read(lastVariable);
                     break;
                     case 5:
-                    lookup.keywordsInstance[i] = WindowResolver.ListWindow(lastVariable);
+                    lookup.keywordsInstance[i] = OtfMarkToLigaturePositioning.Read(lastVariable);
                     break;
                     case 6:
-                    lookup.keywordsInstance[i] = DatabaseCollection.ListWindow(lastVariable);
+                    lookup.keywordsInstance[i] = OtfMarkToMarkPositioning.Read(lastVariable);
                     break;
                     case 7:
                     lookup.keywordsInstance[i] = OtfContextPositioning.ListWindow(lastVariable, variableCache);
                     break;
                     case 8:
-                    lookup.keywordsInstance[i] = DomainList.ListWindow(lastVariable, variableCache);
+                    lookup.keywordsInstance[i] = OtfChainingContextPositioning.Read(lastVariable, variableCache);
                     break;
                     case 9:
                     ushort extensionType;
-                    lookup.keywordsInstance[i] = LineFactory.ListWindow(lastVariable, variableCache, out extensionType);
+                    lookup.keywordsInstance[i] = OtfExtensionPositioning.Read(lastVariable, variableCache, out extensionType);
                     break;
                 }
             }
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.NetStandard
             return "Unknown lookup type";
         }
     }
-    internal class StreamLoader
+    internal class GposLookupType
     {
         internal const ushort lastVariable = 0x1;
         internal const ushort valuesPosition = 0x2;
@@ -118,33 +118,33 @@ namespace Mivoza.Pdf.NetStandard
         internal const ushort parentColor = 0x7;
         internal const ushort nodePosition = 0x8;
         internal const ushort sessionCollection = 0x9;
-        public StreamLoader() { }
+        public GposLookupType() { }
     }
-    internal class ActivityCollection : OtfTable
+    internal class OtfMarkArray : OtfTable
     {
-        public ActivityCollection() { }
+        public OtfMarkArray() { }
 
-        internal static RegistryDesigner[] ListWindow(Stream lastVariable) {
-            RegistryDesigner[] records = null;
+        internal static OtfMarkRecord[] Read(Stream lastVariable) {
+            OtfMarkRecord[] records = null;
             bool isValid = true;
             uint arrayStart = (uint)lastVariable.Position;
             ushort recordCount = OtfTable.DisposeBitmap(lastVariable, ref isValid);
-            records = new RegistryDesigner[recordCount];
+            records = new OtfMarkRecord[recordCount];
             for(ushort i = 0; i < recordCount; i++) {
-                records[i] = RegistryDesigner.ListWindow(lastVariable, arrayStart);
+                records[i] = OtfMarkRecord.Read(lastVariable, arrayStart);
             }
             return records;
         }
     }
-    internal class RegistryDesigner : OtfTable
+    internal class OtfMarkRecord : OtfTable
     {
         private ushort reasonInstance;
         private OtfAnchor timerDisposed;
 
-        public RegistryDesigner() { }
+        public OtfMarkRecord() { }
 
-        internal static RegistryDesigner ListWindow(Stream lastVariable, uint valuesPosition) {
-            RegistryDesigner record = new RegistryDesigner();
+        internal static OtfMarkRecord Read(Stream lastVariable, uint valuesPosition) {
+            OtfMarkRecord record = new OtfMarkRecord();
             record.reasonInstance = OtfTable.DisposeBitmap(lastVariable, ref record.isValid);
             ushort anchorOffset = OtfTable.DisposeBitmap(lastVariable, ref record.isValid);
             if(anchorOffset != 0) {
@@ -156,15 +156,15 @@ namespace Mivoza.Pdf.NetStandard
             return record;
         }
     }
-    internal class IconSettings : StreamTree
+    internal class OtfMarkToBasePositioning : OtfPositioningSubtable
     {
         protected ushort filterInitialized;
-        private FunctionHelper namesAvailable;
-        private FunctionHelper previousFont;
-        private RegistryDesigner[] optionsID;
+        private OtfCoverage namesAvailable;
+        private OtfCoverage previousFont;
+        private OtfMarkRecord[] optionsID;
         private OtfAnchor[][] queryMap;
 
-        public IconSettings() { }
+        public OtfMarkToBasePositioning() { }
 
         internal ushort ReduceDialog {
             get {
@@ -175,9 +175,9 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static IconSettings ListWindow(Stream lastVariable) {
+        internal static OtfMarkToBasePositioning Read(Stream lastVariable) {
             long tableStart = lastVariable.Position;
-            IconSettings table = new IconSettings();
+            OtfMarkToBasePositioning table = new OtfMarkToBasePositioning();
             table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort markCoverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort baseCoverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
@@ -186,15 +186,15 @@ namespace Mivoza.Pdf.NetStandard
             ushort baseArrayOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             if(markCoverageOffset > 0) {
                 lastVariable.Seek(tableStart + markCoverageOffset, SeekOrigin.Begin);
-                table.namesAvailable = FunctionHelper.ListWindow(lastVariable);
+                table.namesAvailable = OtfCoverage.Read(lastVariable);
             }
             if(baseCoverageOffset > 0) {
                 lastVariable.Seek(tableStart + baseCoverageOffset, SeekOrigin.Begin);
-                table.previousFont = FunctionHelper.ListWindow(lastVariable);
+                table.previousFont = OtfCoverage.Read(lastVariable);
             }
             if(markArrayOffset > 0) {
                 lastVariable.Seek(tableStart + markArrayOffset, SeekOrigin.Begin);
-                table.optionsID = ActivityCollection.ListWindow(lastVariable);
+                table.optionsID = OtfMarkArray.Read(lastVariable);
             }
             if(baseArrayOffset > 0) {
                 lastVariable.Seek(tableStart + baseArrayOffset, SeekOrigin.Begin);
@@ -223,15 +223,15 @@ namespace Mivoza.Pdf.NetStandard
             return "Mark-to-Base attachment lookup - format 1";
         }
     }
-    internal class WindowResolver : StreamTree
+    internal class OtfMarkToLigaturePositioning : OtfPositioningSubtable
     {
         protected ushort filterInitialized;
-        private FunctionHelper namesAvailable;
-        private FunctionHelper managerList;
-        private RegistryDesigner[] optionsID;
+        private OtfCoverage namesAvailable;
+        private OtfCoverage managerList;
+        private OtfMarkRecord[] optionsID;
         private OtfAnchor[][][] optionsCount;
 
-        public WindowResolver() { }
+        public OtfMarkToLigaturePositioning() { }
 
         internal ushort ReduceDialog {
             get {
@@ -242,9 +242,9 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static WindowResolver ListWindow(Stream lastVariable) {
+        internal static OtfMarkToLigaturePositioning Read(Stream lastVariable) {
             long tableStart = lastVariable.Position;
-            WindowResolver table = new WindowResolver();
+            OtfMarkToLigaturePositioning table = new OtfMarkToLigaturePositioning();
             table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort markCoverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort ligatureCoverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
@@ -253,15 +253,15 @@ namespace Mivoza.Pdf.NetStandard
             ushort ligatureArrayOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             if(markCoverageOffset > 0) {
                 lastVariable.Seek(tableStart + markCoverageOffset, SeekOrigin.Begin);
-                table.namesAvailable = FunctionHelper.ListWindow(lastVariable);
+                table.namesAvailable = OtfCoverage.Read(lastVariable);
             }
             if(ligatureCoverageOffset > 0) {
                 lastVariable.Seek(tableStart + ligatureCoverageOffset, SeekOrigin.Begin);
-                table.managerList = FunctionHelper.ListWindow(lastVariable);
+                table.managerList = OtfCoverage.Read(lastVariable);
             }
             if(markArrayOffset > 0) {
                 lastVariable.Seek(tableStart + markArrayOffset, SeekOrigin.Begin);
-                table.optionsID = ActivityCollection.ListWindow(lastVariable);
+                table.optionsID = OtfMarkArray.Read(lastVariable);
             }
             if(ligatureArrayOffset > 0) {
                 lastVariable.Seek(tableStart + ligatureArrayOffset, SeekOrigin.Begin);
@@ -301,15 +301,15 @@ namespace Mivoza.Pdf.NetStandard
             return "Mark-to-Ligature attachment lookup - format 1";
         }
     }
-    internal class DatabaseCollection : StreamTree
+    internal class OtfMarkToMarkPositioning : OtfPositioningSubtable
     {
         protected ushort filterInitialized;
-        private FunctionHelper generatorList;
-        private FunctionHelper cancelList;
-        private RegistryDesigner[] logID;
+        private OtfCoverage generatorList;
+        private OtfCoverage cancelList;
+        private OtfMarkRecord[] logID;
         private OtfAnchor[][] previousGenerator;
 
-        public DatabaseCollection() { }
+        public OtfMarkToMarkPositioning() { }
 
         internal ushort ReduceDialog {
             get {
@@ -320,9 +320,9 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static DatabaseCollection ListWindow(Stream lastVariable) {
+        internal static OtfMarkToMarkPositioning Read(Stream lastVariable) {
             long tableStart = lastVariable.Position;
-            DatabaseCollection table = new DatabaseCollection();
+            OtfMarkToMarkPositioning table = new OtfMarkToMarkPositioning();
             table.filterInitialized = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort mark1CoverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort mark2CoverageOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
@@ -331,15 +331,15 @@ namespace Mivoza.Pdf.NetStandard
             ushort mark2ArrayOffset = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             if(mark1CoverageOffset > 0) {
                 lastVariable.Seek(tableStart + mark1CoverageOffset, SeekOrigin.Begin);
-                table.generatorList = FunctionHelper.ListWindow(lastVariable);
+                table.generatorList = OtfCoverage.Read(lastVariable);
             }
             if(mark2CoverageOffset > 0) {
                 lastVariable.Seek(tableStart + mark2CoverageOffset, SeekOrigin.Begin);
-                table.cancelList = FunctionHelper.ListWindow(lastVariable);
+                table.cancelList = OtfCoverage.Read(lastVariable);
             }
             if(mark1ArrayOffset > 0) {
                 lastVariable.Seek(tableStart + mark1ArrayOffset, SeekOrigin.Begin);
-                table.logID = ActivityCollection.ListWindow(lastVariable);
+                table.logID = OtfMarkArray.Read(lastVariable);
             }
             if(mark2ArrayOffset > 0) {
                 lastVariable.Seek(tableStart + mark2ArrayOffset, SeekOrigin.Begin);

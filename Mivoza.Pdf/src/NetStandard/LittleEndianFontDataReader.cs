@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     ///     Reads little-endian numbers from the underlying stream.
     /// </summary>
-    internal class LittleEndianFontDataReader : EditorTable
+    internal class LittleEndianFontDataReader : FontDataReader
     {
         /// <summary>
         /// Scratch space shared by every read; only the first two or four bytes are used.
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
             _reader = new byte[8];
         }
 
-        internal override short CloseAspect()
+        internal override short ReadInt16()
         {
 // ReSharper disable once RedundantAssignment
             var bytesRead = fontEnabled.Read(_reader, 0, 2);
@@ -27,14 +27,14 @@ namespace Mivoza.Pdf.NetStandard
             return (short) (_reader[0] + _reader[1]*0x100);
         }
 
-        internal override ushort ProcessView()
+        internal override ushort ReadUInt16()
         {
 // ReSharper disable once RedundantAssignment
             var bytesRead = fontEnabled.Read(_reader, 0, 2);
             return (ushort) (_reader[0] + _reader[1]*0x100);
         }
 
-        internal override int RebuildPath()
+        internal override int ReadInt32()
         {
 // ReSharper disable once RedundantAssignment
             var bytesRead = fontEnabled.Read(_reader, 0, 4);

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         private PdfCosDictionaryContainer dictionary;
 
-        private FunctionLayout dataFile;
+        private FileSpecification dataFile;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Mivoza.Pdf.NetStandard.MediaClipData"/> class.
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-		internal FunctionLayout UpdateAspect
+		internal FileSpecification UpdateAspect
         {
             get
             {

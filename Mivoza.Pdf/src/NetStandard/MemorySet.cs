@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Creates JBIG2 decoding contexts and hands them data for BuilderAttribute. FunctionScope
+	/// Creates JBIG2 decoding contexts and hands them data for Jbig2DecodeFilter. Jbig2Decoding
 	/// does the same under other names; these members hand on to it.
 	/// </summary>
 	internal static class MemorySet
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static int ProcessView(ClientList context, byte[] data)
 		{
-			return FunctionScope.SearchPlugin(context, data);
+			return Jbig2Decoding.SearchPlugin(context, data);
 		}
 	}
 }

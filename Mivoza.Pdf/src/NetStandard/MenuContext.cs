@@ -34,9 +34,9 @@ namespace Mivoza.Pdf.NetStandard
 					list.Add(pdfTextGlyph);
 				}
 			}
-			else if (this.lastVariable is LineType)
+			else if (this.lastVariable is CMapTableEncoding)
 			{
-				LineType builder = (LineType)this.lastVariable;
+				CMapTableEncoding builder = (CMapTableEncoding)this.lastVariable;
 				list.AddRange(builder.SearchOutline(lastVariable));
 			}
 			else if (this.lastVariable is ToUnicodeEncoding)
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
 					list.Add(pdfTextGlyph2);
 				}
 			}
-			else if (this.lastVariable is EditorResolver || this.lastVariable is MethodList)
+			else if (this.lastVariable is EmptyEncoding || this.lastVariable is IdentityEncoding)
 			{
 				for (int k = 0; k < lastVariable.Length / 2; k++)
 				{
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
 							string keyValueAsString2 = pdfCosDictionary3.GetKeyValueAsString(PdfNames.Ordering, "");
 							if (keyValueAsString + "-" + keyValueAsString2 == "Adobe-Japan1")
 							{
-								this.lastVariable = EditorDesigner.DeployMenuItem;
+								this.lastVariable = AdobeJapan1Ucs2Encoding.DeployMenuItem;
 							}
 						}
 					}
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.NetStandard
 				case "/StandardEncoding":
 				case "/AdobeStandardEncoding":
 				case "/WinAnsiEncoding":
-					this.lastVariable = (valuesPosition ? new MultiCharWinAnsiEncoding() : FunctionQueue.DeployMenuItem);
+					this.lastVariable = (valuesPosition ? new MultiCharWinAnsiEncoding() : WinAnsiEncoding.DeployMenuItem);
 					break;
 				case "/MacRomanEncoding":
 					this.lastVariable = (valuesPosition ? new PluginDesigner() : PluginDesigner.DeployMenuItem);
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.NetStandard
 				case "/UniCNS-UCS2-H":
 				case "/UniJIS-UCS2-H":
 				case "/UniKS-UTF16-H":
-					this.lastVariable = MethodList.CopyCondition;
+					this.lastVariable = IdentityEncoding.CopyCondition;
 					break;
 				case "/Identity-V":
 				case "/UniJIS-UCS2-HW-V":
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.NetStandard
 				case "/UniCNS-UCS2-V":
 				case "/UniJIS-UCS2-V":
 				case "/UniKS-UTF16-V":
-					this.lastVariable = MethodList.TestStream;
+					this.lastVariable = IdentityEncoding.TestStream;
 					break;
 				case "/90ms-RKSJ-H":
 				case "/90ms-RKSJ-V":
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.NetStandard
 					break;
 				case OutlineFactory.firstCategory:
 				{
-					string text = FunctionQueue.DeployMenuItem.DisconnectServer(array, 0, num2);
+					string text = WinAnsiEncoding.DeployMenuItem.DisconnectServer(array, 0, num2);
 					if (text == "beginbfchar")
 					{
 						flag2 = true;

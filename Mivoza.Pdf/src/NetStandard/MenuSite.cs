@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal DiskSet TestDisk
+		internal OtfScriptList TestDisk
 		{
 			get
 			{
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal DriveResolver ProcessMethod
+		internal OtfFeatureList ProcessMethod
 		{
 			get
 			{
@@ -148,9 +148,9 @@ namespace Mivoza.Pdf.NetStandard
 			// Each sub-table is reached by seeking from the saved table start, so the order of
 			// these reads does not depend on where the previous read stopped.
 			long num = lastVariable.Seek(position + (long)((ulong)menuSite.idCollection), SeekOrigin.Begin);
-			menuSite.fontCount = DiskSet.ListWindow(lastVariable, 0U);
+			menuSite.fontCount = OtfScriptList.Read(lastVariable, 0U);
 			long num2 = lastVariable.Seek(position + (long)((ulong)menuSite.query), SeekOrigin.Begin);
-			menuSite.containerToken = DriveResolver.Parse(lastVariable, 0, variableCache);
+			menuSite.containerToken = OtfFeatureList.Parse(lastVariable, 0, variableCache);
 			// Lookup lists are built only for features the caller enabled; the two remaining lists
 			// are never filled here and stay empty.
 			if (variableCache.EnableVerticalGlyphs)
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (num2 < this.logInstance.Lookups.Length)
 					{
-						num = (this.logInstance.Lookups[num2] as DockingPaneLoader).EditMenuItem(num);
+						num = (this.logInstance.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
 					}
 				}
 				i++;
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (num2 < this.logInstance.Lookups.Length)
 					{
-						num = (this.logInstance.Lookups[num2] as DockingPaneLoader).EditMenuItem(num);
+						num = (this.logInstance.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
 					}
 				}
 				i++;
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (num2 < this.logInstance.Lookups.Length)
 					{
-						num = (this.logInstance.Lookups[num2] as DockingPaneLoader).EditMenuItem(num);
+						num = (this.logInstance.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
 					}
 				}
 				i++;
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (num2 < this.logInstance.Lookups.Length)
 					{
-						num = (this.logInstance.Lookups[num2] as DockingPaneLoader).EditMenuItem(num);
+						num = (this.logInstance.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
 					}
 				}
 				i++;
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.NetStandard
 				int num2 = this.currentColor[i];
 				if (num2 >= 0 && num2 < this.logInstance.Lookups.Length)
 				{
-					num = (this.logInstance.Lookups[num2] as DockingPaneLoader).EditMenuItem(num);
+					num = (this.logInstance.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
 				}
 				i++;
 			}
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.NetStandard
 				int num2 = this.uriHandle[i];
 				if (num2 >= 0 && num2 < this.logInstance.Lookups.Length)
 				{
-					num = (this.logInstance.Lookups[num2] as DockingPaneLoader).EditMenuItem(num);
+					num = (this.logInstance.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
 				}
 				i++;
 			}
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (num < this.logInstance.Lookups.Length)
 					{
-						array = (this.logInstance.Lookups[num] as DockingPaneLoader).BatchBuildOptions(array);
+						array = (this.logInstance.Lookups[num] as OtfSubstitutionLookup).BatchBuildOptions(array);
 					}
 				}
 				i++;
@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (num < this.logInstance.Lookups.Length)
 					{
-						array = (this.logInstance.Lookups[num] as DockingPaneLoader).BatchBuildOptions(array);
+						array = (this.logInstance.Lookups[num] as OtfSubstitutionLookup).BatchBuildOptions(array);
 					}
 				}
 				i++;
@@ -386,9 +386,9 @@ namespace Mivoza.Pdf.NetStandard
 
 		private ushort messageMap;
 
-		private DiskSet fontCount;
+		private OtfScriptList fontCount;
 
-		private DriveResolver containerToken;
+		private OtfFeatureList containerToken;
 
 		private OtfLookupList logInstance;
 

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
             return "null";
         }
 
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "null");
         }

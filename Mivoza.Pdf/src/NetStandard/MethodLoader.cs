@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Encodes text in the given character set.
         /// </summary>
-        internal IconSerializer UpdateRegistry(string data, PdfQrBarcodeErrorCorrectionLevel level, PdfQrBarcodeCharacterSet characterSet, int quietLeft, int quietRight, int quietTop, int quietBottom)
+        internal ByteMatrix UpdateRegistry(string data, PdfQrBarcodeErrorCorrectionLevel level, PdfQrBarcodeCharacterSet characterSet, int quietLeft, int quietRight, int quietTop, int quietBottom)
         {
             byte[] bytes = characterSet == PdfQrBarcodeCharacterSet.UTF8 ? Encoding.UTF8.GetBytes(data ?? "") : Encoding.Latin1.GetBytes(data ?? "");
             return UpdateRegistry(bytes, level, quietLeft, quietRight, quietTop, quietBottom);
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Encodes bytes.
         /// </summary>
-        internal IconSerializer UpdateRegistry(byte[] data, PdfQrBarcodeErrorCorrectionLevel level, int quietLeft, int quietRight, int quietTop, int quietBottom)
+        internal ByteMatrix UpdateRegistry(byte[] data, PdfQrBarcodeErrorCorrectionLevel level, int quietLeft, int quietRight, int quietTop, int quietBottom)
         {
             int ecl = (int)level;
             if (ecl < 0 || ecl > 3)
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 ApplyMask(mask);
                 DrawFormatBits(ecl, mask);
-                IconSerializer candidate = ToSymbol(0, 0, 0, 0, false);
+                ByteMatrix candidate = ToSymbol(0, 0, 0, 0, false);
                 int penalty = QrMaskPenalty.RebuildControl(candidate) + QrMaskPenalty.UpdateRegistry(candidate) + QrMaskPenalty.BuildBuilder(candidate) + QrMaskPenalty.SearchPlugin(candidate);
                 if (penalty < bestPenalty)
                 {
@@ -129,9 +129,9 @@ namespace Mivoza.Pdf.NetStandard
         /// The modules with the quiet zones around them. For rendering, dark modules become 0
         /// and light ones 1; for scoring, dark modules are 1.
         /// </summary>
-        private IconSerializer ToSymbol(int quietLeft, int quietRight, int quietTop, int quietBottom, bool forRendering)
+        private ByteMatrix ToSymbol(int quietLeft, int quietRight, int quietTop, int quietBottom, bool forRendering)
         {
-            IconSerializer symbol = new IconSerializer(size + quietLeft + quietRight, size + quietTop + quietBottom);
+            ByteMatrix symbol = new ByteMatrix(size + quietLeft + quietRight, size + quietTop + quietBottom);
             symbol.QuoteResource(forRendering ? (sbyte)1 : (sbyte)0);
             for (int y = 0; y < size; y++)
             {

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
 			lexer = new PdfTokenizer(stream);
 			// A default handler is installed so strings and streams always have a handler.
 			// UpdateAspect replaces it once the document's encryption is known.
-			securityHandler = new DomainResolver();
+			securityHandler = new PassThroughSecurityHandler();
 		}
 		internal PdfStream SearchPlugin
 		{
@@ -99,11 +99,11 @@ namespace Mivoza.Pdf.NetStandard
 				case OutlineFactory.lastVariable:
 					if (pendingNumbers == 0)
 					{
-						firstNumber = (int)DatabaseContext.SearchPlugin(buffer, 0, length);
+						firstNumber = (int)PdfValueConverter.SearchPlugin(buffer, 0, length);
 					}
 					if (pendingNumbers == 1)
 					{
-						secondNumber = (int)DatabaseContext.SearchPlugin(buffer, 0, length);
+						secondNumber = (int)PdfValueConverter.SearchPlugin(buffer, 0, length);
 					}
 					pendingNumbers++;
 					continue;
@@ -138,10 +138,10 @@ namespace Mivoza.Pdf.NetStandard
 					continue;
 				}
 				case OutlineFactory.nextFilter:
-					array.Add(PdfNames.GetMatchingName("/" + FunctionQueue.DeployMenuItem.DisconnectServer(buffer, 0, length)));
+					array.Add(PdfNames.GetMatchingName("/" + WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length)));
 					continue;
 				case OutlineFactory.valuesPosition:
-					array.Add(new PdfCosNumber(DatabaseContext.SearchPlugin(buffer, 0, length)));
+					array.Add(new PdfCosNumber(PdfValueConverter.SearchPlugin(buffer, 0, length)));
 					continue;
 				case OutlineFactory.logHeader:
 				{
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						data = new byte[0];
 					}
-					PdfCosString pdfCosString = new PdfCosString(DatabaseContext.UpdateRegistry(data, 0, data.Length));
+					PdfCosString pdfCosString = new PdfCosString(PdfValueConverter.UpdateRegistry(data, 0, data.Length));
 					pdfCosString.BinaryValue = data;
 					array.Add(pdfCosString);
 					continue;
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						return null;
 					}
-					name = FunctionQueue.DeployMenuItem.DisconnectServer(buffer, 0, length);
+					name = WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length);
 					length = lexer.SplitQueue(buffer, out tokenType);
 					if (length < 0)
 					{
@@ -241,10 +241,10 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						break;
 					case OutlineFactory.nextFilter:
-						pdfCosObject = PdfNames.GetMatchingName("/" + FunctionQueue.DeployMenuItem.DisconnectServer(buffer, 0, length));
+						pdfCosObject = PdfNames.GetMatchingName("/" + WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
 						break;
 					case OutlineFactory.valuesPosition:
-						pdfCosObject = new PdfCosNumber(DatabaseContext.SearchPlugin(buffer, 0, length));
+						pdfCosObject = new PdfCosNumber(PdfValueConverter.SearchPlugin(buffer, 0, length));
 						break;
 					case OutlineFactory.logHeader:
 					{
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.NetStandard
 						data = securityHandler.SortPciture(data, (int)objectNumber, generationNumber);
 						if (data != null)
 						{
-							pdfCosObject = new PdfCosString(DatabaseContext.UpdateRegistry(data, 0, data.Length));
+							pdfCosObject = new PdfCosString(PdfValueConverter.UpdateRegistry(data, 0, data.Length));
 							(pdfCosObject as PdfCosString).BinaryValue = data;
 						}
 						else
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 					case OutlineFactory.lastVariable:
 					{
-						long number = (long)DatabaseContext.SearchPlugin(buffer, 0, length);
+						long number = (long)PdfValueConverter.SearchPlugin(buffer, 0, length);
 						length = lexer.SplitQueue(buffer, out tokenType);
 						if (length < 0)
 						{
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						if (tokenType == OutlineFactory.lastVariable)
 						{
-							long referenceGeneration = (long)DatabaseContext.SearchPlugin(buffer, 0, length);
+							long referenceGeneration = (long)PdfValueConverter.SearchPlugin(buffer, 0, length);
 							length = lexer.SplitQueue(buffer, out tokenType);
 							if (length < 0)
 							{
@@ -357,16 +357,16 @@ namespace Mivoza.Pdf.NetStandard
 				break;
 			}
 			case OutlineFactory.nextFilter:
-				pdfCosObject = PdfNames.GetMatchingName("/" + FunctionQueue.DeployMenuItem.DisconnectServer(buffer, 0, length));
+				pdfCosObject = PdfNames.GetMatchingName("/" + WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
 				break;
 			case OutlineFactory.lastVariable:
 			case OutlineFactory.valuesPosition:
-				pdfCosObject = new PdfCosNumber(DatabaseContext.SearchPlugin(buffer, 0, length));
+				pdfCosObject = new PdfCosNumber(PdfValueConverter.SearchPlugin(buffer, 0, length));
 				break;
 			case OutlineFactory.logHeader:
 				// A top-level string is converted without decryption and without setting
 				// BinaryValue.
-				pdfCosObject = new PdfCosString(DatabaseContext.UpdateRegistry(buffer, 0, length));
+				pdfCosObject = new PdfCosString(PdfValueConverter.UpdateRegistry(buffer, 0, length));
 				break;
 			case OutlineFactory.variableLength:
 				pdfCosObject = new PdfCosBoolean(true);
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			// Object and generation numbers are truncated to int, even though objectNumber is
 			// declared long.
-			objectNumber = (int)DatabaseContext.SearchPlugin(buffer, 0, length);
+			objectNumber = (int)PdfValueConverter.SearchPlugin(buffer, 0, length);
 			length = lexer.SplitQueue(buffer, out tokenType);
 			if (length < 0)
 			{
@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				return null;
 			}
-			generationNumber = (int)DatabaseContext.SearchPlugin(buffer, 0, length);
+			generationNumber = (int)PdfValueConverter.SearchPlugin(buffer, 0, length);
 			length = lexer.SplitQueue(buffer, out tokenType);
 			if (length < 0)
 			{
@@ -453,10 +453,10 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				break;
 			case OutlineFactory.nextFilter:
-				pdfCosObject = PdfNames.GetMatchingName("/" + FunctionQueue.DeployMenuItem.DisconnectServer(buffer, 0, length));
+				pdfCosObject = PdfNames.GetMatchingName("/" + WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
 				break;
 			case OutlineFactory.valuesPosition:
-				pdfCosObject = new PdfCosNumber(DatabaseContext.SearchPlugin(buffer, 0, length));
+				pdfCosObject = new PdfCosNumber(PdfValueConverter.SearchPlugin(buffer, 0, length));
 				break;
 			case OutlineFactory.logHeader:
 			{
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.NetStandard
 				data = securityHandler.SortPciture(data, (int)objectNumber, generationNumber);
 				if (data != null)
 				{
-					pdfCosObject = new PdfCosString(DatabaseContext.UpdateRegistry(data, 0, data.Length));
+					pdfCosObject = new PdfCosString(PdfValueConverter.UpdateRegistry(data, 0, data.Length));
 					(pdfCosObject as PdfCosString).BinaryValue = data;
 				}
 				else
@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.NetStandard
 				break;
 			case OutlineFactory.lastVariable:
 			{
-				int number = (int)DatabaseContext.SearchPlugin(buffer, 0, length);
+				int number = (int)PdfValueConverter.SearchPlugin(buffer, 0, length);
 				length = lexer.SplitQueue(buffer, out tokenType);
 				if (length < 0)
 				{
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (tokenType == OutlineFactory.lastVariable)
 					{
-						int referenceGeneration = (int)DatabaseContext.SearchPlugin(buffer, 0, length);
+						int referenceGeneration = (int)PdfValueConverter.SearchPlugin(buffer, 0, length);
 						length = lexer.SplitQueue(buffer, out tokenType);
 						if (length < 0)
 						{

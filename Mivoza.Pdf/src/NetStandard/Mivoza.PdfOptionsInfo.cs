@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard {
         private TiffPhotometricMode variableCache;
         private int variableLength;
         private BinaryStreamReader userDataID;
-        private Dictionary<DirectoryConverter, PathSet> categoryDisposed;
+        private Dictionary<TiffTagNumber, PathSet> categoryDisposed;
         private uint[] parentColor;
         private uint[] nodePosition;
         private List<byte[]> sessionCollection;
@@ -24,11 +24,11 @@ namespace Mivoza.Pdf.NetStandard {
         internal OptionsInfo(BinaryStreamReader userDataID, bool lastVariable) {
             this.lastVariable = lastVariable;
             this.userDataID = userDataID;
-            this.categoryDisposed = new Dictionary<DirectoryConverter, PathSet>();
+            this.categoryDisposed = new Dictionary<TiffTagNumber, PathSet>();
             this.sessionCollection = new List<byte[]>();
             this.activeOptions = new List<byte[]>();
         }
-        internal Dictionary<DirectoryConverter, PathSet> JoinSymbol {
+        internal Dictionary<TiffTagNumber, PathSet> JoinSymbol {
             get { return categoryDisposed; }
         }
         internal List<byte[]> SortConnection {
@@ -52,8 +52,8 @@ namespace Mivoza.Pdf.NetStandard {
         internal int CopyCondition {
             get {
                 int result = -1;
-                if (categoryDisposed.ContainsKey(DirectoryConverter.variableCache)) {
-                    result = (int)categoryDisposed[DirectoryConverter.variableCache].CopyAction;
+                if (categoryDisposed.ContainsKey(TiffTagNumber.variableCache)) {
+                    result = (int)categoryDisposed[TiffTagNumber.variableCache].CopyAction;
                 }
                 return result;
             }
@@ -61,8 +61,8 @@ namespace Mivoza.Pdf.NetStandard {
         internal int TestStream {
             get {
                 int result = -1;
-                if (categoryDisposed.ContainsKey(DirectoryConverter.variableLength)) {
-                    result = (int)categoryDisposed[DirectoryConverter.variableLength].CopyAction;
+                if (categoryDisposed.ContainsKey(TiffTagNumber.variableLength)) {
+                    result = (int)categoryDisposed[TiffTagNumber.variableLength].CopyAction;
                 }
                 return result;
             }
@@ -70,8 +70,8 @@ namespace Mivoza.Pdf.NetStandard {
         internal double DeployMenuItem {
             get {
                 double result = 0.0;
-                if (categoryDisposed.ContainsKey(DirectoryConverter.nextFilter)) {
-                    result = (int)categoryDisposed[DirectoryConverter.nextFilter].SplitControl;
+                if (categoryDisposed.ContainsKey(TiffTagNumber.nextFilter)) {
+                    result = (int)categoryDisposed[TiffTagNumber.nextFilter].SplitControl;
                 }
                 return result;
             }
@@ -79,8 +79,8 @@ namespace Mivoza.Pdf.NetStandard {
         internal double SplitSelection {
             get {
                 double result = 0.0;
-                if (categoryDisposed.ContainsKey(DirectoryConverter.logHeader)) {
-                    result = (int)categoryDisposed[DirectoryConverter.logHeader].SplitControl;
+                if (categoryDisposed.ContainsKey(TiffTagNumber.logHeader)) {
+                    result = (int)categoryDisposed[TiffTagNumber.logHeader].SplitControl;
                 }
                 return result;
             }
@@ -88,8 +88,8 @@ namespace Mivoza.Pdf.NetStandard {
         internal int SelectAssembly {
             get {
                 int result = -1;
-                if (categoryDisposed.ContainsKey(DirectoryConverter.previousWindow)) {
-                    result = (int)categoryDisposed[DirectoryConverter.previousWindow].CopyAction;
+                if (categoryDisposed.ContainsKey(TiffTagNumber.previousWindow)) {
+                    result = (int)categoryDisposed[TiffTagNumber.previousWindow].CopyAction;
                 }
                 return result;
             }
@@ -97,22 +97,22 @@ namespace Mivoza.Pdf.NetStandard {
         internal int UnregisterPartition {
             get {
                 int result = -1;
-                if (categoryDisposed.ContainsKey(DirectoryConverter.nameLength)) {
-                    result = (int)categoryDisposed[DirectoryConverter.nameLength].CopyAction;
+                if (categoryDisposed.ContainsKey(TiffTagNumber.nameLength)) {
+                    result = (int)categoryDisposed[TiffTagNumber.nameLength].CopyAction;
                 }
                 return result;
             }
         }
         internal void UnregisterToolbar() {
-            if (categoryDisposed.ContainsKey(DirectoryConverter.dataInstance) && categoryDisposed.ContainsKey(DirectoryConverter.colorDisposed)) {
+            if (categoryDisposed.ContainsKey(TiffTagNumber.dataInstance) && categoryDisposed.ContainsKey(TiffTagNumber.colorDisposed)) {
                 SortPciture();
-            } else if (categoryDisposed.ContainsKey(DirectoryConverter.filterInitialized) && categoryDisposed.ContainsKey(DirectoryConverter.previousMessage)) {
+            } else if (categoryDisposed.ContainsKey(TiffTagNumber.filterInitialized) && categoryDisposed.ContainsKey(TiffTagNumber.previousMessage)) {
                 DeployClient();
             }
         }
         internal void SortPciture() {
-            if (categoryDisposed.ContainsKey(DirectoryConverter.dataInstance) && categoryDisposed.ContainsKey(DirectoryConverter.colorDisposed)) {
-                PathSet offsetsEntry = categoryDisposed[DirectoryConverter.dataInstance];
+            if (categoryDisposed.ContainsKey(TiffTagNumber.dataInstance) && categoryDisposed.ContainsKey(TiffTagNumber.colorDisposed)) {
+                PathSet offsetsEntry = categoryDisposed[TiffTagNumber.dataInstance];
                 if (!IsWithinStream(0L, offsetsEntry.QuoteResource)) {
                     return;
                 }
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard {
                         }
                     }
                 }
-                PathSet bytecountsEntry = categoryDisposed[DirectoryConverter.colorDisposed];
+                PathSet bytecountsEntry = categoryDisposed[TiffTagNumber.colorDisposed];
                 if (!IsWithinStream(0L, bytecountsEntry.QuoteResource)) {
                     return;
                 }
@@ -164,8 +164,8 @@ namespace Mivoza.Pdf.NetStandard {
             }
         }
         private void CloseActivator() {
-            if (categoryDisposed.ContainsKey(DirectoryConverter.filterInitialized) && categoryDisposed.ContainsKey(DirectoryConverter.previousMessage)) {
-                PathSet offsetsEntry = categoryDisposed[DirectoryConverter.filterInitialized];
+            if (categoryDisposed.ContainsKey(TiffTagNumber.filterInitialized) && categoryDisposed.ContainsKey(TiffTagNumber.previousMessage)) {
+                PathSet offsetsEntry = categoryDisposed[TiffTagNumber.filterInitialized];
                 if (!IsWithinStream(0L, offsetsEntry.QuoteResource)) {
                     parentColor = null;
                     return;
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.NetStandard {
                         }
                     }
                 }
-                PathSet bytecountsEntry = categoryDisposed[DirectoryConverter.previousMessage];
+                PathSet bytecountsEntry = categoryDisposed[TiffTagNumber.previousMessage];
                 if (!IsWithinStream(0L, bytecountsEntry.QuoteResource)) {
                     parentColor = null;
                     return;
@@ -233,8 +233,8 @@ namespace Mivoza.Pdf.NetStandard {
             }
         }
         internal void FormatDrive() {
-            if (categoryDisposed.ContainsKey(DirectoryConverter.activeName)) {
-                PathSet colormapEntry = categoryDisposed[DirectoryConverter.activeName];
+            if (categoryDisposed.ContainsKey(TiffTagNumber.activeName)) {
+                PathSet colormapEntry = categoryDisposed[TiffTagNumber.activeName];
                 if (!IsWithinStream(0L, colormapEntry.QuoteResource)) {
                     return;
                 }
@@ -260,8 +260,8 @@ namespace Mivoza.Pdf.NetStandard {
             }
         }
         internal void PrintLine() {
-            if (categoryDisposed.ContainsKey(DirectoryConverter.userDataID)) {
-                PathSet bitspersampleEntry = categoryDisposed[DirectoryConverter.userDataID];
+            if (categoryDisposed.ContainsKey(TiffTagNumber.userDataID)) {
+                PathSet bitspersampleEntry = categoryDisposed[TiffTagNumber.userDataID];
                 if (bitspersampleEntry.QuoteResource == 1) {
                     activeTimer = new uint[1];
                     activeTimer[0] = bitspersampleEntry.CopyAction;
@@ -279,8 +279,8 @@ namespace Mivoza.Pdf.NetStandard {
             }
         }
         internal void ViewSymbol() {
-            if (categoryDisposed.ContainsKey(DirectoryConverter.rootFilter)) {
-                PathSet samplevaluesEntry = categoryDisposed[DirectoryConverter.rootFilter];
+            if (categoryDisposed.ContainsKey(TiffTagNumber.rootFilter)) {
+                PathSet samplevaluesEntry = categoryDisposed[TiffTagNumber.rootFilter];
                 if (samplevaluesEntry.QuoteResource == 1) {
                     uriMap = new uint[1];
                     uriMap[0] = samplevaluesEntry.CopyAction;
@@ -300,19 +300,19 @@ namespace Mivoza.Pdf.NetStandard {
         internal PdfCosStream FreeConfig(bool lastVariable) {
             PathSet colorspaceEntry = null;
             variableCache = TiffPhotometricMode.lastVariable;
-            if (!categoryDisposed.ContainsKey(DirectoryConverter.parentColor)) {
+            if (!categoryDisposed.ContainsKey(TiffTagNumber.parentColor)) {
                 throw new TiffDecodeException("Invalid TIFF frame, unknown colorspace.");
             }
-            colorspaceEntry = categoryDisposed[DirectoryConverter.parentColor];
+            colorspaceEntry = categoryDisposed[TiffTagNumber.parentColor];
             variableCache = (TiffPhotometricMode)(int)colorspaceEntry.CopyAction;
             valuesPosition = TiffCompression.Uncompressed;
-            if (categoryDisposed.ContainsKey(DirectoryConverter.categoryDisposed)) {
-                PathSet compressionEntry = categoryDisposed[DirectoryConverter.categoryDisposed];
+            if (categoryDisposed.ContainsKey(TiffTagNumber.categoryDisposed)) {
+                PathSet compressionEntry = categoryDisposed[TiffTagNumber.categoryDisposed];
                 valuesPosition = (TiffCompression)(int)compressionEntry.CopyAction;
             }
             variableLength = 1;
-            if (categoryDisposed.ContainsKey(DirectoryConverter.variableEnabled)) {
-                PathSet samplesperpixelEntry = categoryDisposed[DirectoryConverter.variableEnabled];
+            if (categoryDisposed.ContainsKey(TiffTagNumber.variableEnabled)) {
+                PathSet samplesperpixelEntry = categoryDisposed[TiffTagNumber.variableEnabled];
                 variableLength = (int)samplesperpixelEntry.CopyAction;
             }
             PdfCosStream result = GenerateDomain(valuesPosition, variableLength, variableCache, lastVariable);
@@ -454,19 +454,19 @@ namespace Mivoza.Pdf.NetStandard {
                             if (lastVariable == TiffCompression.Group4Fax || lastVariable == TiffCompression.CCITT1D) {
                                 int nRowsPerStrip = 0;
                                 int rowStart = 1;
-                                if (categoryDisposed.ContainsKey(DirectoryConverter.messageAvailable)) {
-                                    nRowsPerStrip = (int)categoryDisposed[DirectoryConverter.messageAvailable].CopyAction;
+                                if (categoryDisposed.ContainsKey(TiffTagNumber.messageAvailable)) {
+                                    nRowsPerStrip = (int)categoryDisposed[TiffTagNumber.messageAvailable].CopyAction;
                                 }
-                                if (categoryDisposed.ContainsKey(DirectoryConverter.timerAvailable)) {
-                                    rowStart = (int)categoryDisposed[DirectoryConverter.timerAvailable].CopyAction;
+                                if (categoryDisposed.ContainsKey(TiffTagNumber.timerAvailable)) {
+                                    rowStart = (int)categoryDisposed[TiffTagNumber.timerAvailable].CopyAction;
                                 }
                                 OutlineSerializer dataStream = new OutlineSerializer(lastVariable, CopyCondition, TestStream, nRowsPerStrip, sessionCollection, rowStart);
                                 imageData = dataStream.ListResource();
                             } else {
-                                if (categoryDisposed.ContainsKey(DirectoryConverter.messageAvailable)) {
-                                    ccittParameters[PdfNames.Rows] = new PdfCosNumber(categoryDisposed[DirectoryConverter.messageAvailable].CopyAction);
+                                if (categoryDisposed.ContainsKey(TiffTagNumber.messageAvailable)) {
+                                    ccittParameters[PdfNames.Rows] = new PdfCosNumber(categoryDisposed[TiffTagNumber.messageAvailable].CopyAction);
                                 }
-                                DirectoryTable reader = new DirectoryTable(ccittParameters);
+                                CcittFaxDecoder reader = new CcittFaxDecoder(ccittParameters);
                                 for (int i = 0; i < sessionCollection.Count; i++) {
                                     PdfBlockStream result2 = new PdfBlockStream();
                                     reader.SaveOptions(new PdfMemoryStream(sessionCollection[i]), result2);
@@ -544,7 +544,7 @@ namespace Mivoza.Pdf.NetStandard {
             }
             return result;
         }
-        private void DisableForm(Stream lastVariable, DirectoryDictionary valuesPosition, long variableCache) {
+        private void DisableForm(Stream lastVariable, PdfSaveContext valuesPosition, long variableCache) {
             CloseActivator();
             if (parentColor == null) {
                 return;
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.NetStandard {
                     valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
                     for (i = 0; i < parentColor.Length; i++) {
                         long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                        DialogManager inStream = new DialogManager(lastVariable, nodePosition[i]);
+                        SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
                         numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                         while (numBytesRead > 0) {
                             if (uriMap != null) {
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.NetStandard {
                         valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
                         for (i = 0; i < parentColor.Length; i++) {
                             long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                            DialogManager inStream = new DialogManager(lastVariable, nodePosition[i]);
+                            SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
                             numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                             while (numBytesRead > 0) {
                                 memoryStream.Position = 0L;
@@ -691,7 +691,7 @@ namespace Mivoza.Pdf.NetStandard {
                             decoder.QuoteResource(null, true);
                             decoder.BeginDecode();
                             long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                            DialogManager inStream = new DialogManager(lastVariable, nodePosition[i]);
+                            SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
                             numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                             while (numBytesRead > 0) {
                                 decoderInStream.Position = 0L;
@@ -756,11 +756,11 @@ namespace Mivoza.Pdf.NetStandard {
                         }
                         int nRowsPerStrip = 0;
                         int rowStart = 1;
-                        if (categoryDisposed.ContainsKey(DirectoryConverter.messageAvailable)) {
-                            nRowsPerStrip = (int)categoryDisposed[DirectoryConverter.messageAvailable].CopyAction;
+                        if (categoryDisposed.ContainsKey(TiffTagNumber.messageAvailable)) {
+                            nRowsPerStrip = (int)categoryDisposed[TiffTagNumber.messageAvailable].CopyAction;
                         }
-                        if (categoryDisposed.ContainsKey(DirectoryConverter.timerAvailable)) {
-                            rowStart = (int)categoryDisposed[DirectoryConverter.timerAvailable].CopyAction;
+                        if (categoryDisposed.ContainsKey(TiffTagNumber.timerAvailable)) {
+                            rowStart = (int)categoryDisposed[TiffTagNumber.timerAvailable].CopyAction;
                         }
                         PdfBlockStream imageData = new PdfBlockStream();
                         if (this.valuesPosition == TiffCompression.Group4Fax || this.valuesPosition == TiffCompression.CCITT1D) {
@@ -785,10 +785,10 @@ namespace Mivoza.Pdf.NetStandard {
                             if (nRowsPerStrip != 0) {
                                 ccittParameters[PdfNames.Rows] = new PdfCosNumber(nRowsPerStrip);
                             }
-                            DirectoryTable reader2 = new DirectoryTable(ccittParameters);
+                            CcittFaxDecoder reader2 = new CcittFaxDecoder(ccittParameters);
                             for (i = 0; i < sessionCollection.Count; i++) {
                                 long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                                DialogManager inStream = new DialogManager(lastVariable, nodePosition[i]);
+                                SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
                                 PdfBlockStream result = new PdfBlockStream();
                                 reader2.SaveOptions(inStream, result);
                                 result.WriteTo(imageData);
@@ -805,7 +805,7 @@ namespace Mivoza.Pdf.NetStandard {
                     }
             }
         }
-        private void RemovePlugin(Stream lastVariable, DirectoryDictionary valuesPosition, long variableCache) {
+        private void RemovePlugin(Stream lastVariable, PdfSaveContext valuesPosition, long variableCache) {
             if (parentColor == null) {
                 CloseActivator();
             }
@@ -827,7 +827,7 @@ namespace Mivoza.Pdf.NetStandard {
                     valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
                     for (i = 0; i < parentColor.Length; i++) {
                         long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                        DialogManager inStream = new DialogManager(lastVariable, nodePosition[i]);
+                        SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
                         numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                         while (numBytesRead > 0) {
                             minWidth = 0;
@@ -855,7 +855,7 @@ namespace Mivoza.Pdf.NetStandard {
                         valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
                         for (i = 0; i < parentColor.Length; i++) {
                             long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                            DialogManager inStream = new DialogManager(lastVariable, nodePosition[i]);
+                            SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
                             numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                             while (numBytesRead > 0) {
                                 memoryStream.Position = 0L;
@@ -920,7 +920,7 @@ namespace Mivoza.Pdf.NetStandard {
                             decoder.QuoteResource(null, true);
                             decoder.BeginDecode();
                             long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                            DialogManager inStream = new DialogManager(lastVariable, nodePosition[i]);
+                            SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
                             numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                             while (numBytesRead > 0) {
                                 decoderInStream.Position = 0L;

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Adds codes that map to more than one character, which single-character storage cannot hold.
 	/// </summary>
-	internal class MultiCharWinAnsiEncoding : FunctionQueue
+	internal class MultiCharWinAnsiEncoding : WinAnsiEncoding
 	{
 		// Fields
 		private Dictionary<int, char[]> activeTimer;

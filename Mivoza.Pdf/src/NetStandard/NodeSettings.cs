@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class NodeSettings : DomainContext
+	internal class NodeSettings : OtfIndexSubtable
 	{
 		private Dictionary<ushort, ushort> managerID;
 
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
 			return nodeSettings;
 		}
 
-		internal override uint UnregisterTemplate(ushort lastVariable, ushort valuesPosition)
+		internal override uint GetImageOffset(ushort lastVariable, ushort valuesPosition)
 		{
 			// The second argument is ignored; lookup is by key alone.
 			if (!managerID.ContainsKey(lastVariable))

@@ -2,9 +2,9 @@ namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
 	/// The single-byte WinAnsi encoding as the font writers and name readers use it: QuoteActivity
-	/// turns text into bytes, DetachBitmap bytes into text (see FunctionQueue).
+	/// turns text into bytes, DetachBitmap bytes into text (see WinAnsiEncoding).
 	/// </summary>
-	internal class NodeStream : FunctionQueue
+	internal class NodeStream : WinAnsiEncoding
 	{
 		private static NodeStream instance;
 

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class OptionsTable : OtfSubstitutionSubtable
     {
         private ushort format;
-        private FunctionHelper coverage;
+        private OtfCoverage coverage;
         private ushort[][] alternateSets;
 
         public OptionsTable()
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
             if (coverageOffset > 0)
             {
                 stream.Seek(start + coverageOffset, SeekOrigin.Begin);
-                lookup.coverage = FunctionHelper.ListWindow(stream);
+                lookup.coverage = OtfCoverage.Read(stream);
             }
 
             lookup.alternateSets = new ushort[alternateSetCount][];
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (coverage != null)
             {
-                int coverageIndex = coverage.PublishDrive(glyph);
+                int coverageIndex = coverage.IndexOf(glyph);
                 if (coverageIndex >= 0 && coverageIndex < alternateSets.Length && alternateSets[coverageIndex].Length > 0)
                 {
                     return alternateSets[coverageIndex][0];

@@ -58,8 +58,8 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 if (glyphId <= subtableRecord.LastGlyphIndex)
                                 {
-                                    imageDataOffset = subtableRecord.IndexSubtable.NavigateSolution.ImageDataOffset + subtableRecord.IndexSubtable.UnregisterTemplate(glyphId, subtableRecord.FirstGlyphIndex);
-                                    imageFormat = subtableRecord.IndexSubtable.NavigateSolution.ImageFormat;
+                                    imageDataOffset = subtableRecord.IndexSubtable.Header.ImageDataOffset + subtableRecord.IndexSubtable.GetImageOffset(glyphId, subtableRecord.FirstGlyphIndex);
+                                    imageFormat = subtableRecord.IndexSubtable.Header.ImageFormat;
                                     return;
                                 }
                             }

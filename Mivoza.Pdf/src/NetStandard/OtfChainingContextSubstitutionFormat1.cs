@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class OtfChainingContextSubstitutionFormat1 : OtfChainingContextSubstitution
     {
-        private FunctionHelper optionsInstance;
+        private OtfCoverage optionsInstance;
 
         private OtfChainingContextGlyphRule[][] chainRuleSets;
 
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
             if (num2 > 0)
             {
                 lastVariable.Seek(num + (long)((ulong)num2), System.IO.SeekOrigin.Begin);
-                assemblyToken.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+                assemblyToken.optionsInstance = OtfCoverage.Read(lastVariable);
             }
             assemblyToken.chainRuleSets = new OtfChainingContextGlyphRule[(int)num3][];
             for (int i = 0; i < num3; i++)
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
             for (int i = 0; i < lastVariable.Length; i++)
             {
                 bool flag = false;
-                int num = this.optionsInstance.PublishDrive(lastVariable[i]);
+                int num = this.optionsInstance.IndexOf(lastVariable[i]);
                 // A coverage index beyond idSet means no rule set exists, so the glyph is copied.
                 if (num != -1 && num < this.chainRuleSets.Length)
                 {
@@ -162,15 +162,15 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// A missing lookup index, or an entry that is not a DockingPaneLoader, returns the glyph
+        /// A missing lookup index, or an entry that is not a OtfSubstitutionLookup, returns the glyph
         /// unchanged.
         /// </summary>
         private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)
         {
-            DockingPaneLoader loader;
+            OtfSubstitutionLookup loader;
             try
             {
-                loader = base.OrderConfig.DisconnectToolbar.Lookups[(int)lookupIndex] as DockingPaneLoader;
+                loader = base.OrderConfig.DisconnectToolbar.Lookups[(int)lookupIndex] as OtfSubstitutionLookup;
             }
             catch (System.ArgumentOutOfRangeException)
             {
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return glyph;
             }
-            return (loader != null) ? (ushort)loader.EditMenuItem(glyph) : glyph;
+            return (loader != null) ? (ushort)loader.SubstituteGlyph(glyph) : glyph;
         }
 
         public override string RemoveTextFile()

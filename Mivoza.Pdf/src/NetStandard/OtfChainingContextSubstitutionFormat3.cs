@@ -21,11 +21,11 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class OtfChainingContextSubstitutionFormat3 : OtfChainingContextSubstitution
     {
-        private FunctionHelper[] backtrackCoverages;
+        private OtfCoverage[] backtrackCoverages;
 
-        private FunctionHelper[] inputCoverages;
+        private OtfCoverage[] inputCoverages;
 
-        private FunctionHelper[] lookaheadCoverages;
+        private OtfCoverage[] lookaheadCoverages;
 
         private ushort[] lookupRecords;
 
@@ -43,15 +43,15 @@ namespace Mivoza.Pdf.NetStandard
             ushort num2 = OtfTable.DisposeBitmap(lastVariable, ref commandSettings.isValid);
             ushort[] array = new ushort[(int)num2];
             OtfTable.DisableAssistant(lastVariable, array, ref commandSettings.isValid);
-            commandSettings.backtrackCoverages = new FunctionHelper[(int)num2];
+            commandSettings.backtrackCoverages = new OtfCoverage[(int)num2];
             ushort num3 = OtfTable.DisposeBitmap(lastVariable, ref commandSettings.isValid);
             ushort[] array2 = new ushort[(int)num3];
             OtfTable.DisableAssistant(lastVariable, array2, ref commandSettings.isValid);
-            commandSettings.inputCoverages = new FunctionHelper[(int)num3];
+            commandSettings.inputCoverages = new OtfCoverage[(int)num3];
             ushort num4 = OtfTable.DisposeBitmap(lastVariable, ref commandSettings.isValid);
             ushort[] array3 = new ushort[(int)num4];
             OtfTable.DisableAssistant(lastVariable, array3, ref commandSettings.isValid);
-            commandSettings.lookaheadCoverages = new FunctionHelper[(int)num4];
+            commandSettings.lookaheadCoverages = new OtfCoverage[(int)num4];
             ushort num5 = OtfTable.DisposeBitmap(lastVariable, ref commandSettings.isValid);
             // Each substitution record is a pair of sequence index and lookup index, so the array
             // holds twice the record count. Example: 3 records give 6 words.
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (array[i] > 0)
                 {
                     lastVariable.Seek(num + (long)((ulong)array[i]), System.IO.SeekOrigin.Begin);
-                    commandSettings.backtrackCoverages[i] = FunctionHelper.ListWindow(lastVariable);
+                    commandSettings.backtrackCoverages[i] = OtfCoverage.Read(lastVariable);
                 }
             }
             for (int j = 0; j < num3; j++)
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (array2[j] > 0)
                 {
                     lastVariable.Seek(num + (long)((ulong)array2[j]), System.IO.SeekOrigin.Begin);
-                    commandSettings.inputCoverages[j] = FunctionHelper.ListWindow(lastVariable);
+                    commandSettings.inputCoverages[j] = OtfCoverage.Read(lastVariable);
                 }
             }
             for (int k = 0; k < num4; k++)
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (array3[k] > 0)
                 {
                     lastVariable.Seek(num + (long)((ulong)array3[k]), System.IO.SeekOrigin.Begin);
-                    commandSettings.lookaheadCoverages[k] = FunctionHelper.ListWindow(lastVariable);
+                    commandSettings.lookaheadCoverages[k] = OtfCoverage.Read(lastVariable);
                 }
             }
             return commandSettings;
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Input coverage includes the current glyph, so matching starts at i itself.
                 for (int num2 = i; num2 < lastVariable.Length && num < this.inputCoverages.Length; num2++, num++)
                 {
-                    if (this.inputCoverages[num].PublishDrive(lastVariable[num2]) == -1)
+                    if (this.inputCoverages[num].IndexOf(lastVariable[num2]) == -1)
                     {
                         break;
                     }
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.NetStandard
                     // further left.
                     for (int num2 = i - 1; num2 >= 0 && num < this.backtrackCoverages.Length; num2--, num++)
                     {
-                        if (this.backtrackCoverages[num].PublishDrive(lastVariable[num2]) == -1)
+                        if (this.backtrackCoverages[num].IndexOf(lastVariable[num2]) == -1)
                         {
                             break;
                         }
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
                         // with input length 2, it begins at 5.
                         for (int num2 = i + this.inputCoverages.Length; num2 < lastVariable.Length && num < this.lookaheadCoverages.Length; num2++, num++)
                         {
-                            if (this.lookaheadCoverages[num].PublishDrive(lastVariable[num2]) == -1)
+                            if (this.lookaheadCoverages[num].IndexOf(lastVariable[num2]) == -1)
                             {
                                 break;
                             }
@@ -166,10 +166,10 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)
         {
-            DockingPaneLoader loader;
+            OtfSubstitutionLookup loader;
             try
             {
-                loader = base.OrderConfig.DisconnectToolbar.Lookups[(int)lookupIndex] as DockingPaneLoader;
+                loader = base.OrderConfig.DisconnectToolbar.Lookups[(int)lookupIndex] as OtfSubstitutionLookup;
             }
             catch (System.ArgumentOutOfRangeException)
             {
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return glyph;
             }
-            return (loader != null) ? (ushort)loader.EditMenuItem(glyph) : glyph;
+            return (loader != null) ? (ushort)loader.SubstituteGlyph(glyph) : glyph;
         }
 
         public override string RemoveTextFile()

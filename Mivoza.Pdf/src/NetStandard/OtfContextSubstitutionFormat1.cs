@@ -7,14 +7,14 @@ namespace Mivoza.Pdf.NetStandard
     /// Format 1 context substitution: rule sets are indexed by the coverage index of the first
     /// glyph, and each rule lists the literal glyphs that follow it.
     /// </summary>
-    internal class OtfContextSubstitutionFormat1 : GroupType
+    internal class OtfContextSubstitutionFormat1 : OtfContextSubstitution
     {
         internal OtfContextSubstitutionFormat1()
         {
         }
 
-        private FunctionHelper coverage;
-        private EditorProvider[][] ruleSets;
+        private OtfCoverage coverage;
+        private OtfContextRule[][] ruleSets;
 
         internal static OtfContextSubstitutionFormat1 CleanMenu(Stream stream)
         {
@@ -33,10 +33,10 @@ namespace Mivoza.Pdf.NetStandard
             if (coverageOffset > 0)
             {
                 stream.Seek(start + coverageOffset, SeekOrigin.Begin);
-                lookup.coverage = FunctionHelper.ListWindow(stream);
+                lookup.coverage = OtfCoverage.Read(stream);
             }
 
-            lookup.ruleSets = new EditorProvider[ruleSetCount][];
+            lookup.ruleSets = new OtfContextRule[ruleSetCount][];
 
             for (int setIndex = 0; setIndex < ruleSetCount; setIndex++)
             {
@@ -47,14 +47,14 @@ namespace Mivoza.Pdf.NetStandard
                     ushort ruleCount = DisposeBitmap(stream, ref lookup.isValid);
                     ushort[] ruleOffsets = new ushort[ruleCount];
                     DisableAssistant(stream, ruleOffsets, ref lookup.isValid);
-                    lookup.ruleSets[setIndex] = new EditorProvider[ruleCount];
+                    lookup.ruleSets[setIndex] = new OtfContextRule[ruleCount];
 
                     for (int ruleIndex = 0; ruleIndex < ruleCount; ruleIndex++)
                     {
                         // Rule offsets are measured from their rule set, not from the subtable, so
                         // both offsets are added to the start.
                         stream.Seek(start + ruleSetOffsets[setIndex] + ruleOffsets[ruleIndex], SeekOrigin.Begin);
-                        lookup.ruleSets[setIndex][ruleIndex] = EditorProvider.ListWindow(stream);
+                        lookup.ruleSets[setIndex][ruleIndex] = OtfContextRule.Read(stream);
                     }
                 }
             }
@@ -74,28 +74,28 @@ namespace Mivoza.Pdf.NetStandard
             for (int index = 0; index < glyphs.Length; index++)
             {
                 bool substituted = false;
-                int coverageIndex = coverage.PublishDrive(glyphs[index]);
+                int coverageIndex = coverage.IndexOf(glyphs[index]);
                 if (coverageIndex != -1)
                 {
                     // Guards against a coverage index beyond the rule sets actually read.
                     if (coverageIndex < ruleSets.Length && ruleSets[coverageIndex] != null)
                     {
-                        foreach (EditorProvider rule in ruleSets[coverageIndex])
+                        foreach (OtfContextRule rule in ruleSets[coverageIndex])
                         {
                             int matched = 0;
                             int position = index + 1;
-                            while (position < glyphs.Length && matched < rule.PublishPane.Length)
+                            while (position < glyphs.Length && matched < rule.Input.Length)
                             {
-                                if (glyphs[position] != rule.PublishPane[matched])
+                                if (glyphs[position] != rule.Input[matched])
                                 {
                                     break;
                                 }
                                 position++;
                                 matched++;
                             }
-                            if (matched == rule.PublishPane.Length)
+                            if (matched == rule.Input.Length)
                             {
-                                ushort[] run = new ushort[rule.PublishPane.Length + 1];
+                                ushort[] run = new ushort[rule.Input.Length + 1];
                                 System.Array.Copy(glyphs, index, run, 0, run.Length);
                                 ushort[] records = rule.UpdateToolbar;
                                 for (matched = 0; matched < records.Length; matched += 2)
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.NetStandard
                                     ushort lookupIndex = records[matched + 1];
                                     // Sequence index 0 is the covered glyph and k is input glyph
                                     // k-1. Larger indices are skipped.
-                                    if (sequenceIndex > rule.PublishPane.Length)
+                                    if (sequenceIndex > rule.Input.Length)
                                     {
                                         continue;
                                     }
@@ -112,10 +112,10 @@ namespace Mivoza.Pdf.NetStandard
                                     // The lookup index is resolved in the table's lookup list. An
                                     // index out of range, or an entry that is not a lookup, gives
                                     // null and the glyph passes through unchanged.
-                                    DockingPaneLoader nested = LookupAt(OrderConfig.DisconnectToolbar.Lookups, lookupIndex);
+                                    OtfSubstitutionLookup nested = LookupAt(OrderConfig.DisconnectToolbar.Lookups, lookupIndex);
                                     if (nested != null)
                                     {
-                                        glyph = (ushort)nested.EditMenuItem(glyph);
+                                        glyph = (ushort)nested.SubstituteGlyph(glyph);
                                     }
                                     run[sequenceIndex] = glyph;
                                 }
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
                                 substituted = true;
                                 // Skips the matched input glyphs. Together with the loop
                                 // increment, a rule with 2 extra glyphs advances the index by 3.
-                                index += rule.PublishPane.Length;
+                                index += rule.Input.Length;
                                 break;
                             }
                         }
@@ -137,11 +137,11 @@ namespace Mivoza.Pdf.NetStandard
             return result.ToArray();
         }
 
-        private static DockingPaneLoader LookupAt(System.Collections.IList lookups, int index)
+        private static OtfSubstitutionLookup LookupAt(System.Collections.IList lookups, int index)
         {
             // Returns null when the list is null or the index is past its end, instead of
             // throwing.
-            return lookups != null && index < lookups.Count ? lookups[index] as DockingPaneLoader : null;
+            return lookups != null && index < lookups.Count ? lookups[index] as OtfSubstitutionLookup : null;
         }
 
         public override string RemoveTextFile()

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal uint ImageDataOffset => imageDataOffset;
 
 		/// <summary>
-		/// Fixed 8-byte header of two ushorts and one uint; DomainContext switches on the first
+		/// Fixed 8-byte header of two ushorts and one uint; OtfIndexSubtable switches on the first
 		/// ushort.
 		/// </summary>
 		internal static OtfIndexSubHeader Parse(Stream lastVariable, uint valuesPosition)

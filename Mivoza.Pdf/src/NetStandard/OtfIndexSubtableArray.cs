@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private ushort lastGlyphIndex;
 
-		private DomainContext lastContainer;
+		private OtfIndexSubtable lastContainer;
 
 		internal OtfIndexSubtableArray()
 		{
@@ -19,10 +19,10 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal ushort LastGlyphIndex => lastGlyphIndex;
 
-		internal DomainContext IndexSubtable => lastContainer;
+		internal OtfIndexSubtable IndexSubtable => lastContainer;
 
 		/// <summary>
-		/// Reads two ushorts and a uint offset, then parses a DomainContext at variableCache plus
+		/// Reads two ushorts and a uint offset, then parses a OtfIndexSubtable at variableCache plus
 		/// that offset.
 		/// </summary>
 		internal static OtfIndexSubtableArray Parse(Stream lastVariable, uint valuesPosition, uint variableCache)
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
 			// The value count is the inclusive range between the two ushorts: 10 and 14 give 5. If
 			// the second is smaller, the uint arithmetic wraps to a huge count, which the subtable
 			// readers clamp to the remaining stream length.
-			result.lastContainer = DomainContext.ListWindow(lastVariable, (uint)result.lastGlyphIndex - result.firstGlyphIndex + 1u);
+			result.lastContainer = OtfIndexSubtable.Read(lastVariable, (uint)result.lastGlyphIndex - result.firstGlyphIndex + 1u);
 			return result;
 		}
 	}

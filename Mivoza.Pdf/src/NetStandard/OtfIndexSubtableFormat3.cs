@@ -3,7 +3,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class OtfIndexSubtableFormat3 : DomainContext
+	internal class OtfIndexSubtableFormat3 : OtfIndexSubtable
 	{
 		private ushort[] firstUri;
 
@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Same clamp as DeviceContext, but with 2-byte entries.
+		/// Same clamp as OtfIndexSubtableFormat1, but with 2-byte entries.
 		/// </summary>
 		internal static OtfIndexSubtableFormat3 ListWindow(Stream lastVariable, uint valuesPosition)
 		{
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		internal override uint UnregisterTemplate(ushort lastVariable, ushort valuesPosition)
+		internal override uint GetImageOffset(ushort lastVariable, ushort valuesPosition)
 		{
 			// A negative difference is out of range as well.
 			if (lastVariable - valuesPosition < 0 || lastVariable - valuesPosition >= firstUri.Length)

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         private ushort lookupCount;
         private ushort[] lookupOffsets;
-        private DatabaseDesigner[] lookups;
+        private OtfLookup[] lookups;
 
         internal OtfLookupList()
         {
@@ -30,13 +30,13 @@ namespace Mivoza.Pdf.NetStandard
             set => lookupOffsets = value;
         }
 
-        internal DatabaseDesigner[] Lookups
+        internal OtfLookup[] Lookups
         {
             get => lookups;
             set => lookups = value;
         }
 
-        internal static OtfLookupList Parse(Stream myStream, int aSubTableOffsetPosition, MenuSite aCoverageCache, IconScope aSubstFormat1Cache)
+        internal static OtfLookupList Parse(Stream myStream, int aSubTableOffsetPosition, MenuSite aCoverageCache, OtfVariationInstance aSubstFormat1Cache)
         {
             var startPosition1 = myStream.Position;
 
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
             lookupList.LookupOffsets = new ushort[lookupList.LookupCount];
             OtfTable.ReadUShortArray(myStream, lookupList.LookupOffsets, ref lookupList.isValid);
 
-            lookupList.Lookups = new DatabaseDesigner[lookupList.LookupCount];
+            lookupList.Lookups = new OtfLookup[lookupList.LookupCount];
 
             // The coverage cache takes priority; with neither cache the Lookups array stays full
             // of nulls.
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     var s6 = myStream.Seek(startPosition1 + lookupList.LookupOffsets[i], SeekOrigin.Begin);
 
-                    lookupList.Lookups[i] = DockingPaneLoader.ListWindow(myStream, 0, aCoverageCache);
+                    lookupList.Lookups[i] = OtfSubstitutionLookup.ListWindow(myStream, 0, aCoverageCache);
                 }
             }
             else if (aSubstFormat1Cache != null)
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     var s7 = myStream.Seek(startPosition1 + lookupList.LookupOffsets[i], SeekOrigin.Begin);
 
-                    lookupList.Lookups[i] = QueueResolver.ListWindow(myStream, 0, aSubstFormat1Cache);
+                    lookupList.Lookups[i] = OtfPositioningLookup.Read(myStream, 0, aSubstFormat1Cache);
                 }
             }
 

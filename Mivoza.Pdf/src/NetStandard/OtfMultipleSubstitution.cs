@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private ushort format;
         private ushort coverageOffset;
-        private FunctionHelper coverage;
+        private OtfCoverage coverage;
         private ushort[][] sequences;
 
         internal ushort ReduceDialog
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal FunctionHelper Coverage
+        internal OtfCoverage Coverage
         {
             get
             {
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
             if (lookup.coverageOffset > 0)
             {
                 stream.Seek(start + lookup.coverageOffset, SeekOrigin.Begin);
-                lookup.coverage = FunctionHelper.ListWindow(stream);
+                lookup.coverage = OtfCoverage.Read(stream);
             }
 
             lookup.sequences = new ushort[sequenceCount][];
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 for (int index = 0; index < glyphs.Length; index++)
                 {
-                    int coverageIndex = coverage.PublishDrive(glyphs[index]);
+                    int coverageIndex = coverage.IndexOf(glyphs[index]);
                     if (coverageIndex >= 0 && coverageIndex < sequences.Length)
                     {
                         result.AddRange(sequences[coverageIndex]);

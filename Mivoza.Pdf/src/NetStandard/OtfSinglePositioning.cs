@@ -17,13 +17,13 @@ namespace Mivoza.Pdf.NetStandard
     /// Base for the single adjustment subtables. uri holds the value format word that the derived
     /// parsers read.
     /// </summary>
-    internal class OtfSinglePositioning : StreamTree
+    internal class OtfSinglePositioning : OtfPositioningSubtable
     {
         protected ushort filterInitialized;
 
         protected ushort uri;
 
-        protected FunctionHelper optionsInstance;
+        protected OtfCoverage optionsInstance;
 
         public OtfSinglePositioning()
         {

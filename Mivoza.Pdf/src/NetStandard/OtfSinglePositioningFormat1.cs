@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
             if (num2 > 0)
             {
                 lastVariable.Seek(num + (long)((ulong)num2), System.IO.SeekOrigin.Begin);
-                textFileQueue.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+                textFileQueue.optionsInstance = OtfCoverage.Read(lastVariable);
             }
             return textFileQueue;
         }

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
             if (num2 > 0)
             {
                 lastVariable.Seek(num + (long)((ulong)num2), System.IO.SeekOrigin.Begin);
-                storeDesigner.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+                storeDesigner.optionsInstance = OtfCoverage.Read(lastVariable);
             }
             return storeDesigner;
         }

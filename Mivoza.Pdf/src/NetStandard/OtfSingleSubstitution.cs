@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         private ushort substFormat;
         private ushort coverageOffset;
-        private FunctionHelper coverage;
+        private OtfCoverage coverage;
         private Int16 deltaGlyphId;
         private ushort glyphCount;
         private ushort[] substitutes;
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
             set => coverageOffset = value;
         }
 
-        internal FunctionHelper Coverage
+        internal OtfCoverage Coverage
         {
             get => coverage;
             set => coverage = value;
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var s = myStream.Seek(startPosition + subTable.coverageOffset, SeekOrigin.Begin);
 
-                subTable.coverage = FunctionHelper.Parse(myStream);
+                subTable.coverage = OtfCoverage.Parse(myStream);
             }
 
             return subTable;

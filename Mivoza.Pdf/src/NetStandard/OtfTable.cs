@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Platforms 0 and 3 store UTF-16 big-endian text, so they are decoded that way
                 // only when the byte length is even. Odd lengths and other platforms go through
                 // the single-byte decoder.
-                string text = (platform == 0 || platform == 3) && (length % 2 == 0) ? System.Text.Encoding.BigEndianUnicode.GetString(data, 0, data.Length) : FunctionQueue.DeployMenuItem.DisconnectServer(data, 0, data.Length);
+                string text = (platform == 0 || platform == 3) && (length % 2 == 0) ? System.Text.Encoding.BigEndianUnicode.GetString(data, 0, data.Length) : WinAnsiEncoding.DeployMenuItem.DisconnectServer(data, 0, data.Length);
 
                 // Name ID 1 is the family name. It is stored in cjkFontFamily, and only the first
                 // such record is kept.

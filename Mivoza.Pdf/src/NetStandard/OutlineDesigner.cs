@@ -3,7 +3,7 @@ using JBig2Decoder.NETStandard;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Decodes the page of a JBIG2 context (see FileLayout) and hands it out.
+	/// Decodes the page of a JBIG2 context (see Jbig2Context) and hands it out.
 	/// </summary>
 	internal class OutlineDesigner
 	{
@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Decodes the context's data with its global segments; the number of pages decoded
 		/// (0 or 1).
 		/// </summary>
-		internal static int JoinSymbol(FileLayout context)
+		internal static int JoinSymbol(Jbig2Context context)
 		{
 			JBIG2StreamDecoder decoder = new JBIG2StreamDecoder();
 			if (context.Globals != null && context.Globals.Data.Length > 0)
@@ -37,13 +37,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The decoded page: packed rows of 1-bit pixels, 1 for black.
 		/// </summary>
-		internal static Directory SearchOutline(FileLayout context)
+		internal static Jbig2Page SearchOutline(Jbig2Context context)
 		{
 			if (context.Page == null)
 			{
 				JoinSymbol(context);
 			}
-			Directory page = new Directory();
+			Jbig2Page page = new Jbig2Page();
 			page.variableLength = context.Page.GetData(false);
 			return page;
 		}

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private ushort childOptions;
 
-		private EmulatorToken[] nextLog;
+		private OtfSignatureRecord[] nextLog;
 
 		internal uint UncheckStore
 		{
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal EmulatorToken[] IncreaseReference
+		internal OtfSignatureRecord[] IncreaseReference
 		{
 			get
 			{
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Reads an 8-byte header, then a ushort count of 12-byte EmulatorToken records whose
+		/// Reads an 8-byte header, then a ushort count of 12-byte OtfSignatureRecord records whose
 		/// offsets are relative to this table's start.
 		/// </summary>
 		internal static PackageManager ListWindow(Stream lastVariable, uint valuesPosition)
@@ -83,13 +83,13 @@ namespace Mivoza.Pdf.NetStandard
 			osVariable.activeOptions = SortToolbox(lastVariable, ref osVariable.isValid);
 			osVariable.logPosition = DisposeBitmap(lastVariable, ref osVariable.isValid);
 			osVariable.childOptions = DisposeBitmap(lastVariable, ref osVariable.isValid);
-			osVariable.nextLog = new EmulatorToken[osVariable.logPosition];
+			osVariable.nextLog = new OtfSignatureRecord[osVariable.logPosition];
 			for (int i = 0; i < osVariable.logPosition; i++)
 			{
 				// Each token seeks elsewhere to read its data, so the stream is moved back to the
 				// next 12-byte header after each token is read.
 				long recordStart = lastVariable.Position;
-				osVariable.nextLog[i] = EmulatorToken.ListWindow(lastVariable, 0, position);
+				osVariable.nextLog[i] = OtfSignatureRecord.Read(lastVariable, 0, position);
 				lastVariable.Position = recordStart + 12;
 			}
 			return osVariable;

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         private const OutlineFactory NumberToken = default(OutlineFactory);
 
-        private FunctionSet stream;
+        private PdfFileReadStream stream;
         private MethodQueue parser;
         private PdfSecurityHandler securityHandler;
         private string pdfVersion;
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
         private byte[] buffer = new byte[5 * 1024 * 1024];
         internal PackageResolver(Stream stream)
         {
-            this.stream = new FunctionSet(stream);
+            this.stream = new PdfFileReadStream(stream);
             this.parser = new MethodQueue(this.stream);
             this.trailers = new List<PdfCosStream>();
             this.pageDictionaries = new List<PdfCosDictionaryContainer>();
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
                 throw new PdfInvalidDataException("PDF file does not contain any trailer objects.");
 
             PdfCosDictionary encryptDictionary = null;
-            this.securityHandler = new DomainResolver();
+            this.securityHandler = new PassThroughSecurityHandler();
             PdfCosIndirectReference encryptReference = this.trailers[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptReference != null)
                 encryptDictionary = this.InsertDrive(encryptReference, this.securityHandler, true, "") as PdfCosDictionary;
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
         internal bool ShowServer(string password, int checkKind)
         {
             bool result = true;
-            this.securityHandler = new DomainResolver();
+            this.securityHandler = new PassThroughSecurityHandler();
             PdfCosIndirectReference encryptReference = this.trailers[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptReference != null)
             {
@@ -640,7 +640,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (subtype != "/Image" && lengthFromOffsets)
                         {
-                            cosStream.InternalStream = this.parser.PublishServer(streamLength, (int)cosStream.ClonePackage, (int)cosStream.SequenceNumber, new DomainResolver(), this.buffer);
+                            cosStream.InternalStream = this.parser.PublishServer(streamLength, (int)cosStream.ClonePackage, (int)cosStream.SequenceNumber, new PassThroughSecurityHandler(), this.buffer);
                             byte[] endStreamKeyword = new byte[] { 0x65, 0x6e, 0x64, 0x73, 0x74, 0x72, 0x65, 0x61, 0x6d }; // 'endstream'
                             byte[] candidate = new byte[endStreamKeyword.Length];
                             if (cosStream.InternalStream.Length > endStreamKeyword.Length)
@@ -650,7 +650,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     cosStream.InternalStream.Position = position;
                                     cosStream.InternalStream.Read(candidate, 0, candidate.Length);
-                                    if (FunctionResolver.BuildBuilder(endStreamKeyword, 0, candidate, 0, endStreamKeyword.Length))
+                                    if (PdfSyntaxHelper.BuildBuilder(endStreamKeyword, 0, candidate, 0, endStreamKeyword.Length))
                                         break;
                                 }
 
@@ -662,7 +662,7 @@ namespace Mivoza.Pdf.NetStandard
                             else
                                 cosStream.InternalStream.SetLength(0);
 
-                            if (cosStream.InternalStream.Length > 0 && !(this.securityHandler is DomainResolver))
+                            if (cosStream.InternalStream.Length > 0 && !(this.securityHandler is PassThroughSecurityHandler))
                                 cosStream.InternalStream = this.securityHandler.SortPciture(cosStream.InternalStream, (int)cosStream.ClonePackage, (int)cosStream.SequenceNumber) as PdfStream;
                         }
                         else
@@ -1325,7 +1325,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (result)
             {
-                this.securityHandler = new DomainResolver();
+                this.securityHandler = new PassThroughSecurityHandler();
                 PdfCosDictionaryContainer root = null;
                 PdfCosIndirectReference rootReference = this.trailers[0][PdfNames.Root] as PdfCosIndirectReference;
                 if (rootReference != null)
@@ -1359,9 +1359,9 @@ namespace Mivoza.Pdf.NetStandard
 
             byte[] signature = new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2d }; // '%PDF-'
 
-            int position = FunctionResolver.UpdateRegistry(this.buffer, 0, signature);
+            int position = PdfSyntaxHelper.UpdateRegistry(this.buffer, 0, signature);
             if (position >= 0)
-                this.pdfVersion = FunctionQueue.DeployMenuItem.DisconnectServer(this.buffer, position + 5, 3);
+                this.pdfVersion = WinAnsiEncoding.DeployMenuItem.DisconnectServer(this.buffer, position + 5, 3);
 
             return position;
         }
@@ -1378,16 +1378,16 @@ namespace Mivoza.Pdf.NetStandard
                 byte[] keyword = new byte[] { 0x73, 0x74, 0x61, 0x72, 0x74, 0x78, 0x72, 0x65, 0x66 }; // 'startxref'
                 for (int index = bytesRead - keyword.Length; index >= 0; index--)
                 {
-                    if (FunctionResolver.BuildBuilder(tail, index, keyword, 0, keyword.Length))
+                    if (PdfSyntaxHelper.BuildBuilder(tail, index, keyword, 0, keyword.Length))
                     {
                         index += 9;
 
-                        while (index < bytesRead && FunctionResolver.SearchPlugin(tail[index]))
+                        while (index < bytesRead && PdfSyntaxHelper.SearchPlugin(tail[index]))
                             index++;
 
                         int numberStart = index;
                         while (index < bytesRead && tail[index] >= 0x30 && tail[index] <= 0x39) index++;
-                        startXref = (long)DatabaseContext.SearchPlugin(tail, numberStart, index - numberStart);
+                        startXref = (long)PdfValueConverter.SearchPlugin(tail, numberStart, index - numberStart);
 
                         break;
                     }
@@ -1436,7 +1436,7 @@ namespace Mivoza.Pdf.NetStandard
                 this.stream.Seek(xrefOffset, SeekOrigin.Begin);
 
                 int value = this.stream.ReadByte();
-                while (FunctionResolver.SearchPlugin(value))
+                while (PdfSyntaxHelper.SearchPlugin(value))
                     value = this.stream.ReadByte();
 
                 this.stream.Seek(-1, SeekOrigin.Current);
@@ -1491,12 +1491,12 @@ namespace Mivoza.Pdf.NetStandard
                 if (tokenType != NumberToken)
                     return false;
 
-                int firstObject = (int)DatabaseContext.SearchPlugin(buffer, 0, tokenLength);
+                int firstObject = (int)PdfValueConverter.SearchPlugin(buffer, 0, tokenLength);
                 tokenLength = this.parser.SearchPartition.SplitQueue(buffer, out tokenType);
                 if (tokenType != NumberToken)
                     return false;
 
-                int count = (int)DatabaseContext.SearchPlugin(buffer, 0, tokenLength);
+                int count = (int)PdfValueConverter.SearchPlugin(buffer, 0, tokenLength);
                 if (firstObject < 0 || count < 0 || (long)firstObject + count > this.stream.Length)
                     return false;
 
@@ -1507,13 +1507,13 @@ namespace Mivoza.Pdf.NetStandard
                     if (tokenType != NumberToken)
                         return false;
 
-                    long offset = (long)DatabaseContext.SearchPlugin(buffer, 0, tokenLength);
+                    long offset = (long)PdfValueConverter.SearchPlugin(buffer, 0, tokenLength);
 
                     tokenLength = this.parser.SearchPartition.SplitQueue(buffer, out tokenType);
                     if (tokenType != NumberToken)
                         return false;
 
-                    int generation = (int)DatabaseContext.SearchPlugin(buffer, 0, tokenLength);
+                    int generation = (int)PdfValueConverter.SearchPlugin(buffer, 0, tokenLength);
 
                     tokenLength = this.parser.SearchPartition.SplitQueue(buffer, out tokenType);
                     char entryType = (char)buffer[0];
@@ -1736,11 +1736,11 @@ namespace Mivoza.Pdf.NetStandard
             {
                 int tokenLength = objectParser.SearchPartition.SplitQueue(this.buffer, out tokenType);
                 if (tokenType == NumberToken)
-                    objectNumbers[index] = (int)DatabaseContext.SearchPlugin(this.buffer, 0, tokenLength);
+                    objectNumbers[index] = (int)PdfValueConverter.SearchPlugin(this.buffer, 0, tokenLength);
 
                 tokenLength = objectParser.SearchPartition.SplitQueue(this.buffer, out tokenType);
                 if (tokenType == NumberToken)
-                    objectOffsets[index] = (int)DatabaseContext.SearchPlugin(this.buffer, 0, tokenLength);
+                    objectOffsets[index] = (int)PdfValueConverter.SearchPlugin(this.buffer, 0, tokenLength);
             }
 
             for (int k = 0; k < objectCount; k++)
@@ -2005,7 +2005,7 @@ namespace Mivoza.Pdf.NetStandard
             this.stream.Read(this.buffer, 0, 1024);
             this.stream.Position = position;
             byte[] signature = new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2d }; // '%PDF-'
-            int headerPosition = FunctionResolver.UpdateRegistry(this.buffer, 0, signature);
+            int headerPosition = PdfSyntaxHelper.UpdateRegistry(this.buffer, 0, signature);
             if (headerPosition >= 0)
                 this.stream.Position = position + headerPosition + 8;
 
@@ -2032,7 +2032,7 @@ namespace Mivoza.Pdf.NetStandard
                     previousNumberPosition = lastNumberPosition;
                     previousNumber = lastNumber;
                     lastNumberPosition = tokenPosition;
-                    lastNumber = (int)DatabaseContext.SearchPlugin(this.buffer, 0, tokenLength);
+                    lastNumber = (int)PdfValueConverter.SearchPlugin(this.buffer, 0, tokenLength);
                 }
 
                 if (tokenType == OutlineFactory.parentColor)
@@ -2180,8 +2180,8 @@ namespace Mivoza.Pdf.NetStandard
                         byte[] endObjectKeyword = new byte[] { 0x65, 0x6e, 0x64, 0x6f, 0x62, 0x6a }; // 'endobj'
                         int keywordLength = endObjectKeyword.Length;
                         this.stream.Read(this.buffer, 0, keywordLength);
-                        while (!FunctionResolver.BuildBuilder(this.buffer, 0, endStreamKeyword, 0, keywordLength) &&
-                            !FunctionResolver.BuildBuilder(this.buffer, 0, endObjectKeyword, 0, keywordLength))
+                        while (!PdfSyntaxHelper.BuildBuilder(this.buffer, 0, endStreamKeyword, 0, keywordLength) &&
+                            !PdfSyntaxHelper.BuildBuilder(this.buffer, 0, endObjectKeyword, 0, keywordLength))
                         {
                             value = this.stream.ReadByte();
                             if (value == -1)

@@ -5,5 +5,5 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Callback given the source stream, a save context and a long object number.
 	/// </summary>
-	internal delegate void PackageSettings(Stream sourceStream, DirectoryDictionary saveContext, long objectNumber);
+	internal delegate void PackageSettings(Stream sourceStream, PdfSaveContext saveContext, long objectNumber);
 }

@@ -4,7 +4,7 @@ using System.Globalization;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// The stringprep tables (RFC 3454) that EmulatorEditor prepares AES-256 passwords with
+	/// The stringprep tables (RFC 3454) that SaslPrep prepares AES-256 passwords with
 	/// (SASLprep, RFC 4013). Each char[][] entry is a single character or an inclusive range; only
 	/// the Basic Multilingual Plane is covered, as the password is checked one char at a time.
 	/// </summary>

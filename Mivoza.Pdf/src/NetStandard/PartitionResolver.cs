@@ -184,16 +184,16 @@ namespace Mivoza.Pdf.NetStandard
         private static int GetCompositionIndex(char character)
         {
             // Characters whose page lies past the table have no composition data.
-            if (character >> 8 >= FormContext.parentColor.Length)
+            if (character >> 8 >= CanonicalCompositions.parentColor.Length)
             {
                 return -1;
             }
-            var pageIndex = FormContext.parentColor[character >> 8];
+            var pageIndex = CanonicalCompositions.parentColor[character >> 8];
             if (pageIndex == -1)
             {
                 return -1;
             }
-            return FormContext.nodePosition[pageIndex, character & 255];
+            return CanonicalCompositions.nodePosition[pageIndex, character & 255];
         }
 
         private static int ComposePair(char first, char second)
@@ -208,29 +208,29 @@ namespace Mivoza.Pdf.NetStandard
             // row of partners, up to userDataID are seconds, up to categoryDisposed are firsts
             // with a single partner, and from there on are seconds with a single partner.
             var left = GetCompositionIndex(first);
-            if (left >= FormContext.userDataID && left < FormContext.categoryDisposed)
+            if (left >= CanonicalCompositions.userDataID && left < CanonicalCompositions.categoryDisposed)
             {
-                if (second == FormContext.valuesPosition[left - FormContext.userDataID, 0])
+                if (second == CanonicalCompositions.valuesPosition[left - CanonicalCompositions.userDataID, 0])
                 {
-                    return FormContext.valuesPosition[left - FormContext.userDataID, 1];
+                    return CanonicalCompositions.valuesPosition[left - CanonicalCompositions.userDataID, 1];
                 }
                 return -1;
             }
             var right = GetCompositionIndex(second);
-            if (right >= FormContext.categoryDisposed)
+            if (right >= CanonicalCompositions.categoryDisposed)
             {
-                if (first == FormContext.variableCache[right - FormContext.categoryDisposed, 0])
+                if (first == CanonicalCompositions.variableCache[right - CanonicalCompositions.categoryDisposed, 0])
                 {
-                    return FormContext.variableCache[right - FormContext.categoryDisposed, 1];
+                    return CanonicalCompositions.variableCache[right - CanonicalCompositions.categoryDisposed, 1];
                 }
                 return -1;
             }
 
-            if ((left >= 0 && left < FormContext.variableLength && right >= FormContext.variableLength &&
-                right < FormContext.userDataID))
+            if ((left >= 0 && left < CanonicalCompositions.variableLength && right >= CanonicalCompositions.variableLength &&
+                right < CanonicalCompositions.userDataID))
             {
-                var compositions = FormContext.lastVariable[left];
-                var column = right - FormContext.variableLength;
+                var compositions = CanonicalCompositions.lastVariable[left];
+                var column = right - CanonicalCompositions.variableLength;
 
                 if (column < compositions.Length)
                 {

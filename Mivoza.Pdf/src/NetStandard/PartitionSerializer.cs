@@ -20,13 +20,13 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class PartitionSerializer : OtfChainingContextSubstitution
     {
-        private FunctionHelper optionsInstance;
+        private OtfCoverage optionsInstance;
 
-        private Dialog childId;
+        private OtfClassDefinition childId;
 
-        private Dialog optionsCache;
+        private OtfClassDefinition optionsCache;
 
-        private Dialog logHandle;
+        private OtfClassDefinition logHandle;
 
         private ProcessQueue[][] timerEnabled;
 
@@ -53,22 +53,22 @@ namespace Mivoza.Pdf.NetStandard
             if (num2 > 0)
             {
                 lastVariable.Seek(num + (long)((ulong)num2), System.IO.SeekOrigin.Begin);
-                partitionSerializer.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+                partitionSerializer.optionsInstance = OtfCoverage.Read(lastVariable);
             }
             if (num3 > 0)
             {
                 lastVariable.Seek(num + (long)((ulong)num3), System.IO.SeekOrigin.Begin);
-                partitionSerializer.childId = Dialog.ListWindow(lastVariable);
+                partitionSerializer.childId = OtfClassDefinition.Read(lastVariable);
             }
             if (num4 > 0)
             {
                 lastVariable.Seek(num + (long)((ulong)num4), System.IO.SeekOrigin.Begin);
-                partitionSerializer.optionsCache = Dialog.ListWindow(lastVariable);
+                partitionSerializer.optionsCache = OtfClassDefinition.Read(lastVariable);
             }
             if (num5 > 0)
             {
                 lastVariable.Seek(num + (long)((ulong)num5), System.IO.SeekOrigin.Begin);
-                partitionSerializer.logHandle = Dialog.ListWindow(lastVariable);
+                partitionSerializer.logHandle = OtfClassDefinition.Read(lastVariable);
             }
             partitionSerializer.timerEnabled = new ProcessQueue[(int)num6][];
             for (int i = 0; i < num6; i++)
@@ -102,12 +102,12 @@ namespace Mivoza.Pdf.NetStandard
             for (int i = 0; i < lastVariable.Length; i++)
             {
                 bool flag = false;
-                int num = this.optionsInstance.PublishDrive(lastVariable[i]);
+                int num = this.optionsInstance.IndexOf(lastVariable[i]);
                 // Coverage decides whether the glyph is considered at all. The rule set is then
                 // picked by the glyph's input class.
                 if (num != -1 && num < this.timerEnabled.Length)
                 {
-                    int num2 = this.optionsCache.BuildNode(lastVariable[i]);
+                    int num2 = this.optionsCache.GetClass(lastVariable[i]);
                     if (num2 != -1 && num2 < this.timerEnabled.Length)
                     {
                         ProcessQueue[] array = this.timerEnabled[num2] ?? new ProcessQueue[0];
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.NetStandard
                             // lookup here.
                             while (num4 < lastVariable.Length && num3 < processQueue.PublishPane.Length)
                             {
-                                num2 = this.optionsCache.BuildNode(lastVariable[num4]);
+                                num2 = this.optionsCache.GetClass(lastVariable[num4]);
                                 if (num2 != processQueue.PublishPane[num3])
                                 {
                                     break;
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     // Backtrack classes use the backtrack class table, read
                                     // backward from i - 1.
-                                    num2 = this.childId.BuildNode(lastVariable[num4]);
+                                    num2 = this.childId.GetClass(lastVariable[num4]);
                                     if (num2 != processQueue.SplitBitmap[num3])
                                     {
                                         break;
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.NetStandard
                                     // the input sequence.
                                     for (num4 = i + processQueue.PublishPane.Length + 1; num4 < lastVariable.Length && num3 < processQueue.FindPath.Length; num4++, num3++)
                                     {
-                                        num2 = this.logHandle.BuildNode(lastVariable[num4]);
+                                        num2 = this.logHandle.GetClass(lastVariable[num4]);
                                         if (num2 != processQueue.FindPath[num3])
                                         {
                                             break;
@@ -195,10 +195,10 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)
         {
-            DockingPaneLoader loader;
+            OtfSubstitutionLookup loader;
             try
             {
-                loader = base.OrderConfig.DisconnectToolbar.Lookups[(int)lookupIndex] as DockingPaneLoader;
+                loader = base.OrderConfig.DisconnectToolbar.Lookups[(int)lookupIndex] as OtfSubstitutionLookup;
             }
             catch (System.ArgumentOutOfRangeException)
             {
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return glyph;
             }
-            return (loader != null) ? (ushort)loader.EditMenuItem(glyph) : glyph;
+            return (loader != null) ? (ushort)loader.SubstituteGlyph(glyph) : glyph;
         }
 
         public override string RemoveTextFile()

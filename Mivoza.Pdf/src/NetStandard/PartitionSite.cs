@@ -1825,7 +1825,7 @@ namespace Mivoza.Pdf.NetStandard
 
             TiffReader settings = new TiffReader();
             settings.Read(appStream, tiffStart, false, false);
-            DockingPaneTree entry = null;
+            TiffDirectoryEntry entry = null;
             if (settings.ConnectPage[0].RemoveTextFile.TryGetValue(TiffTagCode.addressSet, out entry))
             {
                 orientation = (int)entry.CloneServer;

@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfCosArray array = RedactTextString(state, symbols, text, 0.0);
 			if (array != null)
 			{
-				DirectoryDictionary writer = new DirectoryDictionary(0, outputStream, new DomainResolver(), false);
+				PdfSaveContext writer = new PdfSaveContext(0, outputStream, new PassThroughSecurityHandler(), false);
 				array.Save(writer, 0L);
 				PdfTokenWriter.ConnectPage(outputStream, "TJ\n");
 			}
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 				}
 			}
-			DirectoryDictionary writer = new DirectoryDictionary(0, outputStream, new DomainResolver(), false);
+			PdfSaveContext writer = new PdfSaveContext(0, outputStream, new PassThroughSecurityHandler(), false);
 			array.Save(writer, 0L);
 			PdfTokenWriter.ConnectPage(outputStream, "TJ\n");
 		}

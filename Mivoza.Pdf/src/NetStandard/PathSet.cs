@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.NetStandard;
 
 internal class PathSet
 {
-	private DirectoryConverter directoryConverter;
+	private TiffTagNumber directoryConverter;
 
 	private MemoryInvoker memoryInvoker;
 
@@ -12,7 +12,7 @@ internal class PathSet
 
 	private int integerValue;
 
-	internal DirectoryConverter UpdateAspect
+	internal TiffTagNumber UpdateAspect
 	{
 		get
 		{

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// </summary>
 		private int markedContentDepth;
 		private bool insideTextObject;
-		private DirectoryDictionary outputWriter;
+		private PdfSaveContext outputWriter;
 		private PdfBlockStream outputStream;
 		private PdfCosDictionary resources;
 		private PdfCosDictionary xObjects;
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// <param name="state">The parsing <see cref="PdfGraphicsState" />.</param>
 		internal PcitureStream(PdfContentStreamContainer container, PdfGraphicsState state) : base(container, state) {
 			outputStream = new PdfBlockStream();
-			outputWriter = new DirectoryDictionary(0, outputStream, new DomainResolver(), false);
+			outputWriter = new PdfSaveContext(0, outputStream, new PassThroughSecurityHandler(), false);
 			markedContentDepth = 0;
 			insideTextObject = false;
 			xObjects = new PdfCosDictionary();
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard {
 			get { return outputStream; }
 			set {
 				outputStream = value;
-				outputWriter = new DirectoryDictionary(0, outputStream, new DomainResolver(), false);
+				outputWriter = new PdfSaveContext(0, outputStream, new PassThroughSecurityHandler(), false);
 			}
 		}
 		/// <summary>
@@ -260,8 +260,8 @@ namespace Mivoza.Pdf.NetStandard {
 							outputStream.WriteByte((byte)currentByte);
 						}
 						if (currentByte == 0x49) {
-							if (FunctionResolver.SearchPlugin(nameAvailable.SearchPlugin.Peek())) {
-								if (FunctionResolver.SearchPlugin(previousByte) || previousByte == 0x3e || previousByte == 0x7e) {
+							if (PdfSyntaxHelper.SearchPlugin(nameAvailable.SearchPlugin.Peek())) {
+								if (PdfSyntaxHelper.SearchPlugin(previousByte) || previousByte == 0x3e || previousByte == 0x7e) {
 									if (markedContentDepth <= 0) {
 										break;
 									}

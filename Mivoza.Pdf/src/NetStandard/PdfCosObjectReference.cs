@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // Serializes object as PDF object.
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, this.objectNumber, this.generationNumber);
             PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "R");

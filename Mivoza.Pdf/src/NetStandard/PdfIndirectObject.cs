@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// returns objectNumber unchanged, so an object reached twice gets one number, e.g. called
 		/// with 7 twice gives 8 then 8.
 		/// </summary>
-		internal long AssignNumber(DirectoryDictionary saveContext, long objectNumber)
+		internal long AssignNumber(PdfSaveContext saveContext, long objectNumber)
 		{
 			if (saveContext.SplitControl != this.previousUri)
 			{
@@ -129,17 +129,17 @@ namespace Mivoza.Pdf.NetStandard
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			// If saveContext is not a DirectoryDictionary, null is passed on.
-			return AssignNumber(saveContext as DirectoryDictionary, objectNumber);
+			// If saveContext is not a PdfSaveContext, null is passed on.
+			return AssignNumber(saveContext as PdfSaveContext, objectNumber);
 		}
 
 
 		/// <summary>
-		/// <see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.
+		/// <see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(PdfSaveContext, long)"/> documentation.
 		/// </summary>
-		/// <param name="saveContext"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.</param>
-		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.</param>
-		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+		/// <param name="saveContext"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(PdfSaveContext, long)"/> documentation.</param>
+		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(PdfSaveContext, long)"/> documentation.</param>
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			// Writes the object only once per save pass, even when several references reach it.
 			if (saveContext.SplitControl != this.optionsLength)
@@ -164,17 +164,17 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// <see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Write(object, long)"/> documentation.
 		/// </summary>
-		/// <param name="saveContext"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.</param>
-		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(DirectoryDictionary, long)"/> documentation.</param>
+		/// <param name="saveContext"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(PdfSaveContext, long)"/> documentation.</param>
+		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(PdfSaveContext, long)"/> documentation.</param>
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-			Save(saveContext as DirectoryDictionary, objectNumber);
+			Save(saveContext as PdfSaveContext, objectNumber);
 		}
 
 		public bool ProcessObject(object saveContext)
 		{
-			DirectoryDictionary context = saveContext as DirectoryDictionary;
+			PdfSaveContext context = saveContext as PdfSaveContext;
 			bool firstInPass = this.processedUri != context.SplitControl;
 			this.processedUri = context.SplitControl;
 			return firstInPass;
@@ -182,14 +182,14 @@ namespace Mivoza.Pdf.NetStandard
 
 		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
 		{
-			this.previousUri = (saveContext as DirectoryDictionary).SplitControl;
+			this.previousUri = (saveContext as PdfSaveContext).SplitControl;
 			this.indirectNumber = objectNumber;
 			return objectNumber + 1;
 		}
 
 		public void WriteNoCheck(object saveContext, long objectNumber)
 		{
-			Save(saveContext as DirectoryDictionary, objectNumber);
+			Save(saveContext as PdfSaveContext, objectNumber);
 		}
 	}
 }

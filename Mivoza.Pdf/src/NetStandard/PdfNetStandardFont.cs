@@ -7,18 +7,18 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal class PdfNetStandardFont : PdfFont
 	{
-		private FunctionInvoker fontFaceKind;
+		private CjkFontFace fontFaceKind;
 
 		internal PdfNetStandardFont(PdfStandardFontFace fontFace, double fontSize)
 		{
 			int num = (int)fontFace;
-			this.fontFaceKind = (FunctionInvoker)(num - 100);
+			this.fontFaceKind = (CjkFontFace)(num - 100);
 			base.Size = fontSize;
 			base.SelectConfig = GetFontDictionary();
 			LoadFontData();
 		}
 
-		internal PdfNetStandardFont(FunctionInvoker fontFaceKind, double fontSize)
+		internal PdfNetStandardFont(CjkFontFace fontFaceKind, double fontSize)
 		{
 			this.fontFaceKind = fontFaceKind;
 			base.Size = fontSize;
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
 			LoadFontData();
 		}
 
-		internal FunctionInvoker FontFaceKind
+		internal CjkFontFace FontFaceKind
 		{
 			get
 			{
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private PdfCosDictionaryContainer GetFontDictionary()
 		{
-			FunctionInvoker faceKind = this.fontFaceKind;
+			CjkFontFace faceKind = this.fontFaceKind;
 			int num = (int)faceKind;
 			int familyIndex = num / 4;
 			PdfCosDictionary pdfCosDictionary = new PdfCosDictionary();

@@ -1413,7 +1413,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static void BeginMarkedContent(Stream stream, string tag)
         {
-            string normalTag = FunctionResolver.UpdateAspect(tag, tag.StartsWith("/"));
+            string normalTag = PdfSyntaxHelper.UpdateAspect(tag, tag.StartsWith("/"));
 
             PdfTokenWriter.ConnectPage(stream, $"{normalTag} BMC\n");
         }
@@ -1424,11 +1424,11 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static void BeginMarkedContent(Stream stream, string tag, PdfCosDictionary cosDictionary)
         {
-            string normalTag = FunctionResolver.UpdateAspect(tag, tag.StartsWith("/"));
+            string normalTag = PdfSyntaxHelper.UpdateAspect(tag, tag.StartsWith("/"));
 
             PdfTokenWriter.ConnectPage(stream, $"{normalTag} ");
 
-            DirectoryDictionary writer = new DirectoryDictionary(0, stream, new DomainResolver(), false);
+            PdfSaveContext writer = new PdfSaveContext(0, stream, new PassThroughSecurityHandler(), false);
             
             cosDictionary.Save(writer, 0);
 

@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Skips bytes while FunctionResolver.SearchPlugin accepts them, then steps back one byte
+		/// Skips bytes while PdfSyntaxHelper.SearchPlugin accepts them, then steps back one byte
 		/// so the next read sees the first rejected byte. At end of stream nothing is stepped back.
 		/// </summary>
 		internal void SearchPartition()
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				current = this.stream.ReadByte();
 			}
-			while (FunctionResolver.SearchPlugin(current));
+			while (PdfSyntaxHelper.SearchPlugin(current));
 			if (current != -1)
 			{
 				this.stream.Seek(-1L, SeekOrigin.Current);

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal Type1FontMetrics UpdateRegistry(Stream stream)
 		{
-			DockingPaneCollection reader = new DockingPaneCollection(stream);
+			LittleEndianReader reader = new LittleEndianReader(stream);
 			QueueStack header = this.ReadHeader(reader);
 			MemoryConverter extendedMetrics = this.ReadExtendedMetrics(reader, (long)header.extMetricsOffset);
 			string faceName = this.ReadFaceName(reader, (long)header.driverInfo);
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				length++;
 			}
-			return FunctionQueue.DeployMenuItem.DisconnectServer(buffer, 0, length);
+			return WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length);
 		}
 
 		private int[] ReadWidths(BinaryStreamReader reader, long offset, byte firstChar, byte lastChar)

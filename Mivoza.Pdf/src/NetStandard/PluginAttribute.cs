@@ -5,7 +5,7 @@ using Mivoza.Pdf.Content;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal partial class PluginAttribute : LineType
+	internal partial class PluginAttribute : CMapTableEncoding
 	{
 		// Fields
 		private int[] categoryDisposed;

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.NetStandard
                 // The table records are read before this seek. After it, the stream is left inside
                 // the coverage table and not at the end of the subtable.
                 lastVariable.Seek(num + (long)((ulong)num2), System.IO.SeekOrigin.Begin);
-                pluginLoader.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+                pluginLoader.optionsInstance = OtfCoverage.Read(lastVariable);
             }
             return pluginLoader;
         }

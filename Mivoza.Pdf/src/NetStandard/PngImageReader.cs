@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosNumber colors = new PdfCosNumber(3);
             decodeParms[PdfNames.Colors] = colors;
 
-            DockingPaneResolver reader = new DockingPaneResolver(stream);
+            BigEndianFontDataReader reader = new BigEndianFontDataReader(stream);
 
             int bytesToRead = readBuffer.Length;//data in chunks
             int bytesRead = 0;
@@ -59,30 +59,30 @@ namespace Mivoza.Pdf.NetStandard
             while (readChunks)
             {
                 //png spec https://www.w3.org/TR/PNG-Structure.html
-                int chunkSize = reader.RebuildPath();//chunk data length
-                int chunkType = reader.RebuildPath();//chunk type
+                int chunkSize = reader.ReadInt32();//chunk data length
+                int chunkType = reader.ReadInt32();//chunk type
 
                 if (chunkType == 0)
                 {
                     throw new PngDecodeException("Invalid PNG image, missing IEND chunk.");
                 }
 
-                if (chunkType == FileManager.rootId)
+                if (chunkType == PngChunkIds.rootId)
                 {
                     //end
                     readChunks = false;
                 }
-                else if (chunkType == FileManager.categoryInstance || chunkType == FileManager.fontEnabled ||
-                    chunkType == FileManager.parentUrl || chunkType == FileManager.userDataCollection)
+                else if (chunkType == PngChunkIds.categoryInstance || chunkType == PngChunkIds.fontEnabled ||
+                    chunkType == PngChunkIds.parentUrl || chunkType == PngChunkIds.userDataCollection)
                 {
                     //IHDR or tRNS or PLTE or IDAT
 
-                    if (chunkType == FileManager.categoryInstance)
+                    if (chunkType == PngChunkIds.categoryInstance)
                     {
-                        this.width = reader.RebuildPath();
+                        this.width = reader.ReadInt32();
                         decodeParms[PdfNames.Columns] = new PdfCosNumber(this.width);
 
-                        height = reader.RebuildPath();
+                        height = reader.ReadInt32();
 
                         bitDepth = reader.CopyBuilder();
                         decodeParms[PdfNames.BitsPerComponent] = new PdfCosNumber(bitDepth);
@@ -109,14 +109,14 @@ namespace Mivoza.Pdf.NetStandard
                         int filterMethod = reader.CopyBuilder();//filter method
                         interlaceMethod = reader.CopyBuilder();//interlace method
                     }
-                    else if (chunkType == FileManager.fontEnabled)
+                    else if (chunkType == PngChunkIds.fontEnabled)
                     {
                         //PLTE (palette)
                         this.palette = new PdfBlockStream();
 
                         CopyChunkData(stream, readBuffer, chunkSize, this.palette);
                     }
-                    else if (chunkType == FileManager.userDataCollection)
+                    else if (chunkType == PngChunkIds.userDataCollection)
                     {
                         // IDAT
                         buffer = new PdfBlockStream();
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         buffer.WriteTo(imageData);
                     }
-                    else if (chunkType == FileManager.parentUrl)
+                    else if (chunkType == PngChunkIds.parentUrl)
                     {
                         //tRNS (transparency)
                         transparency = new PdfBlockStream();

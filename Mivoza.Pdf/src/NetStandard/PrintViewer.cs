@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.NetStandard
 					case "/JBIG2":
 						try
 						{
-							BuilderAttribute builderAttribute = new BuilderAttribute(decodeParms[i] as PdfCosDictionary);
+							Jbig2DecodeFilter builderAttribute = new Jbig2DecodeFilter(decodeParms[i] as PdfCosDictionary);
 							builderAttribute.ConnectPage(source, target);
 						}
 						catch

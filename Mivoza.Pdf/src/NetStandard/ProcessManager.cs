@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class ProcessManager : ProjectDictionary
     {
-        private Dialog childUri;
+        private OtfClassDefinition childUri;
 
-        private Dialog filterID;
+        private OtfClassDefinition filterID;
 
         private OtfPairValueRecord[][] pathID;
 
@@ -62,17 +62,17 @@ namespace Mivoza.Pdf.NetStandard
             if (num2 > 0)
             {
                 lastVariable.Seek(num + (long)((ulong)num2), System.IO.SeekOrigin.Begin);
-                processManager.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+                processManager.optionsInstance = OtfCoverage.Read(lastVariable);
             }
             if (num3 > 0)
             {
                 lastVariable.Seek(num + (long)((ulong)num3), System.IO.SeekOrigin.Begin);
-                processManager.childUri = Dialog.ListWindow(lastVariable);
+                processManager.childUri = OtfClassDefinition.Read(lastVariable);
             }
             if (num4 > 0)
             {
                 lastVariable.Seek(num + (long)((ulong)num4), System.IO.SeekOrigin.Begin);
-                processManager.filterID = Dialog.ListWindow(lastVariable);
+                processManager.filterID = OtfClassDefinition.Read(lastVariable);
             }
             return processManager;
         }

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         private ZlibCodec _codec;
         private bool _isEndOfInputStream;
-        private EditorSettings _flushMode;
+        private FlushType _flushMode;
         private ZlibCodecMode _mode;
         private DeflateCompressionLevel _level;
         private byte[] _buffer;
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal ProcessOptions(Stream stream, ZlibCodecMode mode, DeflateCompressionLevel level)
         {
-            _flushMode = EditorSettings.lastVariable;
+            _flushMode = FlushType.lastVariable;
             _streamToFlate = stream;
             _mode = mode;
             _level = level;
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (_isEndOfInputStream && _mode == ZlibCodecMode.recourseSort)
                 {
-                    bytesCopied = _codec.SplitSelection(EditorSettings.userDataID);
+                    bytesCopied = _codec.SplitSelection(FlushType.userDataID);
                     if (bytesCopied != 0 && bytesCopied != 1)
                         return 0;
                 }
@@ -171,9 +171,9 @@ namespace Mivoza.Pdf.NetStandard
 
                 int result;
                 if (_mode == ZlibCodecMode.recourseSort)
-                    result = _codec.SplitSelection(EditorSettings.userDataID);
+                    result = _codec.SplitSelection(FlushType.userDataID);
                 else
-                    result = _codec.AllocateAspect(EditorSettings.userDataID);
+                    result = _codec.AllocateAspect(FlushType.userDataID);
 
                 if (result != 1 && result != 0)
                     return;

@@ -13,7 +13,7 @@ using Mivoza.Pdf.Graphics.Fonts.Woff;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class ProjectDictionary : StreamTree
+    internal class ProjectDictionary : OtfPositioningSubtable
     {
         protected ushort filterInitialized;
 
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 
         protected ushort sessionAvailable;
 
-        protected FunctionHelper optionsInstance;
+        protected OtfCoverage optionsInstance;
 
         public ProjectDictionary()
         {

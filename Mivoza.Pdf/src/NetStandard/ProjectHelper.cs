@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// Delegate that receives a source stream, the save context it is written into and the object
 	/// number assigned to it.
 	/// </summary>
-	internal delegate void TextFileContext(Stream sourceStream, DirectoryDictionary saveContext, long objectNumber);
+	internal delegate void TextFileContext(Stream sourceStream, PdfSaveContext saveContext, long objectNumber);
 	/// <summary>
 	/// Contract for objects that take part in writing a document: each gets an object number and
 	/// then writes itself into the save context.

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal long DisconnectSymbol(DirectoryDictionary context, long nextNumber)
+        internal long DisconnectSymbol(PdfSaveContext context, long nextNumber)
         {
             // Returns the next free object number: for example nextNumber 7 assigns 7 and returns
             // 8, or returns 7 untouched if already numbered in this pass.
@@ -93,12 +93,12 @@ namespace Mivoza.Pdf.NetStandard
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long AssignObjectNumber(Object saveContext, long objectNumber)
         {
-            // A context that is not a DirectoryDictionary becomes null here and fails on the first
+            // A context that is not a PdfSaveContext becomes null here and fails on the first
             // member access.
-            return this.DisconnectSymbol(saveContext as DirectoryDictionary, objectNumber);
+            return this.DisconnectSymbol(saveContext as PdfSaveContext, objectNumber);
         }
 
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             // Uses its own marker, separate from versionPosition, so numbering and writing each
             // run once per pass independently.
@@ -120,8 +120,8 @@ namespace Mivoza.Pdf.NetStandard
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void Write(Object saveContext, long objectNumber)
         {
-            // A context that is not a DirectoryDictionary becomes null here and fails in Save.
-            this.Save(saveContext as DirectoryDictionary, objectNumber);
+            // A context that is not a PdfSaveContext becomes null here and fails in Save.
+            this.Save(saveContext as PdfSaveContext, objectNumber);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Run rule, scored along rows and along columns and then summed.
         /// </summary>
-        internal static int RebuildControl(IconSerializer symbol)
+        internal static int RebuildControl(ByteMatrix symbol)
         {
             return ComputeRunPenalty(symbol, true) + ComputeRunPenalty(symbol, false);
         }
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Each 2x2 block of one value adds 3. Blocks overlap, so a solid 3x3 area counts as four
         /// blocks and scores 12.
         /// </summary>
-        internal static int UpdateRegistry(IconSerializer symbol)
+        internal static int UpdateRegistry(ByteMatrix symbol)
         {
             int penalty = 0;
             sbyte[][] modules = symbol.CopyAction();
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Adds 40 for each 1,0,1,1,1,0,1 sequence (the 1:1:3:1:1 finder shape) that has four 0
         /// modules directly after or before it, in rows and in columns.
         /// </summary>
-        internal static int BuildBuilder(IconSerializer symbol)
+        internal static int BuildBuilder(ByteMatrix symbol)
         {
             int penalty = 0;
             sbyte[][] modules = symbol.CopyAction();
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Scores the distance of the share of 1 modules from one half, adding 10 for every full 5
         /// percent. For example, 60 of 100 gives 10 percent, which is 2 steps and scores 20.
         /// </summary>
-        internal static int SearchPlugin(IconSerializer symbol)
+        internal static int SearchPlugin(ByteMatrix symbol)
         {
             int darkCount = 0;
             sbyte[][] modules = symbol.CopyAction();
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Five equal modules in a line add 3 and each further one adds 1, so a run of 7 scores 5.
         /// </summary>
-        private static int ComputeRunPenalty(IconSerializer symbol, bool horizontal)
+        private static int ComputeRunPenalty(ByteMatrix symbol, bool horizontal)
         {
             int penalty = 0;
             int runLength = 0;

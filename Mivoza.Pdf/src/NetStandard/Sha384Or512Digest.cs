@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// SHA-384 or SHA-512, by the digest size in bits.
 	/// </summary>
-	internal class Sha384Or512Digest : IconInvoker
+	internal class Sha384Or512Digest : MessageDigest
 	{
 		private int bits;
 

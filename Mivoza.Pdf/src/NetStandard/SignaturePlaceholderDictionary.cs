@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosString pdfCosString = lastVariable[PdfNames.Contents] as PdfCosString;
             if (pdfCosString != null)
             {
-                string newString = DatabaseContext.BuildBuilder(pdfCosString.BinaryValue);
+                string newString = PdfValueConverter.BuildBuilder(pdfCosString.BinaryValue);
                 this[PdfNames.Contents] = new PdfCosRawString(newString);
             }
         }
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
             get { return activeColor; }
             set { activeColor = value; }
         }
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             this.WriteNoCheck(saveContext, objectNumber);
         }
@@ -74,13 +74,13 @@ namespace Mivoza.Pdf.NetStandard
             // real signature longer than this will not fit the space.
             int estimatedSigLength = this.messageAvailable != null ? this.messageAvailable.SearchPlugin() : 0;
 
-            DirectoryDictionary saveContext = saveContextObj as DirectoryDictionary;
+            PdfSaveContext saveContext = saveContextObj as PdfSaveContext;
 
             if (this.messageAvailable != null)
             {
                 // Contents and ByteRange are replaced here when a signature is attached; otherwise
                 // the values copied in by the constructor are kept on save.
-                string newString = DatabaseContext.BuildBuilder(new byte[estimatedSigLength]);
+                string newString = PdfValueConverter.BuildBuilder(new byte[estimatedSigLength]);
                 this[PdfNames.Contents] = new PdfCosRawString(newString);
                 // Fixed-width placeholder of 32 spaces inside brackets; the real ByteRange must fit
                 // this width, because the bytes are overwritten in place and no offset may shift.

@@ -3,12 +3,12 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class OtfChainingContextPositioningFormat2 : DomainList
+    internal class OtfChainingContextPositioningFormat2 : OtfChainingContextPositioning
     {
-        private FunctionHelper optionsInstance;
-        private Dialog childId;
-        private Dialog optionsCache;
-        private Dialog logHandle;
+        private OtfCoverage optionsInstance;
+        private OtfClassDefinition childId;
+        private OtfClassDefinition optionsCache;
+        private OtfClassDefinition logHandle;
         private ProcessQueue[][] timerEnabled;
         internal OtfChainingContextPositioningFormat2() { }
 
@@ -25,19 +25,19 @@ namespace Mivoza.Pdf.NetStandard
             OtfTable.DisableAssistant(lastVariable, ruleSetOffsets, ref table.isValid);
             if(lookup1Offset > 0) {
                 lastVariable.Seek(tableStart + lookup1Offset, SeekOrigin.Begin);
-                table.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+                table.optionsInstance = OtfCoverage.Read(lastVariable);
             }
             if(lookup2Offset > 0) {
                 lastVariable.Seek(tableStart + lookup2Offset, SeekOrigin.Begin);
-                table.childId = Dialog.ListWindow(lastVariable);
+                table.childId = OtfClassDefinition.Read(lastVariable);
             }
             if(lookup3Offset > 0) {
                 lastVariable.Seek(tableStart + lookup3Offset, SeekOrigin.Begin);
-                table.optionsCache = Dialog.ListWindow(lastVariable);
+                table.optionsCache = OtfClassDefinition.Read(lastVariable);
             }
             if(lookup4Offset > 0) {
                 lastVariable.Seek(tableStart + lookup4Offset, SeekOrigin.Begin);
-                table.logHandle = Dialog.ListWindow(lastVariable);
+                table.logHandle = OtfClassDefinition.Read(lastVariable);
             }
             table.timerEnabled = new ProcessQueue[sequenceRuleSetCount][];
             for(int i = 0; i < sequenceRuleSetCount; i++) {
@@ -60,11 +60,11 @@ namespace Mivoza.Pdf.NetStandard
             return "Chaining context lookup - format 2";
         }
     }
-    internal class OtfChainingContextPositioningFormat3 : DomainList
+    internal class OtfChainingContextPositioningFormat3 : OtfChainingContextPositioning
     {
-        private FunctionHelper[] propStoreHeader;
-        private FunctionHelper[] childUserData;
-        private FunctionHelper[] wrapperSet;
+        private OtfCoverage[] propStoreHeader;
+        private OtfCoverage[] childUserData;
+        private OtfCoverage[] wrapperSet;
         private ushort[] windowCache;
         internal OtfChainingContextPositioningFormat3() { }
 
@@ -75,34 +75,34 @@ namespace Mivoza.Pdf.NetStandard
             ushort backtrackGlyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort[] backtrackOffsets = new ushort[backtrackGlyphCount];
             OtfTable.DisableAssistant(lastVariable, backtrackOffsets, ref table.isValid);
-            table.propStoreHeader = new FunctionHelper[backtrackGlyphCount];
+            table.propStoreHeader = new OtfCoverage[backtrackGlyphCount];
             ushort inputGlyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort[] inputOffsets = new ushort[inputGlyphCount];
             OtfTable.DisableAssistant(lastVariable, inputOffsets, ref table.isValid);
-            table.childUserData = new FunctionHelper[inputGlyphCount];
+            table.childUserData = new OtfCoverage[inputGlyphCount];
             ushort lookaheadGlyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort[] lookaheadOffsets = new ushort[lookaheadGlyphCount];
             OtfTable.DisableAssistant(lastVariable, lookaheadOffsets, ref table.isValid);
-            table.wrapperSet = new FunctionHelper[lookaheadGlyphCount];
+            table.wrapperSet = new OtfCoverage[lookaheadGlyphCount];
             ushort seqLookupCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             table.windowCache = new ushort[2 * seqLookupCount];
             OtfTable.DisableAssistant(lastVariable, table.windowCache, ref table.isValid);
             for(int i = 0; i < backtrackGlyphCount; i++) {
                 if(backtrackOffsets[i] > 0) {
                     lastVariable.Seek(tableStart + backtrackOffsets[i], SeekOrigin.Begin);
-                    table.propStoreHeader[i] = FunctionHelper.ListWindow(lastVariable);
+                    table.propStoreHeader[i] = OtfCoverage.Read(lastVariable);
                 }
             }
             for(int i = 0; i < inputGlyphCount; i++) {
                 if(inputOffsets[i] > 0) {
                     lastVariable.Seek(tableStart + inputOffsets[i], SeekOrigin.Begin);
-                    table.childUserData[i] = FunctionHelper.ListWindow(lastVariable);
+                    table.childUserData[i] = OtfCoverage.Read(lastVariable);
                 }
             }
             for(int i = 0; i < lookaheadGlyphCount; i++) {
                 if(lookaheadOffsets[i] > 0) {
                     lastVariable.Seek(tableStart + lookaheadOffsets[i], SeekOrigin.Begin);
-                    table.wrapperSet[i] = FunctionHelper.ListWindow(lastVariable);
+                    table.wrapperSet[i] = OtfCoverage.Read(lastVariable);
                 }
             }
             return table;
@@ -112,10 +112,10 @@ namespace Mivoza.Pdf.NetStandard
             return "Chaining context lookup - format 3";
         }
     }
-    internal class OtfContextPositioning : StreamTree
+    internal class OtfContextPositioning : OtfPositioningSubtable
     {
         protected ushort filterInitialized;
-        private IconScope timerInstance;
+        private OtfVariationInstance timerInstance;
 
         public OtfContextPositioning() { }
 
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal IconScope OrderConfig {
+        internal OtfVariationInstance OrderConfig {
             get {
                 return timerInstance;
             }
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static OtfContextPositioning ListWindow(Stream lastVariable, IconScope valuesPosition) {
+        internal static OtfContextPositioning ListWindow(Stream lastVariable, OtfVariationInstance valuesPosition) {
             OtfContextPositioning table = null;
             bool isValid = true;
             ushort format = OtfTable.DisposeBitmap(lastVariable, ref isValid);
@@ -167,8 +167,8 @@ namespace Mivoza.Pdf.NetStandard
     }
     internal class OtfContextPositioningFormat1 : OtfContextPositioning
     {
-        private FunctionHelper optionsInstance;
-        private EditorProvider[][] handlerHeader;
+        private OtfCoverage optionsInstance;
+        private OtfContextRule[][] handlerHeader;
 
         internal OtfContextPositioningFormat1() { }
 
@@ -182,19 +182,19 @@ namespace Mivoza.Pdf.NetStandard
             OtfTable.DisableAssistant(lastVariable, ruleSetOffsets, ref table.isValid);
             if(coverageOffset > 0) {
                 lastVariable.Seek(tableStart + coverageOffset, SeekOrigin.Begin);
-                table.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+                table.optionsInstance = OtfCoverage.Read(lastVariable);
             }
-            table.handlerHeader = new EditorProvider[glyphCount][];
+            table.handlerHeader = new OtfContextRule[glyphCount][];
             for(int i = 0; i < glyphCount; i++) {
                 if(ruleSetOffsets[i] != 0) {
                     lastVariable.Seek(tableStart + ruleSetOffsets[i], SeekOrigin.Begin);
                     ushort ruleCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
                     ushort[] ruleOffsets = new ushort[ruleCount];
                     OtfTable.DisableAssistant(lastVariable, ruleOffsets, ref table.isValid);
-                    table.handlerHeader[i] = new EditorProvider[ruleCount];
+                    table.handlerHeader[i] = new OtfContextRule[ruleCount];
                     for(int j = 0; j < ruleCount; j++) {
                         lastVariable.Seek(tableStart + ruleSetOffsets[i] + ruleOffsets[j], SeekOrigin.Begin);
-                        table.handlerHeader[i][j] = EditorProvider.ListWindow(lastVariable);
+                        table.handlerHeader[i][j] = OtfContextRule.Read(lastVariable);
                     }
                 }
             }
@@ -207,9 +207,9 @@ namespace Mivoza.Pdf.NetStandard
     }
     internal class OtfContextPositioningFormat2 : OtfContextPositioning
     {
-        private FunctionHelper optionsInstance;
-        private Dialog firstMessage;
-        private EditorProvider[][] handlerHeader;
+        private OtfCoverage optionsInstance;
+        private OtfClassDefinition firstMessage;
+        private OtfContextRule[][] handlerHeader;
 
         internal OtfContextPositioningFormat2() { }
 
@@ -224,23 +224,23 @@ namespace Mivoza.Pdf.NetStandard
             OtfTable.DisableAssistant(lastVariable, ruleSetOffsets, ref table.isValid);
             if(coverageOffset > 0) {
                 lastVariable.Seek(tableStart + coverageOffset, SeekOrigin.Begin);
-                table.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+                table.optionsInstance = OtfCoverage.Read(lastVariable);
             }
             if(classDefOffset > 0) {
                 lastVariable.Seek(tableStart + classDefOffset, SeekOrigin.Begin);
-                table.firstMessage = Dialog.ListWindow(lastVariable);
+                table.firstMessage = OtfClassDefinition.Read(lastVariable);
             }
-            table.handlerHeader = new EditorProvider[classSequenceRuleSetCount][];
+            table.handlerHeader = new OtfContextRule[classSequenceRuleSetCount][];
             for(int i = 0; i < classSequenceRuleSetCount; i++) {
                 if(ruleSetOffsets[i] != 0) {
                     lastVariable.Seek(tableStart + ruleSetOffsets[i], SeekOrigin.Begin);
                     ushort ruleCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
                     ushort[] ruleOffsets = new ushort[ruleCount];
                     OtfTable.DisableAssistant(lastVariable, ruleOffsets, ref table.isValid);
-                    table.handlerHeader[i] = new EditorProvider[ruleCount];
+                    table.handlerHeader[i] = new OtfContextRule[ruleCount];
                     for(int j = 0; j < ruleCount; j++) {
                         lastVariable.Seek(tableStart + ruleSetOffsets[i] + ruleOffsets[j], SeekOrigin.Begin);
-                        table.handlerHeader[i][j] = EditorProvider.ListWindow(lastVariable);
+                        table.handlerHeader[i][j] = OtfContextRule.Read(lastVariable);
                     }
                 }
             }
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.NetStandard
     }
     internal class OtfContextPositioningFormat3 : OtfContextPositioning
     {
-        private FunctionHelper[] childFont;
+        private OtfCoverage[] childFont;
         private ushort[] windowCache;
         internal OtfContextPositioningFormat3() { }
 
@@ -265,13 +265,13 @@ namespace Mivoza.Pdf.NetStandard
             ushort backtrackGlyphCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
             ushort[] coverageOffsets = new ushort[glyphCount];
             OtfTable.DisableAssistant(lastVariable, coverageOffsets, ref table.isValid);
-            table.childFont = new FunctionHelper[glyphCount];
+            table.childFont = new OtfCoverage[glyphCount];
             table.windowCache = new ushort[2 * backtrackGlyphCount];
             OtfTable.DisableAssistant(lastVariable, table.windowCache, ref table.isValid);
             for(int i = 0; i < coverageOffsets.Length; i++) {
                 if(coverageOffsets[i] > 0) {
                     lastVariable.Seek(tableStart + coverageOffsets[i], SeekOrigin.Begin);
-                    table.childFont[i] = FunctionHelper.ListWindow(lastVariable);
+                    table.childFont[i] = OtfCoverage.Read(lastVariable);
                 }
             }
             return table;
@@ -281,10 +281,10 @@ namespace Mivoza.Pdf.NetStandard
             return "Context lookup - format 3";
         }
     }
-    internal class OtfCursivePositioning : StreamTree
+    internal class OtfCursivePositioning : OtfPositioningSubtable
     {
         protected ushort filterInitialized;
-        protected FunctionHelper optionsInstance;
+        protected OtfCoverage optionsInstance;
         protected OtfAnchor[] previousLog;
         public OtfCursivePositioning() { }
 
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.NetStandard
             OtfTable.DisableAssistant(lastVariable, anchorOffsets, ref table.isValid);
             if(coverageOffset > 0) {
                 lastVariable.Seek(tableStart + coverageOffset, SeekOrigin.Begin);
-                table.optionsInstance = FunctionHelper.ListWindow(lastVariable);
+                table.optionsInstance = OtfCoverage.Read(lastVariable);
             }
             for(int i = 0; i < anchorOffsets.Length; i++) {
                 if(anchorOffsets[i] != 0) {

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
 			int second = stream.ReadByte();
 			if (first == 'I' && second == 'I')
 			{
-				reader = new DockingPaneCollection(stream);
+				reader = new LittleEndianReader(stream);
 			}
 			else if (first == 'M' && second == 'M')
 			{
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
 				value = reader.UpdateAspect();
 			}
 			PathSet entry = new PathSet();
-			entry.UpdateAspect = (DirectoryConverter)tag;
+			entry.UpdateAspect = (TiffTagNumber)tag;
 			entry.CopyStream = type;
 			entry.CopyAction = value;
 			entry.QuoteResource = count;

@@ -12,10 +12,10 @@ namespace Mivoza.Pdf.NetStandard
     {
         private bool _rgDesigner;
         private TiffCompression _compress;
-        private DatabaseTable _sampleValue;
+        private TiffPhotometric _sampleValue;
         private int _colormapBitDepth;
-        private EditorTable _pesDesigner;
-        private Dictionary<TiffTagCode, DockingPaneTree> _ifdEntries;
+        private FontDataReader _pesDesigner;
+        private Dictionary<TiffTagCode, TiffDirectoryEntry> _ifdEntries;
         private uint[] _rstripOffset;
         private uint[] _rstripByteCount;
         private List<byte[]> _rgPackage;
@@ -24,16 +24,16 @@ namespace Mivoza.Pdf.NetStandard
         private uint[] _sampleMaxs;
         private uint[] _sampleMins;
 
-        internal TiffImageFrame(EditorTable pesDesigner, bool rgDataDesigner)
+        internal TiffImageFrame(FontDataReader pesDesigner, bool rgDataDesigner)
         {
             _pesDesigner = pesDesigner;
             _rgDesigner = rgDataDesigner;
-            _ifdEntries = new Dictionary<TiffTagCode, DockingPaneTree>();
+            _ifdEntries = new Dictionary<TiffTagCode, TiffDirectoryEntry>();
             _rgPackage = new List<byte[]>();
             _rgData = new List<byte[]>();
         }
 
-        internal Dictionary<TiffTagCode, DockingPaneTree> RemoveTextFile
+        internal Dictionary<TiffTagCode, TiffDirectoryEntry> RemoveTextFile
         {
             get { return _ifdEntries; }
         }
@@ -165,13 +165,13 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (_ifdEntries.ContainsKey(TiffTagCode.TileByteCounts))
                 {
-                    DockingPaneTree rstripOffsetId = _ifdEntries[TiffTagCode.nodeToken];
+                    TiffDirectoryEntry rstripOffsetId = _ifdEntries[TiffTagCode.nodeToken];
 
                     if (!CountFitsInStream(rstripOffsetId))
                         return;
 
-                    uint[] offsetCounts = new uint[rstripOffsetId.DeployProject];
-                    DockingPaneTree rstripByteCountId;
+                    uint[] offsetCounts = new uint[rstripOffsetId.Count];
+                    TiffDirectoryEntry rstripByteCountId;
                     uint[] byteCounts;
 
                     if (offsetCounts.Length == 1)
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else
                             {
-                                offsetCounts[a] = _pesDesigner.ProcessView();
+                                offsetCounts[a] = _pesDesigner.ReadUInt16();
                             }
                         }
                     }
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (!CountFitsInStream(rstripByteCountId))
                         return;
 
-                    byteCounts = new uint[rstripByteCountId.DeployProject];
+                    byteCounts = new uint[rstripByteCountId.Count];
 
                     if (byteCounts.Length == 1)
                     {
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else
                             {
-                                byteCounts[a] = _pesDesigner.ProcessView();
+                                byteCounts[a] = _pesDesigner.ReadUInt16();
                             }
                         }
                     }
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (_ifdEntries.ContainsKey(TiffTagCode.nodeToken) && _ifdEntries.ContainsKey(TiffTagCode.StripByteCounts))
             {
-                DockingPaneTree rstripOffsetId = _ifdEntries[TiffTagCode.nodeToken];
+                TiffDirectoryEntry rstripOffsetId = _ifdEntries[TiffTagCode.nodeToken];
 
                 if (!CountFitsInStream(rstripOffsetId))
                 {
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.NetStandard
                     return;
                 }
 
-                _rstripOffset = new uint[rstripOffsetId.DeployProject];
+                _rstripOffset = new uint[rstripOffsetId.Count];
 
                 if (_rstripOffset.Length == 1)
                 {
@@ -274,12 +274,12 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         else
                         {
-                            _rstripOffset[a] = _pesDesigner.ProcessView();
+                            _rstripOffset[a] = _pesDesigner.ReadUInt16();
                         }
                     }
                 }
 
-                DockingPaneTree rstripByteCountId = _ifdEntries[TiffTagCode.StripByteCounts];
+                TiffDirectoryEntry rstripByteCountId = _ifdEntries[TiffTagCode.StripByteCounts];
 
                 if (!CountFitsInStream(rstripByteCountId))
                 {
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.NetStandard
                     return;
                 }
 
-                _rstripByteCount = new uint[rstripByteCountId.DeployProject];
+                _rstripByteCount = new uint[rstripByteCountId.Count];
 
                 if (_rstripByteCount.Length == 1)
                 {
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         else
                         {
-                            _rstripByteCount[a] = _pesDesigner.ProcessView();
+                            _rstripByteCount[a] = _pesDesigner.ReadUInt16();
                         }
                     }
                 }
@@ -315,9 +315,9 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private bool CountFitsInStream(DockingPaneTree tag)
+        private bool CountFitsInStream(TiffDirectoryEntry tag)
         {
-            return (long)tag.DeployProject <= _pesDesigner.CloneServer.Length;
+            return (long)tag.Count <= _pesDesigner.CloneServer.Length;
         }
 
         private bool FitsInStream(long offset, long length)
@@ -353,15 +353,15 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (_ifdEntries.ContainsKey(TiffTagCode.ColorMap))
             {
-                DockingPaneTree colormapTag = _ifdEntries[TiffTagCode.ColorMap];
+                TiffDirectoryEntry colormapTag = _ifdEntries[TiffTagCode.ColorMap];
 
                 if (!CountFitsInStream(colormapTag))
                     return;
 
                 const byte colormapComponents = 255;
 
-                _iccProfile = new byte[colormapTag.DeployProject];
-                int colormapTableEntries = colormapTag.DeployProject / 3;
+                _iccProfile = new byte[colormapTag.Count];
+                int colormapTableEntries = colormapTag.Count / 3;
 
                 _pesDesigner.CloneServer.Seek((long)colormapTag.CloneServer, SeekOrigin.Begin);
                 byte[] tableBuf = new byte[2];
@@ -393,12 +393,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (_ifdEntries.ContainsKey(TiffTagCode.parentUrl))
             {
-                DockingPaneTree nbitstag = _ifdEntries[TiffTagCode.parentUrl];
+                TiffDirectoryEntry nbitstag = _ifdEntries[TiffTagCode.parentUrl];
 
                 if (!CountFitsInStream(nbitstag))
                     return;
 
-                if (nbitstag.DeployProject == 1)
+                if (nbitstag.Count == 1)
                 {
                     _sampleMaxs = new uint[1];
                     _sampleMaxs[0] = nbitstag.CloneServer;
@@ -406,13 +406,13 @@ namespace Mivoza.Pdf.NetStandard
                 else
                 {
                     _pesDesigner.CloneServer.Seek((long)nbitstag.CloneServer, SeekOrigin.Begin);
-                    _sampleMaxs = new uint[nbitstag.DeployProject];
+                    _sampleMaxs = new uint[nbitstag.Count];
 
-                    for (int a = 0; a < nbitstag.DeployProject; ++a)
+                    for (int a = 0; a < nbitstag.Count; ++a)
                     {
                         if (nbitstag.CopyBuilder == PartitionEventArgs.fontEnabled)
                         {
-                            _sampleMaxs[a] = _pesDesigner.ProcessView();
+                            _sampleMaxs[a] = _pesDesigner.ReadUInt16();
                         }
                         else
                         {
@@ -427,12 +427,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (_ifdEntries.ContainsKey(TiffTagCode.ExtraSamples))
             {
-                DockingPaneTree sampleValuestag = _ifdEntries[TiffTagCode.ExtraSamples];
+                TiffDirectoryEntry sampleValuestag = _ifdEntries[TiffTagCode.ExtraSamples];
 
                 if (!CountFitsInStream(sampleValuestag))
                     return;
 
-                if (sampleValuestag.DeployProject == 1)
+                if (sampleValuestag.Count == 1)
                 {
                     _sampleMins = new uint[1];
                     _sampleMins[0] = sampleValuestag.CloneServer;
@@ -440,13 +440,13 @@ namespace Mivoza.Pdf.NetStandard
                 else
                 {
                     _pesDesigner.CloneServer.Seek((long)sampleValuestag.CloneServer, SeekOrigin.Begin);
-                    _sampleMins = new uint[sampleValuestag.DeployProject];
+                    _sampleMins = new uint[sampleValuestag.Count];
 
-                    for (int a = 0; a < sampleValuestag.DeployProject; ++a)
+                    for (int a = 0; a < sampleValuestag.Count; ++a)
                     {
                         if (sampleValuestag.CopyBuilder == PartitionEventArgs.fontEnabled)
                         {
-                            _sampleMins[a] = _pesDesigner.ProcessView();
+                            _sampleMins[a] = _pesDesigner.ReadUInt16();
                         }
                         else
                         {
@@ -459,13 +459,13 @@ namespace Mivoza.Pdf.NetStandard
 
         internal PdfCosStream CreateImageStream(bool index)
         {
-            DockingPaneTree photometricTag = null;
+            TiffDirectoryEntry photometricTag = null;
 
-            _sampleValue = DatabaseTable.categoryInstance;
+            _sampleValue = TiffPhotometric.categoryInstance;
             if (_ifdEntries.ContainsKey(TiffTagCode.previousUri))  //Photometric interpretation tag
             {
                 photometricTag = _ifdEntries[TiffTagCode.previousUri];
-                _sampleValue = (DatabaseTable)(int)photometricTag.CloneServer;
+                _sampleValue = (TiffPhotometric)(int)photometricTag.CloneServer;
             }
             else
             {
@@ -475,14 +475,14 @@ namespace Mivoza.Pdf.NetStandard
             _compress = TiffCompression.Uncompressed;
             if (_ifdEntries.ContainsKey(TiffTagCode.pathPosition))
             {
-                DockingPaneTree compressTag = _ifdEntries[TiffTagCode.pathPosition];
+                TiffDirectoryEntry compressTag = _ifdEntries[TiffTagCode.pathPosition];
                 _compress = (TiffCompression)(int)compressTag.CloneServer;
             }
 
             _colormapBitDepth = 1;
             if (_ifdEntries.ContainsKey(TiffTagCode.timerInstance))
             {
-                DockingPaneTree colormapBitDepthTag = _ifdEntries[TiffTagCode.timerInstance];
+                TiffDirectoryEntry colormapBitDepthTag = _ifdEntries[TiffTagCode.timerInstance];
                 _colormapBitDepth = (int)colormapBitDepthTag.CloneServer;
             }
 
@@ -490,14 +490,14 @@ namespace Mivoza.Pdf.NetStandard
 
             switch (_sampleValue)
             {
-                case DatabaseTable.categoryInstance:
-                case DatabaseTable.fontEnabled:
+                case TiffPhotometric.categoryInstance:
+                case TiffPhotometric.fontEnabled:
                     result[PdfNames.ColorSpace] = PdfNames.DeviceGray;
                     break;
-                case DatabaseTable.userDataCollection:
+                case TiffPhotometric.userDataCollection:
                     result[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
                     break;
-                case DatabaseTable.rootId:
+                case TiffPhotometric.rootId:
                     if (_iccProfile != null)
                     {
                         PdfCosStream iccProfileStream = new PdfCosStream();
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.NetStandard
                         result[PdfNames.ColorSpace] = PdfNames.DeviceGray;
                     }
                     break;
-                case DatabaseTable.pathPosition:
+                case TiffPhotometric.pathPosition:
                     result[PdfNames.ColorSpace] = PdfNames.DeviceCMYK;
                     break;
             }
@@ -525,7 +525,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        private PdfCosStream ChangeBookmark(TiffCompression compress, int colormapBitDepth, DatabaseTable photometricInterpretation, bool index)
+        private PdfCosStream ChangeBookmark(TiffCompression compress, int colormapBitDepth, TiffPhotometric photometricInterpretation, bool index)
         {
             PdfCosStream result = null;
 
@@ -654,7 +654,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 kaladas[PdfNames.Columns] = new PdfCosNumber(HideDialog);
                                 kaladas[PdfNames.K] = new PdfCosNumber(-1);
-                                kaladas[PdfNames.BlackIs1] = new PdfCosBoolean(photometricInterpretation != DatabaseTable.categoryInstance);
+                                kaladas[PdfNames.BlackIs1] = new PdfCosBoolean(photometricInterpretation != TiffPhotometric.categoryInstance);
 
                                 result[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
                                 result[PdfNames.DecodeParms] = kaladas;
@@ -688,7 +688,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         noCompressionParms[PdfNames.K] = new PdfCosNumber(k);
-                        if (photometricInterpretation == DatabaseTable.categoryInstance)
+                        if (photometricInterpretation == TiffPhotometric.categoryInstance)
                             noCompressionParms[PdfNames.BlackIs1] = new PdfCosBoolean(true);
 
                         if (!_rgDesigner)
@@ -776,14 +776,14 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        private PdfBlockStream NavigateContext(System.IO.Stream inputStream, DatabaseTable photometricInterpretation, System.IO.Stream opacityStream)
+        private PdfBlockStream NavigateContext(System.IO.Stream inputStream, TiffPhotometric photometricInterpretation, System.IO.Stream opacityStream)
         {
             PdfBlockStream result = new PdfBlockStream();
             int maxCells = 0, maxCellsAlpha = 0;
             int cellWidth = HideDialog;
             bool mustCopyAlpha = false;
 
-            if (photometricInterpretation == DatabaseTable.userDataCollection)
+            if (photometricInterpretation == TiffPhotometric.userDataCollection)
             {
                 maxCells = _sampleMaxs.Length * cellWidth;
                 maxCellsAlpha = 3 * cellWidth;
@@ -818,7 +818,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        private void AllocateTemplate(System.IO.Stream stream, DirectoryDictionary builder,
+        private void AllocateTemplate(System.IO.Stream stream, PdfSaveContext builder,
             long groupBreakIndex)
         {
             ReadStripOffsets();
@@ -994,10 +994,10 @@ namespace Mivoza.Pdf.NetStandard
 
                         switch (_sampleValue)
                         {
-                            case DatabaseTable.userDataCollection:
+                            case TiffPhotometric.userDataCollection:
                                 unpredictorComponents = 3;
                                 break;
-                            case DatabaseTable.pathPosition:
+                            case TiffPhotometric.pathPosition:
                                 unpredictorComponents = 4;
                                 break;
                         }
@@ -1114,7 +1114,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         noCompressionParms[PdfNames.K] = new PdfCosNumber(k);
 
-                        if (_sampleValue == DatabaseTable.categoryInstance)
+                        if (_sampleValue == TiffPhotometric.categoryInstance)
                             noCompressionParms[PdfNames.BlackIs1] = new PdfCosBoolean(true);
 
                         PdfBlockStream outputStream = new PdfBlockStream();
@@ -1151,7 +1151,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private void BatchBuildFile(System.IO.Stream stream, DirectoryDictionary builder,
+        private void BatchBuildFile(System.IO.Stream stream, PdfSaveContext builder,
             long groupBreakIndex)
         {
             if (_rstripOffset == null)

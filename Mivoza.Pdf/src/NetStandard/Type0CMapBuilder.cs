@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			cmapText.Append("endcmap\nCMapName currentdict /CMap defineresource pop\nend end\n");
-			byte[] buffer = FunctionQueue.DeployMenuItem.SortConnection(cmapText.ToString());
+			byte[] buffer = WinAnsiEncoding.DeployMenuItem.SortConnection(cmapText.ToString());
 			result.Write(buffer, 0, buffer.Length);
 			return result;
 		}

@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// The leading slash of the name value is stripped; with no FontName the default
 				// "/" leaves an empty string.
-				string fontName = FunctionResolver.CopyStream(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
+				string fontName = PdfSyntaxHelper.CopyStream(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
 				PdfCosArray fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (fontBBox == null)
 				{
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.NetStandard
 			// parentheses.
 			byte[] buffer = new byte[SortPciture(text).Length * 2 + 2];
 			// Bytes are written from offset 1, leaving room for the opening parenthesis set below.
-			MethodList.CopyCondition.SortConnection(text, buffer, 1);
+			IdentityEncoding.CopyCondition.SortConnection(text, buffer, 1);
 			buffer[0] = (byte)'(';
 			buffer[buffer.Length - 1] = (byte)')';
 			List<byte> escaped = new List<byte>(buffer.Length);

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Compresses the input; with flush 4 (finish) the stream is ended.
 		/// </summary>
-		internal int AllocateAspect(EditorSettings flush)
+		internal int AllocateAspect(FlushType flush)
 		{
 			bool progress = false;
 			if (variableCache > 0 && !compressorFinished)
@@ -98,12 +98,12 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			if (!compressorFinished)
 			{
-				if (flush == EditorSettings.userDataID)
+				if (flush == FlushType.userDataID)
 				{
 					compressor.Dispose();
 					compressorFinished = true;
 				}
-				else if (flush != EditorSettings.lastVariable)
+				else if (flush != FlushType.lastVariable)
 				{
 					compressor.Flush();
 				}
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// the decompressor needs it. At the stream's end the bytes after it are left in
 		/// variableCache.
 		/// </summary>
-		internal int SplitSelection(EditorSettings flush)
+		internal int SplitSelection(FlushType flush)
 		{
 			if (decompressorFinished)
 			{

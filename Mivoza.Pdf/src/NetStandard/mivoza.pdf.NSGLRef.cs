@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         public virtual string ToReferenceString() => string.Format(CultureInfo.InvariantCulture, "{0} {1} R", number, generation);
 
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, number, generation);
             PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "R");

@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     case OutlineFactory.lastVariable:
                     case OutlineFactory.valuesPosition:
                         // PostScript constant.
-                        double value = DatabaseContext.SearchPlugin(buffer, 0, length);
+                        double value = PdfValueConverter.SearchPlugin(buffer, 0, length);
                         // push a value.
                         piece = new FunctionPiece(PieceKind.Value, value);
                         list.Add(piece);
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.PdfFunctions
                         return true;
 
                     case OutlineFactory.firstCategory:
-                        string? opreratorName = (FunctionQueue.DeployMenuItem.DisconnectServer(buffer, 0, length));
+                        string? opreratorName = (WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
                         int opIndex = Array.IndexOf<string>(variableCache, opreratorName);
 
                         if (opIndex < 0)
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     case OutlineFactory.lastVariable:
                     case OutlineFactory.valuesPosition:
                         // PostScript constant.
-                        double value = DatabaseContext.SearchPlugin(buffer, 0, length);
+                        double value = PdfValueConverter.SearchPlugin(buffer, 0, length);
                         // push a value.
                         piece = new FunctionPiece(PieceKind.Value, value);
                         this.pieces.Add(piece);
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                             if (token == OutlineFactory.firstCategory)
                             {
-                                string? opreratorName = (FunctionQueue.DeployMenuItem.DisconnectServer(buffer, 0, length));
+                                string? opreratorName = (WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
 
                                 if (opreratorName == "if") // if operator?
                                 {
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.PdfFunctions
                         return true;
 
                     case OutlineFactory.firstCategory:
-                        string? opreratorName2 = (FunctionQueue.DeployMenuItem.DisconnectServer(buffer, 0, length));
+                        string? opreratorName2 = (WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
                         int opIndex = Array.IndexOf<string>(variableCache, opreratorName2);
 
                         if (opIndex < 0)

@@ -110,12 +110,12 @@ namespace Mivoza.Pdf.Portfolios
                 // A missing date string reads as DateTime.MinValue.
                 if (str != "")
                 {
-                    time = DatabaseContext.CopyStream(str);
+                    time = PdfValueConverter.CopyStream(str);
                 }
 
                 return time;
             }
-            set { folderDictionary[PdfNames.CreationDate] = new PdfCosString(DatabaseContext.UpdateAspect(value)); }
+            set { folderDictionary[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.UpdateAspect(value)); }
         }
 
         /// <summary>
@@ -129,12 +129,12 @@ namespace Mivoza.Pdf.Portfolios
                 string str = folderDictionary.SelectSolution("/ModDate", "");
                 if (str != "")
                 {
-                    time = DatabaseContext.CopyStream(str);
+                    time = PdfValueConverter.CopyStream(str);
                 }
 
                 return time;
             }
-            set { folderDictionary[PdfNames.ModDate] = new PdfCosString(DatabaseContext.UpdateAspect(value)); }
+            set { folderDictionary[PdfNames.ModDate] = new PdfCosString(PdfValueConverter.UpdateAspect(value)); }
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Portfolios
         /// Every property below reads or writes through this file specification, so replacing it
         /// through SearchPartition changes where all item data lives.
         /// </summary>
-        private FunctionLayout fileSpec;
+        private FileSpecification fileSpec;
         /// <summary>
         /// Name-tree key of the item; the collection stores this same object in its key/value
         /// array, so changing its Value renames the entry there too.
@@ -33,9 +33,9 @@ namespace Mivoza.Pdf.Portfolios
             // A fresh item gets the whole chain file spec, embedded-files holder and embedded file
             // up front, so FileName and Description can be read without null checks.
             EmbeddedFileStream embeddedFile = new EmbeddedFileStream();
-            DialogInvoker embeddedFiles = new DialogInvoker();
+            EmbeddedFileDictionary embeddedFiles = new EmbeddedFileDictionary();
             embeddedFiles.SearchPlugin = embeddedFile;
-            this.fileSpec = new FunctionLayout();
+            this.fileSpec = new FileSpecification();
             this.fileSpec.EmbeddedFile = embeddedFiles;
             this.key = new PdfCosString();
             // One captured instant keeps the creation and modification dates equal for a new item.
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Portfolios
             // key right after construction.
             this.key = new PdfCosString();
 
-            this.fileSpec = new FunctionLayout(fileSpecification);
+            this.fileSpec = new FileSpecification(fileSpecification);
 
             // A missing or non-dictionary CI entry leaves Attributes null rather than creating an
             // empty attributes dictionary.
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Portfolios
             this.Payload = data;
         }
 
-        internal FunctionLayout SearchPartition
+        internal FileSpecification SearchPartition
         {
             get
             {
@@ -143,12 +143,12 @@ namespace Mivoza.Pdf.Portfolios
                 // loaded item without an embedded file.
                 if (this.fileSpec == null)
                 {
-                    this.fileSpec = new FunctionLayout();
+                    this.fileSpec = new FileSpecification();
                 }
 
                 if (this.fileSpec.EmbeddedFile == null)
                 {
-                    this.fileSpec.EmbeddedFile = new DialogInvoker();
+                    this.fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
                 }
 
                 if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
@@ -212,12 +212,12 @@ namespace Mivoza.Pdf.Portfolios
             {
                 if (this.fileSpec == null)
                 {
-                    this.fileSpec = new FunctionLayout();
+                    this.fileSpec = new FileSpecification();
                 }
 
                 if (this.fileSpec.EmbeddedFile == null)
                 {
-                    this.fileSpec.EmbeddedFile = new DialogInvoker();
+                    this.fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
                 }
 
                 if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
@@ -273,12 +273,12 @@ namespace Mivoza.Pdf.Portfolios
             {
                 if (this.fileSpec == null)
                 {
-                    this.fileSpec = new FunctionLayout();
+                    this.fileSpec = new FileSpecification();
                 }
 
                 if (this.fileSpec.EmbeddedFile == null)
                 {
-                    this.fileSpec.EmbeddedFile = new DialogInvoker();
+                    this.fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
                 }
 
                 if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
@@ -315,12 +315,12 @@ namespace Mivoza.Pdf.Portfolios
             {
                 if (this.fileSpec == null)
                 {
-                    this.fileSpec = new FunctionLayout();
+                    this.fileSpec = new FileSpecification();
                 }
 
                 if (this.fileSpec.EmbeddedFile == null)
                 {
-                    this.fileSpec.EmbeddedFile = new DialogInvoker();
+                    this.fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
                 }
 
                 if (this.fileSpec.EmbeddedFile.SearchPlugin == null)

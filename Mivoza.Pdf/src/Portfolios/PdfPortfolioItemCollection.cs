@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Portfolios
         /// </summary>
         internal void SearchPartition()
         {
-            FunctionQueue encoding = FunctionQueue.DeployMenuItem;
+            WinAnsiEncoding encoding = WinAnsiEncoding.DeployMenuItem;
 
             int n = 0;
 

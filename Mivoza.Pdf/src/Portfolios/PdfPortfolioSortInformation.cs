@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Portfolios
                         {
                             name = name.Substring(1);
                         }
-                        name = FunctionResolver.CopyStream(name);
+                        name = PdfSyntaxHelper.CopyStream(name);
                         result[i] = name;
                     }
                 }
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     // Each field is converted and prefixed to form a PDF name, mirroring the
                     // getter's stripping and reversal.
-                    string name = "/" + FunctionResolver.UpdateAspect(value[i]);
+                    string name = "/" + PdfSyntaxHelper.UpdateAspect(value[i]);
                     skArray.Add(new PdfCosName(name));
                 }
 

@@ -483,12 +483,12 @@ namespace Mivoza.Pdf.Utilities
                         // RebuildControl, then the incoming widgets are appended after the
                         // existing ones. Both rebuilds must happen before the kids are read back,
                         // since the arrays do not exist until then.
-                        DomainOptions.RebuildControl(fieldToMerge);
+                        AcroFormHelper.RebuildControl(fieldToMerge);
                         // The page's /Annots still point at the field dictionary itself; after the
                         // rebuild the page must point at the new kid instead, or the widget would
                         // be listed by the old object.
                         ReplaceFieldWidgetAnnotation(fieldToMerge);
-                        DomainOptions.RebuildControl(baseField);
+                        AcroFormHelper.RebuildControl(baseField);
                         ReplaceFieldWidgetAnnotation(baseField);
                         baseKids = baseField[PdfNames.Kids] as PdfCosArray;
                         kids = fieldToMerge[PdfNames.Kids] as PdfCosArray;
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Utilities
                     {
                         // Only the incoming field lacks kids, so only it is rebuilt; the existing
                         // kid array receives its widget.
-                        DomainOptions.RebuildControl(baseField);
+                        AcroFormHelper.RebuildControl(baseField);
                         ReplaceFieldWidgetAnnotation(baseField);
                         baseKids = baseField[PdfNames.Kids] as PdfCosArray;
                         kids.AddRange(baseKids);
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Utilities
                     {
                         // Only the existing field lacks kids, so it is rebuilt and the incoming
                         // kids are appended to its new array.
-                        DomainOptions.RebuildControl(fieldToMerge);
+                        AcroFormHelper.RebuildControl(fieldToMerge);
                         ReplaceFieldWidgetAnnotation(fieldToMerge);
                         kids = fieldToMerge[PdfNames.Kids] as PdfCosArray;
                         kids.AddRange(baseKids);

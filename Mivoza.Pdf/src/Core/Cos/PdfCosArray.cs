@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Writes "[ ... ]". An indirect container is written as a reference "N 0 R" using its
         /// assigned number, not its contents. Every element is followed by a space.
         /// </summary>
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "[");
             for (int i = 0; i < elements.Count; i++)

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// The bytes go through the save context's SplitQueue with the object number first. The hex
         /// is written from what that returns, not from the raw data.
         /// </summary>
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             string text = "0123456789ABCDEF";
             int num = 0;

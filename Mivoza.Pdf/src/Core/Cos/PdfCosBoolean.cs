@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Core.Cos
             return "true";
         }
 
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             PdfTokenWriter.ConnectPage(saveContext.QuoteResource, boolValue ? "true" : "false");
         }

@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Core.Cos
             }
         }
 
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             NavigateCondition(saveContext, objectNumber);
         }
@@ -234,23 +234,23 @@ namespace Mivoza.Pdf.Core.Cos
         /// Writes "&lt;&lt;", then the entries, then "&gt;&gt;". UncheckProcess writes only the
         /// entries, so subclasses can reuse it for the body alone.
         /// </summary>
-        internal void NavigateCondition(DirectoryDictionary saveContext, long objectNumber)
+        internal void NavigateCondition(PdfSaveContext saveContext, long objectNumber)
         {
             PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "<<");
             UncheckProcess(saveContext, objectNumber);
             PdfTokenWriter.ConnectPage(saveContext.QuoteResource, ">>");
         }
 
-        internal void UncheckProcess(DirectoryDictionary saveContext, long objectNumber)
+        internal void UncheckProcess(PdfSaveContext saveContext, long objectNumber)
         {
             using (Dictionary<PdfCosName, PdfCosObject>.Enumerator enumerator = items.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
                     KeyValuePair<PdfCosName, PdfCosObject> current = enumerator.Current;
-                    // The key is encoded by FunctionResolver.UpdateAspect and followed by one
+                    // The key is encoded by PdfSyntaxHelper.UpdateAspect and followed by one
                     // space.
-                    PdfTokenWriter.ConnectPage(saveContext.QuoteResource, FunctionResolver.UpdateAspect(current.Key.Value, true));
+                    PdfTokenWriter.ConnectPage(saveContext.QuoteResource, PdfSyntaxHelper.UpdateAspect(current.Key.Value, true));
                     saveContext.QuoteResource.WriteByte(32);
                     // Indirect objects are written as "N 0 R" references, so their contents are
                     // written only where the object itself is saved.

@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// up a new one. For example, next = 7 with a loaded number of 3 gives number 3 and returns
         /// 7.
         /// </summary>
-        internal virtual long PublishDirectory(DirectoryDictionary saveContext, long nextObjectNumber)
+        internal virtual long PublishDirectory(PdfSaveContext saveContext, long nextObjectNumber)
         {
             if (saveContext.SplitControl != setObjectNumberContextID)
             {
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public bool ProcessObject(object saveContext)
         {
-            DirectoryDictionary directoryDictionary = saveContext as DirectoryDictionary;
+            PdfSaveContext directoryDictionary = saveContext as PdfSaveContext;
             bool result = processContextID != directoryDictionary.SplitControl;
             processContextID = directoryDictionary.SplitControl;
             return result;
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long AssignObjectNumber(object saveContext, long objectNumber)
         {
-            return PublishDirectory(saveContext as DirectoryDictionary, objectNumber);
+            return PublishDirectory(saveContext as PdfSaveContext, objectNumber);
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
         {
-            setObjectNumberContextID = (saveContext as DirectoryDictionary).SplitControl;
+            setObjectNumberContextID = (saveContext as PdfSaveContext).SplitControl;
             number = objectNumber;
             return objectNumber = objectNumber + 1;
         }
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// When JoinSymbol is set, an unchanged object that keeps its loaded number is not written
         /// again. Otherwise it is written at most once per pass.
         /// </summary>
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             if (!HideActivator && (saveContext.JoinSymbol && ClonePackage == ExtractDeployment))
             {
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void Write(object saveContext, long objectNumber)
         {
-            Save(saveContext as DirectoryDictionary, objectNumber);
+            Save(saveContext as PdfSaveContext, objectNumber);
         }
 
         /// <summary>
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public virtual void WriteNoCheck(object saveContextObj, long objectNumber)
         {
-            DirectoryDictionary directoryDictionary = saveContextObj as DirectoryDictionary;
+            PdfSaveContext directoryDictionary = saveContextObj as PdfSaveContext;
             saveContextID = directoryDictionary.SplitControl;
             directoryDictionary.PublishServer[number] = directoryDictionary.QuoteResource.Position;
             PdfTokenWriter.DisconnectBuilder(directoryDictionary.QuoteResource, number);

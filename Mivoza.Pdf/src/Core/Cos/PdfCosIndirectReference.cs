@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Core.Cos
             return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} R", this.valuesPosition, this.nextFilter);
         }
 
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             // The numbers are written by a shared number writer, then R; the spacing comes from
             // that helper.

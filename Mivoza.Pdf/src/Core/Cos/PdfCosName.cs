@@ -47,11 +47,11 @@ namespace Mivoza.Pdf.Core.Cos
             return this.value;
         }
 
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             // Written through a conversion helper rather than raw, unlike the subclass that writes
             // the value verbatim.
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, FunctionResolver.UpdateAspect(this.value, true));
+            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, PdfSyntaxHelper.UpdateAspect(this.value, true));
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return "null";
 		}
 
-		internal override void Save(Mivoza.Pdf.NetStandard.DirectoryDictionary saveContext, long objectNumber)
+		internal override void Save(Mivoza.Pdf.NetStandard.PdfSaveContext saveContext, long objectNumber)
 		{
 			Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "null");
 		}

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Core.Cos
             return uriMap.ToString("0.#########", CultureInfo.InvariantCulture);
         }
 
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             PdfTokenWriter.WriteNumbers(saveContext.QuoteResource, new double[] { this.uriMap });
         }

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
         }
 
-        internal virtual void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal virtual void Save(PdfSaveContext saveContext, long objectNumber)
         {
         }
 

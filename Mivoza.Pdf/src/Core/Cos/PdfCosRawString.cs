@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return this.value;
 		}
 
-		internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			PdfTokenWriter.ConnectPage(saveContext.QuoteResource, this.ToString());
 		}

@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Core.Cos
                 "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", this.ExtractDeployment, this.SequenceNumber, base.ToString());
         }
 
-        internal override void Save(Mivoza.Pdf.NetStandard.DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(Mivoza.Pdf.NetStandard.PdfSaveContext saveContext, long objectNumber)
         {
             // A stream is written when it has been changed, when the context does not require
             // that, or when its numbers differ.
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void WriteNoCheck(object saveContextObj, long objectNumber)
         {
-            DirectoryDictionary saveContext = saveContextObj as DirectoryDictionary;
+            PdfSaveContext saveContext = saveContextObj as PdfSaveContext;
 
             // Records the save pass first so a nested reference to this object does not write it
             // again.
@@ -234,8 +234,8 @@ namespace Mivoza.Pdf.Core.Cos
             if(stream != null)
             {
                 // Content is encrypted with the object number and generation zero unless the
-                // context's encryptor is a DomainResolver.
-                if(!(saveContext.SplitQueue is DomainResolver))
+                // context's encryptor is a PassThroughSecurityHandler.
+                if(!(saveContext.SplitQueue is PassThroughSecurityHandler))
                 {
                     stream = stream.Encrypt(saveContext.SplitQueue,(int)this.ExtractDeployment, 0);
                 }

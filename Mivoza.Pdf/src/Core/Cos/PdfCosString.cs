@@ -88,11 +88,11 @@ namespace Mivoza.Pdf.Core.Cos
             return this.uriMap;
         }
 
-        internal override void Save(DirectoryDictionary saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             // Binary content set directly wins over the text value; the text is only encoded into
             // bytes when no binary value is set.
-            byte[] bytes = DatabaseContext.RebuildControl(this.uriMap);
+            byte[] bytes = PdfValueConverter.RebuildControl(this.uriMap);
             if(this.syncObjectSet != null)
             {
                 bytes = this.syncObjectSet;

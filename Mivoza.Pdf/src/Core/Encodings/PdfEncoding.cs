@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
 		public static PdfEncoding CreateEncoding(Stream stream)
 		{
-			LineType encoding = new LineType();
+			CMapTableEncoding encoding = new CMapTableEncoding();
 			// The buffer starts at 32 bytes and grows when the first line is longer.
 			byte[] buffer = new byte[0x20];
 			int count = 0;
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Core.Encodings
 			}
 			// Passing count - 1 drops the last byte before the line feed, such as a carriage
 			// return.
-			encoding.DeployClient = FunctionQueue.DeployMenuItem.DisconnectServer(buffer, 0, count - 1);
+			encoding.DeployClient = WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, count - 1);
 			int vIndex = 0;
 			int num4 = 0;
 			// Each further four-byte record is a big-endian code and a big-endian character. For
@@ -68,11 +68,11 @@ namespace Mivoza.Pdf.Core.Encodings
 
 		/// <summary>
 		/// Maps a CMap or encoding name to an encoding. Unknown names and /WinAnsiEncoding keep the
-		/// FunctionQueue default.
+		/// WinAnsiEncoding default.
 		/// </summary>
 		internal static PdfEncoding SortPciture(string lastVariable)
 		{
-			PdfEncoding encoding = new FunctionQueue();
+			PdfEncoding encoding = new WinAnsiEncoding();
 			switch (lastVariable)
 			{
 				case "/Identity-H":
@@ -84,11 +84,11 @@ namespace Mivoza.Pdf.Core.Encodings
 				case "/UniCNS-UTF16-H":
 				case "/UniGB-UCS2-H":
 				case "/UniGB-UTF16-H":
-					encoding = new MethodList(false);
+					encoding = new IdentityEncoding(false);
 					break;
 
 				case "/Identity-V":
-					encoding = new MethodList(true);
+					encoding = new IdentityEncoding(true);
 					break;
 
 				case "/MacRomanEncoding":
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Core.Encodings
 		/// </summary>
 		internal static PdfEncoding CloseActivator(PdfCosObject lastVariable)
 		{
-			PdfEncoding encoding = new FunctionQueue();
+			PdfEncoding encoding = new WinAnsiEncoding();
 			PdfCosName name = lastVariable as PdfCosName;
 			if (name != null)
 			{

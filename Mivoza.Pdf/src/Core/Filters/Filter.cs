@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Core.Filters
                 }
                 else if (filterName == "/CCITTFaxDecode" || filterName == "/CCF")
                 {
-                    var faxFilter = new DirectoryTable(decodeParams[index] as PdfCosDictionary);
+                    var faxFilter = new CcittFaxDecoder(decodeParams[index] as PdfCosDictionary);
 
                     result = faxFilter.SaveOptions(result);
                 }
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Core.Filters
                 }
                 else if (filterName == "/CCITTFaxDecode" || filterName == "/CCF")
                 {
-                    var faxFilter = new DirectoryTable(lastParams);
+                    var faxFilter = new CcittFaxDecoder(lastParams);
 
                     faxFilter.SaveOptions(decoded, image);
                 }
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.Core.Filters
                     }
                     else
                     {
-                        if (!FunctionResolver.SearchPlugin(ch))
+                        if (!PdfSyntaxHelper.SearchPlugin(ch))
                         {
                             break;
                         }
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Core.Filters
                     }
                     else
                     {
-                        if (!FunctionResolver.SearchPlugin(ch))
+                        if (!PdfSyntaxHelper.SearchPlugin(ch))
                         {
                             break;
                         }

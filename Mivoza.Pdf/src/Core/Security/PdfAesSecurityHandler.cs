@@ -323,14 +323,14 @@ namespace Mivoza.Pdf.Core.Security
         /// </summary>
         private byte[] HashPassword(string password, byte[] salt, byte[] userKeyValue)
         {
-            byte[] passwordBytes = System.Text.Encoding.UTF8.GetBytes(EmulatorEditor.RebuildControl(password ?? ""));
+            byte[] passwordBytes = System.Text.Encoding.UTF8.GetBytes(SaslPrep.RebuildControl(password ?? ""));
             if (passwordBytes.Length > 127)
             {
                 passwordBytes = Slice(passwordBytes, 0, 127);
             }
 
             byte[] input = Concat(Concat(passwordBytes, salt), userKeyValue ?? new byte[0]);
-            byte[] hash = new FormConverter().SplitSelection(input);
+            byte[] hash = new Sha256Digest().SplitSelection(input);
             if (useEnhancedPasswordValidation || UnregisterDeployment == 6)
             {
                 hash = ComputeStrongHash(passwordBytes, hash, userKeyValue);

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Core.Security
 
 		private int objectKeyLength;
 
-		internal IconManager rootData;
+		internal Md5Digest rootData;
 
 		protected byte[] ownerKey = new byte[32];
 
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Core.Security
 			set
 			{
 				userPassword = value;
-				userPasswordBytes = ((userPassword == null) ? null : FunctionQueue.DeployMenuItem.SortConnection(userPassword));
+				userPasswordBytes = ((userPassword == null) ? null : WinAnsiEncoding.DeployMenuItem.SortConnection(userPassword));
 			}
 		}
 
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.Core.Security
 
 		internal virtual void UnregisterPartition(byte[] existingOwnerKey)
 		{
-			rootData = new IconManager();
+			rootData = new Md5Digest();
 			PadPasswords();
 			ComputeOwnerKey(existingOwnerKey);
 			ComputeEncryptionKey();
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.Core.Security
 					Array.Copy(passwordPadding, 0, paddedUserPassword, userPassword.Length, 32 - userPasswordBytes.Length);
 				}
 			}
-			byte[] ownerPasswordBytes = ((ownerPassword != null) ? FunctionQueue.DeployMenuItem.SortConnection(ownerPassword) : null);
+			byte[] ownerPasswordBytes = ((ownerPassword != null) ? WinAnsiEncoding.DeployMenuItem.SortConnection(ownerPassword) : null);
 			if (ownerPasswordBytes == null || ownerPasswordBytes.Length == 0)
 			{
 				Array.Copy(passwordPadding, 0, paddedOwnerPassword, 0, 32);
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Core.Security
 				for (int i = 0; i < 50; i++)
 				{
 					hash = rootData.ToggleSelection(hash, 0, keyLength);
-					rootData.PrintLine();
+					rootData.Reset();
 				}
 			}
 			Array.Copy(hash, 0, encryptionKey, 0, encryptionKey.Length);
@@ -552,13 +552,13 @@ namespace Mivoza.Pdf.Core.Security
 				byte[] keySalt = new byte[8];
 				Array.Copy(userValue, 32, validationSalt, 0, 8);
 				Array.Copy(userValue, 40, keySalt, 0, 8);
-				string password = EmulatorEditor.RebuildControl(userPassword ?? "");
+				string password = SaslPrep.RebuildControl(userPassword ?? "");
 				byte[] passwordBytes = System.Text.Encoding.UTF8.GetBytes(password);
 				int length = ((passwordBytes.Length <= 127) ? passwordBytes.Length : 127);
 				byte[] input = new byte[length + 8];
 				Array.Copy(passwordBytes, 0, input, 0, length);
 				Array.Copy(validationSalt, 0, input, length, 8);
-				byte[] hash = new FormConverter().SplitSelection(input);
+				byte[] hash = new Sha256Digest().SplitSelection(input);
 				if (revision == 6)
 				{
 					if (length < passwordBytes.Length)
@@ -602,14 +602,14 @@ namespace Mivoza.Pdf.Core.Security
 				byte[] keySalt = new byte[8];
 				Array.Copy(ownerValue, 32, validationSalt, 0, 8);
 				Array.Copy(ownerValue, 40, keySalt, 0, 8);
-				string password = EmulatorEditor.RebuildControl(ownerPassword ?? "");
+				string password = SaslPrep.RebuildControl(ownerPassword ?? "");
 				byte[] passwordBytes = System.Text.Encoding.UTF8.GetBytes(password);
 				int length = ((passwordBytes.Length <= 127) ? passwordBytes.Length : 127);
 				byte[] input = new byte[length + 8 + 48];
 				Array.Copy(passwordBytes, 0, input, 0, length);
 				Array.Copy(validationSalt, 0, input, length, 8);
 				Array.Copy(userValue, 0, input, length + 8, 48);
-				byte[] hash = new FormConverter().SplitSelection(input);
+				byte[] hash = new Sha256Digest().SplitSelection(input);
 				if (revision == 6)
 				{
 					if (userValue.Length > 48)
@@ -637,7 +637,7 @@ namespace Mivoza.Pdf.Core.Security
 				}
 				return result;
 			}
-			rootData = new IconManager();
+			rootData = new Md5Digest();
 			PadPasswords();
 			byte[] ownerHash = rootData.ToggleSelection(paddedOwnerPassword);
 			if (keySize != 40 || revision == 3)
@@ -674,9 +674,9 @@ namespace Mivoza.Pdf.Core.Security
 
 		protected byte[] ComputeStrongHash(byte[] password, byte[] k, byte[] u)
 		{
-			IconInvoker[] hashes = new IconInvoker[3]
+			MessageDigest[] hashes = new MessageDigest[3]
 			{
-				new FormConverter(),
+				new Sha256Digest(),
 				new Sha384Or512Digest(384),
 				new Sha384Or512Digest(512)
 			};
@@ -762,7 +762,7 @@ namespace Mivoza.Pdf.Core.Security
 		{
 			if (encryptDictionary == null)
 			{
-				return new DomainResolver();
+				return new PassThroughSecurityHandler();
 			}
 			PdfStandardSecurityHandler handler = SortPath(encryptDictionary, documentIdentifier, password, out var userValue, out var ownerValue, out var userEncryptedKey, out var ownerEncryptedKey, out var permsValue);
 			bool isUserPassword = handler.AttachPath(userValue, ownerValue);

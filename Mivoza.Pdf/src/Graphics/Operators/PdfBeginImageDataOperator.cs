@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // their own lines.
                 PdfTokenWriter.ConnectPage(stream, "BI\n");
 
-                var dicom = new DirectoryDictionary(0, stream, new DomainResolver(), false);
+                var dicom = new PdfSaveContext(0, stream, new PassThroughSecurityHandler(), false);
 
                 // Each entry is written as key, a space, the value and a newline.
                 foreach (var pair in this.imageDictionary.DeleteDisk)

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The writer is built once and shared, so the tag and the properties are serialized
             // through the same COS writer.
-            DirectoryDictionary writer = new DirectoryDictionary(0, stream, new DomainResolver(), false);
+            PdfSaveContext writer = new PdfSaveContext(0, stream, new PassThroughSecurityHandler(), false);
 
             if (tag != null)
             {

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             if (properties != null)
             {
                 // The writer is created only when there are properties to save.
-                DirectoryDictionary writer = new DirectoryDictionary(0, stream, new DomainResolver(), false);
+                PdfSaveContext writer = new PdfSaveContext(0, stream, new PassThroughSecurityHandler(), false);
                 properties.Save(writer, 0);
                 stream.WriteByte((byte)' ');
             }

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // operand only the operator is written.
             if (text != null)
             {
-                DirectoryDictionary writer = new DirectoryDictionary(0, stream, new DomainResolver(), false);
+                PdfSaveContext writer = new PdfSaveContext(0, stream, new PassThroughSecurityHandler(), false);
                 text.Save(writer, 0);
                 stream.WriteByte((byte)' ');
             }

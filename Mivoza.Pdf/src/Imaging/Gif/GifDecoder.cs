@@ -8,7 +8,7 @@ public class GifDecoder
 {
 	private byte[] buffer;
 
-	private DockingPaneCollection reader;
+	private LittleEndianReader reader;
 
 	private int screenWidth;
 
@@ -18,19 +18,19 @@ public class GifDecoder
 
 	private byte colorResolution;
 
-	private List<ImageSite> images;
+	private List<GifImageFrame> images;
 
-	internal List<ImageSite> CopyAction => images;
+	internal List<GifImageFrame> CopyAction => images;
 
 	public GifDecoder()
 	{
 		buffer = new byte[1024];
-		images = new List<ImageSite>();
+		images = new List<GifImageFrame>();
 	}
 
 	public void Decode(Stream input)
 	{
-		reader = new DockingPaneCollection(input);
+		reader = new LittleEndianReader(input);
 		if (!SplitControl(input))
 		{
 			throw new GifDecodeException("Invalif GIF signature");
@@ -49,7 +49,7 @@ public class GifDecoder
 			{
 			case 44:
 			{
-				ImageSite imageSite = new ImageSite(colorResolution, transparentIndex, globalColorTable);
+				GifImageFrame imageSite = new GifImageFrame(colorResolution, transparentIndex, globalColorTable);
 				if (imageSite.ChangePlugin(input))
 				{
 					images.Add(imageSite);
@@ -129,7 +129,7 @@ public class GifDecoder
 		return false;
 	}
 
-	private void ReadScreenDescriptor(DockingPaneCollection source)
+	private void ReadScreenDescriptor(LittleEndianReader source)
 	{
 		screenWidth = source.SearchPlugin();
 		screenHeight = source.SearchPlugin();

@@ -82,7 +82,7 @@ public class PngEncoder : ImageEncoder
 		output.WriteByte((byte)(length >> 16));
 		output.WriteByte((byte)(length >> 8));
 		output.WriteByte((byte)length);
-		byte[] chunkType = FunctionQueue.DeployMenuItem.SortConnection(chunkName);
+		byte[] chunkType = WinAnsiEncoding.DeployMenuItem.SortConnection(chunkName);
 		output.Write(chunkType, 0, chunkType.Length);
 		if (chunkData != null)
 		{

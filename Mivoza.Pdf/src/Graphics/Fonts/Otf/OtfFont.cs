@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 		private OtfGdefTable _pdfXfontStream;
 		private MenuSite _glyphSubstitution;
-		private IconScope _fontVariationInstance;
+		private OtfVariationInstance _fontVariationInstance;
 		private PageInfo _kerningTable;
 		private bool _minimize;
 
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			set { _glyphSubstitution = value; }
 		}
 
-		internal IconScope FontVariationInstance
+		internal OtfVariationInstance FontVariationInstance
 		{
 			get { return _fontVariationInstance; }
 			set { _fontVariationInstance = value; }
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 					glyphIndex = table.EncodingMap[unicode];
 				else if (unicode < 256)
 				{
-					char[] chars = FunctionQueue.DeployMenuItem.JoinSymbol(unicode);
+					char[] chars = WinAnsiEncoding.DeployMenuItem.JoinSymbol(unicode);
 					if (table.EncodingMap.ContainsKey(chars[0]))
 						glyphIndex = table.EncodingMap[chars[0]];
 				}
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 					// the raw code, so the ToUnicode data reflects the character the byte stands
 					// for. Glyphs that share an id overwrite each other, and the last one wins.
 					if (charCodes[i] >= 0x80 && charCodes[i] < 0xA0)
-						codes = new int[] { FunctionQueue.DeployMenuItem.JoinSymbol(charCodes[i])[0] };
+						codes = new int[] { WinAnsiEncoding.DeployMenuItem.JoinSymbol(charCodes[i])[0] };
 					else
 						codes = new int[] { charCodes[i] };
 					_symbolMap[glIndex] = codes;

@@ -1,0 +1,17 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// A decoded JBIG2 page (OutlineDesigner.SearchOutline).
+	/// </summary>
+	internal class Jbig2Page
+	{
+		/// <summary>
+		/// Packed rows of 1-bit pixels, 1 for black.
+		/// </summary>
+		internal byte[] variableLength;
+
+		internal Jbig2Page()
+		{
+		}
+	}
+}

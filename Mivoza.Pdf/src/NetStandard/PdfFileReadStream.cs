@@ -1,0 +1,16 @@
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// The buffered, seekable read stream PackageResolver parses a PDF file from. BufferedReadStream is
+	/// that stream under another name; this is it.
+	/// </summary>
+	internal class PdfFileReadStream : BufferedReadStream
+	{
+		internal PdfFileReadStream(Stream stream)
+			: base(stream)
+		{
+		}
+	}
+}
