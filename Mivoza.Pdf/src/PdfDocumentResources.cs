@@ -9,7 +9,7 @@ namespace Mivoza.Pdf
 	internal static class PdfDocumentResources
 	{
 		/// <summary>
-		/// Key of the MenuType that holds the font's OtfFont (set by OtfFont.GetFontResources).
+		/// Key of the PdfCosTaggedNull that holds the font's OtfFont (set by OtfFont.GetFontResources).
 		/// </summary>
 		internal static readonly PdfCosName OtfFontPropertyCosName = FlateWriter.variableCache;
 

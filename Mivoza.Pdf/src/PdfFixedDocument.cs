@@ -252,7 +252,7 @@ namespace Mivoza.Pdf
 				long[] ranges = { 0, signature.SplitControl - fileStart, signature.QuoteResource - fileStart, fileEnd - signature.QuoteResource };
 				string byteRange = string.Format(CultureInfo.InvariantCulture, "[{0} {1} {2} {3}", ranges[0], ranges[1], ranges[2], ranges[3]);
 				WriteAt(stream, signature.SplitQueue, byteRange.PadRight(33) + "]");
-				byte[] value = signature.BuildBuilder(new MenuStack(stream, new long[] { fileStart, ranges[1], signature.QuoteResource, ranges[3] }));
+				byte[] value = signature.BuildBuilder(new ByteRangeStream(stream, new long[] { fileStart, ranges[1], signature.QuoteResource, ranges[3] }));
 				byte[] contents = new byte[(signature.QuoteResource - signature.SplitControl - 2) / 2];
 				Array.Copy(value, contents, Math.Min(value.Length, contents.Length));
 				WriteAt(stream, signature.SplitControl, PdfValueConverter.BuildBuilder(contents));

@@ -234,7 +234,7 @@ namespace Mivoza.Pdf
             // Boxes and /Rotate are looked up through a helper that can find inherited values, so
             // a page with no MediaBox of its own may still get one from an ancestor. When none is
             // found, the default is 612 by 792 points (US Letter).
-            PdfCosArray mediaBoxArray = MemoryCollection.CopyStream(pageDictionary, PdfNames.MediaBox) as PdfCosArray;
+            PdfCosArray mediaBoxArray = PageHelper.CopyStream(pageDictionary, PdfNames.MediaBox) as PdfCosArray;
             if (mediaBoxArray != null)
             {
                 if (mediaBoxArray.Length == 4)
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf
                 MediaBox = new PdfStandardRectangle(0, 0, 612, 792);
             }
 
-            PdfCosArray cropBoxArray = MemoryCollection.CopyStream(pageDictionary, PdfNames.CropBox) as PdfCosArray;
+            PdfCosArray cropBoxArray = PageHelper.CopyStream(pageDictionary, PdfNames.CropBox) as PdfCosArray;
             if (cropBoxArray != null)
             {
                 // A box array with a length other than 4 is rejected for MediaBox and CropBox. For
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf
                 }
             }
 
-            PdfCosArray artBoxArray = MemoryCollection.CopyStream(pageDictionary, PdfNames.ArtBox) as PdfCosArray;
+            PdfCosArray artBoxArray = PageHelper.CopyStream(pageDictionary, PdfNames.ArtBox) as PdfCosArray;
             if (artBoxArray != null)
             {
                 if (artBoxArray.Length == 4)
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf
                 }
             }
 
-            PdfCosArray trimBoxArray = MemoryCollection.CopyStream(pageDictionary, PdfNames.TrimBox) as PdfCosArray;
+            PdfCosArray trimBoxArray = PageHelper.CopyStream(pageDictionary, PdfNames.TrimBox) as PdfCosArray;
             if (trimBoxArray != null)
             {
                 if (trimBoxArray.Length == 4)
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf
                 }
             }
 
-            PdfCosArray bleedBoxArray = MemoryCollection.CopyStream(pageDictionary, PdfNames.BleedBox) as PdfCosArray;
+            PdfCosArray bleedBoxArray = PageHelper.CopyStream(pageDictionary, PdfNames.BleedBox) as PdfCosArray;
             if (bleedBoxArray != null)
             {
                 if (bleedBoxArray.Length == 4)
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf
             // Rotation is normalized to the range 0 to 359 before it is checked. For example, -90
             // becomes 270 and 450 becomes 90. Any value that is not a multiple of 90 is reset to 0
             // and written back.
-            PdfCosNumber rotate = MemoryCollection.CopyStream(pageDictionary, PdfNames.Rotate) as PdfCosNumber;
+            PdfCosNumber rotate = PageHelper.CopyStream(pageDictionary, PdfNames.Rotate) as PdfCosNumber;
             if (rotate != null)
             {
                 int rotation = (int)rotate.Value;
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf
                     // needs document to be set. In the copy constructor the document field has not
                     // been assigned yet, so only direct arrays and dictionaries are handled
                     // reliably there.
-                    annotationArray = document.ExtractDeployment.AllocateAspect.InsertDrive(annotationsReference, document.ExtractDeployment.AllocateAspect.PublishDirectory, true, null) as PdfCosArray;
+                    annotationArray = document.ExtractDeployment.AllocateAspect.LoadObject(annotationsReference, document.ExtractDeployment.AllocateAspect.SecurityHandler, true, null) as PdfCosArray;
                 }
             }
 
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf
                     PdfCosIndirectReference reference = annotationArray[index] as PdfCosIndirectReference;
                     if (reference != null)
                     {
-                        annotationDictionary = document.ExtractDeployment.AllocateAspect.InsertDrive(reference, document.ExtractDeployment.AllocateAspect.PublishDirectory, true, null) as PdfCosDictionary;
+                        annotationDictionary = document.ExtractDeployment.AllocateAspect.LoadObject(reference, document.ExtractDeployment.AllocateAspect.SecurityHandler, true, null) as PdfCosDictionary;
                     }
                 }
                 if (annotationDictionary != null)
@@ -782,7 +782,7 @@ namespace Mivoza.Pdf
             if (resources != null)
             {
                 Dictionary<PdfCosDictionary, PdfCosDictionary> visited = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
-                MemoryCollection.SearchPartition(resources, visited, flags);
+                PageHelper.SearchPartition(resources, visited, flags);
             }
 
             if (annotations != null)
@@ -1212,7 +1212,7 @@ namespace Mivoza.Pdf
             // -90 is reported as 270.
             get
             {
-                PdfCosNumber rotate = MemoryCollection.CopyStream(contentStreamContainer, PdfNames.Rotate) as PdfCosNumber;
+                PdfCosNumber rotate = PageHelper.CopyStream(contentStreamContainer, PdfNames.Rotate) as PdfCosNumber;
                 int rotation = rotate != null ? (int)rotate.Value : 0;
                 rotation %= 360;
                 if (rotation < 0)
@@ -1260,7 +1260,7 @@ namespace Mivoza.Pdf
             // A missing /UserUnit means 1. A negative stored value also reads as 1.
             get
             {
-                PdfCosNumber userUnit = MemoryCollection.CopyStream(contentStreamContainer, PdfNames.UserUnit) as PdfCosNumber;
+                PdfCosNumber userUnit = PageHelper.CopyStream(contentStreamContainer, PdfNames.UserUnit) as PdfCosNumber;
                 double unit = userUnit != null ? userUnit.Value : 1;
                 if (unit < 0) // Must be a positive number (PDF spec. 1.7 page 76)
                 {
@@ -1464,9 +1464,9 @@ namespace Mivoza.Pdf
             // Collects the page dictionary and every object reachable from it. Each object is
             // given a number first and written in a second pass, so that objects referring to each
             // other can be written in any order.
-            Dictionary<ProjectHelper, bool> objects = document.ExtractDeployment.SortConnection.InsertCommand(contentStreamContainer);
+            Dictionary<IIndirectObject, bool> objects = document.ExtractDeployment.SortConnection.InsertCommand(contentStreamContainer);
             long nextObjectNumber = document.SaveOptions.ChangePlugin;
-            foreach (KeyValuePair<ProjectHelper, bool> entry in objects)
+            foreach (KeyValuePair<IIndirectObject, bool> entry in objects)
             {
                 nextObjectNumber = entry.Key.AssignObjectNumber(document.SaveOptions, nextObjectNumber);
             }
@@ -1474,7 +1474,7 @@ namespace Mivoza.Pdf
             document.SaveOptions.SortConnection(nextObjectNumber - 1);
 
             PdfCosDictionaryContainer dictionary = null;
-            foreach (KeyValuePair<ProjectHelper, bool> item in objects)
+            foreach (KeyValuePair<IIndirectObject, bool> item in objects)
             {
                 dictionary = item.Key as PdfCosDictionaryContainer;
                 if (dictionary != null)
@@ -1536,7 +1536,7 @@ namespace Mivoza.Pdf
                 throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
             }
 
-            List<ProjectHelper> objects = new List<ProjectHelper>();
+            List<IIndirectObject> objects = new List<IIndirectObject>();
             PdfCosDictionary resources = contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (resources != null)
             {
@@ -1551,7 +1551,7 @@ namespace Mivoza.Pdf
                             // Each image contributes itself and everything it references, for
                             // example an /SMask or a color space. The same object can appear more
                             // than once if several images share it.
-                            foreach (KeyValuePair<ProjectHelper, bool> entry in document.ExtractDeployment.SortConnection.InsertCommand(xObject))
+                            foreach (KeyValuePair<IIndirectObject, bool> entry in document.ExtractDeployment.SortConnection.InsertCommand(xObject))
                             {
                                 objects.Add(entry.Key);
                             }
@@ -1642,7 +1642,7 @@ namespace Mivoza.Pdf
         /// <returns>Converted point</returns>
         public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)
         {
-            PdfPoint returnValue = MemoryCollection.UpdateRegistry(point, this);
+            PdfPoint returnValue = PageHelper.UpdateRegistry(point, this);
             return returnValue;
         }
 
@@ -1653,7 +1653,7 @@ namespace Mivoza.Pdf
         /// <returns>Converted point</returns>
         public PdfPoint ConvertStandardPointToVisualPoint(PdfPoint point)
         {
-            PdfPoint returnValue = MemoryCollection.RebuildControl(point, this);
+            PdfPoint returnValue = PageHelper.RebuildControl(point, this);
             return returnValue;
         }
 

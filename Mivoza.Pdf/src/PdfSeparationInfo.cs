@@ -28,7 +28,7 @@ public class PdfSeparationInfo
         dictionary["/DeviceColorant"] = new PdfCosName("/Black");
     }
 
-    internal PdfSeparationInfo(PdfCosDictionary dictionary, PackageResolver resolver)
+    internal PdfSeparationInfo(PdfCosDictionary dictionary, PdfFileParser resolver)
     {
         this.dictionary = dictionary;
         // /Pages must be present as an array here.

@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Annotations
         if (page != null)
         {
           if (visualRectangle != null)
-            HideServer = MemoryCollection.SearchPlugin(visualRectangle, page);
+            HideServer = PageHelper.SearchPlugin(visualRectangle, page);
 
           // Only an annotation that has no rotation of its own, and whose dictionary has no /P
           // entry, inherits the rotation of a rotated page.
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.Annotations
         if (this.page == null)
           return this.visualRectangle;
 
-        return MemoryCollection.BuildBuilder(this.HideServer, this.Page);
+        return PageHelper.BuildBuilder(this.HideServer, this.Page);
       }
       set
       {
@@ -726,7 +726,7 @@ namespace Mivoza.Pdf.Annotations
 
         if (page != null)
         {
-          this.HideServer = MemoryCollection.SearchPlugin(value, this.page);
+          this.HideServer = PageHelper.SearchPlugin(value, this.page);
         }
       }
     }
@@ -1157,7 +1157,7 @@ namespace Mivoza.Pdf.Annotations
         PdfCosDictionary resources = apDictionary[PdfNames.Resources] as PdfCosDictionary;
         if (resources != null)
         {
-          MemoryCollection.SearchPartition(resources, resourceDictionaries, unsafePath);
+          PageHelper.SearchPartition(resources, resourceDictionaries, unsafePath);
         }
       }
       else
@@ -1176,7 +1176,7 @@ namespace Mivoza.Pdf.Annotations
 
             if (resources != null)
             {
-              MemoryCollection.SearchPartition(resources, resourceDictionaries, unsafePath);
+              PageHelper.SearchPartition(resources, resourceDictionaries, unsafePath);
             }
           }
         }

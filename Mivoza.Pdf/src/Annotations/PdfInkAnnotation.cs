@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Annotations
                                     // unconverted.
                                     if (Page != null)
                                     {
-                                        path[i][j] = MemoryCollection.RebuildControl(new PdfPoint(x, y), Page);
+                                        path[i][j] = PageHelper.RebuildControl(new PdfPoint(x, y), Page);
                                     }
                                     else
                                     {
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Annotations
                         {
                             if (value[i][j] != null)
                             {
-                                PdfPoint point = MemoryCollection.UpdateRegistry(value[i][j], Page);
+                                PdfPoint point = PageHelper.UpdateRegistry(value[i][j], Page);
                                 pathSegment.Add(new PdfCosNumber(point.X));
                                 pathSegment.Add(new PdfCosNumber(point.Y));
                                 if (point.X < xmin)

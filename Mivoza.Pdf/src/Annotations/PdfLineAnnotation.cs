@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Annotations
                         {
                             // /L holds raw page coordinates, and they are converted here for the
                             // caller. Without a page, the stored values are returned unchanged.
-                            startPoint = MemoryCollection.RebuildControl(startPoint, Page);
+                            startPoint = PageHelper.RebuildControl(startPoint, Page);
                         }
                     }
                 }
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Annotations
                 }
 
                 //update start point in the page.
-                value = MemoryCollection.UpdateRegistry(value, Page);
+                value = PageHelper.UpdateRegistry(value, Page);
 
                 //set start line point coordinates.
                 linePoints[0] = new PdfCosNumber(value.X);
@@ -524,7 +524,7 @@ namespace Mivoza.Pdf.Annotations
                         //fix end point in the page.
                         if (Page != null)
                         {
-                            endPoint = MemoryCollection.RebuildControl(endPoint, Page);
+                            endPoint = PageHelper.RebuildControl(endPoint, Page);
                         }
                     }
                 }
@@ -556,7 +556,7 @@ namespace Mivoza.Pdf.Annotations
                 }
 
                 //update end point in the page.
-                value = MemoryCollection.UpdateRegistry(value, Page);
+                value = PageHelper.UpdateRegistry(value, Page);
 
                 //set end line point coordinates.
                 linePoints[2] = new PdfCosNumber(value.X);

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Annotations
                             // without one they are returned unchanged.
                             if (Page != null)
                             {
-                                points[i] = MemoryCollection.RebuildControl(new PdfPoint(x, y), Page);
+                                points[i] = PageHelper.RebuildControl(new PdfPoint(x, y), Page);
                             }
                             else
                             {
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Annotations
                         // the input length.
                         if (value[i] != null)
                         {
-                            PdfPoint p = MemoryCollection.UpdateRegistry(value[i], Page);
+                            PdfPoint p = PageHelper.UpdateRegistry(value[i], Page);
                             vertices.Add(new PdfCosNumber(p.X));
                             vertices.Add(new PdfCosNumber(p.Y));
 

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         ///   Movie action.
         /// </summary>
-        private MenuProvider m_motionButton ;
+        private PdfRenditionAction m_motionButton ;
 
         /// <summary>
         ///   Initializes a new instance of the <see cref="PdfScreenAnnotation" /> class.
@@ -30,10 +30,10 @@ namespace Mivoza.Pdf.Annotations
 
             // A new annotation builds the whole nested chain of action objects up front; the movie
             // getters and setters below walk that chain without null checks.
-            this.m_motionButton = new MenuProvider();
+            this.m_motionButton = new PdfRenditionAction();
             this.m_motionButton.QuoteResource = this;
 
-            this.m_motionButton.SplitControl = new PaneToken();
+            this.m_motionButton.SplitControl = new PdfMediaRendition();
             this.m_motionButton.SplitControl.SearchPartition = new MediaClipData();
             this.m_motionButton.SplitControl.SearchPartition.UpdateAspect = new FileSpecification();
             this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile = new EmbeddedFileDictionary();
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations
             // nothing and the getters return their defaults.
             if (action != null)
             {
-                this.m_motionButton = new MenuProvider(action);
+                this.m_motionButton = new PdfRenditionAction(action);
                 this.m_motionButton.QuoteResource = this;
             }
 

@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Annotations
 
 							if (page != null)
 							{
-								Graphics.PdfStandardRectangle standardRectangle = NetStandard.MemoryCollection.SearchPlugin(rectangle, page);
+								Graphics.PdfStandardRectangle standardRectangle = NetStandard.PageHelper.SearchPlugin(rectangle, page);
 								DisposeToolbar[Core.PdfNames.Rect] = (Core.Cos.PdfCosObject)standardRectangle.Array;
 							}
 						}

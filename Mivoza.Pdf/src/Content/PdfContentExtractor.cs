@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Content
           PdfImageVisualObject image = visualObjects[i] as PdfImageVisualObject;
           for (int j = 0; j < image.Image.ImageCorners.Length; j++)
           {
-            image.Image.ImageCorners[j] = MemoryCollection.RebuildControl(image.Image.ImageCorners[j], _page);
+            image.Image.ImageCorners[j] = PageHelper.RebuildControl(image.Image.ImageCorners[j], _page);
           }
         }
         else if (visualObjects[i].Type == PdfVisualObjectType.FormXObject)
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Content
           PdfFormXObjectVisualObject formXObject = visualObjects[i] as PdfFormXObjectVisualObject;
           for (int j = 0; j < formXObject.FormXObjectCorners.Length; j++)
           {
-            formXObject.FormXObjectCorners[j] = MemoryCollection.RebuildControl(formXObject.FormXObjectCorners[j], _page);
+            formXObject.FormXObjectCorners[j] = PageHelper.RebuildControl(formXObject.FormXObjectCorners[j], _page);
           }
 
           // Form XObjects hold nested objects, which are converted recursively.
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Content
             PdfTextGlyph currentGlyph = textFragment.Glyphs[j];
             for (int k = 0; k < currentGlyph.GlyphCorners.Length; k++)
             {
-              currentGlyph.GlyphCorners[k] = MemoryCollection.RebuildControl(currentGlyph.GlyphCorners[k], _page);
+              currentGlyph.GlyphCorners[k] = PageHelper.RebuildControl(currentGlyph.GlyphCorners[k], _page);
             }
           }
 
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Content
             {
               for (int k = 0; k < path.PathItems[j].Points.Length; k++)
               {
-                path.PathItems[j].Points[k] = MemoryCollection.RebuildControl(path.PathItems[j].Points[k], _page);
+                path.PathItems[j].Points[k] = PageHelper.RebuildControl(path.PathItems[j].Points[k], _page);
               }
             }
 
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Content
         {
           for (int j = 0; j < imageExtractor.Images[i].ImageCorners.Length; j++)
           {
-            imageExtractor.Images[i].ImageCorners[j] = MemoryCollection.RebuildControl(imageExtractor.Images[i].ImageCorners[j], _page);
+            imageExtractor.Images[i].ImageCorners[j] = PageHelper.RebuildControl(imageExtractor.Images[i].ImageCorners[j], _page);
           }
         }
 
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Content
       PdfCosArray contentStreams = _page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
       if (contentStreams != null)
       {
-        PcitureStream contentParser = new PcitureStream(_page);
+        OptionalContentExtractor contentParser = new OptionalContentExtractor(_page);
         contentParser.AllocateDialog = ocgName;
         contentParser.Context = _page.ContentStreamContainer;
 
@@ -260,19 +260,19 @@ namespace Mivoza.Pdf.Content
 
         // A new layer page is built only when the parser wrote some content; otherwise null is
         // returned.
-        if (contentParser.DisposeDialog.Length > 0)
+        if (contentParser.OutputStream.Length > 0)
         {
-          contentParser.DisposeDialog.Position = 0;
+          contentParser.OutputStream.Position = 0;
           PdfCosStream cosNewContentStream = new PdfCosStream();
           // The collected content is compressed, and the Filter entry is set to FlateDecode to
           // match.
-          cosNewContentStream.InternalStream = Filter.QuoteResource(contentParser.DisposeDialog);
+          cosNewContentStream.InternalStream = Filter.QuoteResource(contentParser.OutputStream);
           cosNewContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
           // The page boxes and rotation are copied so the layer content keeps the page geometry.
           result = new PdfPageOptionalContent(new PdfCosDictionary() 
           { [PdfNames.Contents] = cosNewContentStream, 
-            [PdfNames.Resources] = contentParser.ResolveStore, 
+            [PdfNames.Resources] = contentParser.Resources, 
             [PdfNames.MediaBox] = _page.ContentStreamContainer[PdfNames.MediaBox], 
             [PdfNames.CropBox] = _page.ContentStreamContainer[PdfNames.CropBox], 
             [PdfNames.Rotate] =_page.ContentStreamContainer[PdfNames.Rotate] });
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Content
         throw new ArgumentNullException("context");
       }
 
-      return CopyStream<MenuItemDictionary>(context);
+      return CopyStream<TextFragmentExtractionParser>(context);
     }
 
     private PdfTextFragmentCollection CopyStream<T>(PdfContentExtractionContext context) where T : new()
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Content
         {
           if (context.BuildBuilder.AllocateAspect.VisualExtractionBounds != null)
           {
-            context.BuildBuilder.AllocateAspect.SearchPlugin = MemoryCollection.SearchPlugin(context.BuildBuilder.AllocateAspect.VisualExtractionBounds, _page);
+            context.BuildBuilder.AllocateAspect.SearchPlugin = PageHelper.SearchPlugin(context.BuildBuilder.AllocateAspect.VisualExtractionBounds, _page);
           }
         }
         TextFragmentParser textParser = (TextFragmentParser)(object)new T();
@@ -374,8 +374,8 @@ namespace Mivoza.Pdf.Content
             {
               // Both glyph corners and typographic corners are mapped into crop box space with the
               // page rotation, so positions in all text outputs share the same coordinates.
-              MemoryCollection.RebuildControl(glyph.GlyphCorners[k], minX, minY, maxX, maxY, rotation);
-              MemoryCollection.RebuildControl(glyph.TypographicGlyphCorners[k], minX, minY, maxX, maxY, rotation);
+              PageHelper.RebuildControl(glyph.GlyphCorners[k], minX, minY, maxX, maxY, rotation);
+              PageHelper.RebuildControl(glyph.TypographicGlyphCorners[k], minX, minY, maxX, maxY, rotation);
             }
           }
 
@@ -550,7 +550,7 @@ namespace Mivoza.Pdf.Content
 
     public PdfContentStreamOperatorCollection ExtractContentStreamOperators()
     {
-      MenuItemService operatorStore = new MenuItemService();
+      OperatorCollectingTransform operatorStore = new OperatorCollectingTransform();
       PdfPageTransformer transformer = new PdfPageTransformer(_page);
       transformer.ApplyTransform(operatorStore);
       return operatorStore.TestStream;

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Content
            protected PdfContentStreamContainer contentStreamContainer;
  
            protected Stack<PdfGraphicsState> graphicsState;
-           internal MethodQueue nameAvailable;
+           internal PdfObjectParser nameAvailable;
            /// <summary>
            /// Volatile so a Stop call from another thread is seen by the parsing loop between
            /// tokens.
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Content
  
                   PdfCosObject operand = null;
  
-                  nameAvailable = new MethodQueue(stream);
+                  nameAvailable = new PdfObjectParser(stream);
  
                   // Parsing ends at end of content, or early when Stop is called; in the early
                   // case HandleEndParsing is skipped.
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Content
                                   break;
                            }
  
-                           OutlineFactory tokenType;
+                           PdfObjectTokenType tokenType;
                            currentSectorSize = nameAvailable.SearchPartition.SplitQueue(workBuffer, out tokenType);
  
                            if (currentSectorSize < 0)
@@ -112,28 +112,28 @@ namespace Mivoza.Pdf.Content
  
                            switch (tokenType)
                            {
-                                  case OutlineFactory.timerAvailable:
-                                  case OutlineFactory.fontHeader:
+                                  case PdfObjectTokenType.timerAvailable:
+                                  case PdfObjectTokenType.fontHeader:
                                          {
                                                 isContentEnd = true;
                                                 break;
                                          }
  
-                                  case OutlineFactory.messageAvailable:
+                                  case PdfObjectTokenType.messageAvailable:
                                          {
                                                 operand = nameAvailable.CopyStream(workBuffer, 0L, 0);
                                                 this.operandObjects.Add(operand);
                                                 break;
                                          }
  
-                                  case OutlineFactory.currentId:
+                                  case PdfObjectTokenType.currentId:
                                          {
                                                 operand = nameAvailable.CopyAction(workBuffer, 0L, 0);
                                                 this.operandObjects.Add(operand);
                                                 break;
                                          }
  
-                                  case OutlineFactory.nextFilter:
+                                  case PdfObjectTokenType.nextFilter:
                                          {
                                                 string str = @"/" + WinAnsiEncoding.DeployMenuItem.DisconnectServer(workBuffer, 0, currentSectorSize);
                                                 operand = PdfNames.GetMatchingName(str);
@@ -142,8 +142,8 @@ namespace Mivoza.Pdf.Content
                                                 break;
                                          }
  
-                                  case OutlineFactory.lastVariable:
-                                  case OutlineFactory.valuesPosition:
+                                  case PdfObjectTokenType.lastVariable:
+                                  case PdfObjectTokenType.valuesPosition:
                                          {
                                                 // Index 0 is the counter, so at most 256 numbers fit
                                                 // before an operator; the 257th raises an error
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Content
                                                 break;
                                          }
  
-                                  case OutlineFactory.logHeader:
+                                  case PdfObjectTokenType.logHeader:
                                          {
                                                 byte[] data = new byte[currentSectorSize];
                                                 Array.Copy(workBuffer, data, currentSectorSize);
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Content
                                                 break;
                                          }
  
-                                  case OutlineFactory.firstCategory:
+                                  case PdfObjectTokenType.firstCategory:
                                          {
                                                 // The previous end becomes the new start, so the
                                                 // pair brackets the bytes from the end of the last

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Core
 		private PdfCosDictionaryContainer documentInfo;
 		private PdfCosDictionaryContainer encryptDictionary;
 		private PdfSecurityHandler securityHandler;
-		private PackageResolver parser;
+		private PdfFileParser parser;
 		private byte[] headerBytes;
 		private byte[] trailerBytes;
 
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Core
 
 			catalog = parser.AttachPath;
 			documentInfo = parser.SortPath;
-			securityHandler = parser.PublishDirectory;
+			securityHandler = parser.SecurityHandler;
 
 			random = TestStream();
 		}
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Core
 			// Only the security handler is needed here. The empty password with type 0 just lets
 			// the parser set one up, and the stream position is restored for the caller.
 			var foffset = stream.Position;
-			var fileParser = new PackageResolver(stream);
+			var fileParser = new PdfFileParser(stream);
 			var fileFound = fileParser.InsertAction();
 			if (!fileFound)
 			{
@@ -129,23 +129,23 @@ namespace Mivoza.Pdf.Core
 
 			stream.Position = foffset;
 
-			if (fileParser.PublishDirectory != null)
+			if (fileParser.SecurityHandler != null)
 			{
 				// This handler type is the no-encryption handler, so the file is reported as
 				// unencrypted.
-				if (fileParser.PublishDirectory is PassThroughSecurityHandler)
+				if (fileParser.SecurityHandler is PassThroughSecurityHandler)
 				{
 					encryptionAlgorithm = PdfEncryptionAlgorithm.None;
 				}
-				else if (fileParser.PublishDirectory is PdfRc4SecurityHandler)
+				else if (fileParser.SecurityHandler is PdfRc4SecurityHandler)
 				{
 					encryptionAlgorithm = PdfEncryptionAlgorithm.RC4;
-					keySize = (fileParser.PublishDirectory as PdfRc4SecurityHandler).KeySize;
+					keySize = (fileParser.SecurityHandler as PdfRc4SecurityHandler).KeySize;
 				}
-				else if (fileParser.PublishDirectory is PdfAesSecurityHandler)
+				else if (fileParser.SecurityHandler is PdfAesSecurityHandler)
 				{
 					encryptionAlgorithm = PdfEncryptionAlgorithm.AES;
-					keySize = (fileParser.PublishDirectory as PdfAesSecurityHandler).KeySize;
+					keySize = (fileParser.SecurityHandler as PdfAesSecurityHandler).KeySize;
 				}
 				else
 				{
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Core
 		{
 			var passwordValid = false;
 			var position = stream.Position;
-			var fileParser = new PackageResolver(stream);
+			var fileParser = new PdfFileParser(stream);
 			var fileFound = fileParser.InsertAction();
 			if (!fileFound)
 			{
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		public int GetCosObjectCount()
 		{
-			return parser.SortActivator.Length;
+			return parser.XrefTable.Length;
 		}
 
 		/// <summary>
@@ -235,9 +235,9 @@ namespace Mivoza.Pdf.Core
 			PdfCosObject cosObject = null;
 
 			// Numbers outside the table, or free entries, yield null.
-			if (objectNumber < parser.SortActivator.Length)
+			if (objectNumber < parser.XrefTable.Length)
 			{
-				var xrefEntry = parser.SortActivator[objectNumber];
+				var xrefEntry = parser.XrefTable[objectNumber];
 				if (xrefEntry != null)
 				{
 					cosObject = xrefEntry.ReferencedObject;
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Core
 					{
 						var reference = new PdfCosIndirectReference((int)objectNumber, 0);
 
-						cosObject = parser.InsertDrive(reference, securityHandler, loadStreamContent, "");
+						cosObject = parser.LoadObject(reference, securityHandler, loadStreamContent, "");
 
 						// The loaded object is cached on the xref entry so later calls reuse it.
 						xrefEntry.ReferencedObject = cosObject;
@@ -344,8 +344,8 @@ namespace Mivoza.Pdf.Core
 				var my2 = mediaBox.GetElementAsNumber(3);
 				var angle = cropBox.InsertDrive(PdfNames.Rotate, 0);
 
-				var leftTop = MemoryCollection.UpdateRegistry(new PdfPoint(clipRectangle.Left, clipRectangle.Top), mx1, my1, mx2, my2, angle);
-				var rightBottom = MemoryCollection.UpdateRegistry(new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), mx1, my1, mx2, my2, angle);
+				var leftTop = PageHelper.UpdateRegistry(new PdfPoint(clipRectangle.Left, clipRectangle.Top), mx1, my1, mx2, my2, angle);
+				var rightBottom = PageHelper.UpdateRegistry(new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), mx1, my1, mx2, my2, angle);
 
 				var newCropBox = new PdfStandardRectangle(leftTop.X, leftTop.Y, rightBottom.X, rightBottom.Y);
 
@@ -512,13 +512,13 @@ namespace Mivoza.Pdf.Core
 		/// <returns>Array of OCG names.</returns>
 		public string[] ExtractPageOptionalContentGroupNames(int pageNumber)
 		{
-			if (pageNumber < 0 || pageNumber >= parser.SaveEditor)
+			if (pageNumber < 0 || pageNumber >= parser.PageCount)
 			{
 				throw new ArgumentOutOfRangeException("pageNumber");
 			}
 
 			// Page numbers are checked against the page count before any parsing.
-			var cropBoxes = parser.DisconnectOptions(new int[] { pageNumber }, true, false);
+			var cropBoxes = parser.LoadPages(new int[] { pageNumber }, true, false);
 
 			var ocgNames = new List<string>();
 
@@ -577,7 +577,7 @@ namespace Mivoza.Pdf.Core
 			}
 			if (contents != null)
 			{
-				var contentProcessor = new PcitureStream((PdfContentStreamContainer)null);
+				var contentProcessor = new OptionalContentExtractor((PdfContentStreamContainer)null);
 				contentProcessor.AllocateDialog = ocgName;
 				contentProcessor.Context = cropBox;
 
@@ -595,16 +595,16 @@ namespace Mivoza.Pdf.Core
 				contentProcessor.HandleEndParsing();
 
 				// The result is null when the group drew nothing on this page.
-				if (contentProcessor.DisposeDialog.Length > 0)
+				if (contentProcessor.OutputStream.Length > 0)
 				{
 					// Store the Optional Content Group contents
-					contentProcessor.DisposeDialog.Position = 0;
+					contentProcessor.OutputStream.Position = 0;
 
 					var contentStream = new PdfCosStream();
-					contentStream.InternalStream = Filter.QuoteResource(contentProcessor.DisposeDialog);
+					contentStream.InternalStream = Filter.QuoteResource(contentProcessor.OutputStream);
 					contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
-					conentOcg = new PdfPageOptionalContent(new PdfCosDictionary() { [PdfNames.Contents] = contentStream, [PdfNames.Resources] = contentProcessor.ResolveStore, [PdfNames.MediaBox] = cropBox[PdfNames.MediaBox], [PdfNames.CropBox] = cropBox[PdfNames.CropBox], [PdfNames.Rotate] = cropBox[PdfNames.Rotate] });
+					conentOcg = new PdfPageOptionalContent(new PdfCosDictionary() { [PdfNames.Contents] = contentStream, [PdfNames.Resources] = contentProcessor.Resources, [PdfNames.MediaBox] = cropBox[PdfNames.MediaBox], [PdfNames.CropBox] = cropBox[PdfNames.CropBox], [PdfNames.Rotate] = cropBox[PdfNames.Rotate] });
 				}
 			}
 
@@ -618,7 +618,7 @@ namespace Mivoza.Pdf.Core
 		/// <returns>Page.</returns>
 		public PdfPage ExtractPage(int pageNumber)
 		{
-			if (pageNumber < 0 || pageNumber >= parser.SaveEditor)
+			if (pageNumber < 0 || pageNumber >= parser.PageCount)
 			{
 				throw new ArgumentOutOfRangeException("pageNumber");
 			}
@@ -636,12 +636,12 @@ namespace Mivoza.Pdf.Core
 		/// <returns>Array of pages.</returns>
 		public PdfPage[] ExtractPages(int fromPage, int toPage)
 		{
-			if (fromPage < 0 || fromPage >= parser.SaveEditor)
+			if (fromPage < 0 || fromPage >= parser.PageCount)
 			{
 				throw new ArgumentOutOfRangeException("fromPage");
 			}
 
-			if (toPage < 0 || toPage >= parser.SaveEditor)
+			if (toPage < 0 || toPage >= parser.PageCount)
 			{
 				throw new ArgumentOutOfRangeException("toPage");
 			}
@@ -670,12 +670,12 @@ namespace Mivoza.Pdf.Core
 		/// <returns>Page information.</returns>
 		public PdfPageInfo ExtractPageInfo(int pageNumber)
 		{
-			if (pageNumber < 0 || pageNumber >= parser.SaveEditor)
+			if (pageNumber < 0 || pageNumber >= parser.PageCount)
 			{
 				throw new ArgumentOutOfRangeException("pageNumber");
 			}
 
-			var cosPages = parser.DisconnectOptions(new int[] { pageNumber }, false, false);
+			var cosPages = parser.LoadPages(new int[] { pageNumber }, false, false);
 			var pageInfo = new PdfPageInfo(cosPages[0]);
 
 			var cosSInfo = cosPages[0]["/SeparationInfo"] as PdfCosDictionary;
@@ -689,7 +689,7 @@ namespace Mivoza.Pdf.Core
 
 		internal PdfPage[] PublishServer(int[] pageNumbers, bool extractOption)
 		{
-			var cosPages = parser.DisconnectOptions(pageNumbers, true, extractOption);
+			var cosPages = parser.LoadPages(pageNumbers, true, extractOption);
 
 			PdfCosDictionary cropBox = null;
 			var newPages = new PdfPage[pageNumbers.Length];
@@ -962,7 +962,7 @@ namespace Mivoza.Pdf.Core
 			get { return securityHandler; }
 		}
 
-		internal PackageResolver AllocateAspect
+		internal PdfFileParser AllocateAspect
 		{
 			get { return parser; }
 			set { parser = value; }
@@ -986,7 +986,7 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		public int PageCount
 		{
-			get { return parser.SaveEditor; }
+			get { return parser.PageCount; }
 		}
 
 		#endregion
@@ -1059,7 +1059,7 @@ namespace Mivoza.Pdf.Core
 
 			catalog = parser.AttachPath;
 			documentInfo = parser.SortPath;
-			securityHandler = parser.PublishDirectory;
+			securityHandler = parser.SecurityHandler;
 
 			random = TestStream();
 		}
@@ -1070,7 +1070,7 @@ namespace Mivoza.Pdf.Core
 
 			parser.SelectAssembly();
 			parser.FormatDrive();
-			parser.SelectSolution();
+			parser.ResolveAllReferences();
 		}
 
 		private void OpenFile(Stream stream, string password)
@@ -1079,7 +1079,7 @@ namespace Mivoza.Pdf.Core
 			// at the stream's current position.
 			var foffset = stream.Position;
 
-			parser = new PackageResolver(stream);
+			parser = new PdfFileParser(stream);
 			var fileFound = parser.InsertAction();
 			if (!fileFound)
 			{
@@ -1098,7 +1098,7 @@ namespace Mivoza.Pdf.Core
 
 				parser.TestStream();
 
-				var trailer = parser.UnregisterPartition();
+				var trailer = parser.LoadPageTreeRoot();
 
 				parser.CloseActivator();
 			}
@@ -1108,7 +1108,7 @@ namespace Mivoza.Pdf.Core
 		{
 			var foffset = stream.Position;
 
-			parser = new PackageResolver(stream);
+			parser = new PdfFileParser(stream);
 
 			var xrefOffset = 0L;
 
@@ -1136,7 +1136,7 @@ namespace Mivoza.Pdf.Core
 
 				if (documentFeatures.EnablePages)
 				{
-					var rootTrailer = parser.UnregisterPartition();
+					var rootTrailer = parser.LoadPageTreeRoot();
 					parser.SelectAssembly();
 				}
 
@@ -1148,7 +1148,7 @@ namespace Mivoza.Pdf.Core
 
 							if (documentFeatures.EnablePages)
 							{
-								parser.ViewSymbol(key);
+								parser.LoadCatalogEntry(key);
 							}
 
 							break;
@@ -1157,7 +1157,7 @@ namespace Mivoza.Pdf.Core
 
 							if (documentFeatures.EnableDocumentOutline)
 							{
-								parser.ViewSymbol("/Outlines");
+								parser.LoadCatalogEntry("/Outlines");
 							}
 
 							break;
@@ -1166,7 +1166,7 @@ namespace Mivoza.Pdf.Core
 
 							if (documentFeatures.EnableDocumentFormFields)
 							{
-								parser.ViewSymbol("/AcroForm");
+								parser.LoadCatalogEntry("/AcroForm");
 							}
 
 							break;
@@ -1175,22 +1175,22 @@ namespace Mivoza.Pdf.Core
 
 							if (documentFeatures.EnableDocumentJavaScriptBlocks)
 							{
-								parser.ViewSymbol("/JavaScript");
+								parser.LoadCatalogEntry("/JavaScript");
 							}
 
 							if (documentFeatures.EnableDocumentFileAttachments)
 							{
-								parser.ViewSymbol("/EmbeddedFiles");
+								parser.LoadCatalogEntry("/EmbeddedFiles");
 							}
 
 							if (documentFeatures.EnableDocumentNamedDestinations)
 							{
-								parser.ViewSymbol("/Dests");
+								parser.LoadCatalogEntry("/Dests");
 							}
 
 							if (documentFeatures.SplitQueue)
 							{
-								parser.ViewSymbol("/Threads");
+								parser.LoadCatalogEntry("/Threads");
 							}
 
 							break;
@@ -1198,7 +1198,7 @@ namespace Mivoza.Pdf.Core
 						case "/StructTreeRoot":
 							if (documentFeatures.PublishServer)
 							{
-								parser.ViewSymbol("/StructTreeRoot");
+								parser.LoadCatalogEntry("/StructTreeRoot");
 							}
 
 							break;
@@ -1207,7 +1207,7 @@ namespace Mivoza.Pdf.Core
 						// are selected.
 						default:
 
-							parser.ViewSymbol(key);
+							parser.LoadCatalogEntry(key);
 
 							break;
 					}
@@ -1215,7 +1215,7 @@ namespace Mivoza.Pdf.Core
 
 				if (documentFeatures.EnablePages)
 				{
-					for (var i = 0; i < parser.SaveEditor; i++)
+					for (var i = 0; i < parser.PageCount; i++)
 					{
 						var page = parser.RemovePlugin(i, documentFeatures.EnablePageAnnotations, documentFeatures.EnablePageGraphics);
 					}
@@ -1314,8 +1314,8 @@ namespace Mivoza.Pdf.Core
 			if (useObjectStreams)
 			{
 				// save all objects
-				var allNumericCosObjects = new List<ProjectHelper>();
-				var allNonNumericCosObjects = new List<ProjectHelper>();
+				var allNumericCosObjects = new List<IIndirectObject>();
+				var allNonNumericCosObjects = new List<IIndirectObject>();
 
 				foreach (var cosObject in allObjects)
 				{
@@ -1852,7 +1852,7 @@ namespace Mivoza.Pdf.Core
 			return xrefStream;
 		}
 
-		private List<PdfCosStream> CreateObjectStreams(PdfSaveContext writer, List<ProjectHelper> cosObjects, ref long nextObjectNumber)
+		private List<PdfCosStream> CreateObjectStreams(PdfSaveContext writer, List<IIndirectObject> cosObjects, ref long nextObjectNumber)
 		{
 			var objectStreamList = new List<PdfCosStream>();
 

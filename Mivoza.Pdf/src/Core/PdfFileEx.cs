@@ -195,9 +195,9 @@ namespace Mivoza.Pdf.Core
 				var pageDict = field.Widgets[widgetIndex].DisposeToolbar[PdfNames.P] as PdfCosDictionary;
                 if (pageDict != null && cosRect != null) {
 					int rotation = 0;
-					var mediaBox = MemoryCollection.CopyAction(pageDict);
+					var mediaBox = PageHelper.CopyAction(pageDict);
 
-					var rotate = MemoryCollection.CopyStream(pageDict, PdfNames.Rotate) as PdfCosNumber;
+					var rotate = PageHelper.CopyStream(pageDict, PdfNames.Rotate) as PdfCosNumber;
 
 					if (rotate != null) {
 						rotation = (int)rotate.Value;
@@ -215,8 +215,8 @@ namespace Mivoza.Pdf.Core
                         var ll = cosRect.LL;
 						var ur = cosRect.UR;
 
-                        MemoryCollection.RebuildControl(ll, mediaRect.LLX, mediaRect.LLY, mediaRect.URX, mediaRect.URY, rotation);
-                        MemoryCollection.RebuildControl(ur, mediaRect.LLX, mediaRect.LLY, mediaRect.URX, mediaRect.URY, rotation);
+                        PageHelper.RebuildControl(ll, mediaRect.LLX, mediaRect.LLY, mediaRect.URX, mediaRect.URY, rotation);
+                        PageHelper.RebuildControl(ur, mediaRect.LLX, mediaRect.LLY, mediaRect.URX, mediaRect.URY, rotation);
 
                         // Rotation can swap or reverse the corners, so the rectangle is rebuilt
                         // from the minimum and the absolute differences. For example, corners
@@ -263,11 +263,11 @@ namespace Mivoza.Pdf.Core
         }
 
         public PdfPageGraphics GetPageGraphics(int pageNumber, PdfPageGraphicsPosition pageGraphicsPosition) {
-            if (pageNumber < 0 || pageNumber >= this.AllocateAspect.SaveEditor) {
+            if (pageNumber < 0 || pageNumber >= this.AllocateAspect.PageCount) {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            var pageCos = this.AllocateAspect.DisconnectOptions(new int[] { pageNumber }, false, true)[0] as PdfCosDictionaryContainer;
+            var pageCos = this.AllocateAspect.LoadPages(new int[] { pageNumber }, false, true)[0] as PdfCosDictionaryContainer;
             var page = new PdfPage(pageCos, 3, false, false);
 			page.SetGraphicsPosition(pageGraphicsPosition);
 
@@ -275,11 +275,11 @@ namespace Mivoza.Pdf.Core
         }
 
         public PdfCosDictionary GetPageCosDictionary(int pageNumber) {
-            if (pageNumber < 0 || pageNumber >= this.AllocateAspect.SaveEditor) {
+            if (pageNumber < 0 || pageNumber >= this.AllocateAspect.PageCount) {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            var pageCos = this.AllocateAspect.DisconnectOptions(new int[] { pageNumber }, false, true)[0] as PdfCosDictionary;
+            var pageCos = this.AllocateAspect.LoadPages(new int[] { pageNumber }, false, true)[0] as PdfCosDictionary;
 
             return pageCos;
         }

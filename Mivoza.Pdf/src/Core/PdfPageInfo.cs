@@ -20,37 +20,37 @@ namespace Mivoza.Pdf.Core
         private PdfSeparationInfo separationInfo;
 
         internal PdfPageInfo(PdfCosDictionary pageDictionary) {
-			var mediaBox = MemoryCollection.CopyStream(pageDictionary, PdfNames.MediaBox) as PdfCosArray;
+			var mediaBox = PageHelper.CopyStream(pageDictionary, PdfNames.MediaBox) as PdfCosArray;
 
 			if (mediaBox != null) {
                 this.mediaBox = new PdfStandardRectangle(mediaBox);
             }
 
-            var cropBox = MemoryCollection.CopyStream(pageDictionary, PdfNames.CropBox) as PdfCosArray;
+            var cropBox = PageHelper.CopyStream(pageDictionary, PdfNames.CropBox) as PdfCosArray;
 
 			if (cropBox != null) {
                 this.cropBox = new PdfStandardRectangle(cropBox);
             }
 
-            var artBox = MemoryCollection.CopyStream(pageDictionary, PdfNames.ArtBox) as PdfCosArray;
+            var artBox = PageHelper.CopyStream(pageDictionary, PdfNames.ArtBox) as PdfCosArray;
 
 			if (artBox != null) {
                 this.artBox = new PdfStandardRectangle(artBox);
             }
 
-            var trimBox = MemoryCollection.CopyStream(pageDictionary, PdfNames.TrimBox) as PdfCosArray;
+            var trimBox = PageHelper.CopyStream(pageDictionary, PdfNames.TrimBox) as PdfCosArray;
 
 			if (trimBox != null) {
                 this.trimBox = new PdfStandardRectangle(trimBox);
             }
 
-            var bleedBox = MemoryCollection.CopyStream(pageDictionary, PdfNames.BleedBox) as PdfCosArray;
+            var bleedBox = PageHelper.CopyStream(pageDictionary, PdfNames.BleedBox) as PdfCosArray;
 
 			if (bleedBox != null) {
                 this.bleedBox = new PdfStandardRectangle(bleedBox);
             }
 
-			var rotate = MemoryCollection.CopyStream(pageDictionary, PdfNames.Rotate) as PdfCosNumber;
+			var rotate = PageHelper.CopyStream(pageDictionary, PdfNames.Rotate) as PdfCosNumber;
 
 			if (rotate != null) {
                 // This stores the raw value; the normalising setter is bypassed here.

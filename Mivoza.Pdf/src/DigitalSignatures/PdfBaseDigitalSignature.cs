@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             get { return this.signatureStream.UncheckCommand; }
         }
 
-        internal virtual byte[] BuildBuilder(MenuStack source) { return null; }
+        internal virtual byte[] BuildBuilder(ByteRangeStream source) { return null; }
 
         /// <summary>
         /// The base implementation returns a fixed 4096, which derived types may override.

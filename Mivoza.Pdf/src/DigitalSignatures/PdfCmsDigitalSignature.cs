@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             return result;
         }
 
-        internal override byte[] BuildBuilder(MenuStack source)
+        internal override byte[] BuildBuilder(ByteRangeStream source)
         {
             // The hash computer reads this signature's settings and handlers, including
             // OnComputeSignature, to produce the Contents bytes.

@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         public byte[] GetSignedBytes(Stream signedFile)
         {
             long[] byteRange = GetByteRange();
-            MenuStack contentStream = new MenuStack(signedFile, byteRange);
+            ByteRangeStream contentStream = new ByteRangeStream(signedFile, byteRange);
             return contentStream.SearchPartition();
         }
 
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.DigitalSignatures
                 // these is taken as the ContentInfo.
                 List<BerElement> list = BerReader.FindDialog(signatureData, 999);
                 List<Asn1Object> list2 = new List<Asn1Object>();
-                PaneList.SearchPlugin(list, list2);
+                Asn1ObjectBuilder.SearchPlugin(list, list2);
                 asn1Objects = list2.ToArray();
             }
             return asn1Objects;
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// Only the last read that brings the total up to content.Length finalizes the hash. If the
         /// stream ends early, Hash is read from an unfinalized algorithm.
         /// </summary>
-        private byte[] ComputeHash(MenuStack content, System.Security.Cryptography.HashAlgorithm hashAlgorithm)
+        private byte[] ComputeHash(ByteRangeStream content, System.Security.Cryptography.HashAlgorithm hashAlgorithm)
         {
             byte[] array = new byte[65536];
             int num = 0;

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             CopyStream[PdfNames.Contents] = new PdfCosRawString(value);
         }
 
-        internal override byte[] BuildBuilder(MenuStack content)
+        internal override byte[] BuildBuilder(ByteRangeStream content)
         {
             return CreateSignature(content);
         }

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             return CopyAction;
         }
 
-        internal override byte[] BuildBuilder(MenuStack source)
+        internal override byte[] BuildBuilder(ByteRangeStream source)
         {
             CmsSignatureBuilder hashComputer = new CmsSignatureBuilder(source);
             // The digest uses TimestampDigestAlgorithm, and the token comes from

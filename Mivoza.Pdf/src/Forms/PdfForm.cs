@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Forms
 							var annotationsReference = pageDictionary[PdfNames.Annots] as PdfCosIndirectReference;
 							if (annotationsReference != null)
 							{
-								annotsArray = _document.ExtractDeployment.AllocateAspect.InsertDrive(annotationsReference, _document.ExtractDeployment.AllocateAspect.PublishDirectory, true, "") as PdfCosArray;
+								annotsArray = _document.ExtractDeployment.AllocateAspect.LoadObject(annotationsReference, _document.ExtractDeployment.AllocateAspect.SecurityHandler, true, "") as PdfCosArray;
 							}
 						}
 

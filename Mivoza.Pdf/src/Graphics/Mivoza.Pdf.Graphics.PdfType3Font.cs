@@ -305,19 +305,19 @@ public class PdfType3Font : PdfFont
                     // color font (requires COLR and CPAL in font).
                     var palette = this.trueTypeFont.ProcessXmlFile.TableTags[CpalTableTag] as OtfCpalTable;
                     var colorLayers = this.trueTypeFont.ProcessXmlFile.TableTags[ColrTableTag] as OtfColrTable;
-                    SymbolHelper layers;
+                    OtfColrBaseGlyphRecord layers;
                     if (colorLayers.BaseGlyphRecords.TryGetValue((ushort)glyphIndex, out layers))
                     {
                         t3Glyph.Graphics.ScaleTransform(1, -1); // fit, flip from screen to pdf typing
 
-                        for (int layerIndex = 0; layerIndex < layers.QuoteAssistant; layerIndex++)
+                        for (int layerIndex = 0; layerIndex < layers.LayerCount; layerIndex++)
                         {
-                            MenuItemInvoker layer = colorLayers.LayerRecords[layerIndex + layers.FreeDatabase];
+                            OtfColrLayerRecord layer = colorLayers.LayerRecords[layerIndex + layers.FirstLayerIndex];
 
-                            var glyphPath = this.trueTypeFont.ProcessXmlFile.GetGlyphGeometry(layer.FindAssistant);
+                            var glyphPath = this.trueTypeFont.ProcessXmlFile.GetGlyphGeometry(layer.GlyphId);
                             if (glyphPath != null)
                             {
-                                uint layerColor = layer.RebuildToolbox < palette.ColorRecords.Length ? (uint)palette.ColorRecords[layer.RebuildToolbox] : 255;
+                                uint layerColor = layer.PaletteIndex < palette.ColorRecords.Length ? (uint)palette.ColorRecords[layer.PaletteIndex] : 255;
                                 var layerAlpha = layerColor & 0xFF;
                                 if (layerAlpha != 0xFF)
                                 {
@@ -344,7 +344,7 @@ public class PdfType3Font : PdfFont
                     ushort subKey;
                     bitmapLocations.FindGlyphImage((ushort)glyphIndex, out key, out subKey);
 
-                    NodeLoader bmp1;
+                    OtfSmallGlyphMetrics bmp1;
                     OtfBigGlyphMetrics bmp2;
                     var data = bitmapData.GetGlyphImage(key, subKey, out bmp1, out bmp2);
 
@@ -353,11 +353,11 @@ public class PdfType3Font : PdfFont
                         double px = 0, py = 0, pw = 0, ph = 0, vx = 0;
                         if (bmp1 != null)
                         {
-                            px = bmp1.RegisterForm;
-                            py = bmp1.ExtractVector;
-                            pw = bmp1.QuoteNetwork;
-                            ph = bmp1.GenerateConfig;
-                            vx = bmp1.InsertMethod;
+                            px = bmp1.Advance;
+                            py = bmp1.Width;
+                            pw = bmp1.Height;
+                            ph = bmp1.BearingX;
+                            vx = bmp1.BearingY;
                         }
                         else if (bmp2 != null)
                         {

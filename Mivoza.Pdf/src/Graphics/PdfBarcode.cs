@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Drawing target; the FreeStream property reads and writes its UpdateRegistry.
 		/// </summary>
-		internal OptionsSettings currentName;
+		internal BarcodePainter currentName;
 		protected double left;
 		internal double lockToken;
 		protected PdfColor backgroundColor;
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Graphics
 			backgroundColor = new PdfRgbColor(255, 255, 255);
 			barColor = new PdfRgbColor(0, 0, 0);
 			textColor = new PdfRgbColor(0, 0, 0);
-			currentName = new OptionsSettings();
+			currentName = new BarcodePainter();
 			xDimension = 0.864;
 			yDimension = 50;
 			quietZones = new PdfBarcodeQuietZones();

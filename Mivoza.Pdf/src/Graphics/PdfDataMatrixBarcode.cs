@@ -175,15 +175,15 @@ namespace Mivoza.Pdf.Graphics
 			return result;
 		}
 
-        private PageOptions CreateEncoder(DataMatrixEncoding encoding)
+        private DataMatrixEncoder CreateEncoder(DataMatrixEncoding encoding)
 		{
-			PageOptions selectedItem = null;
+			DataMatrixEncoder selectedItem = null;
 			if (encoding != DataMatrixEncoding.Numeric)
 			{
 				// Any encoding other than Numeric or Base256 falls back to the ASCII path.
 				if (encoding != DataMatrixEncoding.Base256)
 				{
-					selectedItem = new MenuHelper();
+					selectedItem = new DataMatrixAsciiEncoder();
 				}
 				else
 				{
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Graphics
 		private byte[] EncodeData()
 		{
 			DataMatrixEncoding dataMatrixEncoding = this.ResolveEncoding();
-            PageOptions encodingProvider =
+            DataMatrixEncoder encodingProvider =
 				this.CreateEncoder(dataMatrixEncoding);
 			return encodingProvider.RebuildControl(base.GetData());
 		}
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Graphics
 				throw new PdfBarcodeException("The data can not be encoded as a DataMatrix barcode.");
 			}
 			byte[] codewords = this.AddErrorCorrection(data, dataMatrixDimensions);
-            PathDictionary pathDictionary = new PathDictionary();
+            DataMatrixPlacement pathDictionary = new DataMatrixPlacement();
 			int[] moduleMap =
 				pathDictionary.QuoteResource(dataMatrixDimensions.SortConnection, dataMatrixDimensions.DisconnectServer);
 			double moduleWidth = this.xDimension;

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public class PdfQrBarcode : Pdf2DBarcode
     {
-        private MethodLoader encoder;
+        private QrCodeEncoder encoder;
         /// <summary>
         /// Holds the latest encoding. Every size query and Render re-encode and overwrite it, so it
         /// reflects the properties at the time of the call.
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics
             errorCorrectionLevel = PdfQrBarcodeErrorCorrectionLevel.L;           
             characterSet = PdfQrBarcodeCharacterSet.ISO88591;
             data = " ";
-            encoder = new MethodLoader();
+            encoder = new QrCodeEncoder();
             // Four modules per side is the quiet zone the QR specification requires. The values
             // are cast to int for the encoder, so any fraction is dropped.
             QuietZones.Left = QuietZones.Right = QuietZones.Top = QuietZones.Bottom = 4;

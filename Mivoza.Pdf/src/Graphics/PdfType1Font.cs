@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (isAfm)
             {
-                scope = PackageScope.RebuildControl(metricsStream);
+                scope = AfmReader.RebuildControl(metricsStream);
             }
             else
             {

@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Graphics
                     }
                 }
 
-                PackageTable ftm = new PackageTable(baseFont, descent, capHeight, 0, ascent, 0, 0, 0, 0, 0, new double[4]);
+                PdfSimpleFontMetrics ftm = new PdfSimpleFontMetrics(baseFont, descent, capHeight, 0, ascent, 0, 0, 0, 0, 0, new double[4]);
 
                 ftm.DeployMenuItem = new int[256];
                 int[] buffer = StandardFontMetrics.filterInitialized[8];
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Graphics
 
                         if (SelId != -1)
                         {
-                            PackageTable ftm = new PackageTable(baseFont,
+                            PdfSimpleFontMetrics ftm = new PdfSimpleFontMetrics(baseFont,
                                 StandardFontMetrics.currentId[SelId],
                                 StandardFontMetrics.rootQuery[SelId],
                                 0,
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Graphics
                         double descent = descriptor.DeployNode("/Descent", -250);
                         Double capHeight = descriptor.DeployNode("/CapHeight", 750);
 
-                        PackageTable ftm = new PackageTable(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[4]);
+                        PdfSimpleFontMetrics ftm = new PdfSimpleFontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[4]);
 
                         ftm.DeployMenuItem = new int[256];
                         // With a descriptor but no /Widths, the widths of base index 0 are used as

@@ -548,7 +548,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         else
                         {
-                            ifont = new PdfNetStandardFont((CjkFontFace)PluginContext.nameAvailable, iFont.Size);
+                            ifont = new PdfNetStandardFont((CjkFontFace)BuiltInFontIndex.nameAvailable, iFont.Size);
                             smoothing["Font:SinoTypeSongLight"] = ifont;
                         }
                         break;
@@ -567,7 +567,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         else
                         {
-                            ifont = new PdfNetStandardFont((CjkFontFace)PluginContext.sessionCollection, iFont.Size);
+                            ifont = new PdfNetStandardFont((CjkFontFace)BuiltInFontIndex.sessionCollection, iFont.Size);
                             smoothing["Font:KozMinProVIRegular"] = ifont;
                         }
                         break;
@@ -586,7 +586,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         else
                         {
-                            ifont = new PdfNetStandardFont((CjkFontFace)PluginContext.uriMap, iFont.Size);
+                            ifont = new PdfNetStandardFont((CjkFontFace)BuiltInFontIndex.uriMap, iFont.Size);
                             smoothing["Font:HanyangSystemsGothicMedium"] = ifont;
                         }
                         break;

@@ -46,9 +46,9 @@ namespace Mivoza.Pdf.NetStandard
 			for (Int32 i = 0; i < length; i++)
 			{
 				// The middle column packs two values: bits 2 and up give the first UInt16, the low
-				// two bits the ProjectLoader value. For 29, that is 7 and 1; for 6, 1 and 2; for
+				// two bits the CMapRangeKind value. For 29, that is 7 and 1; for 6, 1 and 2; for
 				// 5, 1 and 1.
-				provider.Ranges.Add(new CMapCodeRange(specialChars[i, 0], (UInt16)((specialChars[i, 1] >> 2) & 0xFFFF), (ProjectLoader)(specialChars[i, 1] & 0x3), specialChars[i, 2]));
+				provider.Ranges.Add(new CMapCodeRange(specialChars[i, 0], (UInt16)((specialChars[i, 1] >> 2) & 0xFFFF), (CMapRangeKind)(specialChars[i, 1] & 0x3), specialChars[i, 2]));
 			}
 
 			// Glyph IDs added beyond those reached through the rows above.

@@ -20,10 +20,10 @@ namespace Mivoza.Pdf.NetStandard
                 { 0x5D, 0x0085, 292 },
                 { 0xA5, 0x0000, 291 } };
 
-            // The packed middle value carries a number in its upper bits and a ProjectLoader in
+            // The packed middle value carries a number in its upper bits and a CMapRangeKind in
             // its low two bits, so 0x00ED gives 59 and 1.
             for (int i = 0, count = ranges.GetLength(0); i < count; i++)
-                instance.Ranges.Add(new CMapCodeRange(ranges[i, 0], (ushort)(ranges[i, 1] >> 2), (ProjectLoader)(ranges[i, 1] & 0x3), ranges[i, 2]));
+                instance.Ranges.Add(new CMapCodeRange(ranges[i, 0], (ushort)(ranges[i, 1] >> 2), (CMapRangeKind)(ranges[i, 1] & 0x3), ranges[i, 2]));
 
             ushort[] reserved = new ushort[] { 0 };
             instance.Values.AddRange(reserved);

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        internal void AddRange(ushort start, ushort end, ProjectLoader valueKind,
+        internal void AddRange(ushort start, ushort end, CMapRangeKind valueKind,
                                ushort codespaceValue)
         {
             if (start > end)
@@ -98,8 +98,8 @@ namespace Mivoza.Pdf.NetStandard
             // valuesPosition. SortRanges uses the kind to decide which neighbours it may merge.
             AddRange(start, end,
                      end - start == 0
-                     ? ProjectLoader.lastVariable
-                     : ProjectLoader.valuesPosition, cidValue);
+                     ? CMapRangeKind.lastVariable
+                     : CMapRangeKind.valuesPosition, cidValue);
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.NetStandard
                 AddValue((ushort)units);
                 for (int i = 0; i < units; i++)
                     AddValue((ushort)(256 * text[2 * i] + text[2 * i + 1] + (i == units - 1 ? code - start : 0)));
-                AddRange((ushort)code, (ushort)code, ProjectLoader.variableLength, index);
+                AddRange((ushort)code, (ushort)code, CMapRangeKind.variableLength, index);
             }
         }
 
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 CMapCodeRange prev = m_ranges[j];
                 CMapCodeRange curr = m_ranges[k];
-                if (curr.CopyAction == ProjectLoader.variableLength)
+                if (curr.CopyAction == CMapRangeKind.variableLength)
                 {
                     m_ranges[++j] = m_ranges[k];
                     continue;
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
                 // 103.
                 if (prev.CopyStream - prev.SearchPartition + prev.SplitControl + 1 == curr.SplitControl)
                 {
-                    if (prev.CopyAction == ProjectLoader.lastVariable || prev.CopyAction == ProjectLoader.valuesPosition)
+                    if (prev.CopyAction == CMapRangeKind.lastVariable || prev.CopyAction == CMapRangeKind.valuesPosition)
                     {
                         // A merged range must keep the same 0x3FFF length limit that AddRange
                         // enforces.
@@ -169,14 +169,14 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             // Two contiguous runs become one valuesPosition range, so the value
                             // stays the code offset plus the base value.
-                            prev.CopyAction = ProjectLoader.valuesPosition;
+                            prev.CopyAction = CMapRangeKind.valuesPosition;
                             prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
                             continue;
                         }
                     }
-                    if (prev.CopyAction == ProjectLoader.variableCache)
+                    if (prev.CopyAction == CMapRangeKind.variableCache)
                     {
-                        if (curr.CopyAction == ProjectLoader.lastVariable)
+                        if (curr.CopyAction == CMapRangeKind.lastVariable)
                         {
                             if (curr.CopyStream - prev.SearchPartition <= 0x3FFF)
                             {
@@ -193,9 +193,9 @@ namespace Mivoza.Pdf.NetStandard
                             }
                         }
                     }
-                    if (prev.CopyAction == ProjectLoader.variableCache)
+                    if (prev.CopyAction == CMapRangeKind.variableCache)
                     {
-                        if (curr.CopyAction == ProjectLoader.valuesPosition)
+                        if (curr.CopyAction == CMapRangeKind.valuesPosition)
                         {
                             m_ranges[++j] = m_ranges[k];
                             continue;
@@ -204,13 +204,13 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    if (prev.CopyAction == ProjectLoader.lastVariable)
+                    if (prev.CopyAction == CMapRangeKind.lastVariable)
                     {
-                        if (curr.CopyAction == ProjectLoader.lastVariable)
+                        if (curr.CopyAction == CMapRangeKind.lastVariable)
                         {
                             if (AddValue(prev.SplitControl) && AddValue(curr.SplitControl))
                             {
-                                prev.CopyAction = ProjectLoader.variableCache;
+                                prev.CopyAction = CMapRangeKind.variableCache;
                                 prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
                                 prev.SplitControl = (ushort)(m_values.Count - 2);
                                 continue;
@@ -222,9 +222,9 @@ namespace Mivoza.Pdf.NetStandard
                             }
                         }
                     }
-                    if (prev.CopyAction == ProjectLoader.variableCache)
+                    if (prev.CopyAction == CMapRangeKind.variableCache)
                     {
-                        if (curr.CopyAction == ProjectLoader.lastVariable)
+                        if (curr.CopyAction == CMapRangeKind.lastVariable)
                         {
                             if (curr.CopyStream - prev.SearchPartition <= 0x3FFF)
                             {
@@ -311,14 +311,14 @@ namespace Mivoza.Pdf.NetStandard
                         int cid = charCode - m_ranges[mid].SearchPartition + m_ranges[mid].SplitControl;
                         switch (m_ranges[mid].CopyAction)
                         {
-                            case ProjectLoader.variableCache:
+                            case CMapRangeKind.variableCache:
                                 // For variableCache the offset is an index into m_values and is
                                 // bounds-checked before it is read.
                                 if (cid < 0 || cid >= m_values.Count)
                                     return -1;
                                 return m_values[cid];
 
-                            case ProjectLoader.variableLength:
+                            case CMapRangeKind.variableLength:
                                 return -1;
 
                             default:
@@ -362,13 +362,13 @@ namespace Mivoza.Pdf.NetStandard
                         int cid = charCode - m_ranges[mid].SearchPartition + m_ranges[mid].SplitControl;
                         switch (m_ranges[mid].CopyAction)
                         {
-                            case ProjectLoader.variableCache:
+                            case CMapRangeKind.variableCache:
                                 if (cid < 0 || cid >= m_values.Count)
                                     return 0;
                                 cids[0] = m_values[cid];
                                 return 1;
 
-                            case ProjectLoader.variableLength:
+                            case CMapRangeKind.variableLength:
                                 // Here the base value points at a count stored in m_values,
                                 // followed by that many values.
                                 int firstValueIndex = m_ranges[mid].SplitControl;
@@ -446,12 +446,12 @@ namespace Mivoza.Pdf.NetStandard
             ushort[] parseValues = new ushort[128];
             PdfTokenizer parser = new PdfTokenizer(blockStr);
 
-            OutlineFactory kind = OutlineFactory.fontHeader;
+            PdfObjectTokenType kind = PdfObjectTokenType.fontHeader;
 
             while (!eof)
             {
                 size = parser.SplitQueue(buffer, out kind);
-                if (size < 0 || kind == OutlineFactory.fontHeader)
+                if (size < 0 || kind == PdfObjectTokenType.fontHeader)
                 {
                     eof = true;
                     break;
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 // Tokens of the logHeader kind are read as raw bytes, and all
                                 // others as decimal text.
-                                if (kind == OutlineFactory.logHeader)
+                                if (kind == PdfObjectTokenType.logHeader)
                                     parseValues[valCount++] = ReadCode(buffer, size);
                                 else
                                     parseValues[valCount++] = (ushort)ParseDecimal(buffer, size);
@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.NetStandard
                                         // Codes of more than two bytes do not fit the map's
                                         // 16-bit codes, so their entries are skipped.
                                         if (parseValues[1] <= 2)
-                                            result.AddRange(parseValues[0], parseValues[0], ProjectLoader.lastVariable, parseValues[2]);
+                                            result.AddRange(parseValues[0], parseValues[0], CMapRangeKind.lastVariable, parseValues[2]);
                                         valCount = 0;
                                     }
                                     else if (!begincidrange)
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     if (begincidrange && parseValues[1] <= 2)
                                     {
-                                        result.AddRange(parseValues[0], parseValues[2], ProjectLoader.valuesPosition, parseValues[4]);
+                                        result.AddRange(parseValues[0], parseValues[2], CMapRangeKind.valuesPosition, parseValues[4]);
                                     }
                                     valCount = 0;
                                 }

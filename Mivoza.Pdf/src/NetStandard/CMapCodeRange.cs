@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// How a code maps to its value.
 		/// </summary>
-		internal ProjectLoader CopyAction;
+		internal CMapRangeKind CopyAction;
 
 		/// <summary>
 		/// Value of the first code, or index of its value in the CMap's value table.
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal CMapCodeRange(ushort start, ushort length, ProjectLoader kind, ushort value)
+		internal CMapCodeRange(ushort start, ushort length, CMapRangeKind kind, ushort value)
 		{
 			SearchPartition = start;
 			UpdateAspect = length;

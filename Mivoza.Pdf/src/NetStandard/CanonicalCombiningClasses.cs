@@ -4,7 +4,7 @@ using System.Text;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Canonical combining classes for PartitionResolver, as a two-level table: valuesPosition
+	/// Canonical combining classes for UnicodeNormalizer, as a two-level table: valuesPosition
 	/// gives the row of a 256-character page (-1 for a page of starters only), lastVariable the
 	/// class within the row. The classes are ranks that keep the order and equality of the Unicode
 	/// classes, which is all the reordering and the composition blocking compare; they are taken

@@ -4,7 +4,7 @@ using System.Text;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Canonical compositions for PartitionResolver.ComposePair, taken from the normalization data
+	/// Canonical compositions for UnicodeNormalizer.ComposePair, taken from the normalization data
 	/// of the runtime (Hangul syllables are composed arithmetically and are not listed). Each
 	/// character of a composable pair gets one index: below variableLength a first character with
 	/// several partners (its row of lastVariable), up to userDataID a second character with several

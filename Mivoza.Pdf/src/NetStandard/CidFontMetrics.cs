@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.NetStandard
                 this.encoding = value;
                 // The half-width rule is fixed here when the encoding is set, so it must be set
                 // again for any change of encoding to take effect.
-                this.useHalfWidths = this.encoding is PluginAttribute;
+                this.useHalfWidths = this.encoding is ShiftJisEncoding;
             }
         }
 

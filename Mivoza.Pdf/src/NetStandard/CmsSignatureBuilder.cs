@@ -21,10 +21,10 @@ namespace Mivoza.Pdf.NetStandard
         private const string SigningCertificateV2Oid = "1.2.840.113549.1.9.16.2.47";
         private const string RevocationInfoArchivalOid = "1.2.840.113583.1.1.8";
 
-        private MenuStack source;
+        private ByteRangeStream source;
         private PdfCmsDigitalSignature signature;
 
-        internal CmsSignatureBuilder(MenuStack source)
+        internal CmsSignatureBuilder(ByteRangeStream source)
         {
             this.source = source;
         }

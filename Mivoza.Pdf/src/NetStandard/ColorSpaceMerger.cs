@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
         /// One registry is shared by every page, so equal colour spaces anywhere in the document
         /// collapse onto the first one kept.
         /// </summary>
-        internal static void RebuildControl(PackageResolver lastVariable)
+        internal static void RebuildControl(PdfFileParser lastVariable)
         {
             Dictionary<string, PdfCosObject> valuesPosition = new Dictionary<string, PdfCosObject>();
             HashSet<PdfCosDictionaryContainer> variableCache = new HashSet<PdfCosDictionaryContainer>();

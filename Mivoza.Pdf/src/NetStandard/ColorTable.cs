@@ -1027,10 +1027,10 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return null;
             }
-            PartitionEventArgs partitionEventArgs = (PartitionEventArgs)reader.ReadInt16();
+            TiffDataType partitionEventArgs = (TiffDataType)reader.ReadInt16();
             int count = reader.ReadInt32();
             uint value = 0u;
-            if (partitionEventArgs == PartitionEventArgs.fontEnabled && count == 1)
+            if (partitionEventArgs == TiffDataType.fontEnabled && count == 1)
             {
                 value = reader.ReadUInt16();
                 reader.ReadInt16();
@@ -1044,7 +1044,7 @@ namespace Mivoza.Pdf.NetStandard
             dockingPaneTree.CopyBuilder = partitionEventArgs;
             dockingPaneTree.CloneServer = value;
             dockingPaneTree.Count = count;
-            if (partitionEventArgs == PartitionEventArgs.rootId)
+            if (partitionEventArgs == TiffDataType.rootId)
             {
                 long position = reader.CloneServer.Position;
                 reader.CloneServer.Seek(value, SeekOrigin.Begin);

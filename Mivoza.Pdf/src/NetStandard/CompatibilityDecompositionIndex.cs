@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
 	/// The characters that have a compatibility decomposition, as pairs (character, index of its
-	/// decomposition in CompatibilityDecompositions.lastVariable) sorted by character; PartitionResolver searches it
+	/// decomposition in CompatibilityDecompositions.lastVariable) sorted by character; UnicodeNormalizer searches it
 	/// binarily.
 	/// </summary>
 	internal static class CompatibilityDecompositionIndex

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
 	/// Compatibility decompositions (NFKD) of the characters CompatibilityDecompositionIndex lists, in the same
-	/// order; PartitionResolver appends them in place of the character. They are taken from the
+	/// order; UnicodeNormalizer appends them in place of the character. They are taken from the
 	/// normalization data of the runtime.
 	/// </summary>
 	internal static class CompatibilityDecompositions
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
 			for (int code = 0; code <= 0xFFFF; code++)
 			{
 				// Surrogates have no decomposition of their own, and Hangul syllables are split
-				// arithmetically by PartitionResolver.
+				// arithmetically by UnicodeNormalizer.
 				if ((code >= 0xD800 && code <= 0xDFFF) || (code >= 0xAC00 && code <= 0xD7A3))
 				{
 					continue;

@@ -19,11 +19,11 @@ namespace Mivoza.Pdf.NetStandard
         /// Depth-first walk from this dictionary that returns, in visit order, the containers whose
         /// ProcessObject accepts the context.
         /// </summary>
-        internal LinkedList<ProjectHelper> RebuildReference(PdfSaveContext lastVariable)
+        internal LinkedList<IIndirectObject> RebuildReference(PdfSaveContext lastVariable)
         {
             Stack<PdfCosObject> stack = new Stack<PdfCosObject>();
             stack.Push(this);
-            LinkedList<ProjectHelper> linkedList = new LinkedList<ProjectHelper>();
+            LinkedList<IIndirectObject> linkedList = new LinkedList<IIndirectObject>();
 
             while (stack.Count > 0)
             {
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
                         IndirectObjectContainer container = current as IndirectObjectContainer;
                         if (container.ProcessObject(lastVariable))
                         {
-                            LinkedListNode<ProjectHelper> node = linkedList.AddLast(container);
+                            LinkedListNode<IIndirectObject> node = linkedList.AddLast(container);
                         }
                         break;
                     }
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
                         // a cycle would loop forever.
                         if (kvpSource.ProcessObject(lastVariable))
                         {
-                            LinkedListNode<ProjectHelper> node = linkedList.AddLast(kvpSource);
+                            LinkedListNode<IIndirectObject> node = linkedList.AddLast(kvpSource);
 
                             foreach (KeyValuePair<PdfCosName, PdfCosObject> kvp in kvpSource.DeleteDisk)
                             {
@@ -130,11 +130,11 @@ namespace Mivoza.Pdf.NetStandard
         /// Collects every container reachable from this dictionary. The dictionary serves as a
         /// visited set, so shared objects and cycles are handled once.
         /// </summary>
-        internal Dictionary<ProjectHelper, bool> RebuildReference()
+        internal Dictionary<IIndirectObject, bool> RebuildReference()
         {
             Stack<PdfCosObject> stack = new Stack<PdfCosObject>();
             stack.Push(this);
-            Dictionary<ProjectHelper, bool> cosObjects = new Dictionary<ProjectHelper, bool>();
+            Dictionary<IIndirectObject, bool> cosObjects = new Dictionary<IIndirectObject, bool>();
 
             while (stack.Count > 0)
             {
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Collects the objects reachable from the given page dictionary without stepping into
         /// other Page or Pages nodes.
         /// </summary>
-        internal Dictionary<ProjectHelper, bool> InsertCommand(PdfCosDictionary lastVariable)
+        internal Dictionary<IIndirectObject, bool> InsertCommand(PdfCosDictionary lastVariable)
         {
             Stack<PdfCosObject> stack = new Stack<PdfCosObject>();
             stack.Push(lastVariable);
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.NetStandard
             // popped; it is set back to Page at the end. An exception in between leaves Type null.
             lastVariable[PdfNames.Type] = null;
 
-            Dictionary<ProjectHelper, bool> addKids = new Dictionary<ProjectHelper, bool>();
+            Dictionary<IIndirectObject, bool> addKids = new Dictionary<IIndirectObject, bool>();
 
             while (stack.Count > 0)
             {

@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.NetStandard
             buffer[PdfNames.Width] = new PdfCosNumber(LoadMemory);
             buffer[PdfNames.Height] = new PdfCosNumber(LoadResource);
             buffer[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
-            buffer.InternalStream = ConditionAttribute.CloneServer(DecodeImageData());
+            buffer.InternalStream = PdfStreamFilters.CloneServer(DecodeImageData());
 
             if (transparentColorIndex != -1)
             {
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.NetStandard
 
             PdfCosStream paletteStream = new PdfCosStream();
             paletteStream[PdfNames.Filter] = PdfNames.FlateDecode;
-            paletteStream.InternalStream = ConditionAttribute.CloneServer(new MemoryStream(this.palette));
+            paletteStream.InternalStream = PdfStreamFilters.CloneServer(new MemoryStream(this.palette));
 
             PdfCosArray colorSpace = new PdfCosArray();
             colorSpace.Add(PdfNames.Indexed);

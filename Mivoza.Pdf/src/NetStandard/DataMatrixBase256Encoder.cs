@@ -3,7 +3,7 @@ using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class DataMatrixBase256Encoder : PageOptions
+    internal class DataMatrixBase256Encoder : DataMatrixEncoder
     {
         internal DataMatrixBase256Encoder() {}
 

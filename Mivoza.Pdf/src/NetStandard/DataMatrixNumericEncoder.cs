@@ -3,7 +3,7 @@ using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.NetStandard
 {
 
-	class DataMatrixNumericEncoder : PageOptions
+	class DataMatrixNumericEncoder : DataMatrixEncoder
 	{
 		internal DataMatrixNumericEncoder()
 		{

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
 		// Fields
 		protected System.IO.Stream parentColor;
 		private bool nodePosition;
-		internal TextFileContext sessionCollection;
+		internal StreamBodyWriter sessionCollection;
 
 		// Methods
 		internal DeferredLengthStream(System.IO.Stream stream, bool optional)

@@ -104,8 +104,8 @@ internal class Jbig2DecodeFilter
             if (pdfCosStream != null)
             {
                 byte[] data = (pdfCosStream.DecodedStream as Mivoza.Pdf.Core.PdfBlockStream).QuoteDialog();
-                this.globals = MemorySet.FindDialog(BuilderTable.categoryInstance, null);
-                int num = MemorySet.ProcessView(this.globals, data);
+                this.globals = Jbig2ContextFactory.FindDialog(BuilderTable.categoryInstance, null);
+                int num = Jbig2ContextFactory.ProcessView(this.globals, data);
             }
         }
     }
@@ -115,8 +115,8 @@ internal class Jbig2DecodeFilter
         // The whole input is buffered, so the stream must report its Length.
         byte[] array = new byte[input.Length];
         int num = input.Read(array, 0, array.Length);
-        ClientList clientList = MemorySet.FindDialog(BuilderTable.categoryInstance, this.globals);
-        int num2 = MemorySet.ProcessView(clientList, array);
+        ClientList clientList = Jbig2ContextFactory.FindDialog(BuilderTable.categoryInstance, this.globals);
+        int num2 = Jbig2ContextFactory.ProcessView(clientList, array);
         int num3 = Jbig2PageReader.RemoveTextFile(clientList);
         Jbig2PageBitmap controlEventArgs = Jbig2PageReader.NavigateAspect(clientList);
         int i = 0;

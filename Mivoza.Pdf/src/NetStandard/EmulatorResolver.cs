@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private string[] queryToken;
 
-		private MethodLoader lineSet;
+		private QrCodeEncoder lineSet;
 
 		internal string EditClient
 		{
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal MethodLoader ProcessControl
+		internal QrCodeEncoder ProcessControl
 		{
 			get
 			{

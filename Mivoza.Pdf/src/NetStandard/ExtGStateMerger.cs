@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
         /// One registry is shared by all pages, so equal graphics states anywhere collapse onto the
         /// first one kept.
         /// </summary>
-        internal static void RebuildControl(PackageResolver lastVariable)
+        internal static void RebuildControl(PdfFileParser lastVariable)
         {
             Dictionary<string, PdfCosObject> valuesPosition = new Dictionary<string, PdfCosObject>();
             HashSet<PdfCosDictionaryContainer> variableCache = new HashSet<PdfCosDictionaryContainer>();

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
             dictionary = resources;
             // Both caches compare keys by reference, so the same dictionary object is resolved
             // only once per table.
-            contextObjects = new Dictionary<PdfCosDictionary, MenuContext>();
+            contextObjects = new Dictionary<PdfCosDictionary, FontTextConverter>();
             cachedFonts = new Dictionary<PdfCosDictionary, PdfFontMetrics>();
         }
 
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
             set { dictionary = value; }
         }
 
-        internal Dictionary<PdfCosDictionary, MenuContext> SortConnection { get { return contextObjects; }}
+        internal Dictionary<PdfCosDictionary, FontTextConverter> SortConnection { get { return contextObjects; }}
 
         internal Dictionary<PdfCosDictionary, PdfFontMetrics> FontMetrics { get { return cachedFonts; } }
 
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
         #region Fields
         private PdfCosDictionary dictionary;
 
-        private Dictionary<PdfCosDictionary, MenuContext> contextObjects;
+        private Dictionary<PdfCosDictionary, FontTextConverter> contextObjects;
 
         private Dictionary<PdfCosDictionary, PdfFontMetrics> cachedFonts;
         #endregion

@@ -72,10 +72,10 @@ namespace Mivoza.Pdf.NetStandard
         private void Parse(Stream stream)
         {
             long startPosition = stream.Position;
-            PackageResolver parser = new PackageResolver(stream);
+            PdfFileParser parser = new PdfFileParser(stream);
             parser.DisableProject(startPosition);
             parser.DeployClient();
-            parser.SelectSolution();
+            parser.ResolveAllReferences();
             parser.ClearProject();
             PdfCosDictionary fdfDictionary = parser.AttachPath[PdfNames.FDF] as PdfCosDictionary;
             if (fdfDictionary != null)

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// The flat list of leaf fields read from one form-data file.
 	/// </summary>
-	internal class FdfFieldList : List<PluginService>
+	internal class FdfFieldList : List<FdfField>
 	{
 	}
 }

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
   internal class FlateEncoder
   {
     private Stream stream;
-    private ProcessOptions processOptions;
+    private ZlibStreamCodec processOptions;
     private byte[] buffer = new byte[16384];
 
     internal FlateEncoder(Stream stream)
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
       this.stream = stream;
 
       processOptions =
-          new ProcessOptions(stream, ZlibCodecMode.Compress, DeflateCompressionLevel.sessionCollection);
+          new ZlibStreamCodec(stream, ZlibCodecMode.Compress, DeflateCompressionLevel.sessionCollection);
     }
 
     /// <summary>

@@ -4,20 +4,20 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// A Flate (zlib) compressing or decompressing writer, as TIFF strips and the content
-    /// compression of ConditionAttribute use it: the data written to it is compressed, or
-    /// decompressed, into the output stream. ProcessOptions is that writer; these members hand
+    /// compression of PdfStreamFilters use it: the data written to it is compressed, or
+    /// decompressed, into the output stream. ZlibStreamCodec is that writer; these members hand
     /// on to it.
     /// </summary>
     internal partial class FlateWriter
     {
-        private ProcessOptions flate;
+        private ZlibStreamCodec flate;
 
         /// <summary>
         /// mode categoryInstance compresses, fontEnabled decompresses; level is the zlib level.
         /// </summary>
-        internal FlateWriter(Stream output, PathProvider mode, FlateCompressionLevel level)
+        internal FlateWriter(Stream output, FlateMode mode, FlateCompressionLevel level)
         {
-            flate = new ProcessOptions(output, mode == PathProvider.fontEnabled ? ZlibCodecMode.Decompress : ZlibCodecMode.Compress, (DeflateCompressionLevel)level);
+            flate = new ZlibStreamCodec(output, mode == FlateMode.fontEnabled ? ZlibCodecMode.Decompress : ZlibCodecMode.Compress, (DeflateCompressionLevel)level);
         }
 
         /// <summary>

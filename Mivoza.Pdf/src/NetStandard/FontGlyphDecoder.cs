@@ -35,7 +35,7 @@ internal class FontGlyphDecoder
     {
         List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
 
-        if (this.encodingD is PackageConverter)
+        if (this.encodingD is SingleByteEncoding)
         {
             for (int i = 0; i < textBytes.Length; i++)
             {
@@ -45,7 +45,7 @@ internal class FontGlyphDecoder
                 glyphs.Add(item);
             }
         }
-        else if (this.encodingD is PluginAttribute)
+        else if (this.encodingD is ShiftJisEncoding)
         {
             for (int i = 0; i < textBytes.Length; i++)
             {
@@ -236,11 +236,11 @@ internal class FontGlyphDecoder
         {
             if (isCompositeEncoding)
             {
-                this.encodingD = new PluginDesigner();
+                this.encodingD = new MacRomanEncoding();
             }
             else
             {
-                this.encodingD = PluginDesigner.DeployMenuItem;
+                this.encodingD = MacRomanEncoding.DeployMenuItem;
             }
         }
         else if (encodingName.Value == "/UniGB-UCS2-H" ||

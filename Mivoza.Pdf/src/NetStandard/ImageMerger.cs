@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
         /// One registry serves the whole document, so an image from the first page can stand in for
         /// an equal image on any later page or form.
         /// </summary>
-        internal static void RebuildControl(PackageResolver lastVariable)
+        internal static void RebuildControl(PdfFileParser lastVariable)
         {
             Dictionary<string, PdfCosStream> valuesPosition = new Dictionary<string, PdfCosStream>();
             HashSet<PdfCosDictionaryContainer> variableCache = new HashSet<PdfCosDictionaryContainer>();

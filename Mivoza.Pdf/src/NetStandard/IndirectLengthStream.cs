@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private bool disposeStream;
 
-		internal PackageSettings childId;
+		internal StreamBodyWriteHandler childId;
 
 		/// <summary>
 		/// Creates new instance of PdfCosStream class.

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// Stands in for an indirect object, such as a stream /Length, whose value is written after the
 	/// object that refers to it.
 	/// </summary>
-	internal class IndirectObjectContainer : PdfCosObject, ProjectHelper
+	internal class IndirectObjectContainer : PdfCosObject, IIndirectObject
 	{
 		// Fields
 		private PdfCosObject lastVariable;

@@ -4,7 +4,7 @@ using JBig2Decoder.NETStandard;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// A JBIG2 decoding context (Jbig2Decoding, OutlineDesigner): the data handed in, the
+	/// A JBIG2 decoding context (Jbig2Decoding, Jbig2PageDecoder): the data handed in, the
 	/// context of the global segments it refers to, and the page once decoded. The decoding is
 	/// JBig2Decoder.NETStandard's.
 	/// </summary>

@@ -34,9 +34,9 @@ namespace Mivoza.Pdf.NetStandard
             Jbig2Context decoder = Jbig2Decoding.RebuildControl(Jbig2Options.lastVariable, _globalsDecoder);
             int processingResult = Jbig2Decoding.SearchPlugin(decoder, buffer);
 
-            int itemsCount = OutlineDesigner.JoinSymbol(decoder);
+            int itemsCount = Jbig2PageDecoder.JoinSymbol(decoder);
 
-            Jbig2Page directByte = OutlineDesigner.SearchOutline(decoder);
+            Jbig2Page directByte = Jbig2PageDecoder.SearchOutline(decoder);
             for (int i = 0; i < directByte.variableLength.Length; i++)
             {
                 directByte.variableLength[i] = (byte)(directByte.variableLength[i] ^ 0xFF);

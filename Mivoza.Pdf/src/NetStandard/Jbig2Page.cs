@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// A decoded JBIG2 page (OutlineDesigner.SearchOutline).
+	/// A decoded JBIG2 page (Jbig2PageDecoder.SearchOutline).
 	/// </summary>
 	internal class Jbig2Page
 	{

@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// The header of one JPEG scan (SOS) as PartitionSite reads it; the arrays hold one entry
+	/// The header of one JPEG scan (SOS) as JpegDecoder reads it; the arrays hold one entry
 	/// per frame component.
 	/// </summary>
 	internal class JpegDecoderScanHeader

@@ -10,11 +10,11 @@ namespace Mivoza.Pdf.NetStandard
     {
         private bool lastVariable = false;
         private bool valuesPosition = false;
-        private AddinLoader[] parentColor = new AddinLoader[4];
+        private JpegComponent[] parentColor = new JpegComponent[4];
         private int nameLength = 0;
         private int dataInstance = 0;
         private int colorDisposed = 0;
-        private TextFileToken nodePosition = new TextFileToken();
+        private JpegScanHeader nodePosition = new JpegScanHeader();
         private int variableCache;
         private int variableLength;
         private int currentOptions;
@@ -23,8 +23,8 @@ namespace Mivoza.Pdf.NetStandard
         private int sessionCollection;
         private int previousColor;
         private short[][] uriMap;
-        private DialogSite[] fontHeader;
-        private DialogSite[] filterInitialized;
+        private JpegHuffmanTable[] fontHeader;
+        private JpegHuffmanTable[] filterInitialized;
         private bool activeOptions;
         private int[][][] messageAvailable;
         private int[][] previousMessage;
@@ -78,8 +78,8 @@ namespace Mivoza.Pdf.NetStandard
             this.messageAvailable[2] = new int[32][];
             this.messageAvailable[3] = new int[32][];
             this.uriMap = new short[4][] { new short[64], new short[64], new short[64], new short[64] };
-            this.fontHeader = new DialogSite[] { new DialogSite(), new DialogSite(), new DialogSite(), new DialogSite() };
-            this.filterInitialized = new DialogSite[] { new DialogSite(), new DialogSite(), new DialogSite(), new DialogSite() };
+            this.fontHeader = new JpegHuffmanTable[] { new JpegHuffmanTable(), new JpegHuffmanTable(), new JpegHuffmanTable(), new JpegHuffmanTable() };
+            this.filterInitialized = new JpegHuffmanTable[] { new JpegHuffmanTable(), new JpegHuffmanTable(), new JpegHuffmanTable(), new JpegHuffmanTable() };
             {
                 int i;
                 for (i = 0; i < 4; ++i)
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf.NetStandard
             } // mw
         }
 
-        private bool SelectSolution(DialogSite lastVariable, DialogSite valuesPosition, ref int variableCache, int[] variableLength)
+        private bool SelectSolution(JpegHuffmanTable lastVariable, JpegHuffmanTable valuesPosition, ref int variableCache, int[] variableLength)
         {
             int variableAvailable;
             int variableHeader = 0;
@@ -802,7 +802,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool ExitClient(DialogSite lastVariable, DialogSite valuesPosition, ref int variableCache, int[] variableLength)
+        private bool ExitClient(JpegHuffmanTable lastVariable, JpegHuffmanTable valuesPosition, ref int variableCache, int[] variableLength)
         {
             int k = this.nodePosition.userDataID;
 
@@ -1323,7 +1323,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private int FreeResource(DialogSite lastVariable)
+        private int FreeResource(JpegHuffmanTable lastVariable)
         {
             short i;
             int j;
@@ -1502,7 +1502,7 @@ namespace Mivoza.Pdf.NetStandard
 
             for (int i = 0; i < this.colorDisposed; ++i)
             {
-                parentColor[i] = new AddinLoader();
+                parentColor[i] = new JpegComponent();
                 parentColor[i].lastVariable = this.EditImage();
                 int t = this.EditImage();
                 parentColor[i].valuesPosition = (t >> 4) & 0xF;
@@ -1547,7 +1547,7 @@ namespace Mivoza.Pdf.NetStandard
 
             for (int i = 0; i < this.colorDisposed; ++i)
             {
-                this.parentColor[i] = new AddinLoader();
+                this.parentColor[i] = new JpegComponent();
                 this.parentColor[i].lastVariable = this.EditImage();
                 int t = this.EditImage();
                 this.parentColor[i].valuesPosition = (t >> 4) & 0xF;
@@ -1564,7 +1564,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private static bool IsValidComponent(AddinLoader component)
+        private static bool IsValidComponent(JpegComponent component)
         {
             return component.valuesPosition >= 1 && component.valuesPosition <= 4
                 && component.variableCache >= 1 && component.variableCache <= 4
@@ -1675,7 +1675,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if ((yp & 0xF) >= 4) { return false; }
 
-                DialogSite node;
+                JpegHuffmanTable node;
 
                 if ((yp & 0x10) != 0)
                 {
@@ -1840,7 +1840,7 @@ namespace Mivoza.Pdf.NetStandard
 
             resolver.BuildBuilder(mem, referencePosition, false, false);
 
-            PathSet command = null;
+            TiffIfdEntry command = null;
 
             if (resolver.UpdateRegistry[0].JoinSymbol.TryGetValue(TiffTagNumber.currentId, out command))
             {

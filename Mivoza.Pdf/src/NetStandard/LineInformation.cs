@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
                 case 1:
                 return OtfSinglePositioning.ListWindow(lastVariable);
                 case 2:
-                return ProjectDictionary.ListWindow(lastVariable);
+                return OtfPairPositioning.Parse(lastVariable);
                 case 3:
                 return OtfCursivePositioning.ListWindow(lastVariable);
                 case 4:
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
                     lookup.keywordsInstance[i] = OtfSinglePositioning.ListWindow(lastVariable);
                     break;
                     case 2:
-                    lookup.keywordsInstance[i] = ProjectDictionary.ListWindow(lastVariable);
+                    lookup.keywordsInstance[i] = OtfPairPositioning.Parse(lastVariable);
                     break;
                     case 3:
                     lookup.keywordsInstance[i] = OtfCursivePositioning.ListWindow(lastVariable);

@@ -6,13 +6,13 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Filters;
 using Mivoza.Pdf.Imaging.Tiff;
 namespace Mivoza.Pdf.NetStandard {
-    internal class OptionsInfo {
+    internal class TiffDirectory {
         private bool lastVariable;
         private TiffCompression valuesPosition;
         private TiffPhotometricMode variableCache;
         private int variableLength;
         private BinaryStreamReader userDataID;
-        private Dictionary<TiffTagNumber, PathSet> categoryDisposed;
+        private Dictionary<TiffTagNumber, TiffIfdEntry> categoryDisposed;
         private uint[] parentColor;
         private uint[] nodePosition;
         private List<byte[]> sessionCollection;
@@ -21,14 +21,14 @@ namespace Mivoza.Pdf.NetStandard {
         private uint[] activeTimer;
         private uint[] uriMap;
         private bool maskHasAlpha;
-        internal OptionsInfo(BinaryStreamReader userDataID, bool lastVariable) {
+        internal TiffDirectory(BinaryStreamReader userDataID, bool lastVariable) {
             this.lastVariable = lastVariable;
             this.userDataID = userDataID;
-            this.categoryDisposed = new Dictionary<TiffTagNumber, PathSet>();
+            this.categoryDisposed = new Dictionary<TiffTagNumber, TiffIfdEntry>();
             this.sessionCollection = new List<byte[]>();
             this.activeOptions = new List<byte[]>();
         }
-        internal Dictionary<TiffTagNumber, PathSet> JoinSymbol {
+        internal Dictionary<TiffTagNumber, TiffIfdEntry> JoinSymbol {
             get { return categoryDisposed; }
         }
         internal List<byte[]> SortConnection {
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.NetStandard {
                 return result;
             }
         }
-        internal void UnregisterToolbar() {
+        internal void ReadDataLayout() {
             if (categoryDisposed.ContainsKey(TiffTagNumber.dataInstance) && categoryDisposed.ContainsKey(TiffTagNumber.colorDisposed)) {
                 SortPciture();
             } else if (categoryDisposed.ContainsKey(TiffTagNumber.filterInitialized) && categoryDisposed.ContainsKey(TiffTagNumber.previousMessage)) {
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard {
         }
         internal void SortPciture() {
             if (categoryDisposed.ContainsKey(TiffTagNumber.dataInstance) && categoryDisposed.ContainsKey(TiffTagNumber.colorDisposed)) {
-                PathSet offsetsEntry = categoryDisposed[TiffTagNumber.dataInstance];
+                TiffIfdEntry offsetsEntry = categoryDisposed[TiffTagNumber.dataInstance];
                 if (!IsWithinStream(0L, offsetsEntry.QuoteResource)) {
                     return;
                 }
@@ -123,14 +123,14 @@ namespace Mivoza.Pdf.NetStandard {
                 } else {
                     long pos = userDataID.CopyAction.Seek(offsetsEntry.CopyAction, SeekOrigin.Begin);
                     for (i = 0; i < stripOffsets.Length; i++) {
-                        if (offsetsEntry.CopyStream == MemoryInvoker.variableCache) {
+                        if (offsetsEntry.CopyStream == TiffFieldType.variableCache) {
                             stripOffsets[i] = userDataID.UpdateAspect();
                         } else {
                             stripOffsets[i] = userDataID.SearchPlugin();
                         }
                     }
                 }
-                PathSet bytecountsEntry = categoryDisposed[TiffTagNumber.colorDisposed];
+                TiffIfdEntry bytecountsEntry = categoryDisposed[TiffTagNumber.colorDisposed];
                 if (!IsWithinStream(0L, bytecountsEntry.QuoteResource)) {
                     return;
                 }
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.NetStandard {
                 } else {
                     long pos = userDataID.CopyAction.Seek(bytecountsEntry.CopyAction, SeekOrigin.Begin);
                     for (i = 0; i < stripByteCounts.Length; i++) {
-                        if (bytecountsEntry.CopyStream == MemoryInvoker.variableCache) {
+                        if (bytecountsEntry.CopyStream == TiffFieldType.variableCache) {
                             stripByteCounts[i] = userDataID.UpdateAspect();
                         } else {
                             stripByteCounts[i] = userDataID.SearchPlugin();
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.NetStandard {
         }
         private void CloseActivator() {
             if (categoryDisposed.ContainsKey(TiffTagNumber.filterInitialized) && categoryDisposed.ContainsKey(TiffTagNumber.previousMessage)) {
-                PathSet offsetsEntry = categoryDisposed[TiffTagNumber.filterInitialized];
+                TiffIfdEntry offsetsEntry = categoryDisposed[TiffTagNumber.filterInitialized];
                 if (!IsWithinStream(0L, offsetsEntry.QuoteResource)) {
                     parentColor = null;
                     return;
@@ -177,14 +177,14 @@ namespace Mivoza.Pdf.NetStandard {
                 } else {
                     long pos = userDataID.CopyAction.Seek(offsetsEntry.CopyAction, SeekOrigin.Begin);
                     for (i = 0; i < parentColor.Length; i++) {
-                        if (offsetsEntry.CopyStream == MemoryInvoker.variableCache) {
+                        if (offsetsEntry.CopyStream == TiffFieldType.variableCache) {
                             parentColor[i] = userDataID.UpdateAspect();
                         } else {
                             parentColor[i] = userDataID.SearchPlugin();
                         }
                     }
                 }
-                PathSet bytecountsEntry = categoryDisposed[TiffTagNumber.previousMessage];
+                TiffIfdEntry bytecountsEntry = categoryDisposed[TiffTagNumber.previousMessage];
                 if (!IsWithinStream(0L, bytecountsEntry.QuoteResource)) {
                     parentColor = null;
                     return;
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.NetStandard {
                 } else {
                     long pos = userDataID.CopyAction.Seek(bytecountsEntry.CopyAction, SeekOrigin.Begin);
                     for (i = 0; i < nodePosition.Length; i++) {
-                        if (bytecountsEntry.CopyStream == MemoryInvoker.variableCache) {
+                        if (bytecountsEntry.CopyStream == TiffFieldType.variableCache) {
                             nodePosition[i] = userDataID.UpdateAspect();
                         } else {
                             nodePosition[i] = userDataID.SearchPlugin();
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.NetStandard {
         }
         internal void FormatDrive() {
             if (categoryDisposed.ContainsKey(TiffTagNumber.activeName)) {
-                PathSet colormapEntry = categoryDisposed[TiffTagNumber.activeName];
+                TiffIfdEntry colormapEntry = categoryDisposed[TiffTagNumber.activeName];
                 if (!IsWithinStream(0L, colormapEntry.QuoteResource)) {
                     return;
                 }
@@ -259,9 +259,9 @@ namespace Mivoza.Pdf.NetStandard {
                 }
             }
         }
-        internal void PrintLine() {
+        internal void ReadBitsPerSample() {
             if (categoryDisposed.ContainsKey(TiffTagNumber.userDataID)) {
-                PathSet bitspersampleEntry = categoryDisposed[TiffTagNumber.userDataID];
+                TiffIfdEntry bitspersampleEntry = categoryDisposed[TiffTagNumber.userDataID];
                 if (bitspersampleEntry.QuoteResource == 1) {
                     activeTimer = new uint[1];
                     activeTimer[0] = bitspersampleEntry.CopyAction;
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.NetStandard {
                     userDataID.CopyAction.Seek(bitspersampleEntry.CopyAction, SeekOrigin.Begin);
                     activeTimer = new uint[bitspersampleEntry.QuoteResource];
                     for (int i = 0; i < bitspersampleEntry.QuoteResource; i++) {
-                        if (bitspersampleEntry.CopyStream == MemoryInvoker.valuesPosition) {
+                        if (bitspersampleEntry.CopyStream == TiffFieldType.valuesPosition) {
                             activeTimer[i] = userDataID.SearchPlugin();
                         } else {
                             activeTimer[i] = userDataID.UpdateAspect();
@@ -278,9 +278,9 @@ namespace Mivoza.Pdf.NetStandard {
                 }
             }
         }
-        internal void ViewSymbol() {
+        internal void ReadSampleValues() {
             if (categoryDisposed.ContainsKey(TiffTagNumber.rootFilter)) {
-                PathSet samplevaluesEntry = categoryDisposed[TiffTagNumber.rootFilter];
+                TiffIfdEntry samplevaluesEntry = categoryDisposed[TiffTagNumber.rootFilter];
                 if (samplevaluesEntry.QuoteResource == 1) {
                     uriMap = new uint[1];
                     uriMap[0] = samplevaluesEntry.CopyAction;
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.NetStandard {
                     userDataID.CopyAction.Seek(samplevaluesEntry.CopyAction, SeekOrigin.Begin);
                     uriMap = new uint[samplevaluesEntry.QuoteResource];
                     for (int i = 0; i < samplevaluesEntry.QuoteResource; i++) {
-                        if (samplevaluesEntry.CopyStream == MemoryInvoker.valuesPosition) {
+                        if (samplevaluesEntry.CopyStream == TiffFieldType.valuesPosition) {
                             uriMap[i] = userDataID.SearchPlugin();
                         } else {
                             uriMap[i] = userDataID.UpdateAspect();
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.NetStandard {
             }
         }
         internal PdfCosStream FreeConfig(bool lastVariable) {
-            PathSet colorspaceEntry = null;
+            TiffIfdEntry colorspaceEntry = null;
             variableCache = TiffPhotometricMode.lastVariable;
             if (!categoryDisposed.ContainsKey(TiffTagNumber.parentColor)) {
                 throw new TiffDecodeException("Invalid TIFF frame, unknown colorspace.");
@@ -307,12 +307,12 @@ namespace Mivoza.Pdf.NetStandard {
             variableCache = (TiffPhotometricMode)(int)colorspaceEntry.CopyAction;
             valuesPosition = TiffCompression.Uncompressed;
             if (categoryDisposed.ContainsKey(TiffTagNumber.categoryDisposed)) {
-                PathSet compressionEntry = categoryDisposed[TiffTagNumber.categoryDisposed];
+                TiffIfdEntry compressionEntry = categoryDisposed[TiffTagNumber.categoryDisposed];
                 valuesPosition = (TiffCompression)(int)compressionEntry.CopyAction;
             }
             variableLength = 1;
             if (categoryDisposed.ContainsKey(TiffTagNumber.variableEnabled)) {
-                PathSet samplesperpixelEntry = categoryDisposed[TiffTagNumber.variableEnabled];
+                TiffIfdEntry samplesperpixelEntry = categoryDisposed[TiffTagNumber.variableEnabled];
                 variableLength = (int)samplesperpixelEntry.CopyAction;
             }
             PdfCosStream result = GenerateDomain(valuesPosition, variableLength, variableCache, lastVariable);
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.NetStandard {
                                 if (categoryDisposed.ContainsKey(TiffTagNumber.timerAvailable)) {
                                     rowStart = (int)categoryDisposed[TiffTagNumber.timerAvailable].CopyAction;
                                 }
-                                OutlineSerializer dataStream = new OutlineSerializer(lastVariable, CopyCondition, TestStream, nRowsPerStrip, sessionCollection, rowStart);
+                                TiffCcittConverter dataStream = new TiffCcittConverter(lastVariable, CopyCondition, TestStream, nRowsPerStrip, sessionCollection, rowStart);
                                 imageData = dataStream.ListResource();
                             } else {
                                 if (categoryDisposed.ContainsKey(TiffTagNumber.messageAvailable)) {
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.NetStandard {
             byte[] workingBuffer = new byte[bufSize];
             byte[] buffer3 = new byte[5242880];
             MemoryStream rgbStream = new MemoryStream(buffer3);
-            ProcessOptions tempWriter = new ProcessOptions(rgbStream, ZlibCodecMode.Compress, DeflateCompressionLevel.sessionCollection);
+            ZlibStreamCodec tempWriter = new ZlibStreamCodec(rgbStream, ZlibCodecMode.Compress, DeflateCompressionLevel.sessionCollection);
             int numBytesRead = 0;
             int mainWidth = 0;
             TiffCompression compression = this.valuesPosition;
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.NetStandard {
                         byte[] workingBuffer2 = null;
                         long numBytes = 0L;
                         PdfMemoryStream memoryStream = new PdfMemoryStream(1024 * 1024 * 8);
-                        ProcessOptions reader2 = new ProcessOptions(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.sessionCollection);
+                        ZlibStreamCodec reader2 = new ZlibStreamCodec(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.sessionCollection);
                         valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
                         for (i = 0; i < parentColor.Length; i++) {
                             long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.NetStandard {
                                 if (nRowsPerStrip != 0) {
                                     mainNumRowsPerStrip = Math.Min(mainHeight, nRowsPerStrip);
                                 }
-                                OutlineSerializer binWriter = new OutlineSerializer(this.valuesPosition, CopyCondition, mainNumRowsPerStrip, nRowsPerStrip, stripData, rowStart);
+                                TiffCcittConverter binWriter = new TiffCcittConverter(this.valuesPosition, CopyCondition, mainNumRowsPerStrip, nRowsPerStrip, stripData, rowStart);
                                 PdfBlockStream result = binWriter.ListResource();
                                 result.WriteTo(imageData);
                                 mainHeight -= nRowsPerStrip;
@@ -818,7 +818,7 @@ namespace Mivoza.Pdf.NetStandard {
             int minWidth = 0;
             byte[] buffer3 = new byte[90000];
             MemoryStream alphaStream = new MemoryStream(buffer3);
-            ProcessOptions tempWriter = new ProcessOptions(alphaStream, ZlibCodecMode.Compress, DeflateCompressionLevel.sessionCollection);
+            ZlibStreamCodec tempWriter = new ZlibStreamCodec(alphaStream, ZlibCodecMode.Compress, DeflateCompressionLevel.sessionCollection);
             int numBytesRead = 0;
             TiffCompression compression = this.valuesPosition;
             int i;
@@ -851,7 +851,7 @@ namespace Mivoza.Pdf.NetStandard {
                         byte[] workingBuffer2 = null;
                         long numBytes = 0L;
                         PdfMemoryStream memoryStream = new PdfMemoryStream(1024 * 1024 * 8);
-                        ProcessOptions reader = new ProcessOptions(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.sessionCollection);
+                        ZlibStreamCodec reader = new ZlibStreamCodec(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.sessionCollection);
                         valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
                         for (i = 0; i < parentColor.Length; i++) {
                             long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);

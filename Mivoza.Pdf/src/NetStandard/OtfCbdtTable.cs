@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 
 
         // Reads the bitmap data of a glyph at the given offset in the given image format
-        internal Byte[] GetGlyphImage(UInt32 offset, UInt16 imageFormat, out NodeLoader smallMetrics, out OtfBigGlyphMetrics bigMetrics)
+        internal Byte[] GetGlyphImage(UInt32 offset, UInt16 imageFormat, out OtfSmallGlyphMetrics smallMetrics, out OtfBigGlyphMetrics bigMetrics)
         {
             smallMetrics = null;
             bigMetrics = null;
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
             switch (imageFormat)
             {
                 case 17:
-                    smallMetrics = NodeLoader.ListWindow(memStream, 0);
+                    smallMetrics = OtfSmallGlyphMetrics.Parse(memStream, 0);
                     imageData = AllocateImageData(ref valid);
                     Int32 smallRead = memStream.Read(imageData, 0, imageData.Length);
                     break;

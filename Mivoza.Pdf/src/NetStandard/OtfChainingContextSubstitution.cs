@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         protected ushort filterInitialized;
 
-        private MenuSite lookupList;
+        private OtfGsubTable lookupList;
 
         public OtfChainingContextSubstitution()
         {
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal MenuSite OrderConfig
+        internal OtfGsubTable OrderConfig
         {
             get
             {
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Returns null for an unreadable or unknown format. This also covers cases where the
         /// format parser itself fails.
         /// </summary>
-        internal static OtfChainingContextSubstitution Parse(System.IO.Stream lastVariable, MenuSite valuesPosition)
+        internal static OtfChainingContextSubstitution Parse(System.IO.Stream lastVariable, OtfGsubTable valuesPosition)
         {
             _ = lastVariable.Position;
             OtfChainingContextSubstitution addinStream = null;
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else if (num == 2)
                 {
-                    addinStream = PartitionSerializer.CloneClient(lastVariable);
+                    addinStream = OtfChainingContextSubstitutionFormat2.Parse(lastVariable);
                 }
                 else if (num == 3)
                 {

@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.NetStandard
             OtfSubstitutionLookup loader;
             try
             {
-                loader = base.OrderConfig.DisconnectToolbar.Lookups[(int)lookupIndex] as OtfSubstitutionLookup;
+                loader = base.OrderConfig.LookupList.Lookups[(int)lookupIndex] as OtfSubstitutionLookup;
             }
             catch (System.ArgumentOutOfRangeException)
             {

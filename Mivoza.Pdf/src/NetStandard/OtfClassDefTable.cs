@@ -3,7 +3,7 @@ using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class SymbolHelper : Graphics.Fonts.Otf.OtfTable
+    internal class OtfColrBaseGlyphRecord : Graphics.Fonts.Otf.OtfTable
     {
         // COLR base glyph record
         UInt16 glyphId;
@@ -13,31 +13,31 @@ namespace Mivoza.Pdf.NetStandard
         UInt16 layerCount;
         // Number of layers of the base glyph
 
-        internal SymbolHelper()
+        internal OtfColrBaseGlyphRecord()
         {
         }
 
-        internal UInt16 FindAssistant
+        internal UInt16 GlyphId
 
         {
             get { return glyphId; }
         }
 
-        internal UInt16 FreeDatabase
+        internal UInt16 FirstLayerIndex
 
         {
             get { return firstLayerIndex; }
         }
 
-        internal UInt16 QuoteAssistant
+        internal UInt16 LayerCount
 
         {
             get { return layerCount; }
         }
 
-        internal static SymbolHelper ListWindow(Stream stream, UInt32 length)
+        internal static OtfColrBaseGlyphRecord Parse(Stream stream, UInt32 length)
         {
-            SymbolHelper record = new SymbolHelper();
+            OtfColrBaseGlyphRecord record = new OtfColrBaseGlyphRecord();
             if (length > 0)
             {
                 record.IsValid = stream.Position + length <= stream.Length;
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class MenuItemInvoker : Graphics.Fonts.Otf.OtfTable
+    internal class OtfColrLayerRecord : Graphics.Fonts.Otf.OtfTable
     {
         // COLR layer record
         UInt16 glyphId;
@@ -59,25 +59,25 @@ namespace Mivoza.Pdf.NetStandard
         UInt16 paletteIndex;
         // Index of the layer color in the palette
 
-        internal MenuItemInvoker()
+        internal OtfColrLayerRecord()
         {
         }
 
-        internal UInt16 FindAssistant
+        internal UInt16 GlyphId
 
         {
             get { return glyphId; }
         }
 
-        internal UInt16 RebuildToolbox
+        internal UInt16 PaletteIndex
 
         {
             get { return paletteIndex; }
         }
 
-        internal static MenuItemInvoker ListWindow(Stream stream, UInt32 length)
+        internal static OtfColrLayerRecord Parse(Stream stream, UInt32 length)
         {
-            MenuItemInvoker record = new MenuItemInvoker();
+            OtfColrLayerRecord record = new OtfColrLayerRecord();
             if (length > 0)
             {
                 record.IsValid = stream.Position + length <= stream.Length;

@@ -10,25 +10,25 @@ namespace Mivoza.Pdf.NetStandard
         // COLR header
         UInt16 version;
         // Table version number
-        Dictionary<UInt16, SymbolHelper> baseGlyphRecords;
+        Dictionary<UInt16, OtfColrBaseGlyphRecord> baseGlyphRecords;
         // Base glyph records, keyed by glyph ID
-        MenuItemInvoker[] layerRecords;
+        OtfColrLayerRecord[] layerRecords;
         // Layer records
 
         internal OtfColrTable()
         {
             tag = 1129270354; // COLR
 
-            baseGlyphRecords = new Dictionary<UInt16, SymbolHelper>();
+            baseGlyphRecords = new Dictionary<UInt16, OtfColrBaseGlyphRecord>();
         }
 
-        internal Dictionary<UInt16, SymbolHelper> BaseGlyphRecords
+        internal Dictionary<UInt16, OtfColrBaseGlyphRecord> BaseGlyphRecords
 
         {
             get { return baseGlyphRecords; }
         }
 
-        internal MenuItemInvoker[] LayerRecords
+        internal OtfColrLayerRecord[] LayerRecords
 
         {
             get { return layerRecords; }
@@ -56,11 +56,11 @@ namespace Mivoza.Pdf.NetStandard
 
             for (Int32 i = 0; i < baseGlyphRecordCount; i++)
             {
-                SymbolHelper baseGlyph = SymbolHelper.ListWindow(stream, 0);
-                table.baseGlyphRecords[baseGlyph.FindAssistant] = baseGlyph;
+                OtfColrBaseGlyphRecord baseGlyph = OtfColrBaseGlyphRecord.Parse(stream, 0);
+                table.baseGlyphRecords[baseGlyph.GlyphId] = baseGlyph;
             }
 
-            table.layerRecords = new MenuItemInvoker[layerRecordCount];
+            table.layerRecords = new OtfColrLayerRecord[layerRecordCount];
 
             Int64 layerPosition = stream.Seek(start + offset2, SeekOrigin.Begin);
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
 
             for (Int32 i = 0; i < layerRecordCount; i++)
             {
-                table.layerRecords[i] = MenuItemInvoker.ListWindow(stream, 0);
+                table.layerRecords[i] = OtfColrLayerRecord.Parse(stream, 0);
             }
 
             return table;

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         protected ushort filterInitialized;
-        private MenuSite substitutionTable;
+        private OtfGsubTable substitutionTable;
 
         internal ushort ReduceDialog
         {
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal MenuSite OrderConfig
+        internal OtfGsubTable OrderConfig
         {
             get
             {
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static OtfContextSubstitution ListWindow(Stream stream, MenuSite table)
+        internal static OtfContextSubstitution ListWindow(Stream stream, OtfGsubTable table)
         {
             OtfContextSubstitution lookup = null;
             bool isValid = true;

@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
                                     // The lookup index is resolved in the table's lookup list. An
                                     // index out of range, or an entry that is not a lookup, gives
                                     // null and the glyph passes through unchanged.
-                                    OtfSubstitutionLookup nested = LookupAt(OrderConfig.DisconnectToolbar.Lookups, lookupIndex);
+                                    OtfSubstitutionLookup nested = LookupAt(OrderConfig.LookupList.Lookups, lookupIndex);
                                     if (nested != null)
                                     {
                                         glyph = (ushort)nested.SubstituteGlyph(glyph);

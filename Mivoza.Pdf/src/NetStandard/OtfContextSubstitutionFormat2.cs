@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
                                             ushort glyph = run[sequenceIndex];
                                             // Null, from a missing list, an index out of range or
                                             // a non-lookup entry, leaves the glyph as is.
-                                            OtfSubstitutionLookup nested = LookupAt(OrderConfig.DisconnectToolbar.Lookups, lookupIndex);
+                                            OtfSubstitutionLookup nested = LookupAt(OrderConfig.LookupList.Lookups, lookupIndex);
                                             if (nested != null)
                                             {
                                                 glyph = (ushort)nested.SubstituteGlyph(glyph);

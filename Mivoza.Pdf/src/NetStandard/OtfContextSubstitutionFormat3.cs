@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
                             continue;
                         }
                         ushort glyph = run[sequenceIndex];
-                        OtfSubstitutionLookup nested = LookupAt(OrderConfig.DisconnectToolbar.Lookups, lookupIndex);
+                        OtfSubstitutionLookup nested = LookupAt(OrderConfig.LookupList.Lookups, lookupIndex);
                         if (nested != null)
                         {
                             glyph = (ushort)nested.SubstituteGlyph(glyph);

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static OtfSubstitutionSubtable ListWindow(Stream stream, MenuSite table, out ushort lookupType)
+        internal static OtfSubstitutionSubtable ListWindow(Stream stream, OtfGsubTable table, out ushort lookupType)
         {
             long start = stream.Position;
 
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
                 case 2:
                     return OtfMultipleSubstitution.ListWindow(stream);
                 case 3:
-                    return OptionsTable.ListWindow(stream);
+                    return OtfAlternateSubstitution.Parse(stream);
                 case 4:
                     return OtfLigatureSubstitution.Read(stream);
                 case 5:

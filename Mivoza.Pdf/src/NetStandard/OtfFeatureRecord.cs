@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class OtfFeatureRecord : OtfTable
     {
-        private QueueProvider tag;
+        private OtfFeatureTag tag;
         private ushort featureOffset;
         private OtfFeatureTable feature;
 
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal QueueProvider Tag
+        internal OtfFeatureTag Tag
         {
             get => tag;
             set => tag = value;
@@ -50,15 +50,15 @@ namespace Mivoza.Pdf.NetStandard
                 featureRecord.IsValid = startPosition1 + aFeatureRecordOffset <= myStream.Length;
             }
 
-            featureRecord.tag = (QueueProvider)(int)OtfTable.ReadTag(myStream, ref featureRecord.isValid);
+            featureRecord.tag = (OtfFeatureTag)(int)OtfTable.ReadTag(myStream, ref featureRecord.isValid);
 
             featureRecord.featureOffset = OtfTable.ReadUShort(myStream, ref featureRecord.isValid);
 
-            if (((featureRecord.tag == QueueProvider.childFont) && aFontFeature.EnableVerticalGlyphs) || 
-                ((featureRecord.tag == QueueProvider.windowMap) && aFontFeature.EnableSmallCapsForUppercase) ||
-                ((featureRecord.tag == QueueProvider.userDataAvailable) && aFontFeature.EnableSmallCapsForLowercase) ||
-                ((featureRecord.tag == QueueProvider.containerMap) && aFontFeature.EnableOldStyleFigures) ||
-                ((featureRecord.tag == QueueProvider.sessionInstance) && aFontFeature.EnableStandardLigatures))
+            if (((featureRecord.tag == OtfFeatureTag.childFont) && aFontFeature.EnableVerticalGlyphs) || 
+                ((featureRecord.tag == OtfFeatureTag.windowMap) && aFontFeature.EnableSmallCapsForUppercase) ||
+                ((featureRecord.tag == OtfFeatureTag.userDataAvailable) && aFontFeature.EnableSmallCapsForLowercase) ||
+                ((featureRecord.tag == OtfFeatureTag.containerMap) && aFontFeature.EnableOldStyleFigures) ||
+                ((featureRecord.tag == OtfFeatureTag.sessionInstance) && aFontFeature.EnableStandardLigatures))
             {
                 // The position after the record is saved so the jump to the feature table does not
                 // disturb sequential record reading.

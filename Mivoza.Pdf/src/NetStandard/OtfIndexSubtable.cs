@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 					domainContext = OtfIndexSubtableFormat3.ListWindow(lastVariable, valuesPosition);
 					break;
 				case 4:
-					domainContext = NodeSettings.ListWindow(lastVariable);
+					domainContext = OtfIndexSubtableFormat4.Parse(lastVariable);
 					break;
 				case 5:
 					domainContext = OtfIndexSubtableFormat5.Read(lastVariable);

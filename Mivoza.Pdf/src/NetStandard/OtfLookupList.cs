@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
             set => lookups = value;
         }
 
-        internal static OtfLookupList Parse(Stream myStream, int aSubTableOffsetPosition, MenuSite aCoverageCache, OtfVariationInstance aSubstFormat1Cache)
+        internal static OtfLookupList Parse(Stream myStream, int aSubTableOffsetPosition, OtfGsubTable aCoverageCache, OtfVariationInstance aSubstFormat1Cache)
         {
             var startPosition1 = myStream.Position;
 

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private uint urlList;
 
-		private PcitureFactory parentSession;
+		private OtfSignatureBlock parentSession;
 
 		internal OtfSignatureRecord()
 		{
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PcitureFactory CloseRegistry
+		internal OtfSignatureBlock CloseRegistry
 		{
 			get
 			{
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.NetStandard
 			// The seek is absolute, so variableCache must be the table's stream position and not a
 			// relative value.
 			lastVariable.Seek(variableCache + emulatorToken.urlList, SeekOrigin.Begin);
-			emulatorToken.parentSession = PcitureFactory.ListWindow(lastVariable, 0);
+			emulatorToken.parentSession = OtfSignatureBlock.Parse(lastVariable, 0);
 			return emulatorToken;
 		}
 	}

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
                 return subtables;
             }
         }
-        internal static OtfSubstitutionLookup ListWindow(Stream stream, int length, MenuSite table)
+        internal static OtfSubstitutionLookup ListWindow(Stream stream, int length, OtfGsubTable table)
         {
             long start = stream.Position;
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
                         lookup.subtables[index] = OtfMultipleSubstitution.ListWindow(stream);
                         continue;
                     case 3:
-                        lookup.subtables[index] = OptionsTable.ListWindow(stream);
+                        lookup.subtables[index] = OtfAlternateSubstitution.Parse(stream);
                         continue;
                     case 4:
                         lookup.subtables[index] = OtfLigatureSubstitution.Read(stream);

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class PageTransformParser : PageTransformParserBase
 	{
-		internal PageTransformParser(MenuContext textConverter, PdfPageTransform transform)
+		internal PageTransformParser(FontTextConverter textConverter, PdfPageTransform transform)
 			: base(transform)
 		{
 		}

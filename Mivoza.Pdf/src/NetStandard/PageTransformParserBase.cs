@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         private PdfPageTransform transform;
 
-        private MenuContext textConverter;
+        private FontTextConverter textConverter;
 
         internal PageTransformParserBase(PdfPageTransform transform)
             : base(null)
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.NetStandard
                         pdfSetTextFontAndSizeOperator.Context = (base.context as PdfContentStreamContainer);
                         if (resource != null)
                         {
-                            this.textConverter = new MenuContext(resource.SelectConfig, null);
+                            this.textConverter = new FontTextConverter(resource.SelectConfig, null);
                         }
                         else
                         {

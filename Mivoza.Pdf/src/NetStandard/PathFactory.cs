@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Gets all indirect objects that are contained by dictionary.
 		/// </summary>
 		/// <returns>All indirect objects that are contained by dictionary.</returns>
-		internal Dictionary<ProjectHelper, bool> AttachImage()
+		internal Dictionary<IIndirectObject, bool> AttachImage()
 		{
 			Stack<PdfCosObject> objects = new Stack<PdfCosObject>();
 
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Used as a set; values are always true. Indirect objects and containers are recorded,
 			// plain dictionaries and arrays are not.
-			Dictionary<ProjectHelper, bool> containedIndirectObjects = new Dictionary<ProjectHelper, bool>();
+			Dictionary<IIndirectObject, bool> containedIndirectObjects = new Dictionary<IIndirectObject, bool>();
 
 			while (objects.Count > 0)
 			{
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Like AttachImage but starting at a page, stopping at /Page and /Pages containers so
 		/// parent and sibling pages are not collected.
 		/// </summary>
-		internal Dictionary<ProjectHelper, bool> UnregisterDrive(PdfCosDictionary page)
+		internal Dictionary<IIndirectObject, bool> UnregisterDrive(PdfCosDictionary page)
         {
             Stack<PdfCosObject> objects = new Stack<PdfCosObject>();
 
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.NetStandard
             // to /Page again at the end.
             page[PdfNames.Type] = null;
 
-            Dictionary<ProjectHelper, bool> containedIndirectObjects = new Dictionary<ProjectHelper, bool>();
+            Dictionary<IIndirectObject, bool> containedIndirectObjects = new Dictionary<IIndirectObject, bool>();
 
             while (objects.Count > 0)
             {

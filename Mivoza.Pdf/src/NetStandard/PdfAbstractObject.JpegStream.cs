@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.NetStandard
 {
-  internal class AddinLoader
+  internal class JpegComponent
   {
 
     internal int lastVariable;
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
   /// <summary>
   /// Each array holds four entries, one per slot, matching at most four image components.
   /// </summary>
-  internal class TextFileToken
+  internal class JpegScanHeader
   {
 
     internal int valuesPosition;
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
   /// Seventeen-entry arrays alongside a 256-entry array suit JPEG Huffman tables indexed by code
   /// length and by byte value.
   /// </summary>
-  internal class DialogSite
+  internal class JpegHuffmanTable
   {
     internal int[] lastVariable = new int[17];
     internal short[] valuesPosition = new short[17];

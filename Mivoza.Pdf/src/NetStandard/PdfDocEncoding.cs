@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// The single-byte PDFDocEncoding, the encoding of text strings outside content streams.
 	/// </summary>
-	internal class PdfDocEncoding : PackageConverter
+	internal class PdfDocEncoding : SingleByteEncoding
 	{
 		// The characters of codes 0 to 255; codes the encoding leaves undefined stand for the
 		// character with the same number.

@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Kind of the token PluginConverter.RemovePath reads from a PDF file; ActivatorType and
+	/// Kind of the token PdfFileLexer.RemovePath reads from a PDF file; ActivatorType and
 	/// ImageInvoker switch on it to build the Cos objects.
 	/// </summary>
 	internal enum PdfFileTokenKind

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// Indirect object wrapper: holds one contained object and writes it as "N 0 obj ... endobj".
 	/// Number assignment and saving each run at most once per save pass.
 	/// </summary>
-	internal class PdfIndirectObject : PdfCosObject, ProjectHelper
+	internal class PdfIndirectObject : PdfCosObject, IIndirectObject
 	{
 		private PdfCosObject containedObject;
 

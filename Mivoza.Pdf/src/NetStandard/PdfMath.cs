@@ -3,7 +3,7 @@ using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Small math helpers of functions, images and visual objects. PdfFormFieldAttribute holds the
+	/// Small math helpers of functions, images and visual objects. DrawingMath holds the
 	/// same helpers under other names; these members hand on to it.
 	/// </summary>
 	internal static class PdfMath
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static int RebuildControl(int a, int b)
 		{
-			return PdfFormFieldAttribute.MultiplyComponents(a, b);
+			return DrawingMath.MultiplyComponents(a, b);
 		}
 
 		/// <summary>
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static double UpdateRegistry(double value, double fromMinValue, double fromMaxValue, double toMinValue, double toMaxValue)
 		{
-			return PdfFormFieldAttribute.MapValue(value, fromMinValue, fromMaxValue, toMinValue, toMaxValue);
+			return DrawingMath.MapValue(value, fromMinValue, fromMaxValue, toMinValue, toMaxValue);
 		}
 
 		/// <summary>
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static PdfVisualRectangle BuildBuilder(PdfPoint[] points)
 		{
-			return PdfFormFieldAttribute.GetBoundingRectangle(points);
+			return DrawingMath.GetBoundingRectangle(points);
 		}
 	}
 }

@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.NetStandard
 				stringBuilder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (num >> 8) & 0xFF, num & 0xFF);
 			}
 			stringBuilder.Append(">");
-			return NodeStream.ListWindow.QuoteActivity(stringBuilder.ToString());
+			return WinAnsiTextCodec.Instance.GetBytes(stringBuilder.ToString());
 		}
 
 		internal override byte[] UnregisterPartition(string strData, double wordSpacing, bool option)
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.NetStandard
 				stringBuilder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (num2 >> 8) & 0xFF, num2 & 0xFF);
 			}
 			stringBuilder.Append(">");
-			return NodeStream.ListWindow.QuoteActivity(stringBuilder.ToString());
+			return WinAnsiTextCodec.Instance.GetBytes(stringBuilder.ToString());
 		}
 	}
 }

@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.NetStandard
             // Rewinds so the whole content stream, including what came before the watermark, is
             // read for compression.
             contentStream.InternalStream.Position = 0;
-            contentStream.InternalStream = ConditionAttribute.CloneServer(contentStream.InternalStream);
+            contentStream.InternalStream = PdfStreamFilters.CloneServer(contentStream.InternalStream);
             // The Filter entry must match the compressed data written to the stream just above.
             contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
         }

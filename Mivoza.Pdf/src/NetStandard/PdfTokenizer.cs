@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Compares the token bytes exactly, including length, against fixed ASCII keywords. An
 		/// empty or unmatched token gives firstCategory.
 		/// </summary>
-		internal static OutlineFactory SearchPlugin(byte[] buffer, int length)
+		internal static PdfObjectTokenType SearchPlugin(byte[] buffer, int length)
 		{
 			if (length > 0)
 			{
@@ -60,66 +60,66 @@ namespace Mivoza.Pdf.NetStandard
 				case 82:
 					if (length == 1 && buffer[0] == 82)
 					{
-						return OutlineFactory.variableCache;
+						return PdfObjectTokenType.variableCache;
 					}
 					break;
 				case 116:
 					if (length == 4 && buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 117 && buffer[3] == 101)
 					{
-						return OutlineFactory.variableLength;
+						return PdfObjectTokenType.variableLength;
 					}
 					if (length == 7 && buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 97 && buffer[3] == 105 && buffer[4] == 108 && buffer[5] == 101 && buffer[6] == 114)
 					{
-						return OutlineFactory.categoryDisposed;
+						return PdfObjectTokenType.categoryDisposed;
 					}
 					break;
 				case 102:
 					if (length == 5 && buffer[0] == 102 && buffer[1] == 97 && buffer[2] == 108 && buffer[3] == 115 && buffer[4] == 101)
 					{
-						return OutlineFactory.userDataID;
+						return PdfObjectTokenType.userDataID;
 					}
 					break;
 				case 110:
 					if (length == 4 && buffer[0] == 110 && buffer[1] == 117 && buffer[2] == 108 && buffer[3] == 108)
 					{
-						return OutlineFactory.sessionCollection;
+						return PdfObjectTokenType.sessionCollection;
 					}
 					break;
 				case 111:
 					if (length == 3 && buffer[0] == 111 && buffer[1] == 98 && buffer[2] == 106)
 					{
-						return OutlineFactory.parentColor;
+						return PdfObjectTokenType.parentColor;
 					}
 					break;
 				case 101:
 					if (length == 6 && buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 && buffer[3] == 111 && buffer[4] == 98 && buffer[5] == 106)
 					{
-						return OutlineFactory.nodePosition;
+						return PdfObjectTokenType.nodePosition;
 					}
 					if (length == 9 && buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 && buffer[3] == 115 && buffer[4] == 116 && buffer[5] == 114 && buffer[6] == 101 && buffer[7] == 97 && buffer[8] == 109)
 					{
-						return OutlineFactory.timerAvailable;
+						return PdfObjectTokenType.timerAvailable;
 					}
 					break;
 				case 115:
 					if (length == 6 && buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 114 && buffer[3] == 101 && buffer[4] == 97 && buffer[5] == 109)
 					{
-						return OutlineFactory.activeOptions;
+						return PdfObjectTokenType.activeOptions;
 					}
 					if (length == 9 && buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 97 && buffer[3] == 114 && buffer[4] == 116 && buffer[5] == 120 && buffer[6] == 114 && buffer[7] == 101 && buffer[8] == 102)
 					{
-						return OutlineFactory.activeTimer;
+						return PdfObjectTokenType.activeTimer;
 					}
 					break;
 				case 120:
 					if (length == 4 && buffer[0] == 120 && buffer[1] == 114 && buffer[2] == 101 && buffer[3] == 102)
 					{
-						return OutlineFactory.uriMap;
+						return PdfObjectTokenType.uriMap;
 					}
 					break;
 				}
 			}
-			return OutlineFactory.firstCategory;
+			return PdfObjectTokenType.firstCategory;
 		}
 
 		/// <summary>
@@ -163,10 +163,10 @@ namespace Mivoza.Pdf.NetStandard
 		/// valuesPosition once a '.' is seen. If the first byte is not numeric, it is pushed back
 		/// and 0 is returned.
 		/// </summary>
-		internal int CopyStream(byte[] buffer, out OutlineFactory tokenType)
+		internal int CopyStream(byte[] buffer, out PdfObjectTokenType tokenType)
 		{
 			int count = 0;
-			tokenType = OutlineFactory.lastVariable;
+			tokenType = PdfObjectTokenType.lastVariable;
 			bool isReal = false;
 			bool isInteger = false;
 			int current = this.stream.ReadByte();
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 				case 46:
 					buffer[count++] = (byte)current;
-					tokenType = OutlineFactory.valuesPosition;
+					tokenType = PdfObjectTokenType.valuesPosition;
 					isReal = true;
 					break;
 				case 43:
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 						case 46:
 							buffer[count++] = (byte)current;
-							tokenType = OutlineFactory.valuesPosition;
+							tokenType = PdfObjectTokenType.valuesPosition;
 							done = (isReal = true);
 							break;
 						// A sign is accepted anywhere within the integer part, not only at the
@@ -589,7 +589,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// keyword bytes are pushed back so the sub-readers see them from their first byte. An
 		/// unmatched ')' or a single '&gt;' returns -1.
 		/// </summary>
-		internal int SplitQueue(byte[] buffer, out OutlineFactory tokenType)
+		internal int SplitQueue(byte[] buffer, out PdfObjectTokenType tokenType)
 		{
 			int count = 0;
 			int current = 0;
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.NetStandard
 				switch (current)
 				{
 				case -1:
-					tokenType = OutlineFactory.fontHeader;
+					tokenType = PdfObjectTokenType.fontHeader;
 					return count;
 				case 0:
 				case 9:
@@ -615,14 +615,14 @@ namespace Mivoza.Pdf.NetStandard
 					break;
 				case 47:
 					count = CopyAction(buffer);
-					tokenType = OutlineFactory.nextFilter;
+					tokenType = PdfObjectTokenType.nextFilter;
 					return count;
 				case 40:
 					count = SplitControl(buffer);
-					tokenType = OutlineFactory.logHeader;
+					tokenType = PdfObjectTokenType.logHeader;
 					return count;
 				case 41:
-					tokenType = OutlineFactory.filterInitialized;
+					tokenType = PdfObjectTokenType.filterInitialized;
 					scanning = false;
 					break;
 				case 60:
@@ -631,36 +631,36 @@ namespace Mivoza.Pdf.NetStandard
 					current = this.stream.ReadByte();
 					if (current == 60)
 					{
-						tokenType = OutlineFactory.currentId;
+						tokenType = PdfObjectTokenType.currentId;
 					}
 					else
 					{
 						this.stream.Seek(-1L, SeekOrigin.Current);
 						count = QuoteResource(buffer);
-						tokenType = OutlineFactory.logHeader;
+						tokenType = PdfObjectTokenType.logHeader;
 					}
 					return count;
 				case 62:
 					current = this.stream.ReadByte();
 					if (current == 62)
 					{
-						tokenType = OutlineFactory.rootQuery;
+						tokenType = PdfObjectTokenType.rootQuery;
 						return count;
 					}
-					tokenType = OutlineFactory.filterInitialized;
+					tokenType = PdfObjectTokenType.filterInitialized;
 					scanning = false;
 					break;
 				case 91:
-					tokenType = OutlineFactory.messageAvailable;
+					tokenType = PdfObjectTokenType.messageAvailable;
 					return count;
 				case 93:
-					tokenType = OutlineFactory.previousMessage;
+					tokenType = PdfObjectTokenType.previousMessage;
 					return count;
 				case 123:
-					tokenType = OutlineFactory.rootData;
+					tokenType = PdfObjectTokenType.rootData;
 					return count;
 				case 125:
-					tokenType = OutlineFactory.activeColor;
+					tokenType = PdfObjectTokenType.activeColor;
 					return count;
 				case 43:
 				case 45:
@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.NetStandard
 					return count;
 				}
 			}
-			tokenType = OutlineFactory.filterInitialized;
+			tokenType = PdfObjectTokenType.filterInitialized;
 			return -1;
 		}
 	}

@@ -15,8 +15,8 @@ namespace Mivoza.Pdf.NetStandard
 		internal Type1FontMetrics UpdateRegistry(Stream stream)
 		{
 			LittleEndianReader reader = new LittleEndianReader(stream);
-			QueueStack header = this.ReadHeader(reader);
-			MemoryConverter extendedMetrics = this.ReadExtendedMetrics(reader, (long)header.extMetricsOffset);
+			PfmHeader header = this.ReadHeader(reader);
+			PfmExtendedMetrics extendedMetrics = this.ReadExtendedMetrics(reader, (long)header.extMetricsOffset);
 			string faceName = this.ReadFaceName(reader, (long)header.driverInfo);
 			if (faceName == "")
 			{
@@ -59,9 +59,9 @@ namespace Mivoza.Pdf.NetStandard
 			return activatorDictionary;
 		}
 
-		private QueueStack ReadHeader(BinaryStreamReader reader)
+		private PfmHeader ReadHeader(BinaryStreamReader reader)
 		{
-			return new QueueStack
+			return new PfmHeader
 			{
 				version = reader.SearchPlugin(),
 				size = reader.UpdateAspect(),
@@ -102,10 +102,10 @@ namespace Mivoza.Pdf.NetStandard
 			};
 		}
 
-		private MemoryConverter ReadExtendedMetrics(BinaryStreamReader reader, long offset)
+		private PfmExtendedMetrics ReadExtendedMetrics(BinaryStreamReader reader, long offset)
 		{
 			reader.CopyAction.Seek(offset, SeekOrigin.Begin);
-			return new MemoryConverter
+			return new PfmExtendedMetrics
 			{
 				numTables = reader.SearchPlugin(),
 				searchVal = reader.SplitControl(12),

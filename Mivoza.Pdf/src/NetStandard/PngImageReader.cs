@@ -157,18 +157,18 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             imageData.Position = 0L;
-            buffer = ConditionAttribute.CopyBuilder(imageData);
+            buffer = PdfStreamFilters.CopyBuilder(imageData);
             imageData.SetLength(0L, false);
 
             if (interlaceMethod == 0)
             {
-                ConditionAttribute.NavigateStub(buffer, decodeParms, imageData);
+                PdfStreamFilters.NavigateStub(buffer, decodeParms, imageData);
             }
             else
             {
                 int bytesPerPixel = ((bitDepth * (int)colors.Value + 7) / 8);
                 //adam7 image filter
-                PdfBlockStream maskBuffer = ConditionAttribute.LoadResource(buffer, this.width, height, bytesPerPixel, imageData);
+                PdfBlockStream maskBuffer = PdfStreamFilters.LoadResource(buffer, this.width, height, bytesPerPixel, imageData);
             }
         }
 
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 case 3:
                     PdfCosStream paletteStream = new PdfCosStream();
-                    paletteStream.InternalStream = ConditionAttribute.CloneServer(this.palette);
+                    paletteStream.InternalStream = PdfStreamFilters.CloneServer(this.palette);
                     paletteStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
                     PdfCosArray colorSpace = new PdfCosArray();
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.NetStandard
 
             image[PdfNames.Filter] = PdfNames.FlateDecode;
 
-            image.InternalStream = ConditionAttribute.CloneServer(imageData);
+            image.InternalStream = PdfStreamFilters.CloneServer(imageData);
 
             if (maskBuffer != null)
             {
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.NetStandard
                     maskStream[PdfNames.Filter] = PdfNames.FlateDecode;
                     maskStream[PdfNames.Subtype] = PdfNames.Image;
                     maskStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-                    maskStream.InternalStream = ConditionAttribute.CloneServer(maskBuffer);
+                    maskStream.InternalStream = PdfStreamFilters.CloneServer(maskBuffer);
 
                     image[PdfNames.SMask] = maskStream;
                 }

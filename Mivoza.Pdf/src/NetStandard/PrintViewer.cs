@@ -5,7 +5,7 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class DockingPaneManager
+	internal class DctDecoder
 	{
 		private PdfCosDictionary imageDictionary;
 
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal DockingPaneManager(PdfCosDictionary imageDictionary)
+		internal DctDecoder(PdfCosDictionary imageDictionary)
 		{
 			this.imageDictionary = imageDictionary;
 			if (this.imageDictionary != null)
@@ -67,13 +67,13 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal void CopyBuilder(Stream input, PdfStream output, bool decodeOption, bool reserved)
 		{
-			PartitionSite partitionSite = new PartitionSite(input);
-			partitionSite.SplitTemplate(isCmyk, height);
-			partitionSite.DeleteGroup(output, decodeOption);
+			JpegDecoder partitionSite = new JpegDecoder(input);
+			partitionSite.ReadHeaders(isCmyk, height);
+			partitionSite.DecodeTo(output, decodeOption);
 		}
 	}
 
-	internal class StubTree
+	internal class JpegFrameComponent
 	{
 		internal int categoryInstance;
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal int parentUrl;
 	}
 
-	internal class FileProvider
+	internal class JpegDecoderHuffmanTable
 	{
 		internal int[] categoryInstance = new int[17];
 
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal int[] rootId = new int[256];
 	}
 
-	internal class ImageProvider
+	internal class DeflateWriter
 	{
 		private Stream outputStream;
 
@@ -105,13 +105,13 @@ namespace Mivoza.Pdf.NetStandard
 
 		private byte[] buffer = new byte[16384];
 
-		internal ImageProvider(Stream outputStream)
+		internal DeflateWriter(Stream outputStream)
 		{
 			this.outputStream = outputStream;
-			compressor = new FlateWriter(outputStream, PathProvider.categoryInstance, FlateCompressionLevel.outputDisposed);
+			compressor = new FlateWriter(outputStream, FlateMode.categoryInstance, FlateCompressionLevel.outputDisposed);
 		}
 
-		internal void ProcessView(Stream input)
+		internal void Write(Stream input)
 		{
 			for (int count = input.Read(buffer, 0, buffer.Length); count > 0; count = input.Read(buffer, 0, buffer.Length))
 			{
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal void RebuildPath()
+		internal void Finish()
 		{
 			compressor.RemoveTextFile();
 			compressor.End();
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 	}
 
-	internal class ConditionAttribute
+	internal class PdfStreamFilters
 	{
 		internal static PdfBlockStream FindDialog(Stream input, PdfCosArray filters, PdfCosArray decodeParms)
 		{
@@ -166,12 +166,12 @@ namespace Mivoza.Pdf.NetStandard
 					{
 					case "/ASCIIHexDecode":
 					case "/AHx":
-						CloseAspect(source, target);
+						DecodeAsciiHex(source, target);
 						decoded = true;
 						break;
 					case "/ASCII85Decode":
 					case "/A85":
-						ProcessView(source, target);
+						DecodeAscii85(source, target);
 						decoded = true;
 						break;
 					case "/RunLengthDecode":
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.NetStandard
 					case "/DCT":
 						if (decodeImages)
 						{
-							DockingPaneManager dockingPaneManager = new DockingPaneManager(decodeParms[i] as PdfCosDictionary);
+							DctDecoder dockingPaneManager = new DctDecoder(decodeParms[i] as PdfCosDictionary);
 							dockingPaneManager.RebuildPath = partialDecode;
 							dockingPaneManager.CopyBuilder(source, target, false, true);
 						}
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.NetStandard
 			output.Position = 0L;
 		}
 
-		internal static void CloseAspect(Stream input, PdfBlockStream output)
+		internal static void DecodeAsciiHex(Stream input, PdfBlockStream output)
 		{
 			int highNibble = 0;
 			int value = 0;
@@ -347,15 +347,15 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					break;
 				}
-				if (OptionsDesigner.ConnectPage(current))
+				if (PdfStreamLexer.ConnectPage(current))
 				{
 					if (!hasHighNibble)
 					{
-						highNibble = OptionsDesigner.CloseAspect(current);
+						highNibble = PdfStreamLexer.HexDigitValue(current);
 						hasHighNibble = true;
 						continue;
 					}
-					value = OptionsDesigner.CloseAspect(current);
+					value = PdfStreamLexer.HexDigitValue(current);
 					value = (highNibble << 4 | value);
 					output.WriteByte((byte)value);
 					hasHighNibble = false;
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.NetStandard
 			output.Position = 0L;
 		}
 
-		internal static void ProcessView(Stream input, PdfBlockStream output)
+		internal static void DecodeAscii85(Stream input, PdfBlockStream output)
 		{
 			int count = 0;
 			int value = 0;
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.NetStandard
 			output.Position = 0L;
 		}
 
-		private static long RunDeflate(Stream input, Stream output, PathProvider mode)
+		private static long RunDeflate(Stream input, Stream output, FlateMode mode)
 		{
 			long startPosition = output.Position;
 			int bufferSize = 4096;
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			int bufferSize = 4096;
 			byte[] buffer = new byte[bufferSize];
-			FlateWriter databaseHelper = new FlateWriter(output, PathProvider.fontEnabled, FlateCompressionLevel.outputDisposed);
+			FlateWriter databaseHelper = new FlateWriter(output, FlateMode.fontEnabled, FlateCompressionLevel.outputDisposed);
 			for (int count = input.Read(buffer, 0, bufferSize); count > 0; count = input.Read(buffer, 0, bufferSize))
 			{
 				int remaining = databaseHelper.Write(buffer, 0, count);
@@ -496,27 +496,27 @@ namespace Mivoza.Pdf.NetStandard
 		internal static PdfBlockStream CopyBuilder(Stream input)
 		{
 			PdfBlockStream pdfBlockStream = new PdfBlockStream();
-			RunDeflate(input, pdfBlockStream, PathProvider.fontEnabled);
+			RunDeflate(input, pdfBlockStream, FlateMode.fontEnabled);
 			return pdfBlockStream;
 		}
 
 		internal static void CopyBuilder(Stream input, PdfBlockStream output)
 		{
-			RunDeflate(input, output, PathProvider.fontEnabled);
+			RunDeflate(input, output, FlateMode.fontEnabled);
 		}
 
 		internal static PdfBlockStream CloneServer(Stream input)
 		{
 			input.Position = 0L;
 			PdfBlockStream pdfBlockStream = new PdfBlockStream();
-			RunDeflate(input, pdfBlockStream, PathProvider.categoryInstance);
+			RunDeflate(input, pdfBlockStream, FlateMode.categoryInstance);
 			return pdfBlockStream;
 		}
 
 		internal static long CloneServer(Stream input, Stream output)
 		{
 			input.Position = 0L;
-			return RunDeflate(input, output, PathProvider.categoryInstance);
+			return RunDeflate(input, output, FlateMode.categoryInstance);
 		}
 
 		internal static void NavigateStub(Stream input, PdfCosDictionary decodeParms, PdfBlockStream output)

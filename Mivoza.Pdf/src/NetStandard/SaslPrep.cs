@@ -22,31 +22,31 @@ namespace Mivoza.Pdf.NetStandard
 			StringBuilder text = new StringBuilder(input);
 			// The check for unassigned codepoints runs first, before anything is removed or
 			// mapped.
-			if (ContainsAny(text, PageManager.lastVariable))
+			if (ContainsAny(text, SaslPrepTables.lastVariable))
 			{
 				throw new ArgumentException("Password contains unassigned codepoints.");
 			}
 			// Characters are removed before mapping, so a removed character never turns into a
 			// space.
-			RemoveAll(text, PageManager.valuesPosition);
+			RemoveAll(text, SaslPrepTables.valuesPosition);
 			for (int index = 0; index < text.Length; index++)
 			{
-				// Any character found in PageManager.nodePosition is replaced by a plain space in
+				// Any character found in SaslPrepTables.nodePosition is replaced by a plain space in
 				// the same position, so the length does not change.
-				if (Array.IndexOf(PageManager.nodePosition, text[index]) != -1)
+				if (Array.IndexOf(SaslPrepTables.nodePosition, text[index]) != -1)
 				{
 					text[index] = ' ';
 				}
 			}
 			// The prohibited-character checks run on the result of this step, so they also cover
 			// characters that this step adds.
-			text = new StringBuilder(PartitionResolver.QuoteResource(text.ToString()));
-			if (ContainsAny(text, PageManager.nodePosition) || ContainsAny(text, PageManager.sessionCollection) || ContainsAny(text, PageManager.activeOptions) || ContainsAny(text, PageManager.timerAvailable) || ContainsAny(text, PageManager.activeTimer) || ContainsAny(text, PageManager.uriMap) || ContainsAny(text, PageManager.firstCategory) || ContainsAny(text, PageManager.fontHeader) || ContainsAny(text, PageManager.filterInitialized))
+			text = new StringBuilder(UnicodeNormalizer.QuoteResource(text.ToString()));
+			if (ContainsAny(text, SaslPrepTables.nodePosition) || ContainsAny(text, SaslPrepTables.sessionCollection) || ContainsAny(text, SaslPrepTables.activeOptions) || ContainsAny(text, SaslPrepTables.timerAvailable) || ContainsAny(text, SaslPrepTables.activeTimer) || ContainsAny(text, SaslPrepTables.uriMap) || ContainsAny(text, SaslPrepTables.firstCategory) || ContainsAny(text, SaslPrepTables.fontHeader) || ContainsAny(text, SaslPrepTables.filterInitialized))
 			{
 				throw new ArgumentException("Password contains prohibited characters.");
 			}
-			bool hasRightToLeft = ContainsAny(text, PageManager.currentId);
-			bool hasLeftToRight = ContainsAny(text, PageManager.rootQuery);
+			bool hasRightToLeft = ContainsAny(text, SaslPrepTables.currentId);
+			bool hasLeftToRight = ContainsAny(text, SaslPrepTables.rootQuery);
 			if (hasRightToLeft && hasLeftToRight)
 			{
 				throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
 			// When right-to-left characters are present, both the first and the last character
 			// must belong to the right-to-left table. An empty result cannot reach here, because
 			// hasRightToLeft would be false.
-			if (hasRightToLeft && (!ContainsAny(text[0], PageManager.currentId) || !ContainsAny(text[text.Length - 1], PageManager.currentId)))
+			if (hasRightToLeft && (!ContainsAny(text[0], SaslPrepTables.currentId) || !ContainsAny(text[text.Length - 1], SaslPrepTables.currentId)))
 			{
 				throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
 			}

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
         private OtfClassDefinition childId;
         private OtfClassDefinition optionsCache;
         private OtfClassDefinition logHandle;
-        private ProcessQueue[][] timerEnabled;
+        private OtfChainingContextRule[][] timerEnabled;
         internal OtfChainingContextPositioningFormat2() { }
 
         internal static OtfChainingContextPositioningFormat2 CloneClient(Stream lastVariable) {
@@ -39,17 +39,17 @@ namespace Mivoza.Pdf.NetStandard
                 lastVariable.Seek(tableStart + lookup4Offset, SeekOrigin.Begin);
                 table.logHandle = OtfClassDefinition.Read(lastVariable);
             }
-            table.timerEnabled = new ProcessQueue[sequenceRuleSetCount][];
+            table.timerEnabled = new OtfChainingContextRule[sequenceRuleSetCount][];
             for(int i = 0; i < sequenceRuleSetCount; i++) {
                 if(ruleSetOffsets[i] != 0) {
                     lastVariable.Seek(tableStart + ruleSetOffsets[i], SeekOrigin.Begin);
                     ushort sequenceRuleCount = OtfTable.DisposeBitmap(lastVariable, ref table.isValid);
                     ushort[] ruleOffsets = new ushort[sequenceRuleCount];
                     OtfTable.DisableAssistant(lastVariable, ruleOffsets, ref table.isValid);
-                    table.timerEnabled[i] = new ProcessQueue[sequenceRuleCount];
+                    table.timerEnabled[i] = new OtfChainingContextRule[sequenceRuleCount];
                     for(int j = 0; j < sequenceRuleCount; j++) {
                         lastVariable.Seek(tableStart + ruleSetOffsets[i] + ruleOffsets[j], SeekOrigin.Begin);
-                        table.timerEnabled[i][j] = ProcessQueue.ListWindow(lastVariable);
+                        table.timerEnabled[i][j] = OtfChainingContextRule.Parse(lastVariable);
                     }
                 }
             }

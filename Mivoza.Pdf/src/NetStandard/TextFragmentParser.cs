@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         // The nested parser starts with the current MCID, so text inside the form
                         // inherits the caller's tagged section.
-                        MenuItemDictionary parser = new MenuItemDictionary(new PdfFormXObject(xobject) as PdfContentStreamContainer, state, previousUserData);
+                        TextFragmentExtractionParser parser = new TextFragmentExtractionParser(new PdfFormXObject(xobject) as PdfContentStreamContainer, state, previousUserData);
 
                         // Link to the caller's resources and make the form's dictionary current so
                         // nested lookups resolve against the form. Both are undone right after
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.NetStandard
                 // shared.
                 if (!resourceDictionary.SortConnection.ContainsKey(state.FontDictionary))
                 {
-                    resourceDictionary.SortConnection[state.FontDictionary] = new MenuContext(state.FontDictionary, resourceDictionary.SearchOutline);
+                    resourceDictionary.SortConnection[state.FontDictionary] = new FontTextConverter(state.FontDictionary, resourceDictionary.SearchOutline);
                 }
 
                 if (!resourceDictionary.FontMetrics.ContainsKey(state.FontDictionary))
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (resourceDictionary.SortConnection.ContainsKey(state.FontDictionary))
                     {
                         List<PdfTextGlyph> allGlyphs = new List<PdfTextGlyph>();
-                        MenuContext encoding = resourceDictionary.SortConnection[state.FontDictionary];
+                        FontTextConverter encoding = resourceDictionary.SortConnection[state.FontDictionary];
                         double total = 0;
                         double spacing = 0;
                         // Each number is an adjustment in thousandths of text space. The running

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The field type of the entry's values.
 		/// </summary>
-		internal PartitionEventArgs CopyBuilder;
+		internal TiffDataType CopyBuilder;
 
 		/// <summary>
 		/// The value itself when it fits in the entry, otherwise the offset of the values.

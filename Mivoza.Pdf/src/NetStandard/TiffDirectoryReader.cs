@@ -5,11 +5,11 @@ namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
 	/// Reads the image file directories of a TIFF structure (as an Exif block holds one) into
-	/// OptionsInfo entries, in the way TiffReader reads them for TIFF images.
+	/// TiffDirectory entries, in the way TiffReader reads them for TIFF images.
 	/// </summary>
 	internal class TiffDirectoryReader
 	{
-		private List<OptionsInfo> directories = new List<OptionsInfo>();
+		private List<TiffDirectory> directories = new List<TiffDirectory>();
 
 		internal TiffDirectoryReader()
 		{
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The directories read, in file order.
 		/// </summary>
-		internal List<OptionsInfo> UpdateRegistry
+		internal List<TiffDirectory> UpdateRegistry
 		{
 			get { return directories; }
 		}
@@ -62,11 +62,11 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					break;
 				}
-				OptionsInfo directory = new OptionsInfo(reader, !checkEntries);
+				TiffDirectory directory = new TiffDirectory(reader, !checkEntries);
 				directories.Add(directory);
 				for (; entryCount > 0; entryCount--)
 				{
-					PathSet entry = ReadEntry(reader, baseOffset);
+					TiffIfdEntry entry = ReadEntry(reader, baseOffset);
 					if (entry == null)
 					{
 						break;
@@ -80,17 +80,17 @@ namespace Mivoza.Pdf.NetStandard
 		/// One 12-byte entry: tag, type, count and the value or the offset of the values. A short
 		/// single value is read as a short; a rational is read from its offset.
 		/// </summary>
-		private static PathSet ReadEntry(BinaryStreamReader reader, long baseOffset)
+		private static TiffIfdEntry ReadEntry(BinaryStreamReader reader, long baseOffset)
 		{
 			ushort tag = reader.SearchPlugin();
 			if (tag == 0)
 			{
 				return null;
 			}
-			MemoryInvoker type = (MemoryInvoker)reader.SearchPlugin();
+			TiffFieldType type = (TiffFieldType)reader.SearchPlugin();
 			int count = (int)reader.UpdateAspect();
 			uint value;
-			if (type == MemoryInvoker.valuesPosition && count == 1)
+			if (type == TiffFieldType.valuesPosition && count == 1)
 			{
 				value = reader.SearchPlugin();
 				reader.SearchPlugin();
@@ -99,12 +99,12 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				value = reader.UpdateAspect();
 			}
-			PathSet entry = new PathSet();
+			TiffIfdEntry entry = new TiffIfdEntry();
 			entry.UpdateAspect = (TiffTagNumber)tag;
 			entry.CopyStream = type;
 			entry.CopyAction = value;
 			entry.QuoteResource = count;
-			if (type == MemoryInvoker.variableLength)
+			if (type == TiffFieldType.variableLength)
 			{
 				long position = reader.CopyAction.Position;
 				reader.CopyAction.Seek(baseOffset + value, SeekOrigin.Begin);

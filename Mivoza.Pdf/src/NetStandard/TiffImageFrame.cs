@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         for (int a = 0; a < offsetCounts.Length; ++a)
                         {
-                            if (rstripOffsetId.CopyBuilder == PartitionEventArgs.userDataCollection)
+                            if (rstripOffsetId.CopyBuilder == TiffDataType.userDataCollection)
                             {
                                 offsetCounts[a] = _pesDesigner.DisconnectBuilder();
                             }
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         for (int a = 0; a < byteCounts.Length; ++a)
                         {
-                            if (rstripByteCountId.CopyBuilder == PartitionEventArgs.userDataCollection)
+                            if (rstripByteCountId.CopyBuilder == TiffDataType.userDataCollection)
                             {
                                 byteCounts[a] = _pesDesigner.DisconnectBuilder();
                             }
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     for (int a = 0; a < _rstripOffset.Length; ++a)
                     {
-                        if (rstripOffsetId.CopyBuilder == PartitionEventArgs.userDataCollection)
+                        if (rstripOffsetId.CopyBuilder == TiffDataType.userDataCollection)
                         {
                             _rstripOffset[a] = _pesDesigner.DisconnectBuilder();
                         }
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     for (int a = 0; a < _rstripByteCount.Length; ++a)
                     {
-                        if (rstripByteCountId.CopyBuilder == PartitionEventArgs.userDataCollection)
+                        if (rstripByteCountId.CopyBuilder == TiffDataType.userDataCollection)
                         {
                             _rstripByteCount[a] = _pesDesigner.DisconnectBuilder();
                         }
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     for (int a = 0; a < nbitstag.Count; ++a)
                     {
-                        if (nbitstag.CopyBuilder == PartitionEventArgs.fontEnabled)
+                        if (nbitstag.CopyBuilder == TiffDataType.fontEnabled)
                         {
                             _sampleMaxs[a] = _pesDesigner.ReadUInt16();
                         }
@@ -444,7 +444,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     for (int a = 0; a < sampleValuestag.Count; ++a)
                     {
-                        if (sampleValuestag.CopyBuilder == PartitionEventArgs.fontEnabled)
+                        if (sampleValuestag.CopyBuilder == TiffDataType.fontEnabled)
                         {
                             _sampleMins[a] = _pesDesigner.ReadUInt16();
                         }
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         PdfCosStream iccProfileStream = new PdfCosStream();
                         iccProfileStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                        iccProfileStream.InternalStream = ConditionAttribute.CloneServer(new MemoryStream(_iccProfile));
+                        iccProfileStream.InternalStream = PdfStreamFilters.CloneServer(new MemoryStream(_iccProfile));
 
                         PdfCosArray colorspace = new PdfCosArray();
                         colorspace.Add(PdfNames.Indexed);
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
 
                             inputStream.Position = 0;
-                            result.InternalStream = ConditionAttribute.CloneServer(inputStream);
+                            result.InternalStream = PdfStreamFilters.CloneServer(inputStream);
                         }
 
                         result[PdfNames.Filter] = PdfNames.FlateDecode;
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             for (int a = 0; a < _rgPackage.Count; ++a)
                             {
-                                PdfBlockStream decodedStripStream = ConditionAttribute.CopyBuilder(new MemoryStream(_rgPackage[a]));
+                                PdfBlockStream decodedStripStream = PdfStreamFilters.CopyBuilder(new MemoryStream(_rgPackage[a]));
 
                                 if (_sampleMins != null)
                                     decodedStripStream = NavigateContext(decodedStripStream, photometricInterpretation, outputStream);
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
 
                             inputStream.Position = 0;
-                            result.InternalStream = ConditionAttribute.CloneServer(inputStream);
+                            result.InternalStream = PdfStreamFilters.CloneServer(inputStream);
                         }
 
                         result[PdfNames.Filter] = PdfNames.FlateDecode;
@@ -633,7 +633,7 @@ namespace Mivoza.Pdf.NetStandard
                                 if (colormapBitDepth == 2)
                                 {
                                     PdfBlockStream reversePredictorStream = new PdfBlockStream();
-                                    ConditionAttribute.NavigateStub(predictorStream, predictorParms, reversePredictorStream);
+                                    PdfStreamFilters.NavigateStub(predictorStream, predictorParms, reversePredictorStream);
                                     predictorStream = reversePredictorStream;
                                 }
 
@@ -661,7 +661,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else
                             {
-                                result.InternalStream = ConditionAttribute.CloneServer(inputStream);
+                                result.InternalStream = PdfStreamFilters.CloneServer(inputStream);
                             }
                         }
                         break;
@@ -768,7 +768,7 @@ namespace Mivoza.Pdf.NetStandard
                 alphaStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
                 if (!_rgDesigner)
-                    alphaStream.InternalStream = ConditionAttribute.CloneServer(outputStream);
+                    alphaStream.InternalStream = PdfStreamFilters.CloneServer(outputStream);
 
                 result[PdfNames.SMask] = alphaStream;
             }
@@ -830,7 +830,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] stripBuffer = new byte[1048576];
             byte[] convertBuffer = new byte[5242880]; //Take 5 MB for convert buffer
             MemoryStream b2mConvertBuffer = new MemoryStream(convertBuffer);
-            FlateWriter btomConvertBuffer = new FlateWriter(b2mConvertBuffer, PathProvider.categoryInstance, FlateCompressionLevel.outputDisposed);
+            FlateWriter btomConvertBuffer = new FlateWriter(b2mConvertBuffer, FlateMode.categoryInstance, FlateCompressionLevel.outputDisposed);
 
             int count = 0;
             int rawRowLength = 0;
@@ -885,7 +885,7 @@ namespace Mivoza.Pdf.NetStandard
                         byte[] compressedRowData = null;
                         long compressedRowLength = 0;
                         PdfMemoryStream decompressWriteStream = new PdfMemoryStream(8388608); //Reserve 8 MB for decompression buffer
-                        FlateWriter decompressStream = new FlateWriter(decompressWriteStream, PathProvider.fontEnabled, FlateCompressionLevel.outputDisposed);
+                        FlateWriter decompressStream = new FlateWriter(decompressWriteStream, FlateMode.fontEnabled, FlateCompressionLevel.outputDisposed);
 
                         builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 
@@ -1165,7 +1165,7 @@ namespace Mivoza.Pdf.NetStandard
             int count = 0;
             byte[] convertBuffer = new byte[90000];
             MemoryStream b2mConvertBuffer = new MemoryStream(convertBuffer);
-            FlateWriter btomConvertBuffer = new FlateWriter(b2mConvertBuffer, PathProvider.categoryInstance, FlateCompressionLevel.outputDisposed);
+            FlateWriter btomConvertBuffer = new FlateWriter(b2mConvertBuffer, FlateMode.categoryInstance, FlateCompressionLevel.outputDisposed);
 
             int rawRowLength = 0;
             switch (_compress)
@@ -1207,7 +1207,7 @@ namespace Mivoza.Pdf.NetStandard
                         byte[] compressedRowData = null;
                         long compressedRowLength = 0;
                         PdfMemoryStream decompressWriteStream = new PdfMemoryStream(8388608); //Reserve 8 MB for decompression buffer
-                        FlateWriter decompressStream = new FlateWriter(decompressWriteStream, PathProvider.fontEnabled, FlateCompressionLevel.outputDisposed);
+                        FlateWriter decompressStream = new FlateWriter(decompressWriteStream, FlateMode.fontEnabled, FlateCompressionLevel.outputDisposed);
 
                         builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 

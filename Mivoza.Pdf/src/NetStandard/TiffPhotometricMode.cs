@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// TIFF photometric interpretation (tag 262), as OptionsInfo reads it.
+	/// TIFF photometric interpretation (tag 262), as TiffDirectory reads it.
 	/// </summary>
 	internal enum TiffPhotometricMode
 	{

@@ -10,11 +10,11 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class ToUnicodeEncoding : PdfEncoding
     {
-        private PackageConverter baseEncoding;
+        private SingleByteEncoding baseEncoding;
         private Dictionary<int, string> codeToText;
         private Dictionary<int, int> codeLengths;
 
-        internal ToUnicodeEncoding(PackageConverter baseEncoding)
+        internal ToUnicodeEncoding(SingleByteEncoding baseEncoding)
         {
             this.baseEncoding = baseEncoding;
             this.codeToText = new Dictionary<int, string>();

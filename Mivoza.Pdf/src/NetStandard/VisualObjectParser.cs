@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private Stack<PdfOptionalContentGroup> timerCount;
 
-		private MenuItemDictionary currentName;
+		private TextFragmentExtractionParser currentName;
 
 		/// <summary>
 		/// Path items collected since the last painting, clipping or end-path operator. They are
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
 			: base(valuesPosition, lastVariable)
 		{
 			syncObjectSet = new List<PdfVisualObject>();
-			currentName = new MenuItemDictionary(valuesPosition, lastVariable, variableCache);
+			currentName = new TextFragmentExtractionParser(valuesPosition, lastVariable, variableCache);
 			lockToken = new List<PdfPathItem>();
 			previousUserData = variableCache;
 			generatorCount = (variableCache != -1) ? 1 : 0;

@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// The single-byte WinAnsiEncoding (Windows code page 1252).
 	/// </summary>
-	internal class WinAnsiEncoding : PackageConverter
+	internal class WinAnsiEncoding : SingleByteEncoding
 	{
 		// The characters of codes 0 to 255; codes the encoding leaves undefined stand for the
 		// character with the same number.

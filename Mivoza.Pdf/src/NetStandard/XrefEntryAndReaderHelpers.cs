@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    returnValue = NodeStream.ListWindow.QuoteActivity(text);
+                    returnValue = WinAnsiTextCodec.Instance.GetBytes(text);
                 }
             }
 
@@ -211,11 +211,11 @@ namespace Mivoza.Pdf.NetStandard
                             }
                         }
 
-                        return NodeStream.ListWindow.DetachBitmap(data, offset, count);
+                        return WinAnsiTextCodec.Instance.GetString(data, offset, count);
                     }
                     else
                     {
-                        return NodeStream.ListWindow.DetachBitmap(data, offset, count);
+                        return WinAnsiTextCodec.Instance.GetString(data, offset, count);
                     }
                 }
             }

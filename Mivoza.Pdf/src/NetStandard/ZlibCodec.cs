@@ -5,7 +5,7 @@ using System.IO.Compression;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// The zlib stream state ProcessOptions drives: input in lastVariable from valuesPosition,
+	/// The zlib stream state ZlibStreamCodec drives: input in lastVariable from valuesPosition,
 	/// variableCache bytes; output to userDataID from categoryDisposed, parentColor bytes free.
 	/// Each call consumes all input and fills the output as far as it can, returning 0 (more to
 	/// come), 1 (stream end, all output handed out), -5 (no progress) or -3 (corrupt data). The

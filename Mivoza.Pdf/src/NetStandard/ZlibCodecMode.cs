@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 		Compress,
 		Decompress,
 		/// <summary>
-		/// ProcessOptions reads the decompress mode under this name as well.
+		/// ZlibStreamCodec reads the decompress mode under this name as well.
 		/// </summary>
 		recourseSort = Decompress
 	}

@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             bool flag = true;
             int length = 0;
-            OutlineFactory token = OutlineFactory.sessionCollection;
+            PdfObjectTokenType token = PdfObjectTokenType.sessionCollection;
             FunctionPiece piece = null;
 
             while (flag)
@@ -328,12 +328,12 @@ namespace Mivoza.Pdf.PdfFunctions
                 // PostScript operator.
                 switch (token)
                 {
-                    case OutlineFactory.fontHeader:
+                    case PdfObjectTokenType.fontHeader:
                         flag = false;
                         break;
 
-                    case OutlineFactory.lastVariable:
-                    case OutlineFactory.valuesPosition:
+                    case PdfObjectTokenType.lastVariable:
+                    case PdfObjectTokenType.valuesPosition:
                         // PostScript constant.
                         double value = PdfValueConverter.SearchPlugin(buffer, 0, length);
                         // push a value.
@@ -341,14 +341,14 @@ namespace Mivoza.Pdf.PdfFunctions
                         list.Add(piece);
                         break;
 
-                    case OutlineFactory.rootData:
+                    case PdfObjectTokenType.rootData:
                         // nested PostScript function.
                         piece = new FunctionPiece(PieceKind.Function, 0);
                         list.Add(piece);//function
                         Parse(piece.Pieces, reader, buffer);
                         break;
 
-                    case OutlineFactory.activeColor:
+                    case PdfObjectTokenType.activeColor:
                         // end of nested function.
                         piece = new FunctionPiece();
                         piece.Kind = PieceKind.Operator;
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.PdfFunctions
                         list.Add(piece); // add a return operator to list.
                         return true;
 
-                    case OutlineFactory.firstCategory:
+                    case PdfObjectTokenType.firstCategory:
                         string? opreratorName = (WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
                         int opIndex = Array.IndexOf<string>(variableCache, opreratorName);
 
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             bool flag = true;
             int length = 0;
-            OutlineFactory token = OutlineFactory.sessionCollection;
+            PdfObjectTokenType token = PdfObjectTokenType.sessionCollection;
             FunctionPiece piece = null;
             int noRedButDarkIndex = -1, mustBeIfPieceIndex = -1, noRedButAlsoDarkIndex = -1;
 
@@ -402,12 +402,12 @@ namespace Mivoza.Pdf.PdfFunctions
                 // PostScript operator.
                 switch (token)
                 {
-                    case OutlineFactory.fontHeader:
+                    case PdfObjectTokenType.fontHeader:
                         flag = false;
                         break;
 
-                    case OutlineFactory.lastVariable:
-                    case OutlineFactory.valuesPosition:
+                    case PdfObjectTokenType.lastVariable:
+                    case PdfObjectTokenType.valuesPosition:
                         // PostScript constant.
                         double value = PdfValueConverter.SearchPlugin(buffer, 0, length);
                         // push a value.
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.PdfFunctions
                         this.pieces.Add(piece);
                         break;
 
-                    case OutlineFactory.rootData:
+                    case PdfObjectTokenType.rootData:
                         // nested PostScript function.
                         noRedButDarkIndex = this.pieces.Count;
                         this.pieces.Add(new FunctionPiece());
@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.PdfFunctions
                                 break;
                             }
 
-                            if (token == OutlineFactory.rootData)
+                            if (token == PdfObjectTokenType.rootData)
                             {
                                 mustBeIfPieceIndex = this.pieces.Count;
                                 flag = Parse(reader, buffer);
@@ -454,7 +454,7 @@ namespace Mivoza.Pdf.PdfFunctions
                                 }
                             }
 
-                            if (token == OutlineFactory.firstCategory)
+                            if (token == PdfObjectTokenType.firstCategory)
                             {
                                 string? opreratorName = (WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
 
@@ -510,14 +510,14 @@ namespace Mivoza.Pdf.PdfFunctions
 
                         break;
 
-                    case OutlineFactory.activeColor: // end of nested function
+                    case PdfObjectTokenType.activeColor: // end of nested function
                         piece = new FunctionPiece();
                         piece.Kind = PieceKind.Operator;
                         piece.Number = Array.IndexOf(variableCache, "return");
                         this.pieces.Add(piece); // add return operator to list.
                         return true;
 
-                    case OutlineFactory.firstCategory:
+                    case PdfObjectTokenType.firstCategory:
                         string? opreratorName2 = (WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
                         int opIndex = Array.IndexOf<string>(variableCache, opreratorName2);
 

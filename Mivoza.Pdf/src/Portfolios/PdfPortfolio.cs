@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Portfolios
     /// </summary>
     public class PdfPortfolio : PdfDocument
     {
-        QueueDictionary collection;
+        PdfPortfolioCollection collection;
         PdfCosDictionary pagesDictionary;
         PdfPage coverPage;
         PdfVersionExtension versionExtension;
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Portfolios
 
             if (collectionDictionary != null)
             {
-                collection = new QueueDictionary(collectionDictionary);
+                collection = new PdfPortfolioCollection(collectionDictionary);
                 var documentRef = collection.UpdateAspect.SelectSolution("/D", String.Empty);
 
                 if (documentRef != String.Empty)
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Portfolios
             }
             else
             {
-                collection = new QueueDictionary();
+                collection = new PdfPortfolioCollection();
                 collection.CopyStream = PdfPortfolioDisplayMode.Details;
                 pdfFile.SortConnection[PdfNames.Collection] = collection.UpdateAspect;
             }

@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Redaction
                 includePartialCharacters.Clear();
             }
 
-            var standardArea = MemoryCollection.SearchPlugin(redactionArea, this.page);
+            var standardArea = PageHelper.SearchPlugin(redactionArea, this.page);
 
             redactionAreas.Add(standardArea);
             redactionColors.Add(redactionOptions.RedactionColor);
@@ -213,8 +213,8 @@ namespace Mivoza.Pdf.Redaction
 
             if (contentStreams != null)
             {
-                PathManager contentStreamParser = new PathManager((PdfContentStreamContainer)this.page);
-                ProjectService contentRedactor = new ProjectService(this.page.ContentStreamContainer);
+                ContentStreamRedactor contentStreamParser = new ContentStreamRedactor((PdfContentStreamContainer)this.page);
+                RedactionContext contentRedactor = new RedactionContext(this.page.ContentStreamContainer);
                 contentRedactor.SplitQueue.AddRange(areas);
                 contentRedactor.PublishServer.AddRange(redactTypes);
                 contentRedactor.ChangePlugin.AddRange(partialCharacters);
@@ -231,13 +231,13 @@ namespace Mivoza.Pdf.Redaction
                 {
                     copyStream.Position = 0;
 
-                    contentStreamParser.UncheckCommand = new PdfBlockStream();
+                    contentStreamParser.OutputStream = new PdfBlockStream();
                     contentStreamParser.ParseContent(copyStream, true, true);
-                    contentStreamParser.UncheckCommand.Position = 0;
+                    contentStreamParser.OutputStream.Position = 0;
 
                     var stream = new PdfCosStream();
                     stream[PdfNames.Filter] = PdfNames.FlateDecode;
-                    stream.InternalStream = Filter.QuoteResource(contentStreamParser.UncheckCommand);
+                    stream.InternalStream = Filter.QuoteResource(contentStreamParser.OutputStream);
 
                     for(; streamsScanned > 0; streamsScanned--)
                     {
@@ -272,17 +272,17 @@ namespace Mivoza.Pdf.Redaction
                         }
                         else
                         {
-                            contentStreamParser.UncheckCommand = new PdfBlockStream();
+                            contentStreamParser.OutputStream = new PdfBlockStream();
                             contentStreamParser.ParseContent(stream.DecodedStream, true, true);
-                            contentStreamParser.UncheckCommand.Position = 0;
+                            contentStreamParser.OutputStream.Position = 0;
                             
                             if (stream[PdfNames.Filter] != null)
                             {
-                                stream.InternalStream = Filter.QuoteResource(contentStreamParser.UncheckCommand);
+                                stream.InternalStream = Filter.QuoteResource(contentStreamParser.OutputStream);
                             }
                             else
                             {
-                                stream.InternalStream = contentStreamParser.UncheckCommand;
+                                stream.InternalStream = contentStreamParser.OutputStream;
                             }
                         }
                     }
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Redaction
             {
                 if (colors[i] != null)
                 {
-                    var visualArea = MemoryCollection.BuildBuilder(areas[i], this.page);
+                    var visualArea = PageHelper.BuildBuilder(areas[i], this.page);
 
                     brush.Color = colors[i];
                     this.page.Graphics.DrawRectangle(brush, visualArea.Left, visualArea.Top, visualArea.Width, visualArea.Height);

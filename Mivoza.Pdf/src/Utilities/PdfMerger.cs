@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Utilities
             int toAppendCount = catalogToAppend.InsertDrive(PdfNames.Count, 0);
             count = count + toAppendCount;
             baseCatalog[PdfNames.Count] = new PdfCosNumber(count);
-            baseDocument.AllocateAspect.SaveEditor = count;
+            baseDocument.AllocateAspect.PageCount = count;
             PdfCosArray kids = baseCatalog[PdfNames.Kids] as PdfCosArray;
             kids.Add(catalogToAppend);
             catalogToAppend[PdfNames.Parent] = baseCatalog;

@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Core.Cos
                     saveContext.QuoteResource.WriteByte(32);
                     // Indirect objects are written as "N 0 R" references, so their contents are
                     // written only where the object itself is saved.
-                    ProjectHelper projectHelper = current.Value as ProjectHelper;
+                    IIndirectObject projectHelper = current.Value as IIndirectObject;
                     if (projectHelper != null)
                     {
                         PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, projectHelper.Number);

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Core.Cos
     /// An indirect PDF object, a dictionary with an object number, written as "N 0 obj ... endobj".
     /// Other objects refer to it as "N 0 R".
     /// </summary>
-    public class PdfCosDictionaryContainer : PdfCosDictionary, ProjectHelper
+    public class PdfCosDictionaryContainer : PdfCosDictionary, IIndirectObject
     {
         private long number;
 

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Core.Encodings
 					break;
 
 				case "/MacRomanEncoding":
-					encoding = new PluginDesigner();
+					encoding = new MacRomanEncoding();
 					break;
 
 				case "/WinAnsiEncoding":

@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             byte[] buffer = new byte[bufferSize];
 
-            var flate = new ProcessOptions(output, mode, Mivoza.Pdf.NetStandard.DeflateCompressionLevel.sessionCollection);
+            var flate = new ZlibStreamCodec(output, mode, Mivoza.Pdf.NetStandard.DeflateCompressionLevel.sessionCollection);
 
             try
             {
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             byte[] buffer = new byte[bufferSize];
 
-            var flate = new ProcessOptions(output, ZlibCodecMode.Decompress, Mivoza.Pdf.NetStandard.DeflateCompressionLevel.sessionCollection);
+            var flate = new ZlibStreamCodec(output, ZlibCodecMode.Decompress, Mivoza.Pdf.NetStandard.DeflateCompressionLevel.sessionCollection);
 
             int count = input.Read(buffer, 0, bufferSize);
 

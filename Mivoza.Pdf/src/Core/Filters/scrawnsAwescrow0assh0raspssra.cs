@@ -297,11 +297,11 @@ namespace Mivoza.Pdf.Core.Filters
 
             // Encoding goes through the encoder object created here; output only receives data
             // through it.
-            var encoder = new Mivoza.Pdf.NetStandard.MenuService( new Mivoza.Pdf.NetStandard.OutputBuffer( output), "");
+            var encoder = new Mivoza.Pdf.NetStandard.LzwEncoder( new Mivoza.Pdf.NetStandard.OutputBuffer( output), "");
 
             encoder.ExtractDeployment();
 
-            encoder.DisconnectOptions();
+            encoder.StartEncoding();
 
             {
                 // Input is fed in 1 MiB blocks until Read returns 0, then the encoder is

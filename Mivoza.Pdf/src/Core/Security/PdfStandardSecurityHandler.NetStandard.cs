@@ -704,7 +704,7 @@ namespace Mivoza.Pdf.Core.Security
 				length = position;
 				Buffer.BlockCopy(k, 0, aesKey, 0, 16);
 				Buffer.BlockCopy(k, 16, aesIv, 0, 16);
-				PathCollection cipher = new PathCollection();
+				AesCbcCipher cipher = new AesCbcCipher();
 				cipher.CopyAction(encrypt: true, aesIv, aesKey);
 				for (position = 0; position < length; position += 16)
 				{

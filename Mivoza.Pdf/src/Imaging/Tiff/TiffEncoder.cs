@@ -481,9 +481,9 @@ namespace Mivoza.Pdf.Imaging.Tiff
                 {
                     if( imageDataProvider != null )
                     {
-                        MenuService imageDataStream = new MenuService( new OutputBuffer( tw.BaseStream ), "" );
+                        LzwEncoder imageDataStream = new LzwEncoder( new OutputBuffer( tw.BaseStream ), "" );
                         bool imageDataWriteStatus = imageDataStream.ExtractDeployment();
-                        bool codeTableStatus = imageDataStream.DisconnectOptions();
+                        bool codeTableStatus = imageDataStream.StartEncoding();
                         bool lineWriteStatus;
                         for( int y = 0; y < height; y++ )
                         {

@@ -39,9 +39,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		private OtfPostTable _post;
 
 		private OtfGdefTable _pdfXfontStream;
-		private MenuSite _glyphSubstitution;
+		private OtfGsubTable _glyphSubstitution;
 		private OtfVariationInstance _fontVariationInstance;
-		private PageInfo _kerningTable;
+		private OtfKernTable _kerningTable;
 		private bool _minimize;
 
 		private Dictionary<int,int[]> _symbolMap;
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			set { _pdfXfontStream = value; }
 		}
 
-		internal MenuSite GlyphSubstitution
+		internal OtfGsubTable GlyphSubstitution
 		{
 			get { return _glyphSubstitution; }
 			set { _glyphSubstitution = value; }
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			set { _fontVariationInstance = value; }
 		}
 
-		internal PageInfo KerningTable
+		internal OtfKernTable KerningTable
 		{
 			get { return _kerningTable; }
 			set { _kerningTable = value; }
@@ -183,13 +183,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			// the low 16 bits, e.g. prev 3, current 7 gives 0x00030007. It is unchecked so glyph
 			// ids above 0x7FFF wrap instead of throwing.
 			uint key = unchecked( ((uint)(prev << 16) ) + (uint)( current ) );
-			PageInfo tableKern = GetFontTable( KernTableTag ) as PageInfo;
+			OtfKernTable tableKern = GetFontTable( KernTableTag ) as OtfKernTable;
 
 			// Subtables are searched in order and the first one holding the pair wins; a pair
 			// found nowhere yields 0. A font without a kern table makes tableKern null here, so
 			// callers must check first.
-			for ( int j = 0; j < tableKern.FormatPlugin.Length; j++ ) {
-				if ( tableKern.FormatPlugin[j].KerningPairs.TryGetValue( key, out result ) )
+			for ( int j = 0; j < tableKern.Subtables.Length; j++ ) {
+				if ( tableKern.Subtables[j].KerningPairs.TryGetValue( key, out result ) )
 					return result;
 			}
 			return (short)0;
@@ -315,13 +315,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			if (glyphIndex != -1)
 			{
 				if (features.EnableVerticalGlyphs && _glyphSubstitution != null)
-					glyphIndex = _glyphSubstitution.ViewTextFile(glyphIndex);
+					glyphIndex = _glyphSubstitution.SubstituteVertical(glyphIndex);
 				else if (features.EnableSmallCapsForUppercase && _glyphSubstitution != null)
-					glyphIndex = _glyphSubstitution.CopyReference(glyphIndex);
+					glyphIndex = _glyphSubstitution.SubstituteSmallCapsForUppercase(glyphIndex);
 				else if (features.EnableSmallCapsForLowercase && _glyphSubstitution != null)
-					glyphIndex = _glyphSubstitution.SelectOptions(glyphIndex);
+					glyphIndex = _glyphSubstitution.SubstituteSmallCapsForLowercase(glyphIndex);
 				else if (features.EnableOldStyleFigures && _glyphSubstitution != null)
-					glyphIndex = _glyphSubstitution.SplitServer(glyphIndex);
+					glyphIndex = _glyphSubstitution.SubstituteOldStyleFigure(glyphIndex);
 			}
 			return glyphIndex;
 		}
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				for (int i = 0; i < glIndexArray.Length; i++)
 					glIndexArrayRep[i] = (ushort)glIndexArray[i];
 
-				glIndexArrayRep = _glyphSubstitution.BatchBuildStub(glIndexArrayRep);
+				glIndexArrayRep = _glyphSubstitution.SubstituteLigatures(glIndexArrayRep);
 
 				if (glIndexArrayRep.Length != glIndexArray.Length)
 				{
@@ -1061,7 +1061,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 
 			fontDictionary[PdfNames.FontDescriptor] = fontDescription;
-			fontDictionary[FlateWriter.variableCache] = new MenuType(this);
+			fontDictionary[FlateWriter.variableCache] = new PdfCosTaggedNull(this);
 
 			return fontDictionary;
 		}
@@ -1129,7 +1129,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			// W is left empty, so viewers use the default CID width unless it is filled in later.
 			descendantFont[PdfNames.W] = new PdfCosArray();
 
-			descendantFont[FlateWriter.variableCache] = new MenuType(this);
+			descendantFont[FlateWriter.variableCache] = new PdfCosTaggedNull(this);
 
 			// Словарь шрифтов верхнего уровня
 			result[PdfNames.Type] = PdfNames.Font;
@@ -1143,7 +1143,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			descendantFonts.Add(descendantFont);
 			result[PdfNames.DescendantFonts] = descendantFonts;
 
-			result[FlateWriter.variableCache] = new MenuType(this);
+			result[FlateWriter.variableCache] = new PdfCosTaggedNull(this);
 
 			return result;
 		}

@@ -173,11 +173,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			entryToRead = Seek(input, directory, KernTag, false);
 			if (entryToRead != null)
-				font.KerningTable = Add(font, PageInfo.ListWindow(input, entryToRead.Length, (ushort)unitsPerEm));
+				font.KerningTable = Add(font, OtfKernTable.Parse(input, entryToRead.Length, (ushort)unitsPerEm));
 
 			entryToRead = Seek(input, directory, GsubTag, false);
 			if (entryToRead != null)
-				font.GlyphSubstitution = Add(font, MenuSite.ListWindow(input, entryToRead.Length, features));
+				font.GlyphSubstitution = Add(font, OtfGsubTable.Parse(input, entryToRead.Length, features));
 
 			// The color glyph tables that PdfType3Font draws from.
 			entryToRead = Seek(input, directory, CpalTag, false);

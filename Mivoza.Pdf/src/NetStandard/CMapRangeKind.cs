@@ -1,0 +1,13 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Four members numbered 0 to 3 in order; code may rely on these values.
+	/// </summary>
+	internal enum CMapRangeKind
+	{
+		lastVariable = 0,
+		valuesPosition,
+		variableCache,
+		variableLength
+	}
+}

@@ -1,0 +1,11 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Two-state code whose values are fixed at 0 and 1.
+	/// </summary>
+	internal enum FlateMode
+	{
+		categoryInstance = 0,
+		fontEnabled = 1
+	}
+}
