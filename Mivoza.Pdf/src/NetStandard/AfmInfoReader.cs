@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (position != -1)
             {
-               // Code 0x20 is the space character; its width becomes ReplaceSymbol.
+               // Code 0x20 is the space character; its width becomes SpaceWidth.
                if (position == 0x20)
                {
                   spaceWidth = info.Widths[position];

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class BatesContentParser : PdfContentParser
     {
         /// <summary>
-        /// When true, operators are routed to EnableConfig, which copies content while dropping
+        /// When true, operators are routed to CopyOperator, which copies content while dropping
         /// Bates marked-content blocks, instead of only collecting Bates text.
         /// </summary>
         private bool mutableOption;
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Gets or sets a value indicating whether CopyPath
+        /// Gets or sets a value indicating whether CopyMode
         /// </summary>
         internal bool CopyMode
         {
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Gets or sets the EnableReference
+        /// Gets or sets the Output
         /// </summary>
         internal PdfBlockStream Output
         {
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Gets the DisposeToolbar
+        /// Gets the BatesNumbers
         /// </summary>
         internal List<string> BatesNumbers
         {
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// The ConnectComponent
+        /// The ScanOperator
         /// </summary>
         /// <param name="op">The op<see cref="PdfContentStreamOperatorType"/></param>
         /// <param name="doubleOperands">The doubleOperands<see cref="double[]"/></param>
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// The EnableConfig
+        /// The CopyOperator
         /// </summary>
         /// <param name="op">The op<see cref="PdfContentStreamOperatorType"/></param>
         /// <param name="doubleOperands">The doubleOperands<see cref="double[]"/></param>

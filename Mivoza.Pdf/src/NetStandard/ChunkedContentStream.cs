@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// The chain starts as [prefix, insert, first, suffix], or as [first, suffix] when
         /// addPrefix is false. The insert block starts empty and can be filled later by
-        /// RemovePlugin without moving written content.
+        /// SetInsert without moving written content.
         /// </summary>
         internal ChunkedContentStream(Boolean addPrefix, Boolean reopenState, Boolean restoreFirst)
         {

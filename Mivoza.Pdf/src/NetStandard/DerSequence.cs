@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Builds the cached buffer by writing into a stream sized from EditClient, so the buffer
+		/// Builds the cached buffer by writing into a stream sized from GetEncodedLength, so the buffer
 		/// matches the size it reports.
 		/// </summary>
 		protected override void RegisterBookmark()

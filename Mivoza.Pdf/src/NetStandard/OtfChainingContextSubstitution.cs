@@ -14,7 +14,7 @@ using Mivoza.Pdf.Graphics.Fonts.Woff;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Base for the chaining context substitution formats. timerInstance is the lookup list that
+    /// Base for the chaining context substitution formats. lookupList is the lookup list that
     /// nested lookup indices resolve against.
     /// </summary>
     internal class OtfChainingContextSubstitution : OtfSubstitutionSubtable

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
             assemblyToken.chainRuleSets = new OtfChainingContextGlyphRule[(int)num3][];
             for (int i = 0; i < num3; i++)
             {
-                // A zero offset leaves idSet[i] null. BatchBuildOptions treats that as an empty
+                // A zero offset leaves chainRuleSets[i] null. BatchBuildOptions treats that as an empty
                 // rule set.
                 if (array[i] != 0)
                 {
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 bool flag = false;
                 int num = this.optionsInstance.IndexOf(lastVariable[i]);
-                // A coverage index beyond idSet means no rule set exists, so the glyph is copied.
+                // A coverage index beyond chainRuleSets means no rule set exists, so the glyph is copied.
                 if (num != -1 && num < this.chainRuleSets.Length)
                 {
                     OtfChainingContextGlyphRule[] array = this.chainRuleSets[num] ?? new OtfChainingContextGlyphRule[0];
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.NetStandard
                                     ushort[] run = new ushort[commandOptions.Input.Length + 1];
                                     System.Array.Copy(lastVariable, i, run, 0, run.Length);
                                     num2 = 0;
-                                    // UpdateToolbar holds pairs of sequence index and lookup
+                                    // LookupRecords holds pairs of sequence index and lookup
                                     // index. A trailing odd entry is ignored.
                                     while (num2 + 1 < updateToolbar.Length)
                                     {

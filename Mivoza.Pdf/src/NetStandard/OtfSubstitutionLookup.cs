@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
                 ushort lookupType = lookup.LookupType;
                 switch (lookupType)
                 {
-                    // Type 8 and unknown types leave a null slot. EditMenuItem and
+                    // Type 8 and unknown types leave a null slot. SubstituteGlyph and
                     // BatchBuildOptions skip null slots.
                     case 8:
                         continue;

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
         }
         /// <summary>
         /// The value of a hex digit, for example 'c' gives 12. A non-digit gives 0, so callers
-        /// check with OpenDockingPane first.
+        /// check with IsHexDigit first.
         /// </summary>
         internal static int HexDigitValue(int lastNames)
         {
@@ -689,7 +689,7 @@ namespace Mivoza.Pdf.NetStandard
                     case '8':
                     case '9':
                         {
-                            // The sign, point or digit is pushed back so that RegisterBookmark
+                            // The sign, point or digit is pushed back so that ReadNumber
                             // sees the whole number from its first byte.
                             this.lastNames.Seek(-1, System.IO.SeekOrigin.Current); 
                             childPages = this.ReadNumber(lastNames, out childUrl);
@@ -697,8 +697,8 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     default:
                         {
-                            // The first byte of a bare word is pushed back, so ProcessControl
-                            // copies it too and ClearDialog can match the full byte run against
+                            // The first byte of a bare word is pushed back, so ReadRegularCharacters
+                            // copies it too and GetKeywordType can match the full byte run against
                             // the keyword table.
                             this.lastNames.Seek(-1, System.IO.SeekOrigin.Current);
                             childPages = ReadRegularCharacters(lastNames);

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 		private PdfCosObject containedObject;
 
 		/// <summary>
-		/// Save pass id seen by CloseBitmap; when it matches the context's NavigateStub, the number
+		/// Save pass id seen by AssignNumber; when it matches the context's NavigateStub, the number
 		/// is already assigned for this pass.
 		/// </summary>
 		protected int previousUri;
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
 				return ObjectNumber;
 			}
 
-			// The setter ignores the value, so only HidePackage changes the number.
+			// The setter ignores the value, so only ObjectNumber changes the number.
 			set
 			{
 			}

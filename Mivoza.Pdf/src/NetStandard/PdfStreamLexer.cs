@@ -669,7 +669,7 @@ namespace Mivoza.Pdf.NetStandard
             return length;
           case 0x3E: // >
             value = this.stream.ReadByte();
-            // ">>" is a dictionary end. A single '>' gives nodeToken with -1 and consumes the
+            // ">>" is a dictionary end. A single '>' gives Invalid with -1 and consumes the
             // following byte without pushing it back.
             if (value == 0x3E)
             {
@@ -719,7 +719,7 @@ namespace Mivoza.Pdf.NetStandard
         }
       }
 
-      // A stray ')' or single '>' yields nodeToken with a length of -1.
+      // A stray ')' or single '>' yields Invalid with a length of -1.
       tokenType = PdfStreamTokenKind.Invalid;
       return -1;
     }

@@ -1,8 +1,8 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// The single-byte WinAnsi encoding as the font writers and name readers use it: QuoteActivity
-	/// turns text into bytes, DetachBitmap bytes into text (see WinAnsiEncoding).
+	/// The single-byte WinAnsi encoding as the font writers and name readers use it: GetBytes
+	/// turns text into bytes, GetString bytes into text (see WinAnsiEncoding).
 	/// </summary>
 	internal class WinAnsiTextCodec : WinAnsiEncoding
 	{

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             Mivoza.Pdf.Rendering.Core.GraphicPath path = new Mivoza.Pdf.Rendering.Core.GraphicPath(startItem);
             DecodeOutline(outlineData, path);
             path.PublishServer();
-            // Outline coordinates are divided by ExitPciture, so with 1000 a coordinate of 500
+            // Outline coordinates are divided by UnitsPerEm, so with 1000 a coordinate of 500
             // becomes 0.5.
             Mivoza.Pdf.Graphics.PdfMatrix scaleMatrix = new Mivoza.Pdf.Graphics.PdfMatrix(
                 1d / this.font.UnitsPerEm, 0d,

@@ -3,8 +3,8 @@ using System;
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// One mapping range of a CMap: codes SearchPartition to CopyStream (SearchPartition plus
-    /// UpdateAspect) map to SplitControl onwards; CopyAction tells how (single code, range, table
+    /// One mapping range of a CMap: codes Start to End (Start plus
+    /// Length) map to Value onwards; Kind tells how (single code, range, table
     /// entry, several values).
     /// </summary>
     internal class CMapRange
@@ -41,8 +41,8 @@ namespace Mivoza.Pdf.Render.NetStandard
     }
 
     /// <summary>
-    /// One codespace range of a CMap: codes of SearchPlugin bytes from SearchPartition to
-    /// UpdateAspect.
+    /// One codespace range of a CMap: codes of ByteCount bytes from Low to
+    /// High.
     /// </summary>
     internal class CMapCodespaceRange
     {

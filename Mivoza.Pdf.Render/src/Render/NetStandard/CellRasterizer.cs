@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 	/// <summary>
 	/// Pool of cells chained through categoryDisposed. firstCell is a head that is never handed
-	/// out. SearchPlugin rewinds the pool so the chain is reused instead of reallocated, and cells
+	/// out. Rewind rewinds the pool so the chain is reused instead of reallocated, and cells
 	/// handed out before a rewind are then overwritten.
 	/// </summary>
 	internal class CellPool
@@ -66,9 +66,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	}
 
 	/// <summary>
-	/// One coverage cell: lastVariable is the cell x, valuesPosition the cell y, variableCache the
-	/// cover and variableLength the doubled area. userDataID links the next cell in the same row
-	/// after sorting, categoryDisposed the next pool cell, and parentColor the next cell in the
+	/// One coverage cell: x is the cell x, y the cell y, cover the
+	/// cover and area the doubled area. nextInRow links the next cell in the same row
+	/// after sorting, nextInPool the next pool cell, and parentColor the next cell in the
 	/// order added.
 	/// </summary>
 	internal class CoverageCell
@@ -188,19 +188,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal CellRasterizer(CellPool cellPool)
 		{
-			// Head of the added-order list; it holds no coverage, and SortConnection returns its
+			// Head of the added-order list; it holds no coverage, and FirstAddedCell returns its
 			// successor.
 			this.firstCell = new CoverageCell(MaxScanlineX, MaxScanlineX, 0, 0);
 			this.lastCell = this.firstCell;
 			this.sortedRows = null;
 			this.cellPool = cellPool;
 
-			// The start cell sits at MaxScanlineX, so the first TestStream always opens a new
+			// The start cell sits at MaxScanlineX, so the first MoveTo always opens a new
 			// cell; this cell has no coverage and is never linked.
 			this.currentCell = cellPool.NextCell(MaxScanlineX, MaxScanlineX, 0, 0);
 			this.lastX = 0;
 			this.lastY = 0;
-			// Bounds start inverted so that the first SetCell sets all four; JoinSymbol relies on
+			// Bounds start inverted so that the first SetCell sets all four; HasCells relies on
 			// this.
 			this.minX = Int32.MaxValue;
 			this.minY = Int32.MaxValue;
@@ -686,7 +686,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				return;
 			}
 
-			// One slot per row from min y to max y; the slot index is y - categoryDisposed.
+			// One slot per row from min y to max y; the slot index is y - minY.
 			int nsize = this.maxY - this.minY + 1;
 			this.sortedRows = new CoverageCell[nsize];
 
@@ -742,7 +742,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal CoverageCell GetRowCells(uint y)
 		{
-			// Needs SplitSelection to have built the rows and y within min..max y; the long cast
+			// Needs SortCells to have built the rows and y within min..max y; the long cast
 			// keeps the subtraction from wrapping. A row with no cells yields null.
 			return this.sortedRows[(int) ((long) y - this.minY)];
 		}

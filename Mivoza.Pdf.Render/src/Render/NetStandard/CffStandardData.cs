@@ -4,9 +4,9 @@ using System.Collections.Generic;
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Predefined data of the CFF format: categoryDisposed holds the 391 standard strings (string
-    /// id to glyph name); lastVariable, valuesPosition and variableCache are the ISOAdobe, Expert
-    /// and ExpertSubset charsets (glyph index to string id); variableLength and userDataID are the
+    /// Predefined data of the CFF format: StandardStrings holds the 391 standard strings (string
+    /// id to glyph name); IsoAdobeCharset, ExpertCharset and ExpertSubsetCharset are the ISOAdobe, Expert
+    /// and ExpertSubset charsets (glyph index to string id); StandardEncodingSids and ExpertEncodingSids are the
     /// Standard and Expert encodings (code to string id).
     /// </summary>
     internal static class CffStandardData

@@ -5,14 +5,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
     /// Top DICT of a CFF font, by operator: 0 version, 1 Notice, 2 FullName, 3 FamilyName, 4 Weight
-    /// (string ids), 5 FontBBox (rootQuery), 12 0..8 Copyright, isFixedPitch (parentColor),
-    /// ItalicAngle, UnderlinePosition (sessionCollection), UnderlineThickness (activeOptions),
-    /// PaintType, CharstringType, FontMatrix (uriMap, firstCategory once read), StrokeWidth; 12 20,
-    /// 21 SyntheticBase, PostScript; 12 30 ROS (activeVariable is the registry, UInt16.MaxValue
-    /// when the font is no CID font), 12 31..38 CID values, FDArray (generatorCount), FDSelect
-    /// (timerCount), FontName; 13 UniqueID, 15 charset (previousMessage), 16 Encoding (rootData),
-    /// 17 CharStrings (activeColor), 18 Private offset (nextFilter) and size (logHeader). Defaults
-    /// are those of the CFF specification; fontHeader is the units per em worked out from FontMatrix.
+    /// (string ids), 5 FontBBox (fontBBox), 12 0..8 Copyright, isFixedPitch (isFixedPitch),
+    /// ItalicAngle, UnderlinePosition (underlinePosition), UnderlineThickness (underlineThickness),
+    /// PaintType, CharstringType, FontMatrix (fontMatrix, hasFontMatrix once read), StrokeWidth; 12 20,
+    /// 21 SyntheticBase, PostScript; 12 30 ROS (registry is the registry, UInt16.MaxValue
+    /// when the font is no CID font), 12 31..38 CID values, FDArray (fdArrayOffset), FDSelect
+    /// (fdSelectOffset), FontName; 13 UniqueID, 15 charset (charsetOffset), 16 Encoding (encodingOffset),
+    /// 17 CharStrings (charStringsOffset), 18 Private offset (privateOffset) and size (privateSize). Defaults
+    /// are those of the CFF specification; unitsPerEm is the units per em worked out from FontMatrix.
     /// </summary>
     internal class CffTopDict
     {
@@ -57,8 +57,8 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Private DICT of a CFF font (or of one FDArray entry), by operator: 6..9 BlueValues,
     /// OtherBlues, FamilyBlues, FamilyOtherBlues; 10, 11 StdHW, StdVW; 12 9..19 BlueScale, BlueShift,
     /// BlueFuzz, StemSnapH, StemSnapV, ForceBold, LanguageGroup, ExpansionFactor, initialRandomSeed;
-    /// 19 Subrs offset (rootQuery, from the start of the Private DICT); 20 defaultWidthX
-    /// (messageAvailable); 21 nominalWidthX (previousMessage).
+    /// 19 Subrs offset (subrsOffset, from the start of the Private DICT); 20 defaultWidthX
+    /// (defaultWidthX); 21 nominalWidthX (nominalWidthX).
     /// </summary>
     internal class CffPrivateDict
     {
@@ -83,9 +83,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     }
 
     /// <summary>
-    /// Encoding of a CFF font: lastVariable the format byte (bit 7 set when supplements follow),
-    /// valuesPosition the encoding offset (0 standard, 1 expert), variableCache the number of codes,
-    /// userDataID the glyph index and variableLength the glyph name id of each code.
+    /// Encoding of a CFF font: format the format byte (bit 7 set when supplements follow),
+    /// offset the encoding offset (0 standard, 1 expert), codeCount the number of codes,
+    /// glyphIndexes the glyph index and glyphSids the glyph name id of each code.
     /// </summary>
     internal class CffEncoding
     {

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			double num = values[topIndex];
 			topIndex--;
-			// Resetting both indices once empty lets slots skipped by SplitControl be reused.
+			// Resetting both indices once empty lets slots skipped by PopBottom be reused.
 			if (Count == 0)
 			{
 				Clear();

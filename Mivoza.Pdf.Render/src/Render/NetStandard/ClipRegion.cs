@@ -4,10 +4,10 @@ using Mivoza.Pdf.Rendering.RenderingSurfaces;
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Clip region of one drawing state: lastVariable is the clip rectangle every draw call is
-    /// limited to and variableLength the rectangle the state started from; valuesPosition is the
+    /// Clip region of one drawing state: bounds is the clip rectangle every draw call is
+    /// limited to and initialBounds the rectangle the state started from; mask is the
     /// mask that shapes the clip inside the rectangle (soft mask and clip paths combined, null for a
-    /// plain rectangle) and variableCache the soft mask it was cut from. categoryDisposed is set
+    /// plain rectangle) and softMask the soft mask it was cut from. collecting is set
     /// while clip paths are being collected (text clipping): the next ones are added to the mask
     /// instead of cutting it further.
     /// </summary>
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         /// <summary>
         /// Sets the clip to mask within bounds. The mask was drawn through the previous clip, so it
-        /// replaces it; while collecting (collect and categoryDisposed both set) it is added to the
+        /// replaces it; while collecting (collect and collecting both set) it is added to the
         /// mask collected so far.
         /// </summary>
         internal void SetClip(IMaskRenderingSurface mask, BoundingBox bounds, bool collect)

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal static double[] ToDoubleArray(PdfCosArray idLength)
         {
-            // A null array yields an empty result instead of throwing, unlike LoadMenu.
+            // A null array yields an empty result instead of throwing, unlike ToIntArray.
             if (idLength != null)
             {
                 var bitmap = new double[idLength.Length];

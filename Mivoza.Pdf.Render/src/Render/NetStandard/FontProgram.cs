@@ -7,8 +7,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
     /// Base of the font programs the renderer draws glyphs from (TrueType, Type 1, CFF, Type 3).
-    /// AttachDrive holds the cmap subtables of the program, ReplaceDisk the one character codes are
-    /// looked up in, ShowEditor the built-in encoding (glyph name per code) and FindOutline the kind
+    /// AttachDrive holds the cmap subtables of the program, ActiveEncodingRecord the one character codes are
+    /// looked up in, GlyphNames the built-in encoding (glyph name per code) and Kind the kind
     /// of cmap lookup the program needs.
     /// </summary>
     internal abstract class FontProgram

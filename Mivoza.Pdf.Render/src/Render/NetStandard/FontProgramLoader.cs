@@ -3,7 +3,7 @@ using System.IO;
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Loads the font program a page font is drawn with and holds it in SplitControl. A program
+    /// Loads the font program a page font is drawn with and holds it in Program. A program
     /// from the file (or a substitution stream) is read by its kind: Type 1, CFF, TrueType or
     /// OpenType; without a program, Type 3 fonts get their CharProcs font and every other font the
     /// built-in outlines of the standard font its name maps to.

@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 				byte l = (byte)((r + g + b) / 3);
 
 				// Luminosity goes first and alpha second, matching the packed order given to
-				// BuildBuilder.
+				// BlendGrayAlpha.
 				this.tempLine[2 * i] = l;
 				this.tempLine[2 * i + 1] = a;
 			}

@@ -56,11 +56,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     /// <summary>
     /// Image source of the image rasterizer: gives the ARGB colour of device pixels of a span. The
-    /// source samples its image through the ImageInterpolator in DisableForm, with the ImageFilter
+    /// source samples its image through the ImageInterpolator in Interpolator, with the ImageFilter
     /// filter when it has one (downscaled or interpolated images), else the nearest pixel. Colours
     /// come from the pixel provider of the image, from a palette (decode: RGBA per index), or from
     /// 32-bit RGBA data; alpha is scaled by the constant alpha and, when a mask source is set, by
-    /// the mask. A source made a mask (SelectConfig) gives the gray value as alpha.
+    /// the mask. A source made a mask (MakeMask) gives the gray value as alpha.
     /// </summary>
     internal abstract class ImageSpanSource
     {

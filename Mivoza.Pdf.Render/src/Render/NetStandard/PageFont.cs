@@ -1,11 +1,11 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// A page font as the renderer uses it: the font program (SortPciture), the descriptor values,
-    /// the encoding CMap (FormatDrive) and ToUnicode CMap (ViewSymbol), the code to glyph map
-    /// (FreeConfig) and the widths. Widths are triples [first code, last code, width] in DisableForm,
-    /// with SelectConfig the default triple; vertical metrics are quintuples [first, last, w1y, vx,
-    /// vy] in DisconnectOptions. All metrics are in thousandths of text space.
+    /// A page font as the renderer uses it: the font program (LoadedProgram), the descriptor values,
+    /// the encoding CMap (EncodingCMap) and ToUnicode CMap (ToUnicodeCMap), the code to glyph map
+    /// (CodeToGlyph) and the widths. Widths are triples [first code, last code, width] in Widths,
+    /// with DefaultWidth the default triple; vertical metrics are quintuples [first, last, w1y, vx,
+    /// vy] in VerticalMetrics. All metrics are in thousandths of text space.
     /// </summary>
     internal class PageFont
     {

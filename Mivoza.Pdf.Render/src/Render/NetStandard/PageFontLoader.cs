@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // BuildBuilder caches loaded programs by mapping key. The first font to use a key
                 // loads into its own fontInfo and stores that fontInfo. Later fonts with the same
-                // key share only its SortPciture and skip the reload.
+                // key share only its LoadedProgram and skip the reload.
                 if (!substitution.BuildBuilder.ContainsKey("/Default;forcesubstitution"))
                 {
 
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            // FormatDrive must be set by this point. It comes from the Encoding entry, so a CID
+            // EncodingCMap must be set by this point. It comes from the Encoding entry, so a CID
             // font with no usable Encoding reaches here with it null.
             fontInfo.IsHorizontal = fontInfo.EncodingCMap.SplitControl;
 

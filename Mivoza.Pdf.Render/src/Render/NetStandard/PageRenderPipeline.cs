@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// Returns the output provider's FormatDrive result. That result is also returned on
+		/// Returns the output provider's DrawImageMask result. That result is also returned on
 		/// cancellation, so a caller may receive a partly drawn page.
 		/// </summary>
 		private PdfRenderNode SortConnection ( RenderNodeRecorder lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// The same sixteen handlers must be detached in AllocateAspect. Both methods must be kept
+		/// The same sixteen handlers must be detached in DetachHandlers. Both methods must be kept
 		/// in step, or parsers keep calling into this instance.
 		/// </summary>
 		private void AttachHandlers ( RenderingContentParser lastVariable )
@@ -750,7 +750,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					GraphicPath clip = RectanglePath(bbox);
 
 					// A non-Normal blend mode or a soft mask opens a separate layer around the
-					// form, and that layer is closed by ViewAssistant after the content.
+					// form, and that layer is closed by EndGroup after the content.
 					if (!(valuesPosition.BlendMode == PdfBlendMode.Normal) || (valuesPosition.SoftMask != null))
 					{
 						if (!this.lastVariable)
@@ -777,7 +777,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					matrix = gs.CTM;
 
 					// The form's bounding box becomes a clip under its own saved state, which
-					// UnregisterToolbar restores after parsing.
+					// PopClip restores after parsing.
 					ClipPath(clip, gs, PdfFillMode.Clip, false);
 
 					RenderingContentParser form = new RenderingContentParser(gs, timerAvailable, this.variableCache, variableLength);

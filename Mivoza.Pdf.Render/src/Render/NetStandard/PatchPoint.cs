@@ -5,7 +5,7 @@ using Mivoza.Pdf.Rendering.Core;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	/// Holds a pair of doubles. BuildBuilder reads and writes the first value and SearchPlugin the
+	/// Holds a pair of doubles. X reads and writes the first value and Y the
 	/// second.
 	/// </summary>
 	internal class PatchPoint

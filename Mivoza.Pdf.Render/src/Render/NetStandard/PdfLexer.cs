@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		/// <summary>
 		/// Maps the keyword bytes read by ReadName to a token kind; anything unrecognised,
-		/// including an empty buffer, returns firstCategory.
+		/// including an empty buffer, returns Keyword.
 		/// </summary>
 		internal static PdfTokenKind GetKeyword(byte[] buffer, int length)
 		{
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		/// <summary>
 		/// Copies the textual form of a number into buffer and returns its length. Starts as
-		/// lastVariable and switches to valuesPosition once a '.' is seen; a byte that cannot start
+		/// Integer and switches to Real once a '.' is seen; a byte that cannot start
 		/// a number is pushed back and 0 is returned.
 		/// </summary>
 		internal int ReadNumber(byte[] buffer, out PdfTokenKind token)
@@ -716,7 +716,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 								token = PdfTokenKind.DictionaryEnd;
 								return foundIndex;
 							// A single '>' outside a hex string, like a stray ')', ends the loop
-							// with filterInitialized and -1.
+							// with Error and -1.
 							default:
 								token = PdfTokenKind.Error;
 								condition = false;

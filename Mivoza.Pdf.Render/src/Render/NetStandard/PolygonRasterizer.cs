@@ -7,8 +7,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
     /// Anti-aliased polygon rasterizer: polygons are clipped to the clip box and their edges fed
-    /// to the coverage cells in filterInitialized (24.8 fixed point). Fills use the fill rule set
-    /// by SearchOutline; strokes are turned into polygons (segments, joins, caps, dashes) and
+    /// to the coverage cells in cells (24.8 fixed point). Fills use the fill rule set
+    /// by SetFillMode; strokes are turned into polygons (segments, joins, caps, dashes) and
     /// filled with the nonzero rule.
     /// </summary>
     internal class PolygonRasterizer

@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					this.graphicsState.Pop();
 					state = this.graphicsState.Peek();
 					// Pops one clip level for each level the discarded state added beyond the
-					// restored one. For example, depth 5 restored to depth 3 makes two rootFilter
+					// restored one. For example, depth 5 restored to depth 3 makes two popClipHandler
 					// calls.
 					while (clipDepth > state.ClipDepth)
 					{
@@ -1064,7 +1064,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				this.softMaskHandler(state as PdfRenderingGraphicsState);
 				// An unknown blend-mode name makes Enum.Parse throw. The empty catch then keeps
-				// the previous blend mode and skips dataDisposed.
+				// the previous blend mode and skips blendModeHandler.
 				try
 				{
 					string text = graphicsStateResource.GetKeyValueAsString(PdfNames.BM, "/Normal");
@@ -1305,7 +1305,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				return;
 			}
-			// A new glyph list is started for each show operator and handed to parentTimer after
+			// A new glyph list is started for each show operator and handed to showTextHandler after
 			// all strings are processed.
 			textState.GlyphContexts = new List<GlyphDisplayContext>();
 			if (textOperand.Type == PdfCosObjectType.Array)
@@ -1361,7 +1361,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private void MoveTextPosition(PdfRenderingGraphicsState textState, double offset)
 		{
-			// DeployClient selects horizontal writing. Otherwise offsets move along y.
+			// IsHorizontal selects horizontal writing. Otherwise offsets move along y.
 			if (textState.ReferenceHelper.IsHorizontal)
 			{
 				textState.ActiveMatrix.Translate(offset * textState.HorizontalScaling, 0.0);
@@ -1405,7 +1405,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			glyphDisplayContext.X = glyphMatrix.TX;
 			glyphDisplayContext.Y = glyphMatrix.TY;
 			textState.GlyphContexts.Add(glyphDisplayContext);
-			// The outline is skipped when the font's outline type equals FontProgramKind.userDataID.
+			// The outline is skipped when the font's outline type equals FontProgramKind.Type3.
 			// It is also skipped for a space that maps to glyph 0 under WinAnsiEncoding, whose
 			// position is still recorded.
 			if (textState.ReferenceHelper.LoadedProgram.Program.Kind != FontProgramKind.Type3 && (glyphCode != 32 || glyphIndex != 0 || !(textState.ReferenceHelper.EncodingCMap.CopyStream == "/WinAnsiEncoding")))

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			for (int i = 1; i <= n; i++)
 			{
 				ScanlineSpan gss = scanline.spans[i];
-				// The packed colour in nodePosition is passed as is, with no gray conversion.
+				// The packed colour in fillColor is passed as is, with no gray conversion.
 				this.compositor.BlendRgb(this.surface.Bitmap, ((ts_i - this.surface.Bounds.Y1) * this.surface.parentColor + gss.x - this.surface.Bounds.X1) * 3, gss.length, this.fillColor, scanline.covers, gss.coverOffset);
 			}
 		}

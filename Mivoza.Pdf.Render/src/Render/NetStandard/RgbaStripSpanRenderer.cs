@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			int y1 = activity.Y;
 
 			int scanlineCount = activity.GetSpanCount();
-			// Spans are read from index 1 up to and including the count that AllocateAspect
+			// Spans are read from index 1 up to and including the count that GetSpanCount
 			// returns.
 			for (int j = 1; j <= scanlineCount; ++j)
 			{

@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
 	/// Span renderer: writes the spans of one scanline, or whole pixel rows, into the storage of a
-	/// surface. parentColor is the blend renderer the pixels are composited with and nodePosition
+	/// surface. compositor is the blend renderer the pixels are composited with and fillColor
 	/// the solid ARGB colour spans are filled with.
 	/// </summary>
 	internal abstract class SpanRenderer
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	}
 
 	/// <summary>
-	/// One span of a scanline: lastVariable is its x, valuesPosition its length and variableCache the
+	/// One span of a scanline: x is its x, length its length and coverOffset the
 	/// offset of its covers in the scanline's cover array.
 	/// </summary>
 	internal class ScanlineSpan
@@ -60,9 +60,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	}
 
 	/// <summary>
-	/// One scanline handed to a span renderer: SearchOutline is its y, timerAvailable[1..n] its spans
-	/// and activeOptions the covers (0..255) they point into. sessionCollection, when set, is the soft
-	/// mask applied to the covers; nodePosition asks for aliased (0 or 255) covers.
+	/// One scanline handed to a span renderer: Y is its y, spans[1..n] its spans
+	/// and covers the covers (0..255) they point into. mask, when set, is the soft
+	/// mask applied to the covers; aliased asks for aliased (0 or 255) covers.
 	/// </summary>
 	internal class Scanline
 	{

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// The Type 1 program of a served font; its ShowEditor is the font's own encoding.
+        /// The Type 1 program of a served font; its GlyphNames is the font's own encoding.
         /// </summary>
         internal static Type1FontProgram LoadServed(string fontName)
         {

@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             int ret = 0;
             for (int i = 0; i < glyphNames.Length; i++)
             {
-                // nameAvailable may hold nulls. The == operator on strings handles them without
+                // glyphNames may hold nulls. The == operator on strings handles them without
                 // throwing.
                 if (glyphNames[i] == lastVariable)
                 {

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
         /// <summary>
         /// Each entry holds a blend mode, a clip region with optional soft mask, and an optional
-        /// name used by SplitSelection.
+        /// name used by RestoreState.
         /// </summary>
         private Stack<CanvasState> stateStack;
 
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// Transform applied to geometry. SortConnection always rebuilds it as baseMatrix times the
+        /// Transform applied to geometry. SetMatrix always rebuilds it as baseMatrix times the
         /// given matrix.
         /// </summary>
         private PdfMatrix currentMatrix;
@@ -350,13 +350,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             // An empty or inverted box leaves maskSurface null. That null is still passed to
-            // CopyStream below.
+            // SetClip below.
             if (bounds.X2 > bounds.X1 && bounds.Y2 > bounds.Y1)
             {
                 maskSurface = surface.CloseActivator(bounds.X1, bounds.Y1, bounds.Width, bounds.Height);
                 SpanRenderer spanRenderer = (maskSurface.GetMaskRenderer() as SpanRenderer);
 
-                // This case is rendered without the old mask because CopyStream below is given the
+                // This case is rendered without the old mask because SetClip below is given the
                 // old mask to combine with.
                 if(currentFOPS.clip.mask != null && currentFOPS.clip.collecting && clipFlag)
                 {
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             ScanlineSweeper lr;
 
             // Colour 0 is only a placeholder, because pixel values come from the image source
-            // passed to BuildBuilder.
+            // passed to RenderImage.
             SpanRenderer pi = surface.DisableForm(0);
             pi.compositor = blendRenderers[(int)currentFOPS.blendMode];
 
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            // The mask is passed both inside the image source and to DeployClient, so it gets its
+            // The mask is passed both inside the image source and to DrawImageSource, so it gets its
             // own inverse matrix there.
             source = new FilteredRgbaImageSource(image, null, (Byte)(opacity * 255 + 0.5), maskSource);
 

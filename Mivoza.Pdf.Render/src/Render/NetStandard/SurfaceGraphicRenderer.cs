@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The device matrix is the caller's rendering matrix followed by the sx, sy scale.
 			deviceMatrix.Multiply(PdfMatrix.ScaledMatrix(sx, sy), true);
 			// Keep an unchanged copy of the base matrix. Pattern tiles and transparency groups
-			// reuse it while activeOptions is replaced for nested surfaces.
+			// reuse it while deviceMatrix is replaced for nested surfaces.
 			baseDeviceMatrix = new PdfMatrix(deviceMatrix);
 			canvas.SetBaseMatrix(deviceMatrix);
 			canvas.SetPatternMatrix(baseDeviceMatrix);
@@ -695,7 +695,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			aBox.Y2 += aBox.Y1;
 			boundingBox = BoundingBox.Intersect(boundingBox, aBox);
 			// Copy the matrix before shifting it. The outer state keeps its own instance, which
-			// End restores through PublishServer.
+			// End restores through BaseMatrix.
 			deviceMatrix = new PdfMatrix(deviceMatrix);
 			if (boundingBox.Width <= 0 || boundingBox.Height <= 0)
 			{
@@ -881,7 +881,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			else
 			{
 				// A backdrop copy is requested only for non-isolated groups, and only when
-				// DeployMenuItem on the outer state returns 0.
+				// GetBlendMode on the outer state returns 0.
 				bool needBackdrop = !group.Isolated && canvas.GetBlendMode() == 0;
 				surface = surface.CreateCompatibleSurface(boundingBox.X1, boundingBox.Y1, boundingBox.Width, boundingBox.Height, needBackdrop);
 				// The surface is created at its page position to capture the backdrop and then

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
     /// Forwards every drawing step to the base provider, then hands the accumulated work in
-    /// variableLength to the tile renderer and resets variableLength to variableCache, so each
+    /// tail to the tile renderer and resets tail to head, so each
     /// step's output reaches the tile renderer once.
     /// </summary>
     internal class TileForwardingNodeRecorder : RenderNodeRecorder
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     [EditorBrowsable(EditorBrowsableState.Never)]
     internal override void EndSoftMask(PdfRenderingGraphicsState state)
     {
-      // Same rule as DeployMenuItem: a null SaveOptions skips both the base step and the hand-off.
+      // Same rule as BeginSoftMask: a null SaveOptions skips both the base step and the hand-off.
       if (state.SoftMask != null)
       {
         base.EndSoftMask(state); 
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void BeginGroup(double[] values, PdfRenderingGraphicsState state)
     {
       base.BeginGroup(values, state); 
-      // Only sends when variableLength differs from variableCache, so a step that left nothing new
+      // Only sends when tail differs from head, so a step that left nothing new
       // does not call the tile renderer.
       if (tail != head)
       {
@@ -202,8 +202,8 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void EndGroup(PdfRenderingGraphicsState state)
     {
       base.EndGroup(state); 
-      // Same guard as UnregisterPartition: no hand-off when variableLength still equals
-      // variableCache.
+      // Same guard as BeginGroup: no hand-off when tail still equals
+      // head.
       if (tail != head)
       {
         tileRenderer.SplitControl(tail, settings);

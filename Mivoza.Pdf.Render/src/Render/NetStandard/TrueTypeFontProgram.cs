@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
             maxAdvance = (short)hhea.AdvanceWidthMax;
-            // previousUserData holds the hhea line height unless the fallback branch above
+            // lineHeight holds the hhea line height unless the fallback branch above
             // replaced it with the OS/2 line height.
             timerCount = lineHeight;
             OtfPostTable post = otfFont.PostTable;
@@ -112,8 +112,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         protected override Rendering.Core.Fonts.GlyphDefinition CleanDrive(int lastVariable)
         {
             TrueTypeGlyphReader builder = new TrueTypeGlyphReader(this);
-            // Glyph 0 is requested as -1 unless the 4 flag of CopyCondition is set or
-            // CloseActivator is true. Every other index passes through unchanged.
+            // Glyph 0 is requested as -1 unless the 4 flag of Flags is set or
+            // IsEmbedded is true. Every other index passes through unchanged.
             if (!((CurrentPageFont.Flags & 4) == 4) && lastVariable == 0)
             {
                 if (!CurrentPageFont.IsEmbedded)
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         /// <summary>
         /// Resolves a glyph name to an index: first by its position in the post table's name list,
-        /// then through the glyph list's character code and NavigateNode. A result of 0 means no
+        /// then through the glyph list's character code and GetGlyphIndex. A result of 0 means no
         /// match or no post table.
         /// </summary>
         internal override int ProcessDrive(string lastVariable)

@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 num9 += num8;
 
                 array3[i].Y = (double)num9;
-                // The same mask is used again here. Bits 4 and 32 stay set, so UpdateAspect reads
+                // The same mask is used again here. Bits 4 and 32 stay set, so BuildContours reads
                 // on-curve state only through the mask 0x3.
                 array4[i] = (byte)(array4[i] & 0xed);
             }
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             // A malformed outline is dropped silently, so the rest of the text still renders.
-            // UpdateAspect returns null for inconsistent flag runs, and a null path is still added
+            // BuildContours returns null for inconsistent flag runs, and a null path is still added
             // here.
             try
             {

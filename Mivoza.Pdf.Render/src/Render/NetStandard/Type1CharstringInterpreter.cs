@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 QuoteResource(restlet, 0, arg_Stack, var_Stack, graphicPath, val_check);
 
-                // Outline coordinates are scaled down by ExitPciture, e.g. with a value of 1000 a
+                // Outline coordinates are scaled down by UnitsPerEm, e.g. with a value of 1000 a
                 // point at 500 units becomes 0.5.
                 PdfMatrix translateMatrix = new PdfMatrix(1d/font.UnitsPerEm, 0, 0, 1d/ font.UnitsPerEm, 0, 0);
                 graphicPath.SelectAssembly(translateMatrix);
