@@ -30,15 +30,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal ArgbIntRenderingSurface(int[] data, int x, int y, int width, int height)
 		{
-			PrintLine(data, x, y, width, height);
+			Initialize(data, x, y, width, height);
 		}
 
 		internal override void DisconnectServer(int x, int y, int width, int height)
 		{
-			PrintLine(null, x, y, width, height);
+			Initialize(null, x, y, width, height);
 		}
 
-		internal void PrintLine(int[] data, int x, int y, int width, int height)
+		internal void Initialize(int[] data, int x, int y, int width, int height)
 		{
 			// All four constructors funnel into this method, so every instance reports an alpha
 			// channel and four channels per pixel.

@@ -5,14 +5,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Builds a new instance on every call, so callers never share one table.
         /// </summary>
-        private static CMap DisableForm()
+        private static CMap CreateUniGbUcs2V()
         {
             CMap autoData0 = new CMap();
-            autoData0.CopyStream = "UniGB-UCS2-V";
-            autoData0.SplitControl = true;
-            autoData0.QuoteResource.Add(new CMapCodespaceRange(0, 0, 0));
+            autoData0.Name = "UniGB-UCS2-V";
+            autoData0.Horizontal = true;
+            autoData0.CodespaceRanges.Add(new CMapCodespaceRange(0, 0, 0));
             // Each row holds three columns: a code, a packed value and a third ushort. The rows
-            // are added to SplitQueue in this listed order.
+            // are added to MappingRanges in this listed order.
             var wireFrame0 = new ushort[,]{
                 {(ushort)8212, (ushort)0, (ushort)598}, 
                 {(ushort)8230, (ushort)0, (ushort)599}, 
@@ -49,12 +49,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // first ushort, and the lowest two bits become the CMapRangeKind value. For
                     // example, 29 gives 7 and 1, 5 gives 1 and 1, 6 gives 1 and 2, and 0 gives 0
                     // and 0.
-                    autoData0.SplitQueue.Add(new CMapRange(wireFrame0[autoIndex0, 0], (ushort)(wireFrame0[autoIndex0, 1] >> 2 & 65535), (CMapRangeKind)(wireFrame0[autoIndex0, 1] & 3), wireFrame0[autoIndex0, 2]));
+                    autoData0.MappingRanges.Add(new CMapRange(wireFrame0[autoIndex0, 0], (ushort)(wireFrame0[autoIndex0, 1] >> 2 & 65535), (CMapRangeKind)(wireFrame0[autoIndex0, 1] & 3), wireFrame0[autoIndex0, 2]));
                     autoIndex0++;
                 }
             }
             ushort[] autoData1 = new ushort[4]{(ushort)575, (ushort)574, (ushort)597, (ushort)7704};
-            autoData0.PublishServer.AddRange((System.Collections.Generic.IEnumerable<ushort>)autoData1);
+            autoData0.MappedValues.AddRange((System.Collections.Generic.IEnumerable<ushort>)autoData1);
             return autoData0;
         }
     }

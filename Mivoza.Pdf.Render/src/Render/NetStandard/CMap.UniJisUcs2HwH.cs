@@ -6,12 +6,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 	
 	internal partial class CMap
     {
-		private static CMap UnregisterDeployment()
+		private static CMap CreateUniJisUcs2HwH()
         {
 			CMap manager = new CMap();
-			manager.CopyStream = "UniJIS-UCS2-HW-H";
-			manager.SplitControl = true;
-			manager.QuoteResource.Add(new CMapCodespaceRange(0, 0, 0));
+			manager.Name = "UniJIS-UCS2-HW-H";
+			manager.Horizontal = true;
+			manager.CodespaceRanges.Add(new CMapCodespaceRange(0, 0, 0));
 			
 			UInt16[,] namespaceSplitter2 = new UInt16[,]
 			{
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// Column 1 packs two fields: bits above the lowest two give the UInt16 value, and
 				// the low two bits give the CMapRangeKind; for example, 237 becomes 59 and 1,
 				// and 0 becomes 0 and 0.
-				manager.SplitQueue.Add(new CMapRange(namespaceSplitter2[i, 0],
+				manager.MappingRanges.Add(new CMapRange(namespaceSplitter2[i, 0],
 						(UInt16)(namespaceSplitter2[i, 1] >> 2 & 0xffff),
 						(CMapRangeKind)(namespaceSplitter2[i, 1] & 3),
 						namespaceSplitter2[i, 2]));
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// A new array is zero-filled, so this adds exactly one entry of 0.
 			UInt16[] token2 = new UInt16[1];
-			manager.PublishServer.AddRange(token2);
+			manager.MappedValues.AddRange(token2);
 			return manager;
 		}
 	}

@@ -20,35 +20,35 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
 
-        internal string CopyStream
+        internal string Name
         {
             get { return this.cmapName; }
             set { this.cmapName = value; }
         }
 
-        internal CMap CopyAction
+        internal CMap BaseCMap
         {
             get { return this.baseCMap; }
             set { this.baseCMap = value; }
         }
 
-        internal bool SplitControl
+        internal bool Horizontal
         {
             get { return this.horizontal; }
             set { this.horizontal = value; }
         }
 
-        internal List<CMapCodespaceRange> QuoteResource
+        internal List<CMapCodespaceRange> CodespaceRanges
         {
             get { return this.codespaceRanges; }
         }
 
-        internal List<CMapRange> SplitQueue
+        internal List<CMapRange> MappingRanges
         {
             get { return this.mappingRanges; }
         }
 
-        internal List<ushort> PublishServer
+        internal List<ushort> MappedValues
         {
             get { return this.mappedValues; }
         }
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return true;
         }
 
-        internal void JoinSymbol(ushort par_SymbolRefTo, ushort par_SymbolRefToMax, CMapRangeKind par_ConfigSerializer, ushort par_MinValuesChanged)
+        internal void AddRange(ushort par_SymbolRefTo, ushort par_SymbolRefToMax, CMapRangeKind par_ConfigSerializer, ushort par_MinValuesChanged)
         {
             if (par_SymbolRefTo > par_SymbolRefToMax)
             {
@@ -73,8 +73,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (par_SymbolRefToMax - par_SymbolRefTo > 16383)
             {
-                JoinSymbol(par_SymbolRefTo, (ushort)(par_SymbolRefTo + 16383), par_ConfigSerializer, par_MinValuesChanged);
-                JoinSymbol((ushort)(par_SymbolRefTo + 16383), par_SymbolRefToMax, par_ConfigSerializer, (ushort)(par_MinValuesChanged + 16383));
+                AddRange(par_SymbolRefTo, (ushort)(par_SymbolRefTo + 16383), par_ConfigSerializer, par_MinValuesChanged);
+                AddRange((ushort)(par_SymbolRefTo + 16383), par_SymbolRefToMax, par_ConfigSerializer, (ushort)(par_MinValuesChanged + 16383));
             }
             else
             {
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
 
-        internal void SortConnection(ushort par_SymbolRefTo, ushort par_SymbolRefToMax, ushort par_MinValuesChanged)
+        internal void AddMapping(ushort par_SymbolRefTo, ushort par_SymbolRefToMax, ushort par_MinValuesChanged)
         {
             CMapRangeKind rangeType = CMapRangeKind.Single;
             if (par_SymbolRefToMax - par_SymbolRefTo != 0)
@@ -97,10 +97,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 rangeType = CMapRangeKind.Range;
             }
 
-            JoinSymbol(par_SymbolRefTo, par_SymbolRefToMax, rangeType, par_MinValuesChanged);
+            AddRange(par_SymbolRefTo, par_SymbolRefToMax, rangeType, par_MinValuesChanged);
         }
 
-        internal void DisconnectServer()
+        internal void CompactRanges()
         {
             if (mappingRanges.Count <= 1)
             {
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal int SearchOutline(byte[] array, int index, out int bytes)
+        internal int ReadCharCode(byte[] array, int index, out int bytes)
         {
             int code = 0;
             for (int i = 0; i < Math.Min(array.Length - index, 4); i++)
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return 0;
         }
 
-        internal int AllocateAspect(int c)
+        internal int MapCode(int c)
         {
             int min = 0;
             int max = mappingRanges.Count - 1;
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (baseCMap != null)
             {
-                return baseCMap.AllocateAspect(c);
+                return baseCMap.MapCode(c);
             }
 
             return -1;
@@ -346,23 +346,23 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
 
-        internal static CMap CopyCondition(bool par_Horizontal, int par_Ordering)
+        internal static CMap CreateIdentity(bool par_Horizontal, int par_Ordering)
         {
             CMap ret = new CMap();
-            ret.CopyStream = "Identity-" + (par_Horizontal == false ? "V" : "H");
-            ret.SplitControl = par_Horizontal;
+            ret.Name = "Identity-" + (par_Horizontal == false ? "V" : "H");
+            ret.Horizontal = par_Horizontal;
 
-            ret.QuoteResource.Add(new CMapCodespaceRange((ushort)par_Ordering, 0, 0xFFFF));
-            ret.SortConnection(0, 65535, 0);
-            ret.DisconnectServer();
+            ret.CodespaceRanges.Add(new CMapCodespaceRange((ushort)par_Ordering, 0, 0xFFFF));
+            ret.AddMapping(0, 65535, 0);
+            ret.CompactRanges();
 
             return ret;
         }
 
-        internal static CMap TestStream(Core.Cos.PdfCosStream par_CMapStream)
+        internal static CMap Parse(Core.Cos.PdfCosStream par_CMapStream)
         {
             CMap ret = new CMap();
-            ret.SplitControl = true;
+            ret.Horizontal = true;
 
             byte[] token = new byte[16384];
 
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (index == 4)
                     {
-                        ret.QuoteResource.Add(new CMapCodespaceRange(values[1], values[0], values[2]));
+                        ret.CodespaceRanges.Add(new CMapCodespaceRange(values[1], values[0], values[2]));
                         index = 0;
                     }
                 }
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (isCIDChar == true)
                         {
-                            ret.JoinSymbol(values[0], values[0], CMapRangeKind.Single, values[2]);
+                            ret.AddRange(values[0], values[0], CMapRangeKind.Single, values[2]);
                             index = 0;
                         }
                         else if (isCIDRange == false)
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (isCIDRange == true)
                         {
-                            ret.JoinSymbol(values[0], values[2], CMapRangeKind.Range, values[4]);
+                            ret.AddRange(values[0], values[2], CMapRangeKind.Range, values[4]);
                         }
                         index = 0;
                     }
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            ret.DisconnectServer();
+            ret.CompactRanges();
             return ret;
         }
 
@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return result;
         }
 
-        internal static CMap UnregisterPartition(string par_CMapName)
+        internal static CMap GetPredefined(string par_CMapName)
         {
             CMap result = null;
 
@@ -548,94 +548,94 @@ namespace Mivoza.Pdf.Render.NetStandard
                 switch (par_CMapName)
                 {
                     case "/Adobe-GB1-UCS2":
-                        result = SortPciture();
+                        result = LoadAdobeGb1Ucs2();
                         break;
 
                     case "/UniCNS-UTF16-H":
-                        result = GenerateDomain();
+                        result = LoadUniCnsUtf16H();
                         break;
 
                     case "/UniJIS-UTF16-H":
-                        result = ProcessXmlFile();
+                        result = LoadUniJisUtf16H();
                         break;
 
                     case "/Adobe-Japan1-UCS2":
                     case "/Adobe-Japan2-UCS2":
-                        result = CloseActivator();
+                        result = LoadAdobeJapan1Ucs2();
                         break;
 
                     case "/Adobe-Korea1-UCS2":
-                        result = DeployClient();
+                        result = LoadAdobeKorea1Ucs2();
                         break;
 
                     case "/83pv-RKSJ-H":
-                        result = FormatDrive();
+                        result = Load83pvRksjH();
                         break;
 
                     case "/90ms-RKSJ-H":
                     case "/90ms-RKSJ-V":
-                        result = PrintLine();
+                        result = Load90msRksjH();
                         break;
 
                     case "/KSCpc-EUC-H":
-                        result = AttachTreeNode();
+                        result = LoadKscpcEucH();
                         break;
 
                     case "/KSCms-UHC-H":
-                        result = ToggleSelection();
+                        result = LoadKscmsUhcH();
                         break;
 
                     case "/90msp-RKSJ-H":
-                        result = ViewSymbol();
+                        result = Load90mspRksjH();
                         break;
 
                     case "/UniGB-UCS2-H":
-                        result = SelectConfig();
+                        result = LoadUniGbUcs2H();
                         break;
 
                     case "/UniGB-UCS2-V":
-                        result = DisableForm();
+                        result = CreateUniGbUcs2V();
                         break;
 
                     case "/UniKS-UCS2-H":
-                        result = ListResource();
+                        result = LoadUniKsUcs2H();
                         break;
 
                     case "/UniCNS-UCS2-H":
-                        result = FreeConfig();
+                        result = LoadUniCnsUcs2H();
                         break;
 
                     case "/UniGB-UTF16-H":
-                        result = RemovePlugin();
+                        result = LoadUniGbUtf16H();
                         break;
 
                     case "/UniJIS-UCS2-H":
-                        result = ProcessXmlFile();
+                        result = LoadUniJisUtf16H();
                         break;
 
                     case "/UniKS-UTF16-H":
-                        result = ExtractDeployment();
+                        result = LoadUniKsUtf16H();
                         break;
 
                     case "/GBK-EUC-H":
-                        result = DisconnectOptions();
+                        result = LoadGbkEucH();
                         break;
 
                     case "/KSC-EUC-H":
-                        result = PublishDirectory();
+                        result = LoadKscEucH();
                         break;
 
                     case "/GBK2K-H":
                     case "/GBK2K-V":
-                        result = DeployReference();
+                        result = LoadGbk2kH();
                         break;
 
                     case "/Adobe-CNS1-UCS2":
-                        result = UnregisterToolbar();
+                        result = LoadAdobeCns1Ucs2();
                         break;
 
                     case "/UniJIS-UCS2-HW-H":
-                        result = UnregisterDeployment();
+                        result = CreateUniJisUcs2HwH();
                         break;
 
                     default:

@@ -2,11 +2,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     class CffCharset
     {
-        internal uint startIndex;
+        internal uint format;
 
-        internal ushort[] lengths;
+        internal ushort[] sids;
 
-        internal ushort[] lookup;
+        internal ushort[] glyphIndexes;
 
         internal uint maxCode;
 
@@ -20,12 +20,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Returns the table entry for the given code, or 0 when the code is out of range.
         /// </summary>
-        internal ushort SearchPartition(ushort code)
+        internal ushort GetGlyphIndex(ushort code)
         {
             ushort entry = 0;
             if (code <= maxCode)
             {
-                entry = lookup[code];
+                entry = glyphIndexes[code];
             }
             return entry;
         }

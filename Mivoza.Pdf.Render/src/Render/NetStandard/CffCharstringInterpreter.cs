@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal GlyphDefinition BuildGlyph(int glyphIndex)
         {
-            return Build(cffFont.InsertDatabase(glyphIndex), cffFont.PrintTemplate(glyphIndex));
+            return Build(cffFont.GetCharString(glyphIndex), cffFont.GetFontDictIndex(glyphIndex));
         }
 
         private GlyphDefinition Build(byte[] charString, int fd)
@@ -217,11 +217,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                             byte[] subr;
                             if (b == 29)
                             {
-                                subr = cffFont.OpenTreeNode(index, true);
+                                subr = cffFont.GetGlobalSubr(index, true);
                             }
                             else
                             {
-                                subr = cffFont.UnregisterCommand(fontDictionary, index, true);
+                                subr = cffFont.GetLocalSubr(fontDictionary, index, true);
                             }
                             if (subr != null)
                             {
@@ -339,8 +339,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         private void Accented(double dx, double dy, int baseCode, int accentCode)
         {
-            byte[] baseString = cffFont.InsertDatabase(cffFont.DisconnectStream(baseCode));
-            byte[] accentString = cffFont.InsertDatabase(cffFont.DisconnectStream(accentCode));
+            byte[] baseString = cffFont.GetCharString(cffFont.GetGlyphIndexByStandardCode(baseCode));
+            byte[] accentString = cffFont.GetCharString(cffFont.GetGlyphIndexByStandardCode(accentCode));
             if (baseString != null)
             {
                 x = y = 0;

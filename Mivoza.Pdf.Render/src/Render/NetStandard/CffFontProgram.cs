@@ -15,46 +15,46 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     internal class CffFontProgram : FontProgram
     {
-        private byte[] lastVariable;
-        private List<byte[]> valuesPosition;
-        private List<byte[]> variableCache;
-        private List<byte[]> variableLength;
-        private List<byte[]> userDataID;
-        private List<byte[]> categoryDisposed;
-        private List<byte[]> parentColor;
-        private List<List<byte[]>> nodePosition;
-        private List<byte[]> sessionCollection;
-        private int[] activeOptions;
-        private CffTopDict timerAvailable;
-        private List<CffTopDict> activeTimer;
-        private CffPrivateDict uriMap;
-        private List<CffPrivateDict> firstCategory;
-        private CffCharset fontHeader;
-        private CffEncoding filterInitialized;
-        private OtfEncodingRecordTable[] currentId;
+        private byte[] readBuffer;
+        private List<byte[]> nameIndex;
+        private List<byte[]> topDictIndex;
+        private List<byte[]> stringIndex;
+        private List<byte[]> globalSubrs;
+        private List<byte[]> charStrings;
+        private List<byte[]> fdArrayIndex;
+        private List<List<byte[]>> fdLocalSubrs;
+        private List<byte[]> localSubrs;
+        private int[] fdSelect;
+        private CffTopDict topDict;
+        private List<CffTopDict> fdTopDicts;
+        private CffPrivateDict privateDict;
+        private List<CffPrivateDict> fdPrivateDicts;
+        private CffCharset charset;
+        private CffEncoding encoding;
+        private OtfEncodingRecordTable[] encodingRecords;
 
         internal CffFontProgram()
         {
-            this.lastVariable = new byte[1024];
+            this.readBuffer = new byte[1024];
             this.kind = FontProgramKind.Cff;
-            this.timerAvailable = new CffTopDict();
-            this.uriMap = new CffPrivateDict();
-            this.activeTimer = new List<CffTopDict>();
-            this.firstCategory = new List<CffPrivateDict>();
-            this.nodePosition = new List<List<byte[]>>();
+            this.topDict = new CffTopDict();
+            this.privateDict = new CffPrivateDict();
+            this.fdTopDicts = new List<CffTopDict>();
+            this.fdPrivateDicts = new List<CffPrivateDict>();
+            this.fdLocalSubrs = new List<List<byte[]>>();
         }
 
-        internal CffTopDict EnableActivator { get { return this.timerAvailable; } set { this.timerAvailable = value; } }
+        internal CffTopDict TopDict { get { return this.topDict; } set { this.topDict = value; } }
 
-        internal List<CffTopDict> DisconnectReference { get { return this.activeTimer; } }
+        internal List<CffTopDict> FdTopDicts { get { return this.fdTopDicts; } }
 
-        internal CffCharset SplitAspect { get { return this.fontHeader; } set { this.fontHeader = value; } }
+        internal CffCharset Charset { get { return this.charset; } set { this.charset = value; } }
 
-        internal CffEncoding SortDrive { get { return this.filterInitialized; } set { this.filterInitialized = value; } }
+        internal CffEncoding BuiltInEncoding { get { return this.encoding; } set { this.encoding = value; } }
 
-        internal Int32 FreeSelection { get { return this.variableLength.Count; } }
+        internal Int32 StringCount { get { return this.stringIndex.Count; } }
 
-        internal override OtfEncodingRecordTable[] AttachDrive { get { return this.currentId; } }
+        internal override OtfEncodingRecordTable[] EncodingRecords { get { return this.encodingRecords; } }
 
         internal void Load(Stream lastVariable, Boolean valuesPosition)
         {
@@ -68,39 +68,39 @@ namespace Mivoza.Pdf.Render.NetStandard
                 lastVariable.Seek(privilegePrice - 4, SeekOrigin.Current);
             }
 
-            this.valuesPosition = this.HideComponent(lastVariable);
-            variableCache = this.HideComponent(lastVariable);
-            variableLength = this.HideComponent(lastVariable);
-            userDataID = this.HideComponent(lastVariable);
+            this.nameIndex = this.ReadIndex(lastVariable);
+            topDictIndex = this.ReadIndex(lastVariable);
+            stringIndex = this.ReadIndex(lastVariable);
+            globalSubrs = this.ReadIndex(lastVariable);
 
-            this.IncreaseServer(timerAvailable, variableCache[0], false);
+            this.ParseDict(topDict, topDictIndex[0], false);
 
-            if (timerAvailable.registry == UInt16.MaxValue && timerAvailable.privateOffset != 0 && timerAvailable.privateSize != 0)
+            if (topDict.registry == UInt16.MaxValue && topDict.privateOffset != 0 && topDict.privateSize != 0)
             {
-                Int64 currentNode = lastVariable.Seek(timerAvailable.privateOffset, SeekOrigin.Begin);
+                Int64 currentNode = lastVariable.Seek(topDict.privateOffset, SeekOrigin.Begin);
 
-                Byte[] blockCollection = new Byte[LimitToStream(lastVariable, timerAvailable.privateSize)];
+                Byte[] blockCollection = new Byte[LimitToStream(lastVariable, topDict.privateSize)];
                 Int32 blobDescriptor = lastVariable.Read(blockCollection, 0, blockCollection.Length);
 
-                this.IncreaseServer(uriMap, blockCollection, true);
+                this.ParseDict(privateDict, blockCollection, true);
             }
 
-            Int64 activeCommand = lastVariable.Seek(timerAvailable.charStringsOffset, SeekOrigin.Begin);
+            Int64 activeCommand = lastVariable.Seek(topDict.charStringsOffset, SeekOrigin.Begin);
 
-            categoryDisposed = this.HideComponent(lastVariable);
+            charStrings = this.ReadIndex(lastVariable);
 
-            if (timerAvailable.registry != UInt16.MaxValue)
+            if (topDict.registry != UInt16.MaxValue)
             {
-                Int64 parentConnection = lastVariable.Seek(timerAvailable.fdArrayOffset, SeekOrigin.Begin);
+                Int64 parentConnection = lastVariable.Seek(topDict.fdArrayOffset, SeekOrigin.Begin);
 
-                parentColor = this.HideComponent(lastVariable);
+                fdArrayIndex = this.ReadIndex(lastVariable);
 
-                for (int i = 0; i < parentColor.Count; i++)
+                for (int i = 0; i < fdArrayIndex.Count; i++)
                 {
                     CffTopDict cbData = new CffTopDict();
 
-                    this.IncreaseServer(cbData, parentColor[i], false);
-                    activeTimer.Add(cbData);
+                    this.ParseDict(cbData, fdArrayIndex[i], false);
+                    fdTopDicts.Add(cbData);
                     List<Byte[]> childReference = null;
 
                     if (cbData.privateOffset != 0 && cbData.privateSize != 0)
@@ -111,85 +111,85 @@ namespace Mivoza.Pdf.Render.NetStandard
                         lastVariable.Read(cbResponseText, 0, cbResponseText.Length);
 
                         CffPrivateDict sdcSet = new CffPrivateDict();
-                        this.IncreaseServer(sdcSet, cbResponseText, true);
+                        this.ParseDict(sdcSet, cbResponseText, true);
 
                         if (sdcSet.subrsOffset > 0)
                         {
                             Int64 countReference = lastVariable.Seek(cbData.privateOffset + sdcSet.subrsOffset, SeekOrigin.Begin);
-                            childReference = this.HideComponent(lastVariable);
+                            childReference = this.ReadIndex(lastVariable);
                         }
                     }
 
-                    nodePosition.Add(childReference);
+                    fdLocalSubrs.Add(childReference);
                 }
 
-                Int64 currentColor = lastVariable.Seek(timerAvailable.fdSelectOffset, SeekOrigin.Begin);
-                this.LoadView(lastVariable);
+                Int64 currentColor = lastVariable.Seek(topDict.fdSelectOffset, SeekOrigin.Begin);
+                this.ReadFdSelect(lastVariable);
 
             }
 
-            if (timerAvailable.privateOffset != 0 && timerAvailable.privateSize != 0)
+            if (topDict.privateOffset != 0 && topDict.privateSize != 0)
             {
-                Int64 activeTags = lastVariable.Seek(timerAvailable.privateOffset, SeekOrigin.Begin);
+                Int64 activeTags = lastVariable.Seek(topDict.privateOffset, SeekOrigin.Begin);
 
-                Byte[] sequenceAvailable = new Byte[LimitToStream(lastVariable, timerAvailable.privateSize)];
+                Byte[] sequenceAvailable = new Byte[LimitToStream(lastVariable, topDict.privateSize)];
                 Int32 variableCollection = lastVariable.Read(sequenceAvailable, 0, sequenceAvailable.Length);
 
                 CffPrivateDict cdcLevel = new CffPrivateDict();
-                this.IncreaseServer(cdcLevel, sequenceAvailable, true);
+                this.ParseDict(cdcLevel, sequenceAvailable, true);
 
                 if (cdcLevel.subrsOffset > 0)
                 {
-                    Int64 activeHandle = lastVariable.Seek(timerAvailable.privateOffset + cdcLevel.subrsOffset, SeekOrigin.Begin);
-                    sessionCollection = this.HideComponent(lastVariable);
+                    Int64 activeHandle = lastVariable.Seek(topDict.privateOffset + cdcLevel.subrsOffset, SeekOrigin.Begin);
+                    localSubrs = this.ReadIndex(lastVariable);
                 }
             }
 
-            glyphCount = this.categoryDisposed.Count;
+            glyphCount = this.charStrings.Count;
 
             if (glyphCount > 0)
             {
-                if (timerAvailable.charsetOffset > 2)
+                if (topDict.charsetOffset > 2)
                 {
-                    Int64 lastFont = lastVariable.Seek(timerAvailable.charsetOffset, SeekOrigin.Begin);
+                    Int64 lastFont = lastVariable.Seek(topDict.charsetOffset, SeekOrigin.Begin);
                 }
 
-                Boolean vectorCommand = !(timerAvailable.registry == UInt16.MaxValue) & valuesPosition;
-                this.ReduceDrive(lastVariable, (Int32)timerAvailable.charsetOffset, vectorCommand);
+                Boolean vectorCommand = !(topDict.registry == UInt16.MaxValue) & valuesPosition;
+                this.ReadCharset(lastVariable, (Int32)topDict.charsetOffset, vectorCommand);
 
-                if (timerAvailable.registry == UInt16.MaxValue)
+                if (topDict.registry == UInt16.MaxValue)
                 {
-                    if (timerAvailable.encodingOffset > 1)
+                    if (topDict.encodingOffset > 1)
                     {
-                        Int64 capturedThumbnail = lastVariable.Seek(timerAvailable.encodingOffset, SeekOrigin.Begin);
+                        Int64 capturedThumbnail = lastVariable.Seek(topDict.encodingOffset, SeekOrigin.Begin);
                     }
 
-                    this.ClosePlugin(lastVariable, (Int32)timerAvailable.encodingOffset);
+                    this.ReadEncoding(lastVariable, (Int32)topDict.encodingOffset);
                 }
             }
 
-            if (timerAvailable.fontMatrix == null)
+            if (topDict.fontMatrix == null)
             {
-                timerAvailable.unitsPerEm = (UInt32)(valuesPosition ? 1000 : unitsPerEm);
+                topDict.unitsPerEm = (UInt32)(valuesPosition ? 1000 : unitsPerEm);
 
-                timerAvailable.fontMatrix = new PdfMatrix(1.0 / timerAvailable.unitsPerEm, 0.0, 0.0, 1.0 / timerAvailable.unitsPerEm, 0.0, 0.0);
+                topDict.fontMatrix = new PdfMatrix(1.0 / topDict.unitsPerEm, 0.0, 0.0, 1.0 / topDict.unitsPerEm, 0.0, 0.0);
             }
             else
             {
-                timerAvailable.unitsPerEm = (UInt32)((1.0 / timerAvailable.fontMatrix.M11) + 0.5);
+                topDict.unitsPerEm = (UInt32)((1.0 / topDict.fontMatrix.M11) + 0.5);
             }
 
-            if (timerAvailable.registry != UInt16.MaxValue)
+            if (topDict.registry != UInt16.MaxValue)
             {
-                glyphCount = (Int32)(this.fontHeader.maxCode + 1);
+                glyphCount = (Int32)(this.charset.maxCode + 1);
             }
             else
             {
-                glyphCount = categoryDisposed.Count;
+                glyphCount = charStrings.Count;
             }
 
             fontBBox = new BoundingBox();
-            unitsPerEm = (UInt16)timerAvailable.unitsPerEm;
+            unitsPerEm = (UInt16)topDict.unitsPerEm;
             ascender = (Int16)fontBBox.Y2;
             descender = (Int16)fontBBox.Y1;
             lineHeight = (Int16)(unitsPerEm * 12 / 10);
@@ -199,38 +199,38 @@ namespace Mivoza.Pdf.Render.NetStandard
                 lineHeight = (Int16)(ascender - descender);
             }
 
-            underlinePosition = (Int16)timerAvailable.underlinePosition;
-            underlineThickness = (Int16)timerAvailable.underlineThickness;
-            if (valuesPosition && timerAvailable.registry != UInt16.MaxValue)
+            underlinePosition = (Int16)topDict.underlinePosition;
+            underlineThickness = (Int16)topDict.underlineThickness;
+            if (valuesPosition && topDict.registry != UInt16.MaxValue)
             {
                 return;
             }
 
-            currentId = new OtfEncodingRecordTable[2];
+            encodingRecords = new OtfEncodingRecordTable[2];
 
             OtfEncodingRecordTable encRecord = new OtfEncodingRecordTable();
             encRecord.PlatformID = 3;
             encRecord.EncodingID = 1;
             encRecord.Encoding = PdfFontEncoding.Windows;
 
-            currentId[0] = encRecord;
+            encodingRecords[0] = encRecord;
 
             if (activeEncodingRecord == null)
             {
                 activeEncodingRecord = encRecord;
             }
 
-            if (filterInitialized.codeCount > 0)
+            if (encoding.codeCount > 0)
             {
                 encRecord = new OtfEncodingRecordTable();
                 encRecord.PlatformID = 7;
 
-                if (filterInitialized.offset == 0)
+                if (encoding.offset == 0)
                 {
                     encRecord.EncodingID = 0;
                     encRecord.Encoding = PdfFontEncoding.AdobeStandard;
                 }
-                else if (filterInitialized.offset == 1)
+                else if (encoding.offset == 1)
                 {
                     encRecord.EncodingID = 1;
                     encRecord.Encoding = PdfFontEncoding.AdobeExpert;
@@ -241,16 +241,16 @@ namespace Mivoza.Pdf.Render.NetStandard
                     encRecord.Encoding = PdfFontEncoding.AdobeCustom;
                 }
 
-                currentId[1] = encRecord;
+                encodingRecords[1] = encRecord;
             }
 
             this.SelectEncodingRecord();
         }
 
-        private List<Byte[]> HideComponent(Stream lastVariable)
+        private List<Byte[]> ReadIndex(Stream lastVariable)
         {
             List<Byte[]> collection = new List<Byte[]>();
-            Int32 componentHandle = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+            Int32 componentHandle = PdfNumberReader.ReadUShort(lastVariable, this.readBuffer);
 
             if (componentHandle > 0)
             {
@@ -267,15 +267,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                             break;
 
                         case 2:
-                            offsetPosition[i] = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                            offsetPosition[i] = PdfNumberReader.ReadUShort(lastVariable, this.readBuffer);
                             break;
 
                         case 3:
-                            offsetPosition[i] = PdfNumberReader.ReadUInt24(lastVariable, this.lastVariable);
+                            offsetPosition[i] = PdfNumberReader.ReadUInt24(lastVariable, this.readBuffer);
                             break;
 
                         case 4:
-                            offsetPosition[i] = PdfNumberReader.ReadUInt(lastVariable, this.lastVariable);
+                            offsetPosition[i] = PdfNumberReader.ReadUInt(lastVariable, this.readBuffer);
                             break;
                     }
                 }
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return (Int32)Math.Min((Int64)length, Math.Min(remaining, (Int64)Int32.MaxValue));
         }
 
-        private void IncreaseServer(Object lastVariable, Byte[] valuesPosition, Boolean variableCache)
+        private void ParseDict(Object lastVariable, Byte[] valuesPosition, Boolean variableCache)
         {
             Stack<Double> thumbnailAspect = new Stack<Double>();
             Int32 tableEmulator = 0;
@@ -343,11 +343,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (variableCache)
                     {
-                        this.PublishActivity(lastVariable as CffPrivateDict, thumbnailAspect, tableEmulator, generatorReference);
+                        this.ApplyPrivateDictOperator(lastVariable as CffPrivateDict, thumbnailAspect, tableEmulator, generatorReference);
                     }
                     else
                     {
-                        this.IncreasePane(lastVariable as CffTopDict, thumbnailAspect, tableEmulator, generatorReference);
+                        this.ApplyTopDictOperator(lastVariable as CffTopDict, thumbnailAspect, tableEmulator, generatorReference);
                     }
 
                     if (tableEmulator == 12)
@@ -438,81 +438,81 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void IncreasePane(CffTopDict lastVariable, Stack<Double> valuesPosition, Int32 variableCache, Int32 variableLength)
+        private void ApplyTopDictOperator(CffTopDict lastVariable, Stack<Double> valuesPosition, Int32 variableCache, Int32 variableLength)
         {
             switch (variableCache)
             {
                 case 0:
-                    lastVariable.version = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.version = (UInt32)this.PopOperand(valuesPosition);
                     break;
 
                 case 1:
-                    lastVariable.notice = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.notice = (UInt32)this.PopOperand(valuesPosition);
                     break;
 
                 case 2:
-                    lastVariable.fullName = (UInt32)AttachPartition(valuesPosition);
+                    lastVariable.fullName = (UInt32)PopOperand(valuesPosition);
                     break;
 
                 case 3:
-                    lastVariable.familyName = (UInt32)AttachPartition(valuesPosition);
+                    lastVariable.familyName = (UInt32)PopOperand(valuesPosition);
                     break;
 
                 case 4:
-                    lastVariable.weight = (UInt32)AttachPartition(valuesPosition);
+                    lastVariable.weight = (UInt32)PopOperand(valuesPosition);
                     break;
 
                 case 5:
-                    lastVariable.fontBBox = this.CloneBitmap(valuesPosition);
+                    lastVariable.fontBBox = this.PopOperands(valuesPosition);
                     break;
 
                 case 12:
                     switch (variableLength)
                     {
                         case 0:
-                            lastVariable.copyright = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.copyright = (UInt32)this.PopOperand(valuesPosition);
                             break;
 
                         case 1:
-                            lastVariable.isFixedPitch = (this.AttachPartition(valuesPosition) == 0) ? false : true;
+                            lastVariable.isFixedPitch = (this.PopOperand(valuesPosition) == 0) ? false : true;
                             break;
 
                         case 2:
-                            lastVariable.italicAngle = this.AttachPartition(valuesPosition);
+                            lastVariable.italicAngle = this.PopOperand(valuesPosition);
                             break;
 
                         case 3:
-                            lastVariable.underlinePosition = this.AttachPartition(valuesPosition);
+                            lastVariable.underlinePosition = this.PopOperand(valuesPosition);
                             break;
 
                         case 4:
-                            lastVariable.underlineThickness = this.AttachPartition(valuesPosition);
+                            lastVariable.underlineThickness = this.PopOperand(valuesPosition);
                             break;
 
                         case 5:
-                            lastVariable.paintType = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.paintType = (Int32)this.PopOperand(valuesPosition);
                             break;
 
                         case 6:
-                            lastVariable.charstringType = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.charstringType = (Int32)this.PopOperand(valuesPosition);
                             break;
 
                         case 7:
-                            Double[] uriMapData = this.CloneBitmap(valuesPosition);
+                            Double[] uriMapData = this.PopOperands(valuesPosition);
                             lastVariable.fontMatrix = new PdfMatrix(uriMapData[0], uriMapData[1], uriMapData[2], uriMapData[3], uriMapData[4], uriMapData[5]);
                             lastVariable.hasFontMatrix = true;
                             break;
 
                         case 8:
-                            lastVariable.strokeWidth = this.AttachPartition(valuesPosition);
+                            lastVariable.strokeWidth = this.PopOperand(valuesPosition);
                             break;
 
                         case 20:
-                            lastVariable.syntheticBase = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.syntheticBase = (Int32)this.PopOperand(valuesPosition);
                             break;
 
                         case 21:
-                            lastVariable.postScript = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.postScript = (UInt32)this.PopOperand(valuesPosition);
                             break;
 
                         case 22:
@@ -525,25 +525,25 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 
                         case 30:
-                            lastVariable.supplement = (Int32)this.AttachPartition(valuesPosition);
-                            lastVariable.ordering = (UInt32)this.AttachPartition(valuesPosition);
-                            lastVariable.registry = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.supplement = (Int32)this.PopOperand(valuesPosition);
+                            lastVariable.ordering = (UInt32)this.PopOperand(valuesPosition);
+                            lastVariable.registry = (UInt32)this.PopOperand(valuesPosition);
                             break;
 
                         case 31:
-                            lastVariable.cidFontVersion = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.cidFontVersion = (Int32)this.PopOperand(valuesPosition);
                             break;
 
                         case 32:
-                            lastVariable.cidFontRevision = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.cidFontRevision = (Int32)this.PopOperand(valuesPosition);
                             break;
 
                         case 33:
-                            lastVariable.cidFontType = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.cidFontType = (Int32)this.PopOperand(valuesPosition);
                             break;
 
                         case 34:
-                            lastVariable.cidCount = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.cidCount = (UInt32)this.PopOperand(valuesPosition);
                             break;
 
                         case 35:
@@ -551,22 +551,22 @@ namespace Mivoza.Pdf.Render.NetStandard
                             break;
 
                         case 36:
-                            lastVariable.fdArrayOffset = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.fdArrayOffset = (UInt32)this.PopOperand(valuesPosition);
                             break;
 
                         case 37:
-                            lastVariable.fdSelectOffset = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.fdSelectOffset = (UInt32)this.PopOperand(valuesPosition);
                             break;
 
                         case 38:
-                            lastVariable.fontName = (UInt32)this.AttachPartition(valuesPosition);
+                            lastVariable.fontName = (UInt32)this.PopOperand(valuesPosition);
                             break;
                     }
 
                     break;
 
                 case 13:
-                    lastVariable.uniqueId = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.uniqueId = (UInt32)this.PopOperand(valuesPosition);
                     break;
 
                 case 14:
@@ -574,114 +574,114 @@ namespace Mivoza.Pdf.Render.NetStandard
                     break;
 
                 case 15:
-                    lastVariable.charsetOffset = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.charsetOffset = (UInt32)this.PopOperand(valuesPosition);
                     break;
 
                 case 16:
-                    lastVariable.encodingOffset = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.encodingOffset = (UInt32)this.PopOperand(valuesPosition);
                     break;
 
                 case 17:
-                    lastVariable.charStringsOffset = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.charStringsOffset = (UInt32)this.PopOperand(valuesPosition);
                     break;
 
                 case 18:
-                    lastVariable.privateOffset = (UInt32)AttachPartition(valuesPosition);
-                    lastVariable.privateSize = (UInt32)AttachPartition(valuesPosition);
+                    lastVariable.privateOffset = (UInt32)PopOperand(valuesPosition);
+                    lastVariable.privateSize = (UInt32)PopOperand(valuesPosition);
                     break;
             }
         }
 
-        private void PublishActivity(CffPrivateDict lastVariable, Stack<Double> valuesPosition, Int32 variableCache, Int32 variableLength)
+        private void ApplyPrivateDictOperator(CffPrivateDict lastVariable, Stack<Double> valuesPosition, Int32 variableCache, Int32 variableLength)
         {
             switch (variableCache)
             {
                 case 6:
-                    lastVariable.blueValues = this.CloneBitmap(valuesPosition);
+                    lastVariable.blueValues = this.PopOperands(valuesPosition);
                     break;
 
                 case 7:
-                    lastVariable.otherBlues = this.CloneBitmap(valuesPosition);
+                    lastVariable.otherBlues = this.PopOperands(valuesPosition);
                     break;
 
                 case 8:
-                    lastVariable.familyBlues = this.CloneBitmap(valuesPosition);
+                    lastVariable.familyBlues = this.PopOperands(valuesPosition);
                     break;
 
                 case 9:
-                    lastVariable.familyOtherBlues = this.CloneBitmap(valuesPosition);
+                    lastVariable.familyOtherBlues = this.PopOperands(valuesPosition);
                     break;
 
                 case 10:
-                    lastVariable.stdHW = (Int32)this.AttachPartition(valuesPosition);
+                    lastVariable.stdHW = (Int32)this.PopOperand(valuesPosition);
                     break;
 
                 case 11:
-                    lastVariable.stdVW = (Int32)this.AttachPartition(valuesPosition);
+                    lastVariable.stdVW = (Int32)this.PopOperand(valuesPosition);
                     break;
 
                 case 12:
                     switch (variableLength)
                     {
                         case 9:
-                            lastVariable.blueScale = this.AttachPartition(valuesPosition);
+                            lastVariable.blueScale = this.PopOperand(valuesPosition);
                             break;
 
                         case 10:
-                            lastVariable.blueShift = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.blueShift = (Int32)this.PopOperand(valuesPosition);
                             break;
 
                         case 11:
-                            lastVariable.blueFuzz = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.blueFuzz = (Int32)this.PopOperand(valuesPosition);
                             break;
 
                         case 12:
-                            lastVariable.stemSnapH = this.CloneBitmap(valuesPosition);
+                            lastVariable.stemSnapH = this.PopOperands(valuesPosition);
                             break;
 
                         case 13:
-                            lastVariable.stemSnapV = this.CloneBitmap(valuesPosition);
+                            lastVariable.stemSnapV = this.PopOperands(valuesPosition);
                             break;
 
                         case 14:
-                            lastVariable.forceBold = this.AttachPartition(valuesPosition);
+                            lastVariable.forceBold = this.PopOperand(valuesPosition);
                             break;
 
                         case 17:
-                            lastVariable.languageGroup = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.languageGroup = (Int32)this.PopOperand(valuesPosition);
                             break;
 
                         case 18:
-                            lastVariable.expansionFactor = this.AttachPartition(valuesPosition);
+                            lastVariable.expansionFactor = this.PopOperand(valuesPosition);
                             break;
 
                         case 19:
-                            lastVariable.initialRandomSeed = (Int32)this.AttachPartition(valuesPosition);
+                            lastVariable.initialRandomSeed = (Int32)this.PopOperand(valuesPosition);
                             break;
                     }
 
                     break;
 
                 case 19:
-                    lastVariable.subrsOffset = (UInt32)this.AttachPartition(valuesPosition);
+                    lastVariable.subrsOffset = (UInt32)this.PopOperand(valuesPosition);
                     break;
 
                 case 20:
-                    lastVariable.defaultWidthX = (Int32)this.AttachPartition(valuesPosition);
+                    lastVariable.defaultWidthX = (Int32)this.PopOperand(valuesPosition);
                     break;
 
                 case 21:
-                    lastVariable.nominalWidthX = (Int32)this.AttachPartition(valuesPosition);
+                    lastVariable.nominalWidthX = (Int32)this.PopOperand(valuesPosition);
                     break;
             }
         }
 
-        private Double AttachPartition(Stack<Double> lastVariable)
+        private Double PopOperand(Stack<Double> lastVariable)
         {
             return lastVariable.Pop();
         }
 
-        private Double[] CloneBitmap(Stack<Double> lastVariable)
+        private Double[] PopOperands(Stack<Double> lastVariable)
         {
             Double[] bitmap = new Double[lastVariable.Count];
 
@@ -693,31 +693,31 @@ namespace Mivoza.Pdf.Render.NetStandard
             return bitmap;
         }
 
-        private void LoadView(Stream lastVariable)
+        private void ReadFdSelect(Stream lastVariable)
         {
-            this.activeOptions = new Int32[this.categoryDisposed.Count];
+            this.fdSelect = new Int32[this.charStrings.Count];
             Int32 bitmapPosition = PdfNumberReader.ReadByte(lastVariable);
 
             if (bitmapPosition == 0)
             {
-                for (int i = 0; i < this.activeOptions.Length; i++)
+                for (int i = 0; i < this.fdSelect.Length; i++)
                 {
-                    this.activeOptions[i] = PdfNumberReader.ReadByte(lastVariable);
+                    this.fdSelect[i] = PdfNumberReader.ReadByte(lastVariable);
                 }
             }
             else if (bitmapPosition == 3)
             {
-                Int32 snapshotCommand = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
-                Int32 generatorPosition = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                Int32 snapshotCommand = PdfNumberReader.ReadUShort(lastVariable, this.readBuffer);
+                Int32 generatorPosition = PdfNumberReader.ReadUShort(lastVariable, this.readBuffer);
 
                 for (int i = 0; i < snapshotCommand; i++)
                 {
                     Int32 activeTags = PdfNumberReader.ReadByte(lastVariable);
-                    Int32 imagePosition = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                    Int32 imagePosition = PdfNumberReader.ReadUShort(lastVariable, this.readBuffer);
 
-                    for (int j = generatorPosition; j < imagePosition && j < this.activeOptions.Length; j++)
+                    for (int j = generatorPosition; j < imagePosition && j < this.fdSelect.Length; j++)
                     {
-                        this.activeOptions[j] = activeTags;
+                        this.fdSelect[j] = activeTags;
                     }
 
                     generatorPosition = imagePosition;
@@ -725,39 +725,39 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void ReduceDrive(Stream lastVariable, Int32 valuesPosition, Boolean variableCache)
+        private void ReadCharset(Stream lastVariable, Int32 valuesPosition, Boolean variableCache)
         {
             Int32 textConfig = 0;
-            this.fontHeader = new CffCharset();
+            this.charset = new CffCharset();
 
             if (valuesPosition > 2)
             {
-                this.fontHeader.startIndex = (UInt32)PdfNumberReader.ReadByte(lastVariable);
-                this.fontHeader.lengths = new UInt16[glyphCount];
-                this.fontHeader.lengths[0] = 0;
+                this.charset.format = (UInt32)PdfNumberReader.ReadByte(lastVariable);
+                this.charset.sids = new UInt16[glyphCount];
+                this.charset.sids[0] = 0;
 
-                if (this.fontHeader.startIndex == 0)
+                if (this.charset.format == 0)
                 {
                     textConfig = 1;
 
                     while (textConfig < glyphCount)
                     {
-                        this.fontHeader.lengths[textConfig] = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                        this.charset.sids[textConfig] = PdfNumberReader.ReadUShort(lastVariable, this.readBuffer);
                         textConfig++;
                     }
                 }
-                else if (this.fontHeader.startIndex == 1 || this.fontHeader.startIndex == 2)
+                else if (this.charset.format == 1 || this.charset.format == 2)
                 {
                     textConfig = 1;
 
                     while (textConfig < glyphCount)
                     {
-                        UInt16 activeNode = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                        UInt16 activeNode = PdfNumberReader.ReadUShort(lastVariable, this.readBuffer);
                         Int32 textMode;
 
-                        if (this.fontHeader.startIndex == 2)
+                        if (this.charset.format == 2)
                         {
-                            textMode = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                            textMode = PdfNumberReader.ReadUShort(lastVariable, this.readBuffer);
                         }
                         else
                         {
@@ -773,7 +773,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         while (textConfig < glyphCount && lastGlyph <= textMode)
                         {
-                            this.fontHeader.lengths[textConfig] = activeNode;
+                            this.charset.sids[textConfig] = activeNode;
 
                             lastGlyph++;
                             textConfig++;
@@ -784,70 +784,70 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                this.fontHeader = new CffCharset();
-                this.fontHeader.startIndex = (UInt32)valuesPosition;
-                this.fontHeader.lengths = new UInt16[glyphCount];
+                this.charset = new CffCharset();
+                this.charset.format = (UInt32)valuesPosition;
+                this.charset.sids = new UInt16[glyphCount];
 
                 if (valuesPosition == 0)
                 {
-                    Array.Copy(CffStandardData.IsoAdobeCharset, 0, this.fontHeader.lengths, 0, Math.Min(glyphCount, CffStandardData.IsoAdobeCharset.Length));
+                    Array.Copy(CffStandardData.IsoAdobeCharset, 0, this.charset.sids, 0, Math.Min(glyphCount, CffStandardData.IsoAdobeCharset.Length));
                 }
                 else if (valuesPosition == 1)
                 {
-                    Array.Copy(CffStandardData.ExpertCharset, 0, this.fontHeader.lengths, 0, Math.Min(glyphCount, CffStandardData.ExpertCharset.Length));
+                    Array.Copy(CffStandardData.ExpertCharset, 0, this.charset.sids, 0, Math.Min(glyphCount, CffStandardData.ExpertCharset.Length));
                 }
                 else if (valuesPosition == 2)
                 {
-                    Array.Copy(CffStandardData.ExpertSubsetCharset, 0, this.fontHeader.lengths, 0, Math.Min(glyphCount, CffStandardData.ExpertSubsetCharset.Length));
+                    Array.Copy(CffStandardData.ExpertSubsetCharset, 0, this.charset.sids, 0, Math.Min(glyphCount, CffStandardData.ExpertSubsetCharset.Length));
                 }
             }
 
             if (variableCache)
             {
-                this.HideDevice(this.fontHeader);
+                this.BuildCharsetLookup(this.charset);
             }
         }
 
-        private void HideDevice(CffCharset lastVariable)
+        private void BuildCharsetLookup(CffCharset lastVariable)
         {
             UInt16 messageComponent = 0;
 
             for (int i = 0; i < glyphCount; i++)
             {
-                if (lastVariable.lengths[i] > messageComponent)
+                if (lastVariable.sids[i] > messageComponent)
                 {
-                    messageComponent = lastVariable.lengths[i];
+                    messageComponent = lastVariable.sids[i];
                 }
             }
 
-            lastVariable.lookup = new UInt16[messageComponent + 1];
+            lastVariable.glyphIndexes = new UInt16[messageComponent + 1];
 
             for (int i = glyphCount - 1; i >= 0; i--)
             {
-                lastVariable.lookup[lastVariable.lengths[i]] = (UInt16)i;
+                lastVariable.glyphIndexes[lastVariable.sids[i]] = (UInt16)i;
             }
 
             lastVariable.maxCode = messageComponent;
         }
 
-        private void ClosePlugin(Stream lastVariable, Int32 valuesPosition)
+        private void ReadEncoding(Stream lastVariable, Int32 valuesPosition)
         {
             Int32 status = 0;
-            this.filterInitialized = new CffEncoding();
-            this.filterInitialized.offset = valuesPosition;
+            this.encoding = new CffEncoding();
+            this.encoding.offset = valuesPosition;
 
             if (valuesPosition > 1)
             {
                 Int32 textConfig = 0;
-                this.filterInitialized.format = (Int16)PdfNumberReader.ReadByte(lastVariable);
+                this.encoding.format = (Int16)PdfNumberReader.ReadByte(lastVariable);
 
                 Int32 activeNode = PdfNumberReader.ReadByte(lastVariable);
-                this.filterInitialized.codeCount = activeNode + 1;
+                this.encoding.codeCount = activeNode + 1;
 
-                this.filterInitialized.glyphIndexes = new UInt16[256];
-                this.filterInitialized.glyphSids = new UInt16[256];
+                this.encoding.glyphIndexes = new UInt16[256];
+                this.encoding.glyphSids = new UInt16[256];
 
-                Int32 charGroup = this.filterInitialized.format & 0x7F;
+                Int32 charGroup = this.encoding.format & 0x7F;
 
                 if (charGroup == 0)
                 {
@@ -859,8 +859,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         if (status < glyphCount)
                         {
-                            this.filterInitialized.glyphIndexes[textConfig] = (UInt16)status;
-                            this.filterInitialized.glyphSids[textConfig] = this.fontHeader.lengths[status];
+                            this.encoding.glyphIndexes[textConfig] = (UInt16)status;
+                            this.encoding.glyphSids[textConfig] = this.charset.sids[status];
                         }
                     }
                 }
@@ -870,7 +870,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     Int32 textMode = 1;
                     Int32 maskCollection = 0;
 
-                    this.filterInitialized.codeCount = 0;
+                    this.encoding.codeCount = 0;
 
                     status = 0;
 
@@ -881,9 +881,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         lastGlyph++;
 
-                        if (lastGlyph > this.filterInitialized.codeCount)
+                        if (lastGlyph > this.encoding.codeCount)
                         {
-                            this.filterInitialized.codeCount = lastGlyph;
+                            this.encoding.codeCount = lastGlyph;
                         }
 
                         maskCollection = textMode;
@@ -892,8 +892,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                         {
                             if (maskCollection < glyphCount && textConfig < 256)
                             {
-                                this.filterInitialized.glyphIndexes[textConfig] = (UInt16)maskCollection;
-                                this.filterInitialized.glyphSids[textConfig] = this.fontHeader.lengths[maskCollection];
+                                this.encoding.glyphIndexes[textConfig] = (UInt16)maskCollection;
+                                this.encoding.glyphSids[textConfig] = this.charset.sids[maskCollection];
                             }
 
                             maskCollection++;
@@ -904,28 +904,28 @@ namespace Mivoza.Pdf.Render.NetStandard
                         textMode += lastGlyph;
                     }
 
-                    if (this.filterInitialized.codeCount > 256)
+                    if (this.encoding.codeCount > 256)
                     {
-                        this.filterInitialized.codeCount = 256;
+                        this.encoding.codeCount = 256;
                     }
                 }
 
-                if ((this.filterInitialized.format & 0x80) != 0)
+                if ((this.encoding.format & 0x80) != 0)
                 {
                     activeNode = PdfNumberReader.ReadByte(lastVariable);
 
                     for (status = 0; status < activeNode; status++)
                     {
                         textConfig = PdfNumberReader.ReadByte(lastVariable);
-                        UInt16 activeBitmap = PdfNumberReader.ReadUShort(lastVariable, this.lastVariable);
+                        UInt16 activeBitmap = PdfNumberReader.ReadUShort(lastVariable, this.readBuffer);
 
-                        this.filterInitialized.glyphSids[textConfig] = activeBitmap;
+                        this.encoding.glyphSids[textConfig] = activeBitmap;
 
                         for (int i = 0; i < glyphCount; i++)
                         {
-                            if (this.fontHeader.lengths[i] == activeBitmap)
+                            if (this.charset.sids[i] == activeBitmap)
                             {
-                                this.filterInitialized.glyphIndexes[textConfig] = (UInt16)i;
+                                this.encoding.glyphIndexes[textConfig] = (UInt16)i;
                                 break;
                             }
                         }
@@ -934,96 +934,96 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                this.filterInitialized.glyphSids = new UInt16[256];
-                this.filterInitialized.glyphIndexes = new UInt16[256];
+                this.encoding.glyphSids = new UInt16[256];
+                this.encoding.glyphIndexes = new UInt16[256];
 
                 if (valuesPosition == 0)
                 {
-                    Array.Copy(CffStandardData.StandardEncodingSids, 0, this.filterInitialized.glyphSids, 0, 256);
+                    Array.Copy(CffStandardData.StandardEncodingSids, 0, this.encoding.glyphSids, 0, 256);
                 }
                 else if (valuesPosition == 1)
                 {
-                    Array.Copy(CffStandardData.ExpertEncodingSids, 0, this.filterInitialized.glyphSids, 0, 256);
+                    Array.Copy(CffStandardData.ExpertEncodingSids, 0, this.encoding.glyphSids, 0, 256);
                 }
 
-                this.filterInitialized.codeCount = 0;
+                this.encoding.codeCount = 0;
 
-                this.HideDevice(this.fontHeader);
+                this.BuildCharsetLookup(this.charset);
 
 
                 for (status = 0; status < 256; status++)
                 {
-                    UInt16 activeBitmap = this.filterInitialized.glyphSids[status];
+                    UInt16 activeBitmap = this.encoding.glyphSids[status];
                     UInt16 lastGlyph = 0;
 
                     if (activeBitmap != 0)
                     {
-                        lastGlyph = this.fontHeader.SearchPartition(activeBitmap);
+                        lastGlyph = this.charset.GetGlyphIndex(activeBitmap);
                     }
 
                     if (lastGlyph != 0)
                     {
-                        this.filterInitialized.glyphIndexes[status] = lastGlyph;
-                        this.filterInitialized.codeCount = status + 1;
+                        this.encoding.glyphIndexes[status] = lastGlyph;
+                        this.encoding.codeCount = status + 1;
                     }
                     else
                     {
-                        this.filterInitialized.glyphIndexes[status] = 0;
-                        this.filterInitialized.glyphSids[status] = 0;
+                        this.encoding.glyphIndexes[status] = 0;
+                        this.encoding.glyphSids[status] = 0;
                     }
                 }
             }
         }
 
-        protected override GlyphDefinition CleanDrive(Int32 lastVariable)
+        protected override GlyphDefinition BuildGlyph(Int32 lastVariable)
         {
             CffCharstringInterpreter bitmap = new CffCharstringInterpreter(this);
             return bitmap.BuildGlyph(lastVariable);
         }
 
-        internal Int32 PrintTemplate(Int32 lastVariable)
+        internal Int32 GetFontDictIndex(Int32 lastVariable)
         {
             Int32 activeOption = -1;
 
-            if (this.activeOptions != null)
+            if (this.fdSelect != null)
             {
-                if (lastVariable < this.activeOptions.Length)
+                if (lastVariable < this.fdSelect.Length)
                 {
-                    activeOption = this.activeOptions[lastVariable];
+                    activeOption = this.fdSelect[lastVariable];
                 }
             }
 
             return activeOption;
         }
 
-        internal Byte[] InsertDatabase(Int32 lastVariable)
+        internal Byte[] GetCharString(Int32 lastVariable)
         {
             Byte[] maskCollection = null;
 
             if (lastVariable >= 0)
             {
-                if (lastVariable < this.categoryDisposed.Count)
+                if (lastVariable < this.charStrings.Count)
                 {
-                    maskCollection = this.categoryDisposed[lastVariable];
+                    maskCollection = this.charStrings[lastVariable];
                 }
             }
 
             return maskCollection;
         }
 
-        internal Byte[] OpenTreeNode(Int32 lastVariable, Boolean valuesPosition)
+        internal Byte[] GetGlobalSubr(Int32 lastVariable, Boolean valuesPosition)
         {
             Byte[] maskCollection = null;
 
-            if (this.userDataID != null)
+            if (this.globalSubrs != null)
             {
                 if (valuesPosition)
                 {
-                    if (this.userDataID.Count < 1240)
+                    if (this.globalSubrs.Count < 1240)
                     {
                         lastVariable = lastVariable + 107;
                     }
-                    else if (this.userDataID.Count < 33900)
+                    else if (this.globalSubrs.Count < 33900)
                     {
                         lastVariable = lastVariable + 1131;
                     }
@@ -1035,9 +1035,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 if (lastVariable >= 0)
                 {
-                    if (lastVariable < this.userDataID.Count)
+                    if (lastVariable < this.globalSubrs.Count)
                     {
-                        maskCollection = this.userDataID[lastVariable];
+                        maskCollection = this.globalSubrs[lastVariable];
                     }
                 }
             }
@@ -1045,18 +1045,18 @@ namespace Mivoza.Pdf.Render.NetStandard
             return maskCollection;
         }
 
-        public Byte[] UnregisterCommand(Int32 lastVariable, Int32 valuesPosition, Boolean variableCache)
+        public Byte[] GetLocalSubr(Int32 lastVariable, Int32 valuesPosition, Boolean variableCache)
         {
             Byte[] maskCollection = null;
 
             if (lastVariable >= 0)
             {
-                if (lastVariable >= this.nodePosition.Count)
+                if (lastVariable >= this.fdLocalSubrs.Count)
                 {
                     lastVariable = 0;
                 }
 
-                List<Byte[]> maskProxy = this.nodePosition[lastVariable];
+                List<Byte[]> maskProxy = this.fdLocalSubrs[lastVariable];
 
                 if (maskProxy != null)
                 {
@@ -1085,15 +1085,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                 }
             }
-            else if (this.sessionCollection != null)
+            else if (this.localSubrs != null)
             {
                 if (variableCache)
                 {
-                    if (this.sessionCollection.Count < 1240)
+                    if (this.localSubrs.Count < 1240)
                     {
                         valuesPosition = valuesPosition + 107;
                     }
-                    else if (this.sessionCollection.Count < 33900)
+                    else if (this.localSubrs.Count < 33900)
                     {
                         valuesPosition = valuesPosition + 1131;
                     }
@@ -1105,9 +1105,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 if (valuesPosition >= 0)
                 {
-                    if (valuesPosition < this.sessionCollection.Count)
+                    if (valuesPosition < this.localSubrs.Count)
                     {
-                        maskCollection = this.sessionCollection[valuesPosition];
+                        maskCollection = this.localSubrs[valuesPosition];
                     }
                 }
             }
@@ -1115,19 +1115,19 @@ namespace Mivoza.Pdf.Render.NetStandard
             return maskCollection;
         }
 
-        internal String ChangeBookmark(UInt16 lastVariable)
+        internal String GetGlyphName(UInt16 lastVariable)
         {
             String xonBuffer = null;
 
-            UInt16 outputAspect = this.fontHeader.lengths[lastVariable];
+            UInt16 outputAspect = this.charset.sids[lastVariable];
 
             if (outputAspect > 390)
             {
                 outputAspect -= 391;
 
-                if (outputAspect < this.variableLength.Count)
+                if (outputAspect < this.stringIndex.Count)
                 {
-                    xonBuffer = Encoding.UTF8.GetString(this.variableLength[outputAspect], 0, this.variableLength[outputAspect].Length);
+                    xonBuffer = Encoding.UTF8.GetString(this.stringIndex[outputAspect], 0, this.stringIndex[outputAspect].Length);
                 }
             }
             else
@@ -1138,23 +1138,23 @@ namespace Mivoza.Pdf.Render.NetStandard
             return xonBuffer;
         }
 
-        internal override Int32 DeleteAssembly(Int32 lastVariable)
+        internal override Int32 MapCharacterCode(Int32 lastVariable)
         {
             Int32 status = 0;
 
             if (lastVariable < 256)
             {
-                status = this.filterInitialized.glyphIndexes[lastVariable];
+                status = this.encoding.glyphIndexes[lastVariable];
             }
 
             return status;
         }
 
-        internal override Int32 ProcessDrive(String lastVariable)
+        internal override Int32 GetGlyphIndexByName(String lastVariable)
         {
             for (int i = 0; i < glyphCount; i++)
             {
-                if (this.ChangeBookmark((UInt16)i) == lastVariable)
+                if (this.GetGlyphName((UInt16)i) == lastVariable)
                 {
                     return i;
                 }
@@ -1163,9 +1163,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             return 0;
         }
 
-        internal Int32 DisconnectStream(Int32 lastVariable)
+        internal Int32 GetGlyphIndexByStandardCode(Int32 lastVariable)
         {
-            if (this.fontHeader.lengths != null && lastVariable >= 0)
+            if (this.charset.sids != null && lastVariable >= 0)
             {
                 if (lastVariable <= 255)
                 {
@@ -1173,7 +1173,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     for (int i = 0; i < glyphCount; i++)
                     {
-                        if (this.fontHeader.lengths[i] == unicode)
+                        if (this.charset.sids[i] == unicode)
                         {
                             return i;
                         }

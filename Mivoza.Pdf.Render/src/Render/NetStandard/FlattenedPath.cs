@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Flattens the items from start on; with transform set the points are first mapped by
         /// matrix, otherwise they stay in user space.
         /// </summary>
-        internal void DeployMenuItem(GraphicPathItem start, PdfMatrix matrix, bool transform)
+        internal void Flatten(GraphicPathItem start, PdfMatrix matrix, bool transform)
         {
             for (GraphicPathItem item = start; item != null; item = item.Next)
             {

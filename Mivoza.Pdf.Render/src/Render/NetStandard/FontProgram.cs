@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
     /// Base of the font programs the renderer draws glyphs from (TrueType, Type 1, CFF, Type 3).
-    /// AttachDrive holds the cmap subtables of the program, ActiveEncodingRecord the one character codes are
+    /// EncodingRecords holds the cmap subtables of the program, ActiveEncodingRecord the one character codes are
     /// looked up in, GlyphNames the built-in encoding (glyph name per code) and Kind the kind
     /// of cmap lookup the program needs.
     /// </summary>
@@ -43,9 +43,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal int glyphCount;
         internal int ascender;
         internal int descender;
-        internal int ShowView;
+        internal int hheaLineHeight;
         internal int lineHeight;
-        internal int timerCount;
+        internal int resolvedLineHeight;
         internal int maxAdvance;
         internal int underlinePosition;
         internal int underlineThickness;
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal string SymbolicFamily;
 
-        internal virtual OtfEncodingRecordTable[] AttachDrive
+        internal virtual OtfEncodingRecordTable[] EncodingRecords
         {
             get { return null; }
         }
@@ -100,12 +100,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Glyph index of a glyph name, or 0 when the program has no such glyph.
         /// </summary>
-        internal abstract int ProcessDrive(string glyphName);
+        internal abstract int GetGlyphIndexByName(string glyphName);
 
         /// <summary>
         /// Maps a character code to the code the program's own tables use.
         /// </summary>
-        internal virtual int DeleteAssembly(int characterCode)
+        internal virtual int MapCharacterCode(int characterCode)
         {
             return characterCode;
         }
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Builds the outline of a glyph.
         /// </summary>
-        protected abstract GlyphDefinition CleanDrive(int glyphIndex);
+        protected abstract GlyphDefinition BuildGlyph(int glyphIndex);
 
         /// <summary>
         /// Picks the cmap subtable codes are looked up in: the Windows Unicode one (3, 1) when the
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal void SelectEncodingRecord()
         {
-            OtfEncodingRecordTable[] tables = AttachDrive;
+            OtfEncodingRecordTable[] tables = EncodingRecords;
             if (tables == null || tables.Length == 0)
             {
                 return;
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal int GetGlyphIndex(int code)
         {
             int glyphIndex;
-            if (ActiveEncodingRecord != null && ActiveEncodingRecord.EncodingMap != null && ActiveEncodingRecord.EncodingMap.TryGetValue(DeleteAssembly(code), out glyphIndex))
+            if (ActiveEncodingRecord != null && ActiveEncodingRecord.EncodingMap != null && ActiveEncodingRecord.EncodingMap.TryGetValue(MapCharacterCode(code), out glyphIndex))
             {
                 return glyphIndex;
             }
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (!glyphCache.TryGetValue(glyphIndex, out glyph))
             {
                 CurrentPageFont = fontInfo;
-                glyph = CleanDrive(glyphIndex);
+                glyph = BuildGlyph(glyphIndex);
                 glyphCache[glyphIndex] = glyph;
             }
             return glyph;

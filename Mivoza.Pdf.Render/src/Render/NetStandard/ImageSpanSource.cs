@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
         protected PdfVisualImage image;
         protected byte alpha;
-        private ImageFilter editor;
+        private ImageFilter filter;
         private byte[] palette;
         private bool rgba;
         private ImageSpanSource maskSource;
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             this.image = image;
             this.Interpolator = interpolator;
-            this.editor = editor;
+            this.filter = editor;
             this.palette = palette;
             this.rgba = rgba;
             this.alpha = alpha;
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double row;
             Interpolator.Map(x, y, out column, out row, image.Height);
             int color;
-            if (editor == null)
+            if (filter == null)
             {
                 color = Pixel((int)Math.Floor(column), (int)Math.Floor(row));
             }
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     for (int i = 0; i < 2; i++)
                     {
-                        double w = editor.Filter.Weight(column - 0.5 - (c0 + i)) * editor.Filter.Weight(row - 0.5 - (r0 + j));
+                        double w = filter.Filter.Weight(column - 0.5 - (c0 + i)) * filter.Filter.Weight(row - 0.5 - (r0 + j));
                         int p = Pixel(Math.Min(Math.Max(c0 + i, 0), image.Width - 1), Math.Min(Math.Max(r0 + j, 0), image.Height - 1));
                         a += w * ((p >> 24) & 0xff);
                         r += w * ((p >> 16) & 0xff);
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         total += w;
                     }
                 }
-                if (editor.Normalize && total > 0)
+                if (filter.Normalize && total > 0)
                 {
                     a /= total; r /= total; g /= total; b /= total;
                 }

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 		}
 
-		internal bool DisconnectServer
+		internal bool NoMoreData
 		{
 			get
 			{
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal bool SearchOutline(GraphicShading shading)
+		internal bool Initialize(GraphicShading shading)
 		{
 			PdfCosStream pdfCosStream = shading.CosShading as PdfCosStream;
 			if (pdfCosStream == null)
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private void ReadColor(ref double red, ref double green, ref double blue)
 		{
-			// Unused slots stay zero; the buffer is sized for the most components SearchOutline
+			// Unused slots stay zero; the buffer is sized for the most components Initialize
 			// accepts.
 			double[] array = new double[8];
 			for (int i = 0; i < this.componentCount; i++)
@@ -124,14 +124,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			blue = (double)array2[2] / 255.0;
 		}
 
-		internal int TestStream(MeshVertex vertex, PdfMatrix matrix)
+		internal int ReadVertex(MeshVertex vertex, PdfMatrix matrix)
 		{
 			// Each record holds the flag, then the coordinates, then the color; the reads must
 			// follow that order.
 			int result = this.ReadFlag();
-			this.ReadCoordinates(ref vertex.lastVariable, ref vertex.valuesPosition);
-			matrix.TransformPoint(ref vertex.lastVariable, ref vertex.valuesPosition);
-			this.ReadColor(ref vertex.variableCache, ref vertex.variableLength, ref vertex.userDataID);
+			this.ReadCoordinates(ref vertex.x, ref vertex.y);
+			matrix.TransformPoint(ref vertex.x, ref vertex.y);
+			this.ReadColor(ref vertex.red, ref vertex.green, ref vertex.blue);
 			// Every vertex record starts on a byte boundary, so padding bits are skipped here.
 			this.reader.ByteAlign();
 			return result;
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// These vertices carry no flag. The method returns false if the data ends before count
 		/// vertices are read, leaving the earlier ones filled.
 		/// </summary>
-		internal bool DeployMenuItem(MeshVertex[] vertices, int start, int count, PdfMatrix matrix)
+		internal bool ReadVertices(MeshVertex[] vertices, int start, int count, PdfMatrix matrix)
 		{
 			for (int i = start; i < start + count; i++)
 			{
@@ -149,9 +149,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					return false;
 				}
-				this.ReadCoordinates(ref vertices[i].lastVariable, ref vertices[i].valuesPosition);
-				matrix.TransformPoint(ref vertices[i].lastVariable, ref vertices[i].valuesPosition);
-				this.ReadColor(ref vertices[i].variableCache, ref vertices[i].variableLength, ref vertices[i].userDataID);
+				this.ReadCoordinates(ref vertices[i].x, ref vertices[i].y);
+				matrix.TransformPoint(ref vertices[i].x, ref vertices[i].y);
+				this.ReadColor(ref vertices[i].red, ref vertices[i].green, ref vertices[i].blue);
 				this.reader.ByteAlign();
 			}
 			return true;

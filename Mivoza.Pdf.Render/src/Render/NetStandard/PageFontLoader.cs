@@ -230,20 +230,20 @@ namespace Mivoza.Pdf.Render.NetStandard
             OtfEncodingRecordTable cmap = null;
             // The first subtable is the default, so a font whose subtables match none of the rules
             // below still gets a cmap.
-            if (font.AttachDrive != null)
+            if (font.EncodingRecords != null)
             {
-                if (font.AttachDrive.Length > 0)
-                    cmap = font.AttachDrive[0];
+                if (font.EncodingRecords.Length > 0)
+                    cmap = font.EncodingRecords[0];
             }
 
             FontProgramKind fontCMapType = font.Kind;
-            if (font.AttachDrive != null)
+            if (font.EncodingRecords != null)
             {
                 // Every subtable is visited and each match overwrites the earlier one, so the last
                 // matching subtable wins, not the first.
-                for (i = 0; i < font.AttachDrive.Length; i++)
+                for (i = 0; i < font.EncodingRecords.Length; i++)
                 {
-                    OtfEncodingRecordTable table = font.AttachDrive[i];
+                    OtfEncodingRecordTable table = font.EncodingRecords[i];
                     if (fontCMapType == FontProgramKind.Type1)
                     {
                         if (table.PlatformID == 7)
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // A named encoding replaces the whole 256-entry table. Codes the encoding leaves
                 // undefined stay null.
-                povEncoding = SimpleFontEncodings.CopyAction(encodingName.Value);
+                povEncoding = SimpleFontEncodings.GetEncodingTable(encodingName.Value);
             }
             else
             {
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     PdfCosName baseEncoding = encodingDict[PdfNames.BaseEncoding] as PdfCosName;
                     if (baseEncoding != null)
                     {
-                        povEncoding = SimpleFontEncodings.CopyAction(baseEncoding.Value);
+                        povEncoding = SimpleFontEncodings.GetEncodingTable(baseEncoding.Value);
                     }
                     else
                     {
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // is not embedded and not symbolic. Otherwise the table starts all null
                         // and only Differences fill it.
                         if (!fontInfo.IsEmbedded && !symbolic)
-                            povEncoding = SimpleFontEncodings.CopyAction("/StandardEncoding");
+                            povEncoding = SimpleFontEncodings.GetEncodingTable("/StandardEncoding");
                     }
 
                     PdfCosArray differences = encodingDict[PdfNames.Differences] as PdfCosArray;
@@ -373,15 +373,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     else if (!fontInfo.IsEmbedded && !symbolic)
                     {
-                        povEncoding = SimpleFontEncodings.CopyAction("/StandardEncoding");
+                        povEncoding = SimpleFontEncodings.GetEncodingTable("/StandardEncoding");
                     }
                     else if (fontInfo.LoadedProgram.Program.SymbolicFamily == "Symbol")
                     {
-                        povEncoding = SimpleFontEncodings.CopyAction("/Symbol");
+                        povEncoding = SimpleFontEncodings.GetEncodingTable("/Symbol");
                     }
                     else if (fontInfo.LoadedProgram.Program.SymbolicFamily == "ZapfDingbats")
                     {
-                        povEncoding = SimpleFontEncodings.CopyAction("/ZapfDingbats");
+                        povEncoding = SimpleFontEncodings.GetEncodingTable("/ZapfDingbats");
                     }
                 }
             }
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         fontCMapType = FontProgramKind.Type1;
                         if (font is StandardFontProgram)
                         {
-                            fontCMapType = ((StandardFontProgram)font).ChangeMenu;
+                            fontCMapType = ((StandardFontProgram)font).CMapKind;
                         }
                         if (font is TrueTypeFontProgram)
                         {
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         fontCMapType = FontProgramKind.Type1;
                         if (font is StandardFontProgram)
                         {
-                            fontCMapType = ((StandardFontProgram)font).ChangeMenu;
+                            fontCMapType = ((StandardFontProgram)font).CMapKind;
                         }
                         if (font is TrueTypeFontProgram)
                         {
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         if (font is StandardFont || font is CffFontProgram)
                             fontCMapType = FontProgramKind.Type1;
                         else if (font is StandardFontProgram)
-                            fontCMapType = ((StandardFontProgram)font).ChangeMenu;
+                            fontCMapType = ((StandardFontProgram)font).CMapKind;
                         else
                             fontCMapType = FontProgramKind.TrueType;
                     }
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (povEncoding[i] != null)
                     {
-                        glyphs[i] = (ushort)font.ProcessDrive(povEncoding[i]);
+                        glyphs[i] = (ushort)font.GetGlyphIndexByName(povEncoding[i]);
                     }
                 }
             }
@@ -494,13 +494,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (povEncoding[i] != null)
                         {
-                            // With a (1,x) subtable, a name's position in variableCache is used as
+                            // With a (1,x) subtable, a name's position in MacRomanNames is used as
                             // the code. IndexOf gives -1 for an unknown name, and both -1 and
                             // index 0 fall back to lookup by name.
-                            diffValue = Array.IndexOf(SimpleFontEncodings.variableCache, povEncoding[i]);
+                            diffValue = Array.IndexOf(SimpleFontEncodings.MacRomanNames, povEncoding[i]);
                             if (diffValue <= 0)
                             {
-                                glyphs[i] = (ushort)font.ProcessDrive(povEncoding[i]);
+                                glyphs[i] = (ushort)font.GetGlyphIndexByName(povEncoding[i]);
                             }
                             else
                             {
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (povEncoding[i] != null)
                         {
-                            glyphs[i] = (ushort)font.ProcessDrive(povEncoding[i]);
+                            glyphs[i] = (ushort)font.GetGlyphIndexByName(povEncoding[i]);
                             // Lookup by name comes first. If it finds nothing, the raw code is
                             // tried so the character is not lost.
                             if (glyphs[i] == 0)
@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             // Codes that resolved to a glyph but have no name take one from the font's own table,
-            // or else from userDataID. This keeps names available for every drawable code.
+            // or else from WinAnsiNames. This keeps names available for every drawable code.
             for (i = 0; i < 256; i++)
             {
                 if (glyphs[i] != 0 && povEncoding[i] == null)
@@ -541,7 +541,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     else
                     {
-                       povEncoding[i] = SimpleFontEncodings.userDataID[i];
+                       povEncoding[i] = SimpleFontEncodings.WinAnsiNames[i];
                     }
                 }
             }
@@ -550,13 +550,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             fontInfo.CodeToGlyph = glyphs;
 
             // Simple fonts always use a one-byte horizontal code mapping.
-            fontInfo.EncodingCMap = CMap.CopyCondition(true, 1);
+            fontInfo.EncodingCMap = CMap.CreateIdentity(true, 1);
 
             if (encodingName != null)
             {
                 // The encoding name is recorded only when Encoding was a name. Dictionary
-                // encodings leave CopyStream unset.
-                fontInfo.EncodingCMap.CopyStream = encodingName.Value;
+                // encodings leave Name unset.
+                fontInfo.EncodingCMap.Name = encodingName.Value;
             }
         }
 
@@ -650,15 +650,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (encodingName.Value == "/Identity-H")
                 {
-                    fontInfo.EncodingCMap = CMap.CopyCondition(true, 2);
+                    fontInfo.EncodingCMap = CMap.CreateIdentity(true, 2);
                 }
                 else if (encodingName.Value == "/Identity-V")
                 {
-                    fontInfo.EncodingCMap = CMap.CopyCondition(false, 2);
+                    fontInfo.EncodingCMap = CMap.CreateIdentity(false, 2);
                 }
                 else
                 {
-                    fontInfo.EncodingCMap = CMap.UnregisterPartition(encodingName.Value);
+                    fontInfo.EncodingCMap = CMap.GetPredefined(encodingName.Value);
                 }
             }
             else if (encoding is PdfCosStream)
@@ -671,18 +671,18 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (encodingName2.Value == "/GB-EUC-H")
                     {
-                        fontInfo.EncodingCMap = CMap.UnregisterPartition("/GBK-EUC-H");
+                        fontInfo.EncodingCMap = CMap.GetPredefined("/GBK-EUC-H");
                     }
                     else if (encodingName2.Value == "/DLIdent-H")
                     {
-                        fontInfo.EncodingCMap = CMap.CopyCondition(true, 2);
+                        fontInfo.EncodingCMap = CMap.CreateIdentity(true, 2);
                     }
                 }
 
                 // Any other CMap stream, or one with no CMapName, is parsed from its own contents.
                 if (fontInfo.EncodingCMap == null)
                 {
-                    fontInfo.EncodingCMap = CMap.TestStream((PdfCosStream)encoding);
+                    fontInfo.EncodingCMap = CMap.Parse((PdfCosStream)encoding);
                 }
             }
 
@@ -716,15 +716,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                     font.SelectEncodingRecord();
                     switch (registryOrdering)
                     {
-                        case "Adobe-CNS1": fontInfo.ToUnicodeCMap = CMap.UnregisterPartition("/Adobe-CNS1-UCS2");
+                        case "Adobe-CNS1": fontInfo.ToUnicodeCMap = CMap.GetPredefined("/Adobe-CNS1-UCS2");
                             break;
-                        case "Adobe-GB1": fontInfo.ToUnicodeCMap = CMap.UnregisterPartition("/Adobe-GB1-UCS2");
+                        case "Adobe-GB1": fontInfo.ToUnicodeCMap = CMap.GetPredefined("/Adobe-GB1-UCS2");
                             break;
-                        case "Adobe-Japan1": fontInfo.ToUnicodeCMap = CMap.UnregisterPartition("/Adobe-Japan1-UCS2");
+                        case "Adobe-Japan1": fontInfo.ToUnicodeCMap = CMap.GetPredefined("/Adobe-Japan1-UCS2");
                             break;
-                        case "Adobe-Japan2": fontInfo.ToUnicodeCMap = CMap.UnregisterPartition("/Adobe-Japan2-UCS2");
+                        case "Adobe-Japan2": fontInfo.ToUnicodeCMap = CMap.GetPredefined("/Adobe-Japan2-UCS2");
                             break;
-                        case "Adobe-Korea1": fontInfo.ToUnicodeCMap = CMap.UnregisterPartition("/Adobe-Korea1-UCS2");
+                        case "Adobe-Korea1": fontInfo.ToUnicodeCMap = CMap.GetPredefined("/Adobe-Korea1-UCS2");
                             break;
                     }
                 }
@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // EncodingCMap must be set by this point. It comes from the Encoding entry, so a CID
             // font with no usable Encoding reaches here with it null.
-            fontInfo.IsHorizontal = fontInfo.EncodingCMap.SplitControl;
+            fontInfo.IsHorizontal = fontInfo.EncodingCMap.Horizontal;
 
             // For these outline kinds the map is read a second time through PdfNumberReader,
             // replacing the array filled above.

@@ -21,18 +21,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// </summary>
 	internal class PageRenderPipeline
 	{
-		private bool lastVariable;
-		private PdfPage valuesPosition;
-		private int variableCache;
-		private List<PdfRenderingError> variableLength;
-		private PdfRenderingErrorHandling userDataID;
-		private PdfMatrix categoryDisposed;
-		private RenderNodeRecorder parentColor;
-		private List<RenderingContentParser> nodePosition;
-		private PdfImageDecoderContext sessionCollection;
-		private PdfFontSubstitution activeOptions;
-		private Dictionary<long, object> timerAvailable;
-		private bool activeTimer;
+		private bool nextGenEngine;
+		private PdfPage page;
+		private int pageIndex;
+		private List<PdfRenderingError> renderingErrors;
+		private PdfRenderingErrorHandling errorHandling;
+		private PdfMatrix pageMatrix;
+		private RenderNodeRecorder recorder;
+		private List<RenderingContentParser> runningParsers;
+		private PdfImageDecoderContext imageDecoderContext;
+		private PdfFontSubstitution fontSubstitution;
+		private Dictionary<long, object> sharedFonts;
+		private bool cancelled;
 
 		/// <summary>
 		/// The constructor argument names do not match the fields they fill: the page goes into
@@ -41,14 +41,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal PageRenderPipeline ( PdfPage lastVariable, int valuesPosition, List<PdfRenderingError> variableCache )
 		{
-			this.valuesPosition = lastVariable;
-			nodePosition = new List<RenderingContentParser>();
+			this.page = lastVariable;
+			runningParsers = new List<RenderingContentParser>();
 
-			activeTimer = false;
-			this.lastVariable = false;
+			cancelled = false;
+			this.nextGenEngine = false;
 
-			this.variableCache = valuesPosition;
-			variableLength = variableCache;
+			this.pageIndex = valuesPosition;
+			renderingErrors = variableCache;
 		}
 
 		/// <summary>
@@ -58,11 +58,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal PdfRenderNode RenderPage ( PdfTileRenderer lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
 		{
 			// CropBox takes precedence. MediaBox is used only when no crop box is present.
-			PdfStandardRectangle bbox = this.valuesPosition.CropBox;
+			PdfStandardRectangle bbox = this.page.CropBox;
 
 			if (bbox == null)
 			{
-				bbox = this.valuesPosition.MediaBox;
+				bbox = this.page.MediaBox;
 			}
 
 			// Passing the box through BoundingBox gives corners in a normalized order, so later
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			BoundingBox boundingBox = new BoundingBox(bbox.LLX, bbox.LLY, bbox.URX, bbox.URY);
 			bbox = new PdfStandardRectangle(boundingBox.X1, boundingBox.Y1, boundingBox.X2, boundingBox.Y2);
 
-			categoryDisposed = new PdfMatrix();
+			pageMatrix = new PdfMatrix();
 
 			// The scale is fixed at 1, so one PDF unit maps to one output unit here; any zoom
 			// comes from the tile renderer's matrix below.
@@ -78,16 +78,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double height = 1;
 
 			// place 0,0 PDF coordinates in left bottom corner and flip Y axis
-			categoryDisposed.Translate(-bbox.LLX, -bbox.URY);
-			categoryDisposed.Multiply(PdfMatrix.ScaledMatrix(width, -height), true);
+			pageMatrix.Translate(-bbox.LLX, -bbox.URY);
+			pageMatrix.Multiply(PdfMatrix.ScaledMatrix(width, -height), true);
 
-			categoryDisposed.Multiply(PdfMatrix.RotatedMatrix(this.valuesPosition.Rotation), true);
+			pageMatrix.Multiply(PdfMatrix.RotatedMatrix(this.page.Rotation), true);
 
 			// With these engine flags the surface origin is reset to (0,0), and a tile renderer,
 			// if present, replaces the page matrix with its own.
 			if (userDataID.ContainsKey("Quadrifoglio") || userDataID.ContainsKey("Experimental"))
 			{
-				this.lastVariable = true;
+				this.nextGenEngine = true;
 
 				if (variableLength.RenderingSurface != null)
 				{
@@ -98,15 +98,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (lastVariable != null)
 				{
-					categoryDisposed = lastVariable.GraphicRenderer.GetRenderingMatrix(bbox.LLX, bbox.LLY, bbox.URX, bbox.URY, this.valuesPosition.Rotation);
+					pageMatrix = lastVariable.GraphicRenderer.GetRenderingMatrix(bbox.LLX, bbox.LLY, bbox.URX, bbox.URY, this.page.Rotation);
 				}
 			}
 
 			PdfRenderNode valuesPositionResult = null;
 
-			if (!activeTimer)
+			if (!cancelled)
 			{
-				valuesPositionResult = SortConnection(lastVariable, valuesPosition, variableCache, variableLength, userDataID);
+				valuesPositionResult = RenderContent(lastVariable, valuesPosition, variableCache, variableLength, userDataID);
 			}
 
 			return valuesPositionResult;
@@ -118,11 +118,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void Cancel ()
 		{
-			activeTimer = true;
+			cancelled = true;
 
-			for (int index = 0; index < nodePosition.Count; index++)
+			for (int index = 0; index < runningParsers.Count; index++)
 			{
-				nodePosition[index].Stop();
+				runningParsers[index].Stop();
 			}
 		}
 
@@ -130,54 +130,54 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// A tile renderer selects the TileForwardingNodeRecorder output path and also turns on buffered image
 		/// decoding for the image context built later.
 		/// </summary>
-		private PdfRenderNode SortConnection ( PdfTileRenderer lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
+		private PdfRenderNode RenderContent ( PdfTileRenderer lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
 		{
 			if (lastVariable != null)
 			{
 				userDataID["UseBuffer"] = "true";
-				parentColor = new TileForwardingNodeRecorder(lastVariable, variableLength);
+				recorder = new TileForwardingNodeRecorder(lastVariable, variableLength);
 			}
 			else 
 			{
-				parentColor = new RenderNodeRecorder();
+				recorder = new RenderNodeRecorder();
 			}
 
-			return SortConnection(parentColor, valuesPosition, variableCache, variableLength, userDataID);
+			return RenderContent(recorder, valuesPosition, variableCache, variableLength, userDataID);
 		}
 
 		/// <summary>
 		/// Returns the output provider's DrawImageMask result. That result is also returned on
 		/// cancellation, so a caller may receive a partly drawn page.
 		/// </summary>
-		private PdfRenderNode SortConnection ( RenderNodeRecorder lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
+		private PdfRenderNode RenderContent ( RenderNodeRecorder lastVariable, double valuesPosition, double variableCache, PdfRendererSettings variableLength, Dictionary<string, string> userDataID )
 		{
-			activeOptions = variableLength.FontSubstitution;
-			timerAvailable = variableLength.Settings;
+			fontSubstitution = variableLength.FontSubstitution;
+			sharedFonts = variableLength.Settings;
 
-			this.lastVariable = userDataID.ContainsKey("Quadrifoglio");
-			this.userDataID = variableLength.ErrorHandling;
+			this.nextGenEngine = userDataID.ContainsKey("Quadrifoglio");
+			this.errorHandling = variableLength.ErrorHandling;
 
-			PdfStandardRectangle bbox = this.valuesPosition.CropBox;
+			PdfStandardRectangle bbox = this.page.CropBox;
 
 			if (bbox == null)
 			{
-				bbox = this.valuesPosition.MediaBox;
+				bbox = this.page.MediaBox;
 			}
 
-			sessionCollection = new PdfImageDecoderContext();
+			imageDecoderContext = new PdfImageDecoderContext();
 
-			sessionCollection.UseBuffer = userDataID.ContainsKey("UseBuffer");
-			sessionCollection.DecodeForRendering = userDataID.ContainsKey("FastJpegHandling");
-			sessionCollection.DecodeForNextGenEngine = userDataID.ContainsKey("Quadrifoglio");
-			sessionCollection.DecodeForNextGenNativeEngine = userDataID.ContainsKey("NativeQuadrifoglio");
-			sessionCollection.DecodeToBgra = userDataID.ContainsKey("DecodeToBgra");
-			sessionCollection.AlignStrideTo4Bytes = userDataID.ContainsKey("AlignStrideTo4Bytes");
-			sessionCollection.Force32BitImages = userDataID.ContainsKey("Force32BitImages");
+			imageDecoderContext.UseBuffer = userDataID.ContainsKey("UseBuffer");
+			imageDecoderContext.DecodeForRendering = userDataID.ContainsKey("FastJpegHandling");
+			imageDecoderContext.DecodeForNextGenEngine = userDataID.ContainsKey("Quadrifoglio");
+			imageDecoderContext.DecodeForNextGenNativeEngine = userDataID.ContainsKey("NativeQuadrifoglio");
+			imageDecoderContext.DecodeToBgra = userDataID.ContainsKey("DecodeToBgra");
+			imageDecoderContext.AlignStrideTo4Bytes = userDataID.ContainsKey("AlignStrideTo4Bytes");
+			imageDecoderContext.Force32BitImages = userDataID.ContainsKey("Force32BitImages");
 
 			PdfStream contentStream = null;
 			// Contents may be an array of streams or a single stream. Array entries that are not
 			// streams are skipped.
-			PdfCosArray contentArray = this.valuesPosition.CosDictionary[PdfNames.Contents] as PdfCosArray;
+			PdfCosArray contentArray = this.page.CosDictionary[PdfNames.Contents] as PdfCosArray;
 
 			if (contentArray != null)
 			{
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				for (int i = 0; i < contentArray.Length; i++)
 				{
-					if (activeTimer)
+					if (cancelled)
 					{
 						return lastVariable.Head;
 					}
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else
 			{
-				PdfCosStream stream = this.valuesPosition.CosDictionary[PdfNames.Contents] as PdfCosStream;
+				PdfCosStream stream = this.page.CosDictionary[PdfNames.Contents] as PdfCosStream;
 
 				if (stream != null)
 				{
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 
-			if (activeTimer)
+			if (cancelled)
 			{
 				return lastVariable.Head;
 			}
@@ -224,16 +224,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// the document and may have been read before.
 					contentStream.Position = 0;
 
-					RenderingContentParser pagesourceManager = new RenderingContentParser(timerAvailable, this.variableCache, this.variableLength);
+					RenderingContentParser pagesourceManager = new RenderingContentParser(sharedFonts, this.pageIndex, this.renderingErrors);
 
-					pagesourceManager.currentOptions = activeOptions;
-					pagesourceManager.IncreasePane = sessionCollection;
+					pagesourceManager.currentOptions = fontSubstitution;
+					pagesourceManager.ImageDecoderContext = imageDecoderContext;
 
-					pagesourceManager.Context = this.valuesPosition;
+					pagesourceManager.Context = this.page;
 
-					pagesourceManager.PublishActivity = this.userDataID;
+					pagesourceManager.ErrorHandling = this.errorHandling;
 
-					nodePosition.Add(pagesourceManager);
+					runningParsers.Add(pagesourceManager);
 
 					// Handlers are attached before parsing and detached right after, so a parser
 					// never calls back into this instance after its content is done.
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					// Removing the parser makes a later JoinSymbol call stop only parsers that are
 					// still running.
-					bool del = nodePosition.Remove(pagesourceManager);
+					bool del = runningParsers.Remove(pagesourceManager);
 				}
 
 				bool renderText = variableLength.RenderText;
@@ -261,25 +261,25 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				try
 				{
-				for (int i = 0; i < this.valuesPosition.Annotations.Count; i++)
+				for (int i = 0; i < this.page.Annotations.Count; i++)
 				{
-					if (activeTimer)
+					if (cancelled)
 					{
 						return lastVariable.Head;
 					}
 
-					if (this.valuesPosition.Annotations[i].Type == PdfAnnotationType.FormField)
+					if (this.page.Annotations[i].Type == PdfAnnotationType.FormField)
 					{
 						// Form field widgets with print-only visibility are never drawn on screen;
 						// other annotations are skipped when marked hidden or invisible.
-						if (((this.valuesPosition.Annotations[i] as PdfFieldWidget).Visibility != PdfFieldWidgetVisibility.OnlyPrint) && variableLength.RenderFormFields)
+						if (((this.page.Annotations[i] as PdfFieldWidget).Visibility != PdfFieldWidgetVisibility.OnlyPrint) && variableLength.RenderFormFields)
 						{
-							DrawAnnotation(this.valuesPosition.Annotations[i]);
+							DrawAnnotation(this.page.Annotations[i]);
 						}
 					}
-					else if (variableLength.RenderAnnotations && !this.valuesPosition.Annotations[i].Hidden && !this.valuesPosition.Annotations[i].Invisible)
+					else if (variableLength.RenderAnnotations && !this.page.Annotations[i].Hidden && !this.page.Annotations[i].Invisible)
 					{
-						DrawAnnotation(this.valuesPosition.Annotations[i]);
+						DrawAnnotation(this.page.Annotations[i]);
 					}
 				}
 
@@ -314,9 +314,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					throw;
 				}
 
-				PdfRenderingError error = new PdfRenderingError(this.variableCache, PdfRenderingErrorType.GenericError, exception.Message);
+				PdfRenderingError error = new PdfRenderingError(this.pageIndex, PdfRenderingErrorType.GenericError, exception.Message);
 
-				this.variableLength.Add(error);
+				this.renderingErrors.Add(error);
 			}
 
 			return lastVariable.Head;
@@ -497,30 +497,30 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
-			matrix.Multiply(categoryDisposed, true);
+			matrix.Multiply(pageMatrix, true);
 
-			parentColor.SaveGraphicsState(lastVariable, matrix);
+			recorder.SaveGraphicsState(lastVariable, matrix);
 		}
 
 		private void RestoreState ( PdfRenderingGraphicsState lastVariable )
 		{
 			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
-			matrix.Multiply(categoryDisposed, true);
+			matrix.Multiply(pageMatrix, true);
 
-			parentColor.RestoreGraphicsState(lastVariable, matrix);
+			recorder.RestoreGraphicsState(lastVariable, matrix);
 		}
 
 		private void SetBlendMode ( PdfRenderingGraphicsState lastVariable )
 		{
-			parentColor.SetBlendMode(lastVariable);
+			recorder.SetBlendMode(lastVariable);
 		}
 
 		private void StrokePath ( GraphicPath lastVariable, PdfRenderingGraphicsState valuesPosition, bool variableCache )
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
-			matrix.Multiply(categoryDisposed, true);
+			matrix.Multiply(pageMatrix, true);
 
 			if (valuesPosition.StrokeColorSpace != null)
 			{
@@ -531,33 +531,33 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (valuesPosition.StrokePattern.Shading != null)
 					{
-						parentColor.SaveGraphicsState(valuesPosition, matrix);
-						parentColor.ClipStrokePath(lastVariable, valuesPosition, matrix);
-						parentColor.FillShading(valuesPosition.StrokePattern.Shading, valuesPosition, categoryDisposed, false, true);
+						recorder.SaveGraphicsState(valuesPosition, matrix);
+						recorder.ClipStrokePath(lastVariable, valuesPosition, matrix);
+						recorder.FillShading(valuesPosition.StrokePattern.Shading, valuesPosition, pageMatrix, false, true);
 
-						parentColor.EndClip();
+						recorder.EndClip();
 
 						valuesPosition.ClipDepth -= 1;
 
-						parentColor.RestoreGraphicsState(valuesPosition, matrix);
+						recorder.RestoreGraphicsState(valuesPosition, matrix);
 
 						return;
 					}
 
-					parentColor.SaveGraphicsState(valuesPosition, matrix);
-					parentColor.ClipStrokePath(lastVariable, valuesPosition, matrix);
-					parentColor.RenderPattern(lastVariable, valuesPosition, categoryDisposed, true);
+					recorder.SaveGraphicsState(valuesPosition, matrix);
+					recorder.ClipStrokePath(lastVariable, valuesPosition, matrix);
+					recorder.RenderPattern(lastVariable, valuesPosition, pageMatrix, true);
 
-					parentColor.EndClip();
+					recorder.EndClip();
 
 					valuesPosition.ClipDepth -= 1;
 
-					parentColor.RestoreGraphicsState(valuesPosition, matrix);
+					recorder.RestoreGraphicsState(valuesPosition, matrix);
 
 					return;
 				}
 
-				parentColor.StrokePath(lastVariable, valuesPosition, matrix, variableCache);
+				recorder.StrokePath(lastVariable, valuesPosition, matrix, variableCache);
 			}
 		}
 
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
-			matrix.Multiply(categoryDisposed, true);
+			matrix.Multiply(pageMatrix, true);
 
 			if (valuesPosition.FillColorSpace != null)
 			{
@@ -573,33 +573,33 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (valuesPosition.FillPattern.Shading != null)
 					{
-						parentColor.SaveGraphicsState(valuesPosition, matrix);
-						parentColor.ClipPath(lastVariable, valuesPosition, matrix, variableCache, variableLength);
-						parentColor.FillShading(valuesPosition.FillPattern.Shading, valuesPosition, categoryDisposed, variableLength, false);
+						recorder.SaveGraphicsState(valuesPosition, matrix);
+						recorder.ClipPath(lastVariable, valuesPosition, matrix, variableCache, variableLength);
+						recorder.FillShading(valuesPosition.FillPattern.Shading, valuesPosition, pageMatrix, variableLength, false);
 
-						parentColor.EndClip();
+						recorder.EndClip();
 
 						valuesPosition.ClipDepth -= 1;
 
-						parentColor.RestoreGraphicsState(valuesPosition, matrix);
+						recorder.RestoreGraphicsState(valuesPosition, matrix);
 
 						return;
 					}
 
-					parentColor.SaveGraphicsState(valuesPosition, matrix);
-					parentColor.ClipPath(lastVariable, valuesPosition, matrix, variableCache, variableLength);
-					parentColor.RenderPattern(lastVariable, valuesPosition, categoryDisposed, variableLength);
+					recorder.SaveGraphicsState(valuesPosition, matrix);
+					recorder.ClipPath(lastVariable, valuesPosition, matrix, variableCache, variableLength);
+					recorder.RenderPattern(lastVariable, valuesPosition, pageMatrix, variableLength);
 
-					parentColor.EndClip();
+					recorder.EndClip();
 
 					valuesPosition.ClipDepth -= 1;
 
-					parentColor.RestoreGraphicsState(valuesPosition, matrix);
+					recorder.RestoreGraphicsState(valuesPosition, matrix);
 
 					return;
 				}
 
-				parentColor.FillPath(lastVariable, valuesPosition, matrix, variableCache, variableLength);
+				recorder.FillPath(lastVariable, valuesPosition, matrix, variableCache, variableLength);
 			}
 		}
 
@@ -617,25 +617,25 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
-			matrix.Multiply(categoryDisposed, true);
+			matrix.Multiply(pageMatrix, true);
 
 			lastVariable.JoinSymbol();
 
-			parentColor.ClipPath(lastVariable, valuesPosition, matrix, variableCache, variableLength);
+			recorder.ClipPath(lastVariable, valuesPosition, matrix, variableCache, variableLength);
 		}
 
 		private void PopClip ()
 		{
-			parentColor.EndClip();
+			recorder.EndClip();
 		}
 
 		private void FillShading ( GraphicShading lastVariable, PdfRenderingGraphicsState valuesPosition )
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
-			matrix.Multiply(categoryDisposed, true);
+			matrix.Multiply(pageMatrix, true);
 
-			parentColor.FillShading(lastVariable, valuesPosition, matrix, true, false);
+			recorder.FillShading(lastVariable, valuesPosition, matrix, true, false);
 		}
 
 		/// <summary>
@@ -655,8 +655,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// The unmodified CTM copy in matrix is what gets passed, while the state passed
 			// alongside it holds the device CTM.
-			valuesPosition.CTM.Multiply(categoryDisposed, true);
-			parentColor.FillImage(lastVariable, valuesPosition, matrix);
+			valuesPosition.CTM.Multiply(pageMatrix, true);
+			recorder.FillImage(lastVariable, valuesPosition, matrix);
 
 			valuesPosition.CTM.M11 = a;
 			valuesPosition.CTM.M12 = b;
@@ -677,8 +677,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double e = valuesPosition.CTM.TX;
 			double f = valuesPosition.CTM.TY;
 
-			valuesPosition.CTM.Multiply(categoryDisposed, true);
-			parentColor.FillImageWithMask(lastVariable, valuesPosition, matrix);
+			valuesPosition.CTM.Multiply(pageMatrix, true);
+			recorder.FillImageWithMask(lastVariable, valuesPosition, matrix);
 
 			valuesPosition.CTM.M11 = a;
 			valuesPosition.CTM.M12 = b;
@@ -699,8 +699,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double e = valuesPosition.CTM.TX;
 			double f = valuesPosition.CTM.TY;
 
-			valuesPosition.CTM.Multiply(categoryDisposed, true);
-			parentColor.FillImageMask(lastVariable, valuesPosition, matrix);
+			valuesPosition.CTM.Multiply(pageMatrix, true);
+			recorder.FillImageMask(lastVariable, valuesPosition, matrix);
 
 			valuesPosition.CTM.M11 = a;
 			valuesPosition.CTM.M12 = b;
@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// form, and that layer is closed by EndGroup after the content.
 					if (!(valuesPosition.BlendMode == PdfBlendMode.Normal) || (valuesPosition.SoftMask != null))
 					{
-						if (!this.lastVariable)
+						if (!this.nextGenEngine)
 						{
 							MatrixHelper.TransformRectangle(matrix, bbox);
 						}
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					if (transparencyGroup != null)
 					{
-						if (valuesPosition.BlendMode == PdfBlendMode.Normal && !this.lastVariable)
+						if (valuesPosition.BlendMode == PdfBlendMode.Normal && !this.nextGenEngine)
 						{
 							MatrixHelper.TransformRectangle(matrix, bbox);
 						}
@@ -780,15 +780,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// PopClip restores after parsing.
 					ClipPath(clip, gs, PdfFillMode.Clip, false);
 
-					RenderingContentParser form = new RenderingContentParser(gs, timerAvailable, this.variableCache, variableLength);
+					RenderingContentParser form = new RenderingContentParser(gs, sharedFonts, this.pageIndex, renderingErrors);
 
-					form.PublishActivity = userDataID;
-					form.currentOptions = activeOptions;
+					form.ErrorHandling = errorHandling;
+					form.currentOptions = fontSubstitution;
 
 					form.Context = new PdfFormXObject(lastVariable);
-					form.IncreasePane = sessionCollection;
+					form.ImageDecoderContext = imageDecoderContext;
 
-					nodePosition.Add(form);
+					runningParsers.Add(form);
 
 					AttachHandlers(form);
 
@@ -798,7 +798,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					catch (PdfInvalidPageContentException)
 					{
-						if ((userDataID == PdfRenderingErrorHandling.ThrowException) || (userDataID == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors))
+						if ((errorHandling == PdfRenderingErrorHandling.ThrowException) || (errorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors))
 						{
 							throw;
 						}
@@ -808,7 +808,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					DetachHandlers(form);
 
-					bool del = nodePosition.Remove(form);
+					bool del = runningParsers.Remove(form);
 
 					PopClip();
 
@@ -846,17 +846,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 					matrix.Multiply(lastVariable.SoftMask.Mask.Matrix, false);
 				}
 
-				if (!this.lastVariable)
+				if (!this.nextGenEngine)
 				{
 					MatrixHelper.TransformRectangle(matrix, bbox);
-					MatrixHelper.TransformRectangle(categoryDisposed, bbox);
+					MatrixHelper.TransformRectangle(pageMatrix, bbox);
 				}
 				else
 				{
 					lastVariable.CTM = matrix;
 				}
 
-				parentColor.BeginSoftMask(bbox, lastVariable);
+				recorder.BeginSoftMask(bbox, lastVariable);
 				// The saved CTM is put back right after the mask target is set up, because the
 				// flagged engine path replaced it.
 				lastVariable.CTM = savedCTM;
@@ -874,10 +874,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 				DrawFormXObject(lastVariable.SoftMask.Mask.CosDictionary as PdfCosStream, gs, false);
 				lastVariable.SoftMask.Mask.TransparencyGroup = group;
 
-				parentColor.EndSoftMask(lastVariable);
+				recorder.EndSoftMask(lastVariable);
 			}
 
-			parentColor.SetSoftMask(lastVariable);
+			recorder.SetSoftMask(lastVariable);
 		}
 
 		/// <summary>
@@ -919,13 +919,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
-			matrix.Multiply(categoryDisposed, true);
-			parentColor.BeginPatternTile(lastVariable, valuesPosition, matrix);
+			matrix.Multiply(pageMatrix, true);
+			recorder.BeginPatternTile(lastVariable, valuesPosition, matrix);
 		}
 
 		private void EndPatternTile ( GraphicPattern lastVariable )
 		{
-			parentColor.EndPatternTile(lastVariable);
+			recorder.EndPatternTile(lastVariable);
 		}
 
 		/// <summary>
@@ -981,10 +981,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 						pattern.Bbox = rectangle;
 						BeginPatternTile(pattern, gs);
 
-						RenderingContentParser tpl = new RenderingContentParser(gs, timerAvailable, this.variableCache, variableLength);
+						RenderingContentParser tpl = new RenderingContentParser(gs, sharedFonts, this.pageIndex, renderingErrors);
 
 						tpl.Context = tiling.PatternContainer;
-						tpl.IncreasePane = sessionCollection;
+						tpl.ImageDecoderContext = imageDecoderContext;
 
 						AttachHandlers(tpl);
 
@@ -1059,13 +1059,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
-			matrix.Multiply(categoryDisposed, true);
+			matrix.Multiply(pageMatrix, true);
 
 			// Type 3 style glyphs are drawn as form content; every other glyph outline is gathered
 			// into a single path placed at each glyph's position.
 			if (lastVariable.ReferenceHelper.LoadedProgram.Program.Kind == FontProgramKind.Type3)
 			{
-				DisconnectOptions(lastVariable);
+				ShowType3Text(lastVariable);
 			}
 			else
 			{
@@ -1154,7 +1154,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void DisconnectOptions ( PdfRenderingGraphicsState lastVariable )
+		private void ShowType3Text ( PdfRenderingGraphicsState lastVariable )
 		{
 			PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
 
@@ -1163,7 +1163,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// A glyph without its own resources takes the page resources.
 			if (lastVariable.FontDictionary[PdfNames.Resources] == null)
 			{
-				lastVariable.FontDictionary[PdfNames.Resources] = valuesPosition.CosDictionary[PdfNames.Resources];
+				lastVariable.FontDictionary[PdfNames.Resources] = page.CosDictionary[PdfNames.Resources];
 			}
 			// The state is copied so that setting the stroke color to the fill color does not
 			// affect the caller's state.
@@ -1237,21 +1237,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfMatrix matrix = new PdfMatrix(valuesPosition.CTM);
 
-			matrix.Multiply(categoryDisposed, true);
+			matrix.Multiply(pageMatrix, true);
 
 			// The box is copied before being transformed, because the caller keeps using the
 			// untransformed array as the form clip.
 			double[] pdfBbox = new double[lastVariable.Length];
 			Array.Copy(lastVariable, pdfBbox, lastVariable.Length);
 
-			MatrixHelper.TransformRectangle(categoryDisposed, pdfBbox);
+			MatrixHelper.TransformRectangle(pageMatrix, pdfBbox);
 
-			parentColor.BeginTransparencyGroup(lastVariable, pdfBbox, valuesPosition, matrix, variableCache);
+			recorder.BeginTransparencyGroup(lastVariable, pdfBbox, valuesPosition, matrix, variableCache);
 		}
 
 		private void EndTransparencyGroup ( PdfRenderingGraphicsState lastVariable, PdfTransparencyGroup valuesPosition )
 		{
-			parentColor.EndTransparencyGroup(lastVariable, valuesPosition);
+			recorder.EndTransparencyGroup(lastVariable, valuesPosition);
 		}
 
 		private void BeginGroup ( double[] lastVariable, PdfRenderingGraphicsState valuesPosition )
@@ -1259,14 +1259,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double[] pdfBboxCopy = new double[lastVariable.Length];
 			Array.Copy(lastVariable, pdfBboxCopy, lastVariable.Length);
 
-			MatrixHelper.TransformRectangle(categoryDisposed, pdfBboxCopy);
+			MatrixHelper.TransformRectangle(pageMatrix, pdfBboxCopy);
 
-			parentColor.BeginGroup(pdfBboxCopy, valuesPosition);
+			recorder.BeginGroup(pdfBboxCopy, valuesPosition);
 		}
 
 		private void EndGroup ( PdfRenderingGraphicsState lastVariable )
 		{
-			parentColor.EndGroup(lastVariable);
+			recorder.EndGroup(lastVariable);
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
 	internal partial class RenderingContentParser : PdfContentParser
 	{
-		internal int HideComponent
+		internal int InitialClipDepth
 		{
 			get
 			{
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal int IncreaseServer
+		internal int TextObjectCounter
 		{
 			get
 			{
@@ -41,19 +41,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal PdfImageDecoderContext IncreasePane
+		internal PdfImageDecoderContext ImageDecoderContext
 		{
 			get
 			{
-				return this.dataInstance;
+				return this.imageDecoderContext;
 			}
 			set
 			{
-				this.dataInstance = value;
+				this.imageDecoderContext = value;
 			}
 		}
 
-		internal PdfRenderingErrorHandling PublishActivity
+		internal PdfRenderingErrorHandling ErrorHandling
 		{
 			get
 			{
@@ -552,11 +552,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.CS)
 			{
-				this.LoadView(objectOperands[0] as PdfCosName);
+				this.SetStrokeColorSpace(objectOperands[0] as PdfCosName);
 			}
 			else if (op == PdfContentStreamOperatorType.cs)
 			{
-				this.ReduceDrive(objectOperands[0] as PdfCosName);
+				this.SetFillColorSpace(objectOperands[0] as PdfCosName);
 			}
 			else if (op == PdfContentStreamOperatorType.SC)
 			{
@@ -657,7 +657,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// The shorthand color operators switch the color space first, so the component
 				// count below matches the new space.
-				this.LoadView(PdfNames.DeviceGray);
+				this.SetStrokeColorSpace(PdfNames.DeviceGray);
 				PdfGraphicsState state = this.graphicsState.Peek();
 				double[] color = new double[state.StrokeColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, color, 0, color.Length);
@@ -665,7 +665,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.g)
 			{
-				this.ReduceDrive(PdfNames.DeviceGray);
+				this.SetFillColorSpace(PdfNames.DeviceGray);
 				PdfGraphicsState state = this.graphicsState.Peek();
 				double[] color = new double[state.FillColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, color, 0, color.Length);
@@ -673,7 +673,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.RG)
 			{
-				this.LoadView(PdfNames.DeviceRGB);
+				this.SetStrokeColorSpace(PdfNames.DeviceRGB);
 				PdfGraphicsState state = this.graphicsState.Peek();
 				double[] color = new double[state.StrokeColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, color, 0, color.Length);
@@ -681,7 +681,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.rg)
 			{
-				this.ReduceDrive(PdfNames.DeviceRGB);
+				this.SetFillColorSpace(PdfNames.DeviceRGB);
 				PdfGraphicsState state = this.graphicsState.Peek();
 				double[] color = new double[state.FillColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, color, 0, color.Length);
@@ -689,7 +689,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.K)
 			{
-				this.LoadView(PdfNames.DeviceCMYK);
+				this.SetStrokeColorSpace(PdfNames.DeviceCMYK);
 				PdfGraphicsState state = this.graphicsState.Peek();
 				double[] color = new double[state.StrokeColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, color, 0, color.Length);
@@ -697,7 +697,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.k)
 			{
-				this.ReduceDrive(PdfNames.DeviceCMYK);
+				this.SetFillColorSpace(PdfNames.DeviceCMYK);
 				PdfGraphicsState state = this.graphicsState.Peek();
 				double[] color = new double[state.FillColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, color, 0, color.Length);
@@ -766,7 +766,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						{
 							if (subtype.Value == "/Image")
 							{
-								PdfVisualImage visualImage = PdfImageDecoder.Decode(pdfCosStream, true, true, false, this.dataInstance);
+								PdfVisualImage visualImage = PdfImageDecoder.Decode(pdfCosStream, true, true, false, this.imageDecoderContext);
 								if (visualImage != null && visualImage.ImageStream != null)
 								{
 									if (visualImage.IsImageMask)
@@ -777,7 +777,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 									// When DecodeForNextGenEngine is set, masked images take the
 									// plain image path and the decoded mask is left to that
 									// engine.
-									if (visualImage.Mask == null || (visualImage.Mask != null && this.dataInstance.DecodeForNextGenEngine))
+									if (visualImage.Mask == null || (visualImage.Mask != null && this.imageDecoderContext.DecodeForNextGenEngine))
 									{
 										this.imageHandler(new GraphicImage(new ImageRenderingSurface(visualImage, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
 										return;
@@ -847,7 +847,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.BI)
 			{
-				PdfVisualImage inlineImage = base.HandleInlineImage(this.context as PdfContentStreamContainer, null, true, this.dataInstance);
+				PdfVisualImage inlineImage = base.HandleInlineImage(this.context as PdfContentStreamContainer, null, true, this.imageDecoderContext);
 				if (inlineImage != null && inlineImage.ImageStream != null)
 				{
 					if (inlineImage.IsImageMask)
@@ -1088,7 +1088,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// CS: sets the stroke colour space by name: a device space directly, any other name
 		/// through the resources of the content. The colour becomes the initial one of the space.
 		/// </summary>
-		private void LoadView(PdfCosName colorSpaceID)
+		private void SetStrokeColorSpace(PdfCosName colorSpaceID)
 		{
 			PdfGraphicsState state = this.graphicsState.Peek();
 			PdfColorSpace device = PdfColorSpace.CreateFromCosColorSpace(colorSpaceID);
@@ -1103,9 +1103,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// cs: sets the fill colour space by name, as LoadView does for the stroke.
+		/// cs: sets the fill colour space by name, as SetStrokeColorSpace does for the stroke.
 		/// </summary>
-		private void ReduceDrive(PdfCosName colorSpaceID)
+		private void SetFillColorSpace(PdfCosName colorSpaceID)
 		{
 			PdfGraphicsState state = this.graphicsState.Peek();
 			PdfColorSpace device = PdfColorSpace.CreateFromCosColorSpace(colorSpaceID);
@@ -1344,8 +1344,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// byteCount is set by the encoding, so multi-byte codes advance by more than one
 				// byte.
-				charCode = textState.ReferenceHelper.EncodingCMap.SearchOutline(binaryValue, position, out byteCount);
-				glyphCode = textState.ReferenceHelper.EncodingCMap.AllocateAspect(charCode);
+				charCode = textState.ReferenceHelper.EncodingCMap.ReadCharCode(binaryValue, position, out byteCount);
+				glyphCode = textState.ReferenceHelper.EncodingCMap.MapCode(charCode);
 				if (glyphCode >= 0)
 				{
 					this.ShowGlyph(textState, glyphCode);
@@ -1408,7 +1408,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The outline is skipped when the font's outline type equals FontProgramKind.Type3.
 			// It is also skipped for a space that maps to glyph 0 under WinAnsiEncoding, whose
 			// position is still recorded.
-			if (textState.ReferenceHelper.LoadedProgram.Program.Kind != FontProgramKind.Type3 && (glyphCode != 32 || glyphIndex != 0 || !(textState.ReferenceHelper.EncodingCMap.CopyStream == "/WinAnsiEncoding")))
+			if (textState.ReferenceHelper.LoadedProgram.Program.Kind != FontProgramKind.Type3 && (glyphCode != 32 || glyphIndex != 0 || !(textState.ReferenceHelper.EncodingCMap.Name == "/WinAnsiEncoding")))
 			{
 				GlyphDefinition glyphDefinition = textState.ReferenceHelper.LoadedProgram.Program.GetGlyph(glyphIndex, textState.ReferenceHelper);
 				glyphDisplayContext.VectorGlyph = glyphDefinition;
@@ -1435,7 +1435,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private string parserId;
 
-		protected PdfImageDecoderContext dataInstance;
+		protected PdfImageDecoderContext imageDecoderContext;
 
 		private PdfRenderingErrorHandling errorHandling;
 

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 	{
 		private const int MaxLineLength = 65536;
 
-		private byte[] collectionNode;
+		private byte[] rgbaLine;
 		private PdfStripRenderingSurface<byte> provider;
 
 		internal RgbaStripSpanRenderer(PdfStripRenderingSurface<byte> provider)
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			this.provider = provider;
 			// Scratch line for QuoteResource, four bytes per pixel, so a span must not exceed
 			// 65536 pixels.
-			this.collectionNode = new byte[4 * MaxLineLength];
+			this.rgbaLine = new byte[4 * MaxLineLength];
 		}
 
 		internal override void RenderSpans(Scanline activity)
@@ -44,13 +44,13 @@ namespace Mivoza.Pdf.Render.NetStandard{
 			{
 				// Repacks packed ARGB ints in byte order R, G, B, A, with alpha written to the
 				// fourth byte.
-				this.collectionNode[4 * i + 3] = (byte)((buffer[aX + i] >> 24) & 0xFF);
-				this.collectionNode[4 * i + 0] = (byte)((buffer[aX + i] >> 16) & 0xFF);
-				this.collectionNode[4 * i + 1] = (byte)((buffer[aX + i] >> 8) & 0xFF);
-				this.collectionNode[4 * i + 2] = (byte)((buffer[aX + i] >> 0) & 0xFF);
+				this.rgbaLine[4 * i + 3] = (byte)((buffer[aX + i] >> 24) & 0xFF);
+				this.rgbaLine[4 * i + 0] = (byte)((buffer[aX + i] >> 16) & 0xFF);
+				this.rgbaLine[4 * i + 1] = (byte)((buffer[aX + i] >> 8) & 0xFF);
+				this.rgbaLine[4 * i + 2] = (byte)((buffer[aX + i] >> 0) & 0xFF);
 			}
 
-			this.compositor.BlendRgba(this.provider.Bitmap[y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, this.collectionNode, 0, pixelCoverage, pixelCoverageOffset);
+			this.compositor.BlendRgba(this.provider.Bitmap[y - this.provider.Bounds.Y1], (x - this.provider.Bounds.X1) * 4, pixelCount, this.rgbaLine, 0, pixelCoverage, pixelCoverageOffset);
 		}
 
 		internal override void BlendSurface(PdfRenderingSurface surface, int sourceX, int sourceY, int pixelCount, int rowCount, int x, int y, IMaskRenderingSurface mask, int maskOffset)

@@ -753,6 +753,6 @@ namespace Mivoza.Pdf.Render.NetStandard
     }
     internal class MeshVertex
     {
-        internal double lastVariable, valuesPosition, variableCache, variableLength, userDataID;
+        internal double x, y, red, green, blue;
     }
 }

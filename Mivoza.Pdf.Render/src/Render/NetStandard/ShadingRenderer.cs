@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     internal class ShadingRenderer
     {
-        internal const int lastVariable = 256;
+        internal const int ColorTableSize = 256;
 
         private static Mivoza.Pdf.Graphics.PdfMatrix GetDeviceToShadingMatrix(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Graphics.PdfMatrix matrix)
         {
@@ -218,9 +218,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             var colorTable = new byte[1024];
             var rgb = new byte[3];
 
-            for (int entry = 0; entry < lastVariable; entry++)
+            for (int entry = 0; entry < ColorTableSize; entry++)
             {
-                input[0] = ((t1 - t0) * entry / (double)lastVariable) + t0;
+                input[0] = ((t1 - t0) * entry / (double)ColorTableSize) + t0;
                 color = shading.CalculateColor(input);
                 shading.ColorSpace.ConvertToRgb(color, 0, rgb, 0);
                 colorTable[(4 * entry) + alphaIndex] = (byte)alpha;
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     float y = row;
                     inverseMatrix.TransformPoint(ref x, ref y);
 
-                    int index = (int)((((x - x0) * dx) + ((y - y0) * dy)) / lengthSquared * (lastVariable - 1));
+                    int index = (int)((((x - x0) * dx) + ((y - y0) * dy)) / lengthSquared * (ColorTableSize - 1));
 
                     if (index < 0)
                     {
@@ -248,14 +248,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         index = 0;
                     }
-                    else if (index >= lastVariable)
+                    else if (index >= ColorTableSize)
                     {
                         if (!shading.Extend[1])
                         {
                             continue;
                         }
 
-                        index = lastVariable - 1;
+                        index = ColorTableSize - 1;
                     }
 
                     Buffer.BlockCopy(colorTable, index * 4, bitmap[row], col * 4, 4);
@@ -311,9 +311,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             var colorTable = new byte[1024];
             var rgb = new byte[3];
 
-            for (int entry = 0; entry < lastVariable; entry++)
+            for (int entry = 0; entry < ColorTableSize; entry++)
             {
-                input[0] = ((t1 - t0) * entry / (double)lastVariable) + t0;
+                input[0] = ((t1 - t0) * entry / (double)ColorTableSize) + t0;
                 color = shading.CalculateColor(input);
                 shading.ColorSpace.ConvertToRgb(color, 0, rgb, 0);
                 colorTable[(4 * entry) + alphaIndex] = (byte)alpha;
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     float y = row;
                     inverseMatrix.TransformPoint(ref x, ref y);
 
-                    int index = (int)((((x - x0) * dx) + ((y - y0) * dy)) / lengthSquared * (lastVariable - 1));
+                    int index = (int)((((x - x0) * dx) + ((y - y0) * dy)) / lengthSquared * (ColorTableSize - 1));
 
                     if (index < 0)
                     {
@@ -341,14 +341,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         index = 0;
                     }
-                    else if (index >= lastVariable)
+                    else if (index >= ColorTableSize)
                     {
                         if (!shading.Extend[1])
                         {
                             continue;
                         }
 
-                        index = lastVariable - 1;
+                        index = ColorTableSize - 1;
                     }
 
                     Buffer.BlockCopy(colorTable, index * 4, bitmap[row], col * 4, 4);
@@ -416,9 +416,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             var colorTable = new byte[1024];
             var rgb = new byte[3];
 
-            for (int entry = 0; entry < lastVariable; entry++)
+            for (int entry = 0; entry < ColorTableSize; entry++)
             {
-                input[0] = (((t1 - t0) * entry) / (double)lastVariable) + t0;
+                input[0] = (((t1 - t0) * entry) / (double)ColorTableSize) + t0;
                 color = shading.CalculateColor(input);
                 shading.ColorSpace.ConvertToRgb(color, 0, rgb, 0);
                 colorTable[(4 * entry) + alphaIndex] = (byte)alpha;
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                     }
 
-                    int index = (int)(t * (lastVariable - 1));
+                    int index = (int)(t * (ColorTableSize - 1));
                     if (index < 0)
                     {
                         if (!shading.Extend[0])
@@ -502,14 +502,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                         index = 0;
                     }
 
-                    if (index >= lastVariable)
+                    if (index >= ColorTableSize)
                     {
                         if (!shading.Extend[1])
                         {
                             continue;
                         }
 
-                        index = lastVariable - 1;
+                        index = ColorTableSize - 1;
                     }
 
                     Buffer.BlockCopy(colorTable, index * 4, bitmap[row], col * 4, 4);
@@ -572,9 +572,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             var colorTable = new byte[1024];
             var rgb = new byte[3];
 
-            for (int entry = 0; entry < lastVariable; entry++)
+            for (int entry = 0; entry < ColorTableSize; entry++)
             {
-                input[0] = (((t1 - t0) * entry) / (double)lastVariable) + t0;
+                input[0] = (((t1 - t0) * entry) / (double)ColorTableSize) + t0;
                 color = shading.CalculateColor(input);
                 shading.ColorSpace.ConvertToRgb(color, 0, rgb, 0);
                 colorTable[(4 * entry) + alphaIndex] = (byte)alpha;
@@ -647,7 +647,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                     }
 
-                    int index = (int)(t * (lastVariable - 1));
+                    int index = (int)(t * (ColorTableSize - 1));
                     if (index < 0)
                     {
                         if (!shading.Extend[0])
@@ -658,14 +658,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                         index = 0;
                     }
 
-                    if (index >= lastVariable)
+                    if (index >= ColorTableSize)
                     {
                         if (!shading.Extend[1])
                         {
                             continue;
                         }
 
-                        index = lastVariable - 1;
+                        index = ColorTableSize - 1;
                     }
 
                     Buffer.BlockCopy(colorTable, index * 4, bitmap[row], col * 4, 4);
@@ -676,23 +676,23 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal static void RenderFreeFormMeshShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             MeshShadingReader reader = new MeshShadingReader();
-            if (!reader.SearchOutline(shading))
+            if (!reader.Initialize(shading))
             {
                 return;
             }
 
             MeshVertex[] triangle = new MeshVertex[] { new MeshVertex(), new MeshVertex(), new MeshVertex() };
 
-            while (!reader.DisconnectServer)
+            while (!reader.NoMoreData)
             {
                 MeshVertex vertex = new MeshVertex();
-                int flag = reader.TestStream(vertex, matrix);
+                int flag = reader.ReadVertex(vertex, matrix);
                 if (flag == 0)
                 {
                     triangle[0] = vertex;
                     for (int i = 1; i < 3; i++)
                     {
-                        reader.TestStream(triangle[i], matrix);
+                        reader.ReadVertex(triangle[i], matrix);
                     }
                 }
                 else
@@ -713,23 +713,23 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal static void RenderFreeFormMeshShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             MeshShadingReader reader = new MeshShadingReader();
-            if (!reader.SearchOutline(shading))
+            if (!reader.Initialize(shading))
             {
                 return;
             }
 
             MeshVertex[] triangle = new MeshVertex[] { new MeshVertex(), new MeshVertex(), new MeshVertex() };
 
-            while (!reader.DisconnectServer)
+            while (!reader.NoMoreData)
             {
                 MeshVertex vertex = new MeshVertex();
-                int flag = reader.TestStream(vertex, matrix);
+                int flag = reader.ReadVertex(vertex, matrix);
                 if (flag == 0)
                 {
                     triangle[0] = vertex;
                     for (int i = 1; i < 3; i++)
                     {
-                        reader.TestStream(triangle[i], matrix);
+                        reader.ReadVertex(triangle[i], matrix);
                     }
                 }
                 else
@@ -758,7 +758,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             int verticesPerRow = (int)verticesPerRowValue;
 
             MeshShadingReader reader = new MeshShadingReader();
-            if (!reader.SearchOutline(shading))
+            if (!reader.Initialize(shading))
             {
                 return;
             }
@@ -770,7 +770,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 vertices[i] = new MeshVertex();
             }
 
-            if (!reader.DeployMenuItem(vertices, 0, verticesPerRow, matrix))
+            if (!reader.ReadVertices(vertices, 0, verticesPerRow, matrix))
             {
                 return;
             }
@@ -782,7 +782,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 int previousOffset = currentRow * verticesPerRow;
                 int nextOffset = (1 - currentRow) * verticesPerRow;
 
-                if (!reader.DeployMenuItem(vertices, nextOffset, verticesPerRow, matrix))
+                if (!reader.ReadVertices(vertices, nextOffset, verticesPerRow, matrix))
                 {
                     return;
                 }
@@ -814,7 +814,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             int verticesPerRow = (int)verticesPerRowValue;
 
             MeshShadingReader reader = new MeshShadingReader();
-            if (!reader.SearchOutline(shading))
+            if (!reader.Initialize(shading))
             {
                 return;
             }
@@ -826,7 +826,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 vertices[i] = new MeshVertex();
             }
 
-            if (!reader.DeployMenuItem(vertices, 0, verticesPerRow, matrix))
+            if (!reader.ReadVertices(vertices, 0, verticesPerRow, matrix))
             {
                 return;
             }
@@ -838,7 +838,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 int previousOffset = currentRow * verticesPerRow;
                 int nextOffset = (1 - currentRow) * verticesPerRow;
 
-                if (!reader.DeployMenuItem(vertices, nextOffset, verticesPerRow, matrix))
+                if (!reader.ReadVertices(vertices, nextOffset, verticesPerRow, matrix))
                 {
                     return;
                 }
@@ -861,18 +861,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private static void FillTriangle(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<int> surface, int alpha, MeshVertex[] triangle)
         {
-            double minY = triangle[0].valuesPosition;
-            double maxY = triangle[0].valuesPosition;
+            double minY = triangle[0].y;
+            double maxY = triangle[0].y;
             for (int i = 1; i < 3; i++)
             {
-                if (minY > triangle[i].valuesPosition)
+                if (minY > triangle[i].y)
                 {
-                    minY = triangle[i].valuesPosition;
+                    minY = triangle[i].y;
                 }
 
-                if (maxY < triangle[i].valuesPosition)
+                if (maxY < triangle[i].y)
                 {
-                    maxY = triangle[i].valuesPosition;
+                    maxY = triangle[i].y;
                 }
             }
 
@@ -920,11 +920,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                     MeshVertex start = triangle[edge];
                     MeshVertex end = triangle[(edge + 1) % 3];
 
-                    if (GetEdgeIntersection(row, start.lastVariable, start.valuesPosition, end.lastVariable, end.valuesPosition, ref edgeX[count]))
+                    if (GetEdgeIntersection(row, start.x, start.y, end.x, end.y, ref edgeX[count]))
                     {
-                        edgeRed[count] = start.variableCache + ((end.variableCache - start.variableCache) * (row - start.valuesPosition) / (end.valuesPosition - start.valuesPosition));
-                        edgeGreen[count] = start.variableLength + ((end.variableLength - start.variableLength) * (row - start.valuesPosition) / (end.valuesPosition - start.valuesPosition));
-                        edgeBlue[count] = start.userDataID + ((end.userDataID - start.userDataID) * (row - start.valuesPosition) / (end.valuesPosition - start.valuesPosition));
+                        edgeRed[count] = start.red + ((end.red - start.red) * (row - start.y) / (end.y - start.y));
+                        edgeGreen[count] = start.green + ((end.green - start.green) * (row - start.y) / (end.y - start.y));
+                        edgeBlue[count] = start.blue + ((end.blue - start.blue) * (row - start.y) / (end.y - start.y));
                         count++;
                     }
                 }
@@ -985,18 +985,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private static void FillTriangle(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfStripRenderingSurface<byte> surface, int alpha, MeshVertex[] triangle)
         {
-            double minY = triangle[0].valuesPosition;
-            double maxY = triangle[0].valuesPosition;
+            double minY = triangle[0].y;
+            double maxY = triangle[0].y;
             for (int i = 1; i < 3; i++)
             {
-                if (minY > triangle[i].valuesPosition)
+                if (minY > triangle[i].y)
                 {
-                    minY = triangle[i].valuesPosition;
+                    minY = triangle[i].y;
                 }
 
-                if (maxY < triangle[i].valuesPosition)
+                if (maxY < triangle[i].y)
                 {
-                    maxY = triangle[i].valuesPosition;
+                    maxY = triangle[i].y;
                 }
             }
 
@@ -1044,11 +1044,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                     MeshVertex start = triangle[edge];
                     MeshVertex end = triangle[(edge + 1) % 3];
 
-                    if (GetEdgeIntersection(row, start.lastVariable, start.valuesPosition, end.lastVariable, end.valuesPosition, ref edgeX[count]))
+                    if (GetEdgeIntersection(row, start.x, start.y, end.x, end.y, ref edgeX[count]))
                     {
-                        edgeRed[count] = start.variableCache + ((end.variableCache - start.variableCache) * (row - start.valuesPosition) / (end.valuesPosition - start.valuesPosition));
-                        edgeGreen[count] = start.variableLength + ((end.variableLength - start.variableLength) * (row - start.valuesPosition) / (end.valuesPosition - start.valuesPosition));
-                        edgeBlue[count] = start.userDataID + ((end.userDataID - start.userDataID) * (row - start.valuesPosition) / (end.valuesPosition - start.valuesPosition));
+                        edgeRed[count] = start.red + ((end.red - start.red) * (row - start.y) / (end.y - start.y));
+                        edgeGreen[count] = start.green + ((end.green - start.green) * (row - start.y) / (end.y - start.y));
+                        edgeBlue[count] = start.blue + ((end.blue - start.blue) * (row - start.y) / (end.y - start.y));
                         count++;
                     }
                 }
@@ -1265,9 +1265,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                 var colorTable = new byte[1024];
                 var rgb = new byte[3];
 
-                for (int entry = 0; entry < lastVariable; entry++)
+                for (int entry = 0; entry < ColorTableSize; entry++)
                 {
-                    input[0] = (((t1 - t0) * entry) / (double)lastVariable) + t0;
+                    input[0] = (((t1 - t0) * entry) / (double)ColorTableSize) + t0;
                     color = shading.CalculateColor(input);
                     shading.ColorSpace.ConvertToRgb(color, 0, rgb, 0);
                     colorTable[(4 * entry) + alphaIndex] = (byte)alpha;
@@ -1284,7 +1284,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         float y = row;
                         inverseMatrix.TransformPoint(ref x, ref y);
 
-                        int index = (int)((((x - x0) * dx) + ((y - y0) * dy)) / lengthSquared * (lastVariable - 1));
+                        int index = (int)((((x - x0) * dx) + ((y - y0) * dy)) / lengthSquared * (ColorTableSize - 1));
 
                         if (index < 0)
                         {
@@ -1295,14 +1295,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                             index = 0;
                         }
-                        else if (index >= lastVariable)
+                        else if (index >= ColorTableSize)
                         {
                             if (!shading.Extend[1])
                             {
                                 continue;
                             }
 
-                            index = lastVariable - 1;
+                            index = ColorTableSize - 1;
                         }
 
                         Buffer.BlockCopy(colorTable, index * 4, pixels, (row * width + col) * 4, 4);
@@ -1399,9 +1399,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                 var colorTable = new byte[1024];
                 var rgb = new byte[3];
 
-                for (int entry = 0; entry < lastVariable; entry++)
+                for (int entry = 0; entry < ColorTableSize; entry++)
                 {
-                    input[0] = (((t1 - t0) * entry) / (double)lastVariable) + t0;
+                    input[0] = (((t1 - t0) * entry) / (double)ColorTableSize) + t0;
                     color = shading.CalculateColor(input);
                     shading.ColorSpace.ConvertToRgb(color, 0, rgb, 0);
                     colorTable[(4 * entry) + alphaIndex] = (byte)alpha;
@@ -1474,7 +1474,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             }
                         }
 
-                        int index = (int)(t * (lastVariable - 1));
+                        int index = (int)(t * (ColorTableSize - 1));
                         if (index < 0)
                         {
                             if (!shading.Extend[0])
@@ -1485,14 +1485,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                             index = 0;
                         }
 
-                        if (index >= lastVariable)
+                        if (index >= ColorTableSize)
                         {
                             if (!shading.Extend[1])
                             {
                                 continue;
                             }
 
-                            index = lastVariable - 1;
+                            index = ColorTableSize - 1;
                         }
 
                         Buffer.BlockCopy(colorTable, index * 4, pixels, (row * width + col) * 4, 4);
@@ -1504,23 +1504,23 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal static void RenderFreeFormMeshShading(Mivoza.Pdf.Rendering.Core.GraphicShading shading, Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, Mivoza.Pdf.Graphics.PdfMatrix matrix, int alpha)
         {
             MeshShadingReader reader = new MeshShadingReader();
-            if (!reader.SearchOutline(shading))
+            if (!reader.Initialize(shading))
             {
                 return;
             }
 
             MeshVertex[] triangle = new MeshVertex[] { new MeshVertex(), new MeshVertex(), new MeshVertex() };
 
-            while (!reader.DisconnectServer)
+            while (!reader.NoMoreData)
             {
                 MeshVertex vertex = new MeshVertex();
-                int flag = reader.TestStream(vertex, matrix);
+                int flag = reader.ReadVertex(vertex, matrix);
                 if (flag == 0)
                 {
                     triangle[0] = vertex;
                     for (int i = 1; i < 3; i++)
                     {
-                        reader.TestStream(triangle[i], matrix);
+                        reader.ReadVertex(triangle[i], matrix);
                     }
                 }
                 else
@@ -1549,7 +1549,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             int verticesPerRow = (int)verticesPerRowValue;
 
             MeshShadingReader reader = new MeshShadingReader();
-            if (!reader.SearchOutline(shading))
+            if (!reader.Initialize(shading))
             {
                 return;
             }
@@ -1561,7 +1561,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 vertices[i] = new MeshVertex();
             }
 
-            if (!reader.DeployMenuItem(vertices, 0, verticesPerRow, matrix))
+            if (!reader.ReadVertices(vertices, 0, verticesPerRow, matrix))
             {
                 return;
             }
@@ -1573,7 +1573,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 int previousOffset = currentRow * verticesPerRow;
                 int nextOffset = (1 - currentRow) * verticesPerRow;
 
-                if (!reader.DeployMenuItem(vertices, nextOffset, verticesPerRow, matrix))
+                if (!reader.ReadVertices(vertices, nextOffset, verticesPerRow, matrix))
                 {
                     return;
                 }
@@ -1596,18 +1596,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private static void FillTriangle(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface, int alpha, MeshVertex[] triangle)
         {
-            double minY = triangle[0].valuesPosition;
-            double maxY = triangle[0].valuesPosition;
+            double minY = triangle[0].y;
+            double maxY = triangle[0].y;
             for (int i = 1; i < 3; i++)
             {
-                if (minY > triangle[i].valuesPosition)
+                if (minY > triangle[i].y)
                 {
-                    minY = triangle[i].valuesPosition;
+                    minY = triangle[i].y;
                 }
 
-                if (maxY < triangle[i].valuesPosition)
+                if (maxY < triangle[i].y)
                 {
-                    maxY = triangle[i].valuesPosition;
+                    maxY = triangle[i].y;
                 }
             }
 
@@ -1679,11 +1679,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                     MeshVertex start = triangle[edge];
                     MeshVertex end = triangle[(edge + 1) % 3];
 
-                    if (GetEdgeIntersection(row, start.lastVariable, start.valuesPosition, end.lastVariable, end.valuesPosition, ref edgeX[count]))
+                    if (GetEdgeIntersection(row, start.x, start.y, end.x, end.y, ref edgeX[count]))
                     {
-                        edgeRed[count] = start.variableCache + ((end.variableCache - start.variableCache) * (row - start.valuesPosition) / (end.valuesPosition - start.valuesPosition));
-                        edgeGreen[count] = start.variableLength + ((end.variableLength - start.variableLength) * (row - start.valuesPosition) / (end.valuesPosition - start.valuesPosition));
-                        edgeBlue[count] = start.userDataID + ((end.userDataID - start.userDataID) * (row - start.valuesPosition) / (end.valuesPosition - start.valuesPosition));
+                        edgeRed[count] = start.red + ((end.red - start.red) * (row - start.y) / (end.y - start.y));
+                        edgeGreen[count] = start.green + ((end.green - start.green) * (row - start.y) / (end.y - start.y));
+                        edgeBlue[count] = start.blue + ((end.blue - start.blue) * (row - start.y) / (end.y - start.y));
                         count++;
                     }
                 }

@@ -3,9 +3,9 @@ using System;
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Glyph names of the simple-font encodings, by code: CopyAction gives a fresh table for an
-    /// encoding name, variableCache is Mac OS Roman (the order of the (1,0) cmap subtable) and
-    /// userDataID the names taken for codes a font leaves unnamed (WinAnsiEncoding). Encodings
+    /// Glyph names of the simple-font encodings, by code: GetEncodingTable gives a fresh table for an
+    /// encoding name, MacRomanNames is Mac OS Roman (the order of the (1,0) cmap subtable) and
+    /// WinAnsiNames the names taken for codes a font leaves unnamed (WinAnsiEncoding). Encodings
     /// not known here give a table with no names, so codes are looked up as they are.
     /// </summary>
     internal static class SimpleFontEncodings
@@ -36,13 +36,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             "daggerdbl periodcentered quotesinglbase quotedblbase perthousand Acircumflex Ecircumflex Aacute Edieresis Egrave Iacute Icircumflex Idieresis Igrave Oacute Ocircumflex " +
             "apple Ograve Uacute Ucircumflex Ugrave dotlessi circumflex tilde macron breve dotaccent ring cedilla hungarumlaut ogonek caron";
 
-        internal static readonly string[] variableCache = Table(MacRomanHigh);
-        internal static readonly string[] userDataID = Table(WinAnsiHigh);
+        internal static readonly string[] MacRomanNames = Table(MacRomanHigh);
+        internal static readonly string[] WinAnsiNames = Table(WinAnsiHigh);
 
         /// <summary>
         /// A new table of the encoding with the given name ("/WinAnsiEncoding", ...).
         /// </summary>
-        internal static string[] CopyAction(string encodingName)
+        internal static string[] GetEncodingTable(string encodingName)
         {
             switch (encodingName)
             {

@@ -55,9 +55,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                 new string[] { "ZapfDingbats" },
             };
 
-            FillTables("NimbusSans-Regular", helveticaNames, out rootFilter, out helveticaOutlines);
+            FillTables("NimbusSans-Regular", helveticaNames, out helveticaWidths, out helveticaOutlines);
             FillTables("NimbusSans-Bold", helveticaBoldNames, out helveticaBoldWidths, out helveticaBoldOutlines);
-            FillTables("NimbusSans-BoldItalic", dataDisposed, out helveticaBoldObliqueWidths, out helveticaBoldObliqueOutlines);
+            FillTables("NimbusSans-BoldItalic", helveticaBoldObliqueNames, out helveticaBoldObliqueWidths, out helveticaBoldObliqueOutlines);
             FillTables("NimbusSans-Italic", helveticaObliqueNames, out helveticaObliqueWidths, out helveticaObliqueOutlines);
             FillTables("NimbusMonoPS-Regular", courierNames, out courierWidths, out courierOutlines);
             FillTables("NimbusMonoPS-Bold", courierBoldNames, out courierBoldWidths, out courierBoldOutlines);
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             FillTables("NimbusRoman-Bold", timesBoldNames, out timesBoldWidths, out timesBoldOutlines);
             FillTables("NimbusRoman-BoldItalic", timesBoldItalicNames, out timesBoldItalicWidths, out timesBoldItalicOutlines);
             FillTables("NimbusRoman-Italic", timesItalicNames, out timesItalicWidths, out timesItalicOutlines);
-            FillTables("StandardSymbolsPS", parentTimer, out symbolWidths, out symbolOutlines);
+            FillTables("StandardSymbolsPS", symbolNames, out symbolWidths, out symbolOutlines);
             FillTables("D050000L", zapfDingbatsNames, out zapfDingbatsWidths, out zapfDingbatsOutlines);
         }
 
@@ -133,11 +133,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (int i = 0; i < count; i++)
             {
                 if (glyphNames[i] != null)
-                    outlines[i] = Outline(program.GetGlyph(i, null).UpdateRegistry[0]);
+                    outlines[i] = EncodeOutline(program.GetGlyph(i, null).UpdateRegistry[0]);
             }
         }
 
-        private static byte[] Outline(GraphicPath path)
+        private static byte[] EncodeOutline(GraphicPath path)
         {
             MemoryStream outline = new MemoryStream();
             for (GraphicPathItem item = path.Start; item != null; item = item.Next)

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     internal partial class StandardFont : FontProgram
     {
-        internal override int DeleteAssembly(int lastVariable)
+        internal override int MapCharacterCode(int lastVariable)
         {
             // Maps the Unicode en dash (U+2013) and the curly single and double quotes (U+2018,
             // U+2019, U+201C, U+201D) to single-byte codes 150 and 145 to 148. Every other value,
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// A new BuiltInGlyphDecoder wrapping this context is created on every call. Nothing is cached
         /// between glyph requests.
         /// </summary>
-        protected override GlyphDefinition CleanDrive(int lastVariable)
+        protected override GlyphDefinition BuildGlyph(int lastVariable)
         {
             BuiltInGlyphDecoder runner = new BuiltInGlyphDecoder(this);
             return runner.GetGlyph(lastVariable);
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// case-sensitive equality. A name that is not found also yields 0, the same as a name
         /// found at code 0.
         /// </summary>
-        internal override int ProcessDrive(string lastVariable)
+        internal override int GetGlyphIndexByName(string lastVariable)
         {
             int ret = 0;
             for (int i = 0; i < glyphNames.Length; i++)
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return ret;
         }
 
-        internal override OtfEncodingRecordTable[] AttachDrive
+        internal override OtfEncodingRecordTable[] EncodingRecords
         {
             get
             {
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else if (lastVariable == "Helvetica-BoldOblique")
             {
-                this.currentNames = dataDisposed;
+                this.currentNames = helveticaBoldObliqueNames;
                 this.currentOutlines = helveticaBoldObliqueOutlines;
             }
             else if (lastVariable == "Helvetica-Oblique")
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else if (lastVariable == "Symbol")
             {
-                this.currentNames = parentTimer;
+                this.currentNames = symbolNames;
                 this.currentOutlines = symbolOutlines;
                 // Only Symbol and ZapfDingbats set these two members. The other fonts keep
                 // whatever values the members already had.
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // Helvetica's width table and name map are the defaults, and GetStandardName maps
             // unknown names to "Helvetica". An unrecognised font name therefore gets Helvetica
             // widths.
-            int[] properties = rootFilter;
+            int[] properties = helveticaWidths;
             int[] ret = null;
             Dictionary<string, int> assetBundleWindow = helveticaNames;
 
@@ -473,7 +473,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // different indices.
             if (lastVariable == "Helvetica")
             {
-                properties = rootFilter;
+                properties = helveticaWidths;
                 assetBundleWindow = helveticaNames;
             }
             else if (lastVariable == "Helvetica-Bold")
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             else if (lastVariable == "Helvetica-BoldOblique")
             {
                 properties = helveticaBoldObliqueWidths;
-                assetBundleWindow = dataDisposed;
+                assetBundleWindow = helveticaBoldObliqueNames;
             }
             else if (lastVariable == "Helvetica-Oblique")
             {
@@ -534,7 +534,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             else if (lastVariable == "Symbol")
             {
                 properties = symbolWidths;
-                assetBundleWindow = parentTimer;
+                assetBundleWindow = symbolNames;
             }
             else if (lastVariable == "ZapfDingbats")
             {

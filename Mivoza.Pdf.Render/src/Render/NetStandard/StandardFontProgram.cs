@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         public StandardFontProgram() { }
 
-        internal override Mivoza.Pdf.Graphics.Fonts.Otf.OtfEncodingRecordTable[] AttachDrive
+        internal override Mivoza.Pdf.Graphics.Fonts.Otf.OtfEncodingRecordTable[] EncodingRecords
         {
-            get { return standardFont.AttachDrive; }
+            get { return standardFont.EncodingRecords; }
         }
 
         internal override string[] GlyphNames
@@ -40,25 +40,25 @@ namespace Mivoza.Pdf.Render.NetStandard
             fontBBox = standardFont.FontBBox;
         }
 
-        internal FontProgramKind ChangeMenu
+        internal FontProgramKind CMapKind
         {
             get { return FontProgramKind.Type1; }
         }
 
-        internal override int ProcessDrive(string lastVariable)
+        internal override int GetGlyphIndexByName(string lastVariable)
         {
-            return standardFont.ProcessDrive(lastVariable);
+            return standardFont.GetGlyphIndexByName(lastVariable);
         }
 
-        internal override int DeleteAssembly(int lastVariable)
+        internal override int MapCharacterCode(int lastVariable)
         {
-            return standardFont.DeleteAssembly(lastVariable);
+            return standardFont.MapCharacterCode(lastVariable);
         }
 
         /// <summary>
         /// Builds a new invoker on every call, so nothing is cached between glyphs.
         /// </summary>
-        protected override Rendering.Core.Fonts.GlyphDefinition CleanDrive(int lastVariable)
+        protected override Rendering.Core.Fonts.GlyphDefinition BuildGlyph(int lastVariable)
         {
             BuiltInGlyphDecoder invoker = new BuiltInGlyphDecoder(standardFont);
             return invoker.GetGlyph(lastVariable);

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private BlendCompositor[] blendRenderers;
 
         private object userData;
-        internal object SplitQueue
+        internal object GroupBounds
         {
             get { return userData; }
             set { userData = value; }
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             FlattenedPath clippingPath = new FlattenedPath(expansion);
-            clippingPath.DeployMenuItem(path.Start, new PdfMatrix(), false);
+            clippingPath.Flatten(path.Start, new PdfMatrix(), false);
 
             CanvasState currentFOPS = stateStack.Peek();
             PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             scanBuffer.Rewind();
 
             FlattenedPath clippingPath = new FlattenedPath(1);
-            clippingPath.DeployMenuItem(path.Start, currentMatrix, true);
+            clippingPath.Flatten(path.Start, currentMatrix, true);
 
             CanvasState currentFOPS = stateStack.Peek();
             PolygonRasterizer rasterizer = new PolygonRasterizer(scanBuffer);
@@ -291,11 +291,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             FlattenedPath clippingPath = new FlattenedPath(1);
             if (stroke != null)
             {
-                clippingPath.DeployMenuItem(path.Start, new PdfMatrix(), false);
+                clippingPath.Flatten(path.Start, new PdfMatrix(), false);
             }
             else
             {
-                clippingPath.DeployMenuItem(path.Start, currentMatrix, true);
+                clippingPath.Flatten(path.Start, currentMatrix, true);
             }
 
             CanvasState currentFOPS = stateStack.Peek();
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             unitSquare.JoinSymbol();
 
             FlattenedPath clippingPath = new FlattenedPath(1.0f);
-            clippingPath.DeployMenuItem(unitSquare.Start, currentMatrix, true);
+            clippingPath.Flatten(unitSquare.Start, currentMatrix, true);
 
             CanvasState currentFOPS = stateStack.Peek();
 

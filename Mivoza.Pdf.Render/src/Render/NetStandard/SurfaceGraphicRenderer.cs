@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				double minY = 0.0;
 				double maxX = 0.0;
 				double maxY = 0.0;
-				v = SearchOutline(node.DisplayItem as GraphicPath, out minX, out minY, out maxX, out maxY);
+				v = TryGetRectangleBounds(node.DisplayItem as GraphicPath, out minX, out minY, out maxX, out maxY);
 				if (v)
 				{
 					renderingMatrix = new PdfMatrix(deviceMatrix);
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// clear). An even-odd clip always goes through the general path clip below.
 			if (evenOdd == 0)
 			{
-				v = SearchOutline(node.DisplayItem as GraphicPath, out minX, out minY, out maxX, out maxY);
+				v = TryGetRectangleBounds(node.DisplayItem as GraphicPath, out minX, out minY, out maxX, out maxY);
 			}
 			if (v)
 			{
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			bbox[0] = 0.0;
 			bbox[3] -= bbox[1];
 			bbox[1] = 0.0;
-			PdfMatrix matrix = DisconnectServer(bbroxOG, bbox);
+			PdfMatrix matrix = RectangleMappingMatrix(bbroxOG, bbox);
 			matrix.Multiply(deviceMatrix);
 			int x = (int)(bbox[2] - bbox[0] + 0.5);
 			int y = (int)(bbox[3] - bbox[1] + 0.5);
@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// source span is below 0.001 the scale is 1, which avoids dividing by zero. Mapping
 		/// (10,20,110,70) onto (0,0,50,25), for example, gives scale 0.5, TX of -5 and TY of -10.
 		/// </summary>
-		private PdfMatrix DisconnectServer(double[] lastVariable, double[] valuesPosition)
+		private PdfMatrix RectangleMappingMatrix(double[] lastVariable, double[] valuesPosition)
 		{
 			int llx = 0;
 			int lly = 1;
@@ -885,7 +885,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				bool needBackdrop = !group.Isolated && canvas.GetBlendMode() == 0;
 				surface = surface.CreateCompatibleSurface(boundingBox.X1, boundingBox.Y1, boundingBox.Width, boundingBox.Height, needBackdrop);
 				// The surface is created at its page position to capture the backdrop and then
-				// re-anchored at 0,0 for drawing. The position is kept in SplitQueue.
+				// re-anchored at 0,0 for drawing. The position is kept in GroupBounds.
 				surface.SetLocation(0, 0);
 				canvas = new SurfaceCanvas(surface);
 				deviceMatrix.TX -= boundingBox.X1;
@@ -894,7 +894,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				canvas.SetPatternMatrix(baseDeviceMatrix);
 				canvas.ClipRect(0, 0, boundingBox.Width, boundingBox.Height);
 			}
-			canvas.SplitQueue = boundingBox;
+			canvas.GroupBounds = boundingBox;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -902,7 +902,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// The group's page bounds are read before the state is popped, because they live on
 			// the inner state.
-			BoundingBox bbox = canvas.SplitQueue as BoundingBox;
+			BoundingBox bbox = canvas.GroupBounds as BoundingBox;
 			SurfaceCanvas oldClient = canvasStack.Pop();
 			PdfRenderingSurface surface = surfaceStack.Pop();
 			IMaskRenderingSurface mask = null;
@@ -951,7 +951,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// minimum X, minimum Y, maximum X and maximum Y; on any other shape it returns false, and
 		/// the out values are then partial.
 		/// </summary>
-		private bool SearchOutline(GraphicPath lastVariable, out double valuesPosition, out double variableCache, out double variableLength, out double userDataID)
+		private bool TryGetRectangleBounds(GraphicPath lastVariable, out double valuesPosition, out double variableCache, out double variableLength, out double userDataID)
 		{
 			// Start the extremes far outside any real coordinate so the first point always
 			// replaces them. A page coordinate beyond plus or minus 999999 would not be captured.

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             get { return otfFont; }
         }
 
-        internal override OtfEncodingRecordTable[] AttachDrive
+        internal override OtfEncodingRecordTable[] EncodingRecords
         {
             get
             {
@@ -68,8 +68,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             descender = hhea.Descender;
             // Line height comes from hhea: ascender 800, descender -200 and line gap 100 give
             // 1100.
-            ShowView = (short)(ascender - descender + hhea.LineGap);
-            lineHeight = ShowView;
+            hheaLineHeight = (short)(ascender - descender + hhea.LineGap);
+            lineHeight = hheaLineHeight;
             OtfOS2Table os2 = otfFont.Os2Table;
             // OS/2 values are used only when hhea gives both ascender and descender as zero and an
             // OS/2 table exists.
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             maxAdvance = (short)hhea.AdvanceWidthMax;
             // lineHeight holds the hhea line height unless the fallback branch above
             // replaced it with the OS/2 line height.
-            timerCount = lineHeight;
+            resolvedLineHeight = lineHeight;
             OtfPostTable post = otfFont.PostTable;
             if (post != null)
             {
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             SelectEncodingRecord();
         }
 
-        protected override Rendering.Core.Fonts.GlyphDefinition CleanDrive(int lastVariable)
+        protected override Rendering.Core.Fonts.GlyphDefinition BuildGlyph(int lastVariable)
         {
             TrueTypeGlyphReader builder = new TrueTypeGlyphReader(this);
             // Glyph 0 is requested as -1 unless the 4 flag of Flags is set or
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// then through the glyph list's character code and GetGlyphIndex. A result of 0 means no
         /// match or no post table.
         /// </summary>
-        internal override int ProcessDrive(string lastVariable)
+        internal override int GetGlyphIndexByName(string lastVariable)
         {
             int glyphIndex = 0;
             if (otfFont.PostTable != null)

@@ -10,14 +10,14 @@ namespace Mivoza.Pdf.Render.NetStandard
     class Type1CharstringInterpreter
     {
         #region Fields
-        Dictionary<int, int> val_check;
-        int valuesPosition;
+        Dictionary<int, int> subrCallChain;
+        int accentDepth;
         byte[] variableCache;
         Type1FontProgram font;
-        double[] userDataID;
-        bool categoryDisposed;
-        PdfPoint[] parentColor;
-        int nodePosition;
+        double[] transientArray;
+        bool inFlex;
+        PdfPoint[] flexPoints;
+        int flexPointIndex;
         double sideBearing;
         #endregion
 
@@ -27,10 +27,10 @@ namespace Mivoza.Pdf.Render.NetStandard
             font = lastVariable;
 
             variableCache = new byte[32];
-            userDataID = new double[64];
-            parentColor = new PdfPoint[7];
+            transientArray = new double[64];
+            flexPoints = new PdfPoint[7];
 
-            val_check = new Dictionary<int, int>();
+            subrCallChain = new Dictionary<int, int>();
         }
         #endregion
 
@@ -52,11 +52,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // Per-glyph state is reset here because the same factory builds many glyphs and
                 // subroutine, accent and flex tracking must not leak between them.
-                val_check.Clear();
+                subrCallChain.Clear();
 
-                valuesPosition = 0;
-                categoryDisposed = false;
-                nodePosition = 0;
+                accentDepth = 0;
+                inFlex = false;
+                flexPointIndex = 0;
                 sideBearing = 0;
 
                 // The path starts with a move to the origin so that relative drawing commands have
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 CharstringStack arg_Stack = new CharstringStack();
                 CharstringStack var_Stack = new CharstringStack();
 
-                QuoteResource(restlet, 0, arg_Stack, var_Stack, graphicPath, val_check);
+                Interpret(restlet, 0, arg_Stack, var_Stack, graphicPath, subrCallChain);
 
                 // Outline coordinates are scaled down by UnitsPerEm, e.g. with a value of 1000 a
                 // point at 500 units becomes 0.5.
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// dispatching operators that add segments to the path; called recursively for subroutines
         /// and accent composition with the same stacks and path.
         /// </summary>
-        private void QuoteResource(byte[] lastVariable, int valuesPosition, CharstringStack variableCache, CharstringStack variableLength, GraphicPath userDataID, Dictionary<int, int> categoryDisposed)
+        private void Interpret(byte[] lastVariable, int valuesPosition, CharstringStack variableCache, CharstringStack variableLength, GraphicPath userDataID, Dictionary<int, int> categoryDisposed)
         {
             bool seen_w = true;
             int v = 0;
@@ -158,43 +158,43 @@ namespace Mivoza.Pdf.Render.NetStandard
                 switch (v)
                 {
                     case 1:  // hstem
-                        SplitQueue(variableCache);
+                        HStem(variableCache);
                         break;
 
                     case 3:  // vstem
-                        ChangePlugin(variableCache);
+                        VStem(variableCache);
                         break;
 
                     case 4:  // vmoveto
-                        DeployMenuItem(variableCache, userDataID, ref seen_w);
+                        VMoveTo(variableCache, userDataID, ref seen_w);
                         break;
 
                     case 5:  // rlineto
-                        SplitSelection(variableCache, userDataID);
+                        RLineTo(variableCache, userDataID);
                         break;
 
                     case 6:  // hlineto  
-                        SelectAssembly(variableCache, userDataID);
+                        HLineTo(variableCache, userDataID);
                         break;
 
                     case 7:  // vlineto  
-                        UnregisterPartition(variableCache, userDataID);
+                        VLineTo(variableCache, userDataID);
                         break;
 
                     case 8:  // rrcurveto 
-                        UnregisterToolbar(variableCache, userDataID);
+                        RRCurveTo(variableCache, userDataID);
                         break;
 
                     case 9:  // closepath 
-                        RemovePlugin(variableCache, userDataID);
+                        ClosePath(variableCache, userDataID);
                         break;
 
                     case 10:  // callsubr 
-                        ViewAssistant(valuesPosition, variableCache, variableLength, userDataID, categoryDisposed);
+                        CallSubr(valuesPosition, variableCache, variableLength, userDataID, categoryDisposed);
                         break;
 
                     case 11:  // return 
-                        UnregisterDeployment();
+                        Return();
                         break;
 
                     case 12:
@@ -205,35 +205,35 @@ namespace Mivoza.Pdf.Render.NetStandard
                             switch (lastVariable[index + 1])
                             {
                                 case 1:  // vstem3 
-                                    JoinSymbol(variableCache);
+                                    VStem3(variableCache);
                                     break;
 
                                 case 2:  // hstem3 
-                                    PublishServer(variableCache);
+                                    HStem3(variableCache);
                                     break;
 
                                 case 6:  // seac  
-                                    DeployReference(variableCache, variableLength, userDataID, categoryDisposed);
+                                    Seac(variableCache, variableLength, userDataID, categoryDisposed);
                                     break;
 
                                 case 7:  // sbw 
-                                    ShowServer(variableCache, userDataID);
+                                    Sbw(variableCache, userDataID);
                                     break;
 
                                 case 12:  // div 
-                                    ReplaceContext(variableCache);
+                                    Div(variableCache);
                                     break;
 
                                 case 16:  // callothersubr 
-                                    AttachTreeNode(variableCache, variableLength, userDataID);
+                                    CallOtherSubr(variableCache, variableLength, userDataID);
                                     break;
 
                                 case 17:  // pop 
-                                    PublishDirectory(variableCache, variableLength);
+                                    Pop(variableCache, variableLength);
                                     break;
 
                                 case 33:  // setcurrentpoint 
-                                    SearchOutline(variableCache, userDataID);
+                                    SetCurrentPoint(variableCache, userDataID);
                                     break;
                             }
 
@@ -250,23 +250,23 @@ namespace Mivoza.Pdf.Render.NetStandard
                         break;
 
                     case 13:  // hsbw 
-                        AllocateAspect(variableCache, userDataID);
+                        Hsbw(variableCache, userDataID);
                         break;
 
                     case 14:  // endchar 
-                        DisconnectOptions(variableCache, userDataID);
+                        EndChar(variableCache, userDataID);
                         break;
 
                     case 18:  // hstemhm 
-                        SplitQueue(variableCache);
+                        HStem(variableCache);
                         break;
 
                     case 21:  // rmoveto 
-                        CopyCondition(variableCache, userDataID, ref seen_w);
+                        RMoveTo(variableCache, userDataID, ref seen_w);
                         break;
 
                     case 22:  // hmoveto 
-                        TestStream(variableCache, userDataID, ref seen_w);
+                        HMoveTo(variableCache, userDataID, ref seen_w);
                         break;
 
                     case 28:
@@ -285,11 +285,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                         break;
 
                     case 30:  // vhcurveto 
-                        PrintLine(variableCache, userDataID);
+                        VHCurveTo(variableCache, userDataID);
                         break;
 
                     case 31:  // hvcurveto 
-                        ViewSymbol(variableCache, userDataID);
+                        HVCurveTo(variableCache, userDataID);
                         break;
 
                     case 255:
@@ -322,14 +322,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Stem hints only affect hinting, so their operands are consumed and dropped and the stack
         /// cleared.
         /// </summary>
-        private void SplitQueue(CharstringStack lastVariable)
+        private void HStem(CharstringStack lastVariable)
         {
             double l_1 = lastVariable.Pop();
             double l_3 = lastVariable.Pop();
             lastVariable.Clear();
         }
 
-        private void PublishServer(CharstringStack lastVariable)
+        private void HStem3(CharstringStack lastVariable)
         {
             double l_1 = lastVariable.Pop();
             double l_2 = lastVariable.Pop();
@@ -340,14 +340,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void ChangePlugin(CharstringStack lastVariable)
+        private void VStem(CharstringStack lastVariable)
         {
             double l_1 = lastVariable.Pop();
             double l_2 = lastVariable.Pop();
             lastVariable.Clear();
         }
 
-        private void JoinSymbol(CharstringStack lastVariable)
+        private void VStem3(CharstringStack lastVariable)
         {
             double dx1 = lastVariable.Pop();
             double dx2 = lastVariable.Pop();
@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (lastVariable.Count > 0)
             {
-                ChangePlugin(lastVariable);
+                VStem(lastVariable);
             }
 
             if (valuesPosition > 0)
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (lastVariable.Count > 0)
             {
-                ChangePlugin(lastVariable);
+                VStem(lastVariable);
             }
 
             if (valuesPosition > 0)
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return lastVariableCount;
         }
 
-        private void SearchOutline(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void SetCurrentPoint(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double x = lastVariable.Pop();
             double y = lastVariable.Pop();
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Only the side bearing x is applied, as a starting move; the width operand is read and
         /// discarded.
         /// </summary>
-        private void AllocateAspect(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void Hsbw(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double variableLength = lastVariable.Pop();
             double v1 = lastVariable.Pop();
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Operands are taken from the top, so the fourth popped value is the first pushed, the
         /// horizontal side bearing.
         /// </summary>
-        private void ShowServer(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void Sbw(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double l_1 = lastVariable.Pop();
             double l_2 = lastVariable.Pop();
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void CopyCondition(CharstringStack lastVariable, GraphicPath valuesPosition, ref bool variableCache)
+        private void RMoveTo(CharstringStack lastVariable, GraphicPath valuesPosition, ref bool variableCache)
         {
             // Values are popped in reverse, so dy comes off the stack before dx.
             double dy1 = lastVariable.Pop();
@@ -444,11 +444,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // Inside a flex sequence moves are recorded as flex points instead of drawn; only
             // seven slots exist, so any further points are drawn as ordinary moves.
-            if (categoryDisposed && nodePosition >= 0 && nodePosition < 7)
+            if (inFlex && flexPointIndex >= 0 && flexPointIndex < 7)
             {
-                parentColor[nodePosition] = new PdfPoint();
-                parentColor[nodePosition].X = dx1;
-                parentColor[nodePosition].Y = dy1;
+                flexPoints[flexPointIndex] = new PdfPoint();
+                flexPoints[flexPointIndex].X = dx1;
+                flexPoints[flexPointIndex].Y = dy1;
             }
             else
             {
@@ -458,15 +458,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void TestStream(CharstringStack lastVariable, GraphicPath valuesPosition, ref bool variableCache)
+        private void HMoveTo(CharstringStack lastVariable, GraphicPath valuesPosition, ref bool variableCache)
         {
             double dx = lastVariable.Pop();
 
-            if (categoryDisposed && nodePosition >= 0 && nodePosition < 7)
+            if (inFlex && flexPointIndex >= 0 && flexPointIndex < 7)
             {
-                parentColor[nodePosition] = new PdfPoint();
-                parentColor[nodePosition].X = (float)dx;
-                parentColor[nodePosition].Y = 0;
+                flexPoints[flexPointIndex] = new PdfPoint();
+                flexPoints[flexPointIndex].X = (float)dx;
+                flexPoints[flexPointIndex].Y = 0;
             }
             else
             {
@@ -476,15 +476,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void DeployMenuItem(CharstringStack lastVariable, GraphicPath valuesPosition, ref bool variableCache)
+        private void VMoveTo(CharstringStack lastVariable, GraphicPath valuesPosition, ref bool variableCache)
         {
             double dy = lastVariable.Pop();
 
-            if (categoryDisposed && nodePosition >= 0 && nodePosition < 7)
+            if (inFlex && flexPointIndex >= 0 && flexPointIndex < 7)
             {
-                parentColor[nodePosition] = new PdfPoint();
-                parentColor[nodePosition].X = 0;
-                parentColor[nodePosition].Y = dy;
+                flexPoints[flexPointIndex] = new PdfPoint();
+                flexPoints[flexPointIndex].X = 0;
+                flexPoints[flexPointIndex].Y = dy;
             }
             else
             {
@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void SplitSelection(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void RLineTo(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dy = lastVariable.Pop();
             double dx = lastVariable.Pop();
@@ -504,7 +504,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void SelectAssembly(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void HLineTo(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dx = lastVariable.Pop();
 
@@ -513,7 +513,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void UnregisterPartition(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void VLineTo(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             // Unlike the other line operators this one leaves the stack as is.
             double dy = lastVariable.Pop();
@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             valuesPosition.CopyCondition(0, dy);
         }
 
-        private void UnregisterToolbar(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void RRCurveTo(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             // The six curve operands come off in reverse push order, so the last pushed delta is
             // popped first.
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void SortPciture(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void RCurveLine(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             // Each pass consumes six values from the bottom, while the guard demands at least
             // eight so that the final two remain for the closing line.
@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void CloseActivator(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void RLineCurve(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             while (lastVariable.Count >= 8)
             {
@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void DeployClient(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void VVCurveTo(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double v1 = 0;
 
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void FormatDrive(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void HHCurveTo(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dy1 = 0;
 
@@ -630,7 +630,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void PrintLine(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void VHCurveTo(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dx3 = lastVariable.Pop();
             double dy2 = lastVariable.Pop();
@@ -642,7 +642,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void ViewSymbol(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void HVCurveTo(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dy3 = lastVariable.Pop();
             double dy2 = lastVariable.Pop();
@@ -654,7 +654,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void FreeConfig(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void Flex(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dx1 = lastVariable.PopBottom();
             double dy1 = lastVariable.PopBottom();
@@ -677,7 +677,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void GenerateDomain(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void HFlex(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
 
             double dx1 = lastVariable.PopBottom();
@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void SelectConfig(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void Flex1(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dx1 = lastVariable.PopBottom();
             double dy1 = lastVariable.PopBottom();
@@ -728,7 +728,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void DisableForm(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void HFlex1(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             double dx1 = lastVariable.PopBottom();
             double dy1 = lastVariable.PopBottom();
@@ -746,23 +746,23 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Clear();
         }
 
-        private void RemovePlugin(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void ClosePath(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             valuesPosition.JoinSymbol();
         }
 
-        private void DisconnectOptions(CharstringStack lastVariable, GraphicPath valuesPosition)
+        private void EndChar(CharstringStack lastVariable, GraphicPath valuesPosition)
         {
             valuesPosition.JoinSymbol();
         }
 
-        private void DeployReference(CharstringStack lastVariable, CharstringStack valuesPosition, GraphicPath variableCache, Dictionary<int, int> variableLength)
+        private void Seac(CharstringStack lastVariable, CharstringStack valuesPosition, GraphicPath variableCache, Dictionary<int, int> variableLength)
         {
             // Composition depth is capped at eight to stop accents that refer to themselves from
             // recursing without end.
-            this.valuesPosition++;
+            this.accentDepth++;
 
-            if (this.valuesPosition >= 8)
+            if (this.accentDepth >= 8)
             {
                 return;
             }
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double adx;
             double ady;
 
-            ProcessXmlFile(lastVariable, out achReferenceGlyph, out achBaseGlyph, out adx, out ady);
+            ReadSeacOperands(lastVariable, out achReferenceGlyph, out achBaseGlyph, out adx, out ady);
 
             if (achReferenceGlyph != null)
             {
@@ -780,22 +780,22 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     // The base glyph is drawn first, then the path is shifted by the accent offset
                     // before drawing the accent.
-                    QuoteResource(achBaseGlyph, 0, lastVariable, valuesPosition,
+                    Interpret(achBaseGlyph, 0, lastVariable, valuesPosition,
                       variableCache, variableLength);
 
                     variableCache.SearchOutline(adx, ady);
 
-                    QuoteResource(achReferenceGlyph, 0,
+                    Interpret(achReferenceGlyph, 0,
             lastVariable, valuesPosition, variableCache, variableLength);
                 }
             }
 
             // The depth is restored on every path except the early return, which never incremented
             // past the limit usefully.
-            this.valuesPosition--;
+            this.accentDepth--;
         }
 
-        private void ProcessXmlFile(CharstringStack lastVariable, out byte[] valuesPosition, out byte[] variableCache, out double variableLength, out double userDataID)
+        private void ReadSeacOperands(CharstringStack lastVariable, out byte[] valuesPosition, out byte[] variableCache, out double variableLength, out double userDataID)
         {
             int index = 0;
             int base_index = 0;
@@ -825,12 +825,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void UnregisterDeployment()
+        private void Return()
         {
 
         }
 
-        private void ViewAssistant(
+        private void CallSubr(
             int lastVariable,
             CharstringStack valuesPosition,
             CharstringStack variableCache,
@@ -853,14 +853,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (stream != null)
             {
-                QuoteResource(stream, lastVariable, valuesPosition, variableCache, variableLength,
+                Interpret(stream, lastVariable, valuesPosition, variableCache, variableLength,
                        userDataID);
             }
 
             bool b= userDataID.Remove(subr_index);
         }
 
-        private void AttachTreeNode(
+        private void CallOtherSubr(
             CharstringStack lastVariable, CharstringStack valuesPosition, GraphicPath variableCache)
         {
             // The first popped value selects the helper routine and the second is its argument
@@ -883,28 +883,28 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // Routine 0 ends a flex: with all seven points collected, the reference
                         // point plus the first offset gives the first control point, and points
                         // 2..6 complete two curves.
-                        if (nodePosition == 7)
+                        if (flexPointIndex == 7)
                         {
-                            double f1 = parentColor[0].X;
-                            double f2 = parentColor[0].Y;
-                            double f3 = f1 + parentColor[1].X;
-                            double f4 = f2 + parentColor[1].Y;
-                            double f5 = parentColor[2].X;
-                            double f6 = parentColor[2].Y;
-                            double f7 = parentColor[3].X;
-                            double f8 = parentColor[3].Y;
+                            double f1 = flexPoints[0].X;
+                            double f2 = flexPoints[0].Y;
+                            double f3 = f1 + flexPoints[1].X;
+                            double f4 = f2 + flexPoints[1].Y;
+                            double f5 = flexPoints[2].X;
+                            double f6 = flexPoints[2].Y;
+                            double f7 = flexPoints[3].X;
+                            double f8 = flexPoints[3].Y;
                             variableCache.DeployMenuItem(f3, f4, f5, f6, f7, f8);
-                            f3 = parentColor[4].X;
-                            f4 = parentColor[4].Y;
-                            f5 = parentColor[5].X;
-                            f6 = parentColor[5].Y;
-                            f7 = parentColor[6].X;
-                            f8 = parentColor[6].Y;
+                            f3 = flexPoints[4].X;
+                            f4 = flexPoints[4].Y;
+                            f5 = flexPoints[5].X;
+                            f6 = flexPoints[5].Y;
+                            f7 = flexPoints[6].X;
+                            f8 = flexPoints[6].Y;
                             variableCache.DeployMenuItem(f3, f4, f5, f6, f7, f8);
                         }
 
-                        categoryDisposed = false;
-                        nodePosition = 0;
+                        inFlex = false;
+                        flexPointIndex = 0;
                         // The two end coordinates are pushed back so the following pop operators
                         // can retrieve them.
                         valuesPosition.Push(count_v0);
@@ -914,12 +914,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 case 1:
                     // Routine 1 starts flex collection; routine 2 advances to the next point slot.
-                    categoryDisposed = true;
-                    nodePosition = 0;
+                    inFlex = true;
+                    flexPointIndex = 0;
                     break;
 
                 case 2:
-                    nodePosition++;
+                    flexPointIndex++;
                     break;
 
                 case 3:
@@ -928,7 +928,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void PublishDirectory(
+        private void Pop(
             CharstringStack lastVariable, CharstringStack valuesPosition)
         {
             // Pop takes values returned by helper routines from the second stack, or pushes 0 when
@@ -945,7 +945,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void ToggleSelection(CharstringStack lastVariable)
+        private void And(CharstringStack lastVariable)
         {
             double v1 = lastVariable.Pop();
             double v2 = lastVariable.Pop();
@@ -961,7 +961,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void ExtractDeployment(CharstringStack lastVariable)
+        private void Or(CharstringStack lastVariable)
         {
             double v1 = lastVariable.Pop();
             double v2 = lastVariable.Pop();
@@ -976,7 +976,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void ListResource(CharstringStack lastVariable)
+        private void Not(CharstringStack lastVariable)
         {
             double v1 = lastVariable.Pop();
 
@@ -990,7 +990,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void AttachPath(CharstringStack lastVariable)
+        private void Eq(CharstringStack lastVariable)
         {
             double v1 = lastVariable.Pop();
             double v2 = lastVariable.Pop();
@@ -1005,7 +1005,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void HideActivator(CharstringStack lastVariable)
+        private void IfElse(CharstringStack lastVariable)
         {
             double v1 = lastVariable.Pop();
             double v2 = lastVariable.Pop();
@@ -1024,36 +1024,36 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void SaveOptions(CharstringStack lastVariable)
+        private void Put(CharstringStack lastVariable)
         {
             int index = (int)lastVariable.Pop();
             double val = lastVariable.Pop();
 
             // Storage indices outside the 64-slot array are ignored silently.
-            if (index >= 0 && index < userDataID.Length)
+            if (index >= 0 && index < transientArray.Length)
             {
-                userDataID[index] = val;
+                transientArray[index] = val;
             }
         }
 
-        private void SortPath(CharstringStack lastVariable)
+        private void Get(CharstringStack lastVariable)
         {
             int index = (int)lastVariable.Pop();
 
-            if (index >= 0 && index < userDataID.Length)
+            if (index >= 0 && index < transientArray.Length)
             {
-                lastVariable.Push(userDataID[index]);
+                lastVariable.Push(transientArray[index]);
             }
         }
 
-        private void SortActivator(CharstringStack lastVariable)
+        private void Abs(CharstringStack lastVariable)
         {
             double val = lastVariable.Pop();
 
             lastVariable.Push(Math.Abs(val));
         }
 
-        private void SplitStore(CharstringStack lastVariable)
+        private void Add(CharstringStack lastVariable)
         {
             double v2 = lastVariable.Pop();
             double v1 = lastVariable.Pop();
@@ -1061,7 +1061,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Push(v1 + v2);
         }
 
-        private void SaveEditor(CharstringStack lastVariable)
+        private void Sub(CharstringStack lastVariable)
         {
             double v2 = lastVariable.Pop();
             double v1 = lastVariable.Pop();
@@ -1069,7 +1069,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Push(v1 - v2);
         }
 
-        private void ReplaceContext(CharstringStack lastVariable)
+        private void Div(CharstringStack lastVariable)
         {
             double v2 = lastVariable.Pop();
             double v1 = lastVariable.Pop();
@@ -1085,14 +1085,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void InsertAction(CharstringStack lastVariable)
+        private void Neg(CharstringStack lastVariable)
         {
             double v1 = lastVariable.Pop();
 
             lastVariable.Push(-v1);
         }
 
-        private void DeleteDisk(CharstringStack lastVariable)
+        private void Random(CharstringStack lastVariable)
         {
             var random = new Random();
             float val = (float)random.NextDouble();
@@ -1106,7 +1106,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Push(val);
         }
 
-        private void NavigateCondition(CharstringStack lastVariable)
+        private void Mul(CharstringStack lastVariable)
         {
             double v1 = lastVariable.Pop();
             double v2 = lastVariable.Pop();
@@ -1114,7 +1114,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Push(v2 * v1);
         }
 
-        private void UncheckProcess(CharstringStack lastVariable)
+        private void Sqrt(CharstringStack lastVariable)
         {
             double v1 = lastVariable.Pop();
 
@@ -1127,12 +1127,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Push((float)Math.Sqrt(v1));
         }
 
-        private void QuoteEmulator(CharstringStack lastVariable)
+        private void Drop(CharstringStack lastVariable)
         {
             lastVariable.Pop();
         }
 
-        private void DisablePackage(CharstringStack lastVariable)
+        private void Exch(CharstringStack lastVariable)
         {
             double v1 = lastVariable.Pop();
             double v2 = lastVariable.Pop();
@@ -1141,7 +1141,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Push(v2);
         }
 
-        private void ListCommand(CharstringStack lastVariable)
+        private void Index(CharstringStack lastVariable)
         {
             int index = (int)lastVariable.Pop();
 
@@ -1154,7 +1154,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             lastVariable.Push(lastVariable[lastVariable.Count - index - 1]);
         }
 
-        private void SelectResource(CharstringStack lastVariable)
+        private void Roll(CharstringStack lastVariable)
         {
             int index1 = (int)lastVariable.Pop();
             int index2 = (int)lastVariable.Pop();
@@ -1167,7 +1167,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void DeployNode(CharstringStack lastVariable)
+        private void Dup(CharstringStack lastVariable)
         {
             lastVariable.Push(lastVariable.Peek());
         }

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal override OtfEncodingRecordTable[] AttachDrive
+        internal override OtfEncodingRecordTable[] EncodingRecords
         {
             get
             {
@@ -380,18 +380,18 @@ namespace Mivoza.Pdf.Render.NetStandard
             _standardGlyphNames[251] = "germandbls";
         }
 
-        internal override int DeleteAssembly(int characterCode)
+        internal override int MapCharacterCode(int characterCode)
         {
             return characterCode;
         }
 
-        protected override GlyphDefinition CleanDrive(int characterCode)
+        protected override GlyphDefinition BuildGlyph(int characterCode)
         {
             Type1CharstringInterpreter charStringInterpreter = new Type1CharstringInterpreter(this);
             return charStringInterpreter.BuildGlyph(characterCode);
         }
 
-        internal override int ProcessDrive(string glyphName)
+        internal override int GetGlyphIndexByName(string glyphName)
         {
             int charCodeIndex = 0;
             for (var i = 0; i < _fontProgramGlyphNames.Length; i++)

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
         #endregion
 
-        internal override OtfEncodingRecordTable[] AttachDrive
+        internal override OtfEncodingRecordTable[] EncodingRecords
         {
             get
             {
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         #region Service Methods
-        internal override int DeleteAssembly(int lastVariable)
+        internal override int MapCharacterCode(int lastVariable)
         {
             // Code 0xF000 is treated as code 0, the start of the symbol area that maps onto the
             // plain code range.
@@ -97,12 +97,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// This font never builds glyph shapes itself; it only supplies stored drawing streams.
         /// </summary>
-        protected override GlyphDefinition CleanDrive(int lastVariable)
+        protected override GlyphDefinition BuildGlyph(int lastVariable)
         {
             return null;
         }
 
-        internal override int ProcessDrive(string lastVariable)
+        internal override int GetGlyphIndexByName(string lastVariable)
         {
             return -1;
         }
