@@ -646,12 +646,12 @@ namespace Mivoza.Pdf
 
             // The array stores flat pairs: an identifier number followed by its structure element
             // dictionary.
-            PdfCosArray structParents = this.contentStreamContainer[FlateWriter.lastVariable] as PdfCosArray;
+            PdfCosArray structParents = this.contentStreamContainer[FlateWriter.xfsStructureElements] as PdfCosArray;
 
             if (structParents == null)
             {
                 structParents = new PdfCosArray();
-                this.contentStreamContainer[FlateWriter.lastVariable] = structParents;
+                this.contentStreamContainer[FlateWriter.xfsStructureElements] = structParents;
             }
 
             // Entries are appended, not replaced: mapping the same identifier twice adds a second

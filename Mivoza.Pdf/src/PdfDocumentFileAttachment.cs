@@ -14,7 +14,7 @@ namespace Mivoza.Pdf
 			// stream, so that the property setters below find every level already present.
 			EmbeddedFileStream activityContext = new EmbeddedFileStream();
 			EmbeddedFileDictionary dialogInvoker = new EmbeddedFileDictionary();
-			dialogInvoker.SearchPlugin = activityContext;
+			dialogInvoker.EmbeddedFile = activityContext;
 			this._fileSpec = new FileSpecification();
 			this._fileSpec.EmbeddedFile = dialogInvoker;
 			this.RelationshipToOwner = PdfFileAttachmentRelationship.Unspecified;
@@ -102,9 +102,9 @@ namespace Mivoza.Pdf
 			get
 			{
 				byte[] a = null;
-				if (this._fileSpec != null && this._fileSpec.EmbeddedFile != null && this._fileSpec.EmbeddedFile.SearchPlugin != null)
+				if (this._fileSpec != null && this._fileSpec.EmbeddedFile != null && this._fileSpec.EmbeddedFile.EmbeddedFile != null)
 				{
-					a = this._fileSpec.EmbeddedFile.SearchPlugin.FileData;
+					a = this._fileSpec.EmbeddedFile.EmbeddedFile.FileData;
 				}
 				return a;
 			}
@@ -124,13 +124,13 @@ namespace Mivoza.Pdf
 				{
 					this._fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
 				}
-				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
+				if (this._fileSpec.EmbeddedFile.EmbeddedFile == null)
 				{
-					this._fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
+					this._fileSpec.EmbeddedFile.EmbeddedFile = new EmbeddedFileStream();
 				}
-				this._fileSpec.EmbeddedFile.SearchPlugin.FileData = value;
-				this._fileSpec.EmbeddedFile.SearchPlugin.CreationDate = DateTime.Now;
-				this._fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = DateTime.Now;
+				this._fileSpec.EmbeddedFile.EmbeddedFile.FileData = value;
+				this._fileSpec.EmbeddedFile.EmbeddedFile.CreationDate = DateTime.Now;
+				this._fileSpec.EmbeddedFile.EmbeddedFile.ModificationDate = DateTime.Now;
 			}
 		}
 
@@ -157,9 +157,9 @@ namespace Mivoza.Pdf
 			get
 			{
 				string result = null;
-				if (this._fileSpec != null && this._fileSpec.EmbeddedFile != null && this._fileSpec.EmbeddedFile.SearchPlugin != null)
+				if (this._fileSpec != null && this._fileSpec.EmbeddedFile != null && this._fileSpec.EmbeddedFile.EmbeddedFile != null)
 				{
-					result = this._fileSpec.EmbeddedFile.SearchPlugin.MimeType;
+					result = this._fileSpec.EmbeddedFile.EmbeddedFile.MimeType;
 				}
 				return result;
 			}
@@ -173,12 +173,12 @@ namespace Mivoza.Pdf
 				{
 					this._fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
 				}
-				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
+				if (this._fileSpec.EmbeddedFile.EmbeddedFile == null)
 				{
-					this._fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
+					this._fileSpec.EmbeddedFile.EmbeddedFile = new EmbeddedFileStream();
 				}
-				this._fileSpec.EmbeddedFile.SearchPlugin.MimeType = value;
-				this._fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = DateTime.Now;
+				this._fileSpec.EmbeddedFile.EmbeddedFile.MimeType = value;
+				this._fileSpec.EmbeddedFile.EmbeddedFile.ModificationDate = DateTime.Now;
 			}
 		}
 
@@ -200,9 +200,9 @@ namespace Mivoza.Pdf
 			get
 			{
 				DateTime result = DateTime.MinValue;
-				if (this._fileSpec != null && this._fileSpec.EmbeddedFile != null && this._fileSpec.EmbeddedFile.SearchPlugin != null)
+				if (this._fileSpec != null && this._fileSpec.EmbeddedFile != null && this._fileSpec.EmbeddedFile.EmbeddedFile != null)
 				{
-					result = this._fileSpec.EmbeddedFile.SearchPlugin.CreationDate;
+					result = this._fileSpec.EmbeddedFile.EmbeddedFile.CreationDate;
 				}
 				return result;
 			}
@@ -216,11 +216,11 @@ namespace Mivoza.Pdf
 				{
 					this._fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
 				}
-				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
+				if (this._fileSpec.EmbeddedFile.EmbeddedFile == null)
 				{
-					this._fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
+					this._fileSpec.EmbeddedFile.EmbeddedFile = new EmbeddedFileStream();
 				}
-				this._fileSpec.EmbeddedFile.SearchPlugin.CreationDate = value;
+				this._fileSpec.EmbeddedFile.EmbeddedFile.CreationDate = value;
 			}
 		}
 
@@ -229,9 +229,9 @@ namespace Mivoza.Pdf
 			get
 			{
 				DateTime result = DateTime.MinValue;
-				if (this._fileSpec != null && this._fileSpec.EmbeddedFile != null && this._fileSpec.EmbeddedFile.SearchPlugin != null)
+				if (this._fileSpec != null && this._fileSpec.EmbeddedFile != null && this._fileSpec.EmbeddedFile.EmbeddedFile != null)
 				{
-					result = this._fileSpec.EmbeddedFile.SearchPlugin.ModificationDate;
+					result = this._fileSpec.EmbeddedFile.EmbeddedFile.ModificationDate;
 				}
 				return result;
 			}
@@ -245,11 +245,11 @@ namespace Mivoza.Pdf
 				{
 					this._fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
 				}
-				if (this._fileSpec.EmbeddedFile.SearchPlugin == null)
+				if (this._fileSpec.EmbeddedFile.EmbeddedFile == null)
 				{
-					this._fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
+					this._fileSpec.EmbeddedFile.EmbeddedFile = new EmbeddedFileStream();
 				}
-				this._fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = value;
+				this._fileSpec.EmbeddedFile.EmbeddedFile.ModificationDate = value;
 			}
 		}
 

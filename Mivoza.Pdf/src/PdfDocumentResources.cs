@@ -11,7 +11,7 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Key of the PdfCosTaggedNull that holds the font's OtfFont (set by OtfFont.GetFontResources).
 		/// </summary>
-		internal static readonly PdfCosName OtfFontPropertyCosName = FlateWriter.variableCache;
+		internal static readonly PdfCosName OtfFontPropertyCosName = FlateWriter.xfsTrueTypeParser;
 
 		/// <summary>
 		/// Key of the flags a font was last embedded with.

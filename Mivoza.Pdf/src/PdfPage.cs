@@ -729,7 +729,7 @@ namespace Mivoza.Pdf
                     PdfCosStream stream = contents[i] as PdfCosStream;
                     if (stream != null)
                     {
-                        if(stream.GetKeyValueAsString(FlateWriter.valuesPosition, "") == FlateWriter.categoryDisposed.Value)
+                        if(stream.GetKeyValueAsString(FlateWriter.xfsType, "") == FlateWriter.formFieldsLayer.Value)
                         {
                             formStream = stream;
                             isNewStream = false;
@@ -739,7 +739,7 @@ namespace Mivoza.Pdf
                 if (formStream == null)
                 {
                     formStream = new PdfCosStream();
-                    formStream[FlateWriter.valuesPosition] = FlateWriter.categoryDisposed;
+                    formStream[FlateWriter.xfsType] = FlateWriter.formFieldsLayer;
                     formStream.InternalStream = new PdfBlockStream();
                 }
                 bool drawn = false;
@@ -1482,7 +1482,7 @@ namespace Mivoza.Pdf
                     // Dictionaries that carry this marker key are skipped here even though they
                     // were numbered above, so they keep their number but are not written by this
                     // call.
-                    if (dictionary[FlateWriter.variableCache] != null)
+                    if (dictionary[FlateWriter.xfsTrueTypeParser] != null)
                     {
                         continue;
                     }

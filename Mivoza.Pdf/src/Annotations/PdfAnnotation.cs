@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.Annotations
           {
             // The content stream marked with this key is reused, so repeated flattening adds to
             // one stream instead of adding a new stream each time.
-            if (cosStream.GetKeyValueAsString(FlateWriter.valuesPosition, "") == FlateWriter.userDataID.Value)
+            if (cosStream.GetKeyValueAsString(FlateWriter.xfsType, "") == FlateWriter.annotationsLayer.Value)
             {
               currContent = cosStream;
               isContentArrayNew = false;
@@ -818,7 +818,7 @@ namespace Mivoza.Pdf.Annotations
         if (currContent == null)
         {
           currContent = new PdfCosStream();
-          currContent[FlateWriter.valuesPosition] = FlateWriter.userDataID;
+          currContent[FlateWriter.xfsType] = FlateWriter.annotationsLayer;
           currContent.InternalStream = new PdfBlockStream();
         }
 

@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Annotations {
             // without null checks.
             this._settings = new Mivoza.Pdf.NetStandard.FileSpecification();
             this._settings.EmbeddedFile = new Mivoza.Pdf.NetStandard.EmbeddedFileDictionary();
-            this._settings.EmbeddedFile.SearchPlugin = new Mivoza.Pdf.NetStandard.EmbeddedFileStream();
+            this._settings.EmbeddedFile.EmbeddedFile = new Mivoza.Pdf.NetStandard.EmbeddedFileStream();
         }
         
         public PdfRichMediaAsset(string assetName, byte[] assetData) : 
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Annotations {
         {
             get
             {
-                return this._settings.EmbeddedFile.SearchPlugin.FileData;
+                return this._settings.EmbeddedFile.EmbeddedFile.FileData;
             }
             set
             {
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Annotations {
                 {
                     throw new System.ArgumentNullException();
                 }
-                this._settings.EmbeddedFile.SearchPlugin.FileData = value;
+                this._settings.EmbeddedFile.EmbeddedFile.FileData = value;
             }
         }
         
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Annotations {
         {
             get
             {
-                return this._settings.EmbeddedFile.SearchPlugin.MimeType;
+                return this._settings.EmbeddedFile.EmbeddedFile.MimeType;
             }
             set
             {
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Annotations {
                 {
                     throw new System.ArgumentNullException("MimeType", "MimeType cannot be null or empty.");
                 }
-                this._settings.EmbeddedFile.SearchPlugin.MimeType = value;
+                this._settings.EmbeddedFile.EmbeddedFile.MimeType = value;
             }
         }
     }

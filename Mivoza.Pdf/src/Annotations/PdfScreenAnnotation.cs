@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Annotations
             this.m_motionButton.SplitControl.SearchPartition = new MediaClipData();
             this.m_motionButton.SplitControl.SearchPartition.UpdateAspect = new FileSpecification();
             this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile = new EmbeddedFileDictionary();
-            this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
+            this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.EmbeddedFile = new EmbeddedFileStream();
 
             // The action dictionary is attached at once, so later edits made through the chain
             // land in /A.
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Annotations
                 byte[] retvalue = null;
                 // Assumes a loaded action has the full nested chain; only m_motionButton itself is
                 // checked for null.
-                if (this.m_motionButton != null) retvalue = this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.SearchPlugin.FileData;
+                if (this.m_motionButton != null) retvalue = this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.EmbeddedFile.FileData;
 
                 return retvalue;
             }
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Annotations
                 if (value == null) throw new System.ArgumentNullException("MoviePayload", "MoviePayload cannot be null.");
 
                 if (this.m_motionButton != null)
-                    this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.SearchPlugin.FileData = value;
+                    this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.EmbeddedFile.FileData = value;
             }
         }
 
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 string retvalue = null;
-                if (this.m_motionButton != null) retvalue = this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.SearchPlugin.MimeType;
+                if (this.m_motionButton != null) retvalue = this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.EmbeddedFile.MimeType;
 
                 return retvalue;
             }
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
                     // The MIME type is written at two levels of the chain so they stay in
                     // agreement.
                     this.m_motionButton.SplitControl.SearchPartition.SearchPartition = value;
-                    this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.SearchPlugin.MimeType = value;
+                    this.m_motionButton.SplitControl.SearchPartition.UpdateAspect.EmbeddedFile.EmbeddedFile.MimeType = value;
                 }
             }
         }

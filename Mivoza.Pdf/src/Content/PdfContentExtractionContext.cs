@@ -43,11 +43,11 @@ namespace Mivoza.Pdf.Content
 			{
 				// Options are read from and written to the symbol table, so BuildBuilder users see
 				// the same instance.
-				return _symbolTable.AllocateAspect;
+				return _symbolTable.Options;
 			}
 			set
 			{
-				_symbolTable.AllocateAspect = value;
+				_symbolTable.Options = value;
 			}
 		}
 

@@ -99,8 +99,8 @@ namespace Mivoza.Pdf.Content
       if (contentStreams != null)
       {
         VisualObjectParser visualObjectsParser = new VisualObjectParser(_page, -1);
-        context.SearchPlugin.JoinSymbol = _page.ContentStreamContainer;
-        context.SearchPlugin.SearchOutline = _encodings;
+        context.SearchPlugin.Resources = _page.ContentStreamContainer;
+        context.SearchPlugin.Encodings = _encodings;
         context.SearchPlugin.ShowServer = includeImageData;
         context.SearchPlugin.CopyCondition = keepGraphicContainers;
         visualObjectsParser.Context = context.SearchPlugin;
@@ -305,17 +305,17 @@ namespace Mivoza.Pdf.Content
       {
         // Extraction bounds are converted to the page's coordinate space before parsing, because
         // the parser compares them with raw content positions.
-        if (context.BuildBuilder.AllocateAspect != null)
+        if (context.BuildBuilder.Options != null)
         {
-          if (context.BuildBuilder.AllocateAspect.VisualExtractionBounds != null)
+          if (context.BuildBuilder.Options.VisualExtractionBounds != null)
           {
-            context.BuildBuilder.AllocateAspect.SearchPlugin = PageHelper.SearchPlugin(context.BuildBuilder.AllocateAspect.VisualExtractionBounds, _page);
+            context.BuildBuilder.Options.SearchPlugin = PageHelper.SearchPlugin(context.BuildBuilder.Options.VisualExtractionBounds, _page);
           }
         }
         TextFragmentParser textParser = (TextFragmentParser)(object)new T();
         textParser.AddImage(_page);
-        context.BuildBuilder.JoinSymbol = _page.ContentStreamContainer;
-        context.BuildBuilder.SearchOutline = _encodings;
+        context.BuildBuilder.Resources = _page.ContentStreamContainer;
+        context.BuildBuilder.Encodings = _encodings;
         ((PdfContentParser)textParser).Context = context.BuildBuilder;
 
         // All content streams are joined into one buffer with a newline after each, so tokens
@@ -335,9 +335,9 @@ namespace Mivoza.Pdf.Content
         combinedContent.Position = 0;
         ((PdfContentParser)textParser).ParseContent(combinedContent, true, true);
 
-        if (context.BuildBuilder.AllocateAspect != null)
+        if (context.BuildBuilder.Options != null)
         {
-          if (context.BuildBuilder.AllocateAspect.VisualExtractionBounds != null)
+          if (context.BuildBuilder.Options.VisualExtractionBounds != null)
           {
             // With extraction bounds set, fragments left with no glyphs are dropped. The loop runs
             // backwards so removals do not skip entries.

@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Core
 				if (annotationsGraphicsStream == null)
 				{
 					annotationsGraphicsStream = new PdfCosStream();
-					annotationsGraphicsStream[Mivoza.Pdf.NetStandard.FlateWriter.valuesPosition] = Mivoza.Pdf.NetStandard.FlateWriter.categoryDisposed;
+					annotationsGraphicsStream[Mivoza.Pdf.NetStandard.FlateWriter.xfsType] = Mivoza.Pdf.NetStandard.FlateWriter.formFieldsLayer;
 					annotationsGraphicsStream.InternalStream = new PdfBlockStream();
 				}
 

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Core
 
 					// A stream tagged with this key and value was added by an earlier flatten, so
 					// it is reused and not duplicated.
-					if (cosStream.GetKeyValueAsString(FlateWriter.valuesPosition, "") == FlateWriter.categoryDisposed.Value)
+					if (cosStream.GetKeyValueAsString(FlateWriter.xfsType, "") == FlateWriter.formFieldsLayer.Value)
 					{
 						valuesStream = cosStream;
 
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Core
 				if (valuesStream == null)
 				{
 					valuesStream = new PdfCosStream();
-					valuesStream[FlateWriter.valuesPosition] = FlateWriter.categoryDisposed;
+					valuesStream[FlateWriter.xfsType] = FlateWriter.formFieldsLayer;
 
 					valuesStream.InternalStream = new PdfBlockStream();
 				}

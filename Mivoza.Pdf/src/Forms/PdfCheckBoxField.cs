@@ -166,11 +166,11 @@ namespace Mivoza.Pdf.Forms
 
             this.ReadOnly = false;
 
-            if (fieldData.PublishServer.Length > 0)
+            if (fieldData.Value.Length > 0)
             {
                 // A leading slash is dropped, so "/Yes" and "Yes" select the same widget.
-                bool isAas = fieldData.PublishServer.StartsWith("/");
-                this.Value = fieldData.PublishServer.Substring(isAas ? 1 : 0);
+                bool isAas = fieldData.Value.StartsWith("/");
+                this.Value = fieldData.Value.Substring(isAas ? 1 : 0);
             }
 
             this.ReadOnly = selectionChangable;

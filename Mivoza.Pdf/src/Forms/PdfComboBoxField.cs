@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Forms
 
 			this.ReadOnly = false;
 
-            this.CloseActivator           = dictionary.PublishServer;
+            this.CloseActivator           = dictionary.Value;
 
 			this.ReadOnly = isReadOnly;
 
@@ -158,20 +158,20 @@ namespace Mivoza.Pdf.Forms
 
             // The three long.MaxValue checks mean "not supplied"; the first mask sets the flags
             // outright, and the early return skips the base handling of the later masks.
-            if (dictionary.JoinSymbol != long.MaxValue)
+            if (dictionary.FieldFlags != long.MaxValue)
             {
-                this.Editable = (dictionary.JoinSymbol & (long)PdfFieldOptions.Edit) == ((long)PdfFieldOptions.Edit);
-                this.Sort = (dictionary.JoinSymbol & (long)PdfFieldOptions.Sort) == ((long)PdfFieldOptions.Sort);
-                this.EnableSpellCheck = !((dictionary.JoinSymbol & (long)PdfFieldOptions.DoNotSpellCheck) == ((long)PdfFieldOptions.DoNotSpellCheck));
-                this.CommitOnSelectionChange = (dictionary.JoinSymbol & (long)PdfFieldOptions.CommitOnSelectionChange) == ((long)PdfFieldOptions.CommitOnSelectionChange);
+                this.Editable = (dictionary.FieldFlags & (long)PdfFieldOptions.Edit) == ((long)PdfFieldOptions.Edit);
+                this.Sort = (dictionary.FieldFlags & (long)PdfFieldOptions.Sort) == ((long)PdfFieldOptions.Sort);
+                this.EnableSpellCheck = !((dictionary.FieldFlags & (long)PdfFieldOptions.DoNotSpellCheck) == ((long)PdfFieldOptions.DoNotSpellCheck));
+                this.CommitOnSelectionChange = (dictionary.FieldFlags & (long)PdfFieldOptions.CommitOnSelectionChange) == ((long)PdfFieldOptions.CommitOnSelectionChange);
                 return;
             }
-            else if (dictionary.SortConnection != long.MaxValue)
+            else if (dictionary.SetFieldFlags != long.MaxValue)
             {
-                this.Editable = (dictionary.SortConnection & (long)PdfFieldOptions.Edit) == ((long)PdfFieldOptions.Edit);
-                this.Sort = (dictionary.SortConnection & (long)PdfFieldOptions.Sort) == ((long)PdfFieldOptions.Sort);
-                this.EnableSpellCheck = !((dictionary.SortConnection & (long)PdfFieldOptions.DoNotSpellCheck) == ((long)PdfFieldOptions.DoNotSpellCheck));
-                this.CommitOnSelectionChange = (dictionary.SortConnection & (long)PdfFieldOptions.CommitOnSelectionChange) == ((long)PdfFieldOptions.CommitOnSelectionChange);
+                this.Editable = (dictionary.SetFieldFlags & (long)PdfFieldOptions.Edit) == ((long)PdfFieldOptions.Edit);
+                this.Sort = (dictionary.SetFieldFlags & (long)PdfFieldOptions.Sort) == ((long)PdfFieldOptions.Sort);
+                this.EnableSpellCheck = !((dictionary.SetFieldFlags & (long)PdfFieldOptions.DoNotSpellCheck) == ((long)PdfFieldOptions.DoNotSpellCheck));
+                this.CommitOnSelectionChange = (dictionary.SetFieldFlags & (long)PdfFieldOptions.CommitOnSelectionChange) == ((long)PdfFieldOptions.CommitOnSelectionChange);
             }
 
             if (dictionary.ClearFieldFlags != long.MaxValue)

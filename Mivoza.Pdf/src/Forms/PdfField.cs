@@ -688,20 +688,20 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal virtual void ChangePlugin(FdfFieldValues dictionary)
 		{
-			if (dictionary.JoinSymbol != long.MaxValue)
+			if (dictionary.FieldFlags != long.MaxValue)
 			{
-				this.ReadOnly = (dictionary.JoinSymbol & (long)PdfFieldOptions.ReadOnly) == ((long)PdfFieldOptions.ReadOnly);
-				this.Required = (dictionary.JoinSymbol & (long)PdfFieldOptions.Required) == ((long)PdfFieldOptions.Required);
+				this.ReadOnly = (dictionary.FieldFlags & (long)PdfFieldOptions.ReadOnly) == ((long)PdfFieldOptions.ReadOnly);
+				this.Required = (dictionary.FieldFlags & (long)PdfFieldOptions.Required) == ((long)PdfFieldOptions.Required);
 				// A set NoExport bit in the first two masks sets Export to false, which matches
 				// the bit's meaning in the Export getter.
-				this.Export = (dictionary.JoinSymbol & (long)NoExportFlag) != ((long)NoExportFlag);
+				this.Export = (dictionary.FieldFlags & (long)NoExportFlag) != ((long)NoExportFlag);
 				return;
 			}
-			else if (dictionary.SortConnection != long.MaxValue)
+			else if (dictionary.SetFieldFlags != long.MaxValue)
 			{
-				this.ReadOnly = (dictionary.SortConnection & (long)PdfFieldOptions.ReadOnly) == ((long)PdfFieldOptions.ReadOnly);
-				this.Required = (dictionary.SortConnection & (long)PdfFieldOptions.Required) == ((long)PdfFieldOptions.Required);
-				this.Export = (dictionary.SortConnection & (long)NoExportFlag) != ((long)NoExportFlag);
+				this.ReadOnly = (dictionary.SetFieldFlags & (long)PdfFieldOptions.ReadOnly) == ((long)PdfFieldOptions.ReadOnly);
+				this.Required = (dictionary.SetFieldFlags & (long)PdfFieldOptions.Required) == ((long)PdfFieldOptions.Required);
+				this.Export = (dictionary.SetFieldFlags & (long)NoExportFlag) != ((long)NoExportFlag);
 			}
 
 			if (dictionary.ClearFieldFlags != long.MaxValue)

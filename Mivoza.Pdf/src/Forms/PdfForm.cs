@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.Forms
 			// A format that matches none of these branches imports nothing and raises no error.
 			if (dataFormat == PdfFormDataFormat.FDF)
 			{
-				FdfFieldReader fdfSyntaxReader = FdfFieldReader.CopyAction(stream);
+				FdfFieldReader fdfSyntaxReader = FdfFieldReader.Read(stream);
 				_importForm(fdfSyntaxReader);
 			}
 			if (dataFormat == PdfFormDataFormat.XFDF)
@@ -480,11 +480,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			// FDF entries are matched to fields by full name. Names with no matching field are
 			// ignored, and values a field rejects are skipped.
-			for (var i = 0; i < fdfSyntaxReader.SearchPartition.Count; i++)
+			for (var i = 0; i < fdfSyntaxReader.Fields.Count; i++)
 			{
-				var fdfField = fdfSyntaxReader.SearchPartition[i];
+				var fdfField = fdfSyntaxReader.Fields[i];
 				PdfField field;
-				if ((field = _fields[fdfField.SplitQueue]) != null)
+				if ((field = _fields[fdfField.Name]) != null)
 				{
 					try
 					{

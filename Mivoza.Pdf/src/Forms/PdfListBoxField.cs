@@ -119,20 +119,20 @@ namespace Mivoza.Pdf.Forms
 
 			this.ReadOnly = false;
 
-			if (data.ChangePlugin == null)
+			if (data.Values == null)
 			{
-				this.CloseActivator = data.PublishServer;
+				this.CloseActivator = data.Value;
 			}
 			else
 			{
 				List<int> indexes = new List<int>();
 
 				int i = -1;
-				for (int y = 0; y < data.ChangePlugin.Length; y++)
+				for (int y = 0; y < data.Values.Length; y++)
 				{
 					// Values with no matching option are dropped; if none match, the current
 					// selection is kept.
-					i = activeOptions.SearchPlugin(data.ChangePlugin[y]);
+					i = activeOptions.SearchPlugin(data.Values[y]);
 					if (i != -1)
 					{
 						indexes.Add(i);
@@ -149,19 +149,19 @@ namespace Mivoza.Pdf.Forms
 
 			base.ChangePlugin(data);
 
-			if (data.JoinSymbol != long.MaxValue)
+			if (data.FieldFlags != long.MaxValue)
 			{
 				// Only the Sort and CommitOnSelectionChange bits are taken from the imported
 				// flags.
-				this.Sort = (data.JoinSymbol & 0x80000) == 0x80000;
-				this.CommitOnSelectionChange = (data.JoinSymbol & 0x4000000) == 0x4000000;
+				this.Sort = (data.FieldFlags & 0x80000) == 0x80000;
+				this.CommitOnSelectionChange = (data.FieldFlags & 0x4000000) == 0x4000000;
 			}
 			else
 			{
-				if (data.SortConnection != long.MaxValue)
+				if (data.SetFieldFlags != long.MaxValue)
 				{
-					this.Sort = this.Sort || (data.SortConnection & 0x80000) == 0x80000;
-					this.CommitOnSelectionChange = this.CommitOnSelectionChange || (data.SortConnection & 0x4000000) == 0x4000000;
+					this.Sort = this.Sort || (data.SetFieldFlags & 0x80000) == 0x80000;
+					this.CommitOnSelectionChange = this.CommitOnSelectionChange || (data.SetFieldFlags & 0x4000000) == 0x4000000;
 				}
 
 				if (data.ClearFieldFlags != long.MaxValue)

@@ -286,11 +286,11 @@ namespace Mivoza.Pdf.Forms
 			// the base import runs.
 			this.ReadOnly = false;
 
-			if (info.PublishServer.Length > 0)
+			if (info.Value.Length > 0)
 			{
 				// A leading slash from a PDF name is stripped before matching export values.
-				int index = info.PublishServer.StartsWith("/") ? 1 : 0;
-				SelectedValue = info.PublishServer.Substring(index);
+				int index = info.Value.StartsWith("/") ? 1 : 0;
+				SelectedValue = info.Value.Substring(index);
 			}
 
 			this.ReadOnly = readOnly;
@@ -299,14 +299,14 @@ namespace Mivoza.Pdf.Forms
 
 			// The first set flag source wins and returns at once; the last source is applied
 			// inverted.
-			if (info.JoinSymbol != long.MaxValue)
+			if (info.FieldFlags != long.MaxValue)
 			{
-				NoToggleToOff = ((info.JoinSymbol & (long)(1 << 14)) == (1 << 14));
+				NoToggleToOff = ((info.FieldFlags & (long)(1 << 14)) == (1 << 14));
 				return;
 			}
-			else if (info.SortConnection != long.MaxValue)
+			else if (info.SetFieldFlags != long.MaxValue)
 			{
-				NoToggleToOff = ((info.SortConnection & (long)(1 << 14)) == (1 << 14));
+				NoToggleToOff = ((info.SetFieldFlags & (long)(1 << 14)) == (1 << 14));
 			}
 
 			if (info.ClearFieldFlags != long.MaxValue)

@@ -358,40 +358,40 @@ namespace Mivoza.Pdf.Forms
 			// ReadOnly is lifted temporarily so the imported value can be written, then put back.
 			bool originalReadOnly = ReadOnly;
 			ReadOnly = false;
-			Value = data.PublishServer;
-			Text = data.PublishServer;
+			Value = data.Value;
+			Text = data.Value;
 			ReadOnly = originalReadOnly;
 
 			base.ChangePlugin(data);
 
 			// long.MaxValue means "not supplied". A full Flags value overrides SetFlags and
 			// ClearFlags, and the method returns early.
-			if (data.JoinSymbol != long.MaxValue)
+			if (data.FieldFlags != long.MaxValue)
 			{
-				Multiline = (data.JoinSymbol & MultilineFlag) == MultilineFlag;
+				Multiline = (data.FieldFlags & MultilineFlag) == MultilineFlag;
 
-				Password = (data.JoinSymbol & PasswordFlag) == PasswordFlag;
+				Password = (data.FieldFlags & PasswordFlag) == PasswordFlag;
 
-				SpellCheck = !((data.JoinSymbol & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
+				SpellCheck = !((data.FieldFlags & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
 
-				Scroll = !((data.JoinSymbol & DoNotScrollFlag) == DoNotScrollFlag);
+				Scroll = !((data.FieldFlags & DoNotScrollFlag) == DoNotScrollFlag);
 
-				Comb = (data.JoinSymbol & CombFlag) == CombFlag;
+				Comb = (data.FieldFlags & CombFlag) == CombFlag;
 
 				return;
 			}
 
-			if (data.SortConnection != long.MaxValue)
+			if (data.SetFieldFlags != long.MaxValue)
 			{
-				Multiline = (data.SortConnection & MultilineFlag) == MultilineFlag;
+				Multiline = (data.SetFieldFlags & MultilineFlag) == MultilineFlag;
 
-				Password = (data.SortConnection & PasswordFlag) == PasswordFlag;
+				Password = (data.SetFieldFlags & PasswordFlag) == PasswordFlag;
 
-				SpellCheck = !((data.SortConnection & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
+				SpellCheck = !((data.SetFieldFlags & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
 
-				Scroll = !((data.SortConnection & DoNotScrollFlag) == DoNotScrollFlag);
+				Scroll = !((data.SetFieldFlags & DoNotScrollFlag) == DoNotScrollFlag);
 
-				Comb = (data.SortConnection & CombFlag) == CombFlag;
+				Comb = (data.SetFieldFlags & CombFlag) == CombFlag;
 			}
 
 			if (data.ClearFieldFlags != long.MaxValue)

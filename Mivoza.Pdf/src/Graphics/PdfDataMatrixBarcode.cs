@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Graphics
             DataMatrixSymbolSize dataMatrixDimensions = this.FindSymbolSize(data);
 			if (dataMatrixDimensions != null)
 			{
-                result = (double)dataMatrixDimensions.QuoteResource * this.xDimension + (double)(this.AddImage + this.AttachDrive) * this.xDimension;
+                result = (double)dataMatrixDimensions.Columns * this.xDimension + (double)(this.AddImage + this.AttachDrive) * this.xDimension;
 			}
 			return result;
 		}
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics
             DataMatrixSymbolSize dataMatrixDimensions = this.FindSymbolSize(data);
 			if (dataMatrixDimensions != null)
 			{
-				result = (double)dataMatrixDimensions.SplitControl * this.xDimension + (double)(this.CleanDrive + this.DeleteAssembly) * this.xDimension;
+				result = (double)dataMatrixDimensions.Rows * this.xDimension + (double)(this.CleanDrive + this.DeleteAssembly) * this.xDimension;
 			}
 			return result;
 		}
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Graphics
 			DataMatrixEncoding dataMatrixEncoding = this.ResolveEncoding();
             DataMatrixEncoder encodingProvider =
 				this.CreateEncoder(dataMatrixEncoding);
-			return encodingProvider.RebuildControl(base.GetData());
+			return encodingProvider.Encode(base.GetData());
 		}
         private DataMatrixSymbolSize FindSymbolSize(byte[] data)
 		{
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Graphics
 			byte[] padded = this.PadCodewords(data, symbolSize);
 			if (symbolSize.ShowServer == 1)
 			{
-                byte[] ecc = DataMatrixReedSolomonEncoder.UpdateRegistry(padded, symbolSize.AllocateAspect, 256, FieldPolynomial);
+                byte[] ecc = DataMatrixReedSolomonEncoder.ComputeErrorCorrection(padded, symbolSize.AllocateAspect, 256, FieldPolynomial);
 				result = new byte[padded.Length + ecc.Length - 1];
 				Array.Copy(padded, 0, result, 0, padded.Length);
 				// The last entry of the returned array is left out.
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			else
 			{
-				bool isLargestSymbol = symbolSize.SplitControl == 144 && symbolSize.QuoteResource == 144;
+				bool isLargestSymbol = symbolSize.Rows == 144 && symbolSize.Columns == 144;
 				byte[][] blocks = new byte[symbolSize.ShowServer][];
 				byte[][] blockEcc = new byte[symbolSize.ShowServer][];
 				int blockDataLength = symbolSize.CopyCondition;
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						dataLength--;
 					}
-                    blockEcc[l] = DataMatrixReedSolomonEncoder.UpdateRegistry(blocks[l], dataLength, eccPerBlock, 256, FieldPolynomial);
+                    blockEcc[l] = DataMatrixReedSolomonEncoder.ComputeErrorCorrection(blocks[l], dataLength, eccPerBlock, 256, FieldPolynomial);
 				}
 				byte[] interleaved = new byte[symbolSize.AllocateAspect];
 				for (int m = 0; m < eccPerBlock; m++)
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Graphics
 			byte[] codewords = this.AddErrorCorrection(data, dataMatrixDimensions);
             DataMatrixPlacement pathDictionary = new DataMatrixPlacement();
 			int[] moduleMap =
-				pathDictionary.QuoteResource(dataMatrixDimensions.SortConnection, dataMatrixDimensions.DisconnectServer);
+				pathDictionary.Place(dataMatrixDimensions.SortConnection, dataMatrixDimensions.DisconnectServer);
 			double moduleWidth = this.xDimension;
 			double moduleHeight = this.xDimension;
 			double originX = this.left;
@@ -342,9 +342,9 @@ namespace Mivoza.Pdf.Graphics
 			// Each region has one border module on every side around its data area.
 			double regionWidth = (double)(dataMatrixDimensions.PublishServer + 2) * moduleWidth;
 			double regionHeight = (double)(dataMatrixDimensions.SplitQueue + 2) * moduleHeight;
-			for (int i = 0; i < dataMatrixDimensions.JoinSymbol; i++)
+			for (int i = 0; i < dataMatrixDimensions.RowStep; i++)
 			{
-				for (int j = 0; j < dataMatrixDimensions.ChangePlugin; j++)
+				for (int j = 0; j < dataMatrixDimensions.ColumnStep; j++)
 				{
 					double x = originX + (double)j * regionWidth;
 					double y = originY + (double)i * regionHeight;

@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
                     }
 
                     GifImageFrame frame = _gifData.CopyAction[_frameIndex];
-                    int width = frame.SplitQueue; int height = frame.PublishServer;
+                    int width = frame.Width; int height = frame.Height;
                     // The product is zero when either side is zero, so an empty frame fails here
                     // before any stream is built.
                     if (width * height == 0)
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Graphics
                     }
                     // Each frame change replaces the whole CosBase. Mask, alternates and other
                     // entries set on the previous stream are not carried over.
-                    this.CosBase = frame.JoinSymbol(false);
+                    this.CosBase = frame.CreateImageXObject(false);
                     colorSpace = PdfColorSpace.CreateFromCosColorSpace(this.CosBase[PdfNames.ColorSpace]);
                 }
             }

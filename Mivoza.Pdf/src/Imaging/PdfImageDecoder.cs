@@ -499,8 +499,8 @@ namespace Mivoza.Pdf.Imaging
 
             imageObject.InternalStream.Position = 0;
             DctDecodeFilter fs = new DctDecodeFilter(imageObject);
-            fs.SearchPartition = false;
-            fs.CopyStream(imageObject.InternalStream, imageStream, true, false);
+            fs.PartialDecode = false;
+            fs.Decode(imageObject.InternalStream, imageStream, true, false);
 
             return imageStream;
         }

@@ -369,12 +369,12 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         private void HandlePage(PdfCosDictionary pageDic, ref int counter)
         {
-            PdfCosArray pageStructParents = pageDic[FlateWriter.lastVariable] as PdfCosArray;
+            PdfCosArray pageStructParents = pageDic[FlateWriter.xfsStructureElements] as PdfCosArray;
             if (pageStructParents != null)
             {
                 // The temporary key is cleared at once, so handling the same dictionary again does
                 // not merge its pairs a second time.
-                pageDic[FlateWriter.lastVariable] = null;
+                pageDic[FlateWriter.xfsStructureElements] = null;
 
                 int structParents = -1;
                 if (pageDic["/StructParents"] == null)

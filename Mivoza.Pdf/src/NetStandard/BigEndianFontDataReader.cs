@@ -25,30 +25,30 @@ namespace Mivoza.Pdf.NetStandard
         {
             // The count returned by Read is not checked, so a short read leaves bytes from the
             // previous call in the buffer.
-            fontEnabled.Read(_buffer, 0, 2);
+            stream.Read(_buffer, 0, 2);
 
             return (short)(_buffer[1] + (_buffer[0] * 256));
         }
 
         internal override ushort ReadUInt16()
         {
-            fontEnabled.Read(_buffer, 0, 2);
+            stream.Read(_buffer, 0, 2);
 
             return (ushort)(_buffer[1] + (_buffer[0] * 256));
         }
 
         internal override int ReadInt32()
         {
-            fontEnabled.Read(_buffer, 0, 4);
+            stream.Read(_buffer, 0, 4);
 
             // The top byte times 256^3 overflows int for bytes of 128 and above, which gives the
             // negative signed value in unchecked code.
             return _buffer[3] + (_buffer[2] * 256) + (_buffer[1] * 256 * 256) + (_buffer[0] * 256 * 256 * 256);
         }
 
-        internal override uint DisconnectBuilder()
+        internal override uint ReadUInt32()
         {
-            fontEnabled.Read(_buffer, 0, 4);
+            stream.Read(_buffer, 0, 4);
 
             return _buffer[3] + (_buffer[2] * 256u) + (_buffer[1] * 256u * 256u) + (_buffer[0] * 256u * 256u * 256u);
         }

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
             width = reader.ReadUInt16();//width
             height = reader.ReadUInt16();//height
 
-            byte packedFields = (byte)reader.CopyBuilder();//packed fields
+            byte packedFields = (byte)reader.ReadByte();//packed fields
 
             bool hasPalette = (packedFields & 0x80) == 0x80;//local color table flag
 

@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
-				PdfCosDictionary resources = (context as ExtractionResources).JoinSymbol;
+				PdfCosDictionary resources = (context as ExtractionResources).Resources;
 				PdfCosName xobjectName = objectOperands[0] as PdfCosName;
 				// A name absent from the XObject resources writes nothing, so that Do is dropped
 				// from the output.
@@ -220,12 +220,12 @@ namespace Mivoza.Pdf.NetStandard
 				return array;
 			}
 
-			if (!symbols.SortConnection.ContainsKey(state.FontDictionary))
+			if (!symbols.TextConverters.ContainsKey(state.FontDictionary))
 			{
 				return array;
 			}
 
-			List<PdfTextGlyph> glyphs = symbols.SortConnection[state.FontDictionary].BuildBuilder(binaryValue);
+			List<PdfTextGlyph> glyphs = symbols.TextConverters[state.FontDictionary].DecodeToGlyphs(binaryValue);
 			for (int i = 0; i < glyphs.Count; i++)
 			{
 				// Sets the first corner x of every glyph to the same offset.

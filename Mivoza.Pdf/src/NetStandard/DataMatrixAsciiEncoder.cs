@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         internal DataMatrixAsciiEncoder() { }
 
-        internal override byte[] RebuildControl(byte[] data)
+        internal override byte[] Encode(byte[] data)
         {
             if (data == null)
                 return null;

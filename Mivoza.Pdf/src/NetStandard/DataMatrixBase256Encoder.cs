@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         internal DataMatrixBase256Encoder() {}
 
-        private byte UpdateRegistry(int data, int p)
+        private byte Randomize255(int data, int p)
         {
             int n = ((149 * (p + 1)) % 255) +1;
             int aim = data + n;
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
                 return ((byte)(aim - 256));
         }
         
-        internal override byte[] RebuildControl(byte[] data)
+        internal override byte[] Encode(byte[] data)
         {
             if (data == null)
                 return null;
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
             //apply 255-state randomizing
             for (int i = 1; i < finalData.Length; i++)
             {
-                finalData[i] = UpdateRegistry(finalData[i], i);
+                finalData[i] = Randomize255(finalData[i], i);
             }
 
             return finalData;

@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.NetStandard {
         public DataMatrixEncoder() {
         }
 
-        internal virtual byte[] RebuildControl(byte[] data) {
+        internal virtual byte[] Encode(byte[] data) {
             return null;
         }
     }

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Packs each pair of ASCII digits into one codeword as value + 130, so "42" becomes 172.
 		/// An odd-length input gets a leading '0' first.
 		/// </summary>
-		internal override byte[] RebuildControl(byte[] data)
+		internal override byte[] Encode(byte[] data)
 		{
 			if (data == null)
 			{

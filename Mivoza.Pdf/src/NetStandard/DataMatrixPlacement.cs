@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Returns rowCount * columnCount cells; 0 means unassigned, which the scan tests before
 		/// placing.
 		/// </summary>
-		internal int[] QuoteResource(int rowCount, int columnCount)
+		internal int[] Place(int rowCount, int columnCount)
 		{
 			this.rowCount = rowCount;
 			this.columnCount = columnCount;

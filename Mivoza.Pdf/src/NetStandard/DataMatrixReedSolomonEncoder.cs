@@ -22,16 +22,16 @@ namespace Mivoza.Pdf.NetStandard
 			return expTable[(logTable[x] + logTable[y]) % (fieldSize - 1)];
 		}
 
-		public static byte[] UpdateRegistry(byte[] data, int eccCount, int fieldSize, int primitive)
+		public static byte[] ComputeErrorCorrection(byte[] data, int eccCount, int fieldSize, int primitive)
 		{
-			return UpdateRegistry(data, data.Length, eccCount, fieldSize, primitive);
+			return ComputeErrorCorrection(data, data.Length, eccCount, fieldSize, primitive);
 		}
 
 		/// <summary>
 		/// fieldSize must be a power of two and primitive a reducing polynomial that includes its
 		/// top bit. Only the first dataLength entries of data are used.
 		/// </summary>
-		public static byte[] UpdateRegistry(byte[] data, int dataLength, int eccCount, int fieldSize, int primitive)
+		public static byte[] ComputeErrorCorrection(byte[] data, int dataLength, int eccCount, int fieldSize, int primitive)
 		{
 			int[] logTable = new int[fieldSize];
 			int[] expTable = new int[fieldSize];
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Same algorithm for fields whose symbols do not fit in a byte.
 		/// </summary>
-		public static short[] UpdateRegistry(short[] data, int dataLength, int eccCount, int fieldSize, int primitive)
+		public static short[] ComputeErrorCorrection(short[] data, int dataLength, int eccCount, int fieldSize, int primitive)
 		{
 			int[] logTable = new int[fieldSize];
 			int[] expTable = new int[fieldSize];

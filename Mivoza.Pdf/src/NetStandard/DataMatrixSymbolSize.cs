@@ -28,9 +28,9 @@ namespace Mivoza.Pdf.NetStandard
 			this.fourthValue = fourthValue;
 		}
 
-		internal int SplitControl => rows;
+		internal int Rows => rows;
 
-		internal int QuoteResource => columns;
+		internal int Columns => columns;
 
 		/// <summary>
 		/// Number of steps left after two steps are removed, e.g. rows 24, rowStep 6 gives (24 -
@@ -40,9 +40,9 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal int PublishServer => (columns - 2 * columnStep) / columnStep;
 
-		internal int ChangePlugin => columnStep;
+		internal int ColumnStep => columnStep;
 
-		internal int JoinSymbol => rowStep;
+		internal int RowStep => rowStep;
 
 		/// <summary>
 		/// Rows covered by those steps; integer division can make this smaller than rows - 2 *

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
     private PdfCosDictionary imageDictionary;
     private bool isCmyk;
     private int height;
-    private bool searchPartition;
+    private bool partialDecode;
 
     internal DctDecodeFilter(PdfCosDictionary imageDictionary)
     {
@@ -17,24 +17,24 @@ namespace Mivoza.Pdf.NetStandard
       if (this.imageDictionary != null)
       {
         var colorSpace = this.imageDictionary.SelectSolution("/ColorSpace", "");
-        isCmyk = UpdateAspect(this.imageDictionary);
+        isCmyk = IsCmykColorSpace(this.imageDictionary);
         // Height falls back to -1 when the dictionary has no /Height entry; with a null dictionary
         // it stays 0 and isCmyk stays false.
         height = this.imageDictionary.InsertDrive(PdfNames.Height, -1);
       }
     }
 
-    internal bool SearchPartition
+    internal bool PartialDecode
     {
-      get { return searchPartition; }
-      set { searchPartition = value; }
+      get { return partialDecode; }
+      set { partialDecode = value; }
     }
 
     /// <summary>
     /// Reports CMYK when /ColorSpace is the name /DeviceCMYK or /CMYK, or an /ICCBased array whose
     /// profile stream has /N equal to 4; any other form, or a missing entry, gives false.
     /// </summary>
-    private bool UpdateAspect(PdfCosDictionary imageDictionary)
+    private bool IsCmykColorSpace(PdfCosDictionary imageDictionary)
     {
       bool result = false;
       PdfCosName colorSpace = imageDictionary[PdfNames.ColorSpace] as PdfCosName;
@@ -78,22 +78,22 @@ namespace Mivoza.Pdf.NetStandard
     /// Wraps the two-stream overload, writing into a new PdfBlockStream; secondOption is not passed
     /// on by either overload.
     /// </summary>
-    internal PdfStream CopyStream(Stream input, bool firstOption, bool secondOption)
+    internal PdfStream Decode(Stream input, bool firstOption, bool secondOption)
     {
       PdfBlockStream stream = new PdfBlockStream();
-      CopyStream(input, stream, firstOption, secondOption);
+      Decode(input, stream, firstOption, secondOption);
       return stream;
     }
 
-    internal void CopyStream(Stream input, PdfStream output, bool firstOption, bool secondOption)
+    internal void Decode(Stream input, PdfStream output, bool firstOption, bool secondOption)
     {
       var streamSource = new JpegStreamDecoder(input);
 
-      // The CMYK flag and height must be given to the source before UncheckProcess writes the
+      // The CMYK flag and height must be given to the source before DecodeTo writes the
       // output, since the source is configured first.
       bool invert = streamSource.Decode(this.isCmyk, this.height);
 
-      streamSource.UncheckProcess(output, firstOption);
+      streamSource.DecodeTo(output, firstOption);
     }
   }
 }

@@ -13,18 +13,18 @@ namespace Mivoza.Pdf.NetStandard
 
 		private int height;
 
-		private bool rebuildPath;
+		private bool partialDecode;
 
-		internal bool RebuildPath
+		internal bool PartialDecode
 		{
 			get
 			{
-				return rebuildPath;
+				return partialDecode;
 			}
 
 			set
 			{
-				rebuildPath = value;
+				partialDecode = value;
 			}
 		}
 
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		internal void CopyBuilder(Stream input, PdfStream output, bool decodeOption, bool reserved)
+		internal void Decode(Stream input, PdfStream output, bool decodeOption, bool reserved)
 		{
 			JpegDecoder partitionSite = new JpegDecoder(input);
 			partitionSite.ReadHeaders(isCmyk, height);
@@ -75,26 +75,26 @@ namespace Mivoza.Pdf.NetStandard
 
 	internal class JpegFrameComponent
 	{
-		internal int categoryInstance;
+		internal int id;
 
-		internal int fontEnabled;
+		internal int horizontalSampling;
 
-		internal int userDataCollection;
+		internal int verticalSampling;
 
-		internal int rootId;
+		internal int quantTableIndex;
 
-		internal int parentUrl;
+		internal int dcPrediction;
 	}
 
 	internal class JpegDecoderHuffmanTable
 	{
-		internal int[] categoryInstance = new int[17];
+		internal int[] valueOffset = new int[17];
 
-		internal short[] fontEnabled = new short[17];
+		internal short[] minCode = new short[17];
 
-		internal short[] userDataCollection = new short[17];
+		internal short[] codeCount = new short[17];
 
-		internal int[] rootId = new int[256];
+		internal int[] values = new int[256];
 	}
 
 	internal class DeflateWriter
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal DeflateWriter(Stream outputStream)
 		{
 			this.outputStream = outputStream;
-			compressor = new FlateWriter(outputStream, FlateMode.categoryInstance, FlateCompressionLevel.outputDisposed);
+			compressor = new FlateWriter(outputStream, FlateMode.Compress, FlateCompressionLevel.Default);
 		}
 
 		internal void Write(Stream input)
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal void Finish()
 		{
-			compressor.RemoveTextFile();
+			compressor.Flush();
 			compressor.End();
 			outputStream.Position = 0L;
 		}
@@ -129,16 +129,16 @@ namespace Mivoza.Pdf.NetStandard
 
 	internal class PdfStreamFilters
 	{
-		internal static PdfBlockStream FindDialog(Stream input, PdfCosArray filters, PdfCosArray decodeParms)
+		internal static PdfBlockStream Decode(Stream input, PdfCosArray filters, PdfCosArray decodeParms)
 		{
 			PdfBlockStream result = new PdfBlockStream();
 			int jpxFirstValue = 0;
 			int jpxSecondValue = 0;
-			FindDialog(input, filters, decodeParms, true, false, ref result, ref jpxFirstValue, ref jpxSecondValue);
+			Decode(input, filters, decodeParms, true, false, ref result, ref jpxFirstValue, ref jpxSecondValue);
 			return result;
 		}
 
-		internal static void FindDialog(Stream input, PdfCosArray filters, PdfCosArray decodeParms, bool decodeImages, bool partialDecode, ref PdfBlockStream result, ref int jpxFirstValue, ref int jpxSecondValue)
+		internal static void Decode(Stream input, PdfCosArray filters, PdfCosArray decodeParms, bool decodeImages, bool partialDecode, ref PdfBlockStream result, ref int jpxFirstValue, ref int jpxSecondValue)
 		{
 			Stream stream = input;
 			if (filters != null && filters.Length > 0)
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 					case "/RunLengthDecode":
 					case "/RL":
-						ConnectPage(source, target);
+						DecodeRunLength(source, target);
 						decoded = true;
 						break;
 					case "/FlateDecode":
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						else
 						{
-							CopyBuilder(source, target);
+							Inflate(source, target);
 						}
 						PdfCosDictionary parameters = decodeParms[i] as PdfCosDictionary;
 						if (parameters != null)
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.NetStandard
 							source = target;
 							target = temp;
 							target.SetLength(0L, false);
-							NavigateStub(source, parameters, target);
+							ApplyPredictor(source, parameters, target);
 						}
 						decoded = true;
 						break;
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.NetStandard
 						try
 						{
 							Jbig2DecodeFilter builderAttribute = new Jbig2DecodeFilter(decodeParms[i] as PdfCosDictionary);
-							builderAttribute.ConnectPage(source, target);
+							builderAttribute.Decode(source, target);
 						}
 						catch
 						{
@@ -232,8 +232,8 @@ namespace Mivoza.Pdf.NetStandard
 						if (decodeImages)
 						{
 							DctDecoder dockingPaneManager = new DctDecoder(decodeParms[i] as PdfCosDictionary);
-							dockingPaneManager.RebuildPath = partialDecode;
-							dockingPaneManager.CopyBuilder(source, target, false, true);
+							dockingPaneManager.PartialDecode = partialDecode;
+							dockingPaneManager.Decode(source, target, false, true);
 						}
 						else
 						{
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.NetStandard
 			result = (stream as PdfBlockStream);
 		}
 
-		internal static void ConnectPage(Stream input, PdfBlockStream output)
+		internal static void DecodeRunLength(Stream input, PdfBlockStream output)
 		{
 			byte[] buffer = new byte[128];
 			while (true)
@@ -456,14 +456,14 @@ namespace Mivoza.Pdf.NetStandard
 			long startPosition = output.Position;
 			int bufferSize = 4096;
 			byte[] buffer = new byte[bufferSize];
-			FlateWriter databaseHelper = new FlateWriter(output, mode, FlateCompressionLevel.outputDisposed);
+			FlateWriter databaseHelper = new FlateWriter(output, mode, FlateCompressionLevel.Default);
 			try
 			{
 				for (int count = input.Read(buffer, 0, bufferSize); count > 0; count = input.Read(buffer, 0, bufferSize))
 				{
 					databaseHelper.Write(buffer, 0, count);
 				}
-				databaseHelper.RemoveTextFile();
+				databaseHelper.Flush();
 				databaseHelper.End();
 			}
 			catch
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			int bufferSize = 4096;
 			byte[] buffer = new byte[bufferSize];
-			FlateWriter databaseHelper = new FlateWriter(output, FlateMode.fontEnabled, FlateCompressionLevel.outputDisposed);
+			FlateWriter databaseHelper = new FlateWriter(output, FlateMode.Decompress, FlateCompressionLevel.Default);
 			for (int count = input.Read(buffer, 0, bufferSize); count > 0; count = input.Read(buffer, 0, bufferSize))
 			{
 				int remaining = databaseHelper.Write(buffer, 0, count);
@@ -488,38 +488,38 @@ namespace Mivoza.Pdf.NetStandard
 					break;
 				}
 			}
-			databaseHelper.RemoveTextFile();
+			databaseHelper.Flush();
 			databaseHelper.End();
 			output.Position = 0L;
 		}
 
-		internal static PdfBlockStream CopyBuilder(Stream input)
+		internal static PdfBlockStream Inflate(Stream input)
 		{
 			PdfBlockStream pdfBlockStream = new PdfBlockStream();
-			RunDeflate(input, pdfBlockStream, FlateMode.fontEnabled);
+			RunDeflate(input, pdfBlockStream, FlateMode.Decompress);
 			return pdfBlockStream;
 		}
 
-		internal static void CopyBuilder(Stream input, PdfBlockStream output)
+		internal static void Inflate(Stream input, PdfBlockStream output)
 		{
-			RunDeflate(input, output, FlateMode.fontEnabled);
+			RunDeflate(input, output, FlateMode.Decompress);
 		}
 
 		internal static PdfBlockStream CloneServer(Stream input)
 		{
 			input.Position = 0L;
 			PdfBlockStream pdfBlockStream = new PdfBlockStream();
-			RunDeflate(input, pdfBlockStream, FlateMode.categoryInstance);
+			RunDeflate(input, pdfBlockStream, FlateMode.Compress);
 			return pdfBlockStream;
 		}
 
 		internal static long CloneServer(Stream input, Stream output)
 		{
 			input.Position = 0L;
-			return RunDeflate(input, output, FlateMode.categoryInstance);
+			return RunDeflate(input, output, FlateMode.Compress);
 		}
 
-		internal static void NavigateStub(Stream input, PdfCosDictionary decodeParms, PdfBlockStream output)
+		internal static void ApplyPredictor(Stream input, PdfCosDictionary decodeParms, PdfBlockStream output)
 		{
 			int predictor = decodeParms.InsertDrive("/Predictor", 0);
 			int bitsPerComponent = decodeParms.InsertDrive("/BitsPerComponent", 8);
@@ -700,7 +700,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal static PdfBlockStream LoadResource(Stream input, int width, int height, int bytesPerPixel, PdfBlockStream output)
+		internal static PdfBlockStream DeinterlaceAdam7(Stream input, int width, int height, int bytesPerPixel, PdfBlockStream output)
 		{
 			int[] passWidths = new int[7];
 			int[] passHeights = new int[7];

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new ArgumentNullException("value cannot be null.");
 			}
-			childUrl = DerElementTag.lineSet;
+			tag = DerElementTag.lineSet;
 			List<byte> list = new List<byte>();
 			byte b = 0;
 			int num = 8;
@@ -42,21 +42,21 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			byte[] array = list.ToArray();
 			int num2 = 1 + array.Length + 1;
-			byte[] array2 = RemovePath(array.Length + 1);
+			byte[] array2 = EncodeLength(array.Length + 1);
 			num2 += array2.Length;
-			queryToken = new byte[num2];
-			queryToken[0] = (byte)childUrl;
-			Array.Copy(array2, 0, queryToken, 1, array2.Length);
+			contents = new byte[num2];
+			contents[0] = (byte)tag;
+			Array.Copy(array2, 0, contents, 1, array2.Length);
 			// The byte after the length holds the unused-bits count, which is zero when the
 			// last byte is full.
-			queryToken[1 + array2.Length] = (byte)(num % 8);
-			Array.Copy(array, 0, queryToken, 1 + array2.Length + 1, array.Length);
-			this.lastNames = true;
+			contents[1 + array2.Length] = (byte)(num % 8);
+			Array.Copy(array, 0, contents, 1 + array2.Length + 1, array.Length);
+			this.encoded = true;
 		}
 
 		internal override int GetEncodedLength()
 		{
-			return queryToken.Length;
+			return contents.Length;
 		}
 	}
 }

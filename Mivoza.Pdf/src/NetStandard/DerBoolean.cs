@@ -7,13 +7,13 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		internal DerBoolean(bool lastNames)
 		{
-			childUrl = DerElementTag.childUrl;
+			tag = DerElementTag.childUrl;
 			byte[] array = new byte[3];
-			array[0] = (byte)childUrl;
+			array[0] = (byte)tag;
 			array[1] = 1;
 			array[2] = lastNames ? byte.MaxValue : (byte)0;
-			queryToken = array;
-			this.lastNames = true;
+			contents = array;
+			this.encoded = true;
 		}
 
 		internal override int GetEncodedLength()

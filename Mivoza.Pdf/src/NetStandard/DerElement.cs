@@ -9,21 +9,21 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal abstract class DerElement : IComparer<DerElement>
 	{
-		protected bool lastNames;
+		protected bool encoded;
 
-		protected DerElementTag childUrl;
+		protected DerElementTag tag;
 
-		protected byte[] queryToken;
+		protected byte[] contents;
 
 		internal virtual void WriteTo(Stream lastNames)
 		{
-			if (!this.lastNames)
+			if (!this.encoded)
 			{
-				RegisterBookmark();
+				Encode();
 			}
 			// Written bytes come from the cached buffer, built on first use by subclasses that
 			// build lazily.
-			lastNames.Write(queryToken, 0, queryToken.Length);
+			lastNames.Write(contents, 0, contents.Length);
 		}
 
 		internal virtual int GetEncodedLength()
@@ -33,15 +33,15 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal byte[] GetEncoded()
 		{
-			if (!lastNames)
+			if (!encoded)
 			{
-				RegisterBookmark();
-				lastNames = true;
+				Encode();
+				encoded = true;
 			}
-			return queryToken;
+			return contents;
 		}
 
-		protected virtual void RegisterBookmark()
+		protected virtual void Encode()
 		{
 		}
 
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Encodes a content length in short form up to 127, otherwise as 0x81 to 0x83 followed by
 		/// one to three big-endian bytes.
 		/// </summary>
-		protected byte[] RemovePath(int lastNames)
+		protected byte[] EncodeLength(int lastNames)
 		{
 			byte[] array = null;
 			if (lastNames <= 127)
@@ -92,11 +92,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		public int Compare(DerElement x, DerElement y)
 		{
-			if ((int)x.childUrl > (int)y.childUrl)
+			if ((int)x.tag > (int)y.tag)
 			{
 				return 1;
 			}
-			if ((int)x.childUrl < (int)y.childUrl)
+			if ((int)x.tag < (int)y.tag)
 			{
 				return -1;
 			}

@@ -7,9 +7,9 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		internal DerNull()
 		{
-			childUrl = DerElementTag.variableInitialized;
-			queryToken = new byte[2] { (byte)childUrl, 0 };
-			lastNames = true;
+			tag = DerElementTag.variableInitialized;
+			contents = new byte[2] { (byte)tag, 0 };
+			encoded = true;
 		}
 
 		internal override int GetEncodedLength()

@@ -13,16 +13,16 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal virtual void UnregisterResource(System.IO.Stream stream)
+        internal virtual void WriteTo(System.IO.Stream stream)
         {
             if (!this.encoded)
             {
-                this.ReplaceBookmark();
+                this.Encode();
             }
             stream.Write(this.contents, 0, this.contents.Length);
         }
 
-        internal virtual int AddStore()
+        internal virtual int GetEncodedLength()
         {
             return 0;
         }
@@ -31,13 +31,13 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (!this.encoded)
             {
-                this.ReplaceBookmark();
+                this.Encode();
                 this.encoded = true;
             }
             return this.contents;
         }
 
-        protected virtual void ReplaceBookmark() { }
+        protected virtual void Encode() { }
 
         protected byte[] EncodeLength(int length)
         {

@@ -13,21 +13,21 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new ArgumentNullException("value cannot be null.");
 			}
-			childUrl = DerElementTag.reasonDisposed;
+			tag = DerElementTag.reasonDisposed;
 			// Total size is one tag byte plus the length prefix plus the content.
 			int num = 1 + lastNames.Length;
-			byte[] array = RemovePath(lastNames.Length);
+			byte[] array = EncodeLength(lastNames.Length);
 			num += array.Length;
-			queryToken = new byte[num];
-			queryToken[0] = (byte)childUrl;
-			Array.Copy(array, 0, queryToken, 1, array.Length);
-			Array.Copy(lastNames, 0, queryToken, 1 + array.Length, lastNames.Length);
-			this.lastNames = true;
+			contents = new byte[num];
+			contents[0] = (byte)tag;
+			Array.Copy(array, 0, contents, 1, array.Length);
+			Array.Copy(lastNames, 0, contents, 1 + array.Length, lastNames.Length);
+			this.encoded = true;
 		}
 
 		internal override int GetEncodedLength()
 		{
-			return queryToken.Length;
+			return contents.Length;
 		}
 	}
 }

@@ -14,21 +14,21 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new ArgumentNullException("value cannot be null.");
 			}
-			childUrl = DerElementTag.urlAvailable;
+			tag = DerElementTag.urlAvailable;
 			byte[] bytes = Encoding.ASCII.GetBytes(lastNames);
 			int num = 1 + bytes.Length;
-			byte[] array = RemovePath(bytes.Length);
+			byte[] array = EncodeLength(bytes.Length);
 			num += array.Length;
-			queryToken = new byte[num];
-			queryToken[0] = (byte)childUrl;
-			Array.Copy(array, 0, queryToken, 1, array.Length);
-			Array.Copy(bytes, 0, queryToken, 1 + array.Length, bytes.Length);
-			this.lastNames = true;
+			contents = new byte[num];
+			contents[0] = (byte)tag;
+			Array.Copy(array, 0, contents, 1, array.Length);
+			Array.Copy(bytes, 0, contents, 1 + array.Length, bytes.Length);
+			this.encoded = true;
 		}
 
 		internal override int GetEncodedLength()
 		{
-			return queryToken.Length;
+			return contents.Length;
 		}
 	}
 }

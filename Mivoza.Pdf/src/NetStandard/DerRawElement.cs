@@ -8,39 +8,39 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class DerRawElement : DerElement
 	{
-		internal DerElementTag ProcessControl => childUrl;
+		internal DerElementTag Tag => tag;
 
 		internal DerRawElement(byte[] lastNames)
 		{
-			childUrl = (DerElementTag)lastNames[0];
-			queryToken = new byte[lastNames.Length];
-			Array.Copy(lastNames, 0, queryToken, 0, lastNames.Length);
-			this.lastNames = true;
+			tag = (DerElementTag)lastNames[0];
+			contents = new byte[lastNames.Length];
+			Array.Copy(lastNames, 0, contents, 0, lastNames.Length);
+			this.encoded = true;
 		}
 
 		internal override int GetEncodedLength()
 		{
-			return queryToken.Length;
+			return contents.Length;
 		}
 
 		/// <summary>
 		/// Returns the content bytes after the tag and the short or long length prefix.
 		/// </summary>
-		internal byte[] IncreaseTreeNode()
+		internal byte[] GetContents()
 		{
 			int num = 2;
 			// In the long form the low seven bits give how many length bytes follow the first one.
-			if (queryToken[1] > 127)
+			if (contents[1] > 127)
 			{
-				int num2 = queryToken[1] & 0x7F;
+				int num2 = contents[1] & 0x7F;
 				num += num2;
 			}
-			if (num > queryToken.Length)
+			if (num > contents.Length)
 			{
 				throw new ArgumentOutOfRangeException("queryToken");
 			}
-			byte[] destinationArray = new byte[queryToken.Length - num];
-			Buffer.BlockCopy(queryToken, num, destinationArray, 0, destinationArray.Length);
+			byte[] destinationArray = new byte[contents.Length - num];
+			Buffer.BlockCopy(contents, num, destinationArray, 0, destinationArray.Length);
 			return destinationArray;
 		}
 	}

@@ -8,26 +8,26 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class DerSequence : DerElement
 	{
-		protected List<DerElement> lineSet;
+		protected List<DerElement> elements;
 
-		internal List<DerElement> FormatAddin => lineSet;
+		internal List<DerElement> Elements => elements;
 
 		internal DerSequence()
 		{
-			childUrl = DerElementTag.fontCache;
-			lineSet = new List<DerElement>();
+			tag = DerElementTag.fontCache;
+			elements = new List<DerElement>();
 		}
 
 		internal override void WriteTo(Stream lastNames)
 		{
 			// Adding 32 sets the constructed bit on the tag.
-			lastNames.WriteByte((byte)((int)childUrl + 32));
-			int num = GenerateActivator();
-			byte[] array = RemovePath(num);
+			lastNames.WriteByte((byte)((int)tag + 32));
+			int num = GetContentsLength();
+			byte[] array = EncodeLength(num);
 			lastNames.Write(array, 0, array.Length);
-			for (int i = 0; i < lineSet.Count; i++)
+			for (int i = 0; i < elements.Count; i++)
 			{
-				lineSet[i].WriteTo(lastNames);
+				elements[i].WriteTo(lastNames);
 			}
 		}
 
@@ -37,8 +37,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal override int GetEncodedLength()
 		{
-			int num = GenerateActivator();
-			num += RemovePath(num).Length + 1;
+			int num = GetContentsLength();
+			num += EncodeLength(num).Length + 1;
 			return num;
 		}
 
@@ -46,20 +46,20 @@ namespace Mivoza.Pdf.NetStandard
 		/// Builds the cached buffer by writing into a stream sized from GetEncodedLength, so the buffer
 		/// matches the size it reports.
 		/// </summary>
-		protected override void RegisterBookmark()
+		protected override void Encode()
 		{
 			MemoryStream memoryStream = new MemoryStream(GetEncodedLength());
 			WriteTo(memoryStream);
 			
-			queryToken = memoryStream.ToArray();
+			contents = memoryStream.ToArray();
 		}
 
-		private int GenerateActivator()
+		private int GetContentsLength()
 		{
 			int num = 0;
-			for (int i = 0; i < lineSet.Count; i++)
+			for (int i = 0; i < elements.Count; i++)
 			{
-				num += lineSet[i].GetEncodedLength();
+				num += elements[i].GetEncodedLength();
 			}
 			return num;
 		}

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		internal DerSet()
 		{
-			childUrl = DerElementTag.keywordsHandle;
+			tag = DerElementTag.keywordsHandle;
 		}
 
 		internal override void WriteTo(System.IO.Stream lastNames)

@@ -12,23 +12,23 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal DerUtcTime(DateTime lastNames)
 		{
-			childUrl = DerElementTag.rootCancel;
+			tag = DerElementTag.rootCancel;
 			// The text is always 13 characters, for example "240105093000Z".
 			string s = lastNames.ToString("yyMMddHHmmss", CultureInfo.InvariantCulture) + "Z";
 			byte[] bytes = Encoding.ASCII.GetBytes(s);
 			int num = 1 + bytes.Length;
-			byte[] array = RemovePath(bytes.Length);
+			byte[] array = EncodeLength(bytes.Length);
 			num += array.Length;
-			queryToken = new byte[num];
-			queryToken[0] = (byte)childUrl;
-			Array.Copy(array, 0, queryToken, 1, array.Length);
-			Array.Copy(bytes, 0, queryToken, 1 + array.Length, bytes.Length);
-			this.lastNames = true;
+			contents = new byte[num];
+			contents[0] = (byte)tag;
+			Array.Copy(array, 0, contents, 1, array.Length);
+			Array.Copy(bytes, 0, contents, 1 + array.Length, bytes.Length);
+			this.encoded = true;
 		}
 
 		internal override int GetEncodedLength()
 		{
-			return queryToken.Length;
+			return contents.Length;
 		}
 	}
 }

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
         /// The registry and the visited set are created once per call and shared by every page, so
         /// a font seen on an early page can replace an equal font on any later page or form.
         /// </summary>
-        internal static void RebuildControl(PdfFileParser lastVariable)
+        internal static void Merge(PdfFileParser lastVariable)
         {
             Dictionary<string, PdfCosDictionary> valuesPosition = new Dictionary<string, PdfCosDictionary>();
             HashSet<PdfCosDictionaryContainer> variableCache = new HashSet<PdfCosDictionaryContainer>();
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionary variable = lastVariable.SplitStore[t][PdfNames.Resources] as PdfCosDictionary;
                 if (variable != null)
                 {
-                    UpdateRegistry(variable, valuesPosition, variableCache);
+                    MergeFonts(variable, valuesPosition, variableCache);
                 }
             }
         }
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Same walk as the other overload, but over the pages the fixed document already exposes,
         /// so no page tree traversal is needed.
         /// </summary>
-        internal static void RebuildControl(PdfFixedDocument lastVariable)
+        internal static void Merge(PdfFixedDocument lastVariable)
         {
             Dictionary<string, PdfCosDictionary> valuesPosition = new Dictionary<string, PdfCosDictionary>();
             HashSet<PdfCosDictionaryContainer> variableCache = new HashSet<PdfCosDictionaryContainer>();
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionary variable = lastVariable.Pages[t].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
                 if (variable != null)
                 {
-                    UpdateRegistry(variable, valuesPosition, variableCache);
+                    MergeFonts(variable, valuesPosition, variableCache);
                 }
             }
         }
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
         /// candidate, and a later font with that name is replaced only when the full comparison
         /// agrees.
         /// </summary>
-        private static void UpdateRegistry(PdfCosDictionary lastVariable, Dictionary<string, PdfCosDictionary> valuesPosition, HashSet<PdfCosDictionaryContainer> variableCache)
+        private static void MergeFonts(PdfCosDictionary lastVariable, Dictionary<string, PdfCosDictionary> valuesPosition, HashSet<PdfCosDictionaryContainer> variableCache)
         {
             #region Processing style
 
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (valuesPosition.ContainsKey(value1))
                             {
-                                if (BuildBuilder(valuesPosition[value1], itemSet))
+                                if (AreEquivalent(valuesPosition[value1], itemSet))
                                 {
                                     // Assigning to an existing key while enumerating Keys is
                                     // assumed to be allowed by this dictionary type; only the
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.NetStandard
                                 PdfCosDictionary variable4 = itemSet[PdfNames.Resources] as PdfCosDictionary;
                                 if (variable4 != null)
                                 {
-                                    UpdateRegistry(variable4, valuesPosition, variableCache);
+                                    MergeFonts(variable4, valuesPosition, variableCache);
                                 }
                             }
                         }
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.NetStandard
         /// both sides counts as a mismatch for subtype and encoding, so fonts lacking them are
         /// never merged.
         /// </summary>
-        private static bool BuildBuilder(PdfCosDictionary lastVariable, PdfCosDictionary valuesPosition)
+        private static bool AreEquivalent(PdfCosDictionary lastVariable, PdfCosDictionary valuesPosition)
         {
             string block1 = lastVariable.GetKeyValueAsString(PdfNames.Subtype, "");
             string block2 = valuesPosition.GetKeyValueAsString(PdfNames.Subtype, "");

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal Core.Cos.PdfCosDictionary BuildBuilder
+		internal Core.Cos.PdfCosDictionary Dictionary
 		{
 			get
 			{
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal EmbeddedFileStream SearchPlugin
+		internal EmbeddedFileStream EmbeddedFile
 		{
 			get
 			{

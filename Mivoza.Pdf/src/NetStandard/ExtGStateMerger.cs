@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
         /// One registry is shared by all pages, so equal graphics states anywhere collapse onto the
         /// first one kept.
         /// </summary>
-        internal static void RebuildControl(PdfFileParser lastVariable)
+        internal static void Merge(PdfFileParser lastVariable)
         {
             Dictionary<string, PdfCosObject> valuesPosition = new Dictionary<string, PdfCosObject>();
             HashSet<PdfCosDictionaryContainer> variableCache = new HashSet<PdfCosDictionaryContainer>();
@@ -42,12 +42,12 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionary variable = lastVariable.SplitStore[t][PdfNames.Resources] as PdfCosDictionary;
                 if (variable != null)
                 {
-                    UpdateRegistry(variable, valuesPosition, variableCache);
+                    MergeExtGStates(variable, valuesPosition, variableCache);
                 }
             }
         }
 
-        internal static void RebuildControl(PdfFixedDocument lastVariable)
+        internal static void Merge(PdfFixedDocument lastVariable)
         {
             Dictionary<string, PdfCosObject> valuesPosition = new Dictionary<string, PdfCosObject>();
             HashSet<PdfCosDictionaryContainer> variableCache = new HashSet<PdfCosDictionaryContainer>();
@@ -57,13 +57,13 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionary variable = lastVariable.Pages[t].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
                 if (variable != null)
                 {
-                    UpdateRegistry(variable, valuesPosition, variableCache);
+                    MergeExtGStates(variable, valuesPosition, variableCache);
                 }
             }
         }
 
 
-        private static void UpdateRegistry(PdfCosDictionary lastVariable, Dictionary<string, PdfCosObject> valuesPosition, HashSet<PdfCosDictionaryContainer> variableCache)
+        private static void MergeExtGStates(PdfCosDictionary lastVariable, Dictionary<string, PdfCosObject> valuesPosition, HashSet<PdfCosDictionaryContainer> variableCache)
         {
             #region PdfExtGState
 
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
                     // replaces the entry.
                     foreach (KeyValuePair<string, PdfCosObject> check in valuesPosition)
                     {
-                        if (BuildBuilder(check.Value, itemSet))
+                        if (AreEquivalent(check.Value, itemSet))
                         {
                             variable1[@do] = check.Value;
                             image = true;
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (variable3 != null)
                                 {
-                                    UpdateRegistry(variable3, valuesPosition, variableCache);
+                                    MergeExtGStates(variable3, valuesPosition, variableCache);
                                 }
                             }
                         }
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.NetStandard
             #endregion
         }
 
-        private static bool BuildBuilder(PdfCosObject lastVariable, PdfCosObject valuesPosition)
+        private static bool AreEquivalent(PdfCosObject lastVariable, PdfCosObject valuesPosition)
         {
             return lastVariable.IsLogicalMatch(valuesPosition);
         }

@@ -27,19 +27,19 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Internal
 
-        internal PdfCosDictionary JoinSymbol
+        internal PdfCosDictionary Resources
         {
             get { return dictionary; }
             set { dictionary = value; }
         }
 
-        internal Dictionary<PdfCosDictionary, FontTextConverter> SortConnection { get { return contextObjects; }}
+        internal Dictionary<PdfCosDictionary, FontTextConverter> TextConverters { get { return contextObjects; }}
 
         internal Dictionary<PdfCosDictionary, PdfFontMetrics> FontMetrics { get { return cachedFonts; } }
 
-        internal PdfEncodingCollection SearchOutline { get; set; }
+        internal PdfEncodingCollection Encodings { get; set; }
 
-        internal PdfTextExtractionOptions AllocateAspect { get; set; }
+        internal PdfTextExtractionOptions Options { get; set; }
         #endregion
 
         #endregion

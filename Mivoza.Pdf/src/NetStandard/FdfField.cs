@@ -8,39 +8,39 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class FdfField
 	{
-		private string lastNames;
+		private string name;
 
-		private string childUrl;
+		private string value;
 
-		private string[] queryToken;
+		private string[] values;
 
 		/// <summary>
 		/// long.MaxValue marks a flag entry that is absent from the field dictionary, so zero stays
 		/// a real flag value.
 		/// </summary>
-		private long lineSet = long.MaxValue;
+		private long fieldFlags = long.MaxValue;
 
-		private long reasonDisposed = long.MaxValue;
+		private long setFieldFlags = long.MaxValue;
 
-		private long variableInitialized = long.MaxValue;
+		private long clearFieldFlags = long.MaxValue;
 
-		private long pathEnabled = long.MaxValue;
+		private long annotationFlags = long.MaxValue;
 
-		private long lockID = long.MaxValue;
+		private long setAnnotationFlags = long.MaxValue;
 
-		private long fontCache = long.MaxValue;
+		private long clearAnnotationFlags = long.MaxValue;
 
 		private PdfCosArray keywordsHandle;
 
-		internal string FormatAddin
+		internal string Name
 		{
 			get
 			{
-				return lastNames;
+				return name;
 			}
 			set
 			{
-				lastNames = value;
+				name = value;
 			}
 		}
 
@@ -48,11 +48,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return childUrl;
+				return value;
 			}
 			set
 			{
-				childUrl = value;
+				this.value = value;
 			}
 		}
 
@@ -60,11 +60,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return queryToken;
+				return values;
 			}
 			set
 			{
-				queryToken = value;
+				values = value;
 			}
 		}
 
@@ -72,11 +72,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return lineSet;
+				return fieldFlags;
 			}
 			set
 			{
-				lineSet = value;
+				fieldFlags = value;
 			}
 		}
 
@@ -84,11 +84,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return reasonDisposed;
+				return setFieldFlags;
 			}
 			set
 			{
-				reasonDisposed = value;
+				setFieldFlags = value;
 			}
 		}
 
@@ -96,11 +96,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return variableInitialized;
+				return clearFieldFlags;
 			}
 			set
 			{
-				variableInitialized = value;
+				clearFieldFlags = value;
 			}
 		}
 
@@ -108,11 +108,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return pathEnabled;
+				return annotationFlags;
 			}
 			set
 			{
-				pathEnabled = value;
+				annotationFlags = value;
 			}
 		}
 
@@ -120,11 +120,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return lockID;
+				return setAnnotationFlags;
 			}
 			set
 			{
-				lockID = value;
+				setAnnotationFlags = value;
 			}
 		}
 
@@ -132,11 +132,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return fontCache;
+				return clearAnnotationFlags;
 			}
 			set
 			{
-				fontCache = value;
+				clearAnnotationFlags = value;
 			}
 		}
 

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The terminal fields of the file, with their full names.
 		/// </summary>
-		internal List<FdfFieldValues> SearchPartition
+		internal List<FdfFieldValues> Fields
 		{
 			get { return fields; }
 		}
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Reads an FDF file from stream.
 		/// </summary>
-		internal static FdfFieldReader CopyAction(Stream stream)
+		internal static FdfFieldReader Read(Stream stream)
 		{
 			FdfFieldReader reader = new FdfFieldReader();
 			FdfDocument document = FdfDocument.Load(stream);

@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// The data of one field of an FDF file, as PdfField.ChangePlugin applies it. FdfFieldData
+	/// The data of one field of an FDF file, as PdfField.Values applies it. FdfFieldData
 	/// holds the same data under other names; these members read it. A flag mask that the file
 	/// does not give is long.MaxValue.
 	/// </summary>
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Full name of the field.
 		/// </summary>
-		internal string SplitQueue
+		internal string Name
 		{
 			get { return data.Name; }
 		}
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The single value (V).
 		/// </summary>
-		internal string PublishServer
+		internal string Value
 		{
 			get { return data.Value; }
 		}
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The values when V is an array, otherwise null.
 		/// </summary>
-		internal string[] ChangePlugin
+		internal string[] Values
 		{
 			get { return data.Values; }
 		}
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Field flags to set outright (Ff).
 		/// </summary>
-		internal long JoinSymbol
+		internal long FieldFlags
 		{
 			get { return data.FieldFlags; }
 		}
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Field flags to turn on (SetFf).
 		/// </summary>
-		internal long SortConnection
+		internal long SetFieldFlags
 		{
 			get { return data.SetFieldFlags; }
 		}

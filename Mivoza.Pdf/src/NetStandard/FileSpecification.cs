@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.NetStandard
                 fileStream = value;
                 if (fileStream is object)
                 {
-                    def[PdfNames.EF] = fileStream.BuildBuilder;
+                    def[PdfNames.EF] = fileStream.Dictionary;
                 }
                 else
                 {

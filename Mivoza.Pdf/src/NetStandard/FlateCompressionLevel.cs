@@ -5,19 +5,19 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal enum FlateCompressionLevel
 	{
-		categoryInstance = 0,
-		fontEnabled = 0,
-		userDataCollection = 1,
-		rootId = 1,
-		parentUrl = 2,
-		pathPosition = 3,
-		previousUri = 4,
-		optionsLength = 5,
-		outputDisposed = 6,
-		syncObjectToken = 6,
-		childId = 7,
-		variable = 8,
-		parentQuery = 9,
-		cancelCache = 9
+		None = 0,
+		Level0 = 0,
+		BestSpeed = 1,
+		Level1 = 1,
+		Level2 = 2,
+		Level3 = 3,
+		Level4 = 4,
+		Level5 = 5,
+		Default = 6,
+		Level6 = 6,
+		Level7 = 7,
+		Level8 = 8,
+		BestCompression = 9,
+		Level9 = 9
 	}
 }

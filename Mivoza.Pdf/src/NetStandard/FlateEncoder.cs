@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
       this.stream = stream;
 
       processOptions =
-          new ZlibStreamCodec(stream, ZlibCodecMode.Compress, DeflateCompressionLevel.sessionCollection);
+          new ZlibStreamCodec(stream, ZlibCodecMode.Compress, DeflateCompressionLevel.Default);
     }
 
     /// <summary>

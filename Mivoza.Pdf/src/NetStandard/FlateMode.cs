@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal enum FlateMode
 	{
-		categoryInstance = 0,
-		fontEnabled = 1
+		Compress = 0,
+		Decompress = 1
 	}
 }

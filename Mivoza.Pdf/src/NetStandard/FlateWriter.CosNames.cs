@@ -7,11 +7,11 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal partial class FlateWriter
     {
-        internal static PdfCosName lastVariable = new PdfCosRawName("/XFSPDF:StructureElements");
-        internal static PdfCosName valuesPosition = new PdfCosRawName("/XFSPDF:Type");
-        internal static PdfCosName variableCache = new PdfCosRawName("/XFSPDF:TrueTypeParser");
-        internal static PdfCosName variableLength = new PdfCosRawName("/XFSPDF:SessionID");
-        internal static PdfCosName userDataID = new PdfCosRawName("/AnnotationsLayer");
-        internal static PdfCosName categoryDisposed = new PdfCosRawName("/FormFieldsLayer");
+        internal static PdfCosName xfsStructureElements = new PdfCosRawName("/XFSPDF:StructureElements");
+        internal static PdfCosName xfsType = new PdfCosRawName("/XFSPDF:Type");
+        internal static PdfCosName xfsTrueTypeParser = new PdfCosRawName("/XFSPDF:TrueTypeParser");
+        internal static PdfCosName xfsSessionId = new PdfCosRawName("/XFSPDF:SessionID");
+        internal static PdfCosName annotationsLayer = new PdfCosRawName("/AnnotationsLayer");
+        internal static PdfCosName formFieldsLayer = new PdfCosRawName("/FormFieldsLayer");
     }
 }

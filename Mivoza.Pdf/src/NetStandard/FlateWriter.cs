@@ -13,11 +13,11 @@ namespace Mivoza.Pdf.NetStandard
         private ZlibStreamCodec flate;
 
         /// <summary>
-        /// mode categoryInstance compresses, fontEnabled decompresses; level is the zlib level.
+        /// mode Compress compresses, Decompress decompresses; level is the zlib level.
         /// </summary>
         internal FlateWriter(Stream output, FlateMode mode, FlateCompressionLevel level)
         {
-            flate = new ZlibStreamCodec(output, mode == FlateMode.fontEnabled ? ZlibCodecMode.Decompress : ZlibCodecMode.Compress, (DeflateCompressionLevel)level);
+            flate = new ZlibStreamCodec(output, mode == FlateMode.Decompress ? ZlibCodecMode.Decompress : ZlibCodecMode.Compress, (DeflateCompressionLevel)level);
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Writes out what is left.
         /// </summary>
-        internal void RemoveTextFile()
+        internal void Flush()
         {
             flate.JoinSymbol();
         }

@@ -1,14 +1,14 @@
 namespace Mivoza.Pdf.NetStandard
 {
 /// <summary>
-/// The values run from 0 to 4 with no gaps, and the default is lastVariable.
+/// The values run from 0 to 4 with no gaps, and the default is None.
 /// </summary>
 internal enum FlushType
 {
-lastVariable = 0,
-valuesPosition = 1,
-variableCache = 2,
-variableLength = 3,
-userDataID = 4,
+None = 0,
+Partial = 1,
+Sync = 2,
+Full = 3,
+Finish = 4,
 }
 }

@@ -13,16 +13,16 @@ namespace Mivoza.Pdf.NetStandard
 
         internal FontDataReader(Stream stream)
         {
-            fontEnabled = stream;
+            this.stream = stream;
         }
         #endregion
         #region Properties
 
-        internal Stream CloneServer 
+        internal Stream BaseStream 
         {  
             get
             { 
-                return fontEnabled;
+                return stream;
             }
         }
         #endregion
@@ -32,19 +32,19 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Returns -1 at the end of the stream, as Stream.ReadByte does.
         /// </summary>
-        internal virtual int CopyBuilder()
+        internal virtual int ReadByte()
         {
-            return fontEnabled.ReadByte();
+            return stream.ReadByte();
         }
 
         /// <summary>
         /// A single Read call is made, so the result can be shorter than count even before the
         /// stream ends.
         /// </summary>
-        internal byte[] NavigateStub(int count)
+        internal byte[] ReadBytes(int count)
         {
             byte[] buffer = new byte[count];
-            int read = fontEnabled.Read(buffer, 0, buffer.Length);
+            int read = stream.Read(buffer, 0, buffer.Length);
             // Returns null rather than an empty array when nothing was read.
             if (read <= 0)
             {
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.NetStandard
             return -1;
         }
 
-        internal virtual uint DisconnectBuilder()
+        internal virtual uint ReadUInt32()
         {
             return 0;
         }
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Members
 
-        protected Stream fontEnabled;
+        protected Stream stream;
         #endregion
     }
 }

@@ -12,36 +12,36 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		private const int MaxCharCode = 65535;
 
-		private PdfEncoding lastVariable;
+		private PdfEncoding encoding;
 
 		internal FontTextConverter(PdfCosDictionary lastVariable, PdfEncodingCollection valuesPosition)
 		{
-			this.lastVariable = SearchPlugin(lastVariable, valuesPosition);
+			this.encoding = GetEncoding(lastVariable, valuesPosition);
 		}
 
-		internal PdfEncoding UpdateRegistry => lastVariable;
+		internal PdfEncoding Encoding => encoding;
 
-		internal List<PdfTextGlyph> BuildBuilder(byte[] lastVariable)
+		internal List<PdfTextGlyph> DecodeToGlyphs(byte[] lastVariable)
 		{
 			List<PdfTextGlyph> list = new List<PdfTextGlyph>();
-			if (this.lastVariable is SingleByteEncoding)
+			if (this.encoding is SingleByteEncoding)
 			{
 				for (int i = 0; i < lastVariable.Length; i++)
 				{
 					PdfTextGlyph pdfTextGlyph = new PdfTextGlyph();
 					pdfTextGlyph.UpdateAspect = lastVariable[i];
-					pdfTextGlyph.Text = new string(this.lastVariable.JoinSymbol(lastVariable[i]));
+					pdfTextGlyph.Text = new string(this.encoding.JoinSymbol(lastVariable[i]));
 					list.Add(pdfTextGlyph);
 				}
 			}
-			else if (this.lastVariable is CMapTableEncoding)
+			else if (this.encoding is CMapTableEncoding)
 			{
-				CMapTableEncoding builder = (CMapTableEncoding)this.lastVariable;
+				CMapTableEncoding builder = (CMapTableEncoding)this.encoding;
 				list.AddRange(builder.SearchOutline(lastVariable));
 			}
-			else if (this.lastVariable is ToUnicodeEncoding)
+			else if (this.encoding is ToUnicodeEncoding)
 			{
-				ToUnicodeEncoding templateSerializer = (ToUnicodeEncoding)this.lastVariable;
+				ToUnicodeEncoding templateSerializer = (ToUnicodeEncoding)this.encoding;
 				for (int j = 0; j < lastVariable.Length; j++)
 				{
 					PdfTextGlyph pdfTextGlyph2 = new PdfTextGlyph();
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
 							pdfTextGlyph2.CopyStream = 2;
 						}
 					}
-					char[] array = this.lastVariable.JoinSymbol(pdfTextGlyph2.UpdateAspect);
+					char[] array = this.encoding.JoinSymbol(pdfTextGlyph2.UpdateAspect);
 					if (array != null)
 					{
 						pdfTextGlyph2.Text = new string(array);
@@ -67,14 +67,14 @@ namespace Mivoza.Pdf.NetStandard
 					list.Add(pdfTextGlyph2);
 				}
 			}
-			else if (this.lastVariable is EmptyEncoding || this.lastVariable is IdentityEncoding)
+			else if (this.encoding is EmptyEncoding || this.encoding is IdentityEncoding)
 			{
 				for (int k = 0; k < lastVariable.Length / 2; k++)
 				{
 					PdfTextGlyph pdfTextGlyph3 = new PdfTextGlyph();
 					pdfTextGlyph3.CopyStream = 2;
 					pdfTextGlyph3.UpdateAspect = lastVariable[2 * k] * 256 + lastVariable[2 * k + 1];
-					pdfTextGlyph3.Text = new string(this.lastVariable.JoinSymbol(pdfTextGlyph3.UpdateAspect));
+					pdfTextGlyph3.Text = new string(this.encoding.JoinSymbol(pdfTextGlyph3.UpdateAspect));
 					list.Add(pdfTextGlyph3);
 				}
 			}
@@ -91,9 +91,9 @@ namespace Mivoza.Pdf.NetStandard
 			return list;
 		}
 
-		private PdfEncoding SearchPlugin(PdfCosDictionary lastVariable, PdfEncodingCollection valuesPosition)
+		private PdfEncoding GetEncoding(PdfCosDictionary lastVariable, PdfEncodingCollection valuesPosition)
 		{
-			this.lastVariable = null;
+			this.encoding = null;
 			bool flag = false;
 			string text = "";
 			if (lastVariable[PdfNames.Encoding] != null)
@@ -114,14 +114,14 @@ namespace Mivoza.Pdf.NetStandard
 							flag = (((pdfCosStream != null) ? pdfCosStream : ((pdfCosStream2 != null) ? pdfCosStream2 : pdfCosStream3)) == null);
 						}
 					}
-					SearchPartition(pdfCosName, false);
-					if (this.lastVariable == null && valuesPosition != null)
+					SetEncodingFromName(pdfCosName, false);
+					if (this.encoding == null && valuesPosition != null)
 					{
 						for (int i = 0; i < valuesPosition.Count; i++)
 						{
 							if (text == valuesPosition[i].DeployClient)
 							{
-								this.lastVariable = valuesPosition[i];
+								this.encoding = valuesPosition[i];
 								break;
 							}
 						}
@@ -132,19 +132,19 @@ namespace Mivoza.Pdf.NetStandard
 					PdfCosDictionary pdfCosDictionary2 = lastVariable[PdfNames.Encoding] as PdfCosDictionary;
 					if (pdfCosDictionary2 != null)
 					{
-						SearchPartition(pdfCosDictionary2);
+						ApplyDifferences(pdfCosDictionary2);
 					}
 				}
 			}
 			else
 			{
-				SearchPartition(PdfNames.WinAnsiEncoding, false);
+				SetEncodingFromName(PdfNames.WinAnsiEncoding, false);
 			}
 			PdfCosStream pdfCosStream4 = lastVariable[PdfNames.ToUnicode] as PdfCosStream;
 			if (!flag && pdfCosStream4 != null)
 			{
-				this.lastVariable = new ToUnicodeEncoding(this.lastVariable as SingleByteEncoding);
-				UpdateAspect(pdfCosStream4);
+				this.encoding = new ToUnicodeEncoding(this.encoding as SingleByteEncoding);
+				ReadToUnicodeCMap(pdfCosStream4);
 			}
 			if (text == "/Identity-H" && pdfCosStream4 == null)
 			{
@@ -161,16 +161,16 @@ namespace Mivoza.Pdf.NetStandard
 							string keyValueAsString2 = pdfCosDictionary3.GetKeyValueAsString(PdfNames.Ordering, "");
 							if (keyValueAsString + "-" + keyValueAsString2 == "Adobe-Japan1")
 							{
-								this.lastVariable = AdobeJapan1Ucs2Encoding.DeployMenuItem;
+								this.encoding = AdobeJapan1Ucs2Encoding.DeployMenuItem;
 							}
 						}
 					}
 				}
 			}
-			return this.lastVariable;
+			return this.encoding;
 		}
 
-		private void SearchPartition(PdfCosName lastVariable, bool valuesPosition)
+		private void SetEncodingFromName(PdfCosName lastVariable, bool valuesPosition)
 		{
 			string value = lastVariable.Value;
 			if (value != null)
@@ -180,13 +180,13 @@ namespace Mivoza.Pdf.NetStandard
 				case "/StandardEncoding":
 				case "/AdobeStandardEncoding":
 				case "/WinAnsiEncoding":
-					this.lastVariable = (valuesPosition ? new MultiCharWinAnsiEncoding() : WinAnsiEncoding.DeployMenuItem);
+					this.encoding = (valuesPosition ? new MultiCharWinAnsiEncoding() : WinAnsiEncoding.DeployMenuItem);
 					break;
 				case "/MacRomanEncoding":
-					this.lastVariable = (valuesPosition ? new MacRomanEncoding() : MacRomanEncoding.DeployMenuItem);
+					this.encoding = (valuesPosition ? new MacRomanEncoding() : MacRomanEncoding.DeployMenuItem);
 					break;
 				case "/PDFDocEncoding":
-					this.lastVariable = (valuesPosition ? new PdfDocEncoding() : PdfDocEncoding.DeployMenuItem);
+					this.encoding = (valuesPosition ? new PdfDocEncoding() : PdfDocEncoding.DeployMenuItem);
 					break;
 				case "/Identity-H":
 				case "/UniJIS-UCS2-HW-H":
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.NetStandard
 				case "/UniCNS-UCS2-H":
 				case "/UniJIS-UCS2-H":
 				case "/UniKS-UTF16-H":
-					this.lastVariable = IdentityEncoding.CopyCondition;
+					this.encoding = IdentityEncoding.CopyCondition;
 					break;
 				case "/Identity-V":
 				case "/UniJIS-UCS2-HW-V":
@@ -210,27 +210,27 @@ namespace Mivoza.Pdf.NetStandard
 				case "/UniCNS-UCS2-V":
 				case "/UniJIS-UCS2-V":
 				case "/UniKS-UTF16-V":
-					this.lastVariable = IdentityEncoding.TestStream;
+					this.encoding = IdentityEncoding.TestStream;
 					break;
 				case "/90ms-RKSJ-H":
 				case "/90ms-RKSJ-V":
-					this.lastVariable = new ShiftJisEncoding();
+					this.encoding = new ShiftJisEncoding();
 					break;
 				}
 			}
 		}
 
-		private void SearchPartition(PdfCosDictionary lastVariable)
+		private void ApplyDifferences(PdfCosDictionary lastVariable)
 		{
 			PdfCosName pdfCosName = lastVariable[PdfNames.BaseEncoding] as PdfCosName;
 			if (pdfCosName == null)
 			{
 				pdfCosName = PdfNames.WinAnsiEncoding;
 			}
-			SearchPartition(pdfCosName, true);
-			if (this.lastVariable == null)
+			SetEncodingFromName(pdfCosName, true);
+			if (this.encoding == null)
 			{
-				SearchPartition(PdfNames.WinAnsiEncoding, true);
+				SetEncodingFromName(PdfNames.WinAnsiEncoding, true);
 			}
 			PdfCosArray pdfCosArray = lastVariable[PdfNames.Differences] as PdfCosArray;
 			if (pdfCosArray != null)
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.NetStandard
 						char valuesPosition;
 						if (PdfAdobeGlyphList.UpdateRegistry.TryGetValue(text, out valuesPosition))
 						{
-							this.lastVariable.AllocateAspect(num, valuesPosition.ToString());
+							this.encoding.AllocateAspect(num, valuesPosition.ToString());
 						}
 						else if (text.StartsWith("uni"))
 						{
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.NetStandard
 								int num2 = 0;
 								if (int.TryParse(text, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out num2))
 								{
-									this.lastVariable.AllocateAspect(num, ((char)num2).ToString());
+									this.encoding.AllocateAspect(num, ((char)num2).ToString());
 								}
 							}
 						}
@@ -275,12 +275,12 @@ namespace Mivoza.Pdf.NetStandard
 									{
 										if (num3 < 55296 || num3 > 57343)
 										{
-											this.lastVariable.AllocateAspect(num, ((char)num3).ToString());
+											this.encoding.AllocateAspect(num, ((char)num3).ToString());
 										}
 									}
 									else if (num3 <= 1114111)
 									{
-										this.lastVariable.AllocateAspect(num, char.ConvertFromUtf32(num3));
+										this.encoding.AllocateAspect(num, char.ConvertFromUtf32(num3));
 									}
 								}
 							}
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		private void UpdateAspect(PdfCosStream lastVariable)
+		private void ReadToUnicodeCMap(PdfCosStream lastVariable)
 		{
 			byte[] array = new byte[16384];
 			byte[] array2 = new byte[16384];
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						if (flag)
 						{
-							CopyStream(array2, num);
+							ReadBfRange(array2, num);
 						}
 						num3 = 0;
 						num = 0;
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						if (flag2)
 						{
-							SplitControl(array2, num);
+							ReadBfChar(array2, num);
 							num3 = 0;
 							num = 0;
 						}
@@ -454,11 +454,11 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						if (flag)
 						{
-							CopyStream(array2, num);
+							ReadBfRange(array2, num);
 						}
 						else if (flag3)
 						{
-							CopyAction(array2, num);
+							ReadCidRange(array2, num);
 						}
 						num3 = 0;
 						num = 0;
@@ -471,14 +471,14 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							array2[num++] = array[k];
 						}
-						CopyAction(array2, num);
+						ReadCidRange(array2, num);
 					}
 					break;
 				}
 			}
 		}
 
-		private void CopyStream(byte[] lastVariable, int valuesPosition)
+		private void ReadBfRange(byte[] lastVariable, int valuesPosition)
 		{
 			int[] array = new int[2];
 			int[] array2 = new int[2];
@@ -551,8 +551,8 @@ namespace Mivoza.Pdf.NetStandard
 					for (int j = array[0]; j <= num5; j++)
 					{
 						string values = new string(list3.ToArray());
-						this.lastVariable.AllocateAspect(j, values);
-						(this.lastVariable as ToUnicodeEncoding).SetCodeLength(j, array2[0]);
+						this.encoding.AllocateAspect(j, values);
+						(this.encoding as ToUnicodeEncoding).SetCodeLength(j, array2[0]);
 						num4++;
 						list3[list3.Count - 1] = (char)num4;
 					}
@@ -564,13 +564,13 @@ namespace Mivoza.Pdf.NetStandard
 				for (int k = array[0]; k <= num6 && k - array[0] < list.Count; k++)
 				{
 					string values2 = new string(list[k - array[0]].ToArray());
-					this.lastVariable.AllocateAspect(k, values2);
-					(this.lastVariable as ToUnicodeEncoding).SetCodeLength(k, array2[0]);
+					this.encoding.AllocateAspect(k, values2);
+					(this.encoding as ToUnicodeEncoding).SetCodeLength(k, array2[0]);
 				}
 			}
 		}
 
-		private void CopyAction(byte[] lastVariable, int valuesPosition)
+		private void ReadCidRange(byte[] lastVariable, int valuesPosition)
 		{
 			int[] array = new int[2];
 			int[] array2 = new int[2];
@@ -634,12 +634,12 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				char c = (char)(num2 + (j - array[0]));
 				string values = c.ToString();
-				this.lastVariable.AllocateAspect(j, values);
-				(this.lastVariable as ToUnicodeEncoding).SetCodeLength(j, array2[0]);
+				this.encoding.AllocateAspect(j, values);
+				(this.encoding as ToUnicodeEncoding).SetCodeLength(j, array2[0]);
 			}
 		}
 
-		private void SplitControl(byte[] lastVariable, int valuesPosition)
+		private void ReadBfChar(byte[] lastVariable, int valuesPosition)
 		{
 			int[] array = new int[1];
 			int[] array2 = new int[1];
@@ -691,8 +691,8 @@ namespace Mivoza.Pdf.NetStandard
 			if (list.Count == 1)
 			{
 				string values = new string(list[0].ToArray());
-				this.lastVariable.AllocateAspect(array[0], values);
-				(this.lastVariable as ToUnicodeEncoding).SetCodeLength(array[0], array2[0]);
+				this.encoding.AllocateAspect(array[0], values);
+				(this.encoding as ToUnicodeEncoding).SetCodeLength(array[0], array2[0]);
 			}
 		}
 	}

@@ -24,11 +24,11 @@ namespace Mivoza.Pdf.NetStandard {
             imageData = new PdfBlockStream();
         }
 
-        internal int SplitQueue => imageWidth;
+        internal int Width => imageWidth;
 
-        internal int PublishServer => imageHeight;
+        internal int Height => imageHeight;
 
-        internal bool ChangePlugin(Stream stream) {
+        internal bool Read(Stream stream) {
             var reader = new LittleEndianReader(stream);
 
             imageLeft = reader.SearchPlugin(); //left
@@ -65,15 +65,15 @@ namespace Mivoza.Pdf.NetStandard {
             return true;
         }
 
-        internal PdfCosStream JoinSymbol(bool b) {
+        internal PdfCosStream CreateImageXObject(bool b) {
             var xObject = new PdfCosStream();
             xObject[PdfNames.Filter] = PdfNames.FlateDecode;
             xObject[PdfNames.Subtype] = PdfNames.Image;
 
-            xObject[PdfNames.Width] = new PdfCosNumber(SplitQueue);
-            xObject[PdfNames.Height] = new PdfCosNumber(PublishServer);
+            xObject[PdfNames.Width] = new PdfCosNumber(Width);
+            xObject[PdfNames.Height] = new PdfCosNumber(Height);
             xObject[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
-            xObject.InternalStream = Mivoza.Pdf.Core.Filters.Filter.QuoteResource(SortConnection());
+            xObject.InternalStream = Mivoza.Pdf.Core.Filters.Filter.QuoteResource(DecodePixels());
 
             if (transparentIndex != -1) {
                 var maskArray = new PdfCosArray();
@@ -97,12 +97,12 @@ namespace Mivoza.Pdf.NetStandard {
             return xObject;
         }
 
-        private static readonly int[][] interlacyModel = {
+        private static readonly int[][] interlacePasses = {
                                                              new[] {0, 8}, new[] {4, 8},
                                                              new[] {2, 4}, new[] {1, 2}
                                                          };
 
-        private Core.PdfStream SortConnection() {
+        private Core.PdfStream DecodePixels() {
             var memoryStream = new Core.PdfMemoryStream(imageWidth * imageHeight);
             int pixelStreamSize = imageWidth * imageHeight;
             int codeSize = lzwMinimumCodeSize + 1;
@@ -190,9 +190,9 @@ namespace Mivoza.Pdf.NetStandard {
                 var b = new byte[pixelStreamSize];
                 int pass = 0;
                 for (int i = 0; i < 4; i++) {
-                    int rows = (imageHeight - interlacyModel[i][0] + interlacyModel[i][1] - 1) / interlacyModel[i][1];
+                    int rows = (imageHeight - interlacePasses[i][0] + interlacePasses[i][1] - 1) / interlacePasses[i][1];
                     for (int iPass = 0; iPass < rows; iPass++) {
-                        Buffer.BlockCopy(bf, pass * imageWidth, b, (interlacyModel[i][0] + (interlacyModel[i][1] * iPass)) * imageWidth, imageWidth);
+                        Buffer.BlockCopy(bf, pass * imageWidth, b, (interlacePasses[i][0] + (interlacePasses[i][1] * iPass)) * imageWidth, imageWidth);
                         pass += 1;
                     }
                 }

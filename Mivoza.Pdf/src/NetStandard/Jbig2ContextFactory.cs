@@ -6,14 +6,14 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal static class Jbig2ContextFactory
 	{
-		internal static ClientList FindDialog(BuilderTable options, ClientList globals)
+		internal static ClientList CreateContext(BuilderTable options, ClientList globals)
 		{
 			return new ClientList((int)options, globals);
 		}
 
-		internal static int ProcessView(ClientList context, byte[] data)
+		internal static int AddData(ClientList context, byte[] data)
 		{
-			return Jbig2Decoding.SearchPlugin(context, data);
+			return Jbig2Decoding.AddData(context, data);
 		}
 	}
 }

@@ -16,7 +16,7 @@ internal sealed class Adler32Checksum
     /// Adler-32 update: low 16 bits hold the byte sum, high 16 the sum of sums, both modulo 65521.
     /// A null buffer returns 1, the start value, ignoring adler.
     /// </summary>
-    internal static uint CloseAspect(uint adler, byte[] buffer, int offset, int length)
+    internal static uint Update(uint adler, byte[] buffer, int offset, int length)
     {
         if (buffer == null)
         {
@@ -104,28 +104,28 @@ internal class Jbig2DecodeFilter
             if (pdfCosStream != null)
             {
                 byte[] data = (pdfCosStream.DecodedStream as Mivoza.Pdf.Core.PdfBlockStream).QuoteDialog();
-                this.globals = Jbig2ContextFactory.FindDialog(BuilderTable.categoryInstance, null);
-                int num = Jbig2ContextFactory.ProcessView(this.globals, data);
+                this.globals = Jbig2ContextFactory.CreateContext(BuilderTable.categoryInstance, null);
+                int num = Jbig2ContextFactory.AddData(this.globals, data);
             }
         }
     }
 
-    internal void ConnectPage(System.IO.Stream input, Mivoza.Pdf.Core.PdfBlockStream output)
+    internal void Decode(System.IO.Stream input, Mivoza.Pdf.Core.PdfBlockStream output)
     {
         // The whole input is buffered, so the stream must report its Length.
         byte[] array = new byte[input.Length];
         int num = input.Read(array, 0, array.Length);
-        ClientList clientList = Jbig2ContextFactory.FindDialog(BuilderTable.categoryInstance, this.globals);
-        int num2 = Jbig2ContextFactory.ProcessView(clientList, array);
-        int num3 = Jbig2PageReader.RemoveTextFile(clientList);
-        Jbig2PageBitmap controlEventArgs = Jbig2PageReader.NavigateAspect(clientList);
+        ClientList clientList = Jbig2ContextFactory.CreateContext(BuilderTable.categoryInstance, this.globals);
+        int num2 = Jbig2ContextFactory.AddData(clientList, array);
+        int num3 = Jbig2PageReader.DecodePage(clientList);
+        Jbig2PageBitmap controlEventArgs = Jbig2PageReader.GetPage(clientList);
         int i = 0;
-        while (i < controlEventArgs.rootId.Length)
+        while (i < controlEventArgs.data.Length)
         {
-            controlEventArgs.rootId[i] = (byte)(controlEventArgs.rootId[i] ^ 255);
+            controlEventArgs.data[i] = (byte)(controlEventArgs.data[i] ^ 255);
             i++;
         }
-        output.Write(controlEventArgs.rootId, 0, controlEventArgs.rootId.Length);
+        output.Write(controlEventArgs.data, 0, controlEventArgs.data.Length);
     }
 }
 

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// A new context; options 1 (Jbig2Options.lastVariable) is the embedded stream organisation
 		/// PDF uses, and globals, if any, holds the JBIG2Globals segments.
 		/// </summary>
-		internal static Jbig2Context RebuildControl(Jbig2Options options, Jbig2Context globals)
+		internal static Jbig2Context CreateContext(Jbig2Options options, Jbig2Context globals)
 		{
 			return new Jbig2Context((int)options, globals);
 		}
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Adds data to the context; 0 on success.
 		/// </summary>
-		internal static int SearchPlugin(Jbig2Context context, byte[] data)
+		internal static int AddData(Jbig2Context context, byte[] data)
 		{
 			if (context == null || data == null)
 			{

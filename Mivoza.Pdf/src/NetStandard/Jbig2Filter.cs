@@ -14,34 +14,34 @@ namespace Mivoza.Pdf.NetStandard
                 if (jbig2Globals != null)
                 {
                     byte[] globalsStreamBuffer = (jbig2Globals.DecodedStream as Mivoza.Pdf.Core.PdfBlockStream).ToArray();
-                    _globalsDecoder = Jbig2Decoding.RebuildControl(Jbig2Options.lastVariable, null);
-                    int processingResult = Jbig2Decoding.SearchPlugin(_globalsDecoder, globalsStreamBuffer);
+                    _globalsDecoder = Jbig2Decoding.CreateContext(Jbig2Options.Embedded, null);
+                    int processingResult = Jbig2Decoding.AddData(_globalsDecoder, globalsStreamBuffer);
                 }
             }
         }
 
-        internal Mivoza.Pdf.Core.PdfBlockStream UpdateRegistry(Stream stream)
+        internal Mivoza.Pdf.Core.PdfBlockStream Decode(Stream stream)
         {
             Mivoza.Pdf.Core.PdfBlockStream destinationStream = new Mivoza.Pdf.Core.PdfBlockStream();
-            UpdateRegistry(stream, destinationStream);
+            Decode(stream, destinationStream);
             return destinationStream;
         }
 
-        internal void UpdateRegistry(Stream stream, Mivoza.Pdf.Core.PdfStream destinationStream)
+        internal void Decode(Stream stream, Mivoza.Pdf.Core.PdfStream destinationStream)
         {
             byte[] buffer = new byte[stream.Length];
             int read = stream.Read(buffer, 0, buffer.Length);
-            Jbig2Context decoder = Jbig2Decoding.RebuildControl(Jbig2Options.lastVariable, _globalsDecoder);
-            int processingResult = Jbig2Decoding.SearchPlugin(decoder, buffer);
+            Jbig2Context decoder = Jbig2Decoding.CreateContext(Jbig2Options.Embedded, _globalsDecoder);
+            int processingResult = Jbig2Decoding.AddData(decoder, buffer);
 
-            int itemsCount = Jbig2PageDecoder.JoinSymbol(decoder);
+            int itemsCount = Jbig2PageDecoder.DecodePage(decoder);
 
-            Jbig2Page directByte = Jbig2PageDecoder.SearchOutline(decoder);
-            for (int i = 0; i < directByte.variableLength.Length; i++)
+            Jbig2Page directByte = Jbig2PageDecoder.GetPage(decoder);
+            for (int i = 0; i < directByte.data.Length; i++)
             {
-                directByte.variableLength[i] = (byte)(directByte.variableLength[i] ^ 0xFF);
+                directByte.data[i] = (byte)(directByte.data[i] ^ 0xFF);
             }
-            destinationStream.Write(directByte.variableLength, 0, directByte.variableLength.Length);
+            destinationStream.Write(directByte.data, 0, directByte.data.Length);
             destinationStream.Position = 0;
         }
 

@@ -6,6 +6,6 @@ namespace Mivoza.Pdf.NetStandard
 [System.Flags]
 internal enum Jbig2Options
 {
-lastVariable = 1,
+Embedded = 1,
 }
 }

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Packed rows of 1-bit pixels, 1 for black.
 		/// </summary>
-		internal byte[] variableLength;
+		internal byte[] data;
 
 		internal Jbig2Page()
 		{

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Decodes the context's data with its global segments; the number of pages decoded
 		/// (0 or 1).
 		/// </summary>
-		internal static int JoinSymbol(Jbig2Context context)
+		internal static int DecodePage(Jbig2Context context)
 		{
 			JBIG2StreamDecoder decoder = new JBIG2StreamDecoder();
 			if (context.Globals != null && context.Globals.Data.Length > 0)
@@ -37,14 +37,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The decoded page: packed rows of 1-bit pixels, 1 for black.
 		/// </summary>
-		internal static Jbig2Page SearchOutline(Jbig2Context context)
+		internal static Jbig2Page GetPage(Jbig2Context context)
 		{
 			if (context.Page == null)
 			{
-				JoinSymbol(context);
+				DecodePage(context);
 			}
 			Jbig2Page page = new Jbig2Page();
-			page.variableLength = context.Page.GetData(false);
+			page.data = context.Page.GetData(false);
 			return page;
 		}
 	}

@@ -6,15 +6,15 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal static class Jbig2PageReader
 	{
-		internal static int RemoveTextFile(ClientList context)
+		internal static int DecodePage(ClientList context)
 		{
-			return Jbig2PageDecoder.JoinSymbol(context);
+			return Jbig2PageDecoder.DecodePage(context);
 		}
 
-		internal static Jbig2PageBitmap NavigateAspect(ClientList context)
+		internal static Jbig2PageBitmap GetPage(ClientList context)
 		{
 			Jbig2PageBitmap page = new Jbig2PageBitmap();
-			page.rootId = Jbig2PageDecoder.SearchOutline(context).variableLength;
+			page.data = Jbig2PageDecoder.GetPage(context).data;
 			return page;
 		}
 	}

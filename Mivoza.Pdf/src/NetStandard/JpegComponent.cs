@@ -3,11 +3,11 @@ namespace Mivoza.Pdf.NetStandard
   internal class JpegComponent
   {
 
-    internal int lastVariable;
-    internal int valuesPosition;
-    internal int variableCache;
-    internal int variableLength;
-    internal int userDataID;
+    internal int id;
+    internal int horizontalSampling;
+    internal int verticalSampling;
+    internal int quantTableIndex;
+    internal int dcPrediction;
   }
 
   /// <summary>
@@ -16,15 +16,15 @@ namespace Mivoza.Pdf.NetStandard
   internal class JpegScanHeader
   {
 
-    internal int valuesPosition;
-    internal int userDataID;
-    internal int categoryDisposed;
-    internal int parentColor;
-    internal int nodePosition;
+    internal int componentCount;
+    internal int spectralStart;
+    internal int spectralEnd;
+    internal int approxHigh;
+    internal int approxLow;
 
-    internal bool[] lastVariable = new bool[4];
-    internal int[] variableCache = new int[4];
-    internal int[] variableLength = new int[4];
+    internal bool[] inScan = new bool[4];
+    internal int[] dcTableIndex = new int[4];
+    internal int[] acTableIndex = new int[4];
 
   }
 
@@ -34,9 +34,9 @@ namespace Mivoza.Pdf.NetStandard
   /// </summary>
   internal class JpegHuffmanTable
   {
-    internal int[] lastVariable = new int[17];
-    internal short[] valuesPosition = new short[17];
-    internal short[] variableCache = new short[17];
-    internal int[] variableLength = new int[256];
+    internal int[] valueOffset = new int[17];
+    internal short[] minCode = new short[17];
+    internal short[] codeCount = new short[17];
+    internal int[] values = new int[256];
   }
 }

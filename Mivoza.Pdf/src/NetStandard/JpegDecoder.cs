@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
 		53, 60, 61, 54, 47, 55, 62, 63
 	};
 
-        internal int AttachPane
+        internal int Width
         {
             get { return width; }
         }
@@ -142,17 +142,17 @@ namespace Mivoza.Pdf.NetStandard
                 height = imageHeight;
 
             if (componentCount == 1)
-                frameComponents[0].fontEnabled = frameComponents[0].userDataCollection = 1;
+                frameComponents[0].horizontalSampling = frameComponents[0].verticalSampling = 1;
 
             // MCU size is given by the largest sampling factors
-            mcuWidth = frameComponents[0].fontEnabled;
-            mcuHeight = frameComponents[0].userDataCollection;
+            mcuWidth = frameComponents[0].horizontalSampling;
+            mcuHeight = frameComponents[0].verticalSampling;
             for (int c = 1; c < componentCount; c++)
             {
-                if (frameComponents[c].fontEnabled > mcuWidth)
-                    mcuWidth = frameComponents[c].fontEnabled;
-                if (frameComponents[c].userDataCollection > mcuHeight)
-                    mcuHeight = frameComponents[c].userDataCollection;
+                if (frameComponents[c].horizontalSampling > mcuWidth)
+                    mcuWidth = frameComponents[c].horizontalSampling;
+                if (frameComponents[c].verticalSampling > mcuHeight)
+                    mcuHeight = frameComponents[c].verticalSampling;
             }
             mcuWidth *= 8;
             mcuHeight *= 8;
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (jfifFound)
                         colorTransform = 1;
-                    else if (frameComponents[0].categoryInstance == 'R' && frameComponents[1].categoryInstance == 'G' && frameComponents[2].categoryInstance == 'B')
+                    else if (frameComponents[0].id == 'R' && frameComponents[1].id == 'G' && frameComponents[2].id == 'B')
                         colorTransform = 0;
                     else
                         colorTransform = 1;
@@ -187,11 +187,11 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     nextRestartMarker = markerRst0;
                     ResetScanState();
-                    ClearPlugin();
+                    DecodeProgressiveScan();
                 } while (ReadMarkers());
 
                 // De-quantize, inverse DCT and color conversion
-                SplitPane();
+                DequantizeAndConvert();
 
                 outComponent = 0;
                 outColumn = 0;
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.NetStandard
                     byte r = 0, g = 0, b = 0;
                     for (int i = 0; i < (width * height); i++)
                     {
-                        BuildProject(pixelRows, 0);
+                        ReadPixel(pixelRows, 0);
                         // rescale color components from 0-255 to decimal 0-1;
                         cmyk[0] = pixelRows[0] / 255.0;
                         cmyk[1] = pixelRows[1] / 255.0;
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     for (int i = 0; i < (width * height); i++)
                     {
-                        BuildProject(pixelRows, 0);
+                        ReadPixel(pixelRows, 0);
                         // assign the values to buffer
                         outData[i] = unchecked((int)0xFF000000 | (pixelRows[0] << 16) | (pixelRows[components > 1 ? 1 : 0] << 8) | pixelRows[components > 2 ? 2 : 0]);
                     }
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.NetStandard
                     rowOffset = 0;
                     for (int i = 0; i < width; i++)
                     {
-                        BuildProject(pixelRows, rowOffset);
+                        ReadPixel(pixelRows, rowOffset);
                         rowOffset += components;
                     }
                     // write it to the output
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (mcuRowLine >= mcuHeight)
                 {
                     // decode the next row of MCUs
-                    if (!Search())
+                    if (!DecodeMcuRow())
                     {
                         outRow = height;
                         return -1;
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.NetStandard
             return mcuEntry;
         }
 
-        internal void BuildProject(byte[] outData, int outOffset)
+        internal void ReadPixel(byte[] outData, int outOffset)
         {
             if (outRow >= height)
             {
@@ -377,7 +377,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (mcuRowLine >= mcuHeight)
                 {
                     // decode the next row of MCUs
-                    if (!Search())
+                    if (!DecodeMcuRow())
                     {
                         outRow = height;
                         return;
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             if (mcuRowLine >= mcuHeight)
             {
-                if (!Search())
+                if (!DecodeMcuRow())
                 {
                     outRow = height;
                     return -1;
@@ -439,13 +439,13 @@ namespace Mivoza.Pdf.NetStandard
 
             // Reset component predictors
             for (int i = 0; i < componentCount; i++)
-                frameComponents[i].parentUrl = 0;
+                frameComponents[i].dcPrediction = 0;
 
             // Reset end of band run
             eobRun = 0;
         }
 
-        private bool Search()
+        private bool DecodeMcuRow()
         {
             // Create an array of temp block data
             int[] blockTemp = new int[64];
@@ -478,8 +478,8 @@ namespace Mivoza.Pdf.NetStandard
                 // iterate through the components, e.g. 3 components for YCbCr, 4 components for YCCK
                 for (int ci = 0; ci < componentCount; ci++)
                 {
-                    int xSample = frameComponents[ci].fontEnabled;
-                    int ySample = frameComponents[ci].userDataCollection;
+                    int xSample = frameComponents[ci].horizontalSampling;
+                    int ySample = frameComponents[ci].verticalSampling;
                     // size of a block of this component in pixels
                     int xFraction = mcuWidth / xSample;
                     int yFraction = mcuHeight / ySample;
@@ -491,11 +491,11 @@ namespace Mivoza.Pdf.NetStandard
                         for (int mcuX = 0; mcuX < mcuWidth; mcuX += xFraction)
                         {
                             // decode the block of the mcu component
-                            if (DisableToolbar(dcTables[scan.userDataCollection[ci]], acTables[scan.rootId[ci]], ref frameComponents[ci].parentUrl, blockTemp) == false)
+                            if (DecodeBlock(dcTables[scan.dcTableIndex[ci]], acTables[scan.acTableIndex[ci]], ref frameComponents[ci].dcPrediction, blockTemp) == false)
                                 return false;
 
                             // De-quantize, perform the inverse DCT transformation on mcu component
-                            CheckBitmap(quantTables[frameComponents[ci].rootId], blockTemp, temp);
+                            InverseDct(quantTables[frameComponents[ci].quantTableIndex], blockTemp, temp);
 
                             int offset = column + mcuX;
                             if (xEntry == 1 && yEntry == 1)
@@ -623,25 +623,25 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private void ClearPlugin()
+        private void DecodeProgressiveScan()
         {
             int[] blockTemp = new int[64];
             int xFraction, yFraction;
 
-            if (scan.fontEnabled == 1)
+            if (scan.componentCount == 1)
             {
                 int i;
 
                 // get the first valid index
                 for (i = 0; i < componentCount; i++)
                 {
-                    if (scan.categoryInstance[i])
+                    if (scan.inScan[i])
                         break;
                 }
 
                 // acquire the x and y expansion factors
-                xFraction = mcuWidth / frameComponents[i].fontEnabled;
-                yFraction = mcuHeight / frameComponents[i].userDataCollection;
+                xFraction = mcuWidth / frameComponents[i].horizontalSampling;
+                yFraction = mcuHeight / frameComponents[i].verticalSampling;
             }
             else
             {
@@ -673,10 +673,10 @@ namespace Mivoza.Pdf.NetStandard
                     // iterate through the components, e.g. 3 components for YCbCr
                     for (int ci = 0; ci < componentCount; ci++)
                     {
-                        if (scan.categoryInstance[ci])
+                        if (scan.inScan[ci])
                         {
-                            int xScan = frameComponents[ci].fontEnabled;
-                            int yScan = frameComponents[ci].userDataCollection;
+                            int xScan = frameComponents[ci].horizontalSampling;
+                            int yScan = frameComponents[ci].verticalSampling;
                             int xRepeat = mcuWidth / xScan;
                             int yRepeat = mcuHeight / yScan;
                             int yRepeat8 = yRepeat / 8;
@@ -706,12 +706,12 @@ namespace Mivoza.Pdf.NetStandard
 
                                     if (progressive)
                                     {
-                                        if (BuildToolbox(dcTables[scan.userDataCollection[ci]], acTables[scan.rootId[ci]], ref frameComponents[ci].parentUrl, blockTemp) == false)
+                                        if (DecodeProgressiveBlock(dcTables[scan.dcTableIndex[ci]], acTables[scan.acTableIndex[ci]], ref frameComponents[ci].dcPrediction, blockTemp) == false)
                                             return;
                                     }
                                     else
                                     {
-                                        if (DisableToolbar(dcTables[scan.userDataCollection[ci]], acTables[scan.rootId[ci]], ref frameComponents[ci].parentUrl, blockTemp) == false)
+                                        if (DecodeBlock(dcTables[scan.dcTableIndex[ci]], acTables[scan.acTableIndex[ci]], ref frameComponents[ci].dcPrediction, blockTemp) == false)
                                             return;
                                     }
 
@@ -743,7 +743,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private bool DisableToolbar(JpegDecoderHuffmanTable pHuffTableDC, JpegDecoderHuffmanTable pHuffTableAC, ref int dcPred, int[] blockData)
+        private bool DecodeBlock(JpegDecoderHuffmanTable pHuffTableDC, JpegDecoderHuffmanTable pHuffTableAC, ref int dcPred, int[] blockData)
         {
             int t;
             if ((t = DecodeHuffman(pHuffTableDC)) == 9999)
@@ -803,15 +803,15 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool BuildToolbox(JpegDecoderHuffmanTable pHuffTableDC, JpegDecoderHuffmanTable pHuffTableAC, ref int dcPred, int[] blockData)
+        private bool DecodeProgressiveBlock(JpegDecoderHuffmanTable pHuffTableDC, JpegDecoderHuffmanTable pHuffTableAC, ref int dcPred, int[] blockData)
         {
             int i;
             int t, diff;
-            int offset = scan.parentUrl;
+            int offset = scan.spectralStart;
 
             if (offset == 0)
             {
-                if (scan.previousUri == 0)
+                if (scan.approxHigh == 0)
                 {
                     // DC Coefficient decoding
                     if ((t = DecodeHuffman(pHuffTableDC)) == 9999)
@@ -830,7 +830,7 @@ namespace Mivoza.Pdf.NetStandard
                         diff = 0;
                     }
                     // Point Transform
-                    blockData[0] += (dcPred = dcPred + diff) << scan.optionsLength;
+                    blockData[0] += (dcPred = dcPred + diff) << scan.approxLow;
                 }
                 else
                 {
@@ -840,19 +840,19 @@ namespace Mivoza.Pdf.NetStandard
                         return false;
                     }
                     // Point Transform
-                    blockData[0] += diff << scan.optionsLength;
+                    blockData[0] += diff << scan.approxLow;
                 }
                 offset++;
             }
 
-            if (scan.pathPosition == 0)
+            if (scan.spectralEnd == 0)
             {
                 return true;
             }
             if (eobRun > 0)
             {
                 // if in EOB run, only the non-zero coefficients are refined
-                while (offset <= scan.pathPosition)
+                while (offset <= scan.spectralEnd)
                 {
                     i = zigZag[offset++];
                     if (blockData[i] != 0)
@@ -865,7 +865,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (diff != 0)
                         {
                             // refine the coefficient
-                            blockData[i] += ((blockData[i] > 0 ? 1 : -1) << scan.optionsLength);
+                            blockData[i] += ((blockData[i] > 0 ? 1 : -1) << scan.approxLow);
                         }
                     }
                 }
@@ -873,7 +873,7 @@ namespace Mivoza.Pdf.NetStandard
                 return true;
             }
             int huff;
-            while (offset <= scan.pathPosition)
+            while (offset <= scan.spectralEnd)
             {
                 if ((huff = DecodeHuffman(pHuffTableAC)) == 9999)
                 {
@@ -899,7 +899,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (diff != 0)
                         {
                             // refine the coefficient
-                            blockData[i] += ((blockData[i] > 0 ? 1 : -1) << scan.optionsLength);
+                            blockData[i] += ((blockData[i] > 0 ? 1 : -1) << scan.approxLow);
                         }
                     }
                     continue;
@@ -920,7 +920,7 @@ namespace Mivoza.Pdf.NetStandard
                     eobRun += (1 << eob);
 
                     // refine the non-zero values of the rest of the band
-                    while (offset <= scan.pathPosition)
+                    while (offset <= scan.spectralEnd)
                     {
                         i = zigZag[offset++];
                         if (blockData[i] == 0)
@@ -934,7 +934,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (diff != 0)
                         {
                             // refine the coefficient
-                            blockData[i] += ((blockData[i] > 0 ? 1 : -1) << scan.optionsLength);
+                            blockData[i] += ((blockData[i] > 0 ? 1 : -1) << scan.approxLow);
                         }
                     }
                     eobRun--;
@@ -962,20 +962,20 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             if (bit != 0)
                             {
-                                blockData[i] += ((blockData[i] > 0 ? 1 : -1) << scan.optionsLength);
+                                blockData[i] += ((blockData[i] > 0 ? 1 : -1) << scan.approxLow);
                             }
                             i = zigZag[offset++];
                         }
                         k++;
                     } while (k <= zeroCount);
 
-                    blockData[i] = diff << scan.optionsLength;
+                    blockData[i] = diff << scan.approxLow;
                 }
             }
             return true;
         }
 
-        private void SplitPane()
+        private void DequantizeAndConvert()
         {
             int[] blockTemp = new int[64];
             int[] temp = new int[64];
@@ -990,10 +990,10 @@ namespace Mivoza.Pdf.NetStandard
                     // here we iterate over the components of the image
                     for (int ci = 0; ci < componentCount; ci++)
                     {
-                        quantTable = quantTables[frameComponents[ci].rootId];
+                        quantTable = quantTables[frameComponents[ci].quantTableIndex];
                         // sampling factors of the color component
-                        xEntry = frameComponents[ci].fontEnabled;
-                        yEntry = frameComponents[ci].userDataCollection;
+                        xEntry = frameComponents[ci].horizontalSampling;
+                        yEntry = frameComponents[ci].verticalSampling;
                         // size of a block of this component in pixels
                         xFraction = mcuWidth / xEntry;
                         yFraction = mcuHeight / yEntry;
@@ -1025,7 +1025,7 @@ namespace Mivoza.Pdf.NetStandard
                                     i += bufferWidth * yDelim;
                                     k += 8;
                                 }
-                                CheckBitmap(quantTable, blockTemp, temp);
+                                InverseDct(quantTable, blockTemp, temp);
                                 // Copy the samples back
                                 tempBuf = imageBuffers[ci];
                                 i = (mcuY + y) * bufferWidth + (mcuX + x);
@@ -1157,7 +1157,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private void CheckBitmap(short[] quantize, int[] blockData, int[] imageRow)
+        private void InverseDct(short[] quantize, int[] blockData, int[] imageRow)
         {
             int t0, t1, t2, t3, t4, t5, t6, t7;
             int p3;
@@ -1346,10 +1346,10 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 code = (short)((code << 1) + temp);
                 k++;
-                if ((code - huffTableNode.fontEnabled[k]) < huffTableNode.userDataCollection[k])
+                if ((code - huffTableNode.minCode[k]) < huffTableNode.codeCount[k])
                 {
-                    code -= huffTableNode.fontEnabled[k];
-                    return huffTableNode.rootId[huffTableNode.categoryInstance[k] + code];
+                    code -= huffTableNode.minCode[k];
+                    return huffTableNode.values[huffTableNode.valueOffset[k] + code];
                 }
             } while (k < 16);
             return 9999;
@@ -1421,17 +1421,17 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case markerSof0:
                     case markerSof1:
-                        if (ResolveBookmark() == false)
+                        if (ReadBaselineFrameHeader() == false)
                             return false;
                         continue;
 
                     case markerSof2:
-                        if (AttachImage() == false)
+                        if (ReadProgressiveFrameHeader() == false)
                             return false;
                         continue;
 
                     case markerDht:
-                        if (PrintForm() == false)
+                        if (ReadHuffmanTables() == false)
                             return false;
                         continue;
 
@@ -1439,32 +1439,32 @@ namespace Mivoza.Pdf.NetStandard
                         return false;
 
                     case markerSos:
-                        if (UnregisterDrive() == false)
+                        if (ReadScanHeader() == false)
                             return false;
                         finish = true;
                         continue;
 
                     case markerDqt:
-                        if (IncreaseBookmark() == false)
+                        if (ReadQuantizationTables() == false)
                             return false;
                         continue;
 
                     case markerDri:
-                        if (BuildStore() == false)
+                        if (ReadRestartInterval() == false)
                             return false;
                         continue;
 
                     case markerApp0:
-                        if (ListBuilder() == false)
+                        if (ReadJfifSegment() == false)
                             return false;
                         continue;
 
                     case markerApp1:
-                        DisposePage();
+                        ReadExifSegment();
                         continue;
 
                     case markerApp14:
-                        if (RegisterDomain() == false)
+                        if (ReadAdobeSegment() == false)
                             return false;
                         continue;
 
@@ -1490,7 +1490,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool ResolveBookmark()
+        private bool ReadBaselineFrameHeader()
         {
             int lenFrame = ReadUInt16();
             int precision = ReadByte();
@@ -1511,11 +1511,11 @@ namespace Mivoza.Pdf.NetStandard
             for (int val = 0; val < componentCount; val++)
             {
                 frameComponents[val] = new JpegFrameComponent();
-                frameComponents[val].categoryInstance = ReadByte();
+                frameComponents[val].id = ReadByte();
                 int temp = ReadByte();
-                frameComponents[val].fontEnabled = (temp >> 4) & 0x0F;
-                frameComponents[val].userDataCollection = temp & 0x0F;
-                frameComponents[val].rootId = ReadByte();
+                frameComponents[val].horizontalSampling = (temp >> 4) & 0x0F;
+                frameComponents[val].verticalSampling = temp & 0x0F;
+                frameComponents[val].quantTableIndex = ReadByte();
                 if (!IsFrameComponentValid(frameComponents[val]))
                     return false;
             }
@@ -1525,7 +1525,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool AttachImage()
+        private bool ReadProgressiveFrameHeader()
         {
             int lenFrame = ReadUInt16();
             int precision = ReadByte();
@@ -1546,11 +1546,11 @@ namespace Mivoza.Pdf.NetStandard
             for (int val = 0; val < componentCount; val++)
             {
                 frameComponents[val] = new JpegFrameComponent();
-                frameComponents[val].categoryInstance = ReadByte();
+                frameComponents[val].id = ReadByte();
                 int temp = ReadByte();
-                frameComponents[val].fontEnabled = (temp >> 4) & 0x0F;
-                frameComponents[val].userDataCollection = temp & 0x0F;
-                frameComponents[val].rootId = ReadByte();
+                frameComponents[val].horizontalSampling = (temp >> 4) & 0x0F;
+                frameComponents[val].verticalSampling = temp & 0x0F;
+                frameComponents[val].quantTableIndex = ReadByte();
                 if (!IsFrameComponentValid(frameComponents[val]))
                     return false;
             }
@@ -1562,33 +1562,33 @@ namespace Mivoza.Pdf.NetStandard
 
         private bool IsFrameComponentValid(JpegFrameComponent component)
         {
-            if (component.rootId < 0 || component.rootId >= 4)
+            if (component.quantTableIndex < 0 || component.quantTableIndex >= 4)
                 return false;
             // a single component image always uses 1x1 sampling
             if (componentCount == 1)
                 return true;
-            return component.fontEnabled >= 1 && component.fontEnabled <= 4 &&
-                component.userDataCollection >= 1 && component.userDataCollection <= 4;
+            return component.horizontalSampling >= 1 && component.horizontalSampling <= 4 &&
+                component.verticalSampling >= 1 && component.verticalSampling <= 4;
         }
 
-        private bool UnregisterDrive()
+        private bool ReadScanHeader()
         {
             int lenScan = ReadUInt16() - 2;
-            scan.fontEnabled = ReadByte();
-            if (scan.fontEnabled <= 0 || scan.fontEnabled > 4)
+            scan.componentCount = ReadByte();
+            if (scan.componentCount <= 0 || scan.componentCount > 4)
             {
-                scan.fontEnabled = 0;
+                scan.componentCount = 0;
                 return false;
             }
             lenScan--;
 
             // ensure the currect length after the number of components have been read
-            if (lenScan != (2 * scan.fontEnabled + 3))
+            if (lenScan != (2 * scan.componentCount + 3))
                 return false;
 
             // determine interleaved status, i.e. number of scanning components is equal
             // to the number of image components
-            interleaved = scan.fontEnabled == componentCount;
+            interleaved = scan.componentCount == componentCount;
 
             int tempi;
             int c, t;
@@ -1596,12 +1596,12 @@ namespace Mivoza.Pdf.NetStandard
 
             for (i = 0; i < componentCount; i++)
             {
-                scan.categoryInstance[i] = false;
+                scan.inScan[i] = false;
             }
-            for (t = 0; t < scan.fontEnabled; t++)
+            for (t = 0; t < scan.componentCount; t++)
             {
                 tempi = ReadByte();
-                if (tempi == frameComponents[t].categoryInstance)
+                if (tempi == frameComponents[t].id)
                 {
                     i = t;
                 }
@@ -1609,7 +1609,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     for (i = 0; i < componentCount; i++)
                     {
-                        if (tempi == frameComponents[i].categoryInstance)
+                        if (tempi == frameComponents[i].id)
                             break;
                     }
                     if (i == componentCount)
@@ -1618,26 +1618,26 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                scan.categoryInstance[i] = true;
+                scan.inScan[i] = true;
                 c = ReadByte();
-                scan.userDataCollection[i] = (c >> 4) & 0x0F;
-                scan.rootId[i] = c & 0x0F;
-                if (scan.userDataCollection[i] >= 4 || scan.rootId[i] >= 4)
+                scan.dcTableIndex[i] = (c >> 4) & 0x0F;
+                scan.acTableIndex[i] = c & 0x0F;
+                if (scan.dcTableIndex[i] >= 4 || scan.acTableIndex[i] >= 4)
                 {
                     return false;
                 }
             }
 
-            scan.parentUrl = ReadByte();
-            scan.pathPosition = ReadByte();
+            scan.spectralStart = ReadByte();
+            scan.spectralEnd = ReadByte();
             c = ReadByte();
-            scan.previousUri = (c >> 4) & 0x0F;
-            scan.optionsLength = c & 0x0F;
+            scan.approxHigh = (c >> 4) & 0x0F;
+            scan.approxLow = c & 0x0F;
 
             return true;
         }
 
-        private bool IncreaseBookmark()
+        private bool ReadQuantizationTables()
         {
             int lenDQT = ReadUInt16() - 2;
             while (lenDQT > 0)
@@ -1672,7 +1672,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool PrintForm()
+        private bool ReadHuffmanTables()
         {
             JpegDecoderHuffmanTable pNode;
             int lenDHT = ReadUInt16() - 2;
@@ -1704,9 +1704,9 @@ namespace Mivoza.Pdf.NetStandard
                 for (int i = 1; i <= 16; i++)
                 {
                     int q = ReadByte();
-                    pNode.categoryInstance[i] = tempi;
-                    pNode.fontEnabled[i] = tempj;
-                    pNode.userDataCollection[i] = (short)q;
+                    pNode.valueOffset[i] = tempi;
+                    pNode.minCode[i] = tempj;
+                    pNode.codeCount[i] = (short)q;
                     tempi = tempi + q;
                     tempj = (short)((tempj + q) << 1);
                 }
@@ -1714,7 +1714,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 for (int i = 0; i < tempi; i++)
                 {
-                    pNode.rootId[i] = ReadByte();
+                    pNode.values[i] = ReadByte();
                 }
                 lenDHT -= tempi;
             }
@@ -1722,7 +1722,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool BuildStore()
+        private bool ReadRestartInterval()
         {
             if (ReadUInt16() != 4)
                 return false;
@@ -1732,7 +1732,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool ListBuilder()
+        private bool ReadJfifSegment()
         {
             int remaining;
             char[] identifier = new char[5];
@@ -1768,7 +1768,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool RegisterDomain()
+        private bool ReadAdobeSegment()
         {
             int remaining;
             char[] identifier = new char[12];
@@ -1805,7 +1805,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private void DisposePage()
+        private void ReadExifSegment()
         {
             byte[] apptest = new byte[64];
             int len = PdfNumberReader.ReadUShort(inputStream, apptest);

@@ -9,42 +9,42 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Number of components in the scan.
 		/// </summary>
-		internal int fontEnabled;
+		internal int componentCount;
 
 		/// <summary>
 		/// Whether each frame component is in the scan.
 		/// </summary>
-		internal bool[] categoryInstance = new bool[4];
+		internal bool[] inScan = new bool[4];
 
 		/// <summary>
 		/// DC Huffman table of each component.
 		/// </summary>
-		internal int[] userDataCollection = new int[4];
+		internal int[] dcTableIndex = new int[4];
 
 		/// <summary>
 		/// AC Huffman table of each component.
 		/// </summary>
-		internal int[] rootId = new int[4];
+		internal int[] acTableIndex = new int[4];
 
 		/// <summary>
 		/// Start of spectral selection (Ss).
 		/// </summary>
-		internal int parentUrl;
+		internal int spectralStart;
 
 		/// <summary>
 		/// End of spectral selection (Se).
 		/// </summary>
-		internal int pathPosition;
+		internal int spectralEnd;
 
 		/// <summary>
 		/// Successive approximation high bit (Ah).
 		/// </summary>
-		internal int previousUri;
+		internal int approxHigh;
 
 		/// <summary>
 		/// Successive approximation low bit (Al).
 		/// </summary>
-		internal int optionsLength;
+		internal int approxLow;
 
 		internal JpegDecoderScanHeader()
 		{

@@ -8,78 +8,78 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class JpegStreamDecoder
     {
-        private bool lastVariable = false;
-        private bool valuesPosition = false;
-        private JpegComponent[] parentColor = new JpegComponent[4];
-        private int nameLength = 0;
-        private int dataInstance = 0;
-        private int colorDisposed = 0;
-        private JpegScanHeader nodePosition = new JpegScanHeader();
-        private int variableCache;
-        private int variableLength;
-        private int currentOptions;
-        private int userDataID;
-        private int categoryDisposed;
-        private int sessionCollection;
-        private int previousColor;
-        private short[][] uriMap;
-        private JpegHuffmanTable[] fontHeader;
-        private JpegHuffmanTable[] filterInitialized;
-        private bool activeOptions;
-        private int[][][] messageAvailable;
-        private int[][] previousMessage;
-        private int[] activeName;
-        private bool timerAvailable;
-        private int activeTimer;
-        private int firstCategory;
-        private int currentId;
-        private int rootQuery;
-        private int rootData;
-        private int activeColor;
-        private int nextFilter;
-        private int logHeader;
-        private int containerHeader;
-        private int optionsHeader;
-        private int activeVariable;
-        private int wrapperInitialized;
-        private int nameAvailable;
-        private Stream managerSet;
-        private bool childColor;
-        private const int currentSyncObject = 4017;
-        private const int wrapperInstance = 799;
-        private const int previousUserData = 3406;
-        private const int generatorCount = 2276;
-        private const int timerCount = 1567;
-        private const int currentName = 3784;
-        private const int lockToken = 5793;
-        private const int syncObjectSet = 2896;
-        private const int managerCount = 91881;
-        private const int childOptions = -22553;
-        private const int variableEnabled = -46802;
-        private const int lineMap = 116130;
-        private const int rootCategory = 256;
+        private bool progressive = false;
+        private bool interleaved = false;
+        private JpegComponent[] frameComponents = new JpegComponent[4];
+        private int width = 0;
+        private int height = 0;
+        private int componentCount = 0;
+        private JpegScanHeader scan = new JpegScanHeader();
+        private int mcuWidth;
+        private int mcuHeight;
+        private int orientation;
+        private int bufferWidth;
+        private int bufferHeight;
+        private int colorTransform;
+        private int tableInitialized;
+        private short[][] quantTables;
+        private JpegHuffmanTable[] dcTables;
+        private JpegHuffmanTable[] acTables;
+        private bool jfifFound;
+        private int[][][] rowBuffers;
+        private int[][] imageBuffers;
+        private int[] clampTable;
+        private bool adobeFound;
+        private int restartInterval;
+        private int quantTableCount;
+        private int dcTableCount;
+        private int acTableCount;
+        private int outComponent;
+        private int outColumn;
+        private int outRow;
+        private int mcuRowLine;
+        private int restartsLeft;
+        private int nextRestartMarker;
+        private int eobRun;
+        private int bitBuffer;
+        private int bitsLeft;
+        private Stream inputStream;
+        private bool cmykConvert;
+        private const int cos1 = 4017;
+        private const int sin1 = 799;
+        private const int cos3 = 3406;
+        private const int sin3 = 2276;
+        private const int sin2 = 1567;
+        private const int cos2 = 3784;
+        private const int sqrt2 = 5793;
+        private const int halfSqrt2 = 2896;
+        private const int crToR = 91881;
+        private const int cbToG = -22553;
+        private const int crToG = -46802;
+        private const int cbToB = 116130;
+        private const int clampOffset = 256;
 
         internal JpegStreamDecoder(Stream lastVariable)
         {
-            this.managerSet = lastVariable;
+            this.inputStream = lastVariable;
 
-            this.sessionCollection = -1;
-            this.lastVariable = this.valuesPosition = false;
-            this.nameLength = this.dataInstance = 0;
-            this.currentOptions = 1;
-            this.variableCache = this.variableLength = 0;
-            this.colorDisposed = 0;
-            this.rootData = 0;
-            this.activeColor = this.nextFilter = this.logHeader = 0;
-            this.messageAvailable = new int[4][][];
-            this.previousMessage = new int[4][];
-            this.messageAvailable[0] = new int[32][];
-            this.messageAvailable[1] = new int[32][];
-            this.messageAvailable[2] = new int[32][];
-            this.messageAvailable[3] = new int[32][];
-            this.uriMap = new short[4][] { new short[64], new short[64], new short[64], new short[64] };
-            this.fontHeader = new JpegHuffmanTable[] { new JpegHuffmanTable(), new JpegHuffmanTable(), new JpegHuffmanTable(), new JpegHuffmanTable() };
-            this.filterInitialized = new JpegHuffmanTable[] { new JpegHuffmanTable(), new JpegHuffmanTable(), new JpegHuffmanTable(), new JpegHuffmanTable() };
+            this.colorTransform = -1;
+            this.progressive = this.interleaved = false;
+            this.width = this.height = 0;
+            this.orientation = 1;
+            this.mcuWidth = this.mcuHeight = 0;
+            this.componentCount = 0;
+            this.outComponent = 0;
+            this.outColumn = this.outRow = this.mcuRowLine = 0;
+            this.rowBuffers = new int[4][][];
+            this.imageBuffers = new int[4][];
+            this.rowBuffers[0] = new int[32][];
+            this.rowBuffers[1] = new int[32][];
+            this.rowBuffers[2] = new int[32][];
+            this.rowBuffers[3] = new int[32][];
+            this.quantTables = new short[4][] { new short[64], new short[64], new short[64], new short[64] };
+            this.dcTables = new JpegHuffmanTable[] { new JpegHuffmanTable(), new JpegHuffmanTable(), new JpegHuffmanTable(), new JpegHuffmanTable() };
+            this.acTables = new JpegHuffmanTable[] { new JpegHuffmanTable(), new JpegHuffmanTable(), new JpegHuffmanTable(), new JpegHuffmanTable() };
             {
                 int i;
                 for (i = 0; i < 4; ++i)
@@ -87,28 +87,28 @@ namespace Mivoza.Pdf.NetStandard
                     int j;
                     for (j = 0; j < 32; ++j)
                     {
-                        this.messageAvailable[i][j] = null;
+                        this.rowBuffers[i][j] = null;
                     }
-                    this.previousMessage[i] = null;
+                    this.imageBuffers[i] = null;
                 }
-                if (previousColor == 0)
+                if (tableInitialized == 0)
                 {
-                    this.activeName = new int[768];
+                    this.clampTable = new int[768];
 
                     int c;
 
-                    for (c = -(256); c < 0; c++) { activeName[rootCategory + c] = 0; }
+                    for (c = -(256); c < 0; c++) { clampTable[clampOffset + c] = 0; }
 
-                    for (c = 0; c < rootCategory; c++) { activeName[rootCategory + c] = c; }
+                    for (c = 0; c < clampOffset; c++) { clampTable[clampOffset + c] = c; }
 
-                    for (c = rootCategory; c < 512; c++) { activeName[rootCategory + c] = 255; }
+                    for (c = clampOffset; c < 512; c++) { clampTable[clampOffset + c] = 255; }
 
-                    previousColor = 1;
+                    tableInitialized = 1;
                 }
             }
         }
 
-        private static int[] previousWindow = new int[]{
+        private static int[] zigZag = new int[]{
       0,  1,  8, 16,  9,  2,  3, 10,
       17, 24, 32, 25, 18, 11,  4,  5,
       12, 19, 26, 33, 40, 48, 41, 34,
@@ -119,150 +119,150 @@ namespace Mivoza.Pdf.NetStandard
       53, 60, 61, 54, 47, 55, 62, 63
     };
 
-        internal int SplitStore
+        internal int Width
         {
-            get { return this.nameLength; }
+            get { return this.width; }
         }
 
-        internal int SaveEditor
+        internal int Height
         {
-            get { return this.dataInstance; }
+            get { return this.height; }
         }
 
-        internal int ReplaceContext
+        internal int ComponentCount
         {
-            get { return this.colorDisposed; }
+            get { return this.componentCount; }
         }
 
-        internal int InsertAction
+        internal int Orientation
         {
-            get { return this.currentOptions; }
+            get { return this.orientation; }
         }
 
-        internal bool DeleteDisk
+        internal bool AdobeMarkerFound
         {
-            get { return this.timerAvailable; }
+            get { return this.adobeFound; }
         }
 
         internal bool Decode(bool lastVariable, int valuesPosition)
         {
-            this.childColor = lastVariable;
-            this.lastVariable = this.valuesPosition = false;
-            this.nameLength = this.dataInstance = 0;
-            this.colorDisposed = 0;
-            this.firstCategory = this.currentId = this.rootQuery = 0;
-            this.activeOptions = this.timerAvailable = false;
-            this.activeTimer = 0;
+            this.cmykConvert = lastVariable;
+            this.progressive = this.interleaved = false;
+            this.width = this.height = 0;
+            this.componentCount = 0;
+            this.quantTableCount = this.dcTableCount = this.acTableCount = 0;
+            this.jfifFound = this.adobeFound = false;
+            this.restartInterval = 0;
 
-            if (this.ProcessPackage() == false)
+            if (this.ReadMarkers() == false)
             {
-                this.nextFilter = this.dataInstance;
+                this.outRow = this.height;
                 return false;
             }
 
             if (valuesPosition >= 0)
             {
-                this.dataInstance = valuesPosition;
+                this.height = valuesPosition;
             }
 
-            if (this.colorDisposed == 1)
+            if (this.componentCount == 1)
             {
-                this.parentColor[0].valuesPosition = this.parentColor[0].variableCache = 1;
+                this.frameComponents[0].horizontalSampling = this.frameComponents[0].verticalSampling = 1;
             }
 
-            this.variableCache = this.parentColor[0].valuesPosition;
-            this.variableLength = this.parentColor[0].variableCache;
+            this.mcuWidth = this.frameComponents[0].horizontalSampling;
+            this.mcuHeight = this.frameComponents[0].verticalSampling;
 
-            for (int i = 1; i < this.colorDisposed; ++i)
+            for (int i = 1; i < this.componentCount; ++i)
             {
-                if (this.parentColor[i].valuesPosition > this.variableCache)
-                    this.variableCache = this.parentColor[i].valuesPosition;
+                if (this.frameComponents[i].horizontalSampling > this.mcuWidth)
+                    this.mcuWidth = this.frameComponents[i].horizontalSampling;
 
-                if (this.parentColor[i].variableCache > this.variableLength)
-                    this.variableLength = this.parentColor[i].variableCache;
+                if (this.frameComponents[i].verticalSampling > this.mcuHeight)
+                    this.mcuHeight = this.frameComponents[i].verticalSampling;
             }
 
-            this.variableCache *= 8;
-            this.variableLength *= 8;
+            this.mcuWidth *= 8;
+            this.mcuHeight *= 8;
 
-            if (this.sessionCollection == -1)
+            if (this.colorTransform == -1)
             {
-                if (this.colorDisposed == 3)
+                if (this.componentCount == 3)
                 {
-                    if (this.activeOptions) { this.sessionCollection = 1; }
+                    if (this.jfifFound) { this.colorTransform = 1; }
                     else
                     {
-                        if (parentColor[0].lastVariable == (byte)'R' && parentColor[1].lastVariable == (byte)'G' && parentColor[2].lastVariable == (byte)'B')
+                        if (frameComponents[0].id == (byte)'R' && frameComponents[1].id == (byte)'G' && frameComponents[2].id == (byte)'B')
                         {
-                            this.sessionCollection = 0;
+                            this.colorTransform = 0;
                         }
                         else
                         {
-                            this.sessionCollection = 1;
+                            this.colorTransform = 1;
                         }
                     }
                 }
-                else { this.sessionCollection = 0; }
+                else { this.colorTransform = 0; }
             }
-            if (this.lastVariable || this.valuesPosition == false)
+            if (this.progressive || this.interleaved == false)
             {
-                this.userDataID = ((nameLength + variableCache - 1) / variableCache) * variableCache;
-                this.categoryDisposed = ((dataInstance + variableLength - 1) / variableLength) * variableLength;
+                this.bufferWidth = ((width + mcuWidth - 1) / mcuWidth) * mcuWidth;
+                this.bufferHeight = ((height + mcuHeight - 1) / mcuHeight) * mcuHeight;
 
-                for (int i = 0; i < this.colorDisposed; ++i)
+                for (int i = 0; i < this.componentCount; ++i)
                 {
-                    this.previousMessage[i] = new int[this.userDataID * categoryDisposed];
+                    this.imageBuffers[i] = new int[this.bufferWidth * bufferHeight];
                 }
 
                 do
                 {
-                    optionsHeader = 208;
-                    DeployNode();
-                    DeleteReference();
+                    nextRestartMarker = 208;
+                    ResetScanState();
+                    DecodeProgressiveScan();
                 }
-                while (this.ProcessPackage());
+                while (this.ReadMarkers());
 
-                this.HideServer();
+                this.DequantizeAndConvert();
 
-                this.rootData = 0;
-                this.activeColor = 0;
-                this.nextFilter = 0;
+                this.outComponent = 0;
+                this.outColumn = 0;
+                this.outRow = 0;
             }
             else
             {
-                this.userDataID = ((nameLength + variableCache - 1) / variableCache) * variableCache;
+                this.bufferWidth = ((width + mcuWidth - 1) / mcuWidth) * mcuWidth;
 
-                for (int i = 0; i < this.colorDisposed; ++i)
+                for (int i = 0; i < this.componentCount; ++i)
                 {
-                    for (int j = 0; j < this.variableLength; ++j)
+                    for (int j = 0; j < this.mcuHeight; ++j)
                     {
-                        this.messageAvailable[i][j] = new int[userDataID];
+                        this.rowBuffers[i][j] = new int[bufferWidth];
                     }
                 }
-                this.rootData = 0;
-                this.activeColor = 0;
-                this.nextFilter = 0;
-                this.logHeader = this.variableLength;
-                optionsHeader = 208;
-                DeployNode();
+                this.outComponent = 0;
+                this.outColumn = 0;
+                this.outRow = 0;
+                this.mcuRowLine = this.mcuHeight;
+                nextRestartMarker = 208;
+                ResetScanState();
             }
 
             return true;
         }
 
-        internal void UncheckProcess(Stream lastVariable, bool valuesPosition)
+        internal void DecodeTo(Stream lastVariable, bool valuesPosition)
         {
-            int bytesPerCode = ((this.colorDisposed == 3) && this.childColor) ? 4 : this.colorDisposed;
+            int bytesPerCode = ((this.componentCount == 3) && this.cmykConvert) ? 4 : this.componentCount;
 
             if (valuesPosition == false)
             {
-                byte[] color = new byte[bytesPerCode * this.nameLength];
-                for (int h = 0; h < this.dataInstance; h++)
+                byte[] color = new byte[bytesPerCode * this.width];
+                for (int h = 0; h < this.height; h++)
                 {
                     int offset = 0;
-                    for (int w = 0; w < this.nameLength; w++)
+                    for (int w = 0; w < this.width; w++)
                     {
-                        this.ListCommand(color, offset);
+                        this.ReadPixel(color, offset);
                         offset += bytesPerCode;
                     }
                     lastVariable.Write(color, 0, color.Length);
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.NetStandard
                 byte[] color = new byte[bytesPerCode];
                 byte[] strip = ((PdfImageStream)lastVariable).Strips[0];
 
-                if (this.childColor)
+                if (this.cmykConvert)
                 {
                     double R = 0.0, G = 0.0, B = 0.0;
 
@@ -281,9 +281,9 @@ namespace Mivoza.Pdf.NetStandard
 
                     byte r = 0, g = 0, b = 0;
 
-                    for (int index = 0; index < this.nameLength * this.dataInstance; ++index)
+                    for (int index = 0; index < this.width * this.height; ++index)
                     {
-                        this.ListCommand(color, 0);
+                        this.ReadPixel(color, 0);
                         cmyk[0] = (byte)color[0] / 255.0;
                         cmyk[1] = (byte)color[1] / 255.0;
                         cmyk[2] = (byte)color[2] / 255.0;
@@ -302,9 +302,9 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    for (int index = 0; index < this.nameLength * this.dataInstance; ++index)
+                    for (int index = 0; index < this.width * this.height; ++index)
                     {
-                        this.ListCommand(color, 0);
+                        this.ReadPixel(color, 0);
                         strip[3 * index] = color[0];
                         strip[(3 * index) + 1] = color[1];
                         strip[(3 * index) + 2] = color[2];
@@ -313,70 +313,70 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void QuoteEmulator()
+        internal void ReleaseBuffers()
         {
             for (int i = 0; i < 4; ++i)
             {
                 for (int j = 0; j < 32; ++j)
                 {
-                    this.messageAvailable[i][j] = null;
+                    this.rowBuffers[i][j] = null;
                 }
-                this.previousMessage[i] = null;
+                this.imageBuffers[i] = null;
             }
         }
 
 
-        internal int DisablePackage()
+        internal int ReadSample()
         {
             int v;
 
-            if (this.nextFilter >= this.dataInstance)
+            if (this.outRow >= this.height)
             {
                 return -1;
             }
 
-            if (lastVariable || valuesPosition == false)
+            if (progressive || interleaved == false)
             {
-                v = this.previousMessage[rootData][nextFilter * userDataID + activeColor];
+                v = this.imageBuffers[outComponent][outRow * bufferWidth + outColumn];
 
-                if (++this.rootData == this.colorDisposed)
+                if (++this.outComponent == this.componentCount)
                 {
-                    rootData = 0;
-                    if (++this.activeColor == this.nameLength)
+                    outComponent = 0;
+                    if (++this.outColumn == this.width)
                     {
-                        activeColor = 0;
-                        nextFilter++;
+                        outColumn = 0;
+                        outRow++;
                     }
                 }
             }
             else
             {
-                if (logHeader >= variableLength)
+                if (mcuRowLine >= mcuHeight)
                 {
-                    if (InsertDrive() == false)
+                    if (DecodeMcuRow() == false)
                     {
-                        nextFilter = dataInstance;
+                        outRow = height;
                         return -1;
                     }
-                    this.rootData = 0;
-                    this.activeColor = 0;
-                    this.logHeader = 0;
+                    this.outComponent = 0;
+                    this.outColumn = 0;
+                    this.mcuRowLine = 0;
                 }
 
-                v = this.messageAvailable[rootData][logHeader][activeColor];
+                v = this.rowBuffers[outComponent][mcuRowLine][outColumn];
 
-                if (++this.rootData == this.colorDisposed)
+                if (++this.outComponent == this.componentCount)
                 {
-                    rootData = 0;
-                    if (++this.activeColor == this.nameLength)
+                    outComponent = 0;
+                    if (++this.outColumn == this.width)
                     {
-                        activeColor = 0;
-                        this.nextFilter++;
-                        this.logHeader++;
+                        outColumn = 0;
+                        this.outRow++;
+                        this.mcuRowLine++;
 
-                        if (this.nextFilter == this.dataInstance)
+                        if (this.outRow == this.height)
                         {
-                            bool marker = this.DisposeToolbar();
+                            bool marker = this.ReadEndOfImage();
                         }
                     }
                 }
@@ -385,133 +385,133 @@ namespace Mivoza.Pdf.NetStandard
         }
 
 
-        internal void ListCommand(byte[] lastVariable, int valuesPosition)
+        internal void ReadPixel(byte[] lastVariable, int valuesPosition)
         {
-            if (this.nextFilter >= this.dataInstance)
+            if (this.outRow >= this.height)
             {
                 return;
             }
 
-            if (this.lastVariable || this.valuesPosition == false)
+            if (this.progressive || this.interleaved == false)
             {
-                for (int i = 0; i < this.colorDisposed; ++i)
+                for (int i = 0; i < this.componentCount; ++i)
                 {
-                    lastVariable[i + valuesPosition] = (byte)(this.previousMessage[i][this.nextFilter * userDataID + activeColor]);
+                    lastVariable[i + valuesPosition] = (byte)(this.imageBuffers[i][this.outRow * bufferWidth + outColumn]);
                 }
-                this.rootData = 0;
+                this.outComponent = 0;
 
-                if (++this.activeColor == this.nameLength)
+                if (++this.outColumn == this.width)
                 {
-                    this.activeColor = 0;
-                    this.nextFilter++;
+                    this.outColumn = 0;
+                    this.outRow++;
                 }
             }
             else
             {
-                if (this.logHeader >= this.variableLength)
+                if (this.mcuRowLine >= this.mcuHeight)
                 {
-                    if (this.InsertDrive() == false)
+                    if (this.DecodeMcuRow() == false)
                     {
-                        this.nextFilter = this.dataInstance;
+                        this.outRow = this.height;
                         return;
                     }
-                    this.rootData = 0;
-                    this.activeColor = 0;
-                    this.logHeader = 0;
+                    this.outComponent = 0;
+                    this.outColumn = 0;
+                    this.mcuRowLine = 0;
                 }
 
-                for (int i = 0; i < this.colorDisposed; ++i)
+                for (int i = 0; i < this.componentCount; ++i)
                 {
-                    lastVariable[i + valuesPosition] = (byte)(this.messageAvailable[i][this.logHeader][this.activeColor]);
+                    lastVariable[i + valuesPosition] = (byte)(this.rowBuffers[i][this.mcuRowLine][this.outColumn]);
                 }
-                this.rootData = 0;
+                this.outComponent = 0;
 
-                if (++this.activeColor == this.nameLength)
+                if (++this.outColumn == this.width)
                 {
-                    this.activeColor = 0;
-                    this.nextFilter++;
-                    this.logHeader++;
+                    this.outColumn = 0;
+                    this.outRow++;
+                    this.mcuRowLine++;
 
-                    if (this.nextFilter == this.dataInstance)
+                    if (this.outRow == this.height)
                     {
-                        this.DisposeToolbar();
+                        this.ReadEndOfImage();
                     }
                 }
             }
         }
 
-        private int SelectResource()
+        private int PeekSample()
         {
-            if (this.nextFilter >= this.dataInstance)
+            if (this.outRow >= this.height)
             {
                 return -1;
             }
 
-            if (this.lastVariable || this.valuesPosition == false)
+            if (this.progressive || this.interleaved == false)
             {
-                return this.previousMessage[rootData][nextFilter * userDataID + activeColor];
+                return this.imageBuffers[outComponent][outRow * bufferWidth + outColumn];
             }
-            if (this.logHeader >= this.variableLength)
+            if (this.mcuRowLine >= this.mcuHeight)
             {
-                if (this.InsertDrive() == false)
+                if (this.DecodeMcuRow() == false)
                 {
-                    this.nextFilter = this.dataInstance;
+                    this.outRow = this.height;
                     return -1;
                 }
-                this.rootData = 0;
-                this.activeColor = 0;
-                this.logHeader = 0;
+                this.outComponent = 0;
+                this.outColumn = 0;
+                this.mcuRowLine = 0;
             }
-            return this.messageAvailable[rootData][logHeader][activeColor];
+            return this.rowBuffers[outComponent][mcuRowLine][outColumn];
         }
 
-        private void DeployNode()
+        private void ResetScanState()
         {
-            this.nameAvailable = 0;
-            this.containerHeader = activeTimer;
-            for (int i = 0; i < this.colorDisposed; ++i)
+            this.bitsLeft = 0;
+            this.restartsLeft = restartInterval;
+            for (int i = 0; i < this.componentCount; ++i)
             {
-                this.parentColor[i].userDataID = 0;
+                this.frameComponents[i].dcPrediction = 0;
             }
-            this.activeVariable = 0;
+            this.eobRun = 0;
         }
 
-        private bool InsertDrive()
+        private bool DecodeMcuRow()
         {
             bool p;
 
             int[] t = new int[64];
             int[] block = new int[64];
 
-            for (int w = 0; w < this.nameLength; w += variableCache)
+            for (int w = 0; w < this.width; w += mcuWidth)
             {
-                if (this.activeTimer > 0 && this.containerHeader == 0)
+                if (this.restartInterval > 0 && this.restartsLeft == 0)
                 {
-                    int marker = this.ConnectComponent();
-                    if (marker != this.optionsHeader) { return false; }
-                    if (++optionsHeader == 216) { optionsHeader = 208; }
-                    this.DeployNode();
+                    int marker = this.ReadMarker();
+                    if (marker != this.nextRestartMarker) { return false; }
+                    if (++nextRestartMarker == 216) { nextRestartMarker = 208; }
+                    this.ResetScanState();
                 }
 
                 // one row of mcu's
-                for (int pX = 0; pX < this.colorDisposed; ++pX)
+                for (int pX = 0; pX < this.componentCount; ++pX)
                 {
-                    int hp = this.parentColor[pX].valuesPosition;
-                    int vp = this.parentColor[pX].variableCache;
+                    int hp = this.frameComponents[pX].horizontalSampling;
+                    int vp = this.frameComponents[pX].verticalSampling;
 
-                    int qi = this.variableCache / hp;
-                    int qj = this.variableLength / vp;
+                    int qi = this.mcuWidth / hp;
+                    int qj = this.mcuHeight / vp;
 
                     int qip = qi / 8; int qjp = qj / 8;
 
-                    for (int jb = 0; jb < this.variableLength; jb += qj)
+                    for (int jb = 0; jb < this.mcuHeight; jb += qj)
                     {
-                        for (int ib = 0; ib < this.variableCache; ib += qi)
+                        for (int ib = 0; ib < this.mcuWidth; ib += qi)
                         {
-                            p = this.SelectSolution(this.fontHeader[this.nodePosition.variableCache[pX]], this.filterInitialized[this.nodePosition.variableLength[pX]], ref this.parentColor[pX].userDataID, t);
+                            p = this.DecodeBlock(this.dcTables[this.scan.dcTableIndex[pX]], this.acTables[this.scan.acTableIndex[pX]], ref this.frameComponents[pX].dcPrediction, t);
                             if (p == false) { return false; }
 
-                            this.SaveComponent(this.uriMap[this.parentColor[pX].variableLength], t, block);
+                            this.InverseDct(this.quantTables[this.frameComponents[pX].quantTableIndex], t, block);
 
                             int i, j;
 
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 for (i = 0, j = 0; i < 8; i++, j += 8)
                                 {
-                                    int[] buff = messageAvailable[pX][jb + i];
+                                    int[] buff = rowBuffers[pX][jb + i];
                                     buff[w + ib + 0] = block[j + 0];
                                     buff[w + ib + 1] = block[j + 1];
                                     buff[w + ib + 2] = block[j + 2];
@@ -534,8 +534,8 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 for (i = 0, j = 0; i < 16; i += 2, j += 8)
                                 {
-                                    int[] buff1 = messageAvailable[pX][jb + i];
-                                    int[] buff2 = messageAvailable[pX][jb + i + 1];
+                                    int[] buff1 = rowBuffers[pX][jb + i];
+                                    int[] buff2 = rowBuffers[pX][jb + i + 1];
 
                                     buff2[w + ib + 0] = buff2[w + ib + 1] = buff1[w + ib + 0] = buff1[w + ib + 1] = block[j + 0];
                                     buff2[w + ib + 2] = buff2[w + ib + 3] = buff1[w + ib + 2] = buff1[w + ib + 3] = block[j + 1];
@@ -558,7 +558,7 @@ namespace Mivoza.Pdf.NetStandard
                                         {
                                             for (int l = 0; l < qip; l++)
                                             {
-                                                this.messageAvailable[pX][jb + row + o][w + ib + m + l] = block[j + n];
+                                                this.rowBuffers[pX][jb + row + o][w + ib + m + l] = block[j + n];
                                             }
                                         }
                                     }
@@ -568,55 +568,55 @@ namespace Mivoza.Pdf.NetStandard
                     } // outer
                 } // for each component
 
-                this.containerHeader--;
-                if (this.sessionCollection != 0)
+                this.restartsLeft--;
+                if (this.colorTransform != 0)
                 {
                     int u, v;
-                    if (this.colorDisposed == 3)
+                    if (this.componentCount == 3)
                     {
-                        for (int mx = 0; mx < this.variableLength; ++mx)
+                        for (int mx = 0; mx < this.mcuHeight; ++mx)
                         {
-                            for (int nx = 0; nx < this.variableCache; ++nx)
+                            for (int nx = 0; nx < this.mcuWidth; ++nx)
                             {
-                                int x = this.messageAvailable[0][mx][w + nx];
-                                u = this.messageAvailable[1][mx][w + nx] - 128;
-                                v = this.messageAvailable[2][mx][w + nx] - 128;
+                                int x = this.rowBuffers[0][mx][w + nx];
+                                u = this.rowBuffers[1][mx][w + nx] - 128;
+                                v = this.rowBuffers[2][mx][w + nx] - 128;
 
-                                int d = ((x << 16) + managerCount * v + 32768) >> 16;
+                                int d = ((x << 16) + crToR * v + 32768) >> 16;
 
-                                this.messageAvailable[0][mx][w + nx] = this.activeName[rootCategory + d];
+                                this.rowBuffers[0][mx][w + nx] = this.clampTable[clampOffset + d];
 
-                                int y = ((x << 16) + childOptions * u + variableEnabled * v + 32768) >> 16;
+                                int y = ((x << 16) + cbToG * u + crToG * v + 32768) >> 16;
 
-                                this.messageAvailable[1][mx][w + nx] = this.activeName[rootCategory + y];
+                                this.rowBuffers[1][mx][w + nx] = this.clampTable[clampOffset + y];
 
-                                int z = ((x << 16) + lineMap * u + 32768) >> 16;
+                                int z = ((x << 16) + cbToB * u + 32768) >> 16;
 
-                                this.messageAvailable[2][mx][w + nx] = this.activeName[rootCategory + z];
+                                this.rowBuffers[2][mx][w + nx] = this.clampTable[clampOffset + z];
                             }
                         }
                     }
-                    else if (this.colorDisposed == 4)
+                    else if (this.componentCount == 4)
                     {
-                        for (int mx = 0; mx < this.variableLength; ++mx)
+                        for (int mx = 0; mx < this.mcuHeight; ++mx)
                         {
-                            for (int nx = 0; nx < this.variableCache; ++nx)
+                            for (int nx = 0; nx < this.mcuWidth; ++nx)
                             {
-                                int x = this.messageAvailable[0][mx][w + nx];
-                                u = this.messageAvailable[1][mx][w + nx] - 128;
-                                v = this.messageAvailable[2][mx][w + nx] - 128;
+                                int x = this.rowBuffers[0][mx][w + nx];
+                                u = this.rowBuffers[1][mx][w + nx] - 128;
+                                v = this.rowBuffers[2][mx][w + nx] - 128;
 
-                                int d = ((x << 16) + managerCount * v + 32768) >> 16;
+                                int d = ((x << 16) + crToR * v + 32768) >> 16;
 
-                                this.messageAvailable[0][mx][w + nx] = (byte)(255 - this.activeName[rootCategory + d]);
+                                this.rowBuffers[0][mx][w + nx] = (byte)(255 - this.clampTable[clampOffset + d]);
 
-                                int y = ((x << 16) + childOptions * u + variableEnabled * v + 32768) >> 16;
+                                int y = ((x << 16) + cbToG * u + crToG * v + 32768) >> 16;
 
-                                this.messageAvailable[1][mx][w + nx] = (byte)(255 - this.activeName[rootCategory + y]);
+                                this.rowBuffers[1][mx][w + nx] = (byte)(255 - this.clampTable[clampOffset + y]);
 
-                                int z = ((x << 16) + lineMap * u + 32768) >> 16;
+                                int z = ((x << 16) + cbToB * u + 32768) >> 16;
 
-                                this.messageAvailable[2][mx][w + nx] = (byte)(255 - this.activeName[rootCategory + z]);
+                                this.rowBuffers[2][mx][w + nx] = (byte)(255 - this.clampTable[clampOffset + z]);
                             }
                         }
                     }
@@ -625,57 +625,57 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private void DeleteReference()
+        private void DecodeProgressiveScan()
         {
             int[] t = new int[64];
 
             int hp, vp;
 
-            if (this.nodePosition.valuesPosition == 1)
+            if (this.scan.componentCount == 1)
             {
                 int vr;                
 
-                for (vr = 0; vr < this.colorDisposed; ++vr)
+                for (vr = 0; vr < this.componentCount; ++vr)
                 {
-                    if (this.nodePosition.lastVariable[vr])
+                    if (this.scan.inScan[vr])
                     {
                         break;
                     }
                 }
-                hp = this.variableCache / this.parentColor[vr].valuesPosition;
-                vp = this.variableLength / this.parentColor[vr].variableCache;
+                hp = this.mcuWidth / this.frameComponents[vr].horizontalSampling;
+                vp = this.mcuHeight / this.frameComponents[vr].verticalSampling;
 
             }
             else
             { // NonInterleaved:
-                hp = this.variableCache;
-                vp = this.variableLength;
+                hp = this.mcuWidth;
+                vp = this.mcuHeight;
             }
 
-            for (int mw = 0; mw < this.dataInstance; mw += vp)
+            for (int mw = 0; mw < this.height; mw += vp)
             {
-                for (int nw = 0; nw < this.nameLength; nw += hp)
+                for (int nw = 0; nw < this.width; nw += hp)
                 {
-                    if (this.activeTimer > 0 && this.containerHeader == 0)
+                    if (this.restartInterval > 0 && this.restartsLeft == 0)
                     {
-                        int marker = this.ConnectComponent();
-                        if (marker != this.optionsHeader) { return; }
-                        if (++optionsHeader == 216) { optionsHeader = 208; }
-                        this.DeployNode();
+                        int marker = this.ReadMarker();
+                        if (marker != this.nextRestartMarker) { return; }
+                        if (++nextRestartMarker == 216) { nextRestartMarker = 208; }
+                        this.ResetScanState();
                     }
 
-                    for (int pY = 0; pY < this.colorDisposed; ++pY)
+                    for (int pY = 0; pY < this.componentCount; ++pY)
                     {
-                        if (this.nodePosition.lastVariable[pY])
+                        if (this.scan.inScan[pY])
                         {
                             int hp_, vp_;
                             int qi, qj;
                             int q_x8p;
 
-                            hp_ = this.parentColor[pY].valuesPosition;
-                            vp_ = this.parentColor[pY].variableCache;
-                            qi = this.variableCache / hp_;
-                            qj = this.variableLength / vp_;
+                            hp_ = this.frameComponents[pY].horizontalSampling;
+                            vp_ = this.frameComponents[pY].verticalSampling;
+                            qi = this.mcuWidth / hp_;
+                            qj = this.mcuHeight / vp_;
                             q_x8p = qj / 8;
 
                             for (int mp = 0; mp < vp; mp += qj)
@@ -683,8 +683,8 @@ namespace Mivoza.Pdf.NetStandard
                                 // mcu column
                                 for (int np = 0; np < hp; np += qi)
                                 {
-                                    int[] m_w = this.previousMessage[pY];
-                                    int offset = (mw + mp) * userDataID + (nw + np);
+                                    int[] m_w = this.imageBuffers[pY];
+                                    int offset = (mw + mp) * bufferWidth + (nw + np);
                                     for (int i = 0, j = 0; i < 8; i++, j += 8)
                                     {
                                         t[j + 0] = m_w[offset + 0];
@@ -695,20 +695,20 @@ namespace Mivoza.Pdf.NetStandard
                                         t[j + 5] = m_w[offset + 5];
                                         t[j + 6] = m_w[offset + 6];
                                         t[j + 7] = m_w[offset + 7];
-                                        offset += userDataID * q_x8p;
+                                        offset += bufferWidth * q_x8p;
                                     }
 
-                                    if (this.lastVariable)
+                                    if (this.progressive)
                                     {
-                                        if (this.ExitClient(fontHeader[nodePosition.variableCache[pY]], filterInitialized[nodePosition.variableLength[pY]], ref parentColor[pY].userDataID, t) == false) return;
+                                        if (this.DecodeProgressiveBlock(dcTables[scan.dcTableIndex[pY]], acTables[scan.acTableIndex[pY]], ref frameComponents[pY].dcPrediction, t) == false) return;
                                     }
                                     else
                                     {
-                                        if (this.SelectSolution(fontHeader[nodePosition.variableCache[pY]], filterInitialized[nodePosition.variableLength[pY]], ref parentColor[pY].userDataID, t) == false) return;
+                                        if (this.DecodeBlock(dcTables[scan.dcTableIndex[pY]], acTables[scan.acTableIndex[pY]], ref frameComponents[pY].dcPrediction, t) == false) return;
                                     }
-                                    m_w = this.previousMessage[pY];
+                                    m_w = this.imageBuffers[pY];
 
-                                    offset = (mw + mp) * userDataID + (nw + np);
+                                    offset = (mw + mp) * bufferWidth + (nw + np);
                                     for (int i = 0, j = 0; i < 8; i++, j += 8)
                                     {
                                         m_w[offset + 0] = t[j + 0];
@@ -719,30 +719,30 @@ namespace Mivoza.Pdf.NetStandard
                                         m_w[offset + 5] = t[j + 5];
                                         m_w[offset + 6] = t[j + 6];
                                         m_w[offset + 7] = t[j + 7];
-                                        offset += userDataID * q_x8p;
+                                        offset += bufferWidth * q_x8p;
                                     } // i loop
                                 } // np
                             } // mp
                         }
                     } // pY
-                    this.containerHeader--;
+                    this.restartsLeft--;
                 } // nw
             } // mw
         }
 
-        private bool SelectSolution(JpegHuffmanTable lastVariable, JpegHuffmanTable valuesPosition, ref int variableCache, int[] variableLength)
+        private bool DecodeBlock(JpegHuffmanTable lastVariable, JpegHuffmanTable valuesPosition, ref int variableCache, int[] variableLength)
         {
             int variableAvailable;
             int variableHeader = 0;
 
-            if ((variableAvailable = this.FreeResource(lastVariable)) == 9999)
+            if ((variableAvailable = this.DecodeHuffman(lastVariable)) == 9999)
             {
                 return false;
             }
 
             if (variableAvailable > 0)
             {
-                if ((variableHeader = this.ClonePackage(variableAvailable)) == 9999)
+                if ((variableHeader = this.ReceiveExtend(variableAvailable)) == 9999)
                 {
                     return false;
                 }
@@ -761,7 +761,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 int codeEnds;
 
-                if ((codeEnds = this.FreeResource(valuesPosition)) == 9999)
+                if ((codeEnds = this.DecodeHuffman(valuesPosition)) == 9999)
                 {
                     return false;
                 }
@@ -770,7 +770,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     blockEnds += 16;
 
-                    if ((codeEnds = this.FreeResource(valuesPosition)) == 9999)
+                    if ((codeEnds = this.DecodeHuffman(valuesPosition)) == 9999)
                     {
                         return false;
                     }
@@ -784,7 +784,7 @@ namespace Mivoza.Pdf.NetStandard
                 blockEnds += (codeEnds >> 4) & 0xF;
                 variableAvailable = codeEnds & 0xF;
 
-                if ((variableHeader = this.ClonePackage(variableAvailable)) == 9999)
+                if ((variableHeader = this.ReceiveExtend(variableAvailable)) == 9999)
                 {
                     return false;
                 }
@@ -793,7 +793,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (i < 64)
                 {
-                    int j = previousWindow[i++];
+                    int j = zigZag[i++];
 
                     variableLength[j] = variableHeader;
                 }
@@ -802,26 +802,26 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool ExitClient(JpegHuffmanTable lastVariable, JpegHuffmanTable valuesPosition, ref int variableCache, int[] variableLength)
+        private bool DecodeProgressiveBlock(JpegHuffmanTable lastVariable, JpegHuffmanTable valuesPosition, ref int variableCache, int[] variableLength)
         {
-            int k = this.nodePosition.userDataID;
+            int k = this.scan.spectralStart;
 
             if (k == 0)
             {
                 int received;
 
-                if (this.nodePosition.parentColor == 0)
+                if (this.scan.approxHigh == 0)
                 {
                     int nextPixelLength;
 
-                    if ((nextPixelLength = this.FreeResource(lastVariable)) == 9999)
+                    if ((nextPixelLength = this.DecodeHuffman(lastVariable)) == 9999)
                     {
                         return false;
                     }
 
                     if (nextPixelLength > 0)
                     {
-                        if ((received = this.ClonePackage(nextPixelLength)) == 9999)
+                        if ((received = this.ReceiveExtend(nextPixelLength)) == 9999)
                         {
                             return false;
                         }
@@ -831,56 +831,56 @@ namespace Mivoza.Pdf.NetStandard
                         received = 0;
                     }
 
-                    variableLength[0] += (variableCache = variableCache + received) << this.nodePosition.nodePosition;
+                    variableLength[0] += (variableCache = variableCache + received) << this.scan.approxLow;
                 }
                 else
                 {
-                    if ((received = this.DisableProject()) == -1)
+                    if ((received = this.ReadBit()) == -1)
                     {
                         return false;
                     }
 
-                    variableLength[0] += received << this.nodePosition.nodePosition;
+                    variableLength[0] += received << this.scan.approxLow;
                 }
 
                 ++k;
             }
 
-            if (this.nodePosition.categoryDisposed == 0)
+            if (this.scan.spectralEnd == 0)
             {
                 return true;
             }
 
-            if (this.activeVariable > 0)
+            if (this.eobRun > 0)
             {
-                while (k <= this.nodePosition.categoryDisposed)
+                while (k <= this.scan.spectralEnd)
                 {
-                    int b = previousWindow[k++];
+                    int b = zigZag[k++];
 
                     if (variableLength[b] != 0)
                     {
                         int received;
 
-                        if ((received = this.DisableProject()) == -1)
+                        if ((received = this.ReadBit()) == -1)
                         {
                             return false;
                         }
 
                         if (received != 0)
                         {
-                            variableLength[b] += (variableLength[b] > 0 ? 1 : -1) << this.nodePosition.nodePosition;
+                            variableLength[b] += (variableLength[b] > 0 ? 1 : -1) << this.scan.approxLow;
                         }
                     }
                 }
-                this.activeVariable--;
+                this.eobRun--;
                 return true;
             }
 
-            while (k <= this.nodePosition.categoryDisposed)
+            while (k <= this.scan.spectralEnd)
             {
                 int secondPixelLength;
 
-                if ((secondPixelLength = this.FreeResource(valuesPosition)) == 9999)
+                if ((secondPixelLength = this.DecodeHuffman(valuesPosition)) == 9999)
                 {
                     return false;
                 }
@@ -889,7 +889,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     for (int i = 0; i < 16;)
                     {
-                        int b = previousWindow[(k++) % 64];
+                        int b = zigZag[(k++) % 64];
 
                         if (variableLength[b] == 0)
                         {
@@ -899,13 +899,13 @@ namespace Mivoza.Pdf.NetStandard
 
                         int received;
 
-                        if ((received = this.DisableProject()) == -1)
+                        if ((received = this.ReadBit()) == -1)
                         {
                             return false;
                         }
                         if (received != 0)
                         {
-                            variableLength[b] += (variableLength[b] > 0 ? 1 : -1) << this.nodePosition.nodePosition;
+                            variableLength[b] += (variableLength[b] > 0 ? 1 : -1) << this.scan.approxLow;
                         }
                     }
                     continue;
@@ -914,39 +914,39 @@ namespace Mivoza.Pdf.NetStandard
                 if ((secondPixelLength & 0xF) == 0)
                 {
                     int runBits = secondPixelLength >> 4;
-                    this.activeVariable = 0;
+                    this.eobRun = 0;
                     for (int i = 0; i < runBits; i++)
                     {
                         int received;
 
-                        if ((received = this.DisableProject()) == -1)
+                        if ((received = this.ReadBit()) == -1)
                         {
                             return false;
                         }
 
-                        this.activeVariable = (this.activeVariable << 1) | received;
+                        this.eobRun = (this.eobRun << 1) | received;
                     }
-                    this.activeVariable += 1 << runBits;
+                    this.eobRun += 1 << runBits;
 
-                    while (k <= this.nodePosition.categoryDisposed)
+                    while (k <= this.scan.spectralEnd)
                     {
-                        int b = previousWindow[k++];
+                        int b = zigZag[k++];
 
                         if (variableLength[b] != 0)
                         {
                             int received;
 
-                            if ((received = this.DisableProject()) == -1)
+                            if ((received = this.ReadBit()) == -1)
                             {
                                 return false;
                             }
                             if (received != 0)
                             {
-                                variableLength[b] += (variableLength[b] > 0 ? 1 : -1) << this.nodePosition.nodePosition;
+                                variableLength[b] += (variableLength[b] > 0 ? 1 : -1) << this.scan.approxLow;
                             }
                         }
                     }
-                    this.activeVariable--;
+                    this.eobRun--;
                     break;
                 }
 
@@ -957,7 +957,7 @@ namespace Mivoza.Pdf.NetStandard
                 blockEnds = (secondPixelLength >> 4) & 0xF;
                 variableHeader = secondPixelLength & 0xF;
 
-                if ((nextPixelLength = this.ClonePackage(variableHeader)) == 9999)
+                if ((nextPixelLength = this.ReceiveExtend(variableHeader)) == 9999)
                 {
                     return false;
                 }
@@ -966,55 +966,55 @@ namespace Mivoza.Pdf.NetStandard
 
                 for (int i = 0; i <= blockEnds; i++)
                 {
-                    target = previousWindow[(k++) % 64];
+                    target = zigZag[(k++) % 64];
 
                     while (variableLength[target] != 0)
                     {
                         int received;
 
-                        if ((received = this.DisableProject()) == -1)
+                        if ((received = this.ReadBit()) == -1)
                         {
                             return false;
                         }
                         if (received != 0)
                         {
-                            variableLength[target] += (variableLength[target] > 0 ? 1 : -1) << this.nodePosition.nodePosition;
+                            variableLength[target] += (variableLength[target] > 0 ? 1 : -1) << this.scan.approxLow;
                         }
-                        target = previousWindow[(k++) % 64];
+                        target = zigZag[(k++) % 64];
                     }
                 }
-                variableLength[target] = nextPixelLength << this.nodePosition.nodePosition;
+                variableLength[target] = nextPixelLength << this.scan.approxLow;
             }
             return true;
         }
 
-        private void HideServer()
+        private void DequantizeAndConvert()
         {
             int[] t = new int[64];
             int[] block8x8 = new int[64];
 
-            for (int mw = 0; mw < this.categoryDisposed; mw += this.variableLength)
+            for (int mw = 0; mw < this.bufferHeight; mw += this.mcuHeight)
             {
-                for (int nw = 0; nw < this.userDataID; nw += this.variableCache)
+                for (int nw = 0; nw < this.bufferWidth; nw += this.mcuWidth)
                 {
                     // for each component...
-                    for (int pY = 0; pY < this.colorDisposed; ++pY)
+                    for (int pY = 0; pY < this.componentCount; ++pY)
                     {
-                        short[] qt = this.uriMap[this.parentColor[pY].variableLength];
-                        int hp = this.parentColor[pY].valuesPosition;
-                        int vp = this.parentColor[pY].variableCache;
-                        int qi = this.variableCache / hp;
-                        int qj = this.variableLength / vp;
+                        short[] qt = this.quantTables[this.frameComponents[pY].quantTableIndex];
+                        int hp = this.frameComponents[pY].horizontalSampling;
+                        int vp = this.frameComponents[pY].verticalSampling;
+                        int qi = this.mcuWidth / hp;
+                        int qj = this.mcuHeight / vp;
 
                         int q_x8 = qi / 8;
                         int q_x8p = qj / 8;
 
-                        for (int mp = 0; mp < this.variableLength; mp += qj)
+                        for (int mp = 0; mp < this.mcuHeight; mp += qj)
                         {
-                            for (int np = 0; np < this.variableCache; np += qi)
+                            for (int np = 0; np < this.mcuWidth; np += qi)
                             {
-                                int[] m_w = this.previousMessage[pY];
-                                int offset = (mw + mp) * userDataID + (nw + np);
+                                int[] m_w = this.imageBuffers[pY];
+                                int offset = (mw + mp) * bufferWidth + (nw + np);
                                 for (int i = 0, j = 0; i < 8; i++, j += 8)
                                 {
                                     t[j + 0] = m_w[offset + 0];
@@ -1025,13 +1025,13 @@ namespace Mivoza.Pdf.NetStandard
                                     t[j + 5] = m_w[offset + 5];
                                     t[j + 6] = m_w[offset + 6];
                                     t[j + 7] = m_w[offset + 7];
-                                    offset += userDataID * q_x8p;
+                                    offset += bufferWidth * q_x8p;
                                 }
 
-                                this.SaveComponent(qt, t, block8x8);
+                                this.InverseDct(qt, t, block8x8);
 
-                                m_w = this.previousMessage[pY];
-                                offset = (mw + mp) * userDataID + (nw + np);
+                                m_w = this.imageBuffers[pY];
+                                offset = (mw + mp) * bufferWidth + (nw + np);
 
                                 if ((q_x8 == 1) && (q_x8p == 1))
                                 {
@@ -1045,12 +1045,12 @@ namespace Mivoza.Pdf.NetStandard
                                         m_w[offset + 5] = ((block8x8[j + 5]) & 0xFF);
                                         m_w[offset + 6] = ((block8x8[j + 6]) & 0xFF);
                                         m_w[offset + 7] = ((block8x8[j + 7]) & 0xFF);
-                                        offset += userDataID;
+                                        offset += bufferWidth;
                                     }
                                 }
                                 else if ((q_x8 == 2) && (q_x8p == 2))
                                 {
-                                    int offsetp = offset + userDataID;
+                                    int offsetp = offset + bufferWidth;
                                     for (int i = 0, j = 0; i < 16; i += 2, j += 8)
                                     {
                                         m_w[offset + 0] = m_w[offset + 1] = m_w[offsetp + 0] = m_w[offsetp + 1] = (block8x8[j + 0] & 0xFF);
@@ -1061,8 +1061,8 @@ namespace Mivoza.Pdf.NetStandard
                                         m_w[offset + 10] = m_w[offset + 11] = m_w[offsetp + 10] = m_w[offsetp + 11] = (block8x8[j + 5] & 0xFF);
                                         m_w[offset + 12] = m_w[offset + 13] = m_w[offsetp + 12] = m_w[offsetp + 13] = (block8x8[j + 6] & 0xFF);
                                         m_w[offset + 14] = m_w[offset + 15] = m_w[offsetp + 14] = m_w[offsetp + 15] = (block8x8[j + 7] & 0xFF);
-                                        offset += userDataID * 2;
-                                        offsetp += userDataID * 2;
+                                        offset += bufferWidth * 2;
+                                        offsetp += bufferWidth * 2;
                                     }
                                 }
                                 else
@@ -1078,73 +1078,73 @@ namespace Mivoza.Pdf.NetStandard
                                                 {
                                                     m_w[pu + l] = (byte)(block8x8[j + n] & 0xFF);
                                                 }
-                                                pu += userDataID;
+                                                pu += bufferWidth;
                                             }
                                         }
-                                        offset += userDataID * q_x8p;
+                                        offset += bufferWidth * q_x8p;
                                     }
                                 }
                             } // np
                         } // mp
                     } // pY
 
-                    if (this.sessionCollection != 0)
+                    if (this.colorTransform != 0)
                     {
                         int temp1, temp2;
 
-                        if (this.colorDisposed == 3)
+                        if (this.componentCount == 3)
                         {
-                            for (int hr = 0; hr < this.variableLength; hr++)
+                            for (int hr = 0; hr < this.mcuHeight; hr++)
                             {
-                                int[] m_0 = this.previousMessage[0];
-                                int pmsx0 = (mw + hr) * userDataID + nw;
-                                int[] m_1 = this.previousMessage[1];
-                                int pmsx1 = (mw + hr) * userDataID + nw;
-                                int[] m_2 = this.previousMessage[2];
-                                int pmsx2 = (mw + hr) * userDataID + nw;
+                                int[] m_0 = this.imageBuffers[0];
+                                int pmsx0 = (mw + hr) * bufferWidth + nw;
+                                int[] m_1 = this.imageBuffers[1];
+                                int pmsx1 = (mw + hr) * bufferWidth + nw;
+                                int[] m_2 = this.imageBuffers[2];
+                                int pmsx2 = (mw + hr) * bufferWidth + nw;
 
-                                for (int vr = 0; vr < this.variableCache; vr++)
+                                for (int vr = 0; vr < this.mcuWidth; vr++)
                                 {
                                     int c_mp_hr = m_0[pmsx0];
                                     int c1 = m_1[pmsx1] - 128;
                                     int c2 = m_2[pmsx2] - 128;
 
-                                    int d = ((c_mp_hr << 16) + managerCount * c2 + 32768) >> 16;
-                                    m_0[pmsx0++] = this.activeName[rootCategory + d];
+                                    int d = ((c_mp_hr << 16) + crToR * c2 + 32768) >> 16;
+                                    m_0[pmsx0++] = this.clampTable[clampOffset + d];
 
-                                    temp1 = ((c_mp_hr << 16) + childOptions * c1 + variableEnabled * c2 + 32768) >> 16;
-                                    m_1[pmsx1++] = this.activeName[rootCategory + temp1];
+                                    temp1 = ((c_mp_hr << 16) + cbToG * c1 + crToG * c2 + 32768) >> 16;
+                                    m_1[pmsx1++] = this.clampTable[clampOffset + temp1];
 
-                                    temp2 = ((c_mp_hr << 16) + lineMap * c1 + 32768) >> 16;
-                                    m_2[pmsx2++] = this.activeName[rootCategory + temp2];
+                                    temp2 = ((c_mp_hr << 16) + cbToB * c1 + 32768) >> 16;
+                                    m_2[pmsx2++] = this.clampTable[clampOffset + temp2];
                                 }
                             }
                         }
-                        else if (this.colorDisposed == 4)
+                        else if (this.componentCount == 4)
                         {
-                            for (int hr = 0; hr < this.variableLength; hr++)
+                            for (int hr = 0; hr < this.mcuHeight; hr++)
                             {
-                                int[] m_0 = this.previousMessage[0];
-                                int pmsx0 = (mw + hr) * userDataID + nw;
-                                int[] m_1 = this.previousMessage[1];
-                                int pmsx1 = (mw + hr) * userDataID + nw;
-                                int[] m_2 = this.previousMessage[2];
-                                int pmsx2 = (mw + hr) * userDataID + nw;
+                                int[] m_0 = this.imageBuffers[0];
+                                int pmsx0 = (mw + hr) * bufferWidth + nw;
+                                int[] m_1 = this.imageBuffers[1];
+                                int pmsx1 = (mw + hr) * bufferWidth + nw;
+                                int[] m_2 = this.imageBuffers[2];
+                                int pmsx2 = (mw + hr) * bufferWidth + nw;
 
-                                for (int vr = 0; vr < this.variableCache; vr++)
+                                for (int vr = 0; vr < this.mcuWidth; vr++)
                                 {
                                     int c_mp_hr = m_0[pmsx0];
                                     int c1 = m_1[pmsx1] - 128;
                                     int c2 = m_2[pmsx2] - 128;
 
-                                    int d = ((c_mp_hr << 16) + managerCount * c2 + 32768) >> 16;
-                                    m_0[pmsx0++] = (byte)(255 - this.activeName[rootCategory + d]);
+                                    int d = ((c_mp_hr << 16) + crToR * c2 + 32768) >> 16;
+                                    m_0[pmsx0++] = (byte)(255 - this.clampTable[clampOffset + d]);
 
-                                    temp1 = ((c_mp_hr << 16) + childOptions * c1 + variableEnabled * c2 + 32768) >> 16;
-                                    m_1[pmsx1++] = (byte)(255 - this.activeName[rootCategory + temp1]);
+                                    temp1 = ((c_mp_hr << 16) + cbToG * c1 + crToG * c2 + 32768) >> 16;
+                                    m_1[pmsx1++] = (byte)(255 - this.clampTable[clampOffset + temp1]);
 
-                                    temp2 = ((c_mp_hr << 16) + lineMap * c1 + 32768) >> 16;
-                                    m_2[pmsx2++] = (byte)(255 - this.activeName[rootCategory + temp2]);
+                                    temp2 = ((c_mp_hr << 16) + cbToB * c1 + 32768) >> 16;
+                                    m_2[pmsx2++] = (byte)(255 - this.clampTable[clampOffset + temp2]);
                                 }
                             }
                         }
@@ -1153,7 +1153,7 @@ namespace Mivoza.Pdf.NetStandard
             } // mw
         }
 
-        private void SaveComponent(short[] lastVariable, int[] valuesPosition, int[] variableCache)
+        private void InverseDct(short[] lastVariable, int[] valuesPosition, int[] variableCache)
         {
             int i;
 
@@ -1170,7 +1170,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     int a;
 
-                    a = (lockToken * valuesPosition[i] + 512) >> 10;
+                    a = (sqrt2 * valuesPosition[i] + 512) >> 10;
                     valuesPosition[i] = a;
                     valuesPosition[i + 1] = a;
                     valuesPosition[i + 2] = a;
@@ -1185,12 +1185,12 @@ namespace Mivoza.Pdf.NetStandard
 
                 int x0, x1, x2, x3, x4, x5, x6, x7, tmp;
 
-                x0 = (lockToken * valuesPosition[i] + 128) >> 8;
-                x1 = (lockToken * valuesPosition[i + 4] + 128) >> 8;
+                x0 = (sqrt2 * valuesPosition[i] + 128) >> 8;
+                x1 = (sqrt2 * valuesPosition[i + 4] + 128) >> 8;
                 x2 = valuesPosition[i + 2];
                 x3 = valuesPosition[i + 6];
-                x4 = (syncObjectSet * (valuesPosition[i + 1] - valuesPosition[i + 7]) + 128) >> 8;
-                x5 = (syncObjectSet * (valuesPosition[i + 1] + valuesPosition[i + 7]) + 128) >> 8;
+                x4 = (halfSqrt2 * (valuesPosition[i + 1] - valuesPosition[i + 7]) + 128) >> 8;
+                x5 = (halfSqrt2 * (valuesPosition[i + 1] + valuesPosition[i + 7]) + 128) >> 8;
                 x6 = valuesPosition[i + 3] << 4;
                 x7 = valuesPosition[i + 5] << 4;
 
@@ -1198,8 +1198,8 @@ namespace Mivoza.Pdf.NetStandard
                 x0 = (x0 + x1 + 1) >> 1;
                 x1 = tmp;
 
-                tmp = (x2 * currentName + x3 * timerCount + 128) >> 8;
-                x2 = (x2 * timerCount - x3 * currentName + 128) >> 8;
+                tmp = (x2 * cos2 + x3 * sin2 + 128) >> 8;
+                x2 = (x2 * sin2 - x3 * cos2 + 128) >> 8;
                 x3 = tmp;
 
                 tmp = (x4 - x7 + 1) >> 1;
@@ -1218,12 +1218,12 @@ namespace Mivoza.Pdf.NetStandard
                 x1 = (x1 + x2 + 1) >> 1;
                 x2 = tmp;
 
-                tmp = (x4 * generatorCount + x5 * previousUserData + 2048) >> 12;
-                x4 = (x4 * previousUserData - x5 * generatorCount + 2048) >> 12;
+                tmp = (x4 * sin3 + x5 * cos3 + 2048) >> 12;
+                x4 = (x4 * cos3 - x5 * sin3 + 2048) >> 12;
                 x5 = tmp;
 
-                tmp = (x6 * wrapperInstance + x7 * currentSyncObject + 2048) >> 12;
-                x6 = (x6 * currentSyncObject - x7 * wrapperInstance + 2048) >> 12;
+                tmp = (x6 * sin1 + x7 * cos1 + 2048) >> 12;
+                x6 = (x6 * cos1 - x7 * sin1 + 2048) >> 12;
                 x7 = tmp;
 
                 valuesPosition[i] = (x0 + x5);
@@ -1245,7 +1245,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     int a;
 
-                    a = (lockToken * valuesPosition[i + 0] + 8192) >> 14;
+                    a = (sqrt2 * valuesPosition[i + 0] + 8192) >> 14;
                     valuesPosition[i + 0] = a;
                     valuesPosition[i + 8] = a;
                     valuesPosition[i + 16] = a;
@@ -1260,12 +1260,12 @@ namespace Mivoza.Pdf.NetStandard
 
                 int x0, x1, x2, x3, x4, x5, x6, x7, tmp;
 
-                x0 = (lockToken * valuesPosition[i] + 2048) >> 12;
-                x1 = (lockToken * valuesPosition[i + 32] + 2048) >> 12;
+                x0 = (sqrt2 * valuesPosition[i] + 2048) >> 12;
+                x1 = (sqrt2 * valuesPosition[i + 32] + 2048) >> 12;
                 x2 = valuesPosition[i + 16];
                 x3 = valuesPosition[i + 48];
-                x4 = (syncObjectSet * (valuesPosition[i + 8] - valuesPosition[i + 56]) + 2048) >> 12;
-                x5 = (syncObjectSet * (valuesPosition[i + 8] + valuesPosition[i + 56]) + 2048) >> 12;
+                x4 = (halfSqrt2 * (valuesPosition[i + 8] - valuesPosition[i + 56]) + 2048) >> 12;
+                x5 = (halfSqrt2 * (valuesPosition[i + 8] + valuesPosition[i + 56]) + 2048) >> 12;
                 x6 = valuesPosition[i + 24];
                 x7 = valuesPosition[i + 40];
 
@@ -1273,8 +1273,8 @@ namespace Mivoza.Pdf.NetStandard
                 x0 = (x0 + x1 + 1) >> 1;
                 x1 = tmp;
 
-                tmp = (x2 * currentName + x3 * timerCount + 2048) >> 12;
-                x2 = (x2 * timerCount - x3 * currentName + 2048) >> 12;
+                tmp = (x2 * cos2 + x3 * sin2 + 2048) >> 12;
+                x2 = (x2 * sin2 - x3 * cos2 + 2048) >> 12;
                 x3 = tmp;
 
                 tmp = (x4 - x7 + 1) >> 1;
@@ -1293,12 +1293,12 @@ namespace Mivoza.Pdf.NetStandard
                 x1 = (x1 + x2 + 1) >> 1;
                 x2 = tmp;
 
-                tmp = (x4 * generatorCount + x5 * previousUserData + 2048) >> 12;
-                x4 = (x4 * previousUserData - x5 * generatorCount + 2048) >> 12;
+                tmp = (x4 * sin3 + x5 * cos3 + 2048) >> 12;
+                x4 = (x4 * cos3 - x5 * sin3 + 2048) >> 12;
                 x5 = tmp;
 
-                tmp = (x6 * wrapperInstance + x7 * currentSyncObject + 2048) >> 12;
-                x6 = (x6 * currentSyncObject - x7 * wrapperInstance + 2048) >> 12;
+                tmp = (x6 * sin1 + x7 * cos1 + 2048) >> 12;
+                x6 = (x6 * cos1 - x7 * sin1 + 2048) >> 12;
                 x7 = tmp;
 
                 valuesPosition[i] = (x0 + x5);
@@ -1316,14 +1316,14 @@ namespace Mivoza.Pdf.NetStandard
             for (i = 0; i < 64; ++i)
             {
                 int j = 384 + ((valuesPosition[i] + 8) >> 4);
-                if (j >= 0 && j < activeName.Length)
+                if (j >= 0 && j < clampTable.Length)
                 {
-                    variableCache[i] = activeName[j];
+                    variableCache[i] = clampTable[j];
                 }
             }
         }
 
-        private int FreeResource(JpegHuffmanTable lastVariable)
+        private int DecodeHuffman(JpegHuffmanTable lastVariable)
         {
             short i;
             int j;
@@ -1333,7 +1333,7 @@ namespace Mivoza.Pdf.NetStandard
 
             for (j = 0; j < 16; )
             {
-                if ((bits = this.DisableProject()) == -1)
+                if ((bits = this.ReadBit()) == -1)
                 {
                     return 9999;
                 }
@@ -1342,16 +1342,16 @@ namespace Mivoza.Pdf.NetStandard
 
                 j++;
 
-                if ((i - lastVariable.valuesPosition[j]) < lastVariable.variableCache[j])
+                if ((i - lastVariable.minCode[j]) < lastVariable.codeCount[j])
                 {
-                    i -= (short)lastVariable.valuesPosition[j];
-                    return lastVariable.variableLength[lastVariable.lastVariable[j] + i];
+                    i -= (short)lastVariable.minCode[j];
+                    return lastVariable.values[lastVariable.valueOffset[j] + i];
                 }
             }
             return 9999;
         }
 
-        private int ClonePackage(int lastVariable)
+        private int ReceiveExtend(int lastVariable)
         {
             /* construct a value with the given number of bits that was read from
               the input data stream. The bit reader assumes that the next value
@@ -1362,7 +1362,7 @@ namespace Mivoza.Pdf.NetStandard
 
             for (int i = 0; i < lastVariable; ++i)
             {
-                if ((bits = this.DisableProject()) == -1)
+                if ((bits = this.ReadBit()) == -1)
                 {
                     return 9999;
                 }
@@ -1378,13 +1378,13 @@ namespace Mivoza.Pdf.NetStandard
             return value;
         }
 
-        private int DisableProject()
+        private int ReadBit()
         {
-            if (this.nameAvailable == 0)
+            if (this.bitsLeft == 0)
             {
                 int result;
 
-                if ((result = this.EditImage()) == -1)
+                if ((result = this.ReadByte()) == -1)
                 {
                     return -1;
                 }
@@ -1394,7 +1394,7 @@ namespace Mivoza.Pdf.NetStandard
                     int count;
                     do
                     {
-                        count = this.EditImage();
+                        count = this.ReadByte();
                     } while (count == 0xFF);
 
                     if (count != 0)
@@ -1403,16 +1403,16 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                this.wrapperInitialized = result;
-                this.nameAvailable = 8;
+                this.bitBuffer = result;
+                this.bitsLeft = 8;
             }
 
-            int bit = (this.wrapperInitialized >> (this.nameAvailable - 1)) & 1;
-            this.nameAvailable--;
+            int bit = (this.bitBuffer >> (this.bitsLeft - 1)) & 1;
+            this.bitsLeft--;
             return bit;
         }
 
-        internal bool ProcessPackage()
+        internal bool ReadMarkers()
         {
             int marker = 0;
 
@@ -1421,36 +1421,36 @@ namespace Mivoza.Pdf.NetStandard
             while (!scanDone)
             {
                 /* General purpose markers */
-                marker = this.ConnectComponent();
+                marker = this.ReadMarker();
 
                 switch (marker)
                 {
                     // Image Components
                     case 0xC0:
                     case 0xC1:
-                        if (this.ClearProject() == false) return false; break;
+                        if (this.ReadBaselineFrameHeader() == false) return false; break;
                     case 0xC2:
-                        if (this.UncheckCommand() == false) return false; break;
+                        if (this.ReadProgressiveFrameHeader() == false) return false; break;
                     case 0xC4:
-                        if (this.FormatNode() == false) return false; break;
+                        if (this.ReadHuffmanTables() == false) return false; break;
 
                     // Stream Components
                     case 0xD9:
                         return false;
                     case 0xDA:
-                        if (this.RebuildReference() == false) return false; else scanDone = true; break;
+                        if (this.ReadScanHeader() == false) return false; else scanDone = true; break;
                     case 0xDB:
-                        if (this.InsertCommand() == false) return false; break;
+                        if (this.ReadQuantizationTables() == false) return false; break;
                     case 0xDD:
-                        if (this.RemoveDisk() == false) return false; break;
+                        if (this.ReadRestartInterval() == false) return false; break;
 
                     // Miscellaneous Components
                     case 0xE0:
-                        if (this.UpdateServer() == false) return false; break;
+                        if (this.ReadJfifSegment() == false) return false; break;
                     case 0xE1:
-                        this.EnableReference(); break;
+                        this.ReadExifSegment(); break;
                     case 0xEE:
-                        if (this.CopyPath() == false) return false; break;
+                        if (this.ReadAdobeSegment() == false) return false; break;
 
                     // Rest to Terminations ...
                     case 0xD8:
@@ -1459,11 +1459,11 @@ namespace Mivoza.Pdf.NetStandard
                         if (marker == -1) { return false; }
                         else if (marker >= 0xE0)
                         {
-                            int i = (this.EnableConfig() - 2);
+                            int i = (this.ReadUInt16() - 2);
 
                             for (int c = 0; c < i; ++c)
                             {
-                                int t = this.EditImage();
+                                int t = this.ReadByte();
                             }
                         }
                         else { return false; }
@@ -1473,20 +1473,20 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool ClearProject()
+        private bool ReadBaselineFrameHeader()
         {
-            int length = this.EnableConfig();
+            int length = this.ReadUInt16();
 
-            int precision = this.EditImage();
+            int precision = this.ReadByte();
 
-            this.dataInstance = this.EnableConfig();
-            this.nameLength = this.EnableConfig();
+            this.height = this.ReadUInt16();
+            this.width = this.ReadUInt16();
 
-            this.colorDisposed = this.EditImage();
+            this.componentCount = this.ReadByte();
 
-            if (this.colorDisposed <= 0 || this.colorDisposed > 4)
+            if (this.componentCount <= 0 || this.componentCount > 4)
             {
-                this.colorDisposed = 0;
+                this.componentCount = 0;
                 return false;
             }
 
@@ -1495,43 +1495,43 @@ namespace Mivoza.Pdf.NetStandard
                 return false;
             }
 
-            if (this.nameLength <= 0 || this.dataInstance < 0)
+            if (this.width <= 0 || this.height < 0)
             {
                 return false;
             }
 
-            for (int i = 0; i < this.colorDisposed; ++i)
+            for (int i = 0; i < this.componentCount; ++i)
             {
-                parentColor[i] = new JpegComponent();
-                parentColor[i].lastVariable = this.EditImage();
-                int t = this.EditImage();
-                parentColor[i].valuesPosition = (t >> 4) & 0xF;
-                parentColor[i].variableCache = t & 0xF;
-                parentColor[i].variableLength = EditImage();
+                frameComponents[i] = new JpegComponent();
+                frameComponents[i].id = this.ReadByte();
+                int t = this.ReadByte();
+                frameComponents[i].horizontalSampling = (t >> 4) & 0xF;
+                frameComponents[i].verticalSampling = t & 0xF;
+                frameComponents[i].quantTableIndex = ReadByte();
 
-                if (!IsValidComponent(parentColor[i]))
+                if (!IsValidComponent(frameComponents[i]))
                 {
                     return false;
                 }
             }
 
-            this.lastVariable = false;
+            this.progressive = false;
             return true;
         }
 
-        private bool UncheckCommand()
+        private bool ReadProgressiveFrameHeader()
         {
-            int length = this.EnableConfig();
-            int precision = this.EditImage();
+            int length = this.ReadUInt16();
+            int precision = this.ReadByte();
 
-            this.dataInstance = this.EnableConfig();
-            this.nameLength = this.EnableConfig();
+            this.height = this.ReadUInt16();
+            this.width = this.ReadUInt16();
 
-            this.colorDisposed = this.EditImage();
+            this.componentCount = this.ReadByte();
 
-            if (this.colorDisposed <= 0 || this.colorDisposed > 4)
+            if (this.componentCount <= 0 || this.componentCount > 4)
             {
-                this.colorDisposed = 0;
+                this.componentCount = 0;
                 return false;
             }
 
@@ -1540,108 +1540,108 @@ namespace Mivoza.Pdf.NetStandard
                 return false;
             }
 
-            if (this.nameLength <= 0 || this.dataInstance < 0)
+            if (this.width <= 0 || this.height < 0)
             {
                 return false;
             }
 
-            for (int i = 0; i < this.colorDisposed; ++i)
+            for (int i = 0; i < this.componentCount; ++i)
             {
-                this.parentColor[i] = new JpegComponent();
-                this.parentColor[i].lastVariable = this.EditImage();
-                int t = this.EditImage();
-                this.parentColor[i].valuesPosition = (t >> 4) & 0xF;
-                this.parentColor[i].variableCache = t & 0xF;
-                this.parentColor[i].variableLength = this.EditImage();
+                this.frameComponents[i] = new JpegComponent();
+                this.frameComponents[i].id = this.ReadByte();
+                int t = this.ReadByte();
+                this.frameComponents[i].horizontalSampling = (t >> 4) & 0xF;
+                this.frameComponents[i].verticalSampling = t & 0xF;
+                this.frameComponents[i].quantTableIndex = this.ReadByte();
 
-                if (!IsValidComponent(this.parentColor[i]))
+                if (!IsValidComponent(this.frameComponents[i]))
                 {
                     return false;
                 }
             }
 
-            this.lastVariable = true;
+            this.progressive = true;
             return true;
         }
 
         private static bool IsValidComponent(JpegComponent component)
         {
-            return component.valuesPosition >= 1 && component.valuesPosition <= 4
-                && component.variableCache >= 1 && component.variableCache <= 4
-                && component.variableLength >= 0 && component.variableLength < 4;
+            return component.horizontalSampling >= 1 && component.horizontalSampling <= 4
+                && component.verticalSampling >= 1 && component.verticalSampling <= 4
+                && component.quantTableIndex >= 0 && component.quantTableIndex < 4;
         }
 
-        private bool RebuildReference()
+        private bool ReadScanHeader()
         {
-            int length = (this.EnableConfig() - 2);
-            this.nodePosition.valuesPosition = this.EditImage();
+            int length = (this.ReadUInt16() - 2);
+            this.scan.componentCount = this.ReadByte();
 
-            if (this.nodePosition.valuesPosition <= 0 || this.nodePosition.valuesPosition > 4)
+            if (this.scan.componentCount <= 0 || this.scan.componentCount > 4)
             {
-                this.nodePosition.valuesPosition = 0;
+                this.scan.componentCount = 0;
                 return false;
             }
 
             length--;
 
-            if (length != (2 * this.nodePosition.valuesPosition + 3))
+            if (length != (2 * this.scan.componentCount + 3))
             {
                 return false;
             }
 
-            this.valuesPosition = (this.nodePosition.valuesPosition == this.colorDisposed);
+            this.interleaved = (this.scan.componentCount == this.componentCount);
 
             // Reset to zero just in case
             int k;
 
-            for (k = 0; k < this.colorDisposed; ++k) { this.nodePosition.lastVariable[k] = false; }
+            for (k = 0; k < this.componentCount; ++k) { this.scan.inScan[k] = false; }
 
-            for (k = 0; k < this.nodePosition.valuesPosition; ++k)
+            for (k = 0; k < this.scan.componentCount; ++k)
             {
-                int f = this.EditImage();
+                int f = this.ReadByte();
                 int index;
 
-                if (f == this.parentColor[k].lastVariable)
+                if (f == this.frameComponents[k].id)
                 {
                     index = k;
                 }
                 else
                 {
-                    for (index = 0; index < this.colorDisposed; index++)
+                    for (index = 0; index < this.componentCount; index++)
                     {
-                        if (f == this.parentColor[index].lastVariable) { break; }
+                        if (f == this.frameComponents[index].id) { break; }
                     }
 
-                    if (index == this.colorDisposed)
+                    if (index == this.componentCount)
                     {
                         return false;
                     }
                 }
-                this.nodePosition.lastVariable[index] = true;
-                int t = this.EditImage();
-                this.nodePosition.variableCache[index] = (t >> 4) & 0xF;
-                this.nodePosition.variableLength[index] = t & 0xF;
+                this.scan.inScan[index] = true;
+                int t = this.ReadByte();
+                this.scan.dcTableIndex[index] = (t >> 4) & 0xF;
+                this.scan.acTableIndex[index] = t & 0xF;
 
-                if (t < 0 || this.nodePosition.variableCache[index] >= 4 || this.nodePosition.variableLength[index] >= 4)
+                if (t < 0 || this.scan.dcTableIndex[index] >= 4 || this.scan.acTableIndex[index] >= 4)
                 {
                     return false;
                 }
             }
-            this.nodePosition.userDataID = this.EditImage();
-            this.nodePosition.categoryDisposed = this.EditImage();
-            int l = this.EditImage();
-            this.nodePosition.parentColor = (l >> 4) & 0xF;
-            this.nodePosition.nodePosition = l & 0xF;
+            this.scan.spectralStart = this.ReadByte();
+            this.scan.spectralEnd = this.ReadByte();
+            int l = this.ReadByte();
+            this.scan.approxHigh = (l >> 4) & 0xF;
+            this.scan.approxLow = l & 0xF;
             return true;
         }
 
-        private bool InsertCommand()
+        private bool ReadQuantizationTables()
         {
-            int length = (this.EnableConfig() - 2);
+            int length = (this.ReadUInt16() - 2);
 
             while (length > 0)
             {
-                int t = this.EditImage();
+                int t = this.ReadByte();
 
                 byte precision = (byte)((t >> 4) & 0xF);
                 t &= 0xF;
@@ -1651,12 +1651,12 @@ namespace Mivoza.Pdf.NetStandard
                     return false;
                 }
 
-                if (t == this.firstCategory) { this.firstCategory = t + 1; }
+                if (t == this.quantTableCount) { this.quantTableCount = t + 1; }
 
                 for (int i = 0; i < 64; ++i)
                 {
-                    if (precision != 0) { uriMap[t][previousWindow[i]] = (short)this.EnableConfig(); }
-                    else { uriMap[t][previousWindow[i]] = (short)(this.EditImage()); }
+                    if (precision != 0) { quantTables[t][zigZag[i]] = (short)this.ReadUInt16(); }
+                    else { quantTables[t][zigZag[i]] = (short)(this.ReadByte()); }
                 }
 
                 if (precision != 0) { length -= 129; } else { length -= 65; }
@@ -1664,13 +1664,13 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool FormatNode()
+        private bool ReadHuffmanTables()
         {
-            int length = (this.EnableConfig() - 2);
+            int length = (this.ReadUInt16() - 2);
 
             while (length > 0)
             {
-                int yp = this.EditImage();
+                int yp = this.ReadByte();
                 length--;
 
                 if ((yp & 0xF) >= 4) { return false; }
@@ -1680,14 +1680,14 @@ namespace Mivoza.Pdf.NetStandard
                 if ((yp & 0x10) != 0)
                 {
                     yp &= 0xF;
-                    if (yp >= this.rootQuery) { this.rootQuery = yp + 1; }
-                    node = this.filterInitialized[yp];
+                    if (yp >= this.acTableCount) { this.acTableCount = yp + 1; }
+                    node = this.acTables[yp];
                 }
                 else
                 {
                     yp &= 0xF;
-                    if (yp >= this.currentId) { this.currentId = yp + 1; }
-                    node = this.fontHeader[yp];
+                    if (yp >= this.dcTableCount) { this.dcTableCount = yp + 1; }
+                    node = this.dcTables[yp];
                 }
 
                 int a = 0;
@@ -1695,10 +1695,10 @@ namespace Mivoza.Pdf.NetStandard
 
                 for (int i = 1; i <= 16; ++i)
                 {
-                    int t = this.EditImage();
-                    node.lastVariable[i] = a;
-                    node.valuesPosition[i] = b;
-                    node.variableCache[i] = (short)t;
+                    int t = this.ReadByte();
+                    node.valueOffset[i] = a;
+                    node.minCode[i] = b;
+                    node.codeCount[i] = (short)t;
                     a = a + t;
                     b = (short)((b + t) << 1);
                 }
@@ -1706,29 +1706,29 @@ namespace Mivoza.Pdf.NetStandard
 
                 for (int i = 0; i < a; ++i)
                 {
-                    node.variableLength[i] = this.EditImage();
+                    node.values[i] = this.ReadByte();
                 }
                 length -= a;
             }
             return true;
         }
 
-        private bool RemoveDisk()
+        private bool ReadRestartInterval()
         {
-            int length = this.EnableConfig();
+            int length = this.ReadUInt16();
 
             if (length != 4) { return false; }
 
-            this.activeTimer = this.EnableConfig();
+            this.restartInterval = this.ReadUInt16();
 
             return true;
         }
 
-        private bool UpdateServer()
+        private bool ReadJfifSegment()
         {
             char[] tag = new char[5];
 
-            int length = this.EnableConfig();
+            int length = this.ReadUInt16();
 
             length = length - 2;
 
@@ -1738,7 +1738,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     int t;
 
-                    if ((t = this.EditImage()) == -1)
+                    if ((t = this.ReadByte()) == -1)
                     {
                         return false;
                     }
@@ -1750,13 +1750,13 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (tag[0] == 'J' && tag[1] == 'F' && tag[2] == 'I' && tag[3] == 'F' && tag[4] == '\0')
                 {
-                    this.activeOptions = true;
+                    this.jfifFound = true;
                 }
             }
 
             while (length > 0)
             {
-                if (this.EditImage() == -1)
+                if (this.ReadByte() == -1)
                 {
                     return false;
                 }
@@ -1765,11 +1765,11 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool CopyPath()
+        private bool ReadAdobeSegment()
         {
             char[] app = new char[12];
 
-            int length = this.EnableConfig();
+            int length = this.ReadUInt16();
             if (length < 14)
             {
                 return false;
@@ -1779,7 +1779,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 int t;
 
-                if ((t = this.EditImage()) == -1)
+                if ((t = this.ReadByte()) == -1)
                 {
                     return false;
                 }
@@ -1794,12 +1794,12 @@ namespace Mivoza.Pdf.NetStandard
                 return false;
             }
 
-            this.sessionCollection = app[11];
-            this.timerAvailable = true;
+            this.colorTransform = app[11];
+            this.adobeFound = true;
 
             for (int i = 14; i < length; ++i)
             {
-                if (this.EditImage() == -1)
+                if (this.ReadByte() == -1)
                 {
                     return false;
                 }
@@ -1808,15 +1808,15 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private void EnableReference()
+        private void ReadExifSegment()
         {
             byte[] buff = new byte[64];
 
-            int var = PdfNumberReader.ReadUShort(this.managerSet, buff);
+            int var = PdfNumberReader.ReadUShort(this.inputStream, buff);
 
             byte[] data = new byte[var - 2];
 
-            this.managerSet.Read(data, 0, data.Length);
+            this.inputStream.Read(data, 0, data.Length);
 
             MemoryStream mem = new MemoryStream(data);
 
@@ -1844,13 +1844,13 @@ namespace Mivoza.Pdf.NetStandard
 
             if (resolver.UpdateRegistry[0].JoinSymbol.TryGetValue(TiffTagNumber.currentId, out command))
             {
-                this.currentOptions = (int)(command.CopyAction);
+                this.orientation = (int)(command.CopyAction);
             }
         }
 
-        private bool DisposeToolbar()
+        private bool ReadEndOfImage()
         {
-            int marker = this.ConnectComponent();
+            int marker = this.ReadMarker();
             if (marker != 0xD9)
             {
                 return false;
@@ -1858,13 +1858,13 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private int ConnectComponent()
+        private int ReadMarker()
         {
             int a;
 
             while (true)
             {
-                a = this.EditImage();
+                a = this.ReadByte();
 
                 // a frame marker must start with 0xFF...
                 if (a != 0xFF && a != (-1))
@@ -1874,7 +1874,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 do // Actually can only have on leading 0xFF, but just in case.
                 {
-                    a = this.EditImage();
+                    a = this.ReadByte();
                 } while (a == 0xFF);
 
                 // The value cannot be 0
@@ -1886,16 +1886,16 @@ namespace Mivoza.Pdf.NetStandard
             return a;
         }
 
-        private int EnableConfig()
+        private int ReadUInt16()
         {
             int pleft, pright;
 
-            if ((pleft = this.EditImage()) == -1)
+            if ((pleft = this.ReadByte()) == -1)
             {
                 return -1;
             }
 
-            if ((pright = this.EditImage()) == -1)
+            if ((pright = this.ReadByte()) == -1)
             {
                 return -1;
             }
@@ -1903,9 +1903,9 @@ namespace Mivoza.Pdf.NetStandard
             return (pleft << 8) + pright;
         }
 
-        private int EditImage()
+        private int ReadByte()
         {
-            return this.managerSet.ReadByte();
+            return this.inputStream.ReadByte();
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
             _output = output;
         }
 
-        internal bool DisableForm()
+        internal bool Reset()
         {
             m_Prefix = null;
             needsRead = false;
@@ -17,27 +17,27 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        internal bool RemovePlugin(short currentBitLength)
+        internal bool BeginDecode(short currentBitLength)
         {
-            return ViewAssistant(currentBitLength);
+            return ResetDecoder(currentBitLength);
         }
 
         internal bool StartEncoding()
         {
-            return ListResource();
+            return ResetEncoder();
         }
 
-        internal bool DeployReference()
+        internal bool FinishEncoding()
         {
-            return AttachPath();
+            return FlushEncoder();
         }
 
-        internal void ProcessXmlFile()
+        internal void ReleaseTables()
         {
-            SaveOptions();
+            FreeTables();
         }
 
-        private bool UnregisterDeployment()
+        private bool InitializeDecodeTable()
         {
             if (m_Prefix == null)
             {
@@ -59,18 +59,18 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool ViewAssistant(short currentBitLength)
+        private bool ResetDecoder(short currentBitLength)
         {
             if (m_Prefix == null)
             {
-                bool result = UnregisterDeployment();
+                bool result = InitializeDecodeTable();
             }
 
             if (_output.lastVariable[0] == 0 && (_output.lastVariable[1] & 0x01) != 0)
             {
                 if (!needsRead)
                 {
-                    bool result = UnregisterDeployment();
+                    bool result = InitializeDecodeTable();
                     needsRead = true;
                 }
 
@@ -95,19 +95,19 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool AttachTreeNode(byte[] readBuffer, int read, int total)
+        private bool Decode(byte[] readBuffer, int read, int total)
         {
             return
-                ToggleSelection(readBuffer, read, total, false, "LZWDecode");
+                DecodeCodes(readBuffer, read, total, false, "LZWDecode");
         }
 
-        private bool PublishDirectory(byte[] readBuffer, int read, int total)
+        private bool DecodeEarlyChange(byte[] readBuffer, int read, int total)
         {
             return
-                ToggleSelection(readBuffer, read, total, true, "LZWDecodeCompat");
+                DecodeCodes(readBuffer, read, total, true, "LZWDecodeCompat");
         }
 
-        private bool ToggleSelection(byte[] array, int offset, int count, bool early, string messages)
+        private bool DecodeCodes(byte[] array, int offset, int count, bool early, string messages)
         {
             int entry;
             int i, j;
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.NetStandard
             short code = 0;
             while (count > 0)
             {
-                ExtractTrigger(out code, early);
+                ReadCode(out code, early);
                 if (code == EOD_CODE) break;
                 if (code == CLEAR_CODE)
                 {
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.NetStandard
                         bitLength = MIN_BIT_LENGTH;
                         codeMask = MIN_STEP_BIT_LENGTH;
                         m_MaxAvail = codeMask - (early ? 0 : 1);
-                        ExtractTrigger(out code, early);
+                        ReadCode(out code, early);
                     }
                     while (code == CLEAR_CODE);
 
@@ -333,17 +333,17 @@ namespace Mivoza.Pdf.NetStandard
             return false;
         }
 
-        internal bool ExtractDeployment()
+        internal bool AllocateHashTable()
         {
             m_Symbols = new HashEntry[NEW_TABLE_SIZE];
             return true;
         }
 
-        private bool ListResource()
+        private bool ResetEncoder()
         {
             if (m_Symbols == null)
             {
-                ExtractDeployment();
+                AllocateHashTable();
             }
 
             bitLength = MIN_BIT_LENGTH;
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool AttachPath()
+        private bool FlushEncoder()
         {
             // set proper byte count
             if (_output.variableCache > 0)
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        internal bool HideActivator(byte[] array, int offset, int length)
+        internal bool Encode(byte[] array, int offset, int length)
         {
             if ((startIndex == -1) && (length > 0))
             {
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private void SaveOptions()
+        private void FreeTables()
         {
             m_Prefix = null;
             m_Symbols = null;
@@ -585,7 +585,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private void ExtractTrigger(out short code, bool early)
+        private void ReadCode(out short code, bool early)
         {
             if (_useLimit)
             {
@@ -596,21 +596,21 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 if (early)
-                    InsertAction(out code);
+                    ReadCodeLsbFirst(out code);
                 else
-                    ReplaceContext(out code);
+                    ReadCodeMsbFirst(out code);
                 this.limit -= this.bitLength;
             }
             else
             {
                 if (early)
-                    InsertAction(out code);
+                    ReadCodeLsbFirst(out code);
                 else
-                    ReplaceContext(out code);
+                    ReadCodeMsbFirst(out code);
             }
         }
 
-        private void ReplaceContext(out short code)
+        private void ReadCodeMsbFirst(out short code)
         {
             this.value = (int)(this.value << 8 | this._output.lastVariable[this._output.variableCache++]);
 
@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.NetStandard
             this.counter -= this.bitLength;
         }
 
-        private void InsertAction(out short code)
+        private void ReadCodeLsbFirst(out short code)
         {
             this.value |= (this._output.lastVariable[this._output.variableCache++] << this.counter);
 

@@ -84,10 +84,10 @@ namespace Mivoza.Pdf.NetStandard
 
                         height = reader.ReadInt32();
 
-                        bitDepth = reader.CopyBuilder();
+                        bitDepth = reader.ReadByte();
                         decodeParms[PdfNames.BitsPerComponent] = new PdfCosNumber(bitDepth);
 
-                        colorType = reader.CopyBuilder();
+                        colorType = reader.ReadByte();
                         switch (colorType)
                         {
                             case 0:
@@ -105,9 +105,9 @@ namespace Mivoza.Pdf.NetStandard
                                 colors.Value = 4; break;
                         }
 
-                        int compressionMethod = reader.CopyBuilder();//compression method 
-                        int filterMethod = reader.CopyBuilder();//filter method
-                        interlaceMethod = reader.CopyBuilder();//interlace method
+                        int compressionMethod = reader.ReadByte();//compression method 
+                        int filterMethod = reader.ReadByte();//filter method
+                        interlaceMethod = reader.ReadByte();//interlace method
                     }
                     else if (chunkType == PngChunkIds.fontEnabled)
                     {
@@ -157,18 +157,18 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             imageData.Position = 0L;
-            buffer = PdfStreamFilters.CopyBuilder(imageData);
+            buffer = PdfStreamFilters.Inflate(imageData);
             imageData.SetLength(0L, false);
 
             if (interlaceMethod == 0)
             {
-                PdfStreamFilters.NavigateStub(buffer, decodeParms, imageData);
+                PdfStreamFilters.ApplyPredictor(buffer, decodeParms, imageData);
             }
             else
             {
                 int bytesPerPixel = ((bitDepth * (int)colors.Value + 7) / 8);
                 //adam7 image filter
-                PdfBlockStream maskBuffer = PdfStreamFilters.LoadResource(buffer, this.width, height, bytesPerPixel, imageData);
+                PdfBlockStream maskBuffer = PdfStreamFilters.DeinterlaceAdam7(buffer, this.width, height, bytesPerPixel, imageData);
             }
         }
 

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			this.redactionAreas = new List<PdfStandardRectangle>();
 			// Each instance starts with an empty encoding collection.
-			base.SearchOutline = new PdfEncodingCollection();
+			base.Encodings = new PdfEncodingCollection();
 			redactTypes = new List<PdfContentRedactType>();
 			partialFlags = new List<bool>();
 		}

@@ -39,13 +39,13 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Colour space names are resolved against the resources held by the finder; the
                 // cast yields null when the operand is not a name.
-                HandleSetStrokeColorSpace(lastState, finder.JoinSymbol, objectOperands[0] as PdfCosName);
+                HandleSetStrokeColorSpace(lastState, finder.Resources, objectOperands[0] as PdfCosName);
                 return;
             }
 
             if (op == PdfContentStreamOperatorType.SetFillColorSpace)
             {
-                HandleSetFillColorSpace(lastState, finder.JoinSymbol, objectOperands[0] as PdfCosName);
+                HandleSetFillColorSpace(lastState, finder.Resources, objectOperands[0] as PdfCosName);
                 return;
             }
 

@@ -166,12 +166,12 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.BeginImage)
             {
-                PdfVisualImage image = HandleInlineImage(new PdfContentStreamContainer(resourceDictionary.JoinSymbol as PdfCosDictionaryContainer), null, false, null);
+                PdfVisualImage image = HandleInlineImage(new PdfContentStreamContainer(resourceDictionary.Resources as PdfCosDictionaryContainer), null, false, null);
             }
             else if (op == PdfContentStreamOperatorType.DisplayXObject)
             {
                 resourceDictionary = context as ExtractionResources;
-                PdfCosDictionary resources = resourceDictionary.JoinSymbol;
+                PdfCosDictionary resources = resourceDictionary.Resources;
 
                 PdfCosName xobjectName = objectOperands[0] as PdfCosName;
                 PdfCosStream xobject = PdfContentStreamContainer.SaveEditor(resources, PdfNames.XObject, xobjectName) as PdfCosStream;
@@ -202,13 +202,13 @@ namespace Mivoza.Pdf.NetStandard
                         // nested lookups resolve against the form. Both are undone right after
                         // parsing, and that order must hold for later operators on this page.
                         xobject[PdfNames.Parent] = resources;
-                        resourceDictionary.JoinSymbol = xobject;
+                        resourceDictionary.Resources = xobject;
                         parser.Context = resourceDictionary;
 
                         parser.ParseContent(xobject.DecodedStream, true, true);
 
                         xobject[PdfNames.Parent] = null;
-                        resourceDictionary.JoinSymbol = resources;
+                        resourceDictionary.Resources = resources;
 
                         // Form fragments are appended after fragments already collected, in the
                         // order the form drew them.
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.NetStandard
                 state.FontDictionaryID = fontName != null ? fontName.Value : "";
                 // A font name missing from the resources gets a Helvetica Type1 WinAnsi
                 // dictionary. Text is then still decoded and measured, not dropped.
-                state.FontDictionary = PdfContentStreamContainer.SaveEditor(resourceDictionary.JoinSymbol, PdfNames.Font, fontName) as PdfCosDictionary;
+                state.FontDictionary = PdfContentStreamContainer.SaveEditor(resourceDictionary.Resources, PdfNames.Font, fontName) as PdfCosDictionary;
                 if (state.FontDictionary == null)
                 {
                     state.FontDictionary = new PdfCosDictionaryContainer();
@@ -242,14 +242,14 @@ namespace Mivoza.Pdf.NetStandard
                 // Decoders and metrics are cached per font dictionary, so each font is set up once
                 // per shared table. Fallback dictionaries are new each time, so they are never
                 // shared.
-                if (!resourceDictionary.SortConnection.ContainsKey(state.FontDictionary))
+                if (!resourceDictionary.TextConverters.ContainsKey(state.FontDictionary))
                 {
-                    resourceDictionary.SortConnection[state.FontDictionary] = new FontTextConverter(state.FontDictionary, resourceDictionary.SearchOutline);
+                    resourceDictionary.TextConverters[state.FontDictionary] = new FontTextConverter(state.FontDictionary, resourceDictionary.Encodings);
                 }
 
                 if (!resourceDictionary.FontMetrics.ContainsKey(state.FontDictionary))
                 {
-                    PdfFontMetrics fontMetrics = PdfFontMetrics.TestStream(state.FontDictionary, resourceDictionary.SortConnection[state.FontDictionary].UpdateRegistry);
+                    PdfFontMetrics fontMetrics = PdfFontMetrics.TestStream(state.FontDictionary, resourceDictionary.TextConverters[state.FontDictionary].Encoding);
                     // Metrics are cached only when found. A font without metrics is looked up
                     // again at each font change, and its fragments get no boxes.
                     if (fontMetrics != null)
@@ -300,10 +300,10 @@ namespace Mivoza.Pdf.NetStandard
                 if (state.FontDictionary != null)
                 {
                     
-                    if (resourceDictionary.SortConnection.ContainsKey(state.FontDictionary))
+                    if (resourceDictionary.TextConverters.ContainsKey(state.FontDictionary))
                     {
                         List<PdfTextGlyph> allGlyphs = new List<PdfTextGlyph>();
-                        FontTextConverter encoding = resourceDictionary.SortConnection[state.FontDictionary];
+                        FontTextConverter encoding = resourceDictionary.TextConverters[state.FontDictionary];
                         double total = 0;
                         double spacing = 0;
                         // Each number is an adjustment in thousandths of text space. The running
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosString pdray = array[i] as PdfCosString;
                             if (pdray != null)
                             {
-                                List<PdfTextGlyph> glyphs = encoding.BuildBuilder(pdray.BinaryValue);
+                                List<PdfTextGlyph> glyphs = encoding.DecodeToGlyphs(pdray.BinaryValue);
                                 for (int j = 0; j < glyphs.Count; j++)
                                 {
                                     glyphs[j].GlyphCorners[0].X = total;
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (resourceDictionary.FontMetrics.ContainsKey(state.FontDictionary))
                         {
                             PdfFontMetrics fontMetrics = resourceDictionary.FontMetrics[state.FontDictionary];
-                            AttachDrive(fragment, state, fontMetrics, resourceDictionary.AllocateAspect);
+                            AttachDrive(fragment, state, fontMetrics, resourceDictionary.Options);
                         }
 
                         // A trailing adjustment moves the position left by spacing*FontSize/1000.
@@ -388,9 +388,9 @@ namespace Mivoza.Pdf.NetStandard
             byte[] stringValue = variableCache.BinaryValue;
             if (lastVariable.FontDictionary != null)
             {
-                if (valuesPosition.SortConnection.ContainsKey(lastVariable.FontDictionary))
+                if (valuesPosition.TextConverters.ContainsKey(lastVariable.FontDictionary))
                 {
-                    List<PdfTextGlyph> glyphs = valuesPosition.SortConnection[lastVariable.FontDictionary].BuildBuilder(stringValue);
+                    List<PdfTextGlyph> glyphs = valuesPosition.TextConverters[lastVariable.FontDictionary].DecodeToGlyphs(stringValue);
 
                     PdfMatrix matrix = new PdfMatrix(lastVariable.CTM);
                     matrix.Multiply(lastVariable.Tm);
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (valuesPosition.FontMetrics.ContainsKey(lastVariable.FontDictionary))
                     {
                         PdfFontMetrics fontMetrics = valuesPosition.FontMetrics[lastVariable.FontDictionary];
-                        AttachDrive(fragment, lastVariable, fontMetrics, valuesPosition.AllocateAspect);
+                        AttachDrive(fragment, lastVariable, fontMetrics, valuesPosition.Options);
                     }
 
                 }

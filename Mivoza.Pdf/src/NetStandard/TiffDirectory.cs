@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.NetStandard {
             byte[] workingBuffer = new byte[bufSize];
             byte[] buffer3 = new byte[5242880];
             MemoryStream rgbStream = new MemoryStream(buffer3);
-            ZlibStreamCodec tempWriter = new ZlibStreamCodec(rgbStream, ZlibCodecMode.Compress, DeflateCompressionLevel.sessionCollection);
+            ZlibStreamCodec tempWriter = new ZlibStreamCodec(rgbStream, ZlibCodecMode.Compress, DeflateCompressionLevel.Default);
             int numBytesRead = 0;
             int mainWidth = 0;
             TiffCompression compression = this.valuesPosition;
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.NetStandard {
                         byte[] workingBuffer2 = null;
                         long numBytes = 0L;
                         PdfMemoryStream memoryStream = new PdfMemoryStream(1024 * 1024 * 8);
-                        ZlibStreamCodec reader2 = new ZlibStreamCodec(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.sessionCollection);
+                        ZlibStreamCodec reader2 = new ZlibStreamCodec(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.Default);
                         valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
                         for (i = 0; i < parentColor.Length; i++) {
                             long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
@@ -818,7 +818,7 @@ namespace Mivoza.Pdf.NetStandard {
             int minWidth = 0;
             byte[] buffer3 = new byte[90000];
             MemoryStream alphaStream = new MemoryStream(buffer3);
-            ZlibStreamCodec tempWriter = new ZlibStreamCodec(alphaStream, ZlibCodecMode.Compress, DeflateCompressionLevel.sessionCollection);
+            ZlibStreamCodec tempWriter = new ZlibStreamCodec(alphaStream, ZlibCodecMode.Compress, DeflateCompressionLevel.Default);
             int numBytesRead = 0;
             TiffCompression compression = this.valuesPosition;
             int i;
@@ -851,7 +851,7 @@ namespace Mivoza.Pdf.NetStandard {
                         byte[] workingBuffer2 = null;
                         long numBytes = 0L;
                         PdfMemoryStream memoryStream = new PdfMemoryStream(1024 * 1024 * 8);
-                        ZlibStreamCodec reader = new ZlibStreamCodec(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.sessionCollection);
+                        ZlibStreamCodec reader = new ZlibStreamCodec(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.Default);
                         valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
                         for (i = 0; i < parentColor.Length; i++) {
                             long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);

@@ -180,13 +180,13 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        _pesDesigner.CloneServer.Seek((long)rstripOffsetId.CloneServer, SeekOrigin.Begin);
+                        _pesDesigner.BaseStream.Seek((long)rstripOffsetId.CloneServer, SeekOrigin.Begin);
 
                         for (int a = 0; a < offsetCounts.Length; ++a)
                         {
                             if (rstripOffsetId.CopyBuilder == TiffDataType.userDataCollection)
                             {
-                                offsetCounts[a] = _pesDesigner.DisconnectBuilder();
+                                offsetCounts[a] = _pesDesigner.ReadUInt32();
                             }
                             else
                             {
@@ -208,13 +208,13 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        _pesDesigner.CloneServer.Seek((long)rstripByteCountId.CloneServer, SeekOrigin.Begin);
+                        _pesDesigner.BaseStream.Seek((long)rstripByteCountId.CloneServer, SeekOrigin.Begin);
 
                         for (int a = 0; a < byteCounts.Length; ++a)
                         {
                             if (rstripByteCountId.CopyBuilder == TiffDataType.userDataCollection)
                             {
-                                byteCounts[a] = _pesDesigner.DisconnectBuilder();
+                                byteCounts[a] = _pesDesigner.ReadUInt32();
                             }
                             else
                             {
@@ -233,9 +233,9 @@ namespace Mivoza.Pdf.NetStandard
 
                         byte[] strip = new byte[(int)byteCounts[a]];
 
-                        _pesDesigner.CloneServer.Seek((long)offsetCounts[a], SeekOrigin.Begin);
+                        _pesDesigner.BaseStream.Seek((long)offsetCounts[a], SeekOrigin.Begin);
 
-                        if (_pesDesigner.CloneServer.Read(strip, 0, strip.Length) != strip.Length)
+                        if (_pesDesigner.BaseStream.Read(strip, 0, strip.Length) != strip.Length)
                             return;
 
                         _rgData.Add(strip);
@@ -264,13 +264,13 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    _pesDesigner.CloneServer.Seek((long)rstripOffsetId.CloneServer, SeekOrigin.Begin);
+                    _pesDesigner.BaseStream.Seek((long)rstripOffsetId.CloneServer, SeekOrigin.Begin);
 
                     for (int a = 0; a < _rstripOffset.Length; ++a)
                     {
                         if (rstripOffsetId.CopyBuilder == TiffDataType.userDataCollection)
                         {
-                            _rstripOffset[a] = _pesDesigner.DisconnectBuilder();
+                            _rstripOffset[a] = _pesDesigner.ReadUInt32();
                         }
                         else
                         {
@@ -295,13 +295,13 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    _pesDesigner.CloneServer.Seek((long)rstripByteCountId.CloneServer, SeekOrigin.Begin);
+                    _pesDesigner.BaseStream.Seek((long)rstripByteCountId.CloneServer, SeekOrigin.Begin);
 
                     for (int a = 0; a < _rstripByteCount.Length; ++a)
                     {
                         if (rstripByteCountId.CopyBuilder == TiffDataType.userDataCollection)
                         {
-                            _rstripByteCount[a] = _pesDesigner.DisconnectBuilder();
+                            _rstripByteCount[a] = _pesDesigner.ReadUInt32();
                         }
                         else
                         {
@@ -317,12 +317,12 @@ namespace Mivoza.Pdf.NetStandard
 
         private bool CountFitsInStream(TiffDirectoryEntry tag)
         {
-            return (long)tag.Count <= _pesDesigner.CloneServer.Length;
+            return (long)tag.Count <= _pesDesigner.BaseStream.Length;
         }
 
         private bool FitsInStream(long offset, long length)
         {
-            long streamLength = _pesDesigner.CloneServer.Length;
+            long streamLength = _pesDesigner.BaseStream.Length;
             return offset >= 0 && length >= 0 && length <= int.MaxValue
                 && offset <= streamLength && length <= streamLength - offset;
         }
@@ -339,9 +339,9 @@ namespace Mivoza.Pdf.NetStandard
                         return;
 
                     byte[] strip = new byte[(int)_rstripByteCount[a]];
-                    _pesDesigner.CloneServer.Seek((long)_rstripOffset[a], SeekOrigin.Begin);
+                    _pesDesigner.BaseStream.Seek((long)_rstripOffset[a], SeekOrigin.Begin);
 
-                    if (_pesDesigner.CloneServer.Read(strip, 0, strip.Length) != strip.Length)
+                    if (_pesDesigner.BaseStream.Read(strip, 0, strip.Length) != strip.Length)
                         return;
 
                     _rgPackage.Add(strip);
@@ -363,26 +363,26 @@ namespace Mivoza.Pdf.NetStandard
                 _iccProfile = new byte[colormapTag.Count];
                 int colormapTableEntries = colormapTag.Count / 3;
 
-                _pesDesigner.CloneServer.Seek((long)colormapTag.CloneServer, SeekOrigin.Begin);
+                _pesDesigner.BaseStream.Seek((long)colormapTag.CloneServer, SeekOrigin.Begin);
                 byte[] tableBuf = new byte[2];
 
                 for (int i = 0; i < colormapTableEntries; ++i)
                 {
-                    int r = _pesDesigner.CloneServer.Read(tableBuf, 0, tableBuf.Length);
+                    int r = _pesDesigner.BaseStream.Read(tableBuf, 0, tableBuf.Length);
                     int colr = 256 * tableBuf[0] + tableBuf[1];
                     _iccProfile[3 * i] = (byte)(colormapComponents * colr / 65535.0 + 0.5);
                 }
 
                 for (int i = 0; i < colormapTableEntries; ++i)
                 {
-                    int r = _pesDesigner.CloneServer.Read(tableBuf, 0, tableBuf.Length);
+                    int r = _pesDesigner.BaseStream.Read(tableBuf, 0, tableBuf.Length);
                     int colg = 256 * tableBuf[0] + tableBuf[1];
                     _iccProfile[3 * i + 1] = (byte)(colormapComponents * colg / 65535.0 + 0.5);
                 }
 
                 for (int i = 0; i < colormapTableEntries; ++i)
                 {
-                    int r = _pesDesigner.CloneServer.Read(tableBuf, 0, tableBuf.Length);
+                    int r = _pesDesigner.BaseStream.Read(tableBuf, 0, tableBuf.Length);
                     int colb = 256 * tableBuf[0] + tableBuf[1];
                     _iccProfile[3 * i + 2] = (byte)(colormapComponents * colb / 65535.0 + 0.5);
                 }
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    _pesDesigner.CloneServer.Seek((long)nbitstag.CloneServer, SeekOrigin.Begin);
+                    _pesDesigner.BaseStream.Seek((long)nbitstag.CloneServer, SeekOrigin.Begin);
                     _sampleMaxs = new uint[nbitstag.Count];
 
                     for (int a = 0; a < nbitstag.Count; ++a)
@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         else
                         {
-                            _sampleMaxs[a] = _pesDesigner.DisconnectBuilder();
+                            _sampleMaxs[a] = _pesDesigner.ReadUInt32();
                         }
                     }
                 }
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    _pesDesigner.CloneServer.Seek((long)sampleValuestag.CloneServer, SeekOrigin.Begin);
+                    _pesDesigner.BaseStream.Seek((long)sampleValuestag.CloneServer, SeekOrigin.Begin);
                     _sampleMins = new uint[sampleValuestag.Count];
 
                     for (int a = 0; a < sampleValuestag.Count; ++a)
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         else
                         {
-                            _sampleMins[a] = _pesDesigner.DisconnectBuilder();
+                            _sampleMins[a] = _pesDesigner.ReadUInt32();
                         }
                     }
                 }
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                IndirectLengthStream memoryStreamConvertResult = new IndirectLengthStream(_pesDesigner.CloneServer, (_sampleMins != null) ? false : index);
+                IndirectLengthStream memoryStreamConvertResult = new IndirectLengthStream(_pesDesigner.BaseStream, (_sampleMins != null) ? false : index);
                 memoryStreamConvertResult.childId += AllocateTemplate;
                 result = memoryStreamConvertResult;
             }
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             for (int a = 0; a < _rgPackage.Count; ++a)
                             {
-                                PdfBlockStream decodedStripStream = PdfStreamFilters.CopyBuilder(new MemoryStream(_rgPackage[a]));
+                                PdfBlockStream decodedStripStream = PdfStreamFilters.Inflate(new MemoryStream(_rgPackage[a]));
 
                                 if (_sampleMins != null)
                                     decodedStripStream = NavigateContext(decodedStripStream, photometricInterpretation, outputStream);
@@ -633,7 +633,7 @@ namespace Mivoza.Pdf.NetStandard
                                 if (colormapBitDepth == 2)
                                 {
                                     PdfBlockStream reversePredictorStream = new PdfBlockStream();
-                                    PdfStreamFilters.NavigateStub(predictorStream, predictorParms, reversePredictorStream);
+                                    PdfStreamFilters.ApplyPredictor(predictorStream, predictorParms, reversePredictorStream);
                                     predictorStream = reversePredictorStream;
                                 }
 
@@ -750,7 +750,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (_rgDesigner)
                 {
-                    IndirectLengthStream memoryStreamConvertResult = new IndirectLengthStream(_pesDesigner.CloneServer, index);
+                    IndirectLengthStream memoryStreamConvertResult = new IndirectLengthStream(_pesDesigner.BaseStream, index);
                     memoryStreamConvertResult.childId += BatchBuildFile;
                     alphaStream = memoryStreamConvertResult;
                 }
@@ -830,7 +830,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] stripBuffer = new byte[1048576];
             byte[] convertBuffer = new byte[5242880]; //Take 5 MB for convert buffer
             MemoryStream b2mConvertBuffer = new MemoryStream(convertBuffer);
-            FlateWriter btomConvertBuffer = new FlateWriter(b2mConvertBuffer, FlateMode.categoryInstance, FlateCompressionLevel.outputDisposed);
+            FlateWriter btomConvertBuffer = new FlateWriter(b2mConvertBuffer, FlateMode.Compress, FlateCompressionLevel.Default);
 
             int count = 0;
             int rawRowLength = 0;
@@ -873,7 +873,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     b2mConvertBuffer.Position = 0;
-                    btomConvertBuffer.RemoveTextFile();
+                    btomConvertBuffer.Flush();
                     btomConvertBuffer.End();
 
                     builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
@@ -885,7 +885,7 @@ namespace Mivoza.Pdf.NetStandard
                         byte[] compressedRowData = null;
                         long compressedRowLength = 0;
                         PdfMemoryStream decompressWriteStream = new PdfMemoryStream(8388608); //Reserve 8 MB for decompression buffer
-                        FlateWriter decompressStream = new FlateWriter(decompressWriteStream, FlateMode.fontEnabled, FlateCompressionLevel.outputDisposed);
+                        FlateWriter decompressStream = new FlateWriter(decompressWriteStream, FlateMode.Decompress, FlateCompressionLevel.Default);
 
                         builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 
@@ -933,7 +933,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             decompressWriteStream.Position = 0;
 
-                            decompressStream.RemoveTextFile();
+                            decompressStream.Flush();
                             decompressStream.End();
 
                             compressedRowData = decompressWriteStream.Buffer;
@@ -971,7 +971,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         b2mConvertBuffer.Position = 0;
 
-                        btomConvertBuffer.RemoveTextFile();
+                        btomConvertBuffer.Flush();
                         btomConvertBuffer.End();
 
                         builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
@@ -1083,7 +1083,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         b2mConvertBuffer.Position = 0;
 
-                        btomConvertBuffer.RemoveTextFile();
+                        btomConvertBuffer.Flush();
                         btomConvertBuffer.End();
 
                         builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
@@ -1165,7 +1165,7 @@ namespace Mivoza.Pdf.NetStandard
             int count = 0;
             byte[] convertBuffer = new byte[90000];
             MemoryStream b2mConvertBuffer = new MemoryStream(convertBuffer);
-            FlateWriter btomConvertBuffer = new FlateWriter(b2mConvertBuffer, FlateMode.categoryInstance, FlateCompressionLevel.outputDisposed);
+            FlateWriter btomConvertBuffer = new FlateWriter(b2mConvertBuffer, FlateMode.Compress, FlateCompressionLevel.Default);
 
             int rawRowLength = 0;
             switch (_compress)
@@ -1195,7 +1195,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     b2mConvertBuffer.Position = 0;
-                    btomConvertBuffer.RemoveTextFile();
+                    btomConvertBuffer.Flush();
                     btomConvertBuffer.End();
 
                     builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
@@ -1207,7 +1207,7 @@ namespace Mivoza.Pdf.NetStandard
                         byte[] compressedRowData = null;
                         long compressedRowLength = 0;
                         PdfMemoryStream decompressWriteStream = new PdfMemoryStream(8388608); //Reserve 8 MB for decompression buffer
-                        FlateWriter decompressStream = new FlateWriter(decompressWriteStream, FlateMode.fontEnabled, FlateCompressionLevel.outputDisposed);
+                        FlateWriter decompressStream = new FlateWriter(decompressWriteStream, FlateMode.Decompress, FlateCompressionLevel.Default);
 
                         builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
 
@@ -1243,7 +1243,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             decompressWriteStream.Position = 0;
 
-                            decompressStream.RemoveTextFile();
+                            decompressStream.Flush();
                             decompressStream.End();
 
                             compressedRowData = decompressWriteStream.Buffer;
@@ -1269,7 +1269,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         b2mConvertBuffer.Position = 0;
 
-                        btomConvertBuffer.RemoveTextFile();
+                        btomConvertBuffer.Flush();
                         btomConvertBuffer.End();
 
                         builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
@@ -1360,7 +1360,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         b2mConvertBuffer.Position = 0;
 
-                        btomConvertBuffer.RemoveTextFile();
+                        btomConvertBuffer.Flush();
                         btomConvertBuffer.End();
 
                         builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);

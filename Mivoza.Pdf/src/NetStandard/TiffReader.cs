@@ -965,7 +965,7 @@ namespace Mivoza.Pdf.NetStandard
             HashSet<long> visitedOffsets = new HashSet<long>();
             while (true)
             {
-                uint nextOffset = editorTable.DisconnectBuilder();
+                uint nextOffset = editorTable.ReadUInt32();
                 if (nextOffset <= 0)
                 {
                     break;
@@ -1037,7 +1037,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                value = reader.DisconnectBuilder();
+                value = reader.ReadUInt32();
             }
             TiffDirectoryEntry dockingPaneTree = new TiffDirectoryEntry();
             dockingPaneTree.DisconnectBuilder = (TiffTagCode)tag;
@@ -1046,11 +1046,11 @@ namespace Mivoza.Pdf.NetStandard
             dockingPaneTree.Count = count;
             if (partitionEventArgs == TiffDataType.rootId)
             {
-                long position = reader.CloneServer.Position;
-                reader.CloneServer.Seek(value, SeekOrigin.Begin);
-                uint numerator = reader.DisconnectBuilder();
-                uint denominator = reader.DisconnectBuilder();
-                reader.CloneServer.Position = position;
+                long position = reader.BaseStream.Position;
+                reader.BaseStream.Seek(value, SeekOrigin.Begin);
+                uint numerator = reader.ReadUInt32();
+                uint denominator = reader.ReadUInt32();
+                reader.BaseStream.Position = position;
                 if (denominator != 0)
                 {
                     dockingPaneTree.NavigateStub = (double)numerator / (double)denominator;

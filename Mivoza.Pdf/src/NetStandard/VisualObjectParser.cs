@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.NetStandard
 				// The resource name is recorded even when the dictionary lookup fails, so emitted
 				// objects still carry the name of the state.
 				pdfGraphicsState.ExtractDeployment = stateName.Value;
-				PdfCosDictionary extGState = PdfContentStreamContainer.SaveEditor((context as VisualExtractionResources).JoinSymbol, PdfNames.ExtGState, stateName) as PdfCosDictionary;
+				PdfCosDictionary extGState = PdfContentStreamContainer.SaveEditor((context as VisualExtractionResources).Resources, PdfNames.ExtGState, stateName) as PdfCosDictionary;
 				if (extGState != null)
 				{
 					pdfGraphicsState.FillAlpha = extGState.GetKeyValueAsNumber(PdfNames.ca, pdfGraphicsState.FillAlpha);
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.NetStandard
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
 				PdfCosName xObjectName = objectOperands[0] as PdfCosName;
-				PdfCosStream xObjectStream = PdfContentStreamContainer.SaveEditor(solutionList.JoinSymbol, PdfNames.XObject, xObjectName) as PdfCosStream;
+				PdfCosStream xObjectStream = PdfContentStreamContainer.SaveEditor(solutionList.Resources, PdfNames.XObject, xObjectName) as PdfCosStream;
 				if (xObjectStream != null)
 				{
 					string subtype = xObjectStream.SelectSolution("/Subtype", "");
@@ -400,9 +400,9 @@ namespace Mivoza.Pdf.NetStandard
 						formStack.Add(xObjectStream);
 						// The current resources are linked as /Parent during parsing, presumably
 						// so lookups can fall back to them. The link is removed again afterwards.
-						xObjectStream[PdfNames.Parent] = solutionList.JoinSymbol;
-						PdfCosDictionary previousResources = solutionList.JoinSymbol;
-						solutionList.JoinSymbol = xObjectStream;
+						xObjectStream[PdfNames.Parent] = solutionList.Resources;
+						PdfCosDictionary previousResources = solutionList.Resources;
+						solutionList.Resources = xObjectStream;
 						formParser.Context = solutionList;
 						try
 						{
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.NetStandard
 							formStack.RemoveAt(formStack.Count - 1);
 						}
 						xObjectStream[PdfNames.Parent] = null;
-						solutionList.JoinSymbol = previousResources;
+						solutionList.Resources = previousResources;
 						// With this flag, the form is kept as one grouped object. Without it, the
 						// form's objects are merged flat into this list.
 						if (solutionList.CopyCondition)
@@ -524,7 +524,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				// Only the stream, colour space and bit depth are taken from the decoded result.
 				// The size and placement computed above are kept.
-				PdfVisualImage decodedImage = HandleInlineImage(new PdfContentStreamContainer(solutionList.JoinSymbol as PdfCosDictionaryContainer), imageDictionary, solutionList.ShowServer, null);
+				PdfVisualImage decodedImage = HandleInlineImage(new PdfContentStreamContainer(solutionList.Resources as PdfCosDictionaryContainer), imageDictionary, solutionList.ShowServer, null);
 				if (decodedImage != null)
 				{
 					inlineImage.ImageStream = decodedImage.ImageStream;
@@ -544,11 +544,11 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
 			{
-				HandleSetStrokeColorSpace(pdfGraphicsState, solutionList.JoinSymbol, objectOperands[0] as PdfCosName);
+				HandleSetStrokeColorSpace(pdfGraphicsState, solutionList.Resources, objectOperands[0] as PdfCosName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
 			{
-				HandleSetFillColorSpace(pdfGraphicsState, solutionList.JoinSymbol, objectOperands[0] as PdfCosName);
+				HandleSetFillColorSpace(pdfGraphicsState, solutionList.Resources, objectOperands[0] as PdfCosName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColor)
 			{
@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.NetStandard
 				if (objectOperands.Count > 0)
 				{
 					PdfCosName shadingName = objectOperands[0] as PdfCosName;
-					PdfCosDictionaryContainer shadingContainer = PdfContentStreamContainer.SaveEditor(solutionList.JoinSymbol, PdfNames.Shading, shadingName) as PdfCosDictionaryContainer;
+					PdfCosDictionaryContainer shadingContainer = PdfContentStreamContainer.SaveEditor(solutionList.Resources, PdfNames.Shading, shadingName) as PdfCosDictionaryContainer;
 					if (shadingContainer != null)
 					{
 						PdfShading shading = PdfShading.CopyAction(shadingContainer);

@@ -98,12 +98,12 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			if (!compressorFinished)
 			{
-				if (flush == FlushType.userDataID)
+				if (flush == FlushType.Finish)
 				{
 					compressor.Dispose();
 					compressorFinished = true;
 				}
-				else if (flush != FlushType.lastVariable)
+				else if (flush != FlushType.None)
 				{
 					compressor.Flush();
 				}

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal ZlibStreamCodec(Stream stream, ZlibCodecMode mode, DeflateCompressionLevel level)
         {
-            _flushMode = FlushType.lastVariable;
+            _flushMode = FlushType.None;
             _streamToFlate = stream;
             _mode = mode;
             _level = level;
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (_isEndOfInputStream && _mode == ZlibCodecMode.recourseSort)
                 {
-                    bytesCopied = _codec.SplitSelection(FlushType.userDataID);
+                    bytesCopied = _codec.SplitSelection(FlushType.Finish);
                     if (bytesCopied != 0 && bytesCopied != 1)
                         return 0;
                 }
@@ -171,9 +171,9 @@ namespace Mivoza.Pdf.NetStandard
 
                 int result;
                 if (_mode == ZlibCodecMode.recourseSort)
-                    result = _codec.SplitSelection(FlushType.userDataID);
+                    result = _codec.SplitSelection(FlushType.Finish);
                 else
-                    result = _codec.AllocateAspect(FlushType.userDataID);
+                    result = _codec.AllocateAspect(FlushType.Finish);
 
                 if (result != 1 && result != 0)
                     return;

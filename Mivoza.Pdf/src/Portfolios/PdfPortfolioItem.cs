@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Portfolios
             // up front, so FileName and Description can be read without null checks.
             EmbeddedFileStream embeddedFile = new EmbeddedFileStream();
             EmbeddedFileDictionary embeddedFiles = new EmbeddedFileDictionary();
-            embeddedFiles.SearchPlugin = embeddedFile;
+            embeddedFiles.EmbeddedFile = embeddedFile;
             this.fileSpec = new FileSpecification();
             this.fileSpec.EmbeddedFile = embeddedFiles;
             this.key = new PdfCosString();
@@ -122,9 +122,9 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     if (this.fileSpec.EmbeddedFile != null)
                     {
-                        if (this.fileSpec.EmbeddedFile.SearchPlugin != null)
+                        if (this.fileSpec.EmbeddedFile.EmbeddedFile != null)
                         {
-                            array = this.fileSpec.EmbeddedFile.SearchPlugin.FileData;
+                            array = this.fileSpec.EmbeddedFile.EmbeddedFile.FileData;
                         }
                     }
                 }
@@ -151,16 +151,16 @@ namespace Mivoza.Pdf.Portfolios
                     this.fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
                 }
 
-                if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
+                if (this.fileSpec.EmbeddedFile.EmbeddedFile == null)
                 {
-                    this.fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
+                    this.fileSpec.EmbeddedFile.EmbeddedFile = new EmbeddedFileStream();
                 }
 
-                this.fileSpec.EmbeddedFile.SearchPlugin.FileData = value;
+                this.fileSpec.EmbeddedFile.EmbeddedFile.FileData = value;
                 // Replacing the payload resets both the creation and modification dates of the
                 // embedded file.
-                this.fileSpec.EmbeddedFile.SearchPlugin.CreationDate = DateTime.Now;
-                this.fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = DateTime.Now;
+                this.fileSpec.EmbeddedFile.EmbeddedFile.CreationDate = DateTime.Now;
+                this.fileSpec.EmbeddedFile.EmbeddedFile.ModificationDate = DateTime.Now;
             }
         }
         /// <summary>
@@ -199,9 +199,9 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     if (this.fileSpec.EmbeddedFile != null)
                     {
-                        if (this.fileSpec.EmbeddedFile.SearchPlugin != null)
+                        if (this.fileSpec.EmbeddedFile.EmbeddedFile != null)
                         {
-                            mimeType = this.fileSpec.EmbeddedFile.SearchPlugin.MimeType;
+                            mimeType = this.fileSpec.EmbeddedFile.EmbeddedFile.MimeType;
                         }
                     }
                 }
@@ -220,14 +220,14 @@ namespace Mivoza.Pdf.Portfolios
                     this.fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
                 }
 
-                if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
+                if (this.fileSpec.EmbeddedFile.EmbeddedFile == null)
                 {
-                    this.fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
+                    this.fileSpec.EmbeddedFile.EmbeddedFile = new EmbeddedFileStream();
                 }
 
-                this.fileSpec.EmbeddedFile.SearchPlugin.MimeType = value;
+                this.fileSpec.EmbeddedFile.EmbeddedFile.MimeType = value;
                 // Changing the type counts as a modification and stamps the modification date.
-                this.fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = DateTime.Now;
+                this.fileSpec.EmbeddedFile.EmbeddedFile.ModificationDate = DateTime.Now;
             }
         }
 
@@ -260,9 +260,9 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     if (this.fileSpec.EmbeddedFile != null)
                     {
-                        if (this.fileSpec.EmbeddedFile.SearchPlugin != null)
+                        if (this.fileSpec.EmbeddedFile.EmbeddedFile != null)
                         {
-                            date = this.fileSpec.EmbeddedFile.SearchPlugin.CreationDate;
+                            date = this.fileSpec.EmbeddedFile.EmbeddedFile.CreationDate;
                         }
                     }
                 }
@@ -281,12 +281,12 @@ namespace Mivoza.Pdf.Portfolios
                     this.fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
                 }
 
-                if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
+                if (this.fileSpec.EmbeddedFile.EmbeddedFile == null)
                 {
-                    this.fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
+                    this.fileSpec.EmbeddedFile.EmbeddedFile = new EmbeddedFileStream();
                 }
 
-                this.fileSpec.EmbeddedFile.SearchPlugin.CreationDate = value;
+                this.fileSpec.EmbeddedFile.EmbeddedFile.CreationDate = value;
             }
         }
         /// <summary>
@@ -302,9 +302,9 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     if (this.fileSpec.EmbeddedFile != null)
                     {
-                        if (this.fileSpec.EmbeddedFile.SearchPlugin != null)
+                        if (this.fileSpec.EmbeddedFile.EmbeddedFile != null)
                         {
-                            date = this.fileSpec.EmbeddedFile.SearchPlugin.ModificationDate;
+                            date = this.fileSpec.EmbeddedFile.EmbeddedFile.ModificationDate;
                         }
                     }
                 }
@@ -323,12 +323,12 @@ namespace Mivoza.Pdf.Portfolios
                     this.fileSpec.EmbeddedFile = new EmbeddedFileDictionary();
                 }
 
-                if (this.fileSpec.EmbeddedFile.SearchPlugin == null)
+                if (this.fileSpec.EmbeddedFile.EmbeddedFile == null)
                 {
-                    this.fileSpec.EmbeddedFile.SearchPlugin = new EmbeddedFileStream();
+                    this.fileSpec.EmbeddedFile.EmbeddedFile = new EmbeddedFileStream();
                 }
 
-                this.fileSpec.EmbeddedFile.SearchPlugin.ModificationDate = value;
+                this.fileSpec.EmbeddedFile.EmbeddedFile.ModificationDate = value;
             }
         }
         /// <summary>

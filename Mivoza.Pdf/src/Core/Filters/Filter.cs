@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Core.Filters
                     {
                         var jbig2Filter = new Jbig2Filter(decodeParams[index] as PdfCosDictionary);
 
-                        result = jbig2Filter.UpdateRegistry(result);
+                        result = jbig2Filter.Decode(result);
                     }
                     catch
                     {
@@ -113,9 +113,9 @@ namespace Mivoza.Pdf.Core.Filters
 
                 else if (filterName == "/DCTDecode" || filterName == "/DCT")
                 {
-                    var dctFilter = new DctDecodeFilter(decodeParams[index] as PdfCosDictionary) { SearchPartition = inlineImage };
+                    var dctFilter = new DctDecodeFilter(decodeParams[index] as PdfCosDictionary) { PartialDecode = inlineImage };
 
-                    var decoded = dctFilter.CopyStream(result, false, true);
+                    var decoded = dctFilter.Decode(result, false, true);
 
                     result = decoded;
                 }
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Core.Filters
                     {
                         var jbig2Filter = new Jbig2Filter(lastParams);
 
-                        jbig2Filter.UpdateRegistry(decoded, image);
+                        jbig2Filter.Decode(decoded, image);
                     }
                     catch
                     {
@@ -229,9 +229,9 @@ namespace Mivoza.Pdf.Core.Filters
                 }
                 else if (filterName == "/DCTDecode" || filterName == "/DCT")
                 {
-                    var dctFilter = new DctDecodeFilter(lastParams) { SearchPartition = inlineImage };
+                    var dctFilter = new DctDecodeFilter(lastParams) { PartialDecode = inlineImage };
 
-                    dctFilter.CopyStream(decoded, image, false, true);
+                    dctFilter.Decode(decoded, image, false, true);
                 }
                 else if (filterName == "/JPXDecode" || filterName == "/JPX")
                     try
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             byte[] buffer = new byte[bufferSize];
 
-            var flate = new ZlibStreamCodec(output, mode, Mivoza.Pdf.NetStandard.DeflateCompressionLevel.sessionCollection);
+            var flate = new ZlibStreamCodec(output, mode, Mivoza.Pdf.NetStandard.DeflateCompressionLevel.Default);
 
             try
             {
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             byte[] buffer = new byte[bufferSize];
 
-            var flate = new ZlibStreamCodec(output, ZlibCodecMode.Decompress, Mivoza.Pdf.NetStandard.DeflateCompressionLevel.sessionCollection);
+            var flate = new ZlibStreamCodec(output, ZlibCodecMode.Decompress, Mivoza.Pdf.NetStandard.DeflateCompressionLevel.Default);
 
             int count = input.Read(buffer, 0, bufferSize);
 

@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Core.Filters
             // through it.
             var encoder = new Mivoza.Pdf.NetStandard.LzwEncoder( new Mivoza.Pdf.NetStandard.OutputBuffer( output), "");
 
-            encoder.ExtractDeployment();
+            encoder.AllocateHashTable();
 
             encoder.StartEncoding();
 
@@ -309,12 +309,12 @@ namespace Mivoza.Pdf.Core.Filters
                 int byteCount = input.Read(buffer, 0, buffer.Length);
                 while (byteCount > 0)
                 {
-                    encoder.HideActivator(buffer, 0, byteCount);
+                    encoder.Encode(buffer, 0, byteCount);
                     byteCount = input.Read(buffer, 0, buffer.Length);
                 }
             }
 
-            encoder.DeployReference();
+            encoder.FinishEncoding();
 
         }
     }

@@ -50,7 +50,7 @@ public class GifDecoder
 			case 44:
 			{
 				GifImageFrame imageSite = new GifImageFrame(colorResolution, transparentIndex, globalColorTable);
-				if (imageSite.ChangePlugin(input))
+				if (imageSite.Read(input))
 				{
 					images.Add(imageSite);
 				}

@@ -482,15 +482,15 @@ namespace Mivoza.Pdf.Imaging.Tiff
                     if( imageDataProvider != null )
                     {
                         LzwEncoder imageDataStream = new LzwEncoder( new OutputBuffer( tw.BaseStream ), "" );
-                        bool imageDataWriteStatus = imageDataStream.ExtractDeployment();
+                        bool imageDataWriteStatus = imageDataStream.AllocateHashTable();
                         bool codeTableStatus = imageDataStream.StartEncoding();
                         bool lineWriteStatus;
                         for( int y = 0; y < height; y++ )
                         {
                             imageDataProvider.ReadProcessedImageLine( y, line, 0, line.Length );
-                            lineWriteStatus = imageDataStream.HideActivator( line, 0, line.Length );
+                            lineWriteStatus = imageDataStream.Encode( line, 0, line.Length );
                         }
-                        bool finalizeImageWrite = imageDataStream.DeployReference();
+                        bool finalizeImageWrite = imageDataStream.FinishEncoding();
                     }
                     else
                     {

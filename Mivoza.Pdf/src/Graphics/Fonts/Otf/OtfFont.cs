@@ -1040,7 +1040,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			fontDescription[PdfNames.Flags] = new PdfCosNumber(FontDescriptorFlags);
 
-			fontDescription[FlateWriter.variableCache] = PdfCosNull.FormatNode;
+			fontDescription[FlateWriter.xfsTrueTypeParser] = PdfCosNull.FormatNode;
 
 			PdfCosDictionaryContainer fontDictionary = new PdfCosDictionaryContainer();
 			// обязательные данные для дескриптора
@@ -1061,7 +1061,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 
 			fontDictionary[PdfNames.FontDescriptor] = fontDescription;
-			fontDictionary[FlateWriter.variableCache] = new PdfCosTaggedNull(this);
+			fontDictionary[FlateWriter.xfsTrueTypeParser] = new PdfCosTaggedNull(this);
 
 			return fontDictionary;
 		}
@@ -1110,7 +1110,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			fontDescription[PdfNames.Flags] = new PdfCosNumber(FontDescriptorFlags);
 
-			fontDescription[FlateWriter.variableCache] = PdfCosNull.FormatNode;
+			fontDescription[FlateWriter.xfsTrueTypeParser] = PdfCosNull.FormatNode;
 
 			// CID System Info - info decribed CID system
 			PdfCosDictionary cidSystemInfo = new PdfCosDictionary();
@@ -1129,7 +1129,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			// W is left empty, so viewers use the default CID width unless it is filled in later.
 			descendantFont[PdfNames.W] = new PdfCosArray();
 
-			descendantFont[FlateWriter.variableCache] = new PdfCosTaggedNull(this);
+			descendantFont[FlateWriter.xfsTrueTypeParser] = new PdfCosTaggedNull(this);
 
 			// Словарь шрифтов верхнего уровня
 			result[PdfNames.Type] = PdfNames.Font;
@@ -1143,7 +1143,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			descendantFonts.Add(descendantFont);
 			result[PdfNames.DescendantFonts] = descendantFonts;
 
-			result[FlateWriter.variableCache] = new PdfCosTaggedNull(this);
+			result[FlateWriter.xfsTrueTypeParser] = new PdfCosTaggedNull(this);
 
 			return result;
 		}
