@@ -32,7 +32,7 @@ namespace Mivoza.Pdf
 
             // The graphic state prefix is computed once per instance and shared by every name
             // SaveOptions generates.
-            this.graphicStatePrefix = PdfSyntaxHelper.QuoteResource(5);
+            this.graphicStatePrefix = PdfSyntaxHelper.RandomLetters(5);
             this.graphicStateCounter = 0;
         }
 

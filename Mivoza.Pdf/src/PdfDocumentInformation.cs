@@ -121,11 +121,11 @@ namespace Mivoza.Pdf
 				{
 					return DateTime.MinValue;
 				}
-				return PdfValueConverter.CopyStream(text);
+				return PdfValueConverter.ParsePdfDate(text);
 			}
 			set
 			{
-				string value2 = (value == DateTime.MinValue) ? null : PdfValueConverter.UpdateAspect(value);
+				string value2 = (value == DateTime.MinValue) ? null : PdfValueConverter.FormatPdfDate(value);
 				this.SetString(PdfNames.CreationDate, value2);
 			}
 		}
@@ -139,11 +139,11 @@ namespace Mivoza.Pdf
 				{
 					return DateTime.MinValue;
 				}
-				return PdfValueConverter.CopyStream(text);
+				return PdfValueConverter.ParsePdfDate(text);
 			}
 			set
 			{
-				string value2 = (value == DateTime.MinValue) ? null : PdfValueConverter.UpdateAspect(value);
+				string value2 = (value == DateTime.MinValue) ? null : PdfValueConverter.FormatPdfDate(value);
 				this.SetString(PdfNames.ModDate, value2);
 			}
 		}

@@ -255,7 +255,7 @@ namespace Mivoza.Pdf
 				byte[] value = signature.BuildBuilder(new ByteRangeStream(stream, new long[] { fileStart, ranges[1], signature.QuoteResource, ranges[3] }));
 				byte[] contents = new byte[(signature.QuoteResource - signature.SplitControl - 2) / 2];
 				Array.Copy(value, contents, Math.Min(value.Length, contents.Length));
-				WriteAt(stream, signature.SplitControl, PdfValueConverter.BuildBuilder(contents));
+				WriteAt(stream, signature.SplitControl, PdfValueConverter.ToHexString(contents));
 			}
 			stream.Position = fileEnd;
 		}

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf
             get
             {
                 var scriptData = ((def[PdfNames.JS] as PdfCosStream).DecodedStream as PdfBlockStream).ToArray();
-                return PdfValueConverter.UpdateRegistry(scriptData, 0, scriptData.Length);
+                return PdfValueConverter.DecodeTextString(scriptData, 0, scriptData.Length);
             }
             set
             {

@@ -796,7 +796,7 @@ namespace Mivoza.Pdf
 
         internal override void ProcessXmlFile()
         {
-            PdfOperatorWriter.SelectAssembly(graphics.SearchPlugin.InternalStream);
+            PdfOperatorWriter.RestoreGraphicsState(graphics.SearchPlugin.InternalStream);
         }
 
         /// <summary>
@@ -805,10 +805,10 @@ namespace Mivoza.Pdf
         /// </summary>
         internal override void UnregisterDeployment()
         {
-            PdfOperatorWriter.SplitSelection(graphics.SearchPlugin.InternalStream);
+            PdfOperatorWriter.SaveGraphicsState(graphics.SearchPlugin.InternalStream);
             PdfStandardRectangle visibleBox = cropBox != null ? cropBox : mediaBox;
 
-            PdfOperatorWriter.SortConnection(graphics.SearchPlugin.InternalStream, visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY, Rotation);
+            PdfOperatorWriter.WritePageRotationTransform(graphics.SearchPlugin.InternalStream, visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY, Rotation);
         }
 
         internal override PdfOptionalContentGroup ViewAssistant(string name)
@@ -1457,21 +1457,21 @@ namespace Mivoza.Pdf
                 throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the page.");
             }
 
-            if (document.SaveOptions.CopyAction != null)
+            if (document.SaveOptions.StandardFormatter != null)
             {
-                document.SaveOptions.CopyAction.PrepareDocument(document, false);
+                document.SaveOptions.StandardFormatter.PrepareDocument(document, false);
             }
             // Collects the page dictionary and every object reachable from it. Each object is
             // given a number first and written in a second pass, so that objects referring to each
             // other can be written in any order.
             Dictionary<IIndirectObject, bool> objects = document.ExtractDeployment.SortConnection.InsertCommand(contentStreamContainer);
-            long nextObjectNumber = document.SaveOptions.ChangePlugin;
+            long nextObjectNumber = document.SaveOptions.TrailerPosition;
             foreach (KeyValuePair<IIndirectObject, bool> entry in objects)
             {
                 nextObjectNumber = entry.Key.AssignObjectNumber(document.SaveOptions, nextObjectNumber);
             }
 
-            document.SaveOptions.SortConnection(nextObjectNumber - 1);
+            document.SaveOptions.EnsureObjectOffsetCapacity(nextObjectNumber - 1);
 
             PdfCosDictionaryContainer dictionary = null;
             foreach (KeyValuePair<IIndirectObject, bool> item in objects)
@@ -1489,7 +1489,7 @@ namespace Mivoza.Pdf
                 }
                 item.Key.Write(document.SaveOptions, item.Key.Number);
             }
-            document.SaveOptions.ChangePlugin = nextObjectNumber;
+            document.SaveOptions.TrailerPosition = nextObjectNumber;
 
             // release used resources
             annotations = null;
@@ -1560,18 +1560,18 @@ namespace Mivoza.Pdf
                 }
             }
 
-            long nextObjectNumber = document.SaveOptions.ChangePlugin;
+            long nextObjectNumber = document.SaveOptions.TrailerPosition;
             for (int i = 0; i < objects.Count; i++)
             {
                 nextObjectNumber = objects[i].AssignObjectNumber(document.SaveOptions, nextObjectNumber);
             }
 
-            document.SaveOptions.SortConnection(nextObjectNumber - 1);
+            document.SaveOptions.EnsureObjectOffsetCapacity(nextObjectNumber - 1);
             for (int i = 0; i < objects.Count; i++)
             {
                 objects[i].Write(document.SaveOptions, objects[i].Number);
             }
-            document.SaveOptions.ChangePlugin = nextObjectNumber;
+            document.SaveOptions.TrailerPosition = nextObjectNumber;
 
             // release used resources
             for (int j = 0; j < objects.Count; j++)
@@ -1598,7 +1598,7 @@ namespace Mivoza.Pdf
             {
                 throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
             }
-            long nextObjectNumber = document.SaveOptions.ChangePlugin;
+            long nextObjectNumber = document.SaveOptions.TrailerPosition;
 
             // save graphics
             PdfCosArray contents = contentStreamContainer[PdfNames.Contents] as PdfCosArray;
@@ -1618,7 +1618,7 @@ namespace Mivoza.Pdf
             }
             // The same two-pass order applies here: numbers are reserved for every qualifying
             // stream first, and the streams are written afterwards.
-            document.SaveOptions.SortConnection(nextObjectNumber - 1);
+            document.SaveOptions.EnsureObjectOffsetCapacity(nextObjectNumber - 1);
             for (int j = 0; j < contents.Length; j++)
             {
                 PdfCosStream stream = contents[j] as PdfCosStream;
@@ -1632,7 +1632,7 @@ namespace Mivoza.Pdf
                 }
 
             }
-            document.SaveOptions.ChangePlugin = nextObjectNumber;
+            document.SaveOptions.TrailerPosition = nextObjectNumber;
         }
 
         /// <summary>

@@ -59,11 +59,11 @@ namespace Mivoza.Pdf
 			// loop below expects the page list whenever that count is above zero.
 			var requiredNodes = cKidsCount;
 			if (document.ExtractDeployment.AllocateAspect != null)
-				requiredNodes = document.ExtractDeployment.AllocateAspect.SplitStore.Count;
+				requiredNodes = document.ExtractDeployment.AllocateAspect.PageDictionaries.Count;
 
 			for (var i = 0; i < requiredNodes; i++)
 			{
-				var page = new PdfPage(document.ExtractDeployment.AllocateAspect.SplitStore[i],
+				var page = new PdfPage(document.ExtractDeployment.AllocateAspect.PageDictionaries[i],
 					(int)(splitPage ? PdfPageFlags.AnalyzeTokens | PdfPageFlags.ApplyToolbarValues : PdfPageFlags.None),
 					allowRealContentFlow, valuesMapping);
 				page.Document = document;

@@ -38,7 +38,7 @@ public class PdfSeparationInfo
         {
             // Indirect references give their object number, and direct page dictionaries give
             // their original number. Any other entry stays -1. Only real numbers are passed
-            // through resolver.SaveComponent, and each result is narrowed to int.
+            // through resolver.GetPageIndex, and each result is narrowed to int.
             long num = -1L;
             if (pdfCosArray[i] is PdfCosIndirectReference pdfCosIndirectReference)
             {
@@ -54,7 +54,7 @@ public class PdfSeparationInfo
             }
             if (num != -1)
             {
-                num = resolver.SaveComponent(num);
+                num = resolver.GetPageIndex(num);
             }
             pages[i] = (int)num;
         }
@@ -113,7 +113,7 @@ public class PdfSeparationInfo
                 if (text[0] == '/')
                 {
                     text = text.Substring(1);
-                    text = PdfSyntaxHelper.CopyStream(text);
+                    text = PdfSyntaxHelper.UnescapeName(text);
                 }
             }
             return text;

@@ -446,7 +446,7 @@ namespace Mivoza.Pdf
 				descriptionNode.ChildNodes.Add(createDateNode);
 				createDateNode.ParentNode = descriptionNode;
 			}
-			createDateNode.Content = Mivoza.Pdf.NetStandard.PdfValueConverter.SearchPartition(documentInformation.CreationDate);
+			createDateNode.Content = Mivoza.Pdf.NetStandard.PdfValueConverter.FormatIsoDate(documentInformation.CreationDate);
 
 			XmlNode modifyDateNode = descriptionNode.SelectSingleNode("xmp:ModifyDate");
 			if (modifyDateNode == null)
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf
 				descriptionNode.ChildNodes.Add(modifyDateNode);
 				modifyDateNode.ParentNode = descriptionNode;
 			}
-			modifyDateNode.Content = Mivoza.Pdf.NetStandard.PdfValueConverter.SearchPartition(documentInformation.ModifyDate);
+			modifyDateNode.Content = Mivoza.Pdf.NetStandard.PdfValueConverter.FormatIsoDate(documentInformation.ModifyDate);
 		}
 
 		private void UpdatePdfuaIdSchema(XmlNode descriptionNode, XmlNameCache nameCache)

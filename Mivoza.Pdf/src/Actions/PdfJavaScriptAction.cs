@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Actions
                 // Assumes /JS is a stream whose decoded content is a block stream; any other shape
                 // fails here.
                 byte[] scriptBytes = ((((this.CosAction[PdfNames.JS] as PdfCosStream).DecodedStream) as PdfBlockStream)).ToArray();
-                return Mivoza.Pdf.NetStandard.PdfValueConverter.UpdateRegistry(scriptBytes, 0, scriptBytes.Length);
+                return Mivoza.Pdf.NetStandard.PdfValueConverter.DecodeTextString(scriptBytes, 0, scriptBytes.Length);
             }
 
             set

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Annotations
       this.rootQuery[PdfNames.F] = new PdfCosNumber(4);
       // The modification date and the creation date below are both taken from the local clock at
       // construction.
-      this.rootQuery[PdfNames.M] = new PdfCosString(PdfValueConverter.UpdateAspect(DateTime.Now));
+      this.rootQuery[PdfNames.M] = new PdfCosString(PdfValueConverter.FormatPdfDate(DateTime.Now));
       this.rootQuery[PdfNames.NM] = new PdfCosString(Guid.NewGuid().ToString("D"));
       this.rootQuery[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
       this.visualRectangle = new Graphics.PdfVisualRectangle(0, 0, 1, 1);
@@ -461,12 +461,12 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return PdfValueConverter.CopyStream(this.rootQuery.SelectSolution("/CreationDate", ""));
+        return PdfValueConverter.ParsePdfDate(this.rootQuery.SelectSolution("/CreationDate", ""));
       }
       set
       {
         if (value != CreationDate)
-          this.rootQuery[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.UpdateAspect(value));
+          this.rootQuery[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.FormatPdfDate(value));
       }
     }
 
@@ -480,12 +480,12 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return PdfValueConverter.CopyStream(this.rootQuery.SelectSolution("/M", ""));
+        return PdfValueConverter.ParsePdfDate(this.rootQuery.SelectSolution("/M", ""));
       }
       set
       {
         if (value != ModifiedDate)
-          this.rootQuery[PdfNames.M] = new PdfCosString(PdfValueConverter.UpdateAspect(value));
+          this.rootQuery[PdfNames.M] = new PdfCosString(PdfValueConverter.FormatPdfDate(value));
       }
     }
 

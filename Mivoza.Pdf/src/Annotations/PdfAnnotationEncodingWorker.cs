@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		internal static void WriteColor(Stream stream, double[] values, int offset, int count, bool stroking)
 		{
-			PdfTokenWriter.FindDialog(stream, values, offset, count, stroking);
+			PdfTokenWriter.WriteColor(stream, values, offset, count, stroking);
 		}
 	}
 }

@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Annotations
             double[] bBox = new double[] { 0, 0, annotationWidth, annotationHeight };
             cosStream[PdfNames.BBox] = new PdfCosArray(bBox);
 
-            double[] matrix = PdfOperatorWriter.BuildBuilder(bBox, rotation);
+            double[] matrix = PdfOperatorWriter.BuildPageRotationMatrix(bBox, rotation);
             cosStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             cosStream.InternalStream = new PdfBlockStream();
@@ -215,14 +215,14 @@ namespace Mivoza.Pdf.Annotations
             if (strokeColor != null && b > 0)
             {
                 int strokingColorIndex = strokeColor.AllocateAspect(this.doubleBuffer, 0);
-                PdfTokenWriter.FindDialog(cosStream.InternalStream, this.doubleBuffer, 0, strokingColorIndex, true);
+                PdfTokenWriter.WriteColor(cosStream.InternalStream, this.doubleBuffer, 0, strokingColorIndex, true);
                 strokeOperatorIndex = 2;
             }
 
             if (this.InteriorColor != null)
             {
                 int nonStrokingColorIndex = this.InteriorColor.AllocateAspect(this.doubleBuffer, 0);
-                PdfTokenWriter.FindDialog(cosStream.InternalStream, this.doubleBuffer, 0, nonStrokingColorIndex, false);
+                PdfTokenWriter.WriteColor(cosStream.InternalStream, this.doubleBuffer, 0, nonStrokingColorIndex, false);
                 strokeOperatorIndex++;
             }
 

@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Annotations
             double[] bBox = new double[] { 0, 0, annotationWidth, annotationHeight };
             cosStream[PdfNames.BBox] = new PdfCosArray(bBox);
 
-            double[] matrix = PdfOperatorWriter.BuildBuilder(bBox, rotation);
+            double[] matrix = PdfOperatorWriter.BuildPageRotationMatrix(bBox, rotation);
             cosStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             //stream is is generated with coordinate system is relative to the bottom left corner, 

@@ -105,7 +105,7 @@ public class PdfCloudSquareAnnotation : PdfSquareAnnotation
 		double[] bbox = new double[]{0, 0, width, height};
 		ap[PdfNames.BBox] = new PdfCosArray(bbox);
 		//matrix
-		double[] matrix = PdfOperatorWriter.BuildBuilder(bbox, rotation);
+		double[] matrix = PdfOperatorWriter.BuildPageRotationMatrix(bbox, rotation);
 		ap[PdfNames.Matrix] = new PdfCosArray(matrix);
 		//create block stream
 		ap.InternalStream = new PdfBlockStream();

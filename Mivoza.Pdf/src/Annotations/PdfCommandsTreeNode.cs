@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		internal static double[] CreateTransformationMatrix(double[] bbox, int rotation)
 		{
-			return PdfOperatorWriter.BuildBuilder(bbox, rotation);
+			return PdfOperatorWriter.BuildPageRotationMatrix(bbox, rotation);
 		}
 	}
 }

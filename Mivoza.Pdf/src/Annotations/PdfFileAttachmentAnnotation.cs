@@ -50,14 +50,14 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return NetStandard.PdfSyntaxHelper.CopyStream(DisposeToolbar.SelectSolution("/Name", "/").Substring(1));
+				return NetStandard.PdfSyntaxHelper.UnescapeName(DisposeToolbar.SelectSolution("/Name", "/").Substring(1));
 			}
 			set
 			{
 				if (value == null || value == "")
 					throw new System.ArgumentNullException("Name");
 
-				DisposeToolbar[Core.PdfNames.Name] = (Core.Cos.PdfCosObject)new Core.Cos.PdfCosName("/" + NetStandard.PdfSyntaxHelper.UpdateAspect(value));
+				DisposeToolbar[Core.PdfNames.Name] = (Core.Cos.PdfCosObject)new Core.Cos.PdfCosName("/" + NetStandard.PdfSyntaxHelper.EscapeName(value));
 			}
 		}
 

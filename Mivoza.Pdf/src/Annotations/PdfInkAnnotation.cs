@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.Annotations
 
             xFormDictionary[PdfNames.BBox] = new PdfCosArray(boundingRectangle);
 
-            double[] matrix = PdfOperatorWriter.BuildBuilder(boundingRectangle, rotate);
+            double[] matrix = PdfOperatorWriter.BuildPageRotationMatrix(boundingRectangle, rotate);
 
             xFormDictionary[PdfNames.Matrix] = new PdfCosArray(matrix);
 

@@ -669,7 +669,7 @@ namespace Mivoza.Pdf.Annotations
             normalAppearanceStream[PdfNames.BBox] = new PdfCosArray(boundingBox);
 
             //set matrix.
-            double[] matrix = PdfOperatorWriter.BuildBuilder(boundingBox, rotation);
+            double[] matrix = PdfOperatorWriter.BuildPageRotationMatrix(boundingBox, rotation);
             normalAppearanceStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             //--- build appearance command stream ---
@@ -687,7 +687,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The final true argument selects the stroking colour, and the call for the
                 // interior colour below passes false for non-stroking.
-                PdfTokenWriter.FindDialog(normalAppearanceStream.InternalStream, doubleBuffer, 0, strokingColorSpaceResourceID, true);
+                PdfTokenWriter.WriteColor(normalAppearanceStream.InternalStream, doubleBuffer, 0, strokingColorSpaceResourceID, true);
 
                 paintOperatorIndex = 2;
             }
@@ -696,7 +696,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 int nonStrokingColorSpaceResourceID = InteriorColor.AllocateAspect(doubleBuffer, 0);
 
-                PdfTokenWriter.FindDialog(normalAppearanceStream.InternalStream, doubleBuffer, 0, nonStrokingColorSpaceResourceID, false);
+                PdfTokenWriter.WriteColor(normalAppearanceStream.InternalStream, doubleBuffer, 0, nonStrokingColorSpaceResourceID, false);
 
                 paintOperatorIndex += 1;
             }

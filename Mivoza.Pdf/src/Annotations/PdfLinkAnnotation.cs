@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Annotations
 
             apCosStream[PdfNames.BBox] = new Cos.PdfCosArray(boundingBox);
 
-            double[] matrix = PdfOperatorWriter.BuildBuilder(boundingBox, rotate);
+            double[] matrix = PdfOperatorWriter.BuildPageRotationMatrix(boundingBox, rotate);
 
             apCosStream[PdfNames.Matrix] = new Cos.PdfCosArray(matrix);
 
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 int id = color.AllocateAspect(this.doubleBuffer, 0);
 
-                PdfTokenWriter.FindDialog(apCosStream.InternalStream, this.doubleBuffer, 0, id, true);
+                PdfTokenWriter.WriteColor(apCosStream.InternalStream, this.doubleBuffer, 0, id, true);
 
                 PdfAppearancesContainerContext.WriteGraphicsState(apCosStream.InternalStream, new double[] { borderWidth });
 

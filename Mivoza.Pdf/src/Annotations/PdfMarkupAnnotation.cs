@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         protected PdfMarkupAnnotation()
         {
-            DisposeToolbar[PdfNames.CreationDate] = new Cos.PdfCosString(PdfValueConverter.UpdateAspect(DateTime.Now));
+            DisposeToolbar[PdfNames.CreationDate] = new Cos.PdfCosString(PdfValueConverter.FormatPdfDate(DateTime.Now));
             Subject = this.GetType().Name;
         }
 

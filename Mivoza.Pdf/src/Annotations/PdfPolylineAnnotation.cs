@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Annotations
             double[] bboxKey = new double[] { 0, 0, w, h };
 
             ap[PdfNames.BBox] = new PdfCosArray(bboxKey);
-            double[] m = PdfOperatorWriter.BuildBuilder(bboxKey, rotate);
+            double[] m = PdfOperatorWriter.BuildPageRotationMatrix(bboxKey, rotate);
             ap[PdfNames.Matrix] = new PdfCosArray(m);
 
             // Index bit 1 means fill and bit 2 means stroke: 1 gives f, 2 gives S, 3 gives B, and
@@ -321,14 +321,14 @@ namespace Mivoza.Pdf.Annotations
             {
                 int index = strokecolor.AllocateAspect(doubleBuffer, 0);
 
-                PdfTokenWriter.FindDialog(ap.InternalStream, doubleBuffer, 0, index, true);
+                PdfTokenWriter.WriteColor(ap.InternalStream, doubleBuffer, 0, index, true);
                 operatorIndex |= 2;
             }
             if (InteriorColor != null)
             {
                 int index = InteriorColor.AllocateAspect(doubleBuffer, 0);
 
-                PdfTokenWriter.FindDialog(ap.InternalStream, doubleBuffer, 0, index, false);
+                PdfTokenWriter.WriteColor(ap.InternalStream, doubleBuffer, 0, index, false);
                 operatorIndex |= 1;
             }
 

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The stored name carries a leading slash that Substring(1) drops; when /Name is
                 // missing, the fallback "/" gives an empty string.
-                return PdfSyntaxHelper.CopyStream(DisposeToolbar.SelectSolution("/Name", "/").Substring(1));
+                return PdfSyntaxHelper.UnescapeName(DisposeToolbar.SelectSolution("/Name", "/").Substring(1));
             }
             set
             {
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations
                     if (PdfRubberStampAnnotationName.RebuildControl ( value ) )
                     {
                         // Only the standard names get a generated appearance. A custom name is
-                        // stored through UpdateAspect and its existing appearance is left as it
+                        // stored through EscapeName and its existing appearance is left as it
                         // is.
                         this.DisposeToolbar[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
                         this.DeployNode();
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
                     else
                     {
                         // Not a standard name.
-                        this.DisposeToolbar[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfSyntaxHelper.UpdateAspect(value));
+                        this.DisposeToolbar[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfSyntaxHelper.EscapeName(value));
                     }
                 }
             }
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Annotations
             }
 
             appearanceStream [ PdfNames.BBox ] = new PdfCosArray ( boundingBox ) ;
-            double[] matrix = PdfOperatorWriter.BuildBuilder ( boundingBox, this.Rotation ) ;
+            double[] matrix = PdfOperatorWriter.BuildPageRotationMatrix ( boundingBox, this.Rotation ) ;
             appearanceStream [ PdfNames.Matrix ] = new PdfCosArray ( matrix ) ;
 
             // Without a color only the opacity setting is written, so the stamp shows neither a
@@ -275,16 +275,16 @@ namespace Mivoza.Pdf.Annotations
             if ( Color != null )
             {
                 int componentCount = Color.AllocateAspect ( doubleBuffer, 0 ) ;
-                PdfOperatorWriter.SortPciture ( appearanceStream.InternalStream, Color.ColorSpace.SearchOutline ) ;
-                PdfOperatorWriter.DeployClient ( appearanceStream.InternalStream, Color.ColorSpace, doubleBuffer, 0, componentCount ) ;
-                PdfOperatorWriter.CloseActivator ( appearanceStream.InternalStream, Color.ColorSpace.SearchOutline ) ;
+                PdfOperatorWriter.WriteStrokeColorSpace ( appearanceStream.InternalStream, Color.ColorSpace.SearchOutline ) ;
+                PdfOperatorWriter.WriteStrokeColor ( appearanceStream.InternalStream, Color.ColorSpace, doubleBuffer, 0, componentCount ) ;
+                PdfOperatorWriter.WriteFillColorSpace ( appearanceStream.InternalStream, Color.ColorSpace.SearchOutline ) ;
                 PdfOperatorWriter.WriteFillColor ( appearanceStream.InternalStream, Color.ColorSpace, doubleBuffer, 0, componentCount ) ;
                 PdfOperatorWriter.WriteLineWidth ( appearanceStream.InternalStream, 1 ) ;
                 // The rounded border is inset 1 unit from each edge with 5 unit corner radii, and
                 // drawn with the 1 unit line width set above.
-                PdfOperatorWriter.AttachPath ( appearanceStream.InternalStream, 1, 1, boundingBox [ 2 ] - 2, boundingBox [ 3 ] - 2, 5, 5, 0 ) ;
-                PdfOperatorWriter.FreeConfig ( appearanceStream.InternalStream ) ;
-                PdfOperatorWriter.TestStream ( appearanceStream.InternalStream, 1, 0, 0, -1, 0, 10 ) ;
+                PdfOperatorWriter.RoundedRectangle ( appearanceStream.InternalStream, 1, 1, boundingBox [ 2 ] - 2, boundingBox [ 3 ] - 2, 5, 5, 0 ) ;
+                PdfOperatorWriter.Stroke ( appearanceStream.InternalStream ) ;
+                PdfOperatorWriter.ConcatMatrix ( appearanceStream.InternalStream, 1, 0, 0, -1, 0, 10 ) ;
                 // The text form is placed 4 units from the left edge. It is scaled to the box
                 // width minus 8, which leaves 4 units of margin on each side, and to the full box
                 // height.

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// Substring(1) drops the leading slash of the stored name; the default "/" also
 				// yields an empty string when Name is absent.
-				return NetStandard.PdfSyntaxHelper.CopyStream(DisposeToolbar.SelectSolution("/Name", "/").Substring(1));
+				return NetStandard.PdfSyntaxHelper.UnescapeName(DisposeToolbar.SelectSolution("/Name", "/").Substring(1));
 			}
 			set
 			{
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Annotations
 					}
 					else
 					{
-						DisposeToolbar[Core.PdfNames.Name] = (Core.Cos.PdfCosObject)new Core.Cos.PdfCosName("/" + NetStandard.PdfSyntaxHelper.UpdateAspect(value));
+						DisposeToolbar[Core.PdfNames.Name] = (Core.Cos.PdfCosObject)new Core.Cos.PdfCosName("/" + NetStandard.PdfSyntaxHelper.EscapeName(value));
 					}
 				}
 			}

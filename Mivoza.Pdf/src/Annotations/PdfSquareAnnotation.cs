@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Annotations
 			double[] bbox = new double[] { 0, 0, width, height };
 			ap[Core.PdfNames.BBox] = (Core.Cos.PdfCosObject)new Core.Cos.PdfCosArray(bbox);
 
-			double[] matrix = NetStandard.PdfOperatorWriter.BuildBuilder(bbox, Rotation);
+			double[] matrix = NetStandard.PdfOperatorWriter.BuildPageRotationMatrix(bbox, Rotation);
 			ap[Core.PdfNames.Matrix] = (Core.Cos.PdfCosObject)new Core.Cos.PdfCosArray(matrix);
 
 			ap.InternalStream = new Core.PdfBlockStream();
@@ -220,14 +220,14 @@ namespace Mivoza.Pdf.Annotations
 			if (borderColor != null && borderWidth > 0)
 			{
 				int bColor = borderColor.AllocateAspect(doubleBuffer, 0);
-				NetStandard.PdfTokenWriter.FindDialog(ap.InternalStream, doubleBuffer, 0, bColor, true);
+				NetStandard.PdfTokenWriter.WriteColor(ap.InternalStream, doubleBuffer, 0, bColor, true);
 				operation = 2;
 			}
 
 			if (InteriorColor != null)
 			{
 				int innerColor = InteriorColor.AllocateAspect(doubleBuffer, 0);
-				NetStandard.PdfTokenWriter.FindDialog(ap.InternalStream, doubleBuffer, 0, innerColor, false);
+				NetStandard.PdfTokenWriter.WriteColor(ap.InternalStream, doubleBuffer, 0, innerColor, false);
 				// Adding the fill gives 1 without a border or 3 with one, e.g. red border plus
 				// white interior paints with "B".
 				operation += 1;

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return NetStandard.PdfSyntaxHelper.CopyStream(DisposeToolbar.SelectSolution("/Name", "/").Substring(1));
+				return NetStandard.PdfSyntaxHelper.UnescapeName(DisposeToolbar.SelectSolution("/Name", "/").Substring(1));
 			}
 			set
 			{
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Annotations
 					}
 					else
 					{
-						DisposeToolbar[Core.PdfNames.Name] = (Core.Cos.PdfCosObject)new Core.Cos.PdfCosName("/" + NetStandard.PdfSyntaxHelper.UpdateAspect(value));
+						DisposeToolbar[Core.PdfNames.Name] = (Core.Cos.PdfCosObject)new Core.Cos.PdfCosName("/" + NetStandard.PdfSyntaxHelper.EscapeName(value));
 					}
 				}
 			}

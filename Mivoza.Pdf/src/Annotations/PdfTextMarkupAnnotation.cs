@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Annotations
 
       appearanceStream[PdfNames.BBox] = new PdfCosArray(bBox);
 
-      var mx = PdfOperatorWriter.BuildBuilder(bBox, rotation);
+      var mx = PdfOperatorWriter.BuildPageRotationMatrix(bBox, rotation);
       appearanceStream[PdfNames.Matrix] = new PdfCosArray(mx);
 
       appearanceStream.InternalStream = new PdfBlockStream();

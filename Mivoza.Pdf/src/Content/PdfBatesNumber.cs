@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Content
 			}
 			PdfCosDictionary batesNumberDictionary = new PdfCosDictionary ();
 			customAttributes["/MIVOZA.PDF:BatesNumber"] = batesNumberDictionary;
-			batesNumberDictionary["/LastModified"] = new PdfCosString (Mivoza.Pdf.NetStandard.PdfValueConverter.UpdateAspect (DateTime.Now));
+			batesNumberDictionary["/LastModified"] = new PdfCosString (Mivoza.Pdf.NetStandard.PdfValueConverter.FormatPdfDate (DateTime.Now));
 			batesNumberDictionary["/Private"] = new PdfCosName ("/BatesN");
 			batesNumberDictionary["/DocSettings"] = new PdfCosString (documentIdentifierSettings);
 		}

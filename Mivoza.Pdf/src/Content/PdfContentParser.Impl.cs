@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Content
                            }
  
                            PdfObjectTokenType tokenType;
-                           currentSectorSize = nameAvailable.SearchPartition.SplitQueue(workBuffer, out tokenType);
+                           currentSectorSize = nameAvailable.Tokenizer.ReadToken(workBuffer, out tokenType);
  
                            if (currentSectorSize < 0)
                            {
@@ -112,28 +112,28 @@ namespace Mivoza.Pdf.Content
  
                            switch (tokenType)
                            {
-                                  case PdfObjectTokenType.timerAvailable:
-                                  case PdfObjectTokenType.fontHeader:
+                                  case PdfObjectTokenType.EndStream:
+                                  case PdfObjectTokenType.EndOfFile:
                                          {
                                                 isContentEnd = true;
                                                 break;
                                          }
  
-                                  case PdfObjectTokenType.messageAvailable:
+                                  case PdfObjectTokenType.ArrayStart:
                                          {
-                                                operand = nameAvailable.CopyStream(workBuffer, 0L, 0);
+                                                operand = nameAvailable.ReadArray(workBuffer, 0L, 0);
                                                 this.operandObjects.Add(operand);
                                                 break;
                                          }
  
-                                  case PdfObjectTokenType.currentId:
+                                  case PdfObjectTokenType.DictionaryStart:
                                          {
-                                                operand = nameAvailable.CopyAction(workBuffer, 0L, 0);
+                                                operand = nameAvailable.ReadDictionary(workBuffer, 0L, 0);
                                                 this.operandObjects.Add(operand);
                                                 break;
                                          }
  
-                                  case PdfObjectTokenType.nextFilter:
+                                  case PdfObjectTokenType.Name:
                                          {
                                                 string str = @"/" + WinAnsiEncoding.DeployMenuItem.DisconnectServer(workBuffer, 0, currentSectorSize);
                                                 operand = PdfNames.GetMatchingName(str);
@@ -142,8 +142,8 @@ namespace Mivoza.Pdf.Content
                                                 break;
                                          }
  
-                                  case PdfObjectTokenType.lastVariable:
-                                  case PdfObjectTokenType.valuesPosition:
+                                  case PdfObjectTokenType.Integer:
+                                  case PdfObjectTokenType.Real:
                                          {
                                                 // Index 0 is the counter, so at most 256 numbers fit
                                                 // before an operator; the 257th raises an error
@@ -158,12 +158,12 @@ namespace Mivoza.Pdf.Content
                                                 // operands and the values sit at indexes 1..count,
                                                 // so the third number of "1 0 0 1 50 700 cm" lands
                                                 // at index 3 and the count reaches 6.
-                                                numericOperands[(int)numericOperands[0]] = PdfValueConverter.SearchPlugin(workBuffer, 0, currentSectorSize);
+                                                numericOperands[(int)numericOperands[0]] = PdfValueConverter.ParseNumber(workBuffer, 0, currentSectorSize);
  
                                                 break;
                                          }
  
-                                  case PdfObjectTokenType.logHeader:
+                                  case PdfObjectTokenType.String:
                                          {
                                                 byte[] data = new byte[currentSectorSize];
                                                 Array.Copy(workBuffer, data, currentSectorSize);
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Content
                                                 break;
                                          }
  
-                                  case PdfObjectTokenType.firstCategory:
+                                  case PdfObjectTokenType.OtherKeyword:
                                          {
                                                 // The previous end becomes the new start, so the
                                                 // pair brackets the bytes from the end of the last
@@ -713,29 +713,29 @@ namespace Mivoza.Pdf.Content
            {
                   if (imageDictionary == null)
                   {
-                         imageDictionary = nameAvailable.CopyAction(workBuffer, 0L, 0);
+                         imageDictionary = nameAvailable.ReadDictionary(workBuffer, 0L, 0);
                   }
  
                   // A single whitespace byte, or a CR LF pair, after the image-data keyword is
                   // part of the syntax and not image data, so it is skipped.
-                  int searchRange = nameAvailable.SearchPlugin.Peek();
+                  int searchRange = nameAvailable.Stream.Peek();
  
                   if (searchRange == '\r' || searchRange == '\n' || searchRange == ' ')
                   {
-                         nameAvailable.SearchPlugin.ReadByte();
-                         int nextCode = nameAvailable.SearchPlugin.Peek();
+                         nameAvailable.Stream.ReadByte();
+                         int nextCode = nameAvailable.Stream.Peek();
  
                          if (searchRange == '\r' && nextCode == '\n')
                          {
-                                searchRange = nameAvailable.SearchPlugin.ReadByte();
+                                searchRange = nameAvailable.Stream.ReadByte();
                          }
                          else if (searchRange == ' ' && nextCode == '\r')
                          {
-                                nameAvailable.SearchPlugin.ReadByte();
-                                nextCode = nameAvailable.SearchPlugin.Peek();
+                                nameAvailable.Stream.ReadByte();
+                                nextCode = nameAvailable.Stream.Peek();
                                 if (nextCode == '\n')
                                 {
-                                       searchRange = nameAvailable.SearchPlugin.ReadByte();
+                                       searchRange = nameAvailable.Stream.ReadByte();
                                 }
                          }
                   }
@@ -806,22 +806,22 @@ namespace Mivoza.Pdf.Content
  
                   if (decodeImageData)
                   {
-                         dictionary.InternalStream = nameAvailable.SearchPlugin;
+                         dictionary.InternalStream = nameAvailable.Stream;
  
                          dictionary.EnableReference = true;
  
-                         long oldPosition = nameAvailable.SearchPlugin.Position;
+                         long oldPosition = nameAvailable.Stream.Position;
                          image = PdfImageDecoder.Decode(dictionary, true, true, false, imageDecoderContext);
-                         long newPosition = nameAvailable.SearchPlugin.Position;
+                         long newPosition = nameAvailable.Stream.Position;
  
                          // When decoding did not move the stream, it is advanced by the decoded
                          // data length so the search for the end marker starts after the data.
                          if (oldPosition == newPosition)
                          {
-                                nameAvailable.SearchPlugin.Position += image.ImageStream.Length;
+                                nameAvailable.Stream.Position += image.ImageStream.Length;
                          }
  
-                         searchRange = nameAvailable.SearchPlugin.Peek();
+                         searchRange = nameAvailable.Stream.Peek();
  
                          // Seeing 'I' here means the 'E' was already consumed, so the scan loop is
                          // primed as though it had just read 'E' after whitespace.
@@ -833,7 +833,7 @@ namespace Mivoza.Pdf.Content
                          else if (searchRange == 'E')
                          {
                                 lastSearchCode = ' ';
-                                nameAvailable.SearchPlugin.ReadByte();
+                                nameAvailable.Stream.ReadByte();
                          }
                   }
                   else if (dictionary[PdfNames.Filter] == null)
@@ -871,7 +871,7 @@ namespace Mivoza.Pdf.Content
                                        }
                          }
  
-                         nameAvailable.SearchPlugin.Position += height * rowByteCount;
+                         nameAvailable.Stream.Position += height * rowByteCount;
  
                          searchRange = ' ';
                   }
@@ -884,15 +884,15 @@ namespace Mivoza.Pdf.Content
                   {
                          if (searchRange == 'E')
                          {
-                                searchRange = nameAvailable.SearchPlugin.ReadByte();
+                                searchRange = nameAvailable.Stream.ReadByte();
  
                                 if (searchRange == 'I')
                                 {
-                                       int y = nameAvailable.SearchPlugin.Peek();
+                                       int y = nameAvailable.Stream.Peek();
  
-                                       if (PdfSyntaxHelper.SearchPlugin(y) && y!=0)
+                                       if (PdfSyntaxHelper.IsWhitespace(y) && y!=0)
                                        {
-                                              if (PdfSyntaxHelper.SearchPlugin(lastSearchCode) || lastSearchCode == 62 || lastSearchCode == 126)
+                                              if (PdfSyntaxHelper.IsWhitespace(lastSearchCode) || lastSearchCode == 62 || lastSearchCode == 126)
                                               {
                                                      break;
                                               }
@@ -901,7 +901,7 @@ namespace Mivoza.Pdf.Content
                          }
  
                          lastSearchCode = searchRange;
-                         searchRange = nameAvailable.SearchPlugin.ReadByte();
+                         searchRange = nameAvailable.Stream.ReadByte();
                   }
  
                   return image;

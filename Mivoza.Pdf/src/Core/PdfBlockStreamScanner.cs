@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Core
             while (true)
             {
                 int next = this.stream.Peek();
-                if (next < 0 || PdfLexer.ViewLine(next) || PdfLexer.UnregisterStream(next) || next == '%')
+                if (next < 0 || PdfLexer.IsWhitespace(next) || PdfLexer.IsDelimiter(next) || next == '%')
                 {
                     break;
                 }
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Core
                     while (c >= 0 && c != '\r' && c != '\n');
                     continue;
                 }
-                if (!PdfLexer.ViewLine(c))
+                if (!PdfLexer.IsWhitespace(c))
                 {
                     return c;
                 }
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Core
                 int digit = HexValue(c);
                 if (digit < 0)
                 {
-                    if (PdfLexer.ViewLine(c))
+                    if (PdfLexer.IsWhitespace(c))
                     {
                         continue;
                     }

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		internal static string Format(string pdfDate)
 		{
-			DateTime value = PdfValueConverter.CopyStream(pdfDate);
+			DateTime value = PdfValueConverter.ParsePdfDate(pdfDate);
 			if (value == DateTime.MinValue)
 			{
 				return pdfDate;

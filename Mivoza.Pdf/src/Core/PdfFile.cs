@@ -60,8 +60,8 @@ namespace Mivoza.Pdf.Core
 		{
 			OpenFile(stream, password);
 
-			catalog = parser.AttachPath;
-			documentInfo = parser.SortPath;
+			catalog = parser.Catalog;
+			documentInfo = parser.DocumentInfo;
 			securityHandler = parser.SecurityHandler;
 
 			random = TestStream();
@@ -116,15 +116,15 @@ namespace Mivoza.Pdf.Core
 			// the parser set one up, and the stream position is restored for the caller.
 			var foffset = stream.Position;
 			var fileParser = new PdfFileParser(stream);
-			var fileFound = fileParser.InsertAction();
+			var fileFound = fileParser.ReadFileStructure();
 			if (!fileFound)
 			{
-				fileFound = fileParser.DisableProject(foffset);
+				fileFound = fileParser.RebuildXrefTable(foffset);
 			}
 
 			if (fileFound)
 			{
-				var passwordValid = fileParser.ShowServer("", 0);
+				var passwordValid = fileParser.CheckPassword("", 0);
 			}
 
 			stream.Position = foffset;
@@ -200,14 +200,14 @@ namespace Mivoza.Pdf.Core
 			var passwordValid = false;
 			var position = stream.Position;
 			var fileParser = new PdfFileParser(stream);
-			var fileFound = fileParser.InsertAction();
+			var fileFound = fileParser.ReadFileStructure();
 			if (!fileFound)
 			{
-				fileFound = fileParser.DisableProject(position);
+				fileFound = fileParser.RebuildXrefTable(position);
 			}
 			if (fileFound)
 			{
-				passwordValid = fileParser.ShowServer(password, passwordType);
+				passwordValid = fileParser.CheckPassword(password, passwordType);
 			}
 			stream.Position = position;
 
@@ -287,10 +287,10 @@ namespace Mivoza.Pdf.Core
 			string metadata = null;
 
 			// /Metadata may be a direct stream or an indirect reference.
-			var metadataStream = parser.AttachPath[PdfNames.Metadata] as PdfCosStream;
+			var metadataStream = parser.Catalog[PdfNames.Metadata] as PdfCosStream;
 			if (metadataStream == null)
 			{
-				var metadataReference = parser.AttachPath[PdfNames.Metadata] as PdfCosIndirectReference;
+				var metadataReference = parser.Catalog[PdfNames.Metadata] as PdfCosIndirectReference;
 				if (metadataReference != null)
 				{
 					metadataStream = GetCosObjectByNumber((uint)metadataReference.ObjectNumber) as PdfCosStream;
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Core
 		/// <returns>Content of this page in the form of PdfPageContent instance.</returns>
 		public PdfPageContent ExtractPageContent(int pageNumber, PdfVisualRectangle clipRectangle, bool includeAnnotations = false, bool includeFormFields = false)
 		{
-			var cropBox = parser.ViewAssistant(pageNumber);
+			var cropBox = parser.LoadPageContentEntries(pageNumber);
 
 			if (clipRectangle != null)
 			{
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.Core
 		{
 			PdfPageOptionalContent conentOcg = null;
 
-			var cropBox = parser.ViewAssistant(pageNumber);
+			var cropBox = parser.LoadPageContentEntries(pageNumber);
 
 			var contents = cropBox[PdfNames.Contents] as PdfCosArray;
 			if (contents == null)
@@ -715,9 +715,9 @@ namespace Mivoza.Pdf.Core
 
 				ConvertLinkDestinations(pg);
 
-				pg.SelectResource(parser.SaveOptions);
+				pg.SelectResource(parser.AcroForm);
 
-				pg.DeleteDisk(parser.HideActivator);
+				pg.DeleteDisk(parser.OptionalContentProperties);
 
 				newPages[i] = pg;
 			}
@@ -766,7 +766,7 @@ namespace Mivoza.Pdf.Core
 						// dictionary.
 						if (newPageObjNumber != -1)
 						{
-							var newPageIndex = parser.SaveComponent(newPageObjNumber);
+							var newPageIndex = parser.GetPageIndex(newPageObjNumber);
 							if (newPageIndex >= 0)
 							{
 								directDestination.UpdateAspect[0] = new PdfCosNumber(newPageIndex);
@@ -788,7 +788,7 @@ namespace Mivoza.Pdf.Core
 		/// <returns>Collection of JavaScript fragments.</returns>
 		public PdfJavaScriptBlockCollection ExtractJavaScriptFragments()
 		{
-			parser.GenerateDomain();
+			parser.LoadJavaScript();
 
 			return new PdfJavaScriptBlockCollection(catalog);
 		}
@@ -809,7 +809,7 @@ namespace Mivoza.Pdf.Core
 		/// <returns>Collection of named destination collection.</returns>
 		public PdfNamedDestinationCollection ExtractNamedDestinations(bool enableFastLookup)
 		{
-			parser.DisableForm();
+			parser.LoadNamedDestinations();
 
 			var namedDestCollection = new PdfNamedDestinationCollection(catalog, enableFastLookup);
 
@@ -824,7 +824,7 @@ namespace Mivoza.Pdf.Core
 					var pageRef = directDestination.UpdateAspect[0] as PdfCosIndirectReference;
 					if (pageRef != null)
 					{
-						var pageNumber = parser.SaveComponent(pageRef.ObjectNumber);
+						var pageNumber = parser.GetPageIndex(pageRef.ObjectNumber);
 						if (pageNumber >= 0)
 						{
 							directDestination.UpdateAspect[0] = new PdfCosNumber(pageNumber);
@@ -849,7 +849,7 @@ namespace Mivoza.Pdf.Core
 		/// <returns>Collection of PDF file attachments.</returns>
 		public PdfDocumentFileAttachmentCollection ExtractFileAttachments()
 		{
-			parser.SelectConfig(true);
+			parser.LoadEmbeddedFiles(true);
 
 			return new PdfDocumentFileAttachmentCollection(catalog);
 		}
@@ -862,7 +862,7 @@ namespace Mivoza.Pdf.Core
 		{
 			var pdfDoc = new PdfFixedDocument();
 
-			var first = parser.FreeConfig();
+			var first = parser.LoadOutlines();
 			if (first != null)
 			{
 				var next = first[PdfNames.First] as PdfCosDictionary;
@@ -891,7 +891,7 @@ namespace Mivoza.Pdf.Core
 					var pageRef = directDestination.UpdateAspect[0] as PdfCosIndirectReference;
 					if (pageRef != null)
 					{
-						var pageNumber = parser.SaveComponent(pageRef.ObjectNumber);
+						var pageNumber = parser.GetPageIndex(pageRef.ObjectNumber);
 						if (pageNumber >= 0)
 						{
 							directDestination.UpdateAspect[0] = new PdfCosNumber(pageNumber);
@@ -915,7 +915,7 @@ namespace Mivoza.Pdf.Core
 							var pageRef = directDestination.UpdateAspect[0] as PdfCosIndirectReference;
 							if (pageRef != null)
 							{
-								var pageNumber = parser.SaveComponent(pageRef.ObjectNumber);
+								var pageNumber = parser.GetPageIndex(pageRef.ObjectNumber);
 								if (pageNumber >= 0)
 								{
 									directDestination.UpdateAspect[0] = new PdfCosNumber(pageNumber);
@@ -1057,8 +1057,8 @@ namespace Mivoza.Pdf.Core
 				throw new PdfException("Cannot load PDF file.", ex);
 			}
 
-			catalog = parser.AttachPath;
-			documentInfo = parser.SortPath;
+			catalog = parser.Catalog;
+			documentInfo = parser.DocumentInfo;
 			securityHandler = parser.SecurityHandler;
 
 			random = TestStream();
@@ -1068,8 +1068,8 @@ namespace Mivoza.Pdf.Core
 		{
 			OpenFile(stream, password);
 
-			parser.SelectAssembly();
-			parser.FormatDrive();
+			parser.LoadPageDictionaries();
+			parser.LoadAllObjectsAndStreamData();
 			parser.ResolveAllReferences();
 		}
 
@@ -1080,27 +1080,27 @@ namespace Mivoza.Pdf.Core
 			var foffset = stream.Position;
 
 			parser = new PdfFileParser(stream);
-			var fileFound = parser.InsertAction();
+			var fileFound = parser.ReadFileStructure();
 			if (!fileFound)
 			{
-				fileFound = parser.DisableProject(foffset);
+				fileFound = parser.RebuildXrefTable(foffset);
 			}
 
 			if (fileFound)
 			{
-				parser.AllocateAspect(password);
+				parser.SetupSecurityHandler(password);
 
-				parser.CopyCondition();
+				parser.LoadCatalog();
 
-				parser.SplitSelection();
+				parser.LoadDocumentInfo();
 
-				parser.DeployMenuItem();
+				parser.LoadAcroForm();
 
-				parser.TestStream();
+				parser.LoadOptionalContentProperties();
 
 				var trailer = parser.LoadPageTreeRoot();
 
-				parser.CloseActivator();
+				parser.LoadPageObjectNumbers();
 			}
 		}
 
@@ -1112,35 +1112,35 @@ namespace Mivoza.Pdf.Core
 
 			var xrefOffset = 0L;
 
-			var fileFound = parser.InsertAction();
+			var fileFound = parser.ReadFileStructure();
 			if (!fileFound)
 			{
-				fileFound = parser.DisableProject(foffset);
+				fileFound = parser.RebuildXrefTable(foffset);
 			}
 
 			if (fileFound)
 			{
 				// The offset is negated when the file's cross-reference is a stream. Later writes
 				// read the sign from previousXrefOffset.
-				xrefOffset = parser.ExtractDeployment;
-				if (parser.ListResource)
+				xrefOffset = parser.StartXrefOffset;
+				if (parser.UsesXrefStreams)
 				{
 					xrefOffset = -xrefOffset;
 				}
 
-				parser.AllocateAspect(password);
+				parser.SetupSecurityHandler(password);
 
-				parser.CopyCondition();
+				parser.LoadCatalog();
 
-				parser.SplitSelection();
+				parser.LoadDocumentInfo();
 
 				if (documentFeatures.EnablePages)
 				{
 					var rootTrailer = parser.LoadPageTreeRoot();
-					parser.SelectAssembly();
+					parser.LoadPageDictionaries();
 				}
 
-				foreach (var key in parser.AttachPath.Keys)
+				foreach (var key in parser.Catalog.Keys)
 				{
 					switch (key)
 					{
@@ -1217,11 +1217,11 @@ namespace Mivoza.Pdf.Core
 				{
 					for (var i = 0; i < parser.PageCount; i++)
 					{
-						var page = parser.RemovePlugin(i, documentFeatures.EnablePageAnnotations, documentFeatures.EnablePageGraphics);
+						var page = parser.LoadPage(i, documentFeatures.EnablePageAnnotations, documentFeatures.EnablePageGraphics);
 					}
 				}
 
-				parser.AttachPath.HideActivator = false;
+				parser.Catalog.HideActivator = false;
 			}
 
 			return xrefOffset;
@@ -1255,7 +1255,7 @@ namespace Mivoza.Pdf.Core
 			var header = catalog.GetKeyValueAsString(PdfNames.Version, "/1.4");
 			header = header.Substring(1);
 
-			PdfTokenWriter.CopyBuilder(stream, header);
+			PdfTokenWriter.WriteFileHeader(stream, header);
 
 			if (headerBytes != null)
 			{
@@ -1270,7 +1270,7 @@ namespace Mivoza.Pdf.Core
 			// Object numbers start at 1 because 0 is the free-list head. Info and the encryption
 			// dictionary are numbered first, followed by everything reachable from the catalog.
 			var nextObjectNumber = 1L;
-			wa.ChangePlugin = nextObjectNumber;
+			wa.TrailerPosition = nextObjectNumber;
 
 			if (documentInfo != null)
 			{
@@ -1290,9 +1290,9 @@ namespace Mivoza.Pdf.Core
 				nextObjectNumber = cosObject.AssignObjectNumberNoCheck(wa, nextObjectNumber);
 			}
 
-			// One slot per object number from 0 up to the last number assigned. With ChangePlugin
+			// One slot per object number from 0 up to the last number assigned. With TrailerPosition
 			// at 1, the length equals nextObjectNumber.
-			wa.PublishServer = new long[nextObjectNumber - wa.ChangePlugin + 1];
+			wa.ObjectOffsets = new long[nextObjectNumber - wa.TrailerPosition + 1];
 
 			if (documentInfo != null)
 			{
@@ -1303,10 +1303,10 @@ namespace Mivoza.Pdf.Core
 				// The encryption dictionary is saved under a plain handler, because its own
 				// strings must stay unencrypted for a reader to decrypt the file. The previous
 				// handler is restored afterwards for the remaining objects.
-				var oldSecurityHandler = wa.SplitQueue;
-				wa.SplitQueue = new PassThroughSecurityHandler();
+				var oldSecurityHandler = wa.SecurityHandler;
+				wa.SecurityHandler = new PassThroughSecurityHandler();
 				encryptDictionary.Save(wa, encryptDictionary.ExtractDeployment);
-				wa.SplitQueue = oldSecurityHandler;
+				wa.SecurityHandler = oldSecurityHandler;
 			}
 
 			// Streams and the catalog are written as top-level objects. All other objects are
@@ -1337,8 +1337,8 @@ namespace Mivoza.Pdf.Core
 				var objStreamCosObjects = CreateObjectStreams(wa, allNonNumericCosObjects, ref nextObjectNumber);
 				// Object streams have taken new numbers, so the writer is given the updated count
 				// before anything is written.
-				wa.SortConnection(nextObjectNumber);
-				wa.ChangePlugin = nextObjectNumber;
+				wa.EnsureObjectOffsetCapacity(nextObjectNumber);
+				wa.TrailerPosition = nextObjectNumber;
 
 				// save the stream, catalog and info
 				var index = 0;
@@ -1365,18 +1365,18 @@ namespace Mivoza.Pdf.Core
 
 		private long WriteXrefTable(PdfSaveContext writer)
 		{
-			var xrefOffset = writer.QuoteResource.Position;
+			var xrefOffset = writer.Stream.Position;
 			// Entry lines are fixed at 20 bytes: a 10-digit offset, a 5-digit generation, the type
 			// and CRLF.
-			var sectionHeader = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", writer.PublishServer.Length);
-			PdfTokenWriter.ConnectPage(writer.QuoteResource, sectionHeader);
+			var sectionHeader = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", writer.ObjectOffsets.Length);
+			PdfTokenWriter.ConnectPage(writer.Stream, sectionHeader);
 
-			PdfTokenWriter.ConnectPage(writer.QuoteResource, "0000000000 65535 f\r\n");
+			PdfTokenWriter.ConnectPage(writer.Stream, "0000000000 65535 f\r\n");
 
-			for (var i = 1; i < writer.PublishServer.Length; i++)
+			for (var i = 1; i < writer.ObjectOffsets.Length; i++)
 			{
-				var entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.PublishServer[i]);
-				PdfTokenWriter.ConnectPage(writer.QuoteResource, entry);
+				var entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.ObjectOffsets[i]);
+				PdfTokenWriter.ConnectPage(writer.Stream, entry);
 			}
 
 			return xrefOffset;
@@ -1400,10 +1400,10 @@ namespace Mivoza.Pdf.Core
 			// the trailer keys in a stream instead.
 			if (previousOffset >= 0 && !useXrefStream)
 			{
-				PdfTokenWriter.ConnectPage(writer.QuoteResource, "trailer\r\n");
+				PdfTokenWriter.ConnectPage(writer.Stream, "trailer\r\n");
 
 				var trailer = new PdfCosDictionary();
-				trailer[PdfNames.Size] = new PdfCosNumber(writer.PublishServer.Length);
+				trailer[PdfNames.Size] = new PdfCosNumber(writer.ObjectOffsets.Length);
 				trailer[PdfNames.Root] = catalog;
 				if (documentInfo != null)
 				{
@@ -1429,7 +1429,7 @@ namespace Mivoza.Pdf.Core
 
 				if (useXrefStream)
 				{
-					xrefOffset = writer.QuoteResource.Position;
+					xrefOffset = writer.Stream.Position;
 					trailer = CreateXrefStream(writer, xrefOffset);
 					if (encryptDictionary != null)
 					{
@@ -1441,7 +1441,7 @@ namespace Mivoza.Pdf.Core
 					trailer = CreateIncrementalXrefStream(writer);
 				}
 				trailer[PdfNames.Root] = catalog;
-				trailer[PdfNames.Size] = new PdfCosNumber(writer.PublishServer.Length);
+				trailer[PdfNames.Size] = new PdfCosNumber(writer.ObjectOffsets.Length);
 				if (previousOffset != 0)
 				{
 					trailer[PdfNames.Prev] = new PdfCosNumber(Math.Abs(previousOffset));
@@ -1449,23 +1449,23 @@ namespace Mivoza.Pdf.Core
 				trailer[PdfNames.ID] = docId;
 				// The trailer or xref stream is saved with a plain handler so that its contents
 				// are not encrypted.
-				writer.SplitQueue = new PassThroughSecurityHandler();
+				writer.SecurityHandler = new PassThroughSecurityHandler();
 				trailer.Save(writer, 0);
 			}
 
 			// The bytes in trailerBytes are placed between the trailer and startxref.
-			PdfTokenWriter.ConnectPage(writer.QuoteResource, "\r\n");
+			PdfTokenWriter.ConnectPage(writer.Stream, "\r\n");
 
 			if (trailerBytes != null)
 			{
-				writer.QuoteResource.Write(trailerBytes, 0, trailerBytes.Length);
+				writer.Stream.Write(trailerBytes, 0, trailerBytes.Length);
 			}
 
-			PdfTokenWriter.ConnectPage(writer.QuoteResource, "startxref\r\n");
+			PdfTokenWriter.ConnectPage(writer.Stream, "startxref\r\n");
 			// The value after startxref points at the cross-reference table or stream written
 			// above.
-			PdfTokenWriter.DisconnectBuilder(writer.QuoteResource, new long[] { xrefOffset });
-			PdfTokenWriter.ConnectPage(writer.QuoteResource, "\r\n%%EOF\r\n");
+			PdfTokenWriter.WriteIntegers(writer.Stream, new long[] { xrefOffset });
+			PdfTokenWriter.ConnectPage(writer.Stream, "\r\n%%EOF\r\n");
 		}
 
 		internal PdfSaveContext PrintLine(Stream stream, PdfSecurityHandler encryptionHandler, long nextObjectNumber, int writerSeed)
@@ -1496,7 +1496,7 @@ namespace Mivoza.Pdf.Core
 
 			nextObjectNumber = AssignPageTreeNumbers(pages, wa, nextObjectNumber);
 
-			wa.ChangePlugin = nextObjectNumber;
+			wa.TrailerPosition = nextObjectNumber;
 
 			return wa;
 		}
@@ -1525,7 +1525,7 @@ namespace Mivoza.Pdf.Core
 
 		internal void FreeConfig(PdfSaveContext writer, byte[] documentId)
 		{
-			var nextObjectNumber = writer.ChangePlugin;
+			var nextObjectNumber = writer.TrailerPosition;
 
 			if (documentInfo != null)
 			{
@@ -1544,7 +1544,7 @@ namespace Mivoza.Pdf.Core
 			}
 
 			// Numbers assigned so far run up to nextObjectNumber - 1.
-			writer.SortConnection(nextObjectNumber - 1);
+			writer.EnsureObjectOffsetCapacity(nextObjectNumber - 1);
 
 			if (documentInfo != null)
 			{
@@ -1554,10 +1554,10 @@ namespace Mivoza.Pdf.Core
 			{
 				// The encryption dictionary is saved without encryption, and the writer's handler
 				// is restored afterwards.
-				var securityHandler = writer.SplitQueue;
-				writer.SplitQueue = new PassThroughSecurityHandler();
+				var securityHandler = writer.SecurityHandler;
+				writer.SecurityHandler = new PassThroughSecurityHandler();
 				encryptDictionary.Save(writer, encryptDictionary.ExtractDeployment);
-				writer.SplitQueue = securityHandler;
+				writer.SecurityHandler = securityHandler;
 			}
 
 			foreach (var kv in hashObjects)
@@ -1606,7 +1606,7 @@ namespace Mivoza.Pdf.Core
 
 			// Numbering continues after the objects that already exist in the file, so appended
 			// objects do not reuse old numbers.
-			hf.ChangePlugin = nextObjectNumber;
+			hf.TrailerPosition = nextObjectNumber;
 
 			if (documentInfo != null)
 			{
@@ -1618,7 +1618,7 @@ namespace Mivoza.Pdf.Core
 			{
 				nextObjectNumber = kv.Key.AssignObjectNumber(hf, nextObjectNumber);
 			}
-			hf.ChangePlugin = nextObjectNumber;
+			hf.TrailerPosition = nextObjectNumber;
 			// When the previous cross-reference was a stream (signalled by a negative offset), one
 			// more number is reserved for the new xref stream object.
 			if (previousXrefOffset < 0)
@@ -1628,7 +1628,7 @@ namespace Mivoza.Pdf.Core
 
 			// Indexed by object number. Slot 0 is the free-list head, and slots stay zero for
 			// objects not written in this update.
-			hf.PublishServer = new long[nextObjectNumber];
+			hf.ObjectOffsets = new long[nextObjectNumber];
 
 			if (documentInfo != null)
 			{
@@ -1645,36 +1645,36 @@ namespace Mivoza.Pdf.Core
 
 		private long WriteIncrementalXrefTable(PdfSaveContext writer, bool useXrefStream)
 		{
-			var xrefOffset = writer.QuoteResource.Position;
+			var xrefOffset = writer.Stream.Position;
 
 			if (!useXrefStream)
 			{
-				PdfTokenWriter.ConnectPage(writer.QuoteResource, "xref\n");
+				PdfTokenWriter.ConnectPage(writer.Stream, "xref\n");
 
-				for (var i = 1; i < writer.PublishServer.Length; i++)
+				for (var i = 1; i < writer.ObjectOffsets.Length; i++)
 				{
 					// Only objects written in this update get entries. Each contiguous run of
 					// non-zero offsets becomes a subsection. For example, offsets at 1, 2 and 4
 					// give the subsections "1 2" and "4 1".
-					if (writer.PublishServer[i] != 0)
+					if (writer.ObjectOffsets[i] != 0)
 					{
 						var entryCount = 0;
 						var j = i;
 
-						while (j < writer.PublishServer.Length && writer.PublishServer[j] != 0)
+						while (j < writer.ObjectOffsets.Length && writer.ObjectOffsets[j] != 0)
 						{
 							entryCount++;
 							j++;
 						}
 
 						var subSectionHeader = string.Format(CultureInfo.InvariantCulture, "{0} {1}\n", i, entryCount);
-						PdfTokenWriter.ConnectPage(writer.QuoteResource, subSectionHeader);
+						PdfTokenWriter.ConnectPage(writer.Stream, subSectionHeader);
 
 						j = i;
 						while (j < i + entryCount)
 						{
-							var entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.PublishServer[j]);
-							PdfTokenWriter.ConnectPage(writer.QuoteResource, entry);
+							var entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.ObjectOffsets[j]);
+							PdfTokenWriter.ConnectPage(writer.Stream, entry);
 							j++;
 						}
 
@@ -1684,9 +1684,9 @@ namespace Mivoza.Pdf.Core
 
 				// If nothing beyond "xref\n" (5 bytes) was written, an empty "0 0" subsection is
 				// added so the section is not left without one.
-				if (writer.QuoteResource.Position - xrefOffset <= 5)
+				if (writer.Stream.Position - xrefOffset <= 5)
 				{
-					PdfTokenWriter.ConnectPage(writer.QuoteResource, "0 0\n");
+					PdfTokenWriter.ConnectPage(writer.Stream, "0 0\n");
 				}
 			}
 
@@ -1713,8 +1713,8 @@ namespace Mivoza.Pdf.Core
 		{
 			// The xref stream is written last, so its own offset goes into the final slot. It is
 			// the largest offset in the table and sets the byte width of the middle field.
-			writer.PublishServer[writer.PublishServer.Length - 1] = xrefOffset;
-			var v = writer.PublishServer[writer.PublishServer.Length - 1];
+			writer.ObjectOffsets[writer.ObjectOffsets.Length - 1] = xrefOffset;
+			var v = writer.ObjectOffsets[writer.ObjectOffsets.Length - 1];
 			var size = 0;
 			// This counts how many bytes the largest offset needs. For example, 70000 (0x011170)
 			// needs 3 bytes, which gives /W [1 3 1].
@@ -1740,11 +1740,11 @@ namespace Mivoza.Pdf.Core
 
 			var i = 1;
 
-			while (i < writer.PublishServer.Length)
+			while (i < writer.ObjectOffsets.Length)
 			{
 				fb = 1;
 				sb = 0;
-				v = writer.PublishServer[i];
+				v = writer.ObjectOffsets[i];
 				// Negative slots are object stream members. The low byte becomes the third field
 				// (the index in the stream), and the remaining bits become the stream number
 				// written in the middle field. Together they form a type 2 entry.
@@ -1763,14 +1763,14 @@ namespace Mivoza.Pdf.Core
 			}
 
 			var xrefStream = new PdfCosStream();
-			writer.ChangePlugin = xrefStream.PublishDirectory(writer, writer.ChangePlugin);
+			writer.TrailerPosition = xrefStream.PublishDirectory(writer, writer.TrailerPosition);
 			xrefStream.InternalStream = Filter.QuoteResource(ms);
 			xrefStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			xrefStream[PdfNames.Type] = PdfNames.XRef;
 			xrefStream[PdfNames.W] = new PdfCosArray(new double[] { 1, size, 1 });
 			var indexArray = new PdfCosArray();
 			indexArray.Add(new PdfCosNumber(0));
-			indexArray.Add(new PdfCosNumber(writer.PublishServer.Length));
+			indexArray.Add(new PdfCosNumber(writer.ObjectOffsets.Length));
 			xrefStream[PdfNames.Index] = indexArray;
 			if (documentInfo != null)
 			{
@@ -1785,7 +1785,7 @@ namespace Mivoza.Pdf.Core
 			// The second-to-last slot is used as the largest offset to size the middle field. In
 			// the incremental layout the final slot is the one reserved in
 			// WriteIncrementalObjects.
-			var maxOffset = writer.PublishServer[writer.PublishServer.Length - 2];
+			var maxOffset = writer.ObjectOffsets[writer.ObjectOffsets.Length - 2];
 			var size = 0;
 			while (maxOffset > 0)
 			{
@@ -1799,16 +1799,16 @@ namespace Mivoza.Pdf.Core
 
 			var i = 1;
 
-			while (i < writer.PublishServer.Length)
+			while (i < writer.ObjectOffsets.Length)
 			{
 				// Slots that hold zero were not written in this update. Each run of non-zero slots
 				// becomes one /Index pair, "first count".
-				if (writer.PublishServer[i] != 0)
+				if (writer.ObjectOffsets[i] != 0)
 				{
 					var entryCount = 0;
 					var j = i;
 
-					while (j < writer.PublishServer.Length && writer.PublishServer[j] != 0)
+					while (j < writer.ObjectOffsets.Length && writer.ObjectOffsets[j] != 0)
 					{
 						entryCount++;
 						j++;
@@ -1821,7 +1821,7 @@ namespace Mivoza.Pdf.Core
 					while (j < i + entryCount)
 					{
 						ms.WriteByte(1);
-						var doffset = writer.PublishServer[j];
+						var doffset = writer.ObjectOffsets[j];
 						WriteBigEndian(doffset, bytes);
 						ms.Write(bytes, 0, size);
 						ms.WriteByte(0);
@@ -1837,7 +1837,7 @@ namespace Mivoza.Pdf.Core
 			}
 
 			var xrefStream = new PdfCosStream();
-			writer.ChangePlugin = xrefStream.PublishDirectory(writer, writer.ChangePlugin);
+			writer.TrailerPosition = xrefStream.PublishDirectory(writer, writer.TrailerPosition);
 			xrefStream.InternalStream = Filter.QuoteResource(ms);
 			xrefStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			xrefStream[PdfNames.Type] = PdfNames.XRef;
@@ -1871,7 +1871,7 @@ namespace Mivoza.Pdf.Core
 				// object stream's number in the upper bits and the object's index in that stream
 				// in the low byte. For example, index 3 inside object stream 12 is stored as -(12
 				// * 256 + 3) = -3075. CreateXrefStream later turns this back into a type 2 entry.
-				writer.PublishServer[cosObjects[i].Number] = -((nextObjectNumber << 8) + objectCount);
+				writer.ObjectOffsets[cosObjects[i].Number] = -((nextObjectNumber << 8) + objectCount);
 				objectCount++;
 
 				// An object stream is closed once it holds 256 objects (the count goes past 255),

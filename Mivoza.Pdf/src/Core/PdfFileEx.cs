@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Core
 				PdfCosStream valuesStream = null;
 				splitTabs = true;
 
-				var page = this.AllocateAspect.FreeResource(j);
+				var page = this.AllocateAspect.GetPage(j);
 				var contents = page[PdfNames.Contents] as PdfCosArray;
 
 				// A single stream in Contents is wrapped in a one-item array so the loop below can
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Core
 					}
 				}
 
-				this.AllocateAspect.AttachPath[PdfNames.AcroForm] = null;
+				this.AllocateAspect.Catalog[PdfNames.AcroForm] = null;
 
 				// The old contents are bracketed by q and Q so their graphics state cannot leak
 				// into the flattened widget drawing appended after them.
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Core
 				var pageDict = field.Widgets[widgetIndex].CosDictionary[PdfNames.P] as PdfCosDictionaryContainer;
                 if (pageDict != null)
                 {
-                    retval = this.AllocateAspect.SaveComponent(pageDict.OriginalObjectNumber);
+                    retval = this.AllocateAspect.GetPageIndex(pageDict.OriginalObjectNumber);
                 }
 			}
 
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Core
         private void UnregisterDeployment() {
             if (this.activeOptions == null) {
                 this.activeOptions = new PdfForm(null, new PdfCosDictionary());
-                var acroForm = this.AllocateAspect.AttachPath[PdfNames.AcroForm] as PdfCosDictionary;
+                var acroForm = this.AllocateAspect.Catalog[PdfNames.AcroForm] as PdfCosDictionary;
 
 				if (acroForm != null) {
 					var fields = acroForm[PdfNames.Fields] as PdfCosArray;
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Core
 		}
 
         private void ViewAssistant() {
-            var acroForm = this.AllocateAspect.AttachPath[PdfNames.AcroForm] as PdfCosDictionary;
+            var acroForm = this.AllocateAspect.Catalog[PdfNames.AcroForm] as PdfCosDictionary;
 
 			if (acroForm != null) {
 				var fields = acroForm[PdfNames.Fields] as PdfCosArray;

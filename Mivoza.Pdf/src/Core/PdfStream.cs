@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void RebuildControl(double[] values, int offset, int count, bool stroking)
         {
-            PdfTokenWriter.FindDialog(this, values, offset, count, stroking);
+            PdfTokenWriter.WriteColor(this, values, offset, count, stroking);
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void WriteRectangle(double left, double top, double right, double bottom, int rotation)
         {
-            PdfOperatorWriter.SortConnection(this, left, top, right, bottom, rotation);
+            PdfOperatorWriter.WritePageRotationTransform(this, left, top, right, bottom, rotation);
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void WriteMatrix(double a, double b, double c, double d, double e, double f)
         {
-            PdfOperatorWriter.TestStream(this, a, b, c, d, e, f);
+            PdfOperatorWriter.ConcatMatrix(this, a, b, c, d, e, f);
         }
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void ListResource(double left, double top, double width, double height, double angle)
         {
-            PdfOperatorWriter.ListResource(this, left, top, width, height, angle);
+            PdfOperatorWriter.Rectangle(this, left, top, width, height, angle);
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void UnregisterDeployment(double x, double y)
         {
-            PdfOperatorWriter.UnregisterDeployment(this, x, y);
+            PdfOperatorWriter.MoveTo(this, x, y);
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void ViewAssistant(double x, double y)
         {
-            PdfOperatorWriter.ViewAssistant(this, x, y);
+            PdfOperatorWriter.LineTo(this, x, y);
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void ProcessXmlFile()
         {
-            PdfOperatorWriter.ProcessXmlFile(this);
+            PdfOperatorWriter.ClosePath(this);
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void SortPciture(string colorSpaceName)
         {
-            PdfOperatorWriter.SortPciture(this, colorSpaceName);
+            PdfOperatorWriter.WriteStrokeColorSpace(this, colorSpaceName);
         }
 
         /// <summary>
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void CloseActivator(string colorSpaceName)
         {
-            PdfOperatorWriter.CloseActivator(this, colorSpaceName);
+            PdfOperatorWriter.WriteFillColorSpace(this, colorSpaceName);
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void DeployClient(PdfColorSpace colorSpace, double[] color, int offset, int count)
         {
-            PdfOperatorWriter.DeployClient(this, colorSpace, color, offset, count);
+            PdfOperatorWriter.WriteStrokeColor(this, colorSpace, color, offset, count);
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void FreeConfig()
         {
-            PdfOperatorWriter.FreeConfig(this);
+            PdfOperatorWriter.Stroke(this);
         }
 
         /// <summary>
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void GenerateDomain()
         {
-            PdfOperatorWriter.GenerateDomain(this);
+            PdfOperatorWriter.Fill(this);
         }
     }
 }

@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
                 if (dateString != null)
                 {
-                    return PdfValueConverter.CopyStream(dateString);
+                    return PdfValueConverter.ParsePdfDate(dateString);
                 }
                 else
                 {
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             {
                 // Assigning DateTime.MinValue stores the current local time instead, so the value
                 // read back differs from the value set.
-                string dString = PdfValueConverter.UpdateAspect(value == DateTime.MinValue ? DateTime.Now : value);
+                string dString = PdfValueConverter.FormatPdfDate(value == DateTime.MinValue ? DateTime.Now : value);
                 this.signatureStream[PdfNames.M] = new PdfCosString(dString);
             }
         }

@@ -34,8 +34,8 @@ namespace Mivoza.Pdf.DigitalSignatures
             CopyStream[PdfNames.SubFilter] = new PdfCosName("/adbe.pkcs7.detached");
             // The signing time is taken from the local clock when the object is constructed, not
             // when the signature is computed.
-            CopyStream[PdfNames.M] = new PdfCosString(PdfValueConverter.UpdateAspect(DateTime.Now));
-            string value = PdfValueConverter.BuildBuilder(new byte[signatureSize]);
+            CopyStream[PdfNames.M] = new PdfCosString(PdfValueConverter.FormatPdfDate(DateTime.Now));
+            string value = PdfValueConverter.ToHexString(new byte[signatureSize]);
             CopyStream[PdfNames.Contents] = new PdfCosRawString(value);
         }
 

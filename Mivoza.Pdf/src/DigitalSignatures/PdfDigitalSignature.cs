@@ -60,10 +60,10 @@ namespace Mivoza.Pdf.DigitalSignatures
             CopyStream[PdfNames.Filter] = new PdfCosName("/Adobe.PPKLite");
             CopyStream[PdfNames.SubFilter] = new PdfCosName("/adbe.pkcs7.detached");
             // Signing time is the local clock at construction, not at save time.
-            CopyStream[PdfNames.M] = new PdfCosString(PdfValueConverter.UpdateAspect(DateTime.Now));
+            CopyStream[PdfNames.M] = new PdfCosString(PdfValueConverter.FormatPdfDate(DateTime.Now));
             // Contents is reserved as contentsLength zero bytes so the signature can be written in
             // place later without shifting file offsets.
-            string encodedContents = PdfValueConverter.BuildBuilder(new byte[contentsLength]);
+            string encodedContents = PdfValueConverter.ToHexString(new byte[contentsLength]);
             CopyStream[PdfNames.Contents] = new PdfCosRawString(encodedContents);
             digestAlgorithm = PdfDigitalSignatureDigestAlgorithm.Sha256;
             timeStampDigestAlgorithm = PdfDigitalSignatureDigestAlgorithm.Sha256;

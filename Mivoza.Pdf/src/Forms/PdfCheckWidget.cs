@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Forms
 						{
 							// Any appearance key other than "/Off" is taken as the on-state name;
 							// the leading slash is stripped before the value is stored.
-							exportValue = PdfSyntaxHelper.CopyStream(key.Substring(1));
+							exportValue = PdfSyntaxHelper.UnescapeName(key.Substring(1));
 							
 							// The option array is looked up on the widget first and then on its
 							// parent, so a widget inherits the field's export options.
@@ -139,11 +139,11 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				string appearanceKey = "";
-				// Unindexed widgets use the export value, passed through UpdateAspect, as the
+				// Unindexed widgets use the export value, passed through EscapeName, as the
 				// on-state name; indexed widgets use the index, so option 2 gives "/2".
 				if (this.optionIndex == -1)
 				{
-					appearanceKey = "/" + PdfSyntaxHelper.UpdateAspect(this.ExportValue);
+					appearanceKey = "/" + PdfSyntaxHelper.EscapeName(this.ExportValue);
 				}
 				else
 				{
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// The old on-state key is computed before the value changes so the existing
 					// normal stream can be moved under the new key.
-					string oldAppearanceKey = "/" + PdfSyntaxHelper.UpdateAspect(this.exportValue);
+					string oldAppearanceKey = "/" + PdfSyntaxHelper.EscapeName(this.exportValue);
 
 					this.exportValue = value;
 
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Forms
 							PdfCosObject normalStreamPointer = normalAppearanceDictionary[oldAppearanceKey];
 
 							normalAppearanceDictionary.HideServer(oldAppearanceKey);
-							normalAppearanceDictionary["/" + PdfSyntaxHelper.UpdateAspect(this.exportValue)] = normalStreamPointer;
+							normalAppearanceDictionary["/" + PdfSyntaxHelper.EscapeName(this.exportValue)] = normalStreamPointer;
 						}
 					}
 				}
@@ -345,8 +345,8 @@ namespace Mivoza.Pdf.Forms
 				if (this.optionIndex == -1)
 				{
 					// This compares against the raw export value, while DisableProject passes the
-					// value through UpdateAspect, so the two can differ for values that
-					// UpdateAspect changes.
+					// value through EscapeName, so the two can differ for values that
+					// EscapeName changes.
 					return this.ProcessPackage == "/" + this.ExportValue;
 				}
 
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Forms
 						// others are turned off, so the field holds at most one on-value.
 						if(checkWidget.ExportValue == this.ExportValue)
 						{
-							checkWidget.ProcessPackage = PdfSyntaxHelper.CopyStream(checkWidget.DisableProject);
+							checkWidget.ProcessPackage = PdfSyntaxHelper.UnescapeName(checkWidget.DisableProject);
 							parent[PdfNames.V] = new PdfCosName(checkWidget.ProcessPackage);
 						}
 						else
@@ -531,9 +531,9 @@ namespace Mivoza.Pdf.Forms
 		private void SetStateAppearance(string annotationState, string appearanceKey, PdfAnnotationAppearance stateAppearance)
 		{
 			// The key is normalised the same way as DisableProject: the slash is stripped, the
-			// name passed through UpdateAspect, and the slash put back.
+			// name passed through EscapeName, and the slash put back.
 			appearanceKey = appearanceKey.Substring(1);
-			appearanceKey = PdfSyntaxHelper.UpdateAspect(appearanceKey);
+			appearanceKey = PdfSyntaxHelper.EscapeName(appearanceKey);
 			appearanceKey = "/" + appearanceKey;
 
 			if (stateAppearance != null)
@@ -731,56 +731,56 @@ namespace Mivoza.Pdf.Forms
 			if (textColor != null)
 			{
 				int num2 = textColor.AllocateAspect(this.doubleBuffer, 0);
-				PdfOperatorWriter.CloseActivator(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace.SearchOutline);
+				PdfOperatorWriter.WriteFillColorSpace(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace.SearchOutline);
 				PdfOperatorWriter.WriteFillColor(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace, this.doubleBuffer, 0, num2);
-                PdfOperatorWriter.SortPciture(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace.SearchOutline);
-				PdfOperatorWriter.DeployClient(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace, this.doubleBuffer, 0, num2);
+                PdfOperatorWriter.WriteStrokeColorSpace(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace.SearchOutline);
+				PdfOperatorWriter.WriteStrokeColor(stateAppearance.Graphics.SearchPlugin.InternalStream, textColor.ColorSpace, this.doubleBuffer, 0, num2);
 
 				PdfCheckStyle checkBoxCheckSymbolStyle = this.CheckStyle;
 				switch (checkBoxCheckSymbolStyle)
 				{
 					case PdfCheckStyle.Check:
-						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, checkContentArea.LLX, checkContentArea.URY);
+						PdfOperatorWriter.ConcatMatrix(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, checkContentArea.LLX, checkContentArea.URY);
 						// The check path is drawn in a box about 11.83 by 11.426 units, so this
 						// scale stretches it to fill the content area.
-						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.Width / 11.83, 0d, 0d, checkContentArea.Height / 11.426, 0d, 0d);
-						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, -1.3007813, 1.4000387);
+						PdfOperatorWriter.ConcatMatrix(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.Width / 11.83, 0d, 0d, checkContentArea.Height / 11.426, 0d, 0d);
+						PdfOperatorWriter.ConcatMatrix(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, -1.3007813, 1.4000387);
 						// The y axis is flipped because the path is laid out downward from the
 						// top-left corner placed at LLX, URY.
-						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, -1d, 0d, 0d);
+						PdfOperatorWriter.ConcatMatrix(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, -1d, 0d, 0d);
 						string checkMark = "12.867188 1.4000387 m 13.130859 1.85707 l 11.414063 3.0699606 9.8232422 4.6051168 8.3583984 6.4625387 c 6.8935547 8.3199606 5.8359375 10.139297 5.1855469 11.920547 c 4.7988281 12.175429 l 4.4648438 12.392226 4.1777344 12.609023 3.9375 12.82582 c 3.8964844 12.614882 3.7822266 12.275039 3.5947266 11.806289 c 3.3925781 11.305312 l 2.953125 10.221328 2.5825195 9.4640036 2.2807617 9.0333395 c 1.9790039 8.6026754 1.6523438 8.3697653 1.3007813 8.334609 c 1.7753906 7.9010153 2.1884766 7.6842184 2.5400391 7.6842184 c 3.0263672 7.6842184 3.5595703 8.3375387 4.1396484 9.6441793 c 4.4560547 10.347304 l 5.4931641 8.4898825 6.7456055 6.778945 8.2133789 5.2144918 c 9.6811523 3.6500387 11.232422 2.3785543 12.867188 1.4000387 c f "; 
 						
 						PdfTokenWriter.ConnectPage(stateAppearance.Graphics.SearchPlugin.InternalStream, checkMark);
 						break;
 					case PdfCheckStyle.Circle:
 						PdfOperatorWriter.Ellipse(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY, checkContentArea.Width, checkContentArea.Height, 0d);
-						PdfOperatorWriter.GenerateDomain(stateAppearance.Graphics.SearchPlugin.InternalStream);
+						PdfOperatorWriter.Fill(stateAppearance.Graphics.SearchPlugin.InternalStream);
 						break;
 					case PdfCheckStyle.Cross:
 						// The cross is two stroked diagonals with a line width of 1.
 						PdfOperatorWriter.WriteLineWidth(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d);
-						PdfOperatorWriter.ExtractDeployment(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY, checkContentArea.URX, checkContentArea.URY);
-						PdfOperatorWriter.ExtractDeployment(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.URY, checkContentArea.URX, checkContentArea.LLY);
-						PdfOperatorWriter.FreeConfig(stateAppearance.Graphics.SearchPlugin.InternalStream);
+						PdfOperatorWriter.Line(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY, checkContentArea.URX, checkContentArea.URY);
+						PdfOperatorWriter.Line(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.URY, checkContentArea.URX, checkContentArea.LLY);
+						PdfOperatorWriter.Stroke(stateAppearance.Graphics.SearchPlugin.InternalStream);
 						break;
 					case PdfCheckStyle.Diamond:
-						PdfOperatorWriter.UnregisterDeployment(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY + (checkContentArea.Height / 2));
-						PdfOperatorWriter.ViewAssistant(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX + (checkContentArea.Width / 2), checkContentArea.URY);
-						PdfOperatorWriter.ViewAssistant(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.URX, checkContentArea.LLY + (checkContentArea.Height / 2));
-						PdfOperatorWriter.ViewAssistant(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX + (checkContentArea.Width / 2), checkContentArea.LLY);
-						PdfOperatorWriter.GenerateDomain(stateAppearance.Graphics.SearchPlugin.InternalStream);
+						PdfOperatorWriter.MoveTo(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY + (checkContentArea.Height / 2));
+						PdfOperatorWriter.LineTo(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX + (checkContentArea.Width / 2), checkContentArea.URY);
+						PdfOperatorWriter.LineTo(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.URX, checkContentArea.LLY + (checkContentArea.Height / 2));
+						PdfOperatorWriter.LineTo(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX + (checkContentArea.Width / 2), checkContentArea.LLY);
+						PdfOperatorWriter.Fill(stateAppearance.Graphics.SearchPlugin.InternalStream);
 						break;
 					case PdfCheckStyle.Square:
-						PdfOperatorWriter.ListResource(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY, checkContentArea.Width, checkContentArea.Height, 0d);
-						PdfOperatorWriter.GenerateDomain(stateAppearance.Graphics.SearchPlugin.InternalStream);
+						PdfOperatorWriter.Rectangle(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.LLX, checkContentArea.LLY, checkContentArea.Width, checkContentArea.Height, 0d);
+						PdfOperatorWriter.Fill(stateAppearance.Graphics.SearchPlugin.InternalStream);
 						break;
 					case PdfCheckStyle.Star:
-						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, checkContentArea.LLX, checkContentArea.URY);
+						PdfOperatorWriter.ConcatMatrix(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, checkContentArea.LLX, checkContentArea.URY);
 						// The star path spans about 11.9 by 11.324 units and is scaled and flipped
 						// the same way as the check mark.
-						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.Width / 11.9, 0d, 0d, checkContentArea.Height / 11.324, 0d, 0d);
-						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, -1.7688802, 3.052578);
-						PdfOperatorWriter.TestStream(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, -1d, 0d, 0d);
+						PdfOperatorWriter.ConcatMatrix(stateAppearance.Graphics.SearchPlugin.InternalStream, checkContentArea.Width / 11.9, 0d, 0d, checkContentArea.Height / 11.324, 0d, 0d);
+						PdfOperatorWriter.ConcatMatrix(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, 1d, -1.7688802, 3.052578);
+						PdfOperatorWriter.ConcatMatrix(stateAppearance.Graphics.SearchPlugin.InternalStream, 1d, 0d, 0d, -1d, 0d, 0d);
 
 						string starMark = "7.71875 3.052578 m 9.1236982 7.3774481 l 13.66862 7.3774481 l 9.9954424 10.051928 l 11.400391 14.376797 l 7.71875 11.702318 l 4.0371094 14.376797 l 5.4420571 10.051928 l 1.7688802 7.3774481 l 6.3138022 7.3774481 l f";
 						PdfTokenWriter.ConnectPage(stateAppearance.Graphics.SearchPlugin.InternalStream, starMark);

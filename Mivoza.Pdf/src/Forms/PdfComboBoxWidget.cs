@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Forms
 			double[] adjusts = this.ExitClient(this.appearance, false);
             // The adjusts array holds left, bottom, right and top insets; for example a 100x20 box
             // with all insets at 1 gives a 98x18 area.
-            PdfOperatorWriter.ListResource(this.appearance.Graphics.SearchPlugin.InternalStream, adjusts[0], adjusts[1], width - adjusts[0] - adjusts[2], height - adjusts[1] - adjusts[3], 0d);
+            PdfOperatorWriter.Rectangle(this.appearance.Graphics.SearchPlugin.InternalStream, adjusts[0], adjusts[1], width - adjusts[0] - adjusts[2], height - adjusts[1] - adjusts[3], 0d);
             PdfOperatorWriter.Clip(this.appearance.Graphics.SearchPlugin.InternalStream);
 
 			if (this.Font == null)

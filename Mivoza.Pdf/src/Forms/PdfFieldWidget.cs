@@ -747,15 +747,15 @@ namespace Mivoza.Pdf.Forms
                 double width = appearance.Width;
                 double height = appearance.Height;
 
-                PdfOperatorWriter.UnregisterDeployment(appearance.Graphics.SearchPlugin.InternalStream, 0, 0);
-                PdfOperatorWriter.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, width, 0);
-                PdfOperatorWriter.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, width, height);
-                PdfOperatorWriter.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, 0, height);
-                PdfOperatorWriter.ProcessXmlFile(appearance.Graphics.SearchPlugin.InternalStream);
-                PdfOperatorWriter.CloseActivator(appearance.Graphics.SearchPlugin.InternalStream, fillColor.ColorSpace.SearchOutline);
+                PdfOperatorWriter.MoveTo(appearance.Graphics.SearchPlugin.InternalStream, 0, 0);
+                PdfOperatorWriter.LineTo(appearance.Graphics.SearchPlugin.InternalStream, width, 0);
+                PdfOperatorWriter.LineTo(appearance.Graphics.SearchPlugin.InternalStream, width, height);
+                PdfOperatorWriter.LineTo(appearance.Graphics.SearchPlugin.InternalStream, 0, height);
+                PdfOperatorWriter.ClosePath(appearance.Graphics.SearchPlugin.InternalStream);
+                PdfOperatorWriter.WriteFillColorSpace(appearance.Graphics.SearchPlugin.InternalStream, fillColor.ColorSpace.SearchOutline);
                 int componentCount = fillColor.AllocateAspect(doubleBuffer, 0);
                 PdfOperatorWriter.WriteFillColor(appearance.Graphics.SearchPlugin.InternalStream, fillColor.ColorSpace, doubleBuffer, 0, componentCount);
-                PdfOperatorWriter.GenerateDomain(appearance.Graphics.SearchPlugin.InternalStream);
+                PdfOperatorWriter.Fill(appearance.Graphics.SearchPlugin.InternalStream);
             }
         }
 
@@ -781,16 +781,16 @@ namespace Mivoza.Pdf.Forms
                     double width = appearance.Width;
                     double height = appearance.Height;
 
-                    PdfOperatorWriter.UnregisterDeployment(appearance.Graphics.SearchPlugin.InternalStream, borderWidth / 2, borderWidth / 2);
-                    PdfOperatorWriter.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, width - borderWidth / 2, borderWidth / 2);
-                    PdfOperatorWriter.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
-                    PdfOperatorWriter.ViewAssistant(appearance.Graphics.SearchPlugin.InternalStream, borderWidth / 2, height - borderWidth / 2);
-                    PdfOperatorWriter.ProcessXmlFile(appearance.Graphics.SearchPlugin.InternalStream);
-                    PdfOperatorWriter.SortPciture(appearance.Graphics.SearchPlugin.InternalStream, strokeColor.ColorSpace.SearchOutline);
+                    PdfOperatorWriter.MoveTo(appearance.Graphics.SearchPlugin.InternalStream, borderWidth / 2, borderWidth / 2);
+                    PdfOperatorWriter.LineTo(appearance.Graphics.SearchPlugin.InternalStream, width - borderWidth / 2, borderWidth / 2);
+                    PdfOperatorWriter.LineTo(appearance.Graphics.SearchPlugin.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
+                    PdfOperatorWriter.LineTo(appearance.Graphics.SearchPlugin.InternalStream, borderWidth / 2, height - borderWidth / 2);
+                    PdfOperatorWriter.ClosePath(appearance.Graphics.SearchPlugin.InternalStream);
+                    PdfOperatorWriter.WriteStrokeColorSpace(appearance.Graphics.SearchPlugin.InternalStream, strokeColor.ColorSpace.SearchOutline);
                     int componentCount = strokeColor.AllocateAspect(doubleBuffer, 0);
-                    PdfOperatorWriter.DeployClient(appearance.Graphics.SearchPlugin.InternalStream, strokeColor.ColorSpace, doubleBuffer, 0, componentCount);
+                    PdfOperatorWriter.WriteStrokeColor(appearance.Graphics.SearchPlugin.InternalStream, strokeColor.ColorSpace, doubleBuffer, 0, componentCount);
                     PdfOperatorWriter.WriteLineWidth(appearance.Graphics.SearchPlugin.InternalStream, borderWidth);
-                    PdfOperatorWriter.FreeConfig(appearance.Graphics.SearchPlugin.InternalStream);
+                    PdfOperatorWriter.Stroke(appearance.Graphics.SearchPlugin.InternalStream);
 
                     paddingTop = paddingRight = paddingBottom = paddingLeft = borderWidth;
                 }

@@ -664,14 +664,14 @@ namespace Mivoza.Pdf.Forms
 			// The FDF output is a header, object 1 holding the /FDF dictionary, and a trailer
 			// whose Root points to object 1.
 			PdfSaveContext fdfWriter = new PdfSaveContext(1, stream, new PassThroughSecurityHandler(), false);
-			fdfWriter.PublishServer = new long[2];
+			fdfWriter.ObjectOffsets = new long[2];
 			PdfTokenWriter.ConnectPage(stream, "%FDF-1.2\n");
 			var rootContainer = new PdfCosDictionaryContainer();
 			rootContainer.PublishDirectory(fdfWriter, 1);
 			PdfCosDictionary fdfDict = new PdfCosDictionary();
 			fdfDict[PdfNames.F] = new PdfCosString(pdfFileName);
 			PdfCosArray idArray = new PdfCosArray();
-			PdfCosRawString documentId = new PdfCosRawString(PdfValueConverter.BuildBuilder(_document.ID));
+			PdfCosRawString documentId = new PdfCosRawString(PdfValueConverter.ToHexString(_document.ID));
 			// The document ID is written for both ID entries.
 			idArray.Add(documentId);
 			idArray.Add(documentId);
@@ -739,7 +739,7 @@ namespace Mivoza.Pdf.Forms
 			writer.WriteEndElement();
 
 			writer.WriteStartElement("ids");
-			string id = PdfValueConverter.BuildBuilder(_document.ID);
+			string id = PdfValueConverter.ToHexString(_document.ID);
 			// The first and last characters of the ID string are dropped before it is written as
 			// an attribute.
 			id = id.Substring(1, id.Length - 2);
@@ -805,7 +805,7 @@ namespace Mivoza.Pdf.Forms
 					if (value.StartsWith("/"))
 					{
 						value = value.Substring(1);
-						value = PdfSyntaxHelper.CopyStream(value);
+						value = PdfSyntaxHelper.UnescapeName(value);
 					}
 					writer.WriteString(value);
 					writer.WriteEndElement();
@@ -879,7 +879,7 @@ namespace Mivoza.Pdf.Forms
 					if (value.StartsWith("/"))
 					{
 						value = value.Substring(1);
-						value = PdfSyntaxHelper.CopyStream(value);
+						value = PdfSyntaxHelper.UnescapeName(value);
 					}
 					writer.WriteString(value);
 				}

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Forms
 
 			double[] margins = ExitClient(this.appearance, false);
 
-			PdfOperatorWriter.ListResource(this.appearance.Graphics.SearchPlugin.InternalStream,
+			PdfOperatorWriter.Rectangle(this.appearance.Graphics.SearchPlugin.InternalStream,
 				margins[0],
 				margins[1],
 				aw - margins[0] - margins[2],

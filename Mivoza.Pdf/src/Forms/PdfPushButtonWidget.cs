@@ -444,7 +444,7 @@ namespace Mivoza.Pdf.Forms
 			// left, bottom, right and top offsets.
 			double[] m = ExitClient(appearance, mode == "/D");
 
-			PdfOperatorWriter.ListResource(appearance.Graphics.SearchPlugin.InternalStream, m[0], m[1], aw - m[0] - m[2], ah - m[1] - m[3], 0);
+			PdfOperatorWriter.Rectangle(appearance.Graphics.SearchPlugin.InternalStream, m[0], m[1], aw - m[0] - m[2], ah - m[1] - m[3], 0);
 			PdfOperatorWriter.Clip(appearance.Graphics.SearchPlugin.InternalStream);
 
 			string caption = this.Caption;

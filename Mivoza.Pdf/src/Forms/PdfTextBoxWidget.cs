@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Forms
             // The margins are ordered left, bottom, right, top, as the inner rectangle passed next
             // shows. For example, margins of 1 on a 100 by 20 box give a 98 by 18 area at (1, 1).
             double[] margin = ExitClient(appearance, false);
-            PdfOperatorWriter.ListResource(appearance.Graphics.SearchPlugin.InternalStream, margin[0], margin[1], width - margin[0] - margin[2], height - margin[1] - margin[3], 0);
+            PdfOperatorWriter.Rectangle(appearance.Graphics.SearchPlugin.InternalStream, margin[0], margin[1], width - margin[0] - margin[2], height - margin[1] - margin[3], 0);
             PdfOperatorWriter.Clip(appearance.Graphics.SearchPlugin.InternalStream);
 
             double cellWidth = 0;

@@ -492,7 +492,7 @@ public class PdfType3Glyph : PdfContentStreamContainer
             PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, " d1\n");
         }
 
-        PdfOperatorWriter.SortConnection(this.graphics.SearchPlugin.InternalStream, 0.0, 0.0, size.Width, size.Height, 0);
+        PdfOperatorWriter.WritePageRotationTransform(this.graphics.SearchPlugin.InternalStream, 0.0, 0.0, size.Width, size.Height, 0);
     }
 
     internal byte ExitClient

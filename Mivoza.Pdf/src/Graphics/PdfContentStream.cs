@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Graphics
             string name = tag.Value;
             // The tag value is passed through this conversion before being written, so the text
             // emitted can differ from tag.Value.
-            name = PdfSyntaxHelper.UpdateAspect(name, true);
+            name = PdfSyntaxHelper.EscapeName(name, true);
             // Tag operand first, then the operator, as PDF's postfix syntax requires. Every BMC
             // needs a later EMC from EndMarkedContent.
             PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " BMC ");
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.Graphics
 
             string name = tag.Value;
             // The same name conversion as in BeginMarkedContent is applied before writing.
-            name = PdfSyntaxHelper.UpdateAspect(name, true);
+            name = PdfSyntaxHelper.EscapeName(name, true);
             PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, name + " MP ");
         }
 
@@ -972,7 +972,7 @@ namespace Mivoza.Pdf.Graphics
         public void SetTextRendering(PdfTextRenderingMode textRenderingMode)
         {
             // The rendering mode is written as an integer operand rather than a real number.
-            PdfTokenWriter.DisconnectBuilder(this.graphics.SearchPlugin.InternalStream, new long[] { (int)textRenderingMode });
+            PdfTokenWriter.WriteIntegers(this.graphics.SearchPlugin.InternalStream, new long[] { (int)textRenderingMode });
             PdfTokenWriter.ConnectPage(this.graphics.SearchPlugin.InternalStream, "Tr ");
         }
 

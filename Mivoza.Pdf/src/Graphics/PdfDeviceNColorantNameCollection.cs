@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosName nameObject = namesArray.SortPath(i) as PdfCosName;
                 if (nameObject != null)
                 {
-                    string name = PdfSyntaxHelper.CopyStream(nameObject.Value.Substring(1));
+                    string name = PdfSyntaxHelper.UnescapeName(nameObject.Value.Substring(1));
                     // Calls the base method directly so that loading does not insert the names
                     // into namesArray a second time.
                     base.InsertItem(index, name);
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
             base.InsertItem(index, newItem);
             // Writes the same index into the array; this matches only while the array contains
             // names alone.
-            namesArray.Insert(index, new PdfCosName("/" + PdfSyntaxHelper.UpdateAspect(newItem)));
+            namesArray.Insert(index, new PdfCosName("/" + PdfSyntaxHelper.EscapeName(newItem)));
         }
         /// <summary>
         /// Inheritted.
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics
         protected override void SetItem(int index, string newItem)
         {
             base.SetItem(index, newItem);
-            namesArray[index] = new PdfCosName("/" + PdfSyntaxHelper.UpdateAspect(newItem));
+            namesArray[index] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(newItem));
         }
 
         /// <summary>

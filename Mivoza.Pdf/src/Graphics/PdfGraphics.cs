@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics
 		public void SaveGraphicsState()
 		{
 			graphicsState.Push(new PdfGraphicsState(graphicsState.Peek()));
-			PdfOperatorWriter.SplitSelection(Output);
+			PdfOperatorWriter.SaveGraphicsState(Output);
 		}
 
 		/// <summary>
@@ -127,22 +127,22 @@ namespace Mivoza.Pdf.Graphics
 			{
 				graphicsState.Pop();
 			}
-			PdfOperatorWriter.SelectAssembly(Output);
+			PdfOperatorWriter.RestoreGraphicsState(Output);
 		}
 
 		public void TranslateTransform(double tx, double ty)
 		{
-			PdfOperatorWriter.TestStream(Output, 1, 0, 0, 1, tx, ty);
+			PdfOperatorWriter.ConcatMatrix(Output, 1, 0, 0, 1, tx, ty);
 		}
 
 		public void ScaleTransform(double sx, double sy)
 		{
-			PdfOperatorWriter.TestStream(Output, sx, 0, 0, sy, 0, 0);
+			PdfOperatorWriter.ConcatMatrix(Output, sx, 0, 0, sy, 0, 0);
 		}
 
 		public void MultiplyTransform(double m11, double m12, double m21, double m22, double tx, double ty)
 		{
-			PdfOperatorWriter.TestStream(Output, m11, m12, m21, m22, tx, ty);
+			PdfOperatorWriter.ConcatMatrix(Output, m11, m12, m21, m22, tx, ty);
 		}
 
 		public void SetExtendedGraphicState(PdfExtendedGraphicState gs)
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException("gs");
 			}
 			string name = graphicsContainer.SaveOptions(gs);
-			PdfOperatorWriter.DeployMenuItem(Output, name);
+			PdfOperatorWriter.WriteGraphicsState(Output, name);
 		}
 
 		/// <summary>
@@ -191,8 +191,8 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException("pen");
 			}
 			graphicsState.Peek().ListResource(Output, pen, graphicsContainer);
-			PdfOperatorWriter.ExtractDeployment(Output, x1, y1, x2, y2);
-			PdfOperatorWriter.FreeConfig(Output);
+			PdfOperatorWriter.Line(Output, x1, y1, x2, y2);
+			PdfOperatorWriter.Stroke(Output);
 		}
 
 		public void DrawRectangle(PdfPen pen, double x, double y, double width, double height)
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Graphics
 		public void DrawRectangle(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double angle)
 		{
 			WritePaint(pen, brush);
-			PdfOperatorWriter.ListResource(Output, x, y, width, height, angle);
+			PdfOperatorWriter.Rectangle(Output, x, y, width, height, angle);
 			Paint(pen, brush);
 		}
 
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Graphics
 		public void DrawRoundRectangle(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double ellipseWidth, double ellipseHeight)
 		{
 			WritePaint(pen, brush);
-			PdfOperatorWriter.HideActivator(Output, x, y, width, height, ellipseWidth, ellipseHeight, 0);
+			PdfOperatorWriter.BezierRoundedRectangle(Output, x, y, width, height, ellipseWidth, ellipseHeight, 0);
 			Paint(pen, brush);
 		}
 
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Graphics
 
 			WritePaint(pen, brush);
 			Stream output = Output;
-			PdfOperatorWriter.UnregisterDeployment(output, points[0].X, points[0].Y);
+			PdfOperatorWriter.MoveTo(output, points[0].X, points[0].Y);
 			int sides = closed ? points.Length : points.Length - 1;
 			for (int i = 0; i < sides; i++)
 			{
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			if (closed)
 			{
-				PdfOperatorWriter.ProcessXmlFile(output);
+				PdfOperatorWriter.ClosePath(output);
 			}
 			Paint(pen, brush);
 		}
@@ -361,15 +361,15 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (pen != null && brush != null)
 			{
-				PdfOperatorWriter.DisableForm(Output);
+				PdfOperatorWriter.FillStroke(Output);
 			}
 			else if (brush != null)
 			{
-				PdfOperatorWriter.GenerateDomain(Output);
+				PdfOperatorWriter.Fill(Output);
 			}
 			else if (pen != null)
 			{
-				PdfOperatorWriter.FreeConfig(Output);
+				PdfOperatorWriter.Stroke(Output);
 			}
 			else
 			{
@@ -583,7 +583,7 @@ namespace Mivoza.Pdf.Graphics
 				double originY = baseline;
 				if (layout.Rotation != 0)
 				{
-					PdfOperatorWriter.RebuildControl(layout.X, layout.Y, left, baseline, layout.Rotation, out originX, out originY);
+					PdfOperatorWriter.RotatePoint(layout.X, layout.Y, left, baseline, layout.Rotation, out originX, out originY);
 				}
 
 				// Marks the glyphs as used, for the embedded subset and its ToUnicode map.
@@ -628,7 +628,7 @@ namespace Mivoza.Pdf.Graphics
 
 		public void EndStructureElement()
 		{
-			PdfOperatorWriter.SaveComponent(Output);
+			PdfOperatorWriter.EndMarkedContent(Output);
 		}
 
 		/// <summary>
@@ -658,7 +658,7 @@ namespace Mivoza.Pdf.Graphics
 
 		public void EndMarkedContent()
 		{
-			PdfOperatorWriter.SaveComponent(Output);
+			PdfOperatorWriter.EndMarkedContent(Output);
 		}
 
 		#endregion

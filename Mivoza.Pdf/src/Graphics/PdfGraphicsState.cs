@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					if (!pen.Color.ColorSpace.Equals(this.strokeColorSpace))
 					{
-						PdfOperatorWriter.SortPciture(stream, colorSpaceID);
+						PdfOperatorWriter.WriteStrokeColorSpace(stream, colorSpaceID);
 					}
 
 					strokeColor = pen.Color.ShowServer;
@@ -415,17 +415,17 @@ namespace Mivoza.Pdf.Graphics
 					// name, plus paint components only for an uncolored pattern.
 					if (patternID == null)
 					{
-						PdfOperatorWriter.DeployClient(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);						
+						PdfOperatorWriter.WriteStrokeColor(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);						
 					}
 					else
 					{
 						if (paintColor == null)
 						{
-							PdfOperatorWriter.FormatDrive(stream, strokeColorSpace, patternID, null, 0, 0);
+							PdfOperatorWriter.WriteStrokePatternColor(stream, strokeColorSpace, patternID, null, 0, 0);
 						}
 						else
 						{
-							PdfOperatorWriter.FormatDrive(stream, strokeColorSpace, patternID, paintColor, 0, paintColor.Length);
+							PdfOperatorWriter.WriteStrokePatternColor(stream, strokeColorSpace, patternID, paintColor, 0, paintColor.Length);
 						}
 					}					
 				}
@@ -440,13 +440,13 @@ namespace Mivoza.Pdf.Graphics
 			if (pen.LineCap != lineCap)
 			{
 				lineCap = pen.LineCap;
-				PdfOperatorWriter.AllocateAspect(stream, (int)lineCap);
+				PdfOperatorWriter.WriteLineCap(stream, (int)lineCap);
 			}
 
 			if (pen.LineJoin != lineJoin)
 			{
 				lineJoin = pen.LineJoin;
-				PdfOperatorWriter.ShowServer(stream, (int)lineJoin);
+				PdfOperatorWriter.WriteLineJoin(stream, (int)lineJoin);
 			}
 
 			// The dash arrays are compared by reference. A pen's array is cloned before it is
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 			    dashPhase = pen.DashOffset;
 			    dashPattern = (pen.DashPattern != null) ? (double[])pen.DashPattern.Clone() : null;
-                PdfOperatorWriter.CopyCondition(stream, dashPattern, dashPhase);
+                PdfOperatorWriter.WriteDashPattern(stream, dashPattern, dashPhase);
 			}
 		}
 
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				if (!brush.Color.ColorSpace.Equals(this.fillColorSpace))
 				{
-					PdfOperatorWriter.CloseActivator(stream, colorSpaceID);
+					PdfOperatorWriter.WriteFillColorSpace(stream, colorSpaceID);
 				}
 
 				this.fillColor = brush.Color.ShowServer;

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics
 			var page = graphicsContainer as PdfPage;
 			int rotation = page.Rotation;
 			var stream = new MemoryStream(128);
-			PdfOperatorWriter.SortConnection(stream, rectangle.LLX, rectangle.LLY, rectangle.URX, rectangle.URY, rotation);
+			PdfOperatorWriter.WritePageRotationTransform(stream, rectangle.LLX, rectangle.LLY, rectangle.URX, rectangle.URY, rotation);
 			var syntaxProvider = cosContentStream.InternalStream as ChunkedContentStream;
 			syntaxProvider.SetInsert(stream.GetBuffer(), 0, (int)stream.Length);
 		}
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Graphics
 				page.OptionalContentGroups.BuildBuilder = false;
 			}
 
-			PdfOperatorWriter.HideServer(SearchPlugin.InternalStream, ocg.UpdateAspect);
+			PdfOperatorWriter.BeginOptionalContent(SearchPlugin.InternalStream, ocg.UpdateAspect);
 		}
 
 		/// <summary>
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void EndOptionalContentGroup()
 		{
-			PdfOperatorWriter.SaveComponent(SearchPlugin.InternalStream);
+			PdfOperatorWriter.EndMarkedContent(SearchPlugin.InternalStream);
 		}
 	}
 }

@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Graphics
 			this.startSubpath.X = x;
 			this.startSubpath.Y = y;
 
-			PdfOperatorWriter.UnregisterDeployment(streamPlugin, x, y);
+			PdfOperatorWriter.MoveTo(streamPlugin, x, y);
 			// A move ends any curve chain, so no reflected control point carries into the next
 			// segment.
 			this.nextControlPoint = null;
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics
 			this.startSubpath.X = this.startPoint.X;
 			this.startSubpath.Y = this.startPoint.Y;
 
-			PdfOperatorWriter.UnregisterDeployment(streamPlugin, this.startPoint.X, this.startPoint.Y);
+			PdfOperatorWriter.MoveTo(streamPlugin, this.startPoint.X, this.startPoint.Y);
 			this.nextControlPoint = null;
 
 			PublishServer(this.startPoint.X, this.startPoint.Y);
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
 			this.startPoint.X = x;
 			this.startPoint.Y = y;
 
-			PdfOperatorWriter.ViewAssistant(streamPlugin, x, y);
+			PdfOperatorWriter.LineTo(streamPlugin, x, y);
 			this.nextControlPoint = null;
 
 			PublishServer(this.startPoint.X, this.startPoint.Y);
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Graphics
 			this.startPoint.X += x;
 			this.startPoint.Y += y;
 
-			PdfOperatorWriter.ViewAssistant(streamPlugin, this.startPoint.X, this.startPoint.Y);
+			PdfOperatorWriter.LineTo(streamPlugin, this.startPoint.X, this.startPoint.Y);
 			this.nextControlPoint = null;
 
 			PublishServer(this.startPoint.X, this.startPoint.Y);
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics
 
 			for (int i = 0; i < points.Length; i++)
 			{
-				PdfOperatorWriter.ViewAssistant(streamPlugin, points[i].X, points[i].Y);
+				PdfOperatorWriter.LineTo(streamPlugin, points[i].X, points[i].Y);
 				PublishServer(points[i].X, points[i].Y);
 			}
 
@@ -194,16 +194,16 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			// The first point starts the subpath and, like the later points, is added to the bounds.
-			PdfOperatorWriter.UnregisterDeployment(streamPlugin, points[0].X, points[0].Y);
+			PdfOperatorWriter.MoveTo(streamPlugin, points[0].X, points[0].Y);
 			PublishServer(points[0].X, points[0].Y);
 
 			for (int i = 1; i < points.Length; i++)
 			{
-				PdfOperatorWriter.ViewAssistant(streamPlugin, points[i].X, points[i].Y);
+				PdfOperatorWriter.LineTo(streamPlugin, points[i].X, points[i].Y);
 				PublishServer(points[i].X, points[i].Y);
 			}
 
-			PdfOperatorWriter.ProcessXmlFile(streamPlugin);
+			PdfOperatorWriter.ClosePath(streamPlugin);
 
 			this.startPoint.X = points[points.Length - 1].X;
 			this.startPoint.Y = points[points.Length - 1].Y;
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="sweepAngle">The sweep angle in degree.</param>
 		public void AddArc(double left, double top, double width, double height, double startAngle, double sweepAngle)
 		{
-			PdfOperatorWriter.SplitStore(streamPlugin, left, top, width, height, startAngle, sweepAngle, 0, 0, false);
+			PdfOperatorWriter.Arc(streamPlugin, left, top, width, height, startAngle, sweepAngle, 0, 0, false);
 
 			// Bounds take the full bounding rectangle, not the extent of the arc itself, so they
 			// can be larger than the drawn curve. The current point is not moved.
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="height">The height of the rectangle.</param>
 		public void AddRectangle(double left, double top, double width, double height)
 		{
-			PdfOperatorWriter.ListResource(streamPlugin, left, top, width, height, 0);
+			PdfOperatorWriter.Rectangle(streamPlugin, left, top, width, height, 0);
 
 			PublishServer(left, top);
 			PublishServer(left + width, top + height);
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="ellipseHeight">The height of the ellipse used to round the corners.</param>
 		public void AddRoundRectangle(double left, double top, double width, double height, double ellipseWidth, double ellipseHeight)
 		{
-			PdfOperatorWriter.AttachPath(streamPlugin, left, top, width, height, ellipseWidth, ellipseHeight, 0);
+			PdfOperatorWriter.RoundedRectangle(streamPlugin, left, top, width, height, ellipseWidth, ellipseHeight, 0);
 
 			PublishServer(left, top);
 			PublishServer(left + width, top + height);
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Graphics
 			this.startPoint.X = this.startSubpath.X;
 			this.startPoint.Y = this.startSubpath.Y;
 			
-			PdfOperatorWriter.ProcessXmlFile(streamPlugin);
+			PdfOperatorWriter.ClosePath(streamPlugin);
 		}
 	}
 }

@@ -42,11 +42,11 @@ namespace Mivoza.Pdf.Graphics
         void Initialize(Stream imageStream)
         {
             var decoder = new PngDecoder();
-            decoder.CopyAction(imageStream);
+            decoder.Decode(imageStream);
 
             // The color space is built from the dictionary the decoder produced, so this
             // assignment must come first.
-            this.CosBase = decoder.SplitControl();
+            this.CosBase = decoder.CreateImageStream();
 
             this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(this.CosBase[PdfNames.ColorSpace]);
         }
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Graphics
             var currentPosition = imageStream.Position;
 
             // If the probe throws, the position is not restored.
-            bool result = PngDecoder.SplitQueue(imageStream);
+            bool result = PngDecoder.HasPngSignature(imageStream);
 
             imageStream.Position = currentPosition;
 

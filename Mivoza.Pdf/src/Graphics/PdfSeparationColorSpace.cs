@@ -93,14 +93,14 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The stored name is read without its leading slash and then hex-unescaped. The
                 // setter applies the reverse steps.
-                return NetStandard.PdfSyntaxHelper.CopyStream(CosArray.GetElementAsString(1).Substring(1));
+                return NetStandard.PdfSyntaxHelper.UnescapeName(CosArray.GetElementAsString(1).Substring(1));
             }
             set
             {
                 if (value == null || value.Length == 0)
                     throw new System.ArgumentNullException("Colorant", "Colorant cannot be null or empty.");
 
-                CosArray[1] = new PdfCosName("/" + NetStandard.PdfSyntaxHelper.UpdateAspect(value));
+                CosArray[1] = new PdfCosName("/" + NetStandard.PdfSyntaxHelper.EscapeName(value));
             }
         }
 

@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfPoint[] CloneArrayArray(PdfPoint[] points)
 		{
-			return PdfOperatorWriter.UpdateAspect(
+			return PdfOperatorWriter.ClipPolygon(
 				new PdfPoint[]{
 					new PdfPoint(LLX, LLY),
 					new PdfPoint(URX, URY)

@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (fontDescriptor != null)
 			{
-				string fontName = PdfSyntaxHelper.CopyStream(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
+				string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
 				PdfCosArray fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (fontBBox == null)
 				{

@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics
 
             PdfCosDictionaryContainer fontDescriptor = new PdfCosDictionaryContainer();
             fontDescriptor[PdfNames.Type] = PdfNames.FontDescriptor;
-            fontDescriptor[PdfNames.FontName] = new PdfCosName("/" + PdfSyntaxHelper.UpdateAspect(scope.FontName));
+            fontDescriptor[PdfNames.FontName] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(scope.FontName));
             fontDescriptor[PdfNames.CapHeight] = new PdfCosNumber(scope.CapHeight);
             fontDescriptor[PdfNames.Ascent] = new PdfCosNumber(scope.Ascender);
             fontDescriptor[PdfNames.Descent] = new PdfCosNumber(scope.Descender);
@@ -172,8 +172,8 @@ namespace Mivoza.Pdf.Graphics
             PdfCosDictionaryContainer fontDict = new PdfCosDictionaryContainer();
             fontDict[PdfNames.Type] = PdfNames.Font;
             fontDict[PdfNames.Subtype] = PdfNames.Type1;
-            fontDict[PdfNames.BaseFont] = new PdfCosName("/" + PdfSyntaxHelper.UpdateAspect(scope.FontName));
-            fontDict[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.UpdateAspect(scope.FontName));
+            fontDict[PdfNames.BaseFont] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(scope.FontName));
+            fontDict[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(scope.FontName));
             fontDict[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
             fontDict[PdfNames.FirstChar] = new PdfCosNumber(0);
             fontDict[PdfNames.LastChar] = new PdfCosNumber(255);
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Graphics
         {
             if (this.SelectConfig[PdfNames.FontDescriptor] is PdfCosDictionary fontDescriptorDict)
             {
-                string fontName = PdfSyntaxHelper.CopyStream(fontDescriptorDict.SelectSolution("/FontName", "/").Substring(1));
+                string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptorDict.SelectSolution("/FontName", "/").Substring(1));
 
                 if (!(fontDescriptorDict[PdfNames.FontBBox] is PdfCosArray bbox))
                 {

@@ -111,14 +111,14 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         private void OnWriteData(Stream source, PdfSaveContext entry, long objectNumber)
         {
-            entry.SplitQueue.CloseActivator((int)objectNumber, 0);
+            entry.SecurityHandler.CloseActivator((int)objectNumber, 0);
             byte[] buffer = new byte[65536];
             int read;
             while ((read = source.Read(buffer, 0, buffer.Length)) > 0)
             {
-                entry.SplitQueue.DeployClient(buffer, 0, read, entry.QuoteResource);
+                entry.SecurityHandler.DeployClient(buffer, 0, read, entry.Stream);
             }
-            entry.SplitQueue.FormatDrive(entry.QuoteResource);
+            entry.SecurityHandler.FormatDrive(entry.Stream);
         }
 
         #endregion

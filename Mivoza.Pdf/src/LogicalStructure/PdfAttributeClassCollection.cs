@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 newItem = "/" + newItem;
             }
 
-            newItem = PdfSyntaxHelper.UpdateAspect(newItem, true);
+            newItem = PdfSyntaxHelper.EscapeName(newItem, true);
 
             // The index is shared by both lists; this holds only while they stay the same length.
             cosArray.Insert(index, new PdfCosName(newItem));
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 newItem = "/" + newItem;
             }
 
-            newItem = PdfSyntaxHelper.UpdateAspect(newItem, true);
+            newItem = PdfSyntaxHelper.EscapeName(newItem, true);
 
             EnsureArray();
             // Promotion to an array must happen before the indexed write, because a lone name has

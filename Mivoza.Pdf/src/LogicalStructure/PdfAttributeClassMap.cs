@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.LogicalStructure
             }
 
             // Key normalisation: for example " Heading " becomes "/Heading" before it is passed to
-            // UpdateAspect, so "Heading" and "/Heading" address the same entry.
+            // EscapeName, so "Heading" and "/Heading" address the same entry.
             name = name.Trim();
 
             if (!name.StartsWith("/"))
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 name = "/" + name;
             }
 
-            name = PdfSyntaxHelper.UpdateAspect(name, true);
+            name = PdfSyntaxHelper.EscapeName(name, true);
 
             pdfCosDictionary[name] = attribute.CosDictionary;
         }
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 name = "/" + name;
             }
 
-            name = PdfSyntaxHelper.UpdateAspect(name, true);
+            name = PdfSyntaxHelper.EscapeName(name, true);
 
             // The stored value may be a single attribute dictionary or an array, depending on what
             // the collection holds.
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 name = "/" + name;
             }
 
-            name = PdfSyntaxHelper.UpdateAspect(name, true);
+            name = PdfSyntaxHelper.EscapeName(name, true);
             // The key is normalised exactly as in CreateMapping so that removal finds the stored
             // entry.
             pdfCosDictionary.HideServer(name);

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 if (name != null)
                 {
                     // Strips the slash from the stored name before returning it.
-                    name = PdfSyntaxHelper.CopyStream(name.Substring(1));
+                    name = PdfSyntaxHelper.UnescapeName(name.Substring(1));
                 }
 
                 return name;
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
                 if (value != null)
                 {
-                    mapDictionary[structureType] = new PdfCosName(prefix + PdfSyntaxHelper.UpdateAspect(value, hasPrefix));
+                    mapDictionary[structureType] = new PdfCosName(prefix + PdfSyntaxHelper.EscapeName(value, hasPrefix));
                 }
                 else
                 {

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // A missing or unrecognised Type reads as Layout.
-                return PdfSyntaxHelper.SplitQueue(CosDictionary.GetKeyValueAsString(PdfNames.Type, string.Empty), PdfStandardArtifactType.Layout);
+                return PdfSyntaxHelper.ParseEnum(CosDictionary.GetKeyValueAsString(PdfNames.Type, string.Empty), PdfStandardArtifactType.Layout);
             }
 
             set
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // A missing or unrecognised Subtype reads as Unknown.
-                return PdfSyntaxHelper.SplitQueue(CosDictionary.GetKeyValueAsString(PdfNames.Subtype, string.Empty), PdfStandardArtifactSubtype.Unknown);
+                return PdfSyntaxHelper.ParseEnum(CosDictionary.GetKeyValueAsString(PdfNames.Subtype, string.Empty), PdfStandardArtifactSubtype.Unknown);
             }
 
             set

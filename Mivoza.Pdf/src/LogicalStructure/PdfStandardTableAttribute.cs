@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.LogicalStructure
         {
             get
             {
-                return PdfSyntaxHelper.SplitQueue(CosDictionary.GetKeyValueAsString(PdfNames.Scope, ""), PdfStandardTableScope.Both);
+                return PdfSyntaxHelper.ParseEnum(CosDictionary.GetKeyValueAsString(PdfNames.Scope, ""), PdfStandardTableScope.Both);
             }
             set
             {

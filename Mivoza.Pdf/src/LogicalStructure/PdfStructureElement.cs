@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     stringRet = stringRet.Substring(1);
                 }
 
-                stringRet = PdfSyntaxHelper.CopyStream(stringRet);
+                stringRet = PdfSyntaxHelper.UnescapeName(stringRet);
 
                 return stringRet;
             }
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     value = "/" + value; //prefix
                 }
 
-                value = PdfSyntaxHelper.UpdateAspect(value, true); //swap invalid charachters for their expanded form
+                value = PdfSyntaxHelper.EscapeName(value, true); //swap invalid charachters for their expanded form
 
                 cosDictionary[PdfNames.S] = new PdfCosName(value);
             }

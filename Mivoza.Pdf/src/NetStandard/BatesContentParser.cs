@@ -163,16 +163,16 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // The inline image dictionary is consumed here, so the raw sample bytes after ID
                 // must be skipped by hand up to EI.
-                PdfCosDictionary imageProperties = nameAvailable.CopyAction(workBuffer, 0L, 0);
-                int b = nameAvailable.SearchPlugin.ReadByte();
+                PdfCosDictionary imageProperties = nameAvailable.ReadDictionary(workBuffer, 0L, 0);
+                int b = nameAvailable.Stream.ReadByte();
 
                 // A CR LF pair after ID counts as one separator, so the LF is not taken as the
                 // first data byte.
                 if (b == 13)
                 {
-                    if (nameAvailable.SearchPlugin.Peek() == 10)
+                    if (nameAvailable.Stream.Peek() == 10)
                     {
-                        b = nameAvailable.SearchPlugin.ReadByte();
+                        b = nameAvailable.Stream.ReadByte();
                     }
                 }
 
@@ -185,9 +185,9 @@ namespace Mivoza.Pdf.NetStandard
                     // end the image early.
                     if (b == 69)
                     {
-                        b = nameAvailable.SearchPlugin.ReadByte();
+                        b = nameAvailable.Stream.ReadByte();
 
-                        if (b == 73 && PdfSyntaxHelper.SearchPlugin(nameAvailable.SearchPlugin.Peek()) && (PdfSyntaxHelper.SearchPlugin(t) || t == 62 || t == 126))
+                        if (b == 73 && PdfSyntaxHelper.IsWhitespace(nameAvailable.Stream.Peek()) && (PdfSyntaxHelper.IsWhitespace(t) || t == 62 || t == 126))
                         {
                             break;
                         }
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.NetStandard
                     // t holds the byte before the next one read, so it is the byte before a
                     // possible 'E'.
                     t = b;
-                    b = nameAvailable.SearchPlugin.ReadByte();
+                    b = nameAvailable.Stream.ReadByte();
                 }
             }
             else if (op == PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
@@ -276,13 +276,13 @@ namespace Mivoza.Pdf.NetStandard
                     base.HandleOperator(op, doubleOperands, objectOperands);
                     // The stream is rewound to the operator start so its original bytes are copied
                     // unchanged rather than written again from parsed operands.
-                    nameAvailable.SearchPlugin.Position = operatorStartIndex;
+                    nameAvailable.Stream.Position = operatorStartIndex;
                     while (distance > 0)
                     {
                         int count = (int)Math.Min(distance, currentAngle.Length);
                         // Read may return fewer bytes than asked for, so the remaining length goes
                         // down by the bytes actually read.
-                        count = nameAvailable.SearchPlugin.Read(currentAngle, 0, count);
+                        count = nameAvailable.Stream.Read(currentAngle, 0, count);
                         conditionBuffer.Write(currentAngle, 0, count);
                         distance -= count;
                     }

@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Reads tokens from the decoded stream and tracks which begin/end section is open. Tokens
         /// outside a section are ignored. Reading stops when the parser returns a negative size or
-        /// the fontHeader kind.
+        /// the EndOfFile kind.
         /// </summary>
         internal static CMap Parse(PdfCosStream cmapStream)
         {
@@ -446,12 +446,12 @@ namespace Mivoza.Pdf.NetStandard
             ushort[] parseValues = new ushort[128];
             PdfTokenizer parser = new PdfTokenizer(blockStr);
 
-            PdfObjectTokenType kind = PdfObjectTokenType.fontHeader;
+            PdfObjectTokenType kind = PdfObjectTokenType.EndOfFile;
 
             while (!eof)
             {
-                size = parser.SplitQueue(buffer, out kind);
-                if (size < 0 || kind == PdfObjectTokenType.fontHeader)
+                size = parser.ReadToken(buffer, out kind);
+                if (size < 0 || kind == PdfObjectTokenType.EndOfFile)
                 {
                     eof = true;
                     break;
@@ -512,9 +512,9 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else if (begincidchar || begincidrange)
                             {
-                                // Tokens of the logHeader kind are read as raw bytes, and all
+                                // Tokens of the String kind are read as raw bytes, and all
                                 // others as decimal text.
-                                if (kind == PdfObjectTokenType.logHeader)
+                                if (kind == PdfObjectTokenType.String)
                                     parseValues[valCount++] = ReadCode(buffer, size);
                                 else
                                     parseValues[valCount++] = (ushort)ParseDecimal(buffer, size);

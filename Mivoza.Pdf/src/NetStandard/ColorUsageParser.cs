@@ -66,16 +66,16 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.BeginImage)
             {
-                PdfCosDictionary imageDictionary = nameAvailable.CopyAction(workBuffer, 0L, 0);
+                PdfCosDictionary imageDictionary = nameAvailable.ReadDictionary(workBuffer, 0L, 0);
 
                 // A carriage return followed by a line feed counts as one separator before the
                 // inline image data.
-                int curChar = nameAvailable.SearchPlugin.ReadByte();
+                int curChar = nameAvailable.Stream.ReadByte();
                 if (curChar == 13)
                 {
-                    if (nameAvailable.SearchPlugin.Peek() == 10)
+                    if (nameAvailable.Stream.Peek() == 10)
                     {
-                        curChar = nameAvailable.SearchPlugin.ReadByte();
+                        curChar = nameAvailable.Stream.ReadByte();
                     }
                 }
 
@@ -87,12 +87,12 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (curChar == 69)
                     {
-                        curChar = nameAvailable.SearchPlugin.ReadByte();
+                        curChar = nameAvailable.Stream.ReadByte();
                         if (curChar == 73)
                         {
-                            if (PdfSyntaxHelper.SearchPlugin(nameAvailable.SearchPlugin.Peek()))
+                            if (PdfSyntaxHelper.IsWhitespace(nameAvailable.Stream.Peek()))
                             {
-                                if (PdfSyntaxHelper.SearchPlugin(prevChar) || prevChar == 62 || prevChar == 126)
+                                if (PdfSyntaxHelper.IsWhitespace(prevChar) || prevChar == 62 || prevChar == 126)
                                 {
                                     return;
                                 }
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     prevChar = curChar;
-                    curChar = nameAvailable.SearchPlugin.ReadByte();
+                    curChar = nameAvailable.Stream.ReadByte();
                 }
             }
             else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)

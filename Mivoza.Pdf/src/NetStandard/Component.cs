@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // Containers rejected by DisableProject are skipped along with everything below
                 // them.
-                if (current.Type == PdfCosObjectType.Cos && (current as PdfCosDictionaryContainer).DisableProject(lastVariable.SplitControl))
+                if (current.Type == PdfCosObjectType.Cos && (current as PdfCosDictionaryContainer).DisableProject(lastVariable.SaveId))
                     continue;
 
                 switch (current.Type)

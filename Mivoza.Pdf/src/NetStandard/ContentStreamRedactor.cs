@@ -103,15 +103,15 @@ namespace Mivoza.Pdf.NetStandard
 				base.HandleOperator(op, doubleOperands, objectOperands);
 				// The base call has read past the inline image data, so the end is taken from the
 				// stream position and the whole BI...EI block is copied raw.
-				operatorEndIndex = nameAvailable.SearchPlugin.Position;
-				nameAvailable.SearchPlugin.Position = operatorStartIndex;
+				operatorEndIndex = nameAvailable.Stream.Position;
+				nameAvailable.Stream.Position = operatorStartIndex;
 				remaining = operatorEndIndex - operatorStartIndex;
 				while (remaining > 0)
 				{
 					// Reads are capped at the buffer size, and the loop repeats until the whole
 					// operator range is copied.
 					int count = (int)Math.Min(remaining, (long)this.copyBuffer.Length);
-					count = nameAvailable.SearchPlugin.Read(this.copyBuffer, 0, count);
+					count = nameAvailable.Stream.Read(this.copyBuffer, 0, count);
 					outputStream.Write(this.copyBuffer, 0, count);
 					remaining -= count;
 				}
@@ -119,11 +119,11 @@ namespace Mivoza.Pdf.NetStandard
 			else
 			{
 				base.HandleOperator(op, doubleOperands, objectOperands);
-				nameAvailable.SearchPlugin.Position = operatorStartIndex;
+				nameAvailable.Stream.Position = operatorStartIndex;
 				while (remaining > 0)
 				{
 					int count = (int)Math.Min(remaining, (long)this.copyBuffer.Length);
-					count = nameAvailable.SearchPlugin.Read(this.copyBuffer, 0, count);
+					count = nameAvailable.Stream.Read(this.copyBuffer, 0, count);
 					outputStream.Write(this.copyBuffer, 0, count);
 					remaining -= count;
 				}
@@ -146,12 +146,12 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else
 			{
-				nameAvailable.SearchPlugin.Position = operatorStartIndex;
+				nameAvailable.Stream.Position = operatorStartIndex;
 				long remaining = operatorEndIndex - operatorStartIndex;
 				while (remaining > 0L)
 				{
 					int count = (int)Math.Min(remaining, (long)this.copyBuffer.Length);
-					count = nameAvailable.SearchPlugin.Read(this.copyBuffer, 0, count);
+					count = nameAvailable.Stream.Read(this.copyBuffer, 0, count);
 					outputStream.Write(this.copyBuffer, 0, count);
 					remaining -= count;
 				}
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						// The per-area flag selects which overlap test is used for a glyph; only
 						// areas whose types include Text are checked.
-						if ((service.PublishServer[l] & PdfContentRedactType.Text) != 0 && ((service.ChangePlugin[l] && PdfOperatorWriter.SearchPartition(service.SplitQueue[l], glyphs[k].GlyphCorners)) || (!service.ChangePlugin[l] && PdfOperatorWriter.SearchPlugin(service.SplitQueue[l], glyphs[k].GlyphCorners))))
+						if ((service.PublishServer[l] & PdfContentRedactType.Text) != 0 && ((service.ChangePlugin[l] && PdfOperatorWriter.SearchPartition(service.SplitQueue[l], glyphs[k].GlyphCorners)) || (!service.ChangePlugin[l] && PdfOperatorWriter.AreAllPointsInRectangle(service.SplitQueue[l], glyphs[k].GlyphCorners))))
 						{
 							// runs stores (start, length) pairs; a glyph next to the previous run
 							// extends it. Example: glyphs 3,4,7 give [3,2,7,1].

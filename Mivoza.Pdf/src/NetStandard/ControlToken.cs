@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
         internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             // The tag is never written; only the keyword null is.
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "null");
+            PdfTokenWriter.ConnectPage(saveContext.Stream, "null");
         }
     }
 }

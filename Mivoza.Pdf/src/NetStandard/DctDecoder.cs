@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					break;
 				}
-				if (PdfStreamLexer.ConnectPage(current))
+				if (PdfStreamLexer.IsHexDigit(current))
 				{
 					if (!hasHighNibble)
 					{

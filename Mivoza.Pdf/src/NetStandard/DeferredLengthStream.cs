@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			// Writes once per save pass, and only when the object applies or the context does not
 			// restrict output.
-			if ((base.HideActivator || !saveContext.JoinSymbol) && (saveContext.SplitControl != this.saveContextID))
+			if ((base.HideActivator || !saveContext.JoinSymbol) && (saveContext.SaveId != this.saveContextID))
 			{
 				this.WriteNoCheck(saveContext, objectNumber);
 			}
@@ -47,22 +47,22 @@ namespace Mivoza.Pdf.NetStandard
 		public override void WriteNoCheck(object saveContextObj, long objectNumber)
 		{
 			PdfSaveContext dictionary = saveContextObj as PdfSaveContext;
-			this.saveContextID = dictionary.SplitControl;
-			dictionary.PublishServer[this.ExtractDeployment] = dictionary.QuoteResource.Position;
-			PdfTokenWriter.DisconnectBuilder(dictionary.QuoteResource, new long[] { this.ExtractDeployment });
-			dictionary.QuoteResource.Write(containerHeader, 0, optionsHeader);
+			this.saveContextID = dictionary.SaveId;
+			dictionary.ObjectOffsets[this.ExtractDeployment] = dictionary.Stream.Position;
+			PdfTokenWriter.WriteIntegers(dictionary.Stream, new long[] { this.ExtractDeployment });
+			dictionary.Stream.Write(containerHeader, 0, optionsHeader);
 			this.NavigateCondition(dictionary, this.ExtractDeployment);
-			dictionary.QuoteResource.Write(nameAvailable, 0, managerSet);
+			dictionary.Stream.Write(nameAvailable, 0, managerSet);
 			// The length is measured between the start and the end of the data written by the
 			// callback.
-			long position = dictionary.QuoteResource.Position;
+			long position = dictionary.Stream.Position;
 			if (this.sessionCollection != null)
 			{
 				this.sessionCollection(this.parentColor, dictionary, this.ExtractDeployment);
 			}
-			long num2 = dictionary.QuoteResource.Position;
-			dictionary.QuoteResource.Write(childColor, 0, currentSyncObject);
-			dictionary.QuoteResource.Write(activeVariable, 0, wrapperInitialized);
+			long num2 = dictionary.Stream.Position;
+			dictionary.Stream.Write(childColor, 0, currentSyncObject);
+			dictionary.Stream.Write(activeVariable, 0, wrapperInitialized);
 			((this[PdfNames.Length] as IndirectObjectContainer).ToggleSelection as PdfCosNumber).Value = num2 - position;
 			if (this.nodePosition)
 			{

@@ -36,12 +36,12 @@ namespace Mivoza.Pdf.NetStandard
 
             // The page list is rebuilt from the page tree root before walking; it is cleared first
             // so pages left from an earlier walk are not visited twice.
-            PdfCosDictionary root = lastVariable.AttachPath[PdfNames.Pages] as PdfCosDictionary;
-            lastVariable.SplitStore.Clear();
-            lastVariable.SortPciture(root);
-            for (int t = 0; t < lastVariable.SplitStore.Count; t++)
+            PdfCosDictionary root = lastVariable.Catalog[PdfNames.Pages] as PdfCosDictionary;
+            lastVariable.PageDictionaries.Clear();
+            lastVariable.CollectPageDictionaries(root);
+            for (int t = 0; t < lastVariable.PageDictionaries.Count; t++)
             {
-                PdfCosDictionary variable = lastVariable.SplitStore[t][PdfNames.Resources] as PdfCosDictionary;
+                PdfCosDictionary variable = lastVariable.PageDictionaries[t][PdfNames.Resources] as PdfCosDictionary;
                 if (variable != null)
                 {
                     MergeFonts(variable, valuesPosition, variableCache);

@@ -68,13 +68,13 @@ namespace Mivoza.Pdf.NetStandard
                     // /Subtype is stored as a name, so the leading slash is removed before the
                     // type is converted.
                     fileType = fileType.Substring(1);
-                    fileType = PdfSyntaxHelper.CopyStream(fileType);
+                    fileType = PdfSyntaxHelper.UnescapeName(fileType);
                 }
                 return fileType;
             }
             set
             {
-                string fileType = PdfSyntaxHelper.UpdateAspect(value);
+                string fileType = PdfSyntaxHelper.EscapeName(value);
                 // The raw value is written here, not the converted fileType.
                 cosStream[PdfNames.Subtype] = new PdfCosName("/" + value);
             }
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
                     string curDate = paramsDict.SelectSolution("/CreationDate", "");
                     if (curDate != "")
                     {
-                        date = PdfValueConverter.CopyStream(curDate);
+                        date = PdfValueConverter.ParsePdfDate(curDate);
                     }
                 }
                 return date;
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.NetStandard
                     paramsDict = new PdfCosDictionary();
                     cosStream[PdfNames.Params] = paramsDict;
                 }
-                paramsDict[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.UpdateAspect(value));
+                paramsDict[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.FormatPdfDate(value));
             }
         }
 
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
                     string curDate = paramsDict.SelectSolution("/ModDate", "");
                     if (curDate != "")
                     {
-                        date = PdfValueConverter.CopyStream(curDate);
+                        date = PdfValueConverter.ParsePdfDate(curDate);
                     }
                 }
                 return date;
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.NetStandard
                     paramsDict = new PdfCosDictionary();
                     cosStream[PdfNames.Params] = paramsDict;
                 }
-                paramsDict[PdfNames.ModDate] = new PdfCosString(PdfValueConverter.UpdateAspect(value));
+                paramsDict[PdfNames.ModDate] = new PdfCosString(PdfValueConverter.FormatPdfDate(value));
             }
         }
     }

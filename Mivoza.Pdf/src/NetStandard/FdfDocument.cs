@@ -73,11 +73,11 @@ namespace Mivoza.Pdf.NetStandard
         {
             long startPosition = stream.Position;
             PdfFileParser parser = new PdfFileParser(stream);
-            parser.DisableProject(startPosition);
-            parser.DeployClient();
+            parser.RebuildXrefTable(startPosition);
+            parser.LoadAllObjects();
             parser.ResolveAllReferences();
-            parser.ClearProject();
-            PdfCosDictionary fdfDictionary = parser.AttachPath[PdfNames.FDF] as PdfCosDictionary;
+            parser.CreateCatalogFromLoadedRoot();
+            PdfCosDictionary fdfDictionary = parser.Catalog[PdfNames.FDF] as PdfCosDictionary;
             if (fdfDictionary != null)
             {
                 PdfCosArray fieldsArray = fdfDictionary[PdfNames.Fields] as PdfCosArray;

@@ -340,7 +340,7 @@ internal class FontGlyphDecoder
                 break;
             }
 
-            if (PdfLexer.LoadMenu(buffer, 0, beginbfrange) >= 0)
+            if (PdfLexer.IndexOf(buffer, 0, beginbfrange) >= 0)
             {
                 bfrange = true;
                 continue;
@@ -348,7 +348,7 @@ internal class FontGlyphDecoder
 
             if (bfrange)
             {
-                if (PdfLexer.LoadMenu(buffer, 0, endbfrange) >= 0)
+                if (PdfLexer.IndexOf(buffer, 0, endbfrange) >= 0)
                 {
                     bfrange = false;
                     continue;
@@ -357,7 +357,7 @@ internal class FontGlyphDecoder
                 ParsingArrayMapping(buffer, bytes);
             }
 
-            if (PdfLexer.LoadMenu(buffer, 0, beginbfchar) >= 0)
+            if (PdfLexer.IndexOf(buffer, 0, beginbfchar) >= 0)
             {
                 bfchar = true;
             }
@@ -365,7 +365,7 @@ internal class FontGlyphDecoder
             {
                 if (bfchar)
                 {
-                    if (PdfLexer.LoadMenu(buffer, 0, endbfchar) >= 0)
+                    if (PdfLexer.IndexOf(buffer, 0, endbfchar) >= 0)
                     {
                         bfchar = false;
                     }

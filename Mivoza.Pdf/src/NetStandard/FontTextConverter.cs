@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.NetStandard
 			while (!flag4)
 			{
 				PdfObjectTokenType valuesPosition;
-				num2 = methodQueue.SearchPartition.SplitQueue(array, out valuesPosition);
+				num2 = methodQueue.Tokenizer.ReadToken(array, out valuesPosition);
 				if (num2 < 0)
 				{
 					flag4 = true;
@@ -340,14 +340,14 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				switch (valuesPosition)
 				{
-				case PdfObjectTokenType.timerAvailable:
-				case PdfObjectTokenType.fontHeader:
+				case PdfObjectTokenType.EndStream:
+				case PdfObjectTokenType.EndOfFile:
 					flag4 = true;
 					break;
-				case PdfObjectTokenType.messageAvailable:
-					while (valuesPosition != PdfObjectTokenType.previousMessage && valuesPosition != PdfObjectTokenType.timerAvailable && valuesPosition != PdfObjectTokenType.fontHeader)
+				case PdfObjectTokenType.ArrayStart:
+					while (valuesPosition != PdfObjectTokenType.ArrayEnd && valuesPosition != PdfObjectTokenType.EndStream && valuesPosition != PdfObjectTokenType.EndOfFile)
 					{
-						if (valuesPosition == PdfObjectTokenType.messageAvailable)
+						if (valuesPosition == PdfObjectTokenType.ArrayStart)
 						{
 							if (num2 >= 0 && num + num2 <= array2.Length)
 							{
@@ -355,7 +355,7 @@ namespace Mivoza.Pdf.NetStandard
 								num += num2;
 							}
 						}
-						else if (valuesPosition == PdfObjectTokenType.logHeader && num2 >= 0 && num + 2 * num2 + 2 <= array2.Length)
+						else if (valuesPosition == PdfObjectTokenType.String && num2 >= 0 && num + 2 * num2 + 2 <= array2.Length)
 						{
 							array2[num++] = 60;
 							for (int j = 0; j < num2; j++)
@@ -365,9 +365,9 @@ namespace Mivoza.Pdf.NetStandard
 							}
 							array2[num++] = 62;
 						}
-						num2 = methodQueue.SearchPartition.SplitQueue(array, out valuesPosition);
+						num2 = methodQueue.Tokenizer.ReadToken(array, out valuesPosition);
 					}
-					if (valuesPosition == PdfObjectTokenType.previousMessage)
+					if (valuesPosition == PdfObjectTokenType.ArrayEnd)
 					{
 						if (num2 >= 0 && num + num2 <= array2.Length)
 						{
@@ -386,7 +386,7 @@ namespace Mivoza.Pdf.NetStandard
 						flag4 = true;
 					}
 					break;
-				case PdfObjectTokenType.firstCategory:
+				case PdfObjectTokenType.OtherKeyword:
 				{
 					string text = WinAnsiEncoding.DeployMenuItem.DisconnectServer(array, 0, num2);
 					if (text == "beginbfchar")
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					break;
 				}
-				case PdfObjectTokenType.logHeader:
+				case PdfObjectTokenType.String:
 					if (num + 2 * num2 + 2 > array2.Length)
 					{
 						num3 = 0;
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.NetStandard
 						num = 0;
 					}
 					break;
-				case PdfObjectTokenType.lastVariable:
+				case PdfObjectTokenType.Integer:
 					if (flag3 && num + num2 <= array2.Length)
 					{
 						for (int k = 0; k < num2; k++)
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else if (flag)
 				{
-					num2 = ((num2 << 4) + PdfTokenizer.BuildBuilder(lastVariable[i]));
+					num2 = ((num2 << 4) + PdfTokenizer.HexDigitValue(lastVariable[i]));
 					num3++;
 					if (num3 == 4 & flag2)
 					{
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else if (flag)
 				{
-					num2 = ((num2 << 4) + PdfTokenizer.BuildBuilder(lastVariable[i]));
+					num2 = ((num2 << 4) + PdfTokenizer.HexDigitValue(lastVariable[i]));
 					num3++;
 					if (num3 == 4 & flag2)
 					{
@@ -678,7 +678,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else if (flag)
 				{
-					num2 = ((num2 << 4) + PdfTokenizer.BuildBuilder(lastVariable[i]));
+					num2 = ((num2 << 4) + PdfTokenizer.HexDigitValue(lastVariable[i]));
 					num3++;
 					if (num3 == 4 & flag2)
 					{

@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if (op == PdfContentStreamOperatorType.BeginImage)
 				{
-					PdfCosDictionary pdfCosDictionary = nameAvailable.CopyAction(workBuffer, 0L, 0);
+					PdfCosDictionary pdfCosDictionary = nameAvailable.ReadDictionary(workBuffer, 0L, 0);
 					PdfVisualImage pdfVisualImage2 = new PdfVisualImage();
 					pdfVisualImage2.ImageID = null;
 					PdfPoint[] array2 = new PdfPoint[]
@@ -205,11 +205,11 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						pdfVisualImage2.DpiY = pdfVisualImage2.Height * 72 / pdfVisualImage2.DisplayHeight;
 					}
-					if (nameAvailable.SearchPlugin.ReadByte() == 13)
+					if (nameAvailable.Stream.ReadByte() == 13)
 					{
-						if (nameAvailable.SearchPlugin.Peek() == 10)
+						if (nameAvailable.Stream.Peek() == 10)
 						{
-							int irp = nameAvailable.SearchPlugin.ReadByte();
+							int irp = nameAvailable.Stream.ReadByte();
 						}
 					}
 					PdfVisualImage pdfVisualImage = HandleInlineImage(new PdfContentStreamContainer(context as PdfCosDictionaryContainer), pdfCosDictionary, firstCategory, null);

@@ -64,23 +64,23 @@ namespace Mivoza.Pdf.NetStandard
 			if (HideActivator == true ||
 				 saveContext.JoinSymbol == false)
 			{
-				if (saveContext.SplitControl != saveContextID)
+				if (saveContext.SaveId != saveContextID)
 				{
-					saveContextID = saveContext.SplitControl;
+					saveContextID = saveContext.SaveId;
 
-					saveContext.PublishServer[this.ExtractDeployment] = saveContext.QuoteResource.Position;
+					saveContext.ObjectOffsets[this.ExtractDeployment] = saveContext.Stream.Position;
 
 					//write indirect object header.
-					PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, this.ExtractDeployment);
-					PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "0 obj\n");
+					PdfTokenWriter.WriteIntegers(saveContext.Stream, this.ExtractDeployment);
+					PdfTokenWriter.ConnectPage(saveContext.Stream, "0 obj\n");
 					//save dictionary.
 					NavigateCondition(saveContext, this.ExtractDeployment);
 
-					PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "\nstream\n");
+					PdfTokenWriter.ConnectPage(saveContext.Stream, "\nstream\n");
 
 					// Length counts only bytes between "stream\n" and "\nendstream", e.g.
 					// positions 100 and 350 give 250.
-					long startPosition = saveContext.QuoteResource.Position;
+					long startPosition = saveContext.Stream.Position;
 
 					//write data from stream directly.
 					if (this.childId != null)
@@ -89,12 +89,12 @@ namespace Mivoza.Pdf.NetStandard
 						this.childId(this.outputDisposed, saveContext, this.ExtractDeployment);
 					}
 
-					long endPosition = saveContext.QuoteResource.Position;
+					long endPosition = saveContext.Stream.Position;
 
 					//write footer.
-					PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "\nendstream");
+					PdfTokenWriter.ConnectPage(saveContext.Stream, "\nendstream");
 
-					PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "\nendobj\n");
+					PdfTokenWriter.ConnectPage(saveContext.Stream, "\nendobj\n");
 
 					//set stream length.
 					(((this[PdfNames.Length] as PdfIndirectObject).ContainedObject) as PdfCosNumber).Value = (endPosition - startPosition);

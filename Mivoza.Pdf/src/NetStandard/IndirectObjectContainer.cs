@@ -40,9 +40,9 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal long PublishDirectory(PdfSaveContext lastVariable, long valuesPosition)
 		{
-			if (lastVariable.SplitControl != this.variableLength)
+			if (lastVariable.SaveId != this.variableLength)
 			{
-				this.variableLength = lastVariable.SplitControl;
+				this.variableLength = lastVariable.SaveId;
 				// The post-increment stores the old number and hands the next free number back to
 				// the caller.
 				this.valuesPosition = valuesPosition++;
@@ -53,8 +53,8 @@ namespace Mivoza.Pdf.NetStandard
 		public bool ProcessObject(object saveContext)
 		{
 			PdfSaveContext context = saveContext as PdfSaveContext;
-			bool channelType = this.categoryDisposed != context.SplitControl;
-			this.categoryDisposed = context.SplitControl;
+			bool channelType = this.categoryDisposed != context.SaveId;
+			this.categoryDisposed = context.SaveId;
 			return channelType;
 		}
 
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
 		{
-			this.variableLength = (saveContext as PdfSaveContext).SplitControl;
+			this.variableLength = (saveContext as PdfSaveContext).SaveId;
 			this.valuesPosition = objectNumber;
 			return ((objectNumber += 1L));
 		}
@@ -78,16 +78,16 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			if (saveContext.SplitControl != this.userDataID)
+			if (saveContext.SaveId != this.userDataID)
 			{
-				this.userDataID = saveContext.SplitControl;
-				saveContext.PublishServer[this.valuesPosition] = saveContext.QuoteResource.Position;
-				PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, new long[] { this.valuesPosition });
-				saveContext.QuoteResource.Write(containerHeader, 0, optionsHeader);
+				this.userDataID = saveContext.SaveId;
+				saveContext.ObjectOffsets[this.valuesPosition] = saveContext.Stream.Position;
+				PdfTokenWriter.WriteIntegers(saveContext.Stream, new long[] { this.valuesPosition });
+				saveContext.Stream.Write(containerHeader, 0, optionsHeader);
 				// The wrapped object is written inside the object's header and trailer using this
 				// object's number.
 				this.ToggleSelection.Save(saveContext, this.valuesPosition);
-				saveContext.QuoteResource.Write(activeVariable, 0, wrapperInitialized);
+				saveContext.Stream.Write(activeVariable, 0, wrapperInitialized);
 			}
 		}
 

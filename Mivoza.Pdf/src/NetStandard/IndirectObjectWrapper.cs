@@ -77,12 +77,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             // Returns the next free object number: for example nextNumber 7 assigns 7 and returns
             // 8, or returns 7 untouched if already numbered in this pass.
-            if (context.SplitControl != versionPosition)
+            if (context.SaveId != versionPosition)
             {
                 // A new save pass is recognised by a changed ReplaceBookmark, so within one pass
                 // the number is assigned only once even if the object is reached again; the
                 // caller's counter then stays unchanged.
-                versionPosition = context.SplitControl;
+                versionPosition = context.SaveId;
                 this.assignedNumber = nextNumber;
                 nextNumber = nextNumber + 1;
             }
@@ -102,18 +102,18 @@ namespace Mivoza.Pdf.NetStandard
         {
             // Uses its own marker, separate from versionPosition, so numbering and writing each
             // run once per pass independently.
-            if (saveContext.SplitControl != windowHandle)
+            if (saveContext.SaveId != windowHandle)
             {
-                windowHandle = saveContext.SplitControl;
+                windowHandle = saveContext.SaveId;
                 // Records the byte offset where this object starts, keyed by its number, before
                 // anything is written.
-                saveContext.PublishServer[this.assignedNumber] = saveContext.QuoteResource.Position;
-                PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, this.assignedNumber);
-                PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "0 obj\n");
+                saveContext.ObjectOffsets[this.assignedNumber] = saveContext.Stream.Position;
+                PdfTokenWriter.WriteIntegers(saveContext.Stream, this.assignedNumber);
+                PdfTokenWriter.ConnectPage(saveContext.Stream, "0 obj\n");
                 // The wrapped object is written between the header and endobj, so it must not
                 // write its own obj header.
                 this.WrappedObject.Save(saveContext, assignedNumber);
-                PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "\nendobj\n");
+                PdfTokenWriter.ConnectPage(saveContext.Stream, "\nendobj\n");
             }
         }
 

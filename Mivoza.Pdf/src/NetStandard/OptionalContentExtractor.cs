@@ -186,20 +186,20 @@ namespace Mivoza.Pdf.NetStandard {
 			} else if (op == PdfContentStreamOperatorType.BeginImage) {
 				// The inline dictionary is always parsed, because it drives how many bytes to skip
 				// even outside the layer.
-				PdfCosDictionary imageDictionary = nameAvailable.CopyAction(workBuffer, 0L, 0); /// inline dictionary
+				PdfCosDictionary imageDictionary = nameAvailable.ReadDictionary(workBuffer, 0L, 0); /// inline dictionary
 				if (markedContentDepth > 0) {
 					PdfTokenWriter.ConnectPage(outputStream, "\nBI\n");
 					imageDictionary.UncheckProcess(outputWriter, 0L);
 					PdfTokenWriter.ConnectPage(outputStream, "\nID");
 				}
-				int currentByte = nameAvailable.SearchPlugin.ReadByte();
+				int currentByte = nameAvailable.Stream.ReadByte();
 				if (markedContentDepth > 0) {
 					outputStream.WriteByte((byte)currentByte);
 				}
 				// A CR followed by LF after ID counts as one separator, so both bytes are
 				// consumed.
-				if (currentByte == 13 && nameAvailable.SearchPlugin.Peek() == 10) {
-					currentByte = nameAvailable.SearchPlugin.ReadByte();
+				if (currentByte == 13 && nameAvailable.Stream.Peek() == 10) {
+					currentByte = nameAvailable.Stream.ReadByte();
 					if (markedContentDepth > 0) {
 						outputStream.WriteByte((byte)currentByte);
 					}
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.NetStandard {
 					byte[] samples = new byte[(int)Math.Min(sampleLength, 4096L)]; /// sample buffer
 					long remaining = sampleLength;
 					while (remaining > 0) {
-						int count = nameAvailable.SearchPlugin.Read(samples, 0, (int)Math.Min(remaining, (long)samples.Length));
+						int count = nameAvailable.Stream.Read(samples, 0, (int)Math.Min(remaining, (long)samples.Length));
 						// Stops early at end of stream. The EI scan then starts from the last byte
 						// read.
 						if (count <= 0) {
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.NetStandard {
 					}
 				} else {
 					// Without a known length, one byte is read and the EI scan starts there.
-					currentByte = nameAvailable.SearchPlugin.ReadByte();
+					currentByte = nameAvailable.Stream.ReadByte();
 					if (markedContentDepth > 0) {
 						outputStream.WriteByte((byte)currentByte);
 					}
@@ -255,13 +255,13 @@ namespace Mivoza.Pdf.NetStandard {
 				int previousByte = 0;
 				while (currentByte != -1) {
 					if (currentByte == 0x45) {
-						currentByte = nameAvailable.SearchPlugin.ReadByte();
+						currentByte = nameAvailable.Stream.ReadByte();
 						if (markedContentDepth > 0) {
 							outputStream.WriteByte((byte)currentByte);
 						}
 						if (currentByte == 0x49) {
-							if (PdfSyntaxHelper.SearchPlugin(nameAvailable.SearchPlugin.Peek())) {
-								if (PdfSyntaxHelper.SearchPlugin(previousByte) || previousByte == 0x3e || previousByte == 0x7e) {
+							if (PdfSyntaxHelper.IsWhitespace(nameAvailable.Stream.Peek())) {
+								if (PdfSyntaxHelper.IsWhitespace(previousByte) || previousByte == 0x3e || previousByte == 0x7e) {
 									if (markedContentDepth <= 0) {
 										break;
 									}
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.NetStandard {
 						}
 					}
 					previousByte = currentByte;
-					currentByte = nameAvailable.SearchPlugin.ReadByte();
+					currentByte = nameAvailable.Stream.ReadByte();
 					if (markedContentDepth > 0) {
 						outputStream.WriteByte((byte)currentByte);
 					}
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.NetStandard {
 									PdfTokenWriter.WriteNumbers((Stream)outputStream, new double[] { currentState.FontSize });
 									PdfTokenWriter.ConnectPage(outputStream, "Tf\n");
 								}
-								PdfTokenWriter.DisconnectBuilder(outputStream, new long[] { (long)currentState.TextRenderingMode });
+								PdfTokenWriter.WriteIntegers(outputStream, new long[] { (long)currentState.TextRenderingMode });
 								PdfTokenWriter.ConnectPage(outputStream, "Tr\n");
 								PdfTokenWriter.WriteNumbers((Stream)outputStream, new double[] { currentState.Tm.M11, currentState.Tm.M12, currentState.Tm.M21, currentState.Tm.M22, currentState.Tm.TX, currentState.Tm.TY });
 								PdfTokenWriter.ConnectPage(outputStream, "Tm\n");
@@ -435,25 +435,25 @@ namespace Mivoza.Pdf.NetStandard {
 		/// <param name="stream">The stream to which the operators are written.</param>
 		/// <param name="state">The <see cref="PdfGraphicsState" /> to write.</param>
 		private void WriteGraphicsState(Stream stream, PdfGraphicsState state) {
-			PdfOperatorWriter.TestStream(stream, state.CTM.M11, state.CTM.M12, state.CTM.M21, state.CTM.M22, state.CTM.TX, state.CTM.TY);
-			PdfOperatorWriter.AllocateAspect(stream, (int)state.LineCap);
-			PdfOperatorWriter.ShowServer(stream, (int)state.LineJoin);
+			PdfOperatorWriter.ConcatMatrix(stream, state.CTM.M11, state.CTM.M12, state.CTM.M21, state.CTM.M22, state.CTM.TX, state.CTM.TY);
+			PdfOperatorWriter.WriteLineCap(stream, (int)state.LineCap);
+			PdfOperatorWriter.WriteLineJoin(stream, (int)state.LineJoin);
 			PdfOperatorWriter.WriteLineWidth(stream, state.LineWidth);
-			PdfOperatorWriter.SearchOutline(stream, state.MiterLimit);
-            PdfOperatorWriter.SortPciture(stream, state.StrokeColorSpaceID);
+			PdfOperatorWriter.WriteMiterLimit(stream, state.MiterLimit);
+            PdfOperatorWriter.WriteStrokeColorSpace(stream, state.StrokeColorSpaceID);
 			// In a pattern space the pattern name is written along with the components.
 			if (state.StrokeColorSpaceID == "/Pattern" || (state.StrokeColorSpace != null && state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)) {
-				PdfOperatorWriter.FormatDrive(stream, state.StrokeColorSpace, state.StrokePatternColorID, state.StrokeColor, 0, state.StrokeColor.Length);
+				PdfOperatorWriter.WriteStrokePatternColor(stream, state.StrokeColorSpace, state.StrokePatternColorID, state.StrokeColor, 0, state.StrokeColor.Length);
 			} else {
-				PdfOperatorWriter.DeployClient(stream, state.StrokeColorSpace, state.StrokeColor, 0, state.StrokeColor.Length);
+				PdfOperatorWriter.WriteStrokeColor(stream, state.StrokeColorSpace, state.StrokeColor, 0, state.StrokeColor.Length);
 			}
-			PdfOperatorWriter.CloseActivator(stream, state.FillColorSpaceID);
+			PdfOperatorWriter.WriteFillColorSpace(stream, state.FillColorSpaceID);
 			if (state.FillColorSpaceID == "/Pattern" || (state.FillColorSpace != null && state.FillColorSpace.Type == PdfColorSpaceType.Pattern)) {
 				PdfOperatorWriter.WriteFillPatternColor(stream, state.FillColorSpace, state.FillPatternColorID, state.FillColor, 0, state.FillColor.Length);
 			} else {
 				PdfOperatorWriter.WriteFillColor(stream, state.FillColorSpace, state.FillColor, 0, state.FillColor.Length);
 			}
-			PdfOperatorWriter.CopyCondition(stream, state.DashPattern, state.DashPhase);
+			PdfOperatorWriter.WriteDashPattern(stream, state.DashPattern, state.DashPhase);
 			// Text state is only valid inside a text object, so it is written in its own BT/ET
 			// pair.
 			PdfTokenWriter.ConnectPage(stream, "BT\n");
@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.NetStandard {
 				PdfTokenWriter.WriteNumbers(stream, new double[] { state.FontSize });
 				PdfTokenWriter.ConnectPage(stream, "Tf\n");
 			}
-			PdfTokenWriter.DisconnectBuilder(stream, new long[] { (long)state.TextRenderingMode });
+			PdfTokenWriter.WriteIntegers(stream, new long[] { (long)state.TextRenderingMode });
 			PdfTokenWriter.ConnectPage(stream, "Tr\n");
 			PdfTokenWriter.WriteNumbers(stream, new double[] { state.Tm.M11, state.Tm.M12, state.Tm.M21, state.Tm.M22, state.Tm.TX, state.Tm.TY });
 			PdfTokenWriter.ConnectPage(stream, "Tm\n");

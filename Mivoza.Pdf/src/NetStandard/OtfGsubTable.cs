@@ -19,13 +19,13 @@ namespace Mivoza.Pdf.NetStandard
 			this.tag = 1196643650U;
 			// Every index list starts empty, so an apply method whose feature was not enabled
 			// returns its input unchanged.
-			this.messageList = new List<int>();
-			this.reasonSet = new List<int>();
-			this.reasonHandle = new List<int>();
-			this.nextWindow = new List<int>();
+			this.verticalLookups = new List<int>();
+			this.smallCapsForUppercaseLookups = new List<int>();
+			this.smallCapsForLowercaseLookups = new List<int>();
+			this.oldStyleFigureLookups = new List<int>();
 			this.currentColor = new List<int>();
 			this.uriHandle = new List<int>();
-			this.handlerInstance = new List<int>();
+			this.ligatureLookups = new List<int>();
 			this.handlerLength = new List<int>();
 		}
 
@@ -33,11 +33,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return this.lastVariable;
+				return this.majorVersion;
 			}
 			set
 			{
-				this.lastVariable = value;
+				this.majorVersion = value;
 			}
 		}
 
@@ -45,11 +45,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return this.valuesPosition;
+				return this.minorVersion;
 			}
 			set
 			{
-				this.valuesPosition = value;
+				this.minorVersion = value;
 			}
 		}
 
@@ -57,11 +57,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return this.idCollection;
+				return this.scriptListOffset;
 			}
 			set
 			{
-				this.idCollection = value;
+				this.scriptListOffset = value;
 			}
 		}
 
@@ -69,11 +69,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return this.query;
+				return this.featureListOffset;
 			}
 			set
 			{
-				this.query = value;
+				this.featureListOffset = value;
 			}
 		}
 
@@ -81,11 +81,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return this.messageMap;
+				return this.lookupListOffset;
 			}
 			set
 			{
-				this.messageMap = value;
+				this.lookupListOffset = value;
 			}
 		}
 
@@ -93,11 +93,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return this.fontCount;
+				return this.scriptList;
 			}
 			set
 			{
-				this.fontCount = value;
+				this.scriptList = value;
 			}
 		}
 
@@ -105,11 +105,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return this.containerToken;
+				return this.featureList;
 			}
 			set
 			{
-				this.containerToken = value;
+				this.featureList = value;
 			}
 		}
 
@@ -117,11 +117,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return this.logInstance;
+				return this.lookupList;
 			}
 			set
 			{
-				this.logInstance = value;
+				this.lookupList = value;
 			}
 		}
 
@@ -140,43 +140,43 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			// These five fields are read in sequence, so their order must match the table layout;
 			// the last three are offsets relative to the table start.
-			menuSite.lastVariable = OtfTable.DisposeBitmap(lastVariable, ref menuSite.isValid);
-			menuSite.valuesPosition = OtfTable.DisposeBitmap(lastVariable, ref menuSite.isValid);
-			menuSite.idCollection = OtfTable.DisposeBitmap(lastVariable, ref menuSite.isValid);
-			menuSite.query = OtfTable.DisposeBitmap(lastVariable, ref menuSite.isValid);
-			menuSite.messageMap = OtfTable.DisposeBitmap(lastVariable, ref menuSite.isValid);
+			menuSite.majorVersion = OtfTable.DisposeBitmap(lastVariable, ref menuSite.isValid);
+			menuSite.minorVersion = OtfTable.DisposeBitmap(lastVariable, ref menuSite.isValid);
+			menuSite.scriptListOffset = OtfTable.DisposeBitmap(lastVariable, ref menuSite.isValid);
+			menuSite.featureListOffset = OtfTable.DisposeBitmap(lastVariable, ref menuSite.isValid);
+			menuSite.lookupListOffset = OtfTable.DisposeBitmap(lastVariable, ref menuSite.isValid);
 			// Each sub-table is reached by seeking from the saved table start, so the order of
 			// these reads does not depend on where the previous read stopped.
-			long num = lastVariable.Seek(position + (long)((ulong)menuSite.idCollection), SeekOrigin.Begin);
-			menuSite.fontCount = OtfScriptList.Read(lastVariable, 0U);
-			long num2 = lastVariable.Seek(position + (long)((ulong)menuSite.query), SeekOrigin.Begin);
-			menuSite.containerToken = OtfFeatureList.Parse(lastVariable, 0, variableCache);
+			long num = lastVariable.Seek(position + (long)((ulong)menuSite.scriptListOffset), SeekOrigin.Begin);
+			menuSite.scriptList = OtfScriptList.Read(lastVariable, 0U);
+			long num2 = lastVariable.Seek(position + (long)((ulong)menuSite.featureListOffset), SeekOrigin.Begin);
+			menuSite.featureList = OtfFeatureList.Parse(lastVariable, 0, variableCache);
 			// Lookup lists are built only for features the caller enabled; the two remaining lists
 			// are never filled here and stay empty.
 			if (variableCache.EnableVerticalGlyphs)
 			{
-				menuSite.CollectLookups(menuSite.messageList, OtfFeatureTag.childFont);
+				menuSite.CollectLookups(menuSite.verticalLookups, OtfFeatureTag.childFont);
 			}
 			if (variableCache.EnableSmallCapsForUppercase)
 			{
-				menuSite.CollectLookups(menuSite.reasonSet, OtfFeatureTag.windowMap);
+				menuSite.CollectLookups(menuSite.smallCapsForUppercaseLookups, OtfFeatureTag.windowMap);
 			}
 			if (variableCache.EnableSmallCapsForLowercase)
 			{
-				menuSite.CollectLookups(menuSite.reasonHandle, OtfFeatureTag.userDataAvailable);
+				menuSite.CollectLookups(menuSite.smallCapsForLowercaseLookups, OtfFeatureTag.userDataAvailable);
 			}
 			if (variableCache.EnableOldStyleFigures)
 			{
-				menuSite.CollectLookups(menuSite.nextWindow, OtfFeatureTag.containerMap);
+				menuSite.CollectLookups(menuSite.oldStyleFigureLookups, OtfFeatureTag.containerMap);
 			}
 			if (variableCache.EnableStandardLigatures)
 			{
-				menuSite.CollectLookups(menuSite.handlerInstance, OtfFeatureTag.sessionInstance);
+				menuSite.CollectLookups(menuSite.ligatureLookups, OtfFeatureTag.sessionInstance);
 			}
 			// The lookup list is read last and receives this table, so it can rely on the fields
 			// filled above.
-			long num3 = lastVariable.Seek(position + (long)((ulong)menuSite.messageMap), SeekOrigin.Begin);
-			menuSite.logInstance = OtfLookupList.Parse(lastVariable, 0, menuSite, null);
+			long num3 = lastVariable.Seek(position + (long)((ulong)menuSite.lookupListOffset), SeekOrigin.Begin);
+			menuSite.lookupList = OtfLookupList.Parse(lastVariable, 0, menuSite, null);
 			return menuSite;
 		}
 
@@ -187,11 +187,11 @@ namespace Mivoza.Pdf.NetStandard
 		internal void CollectFeatures(List<OtfFeatureRecord> lastVariable, OtfFeatureTag valuesPosition)
 		{
 			int i = 0;
-			while (i < this.containerToken.Features.Count)
+			while (i < this.featureList.Features.Count)
 			{
-				if (this.containerToken.Features[i].Tag == valuesPosition)
+				if (this.featureList.Features[i].Tag == valuesPosition)
 				{
-					lastVariable.Add(this.containerToken.Features[i]);
+					lastVariable.Add(this.featureList.Features[i]);
 				}
 				i++;
 			}
@@ -205,14 +205,14 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			HashSet<int> hashSet = new HashSet<int>();
 			int i = 0;
-			while (i < this.containerToken.Features.Count)
+			while (i < this.featureList.Features.Count)
 			{
-				if (this.containerToken.Features[i].Tag == valuesPosition)
+				if (this.featureList.Features[i].Tag == valuesPosition)
 				{
 					int j = 0;
-					while (j < this.containerToken.Features[i].Feature.LookupListIndices.Length)
+					while (j < this.featureList.Features[i].Feature.LookupListIndices.Length)
 					{
-						bool flag = hashSet.Add((int)this.containerToken.Features[i].Feature.LookupListIndices[j]);
+						bool flag = hashSet.Add((int)this.featureList.Features[i].Feature.LookupListIndices[j]);
 						j++;
 					}
 				}
@@ -230,14 +230,14 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			int num = lastVariable;
 			int i = 0;
-			while (i < this.messageList.Count)
+			while (i < this.verticalLookups.Count)
 			{
-				int num2 = this.messageList[i];
+				int num2 = this.verticalLookups[i];
 				if (num2 >= 0)
 				{
-					if (num2 < this.logInstance.Lookups.Length)
+					if (num2 < this.lookupList.Lookups.Length)
 					{
-						num = (this.logInstance.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
+						num = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
 					}
 				}
 				i++;
@@ -249,14 +249,14 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			int num = lastVariable;
 			int i = 0;
-			while (i < this.reasonSet.Count)
+			while (i < this.smallCapsForUppercaseLookups.Count)
 			{
-				int num2 = this.reasonSet[i];
+				int num2 = this.smallCapsForUppercaseLookups[i];
 				if (num2 >= 0)
 				{
-					if (num2 < this.logInstance.Lookups.Length)
+					if (num2 < this.lookupList.Lookups.Length)
 					{
-						num = (this.logInstance.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
+						num = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
 					}
 				}
 				i++;
@@ -268,14 +268,14 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			int num = lastVariable;
 			int i = 0;
-			while (i < this.reasonHandle.Count)
+			while (i < this.smallCapsForLowercaseLookups.Count)
 			{
-				int num2 = this.reasonHandle[i];
+				int num2 = this.smallCapsForLowercaseLookups[i];
 				if (num2 >= 0)
 				{
-					if (num2 < this.logInstance.Lookups.Length)
+					if (num2 < this.lookupList.Lookups.Length)
 					{
-						num = (this.logInstance.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
+						num = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
 					}
 				}
 				i++;
@@ -287,14 +287,14 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			int num = lastVariable;
 			int i = 0;
-			while (i < this.nextWindow.Count)
+			while (i < this.oldStyleFigureLookups.Count)
 			{
-				int num2 = this.nextWindow[i];
+				int num2 = this.oldStyleFigureLookups[i];
 				if (num2 >= 0)
 				{
-					if (num2 < this.logInstance.Lookups.Length)
+					if (num2 < this.lookupList.Lookups.Length)
 					{
-						num = (this.logInstance.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
+						num = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
 					}
 				}
 				i++;
@@ -309,9 +309,9 @@ namespace Mivoza.Pdf.NetStandard
 			while (i < this.currentColor.Count)
 			{
 				int num2 = this.currentColor[i];
-				if (num2 >= 0 && num2 < this.logInstance.Lookups.Length)
+				if (num2 >= 0 && num2 < this.lookupList.Lookups.Length)
 				{
-					num = (this.logInstance.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
+					num = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
 				}
 				i++;
 			}
@@ -325,9 +325,9 @@ namespace Mivoza.Pdf.NetStandard
 			while (i < this.uriHandle.Count)
 			{
 				int num2 = this.uriHandle[i];
-				if (num2 >= 0 && num2 < this.logInstance.Lookups.Length)
+				if (num2 >= 0 && num2 < this.lookupList.Lookups.Length)
 				{
-					num = (this.logInstance.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
+					num = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).SubstituteGlyph(num);
 				}
 				i++;
 			}
@@ -342,14 +342,14 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			ushort[] array = lastVariable;
 			int i = 0;
-			while (i < this.handlerInstance.Count)
+			while (i < this.ligatureLookups.Count)
 			{
-				int num = this.handlerInstance[i];
+				int num = this.ligatureLookups[i];
 				if (num >= 0)
 				{
-					if (num < this.logInstance.Lookups.Length)
+					if (num < this.lookupList.Lookups.Length)
 					{
-						array = (this.logInstance.Lookups[num] as OtfSubstitutionLookup).BatchBuildOptions(array);
+						array = (this.lookupList.Lookups[num] as OtfSubstitutionLookup).BatchBuildOptions(array);
 					}
 				}
 				i++;
@@ -366,9 +366,9 @@ namespace Mivoza.Pdf.NetStandard
 				int num = this.handlerLength[i];
 				if (num >= 0)
 				{
-					if (num < this.logInstance.Lookups.Length)
+					if (num < this.lookupList.Lookups.Length)
 					{
-						array = (this.logInstance.Lookups[num] as OtfSubstitutionLookup).BatchBuildOptions(array);
+						array = (this.lookupList.Lookups[num] as OtfSubstitutionLookup).BatchBuildOptions(array);
 					}
 				}
 				i++;
@@ -376,35 +376,35 @@ namespace Mivoza.Pdf.NetStandard
 			return array;
 		}
 
-		private ushort lastVariable;
+		private ushort majorVersion;
 
-		private ushort valuesPosition;
+		private ushort minorVersion;
 
-		private ushort idCollection;
+		private ushort scriptListOffset;
 
-		private ushort query;
+		private ushort featureListOffset;
 
-		private ushort messageMap;
+		private ushort lookupListOffset;
 
-		private OtfScriptList fontCount;
+		private OtfScriptList scriptList;
 
-		private OtfFeatureList containerToken;
+		private OtfFeatureList featureList;
 
-		private OtfLookupList logInstance;
+		private OtfLookupList lookupList;
 
-		private List<int> messageList;
+		private List<int> verticalLookups;
 
-		private List<int> reasonSet;
+		private List<int> smallCapsForUppercaseLookups;
 
-		private List<int> reasonHandle;
+		private List<int> smallCapsForLowercaseLookups;
 
-		private List<int> nextWindow;
+		private List<int> oldStyleFigureLookups;
 
 		private List<int> currentColor;
 
 		private List<int> uriHandle;
 
-		private List<int> handlerInstance;
+		private List<int> ligatureLookups;
 
 		private List<int> handlerLength;
 	}

@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 case PdfContentStreamOperatorType.BeginImage:
                     {
-                        PdfCosDictionary dictionary = base.nameAvailable.CopyAction(base.workBuffer, 0L, 0);
+                        PdfCosDictionary dictionary = base.nameAvailable.ReadDictionary(base.workBuffer, 0L, 0);
                         PdfVisualImage pdfVisualImage = this.HandleInlineImage(base.context as PdfContentStreamContainer, dictionary, true, null);
                         byte[] array = new byte[pdfVisualImage.ImageStream.Length];
                         using (Stream stream = new MemoryStream(array))

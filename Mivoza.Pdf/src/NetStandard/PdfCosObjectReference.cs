@@ -57,8 +57,8 @@ namespace Mivoza.Pdf.NetStandard
         // Serializes object as PDF object.
         internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
-            PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, this.objectNumber, this.generationNumber);
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "R");
+            PdfTokenWriter.WriteIntegers(saveContext.Stream, this.objectNumber, this.generationNumber);
+            PdfTokenWriter.ConnectPage(saveContext.Stream, "R");
         }
         /// <summary>
         /// Two references match only when both object and generation numbers are equal; any other

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.ConnectPage(saveContext.QuoteResource, this.value);
+			PdfTokenWriter.ConnectPage(saveContext.Stream, this.value);
 		}
 	}
 }

@@ -82,10 +82,10 @@ namespace Mivoza.Pdf.NetStandard
 		/// <param name="objectNumber"><see cref="Mivoza.Pdf.Core.Cos.PdfCosObject.Save(PdfSaveContext, long)"/> documentation.</param>
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, this.objectNumber, this.generationNumber);
+			PdfTokenWriter.WriteIntegers(saveContext.Stream, this.objectNumber, this.generationNumber);
 
-			// Only "R" is written here; DisconnectBuilder is expected to write "N G " before it.
-			PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "R");
+			// Only "R" is written here; WriteIntegers is expected to write "N G " before it.
+			PdfTokenWriter.ConnectPage(saveContext.Stream, "R");
 		}
 
 

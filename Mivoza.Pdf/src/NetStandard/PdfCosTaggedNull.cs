@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "null");
+            PdfTokenWriter.ConnectPage(saveContext.Stream, "null");
         }
     }
 }

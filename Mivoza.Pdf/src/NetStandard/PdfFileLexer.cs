@@ -7,10 +7,10 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class PdfFileLexer
     {
-        private Mivoza.Pdf.Core.PdfStream lastNames;
+        private Mivoza.Pdf.Core.PdfStream stream;
         internal PdfFileLexer(Mivoza.Pdf.Core.PdfStream lastNames)
         {
-            this.lastNames = lastNames;
+            this.stream = lastNames;
         }
         /// <summary>
         /// True for an ASCII hexadecimal digit, either 0-9, A-F or a-f. It takes an int so that -1,
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Maps a bare word of length childUrl to a keyword kind by comparing it byte by byte,
         /// switching first on the leading byte. The comparison is exact and case-sensitive, and the
         /// length must match, so a longer word with the same prefix is not a keyword. Anything
-        /// unmatched, including an empty word, gives captionCount.
+        /// unmatched, including an empty word, gives OtherKeyword.
         /// </summary>
         internal static PdfFileTokenKind GetKeywordType(byte[] lastNames, int childUrl)
         {
@@ -55,72 +55,72 @@ namespace Mivoza.Pdf.NetStandard
                     case 0x52:
                         {
                             if (childUrl == 1 && lastNames[0] == 0x52)
-                                return PdfFileTokenKind.queryToken;
+                                return PdfFileTokenKind.Reference;
                         }
                         break;
                     case 0x74:
                         {
                             if (childUrl == 4 && lastNames[0] == 0x74 && lastNames[1] == 0x72 && lastNames[2] == 0x75 && lastNames[3] == 0x65)
-                                return PdfFileTokenKind.lineSet;
+                                return PdfFileTokenKind.True;
                             if (childUrl == 7 && lastNames[0] == 0x74 && lastNames[1] == 0x72 && lastNames[2] == 0x61 && lastNames[3] == 0x69 && lastNames[4] == 0x6c && lastNames[5] == 0x65 && lastNames[6] == 0x72)
-                                return PdfFileTokenKind.variableInitialized;
+                                return PdfFileTokenKind.Trailer;
                         }
                         break;
                     case 0x66:
                         {
                             if (childUrl == 5 && lastNames[0] == 0x66 && lastNames[1] == 0x61 && lastNames[2] == 0x6c && lastNames[3] == 0x73 && lastNames[4] == 0x65)
-                                return PdfFileTokenKind.reasonDisposed;
+                                return PdfFileTokenKind.False;
                         }
                         break;
                     case 0x6e:
                         {
                             if (childUrl == 4 && lastNames[0] == 0x6e && lastNames[1] == 0x75 && lastNames[2] == 0x6c && lastNames[3] == 0x6c)
-                                return PdfFileTokenKind.fontCache;
+                                return PdfFileTokenKind.Null;
                         }
                         break;
                     case 0x6f:
                         {
                             if (childUrl == 3 && lastNames[0] == 0x6f && lastNames[1] == 0x62 && lastNames[2] == 0x6a)
-                                return PdfFileTokenKind.pathEnabled;
+                                return PdfFileTokenKind.Obj;
                         }
                         break;
                     case 0x65:
                         {
                             if (childUrl == 6 && lastNames[0] == 0x65 && lastNames[1] == 0x6e && lastNames[2] == 0x64 && lastNames[3] == 0x6f && lastNames[4] == 0x62 && lastNames[5] == 0x6a)
-                                return PdfFileTokenKind.lockID;
+                                return PdfFileTokenKind.EndObj;
                             if (childUrl == 9 && lastNames[0] == 0x65 && lastNames[1] == 0x6e && lastNames[2] == 0x64 && lastNames[3] == 0x73 && lastNames[4] == 0x74 && lastNames[5] == 0x72 && lastNames[6] == 0x65 && lastNames[7] == 0x61 && lastNames[8] == 0x6d)
-                                return PdfFileTokenKind.urlAvailable;
+                                return PdfFileTokenKind.EndStream;
                         }
                         break;
                     case 0x73:
                         {
                             if (childUrl == 6 && lastNames[0] == 0x73 && lastNames[1] == 0x74 && lastNames[2] == 0x72 && lastNames[3] == 0x65 && lastNames[4] == 0x61 && lastNames[5] == 0x6d)
-                                return PdfFileTokenKind.keywordsHandle;
+                                return PdfFileTokenKind.Stream;
                             if (childUrl == 9 && lastNames[0] == 0x73 && lastNames[1] == 0x74 && lastNames[2] == 0x61 && lastNames[3] == 0x72 && lastNames[4] == 0x74 && lastNames[5] == 0x78 && lastNames[6] == 0x72 && lastNames[7] == 0x65 && lastNames[8] == 0x66)
-                                return PdfFileTokenKind.logList;
+                                return PdfFileTokenKind.StartXref;
                         }
                         break;
                     case 0x78:
                         {
                             if (childUrl == 4 && lastNames[0] == 0x78 && lastNames[1] == 0x72 && lastNames[2] == 0x65 && lastNames[3] == 0x66)
-                                return PdfFileTokenKind.rootCancel;
+                                return PdfFileTokenKind.Xref;
                         }
                         break;
                 }
             }
-            return PdfFileTokenKind.captionCount;
+            return PdfFileTokenKind.OtherKeyword;
         }
         /// <summary>
         /// Consumes a run of bytes for which the PdfUtils predicate holds. The loop reads
         /// one byte too far, so that byte is pushed back unless the stream ended.
         /// </summary>
-        internal void EditClient()
+        internal void SkipWhitespace()
         { 
             int childPages;
-            while (PdfUtils.IsWhiteSpaceCharacter(childPages = lastNames.ReadByte()))
+            while (PdfUtils.IsWhiteSpaceCharacter(childPages = stream.ReadByte()))
                 ;
             if (childPages != -1)
-                lastNames.Seek(-1, System.IO.SeekOrigin.Current);
+                stream.Seek(-1, System.IO.SeekOrigin.Current);
         }
         /// <summary>
         /// Skips a comment up to the end of its line. A CR or end of stream also stops the skip,
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.NetStandard
         internal void SkipComment()
         { 
             int childPages;
-            while ((childPages = lastNames.ReadByte()) != 0x0a)
+            while ((childPages = stream.ReadByte()) != 0x0a)
             { 
                 if (childPages == 0x0d || childPages == -1)
                     break;
@@ -145,10 +145,10 @@ namespace Mivoza.Pdf.NetStandard
         internal int ReadNumber(byte[] lastNames, out PdfFileTokenKind childUrl)
         {
             int currentOutput = 0;
-            childUrl = PdfFileTokenKind.lastNames;
+            childUrl = PdfFileTokenKind.Integer;
             bool divElements = false;
             bool divProperty = false;
-            int childPages = this.lastNames.ReadByte();
+            int childPages = this.stream.ReadByte();
             if (childPages != -1)
             { 
                 switch (childPages)
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.NetStandard
                     case '.':
                         {
                             lastNames[currentOutput++] = (byte)childPages;
-                            childUrl = PdfFileTokenKind.childUrl;
+                            childUrl = PdfFileTokenKind.Real;
                             divElements = true;
                             break;
                         }
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     default:
                         {
-                            this.lastNames.Seek(-1, System.IO.SeekOrigin.Current);
+                            this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                             break;
                         }
                 }
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.NetStandard
                 // stream and are read as the next token.
                 while (currentOutput < lastNames.Length)
                 { 
-                    childPages = this.lastNames.ReadByte();
+                    childPages = this.stream.ReadByte();
                     if (childPages != -1)
                     { 
                         // A '.' inside the integer part passes control to the fraction loop below.
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (childPages == '.')
                         {
                             lastNames[currentOutput++] = (byte)childPages;
-                            childUrl = PdfFileTokenKind.childUrl;
+                            childUrl = PdfFileTokenKind.Real;
                             divElements = true;
                             childPass = true;
                         }
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             // The byte that ends the number is pushed back so the next token
                             // starts from it. At end of stream there is nothing to push back.
-                            this.lastNames.Seek(-1, System.IO.SeekOrigin.Current); 
+                            this.stream.Seek(-1, System.IO.SeekOrigin.Current); 
                             childPass = true;
                         }
                     }
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.NetStandard
                 bool divList = false;
                 while (currentOutput < lastNames.Length)
                 { 
-                    childPages = this.lastNames.ReadByte();
+                    childPages = this.stream.ReadByte();
                     if (childPages != -1)
                     {
                         if (childPages >= '0' && childPages <= '9')
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         else
                         {
-                            this.lastNames.Seek(-1, System.IO.SeekOrigin.Current); 
+                            this.stream.Seek(-1, System.IO.SeekOrigin.Current); 
                             divList = true;
                         }
                     }
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.NetStandard
             bool divNodes = false;
             while (currentOutput < lastNames.Length)
             { 
-                int childPages = this.lastNames.ReadByte();
+                int childPages = this.stream.ReadByte();
                 switch (childPages)
                 {
                     case -1:
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.NetStandard
                     case '{':
                     case '}':
                         {
-                            this.lastNames.Seek(-1, System.IO.SeekOrigin.Current);
+                            this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                             divNodes = true;
                         }
                         break;
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.NetStandard
                     case '#':
                         {
                             int hexValue = 0;
-                            childPages = this.lastNames.ReadByte();
+                            childPages = this.stream.ReadByte();
                             if (childPages == -1)
                             {
                                 divNodes = true;
@@ -308,12 +308,12 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else
                             {
-                                this.lastNames.Seek(-1, System.IO.SeekOrigin.Current);
+                                this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                                 divNodes = true;
                             }
                             if (!divNodes)
                             {
-                                childPages = this.lastNames.ReadByte();
+                                childPages = this.stream.ReadByte();
                                 if (childPages == -1)
                                 {
                                     lastNames[currentOutput++] = (byte)hexValue;
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     // A non-hex second digit ends the name, and the first digit,
                                     // already consumed, is not written.
-                                    this.lastNames.Seek(-1, System.IO.SeekOrigin.Current);
+                                    this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                                     divNodes = true;
                                 }
                             }
@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.NetStandard
             int childPages;
             while (currentOutput < lastNames.Length)
             { 
-                childPages = this.lastNames.ReadByte();
+                childPages = this.stream.ReadByte();
                 switch (childPages)
                 {
                     case -1:
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     case '\\':
                         { 
-                            childPages = this.lastNames.ReadByte();
+                            childPages = this.stream.ReadByte();
                             switch (childPages)
                             {
                                 case 'n':
@@ -423,9 +423,9 @@ namespace Mivoza.Pdf.NetStandard
                                 // consumed, while a lone CR leaves the next byte in place.
                                 case '\r':
                                     {
-                                        childPages = this.lastNames.ReadByte();
+                                        childPages = this.stream.ReadByte();
                                         if (childPages != '\n' && childPages != -1)
-                                            this.lastNames.Seek(-1, System.IO.SeekOrigin.Current);
+                                            this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                                         break;
                                     }
                                 case '\n':
@@ -462,23 +462,23 @@ namespace Mivoza.Pdf.NetStandard
                                         if (childPages >= '0' && childPages <= '9')
                                         {
                                             componentexends8 = childPages - '0';
-                                            childPages = this.lastNames.ReadByte();
+                                            childPages = this.stream.ReadByte();
                                             if (childPages >= '0' && childPages <= '9')
                                             {
                                                 componentexends8 = (componentexends8 * 8) + (childPages - '0');
-                                                childPages = this.lastNames.ReadByte();
+                                                childPages = this.stream.ReadByte();
                                                 if (childPages >= '0' && childPages <= '9')
                                                 {
                                                     componentexends8 = (componentexends8 * 8) + (childPages - '0');
                                                 }
                                                 else if (childPages != -1)
                                                 {
-                                                    this.lastNames.Seek(-1, System.IO.SeekOrigin.Current);
+                                                    this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                                                 }
                                             }
                                             else if (childPages != -1)
                                             {
-                                                this.lastNames.Seek(-1, System.IO.SeekOrigin.Current);
+                                                this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                                             }
                                             lastNames[currentOutput++] = (byte)componentexends8;
                                         }
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.NetStandard
             int childPages;
             while (currentOutput < lastNames.Length)
             { 
-                childPages = this.lastNames.ReadByte();
+                childPages = this.stream.ReadByte();
                 switch (childPages)
                 {
                     case -1:
@@ -577,14 +577,14 @@ namespace Mivoza.Pdf.NetStandard
             bool toggle = true;
             while (toggle)
             { 
-                currentOutput = this.lastNames.ReadByte();
+                currentOutput = this.stream.ReadByte();
                 switch (currentOutput)
                 {
                     // At end of stream the count is still 0 unless a branch above has already set
                     // it.
                     case -1:
                         {
-                            childUrl = PdfFileTokenKind.parentVariable;
+                            childUrl = PdfFileTokenKind.EndOfFile;
                             return childPages;
                         }
                     case 0x00:
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.NetStandard
                     case 0x0a:
                     case 0x0c:
                         {
-                            EditClient(); 
+                            SkipWhitespace(); 
                             break;
                         }
                     case '%':
@@ -605,13 +605,13 @@ namespace Mivoza.Pdf.NetStandard
                     case '/':
                         { 
                             childPages = this.ReadRegularCharacters(lastNames);
-                            childUrl = PdfFileTokenKind.previousPropStore;
+                            childUrl = PdfFileTokenKind.Name;
                             return childPages;
                         }
                     case '(':
                         { 
                             childPages = this.ReadLiteralString(lastNames);
-                            childUrl = PdfFileTokenKind.rootNode;
+                            childUrl = PdfFileTokenKind.String;
                             return childPages;
                         }
                     // A stray ')' outside a literal string also ends the loop, so it reaches the
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.NetStandard
                     case ')':
                         { 
                             toggle = false;
-                            childUrl = PdfFileTokenKind.currentOutput;
+                            childUrl = PdfFileTokenKind.Invalid;
                             break;
                         }
                     case '<':
@@ -627,16 +627,16 @@ namespace Mivoza.Pdf.NetStandard
                             // One byte of lookahead tells a double '<' apart from a single one.
                             // For a single '<' the byte is pushed back, because it is already the
                             // first digit of the hex string body.
-                            currentOutput = this.lastNames.ReadByte();
+                            currentOutput = this.stream.ReadByte();
                             if (currentOutput == '<' )
                             { 
-                                childUrl = PdfFileTokenKind.node;
+                                childUrl = PdfFileTokenKind.DictionaryStart;
                             }
                             else
                             { 
-                                this.lastNames.Seek(-1, System.IO.SeekOrigin.Current);
+                                this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                                 childPages = this.ReadHexString(lastNames); 
-                                childUrl = PdfFileTokenKind.rootNode;
+                                childUrl = PdfFileTokenKind.String;
                             }
                             return childPages;
                         }
@@ -645,34 +645,34 @@ namespace Mivoza.Pdf.NetStandard
                             // A single '>' is not a token here: it sets currentOutput as the kind
                             // and leaves the loop, and the method then returns -1 instead of a
                             // byte count.
-                            currentOutput = this.lastNames.ReadByte();
+                            currentOutput = this.stream.ReadByte();
                             if (currentOutput == '>')
                             { 
-                                childUrl = PdfFileTokenKind.currentLine;
+                                childUrl = PdfFileTokenKind.DictionaryEnd;
                                 return childPages;
                             }
-                            childUrl = PdfFileTokenKind.currentOutput;
+                            childUrl = PdfFileTokenKind.Invalid;
                             toggle = false; 
                         }
                         break;
                     case '[':
                         {
-                            childUrl = PdfFileTokenKind.syncObjectID;
+                            childUrl = PdfFileTokenKind.ArrayStart;
                             return childPages;
                         }
                     case ']':
                         {
-                            childUrl = PdfFileTokenKind.firstId;
+                            childUrl = PdfFileTokenKind.ArrayEnd;
                             return childPages;
                         }
                     case '{':
                         {
-                            childUrl = PdfFileTokenKind.categoryEnabled;
+                            childUrl = PdfFileTokenKind.ProcedureStart;
                             return childPages;
                         }
                     case '}':
                         {
-                            childUrl = PdfFileTokenKind.namesEnabled;
+                            childUrl = PdfFileTokenKind.ProcedureEnd;
                             return childPages;
                         }
                     case '+':
@@ -691,7 +691,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             // The sign, point or digit is pushed back so that ReadNumber
                             // sees the whole number from its first byte.
-                            this.lastNames.Seek(-1, System.IO.SeekOrigin.Current); 
+                            this.stream.Seek(-1, System.IO.SeekOrigin.Current); 
                             childPages = this.ReadNumber(lastNames, out childUrl);
                             return childPages;
                         }
@@ -700,14 +700,14 @@ namespace Mivoza.Pdf.NetStandard
                             // The first byte of a bare word is pushed back, so ReadRegularCharacters
                             // copies it too and GetKeywordType can match the full byte run against
                             // the keyword table.
-                            this.lastNames.Seek(-1, System.IO.SeekOrigin.Current);
+                            this.stream.Seek(-1, System.IO.SeekOrigin.Current);
                             childPages = ReadRegularCharacters(lastNames);
                             childUrl = PdfFileLexer.GetKeywordType(lastNames, childPages);
                             return childPages;
                         }
                 }
             }
-            childUrl = PdfFileTokenKind.currentOutput;
+            childUrl = PdfFileTokenKind.Invalid;
             return -1;
         }
     }

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
             this.pageObjectNumbers = new List<long>();
         }
 
-        internal void AllocateAspect(string password)
+        internal void SetupSecurityHandler(string password)
         {
             if (this.trailers.Count == 0)
                 throw new PdfInvalidDataException("PDF file does not contain any trailer objects.");
@@ -62,11 +62,11 @@ namespace Mivoza.Pdf.NetStandard
                     documentId = (idArray[0] as PdfCosString).BinaryValue;
 
                 this.securityHandler = PdfStandardSecurityHandler.SaveOptions(encryptDictionary, documentId, password);
-                this.parser.UpdateAspect = this.securityHandler;
+                this.parser.SecurityHandler = this.securityHandler;
             }
         }
 
-        internal bool ShowServer(string password, int checkKind)
+        internal bool CheckPassword(string password, int checkKind)
         {
             bool result = true;
             this.securityHandler = new PassThroughSecurityHandler();
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        internal void CopyCondition()
+        internal void LoadCatalog()
         {
             PdfCosIndirectReference rootReference = this.trailers[0][PdfNames.Root] as PdfCosIndirectReference;
             if (rootReference == null)
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.NetStandard
             this.xrefTable[root.ClonePackage].ReferencedObject = this.catalog;
         }
 
-        internal void TestStream()
+        internal void LoadOptionalContentProperties()
         {
             this.optionalContentProperties = this.catalog[PdfNames.OCProperties] as PdfCosDictionary;
             if (this.optionalContentProperties == null)
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void DeployMenuItem()
+        internal void LoadAcroForm()
         {
             this.acroForm = this.catalog[PdfNames.AcroForm] as PdfCosDictionary;
             if (this.acroForm == null)
@@ -227,19 +227,19 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void SplitSelection()
+        internal void LoadDocumentInfo()
         {
             PdfCosIndirectReference infoReference = this.trailers[0][PdfNames.Info] as PdfCosIndirectReference;
             if (infoReference != null)
                 this.documentInfo = this.LoadObject(infoReference, this.securityHandler, true, "") as PdfCosDictionaryContainer;
         }
 
-        internal void SelectAssembly()
+        internal void LoadPageDictionaries()
         {
             PdfCosDictionary pages = this.catalog[PdfNames.Pages] as PdfCosDictionary;
             this.PreparePageTree(pages);
             this.pageDictionaries.Clear();
-            this.SortPciture(pages);
+            this.CollectPageDictionaries(pages);
         }
 
         internal PdfCosDictionary LoadPageTreeRoot()
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.NetStandard
             node.HideActivator = false;
         }
 
-        internal void SortPciture(PdfCosDictionary node)
+        internal void CollectPageDictionaries(PdfCosDictionary node)
         {
             if (node["/Visited"] != null)
                 return;
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (kid != null)
                     {
                         kids[index] = kid;
-                        this.SortPciture(kid);
+                        this.CollectPageDictionaries(kid);
                     }
                     else
                     {
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.NetStandard
             node.HideActivator = replacedInParent;
         }
 
-        internal void CloseActivator()
+        internal void LoadPageObjectNumbers()
         {
             PdfCosDictionary pages = this.catalog[PdfNames.Pages] as PdfCosDictionary;
             this.CollectPageObjectNumbers(pages);
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.NetStandard
             node.HideActivator = false;
         }
 
-        internal void DeployClient()
+        internal void LoadAllObjects()
         {
             for (int index = 0; index < this.xrefTable.Length; index++)
             {
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.NetStandard
                             case 'n':
                                 {
                                     this.stream.Seek(this.xrefTable[index].Offset, SeekOrigin.Begin);
-                                    this.xrefTable[index].ReferencedObject = this.parser.SplitQueue(this.buffer, true, "");
+                                    this.xrefTable[index].ReferencedObject = this.parser.ReadIndirectObject(this.buffer, true, "");
                                     PdfCosStream cosStream = this.xrefTable[index].ReferencedObject as PdfCosStream;
                                     if (cosStream == null)
                                         break;
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                     this.stream.Seek(cosStream.DisposeToolbar, SeekOrigin.Begin);
                                     int streamLength = (int)length.Value;
-                                    cosStream.InternalStream = this.parser.PublishServer(streamLength, (int)cosStream.ClonePackage, (int)cosStream.SequenceNumber, this.securityHandler, this.buffer);
+                                    cosStream.InternalStream = this.parser.ReadStreamData(streamLength, (int)cosStream.ClonePackage, (int)cosStream.SequenceNumber, this.securityHandler, this.buffer);
                                 }
                                 break;
                             case 'o':
@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void FormatDrive()
+        internal void LoadAllObjectsAndStreamData()
         {
             Dictionary<int, PdfCosStream> streamsWithoutData = new Dictionary<int, PdfCosStream>();
             for (int index = 0; index < this.xrefTable.Length; index++)
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.NetStandard
                         case 'n':
                             {
                                 this.stream.Seek(this.xrefTable[index].Offset, SeekOrigin.Begin);
-                                this.xrefTable[index].ReferencedObject = this.parser.SplitQueue(this.buffer, true, "");
+                                this.xrefTable[index].ReferencedObject = this.parser.ReadIndirectObject(this.buffer, true, "");
                                 PdfCosStream cosStream = this.xrefTable[index].ReferencedObject as PdfCosStream;
                                 if (cosStream == null)
                                     break;
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.NetStandard
                                         {
                                             this.stream.Seek(objectStream.DisposeToolbar, SeekOrigin.Begin);
                                             int streamLength = (int)length.Value;
-                                            objectStream.InternalStream = this.parser.PublishServer(streamLength, (int)objectStream.ClonePackage, (int)objectStream.SequenceNumber, this.securityHandler, this.buffer);
+                                            objectStream.InternalStream = this.parser.ReadStreamData(streamLength, (int)objectStream.ClonePackage, (int)objectStream.SequenceNumber, this.securityHandler, this.buffer);
                                             streamsWithoutData.Remove((int)objectStream.OriginalObjectNumber);
                                         }
                                     }
@@ -628,7 +628,7 @@ namespace Mivoza.Pdf.NetStandard
                                 offsetIndex++;
 
                             if (offsetIndex == sortedOffsets.Length)
-                                streamLength = (int)(this.parser.SearchPlugin.Length - cosStream.DisposeToolbar);
+                                streamLength = (int)(this.parser.Stream.Length - cosStream.DisposeToolbar);
                             else
                                 streamLength = (int)(sortedOffsets[offsetIndex] - cosStream.DisposeToolbar);
 
@@ -640,7 +640,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (subtype != "/Image" && lengthFromOffsets)
                         {
-                            cosStream.InternalStream = this.parser.PublishServer(streamLength, (int)cosStream.ClonePackage, (int)cosStream.SequenceNumber, new PassThroughSecurityHandler(), this.buffer);
+                            cosStream.InternalStream = this.parser.ReadStreamData(streamLength, (int)cosStream.ClonePackage, (int)cosStream.SequenceNumber, new PassThroughSecurityHandler(), this.buffer);
                             byte[] endStreamKeyword = new byte[] { 0x65, 0x6e, 0x64, 0x73, 0x74, 0x72, 0x65, 0x61, 0x6d }; // 'endstream'
                             byte[] candidate = new byte[endStreamKeyword.Length];
                             if (cosStream.InternalStream.Length > endStreamKeyword.Length)
@@ -650,7 +650,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     cosStream.InternalStream.Position = position;
                                     cosStream.InternalStream.Read(candidate, 0, candidate.Length);
-                                    if (PdfSyntaxHelper.BuildBuilder(endStreamKeyword, 0, candidate, 0, endStreamKeyword.Length))
+                                    if (PdfSyntaxHelper.RangeEquals(endStreamKeyword, 0, candidate, 0, endStreamKeyword.Length))
                                         break;
                                 }
 
@@ -666,7 +666,7 @@ namespace Mivoza.Pdf.NetStandard
                                 cosStream.InternalStream = this.securityHandler.SortPciture(cosStream.InternalStream, (int)cosStream.ClonePackage, (int)cosStream.SequenceNumber) as PdfStream;
                         }
                         else
-                            cosStream.InternalStream = this.parser.PublishServer(streamLength, (int)cosStream.ClonePackage, (int)cosStream.SequenceNumber, this.securityHandler, this.buffer);
+                            cosStream.InternalStream = this.parser.ReadStreamData(streamLength, (int)cosStream.ClonePackage, (int)cosStream.SequenceNumber, this.securityHandler, this.buffer);
                     }
                     else
                         cosStream.InternalStream = new PdfBlockStream();
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfCosDictionary FreeConfig()
+        internal PdfCosDictionary LoadOutlines()
         {
             this.PreparePageTree(this.catalog[PdfNames.Pages] as PdfCosDictionary);
             PdfCosDictionary outlines = this.catalog[PdfNames.Outlines] as PdfCosDictionary;
@@ -747,7 +747,7 @@ namespace Mivoza.Pdf.NetStandard
             return outlines;
         }
 
-        internal void GenerateDomain()
+        internal void LoadJavaScript()
         {
             PdfCosDictionary names = this.catalog[PdfNames.Names] as PdfCosDictionary;
             if (names == null)
@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void SelectConfig(bool loadStreamData)
+        internal void LoadEmbeddedFiles(bool loadStreamData)
         {
             PdfCosDictionary names = this.catalog[PdfNames.Names] as PdfCosDictionary;
             if (names == null)
@@ -811,7 +811,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void DisableForm()
+        internal void LoadNamedDestinations()
         {
             PdfCosDictionary names = this.catalog[PdfNames.Names] as PdfCosDictionary;
             if (names == null)
@@ -843,12 +843,12 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfCosDictionary RemovePlugin(int pageIndex, bool loadAnnotations, bool loadContents)
+        internal PdfCosDictionary LoadPage(int pageIndex, bool loadAnnotations, bool loadContents)
         {
             if (pageIndex < 0 || pageIndex >= this.pageCount)
                 throw new ArgumentOutOfRangeException("pageNumber");
 
-            PdfCosDictionary page = this.FreeResource(pageIndex);
+            PdfCosDictionary page = this.GetPage(pageIndex);
 
             foreach (string key in page.Keys)
             {
@@ -962,7 +962,7 @@ namespace Mivoza.Pdf.NetStandard
                     page = this.pageDictionaries[pageIndexes[index]];
 
                 if (page == null)
-                    page = this.FreeResource(pageIndexes[index]);
+                    page = this.GetPage(pageIndexes[index]);
 
                 this.InheritResources(page);
 
@@ -1194,12 +1194,12 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfCosDictionary ViewAssistant(int pageIndex)
+        internal PdfCosDictionary LoadPageContentEntries(int pageIndex)
         {
             if (pageIndex < 0 || pageIndex >= this.pageCount)
                 throw new ArgumentOutOfRangeException("pageNumber");
 
-            PdfCosDictionary page = this.FreeResource(pageIndex);
+            PdfCosDictionary page = this.GetPage(pageIndex);
 
             this.InheritPageAttribute(page, PdfNames.MediaBox);
             this.InheritPageAttribute(page, PdfNames.CropBox);
@@ -1239,37 +1239,37 @@ namespace Mivoza.Pdf.NetStandard
             get { return this.securityHandler; }
         }
 
-        internal string ToggleSelection
+        internal string PdfVersion
         {
             get { return this.pdfVersion; }
         }
 
-        internal long ExtractDeployment
+        internal long StartXrefOffset
         {
             get { return this.startXrefOffset; }
         }
 
-        internal bool ListResource
+        internal bool UsesXrefStreams
         {
             get { return this.usesXrefStreams; }
         }
 
-        internal Component AttachPath
+        internal Component Catalog
         {
             get { return this.catalog; }
         }
 
-        internal PdfCosDictionary HideActivator
+        internal PdfCosDictionary OptionalContentProperties
         {
             get { return this.optionalContentProperties; }
         }
 
-        internal PdfCosDictionary SaveOptions
+        internal PdfCosDictionary AcroForm
         {
             get { return this.acroForm; }
         }
 
-        internal PdfCosDictionaryContainer SortPath
+        internal PdfCosDictionaryContainer DocumentInfo
         {
             get { return this.documentInfo; }
         }
@@ -1279,7 +1279,7 @@ namespace Mivoza.Pdf.NetStandard
             get { return this.xrefTable; }
         }
 
-        internal List<PdfCosDictionaryContainer> SplitStore
+        internal List<PdfCosDictionaryContainer> PageDictionaries
         {
             get { return this.pageDictionaries; }
         }
@@ -1290,18 +1290,18 @@ namespace Mivoza.Pdf.NetStandard
             set { this.pageCount = value; }
         }
 
-        internal long ReplaceContext
+        internal long XrefTableSize
         {
             get { return this.xrefTable.Length; }
         }
 
-        internal bool InsertAction()
+        internal bool ReadFileStructure()
         {
             bool result = false;
             int headerPosition = this.FindHeader();
             if (headerPosition >= 0)
             {
-                this.startXrefOffset = this.UncheckProcess();
+                this.startXrefOffset = this.FindStartXrefOffset();
                 if (this.startXrefOffset > 0)
                 {
                     this.visitedXrefOffsets.Clear();
@@ -1359,14 +1359,14 @@ namespace Mivoza.Pdf.NetStandard
 
             byte[] signature = new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2d }; // '%PDF-'
 
-            int position = PdfSyntaxHelper.UpdateRegistry(this.buffer, 0, signature);
+            int position = PdfSyntaxHelper.IndexOf(this.buffer, 0, signature);
             if (position >= 0)
                 this.pdfVersion = WinAnsiEncoding.DeployMenuItem.DisconnectServer(this.buffer, position + 5, 3);
 
             return position;
         }
 
-        internal long UncheckProcess()
+        internal long FindStartXrefOffset()
         {
             byte[] tail = new byte[4096];
             long startXref = -1;
@@ -1378,16 +1378,16 @@ namespace Mivoza.Pdf.NetStandard
                 byte[] keyword = new byte[] { 0x73, 0x74, 0x61, 0x72, 0x74, 0x78, 0x72, 0x65, 0x66 }; // 'startxref'
                 for (int index = bytesRead - keyword.Length; index >= 0; index--)
                 {
-                    if (PdfSyntaxHelper.BuildBuilder(tail, index, keyword, 0, keyword.Length))
+                    if (PdfSyntaxHelper.RangeEquals(tail, index, keyword, 0, keyword.Length))
                     {
                         index += 9;
 
-                        while (index < bytesRead && PdfSyntaxHelper.SearchPlugin(tail[index]))
+                        while (index < bytesRead && PdfSyntaxHelper.IsWhitespace(tail[index]))
                             index++;
 
                         int numberStart = index;
                         while (index < bytesRead && tail[index] >= 0x30 && tail[index] <= 0x39) index++;
-                        startXref = (long)PdfValueConverter.SearchPlugin(tail, numberStart, index - numberStart);
+                        startXref = (long)PdfValueConverter.ParseNumber(tail, numberStart, index - numberStart);
 
                         break;
                     }
@@ -1436,7 +1436,7 @@ namespace Mivoza.Pdf.NetStandard
                 this.stream.Seek(xrefOffset, SeekOrigin.Begin);
 
                 int value = this.stream.ReadByte();
-                while (PdfSyntaxHelper.SearchPlugin(value))
+                while (PdfSyntaxHelper.IsWhitespace(value))
                     value = this.stream.ReadByte();
 
                 this.stream.Seek(-1, SeekOrigin.Current);
@@ -1475,47 +1475,47 @@ namespace Mivoza.Pdf.NetStandard
         private bool ReadXrefTable(byte[] buffer, int offsetShift)
         {
             PdfObjectTokenType tokenType;
-            int tokenLength = this.parser.SearchPartition.SplitQueue(buffer, out tokenType);
-            if (tokenType != PdfObjectTokenType.uriMap)
+            int tokenLength = this.parser.Tokenizer.ReadToken(buffer, out tokenType);
+            if (tokenType != PdfObjectTokenType.Xref)
                 return false;
 
             while (true)
             {
-                this.parser.SearchPartition.SearchPartition();
+                this.parser.Tokenizer.SkipWhitespace();
 
                 int next = this.stream.Peek();
                 if (next < 0x30 || next > 0x39)
                     break;
 
-                tokenLength = this.parser.SearchPartition.SplitQueue(buffer, out tokenType);
+                tokenLength = this.parser.Tokenizer.ReadToken(buffer, out tokenType);
                 if (tokenType != NumberToken)
                     return false;
 
-                int firstObject = (int)PdfValueConverter.SearchPlugin(buffer, 0, tokenLength);
-                tokenLength = this.parser.SearchPartition.SplitQueue(buffer, out tokenType);
+                int firstObject = (int)PdfValueConverter.ParseNumber(buffer, 0, tokenLength);
+                tokenLength = this.parser.Tokenizer.ReadToken(buffer, out tokenType);
                 if (tokenType != NumberToken)
                     return false;
 
-                int count = (int)PdfValueConverter.SearchPlugin(buffer, 0, tokenLength);
+                int count = (int)PdfValueConverter.ParseNumber(buffer, 0, tokenLength);
                 if (firstObject < 0 || count < 0 || (long)firstObject + count > this.stream.Length)
                     return false;
 
                 this.EnsureXrefTableSize(firstObject + count);
                 for (int i = firstObject; i < firstObject + count; i++)
                 {
-                    tokenLength = this.parser.SearchPartition.SplitQueue(buffer, out tokenType);
+                    tokenLength = this.parser.Tokenizer.ReadToken(buffer, out tokenType);
                     if (tokenType != NumberToken)
                         return false;
 
-                    long offset = (long)PdfValueConverter.SearchPlugin(buffer, 0, tokenLength);
+                    long offset = (long)PdfValueConverter.ParseNumber(buffer, 0, tokenLength);
 
-                    tokenLength = this.parser.SearchPartition.SplitQueue(buffer, out tokenType);
+                    tokenLength = this.parser.Tokenizer.ReadToken(buffer, out tokenType);
                     if (tokenType != NumberToken)
                         return false;
 
-                    int generation = (int)PdfValueConverter.SearchPlugin(buffer, 0, tokenLength);
+                    int generation = (int)PdfValueConverter.ParseNumber(buffer, 0, tokenLength);
 
-                    tokenLength = this.parser.SearchPartition.SplitQueue(buffer, out tokenType);
+                    tokenLength = this.parser.Tokenizer.ReadToken(buffer, out tokenType);
                     char entryType = (char)buffer[0];
                     if (offset == 0 && generation == 65535 && entryType == 'f' && i == 1)
                     {
@@ -1528,15 +1528,15 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            tokenLength = this.parser.SearchPartition.SplitQueue(buffer, out tokenType);
-            if (tokenType != PdfObjectTokenType.categoryDisposed)
+            tokenLength = this.parser.Tokenizer.ReadToken(buffer, out tokenType);
+            if (tokenType != PdfObjectTokenType.Trailer)
                 return false;
 
-            tokenLength = this.parser.SearchPartition.SplitQueue(buffer, out tokenType);
-            if (tokenType != PdfObjectTokenType.currentId)
+            tokenLength = this.parser.Tokenizer.ReadToken(buffer, out tokenType);
+            if (tokenType != PdfObjectTokenType.DictionaryStart)
                 return false;
 
-            PdfCosDictionary trailerDictionary = this.parser.CopyAction(buffer, 0L, 0);
+            PdfCosDictionary trailerDictionary = this.parser.ReadDictionary(buffer, 0L, 0);
             if (trailerDictionary == null)
                 return false;
 
@@ -1551,7 +1551,7 @@ namespace Mivoza.Pdf.NetStandard
             // Cross reference stream.
             bool result = false;
 
-            PdfCosStream xrefStream = this.parser.SplitQueue(buffer, true, "") as PdfCosStream;
+            PdfCosStream xrefStream = this.parser.ReadIndirectObject(buffer, true, "") as PdfCosStream;
             if (xrefStream != null)
             {
                 this.trailers.Add(xrefStream);
@@ -1576,7 +1576,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     PdfCosArray sections = xrefStream["/Index"] as PdfCosArray;
                     if (sections == null)
-                        result = this.DeployNode(data, 0, size, typeWidth, offsetWidth, generationWidth, offsetShift); // default index
+                        result = this.ReadXrefStreamEntries(data, 0, size, typeWidth, offsetWidth, generationWidth, offsetShift); // default index
                     else
                     {
                         // may have more sections
@@ -1588,7 +1588,7 @@ namespace Mivoza.Pdf.NetStandard
                                 return false;
 
                             this.EnsureXrefTableSize(firstObject + count);
-                            result = this.DeployNode(data, firstObject, count, typeWidth, offsetWidth, generationWidth, offsetShift);
+                            result = this.ReadXrefStreamEntries(data, firstObject, count, typeWidth, offsetWidth, generationWidth, offsetShift);
                         }
                     }
                 }
@@ -1597,7 +1597,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        internal bool DeployNode(PdfBlockStream data, int firstObject, int count, int typeWidth, int offsetWidth, int generationWidth, int offsetShift)
+        internal bool ReadXrefStreamEntries(PdfBlockStream data, int firstObject, int count, int typeWidth, int offsetWidth, int generationWidth, int offsetShift)
         {
             int typeField = 0, offsetField = 0, generationField = 0;
             for (int i = firstObject; i < firstObject + count; i++)
@@ -1667,7 +1667,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     // object is not loaded - load it...
                                     this.stream.Seek(entry.Offset, SeekOrigin.Begin);
-                                    cosObject = this.parser.SplitQueue(this.buffer, loadStreamData, expectedType);
+                                    cosObject = this.parser.ReadIndirectObject(this.buffer, loadStreamData, expectedType);
 
                                     PdfCosStream cosStream = cosObject as PdfCosStream;
                                     bool dataMissing = cosStream != null && cosStream.DisposeToolbar > 0 && cosStream.InternalStream == null;
@@ -1681,7 +1681,7 @@ namespace Mivoza.Pdf.NetStandard
                                             if (length != null)
                                             {
                                                 this.stream.Seek(cosStream.DisposeToolbar, SeekOrigin.Begin);
-                                                cosStream.InternalStream = this.parser.PublishServer((int)length.Value, (int)cosStream.ClonePackage, (int)cosStream.SequenceNumber, handler, this.buffer);
+                                                cosStream.InternalStream = this.parser.ReadStreamData((int)length.Value, (int)cosStream.ClonePackage, (int)cosStream.SequenceNumber, handler, this.buffer);
                                             }
                                         }
                                     }
@@ -1731,16 +1731,16 @@ namespace Mivoza.Pdf.NetStandard
 
             PdfBlockStream data = objectStream.DecodedStream as PdfBlockStream;
             PdfObjectParser objectParser = new PdfObjectParser(data);
-            PdfObjectTokenType tokenType = PdfObjectTokenType.sessionCollection;
+            PdfObjectTokenType tokenType = PdfObjectTokenType.Null;
             for (int index = 0; index < objectCount; index++)
             {
-                int tokenLength = objectParser.SearchPartition.SplitQueue(this.buffer, out tokenType);
+                int tokenLength = objectParser.Tokenizer.ReadToken(this.buffer, out tokenType);
                 if (tokenType == NumberToken)
-                    objectNumbers[index] = (int)PdfValueConverter.SearchPlugin(this.buffer, 0, tokenLength);
+                    objectNumbers[index] = (int)PdfValueConverter.ParseNumber(this.buffer, 0, tokenLength);
 
-                tokenLength = objectParser.SearchPartition.SplitQueue(this.buffer, out tokenType);
+                tokenLength = objectParser.Tokenizer.ReadToken(this.buffer, out tokenType);
                 if (tokenType == NumberToken)
-                    objectOffsets[index] = (int)PdfValueConverter.SearchPlugin(this.buffer, 0, tokenLength);
+                    objectOffsets[index] = (int)PdfValueConverter.ParseNumber(this.buffer, 0, tokenLength);
             }
 
             for (int k = 0; k < objectCount; k++)
@@ -1748,7 +1748,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (objectNumbers[k] < 1 || objectNumbers[k] >= this.xrefTable.Length)
                     throw new PdfInvalidDataException(string.Format("Object {0} is out of range (1..{1})", objectNumbers[k], this.xrefTable.Length - 1));
                 data.Seek(firstOffset + objectOffsets[k], SeekOrigin.Begin);
-                PdfCosObject cosObject = objectParser.QuoteResource(this.buffer, objectNumbers[k]);
+                PdfCosObject cosObject = objectParser.ReadObjectWithoutHeader(this.buffer, objectNumbers[k]);
 
                 if (this.xrefTable[objectNumbers[k]].Type == 'o')
                 {
@@ -1839,12 +1839,12 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int SaveComponent(long objectNumber)
+        internal int GetPageIndex(long objectNumber)
         {
             return this.pageObjectNumbers.IndexOf(objectNumber);
         }
 
-        internal PdfCosDictionary FreeResource(int pageIndex)
+        internal PdfCosDictionary GetPage(int pageIndex)
         {
             if (pageIndex < 0 || pageIndex >= this.pageCount)
                 throw new ArgumentOutOfRangeException("pageNumber");
@@ -1998,14 +1998,14 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal bool DisableProject(long startOffset)
+        internal bool RebuildXrefTable(long startOffset)
         {
             this.stream.Position = startOffset;
             long position = this.stream.Position;
             this.stream.Read(this.buffer, 0, 1024);
             this.stream.Position = position;
             byte[] signature = new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2d }; // '%PDF-'
-            int headerPosition = PdfSyntaxHelper.UpdateRegistry(this.buffer, 0, signature);
+            int headerPosition = PdfSyntaxHelper.IndexOf(this.buffer, 0, signature);
             if (headerPosition >= 0)
                 this.stream.Position = position + headerPosition + 8;
 
@@ -2026,16 +2026,16 @@ namespace Mivoza.Pdf.NetStandard
             do
             {
                 tokenPosition = this.stream.Position;
-                tokenLength = this.parser.SearchPartition.SplitQueue(this.buffer, out tokenType);
+                tokenLength = this.parser.Tokenizer.ReadToken(this.buffer, out tokenType);
                 if (tokenType == NumberToken)
                 {
                     previousNumberPosition = lastNumberPosition;
                     previousNumber = lastNumber;
                     lastNumberPosition = tokenPosition;
-                    lastNumber = (int)PdfValueConverter.SearchPlugin(this.buffer, 0, tokenLength);
+                    lastNumber = (int)PdfValueConverter.ParseNumber(this.buffer, 0, tokenLength);
                 }
 
-                if (tokenType == PdfObjectTokenType.parentColor)
+                if (tokenType == PdfObjectTokenType.Obj)
                 {
                     // object header: object number, generation, offset
                     if (previousNumber >= 0 && previousNumber < this.stream.Length)
@@ -2073,9 +2073,9 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                if (tokenType == PdfObjectTokenType.currentId)
+                if (tokenType == PdfObjectTokenType.DictionaryStart)
                 {
-                    PdfCosDictionary trailerDictionary = this.parser.CopyAction(this.buffer, 0L, 0);
+                    PdfCosDictionary trailerDictionary = this.parser.ReadDictionary(this.buffer, 0L, 0);
                     if (trailerDictionary[PdfNames.Encrypt] != null)
                         encrypt = trailerDictionary[PdfNames.Encrypt];
                     if (trailerDictionary[PdfNames.ID] != null)
@@ -2097,10 +2097,10 @@ namespace Mivoza.Pdf.NetStandard
                     this.trailers.Insert(0, trailer);
                 }
 
-                if (tokenType == PdfObjectTokenType.filterInitialized)
+                if (tokenType == PdfObjectTokenType.Invalid)
                     this.stream.ReadByte();
             }
-            while (tokenType != PdfObjectTokenType.fontHeader);
+            while (tokenType != PdfObjectTokenType.EndOfFile);
 
             this.EnsureXrefTableSize(maxObjectNumber + 1);
             for (int index = 0; index < foundObjects.Count; index++)
@@ -2119,10 +2119,10 @@ namespace Mivoza.Pdf.NetStandard
             long dataStart = 0;
             PdfCosDictionary dictionary = null;
             PdfObjectTokenType tokenType;
-            this.parser.SearchPartition.SplitQueue(this.buffer, out tokenType);
-            if (tokenType == PdfObjectTokenType.currentId)
+            this.parser.Tokenizer.ReadToken(this.buffer, out tokenType);
+            if (tokenType == PdfObjectTokenType.DictionaryStart)
             {
-                dictionary = this.parser.CopyAction(this.buffer, 0L, 0);
+                dictionary = this.parser.ReadDictionary(this.buffer, 0L, 0);
                 if (dictionary == null)
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
 
@@ -2143,21 +2143,21 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            long position = this.parser.SearchPlugin.Position;
-            this.parser.SearchPartition.SplitQueue(this.buffer, out tokenType);
+            long position = this.parser.Stream.Position;
+            this.parser.Tokenizer.ReadToken(this.buffer, out tokenType);
             if (tokenType == NumberToken && dictionary != null)
             {
-                this.parser.SearchPlugin.Position = position;
+                this.parser.Stream.Position = position;
                 return dictionary;
             }
 
-            while (tokenType != PdfObjectTokenType.activeOptions &&
-                tokenType != PdfObjectTokenType.nodePosition &&
-                tokenType != PdfObjectTokenType.filterInitialized &&
-                tokenType != PdfObjectTokenType.fontHeader)
-                this.parser.SearchPartition.SplitQueue(this.buffer, out tokenType);
+            while (tokenType != PdfObjectTokenType.Stream &&
+                tokenType != PdfObjectTokenType.EndObj &&
+                tokenType != PdfObjectTokenType.Invalid &&
+                tokenType != PdfObjectTokenType.EndOfFile)
+                this.parser.Tokenizer.ReadToken(this.buffer, out tokenType);
 
-            if (tokenType == PdfObjectTokenType.activeOptions)
+            if (tokenType == PdfObjectTokenType.Stream)
             {
                 int value = this.stream.ReadByte();
                 if (value == 13)
@@ -2171,8 +2171,8 @@ namespace Mivoza.Pdf.NetStandard
                 if (length > 0)
                 {
                     this.stream.Position = dataStart + length;
-                    this.parser.SearchPartition.SplitQueue(this.buffer, out tokenType);
-                    if (tokenType != PdfObjectTokenType.timerAvailable)
+                    this.parser.Tokenizer.ReadToken(this.buffer, out tokenType);
+                    if (tokenType != PdfObjectTokenType.EndStream)
                     {
                         // declared length is wrong - scan for the end of the stream or object
                         this.stream.Position = dataStart;
@@ -2180,8 +2180,8 @@ namespace Mivoza.Pdf.NetStandard
                         byte[] endObjectKeyword = new byte[] { 0x65, 0x6e, 0x64, 0x6f, 0x62, 0x6a }; // 'endobj'
                         int keywordLength = endObjectKeyword.Length;
                         this.stream.Read(this.buffer, 0, keywordLength);
-                        while (!PdfSyntaxHelper.BuildBuilder(this.buffer, 0, endStreamKeyword, 0, keywordLength) &&
-                            !PdfSyntaxHelper.BuildBuilder(this.buffer, 0, endObjectKeyword, 0, keywordLength))
+                        while (!PdfSyntaxHelper.RangeEquals(this.buffer, 0, endStreamKeyword, 0, keywordLength) &&
+                            !PdfSyntaxHelper.RangeEquals(this.buffer, 0, endObjectKeyword, 0, keywordLength))
                         {
                             value = this.stream.ReadByte();
                             if (value == -1)
@@ -2198,7 +2198,7 @@ namespace Mivoza.Pdf.NetStandard
             return dictionary;
         }
 
-        internal void ClearProject()
+        internal void CreateCatalogFromLoadedRoot()
         {
             PdfCosIndirectReference rootReference = this.trailers[0][PdfNames.Root] as PdfCosIndirectReference;
             if (rootReference != null)

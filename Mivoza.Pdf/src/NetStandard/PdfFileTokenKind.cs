@@ -9,98 +9,98 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Integer number.
 		/// </summary>
-		lastNames,
+		Integer,
 		/// <summary>
 		/// Real number (a '.' was seen).
 		/// </summary>
-		childUrl,
+		Real,
 		/// <summary>
 		/// Name, '/' followed by the name bytes.
 		/// </summary>
-		previousPropStore,
+		Name,
 		/// <summary>
 		/// Literal or hexadecimal string.
 		/// </summary>
-		rootNode,
+		String,
 		/// <summary>
 		/// '&lt;&lt;', start of a dictionary.
 		/// </summary>
-		node,
+		DictionaryStart,
 		/// <summary>
 		/// '&gt;&gt;', end of a dictionary.
 		/// </summary>
-		currentLine,
+		DictionaryEnd,
 		/// <summary>
 		/// '[', start of an array.
 		/// </summary>
-		syncObjectID,
+		ArrayStart,
 		/// <summary>
 		/// ']', end of an array.
 		/// </summary>
-		firstId,
+		ArrayEnd,
 		/// <summary>
 		/// '{', start of a PostScript calculator procedure.
 		/// </summary>
-		categoryEnabled,
+		ProcedureStart,
 		/// <summary>
 		/// '}', end of a PostScript calculator procedure.
 		/// </summary>
-		namesEnabled,
+		ProcedureEnd,
 		/// <summary>
 		/// Keyword "R", an indirect reference.
 		/// </summary>
-		queryToken,
+		Reference,
 		/// <summary>
 		/// Keyword "true".
 		/// </summary>
-		lineSet,
+		True,
 		/// <summary>
 		/// Keyword "false".
 		/// </summary>
-		reasonDisposed,
+		False,
 		/// <summary>
 		/// Keyword "null".
 		/// </summary>
-		fontCache,
+		Null,
 		/// <summary>
 		/// Keyword "obj".
 		/// </summary>
-		pathEnabled,
+		Obj,
 		/// <summary>
 		/// Keyword "endobj".
 		/// </summary>
-		lockID,
+		EndObj,
 		/// <summary>
 		/// Keyword "stream".
 		/// </summary>
-		keywordsHandle,
+		Stream,
 		/// <summary>
 		/// Keyword "endstream".
 		/// </summary>
-		urlAvailable,
+		EndStream,
 		/// <summary>
 		/// Keyword "trailer".
 		/// </summary>
-		variableInitialized,
+		Trailer,
 		/// <summary>
 		/// Keyword "startxref".
 		/// </summary>
-		logList,
+		StartXref,
 		/// <summary>
 		/// Keyword "xref".
 		/// </summary>
-		rootCancel,
+		Xref,
 		/// <summary>
 		/// Any other bare word, such as an inline image "ID" or a content operator.
 		/// </summary>
-		captionCount,
+		OtherKeyword,
 		/// <summary>
 		/// A delimiter that starts no token (a lone ')' or '&gt;').
 		/// </summary>
-		currentOutput,
+		Invalid,
 		/// <summary>
 		/// End of the stream.
 		/// </summary>
-		parentVariable
+		EndOfFile
 	}
 }

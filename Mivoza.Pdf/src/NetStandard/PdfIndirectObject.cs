@@ -108,9 +108,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal long AssignNumber(PdfSaveContext saveContext, long objectNumber)
 		{
-			if (saveContext.SplitControl != this.previousUri)
+			if (saveContext.SaveId != this.previousUri)
 			{
-				this.previousUri = saveContext.SplitControl;
+				this.previousUri = saveContext.SaveId;
 
 				this.indirectNumber = objectNumber;
 
@@ -142,22 +142,22 @@ namespace Mivoza.Pdf.NetStandard
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			// Writes the object only once per save pass, even when several references reach it.
-			if (saveContext.SplitControl != this.optionsLength)
+			if (saveContext.SaveId != this.optionsLength)
 			{
-				this.optionsLength = saveContext.SplitControl;
+				this.optionsLength = saveContext.SaveId;
 
 				// Records the file offset of the header for the cross-reference table; it must be
 				// taken before any byte of the object is written.
-				saveContext.PublishServer[this.indirectNumber] = saveContext.QuoteResource.Position;
+				saveContext.ObjectOffsets[this.indirectNumber] = saveContext.Stream.Position;
 
 				//write indirect object header.
-				PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, this.indirectNumber);
+				PdfTokenWriter.WriteIntegers(saveContext.Stream, this.indirectNumber);
 				// The generation is always written as 0.
-				PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "0 obj\n");
+				PdfTokenWriter.ConnectPage(saveContext.Stream, "0 obj\n");
 				//write contained object.
 				this.ContainedObject.Save(saveContext, this.indirectNumber);
 				//write indirect object footer.
-				PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "\nendobj\n");
+				PdfTokenWriter.ConnectPage(saveContext.Stream, "\nendobj\n");
 			}
 		}
 
@@ -175,14 +175,14 @@ namespace Mivoza.Pdf.NetStandard
 		public bool ProcessObject(object saveContext)
 		{
 			PdfSaveContext context = saveContext as PdfSaveContext;
-			bool firstInPass = this.processedUri != context.SplitControl;
-			this.processedUri = context.SplitControl;
+			bool firstInPass = this.processedUri != context.SaveId;
+			this.processedUri = context.SaveId;
 			return firstInPass;
 		}
 
 		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
 		{
-			this.previousUri = (saveContext as PdfSaveContext).SplitControl;
+			this.previousUri = (saveContext as PdfSaveContext).SaveId;
 			this.indirectNumber = objectNumber;
 			return objectNumber + 1;
 		}

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static int LoadMenu(byte[] data, int startIndex, byte[] pattern)
+        internal static int IndexOf(byte[] data, int startIndex, byte[] pattern)
         {
             var position = 0;
             var skipTable = new byte[256];
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        internal static bool ViewLine(int value)
+        internal static bool IsWhitespace(int value)
         {
             if (value == '\0' || value == '\t' || value == '\n' || value == '\f' || value == '\r' || value == ' ')
             {
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
             return false;
         }
 
-        internal static bool UnregisterStream(int value)
+        internal static bool IsDelimiter(int value)
         {
             if (value == '(' || value == ')' || value == '<' || value == '>' || value == '[' || value == ']' || value == '{'
                 || value == '}' || value == '/')
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
             var index = withSlash ? 1 : 0;
             while (index < name.Length)
             {
-                if (UnregisterStream(name[index]) || ViewLine(name[index]) || name[index] > 127 || name[index] == '#' || name[index] == '%')
+                if (IsDelimiter(name[index]) || IsWhitespace(name[index]) || name[index] > 127 || name[index] == '#' || name[index] == '%')
                 {
                     builder.AppendFormat(CultureInfo.InvariantCulture, "#{0:X2}", (byte)name[index]);
                 }
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.NetStandard
             return builder.ToString();
         }
 
-        internal static string UnregisterResource(string name)
+        internal static string UnescapeName(string name)
         {
             if (name == null)
             {
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
             return builder.ToString();
         }
 
-        internal static void ReplaceBookmark(byte[] buffer, byte value)
+        internal static void Fill(byte[] buffer, byte value)
         {
             var blockSize = 32;
             var index = 0;
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static byte[] QuoteActivity(int length)
+        internal static byte[] RandomBytes(int length)
         {
             var bytes = new byte[length];
             using (var rng = RandomNumberGenerator.Create())

@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
 		private void LoadFontData()
 		{
 			PdfCosDictionary fontDescriptor = ((base.SelectConfig[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary;
-			string fontName = PdfLexer.UnregisterResource(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
+			string fontName = PdfLexer.UnescapeName(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
 			PdfCosArray pdfCosArray = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 			double ascent;
 			double descent;

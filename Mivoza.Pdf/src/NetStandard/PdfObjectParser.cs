@@ -22,24 +22,24 @@ namespace Mivoza.Pdf.NetStandard
 			this.stream = stream;
 			lexer = new PdfTokenizer(stream);
 			// A default handler is installed so strings and streams always have a handler.
-			// UpdateAspect replaces it once the document's encryption is known.
+			// SecurityHandler replaces it once the document's encryption is known.
 			securityHandler = new PassThroughSecurityHandler();
 		}
-		internal PdfStream SearchPlugin
+		internal PdfStream Stream
 		{
 			get
 			{
 				return stream;
 			}
 		}
-		internal PdfTokenizer SearchPartition
+		internal PdfTokenizer Tokenizer
 		{
 			get
 			{
 				return lexer;
 			}
 		}
-		internal PdfSecurityHandler UpdateAspect
+		internal PdfSecurityHandler SecurityHandler
 		{
 			get
 			{
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads array elements until the closing token. The opening token has already been
 		/// consumed by the caller, and nested arrays and dictionaries recurse.
 		/// </summary>
-		internal PdfCosArray CopyStream(byte[] buffer, long objectNumber, int generationNumber)
+		internal PdfCosArray ReadArray(byte[] buffer, long objectNumber, int generationNumber)
 		{
 			int firstNumber = 0;
 			int secondNumber = 0;
@@ -63,14 +63,14 @@ namespace Mivoza.Pdf.NetStandard
 			while (true)
 			{
 				PdfObjectTokenType tokenType;
-				int length = lexer.SplitQueue(buffer, out tokenType);
+				int length = lexer.ReadToken(buffer, out tokenType);
 				if (length < 0)
 				{
 					return null;
 				}
 				// Pending numbers are flushed as plain numbers before any token that cannot
 				// continue an "n g R" reference.
-				if (tokenType != PdfObjectTokenType.lastVariable && tokenType != PdfObjectTokenType.variableCache)
+				if (tokenType != PdfObjectTokenType.Integer && tokenType != PdfObjectTokenType.Reference)
 				{
 					if (pendingNumbers > 0)
 					{
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
 				// Three numbers in a row cannot all belong to one reference. The oldest is added
 				// as a plain number and the pair slides down one place. For "1 2 3 R", 1 is added,
 				// then 2 and 3 form the reference.
-				if (tokenType == PdfObjectTokenType.lastVariable && pendingNumbers == 2)
+				if (tokenType == PdfObjectTokenType.Integer && pendingNumbers == 2)
 				{
 					array.Add(new PdfCosNumber((double)firstNumber));
 					firstNumber = secondNumber;
@@ -93,21 +93,21 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				switch (tokenType)
 				{
-				case PdfObjectTokenType.previousMessage:
+				case PdfObjectTokenType.ArrayEnd:
 					array.HideActivator = false;
 					return array;
-				case PdfObjectTokenType.lastVariable:
+				case PdfObjectTokenType.Integer:
 					if (pendingNumbers == 0)
 					{
-						firstNumber = (int)PdfValueConverter.SearchPlugin(buffer, 0, length);
+						firstNumber = (int)PdfValueConverter.ParseNumber(buffer, 0, length);
 					}
 					if (pendingNumbers == 1)
 					{
-						secondNumber = (int)PdfValueConverter.SearchPlugin(buffer, 0, length);
+						secondNumber = (int)PdfValueConverter.ParseNumber(buffer, 0, length);
 					}
 					pendingNumbers++;
 					continue;
-				case PdfObjectTokenType.variableCache:
+				case PdfObjectTokenType.Reference:
 					// A reference token is accepted only after exactly two pending integers.
 					// Anything else makes the whole array fail.
 					if (pendingNumbers != 2)
@@ -117,9 +117,9 @@ namespace Mivoza.Pdf.NetStandard
 					array.Add(new PdfCosIndirectReference(firstNumber, secondNumber));
 					pendingNumbers = 0;
 					continue;
-				case PdfObjectTokenType.messageAvailable:
+				case PdfObjectTokenType.ArrayStart:
 				{
-					PdfCosArray nestedArray = CopyStream(buffer, objectNumber, generationNumber);
+					PdfCosArray nestedArray = ReadArray(buffer, objectNumber, generationNumber);
 					if (nestedArray == null)
 					{
 						return null;
@@ -127,9 +127,9 @@ namespace Mivoza.Pdf.NetStandard
 					array.Add(nestedArray);
 					continue;
 				}
-				case PdfObjectTokenType.currentId:
+				case PdfObjectTokenType.DictionaryStart:
 				{
-					PdfCosDictionary pdfCosDictionary = CopyAction(buffer, objectNumber, generationNumber);
+					PdfCosDictionary pdfCosDictionary = ReadDictionary(buffer, objectNumber, generationNumber);
 					if (pdfCosDictionary == null)
 					{
 						return null;
@@ -137,13 +137,13 @@ namespace Mivoza.Pdf.NetStandard
 					array.Add(pdfCosDictionary);
 					continue;
 				}
-				case PdfObjectTokenType.nextFilter:
+				case PdfObjectTokenType.Name:
 					array.Add(PdfNames.GetMatchingName("/" + WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length)));
 					continue;
-				case PdfObjectTokenType.valuesPosition:
-					array.Add(new PdfCosNumber(PdfValueConverter.SearchPlugin(buffer, 0, length)));
+				case PdfObjectTokenType.Real:
+					array.Add(new PdfCosNumber(PdfValueConverter.ParseNumber(buffer, 0, length)));
 					continue;
-				case PdfObjectTokenType.logHeader:
+				case PdfObjectTokenType.String:
 				{
 					byte[] data = new byte[length];
 					Array.Copy(buffer, data, length);
@@ -154,18 +154,18 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						data = new byte[0];
 					}
-					PdfCosString pdfCosString = new PdfCosString(PdfValueConverter.UpdateRegistry(data, 0, data.Length));
+					PdfCosString pdfCosString = new PdfCosString(PdfValueConverter.DecodeTextString(data, 0, data.Length));
 					pdfCosString.BinaryValue = data;
 					array.Add(pdfCosString);
 					continue;
 				}
-				case PdfObjectTokenType.variableLength:
+				case PdfObjectTokenType.True:
 					array.Add(new PdfCosBoolean(true));
 					continue;
-				case PdfObjectTokenType.userDataID:
+				case PdfObjectTokenType.False:
 					array.Add(new PdfCosBoolean(false));
 					continue;
-				case PdfObjectTokenType.sessionCollection:
+				case PdfObjectTokenType.Null:
 					array.Add(PdfCosNull.FormatNode);
 					continue;
 				default:
@@ -173,9 +173,9 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 		}
-		internal PdfCosDictionary CopyAction(byte[] buffer, long objectNumber, int generationNumber)
+		internal PdfCosDictionary ReadDictionary(byte[] buffer, long objectNumber, int generationNumber)
 		{
-			Dictionary<PdfCosName, PdfCosObject> dictionary = SplitControl(buffer, objectNumber, generationNumber);
+			Dictionary<PdfCosName, PdfCosObject> dictionary = ReadDictionaryEntries(buffer, objectNumber, generationNumber);
 			if (dictionary == null)
 			{
 				return null;
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads key/value pairs after the opening token. A later duplicate key overwrites the
 		/// earlier one. A null return means the caller must discard the whole dictionary.
 		/// </summary>
-		internal Dictionary<PdfCosName, PdfCosObject> SplitControl(byte[] buffer, long objectNumber, int generationNumber)
+		internal Dictionary<PdfCosName, PdfCosObject> ReadDictionaryEntries(byte[] buffer, long objectNumber, int generationNumber)
 		{
 			string name = null;
 			bool reprocessToken = true;
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.NetStandard
 			while (true)
 			{
 				PdfObjectTokenType tokenType;
-				int length = lexer.SplitQueue(buffer, out tokenType);
+				int length = lexer.ReadToken(buffer, out tokenType);
 				if (length < 0)
 				{
 					return null;
@@ -203,22 +203,22 @@ namespace Mivoza.Pdf.NetStandard
 				while (reprocessToken)
 				{
 					reprocessToken = false;
-					if (tokenType == PdfObjectTokenType.rootQuery)
+					if (tokenType == PdfObjectTokenType.DictionaryEnd)
 					{
 						return dictionary;
 					}
-					// The two-byte firstCategory token also ends a dictionary, returning what was
+					// The two-byte OtherKeyword token also ends a dictionary, returning what was
 					// collected so far without an error.
-					if (tokenType == PdfObjectTokenType.firstCategory && length == 2 && buffer[0] == 73 && buffer[1] == 68)
+					if (tokenType == PdfObjectTokenType.OtherKeyword && length == 2 && buffer[0] == 73 && buffer[1] == 68)
 					{
 						return dictionary;
 					}
-					if (tokenType != PdfObjectTokenType.nextFilter)
+					if (tokenType != PdfObjectTokenType.Name)
 					{
 						return null;
 					}
 					name = WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length);
-					length = lexer.SplitQueue(buffer, out tokenType);
+					length = lexer.ReadToken(buffer, out tokenType);
 					if (length < 0)
 					{
 						return null;
@@ -226,34 +226,34 @@ namespace Mivoza.Pdf.NetStandard
 					PdfCosObject pdfCosObject;
 					switch (tokenType)
 					{
-					case PdfObjectTokenType.messageAvailable:
-						pdfCosObject = CopyStream(buffer, objectNumber, generationNumber);
+					case PdfObjectTokenType.ArrayStart:
+						pdfCosObject = ReadArray(buffer, objectNumber, generationNumber);
 						if (pdfCosObject == null)
 						{
 							return null;
 						}
 						break;
-					case PdfObjectTokenType.currentId:
-						pdfCosObject = CopyAction(buffer, objectNumber, generationNumber);
+					case PdfObjectTokenType.DictionaryStart:
+						pdfCosObject = ReadDictionary(buffer, objectNumber, generationNumber);
 						if (pdfCosObject == null)
 						{
 							return null;
 						}
 						break;
-					case PdfObjectTokenType.nextFilter:
+					case PdfObjectTokenType.Name:
 						pdfCosObject = PdfNames.GetMatchingName("/" + WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
 						break;
-					case PdfObjectTokenType.valuesPosition:
-						pdfCosObject = new PdfCosNumber(PdfValueConverter.SearchPlugin(buffer, 0, length));
+					case PdfObjectTokenType.Real:
+						pdfCosObject = new PdfCosNumber(PdfValueConverter.ParseNumber(buffer, 0, length));
 						break;
-					case PdfObjectTokenType.logHeader:
+					case PdfObjectTokenType.String:
 					{
 						byte[] data = new byte[length];
 						Array.Copy(buffer, data, length);
 						data = securityHandler.SortPciture(data, (int)objectNumber, generationNumber);
 						if (data != null)
 						{
-							pdfCosObject = new PdfCosString(PdfValueConverter.UpdateRegistry(data, 0, data.Length));
+							pdfCosObject = new PdfCosString(PdfValueConverter.DecodeTextString(data, 0, data.Length));
 							(pdfCosObject as PdfCosString).BinaryValue = data;
 						}
 						else
@@ -262,27 +262,27 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						break;
 					}
-					case PdfObjectTokenType.variableLength:
+					case PdfObjectTokenType.True:
 						pdfCosObject = new PdfCosBoolean(true);
 						break;
-					case PdfObjectTokenType.userDataID:
+					case PdfObjectTokenType.False:
 						pdfCosObject = new PdfCosBoolean(false);
 						break;
-					case PdfObjectTokenType.sessionCollection:
+					case PdfObjectTokenType.Null:
 						pdfCosObject = PdfCosNull.FormatNode;
 						break;
-					case PdfObjectTokenType.lastVariable:
+					case PdfObjectTokenType.Integer:
 					{
-						long number = (long)PdfValueConverter.SearchPlugin(buffer, 0, length);
-						length = lexer.SplitQueue(buffer, out tokenType);
+						long number = (long)PdfValueConverter.ParseNumber(buffer, 0, length);
+						length = lexer.ReadToken(buffer, out tokenType);
 						if (length < 0)
 						{
 							return null;
 						}
-						// A number followed by a key, the end token, or the two-byte firstCategory
+						// A number followed by a key, the end token, or the two-byte OtherKeyword
 						// token is a plain value. The lookahead token is processed again through
 						// reprocessToken as the next key or terminator instead of being lost.
-						if (tokenType == PdfObjectTokenType.rootQuery || tokenType == PdfObjectTokenType.nextFilter || (tokenType == PdfObjectTokenType.firstCategory && length == 2 && buffer[0] == 73 && buffer[1] == 68))
+						if (tokenType == PdfObjectTokenType.DictionaryEnd || tokenType == PdfObjectTokenType.Name || (tokenType == PdfObjectTokenType.OtherKeyword && length == 2 && buffer[0] == 73 && buffer[1] == 68))
 						{
 							PdfCosName key = PdfNames.GetMatchingName("/" + name);
 							dictionary[key] = new PdfCosNumber((double)number);
@@ -291,15 +291,15 @@ namespace Mivoza.Pdf.NetStandard
 							reprocessToken = true;
 							continue;
 						}
-						if (tokenType == PdfObjectTokenType.lastVariable)
+						if (tokenType == PdfObjectTokenType.Integer)
 						{
-							long referenceGeneration = (long)PdfValueConverter.SearchPlugin(buffer, 0, length);
-							length = lexer.SplitQueue(buffer, out tokenType);
+							long referenceGeneration = (long)PdfValueConverter.ParseNumber(buffer, 0, length);
+							length = lexer.ReadToken(buffer, out tokenType);
 							if (length < 0)
 							{
 								return null;
 							}
-							if (tokenType == PdfObjectTokenType.variableCache)
+							if (tokenType == PdfObjectTokenType.Reference)
 							{
 								pdfCosObject = new PdfCosIndirectReference((int)number, (int)referenceGeneration);
 								break;
@@ -323,30 +323,30 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads a single object without an "n g obj" header. A dictionary result records
 		/// objectNumber as both its clone and original number.
 		/// </summary>
-		internal PdfCosObject QuoteResource(byte[] buffer, int objectNumber)
+		internal PdfCosObject ReadObjectWithoutHeader(byte[] buffer, int objectNumber)
 		{
 			PdfCosObject pdfCosObject = null;
 			PdfObjectTokenType tokenType;
-			int length = lexer.SplitQueue(buffer, out tokenType);
+			int length = lexer.ReadToken(buffer, out tokenType);
 			if (length < 0)
 			{
 				return null;
 			}
 			switch (tokenType)
 			{
-			case PdfObjectTokenType.messageAvailable:
+			case PdfObjectTokenType.ArrayStart:
 				// Objects read here are not passed through the security handler, so nested strings
 				// are decrypted with object number 0. Top-level strings in this method are kept as
 				// raw bytes.
-				pdfCosObject = CopyStream(buffer, 0L, 0);
+				pdfCosObject = ReadArray(buffer, 0L, 0);
 				if (pdfCosObject == null)
 				{
 					return null;
 				}
 				break;
-			case PdfObjectTokenType.currentId:
+			case PdfObjectTokenType.DictionaryStart:
 			{
-				Dictionary<PdfCosName, PdfCosObject> dictionary = SplitControl(buffer, 0L, 0);
+				Dictionary<PdfCosName, PdfCosObject> dictionary = ReadDictionaryEntries(buffer, 0L, 0);
 				if (dictionary == null)
 				{
 					return null;
@@ -356,25 +356,25 @@ namespace Mivoza.Pdf.NetStandard
 				(pdfCosObject as PdfCosDictionaryContainer).OriginalObjectNumber = objectNumber;
 				break;
 			}
-			case PdfObjectTokenType.nextFilter:
+			case PdfObjectTokenType.Name:
 				pdfCosObject = PdfNames.GetMatchingName("/" + WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
 				break;
-			case PdfObjectTokenType.lastVariable:
-			case PdfObjectTokenType.valuesPosition:
-				pdfCosObject = new PdfCosNumber(PdfValueConverter.SearchPlugin(buffer, 0, length));
+			case PdfObjectTokenType.Integer:
+			case PdfObjectTokenType.Real:
+				pdfCosObject = new PdfCosNumber(PdfValueConverter.ParseNumber(buffer, 0, length));
 				break;
-			case PdfObjectTokenType.logHeader:
+			case PdfObjectTokenType.String:
 				// A top-level string is converted without decryption and without setting
 				// BinaryValue.
-				pdfCosObject = new PdfCosString(PdfValueConverter.UpdateRegistry(buffer, 0, length));
+				pdfCosObject = new PdfCosString(PdfValueConverter.DecodeTextString(buffer, 0, length));
 				break;
-			case PdfObjectTokenType.variableLength:
+			case PdfObjectTokenType.True:
 				pdfCosObject = new PdfCosBoolean(true);
 				break;
-			case PdfObjectTokenType.userDataID:
+			case PdfObjectTokenType.False:
 				pdfCosObject = new PdfCosBoolean(false);
 				break;
-			case PdfObjectTokenType.sessionCollection:
+			case PdfObjectTokenType.Null:
 				pdfCosObject = new PdfCosNull();
 				break;
 			default:
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Setting expectedType to "number" rejects any value that is not numeric before parsing
 		/// further.
 		/// </summary>
-		internal PdfCosObject SplitQueue(byte[] buffer, bool readStreamData = true, string expectedType = "")
+		internal PdfCosObject ReadIndirectObject(byte[] buffer, bool readStreamData = true, string expectedType = "")
 		{
 			PdfCosObject pdfCosObject = null;
 			long objectNumber = 0L;
@@ -395,77 +395,77 @@ namespace Mivoza.Pdf.NetStandard
 			long dataOffset = 0L;
 			PdfBlockStream streamData = null;
 			PdfObjectTokenType tokenType;
-			int length = lexer.SplitQueue(buffer, out tokenType);
+			int length = lexer.ReadToken(buffer, out tokenType);
 			if (length < 0)
 			{
 				return null;
 			}
-			if (tokenType != PdfObjectTokenType.lastVariable)
+			if (tokenType != PdfObjectTokenType.Integer)
 			{
 				return null;
 			}
 			// Object and generation numbers are truncated to int, even though objectNumber is
 			// declared long.
-			objectNumber = (int)PdfValueConverter.SearchPlugin(buffer, 0, length);
-			length = lexer.SplitQueue(buffer, out tokenType);
+			objectNumber = (int)PdfValueConverter.ParseNumber(buffer, 0, length);
+			length = lexer.ReadToken(buffer, out tokenType);
 			if (length < 0)
 			{
 				return null;
 			}
-			if (tokenType != PdfObjectTokenType.lastVariable)
+			if (tokenType != PdfObjectTokenType.Integer)
 			{
 				return null;
 			}
-			generationNumber = (int)PdfValueConverter.SearchPlugin(buffer, 0, length);
-			length = lexer.SplitQueue(buffer, out tokenType);
+			generationNumber = (int)PdfValueConverter.ParseNumber(buffer, 0, length);
+			length = lexer.ReadToken(buffer, out tokenType);
 			if (length < 0)
 			{
 				return null;
 			}
-			if (tokenType != PdfObjectTokenType.parentColor)
+			if (tokenType != PdfObjectTokenType.Obj)
 			{
 				return null;
 			}
-			length = lexer.SplitQueue(buffer, out tokenType);
+			length = lexer.ReadToken(buffer, out tokenType);
 			if (length < 0)
 			{
 				return null;
 			}
 			bool tokenAlreadyRead = false;
-			if (expectedType == "number" && tokenType != PdfObjectTokenType.valuesPosition && tokenType != PdfObjectTokenType.lastVariable)
+			if (expectedType == "number" && tokenType != PdfObjectTokenType.Real && tokenType != PdfObjectTokenType.Integer)
 			{
 				return null;
 			}
 			switch (tokenType)
 			{
-			case PdfObjectTokenType.messageAvailable:
-				pdfCosObject = CopyStream(buffer, objectNumber, generationNumber);
+			case PdfObjectTokenType.ArrayStart:
+				pdfCosObject = ReadArray(buffer, objectNumber, generationNumber);
 				if (pdfCosObject == null)
 				{
 					return null;
 				}
 				break;
-			case PdfObjectTokenType.currentId:
-				pdfCosObject = CopyAction(buffer, objectNumber, generationNumber);
+			case PdfObjectTokenType.DictionaryStart:
+				pdfCosObject = ReadDictionary(buffer, objectNumber, generationNumber);
 				if (pdfCosObject == null)
 				{
 					return null;
 				}
 				break;
-			case PdfObjectTokenType.nextFilter:
+			case PdfObjectTokenType.Name:
 				pdfCosObject = PdfNames.GetMatchingName("/" + WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
 				break;
-			case PdfObjectTokenType.valuesPosition:
-				pdfCosObject = new PdfCosNumber(PdfValueConverter.SearchPlugin(buffer, 0, length));
+			case PdfObjectTokenType.Real:
+				pdfCosObject = new PdfCosNumber(PdfValueConverter.ParseNumber(buffer, 0, length));
 				break;
-			case PdfObjectTokenType.logHeader:
+			case PdfObjectTokenType.String:
 			{
 				byte[] data = new byte[length];
 				Array.Copy(buffer, data, length);
 				data = securityHandler.SortPciture(data, (int)objectNumber, generationNumber);
 				if (data != null)
 				{
-					pdfCosObject = new PdfCosString(PdfValueConverter.UpdateRegistry(data, 0, data.Length));
+					pdfCosObject = new PdfCosString(PdfValueConverter.DecodeTextString(data, 0, data.Length));
 					(pdfCosObject as PdfCosString).BinaryValue = data;
 				}
 				else
@@ -474,41 +474,41 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				break;
 			}
-			case PdfObjectTokenType.variableLength:
+			case PdfObjectTokenType.True:
 				pdfCosObject = new PdfCosBoolean(true);
 				break;
-			case PdfObjectTokenType.userDataID:
+			case PdfObjectTokenType.False:
 				pdfCosObject = new PdfCosBoolean(false);
 				break;
-			case PdfObjectTokenType.sessionCollection:
+			case PdfObjectTokenType.Null:
 				pdfCosObject = PdfCosNull.FormatNode;
 				break;
-			case PdfObjectTokenType.lastVariable:
+			case PdfObjectTokenType.Integer:
 			{
-				int number = (int)PdfValueConverter.SearchPlugin(buffer, 0, length);
-				length = lexer.SplitQueue(buffer, out tokenType);
+				int number = (int)PdfValueConverter.ParseNumber(buffer, 0, length);
+				length = lexer.ReadToken(buffer, out tokenType);
 				if (length < 0)
 				{
 					return null;
 				}
-				// A number followed by activeOptions or nodePosition is a plain value. That token
+				// A number followed by Stream or EndObj is a plain value. That token
 				// has already been consumed, so tokenAlreadyRead stops a second read below.
-				if (tokenType == PdfObjectTokenType.activeOptions || tokenType == PdfObjectTokenType.nodePosition)
+				if (tokenType == PdfObjectTokenType.Stream || tokenType == PdfObjectTokenType.EndObj)
 				{
 					pdfCosObject = new PdfCosNumber((double)number);
 					tokenAlreadyRead = true;
 				}
 				else
 				{
-					if (tokenType == PdfObjectTokenType.lastVariable)
+					if (tokenType == PdfObjectTokenType.Integer)
 					{
-						int referenceGeneration = (int)PdfValueConverter.SearchPlugin(buffer, 0, length);
-						length = lexer.SplitQueue(buffer, out tokenType);
+						int referenceGeneration = (int)PdfValueConverter.ParseNumber(buffer, 0, length);
+						length = lexer.ReadToken(buffer, out tokenType);
 						if (length < 0)
 						{
 							return null;
 						}
-						if (tokenType == PdfObjectTokenType.variableCache)
+						if (tokenType == PdfObjectTokenType.Reference)
 						{
 							pdfCosObject = new PdfCosIndirectReference(number, referenceGeneration);
 							break;
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				break;
 			}
-			case PdfObjectTokenType.nodePosition:
+			case PdfObjectTokenType.EndObj:
 				pdfCosObject = PdfCosNull.FormatNode;
 				tokenAlreadyRead = true;
 				break;
@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.NetStandard
 			// because only that token shows whether stream data follows.
 			if (!tokenAlreadyRead)
 			{
-				length = lexer.SplitQueue(buffer, out tokenType);
+				length = lexer.ReadToken(buffer, out tokenType);
 				if (length < 0)
 				{
 					return null;
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.NetStandard
 			// After the stream keyword, spaces are skipped, then a carriage return plus line feed
 			// pair is consumed as one end-of-line, so the data offset starts at the first stream
 			// byte. A lone line feed is read by the first ReadByte and is not skipped here.
-			if (tokenType == PdfObjectTokenType.activeOptions)
+			if (tokenType == PdfObjectTokenType.Stream)
 			{
 				int current = stream.ReadByte();
 				while (current == 32)
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.NetStandard
 				int streamLength = streamDictionary.InsertDrive("/Length", -1);
 				if (streamLength >= 0 && readStreamData)
 				{
-					streamData = PublishServer(streamLength, (int)objectNumber, generationNumber, securityHandler, buffer);
+					streamData = ReadStreamData(streamLength, (int)objectNumber, generationNumber, securityHandler, buffer);
 				}
 			}
 			else
@@ -603,7 +603,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// read returns fewer bytes than requested, so truncated files give shorter data. For
 		/// length 10000 and a 4096-byte buffer, the reads are 4096, 4096 and 1808 bytes.
 		/// </summary>
-		internal PdfBlockStream PublishServer(int length, int objectNumber, int generationNumber, PdfSecurityHandler handler, byte[] buffer)
+		internal PdfBlockStream ReadStreamData(int length, int objectNumber, int generationNumber, PdfSecurityHandler handler, byte[] buffer)
 		{
 			int requested = 0;
 			int bytesRead = 0;

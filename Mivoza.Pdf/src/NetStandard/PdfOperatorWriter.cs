@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
         /// before Atan2 and the sine is subtracted on output. For example, pivot (0, 0), point (10,
         /// 0) and angle 90 give (0, -10).
         /// </summary>
-        internal static void RebuildControl(double x, double y, double centerX, double centerY, double angle, out double outPointX, out double outPointY)
+        internal static void RotatePoint(double x, double y, double centerX, double centerY, double angle, out double outPointX, out double outPointY)
         {
             // These values are always overwritten below. They only give the out parameters a
             // definite value up front.
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
             outPointY = y - radius * Math.Sin(preciseAngle * Math.PI / 180);
         }
 
-        internal static double UpdateRegistry(double[] matrix)
+        internal static double GetRotationAngle(double[] matrix)
         {
             PdfMatrix matrix1 = new PdfMatrix(matrix);
             return matrix1.CorrectRotationAngle();
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
         /// rotation of 0, 90, 180 or 270. Any other angle returns null, so callers must pass one of
         /// those four values.
         /// </summary>
-        internal static double[] BuildBuilder(double[] matrix, int angle)
+        internal static double[] BuildPageRotationMatrix(double[] matrix, int angle)
         {
             double[] newMatrix = null;
 
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// True when every point lies in the rectangle. An empty array gives true.
         /// </summary>
-        internal static bool SearchPlugin(PdfStandardRectangle rectangle, PdfPoint[] points)
+        internal static bool AreAllPointsInRectangle(PdfStandardRectangle rectangle, PdfPoint[] points)
         {
             bool result = true;
 
@@ -104,14 +104,14 @@ namespace Mivoza.Pdf.NetStandard
         /// keeps the vertices on the inner side and inserts the crossing point wherever an edge
         /// crosses that boundary.
         /// </summary>
-        internal static PdfPoint[] UpdateAspect(PdfPoint[] regionPoints, PdfPoint[] polygonPoints)
+        internal static PdfPoint[] ClipPolygon(PdfPoint[] regionPoints, PdfPoint[] polygonPoints)
         {
             // The four passes take each other's output in turn. An empty polygon gives an empty
             // result, and a polygon wholly outside any one boundary becomes empty at that pass.
-            List<PdfPoint> list = CopyStream(regionPoints[1].Y, polygonPoints.ToList());
-            list = CopyAction(regionPoints[1].X, list);
-            list = SplitControl(regionPoints[0].Y, list);
-            list = QuoteResource(regionPoints[0].X, list);
+            List<PdfPoint> list = ClipToMaxY(regionPoints[1].Y, polygonPoints.ToList());
+            list = ClipToMaxX(regionPoints[1].X, list);
+            list = ClipToMinY(regionPoints[0].Y, list);
+            list = ClipToMinX(regionPoints[0].X, list);
 
             return list.ToArray();
         }
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Keeps the part of the polygon with Y &lt;= intersectValue. The last vertex pairs with
         /// the first, so the closing edge is also tested.
         /// </summary>
-        private static List<PdfPoint> CopyStream(double intersectValue, List<PdfPoint> polygonPoints)
+        private static List<PdfPoint> ClipToMaxY(double intersectValue, List<PdfPoint> polygonPoints)
         {
             List<PdfPoint> result = new List<PdfPoint>();
 
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        PdfPoint item = PublishServer(intersectValue, pt1, pt2);
+                        PdfPoint item = PointAtY(intersectValue, pt1, pt2);
 
                         result.Add(item);
                     }
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Keeps the part of the polygon with X &lt;= intersectValue. Same rules as the Y pass
         /// above.
         /// </summary>
-        private static List<PdfPoint> CopyAction(double intersectValue, List<PdfPoint> polygonPoints)
+        private static List<PdfPoint> ClipToMaxX(double intersectValue, List<PdfPoint> polygonPoints)
         {
             List<PdfPoint> result = new List<PdfPoint>();
 
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        PdfPoint item = SplitQueue(intersectValue, pt1, pt2);
+                        PdfPoint item = PointAtX(intersectValue, pt1, pt2);
 
                         result.Add(item);
                     }
@@ -205,9 +205,9 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Keeps the part of the polygon with Y &gt;= intersectValue. This mirrors CopyStream.
+        /// Keeps the part of the polygon with Y &gt;= intersectValue. This mirrors ClipToMaxY.
         /// </summary>
-        private static List<PdfPoint> SplitControl(double intersectValue, List<PdfPoint> polygonPoints)
+        private static List<PdfPoint> ClipToMinY(double intersectValue, List<PdfPoint> polygonPoints)
         {
             List<PdfPoint> result = new List<PdfPoint>();
 
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        PdfPoint item = PublishServer(intersectValue, pt1, pt2);
+                        PdfPoint item = PointAtY(intersectValue, pt1, pt2);
 
                         result.Add(item);
                     }
@@ -244,9 +244,9 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Keeps the part of the polygon with X &gt;= intersectValue. This mirrors CopyAction.
+        /// Keeps the part of the polygon with X &gt;= intersectValue. This mirrors ClipToMaxX.
         /// </summary>
-        private static List<PdfPoint> QuoteResource(double intersectValue, List<PdfPoint> polygonPoints)
+        private static List<PdfPoint> ClipToMinX(double intersectValue, List<PdfPoint> polygonPoints)
         {
             List<PdfPoint> result = new List<PdfPoint>();
 
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        PdfPoint item = SplitQueue(intersectValue, pt1, pt2);
+                        PdfPoint item = PointAtX(intersectValue, pt1, pt2);
 
                         result.Add(item);
                     }
@@ -284,11 +284,11 @@ namespace Mivoza.Pdf.NetStandard
         /// Point on the line through pt1 and pt2 at X = intersectValue. Callers reach it only when
         /// the X values differ, so the slope denominator is never zero.
         /// </summary>
-        private static PdfPoint SplitQueue(double intersectValue, PdfPoint pt1, PdfPoint pt2)
+        private static PdfPoint PointAtX(double intersectValue, PdfPoint pt1, PdfPoint pt2)
         {
             double a;
             double b;
-            ChangePlugin(pt1, pt2, out a, out b);
+            GetLineCoefficients(pt1, pt2, out a, out b);
 
             return new PdfPoint() { X = intersectValue, Y = a * intersectValue + b };
         }
@@ -297,11 +297,11 @@ namespace Mivoza.Pdf.NetStandard
         /// Point on the line through pt1 and pt2 at Y = intersectValue. Callers reach it only when
         /// the X values differ and the Y values strictly cross, so a is finite and non-zero.
         /// </summary>
-        private static PdfPoint PublishServer(double intersectValue, PdfPoint pt1, PdfPoint pt2)
+        private static PdfPoint PointAtY(double intersectValue, PdfPoint pt1, PdfPoint pt2)
         {
             double a;
             double b;
-            ChangePlugin(pt1, pt2, out a, out b);
+            GetLineCoefficients(pt1, pt2, out a, out b);
 
             return new PdfPoint() { X = (intersectValue - b) / a, Y = intersectValue };
         }
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Line y = a*x + b through two points. For example, (0, 0) and (2, 4) give a = 2 and b =
         /// (0*2 - 4*0) / 2 = 0.
         /// </summary>
-        private static void ChangePlugin(PdfPoint pt1, PdfPoint pt2, out double a, out double b)
+        private static void GetLineCoefficients(PdfPoint pt1, PdfPoint pt2, out double a, out double b)
         {
             a = (pt2.Y - pt1.Y) / (pt2.X - pt1.X);
             b = (pt1.Y * pt2.X - pt2.Y * pt1.X) / (pt2.X - pt1.X);
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.NetStandard
         /// since the centre is offset by half the size. Angles are in degrees and the y axis points
         /// down.
         /// </summary>
-        internal static double[] JoinSymbol(double centerX, double centerY, double radiusX, double radiusY, double startAngle, double angle)
+        internal static double[] GetArcBezierPoints(double centerX, double centerY, double radiusX, double radiusY, double startAngle, double angle)
         {
             double angleChange;
 
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.NetStandard
         /// and flip y, so later drawing can use y-down coordinates. -90 is treated like 270, and
         /// any other value writes nothing.
         /// </summary>
-        internal static void SortConnection(Stream stream, double left, double top, double right, double bottom, int rotation)
+        internal static void WritePageRotationTransform(Stream stream, double left, double top, double right, double bottom, int rotation)
         {
             if (rotation == (int)PdfActivexPageRotation.Rotate0)
             {
@@ -451,25 +451,25 @@ namespace Mivoza.Pdf.NetStandard
             PdfTokenWriter.ConnectPage(stream, "w\n");
         }
 
-        internal static void SearchOutline(Stream stream, double miterLimit)
+        internal static void WriteMiterLimit(Stream stream, double miterLimit)
         {
             PdfTokenWriter.WriteNumbers(stream, new double[] { miterLimit });
             PdfTokenWriter.ConnectPage(stream, "M\n");
         }
 
-        internal static void AllocateAspect(Stream stream, int lineCap)
+        internal static void WriteLineCap(Stream stream, int lineCap)
         {
             PdfTokenWriter.WriteNumbers(stream, new double[] { lineCap });
             PdfTokenWriter.ConnectPage(stream, "J\n");
         }
 
-        internal static void ShowServer(Stream stream, int lineJoin)
+        internal static void WriteLineJoin(Stream stream, int lineJoin)
         {
             PdfTokenWriter.WriteNumbers(stream, new double[] { lineJoin });
             PdfTokenWriter.ConnectPage(stream, "j\n");
         }
 
-        internal static void CopyCondition(Stream stream, double[] pattern, double phase)
+        internal static void WriteDashPattern(Stream stream, double[] pattern, double phase)
         {
             // A null pattern writes an empty dash array, which gives a solid line.
             if (pattern == null)
@@ -487,24 +487,24 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static void TestStream(Stream stream, double x1, double y1, double x2, double y2, double x3, double y3)
+        internal static void ConcatMatrix(Stream stream, double x1, double y1, double x2, double y2, double x3, double y3)
         {
             PdfTokenWriter.WriteNumbers(stream, new double[] { x1, y1, x2, y2, x3, y3 });
             PdfTokenWriter.ConnectPage(stream, "cm\n");
         }
 
-        internal static void DeployMenuItem(Stream stream, string name)
+        internal static void WriteGraphicsState(Stream stream, string name)
         {
             PdfTokenWriter.ConnectPage(stream, name);
             PdfTokenWriter.ConnectPage(stream, " gs\n");
         }
 
-        internal static void SplitSelection(Stream stream)
+        internal static void SaveGraphicsState(Stream stream)
         {
             PdfTokenWriter.ConnectPage(stream, "q\n");
         }
 
-        internal static void SelectAssembly(Stream stream)
+        internal static void RestoreGraphicsState(Stream stream)
         {
             PdfTokenWriter.ConnectPage(stream, "Q\n");
         }
@@ -519,13 +519,13 @@ namespace Mivoza.Pdf.NetStandard
             PdfTokenWriter.ConnectPage(stream, "W*\nn\n");
         }
 
-        internal static void SortPciture(Stream stream, string colorSpaceName)
+        internal static void WriteStrokeColorSpace(Stream stream, string colorSpaceName)
         {
             PdfTokenWriter.ConnectPage(stream, colorSpaceName);
             PdfTokenWriter.ConnectPage(stream, " CS\n");
         }
 
-        internal static void CloseActivator(Stream stream, string colorSpaceName)
+        internal static void WriteFillColorSpace(Stream stream, string colorSpaceName)
         {
             PdfTokenWriter.ConnectPage(stream, colorSpaceName);
             PdfTokenWriter.ConnectPage(stream, " cs\n");
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Sets the stroke colour using the colour-space operator. How many components are written
         /// depends on the two counts passed through.
         /// </summary>
-        internal static void DeployClient(Stream stream, PdfColorSpace colorSpace, double[] color, int rgbComponentCount, int cmykComponentCount)
+        internal static void WriteStrokeColor(Stream stream, PdfColorSpace colorSpace, double[] color, int rgbComponentCount, int cmykComponentCount)
         {
             PdfTokenWriter.WriteNumbers(stream, color, rgbComponentCount, cmykComponentCount);
             PdfTokenWriter.ConnectPage(stream, colorSpace.TestStream + "\n");
@@ -545,7 +545,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Stroke colour for pattern or special colour spaces. The colour components and the
         /// pattern name are each optional, and the components come before the name as SCN expects.
         /// </summary>
-        internal static void FormatDrive(Stream stream, PdfColorSpace colorSpace, string patternName, double[] color, int rgbComponentCount, int cmykComponentCount)
+        internal static void WriteStrokePatternColor(Stream stream, PdfColorSpace colorSpace, string patternName, double[] color, int rgbComponentCount, int cmykComponentCount)
         {
             if(color != null)
             {
@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Same as DeployClient, but for the fill colour.
+        /// Same as WriteStrokeColor, but for the fill colour.
         /// </summary>
         internal static void WriteFillColor(Stream stream, PdfColorSpace colorSpace, double[] color, int rgbComponentCount, int cmykComponentCount)
         {
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Same as FormatDrive, but for the fill colour (scn).
+        /// Same as WriteStrokePatternColor, but for the fill colour (scn).
         /// </summary>
         internal static void WriteFillPatternColor(Stream stream, PdfColorSpace colorSpace, string patternName, double[] color, int rgbComponentCount, int cmykComponentCount)
         {
@@ -587,27 +587,27 @@ namespace Mivoza.Pdf.NetStandard
             PdfTokenWriter.ConnectPage(stream, "scn\n");
         }
 
-        internal static void FreeConfig(Stream stream)
+        internal static void Stroke(Stream stream)
         {
             PdfTokenWriter.ConnectPage(stream, "S\n");
         }
 
-        internal static void GenerateDomain(Stream stream)
+        internal static void Fill(Stream stream)
         {
             PdfTokenWriter.ConnectPage(stream, "f\n");
         }
 
-        internal static void SelectConfig(Stream stream)
+        internal static void FillEvenOdd(Stream stream)
         {
             PdfTokenWriter.ConnectPage(stream, "f*\n");
         }
 
-        internal static void DisableForm(Stream stream)
+        internal static void FillStroke(Stream stream)
         {
             PdfTokenWriter.ConnectPage(stream, "B\n");
         }
 
-        internal static void RemovePlugin(Stream stream)
+        internal static void FillStrokeEvenOdd(Stream stream)
         {
             PdfTokenWriter.ConnectPage(stream, "B*\n");
         }
@@ -617,24 +617,24 @@ namespace Mivoza.Pdf.NetStandard
             PdfTokenWriter.ConnectPage(stream, "n\n");
         }
 
-        internal static void DeployReference(Stream stream, string name)
+        internal static void PaintShading(Stream stream, string name)
         {
             PdfTokenWriter.ConnectPage(stream, name);
             PdfTokenWriter.ConnectPage(stream, " sh\n");
         }
 
-        internal static void ProcessXmlFile(Stream stream)
+        internal static void ClosePath(Stream stream)
         {
             PdfTokenWriter.ConnectPage(stream, "h\n");
         }
 
-        internal static void UnregisterDeployment(Stream stream, double x0, double y0)
+        internal static void MoveTo(Stream stream, double x0, double y0)
         {
             PdfTokenWriter.WriteNumbers(stream, new double[] { x0, y0 });
             PdfTokenWriter.ConnectPage(stream, "m\n");
         }
 
-        internal static void ViewAssistant(Stream stream, double x0, double y0)
+        internal static void LineTo(Stream stream, double x0, double y0)
         {
             PdfTokenWriter.WriteNumbers(stream, new double[] { x0, y0 });
             PdfTokenWriter.ConnectPage(stream, "l\n");
@@ -652,7 +652,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfTokenWriter.ConnectPage(stream, "v\n");
         }
 
-        internal static void ToggleSelection(Stream stream, double x1, double y1, double x3, double y3)
+        internal static void CurveToY(Stream stream, double x1, double y1, double x3, double y3)
         {
             PdfTokenWriter.WriteNumbers(stream, new double[] { x1, y1, x3, y3 });
             PdfTokenWriter.ConnectPage(stream, "y\n");
@@ -661,33 +661,33 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Starts a new subpath at (x0, y0) and draws one straight segment to (x1, y1).
         /// </summary>
-        internal static void ExtractDeployment(Stream stream, double x0, double y0, double x1, double y1)
+        internal static void Line(Stream stream, double x0, double y0, double x1, double y1)
         {
-            UnregisterDeployment(stream, x0, y0);
-            ViewAssistant(stream, x1, y1);
+            MoveTo(stream, x0, y0);
+            LineTo(stream, x1, y1);
         }
 
         /// <summary>
         /// Rectangle rotated about its top-left corner. The corner is the pivot, so it is written
         /// unrotated, and h closes the fourth side.
         /// </summary>
-        internal static void ListResource(Stream stream, double left, double top, double width, double height, double angle)
+        internal static void Rectangle(Stream stream, double left, double top, double width, double height, double angle)
         {
             double x1, y1;
-            RebuildControl(left, top, left + width, top, angle, out x1, out y1);
+            RotatePoint(left, top, left + width, top, angle, out x1, out y1);
 
             double x2, y2;
-            RebuildControl(left, top, left + width, top + height, angle, out x2, out y2);
+            RotatePoint(left, top, left + width, top + height, angle, out x2, out y2);
 
             double x3, y3;
-            RebuildControl(left, top, left, top + height, angle, out x3, out y3);
+            RotatePoint(left, top, left, top + height, angle, out x3, out y3);
 
-            UnregisterDeployment(stream, left, top);
-            ViewAssistant(stream, x1, y1);
-            ViewAssistant(stream, x2, y2);
-            ViewAssistant(stream, x3, y3);
+            MoveTo(stream, left, top);
+            LineTo(stream, x1, y1);
+            LineTo(stream, x2, y2);
+            LineTo(stream, x3, y3);
 
-            ProcessXmlFile(stream);
+            ClosePath(stream);
         }
 
         /// <summary>
@@ -695,7 +695,7 @@ namespace Mivoza.Pdf.NetStandard
         /// or ry, and each corner is drawn with the y operator, which uses the sharp corner as its
         /// control point.
         /// </summary>
-        internal static void AttachPath(Stream stream, double left, double top, double width, double height, double rx, double ry, double shapeRotateAngle)
+        internal static void RoundedRectangle(Stream stream, double left, double top, double width, double height, double rx, double ry, double shapeRotateAngle)
         {
             double x0 = left;
             double y0 = top;
@@ -735,37 +735,37 @@ namespace Mivoza.Pdf.NetStandard
 
             // Rotation happens after all points are derived from the unrotated box. x0 and y0 are
             // the pivot and stay unchanged.
-            RebuildControl(left, top, x1, y1, shapeRotateAngle, out x1, out y1);
-            RebuildControl(left, top, x2, y2, shapeRotateAngle, out x2, out y2);
-            RebuildControl(left, top, x3, y3, shapeRotateAngle, out x3, out y3);
+            RotatePoint(left, top, x1, y1, shapeRotateAngle, out x1, out y1);
+            RotatePoint(left, top, x2, y2, shapeRotateAngle, out x2, out y2);
+            RotatePoint(left, top, x3, y3, shapeRotateAngle, out x3, out y3);
 
-            RebuildControl(left, top, xa1, ya1, shapeRotateAngle, out xa1, out ya1);
-            RebuildControl(left, top, xa2, ya2, shapeRotateAngle, out xa2, out ya2);
+            RotatePoint(left, top, xa1, ya1, shapeRotateAngle, out xa1, out ya1);
+            RotatePoint(left, top, xa2, ya2, shapeRotateAngle, out xa2, out ya2);
 
-            RebuildControl(left, top, xb1, yb1, shapeRotateAngle, out xb1, out yb1);
-            RebuildControl(left, top, xb2, yb2, shapeRotateAngle, out xb2, out yb2);
+            RotatePoint(left, top, xb1, yb1, shapeRotateAngle, out xb1, out yb1);
+            RotatePoint(left, top, xb2, yb2, shapeRotateAngle, out xb2, out yb2);
 
-            RebuildControl(left, top, xc1, yc1, shapeRotateAngle, out xc1, out yc1);
-            RebuildControl(left, top, xc2, yc2, shapeRotateAngle, out xc2, out yc2);
+            RotatePoint(left, top, xc1, yc1, shapeRotateAngle, out xc1, out yc1);
+            RotatePoint(left, top, xc2, yc2, shapeRotateAngle, out xc2, out yc2);
 
-            RebuildControl(left, top, xd1, yd1, shapeRotateAngle, out xd1, out yd1);
-            RebuildControl(left, top, xd2, yd2, shapeRotateAngle, out xd2, out yd2);
+            RotatePoint(left, top, xd1, yd1, shapeRotateAngle, out xd1, out yd1);
+            RotatePoint(left, top, xd2, yd2, shapeRotateAngle, out xd2, out yd2);
 
-            UnregisterDeployment(stream, xa1, ya1);
-            ViewAssistant(stream, xa2, ya2);
+            MoveTo(stream, xa1, ya1);
+            LineTo(stream, xa2, ya2);
 
-            ToggleSelection(stream, x1, y1, xb1, yb1);
-            ViewAssistant(stream, xb2, yb2);
+            CurveToY(stream, x1, y1, xb1, yb1);
+            LineTo(stream, xb2, yb2);
 
-            ToggleSelection(stream, x2, y2, xc1, yc1);
-            ViewAssistant(stream, xc2, yc2);
+            CurveToY(stream, x2, y2, xc1, yc1);
+            LineTo(stream, xc2, yc2);
 
-            ToggleSelection(stream, x3, y3, xd1, yd1);
-            ViewAssistant(stream, xd2, yd2);
+            CurveToY(stream, x3, y3, xd1, yd1);
+            LineTo(stream, xd2, yd2);
 
             // The last corner curve ends back at the first point, so the outline closes without an
             // h.
-            ToggleSelection(stream, x0, y0, xa1, ya1);
+            CurveToY(stream, x0, y0, xa1, ya1);
         }
 
         /// <summary>
@@ -773,7 +773,7 @@ namespace Mivoza.Pdf.NetStandard
         /// is close to the quarter-circle Bezier constant, so each corner's control points sit 55%
         /// of the radius from its ends.
         /// </summary>
-        internal static void HideActivator(Stream stream, double left, double top, double width, double height, double rx, double ry, double shapeRotateAngle)
+        internal static void BezierRoundedRectangle(Stream stream, double left, double top, double width, double height, double rx, double ry, double shapeRotateAngle)
         {
             double bezier = 0.55;
 
@@ -834,35 +834,35 @@ namespace Mivoza.Pdf.NetStandard
 
             // All points are rotated about (left, top) after being laid out on the unrotated box.
             // The order here does not matter, but the path order below does.
-            RebuildControl(left, top, x1, y1, shapeRotateAngle, out x1, out y1);
-            RebuildControl(left, top, x2, y2, shapeRotateAngle, out x2, out y2);
-            RebuildControl(left, top, xa1, ya1, shapeRotateAngle, out xa1, out ya1);
-            RebuildControl(left, top, x3, y3, shapeRotateAngle, out x3, out y3);
-            RebuildControl(left, top, x4, y4, shapeRotateAngle, out x4, out y4);
-            RebuildControl(left, top, x5, y5, shapeRotateAngle, out x5, out y5);
-            RebuildControl(left, top, xa2, ya2, shapeRotateAngle, out xa2, out ya2);
-            RebuildControl(left, top, xb1, yb1, shapeRotateAngle, out xb1, out yb1);
-            RebuildControl(left, top, x6, y6, shapeRotateAngle, out x6, out y6);
-            RebuildControl(left, top, x7, y7, shapeRotateAngle, out x7, out y7);
-            RebuildControl(left, top, xb2, yb2, shapeRotateAngle, out xb2, out yb2);
-            RebuildControl(left, top, x8, y8, shapeRotateAngle, out x8, out y8);
-            RebuildControl(left, top, x9, y9, shapeRotateAngle, out x9, out y9);
-            RebuildControl(left, top, xc1, yc1, shapeRotateAngle, out xc1, out yc1);
-            RebuildControl(left, top, xc2, yc2, shapeRotateAngle, out xc2, out yc2);
-            RebuildControl(left, top, xd1, yd1, shapeRotateAngle, out xd1, out yd1);
-            RebuildControl(left, top, xd2, yd2, shapeRotateAngle, out xd2, out yd2);
+            RotatePoint(left, top, x1, y1, shapeRotateAngle, out x1, out y1);
+            RotatePoint(left, top, x2, y2, shapeRotateAngle, out x2, out y2);
+            RotatePoint(left, top, xa1, ya1, shapeRotateAngle, out xa1, out ya1);
+            RotatePoint(left, top, x3, y3, shapeRotateAngle, out x3, out y3);
+            RotatePoint(left, top, x4, y4, shapeRotateAngle, out x4, out y4);
+            RotatePoint(left, top, x5, y5, shapeRotateAngle, out x5, out y5);
+            RotatePoint(left, top, xa2, ya2, shapeRotateAngle, out xa2, out ya2);
+            RotatePoint(left, top, xb1, yb1, shapeRotateAngle, out xb1, out yb1);
+            RotatePoint(left, top, x6, y6, shapeRotateAngle, out x6, out y6);
+            RotatePoint(left, top, x7, y7, shapeRotateAngle, out x7, out y7);
+            RotatePoint(left, top, xb2, yb2, shapeRotateAngle, out xb2, out yb2);
+            RotatePoint(left, top, x8, y8, shapeRotateAngle, out x8, out y8);
+            RotatePoint(left, top, x9, y9, shapeRotateAngle, out x9, out y9);
+            RotatePoint(left, top, xc1, yc1, shapeRotateAngle, out xc1, out yc1);
+            RotatePoint(left, top, xc2, yc2, shapeRotateAngle, out xc2, out yc2);
+            RotatePoint(left, top, xd1, yd1, shapeRotateAngle, out xd1, out yd1);
+            RotatePoint(left, top, xd2, yd2, shapeRotateAngle, out xd2, out yd2);
 
 
             // Path order: top edge, top-right corner, right edge, bottom-right, bottom edge,
             // bottom-left, left edge, top-left. The last curve ends where the path started.
-            UnregisterDeployment(stream, x1, y1);
-            ViewAssistant(stream, x2, y2);
+            MoveTo(stream, x1, y1);
+            LineTo(stream, x2, y2);
             CurveTo(stream, xa1, ya1, x3, y3, x4, y4);
-            ViewAssistant(stream, x5, y5);
+            LineTo(stream, x5, y5);
             CurveTo(stream, xa2, ya2, xb1, yb1, x6, y6);
-            ViewAssistant(stream, x7, y7);
+            LineTo(stream, x7, y7);
             CurveTo(stream, xb2, yb2, x8, y8, x9, y9);
-            ViewAssistant(stream, xc1, yc1);
+            LineTo(stream, xc1, yc1);
             CurveTo(stream, xc2, yc2, xd1, yd1, xd2, yd2);
         }
 
@@ -870,27 +870,27 @@ namespace Mivoza.Pdf.NetStandard
         /// polygonPoints is a flat x,y list with an even length of at least 2. The first pair
         /// starts the subpath, and h closes it back to that start.
         /// </summary>
-        internal static void SaveOptions(Stream stream, double[] polygonPoints)
+        internal static void Polygon(Stream stream, double[] polygonPoints)
         {
-            UnregisterDeployment(stream, polygonPoints[0], polygonPoints[1]);
+            MoveTo(stream, polygonPoints[0], polygonPoints[1]);
 
             for (int i = 2; i < polygonPoints.Length; i += 2)
             {
-                ViewAssistant(stream, polygonPoints[i], polygonPoints[i + 1]);
+                LineTo(stream, polygonPoints[i], polygonPoints[i + 1]);
             }
 
-            ProcessXmlFile(stream);
+            ClosePath(stream);
         }
 
         /// <summary>
         /// Each polygon becomes its own closed subpath in the same path, so fill rules apply across
         /// all of them.
         /// </summary>
-        internal static void SortPath(Stream stream, double[][] polygonsPoints)
+        internal static void Polygons(Stream stream, double[][] polygonsPoints)
         {
             for (int i = 0; i < polygonsPoints.Length; i++)
             {
-                SaveOptions(stream, polygonsPoints[i]);
+                Polygon(stream, polygonsPoints[i]);
             }
         }
 
@@ -945,23 +945,23 @@ namespace Mivoza.Pdf.NetStandard
             double x13 = left + width;
             double y13 = top + dy;
 
-            RebuildControl(left, top, x1, y1, shapeRotateAngle, out x1, out y1);
-            RebuildControl(left, top, x2, y2, shapeRotateAngle, out x2, out y2);
-            RebuildControl(left, top, x3, y3, shapeRotateAngle, out x3, out y3);
-            RebuildControl(left, top, x4, y4, shapeRotateAngle, out x4, out y4);
-            RebuildControl(left, top, x5, y5, shapeRotateAngle, out x5, out y5);
-            RebuildControl(left, top, x6, y6, shapeRotateAngle, out x6, out y6);
-            RebuildControl(left, top, x7, y7, shapeRotateAngle, out x7, out y7);
-            RebuildControl(left, top, x8, y8, shapeRotateAngle, out x8, out y8);
-            RebuildControl(left, top, x9, y9, shapeRotateAngle, out x9, out y9);
-            RebuildControl(left, top, x10, y10, shapeRotateAngle, out x10, out y10);
-            RebuildControl(left, top, x11, y11, shapeRotateAngle, out x11, out y11);
-            RebuildControl(left, top, x12, y12, shapeRotateAngle, out x12, out y12);
-            RebuildControl(left, top, x13, y13, shapeRotateAngle, out x13, out y13);
+            RotatePoint(left, top, x1, y1, shapeRotateAngle, out x1, out y1);
+            RotatePoint(left, top, x2, y2, shapeRotateAngle, out x2, out y2);
+            RotatePoint(left, top, x3, y3, shapeRotateAngle, out x3, out y3);
+            RotatePoint(left, top, x4, y4, shapeRotateAngle, out x4, out y4);
+            RotatePoint(left, top, x5, y5, shapeRotateAngle, out x5, out y5);
+            RotatePoint(left, top, x6, y6, shapeRotateAngle, out x6, out y6);
+            RotatePoint(left, top, x7, y7, shapeRotateAngle, out x7, out y7);
+            RotatePoint(left, top, x8, y8, shapeRotateAngle, out x8, out y8);
+            RotatePoint(left, top, x9, y9, shapeRotateAngle, out x9, out y9);
+            RotatePoint(left, top, x10, y10, shapeRotateAngle, out x10, out y10);
+            RotatePoint(left, top, x11, y11, shapeRotateAngle, out x11, out y11);
+            RotatePoint(left, top, x12, y12, shapeRotateAngle, out x12, out y12);
+            RotatePoint(left, top, x13, y13, shapeRotateAngle, out x13, out y13);
 
             // The path is not closed with h here. The fourth curve ends exactly at the start
             // point.
-            UnregisterDeployment(stream, x1, y1);
+            MoveTo(stream, x1, y1);
             CurveTo(stream, x2, y2, x3, y3, x4, y4);
             CurveTo(stream, x5, y5, x6, y6, x7, y7);
             CurveTo(stream, x8, y8, x9, y9, x10, y10);
@@ -970,10 +970,10 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// Elliptical arc in the box. Here rx is the start angle and ry is the sweep, both in
-        /// degrees, and segments are split at 90 degrees as in JoinSymbol. The fill mode decides
+        /// degrees, and segments are split at 90 degrees as in GetArcBezierPoints. The fill mode decides
         /// whether the path is a pie or an open arc.
         /// </summary>
-        internal static void SplitStore(Stream stream, double left, double top, double width, double height, double rx, double ry, double shapeRotateAngle, int fill, bool hasBorder)
+        internal static void Arc(Stream stream, double left, double top, double width, double height, double rx, double ry, double shapeRotateAngle, int fill, bool hasBorder)
         {
             double angleChange;
 
@@ -1050,11 +1050,11 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // The centre is rotated too, because a pie shape starts from it.
-                RebuildControl(left, top, cAX, cAY, shapeRotateAngle, out cAX, out cAY);
-                RebuildControl(left, top, bezierPoints[0], bezierPoints[1], shapeRotateAngle, out bezierPoints[0], out bezierPoints[1]);
-                RebuildControl(left, top, bezierPoints[2], bezierPoints[3], shapeRotateAngle, out bezierPoints[2], out bezierPoints[3]);
-                RebuildControl(left, top, bezierPoints[4], bezierPoints[5], shapeRotateAngle, out bezierPoints[4], out bezierPoints[5]);
-                RebuildControl(left, top, bezierPoints[6], bezierPoints[7], shapeRotateAngle, out bezierPoints[6], out bezierPoints[7]);
+                RotatePoint(left, top, cAX, cAY, shapeRotateAngle, out cAX, out cAY);
+                RotatePoint(left, top, bezierPoints[0], bezierPoints[1], shapeRotateAngle, out bezierPoints[0], out bezierPoints[1]);
+                RotatePoint(left, top, bezierPoints[2], bezierPoints[3], shapeRotateAngle, out bezierPoints[2], out bezierPoints[3]);
+                RotatePoint(left, top, bezierPoints[4], bezierPoints[5], shapeRotateAngle, out bezierPoints[4], out bezierPoints[5]);
+                RotatePoint(left, top, bezierPoints[6], bezierPoints[7], shapeRotateAngle, out bezierPoints[6], out bezierPoints[7]);
 
                 // The start of the path is written only once, before the first segment. Later
                 // segments continue from the previous end point.
@@ -1070,18 +1070,18 @@ namespace Mivoza.Pdf.NetStandard
                             // already exists.
                             if (fill == (int)PdfGraphicsFill.Gradient && hasBorder)
                             {
-                                ViewAssistant(stream, bezierPoints[0], bezierPoints[1]);
+                                LineTo(stream, bezierPoints[0], bezierPoints[1]);
                             }
                             else
                             {
-                                UnregisterDeployment(stream, bezierPoints[0], bezierPoints[1]);
+                                MoveTo(stream, bezierPoints[0], bezierPoints[1]);
                             }
                             break;
                         // No fill draws a pie: move to the centre, then a line to where the arc
                         // starts.
                         case (int)PdfGraphicsFill.None:
-                            UnregisterDeployment(stream, cAX, cAY);
-                            ViewAssistant(stream, bezierPoints[0], bezierPoints[1]);
+                            MoveTo(stream, cAX, cAY);
+                            LineTo(stream, bezierPoints[0], bezierPoints[1]);
                             break;
                     }
 
@@ -1095,12 +1095,12 @@ namespace Mivoza.Pdf.NetStandard
             // side. Solid fill, and a gradient without a border, are left open.
             if (fill == (int)PdfGraphicsFill.None || fill == (int)PdfGraphicsFill.Background || (fill == (int)PdfGraphicsFill.Gradient && hasBorder))
             {
-                ProcessXmlFile(stream);
+                ClosePath(stream);
             }
         }
 
         /// <summary>
-        /// Writes the same arc as SplitStore, but backwards from its end to its start. This lets it
+        /// Writes the same arc as Arc, but backwards from its end to its start. This lets it
         /// continue an existing path when hasFill is set.
         /// </summary>
         internal static void ReverseArc(Stream stream, double left, double top, double width, double height, double rx, double ry, double shapeRotateAngle, bool hasFill)
@@ -1181,11 +1181,11 @@ namespace Mivoza.Pdf.NetStandard
                     };
                 }
 
-                RebuildControl(left, top, cAX, cAY, shapeRotateAngle, out cAX, out cAY);
-                RebuildControl(left, top, bezierPoints[0], bezierPoints[1], shapeRotateAngle, out bezierPoints[0], out bezierPoints[1]);
-                RebuildControl(left, top, bezierPoints[2], bezierPoints[3], shapeRotateAngle, out bezierPoints[2], out bezierPoints[3]);
-                RebuildControl(left, top, bezierPoints[4], bezierPoints[5], shapeRotateAngle, out bezierPoints[4], out bezierPoints[5]);
-                RebuildControl(left, top, bezierPoints[6], bezierPoints[7], shapeRotateAngle, out bezierPoints[6], out bezierPoints[7]);
+                RotatePoint(left, top, cAX, cAY, shapeRotateAngle, out cAX, out cAY);
+                RotatePoint(left, top, bezierPoints[0], bezierPoints[1], shapeRotateAngle, out bezierPoints[0], out bezierPoints[1]);
+                RotatePoint(left, top, bezierPoints[2], bezierPoints[3], shapeRotateAngle, out bezierPoints[2], out bezierPoints[3]);
+                RotatePoint(left, top, bezierPoints[4], bezierPoints[5], shapeRotateAngle, out bezierPoints[4], out bezierPoints[5]);
+                RotatePoint(left, top, bezierPoints[6], bezierPoints[7], shapeRotateAngle, out bezierPoints[6], out bezierPoints[7]);
 
                 if (isFirst)
                 {
@@ -1222,7 +1222,7 @@ namespace Mivoza.Pdf.NetStandard
             // back to the start.
             if (!hasFill)
             {               
-                UnregisterDeployment(stream, polygonPoints[j++], polygonPoints[j++]);
+                MoveTo(stream, polygonPoints[j++], polygonPoints[j++]);
             }
 
             // After the optional move, the count of remaining values is a multiple of 6: two
@@ -1236,7 +1236,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static void ReplaceContext(Stream stream, double x1, double y1, double x2, double y2, double x3, double y3, double shapeRotateAngle, double fill)
         {
-            UnregisterDeployment(stream, x1, y1);
+            MoveTo(stream, x1, y1);
             CurveTo(stream, x2, y2, x3, y3, shapeRotateAngle, fill);
         }
 
@@ -1244,9 +1244,9 @@ namespace Mivoza.Pdf.NetStandard
         /// Layout is one x,y start pair followed by groups of 6 values, one group per cubic curve.
         /// h closes the path.
         /// </summary>
-        internal static void InsertAction(Stream stream, double[] polygonPoints)
+        internal static void ClosedCurvePath(Stream stream, double[] polygonPoints)
         {
-            UnregisterDeployment(stream, polygonPoints[0], polygonPoints[1]);
+            MoveTo(stream, polygonPoints[0], polygonPoints[1]);
 
             for (int i = 2; i < polygonPoints.Length; i += 6)
             {
@@ -1259,7 +1259,7 @@ namespace Mivoza.Pdf.NetStandard
                     polygonPoints[i + 5]);
             }
 
-            ProcessXmlFile(stream);
+            ClosePath(stream);
         }
 
         /// <summary>
@@ -1283,7 +1283,7 @@ namespace Mivoza.Pdf.NetStandard
             // the top-left, and with only hFlip it is the bottom-right.
             if (hFlip == -1 && vFlip == -1)
             {
-                RebuildControl(left, top, left + width, top, -imageRotateAngle, out tx, out ty);
+                RotatePoint(left, top, left + width, top, -imageRotateAngle, out tx, out ty);
             }
             else if (vFlip == -1)
             {
@@ -1292,7 +1292,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (hFlip == -1)
             {
-                RebuildControl(left, top, left + width, top + height, -imageRotateAngle, out tx, out ty);
+                RotatePoint(left, top, left + width, top + height, -imageRotateAngle, out tx, out ty);
             }
 
             PdfTokenWriter.ConnectPage(stream, $"q\n");
@@ -1300,11 +1300,11 @@ namespace Mivoza.Pdf.NetStandard
             // Sets black gray fill and stroke colours, which then apply while the image is drawn.
             if (hasFlip)
             {
-                CloseActivator(stream, "/DeviceGray");
+                WriteFillColorSpace(stream, "/DeviceGray");
                 WriteFillColor(stream, new PdfGrayColorSpace(), new double[] { 0d }, 0, 1);
 
-                SortPciture(stream, "/DeviceGray");
-                DeployClient(stream, new PdfGrayColorSpace(), new double[] { 0d }, 0, 1);
+                WriteStrokeColorSpace(stream, "/DeviceGray");
+                WriteStrokeColor(stream, new PdfGrayColorSpace(), new double[] { 0d }, 0, 1);
             }
 
             PdfTokenWriter.WriteNumbers(stream, new double[] { cos, sin, -sin, cos, tx, ty });
@@ -1324,8 +1324,8 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static void WriteTextObject(Stream stream, byte[] buffer, string fontName, double fontSize, int renderMode, double ty, double characterSpacing, double wordSpacing, double horizontalScaling)
         {
-            UncheckProcess(stream, renderMode, ty, characterSpacing, wordSpacing, horizontalScaling);
-            DeployNode(stream, fontName, fontSize);
+            BeginTextObject(stream, renderMode, ty, characterSpacing, wordSpacing, horizontalScaling);
+            WriteFont(stream, fontName, fontSize);
             ShowTextArray(stream, buffer);
             EndText(stream);
         }
@@ -1335,7 +1335,7 @@ namespace Mivoza.Pdf.NetStandard
         /// rotation in degrees, characterSpacing and wordSpacing are the x and y translation, and
         /// ty becomes the Tc value.
         /// </summary>
-        internal static void UncheckProcess(Stream stream, int renderMode, double ty, double characterSpacing, double wordSpacing, double horizontalScaling)
+        internal static void BeginTextObject(Stream stream, int renderMode, double ty, double characterSpacing, double wordSpacing, double horizontalScaling)
         {
             horizontalScaling = -horizontalScaling;
 
@@ -1350,12 +1350,12 @@ namespace Mivoza.Pdf.NetStandard
 
             PdfTokenWriter.ConnectPage(stream, $"{renderMode.ToString()} Tr\n");
 
-            DeleteReference(stream, ty);
+            WriteCharacterSpacing(stream, ty);
         }
 
         internal static void WriteTextRenderMode(Stream stream, int renderMode)
         {
-            PdfTokenWriter.DisconnectBuilder(stream, new long[] { renderMode });
+            PdfTokenWriter.WriteIntegers(stream, new long[] { renderMode });
             PdfTokenWriter.ConnectPage(stream, "Tr\n");
         }
 
@@ -1382,7 +1382,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfTokenWriter.ConnectPage(stream, "Td\n");
         }
 
-        internal static void DeployNode(Stream stream, string fontName, double fontSize)
+        internal static void WriteFont(Stream stream, string fontName, double fontSize)
         {
             PdfTokenWriter.ConnectPage(stream, $"{fontName} ");
             PdfTokenWriter.WriteNumbers(stream, new double[] { fontSize });
@@ -1395,7 +1395,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfTokenWriter.ConnectPage(stream, "ET\n");
         }
 
-        internal static void DeleteReference(Stream stream, double characterSpacing)
+        internal static void WriteCharacterSpacing(Stream stream, double characterSpacing)
         {
             PdfTokenWriter.WriteNumbers(stream, new double[] { characterSpacing });
             PdfTokenWriter.ConnectPage(stream, "Tc\n");
@@ -1413,7 +1413,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static void BeginMarkedContent(Stream stream, string tag)
         {
-            string normalTag = PdfSyntaxHelper.UpdateAspect(tag, tag.StartsWith("/"));
+            string normalTag = PdfSyntaxHelper.EscapeName(tag, tag.StartsWith("/"));
 
             PdfTokenWriter.ConnectPage(stream, $"{normalTag} BMC\n");
         }
@@ -1424,7 +1424,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static void BeginMarkedContent(Stream stream, string tag, PdfCosDictionary cosDictionary)
         {
-            string normalTag = PdfSyntaxHelper.UpdateAspect(tag, tag.StartsWith("/"));
+            string normalTag = PdfSyntaxHelper.EscapeName(tag, tag.StartsWith("/"));
 
             PdfTokenWriter.ConnectPage(stream, $"{normalTag} ");
 
@@ -1439,7 +1439,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Optional content section. resourceIdentifier must name an entry in the page's
         /// properties.
         /// </summary>
-        internal static void HideServer(Stream stream, string resourceIdentifier)
+        internal static void BeginOptionalContent(Stream stream, string resourceIdentifier)
         {
             PdfTokenWriter.ConnectPage(stream, $"/OC {resourceIdentifier} BDC\n");
         }
@@ -1447,7 +1447,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Closes the most recent BMC or BDC. Calls must pair up with those.
         /// </summary>
-        internal static void SaveComponent(Stream stream)
+        internal static void EndMarkedContent(Stream stream)
         {
             PdfTokenWriter.ConnectPage(stream, "EMC\n");
         }

@@ -34,8 +34,8 @@ namespace Mivoza.Pdf.NetStandard
 
         internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
-            PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, number, generation);
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "R");
+            PdfTokenWriter.WriteIntegers(saveContext.Stream, number, generation);
+            PdfTokenWriter.ConnectPage(saveContext.Stream, "R");
         }
 
         /// <summary>

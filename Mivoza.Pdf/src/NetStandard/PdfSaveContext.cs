@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
             this.securityHandler = securityHandler;
         }
 
-        internal PdfStandardFormatter CopyAction
+        internal PdfStandardFormatter StandardFormatter
         {
             get
             {
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int SplitControl
+        internal int SaveId
         {
             get
             {
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal System.IO.Stream QuoteResource
+        internal System.IO.Stream Stream
         {
             get
             {
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfSecurityHandler SplitQueue
+        internal PdfSecurityHandler SecurityHandler
         {
             get
             {
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal long[] PublishServer
+        internal long[] ObjectOffsets
         {
             get
             {
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal long ChangePlugin
+        internal long TrailerPosition
         {
             get
             {
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Grows the offset table so that index value is valid; the table length becomes value + 1,
         /// and existing entries keep their offsets.
         /// </summary>
-        internal void SortConnection(long value)
+        internal void EnsureObjectOffsetCapacity(long value)
         {
             Array.Resize<long>(ref this.objectBytes, (int)(value + 1));
         }

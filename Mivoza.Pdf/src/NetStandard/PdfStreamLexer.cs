@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// True for ASCII hex digits 0-9, A-F and a-f.
     /// </summary>
-    internal static bool ConnectPage(int value)
+    internal static bool IsHexDigit(int value)
     {
       if (((value >= 0x30) && (value <= 0x39)) || ((value >= 0x41) && (value <= 0x46)) || ((value >= 0x61) && (value <= 0x66)))
       {
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
 
     /// <summary>
     /// Converts one hex digit to its value; any other byte gives 0, so callers must check with
-    /// ConnectPage first.
+    /// IsHexDigit first.
     /// </summary>
     internal static int HexDigitValue(int value)
     {
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 
     /// <summary>
     /// Maps a bare keyword in buffer[0..length) to its token type by exact byte match; any
-    /// unmatched word, including an empty one, gives cancelCache.
+    /// unmatched word, including an empty one, gives OtherKeyword.
     /// </summary>
     internal static PdfStreamTokenKind GetKeywordType(byte[] buffer, int length)
     {
@@ -60,55 +60,55 @@ namespace Mivoza.Pdf.NetStandard
           case 0x52: // R
             if ((length == 1) && (buffer[0] == 0x52))
             {
-              return PdfStreamTokenKind.userDataCollection;
+              return PdfStreamTokenKind.Reference;
             }
             break;
           case 0x74: // t
             if ((length == 4) && (buffer[0] == 0x74) && (buffer[1] == 0x72) && (buffer[2] == 0x75) && (buffer[3] == 0x65))
             {
-              return PdfStreamTokenKind.rootId;
+              return PdfStreamTokenKind.True;
             }
             if ((length == 7) && (buffer[0] == 0x74) && (buffer[1] == 0x72) && (buffer[2] == 0x61) && (buffer[3] == 0x69) && (buffer[4] == 0x6c) && (buffer[5] == 0x65) && (buffer[6] == 0x72))
             {
-              return PdfStreamTokenKind.pathPosition;
+              return PdfStreamTokenKind.Trailer;
             }
             break;
           case 0x66: // f
             if ((length == 5) && (buffer[0] == 0x66) && (buffer[1] == 0x61) && (buffer[2] == 0x6c) && (buffer[3] == 0x73) && (buffer[4] == 0x65))
             {
-              return PdfStreamTokenKind.parentUrl;
+              return PdfStreamTokenKind.False;
             }
             break;
           case 0x6e: // n
             if ((length == 4) && (buffer[0] == 0x6e) && (buffer[1] == 0x75) && (buffer[2] == 0x6c) && (buffer[3] == 0x6c))
             {
-              return PdfStreamTokenKind.outputDisposed;
+              return PdfStreamTokenKind.Null;
             }
             break;
           case 0x6F: // o
             if ((length == 3) && (buffer[0] == 0x6F) && (buffer[1] == 0x62) && (buffer[2] == 0x6A))
             {
-              return PdfStreamTokenKind.previousUri;
+              return PdfStreamTokenKind.Obj;
             }
             break;
           case 0x65: // e
             if ((length == 6) && (buffer[0] == 0x65) && (buffer[1] == 0x6E) && (buffer[2] == 0x64) && (buffer[3] == 0x6F) && (buffer[4] == 0x62) && (buffer[5] == 0x6A))
             {
-              return PdfStreamTokenKind.optionsLength;
+              return PdfStreamTokenKind.EndObj;
             }
             if ((length == 9) && (buffer[0] == 0x65) && (buffer[1] == 0x6E) && (buffer[2] == 0x64) && (buffer[3] == 0x73) && (buffer[4] == 0x74) && (buffer[5] == 0x72) && (buffer[6] == 0x65) && (buffer[7] == 0x61) && (buffer[8] == 0x6D))
             {
-              return PdfStreamTokenKind.childId;
+              return PdfStreamTokenKind.EndStream;
             }
             break;
           case 0x73: // s
             if ((length == 6) && (buffer[0] == 0x73) && (buffer[1] == 0x74) && (buffer[2] == 0x72) && (buffer[3] == 0x65) && (buffer[4] == 0x61) && (buffer[5] == 0x6D))
             {
-              return PdfStreamTokenKind.syncObjectToken;
+              return PdfStreamTokenKind.Stream;
             }
             if ((length == 9) && (buffer[0] == 0x73) && (buffer[1] == 0x74) && (buffer[2] == 0x61) && (buffer[3] == 0x72) && (buffer[4] == 0x74) && (buffer[5] == 0x78) && (buffer[6] == 0x72) && (buffer[7] == 0x65) && (buffer[8] == 0x66))
             {
-              return PdfStreamTokenKind.variable;
+              return PdfStreamTokenKind.StartXref;
             }
             break;
           case 0x78: // x
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.NetStandard
             break;
         }
       }
-      return PdfStreamTokenKind.cancelCache;
+      return PdfStreamTokenKind.OtherKeyword;
     }
 
     /// <summary>
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Skips a comment up to and including the first CR or LF, or to end of stream.
     /// </summary>
-    internal void DisconnectBuilder()
+    internal void SkipComment()
     {
       int value;
       do
@@ -162,12 +162,12 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Reads an optional sign or digit, then digits, then an optional '.' and fraction digits. The
     /// first non-number byte is pushed back. A leading '.' or any '.' turns the type into
-    /// fontEnabled. If the first byte is not part of a number, it is pushed back and 0 is returned.
+    /// Real. If the first byte is not part of a number, it is pushed back and 0 is returned.
     /// </summary>
-    internal int CopyBuilder(byte[] buffer, out PdfStreamTokenKind tokenType)
+    internal int ReadNumber(byte[] buffer, out PdfStreamTokenKind tokenType)
     {
       int length = 0;
-      tokenType = PdfStreamTokenKind.categoryInstance;
+      tokenType = PdfStreamTokenKind.Integer;
       bool hasFraction = false;
       bool hasInteger = false;
       int value = this.stream.ReadByte();
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.NetStandard
         {
           case 0x2E:
             buffer[length++] = (byte)value;
-            tokenType = PdfStreamTokenKind.fontEnabled;
+            tokenType = PdfStreamTokenKind.Real;
             hasFraction = true;
             break;
           case 0x2D:
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.NetStandard
             if (value == 0x2E)
             {
               buffer[length++] = (byte)value;
-              tokenType = PdfStreamTokenKind.fontEnabled;
+              tokenType = PdfStreamTokenKind.Real;
               hasFraction = true;
               done = true;
             }
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Reads a name after '/' up to whitespace or a delimiter, which is left in the stream. #XX
     /// decodes to one byte, for example "#41" gives 0x41.
     /// </summary>
-    internal int CloneServer(byte[] buffer)
+    internal int ReadName(byte[] buffer)
     {
       int length = 0;
       bool done = false;
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Reads a literal string after '('. Balanced inner parentheses are kept, and the closing ')'
     /// at depth 0 ends the string. Returns the byte count.
     /// </summary>
-    internal int NavigateStub(byte[] buffer)
+    internal int ReadLiteralString(byte[] buffer)
     {
       int position = 0;
       int length = 0;
@@ -638,14 +638,14 @@ namespace Mivoza.Pdf.NetStandard
             SkipWhitespace();
             break;
           case 0x25: // %
-            DisconnectBuilder();
+            SkipComment();
             break;
           case 0x2F: // /
-            length = CloneServer(buffer);
+            length = ReadName(buffer);
             tokenType = PdfStreamTokenKind.Name;
             return length;
           case 0x28: // (
-            length = NavigateStub(buffer);
+            length = ReadLiteralString(buffer);
             tokenType = PdfStreamTokenKind.String;
             return length;
           case 0x29: // )
@@ -658,7 +658,7 @@ namespace Mivoza.Pdf.NetStandard
             value = this.stream.ReadByte();
             if (value == 0x3C)
             {
-              tokenType = PdfStreamTokenKind.addressSet;
+              tokenType = PdfStreamTokenKind.DictionaryStart;
             }
             else
             {
@@ -683,16 +683,16 @@ namespace Mivoza.Pdf.NetStandard
             }
             break;
           case 0x5B: // [
-            tokenType = PdfStreamTokenKind.containerList;
+            tokenType = PdfStreamTokenKind.ArrayStart;
             return length;
           case 0x5D: // ]
-            tokenType = PdfStreamTokenKind.nodeList;
+            tokenType = PdfStreamTokenKind.ArrayEnd;
             return length;
           case 0x7B: // {
-            tokenType = PdfStreamTokenKind.pathDisposed;
+            tokenType = PdfStreamTokenKind.ProcedureStart;
             return length;
           case 0x7D: // }
-            tokenType = PdfStreamTokenKind.colorSet;
+            tokenType = PdfStreamTokenKind.ProcedureEnd;
             return length;
           case 0x2B:
           case 0x2D:
@@ -707,13 +707,13 @@ namespace Mivoza.Pdf.NetStandard
           case 0x37:
           case 0x38:
           case 0x39:
-            // The first byte is pushed back so CopyBuilder can read the sign, dot or digit itself.
+            // The first byte is pushed back so ReadNumber can read the sign, dot or digit itself.
             this.stream.Seek(-1L, SeekOrigin.Current);
-            length = CopyBuilder(buffer, out tokenType);
+            length = ReadNumber(buffer, out tokenType);
             return length;
           default:
             this.stream.Seek(-1L, SeekOrigin.Current);
-            length = CloneServer(buffer);
+            length = ReadName(buffer);
             tokenType = GetKeywordType(buffer, length);
             return length;
         }

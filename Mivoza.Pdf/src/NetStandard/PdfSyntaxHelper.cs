@@ -9,15 +9,15 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Position of pattern in data at or after startIndex, or -1.
 		/// </summary>
-		internal static int UpdateRegistry(byte[] data, int startIndex, byte[] pattern)
+		internal static int IndexOf(byte[] data, int startIndex, byte[] pattern)
 		{
-			return PdfLexer.LoadMenu(data, startIndex, pattern);
+			return PdfLexer.IndexOf(data, startIndex, pattern);
 		}
 
 		/// <summary>
 		/// True when count bytes of data from dataOffset equal those of pattern from patternOffset.
 		/// </summary>
-		internal static bool BuildBuilder(byte[] data, int dataOffset, byte[] pattern, int patternOffset, int count)
+		internal static bool RangeEquals(byte[] data, int dataOffset, byte[] pattern, int patternOffset, int count)
 		{
 			return PdfLexer.RangeEquals(data, dataOffset, pattern, patternOffset, count);
 		}
@@ -25,23 +25,23 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// True for a PDF white-space character.
 		/// </summary>
-		internal static bool SearchPlugin(int value)
+		internal static bool IsWhitespace(int value)
 		{
-			return PdfLexer.ViewLine(value);
+			return PdfLexer.IsWhitespace(value);
 		}
 
 		/// <summary>
 		/// Writes a name with #xx escapes for delimiters, white space, '#', '%' and bytes above 127.
 		/// </summary>
-		internal static string UpdateAspect(string name)
+		internal static string EscapeName(string name)
 		{
 			return PdfLexer.EscapeName(name);
 		}
 
 		/// <summary>
-		/// As UpdateAspect(name); with withSlash the leading '/' of name is kept as it is.
+		/// As EscapeName(name); with withSlash the leading '/' of name is kept as it is.
 		/// </summary>
-		internal static string UpdateAspect(string name, bool withSlash)
+		internal static string EscapeName(string name, bool withSlash)
 		{
 			return PdfLexer.EscapeName(name, withSlash);
 		}
@@ -49,18 +49,18 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Turns the #xx escapes of a name back into characters.
 		/// </summary>
-		internal static string CopyStream(string name)
+		internal static string UnescapeName(string name)
 		{
-			return PdfLexer.UnregisterResource(name);
+			return PdfLexer.UnescapeName(name);
 		}
 
 		/// <summary>
 		/// A random string of length upper-case letters, used to keep resource names of separate
 		/// writers apart.
 		/// </summary>
-		internal static string QuoteResource(int length)
+		internal static string RandomLetters(int length)
 		{
-			byte[] bytes = PdfLexer.QuoteActivity(length);
+			byte[] bytes = PdfLexer.RandomBytes(length);
 			char[] chars = new char[length];
 			for (int i = 0; i < length; i++)
 			{
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The enum member a PDF name spells, or defaultValue.
 		/// </summary>
-		internal static T SplitQueue<T>(string value, T defaultValue) where T : struct
+		internal static T ParseEnum<T>(string value, T defaultValue) where T : struct
 		{
 			return EnumHelper.ParseEnum(value, defaultValue);
 		}

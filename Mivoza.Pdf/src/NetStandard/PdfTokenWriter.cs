@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Write color components followed by the stroking or non-stroking color operator that matches their count
         /// </summary>
-        internal static void FindDialog(Stream stream, double[] values, int offset, int count, bool stroking)
+        internal static void WriteColor(Stream stream, double[] values, int offset, int count, bool stroking)
         {
             // Components are written first because PDF operators are postfix; a count of 2 or
             // above 4 writes the numbers with no operator after them.
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Write array into stream
         /// </summary>
-        internal static void DisconnectBuilder(Stream stream, params long[] values)
+        internal static void WriteIntegers(Stream stream, params long[] values)
         {
             // 128 bytes holds the 19 digits and sign of any long value.
             byte[] buffer = new byte[128];
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Write file header into stream
         /// </summary>
-        internal static void CopyBuilder(Stream stream, string version)
+        internal static void WriteFileHeader(Stream stream, string version)
         {
             // Bytes 5 to 7 are filled with the first three characters of version, such as "1.7";
             // version must have at least three characters, and the line ends with CR LF.

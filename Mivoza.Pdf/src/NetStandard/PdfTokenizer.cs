@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// True for the ASCII hex digits 0-9, A-F and a-f. The unsigned subtraction turns each
 		/// range test into one comparison.
 		/// </summary>
-		internal static bool UpdateRegistry(int value)
+		internal static bool IsHexDigit(int value)
 		{
 			if ((uint)(value - 48) <= 9u || (uint)(value - 65) <= 5u)
 			{
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Converts a hex digit to its value, for example 'B' (66) gives 66 - 65 + 10 = 11. A
 		/// non-hex input gives 0.
 		/// </summary>
-		internal static int BuildBuilder(int value)
+		internal static int HexDigitValue(int value)
 		{
 			if ((uint)(value - 48) <= 9u)
 			{
@@ -48,9 +48,9 @@ namespace Mivoza.Pdf.NetStandard
 
 		/// <summary>
 		/// Compares the token bytes exactly, including length, against fixed ASCII keywords. An
-		/// empty or unmatched token gives firstCategory.
+		/// empty or unmatched token gives OtherKeyword.
 		/// </summary>
-		internal static PdfObjectTokenType SearchPlugin(byte[] buffer, int length)
+		internal static PdfObjectTokenType GetKeywordType(byte[] buffer, int length)
 		{
 			if (length > 0)
 			{
@@ -60,80 +60,80 @@ namespace Mivoza.Pdf.NetStandard
 				case 82:
 					if (length == 1 && buffer[0] == 82)
 					{
-						return PdfObjectTokenType.variableCache;
+						return PdfObjectTokenType.Reference;
 					}
 					break;
 				case 116:
 					if (length == 4 && buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 117 && buffer[3] == 101)
 					{
-						return PdfObjectTokenType.variableLength;
+						return PdfObjectTokenType.True;
 					}
 					if (length == 7 && buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 97 && buffer[3] == 105 && buffer[4] == 108 && buffer[5] == 101 && buffer[6] == 114)
 					{
-						return PdfObjectTokenType.categoryDisposed;
+						return PdfObjectTokenType.Trailer;
 					}
 					break;
 				case 102:
 					if (length == 5 && buffer[0] == 102 && buffer[1] == 97 && buffer[2] == 108 && buffer[3] == 115 && buffer[4] == 101)
 					{
-						return PdfObjectTokenType.userDataID;
+						return PdfObjectTokenType.False;
 					}
 					break;
 				case 110:
 					if (length == 4 && buffer[0] == 110 && buffer[1] == 117 && buffer[2] == 108 && buffer[3] == 108)
 					{
-						return PdfObjectTokenType.sessionCollection;
+						return PdfObjectTokenType.Null;
 					}
 					break;
 				case 111:
 					if (length == 3 && buffer[0] == 111 && buffer[1] == 98 && buffer[2] == 106)
 					{
-						return PdfObjectTokenType.parentColor;
+						return PdfObjectTokenType.Obj;
 					}
 					break;
 				case 101:
 					if (length == 6 && buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 && buffer[3] == 111 && buffer[4] == 98 && buffer[5] == 106)
 					{
-						return PdfObjectTokenType.nodePosition;
+						return PdfObjectTokenType.EndObj;
 					}
 					if (length == 9 && buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 && buffer[3] == 115 && buffer[4] == 116 && buffer[5] == 114 && buffer[6] == 101 && buffer[7] == 97 && buffer[8] == 109)
 					{
-						return PdfObjectTokenType.timerAvailable;
+						return PdfObjectTokenType.EndStream;
 					}
 					break;
 				case 115:
 					if (length == 6 && buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 114 && buffer[3] == 101 && buffer[4] == 97 && buffer[5] == 109)
 					{
-						return PdfObjectTokenType.activeOptions;
+						return PdfObjectTokenType.Stream;
 					}
 					if (length == 9 && buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 97 && buffer[3] == 114 && buffer[4] == 116 && buffer[5] == 120 && buffer[6] == 114 && buffer[7] == 101 && buffer[8] == 102)
 					{
-						return PdfObjectTokenType.activeTimer;
+						return PdfObjectTokenType.StartXref;
 					}
 					break;
 				case 120:
 					if (length == 4 && buffer[0] == 120 && buffer[1] == 114 && buffer[2] == 101 && buffer[3] == 102)
 					{
-						return PdfObjectTokenType.uriMap;
+						return PdfObjectTokenType.Xref;
 					}
 					break;
 				}
 			}
-			return PdfObjectTokenType.firstCategory;
+			return PdfObjectTokenType.OtherKeyword;
 		}
 
 		/// <summary>
-		/// Skips bytes while PdfSyntaxHelper.SearchPlugin accepts them, then steps back one byte
+		/// Skips bytes while PdfSyntaxHelper.GetKeywordType accepts them, then steps back one byte
 		/// so the next read sees the first rejected byte. At end of stream nothing is stepped back.
 		/// </summary>
-		internal void SearchPartition()
+		internal void SkipWhitespace()
 		{
 			int current;
 			do
 			{
 				current = this.stream.ReadByte();
 			}
-			while (PdfSyntaxHelper.SearchPlugin(current));
+			while (PdfSyntaxHelper.IsWhitespace(current));
 			if (current != -1)
 			{
 				this.stream.Seek(-1L, SeekOrigin.Current);
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Skips to the end of the line. It stops after LF, CR or end of stream, so for CRLF the LF
 		/// is left in the stream.
 		/// </summary>
-		internal void UpdateAspect()
+		internal void SkipToEndOfLine()
 		{
 			int current;
 			do
@@ -160,13 +160,13 @@ namespace Mivoza.Pdf.NetStandard
 
 		/// <summary>
 		/// Reads a numeric token. It returns the number of bytes written; the token type becomes
-		/// valuesPosition once a '.' is seen. If the first byte is not numeric, it is pushed back
+		/// Real once a '.' is seen. If the first byte is not numeric, it is pushed back
 		/// and 0 is returned.
 		/// </summary>
-		internal int CopyStream(byte[] buffer, out PdfObjectTokenType tokenType)
+		internal int ReadNumber(byte[] buffer, out PdfObjectTokenType tokenType)
 		{
 			int count = 0;
-			tokenType = PdfObjectTokenType.lastVariable;
+			tokenType = PdfObjectTokenType.Integer;
 			bool isReal = false;
 			bool isInteger = false;
 			int current = this.stream.ReadByte();
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 				case 46:
 					buffer[count++] = (byte)current;
-					tokenType = PdfObjectTokenType.valuesPosition;
+					tokenType = PdfObjectTokenType.Real;
 					isReal = true;
 					break;
 				case 43:
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 						case 46:
 							buffer[count++] = (byte)current;
-							tokenType = PdfObjectTokenType.valuesPosition;
+							tokenType = PdfObjectTokenType.Real;
 							done = (isReal = true);
 							break;
 						// A sign is accepted anywhere within the integer part, not only at the
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads name bytes up to whitespace, a delimiter or end of stream. The delimiter is pushed
 		/// back. #xx is decoded to one byte, for example "#2F" gives 2*16 + 15 = 47.
 		/// </summary>
-		internal int CopyAction(byte[] buffer)
+		internal int ReadName(byte[] buffer)
 		{
 			int count = 0;
 			bool done = false;
@@ -333,9 +333,9 @@ namespace Mivoza.Pdf.NetStandard
 							AppendByte(buffer, ref count, (byte)first);
 							done = true;
 						}
-						else if (UpdateRegistry(first))
+						else if (IsHexDigit(first))
 						{
-							high = BuildBuilder(first) << 4;
+							high = HexDigitValue(first) << 4;
 						}
 						else
 						{
@@ -358,9 +358,9 @@ namespace Mivoza.Pdf.NetStandard
 								AppendByte(buffer, ref count, (byte)first);
 								done = true;
 							}
-							else if (UpdateRegistry(second))
+							else if (IsHexDigit(second))
 							{
-								low = BuildBuilder(second);
+								low = HexDigitValue(second);
 							}
 							else
 							{
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// closing ')' at depth 0 ends the string. If the buffer fills first, the rest of the
 		/// string is skipped and the bytes that fit are returned.
 		/// </summary>
-		internal int SplitControl(byte[] buffer)
+		internal int ReadLiteralString(byte[] buffer)
 		{
 			int count = 0;
 			int length = -1;
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// are skipped. A trailing odd digit is dropped, for example "4" followed by '&gt;' gives
 		/// length 0.
 		/// </summary>
-		internal int QuoteResource(byte[] buffer)
+		internal int ReadHexString(byte[] buffer)
 		{
 			int count = 0;
 			int length = -1;
@@ -557,16 +557,16 @@ namespace Mivoza.Pdf.NetStandard
 					length = count;
 					count = buffer.Length;
 				}
-				else if (UpdateRegistry(current))
+				else if (IsHexDigit(current))
 				{
 					if (highPending)
 					{
-						buffer[count] = (byte)(high * 16 + BuildBuilder(current));
+						buffer[count] = (byte)(high * 16 + HexDigitValue(current));
 						count++;
 					}
 					else
 					{
-						high = BuildBuilder(current);
+						high = HexDigitValue(current);
 					}
 					highPending = !highPending;
 				}
@@ -589,7 +589,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// keyword bytes are pushed back so the sub-readers see them from their first byte. An
 		/// unmatched ')' or a single '&gt;' returns -1.
 		/// </summary>
-		internal int SplitQueue(byte[] buffer, out PdfObjectTokenType tokenType)
+		internal int ReadToken(byte[] buffer, out PdfObjectTokenType tokenType)
 		{
 			int count = 0;
 			int current = 0;
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.NetStandard
 				switch (current)
 				{
 				case -1:
-					tokenType = PdfObjectTokenType.fontHeader;
+					tokenType = PdfObjectTokenType.EndOfFile;
 					return count;
 				case 0:
 				case 9:
@@ -608,21 +608,21 @@ namespace Mivoza.Pdf.NetStandard
 				case 12:
 				case 13:
 				case 32:
-					SearchPartition();
+					SkipWhitespace();
 					break;
 				case 37:
-					UpdateAspect();
+					SkipToEndOfLine();
 					break;
 				case 47:
-					count = CopyAction(buffer);
-					tokenType = PdfObjectTokenType.nextFilter;
+					count = ReadName(buffer);
+					tokenType = PdfObjectTokenType.Name;
 					return count;
 				case 40:
-					count = SplitControl(buffer);
-					tokenType = PdfObjectTokenType.logHeader;
+					count = ReadLiteralString(buffer);
+					tokenType = PdfObjectTokenType.String;
 					return count;
 				case 41:
-					tokenType = PdfObjectTokenType.filterInitialized;
+					tokenType = PdfObjectTokenType.Invalid;
 					scanning = false;
 					break;
 				case 60:
@@ -631,36 +631,36 @@ namespace Mivoza.Pdf.NetStandard
 					current = this.stream.ReadByte();
 					if (current == 60)
 					{
-						tokenType = PdfObjectTokenType.currentId;
+						tokenType = PdfObjectTokenType.DictionaryStart;
 					}
 					else
 					{
 						this.stream.Seek(-1L, SeekOrigin.Current);
-						count = QuoteResource(buffer);
-						tokenType = PdfObjectTokenType.logHeader;
+						count = ReadHexString(buffer);
+						tokenType = PdfObjectTokenType.String;
 					}
 					return count;
 				case 62:
 					current = this.stream.ReadByte();
 					if (current == 62)
 					{
-						tokenType = PdfObjectTokenType.rootQuery;
+						tokenType = PdfObjectTokenType.DictionaryEnd;
 						return count;
 					}
-					tokenType = PdfObjectTokenType.filterInitialized;
+					tokenType = PdfObjectTokenType.Invalid;
 					scanning = false;
 					break;
 				case 91:
-					tokenType = PdfObjectTokenType.messageAvailable;
+					tokenType = PdfObjectTokenType.ArrayStart;
 					return count;
 				case 93:
-					tokenType = PdfObjectTokenType.previousMessage;
+					tokenType = PdfObjectTokenType.ArrayEnd;
 					return count;
 				case 123:
-					tokenType = PdfObjectTokenType.rootData;
+					tokenType = PdfObjectTokenType.ProcedureStart;
 					return count;
 				case 125:
-					tokenType = PdfObjectTokenType.activeColor;
+					tokenType = PdfObjectTokenType.ProcedureEnd;
 					return count;
 				case 43:
 				case 45:
@@ -676,16 +676,16 @@ namespace Mivoza.Pdf.NetStandard
 				case 56:
 				case 57:
 					this.stream.Seek(-1L, SeekOrigin.Current);
-					count = CopyStream(buffer, out tokenType);
+					count = ReadNumber(buffer, out tokenType);
 					return count;
 				default:
 					this.stream.Seek(-1L, SeekOrigin.Current);
-					count = CopyAction(buffer);
-					tokenType = SearchPlugin(buffer, count);
+					count = ReadName(buffer);
+					tokenType = GetKeywordType(buffer, count);
 					return count;
 				}
 			}
-			tokenType = PdfObjectTokenType.filterInitialized;
+			tokenType = PdfObjectTokenType.Invalid;
 			return -1;
 		}
 	}

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Text that passes the check is written as UTF-16BE with a FE FF byte order mark: 2 + 2n
         /// bytes, so "AB" takes 6 bytes.
         /// </summary>
-        internal static byte[] RebuildControl(string value)
+        internal static byte[] EncodeTextString(string value)
         {
             byte[] valueArray = null;
 
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
         /// and FF FE means UTF-16LE; otherwise the fallback decoder is used. Null input or a length
         /// of 0 or less gives "".
         /// </summary>
-        internal static string UpdateRegistry(byte[] value, int index, int length)
+        internal static string DecodeTextString(byte[] value, int index, int length)
         {
             if (value != null && length > 0)
             {
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Writes bytes as an uppercase hex string; null gives "&lt;&gt;".
         /// </summary>
-        internal static string BuildBuilder(byte[] value)
+        internal static string ToHexString(byte[] value)
         {
             StringBuilder retval = new StringBuilder();
 
@@ -102,9 +102,9 @@ namespace Mivoza.Pdf.NetStandard
             return retval.ToString();
         }
 
-        internal static double SearchPlugin(byte[] value)
+        internal static double ParseNumber(byte[] value)
         {
-            return SearchPlugin(value, 0, value.Length);
+            return ParseNumber(value, 0, value.Length);
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
         /// fraction gathered so far is divided down. For example, "12.5" gives 5, then 0.5, then
         /// 12.5.
         /// </summary>
-        internal static double SearchPlugin(byte[] value, int index, int length)
+        internal static double ParseNumber(byte[] value, int index, int length)
         {
             double retval = 0;
             double divisor = 1;
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Produces an ISO 8601 timestamp with a ±HH:MM offset; DateTime.MinValue is replaced by
         /// the current time.
         /// </summary>
-        internal static string SearchPartition(DateTime value)
+        internal static string FormatIsoDate(DateTime value)
         {
             if (value == DateTime.MinValue)
             {
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Produces a PDF date such as D:20240102030405+01'00'. The format string here uses the
         /// invariant culture, like the ISO version above.
         /// </summary>
-        internal static string UpdateAspect(DateTime value)
+        internal static string FormatPdfDate(DateTime value)
         {
             if (value == DateTime.MinValue)
             {
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.NetStandard
         /// time. The offset must be four digits once apostrophes are removed. Bad input gives
         /// DateTime.MinValue.
         /// </summary>
-        internal static DateTime CopyStream(string text)
+        internal static DateTime ParsePdfDate(string text)
         {
             DateTime retval = DateTime.MinValue;
 

@@ -28,10 +28,10 @@ internal class PngDecoder
 		imageData = new PdfBlockStream();
 	}
 
-	internal void CopyAction(Stream input)
+	internal void Decode(Stream input)
 	{
 		byte[] buffer = new byte[1024];
-		if (!SplitQueue(input))
+		if (!HasPngSignature(input))
 		{
 			throw new PngDecodeException("Invalid PNG image, unknown PNG signature.");
 		}
@@ -145,7 +145,7 @@ internal class PngDecoder
 		}
 	}
 
-	internal PdfCosStream SplitControl()
+	internal PdfCosStream CreateImageStream()
 	{
 		PdfCosStream pdfCosStream = new PdfCosStream();
 		pdfCosStream[PdfNames.Subtype] = PdfNames.Image;
@@ -323,7 +323,7 @@ internal class PngDecoder
 		return total;
 	}
 
-	internal static bool SplitQueue(Stream input)
+	internal static bool HasPngSignature(Stream input)
 	{
 		byte[] signature = new byte[8];
 		int bytesRead = input.Read(signature, 0, 8);

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void Copy(double pivotX, double pivotY, double pointX, double pointY, double angle, out double resultX, out double resultY)
 		{
-			PdfOperatorWriter.RebuildControl(pivotX, pivotY, pointX, pointY, angle, out resultX, out resultY);
+			PdfOperatorWriter.RotatePoint(pivotX, pivotY, pointX, pointY, angle, out resultX, out resultY);
 		}
 	}
 }

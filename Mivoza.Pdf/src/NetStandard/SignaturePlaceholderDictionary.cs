@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosString pdfCosString = lastVariable[PdfNames.Contents] as PdfCosString;
             if (pdfCosString != null)
             {
-                string newString = PdfValueConverter.BuildBuilder(pdfCosString.BinaryValue);
+                string newString = PdfValueConverter.ToHexString(pdfCosString.BinaryValue);
                 this[PdfNames.Contents] = new PdfCosRawString(newString);
             }
         }
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Contents and ByteRange are replaced here when a signature is attached; otherwise
                 // the values copied in by the constructor are kept on save.
-                string newString = PdfValueConverter.BuildBuilder(new byte[estimatedSigLength]);
+                string newString = PdfValueConverter.ToHexString(new byte[estimatedSigLength]);
                 this[PdfNames.Contents] = new PdfCosRawString(newString);
                 // Fixed-width placeholder of 32 spaces inside brackets; the real ByteRange must fit
                 // this width, because the bytes are overwritten in place and no offset may shift.
@@ -89,12 +89,12 @@ namespace Mivoza.Pdf.NetStandard
 
             // Records this object's start offset under its object number for the cross-reference
             // table.
-            saveContext.PublishServer[ExtractDeployment] = saveContext.QuoteResource.Position;
+            saveContext.ObjectOffsets[ExtractDeployment] = saveContext.Stream.Position;
 
-            PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, new long[] { ExtractDeployment });
+            PdfTokenWriter.WriteIntegers(saveContext.Stream, new long[] { ExtractDeployment });
 
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "0 obj\n");
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "<<\n");
+            PdfTokenWriter.ConnectPage(saveContext.Stream, "0 obj\n");
+            PdfTokenWriter.ConnectPage(saveContext.Stream, "<<\n");
 
             // Container values are written as indirect references "N 0 R"; all other values are
             // written inline.
@@ -103,31 +103,31 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionaryContainer pdfCosObjectContainer = kvp.Value as PdfCosDictionaryContainer;
                 if (pdfCosObjectContainer != null)
                 {
-                    PdfTokenWriter.ConnectPage(saveContext.QuoteResource, kvp.Key.Value + " ");
-                    PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, new long[] { pdfCosObjectContainer.ExtractDeployment });
-                    PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "0 R\n");
+                    PdfTokenWriter.ConnectPage(saveContext.Stream, kvp.Key.Value + " ");
+                    PdfTokenWriter.WriteIntegers(saveContext.Stream, new long[] { pdfCosObjectContainer.ExtractDeployment });
+                    PdfTokenWriter.ConnectPage(saveContext.Stream, "0 R\n");
                 }
                 else
                 {
-                    PdfTokenWriter.ConnectPage(saveContext.QuoteResource, kvp.Key.Value + " ");
+                    PdfTokenWriter.ConnectPage(saveContext.Stream, kvp.Key.Value + " ");
 
                     // Offsets are captured right after the key and its space, so they point at the
                     // first byte of the value.
                     if (kvp.Key.Equals(PdfNames.ByteRange) && this.messageAvailable != null)
                     {
-                        this.activeColor = saveContext.QuoteResource.Position;
+                        this.activeColor = saveContext.Stream.Position;
                     }
                     if (kvp.Key.Equals(PdfNames.Contents))
-                        this.previousMessage = saveContext.QuoteResource.Position;
+                        this.previousMessage = saveContext.Stream.Position;
 
                     kvp.Value.Save(saveContext, objectNumber);
 
                     if (kvp.Key.Equals(PdfNames.Contents))
-                        this.rootData = saveContext.QuoteResource.Position;
+                        this.rootData = saveContext.Stream.Position;
                 }
             }
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, ">>");
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "\nendobj\r\n");
+            PdfTokenWriter.ConnectPage(saveContext.Stream, ">>");
+            PdfTokenWriter.ConnectPage(saveContext.Stream, "\nendobj\r\n");
         }
 
         long previousMessage;

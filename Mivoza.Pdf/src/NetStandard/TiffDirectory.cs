@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.NetStandard {
             int i;
             switch (compression) {
                 case TiffCompression.Uncompressed:
-                    valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
+                    valuesPosition.SecurityHandler.CloseActivator((int)variableCache, 0);
                     for (i = 0; i < parentColor.Length; i++) {
                         long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
                         SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
@@ -576,11 +576,11 @@ namespace Mivoza.Pdf.NetStandard {
                                 }
                                 rgbStream.Position = 0L;
                                 tempWriter.ChangePlugin(workingBuffer, 0, mainWidth);
-                                valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.QuoteResource);
+                                valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.Stream);
                             } else {
                                 rgbStream.Position = 0L;
                                 tempWriter.ChangePlugin(inBuffer, 0, numBytesRead);
-                                valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.QuoteResource);
+                                valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.Stream);
                             }
                             numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                         }
@@ -588,8 +588,8 @@ namespace Mivoza.Pdf.NetStandard {
                     rgbStream.Position = 0L;
                     tempWriter.JoinSymbol();
                     tempWriter.SortConnection();
-                    valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.QuoteResource);
-                    valuesPosition.SplitQueue.FormatDrive(valuesPosition.QuoteResource);
+                    valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.Stream);
+                    valuesPosition.SecurityHandler.FormatDrive(valuesPosition.Stream);
                     break;
                 case TiffCompression.AdobeDeflate:
                 case TiffCompression.Zip: {
@@ -597,7 +597,7 @@ namespace Mivoza.Pdf.NetStandard {
                         long numBytes = 0L;
                         PdfMemoryStream memoryStream = new PdfMemoryStream(1024 * 1024 * 8);
                         ZlibStreamCodec reader2 = new ZlibStreamCodec(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.Default);
-                        valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
+                        valuesPosition.SecurityHandler.CloseActivator((int)variableCache, 0);
                         for (i = 0; i < parentColor.Length; i++) {
                             long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
                             SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
@@ -621,11 +621,11 @@ namespace Mivoza.Pdf.NetStandard {
                                     }
                                     rgbStream.Position = 0L;
                                     int bufferValue = tempWriter.ChangePlugin(workingBuffer, 0, mainWidth);
-                                    valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.QuoteResource);
+                                    valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.Stream);
                                 } else {
                                     rgbStream.Position = 0L;
                                     int bufferValue = tempWriter.ChangePlugin(workingBuffer2, 0, (int)numBytes);
-                                    valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.QuoteResource);
+                                    valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.Stream);
                                 }
                                 numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                             }
@@ -648,19 +648,19 @@ namespace Mivoza.Pdf.NetStandard {
                                     }
                                     rgbStream.Position = 0L;
                                     int bufferValue = tempWriter.ChangePlugin(workingBuffer, 0, mainWidth);
-                                    valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.QuoteResource);
+                                    valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.Stream);
                                 } else {
                                     rgbStream.Position = 0L;
                                     int bufferValue = tempWriter.ChangePlugin(workingBuffer2, 0, (int)numBytes);
-                                    valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.QuoteResource);
+                                    valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.Stream);
                                 }
                             }
                         }
                         rgbStream.Position = 0L;
                         tempWriter.JoinSymbol();
                         tempWriter.SortConnection();
-                        valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.QuoteResource);
-                        valuesPosition.SplitQueue.FormatDrive(valuesPosition.QuoteResource);
+                        valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.Stream);
+                        valuesPosition.SecurityHandler.FormatDrive(valuesPosition.Stream);
                         break;
                     }
                 case TiffCompression.LZW: {
@@ -683,7 +683,7 @@ namespace Mivoza.Pdf.NetStandard {
                             numSamplesPerPixel++;
                         }
                         int width = CopyCondition;
-                        valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
+                        valuesPosition.SecurityHandler.CloseActivator((int)variableCache, 0);
                         for (i = 0; i < parentColor.Length; i++) {
                             sample[4] = sample[3] = sample[2] = sample[1] = sample[0] = 0;
                             sampleRow = 0;
@@ -727,11 +727,11 @@ namespace Mivoza.Pdf.NetStandard {
                                     }
                                     rgbStream.Position = 0L;
                                     int bufferValue = tempWriter.ChangePlugin(workingBuffer, 0, mainWidth);
-                                    valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.QuoteResource);
+                                    valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.Stream);
                                 } else {
                                     rgbStream.Position = 0L;
                                     int bufferValue = tempWriter.ChangePlugin(workingBuffer2, 0, (int)numBytes);
-                                    valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.QuoteResource);
+                                    valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.Stream);
                                 }
                                 numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                             }
@@ -739,8 +739,8 @@ namespace Mivoza.Pdf.NetStandard {
                         rgbStream.Position = 0L;
                         tempWriter.JoinSymbol();
                         tempWriter.SortConnection();
-                        valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.QuoteResource);
-                        valuesPosition.SplitQueue.FormatDrive(valuesPosition.QuoteResource);
+                        valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)rgbStream.Position, valuesPosition.Stream);
+                        valuesPosition.SecurityHandler.FormatDrive(valuesPosition.Stream);
                         break;
                     }
                 case TiffCompression.CCITT1D:
@@ -799,8 +799,8 @@ namespace Mivoza.Pdf.NetStandard {
                         imageData.Position = 0L;
                         CcittEncoder ccittEncoder = new CcittEncoder(CopyCondition, TestStream, imageData, false);
                         imageData = (PdfBlockStream)ccittEncoder.Encode();
-                        imageData = (PdfBlockStream)valuesPosition.SplitQueue.UnregisterToolbar(imageData, (int)variableCache, 0);
-                        imageData.WriteTo(valuesPosition.QuoteResource);
+                        imageData = (PdfBlockStream)valuesPosition.SecurityHandler.UnregisterToolbar(imageData, (int)variableCache, 0);
+                        imageData.WriteTo(valuesPosition.Stream);
                         break;
                     }
             }
@@ -824,7 +824,7 @@ namespace Mivoza.Pdf.NetStandard {
             int i;
             switch (compression) {
                 case TiffCompression.Uncompressed:
-                    valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
+                    valuesPosition.SecurityHandler.CloseActivator((int)variableCache, 0);
                     for (i = 0; i < parentColor.Length; i++) {
                         long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
                         SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
@@ -836,15 +836,15 @@ namespace Mivoza.Pdf.NetStandard {
                             }
                             alphaStream.Position = 0L;
                             tempWriter.ChangePlugin(workingBuffer, 0, minWidth);
-                            valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.QuoteResource);
+                            valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.Stream);
                             numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                         }
                     }
                     alphaStream.Position = 0L;
                     tempWriter.JoinSymbol();
                     tempWriter.SortConnection();
-                    valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.QuoteResource);
-                    valuesPosition.SplitQueue.FormatDrive(valuesPosition.QuoteResource);
+                    valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.Stream);
+                    valuesPosition.SecurityHandler.FormatDrive(valuesPosition.Stream);
                     break;
                 case TiffCompression.AdobeDeflate:
                 case TiffCompression.Zip: {
@@ -852,7 +852,7 @@ namespace Mivoza.Pdf.NetStandard {
                         long numBytes = 0L;
                         PdfMemoryStream memoryStream = new PdfMemoryStream(1024 * 1024 * 8);
                         ZlibStreamCodec reader = new ZlibStreamCodec(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.Default);
-                        valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
+                        valuesPosition.SecurityHandler.CloseActivator((int)variableCache, 0);
                         for (i = 0; i < parentColor.Length; i++) {
                             long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
                             SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
@@ -870,7 +870,7 @@ namespace Mivoza.Pdf.NetStandard {
                                 }
                                 alphaStream.Position = 0L;
                                 int bufferValue = tempWriter.ChangePlugin(workingBuffer, 0, minWidth);
-                                valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.QuoteResource);
+                                valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.Stream);
                                 numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                             }
                             memoryStream.Position = 0L;
@@ -889,13 +889,13 @@ namespace Mivoza.Pdf.NetStandard {
                             }
                             alphaStream.Position = 0L;
                             int bufferValue2 = tempWriter.ChangePlugin(workingBuffer, 0, minWidth);
-                            valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.QuoteResource);
+                            valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.Stream);
                         }
                         alphaStream.Position = 0L;
                         tempWriter.JoinSymbol();
                         tempWriter.SortConnection();
-                        valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.QuoteResource);
-                        valuesPosition.SplitQueue.FormatDrive(valuesPosition.QuoteResource);
+                        valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.Stream);
+                        valuesPosition.SecurityHandler.FormatDrive(valuesPosition.Stream);
                         break;
                     }
                 case TiffCompression.LZW: {
@@ -912,7 +912,7 @@ namespace Mivoza.Pdf.NetStandard {
                             numSamplesPerPixel = 4;
                         }
                         int width = CopyCondition;
-                        valuesPosition.SplitQueue.CloseActivator((int)variableCache, 0);
+                        valuesPosition.SecurityHandler.CloseActivator((int)variableCache, 0);
                         for (i = 0; i < parentColor.Length; i++) {
                             sample[0] = sample[1] = sample[2] = sample[3] = 0;
                             sampleRow = 0;
@@ -950,15 +950,15 @@ namespace Mivoza.Pdf.NetStandard {
                                 }
                                 alphaStream.Position = 0L;
                                 int bufferValue = tempWriter.ChangePlugin(workingBuffer, 0, minWidth);
-                                valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.QuoteResource);
+                                valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.Stream);
                                 numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                             }
                         }
                         alphaStream.Position = 0L;
                         tempWriter.JoinSymbol();
                         tempWriter.SortConnection();
-                        valuesPosition.SplitQueue.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.QuoteResource);
-                        valuesPosition.SplitQueue.FormatDrive(valuesPosition.QuoteResource);
+                        valuesPosition.SecurityHandler.DeployClient(buffer3, 0, (int)alphaStream.Position, valuesPosition.Stream);
+                        valuesPosition.SecurityHandler.FormatDrive(valuesPosition.Stream);
                         break;
                     }
                 case TiffCompression.CCITT1D:

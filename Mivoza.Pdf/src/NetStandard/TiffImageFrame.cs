@@ -837,7 +837,7 @@ namespace Mivoza.Pdf.NetStandard
             switch (_compress)
             {
                 case TiffCompression.Uncompressed:
-                    builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
+                    builder.SecurityHandler.CloseActivator((int)groupBreakIndex, 0);
 
                     for (int a = 0; a < _rstripOffset.Length; ++a)
                     {
@@ -859,13 +859,13 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 b2mConvertBuffer.Position = 0;
                                 btomConvertBuffer.Write(stripBuffer, 0, count);
-                                builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                                builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
                             }
                             else
                             {
                                 b2mConvertBuffer.Position = 0;
                                 btomConvertBuffer.Write(rawRowData, 0, rawRowLength);
-                                builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                                builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
                             }
 
                             rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
@@ -876,8 +876,8 @@ namespace Mivoza.Pdf.NetStandard
                     btomConvertBuffer.Flush();
                     btomConvertBuffer.End();
 
-                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
-                    builder.SplitQueue.FormatDrive(builder.QuoteResource);
+                    builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
+                    builder.SecurityHandler.FormatDrive(builder.Stream);
                     break;
                 case TiffCompression.AdobeDeflate:
                 case TiffCompression.Deflate:
@@ -887,7 +887,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfMemoryStream decompressWriteStream = new PdfMemoryStream(8388608); //Reserve 8 MB for decompression buffer
                         FlateWriter decompressStream = new FlateWriter(decompressWriteStream, FlateMode.Decompress, FlateCompressionLevel.Default);
 
-                        builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
+                        builder.SecurityHandler.CloseActivator((int)groupBreakIndex, 0);
 
                         for (int a = 0; a < _rstripOffset.Length; ++a)
                         {
@@ -918,14 +918,14 @@ namespace Mivoza.Pdf.NetStandard
                                     b2mConvertBuffer.Position = 0;
 
                                     btomConvertBuffer.Write(stripBuffer, 0, count);
-                                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                                    builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
                                 }
                                 else
                                 {
                                     b2mConvertBuffer.Position = 0;
 
                                     btomConvertBuffer.Write(compressedRowData, 0, (int)compressedRowLength);
-                                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                                    builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
                                 }
 
                                 rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
@@ -957,14 +957,14 @@ namespace Mivoza.Pdf.NetStandard
                                     b2mConvertBuffer.Position = 0;
 
                                     btomConvertBuffer.Write(stripBuffer, 0, count);
-                                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                                    builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
                                 }
                                 else
                                 {
                                     b2mConvertBuffer.Position = 0;
 
                                     int writeStreamResult = btomConvertBuffer.Write(compressedRowData, 0, (int)compressedRowLength);
-                                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                                    builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
                                 }
                             }
                         }
@@ -974,8 +974,8 @@ namespace Mivoza.Pdf.NetStandard
                         btomConvertBuffer.Flush();
                         btomConvertBuffer.End();
 
-                        builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
-                        builder.SplitQueue.FormatDrive(builder.QuoteResource);
+                        builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
+                        builder.SecurityHandler.FormatDrive(builder.Stream);
                         break;
                     }
                 case TiffCompression.LZW:
@@ -1005,7 +1005,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (_sampleMins != null)
                             unpredictorComponents += 1;
 
-                        builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
+                        builder.SecurityHandler.CloseActivator((int)groupBreakIndex, 0);
 
                         for (int a = 0; a < _rstripOffset.Length; ++a)
                         {
@@ -1068,13 +1068,13 @@ namespace Mivoza.Pdf.NetStandard
                                     b2mConvertBuffer.Position = 0;
 
                                     int writeSteamResult = btomConvertBuffer.Write(stripBuffer, 0, count);
-                                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                                    builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
                                 }
                                 else
                                 {
                                     b2mConvertBuffer.Position = 0;
                                     int writeSteamResult = btomConvertBuffer.Write(unpredictedRowData, 0, (int)unpredictedRowLength);
-                                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                                    builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
                                 }
 
                                 rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
@@ -1086,8 +1086,8 @@ namespace Mivoza.Pdf.NetStandard
                         btomConvertBuffer.Flush();
                         btomConvertBuffer.End();
 
-                        builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
-                        builder.SplitQueue.FormatDrive(builder.QuoteResource);
+                        builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
+                        builder.SecurityHandler.FormatDrive(builder.Stream);
                         break;
                     }
                 case TiffCompression.CCITT1D:
@@ -1136,8 +1136,8 @@ namespace Mivoza.Pdf.NetStandard
                         CcittEncoder ccittEncoder = new CcittEncoder(HideDialog, SortFunction, outputStream);
 
                         outputStream = (PdfBlockStream)ccittEncoder.Encode();
-                        outputStream = (PdfBlockStream)builder.SplitQueue.UnregisterToolbar(outputStream, (int)groupBreakIndex, 0);
-                        outputStream.WriteTo(builder.QuoteResource);
+                        outputStream = (PdfBlockStream)builder.SecurityHandler.UnregisterToolbar(outputStream, (int)groupBreakIndex, 0);
+                        outputStream.WriteTo(builder.Stream);
                         break;
                     }
                 case TiffCompression.JPEG:
@@ -1171,7 +1171,7 @@ namespace Mivoza.Pdf.NetStandard
             switch (_compress)
             {
                 case TiffCompression.Uncompressed:
-                    builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
+                    builder.SecurityHandler.CloseActivator((int)groupBreakIndex, 0);
 
                     for (int a = 0; a < _rstripOffset.Length; ++a)
                     {
@@ -1188,7 +1188,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             b2mConvertBuffer.Position = 0;
                             btomConvertBuffer.Write(stripBuffer, 0, count);
-                            builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                            builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
 
                             rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
                         }
@@ -1198,8 +1198,8 @@ namespace Mivoza.Pdf.NetStandard
                     btomConvertBuffer.Flush();
                     btomConvertBuffer.End();
 
-                    builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
-                    builder.SplitQueue.FormatDrive(builder.QuoteResource);
+                    builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
+                    builder.SecurityHandler.FormatDrive(builder.Stream);
                     break;
                 case TiffCompression.AdobeDeflate:
                 case TiffCompression.Deflate:
@@ -1209,7 +1209,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfMemoryStream decompressWriteStream = new PdfMemoryStream(8388608); //Reserve 8 MB for decompression buffer
                         FlateWriter decompressStream = new FlateWriter(decompressWriteStream, FlateMode.Decompress, FlateCompressionLevel.Default);
 
-                        builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
+                        builder.SecurityHandler.CloseActivator((int)groupBreakIndex, 0);
 
                         for (int a = 0; a < _rstripOffset.Length; ++a)
                         {
@@ -1236,7 +1236,7 @@ namespace Mivoza.Pdf.NetStandard
                                 b2mConvertBuffer.Position = 0;
 
                                 btomConvertBuffer.Write(stripBuffer, 0, count);
-                                builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                                builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
 
                                 rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
                             }
@@ -1263,7 +1263,7 @@ namespace Mivoza.Pdf.NetStandard
                                 b2mConvertBuffer.Position = 0;
 
                                 btomConvertBuffer.Write(stripBuffer, 0, count);
-                                builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                                builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
                             }
                         }
 
@@ -1272,8 +1272,8 @@ namespace Mivoza.Pdf.NetStandard
                         btomConvertBuffer.Flush();
                         btomConvertBuffer.End();
 
-                        builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
-                        builder.SplitQueue.FormatDrive(builder.QuoteResource);
+                        builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
+                        builder.SecurityHandler.FormatDrive(builder.Stream);
                         break;
                     }
                 case TiffCompression.LZW:
@@ -1294,7 +1294,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         var sMaxValue = HideDialog;
 
-                        builder.SplitQueue.CloseActivator((int)groupBreakIndex, 0);
+                        builder.SecurityHandler.CloseActivator((int)groupBreakIndex, 0);
 
                         for (int a = 0; a < _rstripOffset.Length; ++a)
                         {
@@ -1352,7 +1352,7 @@ namespace Mivoza.Pdf.NetStandard
                                 b2mConvertBuffer.Position = 0;
 
                                 btomConvertBuffer.Write(stripBuffer, 0, count);
-                                builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
+                                builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
 
                                 rawRowLength = dds.Read(rawRowData, 0, rawRowData.Length);
                             }
@@ -1363,8 +1363,8 @@ namespace Mivoza.Pdf.NetStandard
                         btomConvertBuffer.Flush();
                         btomConvertBuffer.End();
 
-                        builder.SplitQueue.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.QuoteResource);
-                        builder.SplitQueue.FormatDrive(builder.QuoteResource);
+                        builder.SecurityHandler.DeployClient(convertBuffer, 0, (int)b2mConvertBuffer.Position, builder.Stream);
+                        builder.SecurityHandler.FormatDrive(builder.Stream);
                         break;
                     }
                 case TiffCompression.JPEG:

@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// The leading slash of the name value is stripped; with no FontName the default
 				// "/" leaves an empty string.
-				string fontName = PdfSyntaxHelper.CopyStream(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
+				string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptor.SelectSolution("/FontName", "/").Substring(1));
 				PdfCosArray fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (fontBBox == null)
 				{

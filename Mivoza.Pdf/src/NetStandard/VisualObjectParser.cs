@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.NetStandard
 			else if (op == PdfContentStreamOperatorType.BeginImage)
 			{
 				// The inline image dictionary is read from the stream data that follows BI.
-				PdfCosDictionary imageDictionary = nameAvailable.CopyAction(workBuffer, 0L, 0);
+				PdfCosDictionary imageDictionary = nameAvailable.ReadDictionary(workBuffer, 0L, 0);
 				PdfVisualImage inlineImage = new PdfVisualImage();
 				inlineImage.ImageID = null;
 				PdfPoint[] corners = new PdfPoint[4]

@@ -312,12 +312,12 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             bool flag = true;
             int length = 0;
-            PdfObjectTokenType token = PdfObjectTokenType.sessionCollection;
+            PdfObjectTokenType token = PdfObjectTokenType.Null;
             FunctionPiece piece = null;
 
             while (flag)
             {
-                length = reader.SplitQueue(buffer, out token);
+                length = reader.ReadToken(buffer, out token);
 
                 if (length < 0)
                 {
@@ -328,27 +328,27 @@ namespace Mivoza.Pdf.PdfFunctions
                 // PostScript operator.
                 switch (token)
                 {
-                    case PdfObjectTokenType.fontHeader:
+                    case PdfObjectTokenType.EndOfFile:
                         flag = false;
                         break;
 
-                    case PdfObjectTokenType.lastVariable:
-                    case PdfObjectTokenType.valuesPosition:
+                    case PdfObjectTokenType.Integer:
+                    case PdfObjectTokenType.Real:
                         // PostScript constant.
-                        double value = PdfValueConverter.SearchPlugin(buffer, 0, length);
+                        double value = PdfValueConverter.ParseNumber(buffer, 0, length);
                         // push a value.
                         piece = new FunctionPiece(PieceKind.Value, value);
                         list.Add(piece);
                         break;
 
-                    case PdfObjectTokenType.rootData:
+                    case PdfObjectTokenType.ProcedureStart:
                         // nested PostScript function.
                         piece = new FunctionPiece(PieceKind.Function, 0);
                         list.Add(piece);//function
                         Parse(piece.Pieces, reader, buffer);
                         break;
 
-                    case PdfObjectTokenType.activeColor:
+                    case PdfObjectTokenType.ProcedureEnd:
                         // end of nested function.
                         piece = new FunctionPiece();
                         piece.Kind = PieceKind.Operator;
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.PdfFunctions
                         list.Add(piece); // add a return operator to list.
                         return true;
 
-                    case PdfObjectTokenType.firstCategory:
+                    case PdfObjectTokenType.OtherKeyword:
                         string? opreratorName = (WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
                         int opIndex = Array.IndexOf<string>(variableCache, opreratorName);
 
@@ -385,13 +385,13 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             bool flag = true;
             int length = 0;
-            PdfObjectTokenType token = PdfObjectTokenType.sessionCollection;
+            PdfObjectTokenType token = PdfObjectTokenType.Null;
             FunctionPiece piece = null;
             int noRedButDarkIndex = -1, mustBeIfPieceIndex = -1, noRedButAlsoDarkIndex = -1;
 
             while (flag)
             {
-                length = reader.SplitQueue(buffer, out token);
+                length = reader.ReadToken(buffer, out token);
 
                 if (length < 0)
                 {
@@ -402,20 +402,20 @@ namespace Mivoza.Pdf.PdfFunctions
                 // PostScript operator.
                 switch (token)
                 {
-                    case PdfObjectTokenType.fontHeader:
+                    case PdfObjectTokenType.EndOfFile:
                         flag = false;
                         break;
 
-                    case PdfObjectTokenType.lastVariable:
-                    case PdfObjectTokenType.valuesPosition:
+                    case PdfObjectTokenType.Integer:
+                    case PdfObjectTokenType.Real:
                         // PostScript constant.
-                        double value = PdfValueConverter.SearchPlugin(buffer, 0, length);
+                        double value = PdfValueConverter.ParseNumber(buffer, 0, length);
                         // push a value.
                         piece = new FunctionPiece(PieceKind.Value, value);
                         this.pieces.Add(piece);
                         break;
 
-                    case PdfObjectTokenType.rootData:
+                    case PdfObjectTokenType.ProcedureStart:
                         // nested PostScript function.
                         noRedButDarkIndex = this.pieces.Count;
                         this.pieces.Add(new FunctionPiece());
@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                         if (flag)
                         {
-                            length = reader.SplitQueue(buffer, out token);
+                            length = reader.ReadToken(buffer, out token);
 
                             if (length < 0)
                             {
@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.PdfFunctions
                                 break;
                             }
 
-                            if (token == PdfObjectTokenType.rootData)
+                            if (token == PdfObjectTokenType.ProcedureStart)
                             {
                                 mustBeIfPieceIndex = this.pieces.Count;
                                 flag = Parse(reader, buffer);
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.PdfFunctions
                                     break;
                                 }
 
-                                length = reader.SplitQueue(buffer, out token);
+                                length = reader.ReadToken(buffer, out token);
 
                                 if (length < 0)
                                 {
@@ -454,7 +454,7 @@ namespace Mivoza.Pdf.PdfFunctions
                                 }
                             }
 
-                            if (token == PdfObjectTokenType.firstCategory)
+                            if (token == PdfObjectTokenType.OtherKeyword)
                             {
                                 string? opreratorName = (WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
 
@@ -510,14 +510,14 @@ namespace Mivoza.Pdf.PdfFunctions
 
                         break;
 
-                    case PdfObjectTokenType.activeColor: // end of nested function
+                    case PdfObjectTokenType.ProcedureEnd: // end of nested function
                         piece = new FunctionPiece();
                         piece.Kind = PieceKind.Operator;
                         piece.Number = Array.IndexOf(variableCache, "return");
                         this.pieces.Add(piece); // add return operator to list.
                         return true;
 
-                    case PdfObjectTokenType.firstCategory:
+                    case PdfObjectTokenType.OtherKeyword:
                         string? opreratorName2 = (WinAnsiEncoding.DeployMenuItem.DisconnectServer(buffer, 0, length));
                         int opIndex = Array.IndexOf<string>(variableCache, opreratorName2);
 

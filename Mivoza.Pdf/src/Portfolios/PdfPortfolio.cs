@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Portfolios
             }
             else
             {
-                coverPage = new PdfPage(pdfFile.AllocateAspect.SplitStore[0], 3, true, true);
+                coverPage = new PdfPage(pdfFile.AllocateAspect.PageDictionaries[0], 3, true, true);
             }
 
             pagesDictionary = coverPage.CosDictionary[PdfNames.Parent] as PdfCosDictionary;

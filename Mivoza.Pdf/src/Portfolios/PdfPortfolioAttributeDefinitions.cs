@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 // Keys are stored with a leading slash after conversion, so lookups must go
                 // through the same conversion as the setter or they will miss.
-                key = "/" + PdfSyntaxHelper.UpdateAspect(key);
+                key = "/" + PdfSyntaxHelper.EscapeName(key);
                 if (definitions.ContainsKey(key))
                 {
                     return definitions[key];
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Portfolios
                     throw new ArgumentException("'Type' is a reserved key.", "key");
                 }
 
-                key = "/" + PdfSyntaxHelper.UpdateAspect(key);
+                key = "/" + PdfSyntaxHelper.EscapeName(key);
 
                 // The schema dictionary and the definitions map are updated together so that they
                 // stay in step; assigning null removes the key from both.
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     // Strips the leading slash added on storage and converts the rest back, so
                     // that each returned key can be passed to the indexer again.
-                    strs[i] = PdfSyntaxHelper.CopyStream(strs[i].Substring(1));
+                    strs[i] = PdfSyntaxHelper.UnescapeName(strs[i].Substring(1));
                 }
 
                 return strs;

@@ -110,12 +110,12 @@ namespace Mivoza.Pdf.Portfolios
                 // A missing date string reads as DateTime.MinValue.
                 if (str != "")
                 {
-                    time = PdfValueConverter.CopyStream(str);
+                    time = PdfValueConverter.ParsePdfDate(str);
                 }
 
                 return time;
             }
-            set { folderDictionary[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.UpdateAspect(value)); }
+            set { folderDictionary[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.FormatPdfDate(value)); }
         }
 
         /// <summary>
@@ -129,12 +129,12 @@ namespace Mivoza.Pdf.Portfolios
                 string str = folderDictionary.SelectSolution("/ModDate", "");
                 if (str != "")
                 {
-                    time = PdfValueConverter.CopyStream(str);
+                    time = PdfValueConverter.ParsePdfDate(str);
                 }
 
                 return time;
             }
-            set { folderDictionary[PdfNames.ModDate] = new PdfCosString(PdfValueConverter.UpdateAspect(value)); }
+            set { folderDictionary[PdfNames.ModDate] = new PdfCosString(PdfValueConverter.FormatPdfDate(value)); }
         }
 
         /// <summary>

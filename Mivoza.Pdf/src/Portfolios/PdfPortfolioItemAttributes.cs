@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 // Keys are stored as PDF names, so the lookup adds the leading slash after
                 // converting the key through PdfSyntaxHelper.
-                attributeKey = "/" + PdfSyntaxHelper.UpdateAspect(attributeKey);
+                attributeKey = "/" + PdfSyntaxHelper.EscapeName(attributeKey);
                 return this.dictionary[attributeKey];
             }
             set
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Portfolios
                     throw new ArgumentException("'Type' is a reserved key, it cannot be used as an attribute key.", "attributeKey");
                 }
 
-                attributeKey = "/" + PdfSyntaxHelper.UpdateAspect(attributeKey);
+                attributeKey = "/" + PdfSyntaxHelper.EscapeName(attributeKey);
                 // Assigning null deletes the entry instead of storing a null value.
                 if (value != null)
                 {
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Portfolios
                     {
                         // Strips the slash and reverses the conversion done when the key was
                         // written.
-                        string key = PdfSyntaxHelper.CopyStream(keys[n].Substring(1));
+                        string key = PdfSyntaxHelper.UnescapeName(keys[n].Substring(1));
                         result.Add(key);
                     }
                 }

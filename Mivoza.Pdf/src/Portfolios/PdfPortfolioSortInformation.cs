@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Portfolios
                         {
                             name = name.Substring(1);
                         }
-                        name = PdfSyntaxHelper.CopyStream(name);
+                        name = PdfSyntaxHelper.UnescapeName(name);
                         result[i] = name;
                     }
                 }
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     // Each field is converted and prefixed to form a PDF name, mirroring the
                     // getter's stripping and reversal.
-                    string name = "/" + PdfSyntaxHelper.UpdateAspect(value[i]);
+                    string name = "/" + PdfSyntaxHelper.EscapeName(value[i]);
                     skArray.Add(new PdfCosName(name));
                 }
 

@@ -409,22 +409,22 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "[");
+            PdfTokenWriter.ConnectPage(saveContext.Stream, "[");
             for (int i = 0; i < elements.Count; i++)
             {
                 PdfCosDictionaryContainer pdfCosDictionaryContainer = elements[i] as PdfCosDictionaryContainer;
                 if (pdfCosDictionaryContainer != null)
                 {
-                    PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, pdfCosDictionaryContainer.ExtractDeployment);
-                    PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "0 R ");
+                    PdfTokenWriter.WriteIntegers(saveContext.Stream, pdfCosDictionaryContainer.ExtractDeployment);
+                    PdfTokenWriter.ConnectPage(saveContext.Stream, "0 R ");
                 }
                 else
                 {
                     elements[i].Save(saveContext, objectNumber);
-                    PdfTokenWriter.ConnectPage(saveContext.QuoteResource, " ");
+                    PdfTokenWriter.ConnectPage(saveContext.Stream, " ");
                 }
             }
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "]");
+            PdfTokenWriter.ConnectPage(saveContext.Stream, "]");
         }
 
         /// <summary>

@@ -55,15 +55,15 @@ namespace Mivoza.Pdf.Core.Cos
         }
 
         /// <summary>
-        /// The bytes go through the save context's SplitQueue with the object number first. The hex
+        /// The bytes go through the save context's SecurityHandler with the object number first. The hex
         /// is written from what that returns, not from the raw data.
         /// </summary>
         internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
             string text = "0123456789ABCDEF";
             int num = 0;
-            byte[] value = saveContext.SplitQueue.UnregisterToolbar(data, (int)objectNumber, 0);
-            saveContext.QuoteResource.WriteByte(60);
+            byte[] value = saveContext.SecurityHandler.UnregisterToolbar(data, (int)objectNumber, 0);
+            saveContext.Stream.WriteByte(60);
             if (value != null)
             {
                 for (int i = 0; i < value.Length; i++)
@@ -71,12 +71,12 @@ namespace Mivoza.Pdf.Core.Cos
                     // The high nibble is written before the low nibble. For example, 0x3A is
                     // written as '3' then 'A'.
                     num = ((value[i] >> 4) & 0xF);
-                    saveContext.QuoteResource.WriteByte((byte)text[num]);
+                    saveContext.Stream.WriteByte((byte)text[num]);
                     num = (value[i] & 0xF);
-                    saveContext.QuoteResource.WriteByte((byte)text[num]);
+                    saveContext.Stream.WriteByte((byte)text[num]);
                 }
             }
-            saveContext.QuoteResource.WriteByte(62);
+            saveContext.Stream.WriteByte(62);
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

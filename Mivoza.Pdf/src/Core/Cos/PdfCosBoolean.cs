@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, boolValue ? "true" : "false");
+            PdfTokenWriter.ConnectPage(saveContext.Stream, boolValue ? "true" : "false");
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

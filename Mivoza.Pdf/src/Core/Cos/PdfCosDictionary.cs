@@ -236,9 +236,9 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal void NavigateCondition(PdfSaveContext saveContext, long objectNumber)
         {
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "<<");
+            PdfTokenWriter.ConnectPage(saveContext.Stream, "<<");
             UncheckProcess(saveContext, objectNumber);
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, ">>");
+            PdfTokenWriter.ConnectPage(saveContext.Stream, ">>");
         }
 
         internal void UncheckProcess(PdfSaveContext saveContext, long objectNumber)
@@ -248,17 +248,17 @@ namespace Mivoza.Pdf.Core.Cos
                 while (enumerator.MoveNext())
                 {
                     KeyValuePair<PdfCosName, PdfCosObject> current = enumerator.Current;
-                    // The key is encoded by PdfSyntaxHelper.UpdateAspect and followed by one
+                    // The key is encoded by PdfSyntaxHelper.EscapeName and followed by one
                     // space.
-                    PdfTokenWriter.ConnectPage(saveContext.QuoteResource, PdfSyntaxHelper.UpdateAspect(current.Key.Value, true));
-                    saveContext.QuoteResource.WriteByte(32);
+                    PdfTokenWriter.ConnectPage(saveContext.Stream, PdfSyntaxHelper.EscapeName(current.Key.Value, true));
+                    saveContext.Stream.WriteByte(32);
                     // Indirect objects are written as "N 0 R" references, so their contents are
                     // written only where the object itself is saved.
                     IIndirectObject projectHelper = current.Value as IIndirectObject;
                     if (projectHelper != null)
                     {
-                        PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, projectHelper.Number);
-                        PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "0 R");
+                        PdfTokenWriter.WriteIntegers(saveContext.Stream, projectHelper.Number);
+                        PdfTokenWriter.ConnectPage(saveContext.Stream, "0 R");
                     }
                     else
                     {

@@ -134,16 +134,16 @@ namespace Mivoza.Pdf.Core.Cos
         }
 
         /// <summary>
-        /// Assigns a number once per save pass, keyed on SplitControl, and returns the next free
+        /// Assigns a number once per save pass, keyed on SaveId, and returns the next free
         /// number. When JoinSymbol is set, a loaded object keeps its loaded number and does not use
         /// up a new one. For example, next = 7 with a loaded number of 3 gives number 3 and returns
         /// 7.
         /// </summary>
         internal virtual long PublishDirectory(PdfSaveContext saveContext, long nextObjectNumber)
         {
-            if (saveContext.SplitControl != setObjectNumberContextID)
+            if (saveContext.SaveId != setObjectNumberContextID)
             {
-                setObjectNumberContextID = saveContext.SplitControl;
+                setObjectNumberContextID = saveContext.SaveId;
                 if (!saveContext.JoinSymbol)
                 {
                     number = nextObjectNumber;
@@ -169,8 +169,8 @@ namespace Mivoza.Pdf.Core.Cos
         public bool ProcessObject(object saveContext)
         {
             PdfSaveContext directoryDictionary = saveContext as PdfSaveContext;
-            bool result = processContextID != directoryDictionary.SplitControl;
-            processContextID = directoryDictionary.SplitControl;
+            bool result = processContextID != directoryDictionary.SaveId;
+            processContextID = directoryDictionary.SaveId;
             return result;
         }
 
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
         {
-            setObjectNumberContextID = (saveContext as PdfSaveContext).SplitControl;
+            setObjectNumberContextID = (saveContext as PdfSaveContext).SaveId;
             number = objectNumber;
             return objectNumber = objectNumber + 1;
         }
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 return;
             }
-            if (saveContext.SplitControl != saveContextID)
+            if (saveContext.SaveId != saveContextID)
             {
                 WriteNoCheck(saveContext, objectNumber);
             }
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Core.Cos
         }
 
         /// <summary>
-        /// Records the byte offset for this number in PublishServer before writing the header, so
+        /// Records the byte offset for this number in ObjectOffsets before writing the header, so
         /// the offset points at the start of "N 0 obj". The body is written with this object's own
         /// number.
         /// </summary>
@@ -228,12 +228,12 @@ namespace Mivoza.Pdf.Core.Cos
         public virtual void WriteNoCheck(object saveContextObj, long objectNumber)
         {
             PdfSaveContext directoryDictionary = saveContextObj as PdfSaveContext;
-            saveContextID = directoryDictionary.SplitControl;
-            directoryDictionary.PublishServer[number] = directoryDictionary.QuoteResource.Position;
-            PdfTokenWriter.DisconnectBuilder(directoryDictionary.QuoteResource, number);
-            directoryDictionary.QuoteResource.Write(PdfCosObject.containerHeader, 0, PdfCosObject.optionsHeader);
+            saveContextID = directoryDictionary.SaveId;
+            directoryDictionary.ObjectOffsets[number] = directoryDictionary.Stream.Position;
+            PdfTokenWriter.WriteIntegers(directoryDictionary.Stream, number);
+            directoryDictionary.Stream.Write(PdfCosObject.containerHeader, 0, PdfCosObject.optionsHeader);
             base.Save(directoryDictionary, number);
-            directoryDictionary.QuoteResource.Write(PdfCosObject.activeVariable, 0, PdfCosObject.wrapperInitialized);
+            directoryDictionary.Stream.Write(PdfCosObject.activeVariable, 0, PdfCosObject.wrapperInitialized);
         }
 
         /// <summary>

@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // The numbers are written by a shared number writer, then R; the spacing comes from
             // that helper.
-            PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, new long[] { this.valuesPosition, this.nextFilter });
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "R");
+            PdfTokenWriter.WriteIntegers(saveContext.Stream, new long[] { this.valuesPosition, this.nextFilter });
+            PdfTokenWriter.ConnectPage(saveContext.Stream, "R");
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Written through a conversion helper rather than raw, unlike the subclass that writes
             // the value verbatim.
-            PdfTokenWriter.ConnectPage(saveContext.QuoteResource, PdfSyntaxHelper.UpdateAspect(this.value, true));
+            PdfTokenWriter.ConnectPage(saveContext.Stream, PdfSyntaxHelper.EscapeName(this.value, true));
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(Mivoza.Pdf.NetStandard.PdfSaveContext saveContext, long objectNumber)
 		{
-			Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectPage(saveContext.QuoteResource, "null");
+			Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectPage(saveContext.Stream, "null");
 		}
 
 		/// <summary>

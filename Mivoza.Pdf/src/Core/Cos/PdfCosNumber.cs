@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
-            PdfTokenWriter.WriteNumbers(saveContext.QuoteResource, new double[] { this.uriMap });
+            PdfTokenWriter.WriteNumbers(saveContext.Stream, new double[] { this.uriMap });
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

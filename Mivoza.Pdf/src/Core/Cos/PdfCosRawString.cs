@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.ConnectPage(saveContext.QuoteResource, this.ToString());
+			PdfTokenWriter.ConnectPage(saveContext.Stream, this.ToString());
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Core.Cos
             if(this.HideActivator || !saveContext.JoinSymbol || this.ClonePackage != this.ExtractDeployment)
             {
                 // Writing is skipped if this object was already written in the same save pass.
-                if(saveContext.SplitControl != this.saveContextID) this.WriteNoCheck(saveContext, objectNumber);
+                if(saveContext.SaveId != this.saveContextID) this.WriteNoCheck(saveContext, objectNumber);
             }
         }
 
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Core.Cos
 
             // Records the save pass first so a nested reference to this object does not write it
             // again.
-            this.saveContextID = saveContext.SplitControl;
+            this.saveContextID = saveContext.SaveId;
 
             PdfStream stream = this.lockToken;
 
@@ -235,9 +235,9 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 // Content is encrypted with the object number and generation zero unless the
                 // context's encryptor is a PassThroughSecurityHandler.
-                if(!(saveContext.SplitQueue is PassThroughSecurityHandler))
+                if(!(saveContext.SecurityHandler is PassThroughSecurityHandler))
                 {
-                    stream = stream.Encrypt(saveContext.SplitQueue,(int)this.ExtractDeployment, 0);
+                    stream = stream.Encrypt(saveContext.SecurityHandler,(int)this.ExtractDeployment, 0);
                 }
                 // Length has to be set before the dictionary is written and must match the bytes
                 // written, including any encryption.
@@ -246,11 +246,11 @@ namespace Mivoza.Pdf.Core.Cos
 			
 			// Stores the object's byte offset in the output, keyed by object number, before any of
 			// its bytes are written.
-			saveContext.PublishServer[this.ExtractDeployment] = saveContext.QuoteResource.Position;
+			saveContext.ObjectOffsets[this.ExtractDeployment] = saveContext.Stream.Position;
 
-			PdfTokenWriter.DisconnectBuilder(saveContext.QuoteResource, new long[] { this.ExtractDeployment });
+			PdfTokenWriter.WriteIntegers(saveContext.Stream, new long[] { this.ExtractDeployment });
 
-			saveContext.QuoteResource.Write(PdfCosObject.containerHeader, 0, PdfCosObject.optionsHeader);
+			saveContext.Stream.Write(PdfCosObject.containerHeader, 0, PdfCosObject.optionsHeader);
 
 			this.NavigateCondition(saveContext, this.ExtractDeployment);
 
@@ -258,12 +258,12 @@ namespace Mivoza.Pdf.Core.Cos
             // only the dictionary is written.
             if(stream != null)
             {
-				saveContext.QuoteResource.Write(PdfCosObject.nameAvailable, 0, PdfCosObject.managerSet);
-                stream.WriteTo(saveContext.QuoteResource);
-				saveContext.QuoteResource.Write(PdfCosObject.childColor, 0, PdfCosObject.currentSyncObject);
+				saveContext.Stream.Write(PdfCosObject.nameAvailable, 0, PdfCosObject.managerSet);
+                stream.WriteTo(saveContext.Stream);
+				saveContext.Stream.Write(PdfCosObject.childColor, 0, PdfCosObject.currentSyncObject);
             }
 
-			saveContext.QuoteResource.Write(PdfCosObject.activeVariable, 0, PdfCosObject.wrapperInitialized);
+			saveContext.Stream.Write(PdfCosObject.activeVariable, 0, PdfCosObject.wrapperInitialized);
         }
 
         #endregion

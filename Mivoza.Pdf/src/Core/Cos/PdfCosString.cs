@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Binary content set directly wins over the text value; the text is only encoded into
             // bytes when no binary value is set.
-            byte[] bytes = PdfValueConverter.RebuildControl(this.uriMap);
+            byte[] bytes = PdfValueConverter.EncodeTextString(this.uriMap);
             if(this.syncObjectSet != null)
             {
                 bytes = this.syncObjectSet;
@@ -101,10 +101,10 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 // Bytes are encrypted per object number with generation zero before escaping, so
                 // escaping applies to the encrypted bytes.
-                bytes = saveContext.SplitQueue.UnregisterToolbar(bytes, (int)objectNumber, 0);
+                bytes = saveContext.SecurityHandler.UnregisterToolbar(bytes, (int)objectNumber, 0);
             }
 
-            this.ConnectComponent( saveContext.QuoteResource,bytes);
+            this.ConnectComponent( saveContext.Stream,bytes);
         }
 
         internal void ConnectComponent(Stream stream, byte[] bytes)

@@ -343,17 +343,17 @@ namespace Mivoza.Pdf.Core.Filters
                 {
                     break;
                 }
-                if (PdfTokenizer.UpdateRegistry(ch))
+                if (PdfTokenizer.IsHexDigit(ch))
                 {
                     if (!hasHighNibble)
                     {
-                        highNibble = PdfTokenizer.BuildBuilder(ch);
+                        highNibble = PdfTokenizer.HexDigitValue(ch);
 
                         hasHighNibble = true;
                     }
                     else
                     {
-                        value = PdfTokenizer.BuildBuilder(ch);
+                        value = PdfTokenizer.HexDigitValue(ch);
 
                         value = (highNibble << 4) | value;
 
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.Core.Filters
                     }
                     else
                     {
-                        if (!PdfSyntaxHelper.SearchPlugin(ch))
+                        if (!PdfSyntaxHelper.IsWhitespace(ch))
                         {
                             break;
                         }
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Core.Filters
                     }
                     else
                     {
-                        if (!PdfSyntaxHelper.SearchPlugin(ch))
+                        if (!PdfSyntaxHelper.IsWhitespace(ch))
                         {
                             break;
                         }

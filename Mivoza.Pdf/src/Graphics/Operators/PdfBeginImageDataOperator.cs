@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                     // inline.
                     if (value != null)
                     {
-                        PdfTokenWriter.DisconnectBuilder(stream, new long[] { value.ExtractDeployment });
+                        PdfTokenWriter.WriteIntegers(stream, new long[] { value.ExtractDeployment });
                         PdfTokenWriter.ConnectPage(stream, "0 R");
                     }
                     else

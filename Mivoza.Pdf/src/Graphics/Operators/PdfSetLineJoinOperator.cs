@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// The join style goes through the integer writer, so it is written without a decimal
 			// part.
-			PdfTokenWriter.DisconnectBuilder(stream, new long[1] { (int)joinStyle });
+			PdfTokenWriter.WriteIntegers(stream, new long[1] { (int)joinStyle });
 			base.ProcessPackage(stream);
 		}
 	}

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void ProcessPackage(Stream stream)
         {
-            PdfTokenWriter.DisconnectBuilder(stream, new long[] { renderingMode });
+            PdfTokenWriter.WriteIntegers(stream, new long[] { renderingMode });
             base.ProcessPackage(stream);
         }
     }

@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                     this.Graphics.SearchPlugin.InternalStream = new PdfBlockStream();
 
                     //fixed size for page
-                    PdfOperatorWriter.SortConnection(this.Graphics.SearchPlugin.InternalStream, 0, 0, width, height, 0);
+                    PdfOperatorWriter.WritePageRotationTransform(this.Graphics.SearchPlugin.InternalStream, 0, 0, width, height, 0);
                 }
 
                 PdfGraphics graphic = this.Graphics;
@@ -1452,7 +1452,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                                 // indices 2 and 3. The steps are: translate that point to the
                                 // origin, rotate, then translate back. Changing the order would
                                 // rotate about the wrong point.
-                                points = PdfOperatorWriter.JoinSymbol(x, y, width, hegiht, startAngle, sweepAngle);
+                                points = PdfOperatorWriter.GetArcBezierPoints(x, y, width, hegiht, startAngle, sweepAngle);
                                 PdfMatrix PlacementMatrix = new PdfMatrix();
                                 PlacementMatrix.Translate(-MaxEx[2], -MaxEx[3]);
                                 PlacementMatrix.TransformPoints(points);
