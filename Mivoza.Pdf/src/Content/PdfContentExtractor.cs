@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Content
           }
         }
         TextFragmentParser textParser = (TextFragmentParser)(object)new T();
-        textParser.AddImage(_page);
+        textParser.SetContentStreamContainer(_page);
         context.BuildBuilder.Resources = _page.ContentStreamContainer;
         context.BuildBuilder.Encodings = _encodings;
         ((PdfContentParser)textParser).Context = context.BuildBuilder;

@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Forms
 
             this.ReadOnly = false;
 
-            this.Value = fieldData.UpdateAspect;
+            this.Value = fieldData.Value;
 
             this.ReadOnly = selectionChangable;
         }

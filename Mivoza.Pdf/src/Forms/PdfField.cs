@@ -714,7 +714,7 @@ namespace Mivoza.Pdf.Forms
 
 		internal virtual void JoinSymbol(XfdfFieldData expression)
 		{
-			this.Value = expression.UpdateAspect;
+			this.Value = expression.Value;
 		}
 
 		internal virtual void SortConnection(string[] values)

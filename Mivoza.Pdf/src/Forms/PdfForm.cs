@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			if (dataFormat == PdfFormDataFormat.XFDF)
 			{
-				XfdfDocument xfdfSyntaxReader = XfdfDocument.SplitControl(stream);
+				XfdfDocument xfdfSyntaxReader = XfdfDocument.Load(stream);
 				_importForm(xfdfSyntaxReader);
 			}
 			if (dataFormat == PdfFormDataFormat.XML)
@@ -500,13 +500,13 @@ namespace Mivoza.Pdf.Forms
 
 		internal void _importForm(XfdfDocument xfdfSyntaxReader)
 		{
-			var xfdfDataFields = xfdfSyntaxReader.CopyStream;
+			var xfdfDataFields = xfdfSyntaxReader.Fields;
 			if (xfdfDataFields != null)
 			{
 				for (int i = 0; i < xfdfDataFields.Count; i++)
 				{
 					PdfField field;
-					if ((field = _fields[xfdfDataFields[i].SearchPartition]) != null)
+					if ((field = _fields[xfdfDataFields[i].FullName]) != null)
 					{
 						try
 						{

@@ -540,18 +540,18 @@ namespace Mivoza.Pdf.Forms
 
 			this.ReadOnly = false;
 
-			if (data.CopyStream == null)
+			if (data.Values == null)
 			{
-				CloseActivator = data.UpdateAspect;
+				CloseActivator = data.Value;
 			}
 			else
 			{
 				List<int> indexes = new List<int>();
 
 				int i = -1;
-				for (int y = 0; y < data.CopyStream.Length; y++)
+				for (int y = 0; y < data.Values.Length; y++)
 				{
-					i = activeOptions.SearchPlugin(data.CopyStream[y]);
+					i = activeOptions.SearchPlugin(data.Values[y]);
 					if (i != -1)
 					{
 						indexes.Add(i);

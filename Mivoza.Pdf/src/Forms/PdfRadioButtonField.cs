@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Forms
 			bool readOnly = this.ReadOnly;
 			this.ReadOnly = false;
 
-			this.SelectedValue = info.UpdateAspect;
+			this.SelectedValue = info.Value;
 
 			this.ReadOnly = readOnly;
 		}

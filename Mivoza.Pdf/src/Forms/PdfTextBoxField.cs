@@ -412,8 +412,8 @@ namespace Mivoza.Pdf.Forms
 		{
 			bool originalReadOnly = ReadOnly;
 			ReadOnly = false;
-			Value = data.UpdateAspect;
-			Text = data.UpdateAspect;
+			Value = data.Value;
+			Text = data.Value;
 			ReadOnly = originalReadOnly;
 		}
 	}

@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.Graphics
             if (embeddedFont == null)
             {
                 byte[] bytes = WinAnsiEncoding.DeployMenuItem.SortConnection(charCode.ToString());
-                return StandardFontMetrics.filterInitialized[(int)fontFace][bytes[0]];
+                return StandardFontMetrics.charWidths[(int)fontFace][bytes[0]];
             }
             else
             {
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // The table value is per 1000 text-space units, so it is scaled by the font
                     // size. For example, at Size 12 a table value of 718 gives 8.616.
-                    return Size * StandardFontMetrics.messageAvailable[(int)fontFace] / 1000;
+                    return Size * StandardFontMetrics.capHeights[(int)fontFace] / 1000;
                 }
                 else
                 {
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.Graphics
                 }
                 // The table entry already starts with the name slash. UpdateMetrics strips that
                 // slash to get the plain font name.
-                dictionary[PdfNames.BaseFont] = new PdfCosName(StandardFontMetrics.lastVariable[index]);
+                dictionary[PdfNames.BaseFont] = new PdfCosName(StandardFontMetrics.fontNames[index]);
                 encoding = new WinAnsiEncoding();
             }
             else
@@ -557,13 +557,13 @@ namespace Mivoza.Pdf.Graphics
             if (embeddedFont == null)
             {
                 int index = (int)fontFace;
-                string fontName = StandardFontMetrics.lastVariable[index].Substring(1);
-                double[] widths = StandardFontMetrics.activeColor[index];
-                double firstMetric = StandardFontMetrics.currentId[index];
-                double secondMetric = StandardFontMetrics.rootQuery[index];
+                string fontName = StandardFontMetrics.fontNames[index].Substring(1);
+                double[] widths = StandardFontMetrics.fontBBoxes[index];
+                double firstMetric = StandardFontMetrics.ascents[index];
+                double secondMetric = StandardFontMetrics.descents[index];
                 double thirdMetric = 0;
-                double fourthMetric = StandardFontMetrics.messageAvailable[index];
-                double fifthMetric = StandardFontMetrics.previousMessage[index];
+                double fourthMetric = StandardFontMetrics.capHeights[index];
+                double fifthMetric = StandardFontMetrics.xHeights[index];
                 double sixthMetric = 0;
                 double seventhMetric = 0;
                 double eighthMetric = StandardFontMetrics.rootData[index];

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
             this.tiffReader = new TiffReader();
             this.tiffReader.Read(imageStream);
 
-            this.frameCount = this.tiffReader.ConnectPage.Count;
+            this.frameCount = this.tiffReader.Frames.Count;
 
             // Setting -1 first makes the setter below always run, even when frameIndex equals the
             // field's default of 0.
@@ -117,9 +117,9 @@ namespace Mivoza.Pdf.Graphics
 
                     // Out-of-range values are clamped: with 4 frames, 10 becomes 3 and -5 becomes
                     // 0.
-                    if (this.activeFrame > this.tiffReader.ConnectPage.Count - 1)
+                    if (this.activeFrame > this.tiffReader.Frames.Count - 1)
                     {
-                        this.activeFrame = this.tiffReader.ConnectPage.Count - 1;
+                        this.activeFrame = this.tiffReader.Frames.Count - 1;
                     }
 
                     if (this.activeFrame < 0)
@@ -127,13 +127,13 @@ namespace Mivoza.Pdf.Graphics
                         this.activeFrame = 0;
                     }
 
-                    TiffImageFrame tiffHeader = this.tiffReader.ConnectPage[this.activeFrame];
+                    TiffImageFrame tiffHeader = this.tiffReader.Frames[this.activeFrame];
 
                     // The activeFrame field is already updated before this check, so if it throws,
                     // ActiveFrame reports a frame whose dictionary was never built.
-                    if (tiffHeader.RemoveTextFile.ContainsKey(TiffTagCode.pathPosition))
+                    if (tiffHeader.Entries.ContainsKey(TiffTagCode.Compression))
                     {
-                        var compressionMode = (TiffCompression)(int)tiffHeader.RemoveTextFile[TiffTagCode.pathPosition].CloneServer;
+                        var compressionMode = (TiffCompression)(int)tiffHeader.Entries[TiffTagCode.Compression].ValueOrOffset;
 
                         if (compressionMode == TiffCompression.JPEG
                             || compressionMode == TiffCompression.JPEG2
@@ -143,8 +143,8 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-                    int width = tiffHeader.HideDialog;
-                    int height = tiffHeader.SortFunction;
+                    int width = tiffHeader.Width;
+                    int height = tiffHeader.Height;
 
                     if (width * height == 0)
                     {
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public double SourceXResolution
         {
-            get { return this.tiffReader.ConnectPage[this.activeFrame].ShowBuilder; }
+            get { return this.tiffReader.Frames[this.activeFrame].XResolution; }
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public double SourceYResolution
         {
-            get { return this.tiffReader.ConnectPage[this.activeFrame].CloseRegistry; }
+            get { return this.tiffReader.Frames[this.activeFrame].YResolution; }
         }
 
         #endregion

@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics
             this.tiffReader = new TiffReader();
             this.tiffReader.Read(imageStream, 0, false, true);
 
-            this.xlFrameCount = this.tiffReader.ConnectPage.Count;
+            this.xlFrameCount = this.tiffReader.Frames.Count;
 
             // The disposeStream flag is passed on as the force argument of
             // CreateImageStreamDictionary, so it controls how the selected frame's data is taken
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // This uses the clamped active frame, so it never indexes past the frames that were
             // read.
-            get { return this.tiffReader.ConnectPage[this.activeFrame].ShowBuilder; }
+            get { return this.tiffReader.Frames[this.activeFrame].XResolution; }
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public double SourceYResolution
         {
-            get { return this.tiffReader.ConnectPage[this.activeFrame].CloseRegistry; }
+            get { return this.tiffReader.Frames[this.activeFrame].YResolution; }
         }
 
         #endregion
@@ -166,9 +166,9 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         void SetActiveFrame(int frameIndex, bool force)
         {
-            if (frameIndex > this.tiffReader.ConnectPage.Count - 1)
+            if (frameIndex > this.tiffReader.Frames.Count - 1)
             {
-                frameIndex = this.tiffReader.ConnectPage.Count - 1;
+                frameIndex = this.tiffReader.Frames.Count - 1;
             }
 
             // This check runs after the upper clamp, so a file with no headers ends with index 0
@@ -180,13 +180,13 @@ namespace Mivoza.Pdf.Graphics
 
             this.activeFrame = frameIndex;
 
-            TiffImageFrame tiffHeader = this.tiffReader.ConnectPage[frameIndex];
+            TiffImageFrame tiffHeader = this.tiffReader.Frames[frameIndex];
 
             // JPEG and PackBits frames are refused before any image dictionary is built, so a
             // failed call leaves the previous dictionary in place.
-            if (tiffHeader.RemoveTextFile.ContainsKey(TiffTagCode.pathPosition))
+            if (tiffHeader.Entries.ContainsKey(TiffTagCode.Compression))
             {
-                var compressionMode = (TiffCompression)(int)tiffHeader.RemoveTextFile[TiffTagCode.pathPosition].CloneServer;
+                var compressionMode = (TiffCompression)(int)tiffHeader.Entries[TiffTagCode.Compression].ValueOrOffset;
 
                 if (compressionMode == TiffCompression.JPEG
                     || compressionMode == TiffCompression.JPEG2
@@ -196,8 +196,8 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            int width = tiffHeader.HideDialog;
-            int height = tiffHeader.SortFunction;
+            int width = tiffHeader.Width;
+            int height = tiffHeader.Height;
 
             // A zero product means one dimension is zero; the frame is refused rather than
             // producing an empty image.

@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Graphics
                     if (fontDictionary[PdfNames.FontDescriptor] is PdfCosDictionary)
                     {
                         // standard 14 font without own widths
-                        if (Array.IndexOf(StandardFontMetrics.lastVariable, baseFont) != -1 && fontDictionary[PdfNames.Widths] == null)
+                        if (Array.IndexOf(StandardFontMetrics.fontNames, baseFont) != -1 && fontDictionary[PdfNames.Widths] == null)
                         {
                             solution = new PdfStandardFont(fontDictionary);
                         }

@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfSimpleFontMetrics ftm = new PdfSimpleFontMetrics(baseFont, descent, capHeight, 0, ascent, 0, 0, 0, 0, 0, new double[4]);
 
                 ftm.DeployMenuItem = new int[256];
-                int[] buffer = StandardFontMetrics.filterInitialized[8];
+                int[] buffer = StandardFontMetrics.charWidths[8];
                 PdfCosArray arrWidths = fontDictionary[PdfNames.Widths] as PdfCosArray;
                 if (arrWidths != null)
                 {
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Graphics
                     if (descriptor == null)
                     {
                         //no font description - standard 14 font
-                        int SelId = Array.IndexOf(StandardFontMetrics.lastVariable, baseFont);
+                        int SelId = Array.IndexOf(StandardFontMetrics.fontNames, baseFont);
 
                         if (SelId == -1)
                         {
@@ -309,29 +309,29 @@ namespace Mivoza.Pdf.Graphics
                         if (SelId != -1)
                         {
                             PdfSimpleFontMetrics ftm = new PdfSimpleFontMetrics(baseFont,
-                                StandardFontMetrics.currentId[SelId],
-                                StandardFontMetrics.rootQuery[SelId],
+                                StandardFontMetrics.ascents[SelId],
+                                StandardFontMetrics.descents[SelId],
                                 0,
-                                StandardFontMetrics.messageAvailable[SelId],
-                                StandardFontMetrics.previousMessage[SelId],
+                                StandardFontMetrics.capHeights[SelId],
+                                StandardFontMetrics.xHeights[SelId],
                                 0, 0,
                                 StandardFontMetrics.rootData[SelId],
                                 0,
-                                StandardFontMetrics.activeColor[SelId]);
+                                StandardFontMetrics.fontBBoxes[SelId]);
 
 
 
                             // The width table is assigned, not copied. The remap below therefore
                             // writes into the shared table, and every later font that uses this
                             // SelId sees the change.
-                            ftm.DeployMenuItem = StandardFontMetrics.filterInitialized[SelId];
+                            ftm.DeployMenuItem = StandardFontMetrics.charWidths[SelId];
 
                             // Indices 0 to 7 are remapped through the encoding. Each code takes
                             // the width of the character it decodes to. Indices 8 and up keep
                             // their table order.
                             if (SelId >= 0 && SelId < 8)
                             {
-                                Dictionary<char, int> dictionary = StandardFontMetrics.RemovePlugin(SelId);
+                                Dictionary<char, int> dictionary = StandardFontMetrics.GetGlyphWidths(SelId);
 
                                 for (int i = 0; i < 256; i++)
                                 {
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Graphics
                         ftm.DeployMenuItem = new int[256];
                         // With a descriptor but no /Widths, the widths of base index 0 are used as
                         // the fallback.
-                        int[] arrWidths = StandardFontMetrics.filterInitialized[0];
+                        int[] arrWidths = StandardFontMetrics.charWidths[0];
                         PdfCosArray arrCosWidths = fontDictionary[PdfNames.Widths] as PdfCosArray;
                         if (arrCosWidths != null)
                         {

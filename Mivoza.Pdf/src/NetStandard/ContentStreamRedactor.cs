@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
 		#region Constructors
 		internal ContentStreamRedactor(PdfContentStreamContainer container)
 		{
-			AddImage(container);
+			SetContentStreamContainer(container);
 			outputStream = new PdfBlockStream();
 			// A 16 KB scratch buffer reused for copying operator byte ranges, so no buffer is
 			// allocated per operator.
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Called for a single-string text operator; a redacted result is written as a TJ array,
 		/// otherwise the original bytes are kept.
 		/// </summary>
-		protected internal override void FreeResource(PdfGraphicsState state, ExtractionResources symbols, PdfCosString text, PdfContentStreamOperatorType op, int index)
+		protected internal override void AddStringFragment(PdfGraphicsState state, ExtractionResources symbols, PdfCosString text, PdfContentStreamOperatorType op, int index)
 		{
 			PdfCosArray array = RedactTextString(state, symbols, text, 0.0);
 			if (array != null)
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (symbols.FontMetrics.ContainsKey(state.FontDictionary))
 			{
 				PdfFontMetrics metrics = symbols.FontMetrics[state.FontDictionary];
-				AttachDrive(fragment, state, metrics, null);
+				LayoutFragment(fragment, state, metrics, null);
 				for (int j = fragment.Glyphs.Count - 1; j >= 0; j--)
 				{
 					// Zero-code space glyphs are removed from the fragment walked backwards, so

@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// The data of one field of an FDF file, as PdfField.Values applies it. FdfFieldData
+	/// The data of one field of an FDF file, as PdfField.ChangePlugin applies it. FdfFieldData
 	/// holds the same data under other names; these members read it. A flag mask that the file
 	/// does not give is long.MaxValue.
 	/// </summary>

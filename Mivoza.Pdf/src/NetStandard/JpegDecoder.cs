@@ -1826,9 +1826,9 @@ namespace Mivoza.Pdf.NetStandard
             TiffReader settings = new TiffReader();
             settings.Read(appStream, tiffStart, false, false);
             TiffDirectoryEntry entry = null;
-            if (settings.ConnectPage[0].RemoveTextFile.TryGetValue(TiffTagCode.addressSet, out entry))
+            if (settings.Frames[0].Entries.TryGetValue(TiffTagCode.Orientation, out entry))
             {
-                orientation = (int)entry.CloneServer;
+                orientation = (int)entry.ValueOrOffset;
             }
         }
 

@@ -1842,9 +1842,9 @@ namespace Mivoza.Pdf.NetStandard
 
             TiffIfdEntry command = null;
 
-            if (resolver.UpdateRegistry[0].JoinSymbol.TryGetValue(TiffTagNumber.currentId, out command))
+            if (resolver.UpdateRegistry[0].Entries.TryGetValue(TiffTagNumber.Orientation, out command))
             {
-                this.orientation = (int)(command.CopyAction);
+                this.orientation = (int)(command.UnsignedValue);
             }
         }
 

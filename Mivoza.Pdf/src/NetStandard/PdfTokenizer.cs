@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Skips bytes while PdfSyntaxHelper.GetKeywordType accepts them, then steps back one byte
+		/// Skips bytes while PdfSyntaxHelper.IsWhitespace accepts them, then steps back one byte
 		/// so the next read sees the first rejected byte. At end of stream nothing is stepped back.
 		/// </summary>
 		internal void SkipWhitespace()

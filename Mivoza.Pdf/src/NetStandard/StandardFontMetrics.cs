@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class StandardFontMetrics
     {
-        internal static string[] lastVariable = new string[]
+        internal static string[] fontNames = new string[]
         {
             "/Helvetica",
             "/Helvetica-Bold",
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
             "/ZapfDingbats"
         };
 
-        internal static double[][] activeColor = new double[][]
+        internal static double[][] fontBBoxes = new double[][]
         {
             new double[] { -166, -225, 1000, 931 },
             new double[] { -170, -228, 1003, 962 },
@@ -46,17 +46,17 @@ namespace Mivoza.Pdf.NetStandard
             new double[] { -1, -143, 981, 820 }
         };
 
-        internal static double[] currentId = new double[] { 718, 718, 718, 718, 683, 683, 683, 683, 629, 629, 629, 629, 1010, 820 };
+        internal static double[] ascents = new double[] { 718, 718, 718, 718, 683, 683, 683, 683, 629, 629, 629, 629, 1010, 820 };
 
-        internal static double[] rootQuery = new double[] { -207, -207, -207, -207, -217, -217, -217, -217, -157, -157, -157, -157, -293, -143 };
+        internal static double[] descents = new double[] { -207, -207, -207, -207, -217, -217, -217, -217, -157, -157, -157, -157, -293, -143 };
 
-        internal static double[] messageAvailable = new double[] { 718, 718, 718, 718, 662, 676, 653, 669, 562, 562, 562, 562, 1010, 820 };
+        internal static double[] capHeights = new double[] { 718, 718, 718, 718, 662, 676, 653, 669, 562, 562, 562, 562, 1010, 820 };
 
-        internal static double[] previousMessage = new double[] { 523, 532, 523, 532, 450, 461, 441, 462, 426, 439, 426, 439, 0, 0 };
+        internal static double[] xHeights = new double[] { 523, 532, 523, 532, 450, 461, 441, 462, 426, 439, 426, 439, 0, 0 };
 
         internal static double[] rootData = new double[] { 543, 564, 543, 564, 518, 542, 512, 526, 600, 600, 600, 600, 588, 746 };
 
-        internal static int[][] filterInitialized = new int[][]
+        internal static int[][] charWidths = new int[][]
         {
             // Helvetica
             new int[]
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Returns the width of every glyph of a Helvetica or Times face (index 0 to 7), keyed by
         /// the Unicode character the glyph stands for.
         /// </summary>
-        internal static Dictionary<char, int> RemovePlugin(int index)
+        internal static Dictionary<char, int> GetGlyphWidths(int index)
         {
             string characters = glyphCharacters;
             int[] widths = glyphWidths[index];

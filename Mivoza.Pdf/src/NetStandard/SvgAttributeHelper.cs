@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// children of a "defs" element in each ancestor are searched, nearest ancestor first.
 		/// Returns null when the attribute is absent or nothing matches.
 		/// </summary>
-		internal static Mivoza.Pdf.Core.Xml.XmlNode CheckDialog(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl)
+		internal static Mivoza.Pdf.Core.Xml.XmlNode FindReferencedNode(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl)
 		{
 			Mivoza.Pdf.Core.Xml.XmlNode xmlNode = null;
 			Mivoza.Pdf.Core.Xml.XmlName xmlName = new Mivoza.Pdf.Core.Xml.XmlName("id");
@@ -64,10 +64,10 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Like CheckDialog, but only "clipPath" elements match. They may be found either as a
+		/// Like FindReferencedNode, but only "clipPath" elements match. They may be found either as a
 		/// sibling of an ancestor or inside a "defs" element.
 		/// </summary>
-		internal static Mivoza.Pdf.Core.Xml.XmlNode OpenDockingPane(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl)
+		internal static Mivoza.Pdf.Core.Xml.XmlNode FindClipPath(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl)
 		{
 			Mivoza.Pdf.Core.Xml.XmlNode xmlNode = null;
 			Mivoza.Pdf.Core.Xml.XmlName xmlName = new Mivoza.Pdf.Core.Xml.XmlName("id");
@@ -133,12 +133,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// Resolves a gradient reference. The visited set lets an xlink:href chain that loops back
 		/// on itself stop instead of recursing forever.
 		/// </summary>
-		internal static Mivoza.Pdf.Core.Xml.XmlNode HideDisk(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl)
+		internal static Mivoza.Pdf.Core.Xml.XmlNode FindGradient(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl)
 		{
-			return SvgAttributeHelper.HideDisk(lastNames, childUrl, new HashSet<Mivoza.Pdf.Core.Xml.XmlNode>());
+			return SvgAttributeHelper.FindGradient(lastNames, childUrl, new HashSet<Mivoza.Pdf.Core.Xml.XmlNode>());
 		}
 
-		private static Mivoza.Pdf.Core.Xml.XmlNode HideDisk(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl, HashSet<Mivoza.Pdf.Core.Xml.XmlNode> visitedNodes)
+		private static Mivoza.Pdf.Core.Xml.XmlNode FindGradient(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl, HashSet<Mivoza.Pdf.Core.Xml.XmlNode> visitedNodes)
 		{
 			Mivoza.Pdf.Core.Xml.XmlNode xmlNode = null;
 			Mivoza.Pdf.Core.Xml.XmlName xmlName = new Mivoza.Pdf.Core.Xml.XmlName("id");
@@ -204,10 +204,10 @@ namespace Mivoza.Pdf.NetStandard
 				// even though a gradient was found.
 				if (visitedNodes.Add(xmlNode) && xmlNode.Attributes.ContainsKey(xmlName2))
 				{
-					Mivoza.Pdf.Core.Xml.XmlNode xmlNode2 = SvgAttributeHelper.HideDisk(xmlNode, xmlName2, visitedNodes);
+					Mivoza.Pdf.Core.Xml.XmlNode xmlNode2 = SvgAttributeHelper.FindGradient(xmlNode, xmlName2, visitedNodes);
 					if (xmlNode2 != null)
 					{
-						SvgAttributeHelper.ClearDialog(xmlNode, xmlNode2, new string[]
+						SvgAttributeHelper.CopyAttributes(xmlNode, xmlNode2, new string[]
 						{
 							"gradientUnits",
 							"x1",
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Copies the listed attributes that are present on the first node onto the second,
 		/// overwriting any existing values. Attributes missing from the source are left alone.
 		/// </summary>
-		private static void ClearDialog(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlNode childUrl, string[] queryToken)
+		private static void CopyAttributes(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlNode childUrl, string[] queryToken)
 		{
 			for (int i = 0; i < queryToken.Length; i++)
 			{
@@ -247,19 +247,19 @@ namespace Mivoza.Pdf.NetStandard
 		/// Returns the given fallback colour unless the attribute resolves to a linear or radial
 		/// gradient. In that case a pattern colour is built over the given rectangle.
 		/// </summary>
-		internal static Mivoza.Pdf.Graphics.PdfColor EditClient(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl, Mivoza.Pdf.Graphics.PdfVisualRectangle queryToken, Mivoza.Pdf.Graphics.PdfColor lineSet)
+		internal static Mivoza.Pdf.Graphics.PdfColor ReadGradientColor(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl, Mivoza.Pdf.Graphics.PdfVisualRectangle queryToken, Mivoza.Pdf.Graphics.PdfColor lineSet)
 		{
 			Mivoza.Pdf.Graphics.PdfColor pdfColor = lineSet;
-			Mivoza.Pdf.Core.Xml.XmlNode xmlNode = SvgAttributeHelper.HideDisk(lastNames, childUrl);
+			Mivoza.Pdf.Core.Xml.XmlNode xmlNode = SvgAttributeHelper.FindGradient(lastNames, childUrl);
 			if (xmlNode != null)
 			{
 				if (xmlNode.Name.Value == "linearGradient")
 				{
-					pdfColor = SvgAttributeHelper.RegisterFunction(xmlNode, queryToken);
+					pdfColor = SvgAttributeHelper.ReadLinearGradient(xmlNode, queryToken);
 				}
 				if (xmlNode.Name.Value == "radialGradient")
 				{
-					pdfColor = SvgAttributeHelper.RegisterBookmark(xmlNode, queryToken);
+					pdfColor = SvgAttributeHelper.ReadRadialGradient(xmlNode, queryToken);
 				}
 			}
 			return pdfColor;
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// coordinates are fractions of the rectangle. For example, x2 = 1 on a box with Left 10
 		/// and Width 50 gives 60.
 		/// </summary>
-		private static Mivoza.Pdf.Graphics.PdfColor RegisterFunction(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Graphics.PdfVisualRectangle childUrl)
+		private static Mivoza.Pdf.Graphics.PdfColor ReadLinearGradient(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Graphics.PdfVisualRectangle childUrl)
 		{
 			double num = SvgAttributeHelper.ReadFraction(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("x1"), 0.0);
 			double num2 = SvgAttributeHelper.ReadFraction(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("y1"), 0.0);
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.NetStandard
 				num3 = childUrl.Left + childUrl.Width * num3;
 				num4 = childUrl.Top + childUrl.Height * num4;
 			}
-			PdfFunction function = SvgAttributeHelper.ProcessControl(lastNames);
+			PdfFunction function = SvgAttributeHelper.ReadGradientStops(lastNames);
 			PdfAxialShading pdfAxialShading = new PdfAxialShading();
 			// Extending both ends paints the end colours beyond the gradient line instead of
 			// leaving the area outside it empty.
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.NetStandard
 		private static double ReadFraction(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl, double queryToken)
 		{
 			bool flag;
-			double result = SvgAttributeHelper.GenerateActivator(lastNames, childUrl, queryToken, out flag);
+			double result = SvgAttributeHelper.ReadLength(lastNames, childUrl, queryToken, out flag);
 			if (flag)
 			{
 				result /= 100.0;
@@ -317,13 +317,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// Builds a radial shading. The end circle is centred on cx,cy with radius r, and the focus
 		/// is a zero-radius start circle.
 		/// </summary>
-		private static Mivoza.Pdf.Graphics.PdfColor RegisterBookmark(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Graphics.PdfVisualRectangle childUrl)
+		private static Mivoza.Pdf.Graphics.PdfColor ReadRadialGradient(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Graphics.PdfVisualRectangle childUrl)
 		{
-			double num = SvgAttributeHelper.GenerateActivator(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("cx"), 0.5);
-			double num2 = SvgAttributeHelper.GenerateActivator(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("cy"), 0.5);
-			double num3 = SvgAttributeHelper.GenerateActivator(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("r"), 0.5);
-			double num4 = SvgAttributeHelper.GenerateActivator(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("fx"), num);
-			double num5 = SvgAttributeHelper.GenerateActivator(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("fy"), num2);
+			double num = SvgAttributeHelper.ReadLength(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("cx"), 0.5);
+			double num2 = SvgAttributeHelper.ReadLength(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("cy"), 0.5);
+			double num3 = SvgAttributeHelper.ReadLength(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("r"), 0.5);
+			double num4 = SvgAttributeHelper.ReadLength(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("fx"), num);
+			double num5 = SvgAttributeHelper.ReadLength(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("fy"), num2);
 			string text = "objectBoundingBox";
 			if (!lastNames.Attributes.TryGetValue(new Mivoza.Pdf.Core.Xml.XmlName("gradientUnits"), out text))
 			{
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.NetStandard
 				num4 = childUrl.Left + childUrl.Width * num4;
 				num5 = childUrl.Top + childUrl.Height * num5;
 			}
-			PdfFunction function = SvgAttributeHelper.ProcessControl(lastNames);
+			PdfFunction function = SvgAttributeHelper.ReadGradientStops(lastNames);
 			PdfRadialShading pdfRadialShading = new PdfRadialShading();
 			pdfRadialShading.ExtendStart = true;
 			pdfRadialShading.ExtendEnd = true;
@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// linear exponential function. More stops give a stitching function with one linear piece
 		/// per pair.
 		/// </summary>
-		private static PdfFunction ProcessControl(Mivoza.Pdf.Core.Xml.XmlNode lastNames)
+		private static PdfFunction ReadGradientStops(Mivoza.Pdf.Core.Xml.XmlNode lastNames)
 		{
 			PdfFunction result = null;
 			List<double> list = new List<double>();
@@ -367,14 +367,14 @@ namespace Mivoza.Pdf.NetStandard
 			for (int i = 0; i < lastNames.ChildNodes.Count; i++)
 			{
 				Mivoza.Pdf.Core.Xml.XmlNode childNode = lastNames.ChildNodes[i];
-				double num = SvgAttributeHelper.GenerateActivator(childNode, new Mivoza.Pdf.Core.Xml.XmlName("offset"), 0.0, out flag);
+				double num = SvgAttributeHelper.ReadLength(childNode, new Mivoza.Pdf.Core.Xml.XmlName("offset"), 0.0, out flag);
 				if (flag)
 				{
 					// Percentage offsets are scaled to fractions, so "50%" becomes 0.5.
 					num /= 100.0;
 				}
 				list.Add(num);
-				PdfColor item = SvgAttributeHelper.SaveAction(childNode, new Mivoza.Pdf.Core.Xml.XmlName("stop-color"), PdfRgbColor.Black);
+				PdfColor item = SvgAttributeHelper.ReadColor(childNode, new Mivoza.Pdf.Core.Xml.XmlName("stop-color"), PdfRgbColor.Black);
 				list2.Add(item);
 			}
 			// Padding with a copy of the first or last colour makes the stops cover 0 to 1
@@ -433,48 +433,48 @@ namespace Mivoza.Pdf.NetStandard
 		/// attribute (queryToken). Inherited values and stylesheet values both count. Either output
 		/// is null when it must not be painted.
 		/// </summary>
-		internal static void IncreaseTreeNode(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl, Mivoza.Pdf.Core.Xml.XmlName queryToken, Mivoza.Pdf.Graphics.PdfVisualRectangle lineSet, out Mivoza.Pdf.Graphics.PdfPen reasonDisposed, out Mivoza.Pdf.Graphics.PdfBrush variableInitialized)
+		internal static void ReadPenAndBrush(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl, Mivoza.Pdf.Core.Xml.XmlName queryToken, Mivoza.Pdf.Graphics.PdfVisualRectangle lineSet, out Mivoza.Pdf.Graphics.PdfPen reasonDisposed, out Mivoza.Pdf.Graphics.PdfBrush variableInitialized)
 		{
 			PdfColor pdfColor = null;
-			string text = SvgAttributeHelper.ClearTreeNode(lastNames, childUrl);
+			string text = SvgAttributeHelper.GetStyleValue(lastNames, childUrl);
 			if (text.StartsWith("url"))
 			{
 				// A stroke gradient has no fallback colour, so an unresolved url() yields no pen.
-				pdfColor = SvgAttributeHelper.EditClient(lastNames, childUrl, lineSet, null);
+				pdfColor = SvgAttributeHelper.ReadGradientColor(lastNames, childUrl, lineSet, null);
 			}
 			else
 			{
 				// An empty or unknown stroke value keeps the null fallback, so strokes are off
 				// unless they are set.
-				pdfColor = SvgAttributeHelper.ListPackage(text, null);
+				pdfColor = SvgAttributeHelper.ParseColor(text, null);
 			}
-			string text2 = SvgAttributeHelper.ClearTreeNode(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("stroke-width"));
+			string text2 = SvgAttributeHelper.GetStyleValue(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("stroke-width"));
 			double num = 1.0;
 			if (text2.Length > 0)
 			{
-				// The default passed to FormatAddin is ignored by that overload. An unparsable
+				// The default passed to ParseLength is ignored by that overload. An unparsable
 				// width therefore gives 0, which suppresses the pen.
-				num = SvgAttributeHelper.FormatAddin(text2, num);
+				num = SvgAttributeHelper.ParseLength(text2, num);
 			}
-			string text3 = SvgAttributeHelper.ClearTreeNode(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("stroke-linecap"));
+			string text3 = SvgAttributeHelper.GetStyleValue(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("stroke-linecap"));
 			PdfLineCap pdfLineCap = PdfLineCap.Flat;
 			if (text3.Length > 0)
 			{
-				pdfLineCap = SvgAttributeHelper.CloseSolution(text3, pdfLineCap);
+				pdfLineCap = SvgAttributeHelper.ParseLineCap(text3, pdfLineCap);
 			}
-			string text4 = SvgAttributeHelper.ClearTreeNode(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("stroke-linejoin"));
+			string text4 = SvgAttributeHelper.GetStyleValue(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("stroke-linejoin"));
 			PdfLineJoin pdfLineJoin = PdfLineJoin.Miter;
 			if (text4.Length > 0)
 			{
-				pdfLineJoin = SvgAttributeHelper.RemovePath(text4, pdfLineJoin);
+				pdfLineJoin = SvgAttributeHelper.ParseLineJoin(text4, pdfLineJoin);
 			}
-			string text5 = SvgAttributeHelper.ClearTreeNode(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("stroke-dashoffset"));
+			string text5 = SvgAttributeHelper.GetStyleValue(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("stroke-dashoffset"));
 			double num2 = 0.0;
 			if (text5.Length > 0)
 			{
 				double.TryParse(text5, NumberStyles.Float, CultureInfo.InvariantCulture, out num2);
 			}
-			string text6 = SvgAttributeHelper.ClearTreeNode(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("stroke-dasharray"));
+			string text6 = SvgAttributeHelper.GetStyleValue(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("stroke-dasharray"));
 			double[] array = null;
 			if (text6.Length > 0)
 			{
@@ -497,16 +497,16 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			// Fill defaults to black, as in SVG, while stroke defaults to none.
 			PdfColor pdfColor2 = PdfRgbColor.Black;
-			string text7 = SvgAttributeHelper.ClearTreeNode(lastNames, queryToken);
+			string text7 = SvgAttributeHelper.GetStyleValue(lastNames, queryToken);
 			if (text7.StartsWith("url"))
 			{
-				pdfColor2 = SvgAttributeHelper.EditClient(lastNames, queryToken, lineSet, null);
+				pdfColor2 = SvgAttributeHelper.ReadGradientColor(lastNames, queryToken, lineSet, null);
 			}
 			else
 			{
-				pdfColor2 = SvgAttributeHelper.ListPackage(text7, PdfRgbColor.Black);
+				pdfColor2 = SvgAttributeHelper.ParseColor(text7, PdfRgbColor.Black);
 			}
-			string text8 = SvgAttributeHelper.ClearTreeNode(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("fill-opacity"));
+			string text8 = SvgAttributeHelper.GetStyleValue(lastNames, new Mivoza.Pdf.Core.Xml.XmlName("fill-opacity"));
 			double num4 = 1.0;
 			if (text8.Length > 0 && !double.TryParse(text8, NumberStyles.Float, CultureInfo.InvariantCulture, out num4))
 			{
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Maps an SVG linecap keyword. "butt" and unknown words keep the given default.
 		/// </summary>
-		internal static PdfLineCap CloseSolution(string lastNames, PdfLineCap childUrl)
+		internal static PdfLineCap ParseLineCap(string lastNames, PdfLineCap childUrl)
 		{
 			if (lastNames != null)
 			{
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Maps an SVG linejoin keyword. "miter" and unknown words keep the given default.
 		/// </summary>
-		internal static PdfLineJoin RemovePath(string lastNames, PdfLineJoin childUrl)
+		internal static PdfLineJoin ParseLineJoin(string lastNames, PdfLineJoin childUrl)
 		{
 			if (lastNames != null)
 			{
@@ -615,10 +615,10 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The fallback argument is not used, so an unparsable value returns 0.
 		/// </summary>
-		internal static double FormatAddin(string lastNames, double childUrl)
+		internal static double ParseLength(string lastNames, double childUrl)
 		{
 			bool flag;
-			return SvgAttributeHelper.FormatAddin(lastNames, 0.0, out flag);
+			return SvgAttributeHelper.ParseLength(lastNames, 0.0, out flag);
 		}
 
 		/// <summary>
@@ -626,7 +626,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// and pt, px and em are taken as is. The out flag reports a trailing "%". The number
 		/// itself is returned unscaled, so "50%" gives 50.
 		/// </summary>
-		internal static double FormatAddin(string lastNames, double childUrl, out bool queryToken)
+		internal static double ParseLength(string lastNames, double childUrl, out bool queryToken)
 		{
 			queryToken = false;
 			double result = childUrl;
@@ -662,31 +662,31 @@ namespace Mivoza.Pdf.NetStandard
 			return result * num;
 		}
 
-		internal static double GenerateActivator(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl, double queryToken)
+		internal static double ReadLength(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl, double queryToken)
 		{
 			bool flag;
-			return SvgAttributeHelper.GenerateActivator(lastNames, childUrl, queryToken, out flag);
+			return SvgAttributeHelper.ReadLength(lastNames, childUrl, queryToken, out flag);
 		}
 
-		internal static double GenerateActivator(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl, double queryToken, out bool lineSet)
+		internal static double ReadLength(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl, double queryToken, out bool lineSet)
 		{
 			lineSet = false;
 			double result = queryToken;
 			string text = null;
 			if (lastNames.Attributes.TryGetValue(childUrl, out text))
 			{
-				result = SvgAttributeHelper.FormatAddin(text, queryToken, out lineSet);
+				result = SvgAttributeHelper.ParseLength(text, queryToken, out lineSet);
 			}
 			return result;
 		}
 
-		internal static PdfColor SaveAction(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl, PdfColor queryToken)
+		internal static PdfColor ReadColor(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl, PdfColor queryToken)
 		{
 			PdfColor result = queryToken;
 			string text = null;
 			if (lastNames.Attributes.TryGetValue(childUrl, out text))
 			{
-				result = SvgAttributeHelper.ListPackage(text, result);
+				result = SvgAttributeHelper.ParseColor(text, result);
 			}
 			return result;
 		}
@@ -696,7 +696,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// fallback. Hex is handled as #rgb or #rrggbb, with each short digit doubled, so "#f80"
 		/// becomes 255,136,0. rgb() takes three integers.
 		/// </summary>
-		internal static PdfColor ListPackage(string lastNames, PdfColor childUrl)
+		internal static PdfColor ParseColor(string lastNames, PdfColor childUrl)
 		{
 			PdfColor result = childUrl;
 			lastNames = lastNames.Trim();
@@ -1340,7 +1340,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Splits an inline style "a: b; c: d" into a dictionary. Later duplicate keys win. A
 		/// non-empty entry without a colon throws when index 1 is read.
 		/// </summary>
-		internal static Dictionary<string, string> CloseStream(string lastNames)
+		internal static Dictionary<string, string> ParseStyle(string lastNames)
 		{
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
 			string[] array = lastNames.Split(new char[]
@@ -1368,7 +1368,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// pairs. Unknown names such as skewX are skipped. Returns null when the attribute is
 		/// absent.
 		/// </summary>
-		internal static PdfMatrix ToggleDatabase(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl)
+		internal static PdfMatrix ReadTransform(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl)
 		{
 			PdfMatrix pdfMatrix = null;
 			string text = null;
@@ -1474,7 +1474,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// the explicit attribute wins over the inline style, then the class rule, then the
 		/// element-name rule. Returns "" when nothing is found.
 		/// </summary>
-		internal static string ClearTreeNode(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl)
+		internal static string GetStyleValue(Mivoza.Pdf.Core.Xml.XmlNode lastNames, Mivoza.Pdf.Core.Xml.XmlName childUrl)
 		{
 			string text = "";
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
@@ -1542,7 +1542,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// angle], with the angles in degrees. Arguments are start point, end point, rx, ry, x-axis
 		/// rotation in degrees, large-arc flag and sweep flag.
 		/// </summary>
-		internal static double[] ExitComponent(PdfPoint lastNames, PdfPoint childUrl, double queryToken, double lineSet, double reasonDisposed, bool variableInitialized, bool pathEnabled)
+		internal static double[] ToCenterArc(PdfPoint lastNames, PdfPoint childUrl, double queryToken, double lineSet, double reasonDisposed, bool variableInitialized, bool pathEnabled)
 		{
 			double[] array = new double[6];
 			double x = lastNames.X;

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     class SvgParsingHelper
     {
-        internal static XmlNode RebuildControl(XmlNode lastVariable, XmlName valuesPosition)
+        internal static XmlNode FindReferencedNode(XmlNode lastVariable, XmlName valuesPosition)
         {
             XmlNode forward = null;
             XmlName template = new XmlName("id");
@@ -62,11 +62,11 @@ namespace Mivoza.Pdf.NetStandard
             }
             return forward;
         }
-        internal static XmlNode UpdateRegistry(XmlNode lastVariable, XmlName valuesPosition, string variableCache)
+        internal static XmlNode FindReferencedElement(XmlNode lastVariable, XmlName valuesPosition, string variableCache)
         {
             XmlNode forward = null;
             XmlName template = new XmlName("id");
-            string mask = TestStream(lastVariable, valuesPosition);
+            string mask = GetStyleValue(lastVariable, valuesPosition);
             if (!string.IsNullOrEmpty(mask))
             {
                 if (mask.StartsWith("url("))
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             return forward;
         }
-        internal static XmlNode BuildBuilder(XmlNode lastVariable, XmlName valuesPosition)
+        internal static XmlNode FindClipPath(XmlNode lastVariable, XmlName valuesPosition)
         {
             XmlNode forward = null;
             XmlName template = new XmlName("id");
@@ -169,10 +169,10 @@ namespace Mivoza.Pdf.NetStandard
             }
             return forward;
         }
-        internal static double SearchPlugin(XmlNode lastVariable, XmlName valuesPosition)
+        internal static double ReadOpacity(XmlNode lastVariable, XmlName valuesPosition)
         {
             double forward = 1;
-            string mask = TestStream(lastVariable, valuesPosition);
+            string mask = GetStyleValue(lastVariable, valuesPosition);
             if (!string.IsNullOrEmpty(mask))
             {
                 double minX = 1;
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             return forward;
         }
-        internal static PdfImage SearchPartition(XmlNode lastVariable, XmlName valuesPosition, string variableCache)
+        internal static PdfImage ReadDataUriImage(XmlNode lastVariable, XmlName valuesPosition, string variableCache)
         {
             PdfImage forward = null;
             string timeout = null;
@@ -241,14 +241,14 @@ namespace Mivoza.Pdf.NetStandard
             }
             if (forward != null)
             {
-                XmlNode xmlNode = UpdateRegistry(lastVariable, new XmlName("mask"), "mask");
+                XmlNode xmlNode = FindReferencedElement(lastVariable, new XmlName("mask"), "mask");
                 if (xmlNode != null)
                 {
                     if (xmlNode.ChildNodes.Count > 0)
                     {
                         if (xmlNode.ChildNodes[0].Name.Value == "image")
                         {
-                            PdfImage pdfImage = SearchPartition(xmlNode.ChildNodes[0], valuesPosition, variableCache);
+                            PdfImage pdfImage = ReadDataUriImage(xmlNode.ChildNodes[0], valuesPosition, variableCache);
                             if (pdfImage != null && pdfImage.BitsPerComponent == 8)
                             {
                                 if (pdfImage.ColorSpace.ColorComponentCount == 1)
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             return forward;
         }
-        internal static XmlNode UpdateAspect(XmlNode lastVariable, XmlName valuesPosition)
+        internal static XmlNode FindGradient(XmlNode lastVariable, XmlName valuesPosition)
         {
             XmlNode forward = null;
             XmlName template = new XmlName("id");
@@ -320,17 +320,17 @@ namespace Mivoza.Pdf.NetStandard
                 XmlName velocityMaxX = new XmlName("xlink:href");
                 if (forward.Attributes.ContainsKey(velocityMaxX))
                 {
-                    XmlNode xmlNode = UpdateAspect(forward, velocityMaxX);
+                    XmlNode xmlNode = FindGradient(forward, velocityMaxX);
                     if (xmlNode != null)
                     {
-                        CopyStream(forward, xmlNode, new string[] { "gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy" });
+                        CopyAttributes(forward, xmlNode, new string[] { "gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy" });
                     }
                     forward = xmlNode;
                 }
             }
             return forward;
         }
-        static void CopyStream(XmlNode lastVariable, XmlNode valuesPosition, string[] variableCache)
+        static void CopyAttributes(XmlNode lastVariable, XmlNode valuesPosition, string[] variableCache)
         {
             for (int i = 0; i < variableCache.Length; i++)
             {
@@ -341,24 +341,24 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
         }
-        internal static PdfColor CopyAction(XmlNode lastVariable, XmlName valuesPosition, PdfVisualRectangle variableCache, PdfColor variableLength)
+        internal static PdfColor ReadGradientColor(XmlNode lastVariable, XmlName valuesPosition, PdfVisualRectangle variableCache, PdfColor variableLength)
         {
             PdfColor forward = variableLength;
-            XmlNode forward2 = UpdateAspect(lastVariable, valuesPosition);
+            XmlNode forward2 = FindGradient(lastVariable, valuesPosition);
             if (forward2 != null)
             {
                 if (forward2.Name.Value == "linearGradient")
                 {
-                    forward = SplitControl(forward2, variableCache);
+                    forward = ReadLinearGradient(forward2, variableCache);
                 }
                 if (forward2.Name.Value == "radialGradient")
                 {
-                    forward = QuoteResource(forward2, variableCache);
+                    forward = ReadRadialGradient(forward2, variableCache);
                 }
             }
             return forward;
         }
-        static PdfColor SplitControl(XmlNode lastVariable, PdfVisualRectangle valuesPosition)
+        static PdfColor ReadLinearGradient(XmlNode lastVariable, PdfVisualRectangle valuesPosition)
         {
             double x1 = ReadFraction(lastVariable, new XmlName("x1"), 0.0);
             double y1 = ReadFraction(lastVariable, new XmlName("y1"), 0.0);
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.NetStandard
                 x2 = valuesPosition.Left + valuesPosition.Width * x2;
                 y2 = valuesPosition.Top + valuesPosition.Height * y2;
             }
-            PdfFunction function = SplitQueue(lastVariable);
+            PdfFunction function = ReadGradientStops(lastVariable);
             if (function == null)
             {
                 return null;
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.NetStandard
                 EndPoint = new PdfPoint(x2, y2)
             })));
         }
-        static PdfColor QuoteResource(XmlNode lastVariable, PdfVisualRectangle valuesPosition)
+        static PdfColor ReadRadialGradient(XmlNode lastVariable, PdfVisualRectangle valuesPosition)
         {
             double cx = ReadFraction(lastVariable, new XmlName("cx"), 0.5);
             double cy = ReadFraction(lastVariable, new XmlName("cy"), 0.5);
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.NetStandard
                 fx = valuesPosition.Left + valuesPosition.Width * fx;
                 fy = valuesPosition.Top + valuesPosition.Height * fy;
             }
-            PdfFunction function = SplitQueue(lastVariable);
+            PdfFunction function = ReadGradientStops(lastVariable);
             if (function == null)
             {
                 return null;
@@ -431,10 +431,10 @@ namespace Mivoza.Pdf.NetStandard
         private static double ReadFraction(XmlNode lastVariable, XmlName valuesPosition, double variableCache)
         {
             bool isPercent;
-            double value = DisconnectServer(lastVariable, valuesPosition, variableCache, out isPercent);
+            double value = ReadLength(lastVariable, valuesPosition, variableCache, out isPercent);
             return isPercent ? value / 100.0 : value;
         }
-        private static PdfFunction SplitQueue(XmlNode lastVariable)
+        private static PdfFunction ReadGradientStops(XmlNode lastVariable)
         {
             PdfFunction pdfFunction = null;
             List<double> offsets = new List<double>();
@@ -443,13 +443,13 @@ namespace Mivoza.Pdf.NetStandard
             for (int i = 0; i < lastVariable.ChildNodes.Count; i++)
             {
                 XmlNode xmlNode = lastVariable.ChildNodes[i];
-                double offset = DisconnectServer(xmlNode, new XmlName("offset"), 0.0, out isPercent);
+                double offset = ReadLength(xmlNode, new XmlName("offset"), 0.0, out isPercent);
                 if (isPercent)
                 {
                     offset /= 100.0;
                 }
                 offsets.Add(offset);
-                PdfColor stopColor = SearchOutline(xmlNode, new XmlName("stop-color"), PdfRgbColor.Black);
+                PdfColor stopColor = ReadColor(xmlNode, new XmlName("stop-color"), PdfRgbColor.Black);
                 colors.Add(stopColor);
             }
             if (offsets.Count == 0)
@@ -503,43 +503,43 @@ namespace Mivoza.Pdf.NetStandard
             }
             return pdfFunction;
         }
-        internal static void PublishServer(XmlNode lastVariable, XmlName valuesPosition, XmlName variableCache, PdfVisualRectangle variableLength, out PdfPen userDataID, out PdfBrush categoryDisposed)
+        internal static void ReadPenAndBrush(XmlNode lastVariable, XmlName valuesPosition, XmlName variableCache, PdfVisualRectangle variableLength, out PdfPen userDataID, out PdfBrush categoryDisposed)
         {
             PdfColor strokeColor = null;
-            string strokeText = TestStream(lastVariable, valuesPosition);
+            string strokeText = GetStyleValue(lastVariable, valuesPosition);
             if (strokeText.StartsWith("url"))
             {
-                strokeColor = CopyAction(lastVariable, valuesPosition, variableLength, null);
+                strokeColor = ReadGradientColor(lastVariable, valuesPosition, variableLength, null);
             }
             else
             {
-                strokeColor = AllocateAspect(strokeText, null);
+                strokeColor = ParseColor(strokeText, null);
             }
-            string strokeWidthText = TestStream(lastVariable, new XmlName("stroke-width"));
+            string strokeWidthText = GetStyleValue(lastVariable, new XmlName("stroke-width"));
             double strokeWidth = 1.0;
             if (strokeWidthText.Length > 0)
             {
-                strokeWidth = SortConnection(strokeWidthText, strokeWidth);
+                strokeWidth = ParseLength(strokeWidthText, strokeWidth);
             }
-            string lineCapText = TestStream(lastVariable, new XmlName("stroke-linecap"));
+            string lineCapText = GetStyleValue(lastVariable, new XmlName("stroke-linecap"));
             PdfLineCap lineCap = PdfLineCap.Flat;
             if (lineCapText.Length > 0)
             {
-                lineCap = ChangePlugin(lineCapText, lineCap);
+                lineCap = ParseLineCap(lineCapText, lineCap);
             }
-            string lineJoinText = TestStream(lastVariable, new XmlName("stroke-linejoin"));
+            string lineJoinText = GetStyleValue(lastVariable, new XmlName("stroke-linejoin"));
             PdfLineJoin lineJoin = PdfLineJoin.Miter;
             if (lineJoinText.Length > 0)
             {
-                lineJoin = JoinSymbol(lineJoinText, lineJoin);
+                lineJoin = ParseLineJoin(lineJoinText, lineJoin);
             }
-            string dashOffsetText = TestStream(lastVariable, new XmlName("stroke-dashoffset"));
+            string dashOffsetText = GetStyleValue(lastVariable, new XmlName("stroke-dashoffset"));
             double dashOffset = 0.0;
             if (dashOffsetText.Length > 0)
             {
                 double.TryParse(dashOffsetText, NumberStyles.Float, CultureInfo.InvariantCulture, out dashOffset);
             }
-            string dashArrayText = TestStream(lastVariable, new XmlName("stroke-dasharray"));
+            string dashArrayText = GetStyleValue(lastVariable, new XmlName("stroke-dasharray"));
             double[] dashPattern = null;
             if (dashArrayText.Length > 0)
             {
@@ -556,16 +556,16 @@ namespace Mivoza.Pdf.NetStandard
                 dashPattern = list.ToArray();
             }
             PdfColor fillColor = PdfRgbColor.Black;
-            string fillText = TestStream(lastVariable, variableCache);
+            string fillText = GetStyleValue(lastVariable, variableCache);
             if (fillText.StartsWith("url"))
             {
-                fillColor = CopyAction(lastVariable, variableCache, variableLength, null);
+                fillColor = ReadGradientColor(lastVariable, variableCache, variableLength, null);
             }
             else
             {
-                fillColor = AllocateAspect(fillText, PdfRgbColor.Black);
+                fillColor = ParseColor(fillText, PdfRgbColor.Black);
             }
-            string fillOpacityText = TestStream(lastVariable, new XmlName("fill-opacity"));
+            string fillOpacityText = GetStyleValue(lastVariable, new XmlName("fill-opacity"));
             double fillOpacity = 1.0;
             if (fillOpacityText.Length > 0)
             {
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.NetStandard
                 userDataID.DashPattern = dashPattern;
             }
         }
-        internal static PdfLineCap ChangePlugin(string lastVariable, PdfLineCap valuesPosition)
+        internal static PdfLineCap ParseLineCap(string lastVariable, PdfLineCap valuesPosition)
         {
             switch (lastVariable)
             {
@@ -608,7 +608,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             return valuesPosition;
         }
-        internal static PdfLineJoin JoinSymbol(string lastVariable, PdfLineJoin valuesPosition)
+        internal static PdfLineJoin ParseLineJoin(string lastVariable, PdfLineJoin valuesPosition)
         {
             switch (lastVariable)
             {
@@ -623,12 +623,12 @@ namespace Mivoza.Pdf.NetStandard
             }
             return valuesPosition;
         }
-        internal static double SortConnection(string lastVariable, double valuesPosition)
+        internal static double ParseLength(string lastVariable, double valuesPosition)
         {
             bool variableCache;
-            return SortConnection(lastVariable, 0, out variableCache);
+            return ParseLength(lastVariable, 0, out variableCache);
         }
-        internal static double SortConnection(string lastVariable, double valuesPosition, out bool variableCache)
+        internal static double ParseLength(string lastVariable, double valuesPosition, out bool variableCache)
         {
             variableCache = false;
             double result = valuesPosition;
@@ -661,33 +661,33 @@ namespace Mivoza.Pdf.NetStandard
             double.TryParse(lastVariable, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
             return result * factor;
         }
-        internal static double DisconnectServer(XmlNode lastVariable, XmlName valuesPosition, double variableCache)
+        internal static double ReadLength(XmlNode lastVariable, XmlName valuesPosition, double variableCache)
         {
             bool variableLength = false;
-            return DisconnectServer(lastVariable, valuesPosition, variableCache, out variableLength);
+            return ReadLength(lastVariable, valuesPosition, variableCache, out variableLength);
         }
-        internal static double DisconnectServer(XmlNode lastVariable, XmlName valuesPosition, double variableCache, out bool variableLength)
+        internal static double ReadLength(XmlNode lastVariable, XmlName valuesPosition, double variableCache, out bool variableLength)
         {
             variableLength = false;
             double result = variableCache;
             string value = null;
             if (lastVariable.Attributes.TryGetValue(valuesPosition, out value))
             {
-                result = SortConnection(value, variableCache, out variableLength);
+                result = ParseLength(value, variableCache, out variableLength);
             }
             return result;
         }
-        internal static PdfColor SearchOutline(XmlNode lastVariable, XmlName valuesPosition, PdfColor variableCache)
+        internal static PdfColor ReadColor(XmlNode lastVariable, XmlName valuesPosition, PdfColor variableCache)
         {
             PdfColor result = variableCache;
             string value = null;
             if (lastVariable.Attributes.TryGetValue(valuesPosition, out value))
             {
-                result = AllocateAspect(value, result);
+                result = ParseColor(value, result);
             }
             return result;
         }
-        internal static PdfColor AllocateAspect(string lastVariable, PdfColor valuesPosition)
+        internal static PdfColor ParseColor(string lastVariable, PdfColor valuesPosition)
         {
             PdfColor color = valuesPosition;
             lastVariable = lastVariable.Trim();
@@ -1322,7 +1322,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             return color;
         }
-        internal static Dictionary<string, string> ShowServer(string lastVariable)
+        internal static Dictionary<string, string> ParseStyle(string lastVariable)
         {
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
             string[] declarations = lastVariable.Split(new char[] { ';' });
@@ -1338,7 +1338,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             return dictionary;
         }
-        internal static PdfMatrix CopyCondition(XmlNode lastVariable, XmlName valuesPosition)
+        internal static PdfMatrix ReadTransform(XmlNode lastVariable, XmlName valuesPosition)
         {
             PdfMatrix pdfMatrix = null;
             string value = null;
@@ -1415,7 +1415,7 @@ namespace Mivoza.Pdf.NetStandard
             return pdfMatrix;
         }
 
-        static internal string TestStream(XmlNode lastVariable, XmlName valuesPosition)
+        static internal string GetStyleValue(XmlNode lastVariable, XmlName valuesPosition)
         {
             string result = "";
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
@@ -1473,7 +1473,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             return result;
         }
-        internal static double[] DeployMenuItem(PdfPoint lastVariable, PdfPoint valuesPosition, double variableCache, double variableLength, double userDataID, bool categoryDisposed, bool parentColor)
+        internal static double[] ToCenterArc(PdfPoint lastVariable, PdfPoint valuesPosition, double variableCache, double variableLength, double userDataID, bool categoryDisposed, bool parentColor)
         {
             double[] arc = new double[6];
             double startX = lastVariable.X;

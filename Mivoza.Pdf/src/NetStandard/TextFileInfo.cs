@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal class TextFileInfo
 	{
-		private PdfCosDictionary categoryInstance;
+		private PdfCosDictionary root;
 
 		internal TextFileInfo()
 		{
@@ -19,30 +19,30 @@ namespace Mivoza.Pdf.NetStandard
 			pdfCosDictionaryContainer[PdfNames.Limits] = new PdfCosArray(new PdfCosObject[] { new PdfCosString(""), new PdfCosString("") });
 			PdfCosArray pdfCosArray = new PdfCosArray();
 			pdfCosArray.Add(pdfCosDictionaryContainer);
-			categoryInstance = new PdfCosDictionaryContainer();
-			categoryInstance[PdfNames.Kids] = pdfCosArray;
+			root = new PdfCosDictionaryContainer();
+			root[PdfNames.Kids] = pdfCosArray;
 		}
 
 		internal TextFileInfo(PdfCosDictionary categoryInstance)
 		{
-			this.categoryInstance = categoryInstance;
+			this.root = categoryInstance;
 		}
 
-		internal PdfCosDictionary ConnectPage
+		internal PdfCosDictionary Root
 		{
-			get { return categoryInstance; }
+			get { return root; }
 		}
 
-		internal void CloseAspect(string categoryInstance, PdfCosObject fontEnabled)
+		internal void Add(string categoryInstance, PdfCosObject fontEnabled)
 		{
-			if (this.categoryInstance[PdfNames.Names] != null)
-				CopyBuilder(this.categoryInstance[PdfNames.Names] as PdfCosArray, categoryInstance, fontEnabled);
+			if (this.root[PdfNames.Names] != null)
+				InsertPair(this.root[PdfNames.Names] as PdfCosArray, categoryInstance, fontEnabled);
 			else
 			{
-				PdfCosArray kidsArray = this.categoryInstance[PdfNames.Kids] as PdfCosArray;
-				List<PdfCosDictionary> path = DeployProject(kidsArray, categoryInstance);
+				PdfCosArray kidsArray = this.root[PdfNames.Kids] as PdfCosArray;
+				List<PdfCosDictionary> path = FindInsertPath(kidsArray, categoryInstance);
 				// Widens Limits on every node along the path before the leaf receives the key.
-				LoadMemory(path, categoryInstance);
+				WidenLimits(path, categoryInstance);
 				// The last path entry is the leaf that receives the pair.
 				PdfCosDictionary proxy = path[path.Count - 1];
 				PdfCosArray namesArray = proxy[PdfNames.Names] as PdfCosArray;
@@ -51,66 +51,66 @@ namespace Mivoza.Pdf.NetStandard
 					namesArray = new PdfCosArray();
 					proxy[PdfNames.Names] = namesArray;
 				}
-				CopyBuilder(namesArray, categoryInstance, fontEnabled);
+				InsertPair(namesArray, categoryInstance, fontEnabled);
 			}
 		}
 
-		internal void ProcessView(string categoryInstance)
+		internal void Remove(string categoryInstance)
 		{
-			if (this.categoryInstance[PdfNames.Names] != null)
-				CloneServer(this.categoryInstance[PdfNames.Names] as PdfCosArray, categoryInstance);
+			if (this.root[PdfNames.Names] != null)
+				RemovePair(this.root[PdfNames.Names] as PdfCosArray, categoryInstance);
 			else
 			{
-				PdfCosArray kidsArray = this.categoryInstance[PdfNames.Kids] as PdfCosArray;
-				List<PdfCosDictionary> path = LoadResource(kidsArray, categoryInstance);
+				PdfCosArray kidsArray = this.root[PdfNames.Kids] as PdfCosArray;
+				List<PdfCosDictionary> path = FindPath(kidsArray, categoryInstance);
 				PdfCosDictionary proxy = path[path.Count - 1];
 				if (proxy != null)
 				{
 					PdfCosArray namesArray = proxy[PdfNames.Names] as PdfCosArray;
-					CloneServer(namesArray, categoryInstance);
+					RemovePair(namesArray, categoryInstance);
 				}
 			}
 		}
 
-		internal PdfCosObject RebuildPath(string categoryInstance)
+		internal PdfCosObject Find(string categoryInstance)
 		{
 			PdfCosObject result = null;
-			if (this.categoryInstance[PdfNames.Names] != null)
-				result = NavigateStub(this.categoryInstance[PdfNames.Names] as PdfCosArray, categoryInstance);
+			if (this.root[PdfNames.Names] != null)
+				result = FindValue(this.root[PdfNames.Names] as PdfCosArray, categoryInstance);
 			else
 			{
-				PdfCosArray kidsArray = this.categoryInstance[PdfNames.Kids] as PdfCosArray;
-				List<PdfCosDictionary> path = LoadResource(kidsArray, categoryInstance);
+				PdfCosArray kidsArray = this.root[PdfNames.Kids] as PdfCosArray;
+				List<PdfCosDictionary> path = FindPath(kidsArray, categoryInstance);
 				PdfCosDictionary proxy = path[path.Count - 1];
 				if (proxy != null)
 				{
 					PdfCosArray namesArray = proxy[PdfNames.Names] as PdfCosArray;
-					result = NavigateStub(namesArray, categoryInstance);
+					result = FindValue(namesArray, categoryInstance);
 				}
 			}
 			return result;
 		}
 
-		internal void DisconnectBuilder(TextFileInfo categoryInstance)
+		internal void Merge(TextFileInfo categoryInstance)
 		{
-			PdfCosArray thisNames = this.categoryInstance[PdfNames.Names] as PdfCosArray;
+			PdfCosArray thisNames = this.root[PdfNames.Names] as PdfCosArray;
 			// Only the other tree's top-level Names pairs are merged, appended unsorted, or added
 			// through Kids when this tree holds no Names. A tree that holds only Kids contributes
 			// nothing.
-			PdfCosArray categoryInstanceNames = categoryInstance.ConnectPage[PdfNames.Names] as PdfCosArray;
+			PdfCosArray categoryInstanceNames = categoryInstance.Root[PdfNames.Names] as PdfCosArray;
 
 			if (categoryInstanceNames != null)
 			{
-				if (thisNames == null && this.categoryInstance[PdfNames.Kids] != null)
+				if (thisNames == null && this.root[PdfNames.Kids] != null)
 				{
 					for (int i = 0; i + 1 < categoryInstanceNames.Length; i += 2)
-						CloseAspect((categoryInstanceNames[i] as PdfCosString).Value, categoryInstanceNames[i + 1]);
+						Add((categoryInstanceNames[i] as PdfCosString).Value, categoryInstanceNames[i + 1]);
 				}
 				else if (thisNames == null)
 				{
 					PdfCosArray copy = new PdfCosArray();
 					copy.AddRange(categoryInstanceNames);
-					this.categoryInstance[PdfNames.Names] = copy;
+					this.root[PdfNames.Names] = copy;
 				}
 				else
 				{
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		private void CopyBuilder(PdfCosArray categoryInstance, string fontEnabled, PdfCosObject userDataCollection)
+		private void InsertPair(PdfCosArray categoryInstance, string fontEnabled, PdfCosObject userDataCollection)
 		{
 			int i;
 			// Keys are at even indexes and their values at the following odd index.
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.NetStandard
 			categoryInstance.Insert(i + 1, userDataCollection);
 		}
 
-		private void CloneServer(PdfCosArray categoryInstance, string fontEnabled)
+		private void RemovePair(PdfCosArray categoryInstance, string fontEnabled)
 		{
 			for (int i = 0; i < categoryInstance.Length; i += 2)
 			{
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		private PdfCosObject NavigateStub(PdfCosArray categoryInstance, string fontEnabled)
+		private PdfCosObject FindValue(PdfCosArray categoryInstance, string fontEnabled)
 		{
 			PdfCosObject result = null;
 			for (int i = 0; i < categoryInstance.Length; i += 2)
@@ -165,14 +165,14 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		private List<PdfCosDictionary> DeployProject(PdfCosArray categoryInstance, string fontEnabled)
+		private List<PdfCosDictionary> FindInsertPath(PdfCosArray categoryInstance, string fontEnabled)
 		{
 			List<PdfCosDictionary> result = new List<PdfCosDictionary>();
-			DeployProject(categoryInstance, fontEnabled, result);
+			FindInsertPath(categoryInstance, fontEnabled, result);
 			return result;
 		}
 
-		private void DeployProject(PdfCosArray categoryInstance, string fontEnabled, List<PdfCosDictionary> userDataCollection)
+		private void FindInsertPath(PdfCosArray categoryInstance, string fontEnabled, List<PdfCosDictionary> userDataCollection)
 		{
 			PdfCosDictionary node = null;
 			for (int i = 0; i < categoryInstance.Length; i++)
@@ -198,14 +198,14 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 					else
 					{
-						DeployProject(kidsArray, fontEnabled, userDataCollection);
+						FindInsertPath(kidsArray, fontEnabled, userDataCollection);
 						break;
 					}
 				}
 			}
 		}
 
-		private void LoadMemory(List<PdfCosDictionary> categoryInstance, string fontEnabled)
+		private void WidenLimits(List<PdfCosDictionary> categoryInstance, string fontEnabled)
 		{
 			for (int i = 0; i < categoryInstance.Count; i++)
 			{
@@ -225,14 +225,14 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		private List<PdfCosDictionary> LoadResource(PdfCosArray categoryInstance, string fontEnabled)
+		private List<PdfCosDictionary> FindPath(PdfCosArray categoryInstance, string fontEnabled)
 		{
 			List<PdfCosDictionary> result = new List<PdfCosDictionary>();
-			LoadResource(categoryInstance, fontEnabled, result);
+			FindPath(categoryInstance, fontEnabled, result);
 			return result;
 		}
 
-		private void LoadResource(PdfCosArray categoryInstance, string fontEnabled, List<PdfCosDictionary> userDataCollection)
+		private void FindPath(PdfCosArray categoryInstance, string fontEnabled, List<PdfCosDictionary> userDataCollection)
 		{
 			bool found = false;
 			for (int i = 0; i < categoryInstance.Length; i++)
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.NetStandard
 						userDataCollection.Add(currNode);
 						PdfCosArray kidsArray = currNode[PdfNames.Kids] as PdfCosArray;
 						if (kidsArray != null) //has kids
-							LoadResource(kidsArray, fontEnabled, userDataCollection);
+							FindPath(kidsArray, fontEnabled, userDataCollection);
 
 						found = true;
 						break;
@@ -266,14 +266,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// Flattens every leaf into one Names array on the root, in tree order. Kids is left in
 		/// place, but lookups check Names first and so ignore it.
 		/// </summary>
-		internal void IncreaseAssembly()
+		internal void Flatten()
 		{
 			PdfCosArray namesArray = new PdfCosArray();
-			RemoveTextFile(namesArray, categoryInstance);
-			categoryInstance[PdfNames.Names] = namesArray;
+			CollectPairs(namesArray, root);
+			root[PdfNames.Names] = namesArray;
 		}
 
-		private void RemoveTextFile(PdfCosArray categoryInstance, PdfCosDictionary fontEnabled)
+		private void CollectPairs(PdfCosArray categoryInstance, PdfCosDictionary fontEnabled)
 		{
 			PdfCosArray thisNamesArray = fontEnabled[PdfNames.Names] as PdfCosArray;
 
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.NetStandard
 				for (int i = 0; i < thisKidsArray.Length; i++)
 				{
 					var node = thisKidsArray[i] as PdfCosDictionary;
-					RemoveTextFile(categoryInstance, node);
+					CollectPairs(categoryInstance, node);
 				}
 			}
 		}
@@ -311,18 +311,18 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Requires Names to be present, as it is after flattening.
 		/// </summary>
-		internal bool CleanEmulator()
+		internal bool HasNames()
 		{
-			return (categoryInstance[PdfNames.Names] as PdfCosArray).Length > 0;
+			return (root[PdfNames.Names] as PdfCosArray).Length > 0;
 		}
 
 		/// <summary>
 		/// Bubble sort over pairs, moving each value with its key. It repeats until a full pass
 		/// makes no swap, and does nothing for zero or one pair.
 		/// </summary>
-		internal void PrintProject()
+		internal void Sort()
 		{
-			PdfCosArray namesArray = categoryInstance[PdfNames.Names] as PdfCosArray;
+			PdfCosArray namesArray = root[PdfNames.Names] as PdfCosArray;
 			bool sorted = false;
 			while (!sorted)
 			{
@@ -352,9 +352,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// 3 give leaves of 3, 3 and 1 pairs, and those three leaves go under one root. A size of
 		/// zero throws once there are two or more pairs.
 		/// </summary>
-		internal void NavigateAspect(int categoryInstance)
+		internal void BuildBalancedTree(int categoryInstance)
 		{
-			PdfCosArray namesArray = this.categoryInstance[PdfNames.Names] as PdfCosArray;
+			PdfCosArray namesArray = this.root[PdfNames.Names] as PdfCosArray;
 			int count = namesArray.Length / 2;
 			List<PdfCosDictionaryContainer> collection = new List<PdfCosDictionaryContainer>(), result = new List<PdfCosDictionaryContainer>();
 
@@ -426,9 +426,9 @@ namespace Mivoza.Pdf.NetStandard
 				result = new List<PdfCosDictionaryContainer>();
 			}
 
-			// Replaces the root dictionary, so a dictionary obtained earlier from ConnectPage no
+			// Replaces the root dictionary, so a dictionary obtained earlier from Root no
 			// longer reflects this tree.
-			this.categoryInstance = collection[0];
+			this.root = collection[0];
 		}
 	}
 }

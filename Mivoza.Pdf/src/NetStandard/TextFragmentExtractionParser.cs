@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Protected
 
-        protected override void ClonePackage(PdfTextFragment fragment, PdfGraphicsState state)
+        protected override void OnFragmentAdded(PdfTextFragment fragment, PdfGraphicsState state)
         {
             // A fill brush is set only for rendering modes that paint the glyph interior;
             // stroke-only and invisible modes leave the fragment without one.

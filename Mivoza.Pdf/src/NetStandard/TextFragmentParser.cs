@@ -12,43 +12,43 @@ namespace Mivoza.Pdf.NetStandard
 
     internal class TextFragmentParser : PdfContentParser
     {
-        protected List<PdfTextFragment> wrapperInstance;
-        private PdfContentStreamOperatorType categoryDisposed;
-        private int previousUserData;
-        private int generatorCount;
+        protected List<PdfTextFragment> fragments;
+        private PdfContentStreamOperatorType lastOperator;
+        private int markedContentId;
+        private int markedContentDepth;
 
         public TextFragmentParser()
             : base(null)
         {
-            wrapperInstance = new List<PdfTextFragment>();
-            categoryDisposed = PdfContentStreamOperatorType.Stroke;
-            previousUserData = -1;
-            generatorCount = 0;
+            fragments = new List<PdfTextFragment>();
+            lastOperator = PdfContentStreamOperatorType.Stroke;
+            markedContentId = -1;
+            markedContentDepth = 0;
         }
 
         internal TextFragmentParser(PdfContentStreamContainer lastVariable, PdfGraphicsState valuesPosition, int variableCache)
             : base(lastVariable, valuesPosition)
         {
-            wrapperInstance = new List<PdfTextFragment>();
-            categoryDisposed = PdfContentStreamOperatorType.Stroke;
-            previousUserData = variableCache;
-            generatorCount = variableCache != -1 ? 1 : 0;
+            fragments = new List<PdfTextFragment>();
+            lastOperator = PdfContentStreamOperatorType.Stroke;
+            markedContentId = variableCache;
+            markedContentDepth = variableCache != -1 ? 1 : 0;
         }
 
         internal List<PdfTextFragment> Fragments
         {
             get
             {
-                return wrapperInstance;
+                return fragments;
             }
         }
 
-        internal void FreeStream(int lastVariable)
+        internal void SetMarkedContentId(int lastVariable)
         {
-            previousUserData = lastVariable;
+            markedContentId = lastVariable;
         }
 
-        internal void AddImage(PdfContentStreamContainer lastVariable)
+        internal void SetContentStreamContainer(PdfContentStreamContainer lastVariable)
         {
             contentStreamContainer = lastVariable;
         }
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.NetStandard
                         var mcid = props.InsertDrive(PdfNames.MCID, -1);
                         if (mcid != -1)
                         {
-                            if (previousUserData == -1) previousUserData = mcid;
+                            if (markedContentId == -1) markedContentId = mcid;
                         }
 
                     }
@@ -83,26 +83,26 @@ namespace Mivoza.Pdf.NetStandard
 
                 // Depth counting starts with the first property-list section that supplies an
                 // MCID, or with one opened while an inherited MCID is active.
-                if (previousUserData != -1)
-                    generatorCount++;
+                if (markedContentId != -1)
+                    markedContentDepth++;
             }
             else if (op == PdfContentStreamOperatorType.BeginMarkedContent)
             {
                 // A plain section adds a level only inside an active tagged section, so its
                 // matching end does not close the outer one early.
-                if (generatorCount > 0)
-                    generatorCount++;
+                if (markedContentDepth > 0)
+                    markedContentDepth++;
             }
             else if (op == PdfContentStreamOperatorType.EndMarkedContent)
             {
-                if (generatorCount > 0)
-                    generatorCount--;
+                if (markedContentDepth > 0)
+                    markedContentDepth--;
 
                 // Once depth is back to zero, later text gets -1, meaning it has no MCID. This
                 // also clears an MCID passed in by the constructor when the form closes a section
                 // it did not open.
-                if (generatorCount == 0)
-                    previousUserData = -1;
+                if (markedContentDepth == 0)
+                    markedContentId = -1;
 
             }
             else if (op == PdfContentStreamOperatorType.SaveGraphicsState)
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         // The nested parser starts with the current MCID, so text inside the form
                         // inherits the caller's tagged section.
-                        TextFragmentExtractionParser parser = new TextFragmentExtractionParser(new PdfFormXObject(xobject) as PdfContentStreamContainer, state, previousUserData);
+                        TextFragmentExtractionParser parser = new TextFragmentExtractionParser(new PdfFormXObject(xobject) as PdfContentStreamContainer, state, markedContentId);
 
                         // Link to the caller's resources and make the form's dictionary current so
                         // nested lookups resolve against the form. Both are undone right after
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.NetStandard
                         // order the form drew them.
                         for (int i = 0; i < parser.Fragments.Count; i++)
                         {
-                            wrapperInstance.Add(parser.Fragments[i]);
+                            fragments.Add(parser.Fragments[i]);
                         }
 
                     }
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosString text = objectOperands[0] as PdfCosString;
 
 
-                FreeResource(state, context as ExtractionResources, text, op, previousUserData);
+                AddStringFragment(state, context as ExtractionResources, text, op, markedContentId);
 
             }
             else if (op == PdfContentStreamOperatorType.ShowText3)
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 PdfCosString text = objectOperands[0] as PdfCosString;
 
-                FreeResource(state, context as ExtractionResources, text, op, previousUserData);
+                AddStringFragment(state, context as ExtractionResources, text, op, markedContentId);
             }
             else if (op == PdfContentStreamOperatorType.ShowText4)
             {
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 PdfCosString text = objectOperands[0] as PdfCosString;
 
-                FreeResource(state, context as ExtractionResources, text, op, previousUserData);
+                AddStringFragment(state, context as ExtractionResources, text, op, markedContentId);
             }
             else if (op == PdfContentStreamOperatorType.ShowText2)
             {
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.NetStandard
                         double spacing = 0;
                         // Each number is an adjustment in thousandths of text space. The running
                         // total is stored in the first corner's X of every glyph in the next
-                        // string, and AttachDrive subtracts it from that glyph's start. Example:
+                        // string, and LayoutFragment subtracts it from that glyph's start. Example:
                         // [(A) 120 (B)] starts B 120 units to the left.
                         for (int i = 0; i < array.Length; i++)
                         {
@@ -349,18 +349,18 @@ namespace Mivoza.Pdf.NetStandard
                         fragment.PostScriptFontName = state.AttachPath();
                         fragment.DisconnectServer = state.FontDictionary;
                         fragment.Glyphs = new PdfTextGlyphCollection(allGlyphs);
-                        fragment.MarkedContentIdentifier = previousUserData;
+                        fragment.MarkedContentIdentifier = markedContentId;
 
-                        wrapperInstance.Add(fragment);
+                        fragments.Add(fragment);
 
                         // The hook runs after the fragment is listed but before boxes and Text are
                         // filled in.
-                        ClonePackage(fragment, state);
+                        OnFragmentAdded(fragment, state);
 
                         if (resourceDictionary.FontMetrics.ContainsKey(state.FontDictionary))
                         {
                             PdfFontMetrics fontMetrics = resourceDictionary.FontMetrics[state.FontDictionary];
-                            AttachDrive(fragment, state, fontMetrics, resourceDictionary.Options);
+                            LayoutFragment(fragment, state, fontMetrics, resourceDictionary.Options);
                         }
 
                         // A trailing adjustment moves the position left by spacing*FontSize/1000.
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.NetStandard
 
             }
 
-            categoryDisposed = op;
+            lastOperator = op;
         }
 
         /// <summary>
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.NetStandard
         /// decoder. When there are no metrics, the fragment is kept without boxes or Text, and the
         /// line matrix is not advanced.
         /// </summary>
-        protected internal virtual void FreeResource(PdfGraphicsState lastVariable, ExtractionResources valuesPosition, PdfCosString variableCache, PdfContentStreamOperatorType variableLength, int userDataID)
+        protected internal virtual void AddStringFragment(PdfGraphicsState lastVariable, ExtractionResources valuesPosition, PdfCosString variableCache, PdfContentStreamOperatorType variableLength, int userDataID)
         {
             byte[] stringValue = variableCache.BinaryValue;
             if (lastVariable.FontDictionary != null)
@@ -405,20 +405,20 @@ namespace Mivoza.Pdf.NetStandard
                     fragment.Glyphs = new PdfTextGlyphCollection(glyphs);
                     fragment.MarkedContentIdentifier = userDataID;
 
-                    wrapperInstance.Add(fragment);
-                    ClonePackage(fragment, lastVariable);
+                    fragments.Add(fragment);
+                    OnFragmentAdded(fragment, lastVariable);
 
                     if (valuesPosition.FontMetrics.ContainsKey(lastVariable.FontDictionary))
                     {
                         PdfFontMetrics fontMetrics = valuesPosition.FontMetrics[lastVariable.FontDictionary];
-                        AttachDrive(fragment, lastVariable, fontMetrics, valuesPosition.Options);
+                        LayoutFragment(fragment, lastVariable, fontMetrics, valuesPosition.Options);
                     }
 
                 }
             }
         }
 
-        protected virtual void ClonePackage(PdfTextFragment lastVariable, PdfGraphicsState valuesPosition)
+        protected virtual void OnFragmentAdded(PdfTextFragment lastVariable, PdfGraphicsState valuesPosition)
         {
 
         }
@@ -443,7 +443,7 @@ namespace Mivoza.Pdf.NetStandard
         /// builds Text, inserting spaces at wide gaps. Widths here are in thousandths of the font
         /// size.
         /// </summary>
-        protected void AttachDrive(PdfTextFragment lastVariable, PdfGraphicsState valuesPosition, PdfFontMetrics variableCache, PdfTextExtractionOptions variableLength)
+        protected void LayoutFragment(PdfTextFragment lastVariable, PdfGraphicsState valuesPosition, PdfFontMetrics variableCache, PdfTextExtractionOptions variableLength)
         {
             lastVariable.FontMetrics = variableCache;
             PdfTextGlyphCollection textGlyphs = lastVariable.Glyphs;
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     // Clipping removes glyphs and their positions together, so indexes keep
                     // matching in the loop below.
-                    unscaledPositions = DeleteAssembly(textGlyphs, variableLength.SearchPlugin, variableLength.IncludePartialMatches, unscaledPositions);
+                    unscaledPositions = ClipGlyphsToRegion(textGlyphs, variableLength.SearchPlugin, variableLength.IncludePartialMatches, unscaledPositions);
                 }
 
             }
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Each earlier insert shifts later glyphs right by one, hence the index plus the
                 // count already inserted. Example: breaks at 3 and 7 go in at 3 and 8.
-                CleanDrive(textGlyphs, spaces[i] + i);
+                InsertSpaceGlyph(textGlyphs, spaces[i] + i);
             }
 
             lastVariable.Text = processedText.ToString();
@@ -646,7 +646,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Inserts a synthetic space glyph with a box bridging the gap. Its code is 0, so it cannot
         /// match a real space.
         /// </summary>
-        void CleanDrive(PdfTextGlyphCollection lastVariable, int valuesPosition)
+        void InsertSpaceGlyph(PdfTextGlyphCollection lastVariable, int valuesPosition)
         {
             PdfTextGlyph space = new PdfTextGlyph();
             space.Text = " ";
@@ -731,7 +731,7 @@ namespace Mivoza.Pdf.NetStandard
         /// matches are allowed. Returns the kept position pairs with starts rebased to the first
         /// kept glyph.
         /// </summary>
-        double[] DeleteAssembly(PdfTextGlyphCollection lastVariable, PdfStandardRectangle valuesPosition, bool variableCache, double[] variableLength)
+        double[] ClipGlyphsToRegion(PdfTextGlyphCollection lastVariable, PdfStandardRectangle valuesPosition, bool variableCache, double[] variableLength)
         {
             int glyphsInsideRegion = 0;
             List<double> newUnscaledPositions = new List<double>(variableLength.Length);

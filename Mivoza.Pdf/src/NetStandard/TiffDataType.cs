@@ -5,9 +5,9 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal enum TiffDataType
 	{
-		categoryInstance = 2,
-		fontEnabled = 3,
-		userDataCollection = 4,
-		rootId = 5
+		Ascii = 2,
+		Short = 3,
+		Long = 4,
+		Rational = 5
 	}
 }

@@ -7,143 +7,143 @@ using Mivoza.Pdf.Core.Filters;
 using Mivoza.Pdf.Imaging.Tiff;
 namespace Mivoza.Pdf.NetStandard {
     internal class TiffDirectory {
-        private bool lastVariable;
-        private TiffCompression valuesPosition;
-        private TiffPhotometricMode variableCache;
-        private int variableLength;
-        private BinaryStreamReader userDataID;
-        private Dictionary<TiffTagNumber, TiffIfdEntry> categoryDisposed;
-        private uint[] parentColor;
-        private uint[] nodePosition;
-        private List<byte[]> sessionCollection;
-        private List<byte[]> activeOptions;
-        private byte[] timerAvailable;
-        private uint[] activeTimer;
-        private uint[] uriMap;
+        private bool deferredLoading;
+        private TiffCompression compression;
+        private TiffPhotometricMode photometric;
+        private int predictor;
+        private BinaryStreamReader streamReader;
+        private Dictionary<TiffTagNumber, TiffIfdEntry> entries;
+        private uint[] stripOffsets;
+        private uint[] stripByteCounts;
+        private List<byte[]> strips;
+        private List<byte[]> tiles;
+        private byte[] colorMap;
+        private uint[] bitsPerSample;
+        private uint[] extraSamples;
         private bool maskHasAlpha;
         internal TiffDirectory(BinaryStreamReader userDataID, bool lastVariable) {
-            this.lastVariable = lastVariable;
-            this.userDataID = userDataID;
-            this.categoryDisposed = new Dictionary<TiffTagNumber, TiffIfdEntry>();
-            this.sessionCollection = new List<byte[]>();
-            this.activeOptions = new List<byte[]>();
+            this.deferredLoading = lastVariable;
+            this.streamReader = userDataID;
+            this.entries = new Dictionary<TiffTagNumber, TiffIfdEntry>();
+            this.strips = new List<byte[]>();
+            this.tiles = new List<byte[]>();
         }
-        internal Dictionary<TiffTagNumber, TiffIfdEntry> JoinSymbol {
-            get { return categoryDisposed; }
+        internal Dictionary<TiffTagNumber, TiffIfdEntry> Entries {
+            get { return entries; }
         }
-        internal List<byte[]> SortConnection {
-            get { return sessionCollection; }
+        internal List<byte[]> Strips {
+            get { return strips; }
         }
-        internal List<byte[]> DisconnectServer {
-            get { return activeOptions; }
+        internal List<byte[]> Tiles {
+            get { return tiles; }
         }
-        internal byte[] SearchOutline {
-            get { return timerAvailable; }
-            set { timerAvailable = value; }
+        internal byte[] ColorMap {
+            get { return colorMap; }
+            set { colorMap = value; }
         }
-        internal uint[] AllocateAspect {
-            get { return activeTimer; }
-            set { activeTimer = value; }
+        internal uint[] BitsPerSample {
+            get { return bitsPerSample; }
+            set { bitsPerSample = value; }
         }
-        internal uint[] ShowServer {
-            get { return uriMap; }
-            set { uriMap = value; }
+        internal uint[] ExtraSamples {
+            get { return extraSamples; }
+            set { extraSamples = value; }
         }
-        internal int CopyCondition {
+        internal int Width {
             get {
                 int result = -1;
-                if (categoryDisposed.ContainsKey(TiffTagNumber.variableCache)) {
-                    result = (int)categoryDisposed[TiffTagNumber.variableCache].CopyAction;
+                if (entries.ContainsKey(TiffTagNumber.ImageWidth)) {
+                    result = (int)entries[TiffTagNumber.ImageWidth].UnsignedValue;
                 }
                 return result;
             }
         }
-        internal int TestStream {
+        internal int Height {
             get {
                 int result = -1;
-                if (categoryDisposed.ContainsKey(TiffTagNumber.variableLength)) {
-                    result = (int)categoryDisposed[TiffTagNumber.variableLength].CopyAction;
+                if (entries.ContainsKey(TiffTagNumber.ImageLength)) {
+                    result = (int)entries[TiffTagNumber.ImageLength].UnsignedValue;
                 }
                 return result;
             }
         }
-        internal double DeployMenuItem {
+        internal double XResolution {
             get {
                 double result = 0.0;
-                if (categoryDisposed.ContainsKey(TiffTagNumber.nextFilter)) {
-                    result = (int)categoryDisposed[TiffTagNumber.nextFilter].SplitControl;
+                if (entries.ContainsKey(TiffTagNumber.XResolution)) {
+                    result = (int)entries[TiffTagNumber.XResolution].DoubleValue;
                 }
                 return result;
             }
         }
-        internal double SplitSelection {
+        internal double YResolution {
             get {
                 double result = 0.0;
-                if (categoryDisposed.ContainsKey(TiffTagNumber.logHeader)) {
-                    result = (int)categoryDisposed[TiffTagNumber.logHeader].SplitControl;
+                if (entries.ContainsKey(TiffTagNumber.YResolution)) {
+                    result = (int)entries[TiffTagNumber.YResolution].DoubleValue;
                 }
                 return result;
             }
         }
-        internal int SelectAssembly {
+        internal int TileWidth {
             get {
                 int result = -1;
-                if (categoryDisposed.ContainsKey(TiffTagNumber.previousWindow)) {
-                    result = (int)categoryDisposed[TiffTagNumber.previousWindow].CopyAction;
+                if (entries.ContainsKey(TiffTagNumber.TileWidth)) {
+                    result = (int)entries[TiffTagNumber.TileWidth].UnsignedValue;
                 }
                 return result;
             }
         }
-        internal int UnregisterPartition {
+        internal int TileLength {
             get {
                 int result = -1;
-                if (categoryDisposed.ContainsKey(TiffTagNumber.nameLength)) {
-                    result = (int)categoryDisposed[TiffTagNumber.nameLength].CopyAction;
+                if (entries.ContainsKey(TiffTagNumber.TileLength)) {
+                    result = (int)entries[TiffTagNumber.TileLength].UnsignedValue;
                 }
                 return result;
             }
         }
         internal void ReadDataLayout() {
-            if (categoryDisposed.ContainsKey(TiffTagNumber.dataInstance) && categoryDisposed.ContainsKey(TiffTagNumber.colorDisposed)) {
-                SortPciture();
-            } else if (categoryDisposed.ContainsKey(TiffTagNumber.filterInitialized) && categoryDisposed.ContainsKey(TiffTagNumber.previousMessage)) {
-                DeployClient();
+            if (entries.ContainsKey(TiffTagNumber.TileOffsets) && entries.ContainsKey(TiffTagNumber.TileByteCounts)) {
+                ReadTiles();
+            } else if (entries.ContainsKey(TiffTagNumber.StripOffsets) && entries.ContainsKey(TiffTagNumber.StripByteCounts)) {
+                ReadStrips();
             }
         }
-        internal void SortPciture() {
-            if (categoryDisposed.ContainsKey(TiffTagNumber.dataInstance) && categoryDisposed.ContainsKey(TiffTagNumber.colorDisposed)) {
-                TiffIfdEntry offsetsEntry = categoryDisposed[TiffTagNumber.dataInstance];
-                if (!IsWithinStream(0L, offsetsEntry.QuoteResource)) {
+        internal void ReadTiles() {
+            if (entries.ContainsKey(TiffTagNumber.TileOffsets) && entries.ContainsKey(TiffTagNumber.TileByteCounts)) {
+                TiffIfdEntry offsetsEntry = entries[TiffTagNumber.TileOffsets];
+                if (!IsWithinStream(0L, offsetsEntry.IntegerValue)) {
                     return;
                 }
-                uint[] stripOffsets = new uint[offsetsEntry.QuoteResource];
+                uint[] stripOffsets = new uint[offsetsEntry.IntegerValue];
                 int i;
                 if (stripOffsets.Length == 1) {
-                    stripOffsets[0] = offsetsEntry.CopyAction;
+                    stripOffsets[0] = offsetsEntry.UnsignedValue;
                 } else {
-                    long pos = userDataID.CopyAction.Seek(offsetsEntry.CopyAction, SeekOrigin.Begin);
+                    long pos = streamReader.CopyAction.Seek(offsetsEntry.UnsignedValue, SeekOrigin.Begin);
                     for (i = 0; i < stripOffsets.Length; i++) {
-                        if (offsetsEntry.CopyStream == TiffFieldType.variableCache) {
-                            stripOffsets[i] = userDataID.UpdateAspect();
+                        if (offsetsEntry.FieldType == TiffFieldType.Long) {
+                            stripOffsets[i] = streamReader.UpdateAspect();
                         } else {
-                            stripOffsets[i] = userDataID.SearchPlugin();
+                            stripOffsets[i] = streamReader.SearchPlugin();
                         }
                     }
                 }
-                TiffIfdEntry bytecountsEntry = categoryDisposed[TiffTagNumber.colorDisposed];
-                if (!IsWithinStream(0L, bytecountsEntry.QuoteResource)) {
+                TiffIfdEntry bytecountsEntry = entries[TiffTagNumber.TileByteCounts];
+                if (!IsWithinStream(0L, bytecountsEntry.IntegerValue)) {
                     return;
                 }
-                uint[] stripByteCounts = new uint[bytecountsEntry.QuoteResource];
+                uint[] stripByteCounts = new uint[bytecountsEntry.IntegerValue];
                 if (stripByteCounts.Length == 1) {
-                    stripByteCounts[0] = bytecountsEntry.CopyAction;
+                    stripByteCounts[0] = bytecountsEntry.UnsignedValue;
                 } else {
-                    long pos = userDataID.CopyAction.Seek(bytecountsEntry.CopyAction, SeekOrigin.Begin);
+                    long pos = streamReader.CopyAction.Seek(bytecountsEntry.UnsignedValue, SeekOrigin.Begin);
                     for (i = 0; i < stripByteCounts.Length; i++) {
-                        if (bytecountsEntry.CopyStream == TiffFieldType.variableCache) {
-                            stripByteCounts[i] = userDataID.UpdateAspect();
+                        if (bytecountsEntry.FieldType == TiffFieldType.Long) {
+                            stripByteCounts[i] = streamReader.UpdateAspect();
                         } else {
-                            stripByteCounts[i] = userDataID.SearchPlugin();
+                            stripByteCounts[i] = streamReader.SearchPlugin();
                         }
                     }
                 }
@@ -155,60 +155,60 @@ namespace Mivoza.Pdf.NetStandard {
                         return;
                     }
                     byte[] stripData = new byte[stripByteCounts[i]];
-                    long pos = userDataID.CopyAction.Seek(stripOffsets[i], SeekOrigin.Begin);
-                    if (userDataID.CopyAction.Read(stripData, 0, stripData.Length) != stripData.Length) {
+                    long pos = streamReader.CopyAction.Seek(stripOffsets[i], SeekOrigin.Begin);
+                    if (streamReader.CopyAction.Read(stripData, 0, stripData.Length) != stripData.Length) {
                         return;
                     }
-                    activeOptions.Add(stripData);
+                    tiles.Add(stripData);
                 }
             }
         }
-        private void CloseActivator() {
-            if (categoryDisposed.ContainsKey(TiffTagNumber.filterInitialized) && categoryDisposed.ContainsKey(TiffTagNumber.previousMessage)) {
-                TiffIfdEntry offsetsEntry = categoryDisposed[TiffTagNumber.filterInitialized];
-                if (!IsWithinStream(0L, offsetsEntry.QuoteResource)) {
-                    parentColor = null;
+        private void ReadStripOffsets() {
+            if (entries.ContainsKey(TiffTagNumber.StripOffsets) && entries.ContainsKey(TiffTagNumber.StripByteCounts)) {
+                TiffIfdEntry offsetsEntry = entries[TiffTagNumber.StripOffsets];
+                if (!IsWithinStream(0L, offsetsEntry.IntegerValue)) {
+                    stripOffsets = null;
                     return;
                 }
-                parentColor = new uint[offsetsEntry.QuoteResource];
+                stripOffsets = new uint[offsetsEntry.IntegerValue];
                 int i;
-                if (parentColor.Length == 1) {
-                    parentColor[0] = offsetsEntry.CopyAction;
+                if (stripOffsets.Length == 1) {
+                    stripOffsets[0] = offsetsEntry.UnsignedValue;
                 } else {
-                    long pos = userDataID.CopyAction.Seek(offsetsEntry.CopyAction, SeekOrigin.Begin);
-                    for (i = 0; i < parentColor.Length; i++) {
-                        if (offsetsEntry.CopyStream == TiffFieldType.variableCache) {
-                            parentColor[i] = userDataID.UpdateAspect();
+                    long pos = streamReader.CopyAction.Seek(offsetsEntry.UnsignedValue, SeekOrigin.Begin);
+                    for (i = 0; i < stripOffsets.Length; i++) {
+                        if (offsetsEntry.FieldType == TiffFieldType.Long) {
+                            stripOffsets[i] = streamReader.UpdateAspect();
                         } else {
-                            parentColor[i] = userDataID.SearchPlugin();
+                            stripOffsets[i] = streamReader.SearchPlugin();
                         }
                     }
                 }
-                TiffIfdEntry bytecountsEntry = categoryDisposed[TiffTagNumber.previousMessage];
-                if (!IsWithinStream(0L, bytecountsEntry.QuoteResource)) {
-                    parentColor = null;
+                TiffIfdEntry bytecountsEntry = entries[TiffTagNumber.StripByteCounts];
+                if (!IsWithinStream(0L, bytecountsEntry.IntegerValue)) {
+                    stripOffsets = null;
                     return;
                 }
-                nodePosition = new uint[bytecountsEntry.QuoteResource];
-                if (nodePosition.Length == 1) {
-                    nodePosition[0] = bytecountsEntry.CopyAction;
+                stripByteCounts = new uint[bytecountsEntry.IntegerValue];
+                if (stripByteCounts.Length == 1) {
+                    stripByteCounts[0] = bytecountsEntry.UnsignedValue;
                 } else {
-                    long pos = userDataID.CopyAction.Seek(bytecountsEntry.CopyAction, SeekOrigin.Begin);
-                    for (i = 0; i < nodePosition.Length; i++) {
-                        if (bytecountsEntry.CopyStream == TiffFieldType.variableCache) {
-                            nodePosition[i] = userDataID.UpdateAspect();
+                    long pos = streamReader.CopyAction.Seek(bytecountsEntry.UnsignedValue, SeekOrigin.Begin);
+                    for (i = 0; i < stripByteCounts.Length; i++) {
+                        if (bytecountsEntry.FieldType == TiffFieldType.Long) {
+                            stripByteCounts[i] = streamReader.UpdateAspect();
                         } else {
-                            nodePosition[i] = userDataID.SearchPlugin();
+                            stripByteCounts[i] = streamReader.SearchPlugin();
                         }
                     }
                 }
-                if (nodePosition.Length != parentColor.Length) {
-                    parentColor = null;
+                if (stripByteCounts.Length != stripOffsets.Length) {
+                    stripOffsets = null;
                 }
-                if (parentColor != null) {
-                    for (i = 0; i < parentColor.Length; i++) {
-                        if (!IsWithinStream(parentColor[i], nodePosition[i])) {
-                            parentColor = null;
+                if (stripOffsets != null) {
+                    for (i = 0; i < stripOffsets.Length; i++) {
+                        if (!IsWithinStream(stripOffsets[i], stripByteCounts[i])) {
+                            stripOffsets = null;
                             break;
                         }
                     }
@@ -216,170 +216,170 @@ namespace Mivoza.Pdf.NetStandard {
             }
         }
         private bool IsWithinStream(long offset, long length) {
-            long streamLength = userDataID.CopyAction.Length;
+            long streamLength = streamReader.CopyAction.Length;
             return offset >= 0 && length >= 0 && offset <= streamLength && length <= streamLength - offset;
         }
-        private void DeployClient() {
-            CloseActivator();
-            if (parentColor != null) {
-                for (int i = 0; i < parentColor.Length; i++) {
-                    byte[] stripData = new byte[nodePosition[i]];
-                    userDataID.CopyAction.Seek(parentColor[i], SeekOrigin.Begin);
-                    if (userDataID.CopyAction.Read(stripData, 0, stripData.Length) != stripData.Length) {
+        private void ReadStrips() {
+            ReadStripOffsets();
+            if (stripOffsets != null) {
+                for (int i = 0; i < stripOffsets.Length; i++) {
+                    byte[] stripData = new byte[stripByteCounts[i]];
+                    streamReader.CopyAction.Seek(stripOffsets[i], SeekOrigin.Begin);
+                    if (streamReader.CopyAction.Read(stripData, 0, stripData.Length) != stripData.Length) {
                         return;
                     }
-                    sessionCollection.Add(stripData);
+                    strips.Add(stripData);
                 }
             }
         }
-        internal void FormatDrive() {
-            if (categoryDisposed.ContainsKey(TiffTagNumber.activeName)) {
-                TiffIfdEntry colormapEntry = categoryDisposed[TiffTagNumber.activeName];
-                if (!IsWithinStream(0L, colormapEntry.QuoteResource)) {
+        internal void ReadColorMap() {
+            if (entries.ContainsKey(TiffTagNumber.ColorMap)) {
+                TiffIfdEntry colormapEntry = entries[TiffTagNumber.ColorMap];
+                if (!IsWithinStream(0L, colormapEntry.IntegerValue)) {
                     return;
                 }
-                timerAvailable = new byte[colormapEntry.QuoteResource];
-                int n = colormapEntry.QuoteResource / 3;
-                long pos = userDataID.CopyAction.Seek(colormapEntry.CopyAction, SeekOrigin.Begin);
+                colorMap = new byte[colormapEntry.IntegerValue];
+                int n = colormapEntry.IntegerValue / 3;
+                long pos = streamReader.CopyAction.Seek(colormapEntry.UnsignedValue, SeekOrigin.Begin);
                 byte[] buffer2 = new byte[2];
                 for (int i = 0; i < n; i++) {
-                    userDataID.CopyAction.Read(buffer2, 0, buffer2.Length);
+                    streamReader.CopyAction.Read(buffer2, 0, buffer2.Length);
                     int v = 256 * buffer2[0] + buffer2[1];
-                    timerAvailable[3 * i] = v > 255 ? (byte)(255 * v / 65535.0 + 0.5) : (byte)v;
+                    colorMap[3 * i] = v > 255 ? (byte)(255 * v / 65535.0 + 0.5) : (byte)v;
                 }
                 for (int i = 0; i < n; i++) {
-                    userDataID.CopyAction.Read(buffer2, 0, buffer2.Length);
+                    streamReader.CopyAction.Read(buffer2, 0, buffer2.Length);
                     int v = 256 * buffer2[0] + buffer2[1];
-                    timerAvailable[3 * i + 1] = v > 255 ? (byte)(255 * v / 65535.0 + 0.5) : (byte)v;
+                    colorMap[3 * i + 1] = v > 255 ? (byte)(255 * v / 65535.0 + 0.5) : (byte)v;
                 }
                 for (int i = 0; i < n; i++) {
-                    int numBytes = userDataID.CopyAction.Read(buffer2, 0, buffer2.Length);
+                    int numBytes = streamReader.CopyAction.Read(buffer2, 0, buffer2.Length);
                     int v = 256 * buffer2[0] + buffer2[1];
-                    timerAvailable[3 * i + 2] = v > 255 ? (byte)(255 * v / 65535.0 + 0.5) : (byte)v;
+                    colorMap[3 * i + 2] = v > 255 ? (byte)(255 * v / 65535.0 + 0.5) : (byte)v;
                 }
             }
         }
         internal void ReadBitsPerSample() {
-            if (categoryDisposed.ContainsKey(TiffTagNumber.userDataID)) {
-                TiffIfdEntry bitspersampleEntry = categoryDisposed[TiffTagNumber.userDataID];
-                if (bitspersampleEntry.QuoteResource == 1) {
-                    activeTimer = new uint[1];
-                    activeTimer[0] = bitspersampleEntry.CopyAction;
+            if (entries.ContainsKey(TiffTagNumber.BitsPerSample)) {
+                TiffIfdEntry bitspersampleEntry = entries[TiffTagNumber.BitsPerSample];
+                if (bitspersampleEntry.IntegerValue == 1) {
+                    bitsPerSample = new uint[1];
+                    bitsPerSample[0] = bitspersampleEntry.UnsignedValue;
                 } else {
-                    userDataID.CopyAction.Seek(bitspersampleEntry.CopyAction, SeekOrigin.Begin);
-                    activeTimer = new uint[bitspersampleEntry.QuoteResource];
-                    for (int i = 0; i < bitspersampleEntry.QuoteResource; i++) {
-                        if (bitspersampleEntry.CopyStream == TiffFieldType.valuesPosition) {
-                            activeTimer[i] = userDataID.SearchPlugin();
+                    streamReader.CopyAction.Seek(bitspersampleEntry.UnsignedValue, SeekOrigin.Begin);
+                    bitsPerSample = new uint[bitspersampleEntry.IntegerValue];
+                    for (int i = 0; i < bitspersampleEntry.IntegerValue; i++) {
+                        if (bitspersampleEntry.FieldType == TiffFieldType.Short) {
+                            bitsPerSample[i] = streamReader.SearchPlugin();
                         } else {
-                            activeTimer[i] = userDataID.UpdateAspect();
+                            bitsPerSample[i] = streamReader.UpdateAspect();
                         }
                     }
                 }
             }
         }
         internal void ReadSampleValues() {
-            if (categoryDisposed.ContainsKey(TiffTagNumber.rootFilter)) {
-                TiffIfdEntry samplevaluesEntry = categoryDisposed[TiffTagNumber.rootFilter];
-                if (samplevaluesEntry.QuoteResource == 1) {
-                    uriMap = new uint[1];
-                    uriMap[0] = samplevaluesEntry.CopyAction;
+            if (entries.ContainsKey(TiffTagNumber.ExtraSamples)) {
+                TiffIfdEntry samplevaluesEntry = entries[TiffTagNumber.ExtraSamples];
+                if (samplevaluesEntry.IntegerValue == 1) {
+                    extraSamples = new uint[1];
+                    extraSamples[0] = samplevaluesEntry.UnsignedValue;
                 } else {
-                    userDataID.CopyAction.Seek(samplevaluesEntry.CopyAction, SeekOrigin.Begin);
-                    uriMap = new uint[samplevaluesEntry.QuoteResource];
-                    for (int i = 0; i < samplevaluesEntry.QuoteResource; i++) {
-                        if (samplevaluesEntry.CopyStream == TiffFieldType.valuesPosition) {
-                            uriMap[i] = userDataID.SearchPlugin();
+                    streamReader.CopyAction.Seek(samplevaluesEntry.UnsignedValue, SeekOrigin.Begin);
+                    extraSamples = new uint[samplevaluesEntry.IntegerValue];
+                    for (int i = 0; i < samplevaluesEntry.IntegerValue; i++) {
+                        if (samplevaluesEntry.FieldType == TiffFieldType.Short) {
+                            extraSamples[i] = streamReader.SearchPlugin();
                         } else {
-                            uriMap[i] = userDataID.UpdateAspect();
+                            extraSamples[i] = streamReader.UpdateAspect();
                         }
                     }
                 }
             }
         }
-        internal PdfCosStream FreeConfig(bool lastVariable) {
+        internal PdfCosStream CreateImageStream(bool lastVariable) {
             TiffIfdEntry colorspaceEntry = null;
-            variableCache = TiffPhotometricMode.lastVariable;
-            if (!categoryDisposed.ContainsKey(TiffTagNumber.parentColor)) {
+            photometric = TiffPhotometricMode.WhiteIsZero;
+            if (!entries.ContainsKey(TiffTagNumber.PhotometricInterpretation)) {
                 throw new TiffDecodeException("Invalid TIFF frame, unknown colorspace.");
             }
-            colorspaceEntry = categoryDisposed[TiffTagNumber.parentColor];
-            variableCache = (TiffPhotometricMode)(int)colorspaceEntry.CopyAction;
-            valuesPosition = TiffCompression.Uncompressed;
-            if (categoryDisposed.ContainsKey(TiffTagNumber.categoryDisposed)) {
-                TiffIfdEntry compressionEntry = categoryDisposed[TiffTagNumber.categoryDisposed];
-                valuesPosition = (TiffCompression)(int)compressionEntry.CopyAction;
+            colorspaceEntry = entries[TiffTagNumber.PhotometricInterpretation];
+            photometric = (TiffPhotometricMode)(int)colorspaceEntry.UnsignedValue;
+            compression = TiffCompression.Uncompressed;
+            if (entries.ContainsKey(TiffTagNumber.Compression)) {
+                TiffIfdEntry compressionEntry = entries[TiffTagNumber.Compression];
+                compression = (TiffCompression)(int)compressionEntry.UnsignedValue;
             }
-            variableLength = 1;
-            if (categoryDisposed.ContainsKey(TiffTagNumber.variableEnabled)) {
-                TiffIfdEntry samplesperpixelEntry = categoryDisposed[TiffTagNumber.variableEnabled];
-                variableLength = (int)samplesperpixelEntry.CopyAction;
+            predictor = 1;
+            if (entries.ContainsKey(TiffTagNumber.Predictor)) {
+                TiffIfdEntry samplesperpixelEntry = entries[TiffTagNumber.Predictor];
+                predictor = (int)samplesperpixelEntry.UnsignedValue;
             }
-            PdfCosStream result = GenerateDomain(valuesPosition, variableLength, variableCache, lastVariable);
-            switch (variableCache) {
-                case TiffPhotometricMode.lastVariable:
-                case TiffPhotometricMode.valuesPosition:
+            PdfCosStream result = BuildImageStream(compression, predictor, photometric, lastVariable);
+            switch (photometric) {
+                case TiffPhotometricMode.WhiteIsZero:
+                case TiffPhotometricMode.BlackIsZero:
                     result[PdfNames.ColorSpace] = PdfNames.DeviceGray;
                     break;
-                case TiffPhotometricMode.variableCache:
+                case TiffPhotometricMode.RGB:
                     result[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
                     break;
-                case TiffPhotometricMode.variableLength:
-                    if (timerAvailable != null) {
+                case TiffPhotometricMode.Palette:
+                    if (colorMap != null) {
                         PdfCosStream paletteStream = new PdfCosStream();
                         paletteStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                        paletteStream.InternalStream = Filter.QuoteResource(new MemoryStream(timerAvailable));
+                        paletteStream.InternalStream = Filter.QuoteResource(new MemoryStream(colorMap));
                         PdfCosArray indexedArray = new PdfCosArray();
                         indexedArray.Add(PdfNames.Indexed);
                         indexedArray.Add(PdfNames.DeviceRGB);
-                        indexedArray.Add(new PdfCosNumber(timerAvailable.Length / 3 - 1));
+                        indexedArray.Add(new PdfCosNumber(colorMap.Length / 3 - 1));
                         indexedArray.Add(paletteStream);
                         result[PdfNames.ColorSpace] = indexedArray;
                     } else {
                         result[PdfNames.ColorSpace] = PdfNames.DeviceGray;
                     }
                     break;
-                case TiffPhotometricMode.categoryDisposed:
+                case TiffPhotometricMode.CMYK:
                     result[PdfNames.ColorSpace] = PdfNames.DeviceCMYK;
                     break;
             }
             return result;
         }
-        private PdfCosStream GenerateDomain(TiffCompression lastVariable, int valuesPosition, TiffPhotometricMode variableCache, bool variableLength) {
+        private PdfCosStream BuildImageStream(TiffCompression lastVariable, int valuesPosition, TiffPhotometricMode variableCache, bool variableLength) {
             PdfCosStream result = null;
-            if (!this.lastVariable) {
+            if (!this.deferredLoading) {
                 result = new PdfCosStream();
             } else {
-                result = new DeferredLengthStream(userDataID.CopyAction, (uriMap != null) ? false : variableLength);
-                ((DeferredLengthStream)result).sessionCollection += DisableForm;
+                result = new DeferredLengthStream(streamReader.CopyAction, (extraSamples != null) ? false : variableLength);
+                ((DeferredLengthStream)result).sessionCollection += WriteImageData;
             }
             result[PdfNames.Subtype] = PdfNames.Image;
-            result[PdfNames.Width] = new PdfCosNumber(CopyCondition);
-            result[PdfNames.Height] = new PdfCosNumber(TestStream);
-            if (activeTimer != null) {
-                result[PdfNames.BitsPerComponent] = new PdfCosNumber(activeTimer[0]);
+            result[PdfNames.Width] = new PdfCosNumber(Width);
+            result[PdfNames.Height] = new PdfCosNumber(Height);
+            if (bitsPerSample != null) {
+                result[PdfNames.BitsPerComponent] = new PdfCosNumber(bitsPerSample[0]);
             } else if (lastVariable == TiffCompression.Group3Fax || lastVariable == TiffCompression.Group4Fax) {
                 result[PdfNames.BitsPerComponent] = new PdfCosNumber(1);
             } else {
                 throw new TiffDecodeException("BitsPerComponent cannot be determined for TIFF image.");
             }
             Stream pixelMask16bit = null;
-            if (uriMap != null) {
+            if (extraSamples != null) {
                 pixelMask16bit = new PdfBlockStream();
                 maskHasAlpha = false;
             }
             PdfBlockStream imageData = new PdfBlockStream();
             switch (lastVariable) {
                 case TiffCompression.Uncompressed:
-                    if (!this.lastVariable) {
-                        if (uriMap != null) {
-                            for (int i = 0; i < sessionCollection.Count; i++) {
-                                Stream inputStream = new MemoryStream(sessionCollection[i]);
-                                SelectConfig(inputStream, variableCache, pixelMask16bit).WriteTo(imageData);
+                    if (!this.deferredLoading) {
+                        if (extraSamples != null) {
+                            for (int i = 0; i < strips.Count; i++) {
+                                Stream inputStream = new MemoryStream(strips[i]);
+                                ExtractRgbAndAlpha(inputStream, variableCache, pixelMask16bit).WriteTo(imageData);
                             }
                         } else {
-                            for (int i = 0; i < sessionCollection.Count; i++) {
-                                imageData.Write(sessionCollection[i], 0, sessionCollection[i].Length);
+                            for (int i = 0; i < strips.Count; i++) {
+                                imageData.Write(strips[i], 0, strips[i].Length);
                             }
                         }
                         imageData.Position = 0L;
@@ -389,11 +389,11 @@ namespace Mivoza.Pdf.NetStandard {
                     break;
                 case TiffCompression.AdobeDeflate:
                 case TiffCompression.Zip:
-                    if (!this.lastVariable) {
-                        for (int i = 0; i < sessionCollection.Count; i++) {
-                            PdfBlockStream flateResult = Filter.SplitControl(new MemoryStream(sessionCollection[i]));
-                            if (uriMap != null) {
-                                flateResult = SelectConfig(flateResult, variableCache, pixelMask16bit);
+                    if (!this.deferredLoading) {
+                        for (int i = 0; i < strips.Count; i++) {
+                            PdfBlockStream flateResult = Filter.SplitControl(new MemoryStream(strips[i]));
+                            if (extraSamples != null) {
+                                flateResult = ExtractRgbAndAlpha(flateResult, variableCache, pixelMask16bit);
                             }
                             flateResult.WriteTo(imageData);
                         }
@@ -404,32 +404,32 @@ namespace Mivoza.Pdf.NetStandard {
                     break;
                 case TiffCompression.LZW:
                     result[PdfNames.Filter] = PdfNames.FlateDecode;
-                    if (!this.lastVariable) {
+                    if (!this.deferredLoading) {
                         PdfCosDictionary lzwParameters = new PdfCosDictionary();
-                        lzwParameters[PdfNames.Colors] = new PdfCosNumber(activeTimer.Length);
-                        lzwParameters[PdfNames.BitsPerComponent] = new PdfCosNumber(activeTimer[0]);
+                        lzwParameters[PdfNames.Colors] = new PdfCosNumber(bitsPerSample.Length);
+                        lzwParameters[PdfNames.BitsPerComponent] = new PdfCosNumber(bitsPerSample[0]);
                         lzwParameters[PdfNames.Columns] = result[PdfNames.Width];
                         lzwParameters[PdfNames.Predictor] = new PdfCosNumber(2);
                         LzwFilter lzwFilter = new LzwFilter(null);
-                        for (int i = 0; i < sessionCollection.Count; i++) {
+                        for (int i = 0; i < strips.Count; i++) {
                             lzwFilter.QuoteResource(null, false);
-                            PdfBlockStream lzwResult = lzwFilter.PublishServer(new MemoryStream(sessionCollection[i]));
+                            PdfBlockStream lzwResult = lzwFilter.PublishServer(new MemoryStream(strips[i]));
                             if (valuesPosition == 2) {
                                 PdfBlockStream result2 = new PdfBlockStream();
                                 Filter.SplitQueue(lzwResult, lzwParameters, result2);
                                 lzwResult = result2;
                             }
-                            if (uriMap != null) {
-                                lzwResult = SelectConfig(lzwResult, variableCache, pixelMask16bit);
+                            if (extraSamples != null) {
+                                lzwResult = ExtractRgbAndAlpha(lzwResult, variableCache, pixelMask16bit);
                             }
                             lzwResult.WriteTo(imageData);
                         }
                         imageData.Position = 0L;
-                        if (activeTimer[0] == 1) {
-                            CcittEncoder ccittFilter = new CcittEncoder(CopyCondition, TestStream, imageData, variableCache == TiffPhotometricMode.lastVariable);
+                        if (bitsPerSample[0] == 1) {
+                            CcittEncoder ccittFilter = new CcittEncoder(Width, Height, imageData, variableCache == TiffPhotometricMode.WhiteIsZero);
                             result.InternalStream = ccittFilter.Encode();
                             PdfCosDictionary ccittParameters = new PdfCosDictionary();
-                            ccittParameters[PdfNames.Columns] = new PdfCosNumber(CopyCondition);
+                            ccittParameters[PdfNames.Columns] = new PdfCosNumber(Width);
                             ccittParameters[PdfNames.K] = new PdfCosNumber(-1.0);
                             ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(false);
                             result[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
@@ -443,40 +443,40 @@ namespace Mivoza.Pdf.NetStandard {
                 case TiffCompression.Group3Fax:
                 case TiffCompression.Group4Fax: {
                         PdfCosDictionary ccittParameters = new PdfCosDictionary();
-                        ccittParameters[PdfNames.Columns] = new PdfCosNumber(CopyCondition);
+                        ccittParameters[PdfNames.Columns] = new PdfCosNumber(Width);
                         ccittParameters[PdfNames.K] = new PdfCosNumber((lastVariable == TiffCompression.Group3Fax) ? 0 : ((lastVariable == TiffCompression.CCITT1D) ? 1 : (-1)));
-                        if (variableCache == TiffPhotometricMode.lastVariable) {
+                        if (variableCache == TiffPhotometricMode.WhiteIsZero) {
                             ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(true);
                         } else {
                             ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(false);
                         }
-                        if (!this.lastVariable) {
+                        if (!this.deferredLoading) {
                             if (lastVariable == TiffCompression.Group4Fax || lastVariable == TiffCompression.CCITT1D) {
                                 int nRowsPerStrip = 0;
                                 int rowStart = 1;
-                                if (categoryDisposed.ContainsKey(TiffTagNumber.messageAvailable)) {
-                                    nRowsPerStrip = (int)categoryDisposed[TiffTagNumber.messageAvailable].CopyAction;
+                                if (entries.ContainsKey(TiffTagNumber.RowsPerStrip)) {
+                                    nRowsPerStrip = (int)entries[TiffTagNumber.RowsPerStrip].UnsignedValue;
                                 }
-                                if (categoryDisposed.ContainsKey(TiffTagNumber.timerAvailable)) {
-                                    rowStart = (int)categoryDisposed[TiffTagNumber.timerAvailable].CopyAction;
+                                if (entries.ContainsKey(TiffTagNumber.FillOrder)) {
+                                    rowStart = (int)entries[TiffTagNumber.FillOrder].UnsignedValue;
                                 }
-                                TiffCcittConverter dataStream = new TiffCcittConverter(lastVariable, CopyCondition, TestStream, nRowsPerStrip, sessionCollection, rowStart);
+                                TiffCcittConverter dataStream = new TiffCcittConverter(lastVariable, Width, Height, nRowsPerStrip, strips, rowStart);
                                 imageData = dataStream.ListResource();
                             } else {
-                                if (categoryDisposed.ContainsKey(TiffTagNumber.messageAvailable)) {
-                                    ccittParameters[PdfNames.Rows] = new PdfCosNumber(categoryDisposed[TiffTagNumber.messageAvailable].CopyAction);
+                                if (entries.ContainsKey(TiffTagNumber.RowsPerStrip)) {
+                                    ccittParameters[PdfNames.Rows] = new PdfCosNumber(entries[TiffTagNumber.RowsPerStrip].UnsignedValue);
                                 }
                                 CcittFaxDecoder reader = new CcittFaxDecoder(ccittParameters);
-                                for (int i = 0; i < sessionCollection.Count; i++) {
+                                for (int i = 0; i < strips.Count; i++) {
                                     PdfBlockStream result2 = new PdfBlockStream();
-                                    reader.SaveOptions(new PdfMemoryStream(sessionCollection[i]), result2);
+                                    reader.SaveOptions(new PdfMemoryStream(strips[i]), result2);
                                     result2.WriteTo(imageData);
                                     reader.UnregisterDeployment();
                                 }
                                 ccittParameters[PdfNames.Rows] = null;
                             }
                             imageData.Position = 0L;
-                            CcittEncoder ccittEncoder = new CcittEncoder(CopyCondition, TestStream, imageData, false);
+                            CcittEncoder ccittEncoder = new CcittEncoder(Width, Height, imageData, false);
                             result.InternalStream = ccittEncoder.Encode();
                         }
                         result[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
@@ -492,34 +492,34 @@ namespace Mivoza.Pdf.NetStandard {
             if (pixelMask16bit != null && !maskHasAlpha) {
                 pixelMask16bit.SetLength(0L);
             }
-            if (pixelMask16bit != null && pixelMask16bit.Length > 0L || (this.lastVariable && uriMap != null)) {
+            if (pixelMask16bit != null && pixelMask16bit.Length > 0L || (this.deferredLoading && extraSamples != null)) {
                 PdfCosStream sMask = null;
-                if (this.lastVariable) {
-                    sMask = new DeferredLengthStream(userDataID.CopyAction, variableLength);
-                    ((DeferredLengthStream)sMask).sessionCollection += RemovePlugin;
+                if (this.deferredLoading) {
+                    sMask = new DeferredLengthStream(streamReader.CopyAction, variableLength);
+                    ((DeferredLengthStream)sMask).sessionCollection += WriteAlphaData;
                 } else {
                     sMask = new PdfCosStream();
                 }
-                sMask[PdfNames.Width] = new PdfCosNumber(CopyCondition);
-                sMask[PdfNames.Height] = new PdfCosNumber(TestStream);
+                sMask[PdfNames.Width] = new PdfCosNumber(Width);
+                sMask[PdfNames.Height] = new PdfCosNumber(Height);
                 sMask[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
                 sMask[PdfNames.Subtype] = PdfNames.Image;
                 sMask[PdfNames.ColorSpace] = PdfNames.DeviceGray;
                 sMask[PdfNames.Filter] = PdfNames.FlateDecode;
-                if (!this.lastVariable) {
+                if (!this.deferredLoading) {
                     sMask.InternalStream = Filter.QuoteResource(pixelMask16bit);
                 }
                 result[PdfNames.SMask] = sMask;
             }
             return result;
         }
-        private PdfBlockStream SelectConfig(Stream lastVariable, TiffPhotometricMode valuesPosition, Stream variableCache) {
+        private PdfBlockStream ExtractRgbAndAlpha(Stream lastVariable, TiffPhotometricMode valuesPosition, Stream variableCache) {
             PdfBlockStream result = new PdfBlockStream();
             int inputStride = 0;
             int outputStride = 0;
-            int width = CopyCondition;
+            int width = Width;
             bool hasAlpha = false;
-            if (valuesPosition == TiffPhotometricMode.variableCache) {
+            if (valuesPosition == TiffPhotometricMode.RGB) {
                 inputStride = 4 * width;
                 outputStride = 3 * width;
             }
@@ -544,9 +544,9 @@ namespace Mivoza.Pdf.NetStandard {
             }
             return result;
         }
-        private void DisableForm(Stream lastVariable, PdfSaveContext valuesPosition, long variableCache) {
-            CloseActivator();
-            if (parentColor == null) {
+        private void WriteImageData(Stream lastVariable, PdfSaveContext valuesPosition, long variableCache) {
+            ReadStripOffsets();
+            if (stripOffsets == null) {
                 return;
             }
             const int bufSize = 1024 * 1024;
@@ -557,17 +557,17 @@ namespace Mivoza.Pdf.NetStandard {
             ZlibStreamCodec tempWriter = new ZlibStreamCodec(rgbStream, ZlibCodecMode.Compress, DeflateCompressionLevel.Default);
             int numBytesRead = 0;
             int mainWidth = 0;
-            TiffCompression compression = this.valuesPosition;
+            TiffCompression compression = this.compression;
             int i;
             switch (compression) {
                 case TiffCompression.Uncompressed:
                     valuesPosition.SecurityHandler.CloseActivator((int)variableCache, 0);
-                    for (i = 0; i < parentColor.Length; i++) {
-                        long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                        SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
+                    for (i = 0; i < stripOffsets.Length; i++) {
+                        long ret = lastVariable.Seek(stripOffsets[i], SeekOrigin.Begin);
+                        SubStream inStream = new SubStream(lastVariable, stripByteCounts[i]);
                         numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                         while (numBytesRead > 0) {
-                            if (uriMap != null) {
+                            if (extraSamples != null) {
                                 mainWidth = 0;
                                 for (int j = 0; j < numBytesRead; j += 4) {
                                     workingBuffer[mainWidth++] = inBuffer[j];
@@ -598,16 +598,16 @@ namespace Mivoza.Pdf.NetStandard {
                         PdfMemoryStream memoryStream = new PdfMemoryStream(1024 * 1024 * 8);
                         ZlibStreamCodec reader2 = new ZlibStreamCodec(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.Default);
                         valuesPosition.SecurityHandler.CloseActivator((int)variableCache, 0);
-                        for (i = 0; i < parentColor.Length; i++) {
-                            long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                            SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
+                        for (i = 0; i < stripOffsets.Length; i++) {
+                            long ret = lastVariable.Seek(stripOffsets[i], SeekOrigin.Begin);
+                            SubStream inStream = new SubStream(lastVariable, stripByteCounts[i]);
                             numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                             while (numBytesRead > 0) {
                                 memoryStream.Position = 0L;
                                 int readNumBytes = reader2.ChangePlugin(inBuffer, 0, numBytesRead);
                                 workingBuffer2 = memoryStream.Buffer;
                                 numBytes = memoryStream.Position;
-                                if (uriMap != null) {
+                                if (extraSamples != null) {
                                     mainWidth = 0;
                                     int j;
                                     for (j = 0; j < numBytes; j += 4) {
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.NetStandard {
                             workingBuffer2 = memoryStream.Buffer;
                             numBytes = memoryStream.Position;
                             if (numBytes > 0) {
-                                if (uriMap != null) {
+                                if (extraSamples != null) {
                                     mainWidth = 0;
                                     for (int k = 0; k < numBytes; k += 4) {
                                         workingBuffer[mainWidth++] = workingBuffer2[k];
@@ -673,25 +673,25 @@ namespace Mivoza.Pdf.NetStandard {
                         int sampleRow = 0;
                         int vows = 0;
                         int numSamplesPerPixel = 1;
-                        TiffPhotometricMode colorProfileColorSpace = this.variableCache;
-                        if (colorProfileColorSpace == TiffPhotometricMode.variableCache) {
+                        TiffPhotometricMode colorProfileColorSpace = this.photometric;
+                        if (colorProfileColorSpace == TiffPhotometricMode.RGB) {
                             numSamplesPerPixel = 3;
-                        } else if (colorProfileColorSpace == TiffPhotometricMode.categoryDisposed) {
+                        } else if (colorProfileColorSpace == TiffPhotometricMode.CMYK) {
                             numSamplesPerPixel = 4;
                         }
-                        if (uriMap != null) {
+                        if (extraSamples != null) {
                             numSamplesPerPixel++;
                         }
-                        int width = CopyCondition;
+                        int width = Width;
                         valuesPosition.SecurityHandler.CloseActivator((int)variableCache, 0);
-                        for (i = 0; i < parentColor.Length; i++) {
+                        for (i = 0; i < stripOffsets.Length; i++) {
                             sample[4] = sample[3] = sample[2] = sample[1] = sample[0] = 0;
                             sampleRow = 0;
                             vows = 0;
                             decoder.QuoteResource(null, true);
                             decoder.BeginDecode();
-                            long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                            SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
+                            long ret = lastVariable.Seek(stripOffsets[i], SeekOrigin.Begin);
+                            SubStream inStream = new SubStream(lastVariable, stripByteCounts[i]);
                             numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                             while (numBytesRead > 0) {
                                 decoderInStream.Position = 0L;
@@ -700,7 +700,7 @@ namespace Mivoza.Pdf.NetStandard {
                                 decoder.Decode(decoderInStream, decoderOutStream);
                                 workingBuffer2 = decoderOutStream.Buffer;
                                 numBytes = decoderOutStream.Position;
-                                if (variableLength == 2) {
+                                if (predictor == 2) {
                                     for (int j = 0; j < numBytes; j++) {
                                         vows = j % numSamplesPerPixel;
                                         workingBuffer2[j] = (byte)((workingBuffer2[j] + sample[vows]) % 256);
@@ -714,7 +714,7 @@ namespace Mivoza.Pdf.NetStandard {
                                         }
                                     }
                                 }
-                                if (uriMap != null) {
+                                if (extraSamples != null) {
                                     mainWidth = 0;
                                     for (int j = 0; j < numBytes; j += 4) {
                                         workingBuffer[mainWidth++] = workingBuffer2[j];
@@ -747,36 +747,36 @@ namespace Mivoza.Pdf.NetStandard {
                 case TiffCompression.Group3Fax:
                 case TiffCompression.Group4Fax: {
                         PdfCosDictionary ccittParameters = new PdfCosDictionary();
-                        ccittParameters[PdfNames.Columns] = new PdfCosNumber(CopyCondition);
-                        ccittParameters[PdfNames.K] = new PdfCosNumber((this.valuesPosition == TiffCompression.CCITT1D) ? 1 : ((this.valuesPosition == TiffCompression.Group3Fax) ? 0 : (-1)));
-                        if (this.variableCache == TiffPhotometricMode.lastVariable) {
+                        ccittParameters[PdfNames.Columns] = new PdfCosNumber(Width);
+                        ccittParameters[PdfNames.K] = new PdfCosNumber((this.compression == TiffCompression.CCITT1D) ? 1 : ((this.compression == TiffCompression.Group3Fax) ? 0 : (-1)));
+                        if (this.photometric == TiffPhotometricMode.WhiteIsZero) {
                             ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(true);
                         } else {
                             ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(false);
                         }
                         int nRowsPerStrip = 0;
                         int rowStart = 1;
-                        if (categoryDisposed.ContainsKey(TiffTagNumber.messageAvailable)) {
-                            nRowsPerStrip = (int)categoryDisposed[TiffTagNumber.messageAvailable].CopyAction;
+                        if (entries.ContainsKey(TiffTagNumber.RowsPerStrip)) {
+                            nRowsPerStrip = (int)entries[TiffTagNumber.RowsPerStrip].UnsignedValue;
                         }
-                        if (categoryDisposed.ContainsKey(TiffTagNumber.timerAvailable)) {
-                            rowStart = (int)categoryDisposed[TiffTagNumber.timerAvailable].CopyAction;
+                        if (entries.ContainsKey(TiffTagNumber.FillOrder)) {
+                            rowStart = (int)entries[TiffTagNumber.FillOrder].UnsignedValue;
                         }
                         PdfBlockStream imageData = new PdfBlockStream();
-                        if (this.valuesPosition == TiffCompression.Group4Fax || this.valuesPosition == TiffCompression.CCITT1D) {
+                        if (this.compression == TiffCompression.Group4Fax || this.compression == TiffCompression.CCITT1D) {
                             List<byte[]> stripData = new List<byte[]>();
-                            int mainHeight = TestStream;
-                            int mainNumRowsPerStrip = TestStream;
-                            for (int i2 = 0; i2 < parentColor.Length; i2++) {
-                                long ret = lastVariable.Seek(parentColor[i2], SeekOrigin.Begin);
-                                byte[] buffer2 = new byte[nodePosition[i2]];
+                            int mainHeight = Height;
+                            int mainNumRowsPerStrip = Height;
+                            for (int i2 = 0; i2 < stripOffsets.Length; i2++) {
+                                long ret = lastVariable.Seek(stripOffsets[i2], SeekOrigin.Begin);
+                                byte[] buffer2 = new byte[stripByteCounts[i2]];
                                 int num = lastVariable.Read(buffer2, 0, buffer2.Length);
                                 stripData.Clear();
                                 stripData.Add(buffer2);
                                 if (nRowsPerStrip != 0) {
                                     mainNumRowsPerStrip = Math.Min(mainHeight, nRowsPerStrip);
                                 }
-                                TiffCcittConverter binWriter = new TiffCcittConverter(this.valuesPosition, CopyCondition, mainNumRowsPerStrip, nRowsPerStrip, stripData, rowStart);
+                                TiffCcittConverter binWriter = new TiffCcittConverter(this.compression, Width, mainNumRowsPerStrip, nRowsPerStrip, stripData, rowStart);
                                 PdfBlockStream result = binWriter.ListResource();
                                 result.WriteTo(imageData);
                                 mainHeight -= nRowsPerStrip;
@@ -786,9 +786,9 @@ namespace Mivoza.Pdf.NetStandard {
                                 ccittParameters[PdfNames.Rows] = new PdfCosNumber(nRowsPerStrip);
                             }
                             CcittFaxDecoder reader2 = new CcittFaxDecoder(ccittParameters);
-                            for (i = 0; i < sessionCollection.Count; i++) {
-                                long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                                SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
+                            for (i = 0; i < strips.Count; i++) {
+                                long ret = lastVariable.Seek(stripOffsets[i], SeekOrigin.Begin);
+                                SubStream inStream = new SubStream(lastVariable, stripByteCounts[i]);
                                 PdfBlockStream result = new PdfBlockStream();
                                 reader2.SaveOptions(inStream, result);
                                 result.WriteTo(imageData);
@@ -797,7 +797,7 @@ namespace Mivoza.Pdf.NetStandard {
                             ccittParameters[PdfNames.Rows] = null;
                         }
                         imageData.Position = 0L;
-                        CcittEncoder ccittEncoder = new CcittEncoder(CopyCondition, TestStream, imageData, false);
+                        CcittEncoder ccittEncoder = new CcittEncoder(Width, Height, imageData, false);
                         imageData = (PdfBlockStream)ccittEncoder.Encode();
                         imageData = (PdfBlockStream)valuesPosition.SecurityHandler.UnregisterToolbar(imageData, (int)variableCache, 0);
                         imageData.WriteTo(valuesPosition.Stream);
@@ -805,11 +805,11 @@ namespace Mivoza.Pdf.NetStandard {
                     }
             }
         }
-        private void RemovePlugin(Stream lastVariable, PdfSaveContext valuesPosition, long variableCache) {
-            if (parentColor == null) {
-                CloseActivator();
+        private void WriteAlphaData(Stream lastVariable, PdfSaveContext valuesPosition, long variableCache) {
+            if (stripOffsets == null) {
+                ReadStripOffsets();
             }
-            if (parentColor == null) {
+            if (stripOffsets == null) {
                 return;
             }
             const int bufSize = 1024 * 1024;
@@ -820,14 +820,14 @@ namespace Mivoza.Pdf.NetStandard {
             MemoryStream alphaStream = new MemoryStream(buffer3);
             ZlibStreamCodec tempWriter = new ZlibStreamCodec(alphaStream, ZlibCodecMode.Compress, DeflateCompressionLevel.Default);
             int numBytesRead = 0;
-            TiffCompression compression = this.valuesPosition;
+            TiffCompression compression = this.compression;
             int i;
             switch (compression) {
                 case TiffCompression.Uncompressed:
                     valuesPosition.SecurityHandler.CloseActivator((int)variableCache, 0);
-                    for (i = 0; i < parentColor.Length; i++) {
-                        long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                        SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
+                    for (i = 0; i < stripOffsets.Length; i++) {
+                        long ret = lastVariable.Seek(stripOffsets[i], SeekOrigin.Begin);
+                        SubStream inStream = new SubStream(lastVariable, stripByteCounts[i]);
                         numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                         while (numBytesRead > 0) {
                             minWidth = 0;
@@ -853,9 +853,9 @@ namespace Mivoza.Pdf.NetStandard {
                         PdfMemoryStream memoryStream = new PdfMemoryStream(1024 * 1024 * 8);
                         ZlibStreamCodec reader = new ZlibStreamCodec(memoryStream, ZlibCodecMode.Decompress, DeflateCompressionLevel.Default);
                         valuesPosition.SecurityHandler.CloseActivator((int)variableCache, 0);
-                        for (i = 0; i < parentColor.Length; i++) {
-                            long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                            SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
+                        for (i = 0; i < stripOffsets.Length; i++) {
+                            long ret = lastVariable.Seek(stripOffsets[i], SeekOrigin.Begin);
+                            SubStream inStream = new SubStream(lastVariable, stripByteCounts[i]);
                             numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                             while (numBytesRead > 0) {
                                 memoryStream.Position = 0L;
@@ -908,19 +908,19 @@ namespace Mivoza.Pdf.NetStandard {
                         int sampleRow = 0;
                         int vows = 0;
                         int numSamplesPerPixel = 3;
-                        if (uriMap != null) {
+                        if (extraSamples != null) {
                             numSamplesPerPixel = 4;
                         }
-                        int width = CopyCondition;
+                        int width = Width;
                         valuesPosition.SecurityHandler.CloseActivator((int)variableCache, 0);
-                        for (i = 0; i < parentColor.Length; i++) {
+                        for (i = 0; i < stripOffsets.Length; i++) {
                             sample[0] = sample[1] = sample[2] = sample[3] = 0;
                             sampleRow = 0;
                             vows = 0;
                             decoder.QuoteResource(null, true);
                             decoder.BeginDecode();
-                            long ret = lastVariable.Seek(parentColor[i], SeekOrigin.Begin);
-                            SubStream inStream = new SubStream(lastVariable, nodePosition[i]);
+                            long ret = lastVariable.Seek(stripOffsets[i], SeekOrigin.Begin);
+                            SubStream inStream = new SubStream(lastVariable, stripByteCounts[i]);
                             numBytesRead = inStream.Read(inBuffer, 0, inBuffer.Length);
                             while (numBytesRead > 0) {
                                 decoderInStream.Position = 0L;
@@ -928,7 +928,7 @@ namespace Mivoza.Pdf.NetStandard {
                                 decoder.Decode(decoderInStream, decoderOutStream);
                                 workingBuffer2 = decoderOutStream.Buffer;
                                 numBytes = decoderOutStream.Position;
-                                if (variableLength == 2) {
+                                if (predictor == 2) {
                                     for (int j = 0; j < numBytes; j++) {
                                         vows = j % numSamplesPerPixel;
                                         workingBuffer2[j] = (byte)((workingBuffer2[j] + sample[vows]) % 256);

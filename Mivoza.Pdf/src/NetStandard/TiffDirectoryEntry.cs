@@ -8,17 +8,17 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The entry's tag.
 		/// </summary>
-		internal TiffTagCode DisconnectBuilder;
+		internal TiffTagCode Tag;
 
 		/// <summary>
 		/// The field type of the entry's values.
 		/// </summary>
-		internal TiffDataType CopyBuilder;
+		internal TiffDataType DataType;
 
 		/// <summary>
 		/// The value itself when it fits in the entry, otherwise the offset of the values.
 		/// </summary>
-		internal uint CloneServer;
+		internal uint ValueOrOffset;
 
 		/// <summary>
 		/// The number of values.
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The value of a rational entry.
 		/// </summary>
-		internal double NavigateStub;
+		internal double RationalValue;
 
 		internal TiffDirectoryEntry()
 		{

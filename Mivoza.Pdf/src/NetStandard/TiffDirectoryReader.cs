@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						break;
 					}
-					directory.JoinSymbol[entry.UpdateAspect] = entry;
+					directory.Entries[entry.Tag] = entry;
 				}
 			}
 		}
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
 			TiffFieldType type = (TiffFieldType)reader.SearchPlugin();
 			int count = (int)reader.UpdateAspect();
 			uint value;
-			if (type == TiffFieldType.valuesPosition && count == 1)
+			if (type == TiffFieldType.Short && count == 1)
 			{
 				value = reader.SearchPlugin();
 				reader.SearchPlugin();
@@ -100,11 +100,11 @@ namespace Mivoza.Pdf.NetStandard
 				value = reader.UpdateAspect();
 			}
 			TiffIfdEntry entry = new TiffIfdEntry();
-			entry.UpdateAspect = (TiffTagNumber)tag;
-			entry.CopyStream = type;
-			entry.CopyAction = value;
-			entry.QuoteResource = count;
-			if (type == TiffFieldType.variableLength)
+			entry.Tag = (TiffTagNumber)tag;
+			entry.FieldType = type;
+			entry.UnsignedValue = value;
+			entry.IntegerValue = count;
+			if (type == TiffFieldType.Rational)
 			{
 				long position = reader.CopyAction.Position;
 				reader.CopyAction.Seek(baseOffset + value, SeekOrigin.Begin);
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
 				reader.CopyAction.Position = position;
 				if (denominator != 0)
 				{
-					entry.SplitControl = (double)numerator / denominator;
+					entry.DoubleValue = (double)numerator / denominator;
 				}
 			}
 			return entry;

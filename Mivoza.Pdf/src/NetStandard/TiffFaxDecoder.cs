@@ -5,30 +5,30 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal partial class TiffFaxDecoder
     {
-        private TiffCompression rootUrl;
-        private int categoryInstance;
-        private int fontEnabled;
-        private int userDataCollection;
-        private int rootVersion;
-        private List<byte[]> rootId;
+        private TiffCompression compression;
+        private int width;
+        private int height;
+        private int rowsPerStrip;
+        private int stripPosition;
+        private List<byte[]> strips;
         private int parentUrl;
-        private int pathPosition;
-        private int filterID;
-        private int nextOptions;
-        private int generatorHandle;
-        private int handlerLength;
-        private int parentWrapper;
+        private int bytesPerRow;
+        private int rowRunsStart;
+        private int currentRunsStart;
+        private int currentRun;
+        private int rowPosition;
+        private int runLength;
         private TextFileTree colorSet;
-        private int messageInstance;
-        private int containerEnabled;
-        private int userDataList;
-        private int categoryHeader;
-        private int rootFilter;
-        private int[] nameID;
-        private int sessionInstance;
-        private int lineToken;
+        private int referenceRunsStart;
+        private int referenceRun;
+        private int stripLength;
+        private int currentRow;
+        private int bitAccumulator;
+        private int[] runs;
+        private int bitsAvailable;
+        private int eolCount;
         private byte[] previousUri;
-        private byte[] dataInitialized;
+        private byte[] stripData;
         private byte[] nextOutput;
 
         /// <summary>
@@ -37,19 +37,19 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal TiffFaxDecoder(TiffCompression categoryInstance, int fontEnabled, int userDataCollection, int rootId, List<byte[]> parentUrl, int pathPosition)
         {
-            rootUrl = categoryInstance;
+            compression = categoryInstance;
 
-            this.categoryInstance = fontEnabled;
-            this.fontEnabled = userDataCollection;
-            this.userDataCollection = rootId;
+            this.width = fontEnabled;
+            this.height = userDataCollection;
+            this.rowsPerStrip = rootId;
             // The caller's list is stored by reference, not copied, so later changes to it show
             // here.
-            this.rootId = parentUrl;
+            this.strips = parentUrl;
             this.parentUrl = pathPosition;
             // Rounds the second argument up to whole bytes, e.g. 1 gives 1, 8 gives 1, 12 gives 2.
             // This uses the fontEnabled parameter, not the pathPosition parameter, which went to
             // parentUrl.
-            this.pathPosition = (fontEnabled + 7) / 8;
+            this.bytesPerRow = (fontEnabled + 7) / 8;
         }
 
         private const int optionsLength = 1;

@@ -5,9 +5,9 @@ namespace Mivoza.Pdf.NetStandard
 /// </summary>
 internal enum TiffFieldType
 {
-lastVariable = 2,
-valuesPosition = 3,
-variableCache = 4,
-variableLength = 5,
+Ascii = 2,
+Short = 3,
+Long = 4,
+Rational = 5,
 }
 }

@@ -2,9 +2,9 @@ namespace Mivoza.Pdf.NetStandard;
 
 internal class TiffIfdEntry
 {
-	private TiffTagNumber directoryConverter;
+	private TiffTagNumber tag;
 
-	private TiffFieldType memoryInvoker;
+	private TiffFieldType fieldType;
 
 	private uint unsignedValue;
 
@@ -12,31 +12,31 @@ internal class TiffIfdEntry
 
 	private int integerValue;
 
-	internal TiffTagNumber UpdateAspect
+	internal TiffTagNumber Tag
 	{
 		get
 		{
-			return directoryConverter;
+			return tag;
 		}
 		set
 		{
-			directoryConverter = value;
+			tag = value;
 		}
 	}
 
-	internal TiffFieldType CopyStream
+	internal TiffFieldType FieldType
 	{
 		get
 		{
-			return memoryInvoker;
+			return fieldType;
 		}
 		set
 		{
-			memoryInvoker = value;
+			fieldType = value;
 		}
 	}
 
-	internal uint CopyAction
+	internal uint UnsignedValue
 	{
 		get
 		{
@@ -48,7 +48,7 @@ internal class TiffIfdEntry
 		}
 	}
 
-	internal double SplitControl
+	internal double DoubleValue
 	{
 		get
 		{
@@ -60,7 +60,7 @@ internal class TiffIfdEntry
 		}
 	}
 
-	internal int QuoteResource
+	internal int IntegerValue
 	{
 		get
 		{

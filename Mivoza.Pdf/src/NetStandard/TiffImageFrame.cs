@@ -10,135 +10,135 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class TiffImageFrame
     {
-        private bool _rgDesigner;
+        private bool _deferredLoading;
         private TiffCompression _compress;
-        private TiffPhotometric _sampleValue;
-        private int _colormapBitDepth;
-        private FontDataReader _pesDesigner;
+        private TiffPhotometric _photometric;
+        private int _predictor;
+        private FontDataReader _reader;
         private Dictionary<TiffTagCode, TiffDirectoryEntry> _ifdEntries;
         private uint[] _rstripOffset;
         private uint[] _rstripByteCount;
-        private List<byte[]> _rgPackage;
-        private List<byte[]> _rgData;
-        private byte[] _iccProfile;
-        private uint[] _sampleMaxs;
-        private uint[] _sampleMins;
+        private List<byte[]> _strips;
+        private List<byte[]> _tiles;
+        private byte[] _colorMap;
+        private uint[] _bitsPerSample;
+        private uint[] _extraSamples;
 
         internal TiffImageFrame(FontDataReader pesDesigner, bool rgDataDesigner)
         {
-            _pesDesigner = pesDesigner;
-            _rgDesigner = rgDataDesigner;
+            _reader = pesDesigner;
+            _deferredLoading = rgDataDesigner;
             _ifdEntries = new Dictionary<TiffTagCode, TiffDirectoryEntry>();
-            _rgPackage = new List<byte[]>();
-            _rgData = new List<byte[]>();
+            _strips = new List<byte[]>();
+            _tiles = new List<byte[]>();
         }
 
-        internal Dictionary<TiffTagCode, TiffDirectoryEntry> RemoveTextFile
+        internal Dictionary<TiffTagCode, TiffDirectoryEntry> Entries
         {
             get { return _ifdEntries; }
         }
 
-        internal List<byte[]> CleanEmulator
+        internal List<byte[]> Strips
         {
-            get { return _rgPackage; }
+            get { return _strips; }
         }
 
-        internal List<byte[]> PrintProject
+        internal List<byte[]> Tiles
         {
-            get { return _rgData; }
+            get { return _tiles; }
         }
 
-        internal byte[] NavigateAspect
+        internal byte[] ColorMap
         {
-            get { return _iccProfile; }
-            set { _iccProfile = value; }
+            get { return _colorMap; }
+            set { _colorMap = value; }
         }
 
-        internal uint[] QuoteDialog
+        internal uint[] BitsPerSample
         {
-            get { return _sampleMaxs; }
-            set { _sampleMaxs = value; }
+            get { return _bitsPerSample; }
+            set { _bitsPerSample = value; }
         }
 
-        internal uint[] RebuildDrive
+        internal uint[] ExtraSamples
         {
-            get { return _sampleMins; }
-            set { _sampleMins = value; }
+            get { return _extraSamples; }
+            set { _extraSamples = value; }
         }
 
-        internal int HideDialog
+        internal int Width
         {
             get
             {
                 int v = -1;
 
                 if (_ifdEntries.ContainsKey(TiffTagCode.ImageWidth))
-                    v = (int)_ifdEntries[TiffTagCode.ImageWidth].CloneServer;
+                    v = (int)_ifdEntries[TiffTagCode.ImageWidth].ValueOrOffset;
 
                 return v;
             }
         }
 
-        internal int SortFunction
+        internal int Height
         {
             get
             {
                 int v = -1;
 
-                if (_ifdEntries.ContainsKey(TiffTagCode.rootId))
-                    v = (int)_ifdEntries[TiffTagCode.rootId].CloneServer;
+                if (_ifdEntries.ContainsKey(TiffTagCode.ImageLength))
+                    v = (int)_ifdEntries[TiffTagCode.ImageLength].ValueOrOffset;
 
                 return v;
             }
         }
 
-        internal double ShowBuilder
+        internal double XResolution
         {
             get
             {
                 double v = 0;
 
                 if (_ifdEntries.ContainsKey(TiffTagCode.XResolution))
-                    v = (int)_ifdEntries[TiffTagCode.XResolution].NavigateStub;
+                    v = (int)_ifdEntries[TiffTagCode.XResolution].RationalValue;
 
                 return v;
             }
         }
 
-        internal double CloseRegistry
+        internal double YResolution
         {
             get
             {
                 double v = 0;
 
                 if (_ifdEntries.ContainsKey(TiffTagCode.YResolution))
-                    v = (int)_ifdEntries[TiffTagCode.YResolution].NavigateStub;
+                    v = (int)_ifdEntries[TiffTagCode.YResolution].RationalValue;
 
                 return v;
             }
         }
 
-        internal int InsertProject
+        internal int TileWidth
         {
             get
             {
                 int v = -1;
 
                 if (_ifdEntries.ContainsKey(TiffTagCode.TileWidth))
-                    v = (int)_ifdEntries[TiffTagCode.TileWidth].CloneServer;
+                    v = (int)_ifdEntries[TiffTagCode.TileWidth].ValueOrOffset;
 
                 return v;
             }
         }
 
-        internal int ChangeProject
+        internal int TileLength
         {
             get
             {
                 int v = -1;
 
                 if (_ifdEntries.ContainsKey(TiffTagCode.TileLength))
-                    v = (int)_ifdEntries[TiffTagCode.TileLength].CloneServer;
+                    v = (int)_ifdEntries[TiffTagCode.TileLength].ValueOrOffset;
 
                 return v;
             }
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void ReadImageData()
         {
-            if (_ifdEntries.ContainsKey(TiffTagCode.logHeader))
+            if (_ifdEntries.ContainsKey(TiffTagCode.TileOffsets))
             {
                 if (_ifdEntries.ContainsKey(TiffTagCode.TileByteCounts))
                 {
@@ -155,17 +155,17 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            if (_ifdEntries.ContainsKey(TiffTagCode.nodeToken) && _ifdEntries.ContainsKey(TiffTagCode.StripByteCounts))
+            if (_ifdEntries.ContainsKey(TiffTagCode.StripOffsets) && _ifdEntries.ContainsKey(TiffTagCode.StripByteCounts))
                 ReadStrips();
         }
 
         internal void ReadTiles()
         {
-            if (_ifdEntries.ContainsKey(TiffTagCode.logHeader))
+            if (_ifdEntries.ContainsKey(TiffTagCode.TileOffsets))
             {
                 if (_ifdEntries.ContainsKey(TiffTagCode.TileByteCounts))
                 {
-                    TiffDirectoryEntry rstripOffsetId = _ifdEntries[TiffTagCode.nodeToken];
+                    TiffDirectoryEntry rstripOffsetId = _ifdEntries[TiffTagCode.StripOffsets];
 
                     if (!CountFitsInStream(rstripOffsetId))
                         return;
@@ -176,21 +176,21 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (offsetCounts.Length == 1)
                     {
-                        offsetCounts[0] = rstripOffsetId.CloneServer;
+                        offsetCounts[0] = rstripOffsetId.ValueOrOffset;
                     }
                     else
                     {
-                        _pesDesigner.BaseStream.Seek((long)rstripOffsetId.CloneServer, SeekOrigin.Begin);
+                        _reader.BaseStream.Seek((long)rstripOffsetId.ValueOrOffset, SeekOrigin.Begin);
 
                         for (int a = 0; a < offsetCounts.Length; ++a)
                         {
-                            if (rstripOffsetId.CopyBuilder == TiffDataType.userDataCollection)
+                            if (rstripOffsetId.DataType == TiffDataType.Long)
                             {
-                                offsetCounts[a] = _pesDesigner.ReadUInt32();
+                                offsetCounts[a] = _reader.ReadUInt32();
                             }
                             else
                             {
-                                offsetCounts[a] = _pesDesigner.ReadUInt16();
+                                offsetCounts[a] = _reader.ReadUInt16();
                             }
                         }
                     }
@@ -204,21 +204,21 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (byteCounts.Length == 1)
                     {
-                        byteCounts[0] = rstripByteCountId.CloneServer;
+                        byteCounts[0] = rstripByteCountId.ValueOrOffset;
                     }
                     else
                     {
-                        _pesDesigner.BaseStream.Seek((long)rstripByteCountId.CloneServer, SeekOrigin.Begin);
+                        _reader.BaseStream.Seek((long)rstripByteCountId.ValueOrOffset, SeekOrigin.Begin);
 
                         for (int a = 0; a < byteCounts.Length; ++a)
                         {
-                            if (rstripByteCountId.CopyBuilder == TiffDataType.userDataCollection)
+                            if (rstripByteCountId.DataType == TiffDataType.Long)
                             {
-                                byteCounts[a] = _pesDesigner.ReadUInt32();
+                                byteCounts[a] = _reader.ReadUInt32();
                             }
                             else
                             {
-                                byteCounts[a] = _pesDesigner.ReadUInt16();
+                                byteCounts[a] = _reader.ReadUInt16();
                             }
                         }
                     }
@@ -233,12 +233,12 @@ namespace Mivoza.Pdf.NetStandard
 
                         byte[] strip = new byte[(int)byteCounts[a]];
 
-                        _pesDesigner.BaseStream.Seek((long)offsetCounts[a], SeekOrigin.Begin);
+                        _reader.BaseStream.Seek((long)offsetCounts[a], SeekOrigin.Begin);
 
-                        if (_pesDesigner.BaseStream.Read(strip, 0, strip.Length) != strip.Length)
+                        if (_reader.BaseStream.Read(strip, 0, strip.Length) != strip.Length)
                             return;
 
-                        _rgData.Add(strip);
+                        _tiles.Add(strip);
                     }
                 }
             }
@@ -246,9 +246,9 @@ namespace Mivoza.Pdf.NetStandard
 
         private void ReadStripOffsets()
         {
-            if (_ifdEntries.ContainsKey(TiffTagCode.nodeToken) && _ifdEntries.ContainsKey(TiffTagCode.StripByteCounts))
+            if (_ifdEntries.ContainsKey(TiffTagCode.StripOffsets) && _ifdEntries.ContainsKey(TiffTagCode.StripByteCounts))
             {
-                TiffDirectoryEntry rstripOffsetId = _ifdEntries[TiffTagCode.nodeToken];
+                TiffDirectoryEntry rstripOffsetId = _ifdEntries[TiffTagCode.StripOffsets];
 
                 if (!CountFitsInStream(rstripOffsetId))
                 {
@@ -260,21 +260,21 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (_rstripOffset.Length == 1)
                 {
-                    _rstripOffset[0] = rstripOffsetId.CloneServer;
+                    _rstripOffset[0] = rstripOffsetId.ValueOrOffset;
                 }
                 else
                 {
-                    _pesDesigner.BaseStream.Seek((long)rstripOffsetId.CloneServer, SeekOrigin.Begin);
+                    _reader.BaseStream.Seek((long)rstripOffsetId.ValueOrOffset, SeekOrigin.Begin);
 
                     for (int a = 0; a < _rstripOffset.Length; ++a)
                     {
-                        if (rstripOffsetId.CopyBuilder == TiffDataType.userDataCollection)
+                        if (rstripOffsetId.DataType == TiffDataType.Long)
                         {
-                            _rstripOffset[a] = _pesDesigner.ReadUInt32();
+                            _rstripOffset[a] = _reader.ReadUInt32();
                         }
                         else
                         {
-                            _rstripOffset[a] = _pesDesigner.ReadUInt16();
+                            _rstripOffset[a] = _reader.ReadUInt16();
                         }
                     }
                 }
@@ -291,21 +291,21 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (_rstripByteCount.Length == 1)
                 {
-                    _rstripByteCount[0] = rstripByteCountId.CloneServer;
+                    _rstripByteCount[0] = rstripByteCountId.ValueOrOffset;
                 }
                 else
                 {
-                    _pesDesigner.BaseStream.Seek((long)rstripByteCountId.CloneServer, SeekOrigin.Begin);
+                    _reader.BaseStream.Seek((long)rstripByteCountId.ValueOrOffset, SeekOrigin.Begin);
 
                     for (int a = 0; a < _rstripByteCount.Length; ++a)
                     {
-                        if (rstripByteCountId.CopyBuilder == TiffDataType.userDataCollection)
+                        if (rstripByteCountId.DataType == TiffDataType.Long)
                         {
-                            _rstripByteCount[a] = _pesDesigner.ReadUInt32();
+                            _rstripByteCount[a] = _reader.ReadUInt32();
                         }
                         else
                         {
-                            _rstripByteCount[a] = _pesDesigner.ReadUInt16();
+                            _rstripByteCount[a] = _reader.ReadUInt16();
                         }
                     }
                 }
@@ -317,12 +317,12 @@ namespace Mivoza.Pdf.NetStandard
 
         private bool CountFitsInStream(TiffDirectoryEntry tag)
         {
-            return (long)tag.Count <= _pesDesigner.BaseStream.Length;
+            return (long)tag.Count <= _reader.BaseStream.Length;
         }
 
         private bool FitsInStream(long offset, long length)
         {
-            long streamLength = _pesDesigner.BaseStream.Length;
+            long streamLength = _reader.BaseStream.Length;
             return offset >= 0 && length >= 0 && length <= int.MaxValue
                 && offset <= streamLength && length <= streamLength - offset;
         }
@@ -339,12 +339,12 @@ namespace Mivoza.Pdf.NetStandard
                         return;
 
                     byte[] strip = new byte[(int)_rstripByteCount[a]];
-                    _pesDesigner.BaseStream.Seek((long)_rstripOffset[a], SeekOrigin.Begin);
+                    _reader.BaseStream.Seek((long)_rstripOffset[a], SeekOrigin.Begin);
 
-                    if (_pesDesigner.BaseStream.Read(strip, 0, strip.Length) != strip.Length)
+                    if (_reader.BaseStream.Read(strip, 0, strip.Length) != strip.Length)
                         return;
 
-                    _rgPackage.Add(strip);
+                    _strips.Add(strip);
                 }
             }
         }
@@ -360,63 +360,63 @@ namespace Mivoza.Pdf.NetStandard
 
                 const byte colormapComponents = 255;
 
-                _iccProfile = new byte[colormapTag.Count];
+                _colorMap = new byte[colormapTag.Count];
                 int colormapTableEntries = colormapTag.Count / 3;
 
-                _pesDesigner.BaseStream.Seek((long)colormapTag.CloneServer, SeekOrigin.Begin);
+                _reader.BaseStream.Seek((long)colormapTag.ValueOrOffset, SeekOrigin.Begin);
                 byte[] tableBuf = new byte[2];
 
                 for (int i = 0; i < colormapTableEntries; ++i)
                 {
-                    int r = _pesDesigner.BaseStream.Read(tableBuf, 0, tableBuf.Length);
+                    int r = _reader.BaseStream.Read(tableBuf, 0, tableBuf.Length);
                     int colr = 256 * tableBuf[0] + tableBuf[1];
-                    _iccProfile[3 * i] = (byte)(colormapComponents * colr / 65535.0 + 0.5);
+                    _colorMap[3 * i] = (byte)(colormapComponents * colr / 65535.0 + 0.5);
                 }
 
                 for (int i = 0; i < colormapTableEntries; ++i)
                 {
-                    int r = _pesDesigner.BaseStream.Read(tableBuf, 0, tableBuf.Length);
+                    int r = _reader.BaseStream.Read(tableBuf, 0, tableBuf.Length);
                     int colg = 256 * tableBuf[0] + tableBuf[1];
-                    _iccProfile[3 * i + 1] = (byte)(colormapComponents * colg / 65535.0 + 0.5);
+                    _colorMap[3 * i + 1] = (byte)(colormapComponents * colg / 65535.0 + 0.5);
                 }
 
                 for (int i = 0; i < colormapTableEntries; ++i)
                 {
-                    int r = _pesDesigner.BaseStream.Read(tableBuf, 0, tableBuf.Length);
+                    int r = _reader.BaseStream.Read(tableBuf, 0, tableBuf.Length);
                     int colb = 256 * tableBuf[0] + tableBuf[1];
-                    _iccProfile[3 * i + 2] = (byte)(colormapComponents * colb / 65535.0 + 0.5);
+                    _colorMap[3 * i + 2] = (byte)(colormapComponents * colb / 65535.0 + 0.5);
                 }
             }
         }
 
         internal void ReadBitsPerSample()
         {
-            if (_ifdEntries.ContainsKey(TiffTagCode.parentUrl))
+            if (_ifdEntries.ContainsKey(TiffTagCode.BitsPerSample))
             {
-                TiffDirectoryEntry nbitstag = _ifdEntries[TiffTagCode.parentUrl];
+                TiffDirectoryEntry nbitstag = _ifdEntries[TiffTagCode.BitsPerSample];
 
                 if (!CountFitsInStream(nbitstag))
                     return;
 
                 if (nbitstag.Count == 1)
                 {
-                    _sampleMaxs = new uint[1];
-                    _sampleMaxs[0] = nbitstag.CloneServer;
+                    _bitsPerSample = new uint[1];
+                    _bitsPerSample[0] = nbitstag.ValueOrOffset;
                 }
                 else
                 {
-                    _pesDesigner.BaseStream.Seek((long)nbitstag.CloneServer, SeekOrigin.Begin);
-                    _sampleMaxs = new uint[nbitstag.Count];
+                    _reader.BaseStream.Seek((long)nbitstag.ValueOrOffset, SeekOrigin.Begin);
+                    _bitsPerSample = new uint[nbitstag.Count];
 
                     for (int a = 0; a < nbitstag.Count; ++a)
                     {
-                        if (nbitstag.CopyBuilder == TiffDataType.fontEnabled)
+                        if (nbitstag.DataType == TiffDataType.Short)
                         {
-                            _sampleMaxs[a] = _pesDesigner.ReadUInt16();
+                            _bitsPerSample[a] = _reader.ReadUInt16();
                         }
                         else
                         {
-                            _sampleMaxs[a] = _pesDesigner.ReadUInt32();
+                            _bitsPerSample[a] = _reader.ReadUInt32();
                         }
                     }
                 }
@@ -434,23 +434,23 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (sampleValuestag.Count == 1)
                 {
-                    _sampleMins = new uint[1];
-                    _sampleMins[0] = sampleValuestag.CloneServer;
+                    _extraSamples = new uint[1];
+                    _extraSamples[0] = sampleValuestag.ValueOrOffset;
                 }
                 else
                 {
-                    _pesDesigner.BaseStream.Seek((long)sampleValuestag.CloneServer, SeekOrigin.Begin);
-                    _sampleMins = new uint[sampleValuestag.Count];
+                    _reader.BaseStream.Seek((long)sampleValuestag.ValueOrOffset, SeekOrigin.Begin);
+                    _extraSamples = new uint[sampleValuestag.Count];
 
                     for (int a = 0; a < sampleValuestag.Count; ++a)
                     {
-                        if (sampleValuestag.CopyBuilder == TiffDataType.fontEnabled)
+                        if (sampleValuestag.DataType == TiffDataType.Short)
                         {
-                            _sampleMins[a] = _pesDesigner.ReadUInt16();
+                            _extraSamples[a] = _reader.ReadUInt16();
                         }
                         else
                         {
-                            _sampleMins[a] = _pesDesigner.ReadUInt32();
+                            _extraSamples[a] = _reader.ReadUInt32();
                         }
                     }
                 }
@@ -461,11 +461,11 @@ namespace Mivoza.Pdf.NetStandard
         {
             TiffDirectoryEntry photometricTag = null;
 
-            _sampleValue = TiffPhotometric.categoryInstance;
-            if (_ifdEntries.ContainsKey(TiffTagCode.previousUri))  //Photometric interpretation tag
+            _photometric = TiffPhotometric.WhiteIsZero;
+            if (_ifdEntries.ContainsKey(TiffTagCode.PhotometricInterpretation))  //Photometric interpretation tag
             {
-                photometricTag = _ifdEntries[TiffTagCode.previousUri];
-                _sampleValue = (TiffPhotometric)(int)photometricTag.CloneServer;
+                photometricTag = _ifdEntries[TiffTagCode.PhotometricInterpretation];
+                _photometric = (TiffPhotometric)(int)photometricTag.ValueOrOffset;
             }
             else
             {
@@ -473,41 +473,41 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             _compress = TiffCompression.Uncompressed;
-            if (_ifdEntries.ContainsKey(TiffTagCode.pathPosition))
+            if (_ifdEntries.ContainsKey(TiffTagCode.Compression))
             {
-                TiffDirectoryEntry compressTag = _ifdEntries[TiffTagCode.pathPosition];
-                _compress = (TiffCompression)(int)compressTag.CloneServer;
+                TiffDirectoryEntry compressTag = _ifdEntries[TiffTagCode.Compression];
+                _compress = (TiffCompression)(int)compressTag.ValueOrOffset;
             }
 
-            _colormapBitDepth = 1;
-            if (_ifdEntries.ContainsKey(TiffTagCode.timerInstance))
+            _predictor = 1;
+            if (_ifdEntries.ContainsKey(TiffTagCode.Predictor))
             {
-                TiffDirectoryEntry colormapBitDepthTag = _ifdEntries[TiffTagCode.timerInstance];
-                _colormapBitDepth = (int)colormapBitDepthTag.CloneServer;
+                TiffDirectoryEntry colormapBitDepthTag = _ifdEntries[TiffTagCode.Predictor];
+                _predictor = (int)colormapBitDepthTag.ValueOrOffset;
             }
 
-            PdfCosStream result = ChangeBookmark(_compress, _colormapBitDepth, _sampleValue, index);
+            PdfCosStream result = BuildImageStream(_compress, _predictor, _photometric, index);
 
-            switch (_sampleValue)
+            switch (_photometric)
             {
-                case TiffPhotometric.categoryInstance:
-                case TiffPhotometric.fontEnabled:
+                case TiffPhotometric.WhiteIsZero:
+                case TiffPhotometric.BlackIsZero:
                     result[PdfNames.ColorSpace] = PdfNames.DeviceGray;
                     break;
-                case TiffPhotometric.userDataCollection:
+                case TiffPhotometric.RGB:
                     result[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
                     break;
-                case TiffPhotometric.rootId:
-                    if (_iccProfile != null)
+                case TiffPhotometric.Palette:
+                    if (_colorMap != null)
                     {
                         PdfCosStream iccProfileStream = new PdfCosStream();
                         iccProfileStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                        iccProfileStream.InternalStream = PdfStreamFilters.CloneServer(new MemoryStream(_iccProfile));
+                        iccProfileStream.InternalStream = PdfStreamFilters.CloneServer(new MemoryStream(_colorMap));
 
                         PdfCosArray colorspace = new PdfCosArray();
                         colorspace.Add(PdfNames.Indexed);
                         colorspace.Add(PdfNames.DeviceRGB);
-                        colorspace.Add(new PdfCosNumber(_iccProfile.Length / 3 - 1));
+                        colorspace.Add(new PdfCosNumber(_colorMap.Length / 3 - 1));
                         colorspace.Add(iccProfileStream);
 
                         result[PdfNames.ColorSpace] = colorspace;
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.NetStandard
                         result[PdfNames.ColorSpace] = PdfNames.DeviceGray;
                     }
                     break;
-                case TiffPhotometric.pathPosition:
+                case TiffPhotometric.CMYK:
                     result[PdfNames.ColorSpace] = PdfNames.DeviceCMYK;
                     break;
             }
@@ -525,27 +525,27 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        private PdfCosStream ChangeBookmark(TiffCompression compress, int colormapBitDepth, TiffPhotometric photometricInterpretation, bool index)
+        private PdfCosStream BuildImageStream(TiffCompression compress, int colormapBitDepth, TiffPhotometric photometricInterpretation, bool index)
         {
             PdfCosStream result = null;
 
-            if (!_rgDesigner)
+            if (!_deferredLoading)
             {
                 result = new PdfCosStream();
             }
             else
             {
-                IndirectLengthStream memoryStreamConvertResult = new IndirectLengthStream(_pesDesigner.BaseStream, (_sampleMins != null) ? false : index);
-                memoryStreamConvertResult.childId += AllocateTemplate;
+                IndirectLengthStream memoryStreamConvertResult = new IndirectLengthStream(_reader.BaseStream, (_extraSamples != null) ? false : index);
+                memoryStreamConvertResult.childId += WriteImageData;
                 result = memoryStreamConvertResult;
             }
 
             result[PdfNames.Subtype] = PdfNames.Image;
-            result[PdfNames.Width] = new PdfCosNumber(HideDialog);
-            result[PdfNames.Height] = new PdfCosNumber(SortFunction);
+            result[PdfNames.Width] = new PdfCosNumber(Width);
+            result[PdfNames.Height] = new PdfCosNumber(Height);
 
-            if (_sampleMaxs != null)
-                result[PdfNames.BitsPerComponent] = new PdfCosNumber(_sampleMaxs[0]);
+            if (_bitsPerSample != null)
+                result[PdfNames.BitsPerComponent] = new PdfCosNumber(_bitsPerSample[0]);
             else if (compress == TiffCompression.CCITT1D || compress == TiffCompression.Group3Fax)
                 result[PdfNames.BitsPerComponent] = new PdfCosNumber(1);
             else
@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.NetStandard
 
             PdfBlockStream outputStream = null;
 
-            if (_sampleMins != null)
+            if (_extraSamples != null)
                 outputStream = new PdfBlockStream();
 
             PdfBlockStream inputStream = new PdfBlockStream();
@@ -562,21 +562,21 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case TiffCompression.Uncompressed:
                     {
-                        if (!_rgDesigner)
+                        if (!_deferredLoading)
                         {
 
-                            if (_sampleMins != null)
+                            if (_extraSamples != null)
                             {
-                                for (int a = 0; a < _rgPackage.Count; ++a)
+                                for (int a = 0; a < _strips.Count; ++a)
                                 {
-                                    NavigateContext(new MemoryStream(_rgPackage[a]), photometricInterpretation, outputStream).WriteTo(inputStream);
+                                    ExtractRgbAndAlpha(new MemoryStream(_strips[a]), photometricInterpretation, outputStream).WriteTo(inputStream);
                                 }
                             }
                             else
                             {
-                                for (int a = 0; a < _rgPackage.Count; ++a)
+                                for (int a = 0; a < _strips.Count; ++a)
                                 {
-                                    inputStream.Write(_rgPackage[a], 0, _rgPackage[a].Length);
+                                    inputStream.Write(_strips[a], 0, _strips[a].Length);
                                 }
                             }
 
@@ -591,14 +591,14 @@ namespace Mivoza.Pdf.NetStandard
                 case TiffCompression.Deflate:
                     {
 
-                        if (!_rgDesigner)
+                        if (!_deferredLoading)
                         {
-                            for (int a = 0; a < _rgPackage.Count; ++a)
+                            for (int a = 0; a < _strips.Count; ++a)
                             {
-                                PdfBlockStream decodedStripStream = PdfStreamFilters.Inflate(new MemoryStream(_rgPackage[a]));
+                                PdfBlockStream decodedStripStream = PdfStreamFilters.Inflate(new MemoryStream(_strips[a]));
 
-                                if (_sampleMins != null)
-                                    decodedStripStream = NavigateContext(decodedStripStream, photometricInterpretation, outputStream);
+                                if (_extraSamples != null)
+                                    decodedStripStream = ExtractRgbAndAlpha(decodedStripStream, photometricInterpretation, outputStream);
 
                                 decodedStripStream.WriteTo(inputStream);
                             }
@@ -614,21 +614,21 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         result[PdfNames.Filter] = PdfNames.FlateDecode;
 
-                        if (!_rgDesigner)
+                        if (!_deferredLoading)
                         {
                             PdfCosDictionary predictorParms = new PdfCosDictionary();
-                            predictorParms[PdfNames.Colors] = new PdfCosNumber(_sampleMaxs.Length);
-                            predictorParms[PdfNames.BitsPerComponent] = new PdfCosNumber(_sampleMaxs[0]);
+                            predictorParms[PdfNames.Colors] = new PdfCosNumber(_bitsPerSample.Length);
+                            predictorParms[PdfNames.BitsPerComponent] = new PdfCosNumber(_bitsPerSample[0]);
                             predictorParms[PdfNames.Columns] = result[PdfNames.Width];
                             predictorParms[PdfNames.Predictor] = new PdfCosNumber(2);
 
                             LzwFilter memoryStreamToMemoryStreamFate = new LzwFilter(null);
 
-                            for (int a = 0; a < _rgPackage.Count; ++a)
+                            for (int a = 0; a < _strips.Count; ++a)
                             {
                                 memoryStreamToMemoryStreamFate.QuoteResource(null, false);
 
-                                PdfBlockStream predictorStream = memoryStreamToMemoryStreamFate.PublishServer(new MemoryStream(_rgPackage[a]));
+                                PdfBlockStream predictorStream = memoryStreamToMemoryStreamFate.PublishServer(new MemoryStream(_strips[a]));
 
                                 if (colormapBitDepth == 2)
                                 {
@@ -637,24 +637,24 @@ namespace Mivoza.Pdf.NetStandard
                                     predictorStream = reversePredictorStream;
                                 }
 
-                                if (_sampleMins != null)
-                                    predictorStream = NavigateContext(predictorStream, photometricInterpretation, outputStream);
+                                if (_extraSamples != null)
+                                    predictorStream = ExtractRgbAndAlpha(predictorStream, photometricInterpretation, outputStream);
 
                                 predictorStream.WriteTo(inputStream);
                             }
 
                             inputStream.Position = 0;
 
-                            if (_sampleMaxs[0] == 1)
+                            if (_bitsPerSample[0] == 1)
                             {
-                                CcittEncoder ccittEncoder = new CcittEncoder(HideDialog, SortFunction, inputStream);
+                                CcittEncoder ccittEncoder = new CcittEncoder(Width, Height, inputStream);
 
                                 result.InternalStream = ccittEncoder.Encode();
                                 PdfCosDictionary kaladas = new PdfCosDictionary();
 
-                                kaladas[PdfNames.Columns] = new PdfCosNumber(HideDialog);
+                                kaladas[PdfNames.Columns] = new PdfCosNumber(Width);
                                 kaladas[PdfNames.K] = new PdfCosNumber(-1);
-                                kaladas[PdfNames.BlackIs1] = new PdfCosBoolean(photometricInterpretation != TiffPhotometric.categoryInstance);
+                                kaladas[PdfNames.BlackIs1] = new PdfCosBoolean(photometricInterpretation != TiffPhotometric.WhiteIsZero);
 
                                 result[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
                                 result[PdfNames.DecodeParms] = kaladas;
@@ -671,7 +671,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TiffCompression.Group4Fax:
                     {
                         PdfCosDictionary noCompressionParms = new PdfCosDictionary();
-                        noCompressionParms[PdfNames.Columns] = new PdfCosNumber(HideDialog);
+                        noCompressionParms[PdfNames.Columns] = new PdfCosNumber(Width);
                         int k;
 
                         switch (compress)
@@ -688,10 +688,10 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         noCompressionParms[PdfNames.K] = new PdfCosNumber(k);
-                        if (photometricInterpretation == TiffPhotometric.categoryInstance)
+                        if (photometricInterpretation == TiffPhotometric.WhiteIsZero)
                             noCompressionParms[PdfNames.BlackIs1] = new PdfCosBoolean(true);
 
-                        if (!_rgDesigner)
+                        if (!_deferredLoading)
                         {
                             if (compress == TiffCompression.Group4Fax)
                             {
@@ -699,23 +699,23 @@ namespace Mivoza.Pdf.NetStandard
 
                                 int blackIsZero = 1;
                                 if (_ifdEntries.ContainsKey(TiffTagCode.RowsPerStrip))
-                                    rowsPerStrip = (int)_ifdEntries[TiffTagCode.RowsPerStrip].CloneServer;
-                                if (_ifdEntries.ContainsKey(TiffTagCode.childId))
-                                    blackIsZero = (int)_ifdEntries[TiffTagCode.childId].CloneServer;
+                                    rowsPerStrip = (int)_ifdEntries[TiffTagCode.RowsPerStrip].ValueOrOffset;
+                                if (_ifdEntries.ContainsKey(TiffTagCode.FillOrder))
+                                    blackIsZero = (int)_ifdEntries[TiffTagCode.FillOrder].ValueOrOffset;
 
-                                TiffFaxDecoder lzwEncoder = new TiffFaxDecoder(compress, HideDialog, SortFunction, rowsPerStrip, _rgPackage, blackIsZero);
-                                inputStream = lzwEncoder.DeleteReference();
+                                TiffFaxDecoder lzwEncoder = new TiffFaxDecoder(compress, Width, Height, rowsPerStrip, _strips, blackIsZero);
+                                inputStream = lzwEncoder.Decode();
                             }
                             else
                             {
                                 if (_ifdEntries.ContainsKey(TiffTagCode.RowsPerStrip))
-                                    noCompressionParms[PdfNames.Rows] = new PdfCosNumber(_ifdEntries[TiffTagCode.RowsPerStrip].CloneServer);
+                                    noCompressionParms[PdfNames.Rows] = new PdfCosNumber(_ifdEntries[TiffTagCode.RowsPerStrip].ValueOrOffset);
                                 CcittFaxFilter embeddedImageDecoder = new CcittFaxFilter(noCompressionParms);
 
-                                for (int a = 0; a < _rgPackage.Count; ++a)
+                                for (int a = 0; a < _strips.Count; ++a)
                                 {
                                     PdfBlockStream decodedStripStrem = new PdfBlockStream();
-                                    embeddedImageDecoder.HidePackage(new MemoryStream(_rgPackage[a]), decodedStripStrem);
+                                    embeddedImageDecoder.HidePackage(new MemoryStream(_strips[a]), decodedStripStrem);
                                     decodedStripStrem.WriteTo(inputStream);
                                     embeddedImageDecoder.ReduceDrive();
                                 }
@@ -723,7 +723,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
 
                             inputStream.Position = 0;
-                            CcittEncoder ccittEncoder = new CcittEncoder(HideDialog, SortFunction, inputStream);
+                            CcittEncoder ccittEncoder = new CcittEncoder(Width, Height, inputStream);
 
                             result.InternalStream = ccittEncoder.Encode();
                         }
@@ -744,14 +744,14 @@ namespace Mivoza.Pdf.NetStandard
                     }
             }
 
-            if ((outputStream != null && outputStream.Length > 0) || (_rgDesigner && _sampleMins != null))
+            if ((outputStream != null && outputStream.Length > 0) || (_deferredLoading && _extraSamples != null))
             {
                 PdfCosStream alphaStream = null;
 
-                if (_rgDesigner)
+                if (_deferredLoading)
                 {
-                    IndirectLengthStream memoryStreamConvertResult = new IndirectLengthStream(_pesDesigner.BaseStream, index);
-                    memoryStreamConvertResult.childId += BatchBuildFile;
+                    IndirectLengthStream memoryStreamConvertResult = new IndirectLengthStream(_reader.BaseStream, index);
+                    memoryStreamConvertResult.childId += WriteAlphaData;
                     alphaStream = memoryStreamConvertResult;
                 }
                 else
@@ -759,15 +759,15 @@ namespace Mivoza.Pdf.NetStandard
                     alphaStream = new PdfCosStream();
                 }
 
-                alphaStream[PdfNames.Width] = new PdfCosNumber(HideDialog);
-                alphaStream[PdfNames.Height] = new PdfCosNumber(SortFunction);
+                alphaStream[PdfNames.Width] = new PdfCosNumber(Width);
+                alphaStream[PdfNames.Height] = new PdfCosNumber(Height);
                 alphaStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
                 alphaStream[PdfNames.Subtype] = PdfNames.Image;
                 alphaStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 
                 alphaStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
-                if (!_rgDesigner)
+                if (!_deferredLoading)
                     alphaStream.InternalStream = PdfStreamFilters.CloneServer(outputStream);
 
                 result[PdfNames.SMask] = alphaStream;
@@ -776,16 +776,16 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        private PdfBlockStream NavigateContext(System.IO.Stream inputStream, TiffPhotometric photometricInterpretation, System.IO.Stream opacityStream)
+        private PdfBlockStream ExtractRgbAndAlpha(System.IO.Stream inputStream, TiffPhotometric photometricInterpretation, System.IO.Stream opacityStream)
         {
             PdfBlockStream result = new PdfBlockStream();
             int maxCells = 0, maxCellsAlpha = 0;
-            int cellWidth = HideDialog;
+            int cellWidth = Width;
             bool mustCopyAlpha = false;
 
-            if (photometricInterpretation == TiffPhotometric.userDataCollection)
+            if (photometricInterpretation == TiffPhotometric.RGB)
             {
-                maxCells = _sampleMaxs.Length * cellWidth;
+                maxCells = _bitsPerSample.Length * cellWidth;
                 maxCellsAlpha = 3 * cellWidth;
             }
 
@@ -796,7 +796,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 for (var x = 0; x < cellWidth; x++)
                 {
-                    Buffer.BlockCopy(inputRow, x * _sampleMaxs.Length, outputRow, 3 * x, 3);
+                    Buffer.BlockCopy(inputRow, x * _bitsPerSample.Length, outputRow, 3 * x, 3);
                 }
 
                 if (opacityStream != null)
@@ -818,7 +818,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        private void AllocateTemplate(System.IO.Stream stream, PdfSaveContext builder,
+        private void WriteImageData(System.IO.Stream stream, PdfSaveContext builder,
             long groupBreakIndex)
         {
             ReadStripOffsets();
@@ -847,7 +847,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         while (rawRowLength > 0)
                         {
-                            if (_sampleMins != null)
+                            if (_extraSamples != null)
                             {
                                 // Convert CMYK to CMY
                                 count = 0;
@@ -902,7 +902,7 @@ namespace Mivoza.Pdf.NetStandard
                                 compressedRowData = decompressWriteStream.Buffer;
                                 compressedRowLength = decompressWriteStream.Position;
 
-                                if (_sampleMins != null)
+                                if (_extraSamples != null)
                                 {
                                     // Convert CMYK to CMY
                                     count = 0;
@@ -941,7 +941,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             if (compressedRowLength > 0)
                             {
-                                if (_sampleMins != null)
+                                if (_extraSamples != null)
                                 {
                                     // Convert CMYK to CMY
                                     count = 0;
@@ -990,19 +990,19 @@ namespace Mivoza.Pdf.NetStandard
                         int unpredictorPos = 0;
                         int unpredictorComponent = 0;
                         int unpredictorComponents = 0;
-                        var sMaxValue = HideDialog;
+                        var sMaxValue = Width;
 
-                        switch (_sampleValue)
+                        switch (_photometric)
                         {
-                            case TiffPhotometric.userDataCollection:
+                            case TiffPhotometric.RGB:
                                 unpredictorComponents = 3;
                                 break;
-                            case TiffPhotometric.pathPosition:
+                            case TiffPhotometric.CMYK:
                                 unpredictorComponents = 4;
                                 break;
                         }
 
-                        if (_sampleMins != null)
+                        if (_extraSamples != null)
                             unpredictorComponents += 1;
 
                         builder.SecurityHandler.CloseActivator((int)groupBreakIndex, 0);
@@ -1031,7 +1031,7 @@ namespace Mivoza.Pdf.NetStandard
                                 unpredictedRowData = unpredictStream.Buffer;
                                 unpredictedRowLength = unpredictStream.Position;
 
-                                if (_colormapBitDepth == 2)
+                                if (_predictor == 2)
                                 {
                                     for (int k = 0; k < unpredictedRowLength; k++)
                                     {
@@ -1052,7 +1052,7 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                 }
 
-                                if (_sampleMins != null)
+                                if (_extraSamples != null)
                                 {
                                     // Convert CMYK to CMY
                                     count = 0;
@@ -1095,7 +1095,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TiffCompression.Group4Fax:
                     {
                         PdfCosDictionary noCompressionParms = new PdfCosDictionary();
-                        noCompressionParms[PdfNames.Columns] = new PdfCosNumber(HideDialog);
+                        noCompressionParms[PdfNames.Columns] = new PdfCosNumber(Width);
 
                         int k;
 
@@ -1114,7 +1114,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         noCompressionParms[PdfNames.K] = new PdfCosNumber(k);
 
-                        if (_sampleValue == TiffPhotometric.categoryInstance)
+                        if (_photometric == TiffPhotometric.WhiteIsZero)
                             noCompressionParms[PdfNames.BlackIs1] = new PdfCosBoolean(true);
 
                         PdfBlockStream outputStream = new PdfBlockStream();
@@ -1133,7 +1133,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         outputStream.Position = 0;
-                        CcittEncoder ccittEncoder = new CcittEncoder(HideDialog, SortFunction, outputStream);
+                        CcittEncoder ccittEncoder = new CcittEncoder(Width, Height, outputStream);
 
                         outputStream = (PdfBlockStream)ccittEncoder.Encode();
                         outputStream = (PdfBlockStream)builder.SecurityHandler.UnregisterToolbar(outputStream, (int)groupBreakIndex, 0);
@@ -1151,7 +1151,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private void BatchBuildFile(System.IO.Stream stream, PdfSaveContext builder,
+        private void WriteAlphaData(System.IO.Stream stream, PdfSaveContext builder,
             long groupBreakIndex)
         {
             if (_rstripOffset == null)
@@ -1289,10 +1289,10 @@ namespace Mivoza.Pdf.NetStandard
                         int unpredictorComponent = 0;
                         int unpredictorComponents = 3;
 
-                        if (_sampleMins != null)
+                        if (_extraSamples != null)
                             unpredictorComponents += 1;
 
-                        var sMaxValue = HideDialog;
+                        var sMaxValue = Width;
 
                         builder.SecurityHandler.CloseActivator((int)groupBreakIndex, 0);
 
@@ -1319,7 +1319,7 @@ namespace Mivoza.Pdf.NetStandard
                                 unpredictedRowData = unpredictStream.Buffer;
                                 unpredictedRowLength = unpredictStream.Position;
 
-                                if (_colormapBitDepth == 2)
+                                if (_predictor == 2)
                                 {
                                     for (int k = 0; k < unpredictedRowLength; k++)
                                     {

@@ -1,17 +1,17 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Value 7 is skipped; optionsLength jumps to 8.
+	/// Value 7 is skipped; CIELab jumps to 8.
 	/// </summary>
 	internal enum TiffPhotometric
 	{
-		categoryInstance = 0,
-		fontEnabled = 1,
-		userDataCollection = 2,
-		rootId = 3,
-		parentUrl = 4,
-		pathPosition = 5,
-		previousUri = 6,
-		optionsLength = 8
+		WhiteIsZero = 0,
+		BlackIsZero = 1,
+		RGB = 2,
+		Palette = 3,
+		TransparencyMask = 4,
+		CMYK = 5,
+		YCbCr = 6,
+		CIELab = 8
 	}
 }

@@ -8,22 +8,22 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// WhiteIsZero.
 		/// </summary>
-		lastVariable = 0,
+		WhiteIsZero = 0,
 		/// <summary>
 		/// BlackIsZero.
 		/// </summary>
-		valuesPosition = 1,
+		BlackIsZero = 1,
 		/// <summary>
 		/// RGB.
 		/// </summary>
-		variableCache = 2,
+		RGB = 2,
 		/// <summary>
 		/// Palette colour.
 		/// </summary>
-		variableLength = 3,
+		Palette = 3,
 		/// <summary>
 		/// Separated (CMYK).
 		/// </summary>
-		categoryDisposed = 5
+		CMYK = 5
 	}
 }

@@ -6,116 +6,116 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal partial class TiffFaxDecoder
     {
-        private static readonly int[] wrapperDisposed;
+        private static readonly int[] mainTable;
 
-        private static readonly int[] queryInstance;
+        private static readonly int[] whiteTable;
 
-        private static readonly int[] timerInstance;
+        private static readonly int[] blackTable;
 
-        private static readonly byte[] containerDisposed;
+        private static readonly byte[] fillMasks;
 
         private static readonly byte[] generatorMap;
 
         private static readonly byte[] filterToken;
 
-        internal Mivoza.Pdf.Core.PdfBlockStream DeleteReference()
+        internal Mivoza.Pdf.Core.PdfBlockStream Decode()
         {
             Mivoza.Pdf.Core.PdfBlockStream pdfBlockStream = new Mivoza.Pdf.Core.PdfBlockStream();
-            byte[] row = new byte[pathPosition];
+            byte[] row = new byte[bytesPerRow];
             int currentStrip = -1;
-            for (int i = 0; i < fontEnabled; i++)
+            for (int i = 0; i < height; i++)
             {
-                int strip = (userDataCollection != 0) ? (i / userDataCollection) : 0;
+                int strip = (rowsPerStrip != 0) ? (i / rowsPerStrip) : 0;
                 if (strip != currentStrip)
                 {
-                    dataInitialized = (strip >= 0 && strip < rootId.Count && rootId[strip] != null) ? rootId[strip] : new byte[0];
-                    rootVersion = 0;
-                    userDataList = dataInitialized.Length;
-                    DisableToolbar();
-                    DisconnectCondition(0);
+                    stripData = (strip >= 0 && strip < strips.Count && strips[strip] != null) ? strips[strip] : new byte[0];
+                    stripPosition = 0;
+                    stripLength = stripData.Length;
+                    SetupState();
+                    ResetForStrip(0);
                     currentStrip = strip;
                 }
-                HidePackage(row, 0, pathPosition, 0);
-                pdfBlockStream.Write(row, 0, pathPosition);
+                DecodeRows(row, 0, bytesPerRow, 0);
+                pdfBlockStream.Write(row, 0, bytesPerRow);
             }
             return pdfBlockStream;
         }
 
         internal bool FormatAssistant()
         {
-            return DisableToolbar();
+            return SetupState();
         }
 
-        internal bool DisconnectCondition(short mode)
+        internal bool ResetForStrip(short mode)
         {
-            sessionInstance = 0;
-            rootFilter = 0;
-            lineToken = 0;
+            bitsAvailable = 0;
+            bitAccumulator = 0;
+            eolCount = 0;
             this.previousUri = ((parentUrl == 1) ? generatorMap : filterToken);
-            if (this.messageInstance >= 0)
+            if (this.referenceRunsStart >= 0)
             {
-                nameID[messageInstance] = this.categoryInstance;
-                nameID[messageInstance + 1] = 0;
+                runs[referenceRunsStart] = this.width;
+                runs[referenceRunsStart + 1] = 0;
             }
-            this.categoryHeader = 0;
+            this.currentRow = 0;
             return true;
         }
 
-        internal bool HidePackage(byte[] buffer, int offset, int count, short mode)
+        internal bool DecodeRows(byte[] buffer, int offset, int count, short mode)
         {
-            switch (rootUrl)
+            switch (compression)
             {
                 default:
                     return false;
                 case TiffCompression.CCITT1D:
-                    return BuildToolbox(buffer, offset, count);
+                    return DecodeCcitt1D(buffer, offset, count);
                 case TiffCompression.Group3Fax:
-                    return SplitPane(buffer, offset, count);
+                    return DecodeGroup3Fax(buffer, offset, count);
                 case TiffCompression.Group4Fax:
-                    return ResolveBookmark(buffer, offset, count);
+                    return DecodeGroup4Fax(buffer, offset, count);
             }
         }
 
         internal bool SearchNetwork(byte[] buffer, int offset, int count, short mode)
         {
-            return HidePackage(buffer, offset, count, mode);
+            return DecodeRows(buffer, offset, count, mode);
         }
 
         internal bool ExtractTextFile(byte[] buffer, int offset, int count, short mode)
         {
-            return HidePackage(buffer, offset, count, mode);
+            return DecodeRows(buffer, offset, count, mode);
         }
 
-        private void AttachPane(ref int position)
+        private void AdvanceReferenceRun(ref int position)
         {
-            if (generatorHandle != filterID)
+            if (currentRun != rowRunsStart)
             {
-                while (position <= handlerLength && position < this.categoryInstance && containerEnabled >= 0 && containerEnabled + 1 < nameID.Length)
+                while (position <= rowPosition && position < this.width && referenceRun >= 0 && referenceRun + 1 < runs.Length)
                 {
-                    position += nameID[containerEnabled] + nameID[containerEnabled + 1];
-                    containerEnabled += 2;
+                    position += runs[referenceRun] + runs[referenceRun + 1];
+                    referenceRun += 2;
                 }
             }
         }
 
-        private static void OrderOptions(ref int first, ref int second)
+        private static void Swap(ref int first, ref int second)
         {
             int temp = first;
             first = second;
             second = temp;
         }
 
-        private static bool IncreaseNetwork(int value)
+        private static bool IsMultipleOf4(int value)
         {
             return value % 4 == 0;
         }
 
-        private static bool GenerateDeployment(int value)
+        private static bool IsEven(int value)
         {
             return value % 2 == 0;
         }
 
-        private static void DisposeDatabase(int count, byte[] buffer, ref int offset, byte value)
+        private static void FillBytes(int count, byte[] buffer, ref int offset, byte value)
         {
             if (count > 7)
             {
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private static void SplitTemplate(byte[] buffer, int offset, int[] runs, int start, int end, int width)
+        private static void FillRuns(byte[] buffer, int offset, int[] runs, int start, int end, int width)
         {
             if (((end - start) & 1) != 0)
             {
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (whiteBytes / 4 > 1)
                             {
-                                while (whiteBytes != 0 && !IncreaseNetwork(whiteIndex))
+                                while (whiteBytes != 0 && !IsMultipleOf4(whiteIndex))
                                 {
                                     buffer[whiteIndex] = 0;
                                     whiteIndex++;
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.NetStandard
                                     buffer[whiteIndex] = 0;
                                 }
                             }
-                            DisposeDatabase(whiteBytes, buffer, ref whiteIndex, 0);
+                            FillBytes(whiteBytes, buffer, ref whiteIndex, 0);
                             run &= 7;
                         }
                         if (run != 0)
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        buffer[whiteIndex] &= (byte)~(containerDisposed[run] >> whiteBit);
+                        buffer[whiteIndex] &= (byte)~(fillMasks[run] >> whiteBit);
                     }
                     position += runs[start];
                 }
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (blackBytes / 4 > 1)
                         {
-                            while (blackBytes != 0 && !IncreaseNetwork(blackIndex))
+                            while (blackBytes != 0 && !IsMultipleOf4(blackIndex))
                             {
                                 buffer[blackIndex] = byte.MaxValue;
                                 blackIndex++;
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.NetStandard
                                 buffer[blackIndex] = byte.MaxValue;
                             }
                         }
-                        DisposeDatabase(blackBytes, buffer, ref blackIndex, byte.MaxValue);
+                        FillBytes(blackBytes, buffer, ref blackIndex, byte.MaxValue);
                         run &= 7;
                     }
                     if (run != 0)
@@ -239,78 +239,78 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    buffer[blackIndex] |= (byte)(containerDisposed[run] >> blackBit);
+                    buffer[blackIndex] |= (byte)(fillMasks[run] >> blackBit);
                 }
                 position += runs[start + 1];
             }
         }
 
-        private bool DeleteGroup()
+        private bool EndOfData()
         {
-            return rootVersion >= userDataList;
+            return stripPosition >= stripLength;
         }
 
-        private int AllocateNode(int bits)
+        private int GetBits(int bits)
         {
-            return rootFilter & ((1 << bits) - 1);
+            return bitAccumulator & ((1 << bits) - 1);
         }
 
-        private void PublishDisk(int bits)
+        private void ClearBits(int bits)
         {
-            sessionInstance -= bits;
-            rootFilter >>= bits;
+            bitsAvailable -= bits;
+            bitAccumulator >>= bits;
         }
 
-        private bool BuildProject(int bits)
+        private bool NeedBits8(int bits)
         {
-            if (sessionInstance < bits)
+            if (bitsAvailable < bits)
             {
-                if (DeleteGroup())
+                if (EndOfData())
                 {
-                    if (sessionInstance == 0)
+                    if (bitsAvailable == 0)
                     {
                         return false;
                     }
-                    sessionInstance = bits;
+                    bitsAvailable = bits;
                 }
                 else
                 {
-                    rootFilter |= this.previousUri[dataInitialized[rootVersion]] << sessionInstance;
-                    rootVersion++;
-                    sessionInstance += 8;
+                    bitAccumulator |= this.previousUri[stripData[stripPosition]] << bitsAvailable;
+                    stripPosition++;
+                    bitsAvailable += 8;
                 }
             }
             return true;
         }
 
-        private bool DisposeTemplate(int bits)
+        private bool NeedBits16(int bits)
         {
-            if (sessionInstance < bits)
+            if (bitsAvailable < bits)
             {
-                if (DeleteGroup())
+                if (EndOfData())
                 {
-                    if (sessionInstance == 0)
+                    if (bitsAvailable == 0)
                     {
                         return false;
                     }
-                    sessionInstance = bits;
+                    bitsAvailable = bits;
                 }
                 else
                 {
-                    rootFilter |= this.previousUri[dataInitialized[rootVersion]] << sessionInstance;
-                    rootVersion++;
-                    sessionInstance += 8;
-                    if (sessionInstance < bits)
+                    bitAccumulator |= this.previousUri[stripData[stripPosition]] << bitsAvailable;
+                    stripPosition++;
+                    bitsAvailable += 8;
+                    if (bitsAvailable < bits)
                     {
-                        if (DeleteGroup())
+                        if (EndOfData())
                         {
-                            sessionInstance = bits;
+                            bitsAvailable = bits;
                         }
                         else
                         {
-                            rootFilter |= this.previousUri[dataInitialized[rootVersion]] << sessionInstance;
-                            rootVersion++;
-                            sessionInstance += 8;
+                            bitAccumulator |= this.previousUri[stripData[stripPosition]] << bitsAvailable;
+                            stripPosition++;
+                            bitsAvailable += 8;
                         }
                     }
                 }
@@ -318,80 +318,80 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private bool DeployDockingPane(out TreeNodeTable code, int bits)
+        private bool Lookup8(out FaxTableEntry code, int bits)
         {
-            if (!BuildProject(bits))
+            if (!NeedBits8(bits))
             {
-                code = default(TreeNodeTable);
+                code = default(FaxTableEntry);
                 return false;
             }
-            code = TreeNodeTable.ProcessView(wrapperDisposed, AllocateNode(bits));
-            PublishDisk(code.fontEnabled);
+            code = FaxTableEntry.FromTable(mainTable, GetBits(bits));
+            ClearBits(code.bitLength);
             return true;
         }
 
-        private bool Search(out TreeNodeTable code, int bits, bool black)
+        private bool Lookup16(out FaxTableEntry code, int bits, bool black)
         {
-            if (!DisposeTemplate(bits))
+            if (!NeedBits16(bits))
             {
-                code = default(TreeNodeTable);
+                code = default(FaxTableEntry);
                 return false;
             }
             if (black)
             {
-                code = TreeNodeTable.ProcessView(timerInstance, AllocateNode(bits));
+                code = FaxTableEntry.FromTable(blackTable, GetBits(bits));
             }
             else
             {
-                code = TreeNodeTable.ProcessView(queryInstance, AllocateNode(bits));
+                code = FaxTableEntry.FromTable(whiteTable, GetBits(bits));
             }
-            PublishDisk(code.fontEnabled);
+            ClearBits(code.bitLength);
             return true;
         }
 
-        private bool ClearPlugin()
+        private bool SyncToEol()
         {
-            if (lineToken == 0)
+            if (eolCount == 0)
             {
                 while (true)
                 {
-                    if (!DisposeTemplate(11))
+                    if (!NeedBits16(11))
                     {
                         return false;
                     }
-                    if (0 == AllocateNode(11))
+                    if (0 == GetBits(11))
                     {
                         break;
                     }
-                    PublishDisk(1);
+                    ClearBits(1);
                 }
             }
             while (true)
             {
-                if (!BuildProject(8))
+                if (!NeedBits8(8))
                 {
                     return false;
                 }
-                if (AllocateNode(8) != 0)
+                if (GetBits(8) != 0)
                 {
                     break;
                 }
-                PublishDisk(8);
+                ClearBits(8);
             }
-            while (AllocateNode(1) == 0)
+            while (GetBits(1) == 0)
             {
-                PublishDisk(1);
+                ClearBits(1);
             }
-            PublishDisk(1);
-            lineToken = 0;
+            ClearBits(1);
+            eolCount = 0;
             return true;
         }
 
-        private bool DisableToolbar()
+        private bool SetupState()
         {
-            bool twoDimensional = rootUrl == TiffCompression.Group3Fax || rootUrl == TiffCompression.Group4Fax;
-            nameID = null;
-            int size = (categoryInstance + 31) / 32 * 32;
+            bool twoDimensional = compression == TiffCompression.Group3Fax || compression == TiffCompression.Group4Fax;
+            runs = null;
+            int size = (width + 31) / 32 * 32;
             if (twoDimensional)
             {
                 long doubled = size * 2L;
@@ -405,280 +405,280 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return false;
             }
-            nameID = new int[2 * size];
-            nextOptions = 0;
-            messageInstance = ((!twoDimensional) ? (-1) : size);
-            if (rootUrl == TiffCompression.Group3Fax)
+            runs = new int[2 * size];
+            currentRunsStart = 0;
+            referenceRunsStart = ((!twoDimensional) ? (-1) : size);
+            if (compression == TiffCompression.Group3Fax)
             {
                 colorSet = TextFileTree.fontEnabled;
             }
-            nextOutput = (twoDimensional ? new byte[pathPosition + 1] : null);
+            nextOutput = (twoDimensional ? new byte[bytesPerRow + 1] : null);
             return true;
         }
 
-        private bool BuildToolbox(byte[] buffer, int offset, int count)
+        private bool DecodeCcitt1D(byte[] buffer, int offset, int count)
         {
-            filterID = nextOptions;
+            rowRunsStart = currentRunsStart;
             while (count > 0)
             {
-                handlerLength = 0;
-                parentWrapper = 0;
-                generatorHandle = filterID;
-                if (!ClearPlugin())
+                rowPosition = 0;
+                runLength = 0;
+                currentRun = rowRunsStart;
+                if (!SyncToEol())
                 {
-                    ProcessDevice("Fax3Decode1D");
-                    SplitTemplate(buffer, offset, nameID, filterID, generatorHandle, this.categoryInstance);
+                    CleanupRuns("Fax3Decode1D");
+                    FillRuns(buffer, offset, runs, rowRunsStart, currentRun, this.width);
                     return false;
                 }
-                if (!Unregister("Fax3Decode1D"))
+                if (!Expand1D("Fax3Decode1D"))
                 {
-                    SplitTemplate(buffer, offset, nameID, filterID, generatorHandle, this.categoryInstance);
+                    FillRuns(buffer, offset, runs, rowRunsStart, currentRun, this.width);
                     return false;
                 }
-                SplitTemplate(buffer, offset, nameID, filterID, generatorHandle, this.categoryInstance);
-                offset += pathPosition;
-                count -= pathPosition;
-                categoryHeader++;
+                FillRuns(buffer, offset, runs, rowRunsStart, currentRun, this.width);
+                offset += bytesPerRow;
+                count -= bytesPerRow;
+                currentRow++;
             }
             return true;
         }
 
-        private bool SplitPane(byte[] buffer, int offset, int count)
+        private bool DecodeGroup3Fax(byte[] buffer, int offset, int count)
         {
             while (count > 0)
             {
-                handlerLength = 0;
-                parentWrapper = 0;
-                filterID = (generatorHandle = nextOptions);
+                rowPosition = 0;
+                runLength = 0;
+                rowRunsStart = (currentRun = currentRunsStart);
                 bool failed = false;
-                if (!ClearPlugin())
+                if (!SyncToEol())
                 {
                     failed = true;
                 }
-                if (!failed && !BuildProject(1))
+                if (!failed && !NeedBits8(1))
                 {
                     failed = true;
                 }
                 if (!failed)
                 {
-                    int oneDimensional = AllocateNode(1);
-                    PublishDisk(1);
-                    containerEnabled = messageInstance;
-                    int referenceStart = nameID[containerEnabled];
-                    containerEnabled++;
+                    int oneDimensional = GetBits(1);
+                    ClearBits(1);
+                    referenceRun = referenceRunsStart;
+                    int referenceStart = runs[referenceRun];
+                    referenceRun++;
                     bool decoded;
                     if (oneDimensional != 0)
                     {
-                        decoded = Unregister("Fax3Decode2D");
+                        decoded = Expand1D("Fax3Decode2D");
                     }
                     else
                     {
-                        decoded = DeployBookmark("Fax3Decode2D", referenceStart);
+                        decoded = Expand2D("Fax3Decode2D", referenceStart);
                     }
                     if (decoded)
                     {
-                        SplitTemplate(buffer, offset, nameID, filterID, generatorHandle, this.categoryInstance);
-                        CheckBitmap(0);
-                        OrderOptions(ref nextOptions, ref messageInstance);
-                        offset += pathPosition;
-                        count -= pathPosition;
-                        categoryHeader++;
+                        FillRuns(buffer, offset, runs, rowRunsStart, currentRun, this.width);
+                        AddRun(0);
+                        Swap(ref currentRunsStart, ref referenceRunsStart);
+                        offset += bytesPerRow;
+                        count -= bytesPerRow;
+                        currentRow++;
                         continue;
                     }
                 }
                 else
                 {
-                    ProcessDevice("Fax3Decode2D");
+                    CleanupRuns("Fax3Decode2D");
                 }
-                SplitTemplate(buffer, offset, nameID, filterID, generatorHandle, this.categoryInstance);
+                FillRuns(buffer, offset, runs, rowRunsStart, currentRun, this.width);
                 return false;
             }
             return true;
         }
 
-        private void CheckBitmap(int run)
+        private void AddRun(int run)
         {
-            if (generatorHandle >= 0 && generatorHandle < nameID.Length - 1)
+            if (currentRun >= 0 && currentRun < runs.Length - 1)
             {
-                nameID[generatorHandle] = parentWrapper + run;
-                generatorHandle++;
+                runs[currentRun] = runLength + run;
+                currentRun++;
             }
-            handlerLength += run;
-            parentWrapper = 0;
+            rowPosition += run;
+            runLength = 0;
         }
 
         private int ReferenceRun(int index)
         {
-            return (index >= 0 && index < nameID.Length) ? nameID[index] : 0;
+            return (index >= 0 && index < runs.Length) ? runs[index] : 0;
         }
 
-        private void ProcessDevice(string module)
+        private void CleanupRuns(string module)
         {
-            if (parentWrapper != 0)
+            if (runLength != 0)
             {
-                CheckBitmap(0);
+                AddRun(0);
             }
-            if (handlerLength == this.categoryInstance)
+            if (rowPosition == this.width)
             {
                 return;
             }
-            while (handlerLength > this.categoryInstance && generatorHandle > filterID)
+            while (rowPosition > this.width && currentRun > rowRunsStart)
             {
-                generatorHandle--;
-                handlerLength -= nameID[generatorHandle];
+                currentRun--;
+                rowPosition -= runs[currentRun];
             }
-            if (handlerLength >= this.categoryInstance)
+            if (rowPosition >= this.width)
             {
-                if (handlerLength > this.categoryInstance)
+                if (rowPosition > this.width)
                 {
-                    CheckBitmap(this.categoryInstance);
-                    CheckBitmap(0);
+                    AddRun(this.width);
+                    AddRun(0);
                 }
                 return;
             }
-            if (handlerLength < 0)
+            if (rowPosition < 0)
             {
-                handlerLength = 0;
+                rowPosition = 0;
             }
-            if (((generatorHandle - filterID) & 1) != 0)
+            if (((currentRun - rowRunsStart) & 1) != 0)
             {
-                CheckBitmap(0);
+                AddRun(0);
             }
-            CheckBitmap(this.categoryInstance - handlerLength);
+            AddRun(this.width - rowPosition);
         }
 
         private void PrintFile(string module)
         {
-            ProcessDevice(module);
+            CleanupRuns(module);
         }
 
-        private bool Unregister(string module)
+        private bool Expand1D(string module)
         {
             while (true)
             {
-                if (!Search(out TreeNodeTable code, 12, black: false))
+                if (!Lookup16(out FaxTableEntry code, 12, black: false))
                 {
-                    ProcessDevice(module);
+                    CleanupRuns(module);
                     return false;
                 }
                 bool terminated = false;
-                switch (code.categoryInstance)
+                switch (code.state)
                 {
                     default:
-                        ProcessDevice(module);
+                        CleanupRuns(module);
                         return true;
                     case 12:
-                        lineToken = 1;
-                        ProcessDevice(module);
+                        eolCount = 1;
+                        CleanupRuns(module);
                         return true;
                     case 7:
-                        CheckBitmap(code.userDataCollection);
+                        AddRun(code.param);
                         terminated = true;
                         break;
                     case 9:
                     case 11:
-                        handlerLength += code.userDataCollection;
-                        parentWrapper += code.userDataCollection;
+                        rowPosition += code.param;
+                        runLength += code.param;
                         break;
                 }
                 if (!terminated)
                 {
                     continue;
                 }
-                if (handlerLength >= this.categoryInstance)
+                if (rowPosition >= this.width)
                 {
-                    ProcessDevice(module);
+                    CleanupRuns(module);
                     return true;
                 }
                 do
                 {
-                    if (!Search(out code, 13, black: true))
+                    if (!Lookup16(out code, 13, black: true))
                     {
-                        ProcessDevice(module);
+                        CleanupRuns(module);
                         return false;
                     }
                     terminated = false;
-                    switch (code.categoryInstance)
+                    switch (code.state)
                     {
                         default:
-                            ProcessDevice(module);
+                            CleanupRuns(module);
                             return true;
                         case 12:
-                            lineToken = 1;
-                            ProcessDevice(module);
+                            eolCount = 1;
+                            CleanupRuns(module);
                             return true;
                         case 8:
-                            CheckBitmap(code.userDataCollection);
+                            AddRun(code.param);
                             terminated = true;
                             break;
                         case 10:
                         case 11:
-                            handlerLength += code.userDataCollection;
-                            parentWrapper += code.userDataCollection;
+                            rowPosition += code.param;
+                            runLength += code.param;
                             break;
                     }
                 }
                 while (!terminated);
-                if (this.handlerLength >= this.categoryInstance)
+                if (this.rowPosition >= this.width)
                 {
-                    ProcessDevice(module);
+                    CleanupRuns(module);
                     return true;
                 }
-                if (nameID[generatorHandle - 1] == 0 && nameID[generatorHandle - 2] == 0)
+                if (runs[currentRun - 1] == 0 && runs[currentRun - 2] == 0)
                 {
-                    generatorHandle -= 2;
+                    currentRun -= 2;
                 }
             }
         }
 
-        private bool DeployBookmark(string module, int referencePosition)
+        private bool Expand2D(string module, int referencePosition)
         {
-            TreeNodeTable code = default(TreeNodeTable);
+            FaxTableEntry code = default(FaxTableEntry);
             bool done = false;
-            while (handlerLength < this.categoryInstance)
+            while (rowPosition < this.width)
             {
-                if (!DeployDockingPane(out code, 7))
+                if (!Lookup8(out code, 7))
                 {
                     PrintFile(module);
                     return false;
                 }
-                switch (code.categoryInstance)
+                switch (code.state)
                 {
                     case 1:
-                        AttachPane(ref referencePosition);
-                        referencePosition += ReferenceRun(containerEnabled);
-                        containerEnabled++;
-                        parentWrapper += referencePosition - handlerLength;
-                        handlerLength = referencePosition;
-                        referencePosition += ReferenceRun(containerEnabled);
-                        containerEnabled++;
+                        AdvanceReferenceRun(ref referencePosition);
+                        referencePosition += ReferenceRun(referenceRun);
+                        referenceRun++;
+                        runLength += referencePosition - rowPosition;
+                        rowPosition = referencePosition;
+                        referencePosition += ReferenceRun(referenceRun);
+                        referenceRun++;
                         break;
                     case 2:
                         {
-                            if (((generatorHandle - filterID) & 1) != 0)
+                            if (((currentRun - rowRunsStart) & 1) != 0)
                             {
                                 bool blackDone;
                                 do
                                 {
-                                    if (!Search(out code, 13, black: true))
+                                    if (!Lookup16(out code, 13, black: true))
                                     {
                                         PrintFile(module);
                                         return false;
                                     }
                                     blackDone = false;
-                                    switch (code.categoryInstance)
+                                    switch (code.state)
                                     {
                                         default:
                                             done = true;
                                             break;
                                         case 8:
-                                            CheckBitmap(code.userDataCollection);
+                                            AddRun(code.param);
                                             blackDone = true;
                                             break;
                                         case 10:
                                         case 11:
-                                            handlerLength += code.userDataCollection;
-                                            parentWrapper += code.userDataCollection;
+                                            rowPosition += code.param;
+                                            runLength += code.param;
                                             break;
                                     }
                                 }
@@ -690,25 +690,25 @@ namespace Mivoza.Pdf.NetStandard
                                 bool whiteDone;
                                 do
                                 {
-                                    if (!Search(out code, 12, black: false))
+                                    if (!Lookup16(out code, 12, black: false))
                                     {
                                         PrintFile(module);
                                         return false;
                                     }
                                     whiteDone = false;
-                                    switch (code.categoryInstance)
+                                    switch (code.state)
                                     {
                                         default:
                                             done = true;
                                             break;
                                         case 7:
-                                            CheckBitmap(code.userDataCollection);
+                                            AddRun(code.param);
                                             whiteDone = true;
                                             break;
                                         case 9:
                                         case 11:
-                                            handlerLength += code.userDataCollection;
-                                            parentWrapper += code.userDataCollection;
+                                            rowPosition += code.param;
+                                            runLength += code.param;
                                             break;
                                     }
                                 }
@@ -719,25 +719,25 @@ namespace Mivoza.Pdf.NetStandard
                                 bool whiteDone;
                                 do
                                 {
-                                    if (!Search(out code, 12, black: false))
+                                    if (!Lookup16(out code, 12, black: false))
                                     {
                                         PrintFile(module);
                                         return false;
                                     }
                                     whiteDone = false;
-                                    switch (code.categoryInstance)
+                                    switch (code.state)
                                     {
                                         default:
                                             done = true;
                                             break;
                                         case 7:
-                                            CheckBitmap(code.userDataCollection);
+                                            AddRun(code.param);
                                             whiteDone = true;
                                             break;
                                         case 9:
                                         case 11:
-                                            handlerLength += code.userDataCollection;
-                                            parentWrapper += code.userDataCollection;
+                                            rowPosition += code.param;
+                                            runLength += code.param;
                                             break;
                                     }
                                 }
@@ -749,25 +749,25 @@ namespace Mivoza.Pdf.NetStandard
                                 bool blackDone;
                                 do
                                 {
-                                    if (!Search(out code, 13, black: true))
+                                    if (!Lookup16(out code, 13, black: true))
                                     {
                                         PrintFile(module);
                                         return false;
                                     }
                                     blackDone = false;
-                                    switch (code.categoryInstance)
+                                    switch (code.state)
                                     {
                                         default:
                                             done = true;
                                             break;
                                         case 8:
-                                            CheckBitmap(code.userDataCollection);
+                                            AddRun(code.param);
                                             blackDone = true;
                                             break;
                                         case 10:
                                         case 11:
-                                            handlerLength += code.userDataCollection;
-                                            parentWrapper += code.userDataCollection;
+                                            rowPosition += code.param;
+                                            runLength += code.param;
                                             break;
                                     }
                                 }
@@ -775,50 +775,50 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             if (!done)
                             {
-                                AttachPane(ref referencePosition);
+                                AdvanceReferenceRun(ref referencePosition);
                             }
                             break;
                         }
                     case 3:
-                        AttachPane(ref referencePosition);
-                        CheckBitmap(referencePosition - handlerLength);
-                        referencePosition += ReferenceRun(containerEnabled);
-                        containerEnabled++;
+                        AdvanceReferenceRun(ref referencePosition);
+                        AddRun(referencePosition - rowPosition);
+                        referencePosition += ReferenceRun(referenceRun);
+                        referenceRun++;
                         break;
                     case 4:
-                        AttachPane(ref referencePosition);
-                        CheckBitmap(referencePosition - handlerLength + code.userDataCollection);
-                        referencePosition += ReferenceRun(containerEnabled);
-                        containerEnabled++;
+                        AdvanceReferenceRun(ref referencePosition);
+                        AddRun(referencePosition - rowPosition + code.param);
+                        referencePosition += ReferenceRun(referenceRun);
+                        referenceRun++;
                         break;
                     case 5:
-                        AttachPane(ref referencePosition);
-                        CheckBitmap(referencePosition - handlerLength - code.userDataCollection);
-                        containerEnabled--;
-                        referencePosition -= ReferenceRun(containerEnabled);
+                        AdvanceReferenceRun(ref referencePosition);
+                        AddRun(referencePosition - rowPosition - code.param);
+                        referenceRun--;
+                        referencePosition -= ReferenceRun(referenceRun);
                         break;
                     case 6:
-                        if (generatorHandle >= 0 && generatorHandle < nameID.Length - 1)
+                        if (currentRun >= 0 && currentRun < runs.Length - 1)
                         {
-                            nameID[generatorHandle] = this.categoryInstance - handlerLength;
-                            generatorHandle++;
+                            runs[currentRun] = this.width - rowPosition;
+                            currentRun++;
                         }
                         done = true;
                         break;
                     case 12:
                         {
-                            if (generatorHandle >= 0 && generatorHandle < nameID.Length - 1)
+                            if (currentRun >= 0 && currentRun < runs.Length - 1)
                             {
-                                nameID[generatorHandle] = this.categoryInstance - handlerLength;
-                                generatorHandle++;
+                                runs[currentRun] = this.width - rowPosition;
+                                currentRun++;
                             }
-                            if (!BuildProject(4))
+                            if (!NeedBits8(4))
                             {
                                 PrintFile(module);
                                 return false;
                             }
-                            PublishDisk(4);
-                            lineToken = 1;
+                            ClearBits(4);
+                            eolCount = 1;
                             done = true;
                             break;
                         }
@@ -827,86 +827,86 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                 }
             }
-            if (!done && parentWrapper != 0)
+            if (!done && runLength != 0)
             {
-                if (parentWrapper + handlerLength < this.categoryInstance)
+                if (runLength + rowPosition < this.width)
                 {
-                    if (!BuildProject(1))
+                    if (!NeedBits8(1))
                     {
                         PrintFile(module);
                         return false;
                     }
-                    if (AllocateNode(1) == 0)
+                    if (GetBits(1) == 0)
                     {
                         done = true;
                     }
                     if (!done)
                     {
-                        PublishDisk(1);
+                        ClearBits(1);
                     }
                 }
                 if (!done)
                 {
-                    CheckBitmap(0);
+                    AddRun(0);
                 }
             }
-            ProcessDevice(module);
+            CleanupRuns(module);
             return true;
         }
 
-        private bool ResolveBookmark(byte[] buffer, int offset, int count)
+        private bool DecodeGroup4Fax(byte[] buffer, int offset, int count)
         {
             while (count > 0)
             {
-                handlerLength = 0;
-                parentWrapper = 0;
-                filterID = nextOptions;
-                generatorHandle = nextOptions;
-                containerEnabled = messageInstance;
-                int referenceStart = nameID[containerEnabled];
-                containerEnabled++;
-                bool decoded = DeployBookmark("Fax4Decode", referenceStart);
-                if (decoded && lineToken != 0)
+                rowPosition = 0;
+                runLength = 0;
+                rowRunsStart = currentRunsStart;
+                currentRun = currentRunsStart;
+                referenceRun = referenceRunsStart;
+                int referenceStart = runs[referenceRun];
+                referenceRun++;
+                bool decoded = Expand2D("Fax4Decode", referenceStart);
+                if (decoded && eolCount != 0)
                 {
                     decoded = false;
                 }
                 if (decoded)
                 {
-                    SplitTemplate(buffer, offset, nameID, filterID, generatorHandle, this.categoryInstance);
-                    CheckBitmap(0);
-                    OrderOptions(ref nextOptions, ref messageInstance);
-                    offset += pathPosition;
-                    count -= pathPosition;
-                    categoryHeader++;
+                    FillRuns(buffer, offset, runs, rowRunsStart, currentRun, this.width);
+                    AddRun(0);
+                    Swap(ref currentRunsStart, ref referenceRunsStart);
+                    offset += bytesPerRow;
+                    count -= bytesPerRow;
+                    currentRow++;
                     continue;
                 }
-                DisposeTemplate(13);
-                PublishDisk(13);
-                SplitTemplate(buffer, offset, nameID, filterID, generatorHandle, this.categoryInstance);
+                NeedBits16(13);
+                ClearBits(13);
+                FillRuns(buffer, offset, runs, rowRunsStart, currentRun, this.width);
                 return false;
             }
             return true;
         }
 
-        private struct TreeNodeTable
+        private struct FaxTableEntry
         {
-            internal byte categoryInstance;
+            internal byte state;
 
-            internal byte fontEnabled;
+            internal byte bitLength;
 
-            internal int userDataCollection;
+            internal int param;
 
-            internal TreeNodeTable(byte kind, byte length, int run)
+            internal FaxTableEntry(byte kind, byte length, int run)
             {
-                this.categoryInstance = kind;
-                this.fontEnabled = length;
-                this.userDataCollection = run;
+                this.state = kind;
+                this.bitLength = length;
+                this.param = run;
             }
 
-            internal static TreeNodeTable ProcessView(int[] table, int index)
+            internal static FaxTableEntry FromTable(int[] table, int index)
             {
                 int offset = index * 3;
-                return new TreeNodeTable((byte)table[offset], (byte)table[offset + 1], table[offset + 2]);
+                return new FaxTableEntry((byte)table[offset], (byte)table[offset + 1], table[offset + 2]);
             }
         }
 
@@ -927,7 +927,7 @@ namespace Mivoza.Pdf.NetStandard
             directories = new List<TiffImageFrame>();
         }
 
-        internal List<TiffImageFrame> ConnectPage
+        internal List<TiffImageFrame> Frames
         {
             get
             {
@@ -993,7 +993,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         break;
                     }
-                    conditionStack.RemoveTextFile[item.DisconnectBuilder] = item;
+                    conditionStack.Entries[item.Tag] = item;
                 }
             }
             for (int i = 0; i < this.directories.Count; i++)
@@ -1030,7 +1030,7 @@ namespace Mivoza.Pdf.NetStandard
             TiffDataType partitionEventArgs = (TiffDataType)reader.ReadInt16();
             int count = reader.ReadInt32();
             uint value = 0u;
-            if (partitionEventArgs == TiffDataType.fontEnabled && count == 1)
+            if (partitionEventArgs == TiffDataType.Short && count == 1)
             {
                 value = reader.ReadUInt16();
                 reader.ReadInt16();
@@ -1040,11 +1040,11 @@ namespace Mivoza.Pdf.NetStandard
                 value = reader.ReadUInt32();
             }
             TiffDirectoryEntry dockingPaneTree = new TiffDirectoryEntry();
-            dockingPaneTree.DisconnectBuilder = (TiffTagCode)tag;
-            dockingPaneTree.CopyBuilder = partitionEventArgs;
-            dockingPaneTree.CloneServer = value;
+            dockingPaneTree.Tag = (TiffTagCode)tag;
+            dockingPaneTree.DataType = partitionEventArgs;
+            dockingPaneTree.ValueOrOffset = value;
             dockingPaneTree.Count = count;
-            if (partitionEventArgs == TiffDataType.rootId)
+            if (partitionEventArgs == TiffDataType.Rational)
             {
                 long position = reader.BaseStream.Position;
                 reader.BaseStream.Seek(value, SeekOrigin.Begin);
@@ -1053,7 +1053,7 @@ namespace Mivoza.Pdf.NetStandard
                 reader.BaseStream.Position = position;
                 if (denominator != 0)
                 {
-                    dockingPaneTree.NavigateStub = (double)numerator / (double)denominator;
+                    dockingPaneTree.RationalValue = (double)numerator / (double)denominator;
                 }
             }
             return dockingPaneTree;

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static TimeSpan RebuildControl(DateTime date)
 		{
-			return LocalTimeZone.LoadMenu(date);
+			return LocalTimeZone.GetUtcOffset(date);
 		}
 	}
 }

@@ -21,28 +21,28 @@ namespace Mivoza.Pdf.NetStandard
 		/// Stack of optional-content groups, one entry per open marked-content section. The bottom
 		/// entry is the group passed in by the constructor and may be null.
 		/// </summary>
-		private Stack<PdfOptionalContentGroup> timerCount;
+		private Stack<PdfOptionalContentGroup> optionalContentGroups;
 
-		private TextFragmentExtractionParser currentName;
+		private TextFragmentExtractionParser textParser;
 
 		/// <summary>
 		/// Path items collected since the last painting, clipping or end-path operator. They are
 		/// held in user space and turned into device space only when a visual object is built.
 		/// </summary>
-		private List<PdfPathItem> lockToken;
+		private List<PdfPathItem> pendingPathItems;
 
-		private List<PdfVisualObject> syncObjectSet;
+		private List<PdfVisualObject> visualObjects;
 
 		/// <summary>
 		/// Marked-content id stamped on every object emitted. -1 means no id is active.
 		/// </summary>
-		private int previousUserData;
+		private int markedContentId;
 
 		/// <summary>
 		/// Depth of marked-content nesting counted from the section that set the id. When it drops
 		/// back to zero, the id is reset to -1.
 		/// </summary>
-		private int generatorCount;
+		private int markedContentDepth;
 
 		/// <summary>
 		/// Forms currently being parsed, shared by reference with every nested parser. It lets a
@@ -54,14 +54,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Group of the innermost open marked-content section, or null when the stack is empty.
 		/// </summary>
-		internal PdfOptionalContentGroup ProcessDrive
+		internal PdfOptionalContentGroup CurrentOptionalContentGroup
 		{
 			get
 			{
 				PdfOptionalContentGroup result = null;
-				if (timerCount.Count > 0)
+				if (optionalContentGroups.Count > 0)
 				{
-					result = timerCount.Peek();
+					result = optionalContentGroups.Peek();
 				}
 				return result;
 			}
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return syncObjectSet;
+				return visualObjects;
 			}
 		}
 
@@ -87,15 +87,15 @@ namespace Mivoza.Pdf.NetStandard
 		internal VisualObjectParser(PdfGraphicsState lastVariable, PdfContentStreamContainer valuesPosition, int variableCache, PdfOptionalContentGroup variableLength)
 			: base(valuesPosition, lastVariable)
 		{
-			syncObjectSet = new List<PdfVisualObject>();
-			currentName = new TextFragmentExtractionParser(valuesPosition, lastVariable, variableCache);
-			lockToken = new List<PdfPathItem>();
-			previousUserData = variableCache;
-			generatorCount = (variableCache != -1) ? 1 : 0;
-			timerCount = new Stack<PdfOptionalContentGroup>();
+			visualObjects = new List<PdfVisualObject>();
+			textParser = new TextFragmentExtractionParser(valuesPosition, lastVariable, variableCache);
+			pendingPathItems = new List<PdfPathItem>();
+			markedContentId = variableCache;
+			markedContentDepth = (variableCache != -1) ? 1 : 0;
+			optionalContentGroups = new Stack<PdfOptionalContentGroup>();
 			// The inherited group sits at the bottom of the stack, so an unmatched
 			// end-marked-content in the form can pop it.
-			timerCount.Push(variableLength);
+			optionalContentGroups.Push(variableLength);
 			formStack = new List<PdfCosStream>();
 		}
 
@@ -120,14 +120,14 @@ namespace Mivoza.Pdf.NetStandard
 			// The context is handed to the text helper on every operator, because a nested form
 			// may swap the resource dictionary between calls.
 			VisualExtractionResources solutionList = context as VisualExtractionResources;
-			currentName.Context = solutionList;
+			textParser.Context = solutionList;
 			PdfGraphicsState pdfGraphicsState = graphicsState.Peek();
 			if (op == PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
 			{
 				bool isOptionalContent = false;
 				// A section that is not optional content still pushes the group already in force,
 				// so that its matching end pops cleanly.
-				PdfOptionalContentGroup pdfOptionalContentGroup = ProcessDrive;
+				PdfOptionalContentGroup pdfOptionalContentGroup = CurrentOptionalContentGroup;
 				if (objectOperands.Count > 0)
 				{
 					PdfCosName pdfCosName = objectOperands[0] as PdfCosName;
@@ -141,9 +141,9 @@ namespace Mivoza.Pdf.NetStandard
 						// An MCID only takes effect when no outer id is active. Nested sections
 						// keep the outermost id.
 						int mcid = pdfCosDictionary.InsertDrive(PdfNames.MCID, -1);
-						if (mcid != -1 && previousUserData == -1)
+						if (mcid != -1 && markedContentId == -1)
 						{
-							previousUserData = mcid;
+							markedContentId = mcid;
 						}
 					}
 					// A name as the second operand is only looked up as a layer when the tag is
@@ -157,38 +157,38 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				// Depth is counted only while an id is active. A section without one, opened when
 				// no id is set, leaves the counter at zero.
-				if (previousUserData != -1)
+				if (markedContentId != -1)
 				{
-					generatorCount++;
+					markedContentDepth++;
 				}
-				timerCount.Push(pdfOptionalContentGroup);
+				optionalContentGroups.Push(pdfOptionalContentGroup);
 			}
 			else if (op == PdfContentStreamOperatorType.BeginMarkedContent)
 			{
 				// Plain sections only deepen the count inside an id-bearing section. This keeps
 				// the id alive until its own end operator.
-				if (generatorCount > 0)
+				if (markedContentDepth > 0)
 				{
-					generatorCount++;
+					markedContentDepth++;
 				}
-				timerCount.Push(ProcessDrive);
+				optionalContentGroups.Push(CurrentOptionalContentGroup);
 			}
 			else if (op == PdfContentStreamOperatorType.EndMarkedContent)
 			{
-				if (generatorCount > 0)
+				if (markedContentDepth > 0)
 				{
-					generatorCount--;
+					markedContentDepth--;
 				}
 				// This also runs when the count was already zero, so a stray end operator clears
 				// any id inherited from an outer form.
-				if (generatorCount == 0)
+				if (markedContentDepth == 0)
 				{
-					previousUserData = -1;
+					markedContentId = -1;
 				}
 				// Guarded pop, because unbalanced end operators in a stream must not throw.
-				if (timerCount.Count > 0)
+				if (optionalContentGroups.Count > 0)
 				{
-					timerCount.Pop();
+					optionalContentGroups.Pop();
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.SaveGraphicsState)
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					new PdfPoint(doubleOperands[1], doubleOperands[2])
 				};
-				lockToken.Add(lineItem);
+				pendingPathItems.Add(lineItem);
 			}
 			else if (op == PdfContentStreamOperatorType.CCurveTo)
 			{
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.NetStandard
 					new PdfPoint(doubleOperands[3], doubleOperands[4]),
 					new PdfPoint(doubleOperands[5], doubleOperands[6])
 				};
-				lockToken.Add(curveItem);
+				pendingPathItems.Add(curveItem);
 			}
 			else if (op == PdfContentStreamOperatorType.VCurveTo || op == PdfContentStreamOperatorType.YCurveTo)
 			{
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.NetStandard
 					new PdfPoint(doubleOperands[1], doubleOperands[2]),
 					new PdfPoint(doubleOperands[3], doubleOperands[4])
 				};
-				lockToken.Add(shortCurveItem);
+				pendingPathItems.Add(shortCurveItem);
 			}
 			else if (op == PdfContentStreamOperatorType.Rectangle)
 			{
@@ -288,46 +288,46 @@ namespace Mivoza.Pdf.NetStandard
 					new PdfPoint(doubleOperands[1], doubleOperands[2]),
 					new PdfPoint(doubleOperands[1] + doubleOperands[3], doubleOperands[2] + doubleOperands[4])
 				};
-				lockToken.Add(rectangleItem);
+				pendingPathItems.Add(rectangleItem);
 			}
 			else if (op == PdfContentStreamOperatorType.CloseSubpath)
 			{
 				PdfPathItem closeItem = new PdfPathItem(PdfPathItemType.CloseSubpath);
-				lockToken.Add(closeItem);
+				pendingPathItems.Add(closeItem);
 			}
 			else if (op == PdfContentStreamOperatorType.Stroke)
 			{
 				// Every painting helper resets the pending path, so the next path starts empty.
-				DisconnectReference(pdfGraphicsState);
+				EmitStrokedPath(pdfGraphicsState);
 			}
 			else if (op == PdfContentStreamOperatorType.CloseStroke)
 			{
 				PdfPathItem closeItem = new PdfPathItem(PdfPathItemType.CloseSubpath);
-				lockToken.Add(closeItem);
-				DisconnectReference(pdfGraphicsState);
+				pendingPathItems.Add(closeItem);
+				EmitStrokedPath(pdfGraphicsState);
 			}
 			else if (op == PdfContentStreamOperatorType.FillNonZero || op == PdfContentStreamOperatorType.FillNonZero2 || op == PdfContentStreamOperatorType.FillOddEven)
 			{
-				SplitAspect(pdfGraphicsState, op);
+				EmitFilledPath(pdfGraphicsState, op);
 			}
 			else if (op == PdfContentStreamOperatorType.FillNonZeroStroke || op == PdfContentStreamOperatorType.FillEvenOddStroke)
 			{
-				SortDrive(pdfGraphicsState, op);
+				EmitFilledAndStrokedPath(pdfGraphicsState, op);
 			}
 			else if (op == PdfContentStreamOperatorType.CloseFillNonZeroStroke || op == PdfContentStreamOperatorType.CloseFillEvenOddStroke)
 			{
 				PdfPathItem closeItem = new PdfPathItem(PdfPathItemType.CloseSubpath);
-				lockToken.Add(closeItem);
-				SortDrive(pdfGraphicsState, op);
+				pendingPathItems.Add(closeItem);
+				EmitFilledAndStrokedPath(pdfGraphicsState, op);
 			}
 			else if (op == PdfContentStreamOperatorType.EndPath)
 			{
 				// Ends a path without painting, which matters for a clip that was just emitted.
-				TestActivity(pdfGraphicsState);
+				EndPath(pdfGraphicsState);
 			}
 			else if (op == PdfContentStreamOperatorType.SetClipNonZero || op == PdfContentStreamOperatorType.SetClipEvenOdd)
 			{
-				FreeSelection(pdfGraphicsState, op);
+				EmitClippingPath(pdfGraphicsState, op);
 			}
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
@@ -378,9 +378,9 @@ namespace Mivoza.Pdf.NetStandard
 						imageObject.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 						imageObject.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
 						imageObject.GraphicsState.SearchPartition = pdfGraphicsState.ExtractDeployment;
-						imageObject.MarkedContentIdentifier = previousUserData;
-						imageObject.OptionalContentGroup = ProcessDrive;
-						syncObjectSet.Add(imageObject);
+						imageObject.MarkedContentIdentifier = markedContentId;
+						imageObject.OptionalContentGroup = CurrentOptionalContentGroup;
+						visualObjects.Add(imageObject);
 					}
 					else if (subtype == "/Form" && !IsFormActive(xObjectStream))
 					{
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.NetStandard
 							pdfGraphicsState = new PdfGraphicsState(pdfGraphicsState);
 							pdfGraphicsState.CTM.Multiply(matrix);
 						}
-						VisualObjectParser formParser = new VisualObjectParser(pdfGraphicsState, new PdfFormXObject(xObjectStream), previousUserData, ProcessDrive);
+						VisualObjectParser formParser = new VisualObjectParser(pdfGraphicsState, new PdfFormXObject(xObjectStream), markedContentId, CurrentOptionalContentGroup);
 						// The same list instance is shared, so the cycle check sees every form
 						// along the nesting path.
 						formParser.formStack = formStack;
@@ -471,9 +471,9 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								formObject.TransparencyGroup = PdfGroupXObject.Create(groupDictionary);
 							}
-							formObject.MarkedContentIdentifier = previousUserData;
-							formObject.OptionalContentGroup = ProcessDrive;
-							syncObjectSet.Add(formObject);
+							formObject.MarkedContentIdentifier = markedContentId;
+							formObject.OptionalContentGroup = CurrentOptionalContentGroup;
+							visualObjects.Add(formObject);
 						}
 						else
 						{
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.NetStandard
 							// layer from the child parse.
 							for (int k = 0; k < formParser.VisualObjects.Count; k++)
 							{
-								syncObjectSet.Add(formParser.VisualObjects[k]);
+								visualObjects.Add(formParser.VisualObjects[k]);
 							}
 						}
 					}
@@ -538,9 +538,9 @@ namespace Mivoza.Pdf.NetStandard
 				imageObject.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 				imageObject.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
 				imageObject.GraphicsState.SearchPartition = pdfGraphicsState.ExtractDeployment;
-				imageObject.MarkedContentIdentifier = previousUserData;
-				imageObject.OptionalContentGroup = ProcessDrive;
-				syncObjectSet.Add(imageObject);
+				imageObject.MarkedContentIdentifier = markedContentId;
+				imageObject.OptionalContentGroup = CurrentOptionalContentGroup;
+				visualObjects.Add(imageObject);
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
 			{
@@ -624,9 +624,9 @@ namespace Mivoza.Pdf.NetStandard
 						shadingObject.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 						shadingObject.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
 						shadingObject.GraphicsState.SearchPartition = pdfGraphicsState.ExtractDeployment;
-						shadingObject.MarkedContentIdentifier = previousUserData;
-						shadingObject.OptionalContentGroup = ProcessDrive;
-						syncObjectSet.Add(shadingObject);
+						shadingObject.MarkedContentIdentifier = markedContentId;
+						shadingObject.OptionalContentGroup = CurrentOptionalContentGroup;
+						visualObjects.Add(shadingObject);
 					}
 				}
 			}
@@ -676,20 +676,20 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.SetTextFontAndSize)
 			{
-				currentName.BuildXmlFile(pdfGraphicsState);
-				currentName.HandleOperator(op, doubleOperands, objectOperands);
+				textParser.BuildXmlFile(pdfGraphicsState);
+				textParser.HandleOperator(op, doubleOperands, objectOperands);
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText || op == PdfContentStreamOperatorType.ShowText2 || op == PdfContentStreamOperatorType.ShowText3 || op == PdfContentStreamOperatorType.ShowText4)
 			{
 				// The current state must be pushed into the text helper before each operator, so
 				// it sees the present font, matrix and spacing.
-				currentName.BuildXmlFile(pdfGraphicsState);
-				currentName.HandleOperator(op, doubleOperands, objectOperands);
+				textParser.BuildXmlFile(pdfGraphicsState);
+				textParser.HandleOperator(op, doubleOperands, objectOperands);
 				// One text object is emitted per run the helper produced. The matrices are copied,
 				// so later operators cannot change them.
-				for (int j = 0; j < currentName.Fragments.Count; j++)
+				for (int j = 0; j < textParser.Fragments.Count; j++)
 				{
-					PdfTextVisualObject textObject = new PdfTextVisualObject(currentName.Fragments[j], contentStreamContainer);
+					PdfTextVisualObject textObject = new PdfTextVisualObject(textParser.Fragments[j], contentStreamContainer);
 					textObject.RenderingMode = pdfGraphicsState.TextRenderingMode;
 					textObject.CTM = new PdfMatrix(pdfGraphicsState.CTM);
 					textObject.TextMatrix = new PdfMatrix(pdfGraphicsState.Tm);
@@ -705,12 +705,12 @@ namespace Mivoza.Pdf.NetStandard
 					textObject.TextRise = pdfGraphicsState.TextRise;
 					textObject.PrintLine = pdfGraphicsState.FontDictionary;
 					textObject.FormatDrive = pdfGraphicsState.FontDictionaryID;
-					textObject.MarkedContentIdentifier = previousUserData;
-					textObject.OptionalContentGroup = ProcessDrive;
-					syncObjectSet.Add(textObject);
+					textObject.MarkedContentIdentifier = markedContentId;
+					textObject.OptionalContentGroup = CurrentOptionalContentGroup;
+					visualObjects.Add(textObject);
 				}
 				// The runs are cleared so the next show-text operator does not emit them again.
-				currentName.Fragments.Clear();
+				textParser.Fragments.Clear();
 			}
 		}
 
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Builds the stroke pen from the current state. A pattern stroke space yields a pattern
 		/// pen.
 		/// </summary>
-		private void ShowEditor(PdfGraphicsState lastVariable, PdfPathVisualObject valuesPosition)
+		private void SetStrokePen(PdfGraphicsState lastVariable, PdfPathVisualObject valuesPosition)
 		{
 			if (lastVariable.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
@@ -738,13 +738,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// Returns copies of the pending items with points mapped to device space. The stored items
 		/// stay in user space.
 		/// </summary>
-		private List<PdfPathItem> EnableActivator(PdfGraphicsState lastVariable)
+		private List<PdfPathItem> GetDevicePathItems(PdfGraphicsState lastVariable)
 		{
 			List<PdfPathItem> list = new List<PdfPathItem>();
 			int i = 0;
-			while (i < lockToken.Count)
+			while (i < pendingPathItems.Count)
 			{
-				PdfPathItem pdfPathItem = new PdfPathItem(lockToken[i]);
+				PdfPathItem pdfPathItem = new PdfPathItem(pendingPathItems[i]);
 				if (pdfPathItem.Points != null)
 				{
 					int j = 0;
@@ -763,30 +763,30 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Emits a stroked path with no brush and starts a new path.
 		/// </summary>
-		private void DisconnectReference(PdfGraphicsState lastVariable)
+		private void EmitStrokedPath(PdfGraphicsState lastVariable)
 		{
-			List<PdfPathItem> pathItems = EnableActivator(lastVariable);
+			List<PdfPathItem> pathItems = GetDevicePathItems(lastVariable);
 			PdfPathVisualObject pathObject = new PdfPathVisualObject(contentStreamContainer);
 			pathObject.PathItems = new PdfPathItemCollection(pathItems);
-			ShowEditor(lastVariable, pathObject);
+			SetStrokePen(lastVariable, pathObject);
 			pathObject.CTM = new PdfMatrix(lastVariable.CTM);
 			pathObject.GraphicsState = new PdfVisualObjectGraphicsState();
 			pathObject.GraphicsState.ClippingPath = lastVariable.ToggleSelection;
 			pathObject.GraphicsState.FillAlpha = lastVariable.FillAlpha;
 			pathObject.GraphicsState.StrokeAlpha = lastVariable.StrokeAlpha;
 			pathObject.GraphicsState.SearchPartition = lastVariable.ExtractDeployment;
-			pathObject.MarkedContentIdentifier = previousUserData;
-			pathObject.OptionalContentGroup = ProcessDrive;
-			syncObjectSet.Add(pathObject);
-			this.lockToken = new List<PdfPathItem>();
+			pathObject.MarkedContentIdentifier = markedContentId;
+			pathObject.OptionalContentGroup = CurrentOptionalContentGroup;
+			visualObjects.Add(pathObject);
+			this.pendingPathItems = new List<PdfPathItem>();
 		}
 
 		/// <summary>
 		/// Emits a filled path with no pen. Only FillOddEven selects even-odd filling.
 		/// </summary>
-		private void SplitAspect(PdfGraphicsState lastVariable, PdfContentStreamOperatorType valuesPosition)
+		private void EmitFilledPath(PdfGraphicsState lastVariable, PdfContentStreamOperatorType valuesPosition)
 		{
-			List<PdfPathItem> pathItems = EnableActivator(lastVariable);
+			List<PdfPathItem> pathItems = GetDevicePathItems(lastVariable);
 			PdfPathVisualObject pathObject = new PdfPathVisualObject(contentStreamContainer);
 			pathObject.PathItems = new PdfPathItemCollection(pathItems);
 			pathObject.FillMode = ((valuesPosition == PdfContentStreamOperatorType.FillOddEven) ? PdfFillMode.EvenOdd : PdfFillMode.NonZero);
@@ -804,23 +804,23 @@ namespace Mivoza.Pdf.NetStandard
 			pathObject.GraphicsState.FillAlpha = lastVariable.FillAlpha;
 			pathObject.GraphicsState.StrokeAlpha = lastVariable.StrokeAlpha;
 			pathObject.GraphicsState.SearchPartition = lastVariable.ExtractDeployment;
-			pathObject.MarkedContentIdentifier = previousUserData;
-			pathObject.OptionalContentGroup = ProcessDrive;
-			syncObjectSet.Add(pathObject);
-			this.lockToken = new List<PdfPathItem>();
+			pathObject.MarkedContentIdentifier = markedContentId;
+			pathObject.OptionalContentGroup = CurrentOptionalContentGroup;
+			visualObjects.Add(pathObject);
+			this.pendingPathItems = new List<PdfPathItem>();
 		}
 
 		/// <summary>
 		/// Emits a path that is both filled and stroked. The closing variants add a close-subpath
 		/// item before this runs.
 		/// </summary>
-		private void SortDrive(PdfGraphicsState lastVariable, PdfContentStreamOperatorType valuesPosition)
+		private void EmitFilledAndStrokedPath(PdfGraphicsState lastVariable, PdfContentStreamOperatorType valuesPosition)
 		{
-			List<PdfPathItem> pathItems = EnableActivator(lastVariable);
+			List<PdfPathItem> pathItems = GetDevicePathItems(lastVariable);
 			PdfPathVisualObject pathObject = new PdfPathVisualObject(contentStreamContainer);
 			pathObject.PathItems = new PdfPathItemCollection(pathItems);
 			pathObject.FillMode = ((valuesPosition == PdfContentStreamOperatorType.FillEvenOddStroke || valuesPosition == PdfContentStreamOperatorType.CloseFillEvenOddStroke) ? PdfFillMode.EvenOdd : PdfFillMode.NonZero);
-			ShowEditor(lastVariable, pathObject);
+			SetStrokePen(lastVariable, pathObject);
 			if (lastVariable.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
 				pathObject.Brush = new PdfPatternBrush(lastVariable.FillColorSpace.DisconnectServer(lastVariable.FillColor) as PdfPatternColor);
@@ -835,19 +835,19 @@ namespace Mivoza.Pdf.NetStandard
 			pathObject.GraphicsState.FillAlpha = lastVariable.FillAlpha;
 			pathObject.GraphicsState.StrokeAlpha = lastVariable.StrokeAlpha;
 			pathObject.GraphicsState.SearchPartition = lastVariable.ExtractDeployment;
-			pathObject.MarkedContentIdentifier = previousUserData;
-			pathObject.OptionalContentGroup = ProcessDrive;
-			syncObjectSet.Add(pathObject);
-			this.lockToken = new List<PdfPathItem>();
+			pathObject.MarkedContentIdentifier = markedContentId;
+			pathObject.OptionalContentGroup = CurrentOptionalContentGroup;
+			visualObjects.Add(pathObject);
+			this.pendingPathItems = new List<PdfPathItem>();
 		}
 
 		/// <summary>
 		/// Emits the clip as its own object and makes it the current clip of the state. The pending
 		/// path is kept, so the n that usually follows can find it.
 		/// </summary>
-		private void FreeSelection(PdfGraphicsState lastVariable, PdfContentStreamOperatorType valuesPosition)
+		private void EmitClippingPath(PdfGraphicsState lastVariable, PdfContentStreamOperatorType valuesPosition)
 		{
-			List<PdfPathItem> pathItems = EnableActivator(lastVariable);
+			List<PdfPathItem> pathItems = GetDevicePathItems(lastVariable);
 			PdfPathVisualObject pathObject = new PdfPathVisualObject(contentStreamContainer);
 			pathObject.PathItems = new PdfPathItemCollection(pathItems);
 			pathObject.FillMode = ((valuesPosition == PdfContentStreamOperatorType.SetClipEvenOdd) ? PdfFillMode.EvenOdd : PdfFillMode.NonZero);
@@ -858,9 +858,9 @@ namespace Mivoza.Pdf.NetStandard
 			pathObject.GraphicsState.FillAlpha = lastVariable.FillAlpha;
 			pathObject.GraphicsState.StrokeAlpha = lastVariable.StrokeAlpha;
 			pathObject.GraphicsState.SearchPartition = lastVariable.ExtractDeployment;
-			pathObject.MarkedContentIdentifier = previousUserData;
-			pathObject.OptionalContentGroup = ProcessDrive;
-			syncObjectSet.Add(pathObject);
+			pathObject.MarkedContentIdentifier = markedContentId;
+			pathObject.OptionalContentGroup = CurrentOptionalContentGroup;
+			visualObjects.Add(pathObject);
 			// Later objects reference this path as their clip until Q restores an older state.
 			lastVariable.ToggleSelection = pathObject;
 		}
@@ -870,25 +870,25 @@ namespace Mivoza.Pdf.NetStandard
 		/// clip is dropped rather than emitted twice. Any other unpainted path is kept as an object
 		/// with no pen or brush.
 		/// </summary>
-		private void TestActivity(PdfGraphicsState lastVariable)
+		private void EndPath(PdfGraphicsState lastVariable)
 		{
-			if (lockToken.Count == 0)
+			if (pendingPathItems.Count == 0)
 			{
 				return;
 			}
 			PdfPathVisualObject pathObject = null;
-			if (syncObjectSet.Count > 0)
+			if (visualObjects.Count > 0)
 			{
-				pathObject = (syncObjectSet[syncObjectSet.Count - 1] as PdfPathVisualObject);
+				pathObject = (visualObjects[visualObjects.Count - 1] as PdfPathVisualObject);
 				// The clip object already holds these items, so the pending path is only
 				// discarded.
 				if (pathObject != null && pathObject.IsClippingPath)
 				{
-					lockToken = new List<PdfPathItem>();
+					pendingPathItems = new List<PdfPathItem>();
 					return;
 				}
 			}
-			List<PdfPathItem> pathItems = EnableActivator(lastVariable);
+			List<PdfPathItem> pathItems = GetDevicePathItems(lastVariable);
 			pathObject = new PdfPathVisualObject(contentStreamContainer);
 			pathObject.PathItems = new PdfPathItemCollection(pathItems);
 			pathObject.CTM = new PdfMatrix(lastVariable.CTM);
@@ -897,10 +897,10 @@ namespace Mivoza.Pdf.NetStandard
 			pathObject.GraphicsState.FillAlpha = lastVariable.FillAlpha;
 			pathObject.GraphicsState.StrokeAlpha = lastVariable.StrokeAlpha;
 			pathObject.GraphicsState.SearchPartition = lastVariable.ExtractDeployment;
-			pathObject.MarkedContentIdentifier = previousUserData;
-			pathObject.OptionalContentGroup = ProcessDrive;
-			syncObjectSet.Add(pathObject);
-			this.lockToken = new List<PdfPathItem>();
+			pathObject.MarkedContentIdentifier = markedContentId;
+			pathObject.OptionalContentGroup = CurrentOptionalContentGroup;
+			visualObjects.Add(pathObject);
+			this.pendingPathItems = new List<PdfPathItem>();
 		}
 	}
 }

@@ -24,25 +24,25 @@ namespace Mivoza.Pdf.NetStandard
             this.values = stringArrayValue;
         }
 
-        internal string SearchPartition
+        internal string FullName
         {
             get { return fullName; }
             set { fullName = value; }
         }
 
-        internal string UpdateAspect
+        internal string Value
         {
             get { return this.value; }
             set { this.value = value; }
         }
 
-        internal string[] CopyStream
+        internal string[] Values
         {
             get { return values; }
             set { values = value; }
         }
 
-        internal XfdfFieldDataCollection CopyAction
+        internal XfdfFieldDataCollection Children
         {
             get { return children; }
             set { children = value; }
@@ -74,51 +74,51 @@ namespace Mivoza.Pdf.NetStandard
             : base()
         {
             this.fileName = "";
-            PublishServer(stream);
+            Read(stream);
         }
 
-        internal string SearchPartition
+        internal string FileName
         {
             get { return fileName; }
             set { fileName = value; }
         }
 
-        internal string UpdateAspect
+        internal string Href
         {
             get { return href; }
         }
 
-        internal XfdfFieldDataCollection CopyStream
+        internal XfdfFieldDataCollection Fields
         {
             get { return fields; }
         }
 
         /// <summary>
-        /// The file is opened read-only with shared read access and is disposed by SplitControl
+        /// The file is opened read-only with shared read access and is disposed by Load
         /// once parsing ends.
         /// </summary>
-        internal static XfdfDocument CopyAction(string filePath)
+        internal static XfdfDocument Load(string filePath)
         {
             FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-            return SplitControl(filePath, fileStream);
+            return Load(filePath, fileStream);
         }
 
-        internal static XfdfDocument SplitControl(Stream stream)
+        internal static XfdfDocument Load(Stream stream)
         {
-            return SplitControl("", stream);
+            return Load("", stream);
         }
 
         /// <summary>
         /// The stream is disposed in finally whenever settingsPath is non-null, which includes the
         /// "" overload. This happens even when parsing throws.
         /// </summary>
-        internal static XfdfDocument SplitControl(string settingsPath, Stream stream)
+        internal static XfdfDocument Load(string settingsPath, Stream stream)
         {
             XfdfDocument outer = new XfdfDocument();
 
             try
             {
-                outer.PublishServer(stream);
+                outer.Read(stream);
             }
             catch
             {
@@ -135,13 +135,13 @@ namespace Mivoza.Pdf.NetStandard
             return outer;
         }
 
-        public void QuoteResource()
+        public void Dispose()
         {
-            SplitQueue(true);
+            Dispose(true);
         }
 
 
-        protected void SplitQueue(bool disposing)
+        protected void Dispose(bool disposing)
         {
             if (!this.disposed)
             {
@@ -156,15 +156,15 @@ namespace Mivoza.Pdf.NetStandard
         /// The whole document is loaded before reading. The fields stay null when no "fields"
         /// element exists.
         /// </summary>
-        protected void PublishServer(Stream stream)
+        protected void Read(Stream stream)
         {
             XmlDocument doc = new XmlDocument();
             doc.Load(stream);
 
             XfdfParser options = new XfdfParser(doc);
-            options.UpdateAspect();
-            fields = options.SearchPlugin;
-            href = options.SearchPartition;
+            options.Parse();
+            fields = options.Fields;
+            href = options.Href;
         }
     }
 
@@ -179,12 +179,12 @@ namespace Mivoza.Pdf.NetStandard
             this.document = document;
         }
 
-        internal XfdfFieldDataCollection SearchPlugin
+        internal XfdfFieldDataCollection Fields
         {
             get { return fields; }
         }
 
-        internal string SearchPartition
+        internal string Href
         {
             get { return href; }
         }
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// href comes from the trimmed attribute of the "f" element and stays null when absent.
         /// </summary>
-        internal void UpdateAspect()
+        internal void Parse()
         {
             XmlNode tree = this.document.Root;
 
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (childNodes.Count > 0)
                     {
-                        options.CopyAction = ParseFieldNodes(childNodes);
+                        options.Children = ParseFieldNodes(childNodes);
                     }
                     else
                     {
@@ -275,11 +275,11 @@ namespace Mivoza.Pdf.NetStandard
                                     stringValue[j] = healthNodes[j].Content;
                                 }
 
-                                options.CopyStream = stringValue;
+                                options.Values = stringValue;
                             }
                             else
                             {
-                                options.UpdateAspect = healthNodes[0].Content;
+                                options.Value = healthNodes[0].Content;
                             }
                         }
                     }
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.NetStandard
 
             for (int i = 0; i < sourceOptions.Count; i++)
             {
-                FlattenField(rootOptions, sourceOptions[i].SearchPartition, sourceOptions[i]);
+                FlattenField(rootOptions, sourceOptions[i].FullName, sourceOptions[i]);
             }
 
             return rootOptions;
@@ -311,16 +311,16 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         private void FlattenField(XfdfFieldDataCollection resultOptions, string fullName, XfdfFieldData fieldOptions)
         {
-            if (fieldOptions.CopyAction != null && fieldOptions.CopyAction.Count > 0)
+            if (fieldOptions.Children != null && fieldOptions.Children.Count > 0)
             {
-                for (int i = 0; i < fieldOptions.CopyAction.Count; i++)
+                for (int i = 0; i < fieldOptions.Children.Count; i++)
                 {
-                    FlattenField(resultOptions, fullName + "." + fieldOptions.CopyAction[i].SearchPartition, fieldOptions.CopyAction[i]);
+                    FlattenField(resultOptions, fullName + "." + fieldOptions.Children[i].FullName, fieldOptions.Children[i]);
                 }
             }
             else
             {
-                XfdfFieldData timeOptions = new XfdfFieldData(fullName, fieldOptions.UpdateAspect, fieldOptions.CopyStream);
+                XfdfFieldData timeOptions = new XfdfFieldData(fullName, fieldOptions.Value, fieldOptions.Values);
                 resultOptions.Add(timeOptions);
             }
         }

@@ -26,21 +26,21 @@ namespace Mivoza.Pdf.NetStandard
             this.flag = flag;
             this.securityHandler = securityHandler;
         }
-        internal int ReplaceBookmark
+        internal int Id
         {
             get
             {
                 return this.id;
             }
         }
-        internal Stream QuoteActivity
+        internal Stream Stream
         {
             get
             {
                 return this.stream;
             }
         }
-        internal PdfSecurityHandler DetachBitmap
+        internal PdfSecurityHandler SecurityHandler
         {
             get
             {
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
                 this.securityHandler = value;
             }
         }
-        internal long[] OpenTreeNode
+        internal long[] Offsets
         {
             get
             {
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
                 this.offsets = value;
             }
         }
-        internal long OpenEmulator
+        internal long CurrentOffset
         {
             get
             {
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
                 this.currentOffset = value;
             }
         }
-        internal bool ListWindow
+        internal bool Flag
         {
             get
             {
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Grows or shrinks the offset table so that index maxIndex is valid. The cast to int
         /// limits maxIndex to below int.MaxValue.
         /// </summary>
-        internal void DeleteSelection(long maxIndex)
+        internal void ResizeOffsets(long maxIndex)
         {
             Array.Resize(ref this.offsets, (int)(maxIndex + 1L));
         }
@@ -119,30 +119,30 @@ namespace Mivoza.Pdf.NetStandard
             this.offset = other.offset;
             this.generation = other.generation;
             this.entryType = other.entryType;
-            this.cosObject = other.QuoteActivity;
+            this.cosObject = other.CosObject;
         }
-        internal long AddStore
+        internal long Offset
         {
             get
             {
                 return this.offset;
             }
         }
-        internal int UnregisterResource
+        internal int Generation
         {
             get
             {
                 return this.generation;
             }
         }
-        internal char ReplaceBookmark
+        internal char EntryType
         {
             get
             {
                 return this.entryType;
             }
         }
-        internal PdfCosObject QuoteActivity
+        internal PdfCosObject CosObject
         {
             get
             {
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Encodes text as UTF-16BE with a leading FE FF mark when PdfEncoding.ExitDisk reports
         /// that it needs it, and otherwise with the default encoding. Null input returns null.
         /// </summary>
-        internal static byte[] LoadMenu(string text)
+        internal static byte[] EncodeText(string text)
         {
             byte[] returnValue = null;
 
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Produces an XMP-style timestamp with a local offset, for example
         /// 2024-01-02T03:04:05+01:00. MinValue is read as "now".
         /// </summary>
-        internal static string AddStore(DateTime date)
+        internal static string FormatXmpDate(DateTime date)
         {
             if (date == DateTime.MinValue)
             {
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.NetStandard
 
             string returnValue = date.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
 
-            TimeSpan zone = LocalTimeZone.LoadMenu(date);
+            TimeSpan zone = LocalTimeZone.GetUtcOffset(date);
 
             // The sign comes from Ticks, and the parts are made absolute so that an offset such as
             // -05:30 prints as -05:30 rather than -0-30.
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Produces a PDF date, for example D:20240102030405+01'00'. The minutes are also closed by
         /// an apostrophe.
         /// </summary>
-        internal static string UnregisterResource(DateTime date)
+        internal static string FormatPdfDate(DateTime date)
         {
             if (date == DateTime.MinValue)
             {
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.NetStandard
 
             string returnValue = "D:" + date.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
-            TimeSpan zone = LocalTimeZone.LoadMenu(date);
+            TimeSpan zone = LocalTimeZone.GetUtcOffset(date);
 
             string sign = zone.Ticks < 0 ? "-" : "+";
             int hours = zone.Hours < 0 ? -zone.Hours : zone.Hours;
@@ -371,7 +371,7 @@ namespace Mivoza.Pdf.NetStandard
         /// DateTime.MinValue. The date part must have all 14 digits, and the time zone part needs
         /// at least 4 digits after the apostrophes are removed.
         /// </summary>
-        internal static DateTime ReplaceBookmark(string text)
+        internal static DateTime ParsePdfDate(string text)
         {
             DateTime returnValue = DateTime.MinValue;
             if (text != "")
@@ -622,7 +622,7 @@ internal class ReadAheadStream : PdfStream
         /// CR, and returns the number of bytes stored. It stops early when the array is full or at
         /// end of stream.
         /// </summary>
-        internal int ExitDisk(byte[] line)
+        internal int ReadLine(byte[] line)
         {
             int returnValue = 0;
 
@@ -814,7 +814,7 @@ internal class ReadAheadStream : PdfStream
 
     internal class LocalTimeZone
     {
-        internal static TimeSpan LoadMenu(DateTime date)
+        internal static TimeSpan GetUtcOffset(DateTime date)
         {
             TimeSpan returnValue = TimeZoneInfo.Local.GetUtcOffset(date);
 

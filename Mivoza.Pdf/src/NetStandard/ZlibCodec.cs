@@ -5,21 +5,21 @@ using System.IO.Compression;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// The zlib stream state ZlibStreamCodec drives: input in lastVariable from valuesPosition,
-	/// variableCache bytes; output to userDataID from categoryDisposed, parentColor bytes free.
+	/// The zlib stream state ZlibStreamCodec drives: input in inputBuffer from nextIn,
+	/// availableBytesIn bytes; output to outputBuffer from nextOut, availableBytesOut bytes free.
 	/// Each call consumes all input and fills the output as far as it can, returning 0 (more to
 	/// come), 1 (stream end, all output handed out), -5 (no progress) or -3 (corrupt data). The
 	/// compression itself is System.IO.Compression's zlib.
 	/// </summary>
 	internal class ZlibCodec
 	{
-		internal byte[] lastVariable;
-		internal int valuesPosition;
-		internal int variableCache;
-		internal byte[] userDataID;
-		internal int categoryDisposed;
-		internal int parentColor;
-		internal CompressionStrategy fontHeader;
+		internal byte[] inputBuffer;
+		internal int nextIn;
+		internal int availableBytesIn;
+		internal byte[] outputBuffer;
+		internal int nextOut;
+		internal int availableBytesOut;
+		internal CompressionStrategy strategy;
 
 		private const int Ok = 0;
 		private const int StreamEnd = 1;
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Starts decompressing.
 		/// </summary>
-		internal int SearchOutline(bool zlibHeader)
+		internal int InitializeInflate(bool zlibHeader)
 		{
 			feed = new InputFeed(this);
 			adler = new Adler32();
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Starts compressing at level (0 to 9).
 		/// </summary>
-		internal int TestStream(DeflateCompressionLevel level, bool zlibHeader)
+		internal int InitializeDeflate(DeflateCompressionLevel level, bool zlibHeader)
 		{
 			CompressionLevel compressionLevel;
 			int value = (int)level;
@@ -86,14 +86,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Compresses the input; with flush 4 (finish) the stream is ended.
 		/// </summary>
-		internal int AllocateAspect(FlushType flush)
+		internal int Deflate(FlushType flush)
 		{
 			bool progress = false;
-			if (variableCache > 0 && !compressorFinished)
+			if (availableBytesIn > 0 && !compressorFinished)
 			{
-				compressor.Write(lastVariable, valuesPosition, variableCache);
-				valuesPosition += variableCache;
-				variableCache = 0;
+				compressor.Write(inputBuffer, nextIn, availableBytesIn);
+				nextIn += availableBytesIn;
+				availableBytesIn = 0;
 				progress = true;
 			}
 			if (!compressorFinished)
@@ -109,14 +109,14 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			int available = (int)Math.Min(pending.Length - pendingPosition, parentColor);
+			int available = (int)Math.Min(pending.Length - pendingPosition, availableBytesOut);
 			if (available > 0)
 			{
 				pending.Position = pendingPosition;
-				pending.Read(userDataID, categoryDisposed, available);
+				pending.Read(outputBuffer, nextOut, available);
 				pendingPosition += available;
-				categoryDisposed += available;
-				parentColor -= available;
+				nextOut += available;
+				availableBytesOut -= available;
 				progress = true;
 				if (pendingPosition == pending.Length && !compressorFinished)
 				{
@@ -136,22 +136,22 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Decompresses as much of the input as the output has room for; input is taken only as
 		/// the decompressor needs it. At the stream's end the bytes after it are left in
-		/// variableCache.
+		/// availableBytesIn.
 		/// </summary>
-		internal int SplitSelection(FlushType flush)
+		internal int Inflate(FlushType flush)
 		{
 			if (decompressorFinished)
 			{
 				return StreamEnd;
 			}
-			int inputBefore = variableCache;
+			int inputBefore = availableBytesIn;
 			bool produced = false;
-			while (parentColor > 0)
+			while (availableBytesOut > 0)
 			{
 				int count;
 				try
 				{
-					count = decompressor.Read(userDataID, categoryDisposed, parentColor);
+					count = decompressor.Read(outputBuffer, nextOut, availableBytesOut);
 				}
 				catch (InvalidDataException)
 				{
@@ -161,33 +161,33 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					break;
 				}
-				checksum = adler.Update(checksum, userDataID, categoryDisposed, count);
-				categoryDisposed += count;
-				parentColor -= count;
+				checksum = adler.Update(checksum, outputBuffer, nextOut, count);
+				nextOut += count;
+				availableBytesOut -= count;
 				produced = true;
 			}
 
-			if (parentColor > 0)
+			if (availableBytesOut > 0)
 			{
 				// The decompressor stopped with room left: the stream has ended when input is left
 				// over, or when the last part read holds the closing checksum.
 				int unusedOfLastPart = feed.UnusedOfLastPart(checksum);
-				if (variableCache > 0 || unusedOfLastPart >= 0)
+				if (availableBytesIn > 0 || unusedOfLastPart >= 0)
 				{
 					decompressorFinished = true;
 					int unused = Math.Max(unusedOfLastPart, 0);
-					valuesPosition -= unused;
-					variableCache += unused;
+					nextIn -= unused;
+					availableBytesIn += unused;
 					return StreamEnd;
 				}
 			}
-			return produced || variableCache != inputBefore ? Ok : BufferError;
+			return produced || availableBytesIn != inputBefore ? Ok : BufferError;
 		}
 
 		/// <summary>
 		/// Ends decompressing.
 		/// </summary>
-		internal int SelectAssembly()
+		internal int EndInflate()
 		{
 			if (decompressor != null)
 			{
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Ends compressing.
 		/// </summary>
-		internal int ShowServer()
+		internal int EndDeflate()
 		{
 			if (compressor != null && !compressorFinished)
 			{
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			public override int Read(byte[] buffer, int offset, int count)
 			{
-				int n = Math.Min(Math.Min(count, PartSize), owner.variableCache);
+				int n = Math.Min(Math.Min(count, PartSize), owner.availableBytesIn);
 				if (n <= 0)
 				{
 					lastPartLength = 0;
@@ -266,12 +266,12 @@ namespace Mivoza.Pdf.NetStandard
 				// The up to three bytes that ended the previous part stay in front of this one.
 				int before = Math.Min(3, lastPartBefore + lastPartLength);
 				Array.Copy(lastPart, lastPartBefore + lastPartLength - before, lastPart, 0, before);
-				Array.Copy(owner.lastVariable, owner.valuesPosition, lastPart, before, n);
+				Array.Copy(owner.inputBuffer, owner.nextIn, lastPart, before, n);
 				lastPartBefore = before;
 				lastPartLength = n;
-				Array.Copy(owner.lastVariable, owner.valuesPosition, buffer, offset, n);
-				owner.valuesPosition += n;
-				owner.variableCache -= n;
+				Array.Copy(owner.inputBuffer, owner.nextIn, buffer, offset, n);
+				owner.nextIn += n;
+				owner.availableBytesIn -= n;
 				return n;
 			}
 

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
             _mode = mode;
             _level = level;
 
-            Codec.variableCache = 0;
+            Codec.availableBytesIn = 0;
         }
 
         private ZlibCodec Codec
@@ -33,11 +33,11 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     _codec = new ZlibCodec();
                     if (_mode == ZlibCodecMode.Decompress)
-                        _codec.SearchOutline(true);
+                        _codec.InitializeInflate(true);
                     else
                     {
-                        _codec.fontHeader = _strategy;
-                        int result = _codec.TestStream(_level, true);
+                        _codec.strategy = _strategy;
+                        int result = _codec.InitializeDeflate(_level, true);
                     }
                 }
 
@@ -78,25 +78,25 @@ namespace Mivoza.Pdf.NetStandard
 
             int bytesCopied = 0;
 
-            _codec.userDataID = array;
-            _codec.categoryDisposed = offset;
-            _codec.parentColor = count;
-            _codec.lastVariable = WorkingBuffer;
+            _codec.outputBuffer = array;
+            _codec.nextOut = offset;
+            _codec.availableBytesOut = count;
+            _codec.inputBuffer = WorkingBuffer;
             do
             {
-                if (_codec.variableCache == 0 && !_isEndOfInputStream)
+                if (_codec.availableBytesIn == 0 && !_isEndOfInputStream)
                 {
-                    _codec.valuesPosition = 0;
-                    _codec.variableCache =
+                    _codec.nextIn = 0;
+                    _codec.availableBytesIn =
                         _streamToFlate.Read(_buffer, 0, _buffer.Length);
-                    if (_codec.variableCache == 0)
+                    if (_codec.availableBytesIn == 0)
                         _isEndOfInputStream = true;
                 }
 
                 if (_mode == ZlibCodecMode.recourseSort)
-                    bytesCopied = _codec.SplitSelection(_flushMode);
+                    bytesCopied = _codec.Inflate(_flushMode);
                 else
-                    bytesCopied = _codec.AllocateAspect(_flushMode);
+                    bytesCopied = _codec.Deflate(_flushMode);
 
                 if (_isEndOfInputStream && bytesCopied == -5)
                     return 0;
@@ -104,22 +104,22 @@ namespace Mivoza.Pdf.NetStandard
                 if (bytesCopied != 0 && bytesCopied != 1)
                     return 0;
 
-                if ((_isEndOfInputStream || bytesCopied == 1) && _codec.parentColor == count)
+                if ((_isEndOfInputStream || bytesCopied == 1) && _codec.availableBytesOut == count)
                     break;
 
-            } while (_codec.parentColor > 0 && !_isEndOfInputStream && bytesCopied == 0);
+            } while (_codec.availableBytesOut > 0 && !_isEndOfInputStream && bytesCopied == 0);
 
-            if (_codec.parentColor > 0)
+            if (_codec.availableBytesOut > 0)
             {
                 if (_isEndOfInputStream && _mode == ZlibCodecMode.recourseSort)
                 {
-                    bytesCopied = _codec.SplitSelection(FlushType.Finish);
+                    bytesCopied = _codec.Inflate(FlushType.Finish);
                     if (bytesCopied != 0 && bytesCopied != 1)
                         return 0;
                 }
             }
 
-            bytesCopied = count - _codec.parentColor;
+            bytesCopied = count - _codec.availableBytesOut;
             return bytesCopied;
         }
 
@@ -128,33 +128,33 @@ namespace Mivoza.Pdf.NetStandard
             if (count == 0)
                 return 0;
 
-            Codec.lastVariable = array;
-            _codec.valuesPosition = offset;
-            _codec.variableCache = count;
+            Codec.inputBuffer = array;
+            _codec.nextIn = offset;
+            _codec.availableBytesIn = count;
             int bytesCopied;
 
             bool needMoreOutput = false;
             do {
-                _codec.userDataID = WorkingBuffer;
-                _codec.categoryDisposed = 0;
-                _codec.parentColor = _buffer.Length;
+                _codec.outputBuffer = WorkingBuffer;
+                _codec.nextOut = 0;
+                _codec.availableBytesOut = _buffer.Length;
 
                 if (_mode == ZlibCodecMode.recourseSort)
-                    bytesCopied = _codec.SplitSelection(_flushMode);
+                    bytesCopied = _codec.Inflate(_flushMode);
                 else
-                    bytesCopied = _codec.AllocateAspect(_flushMode);
+                    bytesCopied = _codec.Deflate(_flushMode);
 
                 if (bytesCopied != 0 && bytesCopied != 1)
                     return 0;
 
-                _streamToFlate.Write(_buffer, 0, _buffer.Length - _codec.parentColor);
+                _streamToFlate.Write(_buffer, 0, _buffer.Length - _codec.availableBytesOut);
 
-                needMoreOutput = (_codec.variableCache == 0 && _codec.parentColor != 0) ||
-                    _buffer.Length - _codec.parentColor == 0;
+                needMoreOutput = (_codec.availableBytesIn == 0 && _codec.availableBytesOut != 0) ||
+                    _buffer.Length - _codec.availableBytesOut == 0;
             }
             while (!needMoreOutput);
 
-            return _codec.variableCache;
+            return _codec.availableBytesIn;
         }
 
         internal void JoinSymbol()
@@ -165,24 +165,24 @@ namespace Mivoza.Pdf.NetStandard
             bool needMoreOutput = false;
             do
             {
-                _codec.userDataID = WorkingBuffer;
-                _codec.categoryDisposed = 0;
-                _codec.parentColor = _buffer.Length;
+                _codec.outputBuffer = WorkingBuffer;
+                _codec.nextOut = 0;
+                _codec.availableBytesOut = _buffer.Length;
 
                 int result;
                 if (_mode == ZlibCodecMode.recourseSort)
-                    result = _codec.SplitSelection(FlushType.Finish);
+                    result = _codec.Inflate(FlushType.Finish);
                 else
-                    result = _codec.AllocateAspect(FlushType.Finish);
+                    result = _codec.Deflate(FlushType.Finish);
 
                 if (result != 1 && result != 0)
                     return;
 
-                if (_buffer.Length - _codec.parentColor > 0)
-                    _streamToFlate.Write(_buffer, 0, _buffer.Length - _codec.parentColor);
+                if (_buffer.Length - _codec.availableBytesOut > 0)
+                    _streamToFlate.Write(_buffer, 0, _buffer.Length - _codec.availableBytesOut);
 
-                needMoreOutput = (_codec.variableCache == 0 && _codec.parentColor != 0) ||
-                    _buffer.Length - _codec.parentColor == 0;
+                needMoreOutput = (_codec.availableBytesIn == 0 && _codec.availableBytesOut != 0) ||
+                    _buffer.Length - _codec.availableBytesOut == 0;
             }
             while (!needMoreOutput);
         }
@@ -194,10 +194,10 @@ namespace Mivoza.Pdf.NetStandard
 
             if (_mode == ZlibCodecMode.recourseSort)
             {
-                int result = _codec.SelectAssembly();
+                int result = _codec.EndInflate();
             }
             else
-                _codec.ShowServer();
+                _codec.EndDeflate();
 
             _codec = null;
         }

@@ -144,8 +144,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool isWidthPercentage = false;
             bool isHeightPercentage = false;
-            width = SvgParsingHelper.DisconnectServer(xParent, m_names.GetName("width"), 0, out isWidthPercentage);
-            height = SvgParsingHelper.DisconnectServer(xParent, m_names.GetName("height"), 0, out isHeightPercentage);
+            width = SvgParsingHelper.ReadLength(xParent, m_names.GetName("width"), 0, out isWidthPercentage);
+            height = SvgParsingHelper.ReadLength(xParent, m_names.GetName("height"), 0, out isHeightPercentage);
 
             string wStrVal = "";
             bool bret = xParent.Attributes.TryGetValue(m_names.GetName("viewBox"), out wStrVal);
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                 // A use element is replaced by the node it references, which is then drawn in its
                 // place along with its children. If nothing is found the result is null, and the
                 // node is skipped.
-                currentRecord = SvgParsingHelper.RebuildControl(currentRecord, m_names.GetName("xlink:href"));
+                currentRecord = SvgParsingHelper.FindReferencedNode(currentRecord, m_names.GetName("xlink:href"));
             }
 
             if (currentRecord != null)
@@ -409,13 +409,13 @@ namespace Mivoza.Pdf.Graphics.Svg
         {
             cGfx.SaveGraphicsState();
 
-            PdfMatrix rTransform = SvgParsingHelper.CopyCondition(markItem, m_names.GetName("transform"));
+            PdfMatrix rTransform = SvgParsingHelper.ReadTransform(markItem, m_names.GetName("transform"));
             if (rTransform != null)
             {
                 cGfx.MultiplyTransform(rTransform.M11, rTransform.M12, rTransform.M21, rTransform.M22, rTransform.TX, rTransform.TY);
             }
 
-            XmlNode clipPath = SvgParsingHelper.BuildBuilder(markItem, m_names.GetName("clip-path"));
+            XmlNode clipPath = SvgParsingHelper.FindClipPath(markItem, m_names.GetName("clip-path"));
             if (clipPath != null)
             {
                 SetClipPath(cGfx, markItem, clipPath);
@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         {
             cGfx.SaveGraphicsState();
 
-            XmlNode clipPath = SvgParsingHelper.BuildBuilder(markItem, m_names.GetName("clip-path"));
+            XmlNode clipPath = SvgParsingHelper.FindClipPath(markItem, m_names.GetName("clip-path"));
             if (clipPath != null)
             {
                 SetClipPath(cGfx, markItem, clipPath);
@@ -449,8 +449,8 @@ namespace Mivoza.Pdf.Graphics.Svg
         private PdfSize RenderSvg(PdfGraphics cGfx, XmlNode markItem)
         {
             double width, height;
-            width = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("width"), 0);
-            height = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("height"), 0);
+            width = SvgParsingHelper.ReadLength(markItem, m_names.GetName("width"), 0);
+            height = SvgParsingHelper.ReadLength(markItem, m_names.GetName("height"), 0);
 
             PdfPath sPath = new PdfPath();
             sPath.AddRectangle(0, 0, width, height);
@@ -711,41 +711,41 @@ namespace Mivoza.Pdf.Graphics.Svg
         private void RenderRect(PdfGraphics cGfx, XmlNode markItem, PdfSize currentSize)
         {
             bool isXpercentage = false;
-            double x = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("x"), 0, out isXpercentage);
+            double x = SvgParsingHelper.ReadLength(markItem, m_names.GetName("x"), 0, out isXpercentage);
             if (isXpercentage)
             {
                 x = x * currentSize.Width / 100;
             }
 
             bool isYpercentage = false;
-            double y = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("y"), 0, out isYpercentage);
+            double y = SvgParsingHelper.ReadLength(markItem, m_names.GetName("y"), 0, out isYpercentage);
             if (isYpercentage)
             {
                 y = y * currentSize.Height / 100;
             }
 
             bool isWidthpercentage = false;
-            double width = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("width"), 0, out isWidthpercentage);
+            double width = SvgParsingHelper.ReadLength(markItem, m_names.GetName("width"), 0, out isWidthpercentage);
             if (isWidthpercentage)
             {
                 width = width * currentSize.Width / 100;
             }
 
             bool isHeightpercentage = false;
-            double height = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("height"), 0, out isHeightpercentage);
+            double height = SvgParsingHelper.ReadLength(markItem, m_names.GetName("height"), 0, out isHeightpercentage);
             if (isHeightpercentage)
             {
                 height = height * currentSize.Height / 100;
             }
 
-            double rx = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("rx"), 0);
-            double ry = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("ry"), 0);
+            double rx = SvgParsingHelper.ReadLength(markItem, m_names.GetName("rx"), 0);
+            double ry = SvgParsingHelper.ReadLength(markItem, m_names.GetName("ry"), 0);
 
             PdfPen pen = null;
             PdfBrush brush = null;
             // The paint is resolved before the size check, using the rectangle as its bounds.
             // Nothing is drawn when width or height is zero or less.
-            SvgParsingHelper.PublishServer(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
+            SvgParsingHelper.ReadPenAndBrush(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
 
             if ((width > 0) && (height > 0))
             {
@@ -795,15 +795,15 @@ namespace Mivoza.Pdf.Graphics.Svg
 
         private void RenderCircle(PdfGraphics cGfx, XmlNode markItem)
         {
-            double cx = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("cx"), 0);
-            double cy = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("cy"), 0);
-            double r = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("r"), 0);
+            double cx = SvgParsingHelper.ReadLength(markItem, m_names.GetName("cx"), 0);
+            double cy = SvgParsingHelper.ReadLength(markItem, m_names.GetName("cy"), 0);
+            double r = SvgParsingHelper.ReadLength(markItem, m_names.GetName("r"), 0);
 
             PdfPen pen = null;
             PdfBrush brush = null;
             // The paint bounds are the circle's bounding square. A radius of zero or less draws
             // nothing.
-            SvgParsingHelper.PublishServer(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
+            SvgParsingHelper.ReadPenAndBrush(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
 
             if (r > 0)
             {
@@ -823,14 +823,14 @@ namespace Mivoza.Pdf.Graphics.Svg
 
         private void RenderEllipse(PdfGraphics cGfx, XmlNode markItem)
         {
-            double cx = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("cx"), 0);
-            double cy = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("cy"), 0);
-            double rx = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("rx"), 0);
-            double ry = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("ry"), 0);
+            double cx = SvgParsingHelper.ReadLength(markItem, m_names.GetName("cx"), 0);
+            double cy = SvgParsingHelper.ReadLength(markItem, m_names.GetName("cy"), 0);
+            double rx = SvgParsingHelper.ReadLength(markItem, m_names.GetName("rx"), 0);
+            double ry = SvgParsingHelper.ReadLength(markItem, m_names.GetName("ry"), 0);
 
             PdfPen pen = null;
             PdfBrush brush = null;
-            SvgParsingHelper.PublishServer(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
+            SvgParsingHelper.ReadPenAndBrush(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
 
             // Only rx is checked. ry is passed through as given.
             if (rx > 0)
@@ -851,10 +851,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 
         private void RenderLine(PdfGraphics cGfx, XmlNode markItem)
         {
-            double x1 = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("x1"), 0);
-            double y1 = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("y1"), 0);
-            double x2 = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("x2"), 0);
-            double y2 = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("y2"), 0);
+            double x1 = SvgParsingHelper.ReadLength(markItem, m_names.GetName("x1"), 0);
+            double y1 = SvgParsingHelper.ReadLength(markItem, m_names.GetName("y1"), 0);
+            double x2 = SvgParsingHelper.ReadLength(markItem, m_names.GetName("x2"), 0);
+            double y2 = SvgParsingHelper.ReadLength(markItem, m_names.GetName("y2"), 0);
 
             // Normalising the endpoints gives paint bounds with a non-negative size, whichever way
             // the line runs.
@@ -865,7 +865,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfPen pen = null;
             PdfBrush brush = null;
-            SvgParsingHelper.PublishServer(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), new PdfVisualRectangle(minx, miny, maxx - minx, maxy - miny), out pen, out brush);
+            SvgParsingHelper.ReadPenAndBrush(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), new PdfVisualRectangle(minx, miny, maxx - minx, maxy - miny), out pen, out brush);
             cGfx.DrawLine(pen, x1, y1, x2, y2);
         }
 
@@ -927,7 +927,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfPen pen = null;
             PdfBrush brush = null;
-            SvgParsingHelper.PublishServer(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), sPath.SplitQueue, out pen, out brush);
+            SvgParsingHelper.ReadPenAndBrush(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), sPath.SplitQueue, out pen, out brush);
             cGfx.DrawPath(pen, brush, sPath);
         }
 
@@ -948,24 +948,24 @@ namespace Mivoza.Pdf.Graphics.Svg
         private void RenderPath(PdfGraphics cGfx, XmlNode markItem)
         {
             //default opacity
-            string fillO = SvgParsingHelper.TestStream(markItem, m_names.GetName("stroke-opacity"));
+            string fillO = SvgParsingHelper.GetStyleValue(markItem, m_names.GetName("stroke-opacity"));
             double strokeopacity = 1;
             if (fillO.Length > 0)
             {
                 bool percentage = false;
-                strokeopacity = SvgParsingHelper.SortConnection(fillO, strokeopacity, out percentage);
+                strokeopacity = SvgParsingHelper.ParseLength(fillO, strokeopacity, out percentage);
                 if (percentage)
                 {
                     strokeopacity /= 100;
                 }
             }
 
-            string fillO2 = SvgParsingHelper.TestStream(markItem, m_names.GetName("fill-opacity"));
+            string fillO2 = SvgParsingHelper.GetStyleValue(markItem, m_names.GetName("fill-opacity"));
             double fillopacity = 1;
             if (fillO2.Length > 0)
             {
                 bool percentage = false;
-                fillopacity = SvgParsingHelper.SortConnection(fillO2, fillopacity, out percentage);
+                fillopacity = SvgParsingHelper.ParseLength(fillO2, fillopacity, out percentage);
                 if (percentage)
                 {
                     fillopacity /= 100;
@@ -1001,7 +1001,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             PdfPen pen = null;
             PdfBrush brush = null;
             // The paint bounds come from the parsed path, so parsing must happen before this call.
-            SvgParsingHelper.PublishServer(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), cPath.SplitQueue, out pen, out brush);
+            SvgParsingHelper.ReadPenAndBrush(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), cPath.SplitQueue, out pen, out brush);
 
             //push
             if (opacity != null)
@@ -1440,7 +1440,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                                 // Of the returned array, this code reads indices 0 and 1 as half
                                 // the box size, 2 and 3 as a center position, and 4 and 5 as
                                 // angles. The angles are negated before use.
-                                MaxEx = SvgParsingHelper.DeployMenuItem(cPath.QuoteResource, lastPoint, rx, ry, phi, largeArc, sweep);
+                                MaxEx = SvgParsingHelper.ToCenterArc(cPath.QuoteResource, lastPoint, rx, ry, phi, largeArc, sweep);
 
                                 x = MaxEx[2] - MaxEx[0];
                                 y = MaxEx[3] - MaxEx[1];
@@ -1496,8 +1496,8 @@ namespace Mivoza.Pdf.Graphics.Svg
         private void RenderImage(PdfGraphics cGfx, XmlNode markItem)
         {
             double width, height;
-            width = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("width"), 1);
-            height = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("height"), 1);
+            width = SvgParsingHelper.ReadLength(markItem, m_names.GetName("width"), 1);
+            height = SvgParsingHelper.ReadLength(markItem, m_names.GetName("height"), 1);
             double drawWidth = width;
             double drawHeight = height;
 
@@ -1510,7 +1510,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             // References are resolved against the file's directory, or against null when the
             // drawing was read from a stream. When no image is found, only the clip is applied and
             // then undone.
-            PdfImage img = SvgParsingHelper.SearchPartition(markItem, m_names.GetName("xlink:href"), m_baseURL);
+            PdfImage img = SvgParsingHelper.ReadDataUriImage(markItem, m_names.GetName("xlink:href"), m_baseURL);
             if (img != null)
             {
                 double iWidth = img.Width;
@@ -1729,14 +1729,14 @@ namespace Mivoza.Pdf.Graphics.Svg
         private void RenderText(PdfGraphics cGfx, XmlNode markItem, PdfSize currentSize)
         {
             bool isXpercentage = false;
-            double x = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("x"), 0, out isXpercentage);
+            double x = SvgParsingHelper.ReadLength(markItem, m_names.GetName("x"), 0, out isXpercentage);
             if (isXpercentage)
             {
                 x = x * currentSize.Width / 100;
             }
 
             bool isYpercentage = false;
-            double y = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("y"), 0, out isYpercentage);
+            double y = SvgParsingHelper.ReadLength(markItem, m_names.GetName("y"), 0, out isYpercentage);
             if (isYpercentage)
             {
                 y = y * currentSize.Height / 100;
@@ -1765,7 +1765,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         private PdfSize RenderTextSpan(PdfGraphics cGfx, XmlNode markItem, double cdx, double cdy)
         {
             //transform
-            PdfMatrix rTransform = SvgParsingHelper.CopyCondition(markItem, m_names.GetName("transform"));
+            PdfMatrix rTransform = SvgParsingHelper.ReadTransform(markItem, m_names.GetName("transform"));
             if (rTransform != null)
             {
                 cGfx.SaveGraphicsState();
@@ -1774,29 +1774,29 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfSize finalSize = new PdfSize(0, 0);
 
-            cdx = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("x"), cdx);
-            cdy = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("y"), cdy);
+            cdx = SvgParsingHelper.ReadLength(markItem, m_names.GetName("x"), cdx);
+            cdy = SvgParsingHelper.ReadLength(markItem, m_names.GetName("y"), cdy);
 
-            double sdx = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("dx"), 0);
-            double sdy = SvgParsingHelper.DisconnectServer(markItem, m_names.GetName("dy"), 0);
+            double sdx = SvgParsingHelper.ReadLength(markItem, m_names.GetName("dx"), 0);
+            double sdy = SvgParsingHelper.ReadLength(markItem, m_names.GetName("dy"), 0);
             cdx += sdx;
             cdy += sdy;
 
-            string fontSizeStr = SvgParsingHelper.TestStream(markItem, m_names.GetName("font-size"));
+            string fontSizeStr = SvgParsingHelper.GetStyleValue(markItem, m_names.GetName("font-size"));
             double fontSize = 0;
 
             if (fontSizeStr.Length > 0)
             {
                 // A missing font size, or one that is zero or less, draws nothing and returns a
                 // zero advance.
-                fontSize = SvgParsingHelper.SortConnection(fontSizeStr, fontSize);
+                fontSize = SvgParsingHelper.ParseLength(fontSizeStr, fontSize);
             }
 
             if (fontSize > 0)
             {
                 //font attributes
                 PdfStringHorizontalAlign hAlign = PdfStringHorizontalAlign.Left;
-                string textAnchor = SvgParsingHelper.TestStream(markItem, m_names.GetName("text-anchor"));
+                string textAnchor = SvgParsingHelper.GetStyleValue(markItem, m_names.GetName("text-anchor"));
                 switch (textAnchor)
                 {
                     case "start": hAlign = PdfStringHorizontalAlign.Left; break;
@@ -1807,10 +1807,10 @@ namespace Mivoza.Pdf.Graphics.Svg
                 // Bottom is the default, and unknown baseline values keep it. alignment-baseline
                 // is consulted only when dominant-baseline is empty.
                 PdfStringVerticalAlign vAlign = PdfStringVerticalAlign.Bottom;
-                string dominantBaseline = SvgParsingHelper.TestStream(markItem, m_names.GetName("dominant-baseline"));
+                string dominantBaseline = SvgParsingHelper.GetStyleValue(markItem, m_names.GetName("dominant-baseline"));
                 if (dominantBaseline == "")
                 {
-                    dominantBaseline = SvgParsingHelper.TestStream(markItem, m_names.GetName("alignment-baseline"));
+                    dominantBaseline = SvgParsingHelper.GetStyleValue(markItem, m_names.GetName("alignment-baseline"));
                 }
 
                 switch (dominantBaseline)
@@ -1822,9 +1822,9 @@ namespace Mivoza.Pdf.Graphics.Svg
                 }
 
                 PdfFont selectedFont = m_fontRegular;
-                string italic = SvgParsingHelper.TestStream(markItem, m_names.GetName("font-style"));
+                string italic = SvgParsingHelper.GetStyleValue(markItem, m_names.GetName("font-style"));
                 bool italicIsSet = ((italic == "italic") || (italic == "oblique"));
-                string weight = SvgParsingHelper.TestStream(markItem, m_names.GetName("font-weight"));
+                string weight = SvgParsingHelper.GetStyleValue(markItem, m_names.GetName("font-weight"));
                 // Numeric weights of 600 and above count as bold. Lighter numeric weights and
                 // "bolder" relative to a bold parent are not distinguished.
                 bool boldIsSet = ((weight == "bold") || (weight == "bolder") || (weight == "600") || (weight == "700") || (weight == "800") || (weight == "900"));
@@ -1847,7 +1847,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                 double pFontSize = selectedFont.Size;
                 selectedFont.Size = fontSize;
 
-                string decoration = SvgParsingHelper.TestStream(markItem, m_names.GetName("text-decoration"));
+                string decoration = SvgParsingHelper.GetStyleValue(markItem, m_names.GetName("text-decoration"));
                 switch (decoration)
                 {
                     case "underline":
@@ -1861,7 +1861,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 PdfPen pen = null;
                 PdfBrush brush = null;
-                SvgParsingHelper.PublishServer(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), new PdfVisualRectangle(cdx, cdy, selectedFont.DeployClient(markItem.Content), fontSize), out pen, out brush);
+                SvgParsingHelper.ReadPenAndBrush(markItem, m_names.GetName("stroke"), m_names.GetName("fill"), new PdfVisualRectangle(cdx, cdy, selectedFont.DeployClient(markItem.Content), fontSize), out pen, out brush);
 
                 PdfStringLayoutOptions opt = new PdfStringLayoutOptions();
                 opt.X = cdx;
@@ -1903,12 +1903,12 @@ namespace Mivoza.Pdf.Graphics.Svg
         private void PushWrapper(PdfGraphics cGfx, XmlNode markItem)
         {
             //save transformations
-            PdfMatrix rTransform = SvgParsingHelper.CopyCondition(markItem, m_names.GetName("transform"));
+            PdfMatrix rTransform = SvgParsingHelper.ReadTransform(markItem, m_names.GetName("transform"));
 
-            XmlNode clipPath = SvgParsingHelper.BuildBuilder(markItem, m_names.GetName("clip-path"));
+            XmlNode clipPath = SvgParsingHelper.FindClipPath(markItem, m_names.GetName("clip-path"));
 
-            double strokeOpacity = SvgParsingHelper.SearchPlugin(markItem, m_names.GetName("stroke-opacity"));
-            double fillOpacity = SvgParsingHelper.SearchPlugin(markItem, m_names.GetName("fill-opacity"));
+            double strokeOpacity = SvgParsingHelper.ReadOpacity(markItem, m_names.GetName("stroke-opacity"));
+            double fillOpacity = SvgParsingHelper.ReadOpacity(markItem, m_names.GetName("fill-opacity"));
             if ((rTransform != null) || (clipPath != null) || (strokeOpacity != 1) || (fillOpacity != 1))
             {
                 cGfx.SaveGraphicsState();
@@ -1981,12 +1981,12 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 if (clipAction.Name.Value == "rect")
                 {
-                    double x = SvgParsingHelper.DisconnectServer(clipAction, m_names.GetName("x"), 0);
-                    double y = SvgParsingHelper.DisconnectServer(clipAction, m_names.GetName("y"), 0);
-                    double width = SvgParsingHelper.DisconnectServer(clipAction, m_names.GetName("width"), 0);
-                    double height = SvgParsingHelper.DisconnectServer(clipAction, m_names.GetName("height"), 0);
-                    double rx = SvgParsingHelper.DisconnectServer(clipAction, m_names.GetName("rx"), 0);
-                    double ry = SvgParsingHelper.DisconnectServer(clipAction, m_names.GetName("ry"), 0);
+                    double x = SvgParsingHelper.ReadLength(clipAction, m_names.GetName("x"), 0);
+                    double y = SvgParsingHelper.ReadLength(clipAction, m_names.GetName("y"), 0);
+                    double width = SvgParsingHelper.ReadLength(clipAction, m_names.GetName("width"), 0);
+                    double height = SvgParsingHelper.ReadLength(clipAction, m_names.GetName("height"), 0);
+                    double rx = SvgParsingHelper.ReadLength(clipAction, m_names.GetName("rx"), 0);
+                    double ry = SvgParsingHelper.ReadLength(clipAction, m_names.GetName("ry"), 0);
 
                     // Rounded corners follow the same rules as drawn rectangles: a missing radius
                     // copies the other, and each is capped at half the side.
@@ -2031,7 +2031,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             clipPath.Attributes.TryGetValue(m_names.GetName("clip-rule"), out clipFillRule);
             if (clipFillRule == null)
             {
-                clipFillRule = SvgParsingHelper.TestStream(markItem, m_names.GetName("clip-rule"));
+                clipFillRule = SvgParsingHelper.GetStyleValue(markItem, m_names.GetName("clip-rule"));
             }
 
             cGfx.SetClip(clipRect, clipFillRule == "evenodd" ? PdfFillMode.Alternate : PdfFillMode.Winding);
