@@ -588,7 +588,7 @@ namespace Mivoza.Pdf
                         annotation = fields.QuoteResource(annotationDictionary);
                         if (annotation == null)
                         {
-                            PdfField field = AcroFormHelper.CopyAction(annotationDictionary, false);
+                            PdfField field = AcroFormHelper.CreateField(annotationDictionary, false);
                             if (field.Widgets.Count > 0)
                             {
                                 annotation = field.Widgets[0];
@@ -693,11 +693,11 @@ namespace Mivoza.Pdf
             {
                 if (annotations[i].DisposeToolbar.SelectSolution("/Subtype", "") == "/Widget")
                 {
-                    PdfCosDictionary fieldDictionary = AcroFormHelper.SearchPartition(annotations[i].DisposeToolbar);
+                    PdfCosDictionary fieldDictionary = AcroFormHelper.CreateMergedField(annotations[i].DisposeToolbar);
                     if (fieldDictionary != null)
                     {
                         fieldDictionary[PdfNames.AcroForm] = acroForm;
-                        PdfField field = AcroFormHelper.CopyAction(fieldDictionary, true);
+                        PdfField field = AcroFormHelper.CreateField(fieldDictionary, true);
                         annotations[i] = (PdfAnnotation)field.Widgets[0];
                         fields.Add(field);
                     }
@@ -1464,7 +1464,7 @@ namespace Mivoza.Pdf
             // Collects the page dictionary and every object reachable from it. Each object is
             // given a number first and written in a second pass, so that objects referring to each
             // other can be written in any order.
-            Dictionary<IIndirectObject, bool> objects = document.ExtractDeployment.SortConnection.InsertCommand(contentStreamContainer);
+            Dictionary<IIndirectObject, bool> objects = document.ExtractDeployment.SortConnection.CollectPageObjects(contentStreamContainer);
             long nextObjectNumber = document.SaveOptions.TrailerPosition;
             foreach (KeyValuePair<IIndirectObject, bool> entry in objects)
             {
@@ -1551,7 +1551,7 @@ namespace Mivoza.Pdf
                             // Each image contributes itself and everything it references, for
                             // example an /SMask or a color space. The same object can appear more
                             // than once if several images share it.
-                            foreach (KeyValuePair<IIndirectObject, bool> entry in document.ExtractDeployment.SortConnection.InsertCommand(xObject))
+                            foreach (KeyValuePair<IIndirectObject, bool> entry in document.ExtractDeployment.SortConnection.CollectPageObjects(xObject))
                             {
                                 objects.Add(entry.Key);
                             }

@@ -994,7 +994,7 @@ namespace Mivoza.Pdf.Annotations
 
     internal virtual PdfCosStream ClonePackage()
     {
-      return AcroFormHelper.SplitQueue(this, this.rootQuery);
+      return AcroFormHelper.GetNormalAppearance(this, this.rootQuery);
     }
 
     internal virtual void DeployNode()
@@ -1097,7 +1097,7 @@ namespace Mivoza.Pdf.Annotations
 
     internal void EditImage(Stream sourceStream, bool mixedContent)
     {
-      AcroFormHelper.PublishServer(this, this.rootQuery, sourceStream, mixedContent);
+      AcroFormHelper.DrawAppearance(this, this.rootQuery, sourceStream, mixedContent);
     }
 
     internal void ResolveSelection(int unsafePath)

@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor color = null;
 
-				string daString = AcroFormHelper.BuildBuilder(this.DisposeToolbar);
+				string daString = AcroFormHelper.GetDefaultAppearance(this.DisposeToolbar);
 				if (daString != "")
 				{
 					string[] daComponents = daString.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Annotations
 
 			string fontName = "";
 			double fontSize = 0;
-			string daString = AcroFormHelper.BuildBuilder(this.DisposeToolbar);
+			string daString = AcroFormHelper.GetDefaultAppearance(this.DisposeToolbar);
 			if (daString != "")
 			{
 				// Splitting on '/' drops the slash from the font name, so it is added back below.
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (fontName != "")
 			{
-				PdfCosDictionary fontDictionary = AcroFormHelper.SearchPlugin(this.DisposeToolbar, fontName);
+				PdfCosDictionary fontDictionary = AcroFormHelper.FindFontResource(this.DisposeToolbar, fontName);
 				if (fontDictionary != null)
 				{
 					this.font = PdfFont.DisconnectOptions(fontDictionary);

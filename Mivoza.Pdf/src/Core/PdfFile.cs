@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Core
 									if (annotation.GetKeyValueAsString(PdfNames.Subtype, "") != "/Widget" && (annotationFlags & 2) != 2 && (annotationFlags & 32) != 32)
 									{
 										annotation[PdfNames.P] = cropBox;
-										AcroFormHelper.PublishServer(null, annotation, annotationsGraphicsStream.InternalStream, false);
+										AcroFormHelper.DrawAppearance(null, annotation, annotationsGraphicsStream.InternalStream, false);
 										graphicsRendered = true;
 										// The index is not advanced after a removal because the
 										// next annotation shifts into this slot.
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.Core
 									if (annotation.GetKeyValueAsString(PdfNames.Subtype, "") == "/Widget" && (annotationFlags & 2) != 2 && (annotationFlags & 32) != 32)
 									{
 										annotation[PdfNames.P] = cropBox;
-										AcroFormHelper.PublishServer(null, annotation, annotationsGraphicsStream.InternalStream, false);
+										AcroFormHelper.DrawAppearance(null, annotation, annotationsGraphicsStream.InternalStream, false);
 										graphicsRendered = true;
 										annots.Remove(annotation);
 									}
@@ -1283,7 +1283,7 @@ namespace Mivoza.Pdf.Core
 				nextObjectNumber = encryptDictionary.PublishDirectory(wa, nextObjectNumber);
 			}
 
-			var allObjects = catalog.RebuildReference(wa);
+			var allObjects = catalog.CollectObjects(wa);
 
 			foreach (var cosObject in allObjects)
 			{
@@ -1536,7 +1536,7 @@ namespace Mivoza.Pdf.Core
 				nextObjectNumber = encryptDictionary.PublishDirectory(writer, nextObjectNumber);
 			}
 
-			var hashObjects = catalog.RebuildReference();
+			var hashObjects = catalog.CollectReachableObjects();
 
 			foreach (var kv in hashObjects)
 			{
@@ -1613,7 +1613,7 @@ namespace Mivoza.Pdf.Core
 				nextObjectNumber = documentInfo.PublishDirectory(hf, nextObjectNumber);
 			}
 
-			var newAllCosObjects = catalog.RebuildReference();
+			var newAllCosObjects = catalog.CollectReachableObjects();
 			foreach (var kv in newAllCosObjects)
 			{
 				nextObjectNumber = kv.Key.AssignObjectNumber(hf, nextObjectNumber);

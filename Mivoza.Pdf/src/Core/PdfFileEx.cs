@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Core
 								if (annot.GetKeyValueAsString(PdfNames.Subtype, "") == "/Widget")
 								{
 									annot[PdfNames.P] = page;
-									AcroFormHelper.PublishServer(null, annot, valuesStream.InternalStream, true);
+									AcroFormHelper.DrawAppearance(null, annot, valuesStream.InternalStream, true);
 
 									isCopyWidgets = true;
 									annots.Remove(annot);
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.Core
 
 					if (fields != null)
 					{
-						AcroFormHelper.UpdateAspect(fields, this.activeOptions.Fields);
+						AcroFormHelper.AddFields(fields, this.activeOptions.Fields);
 					}
 				}
 			}

@@ -100,9 +100,9 @@ namespace Mivoza.Pdf.DigitalSignatures
             // The hash computer reads this signature's settings and handlers, including
             // OnComputeSignature, to produce the Contents bytes.
             CmsSignatureBuilder hashComputer = new CmsSignatureBuilder(source);
-            hashComputer.SplitQueue(this);
+            hashComputer.SetSignature(this);
 
-            return hashComputer.ChangePlugin();
+            return hashComputer.ComputeSignedData();
         }
     }
 }

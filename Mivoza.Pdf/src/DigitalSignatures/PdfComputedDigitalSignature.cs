@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         {
             long[] byteRange = GetByteRange();
             ByteRangeStream contentStream = new ByteRangeStream(signedFile, byteRange);
-            return contentStream.SearchPartition();
+            return contentStream.ReadAll();
         }
 
         /// <summary>
@@ -180,9 +180,9 @@ namespace Mivoza.Pdf.DigitalSignatures
             {
                 // The decoded ASN.1 tree has only its top-level objects kept, and the first of
                 // these is taken as the ContentInfo.
-                List<BerElement> list = BerReader.FindDialog(signatureData, 999);
+                List<BerElement> list = BerReader.ParseElements(signatureData, 999);
                 List<Asn1Object> list2 = new List<Asn1Object>();
-                Asn1ObjectBuilder.SearchPlugin(list, list2);
+                Asn1ObjectBuilder.AddObjects(list, list2);
                 asn1Objects = list2.ToArray();
             }
             return asn1Objects;

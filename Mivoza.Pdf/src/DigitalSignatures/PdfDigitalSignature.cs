@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             algIdSequence.PublishServer.Add(certIdSequence);
 
             Asn1Sequence algorithmIdentifier = new Asn1Sequence();
-            algorithmIdentifier.PublishServer.Add(new Asn1ObjectIdentifier(CmsSignatureBuilder.SortConnection(ocspDigestAlgorithm)));
+            algorithmIdentifier.PublishServer.Add(new Asn1ObjectIdentifier(CmsSignatureBuilder.GetDigestAlgorithmOid(ocspDigestAlgorithm)));
             algorithmIdentifier.PublishServer.Add(new Asn1Null());
 
             certIdSequence.PublishServer.Add(algorithmIdentifier);

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             CmsSignatureBuilder hashComputer = new CmsSignatureBuilder(source);
             // The digest uses TimestampDigestAlgorithm, and the token comes from
             // OnSignatureTimestampNeeded.
-            return hashComputer.PublishServer(timeStampDigestAlgorithm, OnSignatureTimestampNeeded);
+            return hashComputer.ComputeDocumentTimeStamp(timeStampDigestAlgorithm, OnSignatureTimestampNeeded);
         }
     }
 }

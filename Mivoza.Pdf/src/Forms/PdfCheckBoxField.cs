@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
 
             // Snapshot of the dictionary as first built, taken before the widgets are split out of
             // it.
-            this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
+            this.SearchOutline = AcroFormHelper.ExpandDottedName(this.DisconnectServer);
 
             // Widgets only exist after this call, so the font, colour and appearance setup below
             // must follow it.
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Forms
             {
                 this.name = fieldName;
 
-                this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
+                this.SearchOutline = AcroFormHelper.ExpandDottedName(this.DisconnectServer);
             }
 
             this.SplitSelection();

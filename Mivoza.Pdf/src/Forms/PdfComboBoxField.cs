@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Forms
 
 			// The snapshot is taken after every initial key is written, so it records the complete
 			// starting state of the field.
-			this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
+			this.SearchOutline = AcroFormHelper.ExpandDottedName(this.DisconnectServer);
 
 			// This must run after Subtype is set to Widget, because that is what makes it create
 			// exactly one widget from this dictionary, so Widgets[0] below always exists.
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Forms
 			if (notClone == true)
 			{
 				this.name = name;
-				this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
+				this.SearchOutline = AcroFormHelper.ExpandDottedName(this.DisconnectServer);
 			}
 			
 			SplitSelection();

@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Forms
 				//update name of the contained cos object
 				this.DisconnectServer[PdfNames.T] = new PdfCosString(value);
 				// The snapshot is refreshed after T changes, so it matches the renamed dictionary.
-				this.valuesPosition = AcroFormHelper.CopyStream(this.dictionary);
+				this.valuesPosition = AcroFormHelper.ExpandDottedName(this.dictionary);
 
 				if (this.Form != null)
 					this.Form.AddField(this, value);
@@ -523,7 +523,7 @@ namespace Mivoza.Pdf.Forms
 						index = this.widgets[0].Page.Annotations.IndexOf(this.widgets[0]);
 				}
 
-				PdfCosDictionary copy = AcroFormHelper.RebuildControl(this.dictionary);
+				PdfCosDictionary copy = AcroFormHelper.SplitFieldAndWidget(this.dictionary);
 				if (copy != null)
 				{
 					this.Widgets[0].DisposeToolbar = copy;

@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Forms
                 PdfColor fillColor = null;
                 // Reads the default appearance string, e.g. "/Helv 12 Tf 0 0 1 rg". It is scanned
                 // from the end, so the last colour operator wins.
-                string DefaultString = AcroFormHelper.BuildBuilder(DisposeToolbar);
+                string DefaultString = AcroFormHelper.GetDefaultAppearance(DisposeToolbar);
                 if (DefaultString != "")
                 {
                     string[] parameters = DefaultString.Split(new Char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.Forms
 
             string fontName = "";
             double fontSize = 0d;
-            string DefaultString = AcroFormHelper.BuildBuilder(DisposeToolbar);
+            string DefaultString = AcroFormHelper.GetDefaultAppearance(DisposeToolbar);
             if (DefaultString != "")
             {
                 // '/' is a separator, so the font name token has no slash and one is put back
@@ -652,7 +652,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // The font is resolved through the widget's resources. If it is not found, font
                 // keeps its previous value.
-                PdfCosDictionary fonts = AcroFormHelper.SearchPlugin(DisposeToolbar, fontName);
+                PdfCosDictionary fonts = AcroFormHelper.FindFontResource(DisposeToolbar, fontName);
 
                 if (fonts != null)
                 {

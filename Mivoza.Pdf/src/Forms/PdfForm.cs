@@ -187,8 +187,8 @@ namespace Mivoza.Pdf.Forms
 						// to the existing entry's Kids and reparented to it.
 						if (i + 1 == fieldObjectsDictionaries.Count)
 						{
-							AcroFormHelper.RebuildControl(parentDictionary);
-							AcroFormHelper.RebuildControl(fieldObjectsDictionaries[i]);
+							AcroFormHelper.SplitFieldAndWidget(parentDictionary);
+							AcroFormHelper.SplitFieldAndWidget(fieldObjectsDictionaries[i]);
 
 							var parentKids = parentDictionary[PdfNames.Kids] as PdfCosArray;
 							var fieldKids = fieldObjectsDictionaries[i][PdfNames.Kids] as PdfCosArray;
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Forms
 
 			if (fields != null)
 			{
-				AcroFormHelper.UpdateAspect(fields, _fields);
+				AcroFormHelper.AddFields(fields, _fields);
 			}
 
 			for (int i = 0; i < _fields.Count; i++)

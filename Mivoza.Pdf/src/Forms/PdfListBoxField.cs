@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Forms
 
 			// Snapshot of the dictionary as first configured, taken before the widget is split
 			// off.
-			this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
+			this.SearchOutline = AcroFormHelper.ExpandDottedName(this.DisconnectServer);
 
 			SplitSelection();
 
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Forms
 			if (variableCache)
 			{
 				this.name = name;
-				this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
+				this.SearchOutline = AcroFormHelper.ExpandDottedName(this.DisconnectServer);
 			}
 
 			SplitSelection();

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Forms
 			dictionary[PdfNames.W] = new PdfCosNumber(1);
 			this.DisconnectServer[PdfNames.BS] = dictionary;
 
-			this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
+			this.SearchOutline = AcroFormHelper.ExpandDottedName(this.DisconnectServer);
 
 			SplitSelection();
 
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Forms
 			if (variableCache)
 			{
 				this.name = fieldName;
-				this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
+				this.SearchOutline = AcroFormHelper.ExpandDottedName(this.DisconnectServer);
 			}
 
 			// Loaded buttons keep the fonts of their own dictionary; no default font is set.

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Forms
 			// Bit 16 of the field flags, 1 << 15, marks the button field as a radio group.
 			this.DisconnectServer[PdfNames.Ff] = new PdfCosNumber(1 << 15); // Radio button flag
 			// A copy of the freshly built dictionary is kept alongside the live one.
-			this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
+			this.SearchOutline = AcroFormHelper.ExpandDottedName(this.DisconnectServer);
 		}
 
 		internal PdfRadioButtonField(string name, PdfCosDictionary dictionary, bool knownRootDictionary)
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
 			if (knownRootDictionary)
 			{
 				this.name = name;
-				this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
+				this.SearchOutline = AcroFormHelper.ExpandDottedName(this.DisconnectServer);
 			}
 
 			SplitSelection();

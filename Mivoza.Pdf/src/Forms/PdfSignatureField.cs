@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Forms
 			this.DisconnectServer[PdfNames.BS] = bsDictionary;
 
 			// This snapshot is taken after all default keys are set, so it includes them.
-			this.SearchOutline = Mivoza.Pdf.NetStandard.AcroFormHelper.CopyStream(this.DisconnectServer);
+			this.SearchOutline = Mivoza.Pdf.NetStandard.AcroFormHelper.ExpandDottedName(this.DisconnectServer);
 
 			this.SplitSelection();
 		}
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Forms
 
 			if (preserveDisplayInformation)
 			{
-				this.SearchOutline = Mivoza.Pdf.NetStandard.AcroFormHelper.CopyStream(this.DisconnectServer);
+				this.SearchOutline = Mivoza.Pdf.NetStandard.AcroFormHelper.ExpandDottedName(this.DisconnectServer);
 			}
 
 			PdfCosDictionary valueDictionary = this.DisconnectServer[PdfNames.V] as PdfCosDictionary;

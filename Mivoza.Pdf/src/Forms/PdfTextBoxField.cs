@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
 			this.Scroll = true;
 			this.ReadOnly = false;
 
-			this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
+			this.SearchOutline = AcroFormHelper.ExpandDottedName(this.DisconnectServer);
 
 			this.SplitSelection();
 
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Forms
 			if (preserveDisplayInformation)
 			{
 				this.name = name;
-				this.SearchOutline = AcroFormHelper.CopyStream(this.DisconnectServer);
+				this.SearchOutline = AcroFormHelper.ExpandDottedName(this.DisconnectServer);
 				// The display snapshot takes the source AcroForm entry as its Parent.
 				this.SearchOutline[PdfNames.Parent] = dictionary[PdfNames.AcroForm];
 			}

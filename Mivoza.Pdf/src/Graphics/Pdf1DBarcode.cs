@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// The background covers quiet zones and caption as well as the bars.
 			if (backgroundColor != null)
-				currentName.SearchPlugin(left, lockToken, width, height, backgroundColor);
+				currentName.FillRectangle(left, lockToken, width, height, backgroundColor);
 
 			height -= (CleanDrive + DeleteAssembly) * xDimension;
 			double barHeight = height;
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfStringVerticalAlign align = (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 				// The caption is aligned within the whole area inside the top and bottom quiet
 				// zones, so embedded captions sit over the bars.
-				currentName.SearchPartition(barcodeText, font, left, lockToken + CleanDrive * xDimension, barcodeWidth, height, textWidth, align, textColor, backgroundColor);
+				currentName.DrawText(barcodeText, font, left, lockToken + CleanDrive * xDimension, barcodeWidth, height, textWidth, align, textColor, backgroundColor);
 			}
 		}
 		 
@@ -185,14 +185,14 @@ namespace Mivoza.Pdf.Graphics
 			position += left;
 			if (pattern != null)
 			{
-				for (int i = 0; i < pattern.CopyStream.Length; i++)
+				for (int i = 0; i < pattern.Pattern.Length; i++)
 				{
 					if ((i % 2) == 0)
 					{
-						if ((pattern.CopyStream[i] * barWidth - barWidthReduction) > 0)
-							currentName.SearchPlugin(position + barWidthReduction / 2, top, pattern.CopyStream[i] * barWidth - barWidthReduction, barHeight, barColor);
+						if ((pattern.Pattern[i] * barWidth - barWidthReduction) > 0)
+							currentName.FillRectangle(position + barWidthReduction / 2, top, pattern.Pattern[i] * barWidth - barWidthReduction, barHeight, barColor);
 					}
-					position += pattern.CopyStream[i] * barWidth;
+					position += pattern.Pattern[i] * barWidth;
 				}
 			}
 			return position - left - start;
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			double width = 0;
 			if (managerCount.ContainsKey(symbol))
-				width = managerCount[symbol].SearchPlugin(1);
+				width = managerCount[symbol].GetWidth(1);
 			return width;
 		}
 
@@ -235,9 +235,9 @@ namespace Mivoza.Pdf.Graphics
 		{
 			foreach (KeyValuePair<char, BarcodeCharacter> pair in managerCount)
 			{
-				if (pair.Value.UpdateAspect == checkValue)
+				if (pair.Value.Value == checkValue)
 				{
-					return pair.Value.SearchPartition;
+					return pair.Value.Character;
 				}
 			}
 			return '\0';

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Graphics
 	public abstract class PdfBarcode
 	{ 
 		/// <summary>
-		/// Drawing target; the FreeStream property reads and writes its UpdateRegistry.
+		/// Drawing target; the FreeStream property reads and writes its Graphics.
 		/// </summary>
 		internal BarcodePainter currentName;
 		protected double left;
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
 			quietZones.Left = quietZones.Right = quietZones.Top = quietZones.Bottom = 3;
 		}
 
-		internal PdfGraphics FreeStream { get { return currentName.UpdateRegistry; } set { currentName.UpdateRegistry = value; } }
+		internal PdfGraphics FreeStream { get { return currentName.Graphics; } set { currentName.Graphics = value; } }
 		internal double AddImage { get { return quietZones.Left; } }
 		internal double AttachDrive { get { return quietZones.Right; } }
 		internal double CleanDrive { get { return quietZones.Top; } }
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				if (isBar)
 				{
-					currentName.SearchPlugin(left, top, bars[i] * barWidth, barHeight, barColor);
+					currentName.FillRectangle(left, top, bars[i] * barWidth, barHeight, barColor);
 				}
 				left += bars[i] * barWidth;
 				isBar = !isBar;

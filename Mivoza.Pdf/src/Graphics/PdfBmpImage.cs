@@ -33,11 +33,11 @@ namespace Mivoza.Pdf.Graphics
         internal void ReadImage(Stream stream)
         {
             BmpDecoder decoder = new BmpDecoder();
-            decoder.CopyStream(stream);
+            decoder.Load(stream);
 
             // The decoder's stream replaces the whole CosBase, so entries set earlier on this
             // image do not carry over.
-            CosBase = decoder.CopyAction();
+            CosBase = decoder.CreateImageStream();
             // The field is set directly so the ColorSpace entry the decoder wrote is not
             // rewritten.
             colorSpace = PdfColorSpace.CreateFromCosColorSpace(CosBase[PdfNames.ColorSpace]);

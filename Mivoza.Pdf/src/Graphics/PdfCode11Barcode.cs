@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
 					// Only validated data reaches here; a character without a pattern would throw.
 					BarcodeCharacter pattern = managerCount[str[i]];
 					if (pattern != null)
-						checkValue += pattern.UpdateAspect * weight;
+						checkValue += pattern.Value * weight;
 				}
 				checkValue %= 11;
 				checkC = GetSymbolByValue(checkValue);
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Graphics
 							weight2 = 9;
 						BarcodeCharacter pattern2 = managerCount[str[j]];
 						if (pattern2 != null)
-							checkValue += pattern2.UpdateAspect * weight2;
+							checkValue += pattern2.Value * weight2;
 					}
 					checkValue %= 11;
 					checkK = GetSymbolByValue(checkValue);

@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
 				// The start value counts once with weight 1; data symbol i then has weight i + 1.
 				// Example: start 104 and data values 33, 34 give 104 + 33*1 + 34*2 = 205, and 205
 				// % 103 = 102.
-				int checkSum = this.managerCount[this.startSymbol].UpdateAspect;
+				int checkSum = this.managerCount[this.startSymbol].Value;
 
 				for (int i = 0; i < dataToEncode.Length; i++)
 				{
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
 					// to the sum.
 					if (this.managerCount.ContainsKey(dataToEncode[i]))
 					{
-						checkSum += this.managerCount[dataToEncode[i]].UpdateAspect * (i + 1);
+						checkSum += this.managerCount[dataToEncode[i]].Value * (i + 1);
 					}
 				}
 
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Graphics
 
 					this.managerCount[originalData[0]] = codeA.managerCount[originalData[0]];
 					pattern = codeA.managerCount[originalData[0]];
-					value = (value + pattern.UpdateAspect) % 103;
+					value = (value + pattern.Value) % 103;
 					char checkSymbol = codeA.GetSymbolByValue(value);
 
 					// The check symbol gets a key free in the table; the offset it stores lets
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Graphics
 
 					this.managerCount[originalData[0]] = codeB.managerCount[originalData[0]];
 					pattern = codeB.managerCount[originalData[0]];
-					value = (value + pattern.UpdateAspect) % 103;
+					value = (value + pattern.Value) % 103;
 					char checkSymbol = codeB.GetSymbolByValue(value);
 
 					char newCheckSymbol = this.CorrectChecksum((char)value);
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Graphics
 
 							// The multiplier counts every appended symbol, mode changes included,
 							// so weights match the order of symbols in the output.
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 						}
 						else if (codeB.allowedSymbols.IndexOf(originalData[0]) != -1 &&
@@ -243,11 +243,11 @@ namespace Mivoza.Pdf.Graphics
 							length = length + 2;
 
 							pattern = codeB.managerCount[originalData[0]];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 
 							pattern = codeB.managerCount[originalData[1]];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 						}
 						else if (codeA.allowedSymbols.IndexOf(originalData[0]) != -1 &&
@@ -271,11 +271,11 @@ namespace Mivoza.Pdf.Graphics
 							length = length + 2;
 
 							pattern = codeA.managerCount[originalData[0]];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 
 							pattern = codeA.managerCount[originalData[1]];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 						}
 						else if (codeB.allowedSymbols.IndexOf(originalData[0]) != -1)
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Graphics
 
 							pattern = codeB.managerCount[originalData[0]];
 
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 						}
 						else
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Graphics
 
 							pattern = codeA.managerCount[originalData[0]];
 
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 						}
 
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Graphics
 
 							this.managerCount[PdfCode128ABarcode.codeSetCMode] = codeA.managerCount[PdfCode128ABarcode.codeSetCMode];
 							pattern = codeA.managerCount[PdfCode128ABarcode.codeSetCMode];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 						}
 						else if (codeA.allowedSymbols.IndexOf(originalData[length]) != -1)
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Graphics
 
 							this.managerCount[code128Symbol] = codeA.managerCount[originalData[length]];
 							pattern = codeA.managerCount[originalData[length]];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++; ;
 							length++;
 						}
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Graphics
 									dataToEncodeBuilder.Append(PdfCode128ABarcode.codeSetBMode);
 									this.managerCount[PdfCode128ABarcode.codeSetBMode] = codeA.managerCount[PdfCode128ABarcode.codeSetBMode];
 									pattern = codeA.managerCount[PdfCode128ABarcode.codeSetBMode];
-									value = value + pattern.UpdateAspect * multiplier;
+									value = value + pattern.Value * multiplier;
 									multiplier++;
 									continue;
 								}
@@ -383,10 +383,10 @@ namespace Mivoza.Pdf.Graphics
 							dataToEncodeBuilder.Append(code128Symbol);
 							this.managerCount[code128Symbol] = codeB.managerCount[originalData[length]];
 							pattern = codeA.managerCount[PdfCode128ABarcode.codeSetSwitchMode];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 							pattern = codeB.managerCount[originalData[length]];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 							length++;
 						}
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Graphics
 							dataToEncodeBuilder.Append(PdfCode128ABarcode.codeSetCMode);
 							this.managerCount[PdfCode128ABarcode.codeSetCMode] = codeB.managerCount[PdfCode128ABarcode.codeSetCMode];
 							pattern = codeB.managerCount[PdfCode128ABarcode.codeSetCMode];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 						}
 						else if (codeB.allowedSymbols.IndexOf(originalData[length]) != -1)
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.Graphics
 							dataToEncodeBuilder.Append(code128Symbol);
 							this.managerCount[code128Symbol] = codeB.managerCount[originalData[length]];
 							pattern = codeB.managerCount[originalData[length]];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++; ;
 							length++;
 						}
@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.Graphics
 									dataToEncodeBuilder.Append('ú');
 									this.managerCount['ú'] = codeB.managerCount['ú'];
 									pattern = codeB.managerCount['ú'];
-									value = value + pattern.UpdateAspect * multiplier;
+									value = value + pattern.Value * multiplier;
 									multiplier++;
 									continue;
 								}
@@ -447,10 +447,10 @@ namespace Mivoza.Pdf.Graphics
 							dataToEncodeBuilder.Append(code128Symbol);
 							this.managerCount[code128Symbol] = codeA.managerCount[originalData[length]];
 							pattern = codeB.managerCount[PdfCode128ABarcode.codeSetSwitchMode];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 							pattern = codeA.managerCount[originalData[length]];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 							length++;
 						}
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Graphics
 							dataToEncodeBuilder.Append(code128Symbol);
 							length = length + 2;
 							pattern = codeC.managerCount[value128];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 							continue;
 						}
@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.Graphics
 								dataToEncodeBuilder.Append(PdfCode128ABarcode.codeSetBMode);
 								this.managerCount[PdfCode128ABarcode.codeSetBMode] = codeC.managerCount[PdfCode128ABarcode.codeSetBMode];
 								pattern = codeC.managerCount[PdfCode128ABarcode.codeSetBMode];
-								value = value + pattern.UpdateAspect * multiplier;
+								value = value + pattern.Value * multiplier;
 								multiplier++;
 								continue;
 							}
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.Graphics
 								dataToEncodeBuilder.Append('ú');
 								this.managerCount['ú'] = codeC.managerCount['ú'];
 								pattern = codeC.managerCount['ú'];
-								value = value + pattern.UpdateAspect * multiplier;
+								value = value + pattern.Value * multiplier;
 								multiplier++;
 								continue;
 							}
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Graphics
 							dataToEncodeBuilder.Append(PdfCode128ABarcode.codeSetBMode);
 							this.managerCount[PdfCode128ABarcode.codeSetBMode] = codeC.managerCount[PdfCode128ABarcode.codeSetBMode];
 							pattern = codeC.managerCount[PdfCode128ABarcode.codeSetBMode];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 						}
 						else
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.Graphics
 							dataToEncodeBuilder.Append('ú');
 							this.managerCount['ú'] = codeC.managerCount['ú'];
 							pattern = codeC.managerCount['ú'];
-							value = value + pattern.UpdateAspect * multiplier;
+							value = value + pattern.Value * multiplier;
 							multiplier++;
 						}
 					}

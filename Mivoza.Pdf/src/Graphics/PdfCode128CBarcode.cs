@@ -143,10 +143,10 @@ namespace Mivoza.Pdf.Graphics
         {
             if (enableCheckSum)
             {
-                // The start symbol's UpdateAspect seeds the sum with weight 1. Changing
+                // The start symbol's Value seeds the sum with weight 1. Changing
                 // startSymbol therefore changes every check symbol.
                 Mivoza.Pdf.NetStandard.BarcodeCharacter value = managerCount[startSymbol];
-                int num = value.UpdateAspect;
+                int num = value.Value;
                 string dataForChecksum = GetDataForChecksum();
                 // Odd-length data gets a leading zero, as in GetDataToEncode, so both split into
                 // the same pairs. For example, "123" becomes "0123", giving pairs 01 and 23.
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         // The weight is the pair's position starting at 1. For "0123", pair 01 has
                         // weight 1 and pair 23 has weight 2.
-                        num += value.UpdateAspect * (i / 2 + 1);
+                        num += value.Value * (i / 2 + 1);
                     }
                 }
 

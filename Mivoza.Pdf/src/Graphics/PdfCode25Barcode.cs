@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
                 return 0.0;
             }
 
-            return value.SearchPlugin(wideToNarrowRatio);
+            return value.GetWidth(wideToNarrowRatio);
         }
 
         internal override double ReplaceContext(char symbol, double x, double y, double height, double narrowBarWidth)
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Graphics
             x = left + x;
             if (value != null)
             {
-                for (int i = 0; i < value.CopyStream.Length; i++)
+                for (int i = 0; i < value.Pattern.Length; i++)
                 {
                     // Even positions are bars, which get drawn. Odd positions are spaces, which
                     // only move x forward.
@@ -113,21 +113,21 @@ namespace Mivoza.Pdf.Graphics
                     {
                         // Any element greater than 1 counts as wide, scaled by the ratio. With
                         // narrow width 1 and ratio 3, '0' takes 1+1+1+1+3+1+3+1+1 = 13.
-                        if (value.CopyStream[i] > 1)
+                        if (value.Pattern[i] > 1)
                         {
                             // The bar is drawn narrower by barWidthReduction and centred in its
                             // slot by shifting half of that. The advance still uses the full slot,
                             // so symbol spacing stays fixed.
-                            currentName.SearchPlugin(x + barWidthReduction / 2.0, y, narrowBarWidth * wideToNarrowRatio - barWidthReduction, height, barColor);
+                            currentName.FillRectangle(x + barWidthReduction / 2.0, y, narrowBarWidth * wideToNarrowRatio - barWidthReduction, height, barColor);
                             x += narrowBarWidth * wideToNarrowRatio;
                         }
                         else
                         {
-                            currentName.SearchPlugin(x + barWidthReduction / 2.0, y, narrowBarWidth - barWidthReduction, height, barColor);
+                            currentName.FillRectangle(x + barWidthReduction / 2.0, y, narrowBarWidth - barWidthReduction, height, barColor);
                             x += narrowBarWidth;
                         }
                     }
-                    else if (value.CopyStream[i] > 1)
+                    else if (value.Pattern[i] > 1)
                     {
                         x += narrowBarWidth * wideToNarrowRatio;
                     }

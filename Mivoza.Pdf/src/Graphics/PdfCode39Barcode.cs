@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
                     Mivoza.Pdf.NetStandard.BarcodeCharacter value;
                     if (managerCount.TryGetValue(codedData[index], out value))
                     {
-                        total += value.UpdateAspect;
+                        total += value.Value;
                     }
                 }
 
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
                 return 0.0;
             }
 
-            return value.SearchPlugin(wideToNarrowRatio);
+            return value.GetWidth(wideToNarrowRatio);
         }
 
         internal override double ReplaceContext(char symbol, double x, double y, double height, double narrowBarWidth)
@@ -129,14 +129,14 @@ namespace Mivoza.Pdf.Graphics
             x = left + x;
             if (value != null)
             {
-                for (int i = 0; i < value.CopyStream.Length; i++)
+                for (int i = 0; i < value.Pattern.Length; i++)
                 {
                     // Elements above 1 are wide and take the ratio times the narrow width; even
                     // positions are bars, odd positions spaces.
-                    double width = value.CopyStream[i] > 1 ? narrowBarWidth * wideToNarrowRatio : narrowBarWidth;
+                    double width = value.Pattern[i] > 1 ? narrowBarWidth * wideToNarrowRatio : narrowBarWidth;
                     if (i % 2 == 0 && width - barWidthReduction > 0)
                     {
-                        currentName.SearchPlugin(x + barWidthReduction / 2.0, y, width - barWidthReduction, height, barColor);
+                        currentName.FillRectangle(x + barWidthReduction / 2.0, y, width - barWidthReduction, height, barColor);
                     }
                     x += width;
                 }

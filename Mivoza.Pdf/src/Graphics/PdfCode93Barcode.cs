@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
                     var aspect = managerCount[codedData[index]];
                     if (aspect != null)
                     {
-                        total += aspect.UpdateAspect * position;
+                        total += aspect.Value * position;
                     }
                 }
 
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics
                     var aspect = managerCount[codedData[index]];
                     if (aspect != null)
                     {
-                        total += aspect.UpdateAspect * position;
+                        total += aspect.Value * position;
                     }
                 }
 

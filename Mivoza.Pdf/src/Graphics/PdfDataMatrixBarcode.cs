@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Graphics
 			// The background fills the whole Width x Height, including the quiet zones.
 			if (this.backgroundColor != null)
 			{
-				this.currentName.SearchPlugin(originX, originY, base.Width, base.Height, this.backgroundColor);
+				this.currentName.FillRectangle(originX, originY, base.Width, base.Height, this.backgroundColor);
 			}
 			originX += (double)this.AddImage * this.xDimension;
 			originY += (double)this.CleanDrive * this.xDimension;
@@ -350,20 +350,20 @@ namespace Mivoza.Pdf.Graphics
 					double y = originY + (double)i * regionHeight;
 					// Solid left column and bottom row, then alternating dark modules along the
 					// top row and right column.
-					this.currentName.SearchPlugin(x, y, moduleWidth, regionHeight, this.barColor);
-					this.currentName.SearchPlugin(x, y + regionHeight - moduleHeight, regionWidth, moduleHeight, this.barColor);
+					this.currentName.FillRectangle(x, y, moduleWidth, regionHeight, this.barColor);
+					this.currentName.FillRectangle(x, y + regionHeight - moduleHeight, regionWidth, moduleHeight, this.barColor);
 					for (int k = 0; k < dataMatrixDimensions.PublishServer; k++)
 					{
 						if (k % 2 == 1)
 						{
-							this.currentName.SearchPlugin(x + moduleWidth + (double)k * moduleWidth, y, moduleWidth, moduleHeight, this.barColor);
+							this.currentName.FillRectangle(x + moduleWidth + (double)k * moduleWidth, y, moduleWidth, moduleHeight, this.barColor);
 						}
 					}
 					for (int l = 0; l < dataMatrixDimensions.SplitQueue; l++)
 					{
 						if (l % 2 == 1)
 						{
-							this.currentName.SearchPlugin(x + regionWidth - moduleWidth, y + (double)l * moduleHeight, moduleWidth, moduleHeight, this.barColor);
+							this.currentName.FillRectangle(x + regionWidth - moduleWidth, y + (double)l * moduleHeight, moduleWidth, moduleHeight, this.barColor);
 						}
 					}
 				}
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Graphics
 						// is codeword 24, bit 3, tested by shifting right 5.
 						if (module == 1)
 						{
-							this.currentName.SearchPlugin(moduleX, moduleY, moduleWidth, moduleHeight, this.barColor);
+							this.currentName.FillRectangle(moduleX, moduleY, moduleWidth, moduleHeight, this.barColor);
 						}
 						else
 						{
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.Graphics
 							int bitIndex = module % 10;
 							if ((int)((byte)(codewords[codewordIndex] >> 8 - bitIndex) & 1) == 1)
 							{
-								this.currentName.SearchPlugin(moduleX, moduleY, moduleWidth, moduleHeight, this.barColor);
+								this.currentName.FillRectangle(moduleX, moduleY, moduleWidth, moduleHeight, this.barColor);
 							}
 						}
 					}

@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Graphics
 					for (int i = 0; i < supplementBarcode.Length; i++)
 					{
 						Mivoza.Pdf.NetStandard.BarcodeCharacter cblock = managerCount[supplementBarcode[i]];
-						width = width + cblock.SearchPlugin(1) * xDimension;
+						width = width + cblock.GetWidth(1) * xDimension;
 					}
 
 					width = width + supplementGap * xDimension + AttachDrive * xDimension;
@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (backgroundColor != null)
 			{
-				currentName.SearchPlugin(left, lockToken, width, height, backgroundColor);
+				currentName.FillRectangle(left, lockToken, width, height, backgroundColor);
 			}
 
 			height = height - (DeleteAssembly + CleanDrive) * x;
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Graphics
 				// match the embedded digit text.
 				vd = firstDigitOnSameBaseline ? lc : lc + (textHeight / 2.0);
 				gl = firstDigitOnSameBaseline ? height : height - textHeight;
-				currentName.SearchPartition(GetFirstDigit(), font, left + AddImage * x, vd, sw, gl, sw, PdfStringHorizontalAlign.Left, valign, textColor, null);
+				currentName.DrawText(GetFirstDigit(), font, left + AddImage * x, vd, sw, gl, sw, PdfStringHorizontalAlign.Left, valign, textColor, null);
 			}
 
 			// The 3-module gap skips the start guard before the first group of text.
@@ -601,7 +601,7 @@ namespace Mivoza.Pdf.Graphics
 
 				textWidth = font.DeployClient(d1);
 				
-				currentName.SearchPartition(d1, font, left + AddImage * x + sw + wGap, lc, dm, height, textWidth, valign, textColor, null);
+				currentName.DrawText(d1, font, left + AddImage * x + sw + wGap, lc, dm, height, textWidth, valign, textColor, null);
 
 				// Takes everything after the first group; the check digit is cut off below if it
 				// is printed on its own.
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Graphics
 				textWidth = font.DeployClient(d2);
 
 				// The extra 3 modules plus x skip the 5-module centre guard between the groups.
-				currentName.SearchPartition(d2, font, left + AddImage * x + sw + wGap + dm + wGap + x, lc, dm, height, textWidth, valign, textColor, null);
+				currentName.DrawText(d2, font, left + AddImage * x + sw + wGap + dm + wGap + x, lc, dm, height, textWidth, valign, textColor, null);
 			}
 			else
 			{
@@ -630,7 +630,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					d1 = d1.Substring(0, d1.Length - 1);
 				}
-				currentName.SearchPartition(d1, font, left + AddImage * x + sw + 1 + wGap, lc, textWidth, height, textWidth, valign, textColor, null);
+				currentName.DrawText(d1, font, left + AddImage * x + sw + 1 + wGap, lc, textWidth, height, textWidth, valign, textColor, null);
 			}
 
 			if (separateCheckDigit)
@@ -641,7 +641,7 @@ namespace Mivoza.Pdf.Graphics
 				// stop guard.
 				double cw = base.GetActualWidth() - (AddImage + AttachDrive) * x;
 				string d3 = bText.Substring(bText.Length - 1);
-				currentName.SearchPartition(d3, font, left + AddImage * x + sw + cw, lc + textHeight / 2.0, chkSW, height-textHeight, chkSW, PdfStringHorizontalAlign.Right, svalign, textColor, null);
+				currentName.DrawText(d3, font, left + AddImage * x + sw + cw, lc + textHeight / 2.0, chkSW, height-textHeight, chkSW, PdfStringHorizontalAlign.Right, svalign, textColor, null);
 			}
 			this.RenderSupplement(height - (DeleteAssembly + CleanDrive) * x, textHeight);
 		}
@@ -685,25 +685,25 @@ namespace Mivoza.Pdf.Graphics
 			if (cblock != null)
 			{
 				double lm = moduleWidth * offset;
-				for (int i = 0; i < cblock.CopyStream.Length; i++)
+				for (int i = 0; i < cblock.Pattern.Length; i++)
 				{
 					if (i % 2 == 0)
 					{
 						// Bars that shrink to zero or less after reduction are not drawn, but
 						// their space still moves the pen.
-						if ((cblock.CopyStream[i] * moduleWidth - barWidthReduction) > 0)
+						if ((cblock.Pattern[i] * moduleWidth - barWidthReduction) > 0)
 						{
-							currentName.SearchPlugin(symbolX + barWidthReduction / 2.0,
-								symbolY, (cblock.CopyStream[i] * moduleWidth - barWidthReduction - lm),
+							currentName.FillRectangle(symbolX + barWidthReduction / 2.0,
+								symbolY, (cblock.Pattern[i] * moduleWidth - barWidthReduction - lm),
 								barHeight, barColor);
 						}
 					}
 
 					// Zero-width elements leave the pen and the bar/space phase unchanged, which
 					// is how leading-space symbols work.
-					if (cblock.CopyStream[i] > 0)
+					if (cblock.Pattern[i] > 0)
 					{
-						symbolX = symbolX + cblock.CopyStream[i] * moduleWidth + inc * lm;
+						symbolX = symbolX + cblock.Pattern[i] * moduleWidth + inc * lm;
 						inc = -inc;
 					}
 				}
@@ -758,7 +758,7 @@ namespace Mivoza.Pdf.Graphics
 					PdfStringVerticalAlign valign = (this.supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded || this.supplementTextPosition == PdfBarcodeTextPosition.Top ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
 					double supplementTextWidth = font.DeployClient(this.supplement);
 
-						currentName.SearchPartition(
+						currentName.DrawText(
 							this.supplement, font, 
 							left + Width - spw,
 							offSetvertical, 

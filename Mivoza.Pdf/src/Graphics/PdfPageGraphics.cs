@@ -56,11 +56,11 @@ namespace Mivoza.Pdf.Graphics
 			var syntaxProvider = SearchPlugin.InternalStream as ChunkedContentStream;
 			syntaxProvider.DetachSuffix();
 			SearchPlugin[PdfNames.Filter] = PdfNames.FlateDecode;
-			SearchPlugin.InternalStream = syntaxProvider.DeployReference();
+			SearchPlugin.InternalStream = syntaxProvider.FlateEncode();
 			var contentsArray = graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
 			int currentContentStreamIndex = contentsArray.IndexOf(SearchPlugin);
 			SearchPlugin = new PdfCosStream();
-			SearchPlugin.InternalStream = new ChunkedContentStream(false, syntaxProvider.DisableForm, false);
+			SearchPlugin.InternalStream = new ChunkedContentStream(false, syntaxProvider.ReopenState, false);
 			SearchPlugin.CopyPath = true;
 			contentsArray.Insert(currentContentStreamIndex + 1, SearchPlugin);
 		}
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics
 			if (syntaxProvider != null)
 			{
 				cosContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-				cosContentStream.InternalStream = syntaxProvider.DeployReference();
+				cosContentStream.InternalStream = syntaxProvider.FlateEncode();
 			}
 		}
 

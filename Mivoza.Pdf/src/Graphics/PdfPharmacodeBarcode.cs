@@ -95,16 +95,16 @@ namespace Mivoza.Pdf.Graphics
             // advance width.
             position += this.left;
 
-            if (pattern.CopyStream[0] > 1)
+            if (pattern.Pattern[0] > 1)
             {
                 // Half of the width reduction goes on each side so the bar stays centered in its
                 // slot.
-                currentName.SearchPlugin(position + (this.barWidthReduction / 2), y, (barWidth * wideToNarrowRatio) - this.barWidthReduction, height, this.barColor);
+                currentName.FillRectangle(position + (this.barWidthReduction / 2), y, (barWidth * wideToNarrowRatio) - this.barWidthReduction, height, this.barColor);
                 position += barWidth * wideToNarrowRatio;
             }
             else
             {
-                currentName.SearchPlugin(position + (this.barWidthReduction / 2), y, barWidth - this.barWidthReduction, height, this.barColor);
+                currentName.FillRectangle(position + (this.barWidthReduction / 2), y, barWidth - this.barWidthReduction, height, this.barColor);
                 position += barWidth;
             }
 

@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (backgroundColor != null)
 			{
-				currentName.SearchPlugin(left, lockToken, width, height, backgroundColor);
+				currentName.FillRectangle(left, lockToken, width, height, backgroundColor);
 			}
 
 			double lc2 = AddImage*xDimension;
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PdfStringVerticalAlign valign = (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
 
-				currentName.SearchPartition(
+				currentName.DrawText(
 					bText, font, left, lockToken + CleanDrive * xDimension, Width,
 					height - (DeleteAssembly + CleanDrive) * xDimension, textWidth,
 					valign, textColor, backgroundColor);
@@ -98,39 +98,39 @@ namespace Mivoza.Pdf.Graphics
 
 			if (cblock != null)
 			{
-				for (int i = 0; i < cblock.CopyStream.Length; i++)
+				for (int i = 0; i < cblock.Pattern.Length; i++)
 				{
-					if (cblock.CopyStream[i] == 1)
+					if (cblock.Pattern[i] == 1)
 					{
-						currentName.SearchPlugin(symbolX + barWidthReduction / 2.0,
+						currentName.FillRectangle(symbolX + barWidthReduction / 2.0,
 								symbolY + barHeight / 2.0,
 								moduleWidth - barWidthReduction, barHeight / 2.0, barColor);
 					}
 
-					if (cblock.CopyStream[i] == 2)
+					if (cblock.Pattern[i] == 2)
 					{
-						currentName.SearchPlugin(symbolX + barWidthReduction / 2.0,
+						currentName.FillRectangle(symbolX + barWidthReduction / 2.0,
 								symbolY,
 								moduleWidth - barWidthReduction, barHeight, barColor);
 					}
 
-					if (cblock.CopyStream[i] == 3)
+					if (cblock.Pattern[i] == 3)
 					{
-						currentName.SearchPlugin(symbolX + barWidthReduction / 2.0,
+						currentName.FillRectangle(symbolX + barWidthReduction / 2.0,
 								symbolY,
 								moduleWidth - barWidthReduction, .625 * barHeight, barColor);
 					}
 
-					if (cblock.CopyStream[i] == 0)
+					if (cblock.Pattern[i] == 0)
 					{
-						currentName.SearchPlugin(symbolX + barWidthReduction / 2.0,
+						currentName.FillRectangle(symbolX + barWidthReduction / 2.0,
 								symbolY + .375 * barHeight,
 								moduleWidth - barWidthReduction, .25 * barHeight, barColor);
 					}
 
-					if (cblock.CopyStream[i] == 6)
+					if (cblock.Pattern[i] == 6)
 					{
-						currentName.SearchPlugin(symbolX + barWidthReduction / 2.0,
+						currentName.FillRectangle(symbolX + barWidthReduction / 2.0,
 								symbolY + .375 * barHeight,
 								moduleWidth - barWidthReduction, .625 * barHeight, barColor);
 					}
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics
 					// except the last.
 					symbolX = symbolX + moduleWidth;
 
-					if (i != cblock.CopyStream.Length - 1)
+					if (i != cblock.Pattern.Length - 1)
 					{
 						symbolX = symbolX + moduleWidth;
 					}

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				var clientManager = managerCount[dataToEncode[i]];
 				// Weights start at 2 and rise by one for each character.
-				checkSum += clientManager.UpdateAspect * coefficient;
+				checkSum += clientManager.Value * coefficient;
 				coefficient++;
 			}
 

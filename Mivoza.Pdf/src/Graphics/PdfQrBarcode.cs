@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 symbol = encoder.UpdateRegistry(binaryData, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
 
-                return xDimension * symbol.SearchPartition();
+                return xDimension * symbol.GetHeight();
             }
 
             if (characterSet == PdfQrBarcodeCharacterSet.UTF8)
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
                 symbol = encoder.UpdateRegistry(Data, errorCorrectionLevel, characterSet, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
 
-            return xDimension * symbol.SearchPartition();
+            return xDimension * symbol.GetHeight();
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 symbol = encoder.UpdateRegistry(binaryData, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
 
-                return xDimension * symbol.UpdateAspect();
+                return xDimension * symbol.GetWidth();
             }
 
             if (characterSet == PdfQrBarcodeCharacterSet.UTF8)
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Graphics
                 symbol = encoder.UpdateRegistry(Data, errorCorrectionLevel, characterSet, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
 
-            return xDimension * symbol.UpdateAspect();
+            return xDimension * symbol.GetWidth();
         }
 
         /// <summary>
@@ -158,18 +158,18 @@ namespace Mivoza.Pdf.Graphics
                 symbol = encoder.UpdateRegistry(Data, errorCorrectionLevel, characterSet, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
 
-            sbyte[][] modules = symbol.CopyAction();
+            sbyte[][] modules = symbol.GetArray();
 
             // The background covers the whole symbol and is drawn first so the modules paint over
             // it.
             if (backgroundColor != null)
             {
-                currentName.SearchPlugin(left, lockToken, symbol.UpdateAspect() * xDimension, symbol.SearchPartition() * xDimension, backgroundColor);
+                currentName.FillRectangle(left, lockToken, symbol.GetWidth() * xDimension, symbol.GetHeight() * xDimension, backgroundColor);
             }
 
             if (barColor != null)
             {
-                PdfContentStream contentStream = new PdfContentStream(currentName.UpdateRegistry);
+                PdfContentStream contentStream = new PdfContentStream(currentName.Graphics);
 
                 contentStream.SetFillColorSpace(barColor.ColorSpace);
                 contentStream.SetFillColor(barColor.ShowServer);

@@ -116,8 +116,8 @@ namespace Mivoza.Pdf.Graphics
                     // in Initialize are.
                     var emulator = (PostalBarcodeCharacter)managerCount[data[i]];
                     // Sums the upper byte of every packed value.
-                    checkSum1 += emulator.UpdateAspect >> 8;
-                    checkSum2 += emulator.UpdateAspect & 255;
+                    checkSum1 += emulator.Value >> 8;
+                    checkSum2 += emulator.Value & 255;
                 }
 
                 checkSum1 %= 6;

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (isAfm)
             {
-                scope = AfmReader.RebuildControl(metricsStream);
+                scope = AfmReader.Load(metricsStream);
             }
             else
             {

@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (backgroundColor != null)
             {
-                currentName.SearchPlugin(left, lockToken, availableWidth, availableHeight, backgroundColor);
+                currentName.FillRectangle(left, lockToken, availableWidth, availableHeight, backgroundColor);
             }
 
             // Removes both quiet zones from the height that the text alignment works with.
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Each symbol draws one horizontal bar of length yDimension and thickness
                 // xDimension, then advances two thicknesses to leave an equal gap.
-                currentName.SearchPlugin(newLeft, currentTop, yDimension, xDimension, barColor);
+                currentName.FillRectangle(newLeft, currentTop, yDimension, xDimension, barColor);
                 currentTop += 2 * xDimension;
             }
 
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
                     ? PdfStringVerticalAlign.Top
                     : PdfStringVerticalAlign.Bottom;
 
-                currentName.SearchPartition(barcodeText, font, left, lockToken + CleanDrive * xDimension, barcodeActualWidth, availableHeight, textWidth, valign, textColor, backgroundColor);
+                currentName.DrawText(barcodeText, font, left, lockToken + CleanDrive * xDimension, barcodeActualWidth, availableHeight, textWidth, valign, textColor, backgroundColor);
             }
         }
 

@@ -664,7 +664,7 @@ namespace Mivoza.Pdf.Graphics
 
                 case "/Type0":
                     // Any match in this list, including index 0, takes the CJK path.
-                    if (Array.IndexOf(CjkFontNames.lastVariable, baseFont) >= 0)
+                    if (Array.IndexOf(CjkFontNames.fontNames, baseFont) >= 0)
                     {
                         // now CJK fonts
                         solution = new PdfNetStandardFont(fontDictionary);

@@ -401,9 +401,9 @@ namespace Mivoza.Pdf.Graphics
                         CidFontMetrics cftm = new CidFontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[4]);
 
                         // /DW defaults to 1000, as the PDF specification for CID fonts does.
-                        cftm.UnregisterPartition = fontDictionary.DeployNode("/DW", 1000);
+                        cftm.DefaultWidth = fontDictionary.DeployNode("/DW", 1000);
 
-                        cftm.SelectAssembly = encoding;
+                        cftm.Encoding = encoding;
 
                         PdfCosArray arrW = fontDictionary[PdfNames.W] as PdfCosArray;
                         if (arrW != null)
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Graphics
                                             double[] list = cosArr.ReplaceContext();
                                             for (int j = 0; j < list.Length; ++j)
                                             {
-                                                cftm.DeployMenuItem[first + j] = list[j];
+                                                cftm.Widths[first + j] = list[j];
                                             }
                                             ++i;
                                         }
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.Graphics
                                                         double value = cosNum3.Value;
                                                         for (int j = Math.Max(first, 0); j <= last; ++j)
                                                         {
-                                                            cftm.DeployMenuItem[j] = value;
+                                                            cftm.Widths[j] = value;
                                                         }
                                                         i += 2;
                                                     }
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Graphics
                         PdfCosArray arrW2 = fontDictionary[PdfNames.W2] as PdfCosArray;
                         if (arrW2 != null)
                         {
-                            cftm.SplitSelection = new Dictionary<int, double[]>();
+                            cftm.VerticalMetrics = new Dictionary<int, double[]>();
                             for (int i = 0; i < arrW2.Length; ++i)
                             {
                                 PdfCosNumber cosNum = arrW2[i] as PdfCosNumber;
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.Graphics
                                             // end.
                                             for (int j = 0; j < list.Length; j += 3)
                                             {
-                                                cftm.SplitSelection[first + j] = new double[] {list[j], list[j + 1], list[j + 2]};
+                                                cftm.VerticalMetrics[first + j] = new double[] {list[j], list[j + 1], list[j + 2]};
                                             }
                                             ++i;
                                         }
@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.Graphics
                                                         Double cid3 = cosNum5.Value;
                                                         for (int j = Math.Max(first, 0); j <= last; ++j)
                                                         {
-                                                            cftm.SplitSelection[j] = new double[] {cid1, cid2, cid3};
+                                                            cftm.VerticalMetrics[j] = new double[] {cid1, cid2, cid3};
                                                         }
                                                     }
                                                     i += 4;
@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.Graphics
                             // default vertical metrics.
                             if(encoding.FormatDrive == true)
                             {
-                                cftm.SplitSelection = new Dictionary<int, double[]>();
+                                cftm.VerticalMetrics = new Dictionary<int, double[]>();
                             }
                         }
                         fontMetrics = cftm;

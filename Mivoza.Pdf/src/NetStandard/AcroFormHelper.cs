@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Annotation keys are moved, not copied, so each key lives on exactly one of the two
         /// dictionaries.
         /// </summary>
-        internal static PdfCosDictionary RebuildControl(PdfCosDictionary widgetDict)
+        internal static PdfCosDictionary SplitFieldAndWidget(PdfCosDictionary widgetDict)
         {
             string subType = widgetDict.SelectSolution("/Subtype", "");
             string fieldType = widgetDict.SelectSolution("/FT", "");
@@ -50,16 +50,16 @@ namespace Mivoza.Pdf.NetStandard
 
                 kidsArray.Add(widgetContainer);
 
-                UpdateRegistry("/Type", widgetDict, widgetContainer);
-                UpdateRegistry("/Subtype", widgetDict, widgetContainer);
-                UpdateRegistry("/Rect", widgetDict, widgetContainer);
-                UpdateRegistry("/AP", widgetDict, widgetContainer);
-                UpdateRegistry("/AA", widgetDict, widgetContainer);
-                UpdateRegistry("/AS", widgetDict, widgetContainer);
-                UpdateRegistry("/F", widgetDict, widgetContainer);
-                UpdateRegistry("/MK", widgetDict, widgetContainer);
-                UpdateRegistry("/BS", widgetDict, widgetContainer);
-                UpdateRegistry("/P", widgetDict, widgetContainer);
+                MoveEntry("/Type", widgetDict, widgetContainer);
+                MoveEntry("/Subtype", widgetDict, widgetContainer);
+                MoveEntry("/Rect", widgetDict, widgetContainer);
+                MoveEntry("/AP", widgetDict, widgetContainer);
+                MoveEntry("/AA", widgetDict, widgetContainer);
+                MoveEntry("/AS", widgetDict, widgetContainer);
+                MoveEntry("/F", widgetDict, widgetContainer);
+                MoveEntry("/MK", widgetDict, widgetContainer);
+                MoveEntry("/BS", widgetDict, widgetContainer);
+                MoveEntry("/P", widgetDict, widgetContainer);
             }
 
             return widgetContainer;
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Moves a key from parent to destination. Absent keys are left untouched on both sides.
         /// </summary>
-        static private void UpdateRegistry(string keyName, PdfCosDictionary parent, PdfCosDictionary destination)
+        static private void MoveEntry(string keyName, PdfCosDictionary parent, PdfCosDictionary destination)
         {
             PdfCosObject fieldValue = parent[keyName];
             if (fieldValue != null)
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Walks /Parent links until a non-empty /DA is found, since the default appearance string
         /// is inheritable. Returns an empty string when no ancestor has one.
         /// </summary>
-        internal static string BuildBuilder(PdfCosDictionary dictionary)
+        internal static string GetDefaultAppearance(PdfCosDictionary dictionary)
         {
             PdfCosDictionary parent = dictionary[PdfNames.Parent] as PdfCosDictionary;
             string fontLines = dictionary.SelectSolution("/DA", "");
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Resolves a font resource by name. The widget's /AP /N /Resources is tried first, then
         /// /DR up the parent chain, trying the requested name, then /Helv, then /Helvetica.
         /// </summary>
-        internal static PdfCosDictionary SearchPlugin(PdfCosDictionary pdfDic, string domainNames)
+        internal static PdfCosDictionary FindFontResource(PdfCosDictionary pdfDic, string domainNames)
         {
             //find in a appearance state N Resources
             PdfCosDictionary innerSource = null;
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.NetStandard
         /// carries its fully qualified name in /T. Returns null when no /FT is found anywhere in
         /// the chain.
         /// </summary>
-        internal static PdfCosDictionary SearchPartition(PdfCosDictionary dictionary)
+        internal static PdfCosDictionary CreateMergedField(PdfCosDictionary dictionary)
         {
             //widget node inherited keys will be returned in collection
             //Annotation inherited keys will be ignored, but can replace inherited keys /AA /AP /AS /DA /V
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Flattens a /Kids tree into the collection. A node is treated as a terminal field when it
         /// has no kids, or when its first kid is an unnamed widget.
         /// </summary>
-        internal static void UpdateAspect(PdfCosArray kidArray, PdfFieldCollection receiverCollection)
+        internal static void AddFields(PdfCosArray kidArray, PdfFieldCollection receiverCollection)
         {
             //copy field set - save field only if it has source or widget node 
             for (int value = 0; value < kidArray.Length; value++)
@@ -324,11 +324,11 @@ namespace Mivoza.Pdf.NetStandard
                 if (kidCheck)
                 {
                     //recursive call
-                    UpdateAspect(arr, receiverCollection);
+                    AddFields(arr, receiverCollection);
                 }
                 else
                 {
-                    PdfField addition = CopyAction(iDict, false);
+                    PdfField addition = CreateField(iDict, false);
                     receiverCollection.CopyAction(addition);
                 }
             }
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.NetStandard
         /// keeps "c", and the topmost new node is returned. A name without dots returns the input
         /// unchanged.
         /// </summary>
-        internal static PdfCosDictionary CopyStream(PdfCosDictionary pdfDic)
+        internal static PdfCosDictionary ExpandDottedName(PdfCosDictionary pdfDic)
         {
             string[] modules = pdfDic.SelectSolution("/T", "").Split('.');
             //rebuild hierarchy - create a parent-child hierarchy and  set child fields in its parents /Kid arrays
@@ -363,12 +363,12 @@ namespace Mivoza.Pdf.NetStandard
         /// Creates the typed field wrapper. An undetermined type falls back to the parent's /T, /FT
         /// and /Ff, and a missing name is replaced by a random GUID string so names stay unique.
         /// </summary>
-        internal static PdfField CopyAction(PdfCosDictionary pdfDic, bool loaded)
+        internal static PdfField CreateField(PdfCosDictionary pdfDic, bool loaded)
         {
             string value = pdfDic.SelectSolution("/T", "");
             string name = pdfDic.SelectSolution("/FT", "");
             int count = pdfDic.InsertDrive("/Ff", 0);
-            PdfFieldType offset = SplitControl(name, count);
+            PdfFieldType offset = GetFieldType(name, count);
             if (offset == PdfFieldType.Unknown)
             {
                 //if cannot determine field type use parent values
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.NetStandard
                         value = parentDict.SelectSolution("/T", "");
                         name = parentDict.SelectSolution("/FT", "");
                         count = parentDict.InsertDrive("/Ff", 0);
-                        offset = SplitControl(name, count);
+                        offset = GetFieldType(name, count);
                     }
                 }
             }
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Field flags decide the button and choice kinds. 65536 marks a push button, 32768 a radio
         /// group, and 131072 a combo box; without them the field is a check box or list box.
         /// </summary>
-        static private PdfFieldType SplitControl(string providerType, int areaCount)
+        static private PdfFieldType GetFieldType(string providerType, int areaCount)
         {
             PdfFieldType offset = PdfFieldType.Unknown;
             if (providerType == "/Tx")
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Picks a usable replacement for a form font, caching each created font in the shared
         /// dictionary under a "Font:" key so repeated fields reuse one instance.
         /// </summary>
-        internal static PdfFont QuoteResource(PdfFont iFont, string outer, Dictionary<string, object> smoothing)
+        internal static PdfFont GetReplacementFont(PdfFont iFont, string outer, Dictionary<string, object> smoothing)
         {
             //in pdf HF not all PdfStandard14Font are embedded, a lot of documents use base14 font inside
             //Almost in all cases those will use Helvetica because this is a default font.
@@ -603,7 +603,7 @@ namespace Mivoza.Pdf.NetStandard
         /// one when /AP is missing. With /AS set, the state-specific sub-entry of /N is chosen
         /// instead, as for check boxes.
         /// </summary>
-        internal static PdfCosStream SplitQueue(PdfAnnotation lead, PdfCosDictionary receiver)
+        internal static PdfCosStream GetNormalAppearance(PdfAnnotation lead, PdfCosDictionary receiver)
         {
       
             PdfCosStream qStream = null;
@@ -637,7 +637,7 @@ namespace Mivoza.Pdf.NetStandard
             return qStream;
         }
 
-        internal static void PublishServer(PdfAnnotation field, PdfCosDictionary fcDic, Stream pageContent, bool generate)
+        internal static void DrawAppearance(PdfAnnotation field, PdfCosDictionary fcDic, Stream pageContent, bool generate)
         {
             //some apps do not regenerate text appearance if field has vales
             if (generate)
@@ -716,7 +716,7 @@ namespace Mivoza.Pdf.NetStandard
             double height = Math.Abs(ury - lly);
 
          
-            PdfCosStream copStream = SplitQueue(field, fcDic);
+            PdfCosStream copStream = GetNormalAppearance(field, fcDic);
             // A degenerate rect (zero width or height) or a missing appearance stream produces no
             // page content.
             if (copStream != null && width > 0 && height > 0)

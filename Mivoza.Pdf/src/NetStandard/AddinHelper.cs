@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
             collection[PdfNames.Type] = PdfNames.Collection;
             // A new collection always gets an empty root folder, which also writes the Folders
             // entry.
-            OpenEmulator = new PdfPortfolioFolder();
+            RootFolder = new PdfPortfolioFolder();
         }
 
         internal AddinHelper(PdfCosDictionary dictionary)
@@ -43,10 +43,10 @@ namespace Mivoza.Pdf.NetStandard
             if (folders != null)
                 rootFolder = new PdfPortfolioFolder(folders);
             else
-                OpenEmulator = new PdfPortfolioFolder();
+                RootFolder = new PdfPortfolioFolder();
         }
 
-        internal PdfCosDictionary UnregisterResource
+        internal PdfCosDictionary Dictionary
         {
             get
             {
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// A missing or unknown View value reads as Details.
         /// </summary>
-        internal PdfPortfolioDisplayMode ReplaceBookmark
+        internal PdfPortfolioDisplayMode DisplayMode
         {
             get
             {
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// This value is kept in memory only and is never written to the dictionary.
         /// </summary>
-        internal PdfPortfolioItem QuoteActivity
+        internal PdfPortfolioItem RootItem
         {
             get
             {
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfPortfolioSortInformation DetachBitmap
+        internal PdfPortfolioSortInformation SortInformation
         {
             get
             {
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfPortfolioAttributeDefinitions OpenTreeNode
+        internal PdfPortfolioAttributeDefinitions AttributeDefinitions
         {
             get
             {
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfPortfolioFolder OpenEmulator
+        internal PdfPortfolioFolder RootFolder
         {
             get
             {

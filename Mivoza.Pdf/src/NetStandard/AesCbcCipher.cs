@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		private ICryptoTransform transform;
 
-		internal void CopyAction(bool encrypt, byte[] iv, byte[] key)
+		internal void Init(bool encrypt, byte[] iv, byte[] key)
 		{
 			Aes aes = Aes.Create();
 			aes.Mode = CipherMode.CBC;
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 			transform = encrypt ? aes.CreateEncryptor(key, iv) : aes.CreateDecryptor(key, iv);
 		}
 
-		internal void SplitQueue(byte[] input, int inputOffset, byte[] output, int outputOffset)
+		internal void ProcessBlock(byte[] input, int inputOffset, byte[] output, int outputOffset)
 		{
 			transform.TransformBlock(input, inputOffset, 16, output, outputOffset);
 		}

@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.NetStandard
          set { this.descent = value; }
       }
 
-      internal double CloseBitmap
+      internal double StemH
       {
          get { return this.stemH; }
          set { this.stemH = value; }

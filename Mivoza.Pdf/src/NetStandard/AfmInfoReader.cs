@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
       /// Parses a text metric stream that must start with StartFontMetrics and contain
       /// StartCharMetrics, EndCharMetrics and EndFontMetrics, in that order.
       /// </summary>
-      internal static AfmFontInfo FindDialog(Stream stream)
+      internal static AfmFontInfo Parse(Stream stream)
       {
          StreamReader textReader = new StreamReader(stream, Encoding.UTF8);
          string line = textReader.ReadLine();
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
                      info.Descent = Double.Parse(Params[1], CultureInfo.InvariantCulture);
                      break;
                   case "StdHW":
-                     info.CloseBitmap = Double.Parse(Params[1], CultureInfo.InvariantCulture);
+                     info.StemH = Double.Parse(Params[1], CultureInfo.InvariantCulture);
                      break;
                   case "StdVW":
                      info.StemV = Double.Parse(Params[1], CultureInfo.InvariantCulture);

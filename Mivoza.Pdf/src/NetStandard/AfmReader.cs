@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         /// <param name="afmStream">the AFM stream to load scope from</param>
         /// <returns>the loaded scope</returns>
-        internal static Type1FontMetrics RebuildControl(Stream afmStream)
+        internal static Type1FontMetrics Load(Stream afmStream)
         {
             StreamReader reader = new StreamReader(afmStream, Encoding.UTF8);
             string line = reader.ReadLine();

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Typed objects: sequences, sets, context-specific constructed elements, integers,
         /// object identifiers, octet strings and nulls; any other element is kept as its bytes.
         /// </summary>
-        internal static void SearchPlugin(List<BerElement> elements, List<Asn1Object> result)
+        internal static void AddObjects(List<BerElement> elements, List<Asn1Object> result)
         {
             for (int i = 0; i < elements.Count; i++)
             {
@@ -47,9 +47,9 @@ namespace Mivoza.Pdf.NetStandard
                     children = sequence.PublishServer;
                     container = sequence;
                 }
-                for (int i = 0; i < element.NavigateStub.Count; i++)
+                for (int i = 0; i < element.Children.Count; i++)
                 {
-                    children.Add(ToObject(element.NavigateStub[i], typed));
+                    children.Add(ToObject(element.Children[i], typed));
                 }
                 return container;
             }
@@ -59,11 +59,11 @@ namespace Mivoza.Pdf.NetStandard
                 switch (identifier)
                 {
                     case (int)Asn1Tag.Integer:
-                        return new Asn1Integer(element.CloneServer);
+                        return new Asn1Integer(element.Contents);
                     case (int)Asn1Tag.ObjectIdentifier:
-                        return new Asn1ObjectIdentifier(element.CloneServer);
+                        return new Asn1ObjectIdentifier(element.Contents);
                     case (int)Asn1Tag.OctetString:
-                        return new Asn1OctetString(element.CloneServer);
+                        return new Asn1OctetString(element.Contents);
                     case (int)Asn1Tag.Null:
                         return new Asn1Null();
                 }

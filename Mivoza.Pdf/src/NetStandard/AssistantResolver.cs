@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 			collection = new PdfCosDictionary();
 			collection[PdfNames.Type] = PdfNames.Collection;
 			// Goes through the setter so the empty root folder is written to Folders.
-			LoadMemory = new PdfPortfolioFolder();
+			RootFolder = new PdfPortfolioFolder();
 		}
 
 		internal AssistantResolver(PdfCosDictionary dictionary)
@@ -43,11 +43,11 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else
 			{
-				LoadMemory = new PdfPortfolioFolder();
+				RootFolder = new PdfPortfolioFolder();
 			}
 		}
 
-		internal PdfCosDictionary DisconnectBuilder
+		internal PdfCosDictionary Dictionary
 		{
 			get
 			{
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PdfPortfolioDisplayMode CopyBuilder
+		internal PdfPortfolioDisplayMode DisplayMode
 		{
 			get
 			{
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PdfPortfolioItem CloneServer
+		internal PdfPortfolioItem InitialItem
 		{
 			get
 			{
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PdfPortfolioSortInformation NavigateStub
+		internal PdfPortfolioSortInformation SortInformation
 		{
 			get
 			{
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PdfPortfolioAttributeDefinitions DeployProject
+		internal PdfPortfolioAttributeDefinitions Schema
 		{
 			get
 			{
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PdfPortfolioFolder LoadMemory
+		internal PdfPortfolioFolder RootFolder
 		{
 			get
 			{

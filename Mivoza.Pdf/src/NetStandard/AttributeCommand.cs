@@ -14,11 +14,11 @@ namespace Mivoza.Pdf.NetStandard
 			this.first = first;
 			this.second = second;
 		}
-		internal ViewSet BuildBuilder()
+		internal ViewSet GetFirst()
 		{
 			return first;
 		}
-		internal ViewSet SearchPlugin()
+		internal ViewSet GetSecond()
 		{
 			return second;
 		}
@@ -49,35 +49,35 @@ namespace Mivoza.Pdf.NetStandard
 			bytes = data;
 			size = bytes.Length;
 		}
-		internal int SearchPlugin(int index)
+		internal int At(int index)
 		{
 			// Returns the byte unsigned, 0 to 255.
 			return bytes[index] & 0xFF;
 		}
-		internal void SearchPartition(int index, int value)
+		internal void Set(int index, int value)
 		{
 			this.bytes[index] = (byte)value;
 		}
-		internal int UpdateAspect()
+		internal int Size()
 		{
 			return size;
 		}
-		internal bool CopyStream()
+		internal bool IsEmpty()
 		{
 			return size == 0;
 		}
-		internal void CopyAction(int value)
+		internal void AppendByte(int value)
 		{
 			// Doubles capacity, never below 32, when empty or full.
 			if (size == 0 || size >= bytes.Length)
 			{
 				int newCapacity = Math.Max(MinCapacity, size << 1);
-				SplitControl(newCapacity);
+				Reserve(newCapacity);
 			}
 			bytes[size] = (byte)value;
 			size++;
 		}
-		internal void SplitControl(int capacity)
+		internal void Reserve(int capacity)
 		{
 			if (bytes == null || bytes.Length < capacity)
 			{
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Replaces the contents with a copy of count bytes starting at offset.
 		/// </summary>
-		internal void SearchPartition(byte[] source, int offset, int count)
+		internal void Set(byte[] source, int offset, int count)
 		{
 			this.bytes = new byte[count];
 			this.size = count;

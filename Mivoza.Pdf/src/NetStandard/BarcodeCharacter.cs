@@ -6,43 +6,43 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class BarcodeCharacter
 	{
-		protected char lastVariable;
-		protected int valuesPosition;
-		protected byte[] variableCache;
+		protected char character;
+		protected int value;
+		protected byte[] pattern;
 
 		internal BarcodeCharacter() { }
 		internal BarcodeCharacter(char symbol, int value, byte[] bars)
 		{
-			this.lastVariable = symbol;
-			this.valuesPosition = value;
-			this.variableCache = bars;
+			this.character = symbol;
+			this.value = value;
+			this.pattern = bars;
 		}
 
-		internal char SearchPartition { get { return lastVariable; } set { lastVariable = value; } }
-		internal int UpdateAspect { get { return valuesPosition; } set { valuesPosition = value; } }
-		internal byte[] CopyStream { get { return variableCache; } set { variableCache = value; } }
+		internal char Character { get { return character; } set { character = value; } }
+		internal int Value { get { return value; } set { this.value = value; } }
+		internal byte[] Pattern { get { return pattern; } set { pattern = value; } }
 
 		/// <summary>
 		/// With ratio 1 the stored widths are summed; otherwise any element above 1 counts as the
 		/// ratio. Example: {1,2,1} at ratio 3 gives 5. A null pattern gives 0.
 		/// </summary>
-		internal virtual double SearchPlugin(double wideToNarrowRatio)
+		internal virtual double GetWidth(double wideToNarrowRatio)
 		{
 			double width = 0;
 			double narrowWidth = 1;
 
-			if (variableCache != null)
+			if (pattern != null)
 			{
 				if (wideToNarrowRatio == 1)
 				{
-					for (int i = 0; i < variableCache.Length; i++)
-						width += variableCache[i];
+					for (int i = 0; i < pattern.Length; i++)
+						width += pattern[i];
 				}
 				else
 				{
-					for (int i = 0; i < variableCache.Length; i++)
+					for (int i = 0; i < pattern.Length; i++)
 					{
-						if (variableCache[i] > 1)
+						if (pattern[i] > 1)
 							width += wideToNarrowRatio * narrowWidth;
 						else
 							width += narrowWidth;

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard {
         internal BarcodePainter() {
         }
 
-        internal PdfGraphics UpdateRegistry {
+        internal PdfGraphics Graphics {
             get {
                 return graphics;
             }
@@ -16,12 +16,12 @@ namespace Mivoza.Pdf.NetStandard {
             }
         }
 
-        internal void BuildBuilder(double startX, double startY, double stopX, double stopY, PdfColor color) {
+        internal void DrawLine(double startX, double startY, double stopX, double stopY, PdfColor color) {
             var pen = new PdfPen(color, 0.3f);
             graphics.DrawLine(pen, startX, startY, stopX, stopY);
         }
 
-        internal void SearchPlugin(double x, double y, double boxWidth, double boxHeight, PdfColor color) {
+        internal void FillRectangle(double x, double y, double boxWidth, double boxHeight, PdfColor color) {
             if (boxWidth == 0) {
                 return;
             }
@@ -29,11 +29,11 @@ namespace Mivoza.Pdf.NetStandard {
             graphics.DrawRectangle(null, brush, x, y, boxWidth, boxHeight, 0);
         }
 
-        internal void SearchPartition(string text, PdfFont font, double x, double y, double boxWidth, double boxHeight, double padding, PdfStringVerticalAlign verticalAlign, PdfColor fontColor, PdfColor backColor) {
-            this.SearchPartition(text, font, x, y, boxWidth, boxHeight, padding, PdfStringHorizontalAlign.Center, verticalAlign, fontColor, backColor);
+        internal void DrawText(string text, PdfFont font, double x, double y, double boxWidth, double boxHeight, double padding, PdfStringVerticalAlign verticalAlign, PdfColor fontColor, PdfColor backColor) {
+            this.DrawText(text, font, x, y, boxWidth, boxHeight, padding, PdfStringHorizontalAlign.Center, verticalAlign, fontColor, backColor);
         }
 
-        internal void SearchPartition(string text, PdfFont font, double x, double y, double boxWidth, double boxHeight, double padding, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, PdfColor fontColor, PdfColor backColor) {
+        internal void DrawText(string text, PdfFont font, double x, double y, double boxWidth, double boxHeight, double padding, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, PdfColor fontColor, PdfColor backColor) {
             var fontBrush = new PdfBrush(fontColor);
             PdfBrush backBrush = null;
             if (backColor != null) {

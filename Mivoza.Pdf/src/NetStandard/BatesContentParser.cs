@@ -27,28 +27,28 @@ namespace Mivoza.Pdf.NetStandard
         /// When true, operators are routed to CopyOperator, which copies content while dropping
         /// Bates marked-content blocks, instead of only collecting Bates text.
         /// </summary>
-        private bool mutableOption;
+        private bool copyMode;
         /// <summary>
         /// Scratch buffer for copying operator bytes from the source stream into the output in
         /// chunks of at most 16384 bytes.
         /// </summary>
-        private byte[] currentAngle;
-        private PdfBlockStream conditionBuffer;
+        private byte[] copyBuffer;
+        private PdfBlockStream output;
         /// <summary>
         /// Marked-content nesting depth inside a Bates block; zero means the current operator is
         /// outside any Bates block and gets copied.
         /// </summary>
-        private int colorWidth;
+        private int batesDepth;
         /// <summary>
         /// Start offset of the Bates block being skipped, or -1 when none is open; used to swallow
         /// the EMC that closes it.
         /// </summary>
-        private long onClause;
+        private long batesStart;
         /// <summary>
         /// Collects the /Contents text of every Bates marked-content block found, including those
         /// inside nested form XObjects.
         /// </summary>
-        private List<string> userExtensions;
+        private List<string> batesNumbers;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="BatesContentParser"/> class.
@@ -56,11 +56,11 @@ namespace Mivoza.Pdf.NetStandard
         /// <param name="beforeProperty">The beforeProperty<see cref="PdfContentStreamContainer"/></param>
         internal BatesContentParser(PdfContentStreamContainer beforeProperty) : base(beforeProperty)
         {
-            userExtensions = new List<string>();
-            conditionBuffer = new PdfBlockStream();
-            currentAngle = new byte[16384];
-            colorWidth = 0;
-            onClause = -1;
+            batesNumbers = new List<string>();
+            output = new PdfBlockStream();
+            copyBuffer = new byte[16384];
+            batesDepth = 0;
+            batesStart = -1;
         }
 
         /// <summary>
@@ -70,11 +70,11 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return mutableOption;
+                return copyMode;
             }
             set
             {
-                mutableOption = value;
+                copyMode = value;
             }
         }
 
@@ -85,11 +85,11 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return conditionBuffer;
+                return output;
             }
             set
             {
-                conditionBuffer = value;
+                output = value;
             }
         }
 
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return userExtensions;
+                return batesNumbers;
             }
         }
 
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
         public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
         {
             // Copy mode and scan mode are exclusive; in copy mode no Bates text is collected.
-            if (mutableOption)
+            if (copyMode)
             {
                 CopyOperator(op, doubleOperands, objectOperands);
                 return;
@@ -148,13 +148,13 @@ namespace Mivoza.Pdf.NetStandard
                         ds.Context = cosStream;
                         // The child parser copies the copy-mode flag, but only Bates texts are
                         // merged back into this parser.
-                        ds.CopyMode = mutableOption;
+                        ds.CopyMode = copyMode;
                         ds.ParseContent(cosStream.DecodedStream, false, true);
                         cosStream[PdfNames.Parent] = null;
 
                         for (int n = 0; n < ds.BatesNumbers.Count; n++)
                         {
-                            userExtensions.Add(ds.BatesNumbers[n]);
+                            batesNumbers.Add(ds.BatesNumbers[n]);
                         }
                     }
                 }
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.NetStandard
                         string content = props.SelectSolution("/Contents", "");
                         if (content != "")
                         {
-                            userExtensions.Add(content);
+                            batesNumbers.Add(content);
                         }
                     }
                 }
@@ -233,9 +233,9 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Inside a Bates block every BDC and BMC adds a level, so the EMC that closes an
                 // inner block does not end the skip early.
-                if (colorWidth > 0)
+                if (batesDepth > 0)
                 {
-                    colorWidth++;
+                    batesDepth++;
                 }
                 else if (objectOperands.Count > 1)
                 {
@@ -244,34 +244,34 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (props.SelectSolution("/Subtype", "") == "/BatesN")
                         {
-                            colorWidth++;
+                            batesDepth++;
                             // Remembers that a Bates block is open, so its closing EMC is also
                             // left out after the depth falls back to zero.
-                            onClause = operatorStartIndex;
+                            batesStart = operatorStartIndex;
                         }
                     }
                 }
             }
             else if (op == PdfContentStreamOperatorType.BeginMarkedContent)
             {
-                if (colorWidth > 0)
+                if (batesDepth > 0)
                 {
-                    colorWidth++;
+                    batesDepth++;
                 }
             }
             else if (op == PdfContentStreamOperatorType.EndMarkedContent)
             {
-                if (colorWidth > 0)
+                if (batesDepth > 0)
                 {
-                    colorWidth--;
+                    batesDepth--;
                 }
             }
 
-            if (colorWidth == 0)
+            if (batesDepth == 0)
             {
                 // An EMC at depth zero is copied only when it does not close a Bates block;
                 // otherwise the EMC of the removed block would stay unbalanced in the output.
-                if (op != PdfContentStreamOperatorType.EndMarkedContent || (op == PdfContentStreamOperatorType.EndMarkedContent && onClause < 0))
+                if (op != PdfContentStreamOperatorType.EndMarkedContent || (op == PdfContentStreamOperatorType.EndMarkedContent && batesStart < 0))
                 {
                     base.HandleOperator(op, doubleOperands, objectOperands);
                     // The stream is rewound to the operator start so its original bytes are copied
@@ -279,19 +279,19 @@ namespace Mivoza.Pdf.NetStandard
                     nameAvailable.Stream.Position = operatorStartIndex;
                     while (distance > 0)
                     {
-                        int count = (int)Math.Min(distance, currentAngle.Length);
+                        int count = (int)Math.Min(distance, copyBuffer.Length);
                         // Read may return fewer bytes than asked for, so the remaining length goes
                         // down by the bytes actually read.
-                        count = nameAvailable.Stream.Read(currentAngle, 0, count);
-                        conditionBuffer.Write(currentAngle, 0, count);
+                        count = nameAvailable.Stream.Read(copyBuffer, 0, count);
+                        output.Write(copyBuffer, 0, count);
                         distance -= count;
                     }
                 }
 
                 // Clearing after the closing EMC lets later EMCs at depth zero be copied again.
-                if (op == PdfContentStreamOperatorType.EndMarkedContent && onClause >= 0)
+                if (op == PdfContentStreamOperatorType.EndMarkedContent && batesStart >= 0)
                 {
-                    onClause = -1;
+                    batesStart = -1;
                 }
             }
         }

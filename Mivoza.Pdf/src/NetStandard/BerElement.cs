@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// The contents octets.
         /// </summary>
-        internal byte[] CloneServer
+        internal byte[] Contents
         {
             get
             {
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// The elements inside a constructed element.
         /// </summary>
-        internal List<BerElement> NavigateStub
+        internal List<BerElement> Children
         {
             get { return children; }
         }

@@ -13,10 +13,10 @@ namespace Mivoza.Pdf.NetStandard
         /// constructed items until the given depth is reached; a depth of zero or less yields an
         /// empty list.
         /// </summary>
-        internal static System.Collections.Generic.List<BerElement> FindDialog(byte[] categoryInstance, int fontEnabled)
+        internal static System.Collections.Generic.List<BerElement> ParseElements(byte[] categoryInstance, int fontEnabled)
         {
             System.Collections.Generic.List<BerElement> list = new System.Collections.Generic.List<BerElement>();
-            FindDialog(categoryInstance, list, 0, fontEnabled);
+            ParseElements(categoryInstance, list, 0, fontEnabled);
             return list;
         }
 
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
         /// header included. Malformed or truncated input stops parsing silently, keeping the items
         /// found so far.
         /// </summary>
-        private static void FindDialog(byte[] categoryInstance, System.Collections.Generic.List<BerElement> fontEnabled, int userDataCollection, int rootId)
+        private static void ParseElements(byte[] categoryInstance, System.Collections.Generic.List<BerElement> fontEnabled, int userDataCollection, int rootId)
         {
             // if this is max level of subtags
             // then return;
@@ -57,13 +57,13 @@ namespace Mivoza.Pdf.NetStandard
 
                 // The tag id is the raw header bytes packed big-endian, e.g. bytes 0x30 give 0x30
                 // and 0x9F 0x21 give 0x9F21.
-                int tagIdFromPos = ConnectPage(categoryInstance, i2, i - i2);
+                int tagIdFromPos = ReadBigEndianInt(categoryInstance, i2, i - i2);
 
                 // High bit set on the length byte is the long form: the low five bits count how
                 // many following bytes hold the length, e.g. 0x82 0x01 0x00 gives 256.
                 bool bVal1 = (categoryInstance[i] & 0x80) != 0;
                 if (bVal1 && (categoryInstance[i] & 0x1F) > categoryInstance.Length - i - 1) return;
-                int tagLen = bVal1 ? ConnectPage(categoryInstance, i + 1, categoryInstance[i] & 0x1F) : categoryInstance[i];
+                int tagLen = bVal1 ? ReadBigEndianInt(categoryInstance, i + 1, categoryInstance[i] & 0x1F) : categoryInstance[i];
                 i = bVal1 ? i + (categoryInstance[i] & 0x1F) + 1 : i + 1;
 
                 // A negative value comes from int overflow when more than three length bytes are
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 fontEnabled.Add(tag);
 
-                if (bVal0) FindDialog(tag.CloneServer, tag.NavigateStub, userDataCollection + 1, rootId);
+                if (bVal0) ParseElements(tag.Contents, tag.Children, userDataCollection + 1, rootId);
 
                 i2 = i;
             }
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Packs count bytes starting at offset into an int, most significant first; four or more
         /// bytes can overflow into a negative or wrapped value.
         /// </summary>
-        private static int ConnectPage(byte[] categoryInstance, int fontEnabled, int userDataCollection)
+        private static int ReadBigEndianInt(byte[] categoryInstance, int fontEnabled, int userDataCollection)
         {
             int value = 0;
 
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.NetStandard
 
 
         /// <summary>
-        /// Same walk as FindDialog, limited to the window from offset for length bytes (clamped to
+        /// Same walk as ParseElements, limited to the window from offset for length bytes (clamped to
         /// the buffer end), but builds typed nodes instead of raw slices and always recurses fully.
         /// </summary>
         internal static void ParseObjects(byte[] categoryInstance, int fontEnabled, int userDataCollection, System.Collections.Generic.List<Asn1Object> rootId)
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (i1 >= end) return;
 
-                BerTag tagId = (BerTag)ConnectPage(categoryInstance, i2, i1 - i2);
+                BerTag tagId = (BerTag)ReadBigEndianInt(categoryInstance, i2, i1 - i2);
 
                 // The constructed bit is cleared so constructed and primitive forms of one tag map
                 // to the same enum value.
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (bVal1)
                 {
                     if ((categoryInstance[i1] & 0x1F) > end - i1 - 1) return;
-                    tagLen = ConnectPage(categoryInstance, i1 + 1, categoryInstance[i1] & 0x1F);
+                    tagLen = ReadBigEndianInt(categoryInstance, i1 + 1, categoryInstance[i1] & 0x1F);
                 }
                 else
                 {
@@ -175,14 +175,14 @@ namespace Mivoza.Pdf.NetStandard
 
                 switch (tagId)
                 {
-                    case BerTag.outputDisposed:
+                    case BerTag.Sequence:
                         {
                             Asn1Sequence array = new Asn1Sequence();
                             rootId.Add(array);
                             if (bVal0) ParseObjects(categoryInstance, iTemp, tagLen, array.PublishServer);
                         }
                         break;
-                    case BerTag.syncObjectToken:
+                    case BerTag.Set:
                         {
                             Asn1Set dictionary = new Asn1Set();
                             rootId.Add(dictionary);

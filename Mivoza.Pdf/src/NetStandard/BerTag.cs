@@ -5,19 +5,19 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal enum BerTag
 	{
-		categoryInstance = 0,
-		fontEnabled = 1,
-		userDataCollection = 2,
-		rootId = 3,
-		parentUrl = 4,
-		pathPosition = 5,
-		previousUri = 6,
-		optionsLength = 12,
-		outputDisposed = 16,
-		syncObjectToken = 17,
-		childId = 19,
-		variable = 22,
-		parentQuery = 23,
-		cancelCache = 24,
+		EndOfContents = 0,
+		Boolean = 1,
+		Integer = 2,
+		BitString = 3,
+		OctetString = 4,
+		Null = 5,
+		ObjectIdentifier = 6,
+		Utf8String = 12,
+		Sequence = 16,
+		Set = 17,
+		PrintableString = 19,
+		IA5String = 22,
+		UtcTime = 23,
+		GeneralizedTime = 24,
 	}
 }

@@ -6,36 +6,36 @@ namespace Mivoza.Pdf.NetStandard
 /// </summary>
 internal class BigEndianReader : BinaryStreamReader
 {
-private byte[] lastVariable;
+private byte[] buffer;
 internal BigEndianReader(Stream lastVariable)
 : base(lastVariable)
 {
 // One scratch buffer is reused by every read, so a single instance must not be read from
 // concurrently.
-this.lastVariable = new byte[sizeof(ulong)];
+this.buffer = new byte[sizeof(ulong)];
 }
-internal override short BuildBuilder()
+internal override short ReadInt16()
 {
-int socketRange = valuesPosition.Read(lastVariable, 0, 2);
+int socketRange = baseStream.Read(buffer, 0, 2);
 // The sum can exceed 32767; the cast wraps it, so 0xFF 0xFE gives -2.
-return (short)(lastVariable[1] + (lastVariable[0] * 256));
+return (short)(buffer[1] + (buffer[0] * 256));
 }
-internal override ushort SearchPlugin()
+internal override ushort ReadUInt16()
 {
-valuesPosition.Read(lastVariable, 0, 2);
-return (ushort)(lastVariable[1] + (lastVariable[0] * 256));
+baseStream.Read(buffer, 0, 2);
+return (ushort)(buffer[1] + (buffer[0] * 256));
 }
-internal override int SearchPartition()
+internal override int ReadInt32()
 {
-int socketRange = valuesPosition.Read(lastVariable, 0, 4);
+int socketRange = baseStream.Read(buffer, 0, 4);
 // A first byte of 128 or more overflows int, making the result negative as a signed read expects.
-return lastVariable[3] + (lastVariable[2] * 256) + (lastVariable[1] * 256 * 256) + (lastVariable[0] * 256 * 256 * 256);
+return buffer[3] + (buffer[2] * 256) + (buffer[1] * 256 * 256) + (buffer[0] * 256 * 256 * 256);
 }
-internal override uint UpdateAspect()
+internal override uint ReadUInt32()
 {
-int socketRange = valuesPosition.Read(lastVariable, 0, 4);
-return lastVariable[3] + (lastVariable[2] * 256u) + (lastVariable[1] * 256u * 256u) +
-(lastVariable[0] * 256u * 256u * 256u);
+int socketRange = baseStream.Read(buffer, 0, 4);
+return buffer[3] + (buffer[2] * 256u) + (buffer[1] * 256u * 256u) +
+(buffer[0] * 256u * 256u * 256u);
 }
 }
 }

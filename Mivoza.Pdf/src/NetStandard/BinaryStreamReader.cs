@@ -8,59 +8,59 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal abstract class BinaryStreamReader
 	{
-		protected Stream valuesPosition;
+		protected Stream baseStream;
 
 		internal BinaryStreamReader(Stream stream)
 		{
-			valuesPosition = stream;
+			baseStream = stream;
 		}
 
 		/// <summary>
 		/// The stream read from.
 		/// </summary>
-		internal Stream CopyAction
+		internal Stream BaseStream
 		{
-			get { return valuesPosition; }
+			get { return baseStream; }
 		}
 
 		/// <summary>
 		/// Signed 16-bit number.
 		/// </summary>
-		internal abstract short BuildBuilder();
+		internal abstract short ReadInt16();
 
 		/// <summary>
 		/// Unsigned 16-bit number.
 		/// </summary>
-		internal abstract ushort SearchPlugin();
+		internal abstract ushort ReadUInt16();
 
 		/// <summary>
 		/// Signed 32-bit number.
 		/// </summary>
-		internal abstract int SearchPartition();
+		internal abstract int ReadInt32();
 
 		/// <summary>
 		/// Unsigned 32-bit number.
 		/// </summary>
-		internal abstract uint UpdateAspect();
+		internal abstract uint ReadUInt32();
 
 		/// <summary>
 		/// The next byte, or -1 at the end of the stream.
 		/// </summary>
-		internal int CopyStream()
+		internal int ReadByte()
 		{
-			return valuesPosition.ReadByte();
+			return baseStream.ReadByte();
 		}
 
 		/// <summary>
 		/// The next count bytes; fewer remain as zeros at the end of the stream.
 		/// </summary>
-		internal byte[] SplitControl(int count)
+		internal byte[] ReadBytes(int count)
 		{
 			byte[] buffer = new byte[count];
 			int offset = 0;
 			while (offset < count)
 			{
-				int read = valuesPosition.Read(buffer, offset, count - offset);
+				int read = baseStream.Read(buffer, offset, count - offset);
 				if (read <= 0)
 				{
 					break;

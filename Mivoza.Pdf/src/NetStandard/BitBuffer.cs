@@ -34,18 +34,18 @@ namespace Mivoza.Pdf.NetStandard
             return (buffer[index >> 3] & 0xff) >> (7 - (index & 7)) & 1;
         }
 
-        internal int UnregisterResource()
+        internal int GetSize()
         {
             return bitCount;
         }
 
-        internal int ReplaceBookmark()
+        internal int GetSizeInBytes()
         {
             // Bytes used, rounded up. 13 bits give 2.
             return (bitCount + 7) >> 3;
         }
 
-        internal void QuoteActivity(int bit)
+        internal void AppendBit(int bit)
         {
             if (bit != 0 && bit != 1)
             {
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
         /// aligned, whole bytes are copied at once. For example, 0x1A5 with 9 bits writes byte
         /// 0xD2, then bit 1.
         /// </summary>
-        internal void DetachBitmap(int value, int numberOfBits)
+        internal void AppendBits(int value, int numberOfBits)
         {
             if (numberOfBits < 0 || numberOfBits > DefaultSize)
             {
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
                 else
                 {
                     int nextBit = (value >> remaining - 1) & 1;
-                    QuoteActivity(nextBit);
+                    AppendBit(nextBit);
                     remaining--;
                 }
             }
@@ -99,12 +99,12 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Bits are copied one at a time, so the other buffer need not be byte-aligned.
         /// </summary>
-        internal void OpenTreeNode(BitBuffer other)
+        internal void AppendBitBuffer(BitBuffer other)
         {
-            int count = other.UnregisterResource();
+            int count = other.GetSize();
             for (int i = 0; i < count; i++)
             {
-                QuoteActivity(other.GetBit(i));
+                AppendBit(other.GetBit(i));
             }
         }
 
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
         /// XORs only the bytes this buffer uses. The other buffer must hold at least that many
         /// bytes, or indexing throws.
         /// </summary>
-        internal void OpenEmulator(BitBuffer other)
+        internal void Xor(BitBuffer other)
         {
             int byteCount = (this.bitCount + 7) >> 3;
             for (int i = 0; i < byteCount; i++)
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        public string UnregisterStream()
+        public string ToBitString()
         {
             StringBuilder stringBuilder = new StringBuilder(this.bitCount);
             for (int i = 0; i < this.bitCount; i++)
@@ -141,9 +141,9 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// Returns the internal array itself, not a copy. Its length is the capacity, so
-        /// ReplaceBookmark gives the meaningful byte count, and later writes show through.
+        /// GetSizeInBytes gives the meaningful byte count, and later writes show through.
         /// </summary>
-        internal byte[] ListWindow()
+        internal byte[] GetArray()
         {
             return buffer;
         }

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
 			bitCount = 0;
 			buffer = new byte[DefaultSize];
 		}
-		internal int SearchPartition(int index)
+		internal int GetBit(int index)
 		{
 			if (index < 0 || index >= this.bitCount)
 			{
@@ -25,16 +25,16 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			return (buffer[index >> 3] & 0xFF) >> 7 - (index & 7) & 1;
 		}
-		internal int UpdateAspect()
+		internal int GetSize()
 		{
 			return bitCount;
 		}
-		internal int CopyStream()
+		internal int GetSizeInBytes()
 		{
 			// Whole bytes used, rounded up: 9 bits give 2.
 			return bitCount + 7 >> 3;
 		}
-		internal void CopyAction(int bit)
+		internal void AppendBit(int bit)
 		{
 			if (bit != 0)
 			{
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Appends the low numberOfBits of value, high bit first, taking whole bytes while aligned.
 		/// Example: value 5 with 3 bits appends 1,0,1.
 		/// </summary>
-		internal void SplitControl(int value, int numberOfBits)
+		internal void AppendBits(int value, int numberOfBits)
 		{
 			if (numberOfBits < 0 || numberOfBits > DefaultSize)
 			{
@@ -76,19 +76,19 @@ namespace Mivoza.Pdf.NetStandard
 				else
 				{
 					int nextBit = value >> remaining - 1 & 1;
-					CopyAction(nextBit);
+					AppendBit(nextBit);
 					remaining--;
 				}
 			}
 		}
-		internal void QuoteResource(BitVector other)
+		internal void AppendBitVector(BitVector other)
 		{
-			for (int count = other.UpdateAspect(), i = 0; i < count; i++)
+			for (int count = other.GetSize(), i = 0; i < count; i++)
 			{
-				CopyAction(other.SearchPartition(i));
+				AppendBit(other.GetBit(i));
 			}
 		}
-		internal void SplitQueue(BitVector other)
+		internal void Xor(BitVector other)
 		{
 			// Covers only this buffer's used bytes; other must be at least that long.
 			for (int byteCount = this.bitCount + 7 >> 3, i = 0; i < byteCount; i++)
@@ -96,17 +96,17 @@ namespace Mivoza.Pdf.NetStandard
 				this.buffer[i] ^= other.buffer[i];
 			}
 		}
-		public string SearchPlugin()
+		public string ToBitString()
 		{
 			StringBuilder stringBuilder = new StringBuilder(bitCount);
 			for (var i = 0; i < bitCount; i++)
 			{
-				if (SearchPartition(i) == 0)
+				if (GetBit(i) == 0)
 				{
 					stringBuilder.Append('0');
 					continue;
 				}
-				if (SearchPartition(i) == 1)
+				if (GetBit(i) == 1)
 				{
 					stringBuilder.Append('1');
 					continue;
@@ -114,9 +114,9 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			return stringBuilder.ToString();
 		}
-		internal byte[] PublishServer()
+		internal byte[] GetArray()
 		{
-			// The backing array, which can be longer than CopyStream() bytes.
+			// The backing array, which can be longer than GetSizeInBytes() bytes.
 			return buffer;
 		}
 		private void AppendByte(int value)

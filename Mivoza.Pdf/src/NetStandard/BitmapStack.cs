@@ -34,21 +34,21 @@ namespace Mivoza.Pdf.NetStandard
             this.errorBlocks = errorBlocks;
         }
 
-        internal int DetachBitmap
+        internal int Rows
         {
             get { return rows; }
         }
 
-        internal int OpenTreeNode
+        internal int Columns
         {
             get { return columns; }
         }
 
         /// <summary>
         /// Rows per region without the border lines. For example, rows 32 and verticalRegions 2
-        /// give (32 - 4) / 2 = 14, so SplitStore is 28.
+        /// give (32 - 4) / 2 = 14, so DataRows is 28.
         /// </summary>
-        internal int OpenEmulator
+        internal int RegionRows
         {
             get { return (rows - 2 * verticalRegions) / verticalRegions; }
         }
@@ -56,47 +56,47 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Integer division, so leftover columns are dropped rather than rounded.
         /// </summary>
-        internal int ListWindow
+        internal int RegionColumns
         {
             get { return (columns - 2 * horizontalRegions) / horizontalRegions; }
         }
 
-        internal int DeleteSelection
+        internal int HorizontalRegions
         {
             get { return horizontalRegions; }
         }
 
-        internal int FormatMenuItem
+        internal int VerticalRegions
         {
             get { return verticalRegions; }
         }
 
-        internal int SplitStore
+        internal int DataRows
         {
-            get { return OpenEmulator * verticalRegions; }
+            get { return RegionRows * verticalRegions; }
         }
 
-        internal int RebuildContext
+        internal int DataColumns
         {
-            get { return ListWindow * horizontalRegions; }
+            get { return RegionColumns * horizontalRegions; }
         }
 
-        internal int RemoveActivator
+        internal int DataCodewords
         {
             get { return dataCodewords; }
         }
 
-        internal int SearchServer
+        internal int ErrorCodewords
         {
             get { return errorCodewords; }
         }
 
-        internal int ExitDisk
+        internal int DataBlocks
         {
             get { return dataBlocks; }
         }
 
-        internal int ClearImage
+        internal int ErrorBlocks
         {
             get { return errorBlocks; }
         }

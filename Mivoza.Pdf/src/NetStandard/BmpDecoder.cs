@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard {
             this.imageBlockStream = new PdfBlockStream();
         }
 
-        internal void CopyStream(Stream stream) {
+        internal void Load(Stream stream) {
             var br = new BinaryReader(stream);
             short magicNumber = br.ReadInt16();
             if (magicNumber != 0x4D42) {
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard {
             }
         }
 
-        internal PdfCosStream CopyAction() {
+        internal PdfCosStream CreateImageStream() {
             var pdfCosStream = new PdfCosStream();
             pdfCosStream[PdfNames.Subtype] = PdfNames.Image;
             pdfCosStream[PdfNames.Width] = new PdfCosNumber(this.width);
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.NetStandard {
             }
         }
 
-        internal static bool SplitControl(Stream stream) {
+        internal static bool IsPng(Stream stream) {
             var signature = new byte[8];
             int readBytes = stream.Read(signature, 0, 8);
             if (signature[0] == 0x89 && signature[1] == 0x50 && signature[2] == 0x4E && signature[3] == 0x47) {

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
 			: base(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox)
 		{
 			// Holds widths for single-byte codes 0 to 255 only; replacing the array through
-			// PrintProject changes the covered range.
+			// CharacterWidths changes the covered range.
 			characterWidths = new int[256];
 		}
 
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Properties...
 
-		internal int[] PrintProject
+		internal int[] CharacterWidths
 		{
 			get { return characterWidths;  }
 			set { characterWidths = value; }

@@ -5,8 +5,8 @@ namespace Mivoza.Pdf.NetStandard
 
 	internal class BookmarkSet : PdfFontMetrics
 	{
-		private Dictionary<int, double> logList;
-		private double rootCancel;
+		private Dictionary<int, double> widths;
+		private double defaultWidth;
 
 		internal BookmarkSet(
 			string fontFamily,
@@ -32,39 +32,39 @@ namespace Mivoza.Pdf.NetStandard
 				fontMaxWidth,
 				fontBBox)
 		{
-			logList = new Dictionary<int, double>();
+			widths = new Dictionary<int, double>();
 		}
 
-		internal Dictionary<int, double> ToggleDatabase
+		internal Dictionary<int, double> Widths
 		{
 			get
 			{
-				return logList;
+				return widths;
 			}
 			set
 			{
-				logList = value;
+				widths = value;
 			}
 		}
 
-		internal double ClearTreeNode
+		internal double DefaultWidth
 		{
 			get
 			{
-				return rootCancel;
+				return defaultWidth;
 			}
 			set
 			{
-				rootCancel = value;
+				defaultWidth = value;
 			}
 		}
 
 		internal override int ShowServer(int unicodeValue)
 		{
 			double charWidth = 0d;
-			if (!logList.TryGetValue(unicodeValue, out charWidth))
+			if (!widths.TryGetValue(unicodeValue, out charWidth))
 			{
-				charWidth = rootCancel;
+				charWidth = defaultWidth;
 			}
 
 			return (int)charWidth;

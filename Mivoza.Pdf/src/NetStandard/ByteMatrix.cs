@@ -20,33 +20,33 @@ namespace Mivoza.Pdf.NetStandard
 			this.width = width;
 			this.height = height;
 		}
-		internal int SearchPartition()
+		internal int GetHeight()
 		{
 			return height;
 		}
-		internal int UpdateAspect()
+		internal int GetWidth()
 		{
 			return width;
 		}
-		internal sbyte CopyStream(int x, int y)
+		internal sbyte Get(int x, int y)
 		{
 			return this.cells[y][x];
 		}
-		internal sbyte[][] CopyAction()
+		internal sbyte[][] GetArray()
 		{
 			// The live array; writes to it change the grid.
 			return cells;
 		}
-		internal void SplitControl(int x, int y, sbyte value)
+		internal void Set(int x, int y, sbyte value)
 		{
 			this.cells[y][x] = value;
 		}
-		internal void SplitControl(int x, int y, int value)
+		internal void Set(int x, int y, int value)
 		{
 			// The value is narrowed to sbyte, so only -128 to 127 survive.
 			this.cells[y][x] = (sbyte)value;
 		}
-		internal void QuoteResource(sbyte value)
+		internal void Clear(sbyte value)
 		{
 			for (int i = 0; i < height; i++)
 			{
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		public string SearchPlugin()
+		public string ToGridString()
 		{
 			StringBuilder stringBuilder = new StringBuilder(2 * width * height + 2);
 			for (var i = 0; i < height; i++)

@@ -17,13 +17,13 @@ namespace Mivoza.Pdf.NetStandard
             stream.Position = byterange[this.byteRangeIDX];
         }
 
-        internal void UnregisterStream()
+        internal void Rewind()
         {
             this.byteRangeIDX = 0;
             this.stream.Position = this.byterange[this.byteRangeIDX];
         }
 
-        internal int AddStore(byte[] store, int pos, int count)
+        internal int Read(byte[] store, int pos, int count)
         {
             long bend = byterange[2 * byteRangeIDX] + byterange[2 * byteRangeIDX + 1];
 
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
             return rc;
         }
 
-        internal byte[] UnregisterResource()
+        internal byte[] ReadAll()
         {
             byte[] hashstore = new byte[byterange[1] + byterange[3]];
             long pos = stream.Seek(0, System.IO.SeekOrigin.Begin);

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// Rewinds to the first range so the same ranges can be read again from the start.
         /// </summary>
-        internal void SearchPlugin() {
+        internal void Rewind() {
             currentRange = 0;
             sourceStream.Position = ranges[currentRange];
         }
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// Helper only for ESBC - read everthinf as one stream.
         /// </summary>
-        internal byte[] SearchPartition() {
+        internal byte[] ReadAll() {
             // Both ranges are copied back to back into one buffer of Length bytes.
             byte[] data = new byte[ranges[1] + ranges[3]];
             // The first range is read from its start at ranges[0].

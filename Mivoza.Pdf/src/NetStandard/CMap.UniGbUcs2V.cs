@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		#region private static methods
 
-		private static CMap DisableForm()
+		private static CMap CreateUniGbUcs2V()
 		{
 			CMap provider = new CMap();
 			provider.Name = "UniGB-UCS2-V";

@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal partial class CMap
     {
-        private static CMap UnregisterDeployment()
+        private static CMap CreateUniJisUcs2HwH()
         {
             CMap instance = new CMap();
             instance.Name = "UniJIS-UCS2-HW-H";

@@ -83,30 +83,30 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             CMapCodeRange range = new CMapCodeRange();
-            range.SearchPartition = start;
+            range.Start = start;
             // The stored length is end minus start, so a range holding one code stores 0.
-            range.UpdateAspect = (ushort)(end - start);
-            range.CopyAction = valueKind;
-            range.SplitControl = codespaceValue;
+            range.Length = (ushort)(end - start);
+            range.Kind = valueKind;
+            range.Value = codespaceValue;
 
             m_ranges.Add(range);
         }
 
         internal void AddCidRange(ushort start, ushort end, ushort cidValue)
         {
-            // A one-code span is stored with the lastVariable kind and a longer span with
-            // valuesPosition. SortRanges uses the kind to decide which neighbours it may merge.
+            // A one-code span is stored with the Single kind and a longer span with
+            // Range. SortRanges uses the kind to decide which neighbours it may merge.
             AddRange(start, end,
                      end - start == 0
-                     ? CMapRangeKind.lastVariable
-                     : CMapRangeKind.valuesPosition, cidValue);
+                     ? CMapRangeKind.Single
+                     : CMapRangeKind.Range, cidValue);
         }
 
         /// <summary>
         /// Maps the codes start..end to UTF-16 text given big-endian in text[0..size), its last
         /// unit counting up from code to code as a bfrange does. Text of one unit becomes a cid
         /// range; longer text goes into m_values as its unit count followed by the units, which
-        /// the variableLength kind reads back.
+        /// the Sequence kind reads back.
         /// </summary>
         internal void AddText(ushort start, ushort end, byte[] text, int size)
         {
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.NetStandard
                 AddValue((ushort)units);
                 for (int i = 0; i < units; i++)
                     AddValue((ushort)(256 * text[2 * i] + text[2 * i + 1] + (i == units - 1 ? code - start : 0)));
-                AddRange((ushort)code, (ushort)code, CMapRangeKind.variableLength, index);
+                AddRange((ushort)code, (ushort)code, CMapRangeKind.Sequence, index);
             }
         }
 
@@ -139,19 +139,19 @@ namespace Mivoza.Pdf.NetStandard
             if (m_ranges.Count <= 1)
                 return;
 
-            m_ranges.Sort(new System.Comparison<CMapCodeRange>(CMapCodeRange.QuoteResource));
+            m_ranges.Sort(new System.Comparison<CMapCodeRange>(CMapCodeRange.CompareByStart));
 
             int j = 0;
             for (int k = 1; k < m_ranges.Count; k++)
             {
                 CMapCodeRange prev = m_ranges[j];
                 CMapCodeRange curr = m_ranges[k];
-                if (curr.CopyAction == CMapRangeKind.variableLength)
+                if (curr.Kind == CMapRangeKind.Sequence)
                 {
                     m_ranges[++j] = m_ranges[k];
                     continue;
                 }
-                if (prev.CopyStream + 1 != curr.SearchPartition)
+                if (prev.End + 1 != curr.Start)
                 {
                     m_ranges[++j] = m_ranges[k];
                     continue;
@@ -159,30 +159,30 @@ namespace Mivoza.Pdf.NetStandard
                 // This holds when curr's values continue prev's without a gap. For example, prev
                 // covers codes 10..12 with values 100..102 and curr starts at code 13 with value
                 // 103.
-                if (prev.CopyStream - prev.SearchPartition + prev.SplitControl + 1 == curr.SplitControl)
+                if (prev.End - prev.Start + prev.Value + 1 == curr.Value)
                 {
-                    if (prev.CopyAction == CMapRangeKind.lastVariable || prev.CopyAction == CMapRangeKind.valuesPosition)
+                    if (prev.Kind == CMapRangeKind.Single || prev.Kind == CMapRangeKind.Range)
                     {
                         // A merged range must keep the same 0x3FFF length limit that AddRange
                         // enforces.
-                        if (curr.CopyStream - prev.SearchPartition <= 0x3FFF)
+                        if (curr.End - prev.Start <= 0x3FFF)
                         {
-                            // Two contiguous runs become one valuesPosition range, so the value
+                            // Two contiguous runs become one Range range, so the value
                             // stays the code offset plus the base value.
-                            prev.CopyAction = CMapRangeKind.valuesPosition;
-                            prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
+                            prev.Kind = CMapRangeKind.Range;
+                            prev.Length = (ushort)(curr.End - prev.Start);
                             continue;
                         }
                     }
-                    if (prev.CopyAction == CMapRangeKind.variableCache)
+                    if (prev.Kind == CMapRangeKind.Table)
                     {
-                        if (curr.CopyAction == CMapRangeKind.lastVariable)
+                        if (curr.Kind == CMapRangeKind.Single)
                         {
-                            if (curr.CopyStream - prev.SearchPartition <= 0x3FFF)
+                            if (curr.End - prev.Start <= 0x3FFF)
                             {
-                                if (AddValue(curr.SplitControl))
+                                if (AddValue(curr.Value))
                                 {
-                                    prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
+                                    prev.Length = (ushort)(curr.End - prev.Start);
                                     continue;
                                 }
                                 else
@@ -193,9 +193,9 @@ namespace Mivoza.Pdf.NetStandard
                             }
                         }
                     }
-                    if (prev.CopyAction == CMapRangeKind.variableCache)
+                    if (prev.Kind == CMapRangeKind.Table)
                     {
-                        if (curr.CopyAction == CMapRangeKind.valuesPosition)
+                        if (curr.Kind == CMapRangeKind.Range)
                         {
                             m_ranges[++j] = m_ranges[k];
                             continue;
@@ -204,15 +204,15 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    if (prev.CopyAction == CMapRangeKind.lastVariable)
+                    if (prev.Kind == CMapRangeKind.Single)
                     {
-                        if (curr.CopyAction == CMapRangeKind.lastVariable)
+                        if (curr.Kind == CMapRangeKind.Single)
                         {
-                            if (AddValue(prev.SplitControl) && AddValue(curr.SplitControl))
+                            if (AddValue(prev.Value) && AddValue(curr.Value))
                             {
-                                prev.CopyAction = CMapRangeKind.variableCache;
-                                prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
-                                prev.SplitControl = (ushort)(m_values.Count - 2);
+                                prev.Kind = CMapRangeKind.Table;
+                                prev.Length = (ushort)(curr.End - prev.Start);
+                                prev.Value = (ushort)(m_values.Count - 2);
                                 continue;
                             }
                             else
@@ -222,15 +222,15 @@ namespace Mivoza.Pdf.NetStandard
                             }
                         }
                     }
-                    if (prev.CopyAction == CMapRangeKind.variableCache)
+                    if (prev.Kind == CMapRangeKind.Table)
                     {
-                        if (curr.CopyAction == CMapRangeKind.lastVariable)
+                        if (curr.Kind == CMapRangeKind.Single)
                         {
-                            if (curr.CopyStream - prev.SearchPartition <= 0x3FFF)
+                            if (curr.End - prev.Start <= 0x3FFF)
                             {
-                                if (AddValue(curr.SplitControl))
+                                if (AddValue(curr.Value))
                                 {
-                                    prev.UpdateAspect = (ushort)(curr.CopyStream - prev.SearchPartition);
+                                    prev.Length = (ushort)(curr.End - prev.Start);
                                     continue;
                                 }
                                 else
@@ -263,11 +263,11 @@ namespace Mivoza.Pdf.NetStandard
                 for (int j = 0; j < m_codespaceList.Count; j++)
                 {
                     CodespaceRange item = m_codespaceList[j];
-                    if (item.SearchPlugin == (i + 1))
+                    if (item.ByteCount == (i + 1))
                     {
-                        if (result >= item.SearchPartition)
+                        if (result >= item.Low)
                         {
-                            if (result <= item.UpdateAspect)
+                            if (result <= item.High)
                             {
                                 matchedCount = i + 1;
                                 return result;
@@ -296,29 +296,29 @@ namespace Mivoza.Pdf.NetStandard
             while (left <= right)
             {
                 int mid = (left + right) >> 1;
-                if (charCode < m_ranges[mid].SearchPartition)
+                if (charCode < m_ranges[mid].Start)
                 {
                     right = mid - 1;
                 }
                 else
                 {
-                    if (charCode > m_ranges[mid].CopyStream)
+                    if (charCode > m_ranges[mid].End)
                     {
                         left = mid + 1;
                     }
                     else
                     {
-                        int cid = charCode - m_ranges[mid].SearchPartition + m_ranges[mid].SplitControl;
-                        switch (m_ranges[mid].CopyAction)
+                        int cid = charCode - m_ranges[mid].Start + m_ranges[mid].Value;
+                        switch (m_ranges[mid].Kind)
                         {
-                            case CMapRangeKind.variableCache:
-                                // For variableCache the offset is an index into m_values and is
+                            case CMapRangeKind.Table:
+                                // For Table the offset is an index into m_values and is
                                 // bounds-checked before it is read.
                                 if (cid < 0 || cid >= m_values.Count)
                                     return -1;
                                 return m_values[cid];
 
-                            case CMapRangeKind.variableLength:
+                            case CMapRangeKind.Sequence:
                                 return -1;
 
                             default:
@@ -347,31 +347,31 @@ namespace Mivoza.Pdf.NetStandard
             while (left <= right)
             {
                 int mid = (left + right) >> 1;
-                if (charCode < m_ranges[mid].SearchPartition)
+                if (charCode < m_ranges[mid].Start)
                 {
                     right = mid - 1;
                 }
                 else
                 {
-                    if (charCode > m_ranges[mid].CopyStream)
+                    if (charCode > m_ranges[mid].End)
                     {
                         left = mid + 1;
                     }
                     else
                     {
-                        int cid = charCode - m_ranges[mid].SearchPartition + m_ranges[mid].SplitControl;
-                        switch (m_ranges[mid].CopyAction)
+                        int cid = charCode - m_ranges[mid].Start + m_ranges[mid].Value;
+                        switch (m_ranges[mid].Kind)
                         {
-                            case CMapRangeKind.variableCache:
+                            case CMapRangeKind.Table:
                                 if (cid < 0 || cid >= m_values.Count)
                                     return 0;
                                 cids[0] = m_values[cid];
                                 return 1;
 
-                            case CMapRangeKind.variableLength:
+                            case CMapRangeKind.Sequence:
                                 // Here the base value points at a count stored in m_values,
                                 // followed by that many values.
-                                int firstValueIndex = m_ranges[mid].SplitControl;
+                                int firstValueIndex = m_ranges[mid].Value;
                                 if (firstValueIndex >= m_values.Count)
                                     return 0;
                                 int digitCount = m_values[firstValueIndex];
@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.NetStandard
                                         // Codes of more than two bytes do not fit the map's
                                         // 16-bit codes, so their entries are skipped.
                                         if (parseValues[1] <= 2)
-                                            result.AddRange(parseValues[0], parseValues[0], CMapRangeKind.lastVariable, parseValues[2]);
+                                            result.AddRange(parseValues[0], parseValues[0], CMapRangeKind.Single, parseValues[2]);
                                         valCount = 0;
                                     }
                                     else if (!begincidrange)
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     if (begincidrange && parseValues[1] <= 2)
                                     {
-                                        result.AddRange(parseValues[0], parseValues[2], CMapRangeKind.valuesPosition, parseValues[4]);
+                                        result.AddRange(parseValues[0], parseValues[2], CMapRangeKind.Range, parseValues[4]);
                                     }
                                     valCount = 0;
                                 }
@@ -654,81 +654,81 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        static CMap SortPciture() { return LoadServed("Adobe-GB1", "Adobe-GB1-UCS2"); }
-        static CMap GenerateDomain() { return LoadServed("Adobe-CNS1", "UniCNS-UTF16-H"); }
-        static CMap ProcessXmlFile() { return LoadServed("Adobe-Japan1", "UniJIS-UTF16-H"); }
-        static CMap CloseActivator() { return LoadServed("Adobe-Japan1", "Adobe-Japan1-UCS2"); }
-        static CMap DeployClient() { return LoadServed("Adobe-Korea1", "Adobe-Korea1-UCS2"); }
-        static CMap FormatDrive() { return LoadServed("Adobe-Japan1", "83pv-RKSJ-H"); }
-        static CMap PrintLine() { return LoadServed("Adobe-Japan1", "90ms-RKSJ-H"); }
-        static CMap AttachTreeNode() { return LoadServed("Adobe-Korea1", "KSCpc-EUC-H"); }
-        static CMap ToggleSelection() { return LoadServed("Adobe-Korea1", "KSCms-UHC-H"); }
-        static CMap ViewSymbol() { return LoadServed("Adobe-Japan1", "90msp-RKSJ-H"); }
-        static CMap SelectConfig() { return LoadServed("Adobe-GB1", "UniGB-UCS2-H"); }
-        static CMap ListResource() { return LoadServed("Adobe-Korea1", "UniKS-UCS2-H"); }
-        static CMap FreeConfig() { return LoadServed("Adobe-CNS1", "UniCNS-UCS2-H"); }
-        static CMap RemovePlugin() { return LoadServed("Adobe-GB1", "UniGB-UTF16-H"); }
-        static CMap ExtractDeployment() { return LoadServed("Adobe-Korea1", "UniKS-UTF16-H"); }
-        static CMap DisconnectOptions() { return LoadServed("Adobe-GB1", "GBK-EUC-H"); }
-        static CMap PublishDirectory() { return LoadServed("Adobe-Korea1", "KSC-EUC-H"); }
-        static CMap DeployReference() { return LoadServed("Adobe-GB1", "GBK2K-H"); }
-        static CMap UnregisterToolbar() { return LoadServed("Adobe-CNS1", "Adobe-CNS1-UCS2"); }
+        static CMap LoadAdobeGb1Ucs2() { return LoadServed("Adobe-GB1", "Adobe-GB1-UCS2"); }
+        static CMap LoadUniCnsUtf16H() { return LoadServed("Adobe-CNS1", "UniCNS-UTF16-H"); }
+        static CMap LoadUniJisUtf16H() { return LoadServed("Adobe-Japan1", "UniJIS-UTF16-H"); }
+        static CMap LoadAdobeJapan1Ucs2() { return LoadServed("Adobe-Japan1", "Adobe-Japan1-UCS2"); }
+        static CMap LoadAdobeKorea1Ucs2() { return LoadServed("Adobe-Korea1", "Adobe-Korea1-UCS2"); }
+        static CMap Load83pvRksjH() { return LoadServed("Adobe-Japan1", "83pv-RKSJ-H"); }
+        static CMap Load90msRksjH() { return LoadServed("Adobe-Japan1", "90ms-RKSJ-H"); }
+        static CMap LoadKscpcEucH() { return LoadServed("Adobe-Korea1", "KSCpc-EUC-H"); }
+        static CMap LoadKscmsUhcH() { return LoadServed("Adobe-Korea1", "KSCms-UHC-H"); }
+        static CMap Load90mspRksjH() { return LoadServed("Adobe-Japan1", "90msp-RKSJ-H"); }
+        static CMap LoadUniGbUcs2H() { return LoadServed("Adobe-GB1", "UniGB-UCS2-H"); }
+        static CMap LoadUniKsUcs2H() { return LoadServed("Adobe-Korea1", "UniKS-UCS2-H"); }
+        static CMap LoadUniCnsUcs2H() { return LoadServed("Adobe-CNS1", "UniCNS-UCS2-H"); }
+        static CMap LoadUniGbUtf16H() { return LoadServed("Adobe-GB1", "UniGB-UTF16-H"); }
+        static CMap LoadUniKsUtf16H() { return LoadServed("Adobe-Korea1", "UniKS-UTF16-H"); }
+        static CMap LoadGbkEucH() { return LoadServed("Adobe-GB1", "GBK-EUC-H"); }
+        static CMap LoadKscEucH() { return LoadServed("Adobe-Korea1", "KSC-EUC-H"); }
+        static CMap LoadGbk2kH() { return LoadServed("Adobe-GB1", "GBK2K-H"); }
+        static CMap LoadAdobeCns1Ucs2() { return LoadServed("Adobe-CNS1", "Adobe-CNS1-UCS2"); }
 
         /// <summary>
         /// Selects a built-in map by its name, including the leading slash. Some names share one
         /// map, and an unknown name throws NotSupportedException.
         /// </summary>
-        internal static CMap LoadEmbeded(string name)
+        internal static CMap LoadPredefined(string name)
         {
             switch (name)
             {
                 case "/Adobe-GB1-UCS2":
-                    return SortPciture();
+                    return LoadAdobeGb1Ucs2();
                 case "/UniCNS-UTF16-H":
-                    return GenerateDomain();
+                    return LoadUniCnsUtf16H();
                 case "/UniJIS-UTF16-H":
-                    return ProcessXmlFile();
+                    return LoadUniJisUtf16H();
                 case "/Adobe-Japan1-UCS2":
                 case "/Adobe-Japan2-UCS2":
-                    return CloseActivator();
+                    return LoadAdobeJapan1Ucs2();
                 case "/Adobe-Korea1-UCS2":
-                    return DeployClient();
+                    return LoadAdobeKorea1Ucs2();
                 case "/83pv-RKSJ-H":
-                    return FormatDrive();
+                    return Load83pvRksjH();
                 case "/90ms-RKSJ-H":
                 case "/90ms-RKSJ-V":
-                    return PrintLine();
+                    return Load90msRksjH();
                 case "/KSCpc-EUC-H":
-                    return AttachTreeNode();
+                    return LoadKscpcEucH();
                 case "/KSCms-UHC-H":
-                    return ToggleSelection();
+                    return LoadKscmsUhcH();
                 case "/90msp-RKSJ-H":
-                    return ViewSymbol();
+                    return Load90mspRksjH();
                 case "/UniGB-UCS2-H":
-                    return SelectConfig();
+                    return LoadUniGbUcs2H();
                 case "/UniGB-UCS2-V":
-                    return DisableForm();
+                    return CreateUniGbUcs2V();
                 case "/UniKS-UCS2-H":
-                    return ListResource();
+                    return LoadUniKsUcs2H();
                 case "/UniCNS-UCS2-H":
-                    return FreeConfig();
+                    return LoadUniCnsUcs2H();
                 case "/UniGB-UTF16-H":
-                    return RemovePlugin();
+                    return LoadUniGbUtf16H();
                 case "/UniJIS-UCS2-H":
-                    return ProcessXmlFile();
+                    return LoadUniJisUtf16H();
                 case "/UniKS-UTF16-H":
-                    return ExtractDeployment();
+                    return LoadUniKsUtf16H();
                 case "/GBK-EUC-H":
-                    return DisconnectOptions();
+                    return LoadGbkEucH();
                 case "/KSC-EUC-H":
-                    return PublishDirectory();
+                    return LoadKscEucH();
                 case "/GBK2K-H":
                 case "/GBK2K-V":
-                    return DeployReference();
+                    return LoadGbk2kH();
                 case "/Adobe-CNS1-UCS2":
-                    return UnregisterToolbar();
+                    return LoadAdobeCns1Ucs2();
                 case "/UniJIS-UCS2-HW-H":
-                    return UnregisterDeployment();
+                    return CreateUniJisUcs2HwH();
                 default:
                     throw new NotSupportedException();
             }

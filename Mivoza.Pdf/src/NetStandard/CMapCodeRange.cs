@@ -1,30 +1,30 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// One range of a CMap (CMap): codes SearchPartition to CopyStream map to values
-	/// from SplitControl on, in the way CopyAction gives.
+	/// One range of a CMap (CMap): codes Start to End map to values
+	/// from Value on, in the way Kind gives.
 	/// </summary>
 	internal class CMapCodeRange
 	{
 		/// <summary>
 		/// First code of the range.
 		/// </summary>
-		internal ushort SearchPartition;
+		internal ushort Start;
 
 		/// <summary>
 		/// Last code minus first code.
 		/// </summary>
-		internal ushort UpdateAspect;
+		internal ushort Length;
 
 		/// <summary>
 		/// How a code maps to its value.
 		/// </summary>
-		internal CMapRangeKind CopyAction;
+		internal CMapRangeKind Kind;
 
 		/// <summary>
 		/// Value of the first code, or index of its value in the CMap's value table.
 		/// </summary>
-		internal ushort SplitControl;
+		internal ushort Value;
 
 		internal CMapCodeRange()
 		{
@@ -32,26 +32,26 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal CMapCodeRange(ushort start, ushort length, CMapRangeKind kind, ushort value)
 		{
-			SearchPartition = start;
-			UpdateAspect = length;
-			CopyAction = kind;
-			SplitControl = value;
+			Start = start;
+			Length = length;
+			Kind = kind;
+			Value = value;
 		}
 
 		/// <summary>
 		/// Last code of the range.
 		/// </summary>
-		internal int CopyStream
+		internal int End
 		{
-			get { return SearchPartition + UpdateAspect; }
+			get { return Start + Length; }
 		}
 
 		/// <summary>
 		/// Orders ranges by their first code.
 		/// </summary>
-		internal static int QuoteResource(CMapCodeRange first, CMapCodeRange second)
+		internal static int CompareByStart(CMapCodeRange first, CMapCodeRange second)
 		{
-			return first.SearchPartition.CompareTo(second.SearchPartition);
+			return first.Start.CompareTo(second.Start);
 		}
 	}
 }

@@ -5,9 +5,9 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal enum CMapRangeKind
 	{
-		lastVariable = 0,
-		valuesPosition,
-		variableCache,
-		variableLength
+		Single = 0,
+		Range,
+		Table,
+		Sequence
 	}
 }

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Splits a content string into glyphs of two-byte big-endian codes; an odd last byte is
         /// dropped.
         /// </summary>
-        internal virtual List<PdfTextGlyph> SearchOutline(byte[] bytes)
+        internal virtual List<PdfTextGlyph> SplitGlyphs(byte[] bytes)
         {
             List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
             for (int i = 0; i + 1 < bytes.Length; i += 2)

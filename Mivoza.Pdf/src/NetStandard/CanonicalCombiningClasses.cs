@@ -4,17 +4,17 @@ using System.Text;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Canonical combining classes for UnicodeNormalizer, as a two-level table: valuesPosition
-	/// gives the row of a 256-character page (-1 for a page of starters only), lastVariable the
+	/// Canonical combining classes for UnicodeNormalizer, as a two-level table: pageRows
+	/// gives the row of a 256-character page (-1 for a page of starters only), combiningClasses the
 	/// class within the row. The classes are ranks that keep the order and equality of the Unicode
 	/// classes, which is all the reordering and the composition blocking compare; they are taken
 	/// from the canonical reordering of the runtime's normalization.
 	/// </summary>
 	internal static class CanonicalCombiningClasses
 	{
-		internal static readonly int[] valuesPosition = new int[256];
+		internal static readonly int[] pageRows = new int[256];
 
-		internal static readonly int[,] lastVariable;
+		internal static readonly int[,] combiningClasses;
 
 		// U+0334 has the lowest non-zero class (1), U+0345 the highest (240).
 		private const char LowestMark = '\u0334';
@@ -47,22 +47,22 @@ namespace Mivoza.Pdf.NetStandard
 				classes[marks[i]] = rank;
 			}
 
-			for (int page = 0; page < valuesPosition.Length; page++)
+			for (int page = 0; page < pageRows.Length; page++)
 			{
-				valuesPosition[page] = -1;
+				pageRows[page] = -1;
 			}
 			int rows = 0;
 			foreach (char mark in marks)
 			{
-				if (valuesPosition[mark >> 8] == -1)
+				if (pageRows[mark >> 8] == -1)
 				{
-					valuesPosition[mark >> 8] = rows++;
+					pageRows[mark >> 8] = rows++;
 				}
 			}
-			lastVariable = new int[rows, 256];
+			combiningClasses = new int[rows, 256];
 			foreach (KeyValuePair<char, int> item in classes)
 			{
-				lastVariable[valuesPosition[item.Key >> 8], item.Key & 255] = item.Value;
+				combiningClasses[pageRows[item.Key >> 8], item.Key & 255] = item.Value;
 			}
 		}
 

@@ -6,23 +6,23 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Canonical compositions for UnicodeNormalizer.ComposePair, taken from the normalization data
 	/// of the runtime (Hangul syllables are composed arithmetically and are not listed). Each
-	/// character of a composable pair gets one index: below variableLength a first character with
-	/// several partners (its row of lastVariable), up to userDataID a second character with several
-	/// partners (a column), up to categoryDisposed a first character with one partner
-	/// (valuesPosition: partner, composite) and from there on a second character with one partner
-	/// (variableCache: partner, composite). parentColor and nodePosition give the index of a
+	/// character of a composable pair gets one index: below firstColumnIndex a first character with
+	/// several partners (its row of composites), up to firstSingleFirstIndex a second character with several
+	/// partners (a column), up to firstSingleSecondIndex a first character with one partner
+	/// (singleFirstPairs: partner, composite) and from there on a second character with one partner
+	/// (singleSecondPairs: partner, composite). pageIndexes and characterIndexes give the index of a
 	/// character as a two-level table of 256-character pages; -1 marks no index.
 	/// </summary>
 	internal static class CanonicalCompositions
 	{
-		internal static readonly int[] parentColor = new int[256];
-		internal static readonly int[,] nodePosition;
-		internal static readonly int variableLength;
-		internal static readonly int userDataID;
-		internal static readonly int categoryDisposed;
-		internal static readonly char[][] lastVariable;
-		internal static readonly char[,] valuesPosition;
-		internal static readonly char[,] variableCache;
+		internal static readonly int[] pageIndexes = new int[256];
+		internal static readonly int[,] characterIndexes;
+		internal static readonly int firstColumnIndex;
+		internal static readonly int firstSingleFirstIndex;
+		internal static readonly int firstSingleSecondIndex;
+		internal static readonly char[][] composites;
+		internal static readonly char[,] singleFirstPairs;
+		internal static readonly char[,] singleSecondPairs;
 
 		static CanonicalCompositions()
 		{
@@ -91,9 +91,9 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			variableLength = rows.Count;
-			userDataID = variableLength + columns.Count;
-			categoryDisposed = userDataID + singleFirsts.Count;
+			firstColumnIndex = rows.Count;
+			firstSingleFirstIndex = firstColumnIndex + columns.Count;
+			firstSingleSecondIndex = firstSingleFirstIndex + singleFirsts.Count;
 
 			Dictionary<char, int> indexes = new Dictionary<char, int>();
 			for (int i = 0; i < rows.Count; i++)
@@ -102,24 +102,24 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			for (int i = 0; i < columns.Count; i++)
 			{
-				indexes[columns[i]] = variableLength + i;
+				indexes[columns[i]] = firstColumnIndex + i;
 			}
 			for (int i = 0; i < singleFirsts.Count; i++)
 			{
-				indexes[singleFirsts[i]] = userDataID + i;
+				indexes[singleFirsts[i]] = firstSingleFirstIndex + i;
 			}
 			for (int i = 0; i < singleSeconds.Count; i++)
 			{
-				indexes[singleSeconds[i]] = categoryDisposed + i;
+				indexes[singleSeconds[i]] = firstSingleSecondIndex + i;
 			}
 
-			lastVariable = new char[rows.Count][];
+			composites = new char[rows.Count][];
 			for (int i = 0; i < rows.Count; i++)
 			{
-				lastVariable[i] = new char[columns.Count];
+				composites[i] = new char[columns.Count];
 			}
-			valuesPosition = new char[singleFirsts.Count, 2];
-			variableCache = new char[singleSeconds.Count, 2];
+			singleFirstPairs = new char[singleFirsts.Count, 2];
+			singleSecondPairs = new char[singleSeconds.Count, 2];
 			foreach (char[] pair in pairs)
 			{
 				int first = indexes[pair[0]];
@@ -128,45 +128,45 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					second = -1;
 				}
-				if (first >= userDataID)
+				if (first >= firstSingleFirstIndex)
 				{
-					valuesPosition[first - userDataID, 0] = pair[1];
-					valuesPosition[first - userDataID, 1] = pair[2];
+					singleFirstPairs[first - firstSingleFirstIndex, 0] = pair[1];
+					singleFirstPairs[first - firstSingleFirstIndex, 1] = pair[2];
 				}
-				else if (second >= categoryDisposed)
+				else if (second >= firstSingleSecondIndex)
 				{
-					variableCache[second - categoryDisposed, 0] = pair[0];
-					variableCache[second - categoryDisposed, 1] = pair[2];
+					singleSecondPairs[second - firstSingleSecondIndex, 0] = pair[0];
+					singleSecondPairs[second - firstSingleSecondIndex, 1] = pair[2];
 				}
-				else if (second >= variableLength && second < userDataID)
+				else if (second >= firstColumnIndex && second < firstSingleFirstIndex)
 				{
-					lastVariable[first][second - variableLength] = pair[2];
+					composites[first][second - firstColumnIndex] = pair[2];
 				}
 			}
 
-			for (int page = 0; page < parentColor.Length; page++)
+			for (int page = 0; page < pageIndexes.Length; page++)
 			{
-				parentColor[page] = -1;
+				pageIndexes[page] = -1;
 			}
 			int pages = 0;
 			foreach (char ch in indexes.Keys)
 			{
-				if (parentColor[ch >> 8] == -1)
+				if (pageIndexes[ch >> 8] == -1)
 				{
-					parentColor[ch >> 8] = pages++;
+					pageIndexes[ch >> 8] = pages++;
 				}
 			}
-			nodePosition = new int[pages, 256];
+			characterIndexes = new int[pages, 256];
 			for (int page = 0; page < pages; page++)
 			{
 				for (int offset = 0; offset < 256; offset++)
 				{
-					nodePosition[page, offset] = -1;
+					characterIndexes[page, offset] = -1;
 				}
 			}
 			foreach (KeyValuePair<char, int> item in indexes)
 			{
-				nodePosition[parentColor[item.Key >> 8], item.Key & 255] = item.Value;
+				characterIndexes[pageIndexes[item.Key >> 8], item.Key & 255] = item.Value;
 			}
 		}
 

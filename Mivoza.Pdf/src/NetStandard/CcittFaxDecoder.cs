@@ -36,10 +36,10 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PdfBlockStream SaveOptions(Stream input)
+		internal PdfBlockStream Decode(Stream input)
 		{
 			PdfBlockStream output = new PdfBlockStream();
-			SaveOptions(input, output);
+			Decode(input, output);
 			output.Position = 0;
 			return output;
 		}
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Decodes input (from its position) and writes the rows to output. Decoding ends at the
 		/// row count, or at the first row the data does not hold when the count is not given.
 		/// </summary>
-		internal void SaveOptions(Stream input, Stream output)
+		internal void Decode(Stream input, Stream output)
 		{
 			MemoryStream data = new MemoryStream();
 			input.CopyTo(data);
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Readies the filter for the next strip; it keeps nothing from one strip to the next.
 		/// </summary>
-		internal void UnregisterDeployment()
+		internal void Reset()
 		{
 		}
 	}

@@ -20,17 +20,17 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Decodes input and writes the rows to output.
 		/// </summary>
-		internal void HidePackage(Stream input, PdfBlockStream output)
+		internal void Decode(Stream input, PdfBlockStream output)
 		{
-			filter.SaveOptions(input, output);
+			filter.Decode(input, output);
 		}
 
 		/// <summary>
 		/// Readies the filter for the next strip.
 		/// </summary>
-		internal void ReduceDrive()
+		internal void Reset()
 		{
-			filter.UnregisterDeployment();
+			filter.Reset();
 		}
 	}
 }

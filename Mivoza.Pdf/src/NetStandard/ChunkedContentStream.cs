@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
             this.singleByte = new Byte[1];
         }
 
-        internal Boolean DisableForm
+        internal Boolean ReopenState
         {
             get
             {
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Cuts the suffix off the end of the chain so WriteTo, Encrypt and DeployReference stop at
+        /// Cuts the suffix off the end of the chain so WriteTo, Encrypt and FlateEncode stop at
         /// the last data block. Length still counts the suffix bytes.
         /// </summary>
         internal void DetachSuffix()
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Runs the same chain through the FlateEncoder encoder into a new stream. The closing
         /// SearchPartition call must follow the last block.
         /// </summary>
-        public PdfStream DeployReference()
+        public PdfStream FlateEncode()
         {
             Mivoza.Pdf.Core.PdfBlockStream result = new Mivoza.Pdf.Core.PdfBlockStream();
             FlateEncoder encoder = new FlateEncoder(result);

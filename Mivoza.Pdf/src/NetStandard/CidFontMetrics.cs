@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal Dictionary<Int32, double> DeployMenuItem
+        internal Dictionary<Int32, double> Widths
         {
             get
             {
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal Dictionary<Int32, double[]> SplitSelection
+        internal Dictionary<Int32, double[]> VerticalMetrics
         {
             get
             {
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfEncoding SelectAssembly
+        internal PdfEncoding Encoding
         {
             get
             {
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal double UnregisterPartition
+        internal double DefaultWidth
         {
             get
             {
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal double[] UnregisterToolbar
+        internal double[] DefaultVerticalMetrics
         {
             get
             {
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             double[] metrics;
 
-            // This requires SplitSelection to be non-null, meaning AllocateAspect is true.
+            // This requires VerticalMetrics to be non-null, meaning AllocateAspect is true.
             // Otherwise the lookup throws.
             if (this.verticalMetrics.TryGetValue(cid, out metrics) == false)
             {

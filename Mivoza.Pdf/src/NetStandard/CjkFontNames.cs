@@ -5,6 +5,6 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal static class CjkFontNames
 	{
-		internal static readonly string[] lastVariable = PdfCjkFontData.FontNames;
+		internal static readonly string[] fontNames = PdfCjkFontData.FontNames;
 	}
 }

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// The object identifier of a digest algorithm.
         /// </summary>
-        internal static string SortConnection(PdfDigitalSignatureDigestAlgorithm algorithm)
+        internal static string GetDigestAlgorithmOid(PdfDigitalSignatureDigestAlgorithm algorithm)
         {
             switch (algorithm)
             {
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Takes the signature whose certificate, digest, chain, handlers and collected
         /// revocation data the CMS is built from.
         /// </summary>
-        internal void SplitQueue(PdfCmsDigitalSignature signature)
+        internal void SetSignature(PdfCmsDigitalSignature signature)
         {
             this.signature = signature;
         }
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// The DER encoding of the detached CMS SignedData over the byte ranges.
         /// </summary>
-        internal byte[] ChangePlugin()
+        internal byte[] ComputeSignedData()
         {
             if (signature == null)
                 throw new InvalidOperationException("No signature to compute.");
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.NetStandard
                 signer = new CmsSigner(SubjectIdentifierType.IssuerAndSerialNumber, certificate);
             }
 
-            signer.DigestAlgorithm = new Oid(SortConnection(signature.SignatureDigestAlgorithm));
+            signer.DigestAlgorithm = new Oid(GetDigestAlgorithmOid(signature.SignatureDigestAlgorithm));
             signer.IncludeOption = X509IncludeOption.None;
             List<X509Certificate2> certificates = signature.UpdateAspect(false);
             for (int i = 0; i < certificates.Count; i++)
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// The time-stamp token over the byte ranges, for a document time stamp.
         /// </summary>
-        internal byte[] PublishServer(PdfDigitalSignatureDigestAlgorithm algorithm, SignatureTimestampNeeded timestampNeeded)
+        internal byte[] ComputeDocumentTimeStamp(PdfDigitalSignatureDigestAlgorithm algorithm, SignatureTimestampNeeded timestampNeeded)
         {
             if (timestampNeeded == null)
                 throw new InvalidOperationException("OnSignatureTimestampNeeded must be set to time-stamp the document.");
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.NetStandard
         private byte[] ReadSource()
         {
             MemoryStream data = new MemoryStream();
-            source.SearchPlugin();
+            source.Rewind();
             source.CopyTo(data);
             return data.ToArray();
         }

@@ -1,31 +1,31 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// One codespace range of a CMap (CMap): codes of SearchPlugin bytes from
-	/// SearchPartition to UpdateAspect.
+	/// One codespace range of a CMap (CMap): codes of ByteCount bytes from
+	/// Low to High.
 	/// </summary>
 	internal class CodespaceRange
 	{
 		/// <summary>
 		/// Number of bytes of a code.
 		/// </summary>
-		internal ushort SearchPlugin;
+		internal ushort ByteCount;
 
 		/// <summary>
 		/// Lowest code.
 		/// </summary>
-		internal int SearchPartition;
+		internal int Low;
 
 		/// <summary>
 		/// Highest code.
 		/// </summary>
-		internal int UpdateAspect;
+		internal int High;
 
 		internal CodespaceRange(ushort byteCount, int low, int high)
 		{
-			SearchPlugin = byteCount;
-			SearchPartition = low;
-			UpdateAspect = high;
+			ByteCount = byteCount;
+			Low = low;
+			High = high;
 		}
 	}
 }

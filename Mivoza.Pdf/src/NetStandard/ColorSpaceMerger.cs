@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
         /// One registry is shared by every page, so equal colour spaces anywhere in the document
         /// collapse onto the first one kept.
         /// </summary>
-        internal static void RebuildControl(PdfFileParser lastVariable)
+        internal static void MergeColorSpaces(PdfFileParser lastVariable)
         {
             Dictionary<string, PdfCosObject> valuesPosition = new Dictionary<string, PdfCosObject>();
             HashSet<PdfCosDictionaryContainer> variableCache = new HashSet<PdfCosDictionaryContainer>();
@@ -44,12 +44,12 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionary variable = lastVariable.PageDictionaries[t][PdfNames.Resources] as PdfCosDictionary;
                 if (variable != null)
                 {
-                    UpdateRegistry(variable, valuesPosition, variableCache);
+                    MergeResources(variable, valuesPosition, variableCache);
                 }
             }
         }
 
-        internal static void RebuildControl(PdfFixedDocument lastVariable)
+        internal static void MergeColorSpaces(PdfFixedDocument lastVariable)
         {
             Dictionary<string, PdfCosObject> valuesPosition = new Dictionary<string, PdfCosObject>();
             HashSet<PdfCosDictionaryContainer> variableCache = new HashSet<PdfCosDictionaryContainer>();
@@ -59,13 +59,13 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionary variable = lastVariable.Pages[t].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
                 if (variable != null)
                 {
-                    UpdateRegistry(variable, valuesPosition, variableCache);
+                    MergeResources(variable, valuesPosition, variableCache);
                 }
             }
         }
 
 
-        private static void UpdateRegistry(PdfCosDictionary lastVariable, Dictionary<string, PdfCosObject> valuesPosition, HashSet<PdfCosDictionaryContainer> variableCache)
+        private static void MergeResources(PdfCosDictionary lastVariable, Dictionary<string, PdfCosObject> valuesPosition, HashSet<PdfCosDictionaryContainer> variableCache)
         {
             #region Processing style
 
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
                     bool image = false;
                     foreach (KeyValuePair<string, PdfCosObject> check in valuesPosition)
                     {
-                        if (BuildBuilder(check.Value, itemSet))
+                        if (AreEqual(check.Value, itemSet))
                         {
                             // The first logically equal colour space replaces the entry; only the
                             // value for an existing key changes.
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (variable5 != null)
                                 {
-                                    UpdateRegistry(variable5, valuesPosition, variableCache);
+                                    MergeResources(variable5, valuesPosition, variableCache);
                                 }
                             }
                         }
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.NetStandard
             #endregion
         }
 
-        private static bool BuildBuilder(PdfCosObject lastVariable, PdfCosObject valuesPosition)
+        private static bool AreEqual(PdfCosObject lastVariable, PdfCosObject valuesPosition)
         {
             return lastVariable.IsLogicalMatch(valuesPosition);
         }

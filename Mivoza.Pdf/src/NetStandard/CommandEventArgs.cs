@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal PdfGraphics ConnectPage
+        internal PdfGraphics Graphics
         {
             set
             {
@@ -22,13 +22,13 @@ namespace Mivoza.Pdf.NetStandard
         }
 
 
-        internal void CloseAspect(double x1, double y1, double x2, double y2, PdfColor color)
+        internal void DrawLine(double x1, double y1, double x2, double y2, PdfColor color)
         {
             PdfPen pen = new PdfPen(color, 0.3f);
             graphics.DrawLine(pen, x1, y1, x2, y2);
         }
 
-        internal void ProcessView(double x, double y, double width, double height, PdfColor color)
+        internal void FillRectangle(double x, double y, double width, double height, PdfColor color)
         {
             if (width == 0)
             {
@@ -39,12 +39,12 @@ namespace Mivoza.Pdf.NetStandard
             graphics.DrawRectangle(null, brush, x, y, width, height);
         }
 
-        internal void RebuildPath(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
+        internal void DrawText(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
         {
-            RebuildPath(text, font, x, y, width, height, backgroundWidth, PdfStringHorizontalAlign.Center, verticalAlign, textColor, backgroundColor);
+            DrawText(text, font, x, y, width, height, backgroundWidth, PdfStringHorizontalAlign.Center, verticalAlign, textColor, backgroundColor);
         }
 
-        internal void RebuildPath(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
+        internal void DrawText(string text, PdfFont font, double x, double y, double width, double height, double backgroundWidth, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
         {
             PdfBrush textBrush = new PdfBrush(textColor);
             PdfBrush backgroundBrush = null;

@@ -9,52 +9,52 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal sealed class CommandInfo
 	{
-		internal int[] lastVariable;
-		internal int valuesPosition;
+		internal int[] bits;
+		internal int size;
 		internal CommandInfo(int size)
 		{
 			if (size < 1)
 			{
 				throw new ArgumentException("Array size must be greater than 1.");
 			}
-			valuesPosition = size;
-			this.lastVariable = CreateArray(size);
+			this.size = size;
+			this.bits = CreateArray(size);
 		}
-		internal int SearchPlugin()
+		internal int GetSize()
 		{
-			return valuesPosition;
+			return size;
 		}
-		internal bool SearchPartition(int index)
+		internal bool Get(int index)
 		{
-			return (this.lastVariable[index >> 5] & 1 << (index & 31)) != 0;
+			return (this.bits[index >> 5] & 1 << (index & 31)) != 0;
 		}
-		internal void UpdateAspect(int index)
+		internal void Set(int index)
 		{
-			this.lastVariable[index >> 5] |= 1 << (index & 31);
+			this.bits[index >> 5] |= 1 << (index & 31);
 		}
-		internal void CopyStream(int index)
+		internal void Flip(int index)
 		{
-			this.lastVariable[index >> 5] ^= 1 << (index & 31);
+			this.bits[index >> 5] ^= 1 << (index & 31);
 		}
 		/// <summary>
 		/// Overwrites the whole 32-bit word that holds index.
 		/// </summary>
-		internal void CopyAction(int index, int value)
+		internal void SetBulk(int index, int value)
 		{
-			this.lastVariable[index >> 5] = value;
+			this.bits[index >> 5] = value;
 		}
-		internal void SplitControl()
+		internal void Clear()
 		{
-			for (int length = lastVariable.Length, i = 0; i < length; i++)
+			for (int length = bits.Length, i = 0; i < length; i++)
 			{
-				lastVariable[i] = 0;
+				bits[i] = 0;
 			}
 		}
 		/// <summary>
 		/// True when every bit in [start, end) equals value; an empty range is true. Example: start
 		/// 3, end 8 tests bits 3 to 7 of word 0.
 		/// </summary>
-		internal bool QuoteResource(int start, int end, bool value)
+		internal bool IsRange(int start, int end, bool value)
 		{
 			if (end < start)
 			{
@@ -84,31 +84,31 @@ namespace Mivoza.Pdf.NetStandard
 						mask |= 1 << j;
 					}
 				}
-				if ((this.lastVariable[i] & mask) != ((value) ? mask : 0))
+				if ((this.bits[i] & mask) != ((value) ? mask : 0))
 				{
 					return false;
 				}
 			}
 			return true;
 		}
-		internal int[] SplitQueue()
+		internal int[] GetBitArray()
 		{
-			return lastVariable;
+			return bits;
 		}
 		/// <summary>
-		/// Reverses the first valuesPosition bits; bits past that in the last word end up cleared.
+		/// Reverses the first size bits; bits past that in the last word end up cleared.
 		/// </summary>
-		internal void PublishServer()
+		internal void Reverse()
 		{
-			int[] reversed = new int[lastVariable.Length];
-			for (int size = valuesPosition, i = 0; i < size; i++)
+			int[] reversed = new int[bits.Length];
+			for (int size = this.size, i = 0; i < size; i++)
 			{
-				if (SearchPartition(size - i - 1))
+				if (Get(size - i - 1))
 				{
 					reversed[i >> 5] |= 1 << (i & 31);
 				}
 			}
-			lastVariable = reversed;
+			bits = reversed;
 		}
 		private static int[] CreateArray(int size)
 		{
@@ -121,17 +121,17 @@ namespace Mivoza.Pdf.NetStandard
 			return new int[length];
 		}
 
-		public string BuildBuilder()
+		public string ToBitString()
 		{
-			StringBuilder stringBuilder = new StringBuilder(valuesPosition);
-			for (int i = 0; i < valuesPosition; i++)
+			StringBuilder stringBuilder = new StringBuilder(size);
+			for (int i = 0; i < size; i++)
 			{
 				// A space before every group of 8 bits; X is set, '.' is clear.
 				if ((i & 7) == 0)
 				{
 					stringBuilder.Append(' ');
 				}
-				char value = ((!SearchPartition(i)) ? '.' : 'X');
+				char value = ((!Get(i)) ? '.' : 'X');
 				stringBuilder.Append(value);
 			}
 			return stringBuilder.ToString();

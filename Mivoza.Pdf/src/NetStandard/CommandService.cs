@@ -28,13 +28,13 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Properties...
 
-		internal Dictionary<int, double> PrintProject
+		internal Dictionary<int, double> Widths
 		{
 			get { return widths;  }
 			set { widths = value; }
 		}
 
-		internal double NavigateAspect
+		internal double DefaultWidth
 		{
 			get { return defaultWidth;  }
 			set { defaultWidth = value; }

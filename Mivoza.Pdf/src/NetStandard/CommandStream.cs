@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Maps each signed byte to the unsigned byte with the same bit pattern, so -1 becomes 255
 		/// and 127 stays 127. A null input gives null, not an empty array.
 		/// </summary>
-		internal static byte[] RebuildControl(sbyte[] values)
+		internal static byte[] ToUnsignedBytes(sbyte[] values)
 		{
 			byte[] result = null;
 			if (values != null)
@@ -30,12 +30,12 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		internal static byte[] RebuildControl(string text)
+		internal static byte[] GetUtf8Bytes(string text)
 		{
 			return Encoding.UTF8.GetBytes(text);
 		}
 
-		internal static char[] UpdateRegistry(byte[] bytes)
+		internal static char[] GetUtf8Chars(byte[] bytes)
 		{
 			return Encoding.UTF8.GetChars(bytes);
 		}
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Logical (unsigned) right shift on a signed int. For negative values the added term
 		/// restores the bits that the arithmetic shift filled with ones.
 		/// </summary>
-		internal static int BuildBuilder(int value, int shift)
+		internal static int UnsignedShiftRight(int value, int shift)
 		{
 			int result;
 			if (value >= 0)
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		internal static long BuildBuilder(long value, int shift)
+		internal static long UnsignedShiftRight(long value, int shift)
 		{
 			long result;
 			if (value >= 0L)
@@ -82,9 +82,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// Splits text into tokens separated by delimiter characters. Delimiters are never returned
 		/// as tokens, because _returnDelimiters is always false.
 		/// </summary>
-		internal class SelectionQueue : IEnumerator
+		internal class StringTokenizer : IEnumerator
 		{
-			internal SelectionQueue(string text)
+			internal StringTokenizer(string text)
 			{
 				this._chars = text.ToCharArray();
 				_returnDelimiters = false;
@@ -92,49 +92,49 @@ namespace Mivoza.Pdf.NetStandard
 
 			bool IEnumerator.MoveNext()
 			{
-				return this.SplitControl();
+				return this.HasMoreElements();
 			}
 
 			void IEnumerator.Reset()
 			{
-				this.QuoteResource();
+				this.Reset();
 			}
 
 			object IEnumerator.Current
 			{
 				get
 				{
-					return this.CopyAction;
+					return this.NextElement;
 				}
 			}
 
-			internal object CopyAction
+			internal object NextElement
 			{
 				get
 				{
-					return this.SplitQueue();
+					return this.NextToken();
 				}
 			}
 
-			internal bool SplitControl()
+			internal bool HasMoreElements()
 			{
-				return this.PublishServer();
+				return this.HasMoreTokens();
 			}
 
-			internal void QuoteResource()
+			internal void Reset()
 			{
 			}
 
-			internal string SplitQueue()
+			internal string NextToken()
 			{
-				return this.SplitQueue(_delimiters);
+				return this.NextToken(_delimiters);
 			}
 
-			internal string SplitQueue(string delimiters)
+			internal string NextToken(string delimiters)
 			{
 				// The delimiter set passed here stays in effect for later calls that pass no set.
 				_delimiters = delimiters;
-				// Running past the end throws ArgumentOutOfRangeException. PublishServer relies on
+				// Running past the end throws ArgumentOutOfRangeException. HasMoreTokens relies on
 				// that exception to report whether a token is left.
 				if (_position == this._chars.Length)
 				{
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				if (Array.IndexOf<char>(delimiters.ToCharArray(), this._chars[_position]) == -1 || !_returnDelimiters)
 				{
-					return this.SplitQueue(delimiters.ToCharArray());
+					return this.ReadToken(delimiters.ToCharArray());
 				}
 				return this._chars[_position++].ToString();
 			}
@@ -151,13 +151,13 @@ namespace Mivoza.Pdf.NetStandard
 			/// Looks ahead without consuming: the position is restored in finally whether or not a
 			/// token was found.
 			/// </summary>
-			internal bool PublishServer()
+			internal bool HasMoreTokens()
 			{
 				bool result;
 				long position = _position;
 				try
 				{
-					this.SplitQueue();
+					this.NextToken();
 					result = true;
 				}
 				catch (ArgumentOutOfRangeException)
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.NetStandard
 				return result;
 			}
 
-			private string SplitQueue(char[] delimiters)
+			private string ReadToken(char[] delimiters)
 			{
 				string text = "";
 				long start = _position;

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal static class CompatibilityDecompositionIndex
 	{
-		internal static readonly int[] lastVariable = Build();
+		internal static readonly int[] entries = Build();
 
 		private static int[] Build()
 		{

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The decomposition of characters[i].
 		/// </summary>
-		internal static readonly string[] lastVariable;
+		internal static readonly string[] decompositionStrings;
 
 		static CompatibilityDecompositions()
 		{
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 			characters = codes.ToArray();
-			lastVariable = decompositions.ToArray();
+			decompositionStrings = decompositions.ToArray();
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Depth-first walk from this dictionary that returns, in visit order, the containers whose
         /// ProcessObject accepts the context.
         /// </summary>
-        internal LinkedList<IIndirectObject> RebuildReference(PdfSaveContext lastVariable)
+        internal LinkedList<IIndirectObject> CollectObjects(PdfSaveContext lastVariable)
         {
             Stack<PdfCosObject> stack = new Stack<PdfCosObject>();
             stack.Push(this);
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Collects every container reachable from this dictionary. The dictionary serves as a
         /// visited set, so shared objects and cycles are handled once.
         /// </summary>
-        internal Dictionary<IIndirectObject, bool> RebuildReference()
+        internal Dictionary<IIndirectObject, bool> CollectReachableObjects()
         {
             Stack<PdfCosObject> stack = new Stack<PdfCosObject>();
             stack.Push(this);
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Collects the objects reachable from the given page dictionary without stepping into
         /// other Page or Pages nodes.
         /// </summary>
-        internal Dictionary<IIndirectObject, bool> InsertCommand(PdfCosDictionary lastVariable)
+        internal Dictionary<IIndirectObject, bool> CollectPageObjects(PdfCosDictionary lastVariable)
         {
             Stack<PdfCosObject> stack = new Stack<PdfCosObject>();
             stack.Push(lastVariable);

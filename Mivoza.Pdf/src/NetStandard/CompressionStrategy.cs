@@ -5,8 +5,8 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal enum CompressionStrategy
 	{
-		lastVariable = 0,
-		valuesPosition = 1,
-		variableCache = 2
+		Default = 0,
+		Filtered = 1,
+		HuffmanOnly = 2
 	}
 }

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
 
-        internal char TestStream
+        internal char Character
         {
             get { return character; }
             set { character = value; }

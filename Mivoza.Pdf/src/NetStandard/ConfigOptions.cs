@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         ///     Returns cos dictionary.
         /// </summary>
-        internal PdfCosDictionary ConnectPage
+        internal PdfCosDictionary TreeDictionary
         {
             get
             {
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         /// <param name="key">The key.</param>
         /// <param name="value">The value.</param>
-        internal void CloseAspect(int key, PdfCosObject value)
+        internal void Add(int key, PdfCosObject value)
         {
             // A root that holds Nums directly is a single flat leaf, so no limits need to be kept
             // current.
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
         ///     Removes the key-value pair with the specified key from the structure.
         /// </summary>
         /// <param name="key">The key.</param>
-        internal void ProcessView(int key)
+        internal void Remove(int key)
         {
             if (this.treeDictionary[PdfNames.Nums] != null)
             {
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
         ///     Returns the structure object at the specified index.
         /// </summary>
         /// <param name="key">The index.</param>
-        internal PdfCosObject RebuildPath(int key)
+        internal PdfCosObject Get(int key)
         {
             PdfCosObject result = null;
             if (this.treeDictionary[PdfNames.Nums] != null)

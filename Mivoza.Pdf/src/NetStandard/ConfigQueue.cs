@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
 
 	internal class ConfigQueue : PdfFontMetrics
 	{
-		private int[] logList;
+		private int[] widths;
 
 		internal ConfigQueue(
 			string fontFamily,
@@ -30,27 +30,27 @@ namespace Mivoza.Pdf.NetStandard
 				fontMaxWidth,
 				fontBBox)
 		{
-			logList = new int[256];
+			widths = new int[256];
 		}
 
-		internal int[] ToggleDatabase
+		internal int[] Widths
 		{
 			get
 			{
-				return logList;
+				return widths;
 			}
 			set
 			{
-				logList = value;
+				widths = value;
 			}
 		}
 
 		internal override int ShowServer(int unicodeValue)
 		{
 			int charWidth = 0;
-			if (unicodeValue >= 0 && unicodeValue < logList.Length)
+			if (unicodeValue >= 0 && unicodeValue < widths.Length)
 			{
-				charWidth = logList[unicodeValue];
+				charWidth = widths[unicodeValue];
 			}
 
 			return charWidth;

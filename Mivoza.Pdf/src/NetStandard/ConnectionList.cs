@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
             imageData = new PdfBlockStream();
         }
 
-        internal int LoadMemory
+        internal int Width
         {
             get
             {
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int LoadResource
+        internal int Height
         {
             get
             {
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal bool IncreaseAssembly(Stream stream)
+        internal bool Read(Stream stream)
         {
             LittleEndianFontDataReader reader = new LittleEndianFontDataReader(stream);
 
@@ -114,15 +114,15 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        internal PdfCosStream RemoveTextFile(bool flag)
+        internal PdfCosStream CreateImageStream(bool flag)
         {
             PdfCosStream buffer = new PdfCosStream();
 
             buffer[PdfNames.Filter] = PdfNames.FlateDecode;
             buffer[PdfNames.Subtype] = PdfNames.Image;
 
-            buffer[PdfNames.Width] = new PdfCosNumber(LoadMemory);
-            buffer[PdfNames.Height] = new PdfCosNumber(LoadResource);
+            buffer[PdfNames.Width] = new PdfCosNumber(Width);
+            buffer[PdfNames.Height] = new PdfCosNumber(Height);
             buffer[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
             buffer.InternalStream = PdfStreamFilters.CloneServer(DecodeImageData());
 

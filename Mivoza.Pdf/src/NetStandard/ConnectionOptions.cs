@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		private static int CheckDialog(int a, int b, int[] log, int[] alogtable, int fieldSize)
+		private static int Multiply(int a, int b, int[] log, int[] alogtable, int fieldSize)
 		{
 			if (a == 0 || b == 0)
 				return 0;
@@ -28,9 +28,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <param name="fieldSize">Finite field size.</param>
 		/// <param name="primitivePolynomial">Finite field primitive polynomial.</param>
 		/// <returns>Error correction bytes.</returns>
-		public static byte[] OpenDockingPane(byte[] message, int correctionSize, int fieldSize, int primitivePolynomial)
+		public static byte[] ComputeErrorCorrection(byte[] message, int correctionSize, int fieldSize, int primitivePolynomial)
 		{
-			return OpenDockingPane(message, message.Length, correctionSize, fieldSize, primitivePolynomial);
+			return ComputeErrorCorrection(message, message.Length, correctionSize, fieldSize, primitivePolynomial);
 		}
 
 		/// <summary>
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <param name="fieldSize">Finite field size.</param>
 		/// <param name="primitivePolynomial">Finite field primitive polynomial.</param>
 		/// <returns>Error correction bytes.</returns>
-		public static byte[] OpenDockingPane(byte[] data, int messageLength, int correctionSize, int fieldSize, int primitivePolynomial)
+		public static byte[] ComputeErrorCorrection(byte[] data, int messageLength, int correctionSize, int fieldSize, int primitivePolynomial)
 		{
 			int[] log = new int[fieldSize];
 			int[] alogtable = new int[fieldSize];
@@ -72,10 +72,10 @@ namespace Mivoza.Pdf.NetStandard
 
 				for (int j = i - 1; j >= 1; --j)
 				{
-					generator[j] = generator[j - 1] ^ CheckDialog(generator[j], alogtable[i], log, alogtable, fieldSize);
+					generator[j] = generator[j - 1] ^ Multiply(generator[j], alogtable[i], log, alogtable, fieldSize);
 				}
 
-				generator[0] = CheckDialog(generator[0], alogtable[i], log, alogtable, fieldSize);
+				generator[0] = Multiply(generator[0], alogtable[i], log, alogtable, fieldSize);
 			}
 
 			byte[] result = new byte[correctionSize + 1];
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				for (int j = 0; j < correctionSize; ++j)
 				{
-					result[j] = (byte)(result[j + 1] ^ CheckDialog(value, generator[correctionSize - j - 1], log, alogtable, fieldSize));
+					result[j] = (byte)(result[j + 1] ^ Multiply(value, generator[correctionSize - j - 1], log, alogtable, fieldSize));
 				}
 			}
 
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <param name="fieldSize">Finite field size.</param>
 		/// <param name="primitivePolynomial">Finite field primitive polynomial.</param>
 		/// <returns>Error correction values.</returns>
-		public static short[] OpenDockingPane(short[] data, int messageLength, int correctionSize, int fieldSize, int primitivePolynomial)
+		public static short[] ComputeErrorCorrection(short[] data, int messageLength, int correctionSize, int fieldSize, int primitivePolynomial)
 		{
 			int[] log = new int[fieldSize];
 			int[] alogtable = new int[fieldSize];
@@ -132,10 +132,10 @@ namespace Mivoza.Pdf.NetStandard
 
 				for (int j = i - 1; j >= 1; --j)
 				{
-					generator[j] = generator[j - 1] ^ CheckDialog(generator[j], alogtable[i], log, alogtable, fieldSize);
+					generator[j] = generator[j - 1] ^ Multiply(generator[j], alogtable[i], log, alogtable, fieldSize);
 				}
 
-				generator[0] = CheckDialog(generator[0], alogtable[i], log, alogtable, fieldSize);
+				generator[0] = Multiply(generator[0], alogtable[i], log, alogtable, fieldSize);
 			}
 
 			short[] result = new short[correctionSize + 1];
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				for (int j = 0; j < correctionSize; ++j)
 				{
-					result[j] = (short)(result[j + 1] ^ CheckDialog(value, generator[correctionSize - j - 1], log, alogtable, fieldSize));
+					result[j] = (short)(result[j + 1] ^ Multiply(value, generator[correctionSize - j - 1], log, alogtable, fieldSize));
 				}
 			}
 

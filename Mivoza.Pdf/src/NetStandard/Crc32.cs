@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Running CRC-32 (ISO 3309, as PNG chunks carry it) of the bytes passed to SplitQueue.
+	/// Running CRC-32 (ISO 3309, as PNG chunks carry it) of the bytes passed to Update.
 	/// </summary>
 	internal class Crc32
 	{
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Adds count bytes of buffer from offset.
 		/// </summary>
-		internal void SplitQueue(byte[] buffer, int offset, int count)
+		internal void Update(byte[] buffer, int offset, int count)
 		{
 			uint value = crc;
 			for (int i = offset; i < offset + count; i++)
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The CRC of the bytes added so far.
 		/// </summary>
-		internal int CopyAction
+		internal int Value
 		{
 			get { return (int)(crc ^ 0xFFFFFFFF); }
 		}

@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.NetStandard
 					case "/CCF":
 					{
 						CcittFaxFilter vectorAttribute = new CcittFaxFilter(decodeParms[i] as PdfCosDictionary);
-						vectorAttribute.HidePackage(source, target);
+						vectorAttribute.Decode(source, target);
 						decoded = true;
 						break;
 					}

@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal AdobeJapan1Ucs2Encoding()
 		{
 			// The map is loaded once, when the first instance is created.
-			this.cMap = CMap.LoadEmbeded("/Adobe-Japan1-UCS2");
+			this.cMap = CMap.LoadPredefined("/Adobe-Japan1-UCS2");
 		}
 
 		#endregion Constructors
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Internal Methods
 
-		internal override List<PdfTextGlyph> SearchOutline(byte[] bytes)
+		internal override List<PdfTextGlyph> SplitGlyphs(byte[] bytes)
 		{
 			var glyphs = new List<PdfTextGlyph>();
 

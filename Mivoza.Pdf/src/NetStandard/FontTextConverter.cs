@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 			else if (this.encoding is CMapTableEncoding)
 			{
 				CMapTableEncoding builder = (CMapTableEncoding)this.encoding;
-				list.AddRange(builder.SearchOutline(lastVariable));
+				list.AddRange(builder.SplitGlyphs(lastVariable));
 			}
 			else if (this.encoding is ToUnicodeEncoding)
 			{

@@ -31,11 +31,11 @@ namespace Mivoza.Pdf.NetStandard {
         internal bool Read(Stream stream) {
             var reader = new LittleEndianReader(stream);
 
-            imageLeft = reader.SearchPlugin(); //left
-            imageTop = reader.SearchPlugin(); //top
-            imageWidth = reader.SearchPlugin(); //width
-            imageHeight = reader.SearchPlugin(); //height
-            var colorCode = (byte)reader.CopyStream(); //color code local colormap?, interlaced?, sorted?, future, future, size of local colormap
+            imageLeft = reader.ReadUInt16(); //left
+            imageTop = reader.ReadUInt16(); //top
+            imageWidth = reader.ReadUInt16(); //width
+            imageHeight = reader.ReadUInt16(); //height
+            var colorCode = (byte)reader.ReadByte(); //color code local colormap?, interlaced?, sorted?, future, future, size of local colormap
             var localColormap = (colorCode & 128) == 128;
             var colormapSize = 1 << ((colorCode & 7) + 1);
             if (localColormap)

@@ -12,25 +12,25 @@ internal LittleEndianReader(Stream lastVariable)
 {
 this.lastVariable = new byte[8];
 }
-internal override short BuildBuilder()
+internal override short ReadInt16()
 {
-int socketRange = valuesPosition.Read(lastVariable, 0, 2);
+int socketRange = baseStream.Read(lastVariable, 0, 2);
 // The cast wraps sums above 32767, so 0xFE 0xFF gives -2.
 return (short)(lastVariable[0] + (lastVariable[1] * 256));
 }
-internal override ushort SearchPlugin()
+internal override ushort ReadUInt16()
 {
-valuesPosition.Read(lastVariable, 0, 2);
+baseStream.Read(lastVariable, 0, 2);
 return (ushort)(lastVariable[0] + (lastVariable[1] * 256));
 }
-internal override int SearchPartition()
+internal override int ReadInt32()
 {
-int socketRange = valuesPosition.Read(lastVariable, 0, 4);
+int socketRange = baseStream.Read(lastVariable, 0, 4);
 return lastVariable[0] + (lastVariable[1] * 256) + (lastVariable[2] * 256 * 256) + (lastVariable[3] * 256 * 256 * 256);
 }
-internal override uint UpdateAspect()
+internal override uint ReadUInt32()
 {
-int socketRange = valuesPosition.Read(lastVariable, 0, 4);
+int socketRange = baseStream.Read(lastVariable, 0, 4);
 // The 256u factors keep the arithmetic unsigned, so a top byte of 0xFF stays positive.
 return lastVariable[0] + (lastVariable[1] * 256u) + (lastVariable[2] * 256u * 256u) + (lastVariable[3] * 256u * 256u * 256u);
 }

@@ -63,70 +63,70 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			return new PfmHeader
 			{
-				version = reader.SearchPlugin(),
-				size = reader.UpdateAspect(),
-				copyright = reader.SplitControl(60),
-				type = reader.SearchPlugin(),
-				points = reader.SearchPlugin(),
-				vertRes = reader.SearchPlugin(),
-				horizRes = reader.SearchPlugin(),
-				ascent = reader.SearchPlugin(),
-				internalLeading = reader.SearchPlugin(),
-				externalLeading = reader.SearchPlugin(),
-				italic = (byte)reader.CopyStream(),
-				underline = (byte)reader.CopyStream(),
-				strikeOut = (byte)reader.CopyStream(),
-				weight = reader.SearchPlugin(),
-				charSet = (byte)reader.CopyStream(),
-				pixWidth = reader.SearchPlugin(),
-				pixHeight = reader.SearchPlugin(),
-				pitchAndFamily = (byte)reader.CopyStream(),
-				avgWidth = reader.SearchPlugin(),
-				maxWidth = reader.SearchPlugin(),
-				firstChar = (byte)reader.CopyStream(),
-				lastChar = (byte)reader.CopyStream(),
-				defaultChar = (byte)reader.CopyStream(),
-				breakChar = (byte)reader.CopyStream(),
-				widthBytes = reader.SearchPlugin(),
-				device = reader.UpdateAspect(),
-				face = reader.UpdateAspect(),
-				bitsPointer = reader.UpdateAspect(),
-				bitsOffset = reader.UpdateAspect(),
-				sizeFields = reader.SearchPlugin(),
-				extMetricsOffset = reader.UpdateAspect(),
-				extentTable = reader.UpdateAspect(),
-				originTable = reader.UpdateAspect(),
-				pairKernTable = reader.UpdateAspect(),
-				trackKernTable = reader.UpdateAspect(),
-				driverInfo = reader.UpdateAspect()
+				version = reader.ReadUInt16(),
+				size = reader.ReadUInt32(),
+				copyright = reader.ReadBytes(60),
+				type = reader.ReadUInt16(),
+				points = reader.ReadUInt16(),
+				vertRes = reader.ReadUInt16(),
+				horizRes = reader.ReadUInt16(),
+				ascent = reader.ReadUInt16(),
+				internalLeading = reader.ReadUInt16(),
+				externalLeading = reader.ReadUInt16(),
+				italic = (byte)reader.ReadByte(),
+				underline = (byte)reader.ReadByte(),
+				strikeOut = (byte)reader.ReadByte(),
+				weight = reader.ReadUInt16(),
+				charSet = (byte)reader.ReadByte(),
+				pixWidth = reader.ReadUInt16(),
+				pixHeight = reader.ReadUInt16(),
+				pitchAndFamily = (byte)reader.ReadByte(),
+				avgWidth = reader.ReadUInt16(),
+				maxWidth = reader.ReadUInt16(),
+				firstChar = (byte)reader.ReadByte(),
+				lastChar = (byte)reader.ReadByte(),
+				defaultChar = (byte)reader.ReadByte(),
+				breakChar = (byte)reader.ReadByte(),
+				widthBytes = reader.ReadUInt16(),
+				device = reader.ReadUInt32(),
+				face = reader.ReadUInt32(),
+				bitsPointer = reader.ReadUInt32(),
+				bitsOffset = reader.ReadUInt32(),
+				sizeFields = reader.ReadUInt16(),
+				extMetricsOffset = reader.ReadUInt32(),
+				extentTable = reader.ReadUInt32(),
+				originTable = reader.ReadUInt32(),
+				pairKernTable = reader.ReadUInt32(),
+				trackKernTable = reader.ReadUInt32(),
+				driverInfo = reader.ReadUInt32()
 			};
 		}
 
 		private PfmExtendedMetrics ReadExtendedMetrics(BinaryStreamReader reader, long offset)
 		{
-			reader.CopyAction.Seek(offset, SeekOrigin.Begin);
+			reader.BaseStream.Seek(offset, SeekOrigin.Begin);
 			return new PfmExtendedMetrics
 			{
-				numTables = reader.SearchPlugin(),
-				searchVal = reader.SplitControl(12),
-				entrySelector = reader.SearchPlugin(),
-				rangeShift = reader.SearchPlugin(),
-				majorVersion = reader.SearchPlugin(),
-				minorVersion = reader.SearchPlugin(),
-				ascender = reader.BuildBuilder(),
-				descender = reader.BuildBuilder(),
-				linegap = reader.BuildBuilder(),
-				advanceWidthMax = reader.BuildBuilder(),
-				minLeftSideBearing = reader.BuildBuilder(),
-				minRightSideBearing = reader.BuildBuilder(),
-				xMaxExtent = reader.BuildBuilder()
+				numTables = reader.ReadUInt16(),
+				searchVal = reader.ReadBytes(12),
+				entrySelector = reader.ReadUInt16(),
+				rangeShift = reader.ReadUInt16(),
+				majorVersion = reader.ReadUInt16(),
+				minorVersion = reader.ReadUInt16(),
+				ascender = reader.ReadInt16(),
+				descender = reader.ReadInt16(),
+				linegap = reader.ReadInt16(),
+				advanceWidthMax = reader.ReadInt16(),
+				minLeftSideBearing = reader.ReadInt16(),
+				minRightSideBearing = reader.ReadInt16(),
+				xMaxExtent = reader.ReadInt16()
 			};
 		}
 
 		private string ReadFaceName(BinaryStreamReader reader, long offset)
 		{
-			reader.CopyAction.Seek(offset, SeekOrigin.Begin);
-			byte[] buffer = reader.SplitControl(256);
+			reader.BaseStream.Seek(offset, SeekOrigin.Begin);
+			byte[] buffer = reader.ReadBytes(256);
 			int length = 0;
 			while (length < 256 && buffer[length] != 0)
 			{
@@ -138,10 +138,10 @@ namespace Mivoza.Pdf.NetStandard
 		private int[] ReadWidths(BinaryStreamReader reader, long offset, byte firstChar, byte lastChar)
 		{
 			int[] widths = new int[lastChar - firstChar + 1];
-			reader.CopyAction.Seek(offset, SeekOrigin.Begin);
+			reader.BaseStream.Seek(offset, SeekOrigin.Begin);
 			for (int i = 0; i < widths.Length; i++)
 			{
-				widths[i] = reader.SearchPlugin();
+				widths[i] = reader.ReadUInt16();
 			}
 			return widths;
 		}

@@ -46,8 +46,8 @@ internal class PngDecoder
 		bool readChunks = true;
 		while (readChunks)
 		{
-			int chunkLength = reader.SearchPartition();
-			int chunkType = reader.SearchPartition();
+			int chunkLength = reader.ReadInt32();
+			int chunkType = reader.ReadInt32();
 			if (chunkType == 0)
 			{
 				throw new PngDecodeException("Invalid PNG image, missing IEND chunk.");
@@ -71,12 +71,12 @@ internal class PngDecoder
 				{
 				case 1229472850:
 				{
-					width = reader.SearchPartition();
+					width = reader.ReadInt32();
 					decodeParms[PdfNames.Columns] = new PdfCosNumber(width);
-					height = reader.SearchPartition();
-					bitDepth = reader.CopyStream();
+					height = reader.ReadInt32();
+					bitDepth = reader.ReadByte();
 					decodeParms[PdfNames.BitsPerComponent] = new PdfCosNumber(bitDepth);
-					colorType = reader.CopyStream();
+					colorType = reader.ReadByte();
 					switch (colorType)
 					{
 					case 0:
@@ -93,9 +93,9 @@ internal class PngDecoder
 						colors.Value = 4.0;
 						break;
 					}
-					int compressionMethod = reader.CopyStream();
-					reader.CopyStream();
-					interlaceMethod = reader.CopyStream();
+					int compressionMethod = reader.ReadByte();
+					reader.ReadByte();
+					interlaceMethod = reader.ReadByte();
 					break;
 				}
 				case 1347179589:

@@ -8,11 +8,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Ignores the ratio: n elements plus one-module gaps give 2n - 1, so 3 elements give 5.
 		/// </summary>
-		internal override double SearchPlugin(double wideToNarrowRatio)
+		internal override double GetWidth(double wideToNarrowRatio)
 		{
 			double width = 0;
-			if (variableCache != null)
-				width = 2 * variableCache.Length - 1;
+			if (pattern != null)
+				width = 2 * pattern.Length - 1;
 			return width;
 		}
 	}

@@ -132,13 +132,13 @@ namespace Mivoza.Pdf.NetStandard
         private ByteMatrix ToSymbol(int quietLeft, int quietRight, int quietTop, int quietBottom, bool forRendering)
         {
             ByteMatrix symbol = new ByteMatrix(size + quietLeft + quietRight, size + quietTop + quietBottom);
-            symbol.QuoteResource(forRendering ? (sbyte)1 : (sbyte)0);
+            symbol.Clear(forRendering ? (sbyte)1 : (sbyte)0);
             for (int y = 0; y < size; y++)
             {
                 for (int x = 0; x < size; x++)
                 {
                     int dark = modules[y][x];
-                    symbol.SplitControl(x + quietLeft, y + quietTop, forRendering ? 1 - dark : dark);
+                    symbol.Set(x + quietLeft, y + quietTop, forRendering ? 1 - dark : dark);
                 }
             }
             return symbol;

@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// Penalty scores for a candidate mask under the QR mask evaluation rules. Each method reads
-    /// the module rows from CopyAction, with SearchPartition as the row count and UpdateAspect as
+    /// the module rows from GetArray, with SearchPartition as the row count and GetWidth as
     /// the column count.
     /// </summary>
     internal sealed class QrMaskPenalty
@@ -26,11 +26,11 @@ namespace Mivoza.Pdf.NetStandard
         internal static int UpdateRegistry(ByteMatrix symbol)
         {
             int penalty = 0;
-            sbyte[][] modules = symbol.CopyAction();
-            int width = symbol.UpdateAspect();
+            sbyte[][] modules = symbol.GetArray();
+            int width = symbol.GetWidth();
             // Both loops stop one short of the edge because each block also reads row + 1 and col
             // + 1.
-            for (int height = symbol.SearchPartition(), row = 0; row < height - 1; row++)
+            for (int height = symbol.GetHeight(), row = 0; row < height - 1; row++)
             {
                 for (int col = 0; col < width - 1; col++)
                 {
@@ -51,9 +51,9 @@ namespace Mivoza.Pdf.NetStandard
         internal static int BuildBuilder(ByteMatrix symbol)
         {
             int penalty = 0;
-            sbyte[][] modules = symbol.CopyAction();
-            int width = symbol.UpdateAspect();
-            for (int height = symbol.SearchPartition(), row = 0; row < height; row++)
+            sbyte[][] modules = symbol.GetArray();
+            int width = symbol.GetWidth();
+            for (int height = symbol.GetHeight(), row = 0; row < height; row++)
             {
                 for (int col = 0; col < width; col++)
                 {
@@ -80,10 +80,10 @@ namespace Mivoza.Pdf.NetStandard
         internal static int SearchPlugin(ByteMatrix symbol)
         {
             int darkCount = 0;
-            sbyte[][] modules = symbol.CopyAction();
-            int width = symbol.UpdateAspect();
+            sbyte[][] modules = symbol.GetArray();
+            int width = symbol.GetWidth();
             int height, row, col;
-            for (height = symbol.SearchPartition(), row = 0; row < height; row++)
+            for (height = symbol.GetHeight(), row = 0; row < height; row++)
             {
                 for (col = 0; col < width; col++)
                 {
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            int total = symbol.SearchPartition() * symbol.UpdateAspect();
+            int total = symbol.GetHeight() * symbol.GetWidth();
             // The int cast truncates toward zero before Abs, so 57.9% and 42.1% both become 7 and
             // score 10.
             return (System.Math.Abs((int)(darkCount / (double)total * 100 - 50)) / 5) * 10;
@@ -158,9 +158,9 @@ namespace Mivoza.Pdf.NetStandard
             int runLength = 0;
             // -1 never equals a 0 or 1 module, so the first module always starts a run.
             int previous = -1;
-            int outerCount = horizontal ? symbol.SearchPartition() : symbol.UpdateAspect();
-            int innerCount = horizontal ? symbol.UpdateAspect() : symbol.SearchPartition();
-            sbyte[][] modules = symbol.CopyAction();
+            int outerCount = horizontal ? symbol.GetHeight() : symbol.GetWidth();
+            int innerCount = horizontal ? symbol.GetWidth() : symbol.GetHeight();
+            sbyte[][] modules = symbol.GetArray();
             for (int outer = 0; outer < outerCount; outer++)
             {
                 for (int inner = 0; inner < innerCount; inner++)

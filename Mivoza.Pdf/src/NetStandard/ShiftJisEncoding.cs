@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
 		private static Dictionary<int, int> parentColor;
 
 		// Methods
-		internal override List<PdfTextGlyph> SearchOutline(byte[] lastVariable)
+		internal override List<PdfTextGlyph> SplitGlyphs(byte[] lastVariable)
 		{
 			List<PdfTextGlyph> list = new List<PdfTextGlyph>();
 			for (int i = 0; i < lastVariable.Length; i++)

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 					strip = (byte[])strip.Clone();
 					Tiff.ReverseBits(strip, strip.Length);
 				}
-				new CcittFaxDecoder(parameters).SaveOptions(new MemoryStream(strip), result);
+				new CcittFaxDecoder(parameters).Decode(new MemoryStream(strip), result);
 				rowsLeft -= rows;
 			}
 			result.Position = 0;

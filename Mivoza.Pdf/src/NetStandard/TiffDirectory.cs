@@ -121,12 +121,12 @@ namespace Mivoza.Pdf.NetStandard {
                 if (stripOffsets.Length == 1) {
                     stripOffsets[0] = offsetsEntry.UnsignedValue;
                 } else {
-                    long pos = streamReader.CopyAction.Seek(offsetsEntry.UnsignedValue, SeekOrigin.Begin);
+                    long pos = streamReader.BaseStream.Seek(offsetsEntry.UnsignedValue, SeekOrigin.Begin);
                     for (i = 0; i < stripOffsets.Length; i++) {
                         if (offsetsEntry.FieldType == TiffFieldType.Long) {
-                            stripOffsets[i] = streamReader.UpdateAspect();
+                            stripOffsets[i] = streamReader.ReadUInt32();
                         } else {
-                            stripOffsets[i] = streamReader.SearchPlugin();
+                            stripOffsets[i] = streamReader.ReadUInt16();
                         }
                     }
                 }
@@ -138,12 +138,12 @@ namespace Mivoza.Pdf.NetStandard {
                 if (stripByteCounts.Length == 1) {
                     stripByteCounts[0] = bytecountsEntry.UnsignedValue;
                 } else {
-                    long pos = streamReader.CopyAction.Seek(bytecountsEntry.UnsignedValue, SeekOrigin.Begin);
+                    long pos = streamReader.BaseStream.Seek(bytecountsEntry.UnsignedValue, SeekOrigin.Begin);
                     for (i = 0; i < stripByteCounts.Length; i++) {
                         if (bytecountsEntry.FieldType == TiffFieldType.Long) {
-                            stripByteCounts[i] = streamReader.UpdateAspect();
+                            stripByteCounts[i] = streamReader.ReadUInt32();
                         } else {
-                            stripByteCounts[i] = streamReader.SearchPlugin();
+                            stripByteCounts[i] = streamReader.ReadUInt16();
                         }
                     }
                 }
@@ -155,8 +155,8 @@ namespace Mivoza.Pdf.NetStandard {
                         return;
                     }
                     byte[] stripData = new byte[stripByteCounts[i]];
-                    long pos = streamReader.CopyAction.Seek(stripOffsets[i], SeekOrigin.Begin);
-                    if (streamReader.CopyAction.Read(stripData, 0, stripData.Length) != stripData.Length) {
+                    long pos = streamReader.BaseStream.Seek(stripOffsets[i], SeekOrigin.Begin);
+                    if (streamReader.BaseStream.Read(stripData, 0, stripData.Length) != stripData.Length) {
                         return;
                     }
                     tiles.Add(stripData);
@@ -175,12 +175,12 @@ namespace Mivoza.Pdf.NetStandard {
                 if (stripOffsets.Length == 1) {
                     stripOffsets[0] = offsetsEntry.UnsignedValue;
                 } else {
-                    long pos = streamReader.CopyAction.Seek(offsetsEntry.UnsignedValue, SeekOrigin.Begin);
+                    long pos = streamReader.BaseStream.Seek(offsetsEntry.UnsignedValue, SeekOrigin.Begin);
                     for (i = 0; i < stripOffsets.Length; i++) {
                         if (offsetsEntry.FieldType == TiffFieldType.Long) {
-                            stripOffsets[i] = streamReader.UpdateAspect();
+                            stripOffsets[i] = streamReader.ReadUInt32();
                         } else {
-                            stripOffsets[i] = streamReader.SearchPlugin();
+                            stripOffsets[i] = streamReader.ReadUInt16();
                         }
                     }
                 }
@@ -193,12 +193,12 @@ namespace Mivoza.Pdf.NetStandard {
                 if (stripByteCounts.Length == 1) {
                     stripByteCounts[0] = bytecountsEntry.UnsignedValue;
                 } else {
-                    long pos = streamReader.CopyAction.Seek(bytecountsEntry.UnsignedValue, SeekOrigin.Begin);
+                    long pos = streamReader.BaseStream.Seek(bytecountsEntry.UnsignedValue, SeekOrigin.Begin);
                     for (i = 0; i < stripByteCounts.Length; i++) {
                         if (bytecountsEntry.FieldType == TiffFieldType.Long) {
-                            stripByteCounts[i] = streamReader.UpdateAspect();
+                            stripByteCounts[i] = streamReader.ReadUInt32();
                         } else {
-                            stripByteCounts[i] = streamReader.SearchPlugin();
+                            stripByteCounts[i] = streamReader.ReadUInt16();
                         }
                     }
                 }
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.NetStandard {
             }
         }
         private bool IsWithinStream(long offset, long length) {
-            long streamLength = streamReader.CopyAction.Length;
+            long streamLength = streamReader.BaseStream.Length;
             return offset >= 0 && length >= 0 && offset <= streamLength && length <= streamLength - offset;
         }
         private void ReadStrips() {
@@ -224,8 +224,8 @@ namespace Mivoza.Pdf.NetStandard {
             if (stripOffsets != null) {
                 for (int i = 0; i < stripOffsets.Length; i++) {
                     byte[] stripData = new byte[stripByteCounts[i]];
-                    streamReader.CopyAction.Seek(stripOffsets[i], SeekOrigin.Begin);
-                    if (streamReader.CopyAction.Read(stripData, 0, stripData.Length) != stripData.Length) {
+                    streamReader.BaseStream.Seek(stripOffsets[i], SeekOrigin.Begin);
+                    if (streamReader.BaseStream.Read(stripData, 0, stripData.Length) != stripData.Length) {
                         return;
                     }
                     strips.Add(stripData);
@@ -240,20 +240,20 @@ namespace Mivoza.Pdf.NetStandard {
                 }
                 colorMap = new byte[colormapEntry.IntegerValue];
                 int n = colormapEntry.IntegerValue / 3;
-                long pos = streamReader.CopyAction.Seek(colormapEntry.UnsignedValue, SeekOrigin.Begin);
+                long pos = streamReader.BaseStream.Seek(colormapEntry.UnsignedValue, SeekOrigin.Begin);
                 byte[] buffer2 = new byte[2];
                 for (int i = 0; i < n; i++) {
-                    streamReader.CopyAction.Read(buffer2, 0, buffer2.Length);
+                    streamReader.BaseStream.Read(buffer2, 0, buffer2.Length);
                     int v = 256 * buffer2[0] + buffer2[1];
                     colorMap[3 * i] = v > 255 ? (byte)(255 * v / 65535.0 + 0.5) : (byte)v;
                 }
                 for (int i = 0; i < n; i++) {
-                    streamReader.CopyAction.Read(buffer2, 0, buffer2.Length);
+                    streamReader.BaseStream.Read(buffer2, 0, buffer2.Length);
                     int v = 256 * buffer2[0] + buffer2[1];
                     colorMap[3 * i + 1] = v > 255 ? (byte)(255 * v / 65535.0 + 0.5) : (byte)v;
                 }
                 for (int i = 0; i < n; i++) {
-                    int numBytes = streamReader.CopyAction.Read(buffer2, 0, buffer2.Length);
+                    int numBytes = streamReader.BaseStream.Read(buffer2, 0, buffer2.Length);
                     int v = 256 * buffer2[0] + buffer2[1];
                     colorMap[3 * i + 2] = v > 255 ? (byte)(255 * v / 65535.0 + 0.5) : (byte)v;
                 }
@@ -266,13 +266,13 @@ namespace Mivoza.Pdf.NetStandard {
                     bitsPerSample = new uint[1];
                     bitsPerSample[0] = bitspersampleEntry.UnsignedValue;
                 } else {
-                    streamReader.CopyAction.Seek(bitspersampleEntry.UnsignedValue, SeekOrigin.Begin);
+                    streamReader.BaseStream.Seek(bitspersampleEntry.UnsignedValue, SeekOrigin.Begin);
                     bitsPerSample = new uint[bitspersampleEntry.IntegerValue];
                     for (int i = 0; i < bitspersampleEntry.IntegerValue; i++) {
                         if (bitspersampleEntry.FieldType == TiffFieldType.Short) {
-                            bitsPerSample[i] = streamReader.SearchPlugin();
+                            bitsPerSample[i] = streamReader.ReadUInt16();
                         } else {
-                            bitsPerSample[i] = streamReader.UpdateAspect();
+                            bitsPerSample[i] = streamReader.ReadUInt32();
                         }
                     }
                 }
@@ -285,13 +285,13 @@ namespace Mivoza.Pdf.NetStandard {
                     extraSamples = new uint[1];
                     extraSamples[0] = samplevaluesEntry.UnsignedValue;
                 } else {
-                    streamReader.CopyAction.Seek(samplevaluesEntry.UnsignedValue, SeekOrigin.Begin);
+                    streamReader.BaseStream.Seek(samplevaluesEntry.UnsignedValue, SeekOrigin.Begin);
                     extraSamples = new uint[samplevaluesEntry.IntegerValue];
                     for (int i = 0; i < samplevaluesEntry.IntegerValue; i++) {
                         if (samplevaluesEntry.FieldType == TiffFieldType.Short) {
-                            extraSamples[i] = streamReader.SearchPlugin();
+                            extraSamples[i] = streamReader.ReadUInt16();
                         } else {
-                            extraSamples[i] = streamReader.UpdateAspect();
+                            extraSamples[i] = streamReader.ReadUInt32();
                         }
                     }
                 }
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.NetStandard {
             if (!this.deferredLoading) {
                 result = new PdfCosStream();
             } else {
-                result = new DeferredLengthStream(streamReader.CopyAction, (extraSamples != null) ? false : variableLength);
+                result = new DeferredLengthStream(streamReader.BaseStream, (extraSamples != null) ? false : variableLength);
                 ((DeferredLengthStream)result).sessionCollection += WriteImageData;
             }
             result[PdfNames.Subtype] = PdfNames.Image;
@@ -469,9 +469,9 @@ namespace Mivoza.Pdf.NetStandard {
                                 CcittFaxDecoder reader = new CcittFaxDecoder(ccittParameters);
                                 for (int i = 0; i < strips.Count; i++) {
                                     PdfBlockStream result2 = new PdfBlockStream();
-                                    reader.SaveOptions(new PdfMemoryStream(strips[i]), result2);
+                                    reader.Decode(new PdfMemoryStream(strips[i]), result2);
                                     result2.WriteTo(imageData);
-                                    reader.UnregisterDeployment();
+                                    reader.Reset();
                                 }
                                 ccittParameters[PdfNames.Rows] = null;
                             }
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.NetStandard {
             if (pixelMask16bit != null && pixelMask16bit.Length > 0L || (this.deferredLoading && extraSamples != null)) {
                 PdfCosStream sMask = null;
                 if (this.deferredLoading) {
-                    sMask = new DeferredLengthStream(streamReader.CopyAction, variableLength);
+                    sMask = new DeferredLengthStream(streamReader.BaseStream, variableLength);
                     ((DeferredLengthStream)sMask).sessionCollection += WriteAlphaData;
                 } else {
                     sMask = new PdfCosStream();
@@ -790,9 +790,9 @@ namespace Mivoza.Pdf.NetStandard {
                                 long ret = lastVariable.Seek(stripOffsets[i], SeekOrigin.Begin);
                                 SubStream inStream = new SubStream(lastVariable, stripByteCounts[i]);
                                 PdfBlockStream result = new PdfBlockStream();
-                                reader2.SaveOptions(inStream, result);
+                                reader2.Decode(inStream, result);
                                 result.WriteTo(imageData);
-                                reader2.UnregisterDeployment();
+                                reader2.Reset();
                             }
                             ccittParameters[PdfNames.Rows] = null;
                         }

@@ -44,20 +44,20 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Mivoza.Pdf.Imaging.Tiff.TiffDecodeException("Invalid TIFF marker, unknown byte order");
 			}
-			int marker = reader.SearchPlugin();
+			int marker = reader.ReadUInt16();
 			if (marker != 42)
 			{
 				throw new Mivoza.Pdf.Imaging.Tiff.TiffDecodeException($"Invalid TIFF marker, expected value 42, actual value: {marker}");
 			}
 			while (true)
 			{
-				uint nextOffset = reader.UpdateAspect();
+				uint nextOffset = reader.ReadUInt32();
 				if (nextOffset == 0 || baseOffset + nextOffset >= stream.Length)
 				{
 					break;
 				}
 				stream.Seek(baseOffset + nextOffset, SeekOrigin.Begin);
-				int entryCount = (short)reader.SearchPlugin();
+				int entryCount = (short)reader.ReadUInt16();
 				if (entryCount < 0)
 				{
 					break;
@@ -82,22 +82,22 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private static TiffIfdEntry ReadEntry(BinaryStreamReader reader, long baseOffset)
 		{
-			ushort tag = reader.SearchPlugin();
+			ushort tag = reader.ReadUInt16();
 			if (tag == 0)
 			{
 				return null;
 			}
-			TiffFieldType type = (TiffFieldType)reader.SearchPlugin();
-			int count = (int)reader.UpdateAspect();
+			TiffFieldType type = (TiffFieldType)reader.ReadUInt16();
+			int count = (int)reader.ReadUInt32();
 			uint value;
 			if (type == TiffFieldType.Short && count == 1)
 			{
-				value = reader.SearchPlugin();
-				reader.SearchPlugin();
+				value = reader.ReadUInt16();
+				reader.ReadUInt16();
 			}
 			else
 			{
-				value = reader.UpdateAspect();
+				value = reader.ReadUInt32();
 			}
 			TiffIfdEntry entry = new TiffIfdEntry();
 			entry.Tag = (TiffTagNumber)tag;
@@ -106,11 +106,11 @@ namespace Mivoza.Pdf.NetStandard
 			entry.IntegerValue = count;
 			if (type == TiffFieldType.Rational)
 			{
-				long position = reader.CopyAction.Position;
-				reader.CopyAction.Seek(baseOffset + value, SeekOrigin.Begin);
-				uint numerator = reader.UpdateAspect();
-				uint denominator = reader.UpdateAspect();
-				reader.CopyAction.Position = position;
+				long position = reader.BaseStream.Position;
+				reader.BaseStream.Seek(baseOffset + value, SeekOrigin.Begin);
+				uint numerator = reader.ReadUInt32();
+				uint denominator = reader.ReadUInt32();
+				reader.BaseStream.Position = position;
 				if (denominator != 0)
 				{
 					entry.DoubleValue = (double)numerator / denominator;

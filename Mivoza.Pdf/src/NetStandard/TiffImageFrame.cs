@@ -715,9 +715,9 @@ namespace Mivoza.Pdf.NetStandard
                                 for (int a = 0; a < _strips.Count; ++a)
                                 {
                                     PdfBlockStream decodedStripStrem = new PdfBlockStream();
-                                    embeddedImageDecoder.HidePackage(new MemoryStream(_strips[a]), decodedStripStrem);
+                                    embeddedImageDecoder.Decode(new MemoryStream(_strips[a]), decodedStripStrem);
                                     decodedStripStrem.WriteTo(inputStream);
-                                    embeddedImageDecoder.ReduceDrive();
+                                    embeddedImageDecoder.Reset();
                                 }
                                 noCompressionParms[PdfNames.Rows] = null;
                             }
@@ -1128,7 +1128,7 @@ namespace Mivoza.Pdf.NetStandard
                             StreamSlice dds = new StreamSlice(stream, _rstripByteCount[a]);
 
                             outputStream.SetLength(0, false);
-                            embeddedImageDecoder.HidePackage(dds, inputStream);
+                            embeddedImageDecoder.Decode(dds, inputStream);
                             inputStream.WriteTo(outputStream);
                         }
 

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        result.Append(CompatibilityDecompositions.lastVariable[decompositionIndex]);
+                        result.Append(CompatibilityDecompositions.decompositionStrings[decompositionIndex]);
                     }
                 }
                 position++;
@@ -105,15 +105,15 @@ namespace Mivoza.Pdf.NetStandard
         private static int FindDecompositionIndex(char character)
         {
             var low = 0;
-            var high = CompatibilityDecompositionIndex.lastVariable.Length / 2;
+            var high = CompatibilityDecompositionIndex.entries.Length / 2;
             while (true)
             {
                 var middle = (low + high) / 2;
-                int key = CompatibilityDecompositionIndex.lastVariable[middle * 2];
+                int key = CompatibilityDecompositionIndex.entries[middle * 2];
 
                 if (character == key)
                 {
-                    return CompatibilityDecompositionIndex.lastVariable[middle * 2 + 1];
+                    return CompatibilityDecompositionIndex.entries[middle * 2 + 1];
                 }
                 if (middle == low)
                 {
@@ -136,8 +136,8 @@ namespace Mivoza.Pdf.NetStandard
             // it. A page index of -1 means every character on that page has class 0.
             var page = character >> 8;
             var offset = character & 255;
-            var pageIndex = CanonicalCombiningClasses.valuesPosition[page];
-            return pageIndex > -1 ? CanonicalCombiningClasses.lastVariable[pageIndex, offset] : 0;
+            var pageIndex = CanonicalCombiningClasses.pageRows[page];
+            return pageIndex > -1 ? CanonicalCombiningClasses.combiningClasses[pageIndex, offset] : 0;
         }
         
         private static void ReorderCombiningMarks(System.Text.StringBuilder text)
@@ -184,16 +184,16 @@ namespace Mivoza.Pdf.NetStandard
         private static int GetCompositionIndex(char character)
         {
             // Characters whose page lies past the table have no composition data.
-            if (character >> 8 >= CanonicalCompositions.parentColor.Length)
+            if (character >> 8 >= CanonicalCompositions.pageIndexes.Length)
             {
                 return -1;
             }
-            var pageIndex = CanonicalCompositions.parentColor[character >> 8];
+            var pageIndex = CanonicalCompositions.pageIndexes[character >> 8];
             if (pageIndex == -1)
             {
                 return -1;
             }
-            return CanonicalCompositions.nodePosition[pageIndex, character & 255];
+            return CanonicalCompositions.characterIndexes[pageIndex, character & 255];
         }
 
         private static int ComposePair(char first, char second)
@@ -204,33 +204,33 @@ namespace Mivoza.Pdf.NetStandard
                 return hangul;
             }
 
-            // Index ranges split characters into groups: below variableLength are firsts with a
-            // row of partners, up to userDataID are seconds, up to categoryDisposed are firsts
+            // Index ranges split characters into groups: below firstColumnIndex are firsts with a
+            // row of partners, up to firstSingleFirstIndex are seconds, up to firstSingleSecondIndex are firsts
             // with a single partner, and from there on are seconds with a single partner.
             var left = GetCompositionIndex(first);
-            if (left >= CanonicalCompositions.userDataID && left < CanonicalCompositions.categoryDisposed)
+            if (left >= CanonicalCompositions.firstSingleFirstIndex && left < CanonicalCompositions.firstSingleSecondIndex)
             {
-                if (second == CanonicalCompositions.valuesPosition[left - CanonicalCompositions.userDataID, 0])
+                if (second == CanonicalCompositions.singleFirstPairs[left - CanonicalCompositions.firstSingleFirstIndex, 0])
                 {
-                    return CanonicalCompositions.valuesPosition[left - CanonicalCompositions.userDataID, 1];
+                    return CanonicalCompositions.singleFirstPairs[left - CanonicalCompositions.firstSingleFirstIndex, 1];
                 }
                 return -1;
             }
             var right = GetCompositionIndex(second);
-            if (right >= CanonicalCompositions.categoryDisposed)
+            if (right >= CanonicalCompositions.firstSingleSecondIndex)
             {
-                if (first == CanonicalCompositions.variableCache[right - CanonicalCompositions.categoryDisposed, 0])
+                if (first == CanonicalCompositions.singleSecondPairs[right - CanonicalCompositions.firstSingleSecondIndex, 0])
                 {
-                    return CanonicalCompositions.variableCache[right - CanonicalCompositions.categoryDisposed, 1];
+                    return CanonicalCompositions.singleSecondPairs[right - CanonicalCompositions.firstSingleSecondIndex, 1];
                 }
                 return -1;
             }
 
-            if ((left >= 0 && left < CanonicalCompositions.variableLength && right >= CanonicalCompositions.variableLength &&
-                right < CanonicalCompositions.userDataID))
+            if ((left >= 0 && left < CanonicalCompositions.firstColumnIndex && right >= CanonicalCompositions.firstColumnIndex &&
+                right < CanonicalCompositions.firstSingleFirstIndex))
             {
-                var compositions = CanonicalCompositions.lastVariable[left];
-                var column = right - CanonicalCompositions.variableLength;
+                var compositions = CanonicalCompositions.composites[left];
+                var column = right - CanonicalCompositions.firstColumnIndex;
 
                 if (column < compositions.Length)
                 {

@@ -480,15 +480,15 @@ namespace Mivoza.Pdf.Utilities
                     else if (baseKids == null && kids == null)
                     {
                         // Neither side has kids: each field is first given a kid array by
-                        // RebuildControl, then the incoming widgets are appended after the
+                        // SplitFieldAndWidget, then the incoming widgets are appended after the
                         // existing ones. Both rebuilds must happen before the kids are read back,
                         // since the arrays do not exist until then.
-                        AcroFormHelper.RebuildControl(fieldToMerge);
+                        AcroFormHelper.SplitFieldAndWidget(fieldToMerge);
                         // The page's /Annots still point at the field dictionary itself; after the
                         // rebuild the page must point at the new kid instead, or the widget would
                         // be listed by the old object.
                         ReplaceFieldWidgetAnnotation(fieldToMerge);
-                        AcroFormHelper.RebuildControl(baseField);
+                        AcroFormHelper.SplitFieldAndWidget(baseField);
                         ReplaceFieldWidgetAnnotation(baseField);
                         baseKids = baseField[PdfNames.Kids] as PdfCosArray;
                         kids = fieldToMerge[PdfNames.Kids] as PdfCosArray;
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Utilities
                     {
                         // Only the incoming field lacks kids, so only it is rebuilt; the existing
                         // kid array receives its widget.
-                        AcroFormHelper.RebuildControl(baseField);
+                        AcroFormHelper.SplitFieldAndWidget(baseField);
                         ReplaceFieldWidgetAnnotation(baseField);
                         baseKids = baseField[PdfNames.Kids] as PdfCosArray;
                         kids.AddRange(baseKids);
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Utilities
                     {
                         // Only the existing field lacks kids, so it is rebuilt and the incoming
                         // kids are appended to its new array.
-                        AcroFormHelper.RebuildControl(fieldToMerge);
+                        AcroFormHelper.SplitFieldAndWidget(fieldToMerge);
                         ReplaceFieldWidgetAnnotation(fieldToMerge);
                         kids = fieldToMerge[PdfNames.Kids] as PdfCosArray;
                         kids.AddRange(baseKids);
@@ -525,7 +525,7 @@ namespace Mivoza.Pdf.Utilities
 
         private void ReplaceFieldWidgetAnnotation(PdfCosDictionary baseField)
         {
-            // Assumes RebuildControl left at least one kid; an empty or missing /Kids here throws.
+            // Assumes SplitFieldAndWidget left at least one kid; an empty or missing /Kids here throws.
             var baseKid = ((baseField[PdfNames.Kids] as PdfCosArray)[0] as PdfCosDictionary);
             var baseKidPage = baseKid[PdfNames.P] as PdfCosDictionary;
 

@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Core.Filters
                 {
                     var faxFilter = new CcittFaxDecoder(decodeParams[index] as PdfCosDictionary);
 
-                    result = faxFilter.SaveOptions(result);
+                    result = faxFilter.Decode(result);
                 }
                 else if (filterName == "/JBIG2Decode" || filterName == "/JBIG2")
                     try
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Core.Filters
                 {
                     var faxFilter = new CcittFaxDecoder(lastParams);
 
-                    faxFilter.SaveOptions(decoded, image);
+                    faxFilter.Decode(decoded, image);
                 }
                 else if (filterName == "/JBIG2Decode" || filterName == "/JBIG2")
                 {

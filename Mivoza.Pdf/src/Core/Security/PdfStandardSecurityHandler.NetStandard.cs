@@ -705,10 +705,10 @@ namespace Mivoza.Pdf.Core.Security
 				Buffer.BlockCopy(k, 0, aesKey, 0, 16);
 				Buffer.BlockCopy(k, 16, aesIv, 0, 16);
 				AesCbcCipher cipher = new AesCbcCipher();
-				cipher.CopyAction(encrypt: true, aesIv, aesKey);
+				cipher.Init(encrypt: true, aesIv, aesKey);
 				for (position = 0; position < length; position += 16)
 				{
-					cipher.SplitQueue(buffer, position, encrypted, position);
+					cipher.ProcessBlock(buffer, position, encrypted, position);
 				}
 				int sum = 0;
 				for (int m = 0; m < 16; m++)

@@ -131,9 +131,9 @@ public class GifDecoder
 
 	private void ReadScreenDescriptor(LittleEndianReader source)
 	{
-		screenWidth = source.SearchPlugin();
-		screenHeight = source.SearchPlugin();
-		byte flags = (byte)source.CopyStream();
+		screenWidth = source.ReadUInt16();
+		screenHeight = source.ReadUInt16();
+		byte flags = (byte)source.ReadByte();
 		bool hasGlobalColorTable = (flags & 0x80) == 128;
 		int colorCount = 1 << (flags & 7) + 1;
 		if (hasGlobalColorTable)
@@ -141,7 +141,7 @@ public class GifDecoder
 			globalColorTable = new byte[3 * colorCount];
 		}
 		colorResolution = (byte)(((flags >> 4) & 7) + 1);
-		int backgroundColorIndex = source.CopyStream();
-		int pixelAspectRatio = source.CopyStream();
+		int backgroundColorIndex = source.ReadByte();
+		int pixelAspectRatio = source.ReadByte();
 	}
 }

@@ -89,12 +89,12 @@ public class PngEncoder : ImageEncoder
 			output.Write(chunkData, 0, chunkData.Length);
 		}
 		Crc32 crc = new Crc32();
-		crc.SplitQueue(chunkType, 0, chunkType.Length);
+		crc.Update(chunkType, 0, chunkType.Length);
 		if (chunkData != null)
 		{
-			crc.SplitQueue(chunkData, 0, chunkData.Length);
+			crc.Update(chunkData, 0, chunkData.Length);
 		}
-		int crcValue = crc.CopyAction;
+		int crcValue = crc.Value;
 		output.WriteByte((byte)(crcValue >> 24));
 		output.WriteByte((byte)(crcValue >> 16));
 		output.WriteByte((byte)(crcValue >> 8));
@@ -110,10 +110,10 @@ public class PngEncoder : ImageEncoder
 		long dataLength = 0L;
 		byte[] chunkType = new byte[4] { 73, 68, 65, 84 };
 		output.Write(chunkType, 0, chunkType.Length);
-		crc.SplitQueue(chunkType, 0, chunkType.Length);
+		crc.Update(chunkType, 0, chunkType.Length);
 		byte[] zlibHeader = new byte[2] { 120, 156 };
 		output.Write(zlibHeader, 0, zlibHeader.Length);
-		crc.SplitQueue(zlibHeader, 0, zlibHeader.Length);
+		crc.Update(zlibHeader, 0, zlibHeader.Length);
 		uint adlerLow = 1u;
 		uint adlerHigh = 0u;
 		int rowLength = (width * components * bitsPerComponent + 7) / 8;
@@ -134,8 +134,8 @@ public class PngEncoder : ImageEncoder
 		compressedBuffer[position++] = (byte)adlerLow;
 		output.Write(compressedBuffer, 0, (int)position);
 		dataLength += position;
-		crc.SplitQueue(compressedBuffer, 0, (int)position);
-		int crcValue = crc.CopyAction;
+		crc.Update(compressedBuffer, 0, (int)position);
+		int crcValue = crc.Value;
 		output.WriteByte((byte)(crcValue >> 24));
 		output.WriteByte((byte)(crcValue >> 16));
 		output.WriteByte((byte)(crcValue >> 8));
@@ -160,7 +160,7 @@ public class PngEncoder : ImageEncoder
 				deflateStream.Write(row, 0, row.Length);
 				output.Write(compressedBuffer, 0, (int)compressedStream.Position);
 				written += compressedStream.Position;
-				crc.SplitQueue(compressedBuffer, 0, (int)compressedStream.Position);
+				crc.Update(compressedBuffer, 0, (int)compressedStream.Position);
 				compressedStream.Position = 0L;
 				for (int j = 0; j < row.Length; j++)
 				{
@@ -183,7 +183,7 @@ public class PngEncoder : ImageEncoder
 				deflateStream.Write(row, 0, row.Length);
 				output.Write(compressedBuffer, 0, (int)compressedStream.Position);
 				written += compressedStream.Position;
-				crc.SplitQueue(compressedBuffer, 0, (int)compressedStream.Position);
+				crc.Update(compressedBuffer, 0, (int)compressedStream.Position);
 				compressedStream.Position = 0L;
 				for (int j = 0; j < row.Length; j++)
 				{
