@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics
 
                 for (int i = 0; i < data.Length; i++)
                 {
-                    // The cast throws if the table entry is not an PostalBarcodeCharacter; all entries set
+                    // The cast throws if the table entry is not a PostalBarcodeCharacter; all entries set
                     // in Initialize are.
                     var emulator = (PostalBarcodeCharacter)managerCount[data[i]];
                     // Sums the upper byte of every packed value.

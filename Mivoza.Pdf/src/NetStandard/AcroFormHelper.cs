@@ -534,7 +534,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (iFont.GenerateDomain != null)
                         {
-                            // A font whose GenerateDomain is already a IdentityEncoding is used as is
+                            // A font whose GenerateDomain is already an IdentityEncoding is used as is
                             // instead of the shared replacement.
                             if (iFont.GenerateDomain is IdentityEncoding)
                             {

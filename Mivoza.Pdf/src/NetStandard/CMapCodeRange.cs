@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// One range of a CMap (CMap): codes Start to End map to values
+	/// One range of a CMap: codes Start to End map to values
 	/// from Value on, in the way Kind gives.
 	/// </summary>
 	internal class CMapCodeRange

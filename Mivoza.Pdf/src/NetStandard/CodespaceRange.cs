@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// One codespace range of a CMap (CMap): codes of ByteCount bytes from
+	/// One codespace range of a CMap: codes of ByteCount bytes from
 	/// Low to High.
 	/// </summary>
 	internal class CodespaceRange

@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// A missing lookup index, or an entry that is not a OtfSubstitutionLookup, returns the glyph
+        /// A missing lookup index, or an entry that is not an OtfSubstitutionLookup, returns the glyph
         /// unchanged.
         /// </summary>
         private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal OtfIndexSubtable IndexSubtable => lastContainer;
 
 		/// <summary>
-		/// Reads two ushorts and a uint offset, then parses a OtfIndexSubtable at variableCache plus
+		/// Reads two ushorts and a uint offset, then parses an OtfIndexSubtable at variableCache plus
 		/// that offset.
 		/// </summary>
 		internal static OtfIndexSubtableArray Parse(Stream lastVariable, uint valuesPosition, uint variableCache)
