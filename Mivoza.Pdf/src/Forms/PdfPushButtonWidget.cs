@@ -449,10 +449,14 @@ namespace Mivoza.Pdf.Forms
 
 			string caption = this.Caption;
 
-			// With no font or no caption only the background is drawn and the stream is not closed
-			// here.
+			// With no font or no caption only the background and the icon, centred, are drawn and
+			// the stream is not closed here.
 			if (Font == null || string.IsNullOrEmpty(caption))
 			{
+				if (_icon != null && _iconSize != null && _iconSize.Width > 0 && _iconSize.Height > 0 && this.IconLayout != PdfPushButtonIconLayout.NoIcon)
+				{
+					appearance.Graphics.DrawFormXObject(_icon, (aw - _iconSize.Width) / 2, (ah - _iconSize.Height) / 2, _iconSize.Width, _iconSize.Height);
+				}
 				return;
 			}
 
