@@ -168,20 +168,20 @@ namespace Mivoza.Pdf.Forms
             }
             else if (dictionary.SetFieldFlags != long.MaxValue)
             {
-                this.Editable = (dictionary.SetFieldFlags & (long)PdfFieldOptions.Edit) == ((long)PdfFieldOptions.Edit);
-                this.Sort = (dictionary.SetFieldFlags & (long)PdfFieldOptions.Sort) == ((long)PdfFieldOptions.Sort);
-                this.EnableSpellCheck = !((dictionary.SetFieldFlags & (long)PdfFieldOptions.DoNotSpellCheck) == ((long)PdfFieldOptions.DoNotSpellCheck));
-                this.CommitOnSelectionChange = (dictionary.SetFieldFlags & (long)PdfFieldOptions.CommitOnSelectionChange) == ((long)PdfFieldOptions.CommitOnSelectionChange);
+                this.Editable = this.Editable || (dictionary.SetFieldFlags & (long)PdfFieldOptions.Edit) == ((long)PdfFieldOptions.Edit);
+                this.Sort = this.Sort || (dictionary.SetFieldFlags & (long)PdfFieldOptions.Sort) == ((long)PdfFieldOptions.Sort);
+                this.EnableSpellCheck = this.EnableSpellCheck && !((dictionary.SetFieldFlags & (long)PdfFieldOptions.DoNotSpellCheck) == ((long)PdfFieldOptions.DoNotSpellCheck));
+                this.CommitOnSelectionChange = this.CommitOnSelectionChange || (dictionary.SetFieldFlags & (long)PdfFieldOptions.CommitOnSelectionChange) == ((long)PdfFieldOptions.CommitOnSelectionChange);
             }
 
             if (dictionary.ClearFieldFlags != long.MaxValue)
             {
-                // In the third mask a set bit inverts the option, so a set Edit bit turns Editable
-                // off.
-                this.Editable = !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.Edit) == ((long)PdfFieldOptions.Edit));
-                this.Sort = !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.Sort) == ((long)PdfFieldOptions.Sort));
-                this.EnableSpellCheck = ((dictionary.ClearFieldFlags & (long)PdfFieldOptions.DoNotSpellCheck) == ((long)PdfFieldOptions.DoNotSpellCheck));
-                this.CommitOnSelectionChange = !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.CommitOnSelectionChange) == ((long)PdfFieldOptions.CommitOnSelectionChange));
+                // In the third mask a set bit turns the option off, so a set Edit bit turns Editable
+                // off; a clear bit leaves it as it is.
+                this.Editable = this.Editable && !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.Edit) == ((long)PdfFieldOptions.Edit));
+                this.Sort = this.Sort && !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.Sort) == ((long)PdfFieldOptions.Sort));
+                this.EnableSpellCheck = this.EnableSpellCheck || ((dictionary.ClearFieldFlags & (long)PdfFieldOptions.DoNotSpellCheck) == ((long)PdfFieldOptions.DoNotSpellCheck));
+                this.CommitOnSelectionChange = this.CommitOnSelectionChange && !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.CommitOnSelectionChange) == ((long)PdfFieldOptions.CommitOnSelectionChange));
             }
 		}
 	}

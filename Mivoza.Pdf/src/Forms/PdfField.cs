@@ -699,16 +699,16 @@ namespace Mivoza.Pdf.Forms
 			}
 			else if (dictionary.SetFieldFlags != long.MaxValue)
 			{
-				this.ReadOnly = (dictionary.SetFieldFlags & (long)PdfFieldOptions.ReadOnly) == ((long)PdfFieldOptions.ReadOnly);
-				this.Required = (dictionary.SetFieldFlags & (long)PdfFieldOptions.Required) == ((long)PdfFieldOptions.Required);
-				this.Export = (dictionary.SetFieldFlags & (long)NoExportFlag) != ((long)NoExportFlag);
+				this.ReadOnly = this.ReadOnly || (dictionary.SetFieldFlags & (long)PdfFieldOptions.ReadOnly) == ((long)PdfFieldOptions.ReadOnly);
+				this.Required = this.Required || (dictionary.SetFieldFlags & (long)PdfFieldOptions.Required) == ((long)PdfFieldOptions.Required);
+				this.Export = this.Export && (dictionary.SetFieldFlags & (long)NoExportFlag) != ((long)NoExportFlag);
 			}
 
 			if (dictionary.ClearFieldFlags != long.MaxValue)
 			{
-				this.ReadOnly = !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.ReadOnly) == ((long)PdfFieldOptions.ReadOnly));
-				this.Required = !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.Required) == ((long)PdfFieldOptions.Required));
-				this.Export = ((dictionary.ClearFieldFlags & (long)NoExportFlag) == ((long)NoExportFlag));
+				this.ReadOnly = this.ReadOnly && !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.ReadOnly) == ((long)PdfFieldOptions.ReadOnly));
+				this.Required = this.Required && !((dictionary.ClearFieldFlags & (long)PdfFieldOptions.Required) == ((long)PdfFieldOptions.Required));
+				this.Export = this.Export || ((dictionary.ClearFieldFlags & (long)NoExportFlag) == ((long)NoExportFlag));
 			}
 		}
 

@@ -297,8 +297,8 @@ namespace Mivoza.Pdf.Forms
 
 			base.ChangePlugin(info);
 
-			// The first set flag source wins and returns at once; the last source is applied
-			// inverted.
+			// The first set flag source wins and returns at once; the last source turns the flag
+			// off only when it holds its bit.
 			if (info.FieldFlags != long.MaxValue)
 			{
 				NoToggleToOff = ((info.FieldFlags & (long)(1 << 14)) == (1 << 14));
@@ -306,12 +306,12 @@ namespace Mivoza.Pdf.Forms
 			}
 			else if (info.SetFieldFlags != long.MaxValue)
 			{
-				NoToggleToOff = ((info.SetFieldFlags & (long)(1 << 14)) == (1 << 14));
+				NoToggleToOff = NoToggleToOff || ((info.SetFieldFlags & (long)(1 << 14)) == (1 << 14));
 			}
 
 			if (info.ClearFieldFlags != long.MaxValue)
 			{
-				NoToggleToOff = !((info.ClearFieldFlags & (long)(1 << 14)) == (1 << 14));
+				NoToggleToOff = NoToggleToOff && !((info.ClearFieldFlags & (long)(1 << 14)) == (1 << 14));
 			}
 
 		}

@@ -365,7 +365,8 @@ namespace Mivoza.Pdf.Forms
 			base.ChangePlugin(data);
 
 			// long.MaxValue means "not supplied". A full Flags value overrides SetFlags and
-			// ClearFlags, and the method returns early.
+			// ClearFlags, and the method returns early; SetFlags turns on and ClearFlags turns off
+			// only the options whose bits they hold.
 			if (data.FieldFlags != long.MaxValue)
 			{
 				Multiline = (data.FieldFlags & MultilineFlag) == MultilineFlag;
@@ -383,28 +384,28 @@ namespace Mivoza.Pdf.Forms
 
 			if (data.SetFieldFlags != long.MaxValue)
 			{
-				Multiline = (data.SetFieldFlags & MultilineFlag) == MultilineFlag;
+				Multiline = Multiline || (data.SetFieldFlags & MultilineFlag) == MultilineFlag;
 
-				Password = (data.SetFieldFlags & PasswordFlag) == PasswordFlag;
+				Password = Password || (data.SetFieldFlags & PasswordFlag) == PasswordFlag;
 
-				SpellCheck = !((data.SetFieldFlags & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
+				SpellCheck = SpellCheck && !((data.SetFieldFlags & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
 
-				Scroll = !((data.SetFieldFlags & DoNotScrollFlag) == DoNotScrollFlag);
+				Scroll = Scroll && !((data.SetFieldFlags & DoNotScrollFlag) == DoNotScrollFlag);
 
-				Comb = (data.SetFieldFlags & CombFlag) == CombFlag;
+				Comb = Comb || (data.SetFieldFlags & CombFlag) == CombFlag;
 			}
 
 			if (data.ClearFieldFlags != long.MaxValue)
 			{
-				Multiline = !((data.ClearFieldFlags & MultilineFlag) == MultilineFlag);
+				Multiline = Multiline && !((data.ClearFieldFlags & MultilineFlag) == MultilineFlag);
 
-				Password = !((data.ClearFieldFlags & PasswordFlag) == PasswordFlag);
+				Password = Password && !((data.ClearFieldFlags & PasswordFlag) == PasswordFlag);
 
-				SpellCheck = (data.ClearFieldFlags & DoNotSpellCheckFlag) == DoNotSpellCheckFlag;
+				SpellCheck = SpellCheck || (data.ClearFieldFlags & DoNotSpellCheckFlag) == DoNotSpellCheckFlag;
 
-				Scroll = (data.ClearFieldFlags & DoNotScrollFlag) == DoNotScrollFlag;
+				Scroll = Scroll || (data.ClearFieldFlags & DoNotScrollFlag) == DoNotScrollFlag;
 
-				Comb = !((data.ClearFieldFlags & CombFlag) == CombFlag);
+				Comb = Comb && !((data.ClearFieldFlags & CombFlag) == CombFlag);
 			}
 		}
 
