@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // operand.
             if (tag != null)
             {
-                NetStandard.PdfTokenWriter.ConnectPage(stream, tag.Value);
+                NetStandard.PdfTokenWriter.ConnectPage(stream, NetStandard.PdfSyntaxHelper.EscapeName(tag.Value, true));
                 // The space separates the operand from the operator code that the base class
                 // appends.
                 stream.WriteByte((byte)' ');
