@@ -129,8 +129,9 @@ namespace Mivoza.Pdf.Graphics
 				this.managerCount[codeA.stopSymbol] = codeA.managerCount[codeA.stopSymbol];
 
 				// With empty data only the start, stop and value 0 patterns exist, so the checksum
-				// is 103 % 103 = 0 and resolves to the '\x00' pattern.
+				// is 103 % 103 = 0 and resolves to the '\x00' pattern, with no offset.
 				this.managerCount['\x00'] = codeA.managerCount['\x00'];
+				this.checksumOffcetValue = 0;
 
 				return "";
 			}
