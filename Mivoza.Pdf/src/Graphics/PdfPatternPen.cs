@@ -16,6 +16,10 @@ namespace Mivoza.Pdf.Graphics
 		public PdfPatternPen(PdfPatternPen pen)
 			: base(pen)
 		{
+			if (pen.paintColor != null)
+			{
+				paintColor = pen.paintColor.Copy();
+			}
 		}
 
 		/// <summary>

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
 
 		/// <summary>
 		/// Copies the color and clones the dash array so the new pen shares no mutable state with
-		/// the source; pattern pens are refused.
+		/// the source; pattern pens are refused, unless the new pen is a pattern pen too.
 		/// </summary>
 		public PdfPen(PdfPen pen)
 		{
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				throw new ArgumentNullException("pen");
 			}
-			if (pen is PdfPatternPen)
+			if (pen is PdfPatternPen && !(this is PdfPatternPen))
 			{
 				throw new ArgumentException("A pen cannot created from a pattern pen.");
 			}
