@@ -77,47 +77,11 @@ namespace Mivoza.Pdf.Graphics
 			{
 				if (value != null)
 				{
-					// Domain is [xmin xmax ymin ymax]. Each value is clamped to [0, 1] in place,
-					// changing the caller's array, and the order of the bounds is not checked.
+					// Domain is [xmin xmax ymin ymax], any numbers, which the Matrix maps into the
+					// target space. The order of the bounds is not checked.
 					if (value.Length != 4)
 					{
 						throw new System.ArgumentOutOfRangeException("Domain", "Domain array must have 4 elements.");
-					}
-
-					if (value[0] < 0)
-					{
-						value[0] = 0;
-					}
-					if (value[0] > 1)
-					{
-						value[0] = 1;
-					}
-
-					if (value[1] < 0)
-					{
-						value[1] = 0;
-					}
-					if (value[1] > 1)
-					{
-						value[1] = 1;
-					}
-
-					if (value[2] < 0)
-					{
-						value[2] = 0;
-					}
-					if (value[2] > 1)
-					{
-						value[2] = 1;
-					}
-
-					if (value[3] < 0)
-					{
-						value[3] = 0;
-					}
-					if (value[3] > 1)
-					{
-						value[3] = 1;
 					}
 
 					CopyStream[PdfNames.Domain] = new PdfCosArray(value);
