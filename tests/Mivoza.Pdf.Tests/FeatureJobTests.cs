@@ -204,6 +204,60 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void PushButtonIconIsDrawnWithoutACaption()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var field = new PdfPushButtonField("logo");
+            var widget = new PdfPushButtonWidget { VisualRectangle = new PdfVisualRectangle(50, 50, 40, 40) };
+            field.Widgets.Add(widget);
+            page.Fields.Add(field);
+            var icon = new PdfFormXObject(20, 20);
+            icon.Graphics.DrawRectangle(new PdfBrush(new PdfGrayColor(0)), 0, 0, 20, 20);
+            widget.Icon = icon;
+            widget.IconLayout = PdfPushButtonIconLayout.IconOnly;
+
+            byte[] gray = RenderGray(Save(doc, "pushbutton-icon"), 72, out int w, out _);
+            // The icon stands centred in the button: the button's middle is black.
+            Assert.True(gray[70 * w + 70] < 64);
+        }
+
+        [Fact]
+        public void FdfSetAndClearFlagsChangeOnlyTheFlagsTheyName()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var name = new PdfTextBoxField("name");
+            name.Widgets.Add(new PdfTextBoxWidget { VisualRectangle = new PdfVisualRectangle(50, 50, 200, 20) });
+            var notes = new PdfTextBoxField("notes");
+            notes.Widgets.Add(new PdfTextBoxWidget { VisualRectangle = new PdfVisualRectangle(50, 80, 200, 20) });
+            var colour = new PdfComboBoxField("colour");
+            colour.Widgets.Add(new PdfComboBoxWidget { VisualRectangle = new PdfVisualRectangle(50, 110, 200, 20) });
+            var choice = new PdfRadioButtonField("choice");
+            page.Fields.Add(name);
+            page.Fields.Add(notes);
+            page.Fields.Add(colour);
+            page.Fields.Add(choice);
+            notes.Required = true;
+            colour.Editable = true;
+            // ClrFf 8192 clears Password, SetFf 4096 sets Multiline, ClrFf 4194304 clears DoNotSpellCheck, ClrFf 33554432 RadiosInUnison.
+            string fdf = "%FDF-1.2\n1 0 obj\n<< /FDF << /Fields [ << /T (name) /V (Ada) /ClrFf 8192 >> << /T (notes) /V (Line) /SetFf 4096 >>"
+                + " << /T (colour) /ClrFf 4194304 >> << /T (choice) /ClrFf 33554432 >> ] >> >>\nendobj\ntrailer\n<< /Root 1 0 R >>\n%EOF\n";
+            doc.Form.ImportData(new MemoryStream(Encoding.ASCII.GetBytes(fdf)), PdfFormDataFormat.FDF);
+
+            Assert.Equal("Ada", name.Text);
+            Assert.False(name.Comb);
+            Assert.False(name.ReadOnly);
+            Assert.True(name.Scroll);
+            Assert.True(name.SpellCheck);
+            Assert.True(notes.Multiline);
+            Assert.True(notes.Required);
+            Assert.True(colour.Editable);
+            Assert.False(colour.ReadOnly);
+            Assert.False(choice.NoToggleToOff);
+        }
+
+        [Fact]
         public void FileFlattenKeepsTheTextOfAWidgetWithoutAPageReference()
         {
             var doc = new PdfFixedDocument();
@@ -519,6 +573,59 @@ namespace Mivoza.Pdf.Tests
             Assert.DoesNotContain("Row " + last.ToString("00"), pages[1]);
             Assert.Matches(@"^\s*Row " + (last + 1).ToString("00") + @"\s+Item " + (last + 1) + @"\s", pages[1]);
             Assert.Matches(@"Row 60\s+Item 60\s+600", pages[1]);
+        }
+
+        [Fact]
+        public void MarkedContentTagWithASpaceSurvivesATransform()
+        {
+            var doc = LoadContent("/Draft#20Layer BMC 0 0 1 rg 10 10 50 50 re f EMC");
+            new PdfPageTransformer(doc.Pages[0]).ApplyTransform(new PdfConvertToGrayTransform());
+            using var stream = File.OpenRead(Save(doc, "bmc"));
+
+            var loaded = new PdfFixedDocument(stream);
+            var operators = new PdfContentExtractor(loaded.Pages[0]).ExtractContentStreamOperators();
+            var bmc = Assert.Single(operators, op => op.Type == Mivoza.Pdf.Graphics.Operators.PdfContentStreamOperatorType.BeginMarkedContent);
+            Assert.Equal("/Draft Layer", Assert.IsType<Mivoza.Pdf.Graphics.Operators.PdfBeginMarkedContentOperator>(bmc).Tag.Value);
+        }
+
+        [Fact]
+        public void Code128BarcodeEmptiedAfterDataWithAMovedCheckKeyDrawsAsAnEmptyOne()
+        {
+            // 105 + 2*1 + 99*2 = 305, remainder 99 modulo 103: the check value's key is taken by the data's 99.
+            var barcode = new PdfCode128Barcode("0299");
+            new PdfFixedDocument().Pages.Add().Graphics.DrawBarcode(barcode, 40, 40);
+            barcode.Data = "";
+            var emptied = new PdfFixedDocument();
+            emptied.Pages.Add().Graphics.DrawBarcode(barcode, 40, 40);
+            var fresh = new PdfFixedDocument();
+            fresh.Pages.Add().Graphics.DrawBarcode(new PdfCode128Barcode(""), 40, 40);
+
+            Assert.Equal(RenderGray(Save(fresh, "code128-fresh"), 72, out _, out _), RenderGray(Save(emptied, "code128-emptied"), 72, out _, out _));
+        }
+
+        [Fact]
+        public void FunctionShadingOverItsWholeDomainAndCopiedPatternPenPaint()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var shading = new PdfFunctionShading { ColorSpace = new PdfGrayColorSpace() };
+            shading.Function = new Mivoza.Pdf.PdfFunctions.PdfPostScriptFunction(Encoding.ASCII.GetBytes("{ pop pop 0 }")) { Domain = new double[] { 0, 2, 0, 2 }, Range = new double[] { 0, 1 } };
+            // The domain [0 2] x [0 2], scaled by 50, covers the page's bottom left 100 x 100 points.
+            double[] domain = { 0, 2, 0, 2 };
+            shading.Domain = domain;
+            shading.Matrix = new double[] { 50, 0, 0, 50, 0, 0 };
+            page.Graphics.DrawRectangle(new PdfPatternBrush(new PdfPatternColor(new PdfPatternColorSpace(new PdfShadingPattern(shading)))), 0, 0, page.Width, page.Height);
+            var tile = new PdfColoredTilingPattern(4, 4);
+            tile.Graphics.DrawRectangle(new PdfBrush(new PdfGrayColor(0)), 0, 0, 4, 4);
+            var pen = new PdfPatternPen(new PdfPatternColor(new PdfPatternColorSpace(tile)), 10);
+            // A copy of the pattern pen strokes the line.
+            page.Graphics.DrawLine(new PdfPatternPen(pen), 200, 100, 400, 100);
+
+            byte[] gray = RenderGray(Save(doc, "patterns"), 72, out int w, out int h);
+            Assert.Equal(new double[] { 0, 2, 0, 2 }, domain);
+            Assert.True(gray[(h - 75) * w + 75] < 64);
+            Assert.True(gray[(h - 20) * w + 20] < 64);
+            Assert.True(gray[100 * w + 300] < 64);
         }
     }
 }
