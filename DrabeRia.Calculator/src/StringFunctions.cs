@@ -282,13 +282,12 @@ namespace DrabeRia.Calculator
             if (ops.Length > 3)
             {
                 int occurrence; 
-                // An unparsable occurrence stays 0, so the loop does not run and the whole text is
-                // passed to the replacement step below.
+                // An unparsable occurrence stays 0.
                 Int32.TryParse(ops[3].ToString(), out occurrence);
 
-                // An occurrence beyond the text length cannot match, so the text comes back
-                // unchanged.
-                if (occurrence > str.Length)
+                // An occurrence below 1 or beyond the text length cannot match, so the text comes
+                // back unchanged.
+                if (occurrence < 1 || occurrence > str.Length)
                 {
                     return new CalculationValue(str);
                 }

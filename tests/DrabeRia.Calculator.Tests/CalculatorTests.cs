@@ -83,6 +83,16 @@ namespace DrabeRia.Calculator.Tests
         }
 
         [Fact]
+        public async Task Substitute_with_no_such_occurrence_leaves_the_text()
+        {
+            var context = new CalculatorContext();
+
+            Assert.Equal("xbcb", await engine.ExecuteFormula(context, "=SUBSTITUTE(\"abcb\", \"a\", \"x\", 1)"));
+            Assert.Equal("abcb", await engine.ExecuteFormula(context, "=SUBSTITUTE(\"abcb\", \"b\", \"x\", 0)"));
+            Assert.Equal("abcb", await engine.ExecuteFormula(context, "=SUBSTITUTE(\"abcb\", \"b\", \"x\", \"two\")"));
+        }
+
+        [Fact]
         public async Task Dates_are_built_and_taken_apart()
         {
             var context = new CalculatorContext();
