@@ -35,6 +35,10 @@ public class SyncScheduler : ISyncScheduler
     private CancellationTokenSource _stoppingCancellationTokenSource;
 
     private object _scheduleLock = new();
+    // Set under _scheduleLock when a run passes its check and cleared once the sync's own
+    // IsRunning is set, so the other run's check cannot pass in between.
+    private bool _incrementalSyncStarting;
+    private bool _saveSyncStarting;
     private readonly object _isStartedLock = new();
 
     public SyncScheduler(
@@ -268,7 +272,7 @@ public class SyncScheduler : ISyncScheduler
         StopIncrementalSyncTimer();
         lock (_scheduleLock)
         {
-            if (_fullSync.IsRunning || _saveSync.IsRunning)
+            if (_fullSync.IsRunning || _saveSync.IsRunning || _saveSyncStarting)
             {
                 // Retries while a full or save sync holds the data: after 1 second when RunAsap is
                 // set, otherwise after 10 seconds.
@@ -276,6 +280,8 @@ public class SyncScheduler : ISyncScheduler
                 ScheduleNextIncrementalSync(intervalSeconds);
                 return false;
             }
+
+            _incrementalSyncStarting = true;
         }
 
         var forceRunIfNotOnWifi = args?.ForceRunIfNotOnWifi ?? false;
@@ -288,10 +294,17 @@ public class SyncScheduler : ISyncScheduler
             // timer or unknown triggers, or a connection that is not up, run it.
             if (args?.TriggeredBy == SyncTrigger.Manual || args?.TriggeredBy == SyncTrigger.Timer || args?.TriggeredBy == SyncTrigger.Unknown || _signalRClient.State != HubConnectionState.Connected)
             {
-                result = await _incrementalSync.Run(args?.ResourceChanges, _stoppingCancellationTokenSource.Token);
+                // Run sets the incremental sync's IsRunning before it returns its task.
+                var run = _incrementalSync.Run(args?.ResourceChanges, _stoppingCancellationTokenSource.Token);
+                _incrementalSyncStarting = false;
+                result = await run;
                 // A plain failure without an exception or network error leaves the timer stopped,
                 // so incremental sync resumes only on the next event.
                 scheduleNext = result.Success || result.UnhandledException || result.NetworkError;
+            }
+            else
+            {
+                _incrementalSyncStarting = false;
             }
 
             // only attempt to start SignalR after triggered by event or timer since the connection times out on its own
@@ -304,6 +317,10 @@ public class SyncScheduler : ISyncScheduler
             {
                 ConnectionOk(forceRunIfNotOnWifi);
             }
+        }
+        else
+        {
+            _incrementalSyncStarting = false;
         }
 
         if (scheduleNext)
@@ -332,7 +349,7 @@ public class SyncScheduler : ISyncScheduler
         StopSaveSyncTimer();
         lock (_scheduleLock)
         {
-            if (_fullSync.IsRunning || _incrementalSync.IsRunning)
+            if (_fullSync.IsRunning || _incrementalSync.IsRunning || _incrementalSyncStarting)
             {
                 // Waits half the sync interval, 30 seconds with the 60-second default, unless
                 // RunAsap asks for a 1-second retry.
@@ -340,17 +357,26 @@ public class SyncScheduler : ISyncScheduler
                 ScheduleNextSaveSync(intervalSeconds);
                 return;
             }
+
+            _saveSyncStarting = true;
         }
 
         var result = new SyncResult();
         var forceRunIfNotOnWifi = args?.ForceRunIfNotOnWifi ?? false;
         if (ConnectionOk(forceRunIfNotOnWifi))
         {
-            result = await _saveSync.Run(args, _stoppingCancellationTokenSource.Token);
+            // Run sets the save sync's IsRunning before it returns its task.
+            var run = _saveSync.Run(args, _stoppingCancellationTokenSource.Token);
+            _saveSyncStarting = false;
+            result = await run;
             if (result.NetworkError)
             {
                 ConnectionOk(forceRunIfNotOnWifi);
             }
+        }
+        else
+        {
+            _saveSyncStarting = false;
         }
 
         // Other failures leave the save timer stopped until the next event or successful
