@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -15,6 +16,7 @@ using Client.Core.ServiceAccessLayer.Files.FileManagementModels;
 using Client.Core.ServiceAccessLayer.WebServices;
 using Client.Core.Tests.WebServiceJobs;
 using Client.Core.ViewModels;
+using DrabeRia.Common.Contracts.Shared.Types;
 using Mobile.Common.Enums;
 
 namespace Client.Core.Tests.ManagerJobs
@@ -179,6 +181,27 @@ namespace Client.Core.Tests.ManagerJobs
 
             Assert.Equal("12", form.ValuesMap["Total"].Value);
             Assert.Contains("NOWHERE", Logger.LogManager.LastFormError);
+        }
+
+        [Fact]
+        public async Task AnAutoTagWhoseResultComesBackGetsItsTagBack()
+        {
+            await app.SignIn("alice@example.test", "alice-pass");
+            var form = await Services.Get<FormManager>().GetNewForm(TemplateId);
+            form.Template.AutoTags = new List<AutoTag> { new AutoTag { Id = Guid.NewGuid(), Formula = "=[Notes]" } };
+            var runner = new CalculationRunner(form);
+            runner.InjectCalculatorIntoForm();
+
+            // Tags the user adds carry no auto-tag ids.
+            await Services.Get<FormManager>().AddTag(form, "Mine");
+            await Services.Get<FormManager>().AddTag(form, "Later");
+            foreach (var notes in new[] { "Urgent", "Later", "Urgent" })
+            {
+                await runner.Process(form.ValuesMap["Notes"], new CalculationFieldValue(notes));
+            }
+
+            Assert.Equal(Operations.Update, form.Tags.Single(x => x.Name == "Urgent").Operation);
+            Assert.Equal(Operations.Add, form.Tags.Single(x => x.Name == "Mine").Operation);
         }
 
         [Fact]

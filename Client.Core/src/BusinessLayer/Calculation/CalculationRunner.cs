@@ -281,11 +281,12 @@ namespace Client.Core.BusinessLayer.Calculation
                     // Tags that this auto-tag previously produced under a different name lose it.
                     // A tag that other auto-tags still reference gets UPDATE, and a tag that only
                     // this auto-tag referenced gets DELETE.
-                    foreach (TagDef tag in this.Form.Tags.Where(x => x.Name != tagName && x.Operation != Operations.Delete && x.AutoTagIds.Contains(autoTagId)))
+                    foreach (TagDef tag in this.Form.Tags.Where(x => x.Name != tagName && x.Operation != Operations.Delete && x.AutoTagIds?.Contains(autoTagId) == true))
                     {
-                        // This check runs before the id is removed, and the id is never removed
-                        // from AutoTagIds, so the list is only scanned for other ids.
+                        // This check runs before the id is removed from AutoTagIds, so the list
+                        // is only scanned for other ids.
                         tag.Operation = tag.AutoTagIds.Any(x => x != autoTagId) ? Operations.Update : Operations.Delete;
+                        tag.AutoTagIds.Remove(autoTagId);
                         tag.RevisionId = Guid.NewGuid();
                         invokeEvent = true;
                     }
@@ -294,7 +295,7 @@ namespace Client.Core.BusinessLayer.Calculation
 
                     if (createdTag != null)
                     {
-                        if (!createdTag.AutoTagIds.Contains(autoTagId))
+                        if (!(createdTag.AutoTagIds ??= new List<Guid>()).Contains(autoTagId))
                         {
                             createdTag.AutoTagIds.Add(autoTagId);
                             // Empty Guids are dropped only when the list changes, so a tag that
