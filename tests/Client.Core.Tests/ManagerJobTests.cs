@@ -205,6 +205,22 @@ namespace Client.Core.Tests.ManagerJobs
         }
 
         [Fact]
+        public async Task TheFirstValueOfALockFirstValueFieldReportsItDisabled()
+        {
+            await app.SignIn("alice@example.test", "alice-pass");
+            var form = await Services.Get<FormManager>().GetNewForm(TemplateId);
+            var notes = form.ValuesMap["Notes"];
+            notes.Field.LockFirstValue = true;
+            var changed = new List<string>();
+            notes.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+
+            notes.SaveValue(new CalculationFieldValue("first").ToCalculationValue());
+
+            Assert.Equal(FieldStates.Disabled, notes.FieldState);
+            Assert.Contains("FieldState", changed);
+        }
+
+        [Fact]
         public async Task AutoNumberKeepsThePaddingTheFormulaAsksFor()
         {
             await app.SignIn("alice@example.test", "alice-pass");

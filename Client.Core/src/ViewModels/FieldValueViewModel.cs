@@ -273,11 +273,6 @@ namespace Client.Core.ViewModels
 
             if (Field != null)
             {
-                if (oldCalcState != FieldState)
-                {
-                    RaisePropertyChange("FieldState");
-                }
-
                 if (Field.Type == FieldType.DateTime || Field.Type == FieldType.Date)
                 {
                     // Date values are kept twice: DateTimeValue holds the ISO 8601 round-trip text
@@ -297,6 +292,11 @@ namespace Client.Core.ViewModels
                 {
                     // All other field types store the value's text unchanged.
                     Value = value?.ToString();
+                }
+
+                if (oldCalcState != FieldState)
+                {
+                    RaisePropertyChange("FieldState");
                 }
             }
 
