@@ -20,6 +20,7 @@ using Client.Core.ServiceAccessLayer.Files.FileManagementModels;
 using Client.Core.ServiceAccessLayer.SSO;
 using Client.Core.ServiceAccessLayer.Sync;
 using Client.Core.ServiceAccessLayer.WebServices;
+using DrabeRia.Common.Contracts.Shared.Types;
 using Microsoft.Extensions.Options;
 using Mobile.Common.Events;
 using Mobile.Common.Services;
@@ -162,6 +163,19 @@ namespace Client.Core.Tests.WebServiceJobs
             Assert.All(both, Assert.NotNull);
             Assert.Equal(both[0].AuthToken.RefreshToken, both[1].AuthToken.RefreshToken);
             Assert.False(Services.Get<SyncManager>().IsBackgroundSyncStopped);
+        }
+
+        [Fact]
+        public async Task AJargonOverrideSentAsNotDeletedIsKept()
+        {
+            await app.SignIn("alice@example.test", "alice-pass");
+            var def = JsonConvert.DeserializeObject<JargonExceptionDef>("{\"i\":\"" + Guid.NewGuid() + "\",\"k\":\"DATE.LOCALIZATION.SHORTDATE\",\"v\":\"dd.MM.yyyy\",\"l\":\"en-US\",\"d\":false}");
+
+            // As an incremental sync stores the overrides it receives.
+            Services.Get<Database>().InsertOrUpdateJargonException(new Client.Core.DataAccessLayer.JargonException(def));
+            JargonManager.Instance.Clean();
+
+            Assert.Equal("dd.MM.yyyy", JargonManager.DATE_LOCALIZATION_SHORTDATE);
         }
 
         [Fact]

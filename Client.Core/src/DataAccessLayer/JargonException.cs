@@ -4,8 +4,7 @@ using SQLite;
 namespace Client.Core.DataAccessLayer
 {
     /// <summary>
-    /// Per-language text override for a key; Deleted is true when the source has any Deleted value,
-    /// even false.
+    /// Per-language text override for a key; Deleted is true only when the source's Deleted is true.
     /// </summary>
     public class JargonException
     {
@@ -29,7 +28,7 @@ namespace Client.Core.DataAccessLayer
             Key = source.JargonKey;
             Value = source.Value;
             Language = source.Language;
-            Deleted = source.Deleted.HasValue;
+            Deleted = source.Deleted == true;
         }
     }
 }
