@@ -118,8 +118,8 @@ namespace MiroLor.UI.Controls.FormView
         /// <param name="filePath">The path of the image to draw</param>
         public static async Task SetImage(WeakReference<MegaView> megaView, DrawPosition drawPosition, string filePath)
         {
-            // The decode and scaling run on a worker thread, and only Invalidate is posted to the
-            // view's thread.
+            // The decode and scaling run on a worker thread, and the swap of the images and
+            // Invalidate are posted to the view's thread.
             await Task.Run(async () =>
             {
                 try
@@ -155,17 +155,17 @@ namespace MiroLor.UI.Controls.FormView
                     // nothing is drawn.
                     if (megaView.TryGetTarget(out mv))
                     {
-                        // Old images are disposed before the new ones are set, so the previous
-                        // bitmap memory is released.
-                        drawPosition.DisposeAllImages();
-
                         var scaledBitmap = ScaleImageToView(bitmap, drawPosition.w, drawPosition.h);
-                        drawPosition.ImageDst = new[] { GetImageOffset(drawPosition, scaledBitmap) };
-                        drawPosition.Images = new[] { scaledBitmap };
                         mv.Post(() =>
                         {
                             try
                             {
+                                // Old images are disposed before the new ones are set, so the previous
+                                // bitmap memory is released; on the UI thread, so a draw never uses a
+                                // freed bitmap.
+                                drawPosition.DisposeAllImages();
+                                drawPosition.ImageDst = new[] { GetImageOffset(drawPosition, scaledBitmap) };
+                                drawPosition.Images = new[] { scaledBitmap };
                                 mv.Invalidate();
                                 var parent = mv.ScalingParent;
                                 if (parent != null)

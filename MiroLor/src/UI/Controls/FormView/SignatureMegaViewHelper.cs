@@ -284,7 +284,7 @@ namespace MiroLor.UI.Controls.FormView
         }
         /// <summary>
         /// Decoding and scaling run off the UI thread. The bitmaps are swapped in only if the view
-        /// is still alive, then a redraw is posted to the UI thread.
+        /// is still alive, on the UI thread with the redraw posted there.
         /// </summary>
         public static async System.Threading.Tasks.Task GetBitmap(System.WeakReference<MegaView> megaView, DrawPosition dp, string path)
         {
@@ -305,15 +305,15 @@ namespace MiroLor.UI.Controls.FormView
                     MegaView mv = null;
                     if (megaView.TryGetTarget(out mv))
                     {
-                        // Old bitmaps are disposed before the arrays are replaced, so a draw never
-                        // uses a freed bitmap.
-                        dp.DisposeAllImages();
-                        dp.Images = bitmaps.ToArray();
-                        dp.ImageDst = rects.ToArray();
                         mv.Post(() =>
                         {
                             try
                             {
+                                // Old bitmaps are disposed and the arrays replaced on the UI thread,
+                                // so a draw never uses a freed bitmap.
+                                dp.DisposeAllImages();
+                                dp.Images = bitmaps.ToArray();
+                                dp.ImageDst = rects.ToArray();
                                 mv.Invalidate();
                                 var layout = mv.ScalingParent;
                                 // Setting the transform matrix to its own value makes the parent

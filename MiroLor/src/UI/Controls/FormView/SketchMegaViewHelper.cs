@@ -187,8 +187,8 @@ namespace MiroLor.UI.Controls.FormView
         /// <returns></returns>
         public static async Task GetBitmaps(WeakReference<MegaView> megaView, DrawPosition dp, SketchFilePaths paths)
         {
-            // Decoding and scaling run off the UI thread; only the invalidate is posted back to
-            // the view.
+            // Decoding and scaling run off the UI thread; the swap of the bitmaps and the
+            // invalidate are posted back to the view.
             await Task.Run(async () =>
             {
                 try
@@ -219,14 +219,15 @@ namespace MiroLor.UI.Controls.FormView
                     // released instead of stored.
                     if (megaView.TryGetTarget(out mv))
                     {
-                        // Old bitmaps are disposed before the new arrays are assigned, so they are
-                        // not leaked on reload.
-                        dp.DisposeAllImages();
-                        dp.Images = bitmaps.ToArray();
-                        dp.ImageDst = bitmapOffsets.ToArray();
                         mv.Post(() => {
                             try
                             {
+                                // Old bitmaps are disposed before the new arrays are assigned, so they
+                                // are not leaked on reload; on the UI thread, so a draw never uses a
+                                // freed bitmap.
+                                dp.DisposeAllImages();
+                                dp.Images = bitmaps.ToArray();
+                                dp.ImageDst = bitmapOffsets.ToArray();
                                 mv.Invalidate();
                                 var parent = mv.ScalingParent;
                                 // Reassigning the same matrix to the scaling parent is done for
