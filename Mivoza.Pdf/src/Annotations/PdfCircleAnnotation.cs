@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 PdfTokenWriter.ConnectPage(cosStream.InternalStream, "[");
                 PdfTokenWriter.WriteNumbers(cosStream.InternalStream, borderDashPattern);
-                PdfTokenWriter.ConnectPage(cosStream.InternalStream, "] d\n");
+                PdfTokenWriter.ConnectPage(cosStream.InternalStream, "] 0 d\n");
             }
 
             // Four cubic curves with control points at this fraction of each radius approximate a

@@ -355,7 +355,7 @@ namespace Mivoza.Pdf.Annotations
 
                         PdfAppearancesContainerContext.WriteToStream(apCosStream.InternalStream, "[");
                         PdfAppearancesContainerContext.WriteGraphicsState(apCosStream.InternalStream, borderDashPattern);
-                        PdfAppearancesContainerContext.WriteToStream(apCosStream.InternalStream, "] d\n");
+                        PdfAppearancesContainerContext.WriteToStream(apCosStream.InternalStream, "] 0 d\n");
                     }
 
                     // The rectangle is inset by half the width on each side so the stroke lies

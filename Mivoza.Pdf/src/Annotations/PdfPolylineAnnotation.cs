@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 PdfTokenWriter.ConnectPage(ap.InternalStream, "[");
                 PdfTokenWriter.WriteNumbers(ap.InternalStream, dashPattern);
-                PdfTokenWriter.ConnectPage(ap.InternalStream, "] d\n");
+                PdfTokenWriter.ConnectPage(ap.InternalStream, "] 0 d\n");
             }
 
             PdfCosArray vertices = DisposeToolbar[PdfNames.Vertices] as PdfCosArray;

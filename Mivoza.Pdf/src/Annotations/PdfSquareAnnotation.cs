@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Annotations
 
 				NetStandard.PdfTokenWriter.ConnectPage(ap.InternalStream, "[");
 				NetStandard.PdfTokenWriter.WriteNumbers(ap.InternalStream, borderDashPattern);
-				NetStandard.PdfTokenWriter.ConnectPage(ap.InternalStream, "] d\n");
+				NetStandard.PdfTokenWriter.ConnectPage(ap.InternalStream, "] 0 d\n");
 			}
 
 			// The rectangle is inset by half the border width so the stroke stays inside the box:
