@@ -111,6 +111,11 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
+                // A loaded reply builds its parent from the stored IRT entry on first read.
+                if (m_pdfAnnotation == null && DisposeToolbar[PdfNames.IRT] is Cos.PdfCosDictionary parent)
+                {
+                    m_pdfAnnotation = ConnectComponent(parent);
+                }
                 return m_pdfAnnotation;
             }
             set
