@@ -219,6 +219,9 @@ namespace Mivoza.Pdf.Annotations
 				{
 					this.DisposeToolbar[PdfNames.RO] = null;
 				}
+
+				// The rollover and down appearances draw the overlay, so they are rebuilt with it.
+				DeployNode();
 			}
 		}
 
