@@ -60,9 +60,7 @@ namespace Mivoza.Pdf.Annotations
 
         base.InsertItem(index, newItem);
 
-        // The item is appended to the end of the array whatever the index, so the array order
-        // follows the insert order only when items are added at the end.
-        configurationsArray.Add(newItem.BuildBuilder);
+        configurationsArray.Insert(index, newItem.BuildBuilder);
       }
     }
 
