@@ -411,6 +411,50 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void AnnotationBordersOverlaysRepliesAndMediaOrderSurviveSaveAndLoad()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var note = new PdfTextAnnotation { Contents = "Question", Location = new PdfPoint(300, 400) };
+            var reply = new PdfTextAnnotation { Contents = "Answer", Location = new PdfPoint(300, 400) };
+            var square = new PdfSquareAnnotation { VisualRectangle = new PdfVisualRectangle(50, 50, 200, 40) };
+            var circle = new PdfCircleAnnotation { VisualRectangle = new PdfVisualRectangle(50, 150, 200, 40) };
+            var link = new PdfLinkAnnotation { VisualRectangle = new PdfVisualRectangle(50, 250, 200, 40) };
+            var polyline = new PdfPolylineAnnotation();
+            var redaction = new PdfRedactionAnnotation { VisualRectangle = new PdfVisualRectangle(300, 50, 100, 50) };
+            var media = new PdfRichMediaAnnotation { VisualRectangle = new PdfVisualRectangle(300, 150, 100, 50) };
+            foreach (var annotation in new PdfAnnotation[] { note, reply, square, circle, link, polyline, redaction, media }) page.Annotations.Add(annotation);
+            reply.InReplyTo = note;
+            PdfAnnotationBorder Dashed() => new PdfAnnotationBorder { Color = new PdfRgbColor(0, 0, 0), Width = 2, Style = PdfAnnotationBorderStyle.Dashed, DashPattern = new double[] { 6, 6 } };
+            square.Border = Dashed();
+            circle.Border = Dashed();
+            link.Border = Dashed();
+            polyline.Points = new[] { new PdfPoint(50, 351), new PdfPoint(250, 351) };
+            polyline.Border = Dashed();
+            redaction.OverlayAppearance = new PdfFormXObject(100, 50);
+            media.RichMediaContent.Configurations.Add(new PdfRichMediaConfiguration { MediaType = PdfRichMediaType.Video });
+            media.RichMediaContent.Configurations.Insert(0, new PdfRichMediaConfiguration { MediaType = PdfRichMediaType.Sound });
+            string path = Save(doc, "annot-appearances");
+
+            // The dashed square, circle and polyline are drawn, with columns left blank by the gaps.
+            byte[] gray = RenderGray(path, 72, out int w, out _);
+            bool Blank(int top, int x) { for (int y = top; y < top + 4; y++) if (gray[y * w + x] <= 200) return false; return true; }
+            foreach (int top in new[] { 50, 150, 349 })
+                Assert.InRange(System.Linq.Enumerable.Count(System.Linq.Enumerable.Range(130, 40), x => Blank(top, x)), 10, 30);
+            // The rollover and down appearances draw the overlay form set after creation.
+            Assert.Contains("/OverlayAppearance", Encoding.Latin1.GetString(File.ReadAllBytes(path)));
+
+            using var stream = File.OpenRead(path);
+            var annotations = new PdfFixedDocument(stream).Pages[0].Annotations;
+            Assert.Equal("Question", Assert.IsType<PdfTextAnnotation>(annotations[1]).InReplyTo?.Contents);
+            // A viewer draws a link's border from its BS entry, so the link's own appearance is read back.
+            var linkAppearance = (Mivoza.Pdf.Core.Cos.PdfCosStream)annotations[4].NormalAppearance.CosDictionary;
+            Assert.Contains("] 0 d", new StreamReader(linkAppearance.DecodedStream).ReadToEnd());
+            var configurations = Assert.IsType<PdfRichMediaAnnotation>(annotations[7]).RichMediaContent.Configurations;
+            Assert.Equal(new[] { PdfRichMediaType.Sound, PdfRichMediaType.Video }, new[] { configurations[0].MediaType, configurations[1].MediaType });
+        }
+
+        [Fact]
         public void FieldWhoseNameStartsWithADigitIsExportedAsXmlAndReadBack()
         {
             var doc = new PdfFixedDocument();
