@@ -455,6 +455,26 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void CalculationOrderOfALoadedFormTakesRemovalsAndAdditionsInPlace()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            foreach (string name in new[] { "a", "b", "c" }) page.Fields.Add(new PdfTextBoxField(name));
+            doc.Form.CalculatedFields.Add(doc.Form.Fields["a"]);
+            doc.Form.CalculatedFields.Add(doc.Form.Fields["b"]);
+            var saved = new MemoryStream();
+            doc.Save(saved);
+
+            var loaded = new PdfFixedDocument(saved);
+            var order = loaded.Form.CalculatedFields;
+            order.RemoveAt(0);
+            order.Add(Assert.IsType<PdfTextBoxWidget>(loaded.Pages[0].Annotations[2]).Field);
+            saved = new MemoryStream();
+            loaded.Save(saved);
+            Assert.Equal(new[] { "b", "c" }, System.Linq.Enumerable.Select(new PdfFixedDocument(saved).Form.CalculatedFields, f => f.Name));
+        }
+
+        [Fact]
         public void FieldWhoseNameStartsWithADigitIsExportedAsXmlAndReadBack()
         {
             var doc = new PdfFixedDocument();

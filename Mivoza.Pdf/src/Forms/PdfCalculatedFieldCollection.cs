@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Forms
 {
@@ -21,6 +22,17 @@ namespace Mivoza.Pdf.Forms
                 {
                     calculationOrder = new PdfCosArray();
                     form.CosDictionary[PdfNames.CO] = calculationOrder;
+                }
+
+                // The stored calculation order is loaded without writing it again, so list and
+                // array positions match.
+                for (int i = 0; i < calculationOrder.Length; i++)
+                {
+                    PdfCosDictionary fieldDictionary = calculationOrder[i] as PdfCosDictionary;
+                    if (fieldDictionary != null)
+                    {
+                        base.InsertItem(Count, AcroFormHelper.CreateField(fieldDictionary, false));
+                    }
                 }
             }
         }
