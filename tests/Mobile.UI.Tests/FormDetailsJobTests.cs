@@ -46,7 +46,7 @@ namespace Mobile.UI.Tests
             // A new tag, typed, is added with one ADD.
             await device.App.ClickAsync(".add-tag input");
             await device.App.SendAsync("Input.insertText", new JsonObject { ["text"] = "Pump room" });
-            await device.WaitForAsync("!!document.querySelector('.mud-overlay')", "the list of tags, open with none");
+            await device.WaitForAsync("!!document.querySelector('.mud-overlay') && !document.querySelector('.mud-popover-open .mud-list-item')", "the list of tags, open with none");
             await device.App.ClickAsync(".add-tag > .mud-button-root");
             await device.WaitForAsync("document.querySelector('.tag-chips')?.innerText.includes('Pump room')", "the typed tag");
 
