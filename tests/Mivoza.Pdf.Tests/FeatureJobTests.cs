@@ -691,5 +691,24 @@ namespace Mivoza.Pdf.Tests
             Assert.True(gray[(h - 20) * w + 20] < 64);
             Assert.True(gray[100 * w + 300] < 64);
         }
+
+        [Fact]
+        public void VerticalFontMetricsListedForConsecutiveCidsMeasureEachGlyph()
+        {
+            // /W2 gives CIDs 1 and 2 the vertical metrics (w1y vx vy) -1000 250 880 and -500 100 880.
+            var loaded = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Resources<</Font<</F1 4 0 R>>>>/Contents 5 0 R>>",
+                "<</Type/Font/Subtype/Type0/BaseFont/Vert/Encoding/Identity-V/DescendantFonts[<</Type/Font/Subtype/CIDFontType2/BaseFont/Vert"
+                    + "/CIDSystemInfo<</Registry(Adobe)/Ordering(Identity)/Supplement 0>>/FontDescriptor<</Type/FontDescriptor/FontName/Vert/Flags 4/Ascent 880/Descent -120>>"
+                    + "/W2[1[-1000 250 880 -500 100 880]]>>]>>",
+                ContentStream("BT /F1 10 Tf 100 150 Td <00010002> Tj ET"))));
+            var fragment = Assert.Single(new PdfContentExtractor(loaded.Pages[0]).ExtractTextFragments());
+            Assert.Equal(2, fragment.Glyphs.Count);
+            // A glyph's box is twice its vx wide: 5 and 2 points at size 10.
+            Assert.Equal(5, fragment.Glyphs[0].GlyphCorners[1].X - fragment.Glyphs[0].GlyphCorners[0].X, 3);
+            Assert.Equal(2, fragment.Glyphs[1].GlyphCorners[1].X - fragment.Glyphs[1].GlyphCorners[0].X, 3);
+        }
     }
 }

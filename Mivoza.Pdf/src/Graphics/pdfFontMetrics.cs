@@ -472,13 +472,13 @@ namespace Mivoza.Pdf.Graphics
                                         if (cosArr != null)
                                         {
                                             double[] list = cosArr.ReplaceContext();
-                                            // /W2 lists come in triples (w1y, vx, vy) for each
-                                            // CID. The key advances by j, not by j/3, and a list
-                                            // whose length is not a multiple of 3 reads past its
-                                            // end.
-                                            for (int j = 0; j < list.Length; j += 3)
+                                            // /W2 lists come in triples (w1y, vx, vy) for
+                                            // consecutive CIDs, so triple j/3 belongs to CID
+                                            // first + j/3. Leftover values that do not fill a
+                                            // triple are ignored.
+                                            for (int j = 0; j + 2 < list.Length; j += 3)
                                             {
-                                                cftm.VerticalMetrics[first + j] = new double[] {list[j], list[j + 1], list[j + 2]};
+                                                cftm.VerticalMetrics[first + j / 3] = new double[] {list[j], list[j + 1], list[j + 2]};
                                             }
                                             ++i;
                                         }
