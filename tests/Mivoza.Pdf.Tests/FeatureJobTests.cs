@@ -710,5 +710,19 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal(5, fragment.Glyphs[0].GlyphCorners[1].X - fragment.Glyphs[0].GlyphCorners[0].X, 3);
             Assert.Equal(2, fragment.Glyphs[1].GlyphCorners[1].X - fragment.Glyphs[1].GlyphCorners[0].X, 3);
         }
+
+        [Fact]
+        public void ReadingAStandardFontWithDifferencesLeavesTheFontsWidthsAlone()
+        {
+            var loaded = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 300 100]/Resources<</Font<</F1 4 0 R>>>>/Contents 5 0 R>>",
+                "<</Type/Font/Subtype/Type1/BaseFont/Helvetica/Encoding<</BaseEncoding/WinAnsiEncoding/Differences[65/bullet]>>>>",
+                ContentStream("BT /F1 12 Tf 10 50 Td (A) Tj ET"))));
+            new PdfContentExtractor(loaded.Pages[0]).ExtractText();
+            // Helvetica's A is 667 units wide, 6.67 points at size 10, not the 350 of the bullet code 65 reads as above.
+            Assert.Equal(6.67, PdfTextEngine.MeasureString("A", new PdfStandardFont(PdfStandardFontFace.Helvetica, 10)).Width, 3);
+        }
     }
 }

@@ -321,10 +321,9 @@ namespace Mivoza.Pdf.Graphics
 
 
 
-                            // The width table is assigned, not copied. The remap below therefore
-                            // writes into the shared table, and every later font that uses this
-                            // SelId sees the change.
-                            ftm.DeployMenuItem = StandardFontMetrics.charWidths[SelId];
+                            // The width table is copied, so the remap below leaves the shared
+                            // table of this SelId as it is for every later font.
+                            ftm.DeployMenuItem = (int[]) StandardFontMetrics.charWidths[SelId].Clone();
 
                             // Indices 0 to 7 are remapped through the encoding. Each code takes
                             // the width of the character it decodes to. Indices 8 and up keep
