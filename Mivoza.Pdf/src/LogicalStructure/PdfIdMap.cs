@@ -16,6 +16,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         private Dictionary<string, PdfStructureElement> dictionary;
         private PdfNameTree idTree;
+        private PdfFixedDocument document;
 
         /// <summary>
         /// Initializes a new instance of the PdfIdMap class.
@@ -30,10 +31,12 @@ namespace Mivoza.Pdf.LogicalStructure
         /// Initializes a new instance of the PdfIdMap class.
         /// </summary>
         /// <param name="cosDictionary">A PdfCosDictionary that specifies ID map.</param>
-        internal PdfIdMap(PdfCosDictionary cosDictionary)
+        /// <param name="document">The document the ID tree was loaded from.</param>
+        internal PdfIdMap(PdfCosDictionary cosDictionary, PdfFixedDocument document)
         {
             idTree = new PdfNameTree(cosDictionary);
             dictionary = new Dictionary<string, PdfStructureElement>();
+            this.document = document;
         }
 
         /// <summary>
@@ -63,11 +66,19 @@ namespace Mivoza.Pdf.LogicalStructure
 
                 PdfStructureElement structureElement = null;
 
-                // Only elements set on this instance are found here; entries that exist only in a
-                // loaded ID tree are not read back, so the getter returns null for them.
+                // Elements set on this instance are found in the cache; entries that exist only in a
+                // loaded ID tree are read from the tree and mapped to the document's element.
                 if (dictionary.ContainsKey(identifier))
                 {
                     structureElement = dictionary[identifier];
+                }
+                else if (document != null)
+                {
+                    PdfCosDictionary elementDictionary = idTree.SearchPartition(identifier) as PdfCosDictionary;
+                    if (elementDictionary != null && !document.SortPath.TryGetValue(elementDictionary, out structureElement))
+                    {
+                        structureElement = new PdfStructureElement(elementDictionary, document);
+                    }
                 }
 
                 return structureElement;

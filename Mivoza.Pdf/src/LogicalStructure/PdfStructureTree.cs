@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			PdfCosDictionary idMapCosObj = cosDictionary["/IDTree"] as PdfCosDictionary;
 			if (idMapCosObj != null)
 			{
-				idMap = new PdfIdMap(idMapCosObj);
+				idMap = new PdfIdMap(idMapCosObj, document);
 			}
 
 			PdfCosDictionary roleMapCosObj = cosDictionary["/RoleMap"] as PdfCosDictionary;
