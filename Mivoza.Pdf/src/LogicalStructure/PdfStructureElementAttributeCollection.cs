@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.LogicalStructure
@@ -20,9 +21,20 @@ namespace Mivoza.Pdf.LogicalStructure
 
         internal PdfStructureElementAttributeCollection(PdfCosArray attributeDictionaryArray)
         {
-            // The existing array is wrapped but the list is not filled from it, so Count starts at
-            // 0 while the array may hold entries.
+            // The list is filled from the existing array through the base insert, so the array is
+            // not written again; entries that are not dictionaries are kept as null items so that
+            // list indexes stay aligned with array positions.
             cosArray = attributeDictionaryArray;
+            for (int i = 0; i < attributeDictionaryArray.Length; i++)
+            {
+                PdfStructureElementAttribute item = null;
+                PdfCosDictionary attributeDictionary = attributeDictionaryArray[i] as PdfCosDictionary;
+                if (attributeDictionary != null)
+                {
+                    item = attributeDictionary.GetKeyValueAsString(PdfNames.O, "") == "/UserProperties" ? new PdfUserProperties(attributeDictionary) : new PdfStructureElementAttribute(attributeDictionary);
+                }
+                base.InsertItem(i, item);
+            }
         }
 
         internal PdfCosObject UpdateRegistry
