@@ -41,6 +41,12 @@ namespace Mivoza.Pdf.LogicalStructure
 		internal PdfUserProperties(PdfCosDictionary cosDictionary)
 			: base(cosDictionary)
 		{
+			// The existing P array is wrapped, so the loaded properties are in Properties.
+			PdfCosArray propertiesArray = CosDictionary["/P"] as PdfCosArray;
+			if (propertiesArray != null)
+			{
+				properties = new PdfUserPropertyCollection(propertiesArray);
+			}
 		}
 
 		#endregion

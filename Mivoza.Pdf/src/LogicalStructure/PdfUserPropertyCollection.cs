@@ -25,9 +25,7 @@ namespace Mivoza.Pdf.LogicalStructure
 		/// </summary>
 		public PdfUserPropertyCollection()
 		{
-			// The wrapper list and the COS array change together at the same index. The loaded
-			// constructor adds no wrappers for entries already in the array, so they do not appear
-			// in the list.
+			// The wrapper list and the COS array change together at the same index.
 			cosArray = new PdfCosArray();
 		}
 
@@ -38,9 +36,15 @@ namespace Mivoza.Pdf.LogicalStructure
 		/// <param name="cosArray">Corresponding COS array.</param>
 		internal PdfUserPropertyCollection(PdfCosArray cosArray)
 		{
-			// The list starts empty even when the given array already holds entries, so list
-			// indexes no longer match array indexes until they are brought in line.
+			// The list is filled from the array through the base insert, so the array is not
+			// written again; entries that are not dictionaries are kept as null items so that
+			// list indexes match array indexes.
 			this.cosArray = cosArray;
+			for (int i = 0; i < cosArray.Length; i++)
+			{
+				PdfCosDictionary propertyDictionary = cosArray[i] as PdfCosDictionary;
+				base.InsertItem(i, propertyDictionary != null ? new PdfUserProperty(propertyDictionary) : null);
+			}
 		}
 
 		#endregion
