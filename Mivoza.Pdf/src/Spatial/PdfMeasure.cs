@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Spatial
         }
 
         /// <summary>
-        /// Only the GEO subtype is recognized. A missing or other subtype returns null.
+        /// The GEO and RL subtypes are recognized. A missing or other subtype returns null.
         /// </summary>
         internal static PdfMeasure FromCosDictionary(PdfCosDictionary cosDictionary)
         {
@@ -51,6 +51,10 @@ namespace Mivoza.Pdf.Spatial
                 if (subtype.Value == "/GEO")
                 {
                     measure = new PdfGeospatialMeasure(cosDictionary);
+                }
+                else if (subtype.Value == "/RL")
+                {
+                    measure = new PdfRectilinearMeasure(cosDictionary);
                 }
             }
 

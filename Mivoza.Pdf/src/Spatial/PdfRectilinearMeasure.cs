@@ -31,12 +31,42 @@ namespace Mivoza.Pdf.Spatial
         }
 
         /// <summary>
-        /// Adopts an existing dictionary as is, leaving Subtype unchecked, and leaves every cached
-        /// format null even when the dictionary holds X, Y, D, A, T or S entries.
+        /// Adopts an existing dictionary as is, leaving Subtype unchecked, and rebuilds the cached
+        /// formats from its X, Y, D, A, T and S arrays; an absent entry leaves its format null.
         /// </summary>
         internal PdfRectilinearMeasure(PdfCosDictionary cosDictionary)
         {
             this.cosMeasure = cosDictionary;
+            PdfCosArray formatArray = cosMeasure[PdfNames.X] as PdfCosArray;
+            if (formatArray != null)
+            {
+                xFormat = new PdfNumberFormatCollection(formatArray);
+            }
+            formatArray = cosMeasure[PdfNames.Y] as PdfCosArray;
+            if (formatArray != null)
+            {
+                yFormat = new PdfNumberFormatCollection(formatArray);
+            }
+            formatArray = cosMeasure[PdfNames.D] as PdfCosArray;
+            if (formatArray != null)
+            {
+                distanceFormat = new PdfNumberFormatCollection(formatArray);
+            }
+            formatArray = cosMeasure[PdfNames.A] as PdfCosArray;
+            if (formatArray != null)
+            {
+                areaFormat = new PdfNumberFormatCollection(formatArray);
+            }
+            formatArray = cosMeasure[PdfNames.T] as PdfCosArray;
+            if (formatArray != null)
+            {
+                angleFormat = new PdfNumberFormatCollection(formatArray);
+            }
+            formatArray = cosMeasure[PdfNames.S] as PdfCosArray;
+            if (formatArray != null)
+            {
+                slopeFormat = new PdfNumberFormatCollection(formatArray);
+            }
         }
 
         /// <summary>
