@@ -691,5 +691,55 @@ namespace Mivoza.Pdf.Tests
             Assert.True(gray[(h - 20) * w + 20] < 64);
             Assert.True(gray[100 * w + 300] < 64);
         }
+
+        [Fact]
+        public void LoadedStructureElementIsFoundByIdentifierWithItsAttributesAndUserProperties()
+        {
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R/StructTreeRoot 5 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Contents 4 0 R>>",
+                ContentStream("0 0 1 rg 10 10 50 50 re f"),
+                "<</Type/StructTreeRoot/K 6 0 R/IDTree<</Names[(p1) 6 0 R]>>>>",
+                "<</Type/StructElem/S/P/P 5 0 R/ID(p1)/A[<</O/UserProperties/P[<</N(Author)/V(Ann)>>]>> <</O/Layout/Placement/Block>>]>>")));
+
+            PdfStructureElement element = doc.StructureTree.IdentifierMap["p1"];
+            Assert.NotNull(element);
+            var userProperties = Assert.IsType<PdfUserProperties>(element.Attributes[0]);
+            Assert.Equal("Author", Assert.Single(userProperties.Properties).Name);
+            element.Attributes.Add(new PdfStandardListAttribute());
+            userProperties.Properties.Add(new PdfUserProperty { Name = "Editor" });
+            using var stream = File.OpenRead(Save(doc, "idmap"));
+
+            var loaded = new PdfFixedDocument(stream);
+            var attributes = loaded.StructureTree.IdentifierMap["p1"].Attributes;
+            string Owner(int i) => ((Mivoza.Pdf.Core.Cos.PdfCosName)attributes[i].CosDictionary["/O"]).Value;
+            Assert.Equal(3, attributes.Count);
+            Assert.Equal(("/UserProperties", "/Layout", "/List"), (Owner(0), Owner(1), Owner(2)));
+            var properties = ((PdfUserProperties)attributes[0]).Properties;
+            Assert.Equal(2, properties.Count);
+            Assert.Equal(("Author", "Editor"), (properties[0].Name, properties[1].Name));
+        }
+
+        [Fact]
+        public void LoadedRectilinearMeasureKeepsItsFormatsWhenOneIsAdded()
+        {
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Contents 4 0 R/VP[<</Type/Viewport/BBox[0 0 200 200]/Measure<</Type/Measure/Subtype/RL/R(1 in = 1 ft)/X[<</U(ft)/C 1/D 10>>]/D[<</U(ft)/C 1/D 10>>]/A[<</U(sq ft)/C 1/D 10>>]>>>>]>>",
+                ContentStream("0 0 1 rg 10 10 50 50 re f"))));
+
+            var measure = Assert.IsType<Mivoza.Pdf.Spatial.PdfRectilinearMeasure>(doc.Pages[0].Viewports[0].Measure);
+            Assert.Equal("sq ft", Assert.Single(measure.Area).MeasureUnit);
+            measure.X.Add(new Mivoza.Pdf.Spatial.PdfNumberFormat { MeasureUnit = "in", ConversionFactor = 12 });
+            using var stream = File.OpenRead(Save(doc, "rlmeasure"));
+
+            var loaded = (Mivoza.Pdf.Spatial.PdfRectilinearMeasure)new PdfFixedDocument(stream).Pages[0].Viewports[0].Measure;
+            Assert.Equal(2, loaded.X.Count);
+            Assert.Equal(("ft", "in"), (loaded.X[0].MeasureUnit, loaded.X[1].MeasureUnit));
+            Assert.Equal("ft", Assert.Single(loaded.Distance).MeasureUnit);
+            Assert.Null(loaded.Y);
+        }
     }
 }
