@@ -741,5 +741,22 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal("ft", Assert.Single(loaded.Distance).MeasureUnit);
             Assert.Null(loaded.Y);
         }
+    
+
+        [Fact]
+        public void IdentifierGivenANewElementFindsItAfterSaving()
+        {
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R/StructTreeRoot 5 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Contents 4 0 R>>",
+                ContentStream("0 0 1 rg 10 10 50 50 re f"),
+                "<</Type/StructTreeRoot/K 6 0 R/IDTree<</Names[(p1) 6 0 R]>>>>",
+                "<</Type/StructElem/S/P/P 5 0 R/ID(p1)>>")));
+            doc.StructureTree.IdentifierMap["p1"] = new PdfStructureElement("Span");
+            using var stream = File.OpenRead(Save(doc, "idmap-replaced"));
+
+            Assert.Equal("Span", new PdfFixedDocument(stream).StructureTree.IdentifierMap["p1"].Type);
+        }
     }
 }

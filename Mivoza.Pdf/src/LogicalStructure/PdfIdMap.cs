@@ -92,10 +92,11 @@ namespace Mivoza.Pdf.LogicalStructure
                 }
 
                 // Assigning null removes the entry from both the cache and the tree, so the two
-                // stay in step.
+                // stay in step; a new value replaces the tree's entry for the identifier.
                 if (value != null)
                 {
                     dictionary[identifier] = value;
+                    idTree.SearchPlugin(identifier);
                     idTree.BuildBuilder(identifier, value.CosDictionary);
                 }
                 else
