@@ -572,7 +572,11 @@ namespace Mivoza.Pdf.NetStandard
                 dataOffset = this.stream.Position;
                 // A missing /Length yields -1 and no data is read, but the object is still built
                 // as a stream container because the offset was recorded.
-                int streamLength = (result as PdfCosDictionary).InsertDrive("/Length", -1);
+                // A value before the stream keyword that is not a dictionary makes the parse fail.
+                PdfCosDictionary streamDictionary = result as PdfCosDictionary;
+                if (streamDictionary == null)
+                    return null;
+                int streamLength = streamDictionary.InsertDrive("/Length", -1);
                 if (streamLength >= 0)
                     streamData = this.ReadStreamData(streamLength, (int)objectNumber, generation, this.pdfSecurityHandler, buffer);
             }
