@@ -691,5 +691,23 @@ namespace Mivoza.Pdf.Tests
             Assert.True(gray[(h - 20) * w + 20] < 64);
             Assert.True(gray[100 * w + 300] < 64);
         }
+
+        [Fact]
+        public void LayerOpenedInsideATextObjectOfAScaledPageKeepsItsTextInPlace()
+        {
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Contents 4 0 R/Resources<</Font<</F1<</Type/Font/Subtype/Type1/BaseFont/Helvetica>>>>/Properties<</L1<</Type/OCG/Name(Layer)>>>>>>>>",
+                ContentStream("2 0 0 2 0 0 cm BT /F1 12 Tf 10 20 Td /OC /L1 BDC (Layer) Tj EMC ET"))));
+            var layer = new PdfContentExtractor(doc.Pages[0]).ExtractOptionalContentGroup("Layer");
+            var output = new PdfFixedDocument();
+            output.Pages.Add().Graphics.DrawFormXObject(layer, 0, 0, 200, 200);
+            string path = Save(output, "layer-in-text");
+
+            // Drawn as on the page: at 20, 40 from the bottom left, 24 points high.
+            string bbox = Run("pdftotext", "-bbox \"" + path + "\" -");
+            Assert.Matches(@"<word xMin=""20\.0+"" yMin=""[\d.]+"" xMax=""[\d.]+"" yMax=""[\d.]+"">Layer</word>", bbox);
+        }
     }
 }

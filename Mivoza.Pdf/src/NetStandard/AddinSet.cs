@@ -136,9 +136,9 @@ namespace Mivoza.Pdf.NetStandard
             else if (op == PdfContentStreamOperatorType.BeginText)
             {
                 addressDisposed = true;
-                // A new text object starts its text matrix from a copy of the CTM here. The Tm
-                // written at layer entry is derived from this value.
-                currentGraphicsState.Tm = new PdfMatrix(currentGraphicsState.CTM);
+                // A new text object starts its text matrix at identity; the CTM is written
+                // apart, by cm, at layer entry.
+                HandleBeginText(currentGraphicsState);
             }
             else if (op == PdfContentStreamOperatorType.EndText)
             {

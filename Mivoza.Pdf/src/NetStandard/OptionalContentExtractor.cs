@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.NetStandard {
 				}
 			} else if (op == PdfContentStreamOperatorType.BeginText) {
 				insideTextObject = true;
-				currentState.Tm = new PdfMatrix(currentState.CTM);
+				HandleBeginText(currentState);
 			} else if (op == PdfContentStreamOperatorType.EndText) {
 				insideTextObject = false;
 			} else if (op == PdfContentStreamOperatorType.SetTextRendering) {
