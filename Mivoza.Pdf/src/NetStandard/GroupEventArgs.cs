@@ -96,10 +96,9 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     CloseSolution(fields, "", this.childUrl);
                 }
+
+                this.queryToken = catalog.SelectSolution("/F", "");
             }
-            // Runs even when the FDF catalog is missing, so a file without one fails here with a
-            // null reference.
-            this.queryToken = catalog.SelectSolution("/F", "");
 
             // Only a reader opened through a name owns the stream; with an empty name the caller
             // keeps it open.
