@@ -709,5 +709,25 @@ namespace Mivoza.Pdf.Tests
             string bbox = Run("pdftotext", "-bbox \"" + path + "\" -");
             Assert.Matches(@"<word xMin=""20\.0+"" yMin=""[\d.]+"" xMax=""[\d.]+"" yMax=""[\d.]+"">Layer</word>", bbox);
         }
+
+        [Fact]
+        public void FieldNamedAsTheParentOfAnotherKeepsThatFieldInTheTree()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var child = new PdfTextBoxField("a.b");
+            child.Widgets.Add(new PdfTextBoxWidget { VisualRectangle = new PdfVisualRectangle(50, 50, 200, 20) });
+            page.Fields.Add(child);
+            child.Text = "Kept";
+            var parent = new PdfTextBoxField("a");
+            parent.Widgets.Add(new PdfTextBoxWidget { VisualRectangle = new PdfVisualRectangle(50, 80, 200, 20) });
+            page.Fields.Add(parent);
+            using var stream = File.OpenRead(Save(doc, "field-parent-name"));
+
+            // The existing "a" gains the new field's widgets; its kid "b" stays in the form's tree.
+            var a = (Mivoza.Pdf.Core.Cos.PdfCosDictionary)((Mivoza.Pdf.Core.Cos.PdfCosArray)new PdfFixedDocument(stream).Form.CosDictionary["/Fields"])[0];
+            var kids = (Mivoza.Pdf.Core.Cos.PdfCosArray)a["/Kids"];
+            Assert.Contains(System.Linq.Enumerable.Range(0, kids.Length), i => (kids[i] as Mivoza.Pdf.Core.Cos.PdfCosDictionary)?.GetKeyValueAsString(Mivoza.Pdf.Core.PdfNames.V, "") == "Kept");
+        }
     }
 }

@@ -39,9 +39,12 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                // Any existing /Kids array is replaced by a new one holding only the new widget.
-                kidsArray = new PdfCosArray();
-                widgetDict[PdfNames.Kids] = kidsArray;
+                // A /Kids array is created only when missing; existing kids stay beside the new widget.
+                if (kidsArray == null)
+                {
+                    kidsArray = new PdfCosArray();
+                    widgetDict[PdfNames.Kids] = kidsArray;
+                }
 
                 widgetContainer = new PdfCosDictionaryContainer();
                 widgetContainer[PdfNames.Type] = PdfNames.Annot;

@@ -15,8 +15,8 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Returns the widget annotation for a field. A dictionary with no /Kids, /Subtype /Widget
         /// and no /FT is already a bare widget and is returned as is. Anything else gets a new
-        /// widget as its only kid, and the annotation keys move onto that widget. Any existing
-        /// /Kids array is replaced, so earlier kids are detached.
+        /// widget added to its kids, and the annotation keys move onto that widget. A /Kids array
+        /// is created only when missing, so earlier kids stay.
         /// </summary>
         internal static PdfCosDictionary CheckDialog(PdfCosDictionary field)
         {
@@ -30,10 +30,13 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                kids = new PdfCosArray();
-                // The new widget is linked in both directions, /Kids down and /Parent up, before
-                // keys are moved, so the pair stays consistent.
-                field[PdfNames.Kids] = kids;
+                if (kids == null)
+                {
+                    kids = new PdfCosArray();
+                    // The new widget is linked in both directions, /Kids down and /Parent up, before
+                    // keys are moved, so the pair stays consistent.
+                    field[PdfNames.Kids] = kids;
+                }
                 widget = new PdfCosDictionaryContainer();
                 widget[PdfNames.Type] = PdfNames.Annot;
                 widget[PdfNames.Subtype] = PdfNames.Widget;

@@ -78,14 +78,16 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosDictionaryContainer buf = null;
             PdfCosArray ael = fieldDictionary[PdfNames.Kids] as PdfCosArray;
             // Only a bare widget (no /Kids, /Subtype /Widget, no /FT) is kept as-is; anything else
-            // is treated as a field and split, even a dictionary that already has /Kids, whose old
-            // array is replaced.
+            // is treated as a field and split, even a dictionary that already has /Kids, whose
+            // kids stay beside the new widget.
             if (!(ael == null && subtype == "/Widget" && fieldType == ""))
             {
-                // A fresh one-element /Kids array is installed, so any kids the field already had
-                // are no longer reachable from it.
-                ael = new PdfCosArray();
-                fieldDictionary[PdfNames.Kids] = ael;
+                // A /Kids array is installed only when the field has none.
+                if (ael == null)
+                {
+                    ael = new PdfCosArray();
+                    fieldDictionary[PdfNames.Kids] = ael;
+                }
 
                 buf = new PdfCosDictionaryContainer();
                 buf[PdfNames.Type] = PdfNames.Annot;
