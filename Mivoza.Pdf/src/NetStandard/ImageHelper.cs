@@ -227,8 +227,8 @@ namespace Mivoza.Pdf.NetStandard
 			{
 			    // Spacing is set before the line move, and both values stay in the state for the
 			    // operators that follow.
-			    glyphs.WordSpacing = doubleOperands[0];
-			    glyphs.CharacterSpacing = doubleOperands[1];
+			    glyphs.WordSpacing = doubleOperands[1];
+			    glyphs.CharacterSpacing = doubleOperands[2];
 				HandleMoveStartNextTextLine(glyphs);
                 PdfCosString lArgString1 = objectOperands[0] as PdfCosString;
                 this.NavigateMenu(glyphs, this.context as StoreContext, lArgString1, op);

@@ -202,8 +202,8 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText4)
 			{
-				category.WordSpacing = doubleOperands[0];
-				category.CharacterSpacing = doubleOperands[1];
+				category.WordSpacing = doubleOperands[1];
+				category.CharacterSpacing = doubleOperands[2];
 				base.HandleMoveStartNextTextLine(category);
 				PdfCosString text = objectOperands[0] as PdfCosString;
 				this.BuildProject(category, this.context as ConnectionTree, text, op);

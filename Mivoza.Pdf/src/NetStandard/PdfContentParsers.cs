@@ -253,9 +253,9 @@ internal class TextExtractionParser : Mivoza.Pdf.Content.PdfContentParser
         if (op == Mivoza.Pdf.Graphics.Operators.PdfContentStreamOperatorType.ShowText4)
         {
             // For ", the word spacing is the first operand and the character spacing the second.
-            stateGraphics.WordSpacing = doubleOperands[0];
+            stateGraphics.WordSpacing = doubleOperands[1];
 
-            stateGraphics.CharacterSpacing = doubleOperands[1];
+            stateGraphics.CharacterSpacing = doubleOperands[2];
 
             HandleMoveStartNextTextLine(stateGraphics);
 

@@ -280,8 +280,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Word spacing, then character spacing, are set before the line move, so they
                 // apply to this string.
-                state.WordSpacing = doubleOperands[0];
-                state.CharacterSpacing = doubleOperands[1];
+                state.WordSpacing = doubleOperands[1];
+                state.CharacterSpacing = doubleOperands[2];
 
                 HandleMoveStartNextTextLine(state);
 
