@@ -729,5 +729,21 @@ namespace Mivoza.Pdf.Tests
             var kids = (Mivoza.Pdf.Core.Cos.PdfCosArray)a["/Kids"];
             Assert.Contains(System.Linq.Enumerable.Range(0, kids.Length), i => (kids[i] as Mivoza.Pdf.Core.Cos.PdfCosDictionary)?.GetKeyValueAsString(Mivoza.Pdf.Core.PdfNames.V, "") == "Kept");
         }
+
+        [Fact]
+        public void RedactedQuoteOperatorsKeepTheirLineMovesAndSpacing()
+        {
+            const string content = "BT /F1 12 Tf 20 TL 20 150 Td (Top) Tj (Keep Secret) ' 3 1 (Also Secret) \" (After it) ' ET";
+            string Words(PdfFixedDocument doc, string name) => Run("pdftotext", "-bbox \"" + Save(doc, name) + "\" -");
+            string before = Words(LoadContent(content), "quotes");
+            var redacted = LoadContent(content);
+            new Mivoza.Pdf.Redaction.PdfContentRedactor(redacted.Pages[0]).RedactArea(new PdfVisualRectangle(50, 60, 70, 35));
+            string after = Words(redacted, "quotes-redacted");
+
+            Assert.DoesNotContain(">Secret<", after);
+            // The words left stand where they stood: on their own lines, spaced as " set.
+            foreach (string word in new[] { "Top", "Keep", "Also", "After", "it" })
+                Assert.Contains(System.Text.RegularExpressions.Regex.Match(before, "<word [^>]*>" + word + "</word>").Value, after);
+        }
     }
 }

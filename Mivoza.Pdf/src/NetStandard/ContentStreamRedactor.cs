@@ -140,6 +140,19 @@ namespace Mivoza.Pdf.NetStandard
 			PdfCosArray array = RedactTextString(state, symbols, text, 0.0);
 			if (array != null)
 			{
+				// TJ neither sets spacing nor moves to the next line, so what the quote forms
+				// imply is written first, on a line of its own: the spacing " sets, then the line
+				// move.
+				if (op == PdfContentStreamOperatorType.ShowText3 || op == PdfContentStreamOperatorType.ShowText4)
+				{
+					PdfTokenWriter.ConnectPage(outputStream, "\n");
+					if (op == PdfContentStreamOperatorType.ShowText4)
+					{
+						PdfOperatorWriter.WriteWordSpacing(outputStream, state.WordSpacing);
+						PdfOperatorWriter.WriteCharacterSpacing(outputStream, state.CharacterSpacing);
+					}
+					PdfTokenWriter.ConnectPage(outputStream, "T*\n");
+				}
 				PdfSaveContext writer = new PdfSaveContext(0, outputStream, new PassThroughSecurityHandler(), false);
 				array.Save(writer, 0L);
 				PdfTokenWriter.ConnectPage(outputStream, "TJ\n");

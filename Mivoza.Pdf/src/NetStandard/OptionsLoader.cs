@@ -108,6 +108,21 @@ namespace Mivoza.Pdf.NetStandard
 			PdfCosArray parts = RedactTextString(state, textContext, text, 0.0);
 			if (parts != null)
 			{
+				// TJ neither sets spacing nor moves to the next line, so what the quote forms
+				// imply is written first, on a line of its own: the spacing " sets, then the line
+				// move.
+				if (operatorType == PdfContentStreamOperatorType.ShowText3 || operatorType == PdfContentStreamOperatorType.ShowText4)
+				{
+					StoreCollection.ConnectPage(outputStream, "\n");
+					if (operatorType == PdfContentStreamOperatorType.ShowText4)
+					{
+						StoreCollection.RebuildPath(outputStream, state.WordSpacing);
+						StoreCollection.ConnectPage(outputStream, "Tw\n");
+						StoreCollection.RebuildPath(outputStream, state.CharacterSpacing);
+						StoreCollection.ConnectPage(outputStream, "Tc\n");
+					}
+					StoreCollection.ConnectPage(outputStream, "T*\n");
+				}
 				DirectoryDictionary stream = new DirectoryDictionary(0, outputStream, new DomainResolver(), false);
 				parts.Save(stream, 0L);
 				StoreCollection.ConnectPage(outputStream, "TJ\n");
