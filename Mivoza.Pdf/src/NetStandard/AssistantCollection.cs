@@ -612,8 +612,11 @@ namespace Mivoza.Pdf.NetStandard
 
                 // -1 is the fallback when /Length is absent, and then no data is read. The offset
                 // is still positive, so a stream object is still built, with InternalStream left
-                // null.
-                int length = (obj as PdfCosDictionary).InsertDrive("/Length", -1);
+                // null. A value before the stream keyword that is not a dictionary makes the
+                // parse fail.
+                PdfCosDictionary streamDictionary = obj as PdfCosDictionary;
+                if (streamDictionary == null) { return null; }
+                int length = streamDictionary.InsertDrive("/Length", -1);
 
                 if (length >= 0)
                 {
