@@ -151,6 +151,21 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (replaceArray != null)
 			{
+				// TJ neither sets spacing nor moves to the next line, so what the quote forms
+				// imply is written first, on a line of its own: the spacing " sets, then the line
+				// move.
+				if (objectState == PdfContentStreamOperatorType.ShowText3 || objectState == PdfContentStreamOperatorType.ShowText4)
+				{
+					StoreCollection.ConnectPage(_contentStream, "\n");
+					if (objectState == PdfContentStreamOperatorType.ShowText4)
+					{
+						StoreCollection.RebuildPath(_contentStream, managerCore.WordSpacing);
+						StoreCollection.ConnectPage(_contentStream, "Tw\n");
+						StoreCollection.RebuildPath(_contentStream, managerCore.CharacterSpacing);
+						StoreCollection.ConnectPage(_contentStream, "Tc\n");
+					}
+					StoreCollection.ConnectPage(_contentStream, "T*\n");
+				}
 				WindowTable contentStreamWriter = new WindowTable(0, _contentStream, new StreamEventArgs(), false);
 
 				replaceArray.Save(contentStreamWriter, 0);
