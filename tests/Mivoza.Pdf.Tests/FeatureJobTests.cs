@@ -790,5 +790,59 @@ namespace Mivoza.Pdf.Tests
 
             Assert.Equal("Span", new PdfFixedDocument(stream).StructureTree.IdentifierMap["p1"].Type);
         }
+
+        [Fact]
+        public void LayerOpenedInsideATextObjectOfAScaledPageKeepsItsTextInPlace()
+        {
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Contents 4 0 R/Resources<</Font<</F1<</Type/Font/Subtype/Type1/BaseFont/Helvetica>>>>/Properties<</L1<</Type/OCG/Name(Layer)>>>>>>>>",
+                ContentStream("2 0 0 2 0 0 cm BT /F1 12 Tf 10 20 Td /OC /L1 BDC (Layer) Tj EMC ET"))));
+            var layer = new PdfContentExtractor(doc.Pages[0]).ExtractOptionalContentGroup("Layer");
+            var output = new PdfFixedDocument();
+            output.Pages.Add().Graphics.DrawFormXObject(layer, 0, 0, 200, 200);
+            string path = Save(output, "layer-in-text");
+
+            // Drawn as on the page: at 20, 40 from the bottom left, 24 points high.
+            string bbox = Run("pdftotext", "-bbox \"" + path + "\" -");
+            Assert.Matches(@"<word xMin=""20\.0+"" yMin=""[\d.]+"" xMax=""[\d.]+"" yMax=""[\d.]+"">Layer</word>", bbox);
+        }
+
+        [Fact]
+        public void FieldNamedAsTheParentOfAnotherKeepsThatFieldInTheTree()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var child = new PdfTextBoxField("a.b");
+            child.Widgets.Add(new PdfTextBoxWidget { VisualRectangle = new PdfVisualRectangle(50, 50, 200, 20) });
+            page.Fields.Add(child);
+            child.Text = "Kept";
+            var parent = new PdfTextBoxField("a");
+            parent.Widgets.Add(new PdfTextBoxWidget { VisualRectangle = new PdfVisualRectangle(50, 80, 200, 20) });
+            page.Fields.Add(parent);
+            using var stream = File.OpenRead(Save(doc, "field-parent-name"));
+
+            // The existing "a" gains the new field's widgets; its kid "b" stays in the form's tree.
+            var a = (Mivoza.Pdf.Core.Cos.PdfCosDictionary)((Mivoza.Pdf.Core.Cos.PdfCosArray)new PdfFixedDocument(stream).Form.CosDictionary["/Fields"])[0];
+            var kids = (Mivoza.Pdf.Core.Cos.PdfCosArray)a["/Kids"];
+            Assert.Contains(System.Linq.Enumerable.Range(0, kids.Length), i => (kids[i] as Mivoza.Pdf.Core.Cos.PdfCosDictionary)?.GetKeyValueAsString(Mivoza.Pdf.Core.PdfNames.V, "") == "Kept");
+        }
+
+        [Fact]
+        public void RedactedQuoteOperatorsKeepTheirLineMovesAndSpacing()
+        {
+            const string content = "BT /F1 12 Tf 20 TL 20 150 Td (Top) Tj (Keep Secret) ' 3 1 (Also Secret) \" (After it) ' ET";
+            string Words(PdfFixedDocument doc, string name) => Run("pdftotext", "-bbox \"" + Save(doc, name) + "\" -");
+            string before = Words(LoadContent(content), "quotes");
+            var redacted = LoadContent(content);
+            new Mivoza.Pdf.Redaction.PdfContentRedactor(redacted.Pages[0]).RedactArea(new PdfVisualRectangle(50, 60, 70, 35));
+            string after = Words(redacted, "quotes-redacted");
+
+            Assert.DoesNotContain(">Secret<", after);
+            // The words left stand where they stood: on their own lines, spaced as " set.
+            foreach (string word in new[] { "Top", "Keep", "Also", "After", "it" })
+                Assert.Contains(System.Text.RegularExpressions.Regex.Match(before, "<word [^>]*>" + word + "</word>").Value, after);
+        }
     }
 }
