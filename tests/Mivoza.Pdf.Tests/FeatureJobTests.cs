@@ -691,5 +691,36 @@ namespace Mivoza.Pdf.Tests
             Assert.True(gray[(h - 20) * w + 20] < 64);
             Assert.True(gray[100 * w + 300] < 64);
         }
+
+        // A little-endian 8-bit gray TIFF holding data as one strip, or as one tile as large as the image.
+        static byte[] GrayTiff(int width, int height, int compression, bool tiled, byte[] data)
+        {
+            var ms = new MemoryStream();
+            var w = new BinaryWriter(ms);
+            w.Write((ushort)0x4949); w.Write((ushort)42); w.Write((uint)(8 + data.Length + data.Length % 2));
+            w.Write(data);
+            if (data.Length % 2 == 1) w.Write((byte)0);
+            var tags = new System.Collections.Generic.List<(ushort Tag, ushort Type, uint Value)> { (256, 4, (uint)width), (257, 4, (uint)height), (258, 3, 8), (259, 3, (uint)compression), (262, 3, 1) };
+            if (tiled) tags.AddRange(new (ushort, ushort, uint)[] { (322, 3, (uint)width), (323, 3, (uint)height), (324, 4, 8), (325, 4, (uint)data.Length) });
+            else tags.AddRange(new (ushort, ushort, uint)[] { (273, 4, 8), (278, 4, (uint)height), (279, 4, (uint)data.Length) });
+            w.Write((ushort)tags.Count);
+            foreach (var t in tags)
+            {
+                w.Write(t.Tag); w.Write(t.Type); w.Write(1u);
+                if (t.Type == 3) { w.Write((ushort)t.Value); w.Write((ushort)0); } else w.Write(t.Value);
+            }
+            w.Write(0u);
+            return ms.ToArray();
+        }
+
+        [Fact]
+        public void TiledTiffWithoutStripTagsIsDrawn()
+        {
+            byte[] tiff = GrayTiff(16, 16, 1, true, new byte[256]);
+            var doc = new PdfFixedDocument();
+            doc.Pages.Add().Graphics.DrawImage(new PdfTiffImage(new MemoryStream(tiff)), 10, 10, 16, 16);
+
+            Assert.Matches(@"\b16\s+16\s+gray\b", Run("pdfimages", "-list \"" + Save(doc, "tiled-tiff") + "\""));
+        }
     }
 }

@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (_ifdEntries.ContainsKey(TiffTagCode.TileByteCounts))
                 {
-                    TiffDirectoryEntry rstripOffsetId = _ifdEntries[TiffTagCode.StripOffsets];
+                    TiffDirectoryEntry rstripOffsetId = _ifdEntries[TiffTagCode.TileOffsets];
 
                     if (!CountFitsInStream(rstripOffsetId))
                         return;
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
 
-                    rstripByteCountId = _ifdEntries[TiffTagCode.StripByteCounts];
+                    rstripByteCountId = _ifdEntries[TiffTagCode.TileByteCounts];
 
                     if (!CountFitsInStream(rstripByteCountId))
                         return;
