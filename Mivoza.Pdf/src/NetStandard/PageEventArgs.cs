@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.NetStandard
             if (tags.ContainsKey(PaneToken.fontInitialized) && tags.ContainsKey(PaneToken.uriCollection))
             {
                 uint[] offsets;
-                ServerInvoker cStreamRef = tags[PaneToken.currentOutput];
+                ServerInvoker cStreamRef = tags[PaneToken.fontInitialized];
                 if (cStreamRef.ProcessControl != 1 && !FitsInSource(cStreamRef.RegisterBookmark, (long)cStreamRef.ProcessControl * 2))
                 {
                     return;
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 uint[] lengths;
-                ServerInvoker cLenRefs = tags[PaneToken.firstId];
+                ServerInvoker cLenRefs = tags[PaneToken.uriCollection];
                 if (cLenRefs.ProcessControl != 1 && !FitsInSource(cLenRefs.RegisterBookmark, (long)cLenRefs.ProcessControl * 2))
                 {
                     return;
