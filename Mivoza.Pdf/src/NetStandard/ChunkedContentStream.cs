@@ -366,6 +366,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         this.readChunk = this.prefixChunk != null ? this.prefixChunk : this.firstChunk;
                         this.readOffset = 0;
+                        this.currentPosition = 0L;
                         return offset;
                     }
                 
