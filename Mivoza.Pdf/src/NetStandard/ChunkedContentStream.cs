@@ -162,15 +162,10 @@ namespace Mivoza.Pdf.NetStandard
                 return this.currentPosition;
             }
             
-            // Only zero is accepted; it rewinds the read cursor to the start of the chain.
+            // Moves the read cursor to the given offset from the start of the chain.
             set
             {
-                if (value != 0L)
-                {
-                    throw new NotSupportedException();
-                }
-
-                this.Seek(0L, SeekOrigin.Begin);
+                this.Seek(value, SeekOrigin.Begin);
             }
         }
 
@@ -350,8 +345,8 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Only three seeks are supported: rewind to 0, step back one byte from Current, and a
-        /// no-op at End. Any other seek throws.
+        /// Only three seeks are supported: to an offset within the stream from Begin, one byte back
+        /// from Current, and a no-op at End. Any other seek throws.
         /// </summary>
         public override Int64 Seek(Int64 offset, SeekOrigin origin)
         {
@@ -359,14 +354,20 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case SeekOrigin.Begin:
                     {
-                        if (offset != 0L)
+                        if (offset < 0L || offset > this.totalLength)
                         {
                             break;
                         }
 
                         this.readChunk = this.prefixChunk != null ? this.prefixChunk : this.firstChunk;
-                        this.readOffset = 0;
-                        this.currentPosition = 0L;
+                        this.readOffset = (Int32)offset;
+                        while (this.readOffset > this.readChunk.length)
+                        {
+                            this.readOffset -= this.readChunk.length;
+                            this.readChunk = this.readChunk.next;
+                        }
+
+                        this.currentPosition = offset;
                         return offset;
                     }
                 
