@@ -378,9 +378,8 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                         }
 
-                        // Stepping back always works from the last data block, whatever block was
-                        // being read.
-                        this.readChunk = this.lastChunk;
+                        // Steps back one byte in the block being read, or to the last byte of the
+                        // block before it.
                         this.readOffset--;
                         if (this.readOffset < 0)
                         {
@@ -388,6 +387,7 @@ namespace Mivoza.Pdf.NetStandard
                             this.readOffset = this.readChunk.length - 1;
                         }
 
+                        this.currentPosition--;
                         return offset;
                     }
                 
