@@ -722,5 +722,15 @@ namespace Mivoza.Pdf.Tests
 
             Assert.Matches(@"\b16\s+16\s+gray\b", Run("pdfimages", "-list \"" + Save(doc, "tiled-tiff") + "\""));
         }
+
+        [Fact]
+        public void ImageDrawnOnANewPageIsExtractedBeforeSaving()
+        {
+            var page = new PdfFixedDocument().Pages.Add();
+            page.Graphics.DrawString("Some text before the image", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
+            page.Graphics.DrawImage(new PdfTiffImage(new MemoryStream(GrayTiff(16, 16, 1, false, new byte[256]))), 50, 100, 32, 32);
+
+            Assert.Single(new PdfContentExtractor(page).ExtractImages(false));
+        }
     }
 }

@@ -226,15 +226,14 @@ namespace Mivoza.Pdf.NetStandard
                     remaining -= copied;
                 }
 
-                // Running past the end of the chain leaves the cursor at the end of the last data
-                // block.
+                // Running past the end of the chain leaves the cursor in the chain's last block
+                // (the suffix, or the last data block once the suffix is cut off), after the bytes
+                // copied from it.
                 if (this.readChunk == null)
                 {
-                    this.readChunk = this.lastChunk;
-                    this.readOffset = this.readChunk.length;
+                    this.readChunk = this.lastChunk.next == null ? this.lastChunk : this.suffixChunk;
                 }
-
-                if (copied != 0)
+                else if (copied != 0)
                 {
                     if (copied == this.readChunk.prev.length)
                     {
