@@ -10,8 +10,8 @@ namespace Mivoza.Pdf.Core
 	public class BitStreamReader
 	{
 		protected Stream stream;
-		private int bits;
-		private int currentByte;
+		private protected int bits;
+		private protected int currentByte;
 
 		internal BitStreamReader()
 		{

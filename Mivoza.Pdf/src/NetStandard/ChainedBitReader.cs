@@ -10,12 +10,6 @@ namespace Mivoza.Pdf.NetStandard
 	internal class ChainedBitReader : BitStreamReader
 	{
 		private Stream hintStream;
-		/// <summary>
-		/// These fields hide the base class's fields, so the base members NoMoreData, MoreData and
-		/// Length do not see this reader's state.
-		/// </summary>
-		private int bits;
-		private int currentByte;
 
 		internal ChainedBitReader()
 		{
