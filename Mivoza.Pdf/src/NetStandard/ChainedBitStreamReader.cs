@@ -11,10 +11,6 @@ namespace Mivoza.Pdf.NetStandard
     {
         private Stream m_firstStream;
 
-        int m_bitsRemaining;
-
-        int m_currentByte;
-
         internal ChainedBitStreamReader()
             : base()
         { }
@@ -48,21 +44,21 @@ namespace Mivoza.Pdf.NetStandard
         {
             int result;
 
-            if (bitCount <= m_bitsRemaining)
+            if (bitCount <= this.bits)
             {
-                m_bitsRemaining -= bitCount;
-                var bits = m_currentByte >> m_bitsRemaining;
+                this.bits -= bitCount;
+                var bits = this.currentByte >> this.bits;
                 result = bits & ((1 << bitCount) - 1);
             }
-            else if (bitCount > (this.stream.Length - this.stream.Position) * 8 + m_bitsRemaining && m_firstStream == null)
+            else if (bitCount > (this.stream.Length - this.stream.Position) * 8 + this.bits && m_firstStream == null)
             {
                 result = -1;
             }
             else
             {
-                result = (int)m_currentByte & ((1 << m_bitsRemaining) - 1);
-                bitCount -= m_bitsRemaining;
-                m_bitsRemaining = 0;
+                result = (int)this.currentByte & ((1 << this.bits) - 1);
+                bitCount -= this.bits;
+                this.bits = 0;
 
                 // Stopping at more than 8 leaves between 1 and 8 bits for the final partial byte,
                 // whose unused bits are kept for the next call.
@@ -83,17 +79,17 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (bitCount > 0)
                 {
-                    m_currentByte = this.stream.ReadByte();
+                    this.currentByte = this.stream.ReadByte();
 
-                    if (m_currentByte == -1)
+                    if (this.currentByte == -1)
                     {
                         stream = m_firstStream;
                         m_firstStream = null;
-                        m_currentByte = this.stream.ReadByte();
+                        this.currentByte = this.stream.ReadByte();
                     }
 
-                    m_bitsRemaining = (8 - bitCount);
-                    result = (result << bitCount) | (m_currentByte >> m_bitsRemaining);
+                    this.bits = (8 - bitCount);
+                    result = (result << bitCount) | (this.currentByte >> this.bits);
                 }
             }
             return result;
