@@ -692,22 +692,26 @@ namespace Mivoza.Pdf.Tests
             Assert.True(gray[100 * w + 300] < 64);
         }
 
-        // A little-endian 8-bit gray TIFF holding data as one strip, or as one tile as large as the image.
-        static byte[] GrayTiff(int width, int height, int compression, bool tiled, byte[] data)
+        // A little-endian 8-bit gray TIFF holding data as one strip, or as one tile as large as the image;
+        // given a color map (red, green and blue tables), a palette TIFF.
+        static byte[] GrayTiff(int width, int height, int compression, bool tiled, byte[] data, ushort[] colorMap = null)
         {
             var ms = new MemoryStream();
             var w = new BinaryWriter(ms);
-            w.Write((ushort)0x4949); w.Write((ushort)42); w.Write((uint)(8 + data.Length + data.Length % 2));
+            int mapLength = colorMap == null ? 0 : colorMap.Length * 2;
+            w.Write((ushort)0x4949); w.Write((ushort)42); w.Write((uint)(8 + data.Length + data.Length % 2 + mapLength));
             w.Write(data);
             if (data.Length % 2 == 1) w.Write((byte)0);
-            var tags = new System.Collections.Generic.List<(ushort Tag, ushort Type, uint Value)> { (256, 4, (uint)width), (257, 4, (uint)height), (258, 3, 8), (259, 3, (uint)compression), (262, 3, 1) };
-            if (tiled) tags.AddRange(new (ushort, ushort, uint)[] { (322, 3, (uint)width), (323, 3, (uint)height), (324, 4, 8), (325, 4, (uint)data.Length) });
-            else tags.AddRange(new (ushort, ushort, uint)[] { (273, 4, 8), (278, 4, (uint)height), (279, 4, (uint)data.Length) });
+            if (colorMap != null) foreach (ushort v in colorMap) w.Write(v);
+            var tags = new System.Collections.Generic.List<(ushort Tag, ushort Type, uint Count, uint Value)> { (256, 4, 1, (uint)width), (257, 4, 1, (uint)height), (258, 3, 1, 8), (259, 3, 1, (uint)compression), (262, 3, 1, colorMap == null ? 1u : 3u) };
+            if (!tiled) tags.AddRange(new (ushort, ushort, uint, uint)[] { (273, 4, 1, 8), (278, 4, 1, (uint)height), (279, 4, 1, (uint)data.Length) });
+            if (colorMap != null) tags.Add((320, 3, (uint)colorMap.Length, (uint)(8 + data.Length + data.Length % 2)));
+            if (tiled) tags.AddRange(new (ushort, ushort, uint, uint)[] { (322, 3, 1, (uint)width), (323, 3, 1, (uint)height), (324, 4, 1, 8), (325, 4, 1, (uint)data.Length) });
             w.Write((ushort)tags.Count);
             foreach (var t in tags)
             {
-                w.Write(t.Tag); w.Write(t.Type); w.Write(1u);
-                if (t.Type == 3) { w.Write((ushort)t.Value); w.Write((ushort)0); } else w.Write(t.Value);
+                w.Write(t.Tag); w.Write(t.Type); w.Write(t.Count);
+                if (t.Type == 3 && t.Count == 1) { w.Write((ushort)t.Value); w.Write((ushort)0); } else w.Write(t.Value);
             }
             w.Write(0u);
             return ms.ToArray();
@@ -731,6 +735,19 @@ namespace Mivoza.Pdf.Tests
             page.Graphics.DrawImage(new PdfTiffImage(new MemoryStream(GrayTiff(16, 16, 1, false, new byte[256]))), 50, 100, 32, 32);
 
             Assert.Single(new PdfContentExtractor(page).ExtractImages(false));
+        }
+
+        [Fact]
+        public void LittleEndianPaletteTiffKeepsItsColors()
+        {
+            // Palette entry 0 is white, each component 255 stored as 0xFF00 (255 shifted up by 8).
+            ushort[] colorMap = new ushort[3 * 256];
+            colorMap[0] = colorMap[256] = colorMap[512] = 0xFF00;
+            var doc = new PdfFixedDocument();
+            doc.Pages.Add().Graphics.DrawImage(new PdfTiffImage(new MemoryStream(GrayTiff(16, 16, 1, false, new byte[256], colorMap))), 0, 0, 100, 100);
+
+            byte[] gray = RenderGray(Save(doc, "palette-tiff"), 72, out int w, out _);
+            Assert.True(gray[50 * w + 50] > 250);
         }
     }
 }

@@ -364,26 +364,22 @@ namespace Mivoza.Pdf.NetStandard
                 int colormapTableEntries = colormapTag.Count / 3;
 
                 _reader.BaseStream.Seek((long)colormapTag.ValueOrOffset, SeekOrigin.Begin);
-                byte[] tableBuf = new byte[2];
 
                 for (int i = 0; i < colormapTableEntries; ++i)
                 {
-                    int r = _reader.BaseStream.Read(tableBuf, 0, tableBuf.Length);
-                    int colr = 256 * tableBuf[0] + tableBuf[1];
+                    int colr = _reader.ReadUInt16();
                     _colorMap[3 * i] = (byte)(colormapComponents * colr / 65535.0 + 0.5);
                 }
 
                 for (int i = 0; i < colormapTableEntries; ++i)
                 {
-                    int r = _reader.BaseStream.Read(tableBuf, 0, tableBuf.Length);
-                    int colg = 256 * tableBuf[0] + tableBuf[1];
+                    int colg = _reader.ReadUInt16();
                     _colorMap[3 * i + 1] = (byte)(colormapComponents * colg / 65535.0 + 0.5);
                 }
 
                 for (int i = 0; i < colormapTableEntries; ++i)
                 {
-                    int r = _reader.BaseStream.Read(tableBuf, 0, tableBuf.Length);
-                    int colb = 256 * tableBuf[0] + tableBuf[1];
+                    int colb = _reader.ReadUInt16();
                     _colorMap[3 * i + 2] = (byte)(colormapComponents * colb / 65535.0 + 0.5);
                 }
             }
