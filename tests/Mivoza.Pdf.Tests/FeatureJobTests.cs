@@ -749,5 +749,25 @@ namespace Mivoza.Pdf.Tests
             byte[] gray = RenderGray(Save(doc, "palette-tiff"), 72, out int w, out _);
             Assert.True(gray[50 * w + 50] > 250);
         }
+
+        [Fact]
+        public void RedactingALoadedPageKeepsWhatWasDrawnUnderItsContent()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
+            var brush = new PdfBrush(new PdfRgbColor(0, 0, 0));
+            page.Graphics.DrawString("Secret inside", font, brush, 50, 50);
+            var stream = new MemoryStream();
+            doc.Save(stream);
+            stream.Position = 0;
+            var loaded = new PdfFixedDocument(stream);
+            loaded.Pages[0].SetGraphicsPosition(PdfPageGraphicsPosition.UnderExistingPageContent);
+            loaded.Pages[0].Graphics.DrawString("Drawn underneath", font, brush, 50, 400);
+            new Mivoza.Pdf.Redaction.PdfContentRedactor(loaded.Pages[0]).RedactArea(new PdfVisualRectangle(40, 40, 200, 40), new PdfRgbColor(0, 0, 0));
+            string text = PdfToText(Save(loaded, "redact-under"));
+            Assert.Contains("Drawn underneath", text);
+            Assert.DoesNotContain("Secret", text);
+        }
     }
 }
