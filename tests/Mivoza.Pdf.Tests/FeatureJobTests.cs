@@ -844,5 +844,83 @@ namespace Mivoza.Pdf.Tests
             foreach (string word in new[] { "Top", "Keep", "Also", "After", "it" })
                 Assert.Contains(System.Text.RegularExpressions.Regex.Match(before, "<word [^>]*>" + word + "</word>").Value, after);
         }
+
+        // A little-endian 8-bit gray TIFF holding data as one strip, or as one tile as large as the image;
+        // given a color map (red, green and blue tables), a palette TIFF.
+        static byte[] GrayTiff(int width, int height, int compression, bool tiled, byte[] data, ushort[] colorMap = null)
+        {
+            var ms = new MemoryStream();
+            var w = new BinaryWriter(ms);
+            int mapLength = colorMap == null ? 0 : colorMap.Length * 2;
+            w.Write((ushort)0x4949); w.Write((ushort)42); w.Write((uint)(8 + data.Length + data.Length % 2 + mapLength));
+            w.Write(data);
+            if (data.Length % 2 == 1) w.Write((byte)0);
+            if (colorMap != null) foreach (ushort v in colorMap) w.Write(v);
+            var tags = new System.Collections.Generic.List<(ushort Tag, ushort Type, uint Count, uint Value)> { (256, 4, 1, (uint)width), (257, 4, 1, (uint)height), (258, 3, 1, 8), (259, 3, 1, (uint)compression), (262, 3, 1, colorMap == null ? 1u : 3u) };
+            if (!tiled) tags.AddRange(new (ushort, ushort, uint, uint)[] { (273, 4, 1, 8), (278, 4, 1, (uint)height), (279, 4, 1, (uint)data.Length) });
+            if (colorMap != null) tags.Add((320, 3, (uint)colorMap.Length, (uint)(8 + data.Length + data.Length % 2)));
+            if (tiled) tags.AddRange(new (ushort, ushort, uint, uint)[] { (322, 3, 1, (uint)width), (323, 3, 1, (uint)height), (324, 4, 1, 8), (325, 4, 1, (uint)data.Length) });
+            w.Write((ushort)tags.Count);
+            foreach (var t in tags)
+            {
+                w.Write(t.Tag); w.Write(t.Type); w.Write(t.Count);
+                if (t.Type == 3 && t.Count == 1) { w.Write((ushort)t.Value); w.Write((ushort)0); } else w.Write(t.Value);
+            }
+            w.Write(0u);
+            return ms.ToArray();
+        }
+
+        [Fact]
+        public void TiledTiffWithoutStripTagsIsDrawn()
+        {
+            byte[] tiff = GrayTiff(16, 16, 1, true, new byte[256]);
+            var doc = new PdfFixedDocument();
+            doc.Pages.Add().Graphics.DrawImage(new PdfTiffImage(new MemoryStream(tiff)), 10, 10, 16, 16);
+
+            Assert.Matches(@"\b16\s+16\s+gray\b", Run("pdfimages", "-list \"" + Save(doc, "tiled-tiff") + "\""));
+        }
+
+        [Fact]
+        public void ImageDrawnOnANewPageIsExtractedBeforeSaving()
+        {
+            var page = new PdfFixedDocument().Pages.Add();
+            page.Graphics.DrawString("Some text before the image", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
+            page.Graphics.DrawImage(new PdfTiffImage(new MemoryStream(GrayTiff(16, 16, 1, false, new byte[256]))), 50, 100, 32, 32);
+
+            Assert.Single(new PdfContentExtractor(page).ExtractImages(false));
+        }
+
+        [Fact]
+        public void LittleEndianPaletteTiffKeepsItsColors()
+        {
+            // Palette entry 0 is white, each component 255 stored as 0xFF00 (255 shifted up by 8).
+            ushort[] colorMap = new ushort[3 * 256];
+            colorMap[0] = colorMap[256] = colorMap[512] = 0xFF00;
+            var doc = new PdfFixedDocument();
+            doc.Pages.Add().Graphics.DrawImage(new PdfTiffImage(new MemoryStream(GrayTiff(16, 16, 1, false, new byte[256], colorMap))), 0, 0, 100, 100);
+
+            byte[] gray = RenderGray(Save(doc, "palette-tiff"), 72, out int w, out _);
+            Assert.True(gray[50 * w + 50] > 250);
+        }
+
+        [Fact]
+        public void RedactingALoadedPageKeepsWhatWasDrawnUnderItsContent()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
+            var brush = new PdfBrush(new PdfRgbColor(0, 0, 0));
+            page.Graphics.DrawString("Secret inside", font, brush, 50, 50);
+            var stream = new MemoryStream();
+            doc.Save(stream);
+            stream.Position = 0;
+            var loaded = new PdfFixedDocument(stream);
+            loaded.Pages[0].SetGraphicsPosition(PdfPageGraphicsPosition.UnderExistingPageContent);
+            loaded.Pages[0].Graphics.DrawString("Drawn underneath", font, brush, 50, 400);
+            new Mivoza.Pdf.Redaction.PdfContentRedactor(loaded.Pages[0]).RedactArea(new PdfVisualRectangle(40, 40, 200, 40), new PdfRgbColor(0, 0, 0));
+            string text = PdfToText(Save(loaded, "redact-under"));
+            Assert.Contains("Drawn underneath", text);
+            Assert.DoesNotContain("Secret", text);
+        }
     }
 }

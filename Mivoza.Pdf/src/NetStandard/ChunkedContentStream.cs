@@ -162,15 +162,10 @@ namespace Mivoza.Pdf.NetStandard
                 return this.currentPosition;
             }
             
-            // Only zero is accepted; it rewinds the read cursor to the start of the chain.
+            // Moves the read cursor to the given offset from the start of the chain.
             set
             {
-                if (value != 0L)
-                {
-                    throw new NotSupportedException();
-                }
-
-                this.Seek(0L, SeekOrigin.Begin);
+                this.Seek(value, SeekOrigin.Begin);
             }
         }
 
@@ -231,15 +226,14 @@ namespace Mivoza.Pdf.NetStandard
                     remaining -= copied;
                 }
 
-                // Running past the end of the chain leaves the cursor at the end of the last data
-                // block.
+                // Running past the end of the chain leaves the cursor in the chain's last block
+                // (the suffix, or the last data block once the suffix is cut off), after the bytes
+                // copied from it.
                 if (this.readChunk == null)
                 {
-                    this.readChunk = this.lastChunk;
-                    this.readOffset = this.readChunk.length;
+                    this.readChunk = this.lastChunk.next == null ? this.lastChunk : this.suffixChunk;
                 }
-
-                if (copied != 0)
+                else if (copied != 0)
                 {
                     if (copied == this.readChunk.prev.length)
                     {
@@ -350,8 +344,8 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Only three seeks are supported: rewind to 0, step back one byte from Current, and a
-        /// no-op at End. Any other seek throws.
+        /// Only three seeks are supported: to an offset within the stream from Begin, one byte back
+        /// from Current, and a no-op at End. Any other seek throws.
         /// </summary>
         public override Int64 Seek(Int64 offset, SeekOrigin origin)
         {
@@ -359,13 +353,20 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case SeekOrigin.Begin:
                     {
-                        if (offset != 0L)
+                        if (offset < 0L || offset > this.totalLength)
                         {
                             break;
                         }
 
                         this.readChunk = this.prefixChunk != null ? this.prefixChunk : this.firstChunk;
-                        this.readOffset = 0;
+                        this.readOffset = (Int32)offset;
+                        while (this.readOffset > this.readChunk.length)
+                        {
+                            this.readOffset -= this.readChunk.length;
+                            this.readChunk = this.readChunk.next;
+                        }
+
+                        this.currentPosition = offset;
                         return offset;
                     }
                 
@@ -376,9 +377,8 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                         }
 
-                        // Stepping back always works from the last data block, whatever block was
-                        // being read.
-                        this.readChunk = this.lastChunk;
+                        // Steps back one byte in the block being read, or to the last byte of the
+                        // block before it.
                         this.readOffset--;
                         if (this.readOffset < 0)
                         {
@@ -386,6 +386,7 @@ namespace Mivoza.Pdf.NetStandard
                             this.readOffset = this.readChunk.length - 1;
                         }
 
+                        this.currentPosition--;
                         return offset;
                     }
                 
