@@ -37,36 +37,21 @@ namespace Mivoza.Pdf.Spatial
         internal PdfRectilinearMeasure(PdfCosDictionary cosDictionary)
         {
             this.cosMeasure = cosDictionary;
-            PdfCosArray formatArray = cosMeasure[PdfNames.X] as PdfCosArray;
-            if (formatArray != null)
-            {
-                xFormat = new PdfNumberFormatCollection(formatArray);
-            }
-            formatArray = cosMeasure[PdfNames.Y] as PdfCosArray;
-            if (formatArray != null)
-            {
-                yFormat = new PdfNumberFormatCollection(formatArray);
-            }
-            formatArray = cosMeasure[PdfNames.D] as PdfCosArray;
-            if (formatArray != null)
-            {
-                distanceFormat = new PdfNumberFormatCollection(formatArray);
-            }
-            formatArray = cosMeasure[PdfNames.A] as PdfCosArray;
-            if (formatArray != null)
-            {
-                areaFormat = new PdfNumberFormatCollection(formatArray);
-            }
-            formatArray = cosMeasure[PdfNames.T] as PdfCosArray;
-            if (formatArray != null)
-            {
-                angleFormat = new PdfNumberFormatCollection(formatArray);
-            }
-            formatArray = cosMeasure[PdfNames.S] as PdfCosArray;
-            if (formatArray != null)
-            {
-                slopeFormat = new PdfNumberFormatCollection(formatArray);
-            }
+            xFormat = LoadFormat(PdfNames.X);
+            yFormat = LoadFormat(PdfNames.Y);
+            distanceFormat = LoadFormat(PdfNames.D);
+            areaFormat = LoadFormat(PdfNames.A);
+            angleFormat = LoadFormat(PdfNames.T);
+            slopeFormat = LoadFormat(PdfNames.S);
+        }
+
+        /// <summary>
+        /// Wraps the format array stored under the given key, or returns null when there is none.
+        /// </summary>
+        private PdfNumberFormatCollection LoadFormat(PdfCosName key)
+        {
+            PdfCosArray formatArray = cosMeasure[key] as PdfCosArray;
+            return formatArray != null ? new PdfNumberFormatCollection(formatArray) : null;
         }
 
         /// <summary>
