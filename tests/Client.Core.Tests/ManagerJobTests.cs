@@ -299,5 +299,26 @@ namespace Client.Core.Tests.ManagerJobs
             var local = database.GetFileManagementFile(model.Id.ToString()).LocalPath;
             Assert.Equal(bytes, await fileManager.GetFileBytes(local));
         }
+
+        [Fact]
+        public async Task ATableCellWhosePositionRowHasNoHeightOfItsOwnTakesTheTablesRowHeight()
+        {
+            await app.SignIn("alice@example.test", "alice-pass");
+            var template = await Services.Get<TemplateManager>().GetTemplate(TemplateId);
+            var column = new TableColumnDef { Id = Guid.NewGuid(), Name = "Item" };
+            var table = new Field { Id = Guid.NewGuid(), Name = "Parts", Type = DrabeRia.Common.Contracts.Shared.Types.FieldType.Table, RowCount = 2, RowHeight = 20, Columns = new() { column }, Template = template };
+            // The position lists both rows, but only the first with a height of its own.
+            template.Pages[0].FieldPositions.Add(new FieldPositionDef
+            {
+                FieldId = table.Id, X = 10, Y = 100, W = 200, H = 50,
+                Columns = new() { new ColumnPositionDef { ColumnId = column.Id, X = 0, W = 199 } },
+                Rows = new() { new RowPropsDef { RowNumber = 0, H = 30 }, new RowPropsDef { RowNumber = 1 } },
+            });
+
+            var crop = table.GetTableFields()[1].BackgroundCropDimensions;
+
+            Assert.Equal(130, crop.Y);
+            Assert.Equal(19, crop.H);
+        }
     }
 }

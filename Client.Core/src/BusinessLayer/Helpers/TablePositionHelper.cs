@@ -175,7 +175,7 @@ namespace Client.Core.BusinessLayer.Helpers
                         {
                             X = fieldPosition.X + (columnPos?.X ?? column.X),
                             Y = (int)(fieldPosition.Y + priorRowsInTableHeight ), // add the height of rows that are prior to the current row
-                            H = (int)rowPos.H - 1,
+                            H = (rowPos.H != null ? (int)rowPos.H : GetRowHeights(field, fieldPosition)[fieldPositionRowNumber]) - 1,
                             W = columnPos != null ? columnPos.W : GetColumnWidths(field, fieldPosition)[field.Columns.FindIndex(c => c.Id == column.Id)],
                             PageNumber = pageNumber,
                         };
