@@ -89,9 +89,8 @@ namespace DrabeRia.Common.Contracts.Converters.Template
 
                     var isDateTime = propType == typeof(DateTime);
                     var isNullableDateTime = propType == typeof(DateTime?);
-                    // Type.Name never contains a namespace, so this prefix test does not filter
-                    // out framework classes.
-                    var isClass = propType.IsClass && !propType.Name.StartsWith("System.");
+                    // Framework classes, strings among them, are not walked.
+                    var isClass = propType.IsClass && !propType.FullName.StartsWith("System.");
 
                     if (isDateTime || isNullableDateTime || isClass) // Do not treat System classes
                     {
@@ -119,7 +118,7 @@ namespace DrabeRia.Common.Contracts.Converters.Template
 
                     var isDateTime = propType == typeof(DateTime);
                     var isNullableDateTime = propType == typeof(DateTime?);
-                    var isClass = propType.IsClass && !propType.Name.StartsWith("System.");
+                    var isClass = propType.IsClass && !propType.FullName.StartsWith("System.");
 
                     if (isDateTime || isNullableDateTime || isClass)
                     {
@@ -171,7 +170,7 @@ namespace DrabeRia.Common.Contracts.Converters.Template
 
                     var isDateTime = propType == typeof(DateTime);
                     var isNullableDateTime = propType == typeof(DateTime?);
-                    var isClass = propType.IsClass && !propType.Name.StartsWith("System.");
+                    var isClass = propType.IsClass && !propType.FullName.StartsWith("System.");
 
                     if (isDateTime || isNullableDateTime || isClass)
                     {

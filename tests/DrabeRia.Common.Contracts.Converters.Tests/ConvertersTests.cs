@@ -100,5 +100,36 @@ namespace DrabeRia.Common.Contracts.Converters.Tests
             Assert.Equal(itemId, back.Items.Single().Id);
             Assert.Equal("Red", back.Items.Single().DisplayName);
         }
+
+        /// <summary>
+        /// A DTO whose links are framework objects, next to a date of its own.
+        /// </summary>
+        public class LinksDto
+        {
+            public DateTime LastUpdatedDate { get; set; }
+            public Dictionary<string, Uri> LinksByName { get; set; }
+            public List<Uri> Links { get; set; }
+            public Uri[] Mirrors { get; set; }
+        }
+
+        [Fact]
+        public void Dates_become_utc_without_walking_framework_objects_in_lists_and_dictionaries()
+        {
+            var photo = new Uri("files/photo.jpg", UriKind.Relative);
+            var dto = new LinksDto
+            {
+                LastUpdatedDate = new DateTime(2024, 5, 1, 10, 0, 0),
+                LinksByName = new Dictionary<string, Uri> { ["photo"] = photo },
+                Links = new List<Uri> { photo },
+                Mirrors = new[] { photo },
+            };
+
+            dto.SetDatesAsUtc();
+
+            Assert.Equal(DateTimeKind.Utc, dto.LastUpdatedDate.Kind);
+            Assert.Same(photo, dto.LinksByName["photo"]);
+            Assert.Same(photo, dto.Links.Single());
+            Assert.Same(photo, dto.Mirrors.Single());
+        }
     }
 }
