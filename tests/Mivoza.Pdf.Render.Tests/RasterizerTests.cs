@@ -1,8 +1,12 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.Core;
 using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
 using static Mivoza.Pdf.Render.Tests.PdfFile;
@@ -116,6 +120,51 @@ namespace Mivoza.Pdf.Render.Tests
             for (int i = 0; i < values.Length; i++)
                 values[i] = span[2 * i];
             return values;
+        }
+
+        [Fact]
+        public void MeshShadingBoundsTakeInEveryTriangle()
+        {
+            // Free-form: a flat triangle along the bottom, then a flag 1 vertex at the top right that makes a
+            // second triangle; each vertex flag, x, y, r, g, b, in the unit square.
+            byte[] freeForm = { 0, 0, 0, 255, 0, 0, 0, 255, 0, 255, 0, 0, 0, 0, 0, 255, 0, 0, 1, 255, 255, 255, 0, 0 };
+            // Lattice: two rows of two vertices, x, y, r, g, b, over the unit square.
+            byte[] lattice = { 0, 0, 255, 0, 0, 255, 0, 255, 0, 0, 0, 255, 255, 0, 0, 255, 255, 255, 0, 0 };
+            foreach (string shading in new[]
+            {
+                Stream("/ShadingType 4/ColorSpace/DeviceRGB/BitsPerCoordinate 8/BitsPerComponent 8/BitsPerFlag 8/Decode[0 1 0 1 0 1 0 1 0 1]", Encoding.Latin1.GetString(freeForm)),
+                Stream("/ShadingType 5/ColorSpace/DeviceRGB/BitsPerCoordinate 8/BitsPerComponent 8/VerticesPerRow 2/Decode[0 1 0 1 0 1 0 1 0 1]", Encoding.Latin1.GetString(lattice)),
+            })
+            {
+                BoundingBox bounds = FilledShadings(Page(100, "/Sh0 sh", "<</Shading<</Sh0 5 0 R>>>>", shading))[0].GetBounds(new PdfMatrix(100, 0, 0, 100, 0, 0));
+                Assert.Equal(new[] { 0, 0, 100, 100 }, new[] { bounds.X1, bounds.Y1, bounds.X2, bounds.Y2 });
+            }
+        }
+
+        // Renders the page through a graphic renderer of the caller's own that keeps the shadings it is given to fill.
+        private static List<GraphicShading> FilledShadings(byte[] pdf)
+        {
+            IGraphicRenderer renderer = DispatchProxy.Create<IGraphicRenderer, ShadingRecorder>();
+            PdfPageRenderer pageRenderer = new PdfPageRenderer(new PdfFixedDocument(new MemoryStream(pdf)).Pages[0]);
+            pageRenderer.GraphicRenderer = renderer;
+            pageRenderer.ConvertPageToImage(72, new MemoryStream(), PdfPageImageFormat.Raw);
+            return ((ShadingRecorder)(object)renderer).Shadings;
+        }
+
+        public class ShadingRecorder : DispatchProxy
+        {
+            internal List<GraphicShading> Shadings = new List<GraphicShading>();
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                if (method.Name == nameof(IGraphicRenderer.FillShading))
+                    Shadings.Add((GraphicShading)((PdfRenderNode)args[0]).DisplayItem);
+                if (method.Name == "get_" + nameof(IGraphicRenderer.Capabilities))
+                    return new Dictionary<string, string>();
+                if (method.Name == nameof(IGraphicRenderer.GetRenderingMatrix))
+                    return new PdfMatrix();
+                return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+            }
         }
     }
 }

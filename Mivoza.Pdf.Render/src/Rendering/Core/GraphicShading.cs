@@ -635,7 +635,8 @@ namespace Mivoza.Pdf.Rendering.Core
 			ShadingVertex currVertex;
 
 			BitStreamReader reader = new BitStreamReader(stm);
-			while (reader.MoreData)
+			reader.Init();
+			while (!reader.NoMoreData)
 			{
 				int flag = reader.ReadBits(dec.bitsPerFlag);
 
@@ -728,7 +729,8 @@ namespace Mivoza.Pdf.Rendering.Core
 			bool isFirstScanLine = true;
 
 			BitStreamReader reader = new BitStreamReader(stm);
-			while (reader.MoreData)
+			reader.Init();
+			while (!reader.NoMoreData)
 			{
 				for (int i = 0; i < dec.verticesPerRow; i++)
 				{
