@@ -141,6 +141,40 @@ namespace Mivoza.Pdf.Render.Tests
             }
         }
 
+        [Fact]
+        public void ShadingMeshKeepsEveryColourComponentOfItsVertices()
+        {
+            // A free-form mesh without a Function: one triangle of a red, a green and a blue vertex, each vertex
+            // flag, x, y, r, g, b.
+            byte[] mesh = { 0, 0, 0, 255, 0, 0, 0, 255, 0, 0, 255, 0, 0, 0, 255, 0, 0, 255 };
+            GraphicShading freeForm = FilledShadings(Page(100, "/Sh0 sh", "<</Shading<</Sh0 5 0 R>>>>",
+                Stream("/ShadingType 4/ColorSpace/DeviceRGB/BitsPerCoordinate 8/BitsPerComponent 8/BitsPerFlag 8/Decode[0 1 0 1 0 1 0 1 0 1]", Encoding.Latin1.GetString(mesh))))[0];
+
+            // x, y, then the three colour components of each vertex.
+            Assert.Equal(3 * 5, freeForm.Mesh.Count);
+            Assert.Equal(new double[] { 1, 0, 0 }, freeForm.Mesh.GetRange(2, 3));
+            Assert.Equal(new double[] { 0, 1, 0 }, freeForm.Mesh.GetRange(7, 3));
+            Assert.Equal(new double[] { 0, 0, 1 }, freeForm.Mesh.GetRange(12, 3));
+
+            // A function-based shading: its vertices carry the function's colour, here (x, 0.25, 0.5).
+            string function = "{pop 0.25 0.5}";
+            GraphicShading functionBased = FilledShadings(Page(100, "/Sh0 sh", "<</Shading<</Sh0 5 0 R>>>>",
+                "<</ShadingType 1/ColorSpace/DeviceRGB/Domain[0 1 0 1]/Function 6 0 R>>",
+                Stream("/FunctionType 4/Domain[0 1 0 1]/Range[0 1 0 1 0 1]", function)))[0];
+
+            Assert.Equal(32 * 32 * 6 * 5, functionBased.Mesh.Count);
+            Assert.Equal(new double[] { 0, 0, 0, 0.25, 0.5 }, functionBased.Mesh.GetRange(0, 5));
+            Assert.Equal(new double[] { 1 / 32.0, 0, 1 / 32.0, 0.25, 0.5 }, functionBased.Mesh.GetRange(5, 5));
+
+            // The same colours from one function a component.
+            string component = "/FunctionType 4/Domain[0 1 0 1]/Range[0 1]";
+            functionBased = FilledShadings(Page(100, "/Sh0 sh", "<</Shading<</Sh0 5 0 R>>>>",
+                "<</ShadingType 1/ColorSpace/DeviceRGB/Domain[0 1 0 1]/Function[6 0 R 7 0 R 8 0 R]>>",
+                Stream(component, "{pop}"), Stream(component, "{pop pop 0.25}"), Stream(component, "{pop pop 0.5}")))[0];
+
+            Assert.Equal(new double[] { 1 / 32.0, 0, 1 / 32.0, 0.25, 0.5 }, functionBased.Mesh.GetRange(5, 5));
+        }
+
         // Renders the page through a graphic renderer of the caller's own that keeps the shadings it is given to fill.
         private static List<GraphicShading> FilledShadings(byte[] pdf)
         {

@@ -340,7 +340,6 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 
 			retVal.Functions = lstFunctions.ToArray();
-			retVal.UseFunction = true;
 
 			bool start = false;
 			bool end = false;
@@ -368,7 +367,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 			if (shadingTypeCos == 1)
 			{
-				AddFunctionBasedData(cosShading, retVal, lstFunctions[0]);
+				AddFunctionBasedData(cosShading, retVal);
 			}
 
 			else if (shadingTypeCos == 2)
@@ -394,7 +393,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			return retVal;
 		}
 
-		private static void AddFunctionBasedData(PdfCosDictionary cosShading, GraphicShading shading, PdfFunction func)
+		private static void AddFunctionBasedData(PdfCosDictionary cosShading, GraphicShading shading)
 		{
 			ShadingVertex[] arr = new ShadingVertex[]{ new ShadingVertex(), new ShadingVertex(), new ShadingVertex(), new ShadingVertex()};
 
@@ -456,7 +455,7 @@ namespace Mivoza.Pdf.Rendering.Core
 						xyParameters[0] = arr[i].x;
 						xyParameters[1] = arr[i].y;
 
-						arr[i].colors = func.Calculate(xyParameters);
+						arr[i].colors = shading.CalculateColor(xyParameters);
 						dummyPt.X = arr[i].x;
 						dummyPt.Y = arr[i].y;
 						dummyPt = mat.TransformPoint(dummyPt.X, dummyPt.Y);
