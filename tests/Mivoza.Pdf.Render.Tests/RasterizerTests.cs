@@ -175,6 +175,20 @@ namespace Mivoza.Pdf.Render.Tests
             Assert.Equal(new double[] { 1 / 32.0, 0, 1 / 32.0, 0.25, 0.5 }, functionBased.Mesh.GetRange(5, 5));
         }
 
+        [Fact]
+        public void FreeFormShadingMeshIsPlacedByItsDecodeRanges()
+        {
+            // An RGB triangle without a Function whose coordinates decode to 0..100: (0, 0), (100, 0), (0, 100); its
+            // blue decodes to 0..0.5.
+            byte[] mesh = { 0, 0, 0, 255, 0, 0, 0, 255, 0, 0, 255, 0, 0, 0, 255, 0, 0, 255 };
+            GraphicShading shading = FilledShadings(Page(100, "/Sh0 sh", "<</Shading<</Sh0 5 0 R>>>>",
+                Stream("/ShadingType 4/ColorSpace/DeviceRGB/BitsPerCoordinate 8/BitsPerComponent 8/BitsPerFlag 8/Decode[0 100 0 100 0 1 0 1 0 0.5]", Encoding.Latin1.GetString(mesh))))[0];
+
+            BoundingBox bounds = shading.GetBounds(new PdfMatrix());
+            Assert.Equal(new[] { 0, 0, 100, 100 }, new[] { bounds.X1, bounds.Y1, bounds.X2, bounds.Y2 });
+            Assert.Equal(new double[] { 0, 100, 0, 0, 0.5 }, shading.Mesh.GetRange(10, 5));
+        }
+
         // Renders the page through a graphic renderer of the caller's own that keeps the shadings it is given to fill.
         private static List<GraphicShading> FilledShadings(byte[] pdf)
         {

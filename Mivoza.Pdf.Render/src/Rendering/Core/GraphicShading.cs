@@ -867,7 +867,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 			if (cosArr != null)
 			{
-				if (cosArr.Length == 6)
+				if (cosArr.Length >= 6)
 				{
 					double[] dbl = CosArrayReader.ToDoubleArray(cosArr);
 					nComps = (dbl.Length - 4) / 2;
