@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             int stride = Bounds.Width;
             int height = Bounds.Height;
             byte[][] bm = Bitmap;
-            if (compression == Pdf.Imaging.Tiff.TiffCompression.AdobeDeflate)
+            if (compression == Pdf.Imaging.Tiff.TiffCompression.Deflate)
             {
                 {
                     for (int i = 0; i < height; i++)

@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             if (typeof(T) == typeof(byte))
             {
                 byte[][] bm = (byte[][])(object)Bitmap;
-                if (compression == Pdf.Imaging.Tiff.TiffCompression.AdobeDeflate)
+                if (compression == Pdf.Imaging.Tiff.TiffCompression.Deflate)
                 {
                     for (int i = 0; i < height; i++)
                     {
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                 byte[] data = new byte[stride];
 
                 int[][] itmp = (int[][])(object)Bitmap;
-                if (compression == Pdf.Imaging.Tiff.TiffCompression.AdobeDeflate)
+                if (compression == Pdf.Imaging.Tiff.TiffCompression.Deflate)
                 {
                     for (int i = 0; i < height; i++)
                     {
