@@ -340,7 +340,6 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 
 			retVal.Functions = lstFunctions.ToArray();
-			retVal.UseFunction = true;
 
 			bool start = false;
 			bool end = false;
@@ -368,7 +367,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 			if (shadingTypeCos == 1)
 			{
-				AddFunctionBasedData(cosShading, retVal, lstFunctions[0]);
+				AddFunctionBasedData(cosShading, retVal);
 			}
 
 			else if (shadingTypeCos == 2)
@@ -394,7 +393,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			return retVal;
 		}
 
-		private static void AddFunctionBasedData(PdfCosDictionary cosShading, GraphicShading shading, PdfFunction func)
+		private static void AddFunctionBasedData(PdfCosDictionary cosShading, GraphicShading shading)
 		{
 			ShadingVertex[] arr = new ShadingVertex[]{ new ShadingVertex(), new ShadingVertex(), new ShadingVertex(), new ShadingVertex()};
 
@@ -456,7 +455,7 @@ namespace Mivoza.Pdf.Rendering.Core
 						xyParameters[0] = arr[i].x;
 						xyParameters[1] = arr[i].y;
 
-						arr[i].colors = func.Calculate(xyParameters);
+						arr[i].colors = shading.CalculateColor(xyParameters);
 						dummyPt.X = arr[i].x;
 						dummyPt.Y = arr[i].y;
 						dummyPt = mat.TransformPoint(dummyPt.X, dummyPt.Y);
@@ -635,7 +634,8 @@ namespace Mivoza.Pdf.Rendering.Core
 			ShadingVertex currVertex;
 
 			BitStreamReader reader = new BitStreamReader(stm);
-			while (reader.MoreData)
+			reader.Init();
+			while (!reader.NoMoreData)
 			{
 				int flag = reader.ReadBits(dec.bitsPerFlag);
 
@@ -728,7 +728,8 @@ namespace Mivoza.Pdf.Rendering.Core
 			bool isFirstScanLine = true;
 
 			BitStreamReader reader = new BitStreamReader(stm);
-			while (reader.MoreData)
+			reader.Init();
+			while (!reader.NoMoreData)
 			{
 				for (int i = 0; i < dec.verticesPerRow; i++)
 				{
@@ -866,7 +867,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 			if (cosArr != null)
 			{
-				if (cosArr.Length == 6)
+				if (cosArr.Length >= 6)
 				{
 					double[] dbl = CosArrayReader.ToDoubleArray(cosArr);
 					nComps = (dbl.Length - 4) / 2;
