@@ -800,7 +800,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (index != -1)
             {
-                var numbers = ParseNumberArray(fileData, index + "/FontBBox".Length, count, '[', ']');
+                var numbers = ParseNumberArray(fileData, index + "/FontBBox".Length, count, '{', '}');
 
                 if (numbers.Length >= 4)
                 {
