@@ -138,5 +138,26 @@ namespace Mivoza.Pdf.Render.Tests
             process.WaitForExit();
             return output.ToArray();
         }
+
+        [Fact]
+        public void PageWithACompositeFontLackingItsEncodingStillRenders()
+        {
+            // A Type0 font whose Encoding entry is missing: its codes can't be read, so its text is left out, and
+            // what the page draws after it is still drawn.
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawString("AA", new PdfUnicodeTrueTypeFont("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", 48, true), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
+            page.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 128, 0)), 50, 120, 100, 60);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+            PdfFixedDocument loaded = (PdfFixedDocument)PdfDocument.Load(new MemoryStream(saved.ToArray()));
+            loaded.Pages[0].GetFontResource(new Mivoza.Pdf.Core.Cos.PdfCosName("/F0"))[Mivoza.Pdf.Core.PdfNames.Encoding] = null;
+
+            MemoryStream image = new MemoryStream();
+            new PdfPageRenderer(loaded.Pages[0]).ConvertPageToImage(72, image, PdfPageImageFormat.Raw);
+            byte[] pixels = image.ToArray();
+
+            Assert.Equal(new byte[] { 0, 128, 0 }, new[] { pixels[(150 * 612 + 100) * 4], pixels[(150 * 612 + 100) * 4 + 1], pixels[(150 * 612 + 100) * 4 + 2] });
+        }
     }
 }

@@ -561,7 +561,8 @@ namespace Mivoza.Pdf.Render.NetStandard
     }
 
     /// <summary>
-    /// Builds a composite font. Returns null when the descendant has no font descriptor.
+    /// Builds a composite font. Returns null when the descendant has no font descriptor or the
+    /// font no usable Encoding.
     /// </summary>
     private static PcitureSerializer LoadCidFont(PdfCosDictionary cidFont, PdfCosObject encoding, PdfCosStream toUnicode, PdfFontSubstitution fontSubstitution)
     {
@@ -621,10 +622,14 @@ namespace Mivoza.Pdf.Render.NetStandard
           }
           else
           {
-            // Any other named CMap stream is parsed from its own data. A stream without a CMapName
-            // leaves TestStream unset.
+            // Any other named CMap stream is parsed from its own data.
             _Font.TestStream = WindowProvider.SortNetwork((encoding as PdfCosStream));
           }
+        }
+        else
+        {
+          // A stream without a CMapName is parsed from its own data too.
+          _Font.TestStream = WindowProvider.SortNetwork((encoding as PdfCosStream));
         }
       }
 
@@ -676,7 +681,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
       }
 
-      // This requires TestStream to have been set by the Encoding handling above.
+      // TestStream comes from the Encoding handling above. A font with no usable Encoding can't
+      // read its codes and is not loaded.
+      if (_Font.TestStream == null)
+        return null;
+
       _Font.DetachOutline = _Font.TestStream.DetachBitmap;
 
       // if cid to GID has not been mapped

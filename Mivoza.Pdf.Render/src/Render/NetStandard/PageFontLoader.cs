@@ -730,8 +730,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            // EncodingCMap must be set by this point. It comes from the Encoding entry, so a CID
-            // font with no usable Encoding reaches here with it null.
+            // EncodingCMap comes from the Encoding entry. A CID font with no usable Encoding can't
+            // read its codes and is not loaded.
+            if (fontInfo.EncodingCMap == null)
+                return null;
+
             fontInfo.IsHorizontal = fontInfo.EncodingCMap.Horizontal;
 
             // For these outline kinds the map is read a second time through PdfNumberReader,
