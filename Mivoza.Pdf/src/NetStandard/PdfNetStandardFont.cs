@@ -44,6 +44,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					this.fontFaceKind = value;
 					base.SelectConfig = GetFontDictionary();
+					LoadFontData();
 				}
 			}
 		}
