@@ -922,5 +922,24 @@ namespace Mivoza.Pdf.Tests
             Assert.Contains("Drawn underneath", text);
             Assert.DoesNotContain("Secret", text);
         }
+
+        [Fact]
+        public void LoadedRichMediaConfigurationsAreRemovedAndReplacedPastAnEntryThatIsNoDictionary()
+        {
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Annots[4 0 R]>>",
+                "<</Type/Annot/Subtype/RichMedia/Rect[10 10 100 100]/RichMediaContent<</Type/RichMediaContent/Configurations[/Unused"
+                    + " <</Type/RichMediaConfiguration/Subtype/Video>> <</Type/RichMediaConfiguration/Subtype/Sound>>]>>>>")));
+            var configurations = ((PdfRichMediaAnnotation)doc.Pages[0].Annotations[0]).RichMediaContent.Configurations;
+            Assert.Equal(2, configurations.Count);
+            configurations.RemoveAt(0);
+            configurations[0] = new PdfRichMediaConfiguration { MediaType = PdfRichMediaType.ThreeD };
+            using var stream = File.OpenRead(Save(doc, "richmedia-configurations"));
+
+            var loaded = ((PdfRichMediaAnnotation)new PdfFixedDocument(stream).Pages[0].Annotations[0]).RichMediaContent.Configurations;
+            Assert.Equal(PdfRichMediaType.ThreeD, Assert.Single(loaded).MediaType);
+        }
     }
 }

@@ -66,6 +66,7 @@ namespace Mivoza.Pdf.Annotations
 
     protected override void SetItem(int index, PdfRichMediaConfiguration newItem)
     {
+      var oldItem = this[index];
       base.SetItem(index, newItem);
 
       var configurationsArray = _content.SearchPlugin[PdfNames.Configurations] as PdfCosArray;
@@ -76,17 +77,19 @@ namespace Mivoza.Pdf.Annotations
         _content.SearchPlugin[PdfNames.Configurations] = configurationsArray;
       }
 
-      // This assumes list and array positions still match.
-      configurationsArray[index] = newItem.BuildBuilder;
+      // The replaced item's own entry is overwritten, as list and array positions can differ.
+      configurationsArray[configurationsArray.IndexOf(oldItem.BuildBuilder)] = newItem.BuildBuilder;
     }
 
     protected override void RemoveItem(int index)
     {
+      var oldItem = this[index];
       base.RemoveItem(index);
 
+      // The removed item's own entry is taken out, as list and array positions can differ.
       var configurationsArray = _content.SearchPlugin[PdfNames.Configurations] as PdfCosArray;
       if (configurationsArray != null)
-        configurationsArray.RemoveAt(index);
+        configurationsArray.Remove(oldItem.BuildBuilder);
     }
 
     protected override void ClearItems()
