@@ -941,5 +941,30 @@ namespace Mivoza.Pdf.Tests
             var loaded = ((PdfRichMediaAnnotation)new PdfFixedDocument(stream).Pages[0].Annotations[0]).RichMediaContent.Configurations;
             Assert.Equal(PdfRichMediaType.ThreeD, Assert.Single(loaded).MediaType);
         }
+
+        [Fact]
+        public void PushButtonWithAnIconOnlyAndACaptionEndsItsTextBlock()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var field = new PdfPushButtonField("logo");
+            page.Fields.Add(field);
+            // The field's own widget, which has Helvetica as its font.
+            var widget = (PdfPushButtonWidget)field.Widgets[0];
+            widget.VisualRectangle = new PdfVisualRectangle(50, 50, 40, 40);
+            var icon = new PdfFormXObject(20, 20);
+            icon.Graphics.DrawRectangle(new PdfBrush(new PdfGrayColor(0)), 0, 0, 20, 20);
+            widget.Icon = icon;
+            widget.Caption = "Logo";
+            widget.IconLayout = PdfPushButtonIconLayout.IconOnly;
+            using var stream = File.OpenRead(Save(doc, "pushbutton-icon-caption"));
+
+            var loaded = new PdfFixedDocument(stream);
+            var appearances = (Mivoza.Pdf.Core.Cos.PdfCosDictionary)loaded.Pages[0].Annotations[0].CosDictionary["/AP"];
+            var normal = (Mivoza.Pdf.Core.Cos.PdfCosStream)appearances["/N"];
+            string content = Encoding.ASCII.GetString(((Mivoza.Pdf.Core.PdfBlockStream)normal.DecodedStream).ToArray());
+            Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(content, @"\bBT\b").Count);
+            Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(content, @"\bET\b").Count);
+        }
     }
 }

@@ -628,8 +628,8 @@ namespace Mivoza.Pdf.Forms
 				byte[] textBytes = text.SelectAssembly(caption, false);
 				appearance.Graphics.SearchPlugin.InternalStream.Write(textBytes, 0, textBytes.Length);
 				PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
-				PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "ET\n");
 			}
+			PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "ET\n");
 
 			// Closing compresses the stream, so no more content may be written to this appearance
 			// afterwards.
