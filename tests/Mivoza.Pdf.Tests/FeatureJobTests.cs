@@ -966,5 +966,24 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(content, @"\bBT\b").Count);
             Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(content, @"\bET\b").Count);
         }
+
+        [Fact]
+        public void PaletteOverASeparationWithAnRgbAlternateKeepsItsColoursInCmyk()
+        {
+            // Palette entry 0 is tint 0 (white), entry 1 tint 1 (red); the image is entry 0 on the left, entry 1 on the right.
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 100 100]/Resources<</XObject<</Im0 5 0 R>>>>/Contents 4 0 R>>",
+                ContentStream("q 100 0 0 100 0 0 cm /Im0 Do Q"),
+                "<</Type/XObject/Subtype/Image/Width 2/Height 1/BitsPerComponent 8"
+                    + "/ColorSpace[/Indexed[/Separation/Spot/DeviceRGB<</FunctionType 2/Domain[0 1]/C0[1 1 1]/C1[1 0 0]/N 1>>]1<00FF>]"
+                    + "/Length 2>>\nstream\n\u0000\u0001\nendstream")));
+            new PdfPageTransformer(doc.Pages[0]).ApplyTransform(new PdfConvertToCmykTransform());
+
+            byte[] gray = RenderGray(Save(doc, "indexed-separation-cmyk"), 72, out int w, out _);
+            Assert.True(gray[50 * w + 25] > 240, "left " + gray[50 * w + 25]);
+            Assert.InRange(gray[50 * w + 75], 40, 140);
+        }
     }
 }

@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Graphics
 								colorcmyk[j] = colorscmyk[i * colorComponentCountcmyk + j] / 255.0;
 							}
 
-							m_baseColorSpace.SortConnection(colorcmyk, 0, m_colorComponentTable, i * colorComponentCountcmyk);
+							m_baseColorSpace.SortConnection(colorcmyk, 0, m_colorComponentTable, i * colorComponentCountAlternated);
 						}
 						break;
 				}
