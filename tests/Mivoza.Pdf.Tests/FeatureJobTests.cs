@@ -985,5 +985,25 @@ namespace Mivoza.Pdf.Tests
             Assert.True(gray[50 * w + 25] > 240, "left " + gray[50 * w + 25]);
             Assert.InRange(gray[50 * w + 75], 40, 140);
         }
+
+        [Fact]
+        public void FillColourFromAPaletteOverASeparationWithAnRgbAlternateKeepsItsColourInCmyk()
+        {
+            // Palette entry 1 is tint 1 of a spot colour whose alternate is blue.
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 100 100]/Resources<</ColorSpace<</CS0[/Indexed[/Separation/Spot/DeviceRGB"
+                    + "<</FunctionType 2/Domain[0 1]/C0[1 1 1]/C1[0 0 1]/N 1>>]1<00FF>]>>>>/Contents 4 0 R>>",
+                ContentStream("/CS0 cs 1 sc 0 0 100 100 re f"))));
+            new PdfPageTransformer(doc.Pages[0]).ApplyTransform(new PdfConvertToCmykTransform());
+
+            string path = Save(doc, "indexed-separation-fill-cmyk");
+            string prefix = Path.ChangeExtension(path, null);
+            Run("pdftoppm", "-r 10 -singlefile \"" + path + "\" \"" + prefix + "\"");
+            byte[] ppm = File.ReadAllBytes(prefix + ".ppm");
+            byte r = ppm[ppm.Length - 3], g = ppm[ppm.Length - 2], b = ppm[ppm.Length - 1];
+            Assert.True(b > 100 && r < 100 && g < 150, $"pixel {r},{g},{b}");
+        }
     }
 }

@@ -357,7 +357,10 @@ namespace Mivoza.Pdf.Graphics
 		internal override void SortConnection(double[] color, int colorOffset, double[] componentValues, int componentOffset)
 		{
 			int colorIndex = (int)color[colorOffset];
-			int colorComponentCount = m_baseColorSpace.ColorComponentCount;
+			// Init stores the entries of a Separation or DeviceN base as components of its alternate space.
+			PdfColorSpace entrySpace = m_baseColorSpace is PdfSeparationColorSpace ? (m_baseColorSpace as PdfSeparationColorSpace).AlternateColorSpace
+				: m_baseColorSpace is PdfDeviceNColorSpace ? (m_baseColorSpace as PdfDeviceNColorSpace).AlternateColorSpace : m_baseColorSpace;
+			int colorComponentCount = entrySpace.ColorComponentCount;
 			long start = (long)colorComponentCount * colorIndex;
 			if (colorIndex < 0 || start + colorComponentCount > m_colorComponentTable.Length)
 			{
