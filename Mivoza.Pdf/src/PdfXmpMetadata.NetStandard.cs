@@ -461,7 +461,7 @@ namespace Mivoza.Pdf
 		private void UpdatePdfuaIdSchema(XmlNode descriptionNode, XmlNameCache nameCache)
 		{
 			SetNamespaceAttribute(descriptionNode, "pdfuaid", "http://www.aiim.org/pdfua/ns/id/", nameCache);
-			SetChildNodeContent(descriptionNode, "pdfuaid:part", pdfaPart, nameCache);
+			SetChildNodeContent(descriptionNode, "pdfuaid:part", auxiliaryValue1, nameCache);
 		}
 
 		private void UpdatePdfaIdSchema(XmlNode descriptionNode, XmlNameCache nameCache)

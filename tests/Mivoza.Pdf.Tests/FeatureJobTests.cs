@@ -1005,5 +1005,19 @@ namespace Mivoza.Pdf.Tests
             byte r = ppm[ppm.Length - 3], g = ppm[ppm.Length - 2], b = ppm[ppm.Length - 1];
             Assert.True(b > 100 && r < 100 && g < 150, $"pixel {r},{g},{b}");
         }
+
+        [Fact]
+        public void LoadedDocumentSavedAsPdfUaDeclaresPdfUaPartOne()
+        {
+            const string xmp = "<x:xmpmeta xmlns:x=\"adobe:ns:meta/\"><rdf:RDF xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\"></rdf:RDF></x:xmpmeta>";
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R/Metadata 4 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]>>",
+                "<</Type/Metadata/Subtype/XML/Length " + xmp.Length + ">>\nstream\n" + xmp + "\nendstream")));
+            string path = Path.Combine(Path.GetTempPath(), "mivoza-pdfua.pdf");
+            PdfUAFormatter.Save(doc, path, PdfUAFormat.PdfUA1);
+            Assert.Matches(@"pdfuaid:part(>|="")1", Run("pdfinfo", "-meta \"" + path + "\""));
+        }
     }
 }
