@@ -1019,5 +1019,28 @@ namespace Mivoza.Pdf.Tests
             PdfUAFormatter.Save(doc, path, PdfUAFormat.PdfUA1);
             Assert.Matches(@"pdfuaid:part(>|="")1", Run("pdfinfo", "-meta \"" + path + "\""));
         }
+
+        [Fact]
+        public void LoadedPushButtonKeepsItsIconWhenItsCaptionChanges()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var field = new PdfPushButtonField("logo");
+            page.Fields.Add(field);
+            var widget = (PdfPushButtonWidget)field.Widgets[0];
+            widget.VisualRectangle = new PdfVisualRectangle(50, 50, 40, 40);
+            var icon = new PdfFormXObject(20, 20);
+            icon.Graphics.DrawRectangle(new PdfBrush(new PdfGrayColor(0)), 0, 0, 20, 20);
+            widget.Icon = icon;
+            widget.IconLayout = PdfPushButtonIconLayout.IconOverlay;
+            widget.Caption = "Old";
+            using var stream = File.OpenRead(Save(doc, "pushbutton-reload"));
+
+            var loaded = new PdfFixedDocument(stream);
+            Assert.IsType<PdfPushButtonWidget>(loaded.Pages[0].Annotations[0]).Caption = "New";
+            byte[] gray = RenderGray(Save(loaded, "pushbutton-reloaded"), 72, out int w, out _);
+            // The icon stands centred in the button: its left part, beside the caption, stays black.
+            Assert.True(gray[70 * w + 62] < 64, "pixel " + gray[70 * w + 62]);
+        }
     }
 }

@@ -386,6 +386,8 @@ namespace Mivoza.Pdf.Forms
 				if (i != null)
 				{
 					_icon = new PdfFormXObject(i);
+					// As when an icon is set, the icon is drawn at its own size.
+					_iconSize = new PdfSize(_icon.Width, _icon.Height);
 				}
 			}
 		}
