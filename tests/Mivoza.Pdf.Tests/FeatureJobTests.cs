@@ -922,5 +922,125 @@ namespace Mivoza.Pdf.Tests
             Assert.Contains("Drawn underneath", text);
             Assert.DoesNotContain("Secret", text);
         }
+
+        [Fact]
+        public void LoadedRichMediaConfigurationsAreRemovedAndReplacedPastAnEntryThatIsNoDictionary()
+        {
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Annots[4 0 R]>>",
+                "<</Type/Annot/Subtype/RichMedia/Rect[10 10 100 100]/RichMediaContent<</Type/RichMediaContent/Configurations[/Unused"
+                    + " <</Type/RichMediaConfiguration/Subtype/Video>> <</Type/RichMediaConfiguration/Subtype/Sound>>]>>>>")));
+            var configurations = ((PdfRichMediaAnnotation)doc.Pages[0].Annotations[0]).RichMediaContent.Configurations;
+            Assert.Equal(2, configurations.Count);
+            configurations.RemoveAt(0);
+            configurations[0] = new PdfRichMediaConfiguration { MediaType = PdfRichMediaType.ThreeD };
+            using var stream = File.OpenRead(Save(doc, "richmedia-configurations"));
+
+            var loaded = ((PdfRichMediaAnnotation)new PdfFixedDocument(stream).Pages[0].Annotations[0]).RichMediaContent.Configurations;
+            Assert.Equal(PdfRichMediaType.ThreeD, Assert.Single(loaded).MediaType);
+        }
+
+        [Fact]
+        public void PushButtonWithAnIconOnlyAndACaptionEndsItsTextBlock()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var field = new PdfPushButtonField("logo");
+            page.Fields.Add(field);
+            // The field's own widget, which has Helvetica as its font.
+            var widget = (PdfPushButtonWidget)field.Widgets[0];
+            widget.VisualRectangle = new PdfVisualRectangle(50, 50, 40, 40);
+            var icon = new PdfFormXObject(20, 20);
+            icon.Graphics.DrawRectangle(new PdfBrush(new PdfGrayColor(0)), 0, 0, 20, 20);
+            widget.Icon = icon;
+            widget.Caption = "Logo";
+            widget.IconLayout = PdfPushButtonIconLayout.IconOnly;
+            using var stream = File.OpenRead(Save(doc, "pushbutton-icon-caption"));
+
+            var loaded = new PdfFixedDocument(stream);
+            var appearances = (Mivoza.Pdf.Core.Cos.PdfCosDictionary)loaded.Pages[0].Annotations[0].CosDictionary["/AP"];
+            var normal = (Mivoza.Pdf.Core.Cos.PdfCosStream)appearances["/N"];
+            string content = Encoding.ASCII.GetString(((Mivoza.Pdf.Core.PdfBlockStream)normal.DecodedStream).ToArray());
+            Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(content, @"\bBT\b").Count);
+            Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(content, @"\bET\b").Count);
+        }
+
+        [Fact]
+        public void PaletteOverASeparationWithAnRgbAlternateKeepsItsColoursInCmyk()
+        {
+            // Palette entry 0 is tint 0 (white), entry 1 tint 1 (red); the image is entry 0 on the left, entry 1 on the right.
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 100 100]/Resources<</XObject<</Im0 5 0 R>>>>/Contents 4 0 R>>",
+                ContentStream("q 100 0 0 100 0 0 cm /Im0 Do Q"),
+                "<</Type/XObject/Subtype/Image/Width 2/Height 1/BitsPerComponent 8"
+                    + "/ColorSpace[/Indexed[/Separation/Spot/DeviceRGB<</FunctionType 2/Domain[0 1]/C0[1 1 1]/C1[1 0 0]/N 1>>]1<00FF>]"
+                    + "/Length 2>>\nstream\n\u0000\u0001\nendstream")));
+            new PdfPageTransformer(doc.Pages[0]).ApplyTransform(new PdfConvertToCmykTransform());
+
+            byte[] gray = RenderGray(Save(doc, "indexed-separation-cmyk"), 72, out int w, out _);
+            Assert.True(gray[50 * w + 25] > 240, "left " + gray[50 * w + 25]);
+            Assert.InRange(gray[50 * w + 75], 40, 140);
+        }
+
+        [Fact]
+        public void FillColourFromAPaletteOverASeparationWithAnRgbAlternateKeepsItsColourInCmyk()
+        {
+            // Palette entry 1 is tint 1 of a spot colour whose alternate is blue.
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 100 100]/Resources<</ColorSpace<</CS0[/Indexed[/Separation/Spot/DeviceRGB"
+                    + "<</FunctionType 2/Domain[0 1]/C0[1 1 1]/C1[0 0 1]/N 1>>]1<00FF>]>>>>/Contents 4 0 R>>",
+                ContentStream("/CS0 cs 1 sc 0 0 100 100 re f"))));
+            new PdfPageTransformer(doc.Pages[0]).ApplyTransform(new PdfConvertToCmykTransform());
+
+            string path = Save(doc, "indexed-separation-fill-cmyk");
+            string prefix = Path.ChangeExtension(path, null);
+            Run("pdftoppm", "-r 10 -singlefile \"" + path + "\" \"" + prefix + "\"");
+            byte[] ppm = File.ReadAllBytes(prefix + ".ppm");
+            byte r = ppm[ppm.Length - 3], g = ppm[ppm.Length - 2], b = ppm[ppm.Length - 1];
+            Assert.True(b > 100 && r < 100 && g < 150, $"pixel {r},{g},{b}");
+        }
+
+        [Fact]
+        public void LoadedDocumentSavedAsPdfUaDeclaresPdfUaPartOne()
+        {
+            const string xmp = "<x:xmpmeta xmlns:x=\"adobe:ns:meta/\"><rdf:RDF xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\"></rdf:RDF></x:xmpmeta>";
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R/Metadata 4 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]>>",
+                "<</Type/Metadata/Subtype/XML/Length " + xmp.Length + ">>\nstream\n" + xmp + "\nendstream")));
+            string path = Path.Combine(Path.GetTempPath(), "mivoza-pdfua.pdf");
+            PdfUAFormatter.Save(doc, path, PdfUAFormat.PdfUA1);
+            Assert.Matches(@"pdfuaid:part(>|="")1", Run("pdfinfo", "-meta \"" + path + "\""));
+        }
+
+        [Fact]
+        public void LoadedPushButtonKeepsItsIconWhenItsCaptionChanges()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var field = new PdfPushButtonField("logo");
+            page.Fields.Add(field);
+            var widget = (PdfPushButtonWidget)field.Widgets[0];
+            widget.VisualRectangle = new PdfVisualRectangle(50, 50, 40, 40);
+            var icon = new PdfFormXObject(20, 20);
+            icon.Graphics.DrawRectangle(new PdfBrush(new PdfGrayColor(0)), 0, 0, 20, 20);
+            widget.Icon = icon;
+            widget.IconLayout = PdfPushButtonIconLayout.IconOverlay;
+            widget.Caption = "Old";
+            using var stream = File.OpenRead(Save(doc, "pushbutton-reload"));
+
+            var loaded = new PdfFixedDocument(stream);
+            Assert.IsType<PdfPushButtonWidget>(loaded.Pages[0].Annotations[0]).Caption = "New";
+            byte[] gray = RenderGray(Save(loaded, "pushbutton-reloaded"), 72, out int w, out _);
+            // The icon stands centred in the button: its left part, beside the caption, stays black.
+            Assert.True(gray[70 * w + 62] < 64, "pixel " + gray[70 * w + 62]);
+        }
     }
 }

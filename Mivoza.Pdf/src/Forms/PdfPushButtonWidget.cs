@@ -386,6 +386,8 @@ namespace Mivoza.Pdf.Forms
 				if (i != null)
 				{
 					_icon = new PdfFormXObject(i);
+					// As when an icon is set, the icon is drawn at its own size.
+					_iconSize = new PdfSize(_icon.Width, _icon.Height);
 				}
 			}
 		}
@@ -628,8 +630,8 @@ namespace Mivoza.Pdf.Forms
 				byte[] textBytes = text.SelectAssembly(caption, false);
 				appearance.Graphics.SearchPlugin.InternalStream.Write(textBytes, 0, textBytes.Length);
 				PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, " Tj\n");
-				PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "ET\n");
 			}
+			PdfTokenWriter.ConnectPage(appearance.Graphics.SearchPlugin.InternalStream, "ET\n");
 
 			// Closing compresses the stream, so no more content may be written to this appearance
 			// afterwards.
