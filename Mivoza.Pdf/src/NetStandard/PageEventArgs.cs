@@ -914,7 +914,7 @@ namespace Mivoza.Pdf.NetStandard
                     int previousRowsPosition = 0;
                     int currentRowsIx = 0;
 
-                    int bytesInPixel = 0;
+                    int bytesInPixel = 1;
                     
                     switch (photometric)
                     {

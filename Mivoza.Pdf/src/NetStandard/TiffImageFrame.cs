@@ -985,7 +985,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         int unpredictorPos = 0;
                         int unpredictorComponent = 0;
-                        int unpredictorComponents = 0;
+                        int unpredictorComponents = 1;
                         var sMaxValue = Width;
 
                         switch (_photometric)
