@@ -922,5 +922,20 @@ namespace Mivoza.Pdf.Tests
             Assert.Contains("Drawn underneath", text);
             Assert.DoesNotContain("Secret", text);
         }
+
+        [Fact]
+        public void ExtractedFieldKeepsItsOwnAdditionalActionOverItsParents()
+        {
+            byte[] pdf = PdfFile(
+                "<</Type/Catalog/Pages 2 0 R/AcroForm<</Fields[4 0 R]>>>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Annots[5 0 R]>>",
+                "<</T(parent)/FT/Tx/Kids[5 0 R]/AA<</K<</S/JavaScript/JS(parentKey)>>/F<</S/JavaScript/JS(parentFormat)>>>>>>",
+                "<</Type/Annot/Subtype/Widget/T(child)/Parent 4 0 R/P 3 0 R/Rect[10 10 100 30]/AA<</K<</S/JavaScript/JS(ownKey)>>>>>>");
+            PdfField field = new Mivoza.Pdf.Core.PdfFile(new MemoryStream(pdf)).ExtractPage(0).Fields[0];
+
+            Assert.Equal("ownKey", field.KeyPressAction.Script);
+            Assert.Equal("parentFormat", field.FormatAction.Script);
+        }
     }
 }

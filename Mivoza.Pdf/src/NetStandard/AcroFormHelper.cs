@@ -271,7 +271,8 @@ namespace Mivoza.Pdf.NetStandard
                         var additionalKeys = additional.Keys;
                         foreach (string dKey in additionalKeys)
                         {
-                            sourceQuote[dKey] = additional[dKey].ViewAssistant();
+                            if (sourceQuote[dKey] == null)
+                                sourceQuote[dKey] = additional[dKey].ViewAssistant();
                         }
                         if (sourceQuote.Count > 0)
                         {

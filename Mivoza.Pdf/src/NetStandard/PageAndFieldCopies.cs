@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         // Additional actions are merged key by key instead of being skipped, so
                         // actions from every ancestor are collected and a nearer dictionary's
-                        // action for the same key is overwritten.
+                        // action for the same key is kept.
                         if (key == "/AA" || parent[PdfNames.AA] != null)
                         {
                             PdfCosDictionary aa = cosDictMerged[PdfNames.AA] as PdfCosDictionary;
@@ -299,7 +299,8 @@ namespace Mivoza.Pdf.NetStandard
 
                             foreach (string child in prAA.Keys)
                             {
-                                aa[child] = prAA[child].ViewAssistant();
+                                if (aa[child] == null)
+                                    aa[child] = prAA[child].ViewAssistant();
                             }
 
                             if (aa.Count > 0)
