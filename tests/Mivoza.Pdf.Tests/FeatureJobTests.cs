@@ -937,5 +937,28 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal("ownKey", field.KeyPressAction.Script);
             Assert.Equal("parentFormat", field.FormatAction.Script);
         }
+
+
+        [Fact]
+        public void SvgGradientsSharingATemplateKeepTheirOwnGeometry()
+        {
+            // Both gradients take their stops from "t"; "a" runs vertically, "b" keeps the template's left to right.
+            string svg = "<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='200' height='100' viewBox='0 0 200 100'><defs>" +
+                "<linearGradient id='t'><stop offset='0' stop-color='#000'/><stop offset='1' stop-color='#fff'/></linearGradient>" +
+                "<linearGradient id='a' xlink:href='#t' x1='0' y1='0' x2='0' y2='1'/>" +
+                "<linearGradient id='b' xlink:href='#t'/>" +
+                "</defs><rect width='100' height='100' fill='url(#a)'/><rect x='100' width='100' height='100' fill='url(#b)'/></svg>";
+            var drawing = new PdfSvgDrawing(new MemoryStream(Encoding.UTF8.GetBytes(svg)));
+            drawing.RenderSvgDrawing();
+            var doc = new PdfFixedDocument();
+            doc.Pages.Add().Graphics.DrawFormXObject(drawing, 0, 0, 200, 100);
+            byte[] gray = RenderGray(Save(doc, "svg-gradient-template"), 72, out int w, out _);
+            // The first box changes from its top to its bottom edge only.
+            Assert.InRange(Math.Abs(gray[3 * w + 50] - gray[97 * w + 50]), 200, 255);
+            Assert.InRange(Math.Abs(gray[50 * w + 3] - gray[50 * w + 97]), 0, 10);
+            // The second box runs black to white from left to right.
+            Assert.InRange(gray[50 * w + 103], 0, 30);
+            Assert.InRange(gray[50 * w + 197], 225, 255);
+        }
     }
 }

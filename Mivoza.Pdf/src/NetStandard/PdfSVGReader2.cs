@@ -217,14 +217,19 @@ namespace Mivoza.Pdf.NetStandard
                 if (result.Attributes.ContainsKey(hrefName))
                 {
                     // Recursion copies the deepest link first, and each caller then copies its own
-                    // attributes afterwards. For A -> B -> C, C gets B's geometry and then A's, so
-                    // the nearest gradient's values win.
+                    // attributes afterwards. For A -> B -> C, a copy of C gets B's geometry and
+                    // then A's, so the nearest gradient's values win.
                     XmlNode referenced = FindGradient(result, hrefName, visited);
 
                     if (referenced != null)
                     {
-                        // Only geometry and units are inherited here. The stops always come from
-                        // the end of the chain.
+                        // Only geometry and units are inherited here, onto a copy of the target so
+                        // that other gradients linking to it keep its own. The stops always come
+                        // from the end of the chain.
+                        XmlNode copy = new XmlNode(referenced.Name);
+                        copy.Attributes = new Dictionary<XmlName, string>(referenced.Attributes);
+                        copy.ChildNodes.AddRange(referenced.ChildNodes);
+                        referenced = copy;
                         CopyAttributes(result, referenced, new string[] { "gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy" });
                     }
 

@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				Mivoza.Pdf.Core.Xml.XmlName xmlName2 = new Mivoza.Pdf.Core.Xml.XmlName("xlink:href");
 				// When the gradient inherits through xlink:href, its own geometry attributes are
-				// written onto the referenced gradient. That referenced node is then returned, so
+				// written onto a copy of the referenced gradient. That copy is then returned, so
 				// the stops come from the target. If the target cannot be found, null is returned
 				// even though a gradient was found.
 				if (visitedNodes.Add(xmlNode) && xmlNode.Attributes.ContainsKey(xmlName2))
@@ -207,6 +207,10 @@ namespace Mivoza.Pdf.NetStandard
 					Mivoza.Pdf.Core.Xml.XmlNode xmlNode2 = SvgAttributeHelper.FindGradient(xmlNode, xmlName2, visitedNodes);
 					if (xmlNode2 != null)
 					{
+						Mivoza.Pdf.Core.Xml.XmlNode copy = new Mivoza.Pdf.Core.Xml.XmlNode(xmlNode2.Name);
+						copy.Attributes = new Dictionary<Mivoza.Pdf.Core.Xml.XmlName, string>(xmlNode2.Attributes);
+						copy.ChildNodes.AddRange(xmlNode2.ChildNodes);
+						xmlNode2 = copy;
 						SvgAttributeHelper.CopyAttributes(xmlNode, xmlNode2, new string[]
 						{
 							"gradientUnits",

@@ -323,6 +323,10 @@ namespace Mivoza.Pdf.NetStandard
                     XmlNode xmlNode = FindGradient(forward, velocityMaxX);
                     if (xmlNode != null)
                     {
+                        XmlNode copy = new XmlNode(xmlNode.Name);
+                        copy.Attributes = new Dictionary<XmlName, string>(xmlNode.Attributes);
+                        copy.ChildNodes.AddRange(xmlNode.ChildNodes);
+                        xmlNode = copy;
                         CopyAttributes(forward, xmlNode, new string[] { "gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy" });
                     }
                     forward = xmlNode;
