@@ -960,5 +960,54 @@ namespace Mivoza.Pdf.Tests
             Assert.InRange(gray[50 * w + 103], 0, 30);
             Assert.InRange(gray[50 * w + 197], 225, 255);
         }
+
+        // A little-endian 8-bit TIFF whose image data is given as strips of rowsPerStrip rows each;
+        // samples per pixel follow from the photometric interpretation (1 gray, 2 RGB) and alpha.
+        static byte[] StripTiff(int width, int height, int rowsPerStrip, int compression, int photometric, bool alpha, params byte[][] strips)
+        {
+            int samples = (photometric == 2 ? 3 : 1) + (alpha ? 1 : 0);
+            var ms = new MemoryStream();
+            var w = new BinaryWriter(ms);
+            w.Write((ushort)0x4949); w.Write((ushort)42); w.Write(0u);
+            var offsets = new uint[strips.Length];
+            for (int i = 0; i < strips.Length; i++) { offsets[i] = (uint)ms.Position; w.Write(strips[i]); if (ms.Position % 2 == 1) w.Write((byte)0); }
+            uint At(Action write) { uint at = (uint)ms.Position; write(); return at; }
+            uint bitsAt = At(() => { for (int i = 0; i < samples; i++) w.Write((ushort)8); });
+            uint offsetsAt = At(() => { foreach (uint o in offsets) w.Write(o); });
+            uint countsAt = At(() => { foreach (byte[] s in strips) w.Write((uint)s.Length); });
+            uint ifd = (uint)ms.Position;
+            var tags = new System.Collections.Generic.List<(int Tag, int Type, uint Count, uint Value)> {
+                (256, 4, 1, (uint)width), (257, 4, 1, (uint)height),
+                samples > 1 ? (258, 3, (uint)samples, bitsAt) : (258, 3, 1, 8),
+                (259, 3, 1, (uint)compression), (262, 3, 1, (uint)photometric),
+                strips.Length > 1 ? (273, 4, (uint)strips.Length, offsetsAt) : (273, 4, 1, offsets[0]),
+                (277, 3, 1, (uint)samples), (278, 4, 1, (uint)rowsPerStrip),
+                strips.Length > 1 ? (279, 4, (uint)strips.Length, countsAt) : (279, 4, 1, (uint)strips[0].Length) };
+            if (alpha) tags.Add((338, 3, 1, 2));
+            w.Write((ushort)tags.Count);
+            foreach (var t in tags)
+            {
+                w.Write((ushort)t.Tag); w.Write((ushort)t.Type); w.Write(t.Count);
+                if (t.Type == 3 && t.Count == 1) { w.Write((ushort)t.Value); w.Write((ushort)0); } else w.Write(t.Value);
+            }
+            w.Write(0u);
+            ms.Position = 4; w.Write(ifd);
+            return ms.ToArray();
+        }
+
+        [Fact]
+        public void RgbaTiffKeepsTheTransparencyOfAStripAboveAnOpaqueOne()
+        {
+            // Two strips of two black rows: the upper rows transparent, the lower ones opaque.
+            byte[] transparent = new byte[4 * 2 * 4], opaque = new byte[4 * 2 * 4];
+            for (int i = 3; i < opaque.Length; i += 4) opaque[i] = 255;
+            byte[] tiff = StripTiff(4, 4, 2, 1, 2, true, transparent, opaque);
+            var doc = new PdfFixedDocument();
+            doc.Pages.Add().Graphics.DrawImage(new PdfTiffImage(new MemoryStream(tiff)), 0, 0, 80, 80);
+
+            byte[] gray = RenderGray(Save(doc, "tiff-alpha-strips"), 72, out int w, out _);
+            Assert.True(gray[20 * w + 40] > 250, "upper half " + gray[20 * w + 40]);
+            Assert.True(gray[60 * w + 40] < 5, "lower half " + gray[60 * w + 40]);
+        }
     }
 }

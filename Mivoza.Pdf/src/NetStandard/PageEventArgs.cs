@@ -26,6 +26,7 @@ namespace Mivoza.Pdf.NetStandard
         private byte[] palette;
         private uint[] bitsPerSample;
         private uint[] extraSamples;
+        private bool hasAlphaValue;
 
         internal PageEventArgs(NetworkDictionary reader, bool deferredLoading)
         {
@@ -660,6 +661,11 @@ namespace Mivoza.Pdf.NetStandard
                     break;
             }
 
+            if (tmpReadStream != null && !hasAlphaValue)
+            {
+                tmpReadStream.SetLength(0L);
+            }
+
             if (((tmpReadStream != null && tmpReadStream.Length > 0) || deferredLoading) && CleanPlugin != null)
             {
                 PdfCosStream tiffAlphaImageStream = null;
@@ -697,7 +703,6 @@ namespace Mivoza.Pdf.NetStandard
             int buf1Len = 0;
             int buf2Len = 0;
             int rows = CleanStub;
-            bool hasAlphaValue = false;
 
             if (photometric == CommandProvider.queryToken)
             {
@@ -726,11 +731,6 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 pdfBlockStream.Write(buffer2, 0, buffer2.Length);
-            }
-
-            if (!hasAlphaValue)
-            {
-                tmpReadStream.SetLength(0L);
             }
 
             return pdfBlockStream;

@@ -23,6 +23,7 @@ namespace Mivoza.Pdf.NetStandard
         private byte[] _colorMap;
         private uint[] _bitsPerSample;
         private uint[] _extraSamples;
+        private bool _mustCopyAlpha;
 
         internal TiffImageFrame(FontDataReader pesDesigner, bool rgDataDesigner)
         {
@@ -740,6 +741,9 @@ namespace Mivoza.Pdf.NetStandard
                     }
             }
 
+            if (outputStream != null && !_mustCopyAlpha)
+                outputStream.SetLength(0);
+
             if ((outputStream != null && outputStream.Length > 0) || (_deferredLoading && _extraSamples != null))
             {
                 PdfCosStream alphaStream = null;
@@ -777,7 +781,6 @@ namespace Mivoza.Pdf.NetStandard
             PdfBlockStream result = new PdfBlockStream();
             int maxCells = 0, maxCellsAlpha = 0;
             int cellWidth = Width;
-            bool mustCopyAlpha = false;
 
             if (photometricInterpretation == TiffPhotometric.RGB)
             {
@@ -801,15 +804,12 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         opacityStream.WriteByte(inputRow[4 * x + 3]);
                         if (inputRow[4 * x + 3] != 255)
-                            mustCopyAlpha = true;
+                            _mustCopyAlpha = true;
                     }
                 }
 
                 result.Write(outputRow, 0, outputRow.Length);
             }
-
-            if (!mustCopyAlpha)
-                opacityStream.SetLength(0);
 
             return result;
         }
