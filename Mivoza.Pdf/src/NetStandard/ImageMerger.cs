@@ -15,8 +15,8 @@ using Mivoza.Pdf.Forms;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Merges image resources that match on size, bit depth, colour space or mask flag and stream
-    /// length, across all pages and nested form objects.
+    /// Merges image resources that match on size, bit depth, colour space or mask flag, stream
+    /// length and data, across all pages and nested form objects.
     /// </summary>
     internal class ImageMerger
     {
@@ -170,10 +170,16 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            // Image data is compared by stated stream length only, not by content.
+            // Image data is compared by stated stream length, then by content.
             int corTest = lastVariable.InsertDrive(PdfNames.Length, 0);
             int implTest = valuesPosition.InsertDrive(PdfNames.Length, 0);
             if (corTest != implTest || (corTest == implTest && corTest == 0))
+            {
+                return false;
+            }
+
+            if (lastVariable.InternalStream == null || valuesPosition.InternalStream == null ||
+                !lastVariable.InternalStream.ToArray().AsSpan().SequenceEqual(valuesPosition.InternalStream.ToArray()))
             {
                 return false;
             }
