@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						kids[ i ] = kid;
 
-						this.LoadPageObjects( kid as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer );
+						this.DisposeWindow( kid );
 					}
 				}
 
