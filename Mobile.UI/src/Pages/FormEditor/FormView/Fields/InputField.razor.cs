@@ -27,6 +27,7 @@ namespace Mobile.UI.Pages.FormEditor.FormView.Fields
         [Inject] FormManager formManager { get; set; }
 
         ElementReference inputElement;
+        bool configureInput;
         [Parameter] public FieldOnPageView FieldView { get; set; }
 
         private string BackgroundColor { get; set; }
@@ -68,7 +69,7 @@ namespace Mobile.UI.Pages.FormEditor.FormView.Fields
                 // Has to follow the oninput binder. It tells the renderer that the browser changes
                 // "value" itself, so the typed text is compared correctly on the next render.
                 builder.SetUpdatesAttributeName("value");
-                builder.AddElementReferenceCapture(12, reference => inputElement = reference);
+                builder.AddElementReferenceCapture(12, reference => { inputElement = reference; configureInput = true; });
                 builder.CloseElement();
             }
         }
@@ -88,13 +89,15 @@ namespace Mobile.UI.Pages.FormEditor.FormView.Fields
         }
 
         /// <summary>
-        /// inputElement is only captured once the first render has happened, so the script cannot
-        /// be called any earlier. nextTabIndex is null when there is no next field.
+        /// inputElement is only captured by a render that draws a new input (a hidden field draws
+        /// none), so the script is called after each such render. nextTabIndex is null when there
+        /// is no next field.
         /// </summary>
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
-            if (firstRender)
+            if (configureInput)
             {
+                configureInput = false;
                 var nextTabIndex = FieldView.GetNextField(NextFieldType.Return)?.TabIndex;
                 await JS.InvokeVoidAsync("configureFormViewInput", inputElement, nextTabIndex);
             }
