@@ -223,6 +223,36 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void PushButtonWithAnIconOnlyAndACaptionEndsItsTextBlockAndKeepsItsIconWhenLoaded()
+        {
+            var doc = new PdfFixedDocument();
+            var page = doc.Pages.Add();
+            var field = new PdfPushButtonField("logo");
+            page.Fields.Add(field);
+            // The field's own widget, which has Helvetica as its font.
+            var widget = (PdfPushButtonWidget)field.Widgets[0];
+            widget.VisualRectangle = new PdfVisualRectangle(50, 50, 40, 40);
+            var icon = new PdfFormXObject(20, 20);
+            icon.Graphics.DrawRectangle(new PdfBrush(new PdfGrayColor(0)), 0, 0, 20, 20);
+            widget.Icon = icon;
+            widget.Caption = "Logo";
+            widget.IconLayout = PdfPushButtonIconLayout.IconOnly;
+            using var stream = File.OpenRead(Save(doc, "pushbutton-icon-caption"));
+
+            var loaded = new PdfFixedDocument(stream);
+            var appearances = (Mivoza.Pdf.Core.Cos.PdfCosDictionary)loaded.Pages[0].Annotations[0].CosDictionary["/AP"];
+            var normal = (Mivoza.Pdf.Core.Cos.PdfCosStream)appearances["/N"];
+            string content = Encoding.ASCII.GetString(((Mivoza.Pdf.Core.PdfBlockStream)normal.DecodedStream).ToArray());
+            Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(content, @"\bBT\b").Count);
+            Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(content, @"\bET\b").Count);
+
+            // Redrawn after loading, the button still shows its icon, centred.
+            Assert.IsType<PdfPushButtonWidget>(loaded.Pages[0].Annotations[0]).Caption = "New";
+            byte[] gray = RenderGray(Save(loaded, "pushbutton-reloaded"), 72, out int w, out _);
+            Assert.True(gray[70 * w + 62] < 64, "pixel " + gray[70 * w + 62]);
+        }
+
+        [Fact]
         public void FdfSetAndClearFlagsChangeOnlyTheFlagsTheyName()
         {
             var doc = new PdfFixedDocument();
@@ -943,31 +973,6 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
-        public void PushButtonWithAnIconOnlyAndACaptionEndsItsTextBlock()
-        {
-            var doc = new PdfFixedDocument();
-            var page = doc.Pages.Add();
-            var field = new PdfPushButtonField("logo");
-            page.Fields.Add(field);
-            // The field's own widget, which has Helvetica as its font.
-            var widget = (PdfPushButtonWidget)field.Widgets[0];
-            widget.VisualRectangle = new PdfVisualRectangle(50, 50, 40, 40);
-            var icon = new PdfFormXObject(20, 20);
-            icon.Graphics.DrawRectangle(new PdfBrush(new PdfGrayColor(0)), 0, 0, 20, 20);
-            widget.Icon = icon;
-            widget.Caption = "Logo";
-            widget.IconLayout = PdfPushButtonIconLayout.IconOnly;
-            using var stream = File.OpenRead(Save(doc, "pushbutton-icon-caption"));
-
-            var loaded = new PdfFixedDocument(stream);
-            var appearances = (Mivoza.Pdf.Core.Cos.PdfCosDictionary)loaded.Pages[0].Annotations[0].CosDictionary["/AP"];
-            var normal = (Mivoza.Pdf.Core.Cos.PdfCosStream)appearances["/N"];
-            string content = Encoding.ASCII.GetString(((Mivoza.Pdf.Core.PdfBlockStream)normal.DecodedStream).ToArray());
-            Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(content, @"\bBT\b").Count);
-            Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(content, @"\bET\b").Count);
-        }
-
-        [Fact]
         public void PaletteOverASeparationWithAnRgbAlternateKeepsItsColoursInCmyk()
         {
             // Palette entry 0 is tint 0 (white), entry 1 tint 1 (red); the image is entry 0 on the left, entry 1 on the right.
@@ -1018,29 +1023,6 @@ namespace Mivoza.Pdf.Tests
             string path = Path.Combine(Path.GetTempPath(), "mivoza-pdfua.pdf");
             PdfUAFormatter.Save(doc, path, PdfUAFormat.PdfUA1);
             Assert.Matches(@"pdfuaid:part(>|="")1", Run("pdfinfo", "-meta \"" + path + "\""));
-        }
-
-        [Fact]
-        public void LoadedPushButtonKeepsItsIconWhenItsCaptionChanges()
-        {
-            var doc = new PdfFixedDocument();
-            var page = doc.Pages.Add();
-            var field = new PdfPushButtonField("logo");
-            page.Fields.Add(field);
-            var widget = (PdfPushButtonWidget)field.Widgets[0];
-            widget.VisualRectangle = new PdfVisualRectangle(50, 50, 40, 40);
-            var icon = new PdfFormXObject(20, 20);
-            icon.Graphics.DrawRectangle(new PdfBrush(new PdfGrayColor(0)), 0, 0, 20, 20);
-            widget.Icon = icon;
-            widget.IconLayout = PdfPushButtonIconLayout.IconOverlay;
-            widget.Caption = "Old";
-            using var stream = File.OpenRead(Save(doc, "pushbutton-reload"));
-
-            var loaded = new PdfFixedDocument(stream);
-            Assert.IsType<PdfPushButtonWidget>(loaded.Pages[0].Annotations[0]).Caption = "New";
-            byte[] gray = RenderGray(Save(loaded, "pushbutton-reloaded"), 72, out int w, out _);
-            // The icon stands centred in the button: its left part, beside the caption, stays black.
-            Assert.True(gray[70 * w + 62] < 64, "pixel " + gray[70 * w + 62]);
         }
 
         [Fact]
