@@ -975,40 +975,27 @@ namespace Mivoza.Pdf.Tests
         [Fact]
         public void PaletteOverASeparationWithAnRgbAlternateKeepsItsColoursInCmyk()
         {
-            // Palette entry 0 is tint 0 (white), entry 1 tint 1 (red); the image is entry 0 on the left, entry 1 on the right.
+            // Palette entry 0 is tint 0 (white), entry 1 tint 1 (blue). The upper half is an image of entry 0
+            // on the left and entry 1 on the right; the lower half is filled with entry 1.
+            const string indexed = "[/Indexed[/Separation/Spot/DeviceRGB<</FunctionType 2/Domain[0 1]/C0[1 1 1]/C1[0 0 1]/N 1>>]1<00FF>]";
             var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
                 "<</Type/Catalog/Pages 2 0 R>>",
                 "<</Type/Pages/Kids[3 0 R]/Count 1>>",
-                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 100 100]/Resources<</XObject<</Im0 5 0 R>>>>/Contents 4 0 R>>",
-                ContentStream("q 100 0 0 100 0 0 cm /Im0 Do Q"),
-                "<</Type/XObject/Subtype/Image/Width 2/Height 1/BitsPerComponent 8"
-                    + "/ColorSpace[/Indexed[/Separation/Spot/DeviceRGB<</FunctionType 2/Domain[0 1]/C0[1 1 1]/C1[1 0 0]/N 1>>]1<00FF>]"
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 100 100]/Resources<</ColorSpace<</CS0" + indexed + ">>/XObject<</Im0 5 0 R>>>>/Contents 4 0 R>>",
+                ContentStream("/CS0 cs 1 sc 0 0 100 50 re f q 100 0 0 50 0 50 cm /Im0 Do Q"),
+                "<</Type/XObject/Subtype/Image/Width 2/Height 1/BitsPerComponent 8/ColorSpace" + indexed
                     + "/Length 2>>\nstream\n\u0000\u0001\nendstream")));
             new PdfPageTransformer(doc.Pages[0]).ApplyTransform(new PdfConvertToCmykTransform());
 
-            byte[] gray = RenderGray(Save(doc, "indexed-separation-cmyk"), 72, out int w, out _);
-            Assert.True(gray[50 * w + 25] > 240, "left " + gray[50 * w + 25]);
-            Assert.InRange(gray[50 * w + 75], 40, 140);
-        }
-
-        [Fact]
-        public void FillColourFromAPaletteOverASeparationWithAnRgbAlternateKeepsItsColourInCmyk()
-        {
-            // Palette entry 1 is tint 1 of a spot colour whose alternate is blue.
-            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
-                "<</Type/Catalog/Pages 2 0 R>>",
-                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
-                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 100 100]/Resources<</ColorSpace<</CS0[/Indexed[/Separation/Spot/DeviceRGB"
-                    + "<</FunctionType 2/Domain[0 1]/C0[1 1 1]/C1[0 0 1]/N 1>>]1<00FF>]>>>>/Contents 4 0 R>>",
-                ContentStream("/CS0 cs 1 sc 0 0 100 100 re f"))));
-            new PdfPageTransformer(doc.Pages[0]).ApplyTransform(new PdfConvertToCmykTransform());
-
-            string path = Save(doc, "indexed-separation-fill-cmyk");
+            string path = Save(doc, "indexed-separation-cmyk");
             string prefix = Path.ChangeExtension(path, null);
             Run("pdftoppm", "-r 10 -singlefile \"" + path + "\" \"" + prefix + "\"");
             byte[] ppm = File.ReadAllBytes(prefix + ".ppm");
-            byte r = ppm[ppm.Length - 3], g = ppm[ppm.Length - 2], b = ppm[ppm.Length - 1];
-            Assert.True(b > 100 && r < 100 && g < 150, $"pixel {r},{g},{b}");
+            int[] Pixel(int row, int column) { int at = ppm.Length - 14 * 14 * 3 + (row * 14 + column) * 3; return new int[] { ppm[at], ppm[at + 1], ppm[at + 2] }; }
+            int[] white = Pixel(3, 3), image = Pixel(3, 10), fill = Pixel(10, 7);
+            Assert.True(white[0] > 240 && white[1] > 240 && white[2] > 240, "white " + string.Join(",", white));
+            Assert.True(image[2] > 100 && image[0] < 100 && image[1] < 150, "image " + string.Join(",", image));
+            Assert.True(fill[2] > 100 && fill[0] < 100 && fill[1] < 150, "fill " + string.Join(",", fill));
         }
 
         [Fact]
