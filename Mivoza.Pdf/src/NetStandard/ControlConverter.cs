@@ -299,7 +299,8 @@ namespace Mivoza.Pdf.NetStandard
 
                             foreach (String actionKey in parentActions.Keys)
                             {
-                                actions[actionKey] = parentActions[actionKey].ViewAssistant();
+                                if (actions[actionKey] == null)
+                                    actions[actionKey] = parentActions[actionKey].ViewAssistant();
                             }
 
                             if (actions.Count > 0)

@@ -223,7 +223,8 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosDictionary parentActions = parent[PdfNames.AA] as PdfCosDictionary;
                         foreach (string actionKey in parentActions.Keys)
                         {
-                            actions[actionKey] = parentActions[actionKey].ViewAssistant();
+                            if (actions[actionKey] == null)
+                                actions[actionKey] = parentActions[actionKey].ViewAssistant();
                         }
                         if (actions.Count > 0)
                         {
