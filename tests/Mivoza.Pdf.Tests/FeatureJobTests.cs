@@ -1098,5 +1098,32 @@ namespace Mivoza.Pdf.Tests
             Assert.True(gray[20 * w + 40] > 250, "upper half " + gray[20 * w + 40]);
             Assert.True(gray[60 * w + 40] < 5, "lower half " + gray[60 * w + 40]);
         }
+
+        [Fact]
+        public void ImageConvertedToGrayCmykOrRgbKeepsItsMaskAndSoftMask()
+        {
+            // Two blue separation images, the upper one with a stencil mask and the lower one with a
+            // soft mask: the upper shows only its left pixel, the lower only its right one.
+            const string image = "<</Type/XObject/Subtype/Image/Width 2/Height 1/BitsPerComponent 8/ColorSpace[/Separation/Spot/DeviceRGB<</FunctionType 2/Domain[0 1]/C0[0 0 1]/C1[1 1 1]/N 1>>]";
+            foreach (PdfPageTransform transform in new PdfPageTransform[] { new PdfConvertToGrayTransform(), new PdfConvertToCmykTransform(), new PdfConvertToRgbTransform() })
+            {
+                var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                    "<</Type/Catalog/Pages 2 0 R>>",
+                    "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                    "<</Type/Page/Parent 2 0 R/MediaBox[0 0 100 100]/Resources<</XObject<</Im0 5 0 R/Im1 6 0 R>>>>/Contents 4 0 R>>",
+                    ContentStream("q 100 0 0 50 0 50 cm /Im0 Do Q q 100 0 0 50 0 0 cm /Im1 Do Q"),
+                    image + "/Mask 7 0 R/Length 2>>\nstream\n\u0000\u0000\nendstream",
+                    image + "/SMask 8 0 R/Length 2>>\nstream\n\u0000\u0000\nendstream",
+                    "<</Type/XObject/Subtype/Image/Width 2/Height 1/ImageMask true/BitsPerComponent 1/Length 1>>\nstream\n@\nendstream",
+                    "<</Type/XObject/Subtype/Image/Width 2/Height 1/ColorSpace/DeviceGray/BitsPerComponent 1/Length 1>>\nstream\n@\nendstream")));
+                new PdfPageTransformer(doc.Pages[0]).ApplyTransform(transform);
+
+                byte[] gray = RenderGray(Save(doc, "masked-image-" + transform.GetType().Name), 72, out int w, out _);
+                string name = transform.GetType().Name + " ";
+                Assert.True(gray[25 * w + 25] < 128 && gray[75 * w + 75] < 128, name + "shown " + gray[25 * w + 25] + "," + gray[75 * w + 75]);
+                Assert.True(gray[25 * w + 75] > 240, name + "stencil-masked " + gray[25 * w + 75]);
+                Assert.True(gray[75 * w + 25] > 240, name + "soft-masked " + gray[75 * w + 25]);
+            }
+        }
     }
 }

@@ -386,9 +386,10 @@ namespace Mivoza.Pdf.Transforms
 		//Converts the image object to CMYK;
 		private PdfCosStream ConvertImageToCmyk(PdfCosStream imageStream, PdfColorSpace colorSpace, bool compress)
 		{
-			// The soft mask is read before conversion because the new stream built for a
-			// non-indexed image starts without it.
+			// The soft mask and a stencil mask are read before conversion because the new stream
+			// built for a non-indexed image starts without them.
 			PdfCosDictionary shMask = imageStream[PdfNames.SMask] as PdfCosDictionary;
+			PdfCosStream mask = imageStream[PdfNames.Mask] as PdfCosStream;
 
 			//Image is indexed - operates on palette only;
 			if (colorSpace.Type == PdfColorSpaceType.Indexed)
@@ -432,8 +433,9 @@ namespace Mivoza.Pdf.Transforms
 				}
 				//Converts the image data to CMYK;
 				imageStream = ConvertImageData(image, compress);
-				// The soft mask is attached again so the converted image keeps its transparency.
+				// The masks are attached again so the converted image keeps its transparency.
 				imageStream[PdfNames.SMask] = shMask;
+				imageStream[PdfNames.Mask] = mask;
 			}
 
 			if (shMask != null)

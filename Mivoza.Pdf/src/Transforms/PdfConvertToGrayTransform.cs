@@ -435,7 +435,16 @@ namespace Mivoza.Pdf.Transforms
 				var img = PdfImageDecoder.RebuildControl(onlineObjecy);
 				if (img.BitsPerComponent == 8)
 				{
-					onlineObjecy = this.AllocateAspect(img, usePixels);
+					PdfCosStream grayImage = this.AllocateAspect(img, usePixels);
+					if (onlineObjecy[PdfNames.SMask] != null)
+					{
+						grayImage[PdfNames.SMask] = onlineObjecy[PdfNames.SMask];
+					}
+					if (onlineObjecy[PdfNames.Mask] is PdfCosStream)
+					{
+						grayImage[PdfNames.Mask] = onlineObjecy[PdfNames.Mask];
+					}
+					onlineObjecy = grayImage;
 				}
 			}
 
