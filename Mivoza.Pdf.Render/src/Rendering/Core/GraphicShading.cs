@@ -1087,13 +1087,12 @@ namespace Mivoza.Pdf.Rendering.Core
 
 		internal static void SplitPatchVertical(TensorPatch dep, TensorPatch dest1, TensorPatch dest2)
 		{
-			SplitCurve(dep.points[0], dest1.points[0], dest2.points[0], 4);
-
-			SplitCurve(dep.points[0], dest1.points[0], dest2.points[0], 4);
-
-			SplitCurve(dep.points[0], dest1.points[0], dest2.points[0], 4);
-
-			SplitCurve(dep.points[0], dest1.points[0], dest2.points[0], 4);
+			for (int j = 0; j < 4; j++)
+			{
+				SplitCurve(new PatchPoint[] { dep.points[0][j], dep.points[1][j], dep.points[2][j], dep.points[3][j] },
+					new PatchPoint[] { dest1.points[0][j], dest1.points[1][j], dest1.points[2][j], dest1.points[3][j] },
+					new PatchPoint[] { dest2.points[0][j], dest2.points[1][j], dest2.points[2][j], dest2.points[3][j] }, 1);
+			}
 
 			Array.Copy(dep.cornerColors[0], dest1.cornerColors[0], dep.cornerColors[0].Length);
 
