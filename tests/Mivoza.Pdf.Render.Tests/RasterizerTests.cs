@@ -214,5 +214,34 @@ namespace Mivoza.Pdf.Render.Tests
                 return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
             }
         }
+
+        [Fact]
+        public void TranslucentWhiteImageOverlaidOnALightRgbSurfaceLightensIt()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 100;
+            page.Height = 100;
+            page.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(200, 200, 200)), 0, 0, 100, 100);
+            PdfExtendedGraphicState overlay = new PdfExtendedGraphicState();
+            overlay.BlendMode = PdfBlendMode.Overlay;
+            overlay.FillAlpha = 0.5;
+            page.Graphics.SetExtendedGraphicState(overlay);
+            PdfRawImage white = new PdfRawImage(new MemoryStream(new byte[] { 255, 255, 255 }));
+            white.Width = 1;
+            white.Height = 1;
+            white.BitsPerComponent = 8;
+            white.ColorSpace = new PdfRgbColorSpace();
+            page.Graphics.DrawImage(white, 0, 0, 100, 100);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+
+            // White overlaid on gray 200 is white; at alpha 0.5 the pixel is halfway between, 227.
+            MemoryStream image = new MemoryStream();
+            new PdfPageRenderer(new PdfFixedDocument(new MemoryStream(saved.ToArray())).Pages[0]).ConvertPageToImage(image, PdfPageImageFormat.Raw, new PdfRendererSettings(72, 72, new PdfRgbRenderingSurface(100, 100)));
+            byte[] pixels = image.ToArray();
+
+            Assert.InRange(pixels[(50 * 100 + 50) * 3], 225, 229);
+        }
     }
 }

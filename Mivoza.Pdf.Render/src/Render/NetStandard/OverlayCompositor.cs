@@ -198,8 +198,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// Opaque three-byte destination. Unlike the colour-with-alpha paths, source colour is not
-		/// premultiplied by its alpha; only the mask scales it, together with alpha.
+		/// Opaque three-byte destination. As in the colour-with-alpha paths, source colour is
+		/// premultiplied by its alpha; the mask then scales it together with alpha.
 		/// </summary>
 		internal override void BlendRgb(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
@@ -214,6 +214,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					byte c2In = source[sourceOffset + (ii << 2) + 1];
 					byte c3In = source[sourceOffset + (ii << 2) + 2];
 					byte aIn = source[sourceOffset + (ii << 2) + 3];
+					c1In = (byte)((c1In * aIn + 0xff) >> 8);
+					c2In = (byte)((c2In * aIn + 0xff) >> 8);
+					c3In = (byte)((c3In * aIn + 0xff) >> 8);
 					if (mask[maskOffset + ii] < 255)
 					{
 						// Colour is scaled by the mask along with alpha, so partial coverage fades
@@ -246,8 +249,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// Solid colour overlay into an opaque three-byte buffer; the colour is taken as given, not
-		/// premultiplied.
+		/// Solid colour overlay into an opaque three-byte buffer; the colour is premultiplied by its
+		/// alpha.
 		/// </summary>
 		internal override void BlendRgb(byte[] destination, int destinationOffset, int count, int color, byte[] mask, int maskOffset)
 		{
@@ -262,6 +265,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					byte c1In = (byte)((color >> 16) & 0xff);
 					byte c2In = (byte)((color >> 8) & 0xff);
 					byte c3In = (byte)(color & 0xff);
+					c1In = (byte)((c1In * aIn + 0xff) >> 8);
+					c2In = (byte)((c2In * aIn + 0xff) >> 8);
+					c3In = (byte)((c3In * aIn + 0xff) >> 8);
 					if (mask[maskOffset + ii] < 255)
 					{
 						c1In = (byte)((c1In * mask[maskOffset + ii] + 0xff) >> 8);
@@ -290,8 +296,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// Opaque gray overlay; the source holds gray then alpha, and gray is scaled only by the
-		/// mask.
+		/// Opaque gray overlay; the source holds gray then alpha, and gray is premultiplied by its
+		/// alpha, then scaled by the mask.
 		/// </summary>
 		internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
 		{
@@ -304,6 +310,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					byte grayIn = source[sourceOffset + (ii * 2)];
 					byte aIn = source[sourceOffset + (ii * 2) + 1];
+					grayIn = (byte)((grayIn * aIn + 0xff) >> 8);
 					if (mask[maskOffset + ii] < 255)
 					{
 						grayIn = (byte)((grayIn * mask[maskOffset + ii] + 0xff) >> 8);
@@ -337,6 +344,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					byte aIn = (byte)((color >> 8) & 0xff);
 					byte grayIn = (byte)(color & 0xff);
+					grayIn = (byte)((grayIn * aIn + 0xff) >> 8);
 					if (mask[maskOffset + ii] < 255)
 					{
 						grayIn = (byte)((grayIn * mask[maskOffset + ii] + 0xff) >> 8);
