@@ -150,5 +150,16 @@ namespace Mivoza.Pdf.Tests
             Assert.Contains("Secret text", PdfToText(pdf, "user"));
             Assert.Throws<PdfInvalidPasswordException>(() => PdfDocument.Load(new MemoryStream(pdf), "wrong"));
         }
+
+        [Fact]
+        public void FileWhoseTrailerPointsItsXrefStreamBackAtItsOwnXrefIsRepaired()
+        {
+            string text = System.Text.Encoding.Latin1.GetString(MakeDocument("Looped"));
+            string startXref = text.Substring(text.LastIndexOf("startxref") + 9).Trim().Split('\n', '\r')[0];
+            int trailer = text.LastIndexOf("trailer");
+            text = text.Substring(0, trailer) + text.Substring(trailer).Replace("<<", "<< /XRefStm " + startXref + " ");
+
+            Assert.Single(((PdfFixedDocument)PdfDocument.Load(new MemoryStream(System.Text.Encoding.Latin1.GetBytes(text)))).Pages);
+        }
     }
 }

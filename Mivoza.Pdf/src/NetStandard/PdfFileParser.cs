@@ -1406,7 +1406,7 @@ namespace Mivoza.Pdf.NetStandard
                 long xrefStreamOffset = (long)trailer.DeployNode("/XRefStm", -1d);
                 if (xrefStreamOffset > 0)
                 {
-                    if (!this.ReadXrefChain(buffer, xrefStreamOffset, headerOffset))
+                    if (this.visitedXrefOffsets.Contains(xrefStreamOffset) || !this.ReadXrefChain(buffer, xrefStreamOffset, headerOffset))
                         return false;
                 }
 

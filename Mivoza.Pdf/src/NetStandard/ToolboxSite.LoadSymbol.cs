@@ -6,6 +6,8 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal partial class ToolboxSite
 	{
+		HashSet<long> _visitedXrefOffsets = new HashSet<long>();
+
 		internal bool DisableStream()
 		{
 			bool loaded = false;
@@ -110,6 +112,9 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal bool RegisterDomain( byte[] buffer, long position )
 		{
+			if( !_visitedXrefOffsets.Add( position ) )
+				return false; // an xref already read: the offsets loop, the file is damaged
+
 			bool loaded = DeployView( buffer, position );
 			if( loaded ) // normal xref
 			{
