@@ -161,5 +161,15 @@ namespace Mivoza.Pdf.Tests
 
             Assert.Single(((PdfFixedDocument)PdfDocument.Load(new MemoryStream(System.Text.Encoding.Latin1.GetBytes(text)))).Pages);
         }
+
+        [Fact]
+        public void RepairScanGoesOnPastATrailerThatDoesNotParse()
+        {
+            string text = System.Text.Encoding.Latin1.GetString(MakeDocument("Repaired"));
+            int trailer = text.LastIndexOf("trailer");
+            text = text.Substring(0, trailer) + "trailer\n<< 1 >>\n" + text.Substring(trailer);
+
+            Assert.Single(((PdfFixedDocument)PdfDocument.Load(new MemoryStream(System.Text.Encoding.Latin1.GetBytes(text)))).Pages);
+        }
     }
 }

@@ -2076,6 +2076,8 @@ namespace Mivoza.Pdf.NetStandard
                 if (tokenType == PdfObjectTokenType.DictionaryStart)
                 {
                     PdfCosDictionary trailerDictionary = this.parser.ReadDictionary(this.buffer, 0L, 0);
+                    if (trailerDictionary == null)
+                        continue; // a trailer that does not parse is passed over and the scan goes on
                     if (trailerDictionary[PdfNames.Encrypt] != null)
                         encrypt = trailerDictionary[PdfNames.Encrypt];
                     if (trailerDictionary[PdfNames.ID] != null)

@@ -848,6 +848,8 @@ namespace Mivoza.Pdf.NetStandard
 				if( token == DeploymentContext.childWrapper ) // trailer dictionary
 				{
 					Mivoza.Pdf.Core.Cos.PdfCosDictionary trailDict = _parser.ReadPdfStream( _buffer, 0, 0 );
+					if( trailDict == null )
+						continue; // a trailer that does not parse is passed over and the scan goes on
 					//test trailer dictionary against member dictionary
 					if( trailDict[ Mivoza.Pdf.Core.PdfNames.Encrypt ] != null )
 						encrypt = trailDict[ Mivoza.Pdf.Core.PdfNames.Encrypt ];
