@@ -44,5 +44,33 @@ namespace Mivoza.Pdf.Render.Tests
 
             Assert.Equal(expected.ToArray(), ours.ToArray());
         }
+
+        [Fact]
+        public void CodeOnlyInARangeKeepsItsCidWhenCodesOfThatRangeAreRedefinedAfterIt()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawString("AA", new PdfUnicodeTrueTypeFont("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", 48, true), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+            byte[] reference = saved.ToArray();
+
+            // Code <0007> is CID 36 ("A") only through the range <0005>-<0007>; codes 5 and 6 are given CID 0 after it.
+            string text = Encoding.Latin1.GetString(reference);
+            PdfFixedDocument cmapped = new PdfFixedDocument(new MemoryStream(Encoding.Latin1.GetBytes(text.Replace("<00240024>", "<00070007>"))));
+            string cmap = "/CIDInit /ProcSet findresource begin 12 dict begin begincmap /CMapName /Test-H def\n1 begincodespacerange <0000> <FFFF> endcodespacerange\n"
+                + "1 begincidrange <0005> <0007> 34 endcidrange\n2 begincidchar <0005> 0 <0006> 0 endcidchar\nendcmap CMapName currentdict /CMap defineresource pop end end\n";
+            PdfCosStream encoding = new PdfCosStream();
+            encoding.SetStreamContent(new MemoryStream(Encoding.ASCII.GetBytes(cmap)), PdfFilterType.FlateDecode);
+            cmapped.Pages[0].GetFontResource(new PdfCosName("/F0"))[PdfNames.Encoding] = encoding;
+            saved = new MemoryStream();
+            cmapped.Save(saved);
+
+            MemoryStream ours = new MemoryStream();
+            new PdfPageRenderer(new PdfFixedDocument(new MemoryStream(saved.ToArray())).Pages[0]).ConvertPageToImage(72, ours, PdfPageImageFormat.Raw);
+            MemoryStream expected = new MemoryStream();
+            new PdfPageRenderer(new PdfFixedDocument(new MemoryStream(reference)).Pages[0]).ConvertPageToImage(72, expected, PdfPageImageFormat.Raw);
+
+            Assert.Equal(expected.ToArray(), ours.ToArray());
+        }
     }
 }

@@ -244,6 +244,8 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 m_ranges[++j] = m_ranges[k];
             }
+
+            m_ranges.RemoveRange(j + 1, m_ranges.Count - j - 1);
         }
 
         /// <summary>

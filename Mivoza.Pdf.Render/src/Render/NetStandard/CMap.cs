@@ -216,6 +216,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                     mappingRanges[i] = mappingRanges[j];
                 }
             }
+
+            mappingRanges.RemoveRange(i + 1, mappingRanges.Count - i - 1);
         }
 
         internal int ReadCharCode(byte[] array, int index, out int bytes)
