@@ -1,6 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	using System;
+	using System.Globalization;
 	using System.IO;
 	using System.Text;
 
@@ -62,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
 							fontMetrics.ShowGroup = fields[1];
 							break;
 						case "FontBBox":
-							fontMetrics.UpdateControl = new double[] { double.Parse(fields[1]), double.Parse(fields[2]), double.Parse(fields[3]), double.Parse(fields[4]) };
+							fontMetrics.UpdateControl = new double[] { double.Parse(fields[1], CultureInfo.InvariantCulture), double.Parse(fields[2], CultureInfo.InvariantCulture), double.Parse(fields[3], CultureInfo.InvariantCulture), double.Parse(fields[4], CultureInfo.InvariantCulture) };
 							break;
 						case "EncodingScheme":
 							fontMetrics.EditForm = fields[1];
@@ -71,31 +72,31 @@ namespace Mivoza.Pdf.NetStandard
 							fontMetrics.CloseWindow = fields[1];
 							break;
 						case "CapHeight":
-							fontMetrics.BuildDisk = double.Parse(fields[1]);
+							fontMetrics.BuildDisk = double.Parse(fields[1], CultureInfo.InvariantCulture);
 							break;
 						case "XHeight":
-							fontMetrics.ConnectBuilder = double.Parse(fields[1]);
+							fontMetrics.ConnectBuilder = double.Parse(fields[1], CultureInfo.InvariantCulture);
 							break;
 						case "Ascender":
-							fontMetrics.QuoteFunction = double.Parse(fields[1]);
+							fontMetrics.QuoteFunction = double.Parse(fields[1], CultureInfo.InvariantCulture);
 							break;
 						case "Descender":
-							fontMetrics.DetachComponent = double.Parse(fields[1]);
+							fontMetrics.DetachComponent = double.Parse(fields[1], CultureInfo.InvariantCulture);
 							break;
 						case "StdVW":
-							fontMetrics.ChangeComponent = double.Parse(fields[1]);
+							fontMetrics.ChangeComponent = double.Parse(fields[1], CultureInfo.InvariantCulture);
 							break;
 						case "StdHW":
-							fontMetrics.RegisterAddin = double.Parse(fields[1]);
+							fontMetrics.RegisterAddin = double.Parse(fields[1], CultureInfo.InvariantCulture);
 							break;
 						case "UnderlinePosition":
-							fontMetrics.ReplaceDisk = double.Parse(fields[1]);
+							fontMetrics.ReplaceDisk = double.Parse(fields[1], CultureInfo.InvariantCulture);
 							break;
 						case "UnderlineThickness":
-							fontMetrics.ToggleAction = double.Parse(fields[1]);
+							fontMetrics.ToggleAction = double.Parse(fields[1], CultureInfo.InvariantCulture);
 							break;
 						case "ItalicAngle":
-							fontMetrics.PrintBitmap = double.Parse(fields[1]);
+							fontMetrics.PrintBitmap = double.Parse(fields[1], CultureInfo.InvariantCulture);
 							break;
 						case "IsFixedPitch":
 							fontMetrics.AddBookmark = fields[1] == "true";
@@ -141,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
 							index = int.Parse(fields[i + 1]);
 							break;
 						case "WX":
-							fontMetrics.SaveServer[index] = double.Parse(fields[i + 1]);
+							fontMetrics.SaveServer[index] = double.Parse(fields[i + 1], CultureInfo.InvariantCulture);
 							exit = true;
 							break;
 						default:
