@@ -6,6 +6,8 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal partial class ToolboxSite
 	{
+		HashSet<long> _visitedXrefOffsets = new HashSet<long>();
+
 		internal bool DisableStream()
 		{
 			bool loaded = false;
@@ -110,6 +112,9 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal bool RegisterDomain( byte[] buffer, long position )
 		{
+			if( !_visitedXrefOffsets.Add( position ) )
+				return false; // an xref already read: the offsets loop, the file is damaged
+
 			bool loaded = DeployView( buffer, position );
 			if( loaded ) // normal xref
 			{
@@ -843,6 +848,8 @@ namespace Mivoza.Pdf.NetStandard
 				if( token == DeploymentContext.childWrapper ) // trailer dictionary
 				{
 					Mivoza.Pdf.Core.Cos.PdfCosDictionary trailDict = _parser.ReadPdfStream( _buffer, 0, 0 );
+					if( trailDict == null )
+						continue; // a trailer that does not parse is passed over and the scan goes on
 					//test trailer dictionary against member dictionary
 					if( trailDict[ Mivoza.Pdf.Core.PdfNames.Encrypt ] != null )
 						encrypt = trailDict[ Mivoza.Pdf.Core.PdfNames.Encrypt ];
