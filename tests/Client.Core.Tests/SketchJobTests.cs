@@ -98,5 +98,13 @@ namespace Client.Core.Tests.SketchJobs
             stop.Cancel();
             await navigations;
         }
+
+        [Fact]
+        public async Task AValueRequestTheSketchPadLeavesUnansweredFailsRatherThanComingBackAsAnEmptySketch()
+        {
+            // The pad (SketchV2Helper's) runs nothing and never replies, so the two-second wait runs out.
+            var sketch = new SketchV2Helper((method, parameters) => { }, null, null);
+            await Assert.ThrowsAnyAsync<Exception>(() => sketch.GetValue());
+        }
     }
 }

@@ -277,9 +277,11 @@ namespace Client.Core.ViewModels.Helpers
 			catch (Exception ex)
 			{
 				Logger.LogException("error in SketchV2Helper.GetValue", ex);
+				// An error (such as no reply within the wait) is rethrown, so it is not taken for an
+				// empty sketch and stored over the field's value.
+				throw;
 			}
 
-			// On any error this returns "" just as it does for an empty sketch.
 			return retval;
 		}
 
