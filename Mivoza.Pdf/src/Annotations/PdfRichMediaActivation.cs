@@ -42,9 +42,14 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     internal PdfRichMediaActivation(PdfCosDictionary cosDictionary)
     {
-      // The configuration field is not filled from the dictionary, so Configuration reads null
-      // until it is set, even if the dictionary has an entry.
+      // A configuration entry is wrapped here; its instances look their assets up in an empty
+      // collection, as the activation does not know the content's assets.
       _cosDictionary = cosDictionary;
+      var cosConfiguration = cosDictionary[PdfNames.Configuration] as PdfCosDictionary;
+      if (cosConfiguration != null)
+      {
+        _configuration = new PdfRichMediaConfiguration(cosConfiguration, new PdfRichMediaAssetCollection());
+      }
     }
 
     internal PdfCosDictionary CosDictionary
