@@ -200,8 +200,12 @@ namespace Mivoza.Pdf.Annotations
 				}
 
 				// Only the file-name part of a path is stored; for example a path ending in
-				// movie.swf stores movie.swf. This requires an asset to exist, so FlashPayload
-				// must be set first.
+				// movie.swf stores movie.swf. Without an asset yet, an empty payload is set first
+				// to carry the name.
+				if (richMediaContent == null || richMediaContent.Assets.Count == 0)
+				{
+					FlashPayload = new byte[0];
+				}
 				richMediaContent.Assets[0].AssetName = System.IO.Path.GetFileName(value);
 			}
 		}
