@@ -154,7 +154,8 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					richMediaContent.Assets[0] = new PdfRichMediaAsset("FlashData", value);
+					// The new payload keeps the asset's name (FlashFile).
+					richMediaContent.Assets[0] = new PdfRichMediaAsset(richMediaContent.Assets[0].AssetName, value);
 				}
 
 				// Each set appends a new configuration and instance, but only the first
