@@ -1098,5 +1098,25 @@ namespace Mivoza.Pdf.Tests
             Assert.True(gray[20 * w + 40] > 250, "upper half " + gray[20 * w + 40]);
             Assert.True(gray[60 * w + 40] < 5, "lower half " + gray[60 * w + 40]);
         }
+
+        [Fact]
+        public void LoadedRichMediaActivationKeepsItsConfigurationAndAFlashFileNameSetWithoutContentIsKept()
+        {
+            var doc = new PdfFixedDocument(new MemoryStream(PdfFile(
+                "<</Type/Catalog/Pages 2 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 200]/Annots[4 0 R]>>",
+                "<</Type/Annot/Subtype/RichMedia/Rect[10 10 100 100]/RichMediaSettings<</Activation<</Condition/PO"
+                    + "/Configuration<</Type/RichMediaConfiguration/Subtype/Video>>>>>>>>")));
+            var media = (PdfRichMediaAnnotation)doc.Pages[0].Annotations[0];
+            Assert.Equal(PdfRichMediaType.Video, media.Settings.MediaActivation.Configuration?.MediaType);
+            media.FlashFile = "clips/intro.swf";
+            media.FlashPayload = new byte[] { 1, 2, 3 };
+            Assert.Equal("intro.swf", media.FlashFile);
+            media.FlashFile = "movie.swf";
+            using var stream = File.OpenRead(Save(doc, "richmedia-flash-file"));
+
+            Assert.Equal("movie.swf", ((PdfRichMediaAnnotation)new PdfFixedDocument(stream).Pages[0].Annotations[0]).FlashFile);
+        }
     }
 }

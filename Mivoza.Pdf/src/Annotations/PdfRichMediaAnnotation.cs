@@ -208,6 +208,9 @@ namespace Mivoza.Pdf.Annotations
 					FlashPayload = new byte[0];
 				}
 				richMediaContent.Assets[0].AssetName = System.IO.Path.GetFileName(value);
+				// The name is also the asset's key in the Names array, which loading reads back as its name.
+				PdfCosArray assetsNames = richMediaContent.Assets.UpdateRegistry[PdfNames.Names] as PdfCosArray;
+				assetsNames[assetsNames.IndexOf(richMediaContent.Assets[0].UpdateRegistry.CosObject) - 1] = new PdfCosString(richMediaContent.Assets[0].AssetName);
 			}
 		}
 
