@@ -154,7 +154,8 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					richMediaContent.Assets[0] = new PdfRichMediaAsset("FlashData", value);
+					// The new payload keeps the asset's name (FlashFile).
+					richMediaContent.Assets[0] = new PdfRichMediaAsset(richMediaContent.Assets[0].AssetName, value);
 				}
 
 				// Each set appends a new configuration and instance, but only the first
@@ -200,9 +201,16 @@ namespace Mivoza.Pdf.Annotations
 				}
 
 				// Only the file-name part of a path is stored; for example a path ending in
-				// movie.swf stores movie.swf. This requires an asset to exist, so FlashPayload
-				// must be set first.
+				// movie.swf stores movie.swf. Without an asset yet, an empty payload is set first
+				// to carry the name.
+				if (richMediaContent == null || richMediaContent.Assets.Count == 0)
+				{
+					FlashPayload = new byte[0];
+				}
 				richMediaContent.Assets[0].AssetName = System.IO.Path.GetFileName(value);
+				// The name is also the asset's key in the Names array, which loading reads back as its name.
+				PdfCosArray assetsNames = richMediaContent.Assets.UpdateRegistry[PdfNames.Names] as PdfCosArray;
+				assetsNames[assetsNames.IndexOf(richMediaContent.Assets[0].UpdateRegistry.CosObject) - 1] = new PdfCosString(richMediaContent.Assets[0].AssetName);
 			}
 		}
 
