@@ -1098,5 +1098,28 @@ namespace Mivoza.Pdf.Tests
             Assert.True(gray[20 * w + 40] > 250, "upper half " + gray[20 * w + 40]);
             Assert.True(gray[60 * w + 40] < 5, "lower half " + gray[60 * w + 40]);
         }
+
+        [Fact]
+        public void ChainingClassRuleSubstitutesAGlyphCoveredPastTheNumberOfClassSets()
+        {
+            // DejaVu Sans with its GSUB replaced: liga runs a chaining context lookup (format 2) whose coverage
+            // holds A, B and a (glyphs 36, 37, 68), all of class 1 of two class sets, and whose class 1 rule
+            // steps the glyph on by one (lookup 2); then a ligature of x x into x (glyph 91), so the run shortens.
+            ushort[] gsub = {
+                1, 0, 10, 12, 28, 0, 1, 0x6C69, 0x6761, 8, 0, 2, 0, 1, 3, 8, 74, 106,
+                6, 0, 1, 8, 2, 32, 0, 42, 0, 2, 0, 16, 1, 4, 0, 1, 0, 1, 0, 2, 1, 3, 36, 37, 68, 2, 2, 36, 37, 1, 68, 68, 1,
+                4, 0, 1, 8, 1, 8, 1, 14, 1, 1, 91, 1, 4, 91, 2, 91,
+                1, 0, 1, 8, 1, 6, 1, 1, 3, 36, 37, 68 };
+            byte[] font = File.ReadAllBytes(DejaVu);
+            int table = 12;
+            while (Encoding.ASCII.GetString(font, table, 4) != "GSUB") table += 16;
+            int at = font[table + 8] << 24 | font[table + 9] << 16 | font[table + 10] << 8 | font[table + 11];
+            for (int i = 0; i < gsub.Length; i++) { font[at + 2 * i] = (byte)(gsub[i] >> 8); font[at + 2 * i + 1] = (byte)gsub[i]; }
+            var doc = new PdfFixedDocument();
+            var features = new PdfTrueTypeFontFeatures { EnableStandardLigatures = true };
+            doc.Pages.Add().Graphics.DrawString("axx b", new PdfUnicodeTrueTypeFont(new MemoryStream(font), 16, true, features), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
+
+            Assert.Contains("bx b", PdfToText(Save(doc, "chaining-class-rule")));
+        }
     }
 }

@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.NetStandard
                 int num = this.optionsInstance.IndexOf(lastVariable[i]);
                 // Coverage decides whether the glyph is considered at all. The rule set is then
                 // picked by the glyph's input class.
-                if (num != -1 && num < this.timerEnabled.Length)
+                if (num != -1)
                 {
                     int num2 = this.optionsCache.GetClass(lastVariable[i]);
                     if (num2 != -1 && num2 < this.timerEnabled.Length)

@@ -86,64 +86,61 @@ namespace Mivoza.Pdf.NetStandard
                 int coverageIndex = coverage.IndexOf(glyphs[index]);
                 if (coverageIndex != -1)
                 {
-                    if (coverageIndex < classSets.Length)
+                    // A class of -1 means no class was found, and the glyph is copied
+                    // unchanged.
+                    int glyphClass = classDefinition.GetClass(glyphs[index]);
+                    if (glyphClass != -1)
                     {
-                        // A class of -1 means no class was found, and the glyph is copied
-                        // unchanged.
-                        int glyphClass = classDefinition.GetClass(glyphs[index]);
-                        if (glyphClass != -1)
+                        if (glyphClass < classSets.Length && classSets[glyphClass] != null)
                         {
-                            if (glyphClass < classSets.Length && classSets[glyphClass] != null)
+                            foreach (OtfContextRule rule in classSets[glyphClass])
                             {
-                                foreach (OtfContextRule rule in classSets[glyphClass])
+                                int matched = 0;
+                                int position = index + 1;
+                                while (position < glyphs.Length && matched < rule.Input.Length)
                                 {
-                                    int matched = 0;
-                                    int position = index + 1;
-                                    while (position < glyphs.Length && matched < rule.Input.Length)
+                                    // This reuses glyphClass for the class of the following
+                                    // glyph. The foreach has already fixed which rule set is
+                                    // being walked.
+                                    glyphClass = classDefinition.GetClass(glyphs[position]);
+                                    if (glyphClass != rule.Input[matched])
                                     {
-                                        // This reuses glyphClass for the class of the following
-                                        // glyph. The foreach has already fixed which rule set is
-                                        // being walked.
-                                        glyphClass = classDefinition.GetClass(glyphs[position]);
-                                        if (glyphClass != rule.Input[matched])
-                                        {
-                                            break;
-                                        }
-                                        position++;
-                                        matched++;
-                                    }
-                                    if (matched == rule.Input.Length)
-                                    {
-                                        ushort[] run = new ushort[rule.Input.Length + 1];
-                                        System.Array.Copy(glyphs, index, run, 0, run.Length);
-                                        ushort[] records = rule.UpdateToolbar;
-                                        for (matched = 0; matched < records.Length; matched += 2)
-                                        {
-                                            ushort sequenceIndex = records[matched];
-                                            ushort lookupIndex = records[matched + 1];
-                                            // Index 0 is the first glyph, k is input entry k-1,
-                                            // and anything beyond the input length is ignored.
-                                            if (sequenceIndex > rule.Input.Length)
-                                            {
-                                                continue;
-                                            }
-                                            ushort glyph = run[sequenceIndex];
-                                            // Null, from a missing list, an index out of range or
-                                            // a non-lookup entry, leaves the glyph as is.
-                                            OtfSubstitutionLookup nested = LookupAt(OrderConfig.LookupList.Lookups, lookupIndex);
-                                            if (nested != null)
-                                            {
-                                                glyph = (ushort)nested.SubstituteGlyph(glyph);
-                                            }
-                                            run[sequenceIndex] = glyph;
-                                        }
-                                        result.AddRange(run);
-                                        substituted = true;
-                                        // Skips the matched following glyphs. The loop increment
-                                        // then moves past the first glyph.
-                                        index += rule.Input.Length;
                                         break;
                                     }
+                                    position++;
+                                    matched++;
+                                }
+                                if (matched == rule.Input.Length)
+                                {
+                                    ushort[] run = new ushort[rule.Input.Length + 1];
+                                    System.Array.Copy(glyphs, index, run, 0, run.Length);
+                                    ushort[] records = rule.UpdateToolbar;
+                                    for (matched = 0; matched < records.Length; matched += 2)
+                                    {
+                                        ushort sequenceIndex = records[matched];
+                                        ushort lookupIndex = records[matched + 1];
+                                        // Index 0 is the first glyph, k is input entry k-1,
+                                        // and anything beyond the input length is ignored.
+                                        if (sequenceIndex > rule.Input.Length)
+                                        {
+                                            continue;
+                                        }
+                                        ushort glyph = run[sequenceIndex];
+                                        // Null, from a missing list, an index out of range or
+                                        // a non-lookup entry, leaves the glyph as is.
+                                        OtfSubstitutionLookup nested = LookupAt(OrderConfig.LookupList.Lookups, lookupIndex);
+                                        if (nested != null)
+                                        {
+                                            glyph = (ushort)nested.SubstituteGlyph(glyph);
+                                        }
+                                        run[sequenceIndex] = glyph;
+                                    }
+                                    result.AddRange(run);
+                                    substituted = true;
+                                    // Skips the matched following glyphs. The loop increment
+                                    // then moves past the first glyph.
+                                    index += rule.Input.Length;
+                                    break;
                                 }
                             }
                         }
