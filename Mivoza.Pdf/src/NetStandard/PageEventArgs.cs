@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 tiffImageStream[PdfNames.BitsPerComponent] = new PdfCosNumber(bitsPerSample[0]);
             }
-            else if (compression == ToolbarToken.queryToken || compression == ToolbarToken.lineSet)
+            else if (compression == ToolbarToken.childUrl || compression == ToolbarToken.queryToken || compression == ToolbarToken.lineSet)
             {
                 tiffImageStream[PdfNames.BitsPerComponent] = new PdfCosNumber(1);
             }

@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.NetStandard {
             result[PdfNames.Height] = new PdfCosNumber(Height);
             if (bitsPerSample != null) {
                 result[PdfNames.BitsPerComponent] = new PdfCosNumber(bitsPerSample[0]);
-            } else if (lastVariable == TiffCompression.Group3Fax || lastVariable == TiffCompression.Group4Fax) {
+            } else if (lastVariable == TiffCompression.CCITT1D || lastVariable == TiffCompression.Group3Fax || lastVariable == TiffCompression.Group4Fax) {
                 result[PdfNames.BitsPerComponent] = new PdfCosNumber(1);
             } else {
                 throw new TiffDecodeException("BitsPerComponent cannot be determined for TIFF image.");

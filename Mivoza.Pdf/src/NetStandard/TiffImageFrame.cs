@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (_bitsPerSample != null)
                 result[PdfNames.BitsPerComponent] = new PdfCosNumber(_bitsPerSample[0]);
-            else if (compress == TiffCompression.CCITT1D || compress == TiffCompression.Group3Fax)
+            else if (compress == TiffCompression.CCITT1D || compress == TiffCompression.Group3Fax || compress == TiffCompression.Group4Fax)
                 result[PdfNames.BitsPerComponent] = new PdfCosNumber(1);
             else
                 throw new TiffDecodeException("BitsPerComponent cannot be determined for TIFF image.");
