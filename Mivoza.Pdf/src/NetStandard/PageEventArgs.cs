@@ -1035,7 +1035,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] fragmentBuffer = new byte[1048576];
             byte[] outBuffer = new byte[1048576];
             int outBufferLength = 0;
-            byte[] chunkBuffer = new byte[90000];
+            byte[] chunkBuffer = new byte[1024 * 1024 * 5];
             MemoryStream chunkMemoryStream = new MemoryStream(chunkBuffer);
             PcitureSite packBitsEncoder = new PcitureSite(chunkMemoryStream, SelectionOptions.lastNames, ImageLayout.fontCache);
             int sourceDataLength = 0;

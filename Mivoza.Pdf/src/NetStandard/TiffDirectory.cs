@@ -816,7 +816,7 @@ namespace Mivoza.Pdf.NetStandard {
             byte[] inBuffer = new byte[bufSize];
             byte[] workingBuffer = new byte[bufSize];
             int minWidth = 0;
-            byte[] buffer3 = new byte[90000];
+            byte[] buffer3 = new byte[5242880];
             MemoryStream alphaStream = new MemoryStream(buffer3);
             ZlibStreamCodec tempWriter = new ZlibStreamCodec(alphaStream, ZlibCodecMode.Compress, DeflateCompressionLevel.Default);
             int numBytesRead = 0;

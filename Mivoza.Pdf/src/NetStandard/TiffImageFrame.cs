@@ -1159,7 +1159,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] rawRowData = new byte[1048576]; //Take 1 MB, should be enough
             byte[] stripBuffer = new byte[1048576];
             int count = 0;
-            byte[] convertBuffer = new byte[90000];
+            byte[] convertBuffer = new byte[5242880];
             MemoryStream b2mConvertBuffer = new MemoryStream(convertBuffer);
             FlateWriter btomConvertBuffer = new FlateWriter(b2mConvertBuffer, FlateMode.Compress, FlateCompressionLevel.Default);
 
