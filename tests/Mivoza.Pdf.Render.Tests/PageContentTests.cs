@@ -219,5 +219,23 @@ namespace Mivoza.Pdf.Render.Tests
         {
             return new[] { pixels[(y * 200 + x) * 4], pixels[(y * 200 + x) * 4 + 1], pixels[(y * 200 + x) * 4 + 2] };
         }
+
+        [Fact]
+        public void Type1FontWhoseEncryptedPartIsInHexIsDrawn()
+        {
+            // One glyph, A: a 500-unit box at side bearing 50, 15 to 64 pixels in at 100 pt drawn from x = 10. The
+            // eexec part is written as hex digits, 64 to a line, as a PFA file holds it.
+            byte[] box = CharString(50, 600, "hsbw", 0, 0, "rmoveto", 500, "hlineto", 500, "vlineto", -500, "hlineto", "closepath", "endchar");
+            string program = "dup /Private 8 dict dup begin\n/RD {string currentfile exch readstring pop} executeonly def\n/ND {noaccess def} executeonly def\n/lenIV 4 def\n/Subrs 0 array\nND\n2 index /CharStrings 1 dict dup begin\n/A " + box.Length + " RD " + Encoding.Latin1.GetString(box) + " ND\nend\nend\nreadonly put\nnoaccess put\ndup /FontName get exch definefont pop\nmark currentfile closefile\n";
+            string clear = "%!PS-AdobeFont-1.0: Test 001\n11 dict begin\n/FontName /Test def\n/PaintType 0 def\n/FontType 1 def\n/FontMatrix [0.001 0 0 0.001 0 0] readonly def\n/Encoding StandardEncoding def\n/FontBBox {0 0 1000 1000} readonly def\ncurrentdict end\ncurrentfile eexec\n";
+            string encrypted = System.Text.RegularExpressions.Regex.Replace(Convert.ToHexString(Encrypt(Encoding.Latin1.GetBytes(program), 55665)), ".{64}", "$0\n");
+            string trailer = new StringBuilder().Insert(0, new string('0', 64) + "\n", 8).Append("cleartomark\n").ToString();
+            byte[] pixels = Render(Page(200, "BT /F1 100 Tf 10 20 Td (A) Tj ET", "<< /Font << /F1 5 0 R >> >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Test /FirstChar 65 /LastChar 65 /Widths [600] /FontDescriptor 6 0 R >>",
+                "<< /Type /FontDescriptor /FontName /Test /Flags 32 /FontBBox [0 0 1000 1000] /ItalicAngle 0 /Ascent 1000 /Descent 0 /CapHeight 500 /StemV 80 /FontFile 7 0 R >>",
+                Stream("/Length1 " + clear.Length + " /Length2 " + encrypted.Length + " /Length3 " + trailer.Length, clear + encrypted + trailer)));
+
+            Assert.Equal((15, 64), Ink(pixels, 155));
+        }
     }
 }

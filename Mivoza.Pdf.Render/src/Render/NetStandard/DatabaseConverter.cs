@@ -403,7 +403,24 @@ namespace Mivoza.Pdf.Render.NetStandard
 			fileStream.Position = fileStream.Position - 1;
 			int fileStreamRemainLen = (int)(fileStream.Length - fileStream.Position);
 			int decryptedDataLen = fileStream.Read(decryptedData, 0, Math.Min(fileStreamRemainLen, decryptedData.Length));
-			return decryptedDataLen;
+			// A section whose first four bytes are hex digits is in ASCII hex form (binary eexec
+			// never starts so): each pair of digits is packed into one byte in place, and the line
+			// breaks between them are skipped.
+			if (decryptedDataLen < 4 || !Uri.IsHexDigit((char)decryptedData[0]) || !Uri.IsHexDigit((char)decryptedData[1]) || !Uri.IsHexDigit((char)decryptedData[2]) || !Uri.IsHexDigit((char)decryptedData[3]))
+			{
+				return decryptedDataLen;
+			}
+			int digits = 0;
+			for (int i = 0; i < decryptedDataLen; i++)
+			{
+				if (Uri.IsHexDigit((char)decryptedData[i]))
+				{
+					int value = Uri.FromHex((char)decryptedData[i]);
+					decryptedData[digits / 2] = (byte)(digits % 2 == 0 ? value << 4 : decryptedData[digits / 2] | value);
+					digits++;
+				}
+			}
+			return digits / 2;
 		}
 
 		private byte[] Decrypt(byte[] buffer, int start, int count, int key, int offsetLength)

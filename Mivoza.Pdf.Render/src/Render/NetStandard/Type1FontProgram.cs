@@ -551,7 +551,26 @@ namespace Mivoza.Pdf.Render.NetStandard
             stream.Position = stream.Position - 1;
             int length = (int)(stream.Length - stream.Position);
 
-            return stream.Read(data, 0, Math.Min(length, data.Length));
+            int count = stream.Read(data, 0, Math.Min(length, data.Length));
+
+            // A section whose first four bytes are hex digits is in ASCII hex form (binary eexec
+            // never starts so): each pair of digits is packed into one byte in place, and the line
+            // breaks between them are skipped.
+            if (count < 4 || !Uri.IsHexDigit((char)data[0]) || !Uri.IsHexDigit((char)data[1]) || !Uri.IsHexDigit((char)data[2]) || !Uri.IsHexDigit((char)data[3]))
+                return count;
+
+            int digits = 0;
+            for (int i = 0; i < count; i++)
+            {
+                if (Uri.IsHexDigit((char)data[i]))
+                {
+                    int value = Uri.FromHex((char)data[i]);
+                    data[digits / 2] = (byte)(digits % 2 == 0 ? value << 4 : data[digits / 2] | value);
+                    digits++;
+                }
+            }
+
+            return digits / 2;
         }
 
         private byte[] Decrypt(byte[] data, int startIndex, int count, int r, int key)
