@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.NetStandard {
             result[PdfNames.Height] = new PdfCosNumber(Height);
             if (bitsPerSample != null) {
                 result[PdfNames.BitsPerComponent] = new PdfCosNumber(bitsPerSample[0]);
-            } else if (lastVariable == TiffCompression.Group3Fax || lastVariable == TiffCompression.Group4Fax) {
+            } else if (lastVariable == TiffCompression.CCITT1D || lastVariable == TiffCompression.Group3Fax || lastVariable == TiffCompression.Group4Fax) {
                 result[PdfNames.BitsPerComponent] = new PdfCosNumber(1);
             } else {
                 throw new TiffDecodeException("BitsPerComponent cannot be determined for TIFF image.");
@@ -816,7 +816,7 @@ namespace Mivoza.Pdf.NetStandard {
             byte[] inBuffer = new byte[bufSize];
             byte[] workingBuffer = new byte[bufSize];
             int minWidth = 0;
-            byte[] buffer3 = new byte[90000];
+            byte[] buffer3 = new byte[5242880];
             MemoryStream alphaStream = new MemoryStream(buffer3);
             ZlibStreamCodec tempWriter = new ZlibStreamCodec(alphaStream, ZlibCodecMode.Compress, DeflateCompressionLevel.Default);
             int numBytesRead = 0;

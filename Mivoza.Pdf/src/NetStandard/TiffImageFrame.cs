@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (_bitsPerSample != null)
                 result[PdfNames.BitsPerComponent] = new PdfCosNumber(_bitsPerSample[0]);
-            else if (compress == TiffCompression.CCITT1D || compress == TiffCompression.Group3Fax)
+            else if (compress == TiffCompression.CCITT1D || compress == TiffCompression.Group3Fax || compress == TiffCompression.Group4Fax)
                 result[PdfNames.BitsPerComponent] = new PdfCosNumber(1);
             else
                 throw new TiffDecodeException("BitsPerComponent cannot be determined for TIFF image.");
@@ -1159,7 +1159,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] rawRowData = new byte[1048576]; //Take 1 MB, should be enough
             byte[] stripBuffer = new byte[1048576];
             int count = 0;
-            byte[] convertBuffer = new byte[90000];
+            byte[] convertBuffer = new byte[5242880];
             MemoryStream b2mConvertBuffer = new MemoryStream(convertBuffer);
             FlateWriter btomConvertBuffer = new FlateWriter(b2mConvertBuffer, FlateMode.Compress, FlateCompressionLevel.Default);
 
